@@ -110,5 +110,36 @@ namespace Tests
       var property = context.Models.OfType<SqlExtendedPropertyModel>().Single();
       Assert.Equal(new object[] { "Takes orders", "orders_svc", DbObjectType.Service }, new object[] { property.Value, property.Parent.Name, property.Parent.Type });
     }
+
+    [Fact]
+    public void TriggersAreReadWithTheirTargetEventsAndOrders()
+    {
+      ServerReaderContext context = CreateContext();
+      IServerReader dml = Create("DmlTriggers.DmlTriggerReader"), ddl = Create("DdlTriggers.DdlTriggerReader"), events = Create("TriggerEventsQueries.TriggerEvents");
+      events.GetType().GetMethod("AddDependency").Invoke(events, new object[] { ddl.Name });
+      foreach (IServerReader reader in new[] { dml, ddl, events })
+        context.AddReader(reader);
+      Assert.Contains("RTRIM(o.type) IN ('U','V')", dml.GetQuery("shop"));
+
+      const string trigger = "trigger_name,trigger_definition,encrypted,assembly_name,execute_as,uses_ansi_nulls,is_disabled,is_not_for_replication,is_instead_of_trigger,after_tr";
+      Fetch(dml, "schema_name,parent_object_name,parent_object_type,ins_event,upd_event,del_event," + trigger,
+        new object[] { "sales", "orders", "U", 1, 1, null, "orders_audit", "CREATE TRIGGER orders_audit ...", false, null, null, true, true, false, false, 1 },
+        new object[] { "sales", "open_orders", "V", 1, null, null, "open_orders_ins", "CREATE TRIGGER open_orders_ins ...", false, null, "clerk", true, false, true, true, 0 });
+      Fetch(ddl, trigger, new object[] { "no_drops", "CREATE TRIGGER no_drops ON DATABASE ...", false, null, null, true, false, false, false, 1 });
+      Fetch(events, "type_desc,trigger_name,is_first,is_last",
+        new object[] { "DROP_TABLE", "no_drops", true, false }, new object[] { "ALTER_TABLE", "no_drops", false, false });
+
+      var audit = context.Models.OfType<SqlTriggerModel>().Single(m => m.Name == "orders_audit");
+      Assert.Equal(new object[] { "orders", DbObjectType.Table, "sales", "sales", "AFTER", false }, new object[] { audit.Target.Name, audit.Target.Type, audit.Target.Parent.Name, audit.Parent.Name, audit.ExecutionTime, audit.Enabled });
+      Assert.Equal(SqlTriggerEvent.Insert | SqlTriggerEvent.Update, audit.ExecutionEvents);
+      Assert.Equal("CREATE TRIGGER orders_audit ...", audit.Properties.GetProperty<string>((byte)ObjectProperty.SourceText));
+      var insert = context.Models.OfType<SqlTriggerModel>().Single(m => m.Name == "open_orders_ins");
+      Assert.Equal(new object[] { DbObjectType.View, "INSTEAD OF", "clerk", true }, new object[] { insert.Target.Type, insert.ExecutionTime, insert.ExecuteAs, insert.IsNotForReplication });
+      Assert.Equal(SqlTriggerEvent.Insert, insert.ExecutionEvents);
+      var noDrops = context.Models.OfType<SqlTriggerModel>().Single(m => m.Name == "no_drops");
+      Assert.Equal(new object[] { "shop", "db:shop" }, new object[] { noDrops.Parent.Name, noDrops.ParentUID });
+      Assert.Equal(SqlTriggerEvent.FromString("DROP_TABLE") | SqlTriggerEvent.FromString("ALTER_TABLE"), noDrops.ExecutionEvents);
+      Assert.Equal(new[] { TriggerOrder.First, TriggerOrder.None }, new[] { noDrops.TriggerOrders[SqlTriggerEvent.FromString("DROP_TABLE")], noDrops.TriggerOrders[SqlTriggerEvent.FromString("ALTER_TABLE")] });
+    }
   }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using Devart.Data.Complete.Descriptions;
@@ -303,6 +304,60 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   protected IDbObjectReference CreateChildReference(IDbObjectModel model, string name, DbObjectType type, string description)
   {
     return AddReference(model, name, type, description);
+  }
+
+  /// <summary>The location of the models read (the database's readers call it so).</summary>
+  protected ILocation CreateDatabaseObjectModelConnectionInfo() { return GetLocation(); }
+
+  /// <summary>A reference to an object of the database by name (a role's owner).</summary>
+  protected IDbObjectReference CreateReferenceByName(string name, DbObjectType type, string description) { return CreateLocalReference(name, type, description); }
+
+  /// <summary>The server's information, as its properties (SupportsEncryptedColumns...).</summary>
+  protected IServerInformation GetServerVersion() { return GetServerInfo(); }
+
+  /// <summary>A reference to an object under its schema (a trigger's table or view).</summary>
+  protected IDbObjectReference LookupReference(string schemaName, string name, DbObjectType type, string description)
+  {
+    return CreateSchemaReference(schemaName, name, type, description);
+  }
+
+  /// <summary>The describe's error handler, where the reader context gives one (none: errors are thrown).</summary>
+  protected Devart.SytaTor.Repository.IErrorHandler GetErrorHandler() { return Context as Devart.SytaTor.Repository.IErrorHandler; }
+
+  /// <summary>
+  /// The columns of both trigger queries (DML and DDL): its name, its definition (kept in the properties cache), CLR
+  /// assembly with class and method (2005 and later), EXECUTE AS, ANSI_NULLS, enabled, NOT FOR REPLICATION, and when it fires. A row
+  /// whose values don't convert goes to the error handler, and is thrown where none takes it.
+  /// </summary>
+  protected void ReadTriggerData(SqlTriggerModel trigger, IDataReader reader, Devart.SytaTor.Repository.IErrorHandler errorHandler)
+  {
+    trigger.Name = reader.GetString(reader.GetOrdinal("trigger_name"));
+    try
+    {
+      string definition = DescriberHelper.GetValueOrDefault<string>(reader, "trigger_definition", null);
+      if (definition != null)
+        trigger.SetCachedString((byte)ObjectProperty.SourceText, definition, GetPropertiesCache());
+      trigger.IsEncrypted = DescriberHelper.GetValueOrDefault(reader, "encrypted", false);
+      trigger.AnsiNulls = DescriberHelper.GetValueOrDefault(reader, "uses_ansi_nulls", trigger.AnsiNulls);
+      trigger.Enabled = !DescriberHelper.GetValueOrDefault(reader, "is_disabled", false);
+      trigger.IsNotForReplication = DescriberHelper.GetValueOrDefault(reader, "is_not_for_replication", false);
+      trigger.ExecuteAs = DescriberHelper.GetValueOrDefault<string>(reader, "execute_as", null);
+      if (DescriberHelper.GetValueOrDefault(reader, "is_instead_of_trigger", false))
+        trigger.ExecutionTime = "INSTEAD OF";
+      else if (DescriberHelper.GetValueOrDefault(reader, "after_tr", false))
+        trigger.ExecutionTime = "AFTER";
+      string assembly = Is2005() ? DescriberHelper.GetValueOrDefault<string>(reader, "assembly_name", null) : null;
+      if (!string.IsNullOrEmpty(assembly))
+      {
+        trigger.Assembly = AddReference(trigger, assembly, DbObjectType.Assembly, "Assembly");
+        trigger.EntityName = new List<string> { DescriberHelper.GetValueOrDefault(reader, "assembly_class", string.Empty), DescriberHelper.GetValueOrDefault(reader, "assembly_method", string.Empty) };
+      }
+    }
+    catch (Exception e) when (e is InvalidCastException || e is FormatException)
+    {
+      if (errorHandler == null || !errorHandler.ProcessException(e, Devart.Shell.ErrorCategory.Error))
+        throw;
+    }
   }
 
   private bool IsVersion(int version)

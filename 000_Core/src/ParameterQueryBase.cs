@@ -55,6 +55,19 @@ internal abstract class ParameterQueryBase : CollectionQueryBase
     AddModel(model);
   }
 
+  /// <summary>The routine or trigger named so under the schema (or database) given, among those the readers this one depends on made.</summary>
+  protected IDbObjectModel FindSqlObjectModel(string name, string parentName)
+  {
+    foreach (IDescribeModelCollection collection in parents)
+    {
+      int index = 0;
+      IDbObjectModel model = DescriberHelper.GetModel(collection, parentName, name, ref index);
+      if (model != null)
+        return model;
+    }
+    return null;
+  }
+
   /// <summary>
   /// The data type of a row: a user type under its schema (type_schema_name other than sys), else a system type
   /// with its precision and scale where it is exact numeric, and its length where withLength is set and the type

@@ -2,7 +2,7 @@ using System.Data;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DbObjectModels.SqlServer;
-using hJ5ve4j8emMP8bK53rq;
+using AuthorizableQueries;
 
 namespace Certificates
 {
@@ -10,7 +10,7 @@ namespace Certificates
   /// Loads each certificate with its owner. The owner join is LEFT, so a certificate with no
   /// matching principal is still returned.
   /// </summary>
-  internal class CertificateLoader : SqlKeyReaderBase
+  internal class CertificateLoader : AuthorizableQueryBase
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public CertificateLoader()

@@ -2,14 +2,14 @@ using System.Data;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.Shell;
-using rZDThAjfZDv27dm4o9E;
+using MetadataQueries.Base;
 
 namespace ColumnMasterKeys
 {
   /// <summary>
   /// Builds one column master key model per row, keeping the key path and the store provider name.
   /// </summary>
-  internal class ColumnMasterKeyLoader : SqlUserReaderBase
+  internal class ColumnMasterKeyLoader : DatabaseChildQuery
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ColumnMasterKeyLoader()

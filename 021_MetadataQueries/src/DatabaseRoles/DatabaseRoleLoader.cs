@@ -3,8 +3,8 @@ using System.Runtime.CompilerServices;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
-using oQuQM9L337QXXlfbaKa;
-using rZDThAjfZDv27dm4o9E;
+using MetadataQueries.Base;
+using ReaderValueHelper = DataReaderHelper;
 
 namespace DatabaseRoles
 {
@@ -12,7 +12,7 @@ namespace DatabaseRoles
   /// Loads database roles and application roles into separate model types, chosen by the
   /// is_application column.
   /// </summary>
-  internal class DatabaseRoleLoader : SqlUserReaderBase
+  internal class DatabaseRoleLoader : DatabaseChildQuery
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public DatabaseRoleLoader()

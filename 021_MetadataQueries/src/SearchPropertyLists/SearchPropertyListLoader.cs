@@ -5,8 +5,8 @@ using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
-using oQuQM9L337QXXlfbaKa;
-using YC0ZmmLLYFtonxqY3OV;
+using MetadataQueries.Base;
+using ReaderValueHelper = DataReaderHelper;
 
 namespace SearchPropertyLists
 {
@@ -14,7 +14,7 @@ namespace SearchPropertyLists
   /// Attaches registered search properties to search property list models that are already loaded,
   /// one group of rows per list.
   /// </summary>
-  internal class SearchPropertyListLoader : SqlObjectReaderBase
+  internal class SearchPropertyListLoader : DatabaseChildQuery
   {
     private Devart.SytaTor.Repository.IDescribeModelCollection searchPropertyLists;
     private List<SqlSearchProperty> properties;

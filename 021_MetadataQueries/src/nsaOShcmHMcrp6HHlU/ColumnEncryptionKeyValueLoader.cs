@@ -6,8 +6,8 @@ using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using Devart.Shell;
-using oQuQM9L337QXXlfbaKa;
-using rZDThAjfZDv27dm4o9E;
+using MetadataQueries.Base;
+using ReaderValueHelper = DataReaderHelper;
 
 namespace nsaOShcmHMcrp6HHlU
 {
@@ -15,7 +15,7 @@ namespace nsaOShcmHMcrp6HHlU
   /// Adds each encryption key value to an encryption key model that is already loaded. It creates
   /// no key models of its own.
   /// </summary>
-  internal class ColumnEncryptionKeyValueLoader : SqlUserReaderBase
+  internal class ColumnEncryptionKeyValueLoader : DatabaseChildQuery
   {
     private Devart.SytaTor.Repository.IDescribeModelCollection columnMasterKeys;
     private Devart.SytaTor.Repository.IDescribeModelCollection columnEncryptionKeys;

@@ -14,11 +14,15 @@ namespace Devart.SytaTor.DbObjectModels
     public IDbObjectReference Target
     {
       get { return GetReference("TargetObject"); }
+      set { SetReference("TargetObject", value); }
     }
 
     /// <summary>When the trigger fires (FOR, AFTER, INSTEAD OF).</summary>
     public string ExecutionTime { get; set; }
 
     public bool Enabled { get; set; } = true;
+
+    /// <summary>The events it fires on (INSERT, UPDATE, DELETE; a DDL trigger's events).</summary>
+    public TriggerEvent ExecutionEvents { get; set; }
   }
 }

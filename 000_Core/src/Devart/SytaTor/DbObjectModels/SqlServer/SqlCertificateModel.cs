@@ -29,5 +29,15 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     public string FilePath { get; set; }
 
     public bool IsExecutable { get; set; }
+
+    public string IssuerName { get; set; }
+
+    /// <summary>How its private key is encrypted (sys.certificates' pvt_key_encryption_type: NA, MK, PW, SK).</summary>
+    public string KeyEncryptionType { get; set; }
+
+    public string SerialNumber { get; set; }
+
+    /// <summary>Its SHA-1 hash, as hex pairs joined by hyphens.</summary>
+    public string ThumbPrint { get; set; }
   }
 }

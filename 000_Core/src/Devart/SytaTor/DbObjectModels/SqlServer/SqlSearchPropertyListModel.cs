@@ -17,6 +17,6 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
       set { sourceList = SwapReference(SourceList, value); }
     }
 
-    public System.Collections.Generic.List<SqlSearchProperty> SearchProperties { get; } = new System.Collections.Generic.List<SqlSearchProperty>();
+    public System.Collections.Generic.IList<SqlSearchProperty> SearchProperties { get; set; } = new System.Collections.Generic.List<SqlSearchProperty>();
   }
 }

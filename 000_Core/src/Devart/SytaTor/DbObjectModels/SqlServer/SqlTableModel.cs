@@ -6,7 +6,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// A SQL Server table: its storage, whether it is a FileTable or memory-optimized, and its
   /// primary key (the unique key member marked primary).
   /// </summary>
-  public class SqlTableModel : TableModel, IDataStorageModel
+  public class SqlTableModel : TableModel, IDataStorageModel, ISqlAuthorizableModel
   {
     /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
     public SqlTableModel(ObjectModelName name, ILocation location)
@@ -37,6 +37,30 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public bool IsDefaultFileGroup { get; set; }
+
+    private IDbObjectReference textImageFileGroup, fileStreamGroup;
+
+    /// <summary>Where text, image and xml columns are kept (TEXTIMAGE_ON): the reference set here, or else the one described "TextImageTable".</summary>
+    public IDbObjectReference TextImageFileGroup
+    {
+      get { return textImageFileGroup ?? GetReference("TextImageTable"); }
+      set { textImageFileGroup = SwapReference(TextImageFileGroup, value); }
+    }
+
+    public bool IsDefaultTextFileGroup { get; set; }
+
+    /// <summary>Where FILESTREAM data is kept (a file group or partition scheme): the reference set here, or else the one described "FileStream".</summary>
+    public IDbObjectReference FileStreamGroup
+    {
+      get { return fileStreamGroup ?? GetReference("FileStream"); }
+      set { fileStreamGroup = SwapReference(FileStreamGroup, value); }
+    }
+
+    public bool IsDefaultFileStreamGroup { get; set; }
+
+    public System.DateTime CreateDate { get; set; }
+
+    public System.DateTime ModifyDate { get; set; }
 
     public bool IsFileTable { get; set; }
 

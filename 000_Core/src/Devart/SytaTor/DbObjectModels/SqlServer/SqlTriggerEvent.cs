@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Devart.Shell.Common;
 
 namespace Devart.SytaTor.DbObjectModels.SqlServer
 {
@@ -9,7 +8,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// The events a trigger fires on, as a mask: one bit an event name (INSERT, UPDATE, DELETE, a DDL event or
   /// event group, LOGON), given its bit the first time it is named; case is ignored.
   /// </summary>
-  public sealed class SqlTriggerEvent : BitSet
+  public sealed class SqlTriggerEvent : TriggerEvent
   {
     private static readonly List<string> names = new List<string>();
 
@@ -50,9 +49,17 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     /// <summary>Each event of the mask on its own.</summary>
-    public IEnumerable<SqlTriggerEvent> AsPrimitives()
+    public override IEnumerable<TriggerEvent> AsPrimitives()
     {
-      return Bits.Select(bit => new SqlTriggerEvent(bit)).ToList();
+      return Bits.Select(bit => (TriggerEvent)new SqlTriggerEvent(bit)).ToList();
+    }
+
+    /// <summary>The events of both masks (an unset mask adds none).</summary>
+    public static SqlTriggerEvent operator |(SqlTriggerEvent a, SqlTriggerEvent b)
+    {
+      if (ReferenceEquals(a, null)) return b;
+      if (ReferenceEquals(b, null)) return a;
+      return new SqlTriggerEvent(Or(a, b));
     }
 
     public override string ToString()

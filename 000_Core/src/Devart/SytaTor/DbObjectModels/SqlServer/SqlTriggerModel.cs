@@ -8,8 +8,6 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
-    public SqlTriggerEvent ExecutionEvents { get; set; }
-
     public System.Collections.Generic.Dictionary<SqlTriggerEvent, TriggerOrder> TriggerOrders { get; set; }
 
     public bool IsNotForReplication { get; set; }
