@@ -141,5 +141,22 @@ namespace Tests
       Assert.Equal(SqlTriggerEvent.FromString("DROP_TABLE") | SqlTriggerEvent.FromString("ALTER_TABLE"), noDrops.ExecutionEvents);
       Assert.Equal(new[] { TriggerOrder.First, TriggerOrder.None }, new[] { noDrops.TriggerOrders[SqlTriggerEvent.FromString("DROP_TABLE")], noDrops.TriggerOrders[SqlTriggerEvent.FromString("ALTER_TABLE")] });
     }
+
+    [Fact]
+    public void TableTypeCheckConstraintsAreReadUnderTheirType()
+    {
+      ServerReaderContext context = CreateContext();
+      IServerReader checks = Create("SqlServer.TableTypeConstraints.TableTypeCheckConstraintReader");
+      context.AddReader(checks);
+      string query = checks.GetQuery("shop");
+      Assert.Contains("fsd.parent_object_id IS NULL", query);
+      Assert.DoesNotContain("#if", query);
+
+      Fetch(checks, "schema_name,column_name,parent_name,name,is_system_named,is_not_for_replication,is_disabled,is_not_trusted,check_definition,is_system",
+        new object[] { "sales", "qty", "order_lines", "ck_qty", false, false, true, false, "([qty]>(0))", null });
+
+      var check = context.Models.OfType<SqlCheckConstraintModel>().Single();
+      Assert.Equal(new object[] { "ck_qty", "([qty]>(0))", false, "order_lines", "sales" }, new object[] { check.Name, check.LogicalExpression, check.Enabled, check.Parent.Name, check.Parent.Parent.Name });
+    }
   }
 }
