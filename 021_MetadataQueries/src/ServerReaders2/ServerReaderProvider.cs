@@ -55,6 +55,7 @@ using XmlCollectionReaders;
 using ExtendedPropertyTriggers;
 using XmlSchemaCollectionReaders;
 using SqlServer.TableTypeExtendedProperties;
+using DatabaseRoles;
 
 namespace ServerReaders2
 {
@@ -690,7 +691,7 @@ namespace ServerReaders2
 			DatabaseSchemasReader schemasRep = new DatabaseSchemasReader();
 			schemasRep.AddDependency(usersRep.Name);
 
-			DatabaseRolesReader rolesRep = new DatabaseRolesReader();
+			DatabaseRoleLoader rolesRep = new DatabaseRoleLoader();
 			rolesRep.AddDependency(usersRep.Name);
 
 			ProcedureBodies.ProcedureNumberedBodiesQuery numberedBodiesRep = new ProcedureBodies.ProcedureNumberedBodiesQuery();
