@@ -143,11 +143,22 @@ namespace Tests
     }
 
     [Fact]
-    public void TableTypeCheckConstraintsAreReadUnderTheirType()
+    public void TableTypeColumnsAndCheckConstraintsAreReadUnderTheirType()
     {
       ServerReaderContext context = CreateContext();
+      IServerReader types = Create("TableTypesQueries.TableTypes"), columns = Create("SqlServer.TableTypeColumns.TableTypeColumnReader");
       IServerReader checks = Create("SqlServer.TableTypeConstraints.TableTypeCheckConstraintReader");
-      context.AddReader(checks);
+      columns.GetType().GetMethod("AddDependency").Invoke(columns, new object[] { types.Name });
+      foreach (IServerReader reader in new[] { types, columns, checks })
+        context.AddReader(reader);
+      Fetch(types, "schema_name,name", new object[] { "sales", "order_lines" });
+      Fetch(columns, "schema_name,object_name,column_name,user_type,type_schema_name,type_precision,type_scale,type_length,is_nullable,is_rowguidcol,is_identity,identity_seed,identity_increment,is_unique,is_computed,computed_text,is_persisted,is_not_for_replication,collation,is_filestream,is_sparse,is_xml_column_set",
+        new object[] { "sales", "order_lines", "id", "int", "sys", (byte)10, (byte)0, 4, false, false, true, 1, 1, 1, false, null, null, 0, null, false, false, false },
+        new object[] { "sales", "order_lines", "price", "decimal", "sys", (byte)10, (byte)2, 9, true, false, false, null, null, 0, false, null, null, 0, null, false, false, false });
+      var type = context.Models.OfType<SqlTableTypeModel>().Single();
+      var id = type.Members.OfType<SqlColumnModel>().First();
+      Assert.Equal(new object[] { "id", "int", false, true, 1L, true }, new object[] { id.Name, id.DataType.Name, id.Nullable, id.IsIdentity, id.IdentitySeed, id.IsUnique });
+      Assert.Equal(new[] { "price", "10", "2" }, new[] { type.Members.OfType<SqlColumnModel>().Last().Name }.Concat(((DataTypeReference)type.Members.OfType<SqlColumnModel>().Last().DataType).Sizes.Select(x => x.ToString())));
       string query = checks.GetQuery("shop");
       Assert.Contains("fsd.parent_object_id IS NULL", query);
       Assert.DoesNotContain("#if", query);
