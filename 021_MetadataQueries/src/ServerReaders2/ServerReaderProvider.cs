@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
+using Devart.SytaTor.DbObjectModels.Describe;
 using DatabaseScopedConfigs;
 using QueryStoreSettings;
 using EventNotifications;
