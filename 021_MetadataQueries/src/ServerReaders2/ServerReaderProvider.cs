@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
+using Devart.SytaTor.DbObjectModels.Describe;
 using DatabaseScopedConfigs;
 using QueryStoreSettings;
 using EventNotifications;
@@ -55,6 +56,7 @@ using XmlCollectionReaders;
 using ExtendedPropertyTriggers;
 using XmlSchemaCollectionReaders;
 using SqlServer.TableTypeExtendedProperties;
+using DatabaseRoles;
 
 namespace ServerReaders2
 {
@@ -690,7 +692,7 @@ namespace ServerReaders2
 			DatabaseSchemasReader schemasRep = new DatabaseSchemasReader();
 			schemasRep.AddDependency(usersRep.Name);
 
-			DatabaseRolesReader rolesRep = new DatabaseRolesReader();
+			DatabaseRoleLoader rolesRep = new DatabaseRoleLoader();
 			rolesRep.AddDependency(usersRep.Name);
 
 			ProcedureBodies.ProcedureNumberedBodiesQuery numberedBodiesRep = new ProcedureBodies.ProcedureNumberedBodiesQuery();
