@@ -4,6 +4,9 @@ using System.Data;
 using System.Linq;
 using BigcommerceService;
 using Devart.Shell;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using Xunit;
 
 namespace Tests
@@ -130,6 +133,28 @@ namespace Tests
         DataTable tables = connection.GetSchema("Tables");
         Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Products") >= 0);
       }
+    }
+
+    [Fact]
+    public void TheIntegrationServicesSourceValidatesAndItsManagerKeepsTheTokenApartAndNeedsALicence()
+    {
+      var metaData = new ComponentMetaData100(new Devart.SSIS.Bigcommerce.BigcommerceSource()) { Name = "Source" };
+      var fired = new List<string>();
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("BigCommerceConnectionManager", metaData.RuntimeConnectionCollection[0].Name);
+      Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
+      Assert.Equal("Error: No ConnectionManager specified.", fired.Last());
+
+      var manager = new Devart.SSIS.Bigcommerce.BigcommerceConnectionManager { AuthenticationType = Devart.Data.Bigcommerce.AuthenticationType.Basic, Server = "http://127.0.0.1:" + port + "/", UserId = "u", AuthenticationToken = "t" };
+      Assert.Equal(DTSExecResult.Success, manager.Validate(null));
+      Assert.Contains("User Id=u;Authentication Token=;", manager.ConnectionString);
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = new Package().Connections.Add("DevartBigCommerce", manager);
+      design.SetComponentProperty("SelectStatement", "SELECT Id, Name FROM Products WHERE Name = 'Desk'");
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Exception refused = Assert.ThrowsAny<Exception>(() => design.AcquireConnections(null));
+      Assert.Contains("for BigCommerce is not installed", refused.Message);
     }
   }
 }

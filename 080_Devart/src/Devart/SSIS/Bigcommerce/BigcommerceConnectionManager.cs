@@ -21,7 +21,7 @@ namespace Devart.SSIS.Bigcommerce
 		LocalizationType = typeof(BigcommerceConnectionManager),
 		ConnectionContact = "Devart")]
 	[EditorBrowsable(EditorBrowsableState.Never)]
-	public class BigcommerceConnectionManager : CommonConnectionManager
+	public class BigcommerceConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
 	{
 		internal const string PersistName = "BigCommerceConnectionManager";
 		internal const string ConnectionTypeName = "DevartBigCommerce";

@@ -40,7 +40,11 @@ namespace Devart.SSIS.Common
 		}
 		public override SelectStatementDialog CreateEditor(IServiceProvider serviceProvider, IDTSComponentMetaData100 ComponentMetaData, Variables Variables, Connections DesignTimeConnections, bool Source)
 		{
+#if SSIS_DESIGNER // the source wizard stands in no file: the plain statement dialog, as 083's editor opens
 			return new DbSourceWizard(serviceProvider, ComponentMetaData, Variables, DesignTimeConnections, Source);
+#else
+			return new SelectStatementDialog();
+#endif
 		}
 		public virtual void PrepareCommand(System.Data.Common.DbCommand command, bool bulkInsert)
 		{

@@ -45,7 +45,7 @@ namespace Devart.SSIS.Bigcommerce.Design
             {
                 // The cast requires the builder's AuthenticationType entry to hold an
                 // AuthenticationType value.
-                AuthenticationType currentType = (AuthenticationType)ConnectionBuilder["AuthenticationType"];
+                AuthenticationType currentType = (AuthenticationType)ConnectionBuilder()["AuthenticationType"];
                 cbDataSource_SelectedValueChanged(currentType);
                 // The flag keeps the selection handler from running again for the same type and
                 // refilling the fields a second time.
@@ -82,29 +82,29 @@ namespace Devart.SSIS.Bigcommerce.Design
             {
                 HostLabel.Text = "&Host";
                 HostBox.Tag = "Host";
-                HostBox.Text = (ConnectionBuilder["Server"] == null ? String.Empty : ConnectionBuilder["Server"].ToString());
+                HostBox.Text = (ConnectionBuilder()["Server"] == null ? String.Empty : ConnectionBuilder()["Server"].ToString());
                 UserLabel.Text = "&User Id";
                 UserIdBox.Tag = "User Id";
                 UserIdBox.PasswordChar = '\0';
-                UserIdBox.Text = (ConnectionBuilder["User Id"] == null ? String.Empty : ConnectionBuilder["User Id"].ToString());
+                UserIdBox.Text = (ConnectionBuilder()["User Id"] == null ? String.Empty : ConnectionBuilder()["User Id"].ToString());
                 PasswordLabel.Text = "Authentication &Token";
                 PasswordBox.Tag = "Authentication Token";
-                PasswordBox.Text = (ConnectionBuilder["Authentication Token"] == null ? String.Empty : ConnectionBuilder["Authentication Token"].ToString());
+                PasswordBox.Text = (ConnectionBuilder()["Authentication Token"] == null ? String.Empty : ConnectionBuilder()["Authentication Token"].ToString());
             }
             else if (connectionMode == AuthenticationType.OAuth)
             {
                 HostLabel.Text = "&Store Id";
                 HostBox.Tag = "Store Id";
-                HostBox.Text = (ConnectionBuilder["Store Id"] == null ? String.Empty : ConnectionBuilder["Store Id"].ToString());
+                HostBox.Text = (ConnectionBuilder()["Store Id"] == null ? String.Empty : ConnectionBuilder()["Store Id"].ToString());
                 UserLabel.Text = "Client &Id";
                 UserIdBox.Tag = "Client Id";
                 // In OAuth mode the client id is masked like a secret; Basic mode clears the mask
                 // again.
                 UserIdBox.PasswordChar = '*';
-                UserIdBox.Text = (ConnectionBuilder["Client Id"] == null ? String.Empty : ConnectionBuilder["Client Id"].ToString());
+                UserIdBox.Text = (ConnectionBuilder()["Client Id"] == null ? String.Empty : ConnectionBuilder()["Client Id"].ToString());
                 PasswordLabel.Text = "&Access Token";
                 PasswordBox.Tag = "Access Token";
-                PasswordBox.Text = (ConnectionBuilder["Access Token"] == null ? String.Empty : ConnectionBuilder["Access Token"].ToString());
+                PasswordBox.Text = (ConnectionBuilder()["Access Token"] == null ? String.Empty : ConnectionBuilder()["Access Token"].ToString());
             }
             else
             {
