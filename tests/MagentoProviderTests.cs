@@ -47,6 +47,16 @@ namespace Tests
     }
 
     [Fact]
+    public void ListsItsTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "CustomerGroups") >= 0);
+      }
+    }
+
+    [Fact]
     public void InsertUpdateAndDeleteChangeTheCustomerGroups()
     {
       using (IDbConnection connection = Connect())
