@@ -156,5 +156,22 @@ namespace Tests
       Exception refused = Assert.ThrowsAny<Exception>(() => design.AcquireConnections(null));
       Assert.Contains("for BigCommerce is not installed", refused.Message);
     }
+
+    [Fact]
+    public void TheIntegrationServicesLookupAsksForItsObjectAndNeedsALicence()
+    {
+      var metaData = new ComponentMetaData100(new Devart.SSIS.Bigcommerce.BigcommerceLookup()) { Name = "Lookup" };
+      var fired = new List<string>();
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
+      Assert.Equal("Error: No ConnectionManager specified.", fired.Last());
+      var manager = new Devart.SSIS.Bigcommerce.BigcommerceConnectionManager { AuthenticationType = Devart.Data.Bigcommerce.AuthenticationType.Basic, Server = "http://127.0.0.1:" + port + "/", UserId = "u", AuthenticationToken = "t" };
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = new Package().Connections.Add("DevartBigCommerce", manager);
+      Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
+      Assert.Contains("Lookup", fired.Last());
+      Assert.Contains("for BigCommerce is not installed", Assert.ThrowsAny<Exception>(() => design.AcquireConnections(null)).Message);
+    }
   }
 }

@@ -58,7 +58,7 @@ namespace Devart.SSIS.Bigcommerce
     /// </summary>
     protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
     {
-      ((BigcommerceCommand)commnad).GetParameterCollection().Add(pName, dbType);
+      ((BigcommerceCommand)commnad).GetParameterCollection().AddParameter(pName, dbType);
     }
 
     internal override ComponentBase Helper
