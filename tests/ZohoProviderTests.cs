@@ -37,11 +37,11 @@ namespace Tests
     }
 
     // API 1 (the default) connected to the CRM stand-in (stubs/ZohoService), named by the Domain setting.
-    static DbConnection Open(CrmService service, int port)
+    static DbConnection Open(CrmService service, int port, string connectionString = null)
     {
       service.AddModule("Leads", new[] { "Lead Owner", "OwnerLookup", "false" }, new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
-      var connection = (DbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";Security Token=tok");
+      var connection = (DbConnection)Activator.CreateInstance(type, connectionString ?? "Domain=http://127.0.0.1:" + port + ";Security Token=tok");
       connection.Open();
       return connection;
     }
@@ -150,6 +150,33 @@ namespace Tests
             }
           }
         }
+      }
+    }
+    // 107's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the
+    // host (stubs/Microsoft.SqlServer.Dts): the token kept apart, saved as sensitive, and given to a component's
+    // connection by the helper, which opens on the stand-in; the manager's own connection needs the licence.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsTheTokenApartAndGivesItToAComponent()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new CrmService(port, "tok"))
+      {
+        var manager = new Devart.SSIS.Zoho.ZohoConnectionManager { ConnectionString = "Domain=http://127.0.0.1:" + port + ";Security Token=tok" };
+        Assert.DoesNotContain("=tok", manager.ConnectionString);
+        Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(null));
+        var document = new System.Xml.XmlDocument();
+        manager.SaveToXML(document, null);
+        Assert.Equal("tok", document.SelectSingleNode("ZohoConnectionManager/SecurityToken[@Sensitive='1']").InnerText);
+        var loaded = new Devart.SSIS.Zoho.ZohoConnectionManager();
+        loaded.LoadFromXML(document.DocumentElement, null);
+        Assert.Equal(manager.ConnectionString, loaded.ConnectionString);
+        Assert.Equal("Devart SSIS Data Flow Components for Zoho is not installed.", Assert.Throws<InvalidOperationException>(() => loaded.AcquireConnection(null)).Message);
+        var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartZoho", loaded);
+        object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.Zoho.ZohoConnectionManagerInfo", true).GetField("Instance").GetValue(null);
+        DbConnectionStringBuilder builder = Builder(loaded.ConnectionString);
+        helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+        using (DbConnection connection = Open(service, port, builder.ConnectionString))
+          Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Leads") >= 0);
       }
     }
   }

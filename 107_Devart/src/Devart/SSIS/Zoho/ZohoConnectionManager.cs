@@ -10,7 +10,7 @@ using Devart.SSIS.Attributes;
 using Devart.Data.Zoho;
 using Devart.Common;
 using Devart.SSIS.SqlShim;
-using Devart.SSIS.Zoho.Design;
+using Devart.SSIS.Common;
 
 namespace Devart.SSIS.Zoho
 {
@@ -28,7 +28,7 @@ namespace Devart.SSIS.Zoho
     LocalizationType = typeof(ZohoConnectionManager),
     ConnectionContact = "Devart"
   )]
-  public class ZohoConnectionManager : CommonConnectionManager
+  public class ZohoConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
   {
     internal const string ConnectionTypeName = "DevartZoho";
     internal const string ConnectionDisplayName = "Devart Zoho Connection Manager";
@@ -185,7 +185,7 @@ namespace Devart.SSIS.Zoho
 
     protected override IDbConnection CreateConnection(string connectionString)
     {
-      return new ZohoConnection(connectionString);
+      return new ZohoConnection2(connectionString);
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ namespace Devart.SSIS.Zoho
     protected override string GetConnectionString()
     {
       ZohoConnectionStringBuilder builder = new ZohoConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
-      ZohoConnectionManagerInfo.Instance.ProtectSecrets(builder, false);
+      ZohoConnectionManagerInfo.Instance.ApplyConnectionOptions(builder, false);
       return builder.ConnectionString;
     }
 
@@ -304,7 +304,7 @@ namespace Devart.SSIS.Zoho
       get { return (ZohoConnectionStringBuilder)this.builder; }
     }
 
-    internal override Common.SsisHelper Helper
+    internal override ComponentBase Helper
     {
       get { return ZohoConnectionManagerInfo.Instance; }
     }

@@ -10,10 +10,13 @@ using System.Text;
 using Devart.Data.Zoho;
 using Devart.SSIS.Common;
 using Devart.SSIS.Common.Design;
-using Devart.SSIS.Zoho.Design;
+using Devart.SSIS.SqlShim;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
+using ConnectionManager = Microsoft.SqlServer.Dts.Runtime.ConnectionManager;
 using Microsoft.SqlServer.Dts.Runtime;
 
-internal class ZohoConnectionManagerInfo : Devart.SSIS.Common.b
+internal class ZohoConnectionManagerInfo : ComponentBase
 {
   private const string AuthorizationUrl = "https://accounts.zoho.com/oauth/v2/auth";
   private const string TokenUrl = "https://accounts.zoho.com/oauth/v2/token";
@@ -31,43 +34,44 @@ internal class ZohoConnectionManagerInfo : Devart.SSIS.Common.b
   }
   
   [SpecialName]
-  public override string CreationName() => "ZohoConnectionManager";
+  public override string GetEditorCaption() => "ZohoConnectionManager";
   
   [SpecialName]
-  public override string ProviderInvariantName() => "DevartZoho";
+  public override string GetComponentDescription() => "DevartZoho";
   
   [SpecialName]
-  public override string DisplayName() => "Devart Zoho Connection Manager";
+  public override string GetContactInfo() => "Devart Zoho Connection Manager";
   
   [SpecialName]
-  public override DbProviderFactory ProviderFactory() => s.a;
+  public override DbProviderFactory GetProviderFactory() => ZohoProviderFactory.Instance;
   
-  public override void ProtectSecrets(DbConnectionStringBuilder builder, bool protect)
+  public override void ApplyConnectionOptions(DbConnectionStringBuilder builder, bool protect)
   {
     // The cast throws for any builder that is not a ZohoConnectionStringBuilder.
     ZohoConnectionStringBuilder zohoBuilder = (ZohoConnectionStringBuilder) builder;
     // The same five keys are handled here and in ImportConnectionManager. A key added to one list
     // and not the other will be handled inconsistently.
-    this.a("Security Token", zohoBuilder, protect);
-    this.a("Proxy Password", zohoBuilder, protect);
-    this.a("Refresh Token", zohoBuilder, protect);
-    this.a("Client Id", zohoBuilder, protect);
-    this.a("Client Secret", zohoBuilder, protect);
+    MaskOrClearKey("Security Token", zohoBuilder, protect);
+    MaskOrClearKey("Proxy Password", zohoBuilder, protect);
+    MaskOrClearKey("Refresh Token", zohoBuilder, protect);
+    MaskOrClearKey("Client Id", zohoBuilder, protect);
+    MaskOrClearKey("Client Secret", zohoBuilder, protect);
   }
   
-  public override void ImportConnectionManager(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
+  public override void ApplyConnectionManagerSettings(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
   {
     ZohoConnectionStringBuilder zohoBuilder = new ZohoConnectionStringBuilder(((ZohoConnectionManager) connectionManager.InnerObject).GetBuilderConnectionString());
-    this.a(zohoBuilder, builder, "Security Token");
-    this.a(zohoBuilder, builder, "Refresh Token");
-    this.a(zohoBuilder, builder, "Client Id");
-    this.a(zohoBuilder, builder, "Client Secret");
-    this.a(zohoBuilder, builder, "Proxy Password");
+    CopyKeyToBuilder(zohoBuilder, builder, "Security Token");
+    CopyKeyToBuilder(zohoBuilder, builder, "Refresh Token");
+    CopyKeyToBuilder(zohoBuilder, builder, "Client Id");
+    CopyKeyToBuilder(zohoBuilder, builder, "Client Secret");
+    CopyKeyToBuilder(zohoBuilder, builder, "Proxy Password");
   }
   
-  public override Devart.SSIS.Common.Design.h CreateEditor() => new ZohoConnectionControl();
+  // 107's ZohoConnectionControl is left out (on bases no file holds): the base control edits the connection.
+  public override ConnectionControlBase CreateConfigurationForm() => new ConnectionControlBase(this);
   
-  public override string BuildAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> parameters)
+  public string BuildAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> parameters)
   {
     parameters = null;
     // The capacity is only a starting size. StringBuilder grows if the appended query is longer.
@@ -85,9 +89,9 @@ internal class ZohoConnectionManagerInfo : Devart.SSIS.Common.b
   }
   
   [SpecialName]
-  public override string VendorHost() => "www.vendor.example";
+  public string VendorHost() => "www.vendor.example";
   
-  public override string ExchangeAuthCode(DbConnectionStringBuilder builder, string response, Dictionary<string, string> parameters)
+  public string ExchangeAuthCode(DbConnectionStringBuilder builder, string response, Dictionary<string, string> parameters)
   {
     string code = null;
     if (!string.IsNullOrEmpty(response))
@@ -122,17 +126,23 @@ internal class ZohoConnectionManagerInfo : Devart.SSIS.Common.b
   }
   
   [SpecialName]
-  public override string ServiceName() => "Zoho";
+  public override string GetConnectionLabel() => "Zoho";
   
-  public override Icon ConnectionManagerIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.ConnectionManager.ico"));
+  public override Icon GetLargeIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.ConnectionManager.ico"));
   
-  public override Icon SourceIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.Source.ico"));
+  public override Icon GetSmallIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.Source.ico"));
   
-  public override Icon LookupIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.Lookup.ico"));
-  
-  [SpecialName]
-  public override string ComponentKey() => "SSISZoho";
+  public override Icon GetDisabledIcon() => new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Zoho.Images.Lookup.ico"));
   
   [SpecialName]
-  public override string ComponentGuid() => "{B7EDDD54-799A-4832-8183-73F1BA6B6B7E}";
+  public override string GetComponentClassName() => "SSISZoho";
+  
+  [SpecialName]
+  public override string GetComponentCategory() => "{B7EDDD54-799A-4832-8183-73F1BA6B6B7E}";
+
+  // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+  public override int GetCommandTimeout() => 30;
+  public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+  public override void GetColumnMetadata(out string name, out DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+  public override SelectStatementDialog CreateEditor(IServiceProvider provider, IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
 }
