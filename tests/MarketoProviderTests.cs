@@ -27,10 +27,12 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect()
+    string Settings => "Client Id=client1;Client secret=secret1;Domain=123-abc-456;Proxy Host=127.0.0.1;Proxy Port=" + port;
+
+    IDbConnection Connect(string settings = null)
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Marketo.MarketoConnection", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "Client Id=client1;Client secret=secret1;Domain=123-abc-456;Proxy Host=127.0.0.1;Proxy Port=" + port);
+      var connection = (IDbConnection)Activator.CreateInstance(type, settings ?? Settings);
       connection.Open();
       return connection;
     }
@@ -76,6 +78,33 @@ namespace Tests
         command.CommandText = "DELETE FROM Programs WHERE Id = " + program["id"];
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Empty(service.Programs);
+      }
+    }
+    // 093's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the host
+    // (stubs/Microsoft.SqlServer.Dts): the client keys kept apart and saved as sensitive; the helper gives them to a
+    // component's connection, which reads the stand-in; the manager's own connection needs the licence.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsTheKeysApartAndGivesThemToAComponent()
+    {
+      var manager = new Devart.SSIS.Marketo.MarketoConnectionManager { ConnectionString = Settings };
+      Assert.DoesNotContain("secret1", manager.ConnectionString);
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(null));
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("secret1", document.SelectSingleNode("MarketoConnectionManager/ClientSecret[@Sensitive='1']").InnerText);
+      var loaded = new Devart.SSIS.Marketo.MarketoConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Equal(manager.ConnectionString, loaded.ConnectionString);
+      Assert.Equal("Devart SSIS Data Flow Components for Marketo is not installed.", Assert.Throws<InvalidOperationException>(() => loaded.AcquireConnection(null)).Message);
+      var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartMarketo", loaded);
+      object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.Marketo.MarketoComponentInfo", true).GetField("Instance").GetValue(null);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(loaded.GetType().Assembly.GetType("Devart.Data.Marketo.MarketoConnectionStringBuilder", true), loaded.ConnectionString);
+      helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+      using (IDbConnection connection = Connect(builder.ConnectionString))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Name FROM Lists WHERE Name = 'Webinar'";
+        Assert.Equal("Webinar", command.ExecuteScalar());
       }
     }
   }

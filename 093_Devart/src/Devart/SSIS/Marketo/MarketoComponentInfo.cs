@@ -5,33 +5,37 @@ using Microsoft.SqlServer.Dts.Runtime;
 using Devart.SSIS.Common.Design;
 using Devart.Common;
 using Devart.Data.Marketo;
+using Devart.SSIS.SqlShim;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
+using ConnectionManager = Microsoft.SqlServer.Dts.Runtime.ConnectionManager;
 
 namespace Devart.SSIS.Marketo
 {
-  internal class MarketoComponentInfo : Common.ComponentDescriptor
+  internal class MarketoComponentInfo : Common.ComponentBase
   {
     private MarketoComponentInfo()
     {
     }
 
-    public override string ComponentClassName()
+    public override string GetEditorCaption()
     {
       return "MarketoConnectionManager";
     }
 
-    public override string EditorCaption()
+    public override string GetComponentDescription()
     {
       return "DevartMarketo";
     }
 
-    public override string DesignerTitle()
+    public override string GetContactInfo()
     {
       return "Devart Marketo Connection Marketo";
     }
 
-    public override DbProviderFactory ProviderFactory()
+    public override DbProviderFactory GetProviderFactory()
     {
-      return Devart.Data.Marketo.bf.a;
+      return MarketoProviderFactory.Instance;
     }
 
     /// <summary>
@@ -42,63 +46,70 @@ namespace Devart.SSIS.Marketo
     {
       MarketoConnectionStringBuilder scsb = (MarketoConnectionStringBuilder)sbld;
 
-      MaskSecretValue("Client Id", scsb, forParser);
-      MaskSecretValue("Client Secret", scsb, forParser);
+      MaskOrClearKey("Client Id", scsb, forParser);
+      MaskOrClearKey("Client Secret", scsb, forParser);
       // Proxy Password is masked as well, although this builder adds no keyword for it.
-      MaskSecretValue("Proxy Password", scsb, forParser);
+      MaskOrClearKey("Proxy Password", scsb, forParser);
     }
 
     /// <summary>
     /// Copies only the id and secret, and the domain is not copied.
     /// </summary>
-    public override void ApplyConnectionManagerProperties(ConnectionManager cm, DbConnectionStringBuilder sbld)
+    public override void ApplyConnectionManagerSettings(ConnectionManager cm, DbConnectionStringBuilder sbld)
     {
       var cpName = "ClientId";
       var cpUIName = "Client Id";
-      CopyConnectionManagerProperty(cm, sbld, cpName, cpUIName);
+      CopyPropertyToBuilder(cm, sbld, cpName, cpUIName);
 
       cpName = "ClientSecret";
       cpUIName = "Client Secret";
 
-      CopyConnectionManagerProperty(cm, sbld, cpName, cpUIName);
+      CopyPropertyToBuilder(cm, sbld, cpName, cpUIName);
     }
 
-    public override IComponentDesigner CreateDesignSettings()
+    // 093's Marketo design helper is in no file: the base control edits the connection.
+    public override Common.Design.ConnectionControlBase CreateConfigurationForm()
     {
-      return new Design.MarketoDesignHelper();
+      return new Common.Design.ConnectionControlBase(this);
     }
 
-    public override string ComponentCaption()
+    public override string GetConnectionLabel()
     {
       return "Marketo";
     }
 
-    public override Icon LargeIcon()
+    public override Icon GetLargeIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Marketo.Images.ConnectionManager.ico"));
     }
 
-    public override Icon SmallIcon()
+    public override Icon GetSmallIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Marketo.Images.Source.ico"));
     }
 
-    public override Icon ToolboxIcon()
+    public override Icon GetDisabledIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Marketo.Images.Lookup.ico"));
     }
 
-    public override string DefaultComponentName()
+    public override string GetComponentClassName()
     {
       return "SSISMarketo";
     }
     
-    public override string ComponentTypeName()
+    public override string GetComponentCategory()
     {
       // Fixed component identifier, which must stay constant for saved packages to keep resolving
       // to this component.
       return "{CB09CFAE-E780-45DC-AF47-932EF9F9F10E}";
     }
+
+    // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+    public override int GetCommandTimeout() => 30;
+    public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+    public override void GetColumnMetadata(out string name, out DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+    public override SelectStatementDialog CreateEditor(System.IServiceProvider provider, IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
 
     public static MarketoComponentInfo Instance = new MarketoComponentInfo();
   }

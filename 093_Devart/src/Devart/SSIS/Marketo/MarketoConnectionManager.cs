@@ -15,7 +15,7 @@ namespace Devart.SSIS.Marketo
   /// </summary>
   [DtsConnection(ConnectionType = MarketoConnectionManager.ConnectionTypeName, DisplayName = MarketoConnectionManager.DisplayName, Description = "Devart Connection Manager for Marketo connections", IconResource = MarketoConnectionManager.IconResourceName, UITypeName = "Devart.SSIS.Marketo.Design.MarketoConnectionManagerUI, Devart.SSIS.Marketo.100, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701", LocalizationType = typeof(MarketoConnectionManager), ConnectionContact = "Devart")]
   [EditorBrowsable(EditorBrowsableState.Never)]
-  public class MarketoConnectionManager : CommonConnectionManager
+  public class MarketoConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
   {
     internal const string ConnectionManagerElementName = "MarketoConnectionManager";
     internal const string ConnectionTypeName = "DevartMarketo";
@@ -179,7 +179,7 @@ namespace Devart.SSIS.Marketo
       get { return (MarketoConnectionStringBuilder)builder; }
     }
 
-    internal override Common.SsisComponentBase Helper
+    internal override Common.ComponentBase Helper
     {
       get { return MarketoComponentInfo.Instance; }
     }
