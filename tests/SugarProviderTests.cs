@@ -28,10 +28,10 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect(string password = "secret")
+    IDbConnection Connect(string password = "secret", string connectionString = null)
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Sugar.SugarConnection2", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + "/;User Id=admin;Password=" + password);
+      var connection = (IDbConnection)Activator.CreateInstance(type, connectionString ?? "Server=http://127.0.0.1:" + port + "/;User Id=admin;Password=" + password);
       connection.Open();
       return connection;
     }
@@ -83,6 +83,33 @@ namespace Tests
         command.CommandText = "DELETE FROM Accounts WHERE id = 'a1'";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.DoesNotContain(accounts, r => (string)r["id"] == "a1");
+      }
+    }
+    // 105's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the host
+    // (stubs/Microsoft.SqlServer.Dts): the password kept apart and saved as sensitive; the helper gives it to a
+    // component's connection, which reads the stand-in; the manager's own connection needs the licence.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsThePasswordApartAndGivesItToAComponent()
+    {
+      var manager = new Devart.SSIS.Sugar.SugarConnectionManager { ConnectionString = "Server=http://127.0.0.1:" + port + "/;User Id=admin;Password=secret" };
+      Assert.DoesNotContain("secret", manager.ConnectionString);
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(null));
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("secret", document.SelectSingleNode("SugarConnectionManager/Password[@Sensitive='1']").InnerText);
+      var loaded = new Devart.SSIS.Sugar.SugarConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Equal(manager.ConnectionString, loaded.ConnectionString);
+      Assert.Equal("Devart SSIS Data Flow Components for Sugar is not installed.", Assert.Throws<InvalidOperationException>(() => loaded.AcquireConnection(null)).Message);
+      var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("QuadeNiaugar", loaded);
+      object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.Sugar.SugarComponentInfo", true).GetField("Instance").GetValue(null);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(loaded.GetType().Assembly.GetType("Devart.Data.Sugar.SugarConnectionStringBuilder", true), loaded.ConnectionString);
+      helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+      using (IDbConnection connection = Connect(connectionString: builder.ConnectionString))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT id FROM Accounts WHERE name = 'Beta'";
+        Assert.Equal("b2", command.ExecuteScalar());
       }
     }
   }

@@ -23,7 +23,7 @@ namespace Devart.SSIS.Sugar
 		UITypeName = "Devart.SSIS.Sugar.Design.SugarConnectionManagerUI, Devart.SSIS.Sugar.100, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701",
 		LocalizationType = typeof(SugarConnectionManager), ConnectionContact = "Devart"
 		)]
-	public class SugarConnectionManager : CommonConnectionManager
+	public class SugarConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
 	{
 		#region PersistFields
 
@@ -118,7 +118,7 @@ namespace Devart.SSIS.Sugar
 		protected override string GetConnectionString()
 		{
 			var builder = new SugarConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
-			Helper.ApplySecurityMasking(builder, false);
+			Helper.ApplyConnectionOptions(builder, false);
 
 			return builder.ConnectionString;
 		}
@@ -161,7 +161,7 @@ namespace Devart.SSIS.Sugar
 		{
 			get { return (SugarConnectionStringBuilder)builder; }
 		}
-		internal override ComponentDescriptor Helper
+		internal override ComponentBase Helper
 		{
 			get { return SugarComponentInfo.Instance; }
 		}
