@@ -28,10 +28,10 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect(string password = "secret1")
+    IDbConnection Connect(string password = "secret1", string connectionString = null)
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.ExactTarget.ExactTargetConnection2", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "User=admin;Password=" + password + ";Url=http://127.0.0.1:" + port + "/Service.asmx");
+      var connection = (IDbConnection)Activator.CreateInstance(type, connectionString ?? "User=admin;Password=" + password + ";Url=http://127.0.0.1:" + port + "/Service.asmx");
       connection.Open();
       return connection;
     }
@@ -94,6 +94,37 @@ namespace Tests
         command.CommandText = "DELETE FROM Subscriber WHERE ID = 1";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal(new[] { "bob", "cy" }, service.Records("Subscriber").Select(r => r["SubscriberKey"]));
+      }
+    }
+    // 085's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the host
+    // (stubs/Microsoft.SqlServer.Dts): the password kept apart and saved as sensitive; the helper gives it to a
+    // component's connection, which it checks against the stand-in; the manager's own connection needs the licence.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsThePasswordApartAndGivesItToAComponent()
+    {
+      var manager = new Devart.SSIS.ExactTarget.ExactTargetConnectionManager { ConnectionString = "User=admin;Password=secret1;Url=http://127.0.0.1:" + port + "/Service.asmx" };
+      Assert.DoesNotContain("secret1", manager.ConnectionString);
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(null));
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("secret1", document.SelectSingleNode("ExactTargetConnectionManager/Password[@Sensitive='1']").InnerText);
+      var loaded = new Devart.SSIS.ExactTarget.ExactTargetConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Equal(manager.ConnectionString, loaded.ConnectionString);
+      Assert.Equal("Devart SSIS Data Flow Components for ExactTarget is not installed.", Assert.Throws<InvalidOperationException>(() => loaded.AcquireConnection(null)).Message);
+      var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartExactTarget", loaded);
+      object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.ExactTarget.ExactTargetConnectionManagerInfo", true).GetField("Instance").GetValue(null);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(loaded.GetType().Assembly.GetType("Devart.Data.ExactTarget.ExactTargetConnectionStringBuilder", true), loaded.ConnectionString);
+      helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+      using (IDbConnection connection = Connect(connectionString: builder.ConnectionString))
+      {
+        service.AddObject("List", new[] { "ID", "Int32" }, new[] { "ListName", "String" });
+        helper.GetType().GetMethod("OnConnectionOpened").Invoke(helper, new object[] { connection });
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "SELECT SubscriberKey FROM Subscriber WHERE EmailAddress = 'bob@example.com'";
+          Assert.Equal("bob", command.ExecuteScalar());
+        }
       }
     }
   }

@@ -284,7 +284,7 @@ namespace Devart.SSIS.ExactTarget
       ExactTargetConnectionStringBuilder builder = new ExactTargetConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
       // The returned string is what SaveToXML writes into the plain ConnectionString node, so
       // secrets must be masked here; they are saved separately as Sensitive entries.
-      ExactTargetConnectionManagerInfo.Instance.MaskSecrets(builder, false);
+      ExactTargetConnectionManagerInfo.Instance.ApplyConnectionOptions(builder, false);
       return builder.ConnectionString;
     }
     #endregion // Mandatory methods of CommonConnectionManager
@@ -361,7 +361,7 @@ namespace Devart.SSIS.ExactTarget
     /// <value>
     ///	Returns helper class for ExactTarget connection which contains all product specific stuff
     /// </value>
-    internal override SsisComponentBase Helper
+    internal override Devart.SSIS.Common.ComponentBase Helper
     {
       get { return ExactTargetConnectionManagerInfo.Instance; }
     }

@@ -8,13 +8,17 @@ using Devart.Common;
 using RuntimeConnectionManager = Microsoft.SqlServer.Dts.Runtime.ConnectionManager;
 using System.Drawing;
 using Devart.Data.ExactTarget;
+using Devart.SSIS.Common.Design;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 
 namespace Devart.SSIS.ExactTarget
 {
     /// <summary>
     /// Adapter for ExactTarget components
     /// </summary>
-    internal class ExactTargetConnectionManagerInfo : SsisConnectionManagerBase
+    internal class ExactTargetConnectionManagerInfo : ComponentBase
     {
         /// <summary>
         /// Private constructor
@@ -32,26 +36,26 @@ namespace Devart.SSIS.ExactTarget
 
         #region Constants
 
-        public override string GetConnectionTypeName() => 
+        public override string GetEditorCaption() => 
             "ExactTargetConnectionManager";
 
-        public override string GetProviderName() => "DevartExactTarget";
+        public override string GetComponentDescription() => "DevartExactTarget";
 
-        public override string GetDisplayName() =>
+        public override string GetContactInfo() =>
             "Devart ExactTarget Connection Manager";
 
         public override DbProviderFactory GetProviderFactory() =>
             ExactTargetProviderFactory.Instance;
 
-        public override string GetShortName() => "ExactTarget";
+        public override string GetConnectionLabel() => "ExactTarget";
 
-        public override string GetComponentKey() => "SSISExactTarget";
+        public override string GetComponentClassName() => "SSISExactTarget";
 
         /// <summary>
         /// Class identifier for the connection manager; changing it breaks the link to packages
         /// saved with this value.
         /// </summary>
-        public override string GetClassIdentifier() => "{A428EF92-7084-4ddf-8C83-0185CD40C7C7}";
+        public override string GetComponentCategory() => "{A428EF92-7084-4ddf-8C83-0185CD40C7C7}";
 
         #endregion
 
@@ -62,19 +66,19 @@ namespace Devart.SSIS.ExactTarget
         /// </summary>
         /// <param name="builder">Object which contains connection string to use.</param>
         /// <param name="maskPasswordInDesignTime">Specifies whether password should be masked in design time.</param>
-        public override void MaskSecrets(DbConnectionStringBuilder builder, bool maskPasswordInDesignTime)
+        public override void ApplyConnectionOptions(DbConnectionStringBuilder builder, bool maskPasswordInDesignTime)
         {
             // Throws InvalidCastException if the builder was not created by
             // ExactTargetProviderFactory.
             ExactTargetConnectionStringBuilder connStr = (ExactTargetConnectionStringBuilder)builder;
 
-            MaskSetting(SsisComponentBase.PasswordKeyword, connStr, maskPasswordInDesignTime);
+            MaskOrClearKey(PasswordProperty, connStr, maskPasswordInDesignTime);
             // Alias lookup in the builder maps "AppClientSecret" to the "AppClient Secret"
             // keyword.
-            MaskSetting("AppClientSecret", connStr, maskPasswordInDesignTime);
+            MaskOrClearKey("AppClientSecret", connStr, maskPasswordInDesignTime);
             // "Proxy Password" is masked only when the builder knows that keyword; otherwise the
             // call does nothing.
-            MaskSetting("Proxy Password", connStr, maskPasswordInDesignTime);
+            MaskOrClearKey("Proxy Password", connStr, maskPasswordInDesignTime);
         }
 
         /// <summary>
@@ -82,25 +86,26 @@ namespace Devart.SSIS.ExactTarget
         /// </summary>
         /// <param name="cm">Connection manager object to copy the data from.</param>
         /// <param name="csb">ConnectionStringBuilder object to copy the data to.</param>
-        public override void CopyFromConnectionManager(RuntimeConnectionManager cm, DbConnectionStringBuilder csb)
+        public override void ApplyConnectionManagerSettings(RuntimeConnectionManager cm, DbConnectionStringBuilder csb)
         {
             // Rebuilds the full connection string from the connection manager so the unmasked
             // secrets can be copied.
-            ExactTargetConnectionStringBuilder exactTargetConnection = new ExactTargetConnectionStringBuilder(((ExactTargetConnectionManager)cm.InnerObject).BuildConnectionString());
+            ExactTargetConnectionStringBuilder exactTargetConnection = new ExactTargetConnectionStringBuilder(((ExactTargetConnectionManager)cm.InnerObject).GetBuilderConnectionString());
 
             // Only the password and client secret are copied; other settings in csb are kept.
-            CopySetting(exactTargetConnection, csb,
-                SsisComponentBase.PasswordKeyword);
-            CopySetting(exactTargetConnection, csb,
+            CopyKeyToBuilder(exactTargetConnection, csb,
+                PasswordProperty);
+            CopyKeyToBuilder(exactTargetConnection, csb,
                 "AppClientSecret");
         }
 
-        public override Devart.SSIS.Common.Design.ConnectionEditorControl CreateEditor()
+        // 085's ExactTarget control stands on bases no file holds: the base control edits the connection.
+        public override ConnectionControlBase CreateConfigurationForm()
         {
-            return new Design.ExactTargetConnectionControl();
+            return new ConnectionControlBase(this);
         }
 
-        public override void VerifyConnection(DbConnection connection)
+        public override void OnConnectionOpened(DbConnection connection)
         {
             ExactTargetConnection2 etConnection = connection as ExactTargetConnection2;
             // Rejects null, foreign and closed connections before any request is sent.
@@ -111,6 +116,11 @@ namespace Devart.SSIS.ExactTarget
             // run time.
             etConnection.ExecuteBatch();
         }
+        // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+        public override int GetCommandTimeout() => 30;
+        public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+        public override void GetColumnMetadata(out string name, out DataType dataType, out int length, out int precision, out int scale, out int codePage, DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+        public override SelectStatementDialog CreateEditor(IServiceProvider provider, IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
         #endregion
 
         #region Images
@@ -119,19 +129,19 @@ namespace Devart.SSIS.ExactTarget
         /// A new Icon is built on each call; the caller owns it. A missing resource name gives a
         /// null stream and the constructor throws.
         /// </summary>
-        public override Icon GetConnectionManagerIcon()
+        public override Icon GetLargeIcon()
         {
             return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(
               "Devart.SSIS.ExactTarget.Images.ConnectionManager.ico"));
         }
 
-        public override Icon GetSourceIcon()
+        public override Icon GetSmallIcon()
         {
             return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(
               "Devart.SSIS.ExactTarget.Images.Source.ico"));
         }
 
-        public override Icon GetLookupIcon()
+        public override Icon GetDisabledIcon()
         {
             return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(
               "Devart.SSIS.ExactTarget.Images.Lookup.ico"));
