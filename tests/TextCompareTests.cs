@@ -82,9 +82,11 @@ namespace Tests
     // The studio's text compare as its hosts take it: the service of TextComparerModule (registered
     // under Studio/registry's Modules and Services), a compare view of two files in a window, with the
     // shell's code editor service; options and command bars stand for the host's.
+    static IOptionService optionHost;
+
     static ITextCompareService Service()
     {
-      if (!ServiceManager.IsServiceRegistered<ITextEditorService>() || ServiceManager.Options == null || ServiceManager.Options.GetOptionGroup("TextCompare") == null) // another class may have left an option service without the compare's group
+      if (!ServiceManager.IsServiceRegistered<ITextEditorService>() || ServiceManager.Options == null || ServiceManager.Options != optionHost) // another class may have left an option service of its own
       {
         object editors = Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.Studio.StudioTextEditorService", true), true);
         ServiceManager.RegisterService(typeof(ITextEditorService).GUID, id => editors);
@@ -102,6 +104,7 @@ namespace Tests
         text.SetDefaults();
         host.Setup(o => o.GetOptionGroup("Text")).Returns(text);
         ServiceManager.RegisterService(typeof(IOptionService).GUID, id => host.Object);
+        optionHost = host.Object;
       }
       return (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
     }
