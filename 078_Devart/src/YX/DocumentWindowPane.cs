@@ -20,9 +20,15 @@ using IOleCommandTarget = Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget;
 using IPersistFileFormat = Microsoft.VisualStudio.Shell.Interop.IPersistFileFormat;
 using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using OLECMDF = Microsoft.VisualStudio.OLE.Interop.OLECMDF;
+using OleConstants = Microsoft.VisualStudio.OLE.Interop.Constants;
 using VX5 = Devart.Shell.DocumentHostControl;
 using bL6 = VsDocumentWindow;
 using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
+using ULh = VsDocumentService;
+using fXy = Devart.Shell.AbstractDocumentService;
+using eLC = VsWindowManager;
+using RLP = UIContextServiceManager;
+using hLH = Devart.Shell.Vs.UIContextChangedHandler;
 using VsHelper = Devart.SytaTor.Vs.VsHelper;
 
 namespace YX
@@ -124,6 +130,8 @@ namespace YX
 		private bool isCoreEditorActive;
 		private Timer focusTimer;
 		private LastSearch lastSearch = new LastSearch();
+		private bool firstSearch = true;
+		private FindReplaceOptions searchOptions;
 
 		#endregion Fields
 
@@ -725,7 +733,7 @@ namespace YX
 					if (view.UIContext != null)
 						ServiceManager.UIContexts.SetUIContextActive(view.UIContext, false);
 				}
-				((ULh)ServiceManager.Documents).Ttd(Document);
+				((ULh)ServiceManager.Documents).ReleaseDocument(Document);
 			}
 			catch (OperationAbortedException)
 			{
@@ -744,9 +752,9 @@ namespace YX
 			Hide();
 			Dispose(true);
 
-			((eLC)ServiceManager.Windows).VhB(windowFrame, window);
-			((eLC)ServiceManager.Windows).vhO(new hLH(OnWindowsUIContextChanged));
-			((RLP)ServiceManager.UIContexts).eu3(new hLH(OnUIContextActivated));
+			((eLC)ServiceManager.Windows).ClearWindowFrame(windowFrame, window);
+			((eLC)ServiceManager.Windows).RemoveWindowChangedHandler(new hLH(OnWindowsUIContextChanged));
+			((RLP)ServiceManager.UIContexts).RemoveActivationHandler(new hLH(OnUIContextActivated));
 			// Contexts recorded while changes were suspended by Close are re-activated, and only
 			// then is the suspension lifted.
 			if (suspendedContexts != null)
@@ -905,7 +913,7 @@ namespace YX
 			if (editorTarget != null && IsEditorCommand(ref commandGroup, commandId))
 			{
 				var editorResult = editorTarget.Exec(ref commandGroup, commandId, options, input, output);
-				if (editorResult != VSConstants.OLECMDERR_E_UNKNOWNGROUP && editorResult != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+				if (editorResult != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP && editorResult != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 					return editorResult;
 			}
 
@@ -1000,19 +1008,19 @@ namespace YX
 			var ctr2 = window.ActiveView.Control as ICommandTarget;
 			var result = ((IVsCommandService) ServiceManager.Commands).Exec(ref commandGroup, commandId, options, input, output, ctr1, ctr2);
 
-			if (result != VSConstants.OLECMDERR_E_UNKNOWNGROUP && result != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+			if (result != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP && result != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 				return result;
 
 			if (editorTarget != null)
 			{
 				result = editorTarget.Exec(ref commandGroup, commandId, options, input, output);
-				if (result != VSConstants.OLECMDERR_E_UNKNOWNGROUP && result != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+				if (result != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP && result != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 					return result;
 			}
 
 			// A command that nobody handled is reported as an unknown group, so that the IDE keeps
 			// routing it.
-			return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			return (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP;
 		}
 
 		public int QueryStatus(ref Guid commandGroup, uint commandCount, Microsoft.VisualStudio.OLE.Interop.OLECMD[] commands, IntPtr text)
@@ -1030,8 +1038,8 @@ namespace YX
 			if (editorTarget != null && IsEditorCommand(ref commandGroup, commands[0].cmdID))
 			{
 				int editorResult = editorTarget.QueryStatus(ref commandGroup, commandCount, commands, text);
-				if (editorResult != VSConstants.OLECMDERR_E_UNKNOWNGROUP &&
-				    editorResult != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+				if (editorResult != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP &&
+				    editorResult != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 					return editorResult;
 			}
 
@@ -1075,8 +1083,8 @@ namespace YX
 			var ctr2 = window.ActiveView.Control as ICommandTarget;
 			var result = ((IVsCommandService) ServiceManager.Commands).QueryStatus(ref commandGroup, commandCount, commands, text, ctr1, ctr2);
 
-			if (result != VSConstants.OLECMDERR_E_UNKNOWNGROUP &&
-			    result != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+			if (result != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP &&
+			    result != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 				return result;
 
 			if (editorTarget != null)
@@ -1092,12 +1100,12 @@ namespace YX
 				}
 
 				result = editorTarget.QueryStatus(ref commandGroup, commandCount, commands, text);
-				if (result != VSConstants.OLECMDERR_E_UNKNOWNGROUP &&
-				    result != VSConstants.OLECMDERR_E_NOTSUPPORTED)
+				if (result != (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP &&
+				    result != (int)OleConstants.OLECMDERR_E_NOTSUPPORTED)
 					return result;
 			}
 
-			return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+			return (int)OleConstants.OLECMDERR_E_UNKNOWNGROUP;
 		}
 
 		/// <summary>
@@ -1145,7 +1153,7 @@ namespace YX
 			if (grfSave == VSSAVEFLAGS.VSSAVE_SilentSave)
 				return VSConstants.E_NOTIMPL;
 
-			var saved = ((ULh)ServiceManager.Documents).Htv(Document,
+			var saved = ((ULh)ServiceManager.Documents).SaveDocumentData(Document,
 			                                     grfSave == VSSAVEFLAGS.VSSAVE_SaveAs ? SaveOptions.Save | SaveOptions.Prompt : SaveOptions.None,
 			                                     null, false);
 			// A failed or declined save is reported as cancelled and not as an error. The moniker
@@ -1179,8 +1187,8 @@ namespace YX
 		public int Close()
 		{
 			ServiceManager.UIContexts.SetUIContextChangesSuspense(true);
-			((eLC)ServiceManager.Windows).ehi(new hLH(OnWindowsUIContextChanged));
-			((RLP)ServiceManager.UIContexts).Mub(new hLH(OnUIContextActivated));
+			((eLC)ServiceManager.Windows).AddWindowChangedHandler(new hLH(OnWindowsUIContextChanged));
+			((RLP)ServiceManager.UIContexts).AddActivationHandler(new hLH(OnUIContextActivated));
 			// Disposal is posted so that it runs after the current IDE call returns, and not while
 			// the frame is still using the pane.
 			ServiceManager.SyncInvoke.BeginInvoke(new MethodInvoker(base.Dispose), null);
@@ -1373,7 +1381,7 @@ namespace YX
 
 			str3 = Path.Combine(str3, str1);
 
-			return !((ULh)ServiceManager.Documents).XtE(Document, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
+			return !((ULh)ServiceManager.Documents).SaveDocumentWithFormat(Document, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
 		}
 
 		/// <summary>
@@ -1382,7 +1390,7 @@ namespace YX
 		/// </summary>
 		int IPersistFileFormat.SaveCompleted(string pszFilename)
 		{
-			((Devart.Shell.Utils.Document) Document).SetModified(false);
+			((Devart.Shell.Common.Document.Document) Document).SetModified(false);
 
 			var tempFileName = Path.Combine(FileUtils.GetTempFolderPath(true), Guid.NewGuid().ToString());
 
@@ -1807,7 +1815,7 @@ namespace YX
 			var flag = false;
 			try
 			{
-				flag = ((ULh)ServiceManager.Documents).CDn(Document);
+				flag = ((ULh)ServiceManager.Documents).OnDocumentClosing(Document);
 				if (!flag && Document != null)
 				{
 					var options = SaveOptions.None;
@@ -1820,7 +1828,7 @@ namespace YX
 						options = SaveOptions.None;
 
 					Document.OnClosing(ref options);
-					options &= SaveOptions.ActionMask;
+					options &= SaveOptions.Save | SaveOptions.Prompt; // the save-mode bits
 
 					if (options == SaveOptions.Prompt)
 						pgrfSaveOptions = FrameClosePromptSave;
@@ -2085,53 +2093,47 @@ namespace YX
 			{
 				lastSearch.Text = pszSearch;
 				lastSearch.Options = grfOptions;
-				ISearchable.FirstSearch = true;
+				firstSearch = true;
 			}
 
 			var found = false;
-			if (!ISearchable.FirstSearch)
+			if (!firstSearch)
 				found = ISearchable.FindNext();
 			else
 			{
-				var options = TextSearchOptions.None;
+				// Mapped to the studio's FindReplaceOptions; wrap and the project/current document scopes have no flag.
+				var options = FindReplaceOptions.None;
 
 				if ((grfOptions & FindOptionBackwards) != 0)
-					options |= TextSearchOptions.SearchUp;
+					options |= FindReplaceOptions.Backward;
 
 				if ((grfOptions & FindOptionMatchCase) != 0)
-					options |= TextSearchOptions.MatchCase;
-
-				// The search always wraps, whatever the IDE's options say.
-				options |= TextSearchOptions.Wrap;
-
-				if ((grfOptions & FindOptionProject) != 0)
-					options |= TextSearchOptions.CurrentProject;
-
-				if ((grfOptions & FindOptionCurrentDocument) != 0)
-					options |= TextSearchOptions.CurrentDocument;
+					options |= FindReplaceOptions.MatchCase;
 
 				if ((grfOptions & FindOptionOpenDocuments) != 0)
-					options |= TextSearchOptions.OpenDocuments;
+					options |= FindReplaceOptions.FindInOpenDocuments;
 
 				if ((grfOptions & FindOptionRegularExpression) != 0)
-					options |= TextSearchOptions.RegularExpressions;
+					options |= FindReplaceOptions.Regular;
 
 				if ((grfOptions & FindOptionHidden) != 0)
-					options |= TextSearchOptions.SearchHidden;
+					options |= FindReplaceOptions.HiddenText;
 
 				if ((grfOptions & FindOptionSelection) != 0)
-					options |= TextSearchOptions.InSelection;
+					options |= FindReplaceOptions.SelectedText;
 
 				if ((grfOptions & FindOptionWholeWord) != 0)
-					options |= TextSearchOptions.WholeWord;
+					options |= FindReplaceOptions.WholeWord;
 
 				Regex regex = null;
 				// The pattern is compiled only for regular expression searches. An invalid pattern
 				// throws from this call.
-				if ((options & TextSearchOptions.RegularExpressions) != 0)
+				if ((options & FindReplaceOptions.Regular) != 0)
 					regex = new Regex(pszSearch);
 
-				found = ISearchable.Find(pszSearch, options, regex);
+				var parameters = new FindReplaceParameters { Pattern = pszSearch, Options = searchOptions = options, PatternType = regex != null ? FindReplacePattern.RegExp : FindReplacePattern.Text };
+				found = ISearchable.Find(parameters);
+				firstSearch = false;
 			}
 			if (found)
 				mrResult = FindResultFound;
@@ -2206,10 +2208,10 @@ namespace YX
 				return VSConstants.E_NOTIMPL;
 
 			var span = new TextSpan();
-			span.iStartLine = searchable.TargetSelection.SelectionRectangle.Top;
-			span.iStartIndex = searchable.TargetSelection.SelectionRectangle.Left;
-			span.iEndLine = searchable.TargetSelection.SelectionRectangle.Bottom;
-			span.iEndIndex = searchable.TargetSelection.SelectionRectangle.Right;
+			span.iStartLine = searchable.TargetSelection.ScreenRect.Top;
+			span.iStartIndex = searchable.TargetSelection.ScreenRect.Left;
+			span.iEndLine = searchable.TargetSelection.ScreenRect.Bottom;
+			span.iEndIndex = searchable.TargetSelection.ScreenRect.Right;
 			// The selection rectangle is mapped to a span. Top and Bottom are lines, and Left and
 			// Right are columns.
 			pSpan[0] = span;
@@ -2230,13 +2232,13 @@ namespace YX
 
 			var state = new FindState();
 			state.Searchable = ISearchable;
-			state.Options = ISearchable.Options;
-			state.FirstSearch = ISearchable.FirstSearch;
+			state.Options = searchOptions;
+			state.FirstSearch = firstSearch;
 			state.CurrentText = ISearchable.CurrentText;
-			state.DocumentMoniker = ISearchable.DocumentMoniker;
+			state.DocumentMoniker = ISearchable.Moniker;
 			state.DocumentView = ISearchable.DocumentView;
 			if (ISearchable.TargetSelection != null)
-				state.SelectionRectangle = ISearchable.TargetSelection.SelectionRectangle;
+				state.SelectionRectangle = ISearchable.TargetSelection.ScreenRect;
 			ppunk = state;
 			return VSConstants.S_OK;
 		}
@@ -2254,10 +2256,10 @@ namespace YX
 			var matchRect = new Microsoft.VisualStudio.OLE.Interop.RECT();
 			if (ISearchable.TargetSelection != null)
 			{
-				matchRect.top = ISearchable.TargetSelection.SelectionRectangle.Top;
-				matchRect.left = ISearchable.TargetSelection.SelectionRectangle.Left;
-				matchRect.bottom = ISearchable.TargetSelection.SelectionRectangle.Bottom;
-				matchRect.right = ISearchable.TargetSelection.SelectionRectangle.Right;
+				matchRect.top = ISearchable.TargetSelection.ScreenRect.Top;
+				matchRect.left = ISearchable.TargetSelection.ScreenRect.Left;
+				matchRect.bottom = ISearchable.TargetSelection.ScreenRect.Bottom;
+				matchRect.right = ISearchable.TargetSelection.ScreenRect.Right;
 			}
 			prc[0] = matchRect;
 
