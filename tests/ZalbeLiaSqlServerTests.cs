@@ -71,6 +71,7 @@ namespace Tests
       {
         var columns = (CodeContext)container.Resolve<ICodeContextsFactory>().CreateContext(CodeContexts.CrudColumnListWithVariable, null);
         Assert.True(columns.TypeFilter.Contains(DeclarationType.Column | DeclarationType.Variable));
+        Assert.True(((CodeContext)container.Resolve<ICodeContextsFactory>().CreateContext(CodeContexts.Schema, null)).GetProperty<bool>("DeclarationExpected")); // 027's fuller context
       }
       finally
       {

@@ -115,10 +115,10 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                     context = new ForIntoContext(codeContext);
                     break;
                 case CodeContexts.Schema:
-                    context = new SchemaContext(codeContext);
+                    context = new SqlSchemaContext(codeContext);
                     break;
                 case CodeContexts.DataType:
-                    context = new SqlServerDataTypeContext(codeContext);
+                    context = new SqlDataTypeContext(codeContext);
                     break;
                 case CodeContexts.UserDataType:
                     context = new UserDataTypeContext(codeContext);
@@ -127,7 +127,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                     context = new SqlServerSynonymCodeContext(codeContext);
                     break;
                 case CodeContexts.DmlSelectList:
-                    context = new SqlServerDmlSelectListContext(codeContext);
+                    context = new SqlDmlSelectListContext(codeContext);
                     break;
                 case CodeContexts.AllUserDefinedObjects:
                     // Tables, views, schemas and databases in one flat set.
