@@ -286,7 +286,7 @@ namespace Tests
     // stand in: its images and mocks of the rest where no other test set them, and the shell (invariant locale) and options.
     private static QueryBuilderControl Builder()
     {
-      if (ServiceManager.Images == null)
+      if (!(ServiceManager.Images is Devart.Shell.Utils.ImageRepository)) // a mock left by another test can't make an image
         ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
       // The shell and the options are always the builder's own: a mock left by another test has no locale or group.
       {
