@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 
 namespace Devart.SytaTor.DeclarationRepository
@@ -6,7 +7,9 @@ namespace Devart.SytaTor.DeclarationRepository
     /// <summary>
     /// The store of declarations the completion engine searches: scopes (scripts, databases) by moniker, a
     /// version that grows with each change, and the loading of what a search found incomplete.
+    /// Its callers ask the shell for it as a service (GetService), which takes the interface's id.
     /// </summary>
+    [Guid("E6A27313-39A2-4AAE-80DB-49FE3BC6B75A")]
     public interface IDeclarationRepository
     {
         int Version { get; }
