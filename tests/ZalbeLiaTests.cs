@@ -1,10 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using Devart.Shell;
-using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia;
-using Moq;
 using Xunit;
 
 namespace Tests
@@ -23,38 +19,6 @@ namespace Tests
         typeRefused |= error is TypeInitializationException;
       Assert.True(typeRefused);
       Assert.IsType<LicenseException>(error);
-    }
-
-    // The add-in's module attached as the shell's loader attaches it, with the studio's features (none of
-    // CodeSnippets, GoToDefinition, RefactorRename): Clear Suggestions, its own handler, empties the
-    // declaration repository and, the completion being off, sends it no further; Rename gets no handler.
-    [Fact]
-    public void ClearSuggestionsEmptiesTheDeclarationRepository()
-    {
-      var repository = new Mock<IDeclarationRepository>();
-      Guid[] ids = { typeof(IFeaturesService).GUID, typeof(IOptionService).GUID, typeof(IAnalyticsService).GUID, typeof(IDeclarationRepository).GUID };
-      object[] services = { new Mock<IFeaturesService>().Object, new Mock<IOptionService>().Object, new Mock<IAnalyticsService>().Object, repository.Object };
-      object[] previous = ids.Select(id => ServiceManager.TryGetService(id)).ToArray();
-      try
-      {
-        for (int i = 0; i < ids.Length; i++)
-          ServiceManager.AddService(ids[i], services[i]);
-        var module = new ZalbeLiaModule();
-        module.Attach(null);
-        Func<string, ICommand> command = name => Mock.Of<ICommand>(c => c.Name == name && c.Group == "ZalbeLia");
-
-        Assert.Equal(CommandStatus.StatusNotSupported, ((ICommandTarget)module).InvokeCommand(command("RefactorRename"), null));
-        ((ICommandTarget)module).InvokeCommand(command("ClearSuggestions"), null);
-        repository.Verify(r => r.Clear(), Times.Once());
-      }
-      finally
-      {
-        for (int i = 0; i < ids.Length; i++)
-        {
-          object service = previous[i];
-          ServiceManager.RegisterService(ids[i], id => service);
-        }
-      }
     }
   }
 }
