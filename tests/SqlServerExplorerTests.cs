@@ -18,7 +18,8 @@ namespace Tests
   public class SqlServerExplorerTests : IDisposable
   {
     static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
-      typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID };
+      typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID,
+      typeof(ICommandService).GUID, typeof(IDocumentService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -249,6 +250,58 @@ namespace Tests
       var steps = new System.Collections.Generic.List<Devart.Shell.Wizards.WizardPageInfo>();
       Assert.Equal(0, wizard.GetSteps(steps));
       Assert.Equal(new[] { "PageBackupGeneral", "PageBackupMedia", "PageBackupOptions", "PageProgress", "PageFinish" }, steps.Select(p => p.Id));
+    }
+
+    // Generate Script As (issue 13): the SQL provider module's handlers of 002's Create, Alter, Drop And Create and
+    // Drop commands script the explorer's selection from the objects' models into a new SQL document on their connection.
+    [Fact]
+    public void GenerateScriptAsWritesTheSelectedObjectsScriptsIntoANewSqlDocument()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetValue("Document", "WriteToSqlLog")).Returns(false);
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      ServiceManager.AddService(typeof(ICommandService).GUID, new Mock<ICommandService>().Object);
+      ServiceManager.AddService(typeof(IWindowService).GUID, new Mock<IWindowService>().Object);
+      var documents = new Mock<IDocumentService>();
+      var document = new Mock<ISqlDocument>();
+      var connectable = document.As<IConnectable>();
+      document.SetupProperty(d => d.Sql);
+      documents.Setup(d => d.CreateDocument(It.IsAny<string>(), "Code", new Guid("2991ACCE-39DD-4AD4-825A-30FFE1445E16"), true, null, null, null)).Returns(document.Object);
+      ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+      var module = new Devart.SytaTor.SqlServer.SqlProviderModule();
+      module.GetType().GetMethod("RegisterCommandHandlers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(module, null);
+      // The objects' connection hands out the provider's object factory (037's, as the running studio loads it).
+      var connection = new Mock<IDataConnectionSupport>();
+      connection.SetupGet(c => c.Factory).Returns(provider.Resolve<IDatabaseProviderObjectFactory>());
+      IDataConnectionSupport support = connection.Object;
+      var view = new SqlView(provider, "Recent", "shop", "dbo", support, null) { Text = "CREATE VIEW dbo.Recent AS SELECT 1 AS n" };
+      var table = new SqlTable(provider, "Orders", "shop", "dbo", support, null);
+      table.Columns.Add(new SqlColumn(null, "Id", (SqlColumnType)"int", null, null) { Nullable = false });
+      Func<string, object, string> run = (name, selection) =>
+      {
+        var command = new Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns(name);
+        command.SetupGet(c => c.Group).Returns("Database");
+        command.SetupProperty(c => c.Enabled);
+        ((ICommandTarget)module).UpdateCommand(command.Object, selection);
+        if (!command.Object.Enabled)
+          return null;
+        document.Object.Sql = null;
+        ((ICommandTarget)module).InvokeCommand(command.Object, selection);
+        return document.Object.Sql;
+      };
+
+      INode viewNode = new DataConnectionHierarchyNode(view, null, null);
+      Assert.Equal("ALTER VIEW dbo.Recent AS SELECT 1 AS n", run("GenerateScriptAsAlter", viewNode));
+      connectable.VerifySet(d => d.ConnectionSupport = support);
+      Assert.Equal("DROP VIEW [dbo].[Recent]\r\nGO\r\nCREATE VIEW dbo.Recent AS SELECT 1 AS n", run("GenerateScriptAsDropAndCreate", view));
+      var both = new[] { new DataConnectionHierarchyNode(table, null, null), viewNode };
+      Assert.Equal("CREATE TABLE [dbo].[Orders] (\r\n  [Id] int NOT NULL\r\n)\r\nGO\r\nCREATE VIEW dbo.Recent AS SELECT 1 AS n", run("GenerateScriptAsCreate", both));
+      Assert.Equal("DROP TABLE [dbo].[Orders]\r\nGO\r\nDROP VIEW [dbo].[Recent]", run("GenerateScriptAsDrop", both));
+      // A table has no ALTER of its own (its ALTER is a change between two models), nor has anything without an object.
+      Assert.Null(run("GenerateScriptAsAlter", both));
+      Assert.Null(run("GenerateScriptAsCreate", new DataConnectionHierarchyNode(new DbObjectCollection(support, "Tables", null), null, null)));
+      documents.Verify(d => d.CreateDocument(It.IsAny<string>(), "Code", It.IsAny<Guid>(), true, null, null, null), Times.Exactly(4));
     }
 
     static string[] Steps(Devart.Shell.Wizards.Wizard wizard)

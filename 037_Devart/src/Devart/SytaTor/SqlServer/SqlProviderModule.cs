@@ -209,6 +209,49 @@ namespace Devart.SytaTor.SqlServer
 
             RegisterCommandHandlers("BackupDatabaseMenu", CommandGroup, BackupDatabase_Invoke, DatabaseProviderModule.Database_Update);
             RegisterCommandHandlers("RestoreDatabaseManu", CommandGroup, RestoreBackup_Invoke, DatabaseProviderModule.Database_Update);
+
+            // 002's DatabaseProviderUI adds these to the group; no file held their handlers.
+            foreach (string name in new[] { "GenerateScriptAsCreate", "GenerateScriptAsAlter", "GenerateScriptAsDropAndCreate", "GenerateScriptAsDrop" })
+                RegisterCommandHandlers(name, CommandGroup, GenerateScriptAs_Invoke, GenerateScriptAs_Update);
+        }
+
+        /// <summary>
+        /// The objects a Generate Script As command runs on: the object or explorer node it is given, or each of a selection.
+        /// </summary>
+        private static List<IDbObject> GetScriptedObjects(object instance)
+        {
+            IDbObject dbObject = instance.GetDbObject();
+            if (dbObject != null)
+                return new List<IDbObject> { dbObject };
+            var items = instance as IEnumerable;
+            return items == null ? new List<IDbObject>() : items.Cast<object>().Select(item => item.GetDbObject()).Where(item => item != null).ToList();
+        }
+
+        /// <summary>
+        /// Enabled for a selection of objects; ALTER only where each is a source object (its ALTER is its own text).
+        /// </summary>
+        private void GenerateScriptAs_Update(ICommand command, ref CommandStatus status, object instance)
+        {
+            List<IDbObject> objects = GetScriptedObjects(instance);
+            command.Enabled = objects.Count > 0 && (command.Name != "GenerateScriptAsAlter" || objects.All(o => o is SqlSourceObject));
+            status = CommandStatus.SupportedEnabled;
+        }
+
+        /// <summary>
+        /// The objects' scripts from their models (CREATE, ALTER, DROP, or DROP then CREATE), one batch each, in a new
+        /// SQL document on the first object's connection.
+        /// </summary>
+        private void GenerateScriptAs_Invoke(ICommand command, ref CommandStatus status, object instance)
+        {
+            List<IDbObject> objects = GetScriptedObjects(instance);
+            if (objects.Count == 0)
+                return;
+            var script = objects.Select(o => command.Name == "GenerateScriptAsAlter" ? o.GetAlterText(null, null)
+                : command.Name == "GenerateScriptAsDrop" ? o.GetDropText(null)
+                : command.Name == "GenerateScriptAsDropAndCreate" ? o.GetDropText(null) + "\r\nGO\r\n" + o.GetDdlText(null)
+                : o.GetDdlText(null));
+            DocumentUtils.OpenNewSqlDocument(string.Join("\r\nGO\r\n", script), objects[0].ConnectionSupport);
+            status = CommandStatus.SupportedEnabled;
         }
 
         /// <summary>
