@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using BigcommerceService;
 using Devart.Shell;
+using Microsoft.SqlServer.Dts.Pipeline;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
@@ -172,6 +173,127 @@ namespace Tests
       Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
       Assert.Contains("Lookup", fired.Last());
       Assert.Contains("for BigCommerce is not installed", Assert.ThrowsAny<Exception>(() => design.AcquireConnections(null)).Message);
+    }
+    // The host's run of a destination or lookup over one buffer, begun behind the licence check: the connection that
+    // AcquireConnections opens after it is handed in, the buffer's columns found by their lineage ids.
+    static void Hand(Devart.SSIS.SqlShim.BaseComponent component, IDbConnection connection) =>
+      typeof(Devart.SSIS.SqlShim.BaseComponent).GetField("connection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, connection);
+
+    class Lineage : IDTSBufferManager100
+    {
+      public List<int> Ids;
+      public int FindColumnByLineageID(int hBufferType, int lineageID) => Ids.IndexOf(lineageID);
+    }
+
+    static PipelineBuffer Run(PipelineComponent component, int inputID, List<(int LineageID, DataType Type)> columns, params object[][] rows)
+    {
+      component.BufferManager = new Lineage { Ids = columns.Select(c => c.LineageID).ToList() };
+      component.PreExecute();
+      var buffer = new PipelineBuffer(columns.Select(c => new BufferColumn { DataType = c.Type, LineageID = c.LineageID }).ToArray());
+      foreach (object[] row in rows)
+      {
+        buffer.AddRow();
+        for (int i = 0; i < row.Length; i++)
+          buffer[i] = row[i];
+      }
+      buffer.CurrentRow = -1;
+      component.ProcessInput(inputID, buffer);
+      component.PostExecute();
+      return buffer;
+    }
+
+    static (int, DataType) Map(IDTSInput100 input, string name, int lineageID)
+    {
+      IDTSInputColumn100 column = input.InputColumnCollection.New();
+      column.LineageID = lineageID;
+      if (name == null)
+      {
+        ((InputColumn100)column).SetDataTypeProperties(DataType.DT_WSTR, 100, 0, 0, 0);
+        return (lineageID, DataType.DT_WSTR);
+      }
+      IDTSExternalMetadataColumn100 external = input.ExternalMetadataColumnCollection[name];
+      column.ExternalMetadataColumnID = external.ID;
+      return (lineageID, external.DataType);
+    }
+
+    // The destination's input mapped onto the Products columns (external metadata read from the store), each row's
+    // id (or error) column last.
+    (ComponentMetaData100, List<(int, DataType)>) NewDestination(IDbConnection connection, int output, params string[] names)
+    {
+      var destination = new Devart.SSIS.Bigcommerce.BigcommerceDestination();
+      var metaData = new ComponentMetaData100(destination) { Name = "Destination" };
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      design.SetComponentProperty("ObjectName", "Products");
+      Hand(destination, connection);
+      design.ReinitializeMetaData();
+      var columns = names.Select((name, i) => Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
+      ((Output100)metaData.OutputCollection[output]).IsAttached = true;
+      columns.Add((metaData.OutputCollection[output].OutputColumnCollection[0].LineageID, metaData.OutputCollection[output].OutputColumnCollection[0].DataType));
+      return (metaData, columns);
+    }
+
+    [Fact]
+    public void TheIntegrationServicesDestinationInsertsTheRowsAndHandsOnTheirIds()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        var (metaData, columns) = NewDestination(connection, 1, "Name", "Type", "Price", "Weight", "Categories", "Availability");
+        PipelineBuffer buffer = Run(metaData.Component, metaData.InputCollection[0].ID, columns,
+          new object[] { "Chair", "physical", 12.5m, 2m, "[1]", "available" }, new object[] { "Shelf", "physical", 40m, 9m, "[2]", "preorder" });
+        Assert.Equal(new[] { "Lamp", "Desk", "Chair", "Shelf" }, store.Records("products").Select(r => (string)r["name"]));
+        Assert.Equal(40m, Convert.ToDecimal(store.Records("products")[3]["price"]));
+        buffer.CurrentRow = 1;
+        Assert.Equal("4:" + metaData.OutputCollection[1].ID, buffer[6] + ":" + buffer.GetRowOutput(1));
+      }
+    }
+
+    // A row the provider refuses fails the component, or with its rows redirected goes to the error output with the
+    // provider's message; nothing reaches the store.
+    [Fact]
+    public void TheIntegrationServicesDestinationFailsOrRedirectsTheRowsTheProviderRefuses()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        var (metaData, columns) = NewDestination(connection, 0, "Name", "Type", "Price");
+        object[] row = { "Chair", "physical", 12.5m };
+        Assert.Contains("Required column 'Weight' is missing.", Assert.ThrowsAny<Exception>(() => Run(metaData.Component, metaData.InputCollection[0].ID, columns, row)).Message);
+
+        metaData.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+        PipelineBuffer buffer = Run(metaData.Component, metaData.InputCollection[0].ID, columns, row);
+        buffer.CurrentRow = 0;
+        Assert.Equal("Required column 'Weight' is missing.:" + metaData.OutputCollection[0].ID, buffer[3] + ":" + buffer.GetRowOutput(0));
+        Assert.Equal(new[] { "Lamp", "Desk" }, store.Records("products").Select(r => (string)r["name"]));
+      }
+    }
+
+    [Fact]
+    public void TheIntegrationServicesLookupJoinsTheMatchingRecordAndSendsTheOthersToNoMatch()
+    {
+      var lookup = new Devart.SSIS.Bigcommerce.BigcommerceLookup();
+      var metaData = new ComponentMetaData100(lookup) { Name = "Lookup" };
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      design.SetComponentProperty("Lookup Object", "Products");
+      using (IDbConnection connection = Connect())
+      {
+        Hand(lookup, connection);
+        IDTSInput100 input = metaData.InputCollection[0];
+        var columns = new List<(int, DataType)> { Map(input, null, 1000) };
+        IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
+        reference.Name = "ReferenceColumn";
+        reference.Value = "Name";
+        IDTSOutput100 match = metaData.OutputCollection[0];
+        IDTSOutputColumn100 id = design.InsertOutputColumnAt(match.ID, 0, "ProductId", "");
+        design.SetOutputColumnProperty(match.ID, id.ID, "SourceColumn", "Id");
+        columns.Add((id.LineageID, id.DataType));
+        PipelineBuffer buffer = Run(lookup, input.ID, columns, new object[] { "Desk" }, new object[] { "Sofa" }, new object[] { "Lamp" });
+        Assert.Equal(new[] { match.ID, metaData.OutputCollection[1].ID, match.ID }, Enumerable.Range(0, 3).Select(buffer.GetRowOutput));
+        buffer.CurrentRow = 0;
+        Assert.Equal(2L, Convert.ToInt64(buffer[1]));
+        buffer.CurrentRow = 2;
+        Assert.Equal(1L, Convert.ToInt64(buffer[1]));
+      }
     }
   }
 }

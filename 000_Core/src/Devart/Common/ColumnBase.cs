@@ -6,7 +6,7 @@ namespace Devart.Common
   /// A column of a loader's target table (SQLiteColumnDefinition, TypedColumn): its name (ParameterName), size,
   /// precision and scale. The collection it is added to names it "ColumnN" when it has no name.
   /// </summary>
-  internal class ColumnBase
+  public class ColumnBase
   {
     private string name = string.Empty;
     private int size;

@@ -10,7 +10,7 @@ namespace Devart.Common
   /// then without regard to case; a case-insensitive name that fits two columns is an error.
   /// </summary>
   [ListBindable(false)]
-  internal class ColumnCollectionBase : CollectionBase
+  public class ColumnCollectionBase : CollectionBase
   {
     public ColumnBase this[int index]
     {

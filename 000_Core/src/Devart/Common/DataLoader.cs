@@ -11,12 +11,14 @@ namespace Devart.Common
   /// and the load cycle PrepareInsert, SetParameterValue per column, ExecuteRow per row,
   /// CloseCommand. ReadOnly is set while a prepared insert stands; the setup may not change then.
   /// </summary>
-  internal abstract class DataLoader : Component
+  public abstract class DataLoader : Component
   {
     private DbConnection connection;
     private string tableName = string.Empty;
     private ColumnCollectionBase columns;
     private bool readOnly;
+    private readonly System.Collections.Generic.List<object[]> rows = new System.Collections.Generic.List<object[]>();
+    private object[] row;
 
     public ColumnCollectionBase Columns
     {
@@ -98,6 +100,61 @@ namespace Devart.Common
     {
       if (!readOnly)
         PrepareInsert();
+    }
+
+    /// <summary>The connection must be open for the target table's schema to be read.</summary>
+    protected void CheckConnection()
+    {
+      if (connection == null || connection.State != ConnectionState.Open)
+        throw new InvalidOperationException("The loader's connection must be open.");
+    }
+
+    /// <summary>The columns are set up only while no load is prepared.</summary>
+    protected void InitColumnOptions()
+    {
+      CheckNotPrepared();
+    }
+
+    /// <summary>A load given up unfinished (on Dispose) drops its transaction and reader.</summary>
+    protected virtual void FreeResources()
+    {
+      DisposeTransaction();
+      DisposeReader();
+    }
+
+    /// <summary>Drops the rows set since the last Load.</summary>
+    public void Clear()
+    {
+      rows.Clear();
+      row = null;
+    }
+
+    /// <summary>The value of the column at the index for the row being set (written by Load).</summary>
+    public void SetValue(int index, object value)
+    {
+      if (row == null)
+        row = new object[Columns.Count];
+      row[index] = value;
+    }
+
+    /// <summary>Ends the row being set; the next SetValue begins another.</summary>
+    public void NextRow()
+    {
+      rows.Add(row ?? new object[Columns.Count]);
+      row = null;
+    }
+
+    /// <summary>Writes the rows set since Clear, one ExecuteRow a row, and ends the load (CloseCommand).</summary>
+    public void Load()
+    {
+      CheckPrepared();
+      foreach (object[] values in rows)
+      {
+        for (int i = 0; i < values.Length; i++)
+          SetParameterValue(i, values[i]);
+        ExecuteRow();
+      }
+      CloseCommand();
     }
 
     private void CheckNotPrepared()

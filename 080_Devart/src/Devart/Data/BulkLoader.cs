@@ -37,7 +37,7 @@ namespace Devart.Data
 
     public BulkLoader(string s, DataConnection connection)
     {
-      ConnectionString = s;
+      TableName = s;
 
       Connection = connection;
 
@@ -91,14 +91,14 @@ namespace Devart.Data
 
     public ColumnCollection Columns
     {
-      get { return (ColumnCollection)this.ColumnOptions; }
+      get { return (ColumnCollection)base.Columns; }
     }
 
     #endregion
 
     #region ICustomLoad
 
-    public override void LoadColumnsFromTable()
+    public override void LoadSchema()
     {
       CheckConnection();
       InitColumnOptions();
@@ -110,7 +110,7 @@ namespace Devart.Data
       // TableName changes.
       if (targetTable == null)
       {
-        IDataCommand command = ((DataConnection)Connection).GetInnerConnection().CreateDataCommand();
+        IDataCommand command = ((DataConnection)Connection).OpenConnection().GetInnerConnection();
         targetTable = command.Parameters.GetColumn(TableName);
       }
 
@@ -133,7 +133,7 @@ namespace Devart.Data
       // running throws.
       if (!executed)
         throw new InvalidOperationException(ResourceMessages.GetString("SqlShimLoader_GetResultsInvalidState"));
-      if (IsRunning)
+      if (ReadOnly)
         throw new InvalidOperationException(ResourceMessages.GetString("SqlShimLoader_CallingMethod", "GetResults"));
 
       return results.ToArray();
@@ -146,7 +146,7 @@ namespace Devart.Data
     internal void ValidateTableForMode(ISchemaProvider srcTable, LoaderMode mode)
     {
       // A read-only connection rejects every mode before the table's own capabilities are checked.
-      if (((ConnectionOptions)((DataConnection)Connection).GetOptions()).ReadOnly())
+      if (((ConnectionOptions)((DataConnection)Connection).GetOptions()).ReadOnly)
         throw new InvalidOperationException(ResourceMessages.GetString("Loader_ReadonlySource"));
 
       switch (mode)
@@ -184,10 +184,10 @@ namespace Devart.Data
       for (int i = 0; i < columns.Count; i++)
       {
         TypedColumn col = columns[i];
-        if (!targetTable.HasTable(col.GetName()))
-          throw new InvalidOperationException(String.Format("Сolumn with name '{0}' not exists in the table '{1}'", col.GetName(), TableName));
+        if (!targetTable.HasTable(col.ParameterName))
+          throw new InvalidOperationException(String.Format("Сolumn with name '{0}' not exists in the table '{1}'", col.ParameterName, TableName));
 
-        ColumnMetadata srcColumn = targetTable.GetTable(col.GetName());
+        ColumnMetadata srcColumn = targetTable.GetTable(col.ParameterName);
         if (col.GetDbType() != srcColumn.DbType)
           throw new InvalidOperationException(String.Format("Column DbType '{0}' different from source column DbType '{1}'.", col.GetDbType(), srcColumn.DbType));
       }
@@ -205,19 +205,19 @@ namespace Devart.Data
       return new TypedColumn(name, DbTypeMapper.GetDbType(type));
     }
 
-    protected override string QuoteName(string objectName)
+    protected override string QuoteColumnName(string objectName)
     {
       return DataUtilities.QuoteIdentifier(objectName);
     }
 
-    protected override string UnquoteName(string objectName)
+    protected override string UnquoteColumnName(string objectName)
     {
       return DataUtilities.RemoveIdentifierQuotes(objectName);
     }
 
     protected void EnsureNotRunning(string property)
     {
-      if (IsRunning)
+      if (ReadOnly)
         throw new InvalidOperationException(ResourceMessages.GetString("SqlShimLoader_ChangingProperty", property));
     }
   }

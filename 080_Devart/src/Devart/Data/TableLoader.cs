@@ -40,21 +40,21 @@ namespace Devart.Data
 
     public DataConnection Connection
     {
-      get { return (DataConnection)m(); }
+      get { return (DataConnection)base.Connection; }
       set
       {
         EnsureNotRunning("Connection");
-        a(value);
+        base.Connection = value;
       }
     }
 
     public string TableName
     {
-      get { return o(); }
+      get { return base.TableName; }
       set
       {
         EnsureNotRunning("TableName");
-        c(value);
+        base.TableName = value;
       }
     }
 
@@ -69,23 +69,23 @@ namespace Devart.Data
       }
     }
 
-    public override void Open()
+    public override void PrepareInsert()
     {
-      if (ctk)
+      if (ReadOnly)
         return;
-      s();
-      r();
-      Schema = Connection.d().c();
-      targetTable = Schema.Parameters.bon(TableName);
+      CheckConnection();
+      InitColumnOptions();
+      Schema = Connection.OpenConnection().GetInnerConnection();
+      targetTable = Schema.Parameters.GetColumn(TableName);
       ValidateTableForMode(targetTable, Mode);
       if (Columns.Count == 0)
-        LoadColumnsFromTable();
+        LoadSchema();
       else
         ValidateColumns();
 
       ColumnsByOrdinal = new Dictionary<int, ColumnMetadata>(Columns.Count);
       for (int i = 0; i < Columns.Count; i++)
-        ColumnsByOrdinal.Add(i, targetTable.bo7(Columns.a(i).c()));
+        ColumnsByOrdinal.Add(i, targetTable.GetTable(Columns[i].ParameterName));
 
       // Explicit KeyFields take precedence over the table's primary key columns; matching is by
       // exact column name.
@@ -95,21 +95,21 @@ namespace Devart.Data
         WritableColumns = targetTable.Fields.Where(delegate(ColumnMetadata column) { return column.Primary; }).ToArray();
 
       if (Mode == LoaderMode.Update || Mode == LoaderMode.Delete)
-        if (WritableColumns.Count() == 0 || WritableColumns.Any(delegate(ColumnMetadata column) { return !Columns.d(column.Name); }))
+        if (WritableColumns.Count() == 0 || WritableColumns.Any(delegate(ColumnMetadata column) { return !Columns.ContainsName(column.Name); }))
           throw new InvalidOperationException("Key fields is required to update, and delete operations.");
       // Each result's IsNullable flag marks success; Close reports every entry whose flag is false
       // as a failed row.
       results = new List<ParameterValue>();
 
-      ctk = true;
+      ReadOnly = true;
       executed = true;
     }
 
-    public override void SetColumnValue(int index, Object value)
+    public override void SetParameterValue(int index, Object value)
     {
-      q();
+      CheckPrepared();
       if (index < 0 || index >= Columns.Count)
-        throw new IndexOutOfRangeException(string.Format(ResourceMessages.a("DbLoader_ColunmWithIndexDoesNotExist"), index.ToString()));
+        throw new IndexOutOfRangeException(string.Format(ResourceMessages.GetString("DbLoader_ColunmWithIndexDoesNotExist"), index.ToString()));
 
       // A null or DBNull for a non-nullable column is dropped, leaving the column out of the
       // statement, except on insert into a required column, where it is kept.
@@ -133,17 +133,17 @@ namespace Devart.Data
        PendingValues.Add(ColumnsByOrdinal[index], value);
     }
 
-    public override void Flush()
+    public override void ExecuteRow()
     {
-      q();
+      CheckPrepared();
       ExecuteCommands();
     }
 
-    public override void Close()
+    public override void CloseCommand()
     {
-      if (!ctk)
+      if (!ReadOnly)
         return;
-      ctk = false;
+      ReadOnly = false;
 
       try
       {
@@ -161,7 +161,7 @@ namespace Devart.Data
         // anything else is wrapped.
         if (ex is BulkLoadException)
           throw;
-        throw new Exception(ResourceMessages.a("SqlShimLoader_CloseFailed"), ex);
+        throw new Exception(ResourceMessages.GetString("SqlShimLoader_CloseFailed"), ex);
       }
     }
 
@@ -193,13 +193,13 @@ namespace Devart.Data
             // Placeholders are numbered by buffer position, and the parameters below are added in
             // the same enumeration order, so @p0 always binds to the first listed column.
             values = PendingValues;
-            sql.Append(string.Format("INSERT INTO {0}({1}) VALUES ({2})", QuoteName(targetTable.Name), 
-              string.Join(", ", values.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair) { return QuoteName(pair.Key.Name); }).ToArray()), 
+            sql.Append(string.Format("INSERT INTO {0}({1}) VALUES ({2})", QuoteColumnName(targetTable.Name), 
+              string.Join(", ", values.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair) { return QuoteColumnName(pair.Key.Name); }).ToArray()), 
               string.Join(",", values.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("@p{0}", position); }).ToArray())
             ));
 
             if (returnKey)
-              sql.Append(string.Concat(" RETURNING ", QuoteName(keyColumn.Name)));
+              sql.Append(string.Concat(" RETURNING ", QuoteColumnName(keyColumn.Name)));
             
             break;
 
@@ -208,14 +208,14 @@ namespace Devart.Data
             if (values.Count() == 0)
               error = string.Format("There are no columns to update for the '{0}' table - all the specified columns are non-updatable columns.", targetTable.Name);
             else {
-              sql.Append(string.Format("UPDATE {0} SET {1}", QuoteName(targetTable.Name), 
-                string.Join(", ", values.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteName(pair.Key.Name), string.Format("@p{0}", position)); }).ToArray())
+              sql.Append(string.Format("UPDATE {0} SET {1}", QuoteColumnName(targetTable.Name), 
+                string.Join(", ", values.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteColumnName(pair.Key.Name), string.Format("@p{0}", position)); }).ToArray())
               ));
 
               keyValues = PendingValues.Where(IsKeyValue);
               if (keyValues.Count() > 0)
                 sql.Append(" WHERE " + string.Join(" AND ",
-                  keyValues.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteName(pair.Key.Name), string.Format("@p{0}", values.Count() + position)); }).ToArray()
+                  keyValues.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteColumnName(pair.Key.Name), string.Format("@p{0}", values.Count() + position)); }).ToArray()
                 ));
               else
                 error = string.Format("Key cannot be NULL for {0} operation.", Mode);
@@ -224,8 +224,8 @@ namespace Devart.Data
           case LoaderMode.Delete:
             keyValues = PendingValues.Where(IsKeyValue);
             if (keyValues.Count() > 0)
-              sql.Append(string.Format("DELETE FROM {0} WHERE {1}", QuoteName(targetTable.Name),
-                string.Join(" AND ", keyValues.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteName(pair.Key.Name), string.Format("@p{0}", position)); }).ToArray())
+              sql.Append(string.Format("DELETE FROM {0} WHERE {1}", QuoteColumnName(targetTable.Name),
+                string.Join(" AND ", keyValues.Select(delegate(KeyValuePair<ColumnMetadata, Object> pair, int position) { return string.Format("{0} = {1}", QuoteColumnName(pair.Key.Name), string.Format("@p{0}", position)); }).ToArray())
               ));
             else
               error = string.Format("Key cannot be NULL for {0} operation.", Mode);
@@ -243,7 +243,7 @@ namespace Devart.Data
         }
         else
         {
-          using (Devart.Common.r command = (Devart.Common.r)Connection.CreateCommand())
+          using (DbCommand command = (DbCommand)Connection.CreateCommand())
           {
             command.CommandText = sql.ToString();
 

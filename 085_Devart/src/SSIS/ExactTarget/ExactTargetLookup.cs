@@ -80,10 +80,10 @@ namespace Devart.SSIS.ExactTarget
     protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
     {
       ExactTargetCommand oraCommand = (ExactTargetCommand)commnad;
-      oraCommand.Parameters.Add(pName, dbType);
+      ((ExactTargetParameterCollection)oraCommand.Parameters).AddParameter(pName, dbType);
     }
 
-    internal override SsisComponentBase Helper
+    internal override ComponentBase Helper
     {
       get
       {

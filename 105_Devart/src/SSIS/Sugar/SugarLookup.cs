@@ -61,11 +61,11 @@ namespace Devart.SSIS.Sugar
         /// </summary>
         protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
         {
-            ((SugarCommand)commnad).GetParameters().Add(pName, dbType);
+            ((SugarCommand)commnad).GetParameters().AddParameter(pName, dbType);
         }
 
         #region Helper
-        internal override ComponentDescriptor Helper
+        internal override Common.ComponentBase Helper
         {
             get
             {

@@ -479,7 +479,7 @@ namespace Devart.SSIS.SqlShim
             // Loader columns are added in columnsInfo order, so index i in SetLoaderFields refers
             // to the same column as columnsInfo[i].
             for (int i = 0; i < columnsInfo.Count; i++)
-                loader.Columns.Add(columnsInfo[i].ColumnName, SsisHelpers.ToDbType(columnsInfo[i].DataType), 0, 0, 0);
+                loader.Columns.AddColumn(columnsInfo[i].ColumnName, SsisHelpers.ToDbType(columnsInfo[i].DataType), 0, 0, 0);
 
             return loader;
         }

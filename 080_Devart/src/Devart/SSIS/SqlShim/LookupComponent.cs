@@ -452,9 +452,7 @@ namespace Devart.SSIS.SqlShim
 			IDTSCustomProperty100 lookup = base.ComponentMetaData.CustomPropertyCollection.New();
 			lookup.Name = "Lookup Object";
 			lookup.Description = "The name of the reference Object.";
-#if SSIS_DESIGNER // the designer's table list: TablesListConverter is left out with DestinationComponent
 			lookup.TypeConverter = typeof(TablesListConverter).AssemblyQualifiedName;
-#endif
 
 			// Batch size.
 			IDTSCustomProperty100 batchSize = base.ComponentMetaData.CustomPropertyCollection.New();

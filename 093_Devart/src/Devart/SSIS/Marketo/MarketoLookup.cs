@@ -47,10 +47,10 @@ namespace Devart.SSIS.Marketo
     /// </summary>
     protected override void AddCommandParameter(System.Data.IDbCommand commnad, string pName, System.Data.DbType dbType)
     {
-      ((MarketoCommand)commnad).GetParameterCollection().Add(pName, dbType);
+      ((MarketoCommand)commnad).GetParameterCollection().AddParameter(pName, dbType);
     }
 
-    internal override SsisComponentBase Helper
+    internal override Common.ComponentBase Helper
     {
       get { return Devart.SSIS.Marketo.MarketoComponentInfo.Instance; }
     }
