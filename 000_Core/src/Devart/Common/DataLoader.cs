@@ -10,6 +10,8 @@ namespace Devart.Common
   /// connection and the columns to load (made by the provider: CreateColumnCollection/CreateColumn),
   /// and the load cycle PrepareInsert, SetParameterValue per column, ExecuteRow per row,
   /// CloseCommand. ReadOnly is set while a prepared insert stands; the setup may not change then.
+  /// An Integration Services destination (080's TableLoader) sets a buffer's rows (Clear, SetValue, NextRow)
+  /// and writes them with Load.
   /// </summary>
   public abstract class DataLoader : Component
   {
