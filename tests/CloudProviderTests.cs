@@ -225,6 +225,8 @@ namespace Tests
       CManagedComponentWrapper design = metaData.Instantiate();
       design.ProvideComponentProperties();
       design.SetComponentProperty("ObjectName", "Products");
+      if (names[0] == "Id")
+        design.SetComponentProperty("Action", Devart.SSIS.SqlShim.DestinationAction.Update);
       Hand(destination, connection);
       design.ReinitializeMetaData();
       var columns = names.Select((name, i) => Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
@@ -264,6 +266,23 @@ namespace Tests
         buffer.CurrentRow = 0;
         Assert.Equal("Required column 'Weight' is missing.:" + metaData.OutputCollection[0].ID, buffer[3] + ":" + buffer.GetRowOutput(0));
         Assert.Equal(new[] { "Lamp", "Desk" }, store.Records("products").Select(r => (string)r["name"]));
+      }
+    }
+
+    // Update finds each row by its key column: a row whose key the store holds is changed, the other goes to the
+    // error output.
+    [Fact]
+    public void TheIntegrationServicesDestinationUpdatesByTheKeyAndRedirectsARowWithAnUnknownKey()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        var (metaData, columns) = NewDestination(connection, 0, "Id", "Price");
+        metaData.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+        PipelineBuffer buffer = Run(metaData.Component, metaData.InputCollection[0].ID, columns, new object[] { 2, 99m }, new object[] { 7, 1m });
+        Assert.Equal(99m, Convert.ToDecimal(store.Records("products")[1]["price"]));
+        Assert.Equal(new[] { metaData.OutputCollection[1].ID, metaData.OutputCollection[0].ID }, new[] { 0, 1 }.Select(buffer.GetRowOutput));
+        buffer.CurrentRow = 1;
+        Assert.Contains("(404) Not Found", (string)buffer[2]);
       }
     }
 
