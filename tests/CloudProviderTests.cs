@@ -286,32 +286,66 @@ namespace Tests
       }
     }
 
-    [Fact]
-    public void TheIntegrationServicesLookupJoinsTheMatchingRecordAndSendsTheOthersToNoMatch()
+    // The lookup's input column joined on the Products Name column, the matching record's Id copied to its output;
+    // the buffer's columns are the name, the id, and the error description last.
+    (ComponentMetaData100, List<(int, DataType)>) NewLookup(IDbConnection connection)
     {
       var lookup = new Devart.SSIS.Bigcommerce.BigcommerceLookup();
       var metaData = new ComponentMetaData100(lookup) { Name = "Lookup" };
       CManagedComponentWrapper design = metaData.Instantiate();
       design.ProvideComponentProperties();
       design.SetComponentProperty("Lookup Object", "Products");
+      Hand(lookup, connection);
+      IDTSInput100 input = metaData.InputCollection[0];
+      var columns = new List<(int, DataType)> { Map(input, null, 1000) };
+      IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
+      reference.Name = "ReferenceColumn";
+      reference.Value = "Name";
+      IDTSOutput100 match = metaData.OutputCollection[0];
+      IDTSOutputColumn100 id = design.InsertOutputColumnAt(match.ID, 0, "ProductId", "");
+      design.SetOutputColumnProperty(match.ID, id.ID, "SourceColumn", "Id");
+      columns.Add((id.LineageID, id.DataType));
+      ((Output100)metaData.OutputCollection[2]).IsAttached = true;
+      columns.Add((metaData.OutputCollection[2].OutputColumnCollection[0].LineageID, DataType.DT_WSTR));
+      return (metaData, columns);
+    }
+
+    [Fact]
+    public void TheIntegrationServicesLookupJoinsTheMatchingRecordAndSendsTheOthersToNoMatch()
+    {
       using (IDbConnection connection = Connect())
       {
-        Hand(lookup, connection);
-        IDTSInput100 input = metaData.InputCollection[0];
-        var columns = new List<(int, DataType)> { Map(input, null, 1000) };
-        IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
-        reference.Name = "ReferenceColumn";
-        reference.Value = "Name";
-        IDTSOutput100 match = metaData.OutputCollection[0];
-        IDTSOutputColumn100 id = design.InsertOutputColumnAt(match.ID, 0, "ProductId", "");
-        design.SetOutputColumnProperty(match.ID, id.ID, "SourceColumn", "Id");
-        columns.Add((id.LineageID, id.DataType));
-        PipelineBuffer buffer = Run(lookup, input.ID, columns, new object[] { "Desk" }, new object[] { "Sofa" }, new object[] { "Lamp" });
-        Assert.Equal(new[] { match.ID, metaData.OutputCollection[1].ID, match.ID }, Enumerable.Range(0, 3).Select(buffer.GetRowOutput));
+        var (metaData, columns) = NewLookup(connection);
+        PipelineBuffer buffer = Run(metaData.Component, metaData.InputCollection[0].ID, columns, new object[] { "Desk" }, new object[] { "Sofa" }, new object[] { "Lamp" });
+        int match = metaData.OutputCollection[0].ID;
+        Assert.Equal(new[] { match, metaData.OutputCollection[1].ID, match }, Enumerable.Range(0, 3).Select(buffer.GetRowOutput));
         buffer.CurrentRow = 0;
         Assert.Equal(2L, Convert.ToInt64(buffer[1]));
         buffer.CurrentRow = 2;
         Assert.Equal(1L, Convert.ToInt64(buffer[1]));
+      }
+    }
+
+    // With first match off a key that two records share is ambiguous, and with NoMatchAsError a row with no match is an
+    // error: redirected, both go to the error output with their message.
+    [Fact]
+    public void TheIntegrationServicesLookupRedirectsAnAmbiguousKeyAndANoMatchAsErrors()
+    {
+      store.Add("products", new Dictionary<string, string> { { "id", "3" }, { "name", "Desk" } });
+      using (IDbConnection connection = Connect())
+      {
+        var (metaData, columns) = NewLookup(connection);
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.SetComponentProperty("UseFirstMatchInMultipleResults", false);
+        design.SetComponentProperty("NoMatchAsError", true);
+        metaData.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+        PipelineBuffer buffer = Run(metaData.Component, metaData.InputCollection[0].ID, columns, new object[] { "Desk" }, new object[] { "Sofa" }, new object[] { "Lamp" });
+        int error = metaData.OutputCollection[2].ID;
+        Assert.Equal(new[] { error, error, metaData.OutputCollection[0].ID }, Enumerable.Range(0, 3).Select(buffer.GetRowOutput));
+        buffer.CurrentRow = 0;
+        Assert.StartsWith("The specified lookup by column 'Name' = 'Desk' is ambiguous.", (string)buffer[2]);
+        buffer.CurrentRow = 1;
+        Assert.Equal("No record found in object 'Products' for lookup by column 'Name' = 'Sofa'.", buffer[2]);
       }
     }
   }
