@@ -263,10 +263,11 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   /// <summary>The location of the models read (the readers call it so).</summary>
   protected ILocation GetTypeMap() { return GetLocation(); }
 
-  /// <summary>Keeps a model read under its schema (under the second kind too where one is given).</summary>
+  /// <summary>Keeps a model read under its schema, where one is named, else under the parent it has (under the second kind too where one is given).</summary>
   protected void SetSchemaParent(IDbObjectModel model, string schemaName, DbObjectType secondType = null)
   {
-    model.Parent = CreateLocalReference(schemaName, DbObjectType.Schema);
+    if (schemaName != null)
+      model.Parent = CreateLocalReference(schemaName, DbObjectType.Schema);
     AddModel(model, secondType);
   }
 
@@ -358,6 +359,24 @@ internal abstract class CollectionQueryBase : ServerReaderBase
       if (errorHandler == null || !errorHandler.ProcessException(e, Devart.Shell.ErrorCategory.Error))
         throw;
     }
+  }
+
+  protected bool Is2005OrHigher() { return Is2005(); }
+
+  /// <summary>The location of the models read (the view and XML schema collection readers call it so).</summary>
+  protected ILocation CreateGenericDbObjectIdentifier() { return GetLocation(); }
+
+  /// <summary>The cache that keeps a view's definition.</summary>
+  protected IPropertiesCache IsCacheCompressionEnabled() { return GetPropertiesCache(); }
+
+  /// <summary>A reference to an object's owner by name.</summary>
+  protected IDbObjectReference CreateDbOwnerIdentifier(string name, DbObjectType type, string description) { return CreateLocalReference(name, type, description); }
+
+  protected SqlExtendedPropertyModel CreateSqlExtendedPropertyModel(IDataReader reader) { return CreateExtendedPropertyModel(reader); }
+
+  protected IDbObjectReference CreateSchemaObjectIdentifier(string schemaName, string name, DbObjectType type, string description)
+  {
+    return CreateSchemaReference(schemaName, name, type, description);
   }
 
   private bool IsVersion(int version)

@@ -29,6 +29,11 @@ internal static class DataReaderHelper
     return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
   }
 
+  public static T GetNullable<T>(IDataReader reader, string column, T defaultValue)
+  {
+    return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
+  }
+
   public static T GetColumnValue<T>(IDataReader reader, string column, T defaultValue)
   {
     return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);

@@ -2,6 +2,7 @@ using System.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.SourceControl.SqlServer;
 
 namespace XXgxZm6ldSEnBmpXA2
 {
@@ -9,13 +10,23 @@ namespace XXgxZm6ldSEnBmpXA2
   /// 021's reader of the columns of objects of one kind (its ServerReaderProvider makes one for tables, views and
   /// table valued functions; the table types' reader gives its own query): a row's column (its data type with sizes,
   /// nullability, identity, computed text, collation, ROWGUIDCOL, FILESTREAM, SPARSE, column set) kept among the
-  /// members of its object, which the reader it depends on made.
+  /// members of its object, which the reader it depends on made. Its query is 021's Queries.Columns (before 2005
+  /// Queries.Columns2000) for the sys.objects type codes of its kind.
   /// </summary>
-  internal abstract class DbObjectReader : ParameterQueryBase
+  internal class DbObjectReader : ParameterQueryBase
   {
-    protected DbObjectReader(DbObjectType objectType)
+    private readonly DbObjectType objectType;
+
+    public DbObjectReader(DbObjectType objectType)
       : base("Columns_" + objectType, new[] { objectType })
     {
+      this.objectType = objectType;
+    }
+
+    public override string GetQuery(string database)
+    {
+      string query = Is2005() ? FormatQuery(Queries.Columns, GetIs2008Parameter()) : Queries.Columns2000;
+      return string.Format(query, GetTypeCodes(objectType));
     }
 
     public override void Read(IDataReader reader)

@@ -57,6 +57,9 @@ using ExtendedPropertyTriggers;
 using XmlSchemaCollectionReaders;
 using SqlServer.TableTypeExtendedProperties;
 using DatabaseRoles;
+using DatabaseReader = SqlServerDatabases.DatabaseListQuery;
+using XXgxZm6ldSEnBmpXA2;
+using dso5ZMaW014AXafKBQ;
 
 namespace ServerReaders2
 {
@@ -80,13 +83,11 @@ namespace ServerReaders2
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void FillReaders(IServerReaderContext sourceContext)
 		{
-			// Only a server parent adds readers. Any other parent type falls through the switch
+			// Only a server parent adds readers. Any other parent type falls through the check
 			// and leaves the context without readers.
-			switch (sourceContext.Parent.Type)
+			if (sourceContext.Parent.Type == DbObjectType.Server)
 			{
-				case DbObjectType.Server:
 					FillServerReaders(sourceContext);
-					break;
 			}
 		}
 
@@ -175,6 +176,7 @@ namespace ServerReaders2
 			// so it is loaded after it.
 			if (!IsSqlAzureServer(sourceContext) && sourceContext.ServerInfo.ServerVersionNumber >= 11000000)
 			{
+#if SERVER_OBJECT_READERS
 				ResourceGovernorReader configRep = new ResourceGovernorReader();
 				configRep.AddDependency(databaseSysReader.Name);
 				sourceContext.AddReader(configRep);
@@ -184,6 +186,7 @@ namespace ServerReaders2
 				// with a dangling dependency name.
 				poolsRep.AddDependency(configRep.Name);
 				sourceContext.AddReader(poolsRep);
+#endif
 			}
 		}
 
@@ -192,6 +195,7 @@ namespace ServerReaders2
 		{
 			// Added on every server, including the cloud-hosted edition. The details reader below
 			// hangs off this one.
+#if SERVER_OBJECT_READERS
 			ServerTriggersReader triggersRep = new ServerTriggersReader();
 			triggersRep.AddDependency(databaseSysReader.Name);
 			sourceContext.AddReader(triggersRep);
@@ -199,6 +203,7 @@ namespace ServerReaders2
 			ServerTriggerDetailsReader detailsRep = new ServerTriggerDetailsReader();
 			detailsRep.AddDependency(triggersRep.Name);
 			sourceContext.AddReader(detailsRep);
+#endif
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -223,6 +228,7 @@ namespace ServerReaders2
 		{
 			// The audits and credentials readers are added for every server version and edition.
 			// Only the table-type block below is version-gated.
+#if SERVER_OBJECT_READERS
 			ServerAuditsReader auditsRep = new ServerAuditsReader();
 			ServerCredentialsReader credentialsRep = new ServerCredentialsReader();
 
@@ -231,6 +237,7 @@ namespace ServerReaders2
 
 			sourceContext.AddReader(auditsRep);
 			sourceContext.AddReader(credentialsRep);
+#endif
 
 			// Table-type readers need a version number of 10000000 or more. Below that, none of
 			// the six readers is created.
@@ -289,18 +296,26 @@ namespace ServerReaders2
 			// dependencies.
 			DatabaseUsers usersRep = new DatabaseUsers();
 			usersRep.AddDependency(databaseSysReader.Name);
+#if SERVER_OBJECT_READERS
 			LinkedServerLoginsReader linkedLoginsRep = new LinkedServerLoginsReader();
 			linkedLoginsRep.AddDependency(databaseSysReader.Name);
 			// Constructed with false. Its dependency is the linked logins reader, so it loads
 			// after that reader.
 			LinkedServerOptionsReader linkedOptionsRep = new LinkedServerOptionsReader(false);
 			linkedOptionsRep.AddDependency(linkedLoginsRep.Name);
+#endif
 			sourceContext.AddReader(usersRep);
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(linkedLoginsRep);
 			sourceContext.AddReader(linkedOptionsRep);
+#endif
 			// This helper returns early on the cloud-hosted edition. The three readers above are
 			// still added there.
+#if SERVER_OBJECT_READERS
 			AddLinkedServerLoginMappingReaders(sourceContext, usersRep, linkedLoginsRep);
+#else
+			AddLinkedServerLoginMappingReaders(sourceContext, usersRep);
+#endif
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -311,6 +326,7 @@ namespace ServerReaders2
 			if (IsSqlAzureServer(sourceContext))
 				return;
 
+#if SERVER_OBJECT_READERS
 			EndpointsReader endpointsRep = new EndpointsReader();
 			endpointsRep.AddDependency(databaseSysReader.Name);
 			sourceContext.AddReader(endpointsRep);
@@ -323,6 +339,7 @@ namespace ServerReaders2
 			groupsRep.AddDependency(databaseSysReader.Name);
 			sourceContext.AddReader(groupsRep);
 			sourceContext.AddReader(listenersRep);
+#endif
 
 			ServiceModelQuery serviceModelRep = new ServiceModelQuery();
 			ServiceContractUsageQuery contractUsageRep = new ServiceContractUsageQuery();
@@ -331,6 +348,7 @@ namespace ServerReaders2
 			sourceContext.AddReader(serviceModelRep);
 			sourceContext.AddReader(contractUsageRep);
 
+#if SERVER_OBJECT_READERS
 			CredentialsMappingReader credentialsMappingRep = new CredentialsMappingReader();
 			credentialsMappingRep.AddDependency(databaseSysReader.Name);
 			sourceContext.AddReader(credentialsMappingRep);
@@ -353,6 +371,7 @@ namespace ServerReaders2
 				serviceBrokerRep.AddDependency(databaseSysReader.Name);
 				sourceContext.AddReader(serviceBrokerRep);
 			}
+#endif
 
 			// Reached only on a non-cloud server because of the early return above. The helper's
 			// own edition check therefore never skips anything when called from here.
@@ -428,9 +447,11 @@ namespace ServerReaders2
 			// not cloud-hosted. This method is public while its siblings are protected.
 			if (!IsSqlAzureServer(sourceContext) && sourceContext.ServerInfo.ServerVersionNumber >= 11000000)
 			{
+#if SERVER_OBJECT_READERS
 				ResourceGovernorClassifiersReader classifiersRep = new ResourceGovernorClassifiersReader();
 				classifiersRep.AddDependency(serverOptions.Name);
 				sourceContext.AddReader(classifiersRep);
+#endif
 			}
 		}
 
@@ -558,9 +579,11 @@ namespace ServerReaders2
 			if (sourceContext.ServerInfo.ServerVersionNumber < 9000000 || IsSqlAzureServer(sourceContext))
 				return;
 
+#if SERVER_OBJECT_READERS
 			ServerPrincipalsReader principalsReader = new ServerPrincipalsReader();
 			principalsReader.AddDependency(sTrgReader.Name);
 			sourceContext.AddReader(principalsReader);
+#endif
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -686,11 +709,15 @@ namespace ServerReaders2
 		{
 			// The schemas, roles and numbered-bodies readers all depend on the users reader, so it
 			// must stay in this group.
+#if SERVER_OBJECT_READERS
 			DatabaseUsersReader usersRep = new DatabaseUsersReader();
 			usersRep.AddDependency(serverOptions.Name);
 
 			DatabaseSchemasReader schemasRep = new DatabaseSchemasReader();
 			schemasRep.AddDependency(usersRep.Name);
+#else
+			NamedObjectReader usersRep = serverOptions;
+#endif
 
 			DatabaseRoleLoader rolesRep = new DatabaseRoleLoader();
 			rolesRep.AddDependency(usersRep.Name);
@@ -698,8 +725,10 @@ namespace ServerReaders2
 			ProcedureBodies.ProcedureNumberedBodiesQuery numberedBodiesRep = new ProcedureBodies.ProcedureNumberedBodiesQuery();
 			numberedBodiesRep.AddDependency(usersRep.Name);
 
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(usersRep);
 			sourceContext.AddReader(schemasRep);
+#endif
 			sourceContext.AddReader(rolesRep);
 			sourceContext.AddReader(numberedBodiesRep);
 		}
@@ -731,13 +760,17 @@ namespace ServerReaders2
 		protected void AddSearchPropertyReaders(IServerReaderContext sourceContext, NamedObjectReader serverOptions)
 		{
 			// Both readers are added unconditionally and depend only on serverOptions.
+#if SERVER_OBJECT_READERS
 			SearchPropertyListsReader searchPropertyListsRep = new SearchPropertyListsReader();
 			searchPropertyListsRep.AddDependency(serverOptions.Name);
+#endif
 
 			DefaultReader defaultsRep = new DefaultReader();
 			defaultsRep.AddDependency(serverOptions.Name);
 
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(searchPropertyListsRep);
+#endif
 			sourceContext.AddReader(defaultsRep);
 		}
 
@@ -782,6 +815,7 @@ namespace ServerReaders2
 				// depend on partition schemes, and policy predicates depend on policies.
 				if (sourceContext.ServerInfo.ServerVersionNumber >= 9000000)
 				{
+#if SERVER_OBJECT_READERS
 					PartitionSchemesReader partSchemeRep = new PartitionSchemesReader();
 					partSchemeRep.AddDependency(databaseSysReader.Name);
 					sourceContext.AddReader(partSchemeRep);
@@ -797,6 +831,7 @@ namespace ServerReaders2
 					SecurityPolicyPredicatesReader predicatesRep = new SecurityPolicyPredicatesReader();
 					predicatesRep.AddDependency(policiesRep.Name);
 					sourceContext.AddReader(predicatesRep);
+#endif
 				}
 			}
 		}
@@ -815,14 +850,18 @@ namespace ServerReaders2
 				SymmetricKeyMechanismQuery mechanismsRep = new SymmetricKeyMechanismQuery();
 				mechanismsRep.AddDependency(keysRep.Name);
 
+#if SERVER_OBJECT_READERS
 				SequenceTypesReader sequenceTypesRep = new SequenceTypesReader();
 				sequenceTypesRep.AddDependency(databaseSysReader.Name);
+#endif
 
 				// The add order here (keys, sequence types, mechanisms) differs from the creation
 				// order. The mechanisms dependency on keys is declared by name, so it holds either
 				// way.
 				sourceContext.AddReader(keysRep);
+#if SERVER_OBJECT_READERS
 				sourceContext.AddReader(sequenceTypesRep);
+#endif
 				sourceContext.AddReader(mechanismsRep);
 			}
 		}
@@ -844,7 +883,11 @@ namespace ServerReaders2
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+#if SERVER_OBJECT_READERS
 		protected void AddLinkedServerLoginMappingReaders(IServerReaderContext sourceContext, DatabaseUsers usersReader, LinkedServerLoginsReader linkedLoginsReader)
+#else
+		protected void AddLinkedServerLoginMappingReaders(IServerReaderContext sourceContext, DatabaseUsers usersReader)
+#endif
 		{
 			if (IsSqlAzureServer(sourceContext))
 				return;
@@ -853,7 +896,9 @@ namespace ServerReaders2
 			// Both must already be registered in the same context.
 			PrincipalProperties.PrincipalExtendedPropertiesQuery principalPropsRep = new PrincipalProperties.PrincipalExtendedPropertiesQuery();
 			principalPropsRep.AddDependency(usersReader.Name);
+#if SERVER_OBJECT_READERS
 			principalPropsRep.AddDependency(linkedLoginsReader.Name);
+#endif
 			sourceContext.AddReader(principalPropsRep);
 		}
 
@@ -865,12 +910,15 @@ namespace ServerReaders2
 			if (sourceContext.ServerInfo.ServerVersionNumber < 9000000 || IsSqlAzureServer(sourceContext))
 				return;
 
+#if SERVER_OBJECT_READERS
 			ColumnEncryptionKeysReader encryptionKeysRep = new ColumnEncryptionKeysReader();
 			encryptionKeysRep.AddDependency(databaseSysReader.Name);
 
+#endif
 			ExtendedPropertyTriggerReader extPropTriggersRep = new ExtendedPropertyTriggerReader();
 			extPropTriggersRep.AddDependency(databaseSysReader.Name);
 
+#if SERVER_OBJECT_READERS
 			ExternalDataSourcesReader dataSourcesRep = new ExternalDataSourcesReader();
 			dataSourcesRep.AddDependency(serverOptions.Name);
 
@@ -880,6 +928,7 @@ namespace ServerReaders2
 			ExternalTablesReader externalTablesRep = new ExternalTablesReader();
 			externalTablesRep.AddDependency(serverOptions.Name);
 
+#endif
 			// Unlike the others, this reader is added immediately, inside the version check for
 			// 10000000 or more. It is therefore registered before the readers created above it.
 			if (sourceContext.ServerInfo.ServerVersionNumber >= 10000000)
@@ -889,6 +938,7 @@ namespace ServerReaders2
 				sourceContext.AddReader(tableTypeColumnPropsRep);
 			}
 
+#if SERVER_OBJECT_READERS
 			ExternalResourcesReader externalResourcesRep = new ExternalResourcesReader();
 			externalResourcesRep.AddDependency(serverOptions.Name);
 
@@ -904,9 +954,11 @@ namespace ServerReaders2
 			DatabaseScopedKeysReader scopedKeysRep = new DatabaseScopedKeysReader();
 			scopedKeysRep.AddDependency(databaseSysReader.Name);
 
+#endif
 			XmlSchemaCollectionPropertyReader xmlSchemaPropsRep = new XmlSchemaCollectionPropertyReader();
 			xmlSchemaPropsRep.AddDependency(serverOptions.Name);
 
+#if SERVER_OBJECT_READERS
 			ServiceRoutesReader serviceRoutesRep = new ServiceRoutesReader();
 			serviceRoutesRep.AddDependency(databaseSysReader.Name);
 
@@ -919,11 +971,15 @@ namespace ServerReaders2
 			DatabaseEncryptionReader databaseEncryptionRep = new DatabaseEncryptionReader();
 			databaseEncryptionRep.AddDependency(databaseSysReader.Name);
 
+#endif
 			// The remaining fifteen readers are added only after all of them are built. The
 			// readers created before the version check are added here, after the table-type
 			// property reader.
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(encryptionKeysRep);
+#endif
 			sourceContext.AddReader(extPropTriggersRep);
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(dataSourcesRep);
 			sourceContext.AddReader(fileFormatsRep);
 			sourceContext.AddReader(externalTablesRep);
@@ -932,11 +988,14 @@ namespace ServerReaders2
 			sourceContext.AddReader(planGuidesRep);
 			sourceContext.AddReader(scopedCredentialsRep);
 			sourceContext.AddReader(scopedKeysRep);
+#endif
 			sourceContext.AddReader(xmlSchemaPropsRep);
+#if SERVER_OBJECT_READERS
 			sourceContext.AddReader(serviceRoutesRep);
 			sourceContext.AddReader(sensitivityLabelsRep);
 			sourceContext.AddReader(serverStatisticsRep);
 			sourceContext.AddReader(databaseEncryptionRep);
+#endif
 		}
 	}
 }

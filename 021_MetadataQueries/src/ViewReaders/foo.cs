@@ -142,6 +142,7 @@ namespace XmlCollectionReaders
 	}
 }
 
+#if SERVER_READER_REGISTRY
 namespace ServerReaders
 {
 	internal class ServerReaderRegistry : ServerReaderProvider
@@ -191,3 +192,4 @@ namespace ServerReaders
 		}
 	}
 }
+#endif

@@ -26,6 +26,9 @@ namespace Devart.SytaTor.Repository
 
     IDbObjectModel GetRootModel(DbObjectType type);
 
+    /// <summary>Makes a model read the root of its kind (the described database, for the readers after it).</summary>
+    void SetRootModel(IDbObjectModel model);
+
     /// <summary>Keeps the models a reader made, by kind, for the readers that depend on it.</summary>
     void SetCollection(IServerReader reader, IDictionary<DbObjectType, IDescribeModelCollection> collection);
 

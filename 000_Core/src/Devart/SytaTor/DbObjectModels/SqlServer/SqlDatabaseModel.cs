@@ -77,6 +77,20 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public bool IsEmergency { get; set; }
 
+    public bool IsRestoring { get; set; }
+
+    public bool IsRecovering { get; set; }
+
+    public bool IsRecoveryPending { get; set; }
+
+    public bool IsSuspect { get; set; }
+
+    public bool IsInStandby { get; set; }
+
+    public System.Guid ServiceBrokerInstance { get; set; }
+
+    public System.DateTime CreateDate { get; set; }
+
     public bool IsEncrypted { get; set; }
 
     public bool IsFulltextEnabled { get; set; }

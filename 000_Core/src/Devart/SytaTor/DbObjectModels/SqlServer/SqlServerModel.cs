@@ -11,6 +11,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
+    /// <summary>The server of a location, its name given later (the reader providers' server models).</summary>
+    public SqlServerModel(ILocation location)
+      : this(string.Empty, location)
+    {
+    }
+
     public string DefaultFulltextLanguage { get; set; }
   }
 }

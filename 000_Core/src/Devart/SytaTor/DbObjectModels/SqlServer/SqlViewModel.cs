@@ -3,7 +3,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// <summary>
   /// A SQL Server view.
   /// </summary>
-  public class SqlViewModel : DbObjectModel
+  public class SqlViewModel : ViewModel, ISqlAnsiSettingsProvider, IAnsiQuotesSettingProvider, ISqlAuthorizableModel
   {
     /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
     public SqlViewModel(ObjectModelName name, ILocation location)
@@ -12,7 +12,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public SqlViewModel(string name, IDbObjectReference parent = null, ILocation location = null)
-      : base(DbObjectType.View, name, parent, location)
+      : base(name, parent, location)
     {
     }
 
@@ -21,5 +21,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     public bool IsSchemaBound { get; set; }
 
     public bool ViewMetadata { get; set; }
+
+    public bool AnsiNulls { get; set; }
+
+    public bool AnsiQuotes { get; set; }
+
+    public System.DateTime CreateDate { get; set; }
+
+    public System.DateTime ModifyDate { get; set; }
   }
 }

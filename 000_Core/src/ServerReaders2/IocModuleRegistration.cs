@@ -1,0 +1,21 @@
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels.Describe;
+
+namespace ServerReaders2
+{
+  /// <summary>
+  /// Puts 021's server reader provider in the SQL Server provider's container under the names the source control
+  /// resolves it by: "SourceControlServerReaderProvider" (the readers of a linked database's describe) and
+  /// "ServerReaderProvider" (the server model its folder source starts from).
+  /// </summary>
+  [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
+  public class IocModuleRegistration : IIocModuleRegistration
+  {
+    public void Register(IIocContainerBuilder builder)
+    {
+      builder.Register<ServerReaderProvider, IServerReaderProvider>("SourceControlServerReaderProvider");
+      builder.Register<ServerReaderProvider, IServerReaderProvider>("ServerReaderProvider");
+    }
+  }
+}
