@@ -169,5 +169,117 @@ namespace Tests
       var check = context.Models.OfType<SqlCheckConstraintModel>().Single();
       Assert.Equal(new object[] { "ck_qty", "([qty]>(0))", false, "order_lines", "sales" }, new object[] { check.Name, check.LogicalExpression, check.Enabled, check.Parent.Name, check.Parent.Parent.Name });
     }
+
+    // The source control's describe of a linked database (020's refresh step resolves "SourceControlServerReaderProvider"
+    // from the SQL Server provider's container): 021's provider fills a server context with its readers, gated by the
+    // server's version and Azure; the database reader makes the linked database the root of the readers after it, the
+    // schemas are kept under it, and the columns reader asks for the tables' type codes.
+    [Fact]
+    public void TheSourceControlDescribeReadsTheLinkedDatabaseAndItsSchemas()
+    {
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      new Devart.SytaTor.Repository.IocModuleRegistration().Register(container);
+      ((IIocModuleRegistration)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("ServerReaders2.IocModuleRegistration"))).Register(container);
+      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
+      container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+      var provider = container.Resolve<Devart.SytaTor.DbObjectModels.Describe.IServerReaderProvider>("SourceControlServerReaderProvider");
+      ServerReaderContext Describe(int version, bool azure)
+      {
+        var info = new Moq.Mock<IServerInformation>();
+        info.SetupGet(i => i.ServerVersionNumber).Returns(version);
+        info.Setup(i => i.GetProperty("IsSqlAzure")).Returns(azure);
+        IDbObjectModel server = provider.GetServerModel(null);
+        server.UID = "server";
+        var context = new ServerReaderContext(container) { ServerInfo = info.Object, DefaultDatabase = "shop" };
+        typeof(ServerReaderContext).GetProperty("Info").SetValue(context, new ModelLoadUpInfo(server));
+        context.SetRootModel(server);
+        provider.FillReaders(context);
+        return context;
+      }
+      Assert.Contains("Logins", Describe(13000000, false).Readers.Select(r => r.Name));
+      Assert.DoesNotContain("Logins", Describe(13000000, true).Readers.Select(r => r.Name));
+      Assert.DoesNotContain("SymmetricKey", Describe(8000000, false).Readers.Select(r => r.Name));
+
+      ServerReaderContext context = Describe(9000000, false);
+      IServerReader[] readers = context.Readers.ToArray();
+      IServerReader databases = readers[1], schemas = readers[2], columns = readers.Single(r => r.Name == "Columns_" + DbObjectType.Table);
+      Assert.Equal(new[] { "Databases", "Schemas" }, new[] { databases.Name, schemas.Name });
+      Assert.Contains(databases.Name, schemas.DependsOn);
+      Assert.Contains("WHERE db.name = N'shop'", databases.GetQuery("shop"));
+      Assert.Contains("IN ('U'", columns.GetQuery("shop"));
+
+      var row = new System.Collections.Generic.Dictionary<string, object>
+      {
+        ["name"] = "shop", ["compatibility_level"] = 90, ["collation_name"] = "Latin1_General_CI_AS", ["create_date"] = new DateTime(2020, 1, 2),
+        ["page_verify"] = "CHECKSUM", ["recovery"] = "SIMPLE", ["user_access_desc"] = "MULTI_USER", ["principal_name"] = "sa",
+        ["service_broker_guid"] = Guid.Empty, ["source_database_id"] = 0, ["is_read_only"] = true, ["is_ansi_nulls_on"] = true
+      };
+      foreach (string flag in ("is_auto_create_stats_on,is_auto_update_stats_on,is_ansi_null_default_on,is_ansi_padding_on,is_ansi_warnings_on,is_recursive_triggers_on,is_db_chaining_on," +
+        "is_fulltext_enabled,is_auto_shrink_on,is_cursor_close_on_commit_on,is_cursor_default_local,is_arithabort_on,is_concat_null_yields_null_on,is_numeric_roundabort_on,is_quoted_identifier_on," +
+        "is_auto_close_on,is_offline,is_restoring,is_recovering,is_recovery_pending,is_suspect,is_emergency,is_in_standby,is_auto_update_stats_async_on,is_date_correlation_on," +
+        "is_parameterization_forced,is_trustworthy_on,is_broker_enabled,is_read_committed_snapshot_on,snapshot_isolation_state").Split(','))
+        row[flag] = false;
+      Fetch(databases, string.Join(",", row.Keys), row.Values.ToArray());
+      Fetch(schemas, "name,principal_name", new object[] { "dbo", "dbo" }, new object[] { "sales", "clerk" });
+
+      var database = context.Models.OfType<SqlDatabaseModel>().Single();
+      Assert.Same(database, context.GetRootModel(DbObjectType.Database));
+      Assert.Equal(new object[] { "Latin1_General_CI_AS", 90, true, true, "sa" }, new object[] { database.CollationName, database.CompatibilityLevel, database.IsReadOnly, database.IsAnsiNulls, database.GetReference("ObjectOwner").Name });
+      var sales = context.Models.OfType<SqlSchemaModel>().Single(s => s.Name == "sales");
+      Assert.Equal(new object[] { "shop", database.UID, "clerk" }, new object[] { sales.Parent.Name, sales.ParentUID, sales.GetReference("Owner").Name });
+    }
+
+    // 020's refresh of a linked database (RefreshRepositoryAlgorithmItem, the source control document's first step) as
+    // far as it goes here: it describes the database through 007's repository and mapper with 021's provider, and
+    // the SQL Server connection it opens (SqlClient, to this machine, where no server listens) fails: the step reports
+    // the server's error to the document's error list and ends as aborted.
+    [Fact]
+    public void TheRefreshOfALinkedDatabaseReportsTheServersConnectionError()
+    {
+      System.Reflection.Assembly studio = typeof(ServerReaderContext).Assembly;
+      Type Part(string name) => studio.GetType("Devart.SytaTor.SourceControl." + name, true);
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      new Devart.SytaTor.Repository.IocModuleRegistration().Register(container);
+      ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType("ServerReaders2.IocModuleRegistration"))).Register(container);
+      ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration"), true)).Register(container);
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(container);
+      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
+      container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+      var info = new Moq.Mock<IServerInformation>();
+      info.SetupGet(i => i.ServerVersionNumber).Returns(13000000);
+      info.Setup(i => i.GetProperty("IsSqlAzure")).Returns(false);
+      Exception refused = null;
+      var connection = new Moq.Mock<IDataConnectionSupport>();
+      connection.SetupGet(c => c.ServerInformation).Returns(info.Object);
+      connection.Setup(c => c.Open()).Callback(() =>
+      {
+        try { new System.Data.SqlClient.SqlConnection("Data Source=127.0.0.1,1433;User ID=sa;Password=none;Connect Timeout=5").Open(); }
+        catch (Exception e) { refused = e; throw; }
+      });
+      // The link's connection as the SQL Server provider would make it (its data connection support; 037 is not in).
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(Part("DatabaseToVersionControlLink"), true);
+      link.UpdateConnection("Data Source=127.0.0.1,1433;User ID=sa", "local", Guid.Empty);
+      link.Database = "shop";
+      Part("DatabaseToVersionControlLink").GetField("_connection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(link, connection.Object);
+      var errors = new System.Collections.Generic.List<string>();
+      var errorList = new Moq.Mock<IErrorProvider>();
+      errorList.Setup(e => e.AddError(ErrorCategory.Error, Moq.It.IsAny<string>(), null, Moq.It.IsAny<object>())).Callback<ErrorCategory, string, string, object>((c, message, m, v) => errors.Add(message));
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      Part("SourceControlModel").GetProperty("Link").SetValue(model, link);
+      object properties = Activator.CreateInstance(Part("SourceControlProperties"), container, model);
+      Part("SourceControlProperties").GetProperty("ErrorProvider").SetValue(properties, errorList.Object);
+      object step = Activator.CreateInstance(Part("RefreshRepositoryAlgorithmItem"), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { model, properties }, null);
+      object database = Enum.Parse(Part("DataSourceType"), "Database");
+      step.GetType().GetProperty("RepositorySourceType").SetValue(step, database);
+      object task = Activator.CreateInstance(Part("TaskInfo"), Enum.Parse(Part("AlgorithmItemType"), "RefreshRepository"), database, Enum.Parse(Part("DataSourceType"), "None"));
+
+      var aborted = Assert.Throws<System.Reflection.TargetInvocationException>(() => step.GetType().GetMethod("Execute").Invoke(step, new[] { System.Threading.CancellationToken.None, task }));
+      Assert.True(aborted.InnerException is OperationCanceledException, aborted.InnerException.ToString());
+      Assert.IsType<System.Data.SqlClient.SqlException>(refused);
+      Assert.Equal(new[] { refused.Message }, errors);
+      Assert.NotNull(Part("SourceControlProperties").GetProperty("DatabaseRepository").GetValue(properties));
+    }
   }
 }

@@ -7,7 +7,8 @@ namespace ServerReaders2
   /// <summary>
   /// Puts 021's server reader provider in the SQL Server provider's container under the names the source control
   /// resolves it by: "SourceControlServerReaderProvider" (the readers of a linked database's describe) and
-  /// "ServerReaderProvider" (the server model its folder source starts from).
+  /// "ServerReaderProvider" (the server model its folder source starts from); and the remover of system objects that
+  /// the source control's repository asks the same container for.
   /// </summary>
   [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
   public class IocModuleRegistration : IIocModuleRegistration
@@ -16,6 +17,7 @@ namespace ServerReaders2
     {
       builder.Register<ServerReaderProvider, IServerReaderProvider>("SourceControlServerReaderProvider");
       builder.Register<ServerReaderProvider, IServerReaderProvider>("ServerReaderProvider");
+      builder.Register<Devart.SytaTor.SourceControl.SqlServer.SystemObjectRemover, Devart.SytaTor.SourceControl.ISystemObjectRemover>();
     }
   }
 }
