@@ -173,7 +173,7 @@ namespace Tests
     // The source control's describe of a linked database (020's refresh step resolves "SourceControlServerReaderProvider"
     // from the SQL Server provider's container): 021's provider fills a server context with its readers, gated by the
     // server's version and Azure; the database reader makes the linked database the root of the readers after it, the
-    // schemas are kept under it, and the columns reader asks for the tables' type codes.
+    // schemas and partition schemes and functions are kept under it, and the columns reader asks for the tables' type codes.
     [Fact]
     public void TheSourceControlDescribeReadsTheLinkedDatabaseAndItsSchemas()
     {
@@ -228,6 +228,16 @@ namespace Tests
       Assert.Equal(new object[] { "Latin1_General_CI_AS", 90, true, true, "sa" }, new object[] { database.CollationName, database.CompatibilityLevel, database.IsReadOnly, database.IsAnsiNulls, database.GetReference("ObjectOwner").Name });
       var sales = context.Models.OfType<SqlSchemaModel>().Single(s => s.Name == "sales");
       Assert.Equal(new object[] { "shop", database.UID, "clerk" }, new object[] { sales.Parent.Name, sales.ParentUID, sales.GetReference("Owner").Name });
+
+      IServerReader schemes = readers.Single(r => r.Name == "PartitionSchemes"), functions = readers.Single(r => r.Name == "PartitionFunctions");
+      Assert.Contains(schemes.Name, functions.DependsOn);
+      Fetch(schemes, "name,is_default,object_id,functionName,destination_type", new object[] { "ps_year", false, 65601, "pf_year", "FG" });
+      Fetch(functions, "name,is_right_range,type_length,precision,scale,type_name,type_scale,type_precision,is_user_defined,type_schema_name",
+        new object[] { "pf_year", true, 9, (byte)12, (byte)2, "decimal", (byte)0, (byte)18, false, "sys" });
+      var function = context.Models.OfType<SqlPartitionFunctionModel>().Single();
+      var type = (DataTypeReference)function.References.Single();
+      Assert.Equal(new object[] { PartitionSide.Right, "decimal", 12, 2, database.UID }, new object[] { function.RangeSide, type.Name, type.Sizes[0], type.Sizes[1], function.ParentUID });
+      Assert.Equal("pf_year", context.Models.OfType<SqlPartitionSchemeModel>().Single().GetReference("Source").Name);
     }
 
     // 020's refresh of a linked database (RefreshRepositoryAlgorithmItem, the source control document's first step) as

@@ -815,7 +815,6 @@ namespace ServerReaders2
 				// depend on partition schemes, and policy predicates depend on policies.
 				if (sourceContext.ServerInfo.ServerVersionNumber >= 9000000)
 				{
-#if SERVER_OBJECT_READERS
 					PartitionSchemesReader partSchemeRep = new PartitionSchemesReader();
 					partSchemeRep.AddDependency(databaseSysReader.Name);
 					sourceContext.AddReader(partSchemeRep);
@@ -824,6 +823,7 @@ namespace ServerReaders2
 					partitionFuncRep.AddDependency(partSchemeRep.Name);
 					sourceContext.AddReader(partitionFuncRep);
 
+#if SERVER_OBJECT_READERS
 					SecurityPoliciesReader policiesRep = new SecurityPoliciesReader();
 					policiesRep.AddDependency(databaseSysReader.Name);
 					sourceContext.AddReader(policiesRep);
