@@ -2,8 +2,8 @@ namespace Devart.SytaTor
 {
   /// <summary>
   /// Strings of the data editor that 001's command registration reads and that 054's string table
-  /// (DataEditorSR.Designer.cs, not in yet) lacks: each property answers its own key, the same each
-  /// time. When 054 comes in, its class and this one are joined (both partial).
+  /// (DataEditorSR.Designer.cs, the other part of this class) lacks: each property answers its own
+  /// key, the same each time.
   /// </summary>
   internal partial class DataEditorSR
   {

@@ -8,7 +8,7 @@ namespace Devart.SytaTor {
     // with the /str option, or rebuild your VS project.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class DataEditorSR {
+    internal partial class DataEditorSR {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
