@@ -6,6 +6,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Devart.SytaTor.Utils;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {

@@ -20,8 +20,8 @@ namespace Devart.SytaTor
         /// DefaultValue.
         /// </summary>
         [Persistent]
-        [DefaultValue(Shell.TextCompareEngineType.Text)]
-		public Devart.Shell.TextCompareEngineType ComparerEngineType = Shell.TextCompareEngineType.Text;
+        [DefaultValue(Shell.TextCompareEngineType.Internal)]
+		public Devart.Shell.TextCompareEngineType ComparerEngineType = Shell.TextCompareEngineType.Internal;
 
 		[Persistent]
 		[DefaultValue(false)]

@@ -6,11 +6,9 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Devart.Common;
 using Microsoft.Win32;
-using Devart.Common.UI;
 using Devart.Data;
 using Devart.Shell;
 using Devart.Shell.Utils;
-using Devart.XBars;
 
 namespace Devart.SytaTor
 {
