@@ -106,8 +106,24 @@ namespace Tests
 
   // Issue 20: the query builder's SQL text, written by 004's SqlGenerator from a statement model of tables, joins,
   // columns, criteria, grouping and sorting.
-  public class QueryBuilderTests
+  public class QueryBuilderTests : IDisposable
   {
+    // The provider's container, where the clause editors find its formatter (SQL Server's, as 027 registers it).
+    private static readonly Guid ProviderId = new Guid("5e7d0c7e-4a51-4f0e-9c3a-0b1d2e3f4a5b");
+    private readonly object previousRoot = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+
+    public QueryBuilderTests()
+    {
+      IocContainer root = new IocContainer();
+      new IocContainer(ProviderId, root).RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>();
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+    }
+
+    public void Dispose()
+    {
+      ServiceManager.AddService(typeof(IIocContainer).GUID, previousRoot ?? new IocContainer());
+    }
+
     // The provider's generator: the language's operators and functions (the provider's language service stands in).
     private class Generator : SqlGenerator
     {
@@ -215,6 +231,7 @@ namespace Tests
       public override Devart.Shell.LanguageService.IEditorSource CreateSource() { throw new NotSupportedException(); }
       public override ISchemaObjectNameConverter NameConverter { get { throw new NotSupportedException(); } }
       public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { throw new NotSupportedException(); }
+      public override Guid ProviderId { get { return QueryBuilderTests.ProviderId; } }
     }
 
     private static object Parse(string text, CodeContext context = CodeContext.Unknown)
@@ -276,7 +293,8 @@ namespace Tests
     private static T DbObject<T>(string name, object owner, params string[] columns)
     {
       List<IDbColumn> list = new List<IDbColumn>();
-      object dbObject = new Fake(typeof(T), m => m == "get_Name" ? name : m == "get_Columns" ? list : m == "get_OwnerObject" ? owner : null).GetTransparentProxy();
+      object dbObject = new Fake(typeof(T), m => m == "get_Name" ? name : m == "get_Columns" ? list : m == "get_OwnerObject" ? owner
+        : m == "get_DataType" ? new Fake(typeof(IDbColumnType), n => n == "get_Name" ? "int" : null).GetTransparentProxy() : null).GetTransparentProxy();
       foreach (string column in columns)
         list.Add(DbObject<IDbColumn>(column, dbObject));
       return (T)dbObject;
@@ -433,6 +451,13 @@ namespace Tests
       builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
       builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "o.Total", string.Empty, builder));
       Assert.Equal("SELECT o.Total FROM Customers, Orders o", builder.GetStatementText(null));
+      // The page follows the statement: its diagram shows a table a FROM item, also after an undo.
+      Func<int> tables = () => { object view = typeof(QueryBuilderControl).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+        return ((System.Collections.ICollection)view.GetType().GetMethod("GetTables").Invoke(view, null)).Count; };
+      Assert.Equal(2, tables());
+      builder.UndoManager.UndoTo(null);
+      builder.UndoManager.UndoTo(null);
+      Assert.Equal(1, tables());
     }
 
     [Fact]

@@ -111,7 +111,7 @@ namespace Devart.Diagram
         protected abstract void PopulateInnerShapes(IShape outerShape, IShape fixedShape, IShape collapsedShape);
 
         /// <summary>Places a child controller's shape in the collapsed part.</summary>
-        protected virtual void AddChildShape(Controller childController)
+        protected internal override void AddChildShape(Controller childController)
         {
             ((ShapeBase)CollapsedShape).AddChild(childController.Shape);
         }

@@ -333,6 +333,9 @@ namespace Devart.Diagram
             }
         }
 
+        /// <summary>Places a child controller's shape in this controller's shape (a container's own rule; none here).</summary>
+        protected internal virtual void AddChildShape(Controller childController) { }
+
         protected virtual void RegisterCommandHandlers()
         {
             CommandHandlers.Add(new SelectCommandHandler(this, ControllerService));
@@ -496,6 +499,13 @@ namespace Devart.Diagram
         public ScrollContainerController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
 
         public SizeD AutoScrollMinSize { get; set; }
+
+        /// <summary>The content's shapes scroll in the container's shape.</summary>
+        protected internal override void AddChildShape(Controller childController)
+        {
+            if (Shape is ShapeBase shape)
+                shape.AddChild(childController.Shape);
+        }
     }
 
     public class LinkController : Controller
@@ -769,13 +779,23 @@ namespace Devart.Diagram
                 throw new InvalidOperationException("No controller is registered for the model " + model.GetType() + ".");
             var controller = (Controller)Activator.CreateInstance(type, this, model);
             controllers[model] = controller;
-            Controller parent;
+            Controller parent = null;
             if (model.Parent != null && controllers.TryGetValue(model.Parent, out parent) && controller.Parent == null)
             {
                 controller.Parent = parent;
                 parent.Children.Add(controller);
             }
             _ = controller.Shape; // a controller has its shape from its start, as its layout reads it
+            if (parent != null && controller.Parent == parent)
+                parent.AddChildShape(controller);
+            if (!(model is IRootModel))
+            {
+                // the models a model holds have their controllers under its controller (a query table's columns)
+                model.ChildAdded += (s, e) => { if (Diagram.ControllerFactoryRegistry.FindControllerType(e.Model.GetType()) != null) GetControllerForModel(e.Model); };
+                foreach (var child in model.Children.ToArray())
+                    if (Diagram.ControllerFactoryRegistry.FindControllerType(child.GetType()) != null)
+                        GetControllerForModel(child);
+            }
             if (model is LinkModel)
                 ordered.Insert(RootController == null ? 0 : 1, controller);
             else

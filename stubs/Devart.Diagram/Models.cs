@@ -97,6 +97,8 @@ namespace Devart.Diagram
         public ModelService ModelService { get { return modelService ?? (Parent as ModelBase)?.ModelService; } internal set { modelService = value; } }
         public event EventHandler Deleting;
         public event ModelChangeEventHandler Changed;
+        /// <summary>A model added is held by this one (its Parent).</summary>
+        public override void AddChild(IModel child) { child.Parent = this; base.AddChild(child); }
         public event ModelChildChangedEventHandler ChildAdded;
         public event ModelChildChangedEventHandler ChildRemoved;
         protected void RaiseChildAdded(IModel child) { ChildAdded?.Invoke(this, new ModelChildChangedEventArgs(child)); }

@@ -62,7 +62,15 @@ namespace Devart.SytaTor.QueryBuilder
       {
         pages.SelectedTabPage = page;
         currentStatement = statement;
+        SynchronizePage(null);
       }
+    }
+
+    /// <summary>The open page follows its statement (its label, diagram and clause editors) after a change.</summary>
+    private void SynchronizePage(Devart.Ole.UndoManager.IOleUndoUnit action)
+    {
+      if (CurrentPage != null)
+        CurrentPage.Synchronize(this, new StatementChangedEventArgs(action));
     }
 
     internal void OpenSubQuery(StatementBase statement, bool activate)

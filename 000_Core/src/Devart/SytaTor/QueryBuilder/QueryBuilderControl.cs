@@ -330,6 +330,7 @@ namespace Devart.SytaTor.QueryBuilder
     {
       Modified = true;
       statement.OnChanged(action);
+      SynchronizePage(action);
       if (Changed != null)
         Changed(this, EventArgs.Empty);
     }

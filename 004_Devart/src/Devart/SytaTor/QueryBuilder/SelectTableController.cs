@@ -56,6 +56,7 @@ namespace Devart.SytaTor.QueryBuilder
 		protected override void RegisterCommandHandlers()
 		{
 			base.RegisterCommandHandlers();
+			Init(); // the shape first: PlaceTextInHeader makes the alias editor named below
 			var setTextCommandHandler = new SetTextCommandHandler(this, ControllerService);
 			var setTextTransmitter = new SetTextTransmitter(this, ControllerService);
 			

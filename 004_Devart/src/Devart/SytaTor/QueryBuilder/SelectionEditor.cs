@@ -153,7 +153,7 @@ namespace Devart.SytaTor.QueryBuilder
 			}
 			else
 			{
-				if (selectItem.ExpressionType == ExpressionType.Expression)
+				if (selectItem.ExpressionType == ExpressionType.GeneralComplex)
 				{
 					SetColumnValue(row, colColumn, Generate((selectItem as CompoundExpression).Expression), NeedFormatExprectionText(selectItem));
 					exprWasFormated = true;
@@ -195,7 +195,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 				// Plain items get their quoted identifier at once, formatted unless parenthesized.
 				// Expression items are filled in by FillExpression below.
-				if (selectItem.ExpressionType != ExpressionType.Expression)
+				if (selectItem.ExpressionType != ExpressionType.GeneralComplex)
 				{
 					SetColumnValue(row, colColumn, 
 						selectItem.GetIdentifier(IdentifierOptions.QuotedIdentifier), selectItem.ExpressionType != ExpressionType.Parenthesized);
@@ -205,13 +205,13 @@ namespace Devart.SytaTor.QueryBuilder
 				{
 					expr = selectItem;
 				}
-				else if (selectItem.ExpressionType == ExpressionType.MemberFunction)
+				else if (selectItem.ExpressionType == ExpressionType.MemberFunction || selectItem.ExpressionType == ExpressionType.ColumnReference)
 				{
 					fromItem = SelectStatement.FindFromListItem(selectItem);
 					if (fromItem != null)
 						expr = selectItem;
 				}
-				else if (selectItem.ExpressionType == ExpressionType.Expression)
+				else if (selectItem.ExpressionType == ExpressionType.GeneralComplex || selectItem.ExpressionType == ExpressionType.Literal)
 				{
 					expr = FillExpression(selectItem, row);
 				}
