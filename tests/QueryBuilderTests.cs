@@ -464,6 +464,7 @@ namespace Tests
     public void Builder_AsTheDocumentsDesignView_TellsOfItsDocumentAndChanges_GivesAColumnsFilter_AndClears()
     {
       QueryBuilderControl builder = Builder();
+      new QueryBuilderControl(null).StartDesign(false); // a Design view with no connection yet shows an empty page
       IQueryBuilder design = builder;
       int assigned = 0, changes = 0;
       builder.DocumentAssigned += (s, e) => assigned++;

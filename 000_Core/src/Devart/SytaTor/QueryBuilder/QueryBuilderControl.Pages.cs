@@ -66,10 +66,10 @@ namespace Devart.SytaTor.QueryBuilder
       }
     }
 
-    /// <summary>The open page follows its statement (its label, diagram and clause editors) after a change.</summary>
+    /// <summary>The open page follows its statement (its label, diagram and clause editors) after a change; a design with no connection has none yet.</summary>
     private void SynchronizePage(Devart.Ole.UndoManager.IOleUndoUnit action)
     {
-      if (CurrentPage != null)
+      if (CurrentPage != null && CurrentPage.Statement != null)
         CurrentPage.Synchronize(this, new StatementChangedEventArgs(action));
     }
 
