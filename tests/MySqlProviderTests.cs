@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.Linq;
 using Devart.Shell;
+using Devart.SytaTor;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -209,6 +212,127 @@ namespace Tests
         Assert.Equal("Devart.Data.MySql", error.GetType().Namespace);
         Assert.Contains(table + "_missing' doesn't exist", error.Message);
         Assert.Equal(ConnectionState.Open, connection.State);
+      }
+    }
+
+    // The studio's MySQL provider as its start registers it (the MySQL container of the provider list): its factory's
+    // connection support opens on the server, names it and lists its databases, and splits a script at its delimiters.
+    [Fact]
+    public void TheStudiosMySqlProviderFromItsRegistrationConnectsAndSplitsAScript()
+    {
+      using (var studio = new Registered())
+      using (var support = studio.Support())
+      {
+        Assert.Equal("MySQL", studio.Container.Resolve<IDatabaseProvider>().DisplayName);
+        support.ConnectionString = ConnectionString;
+        support.Open();
+        Assert.True(support.IsOpen);
+        Assert.Equal("studio_test.127.0.0.1", support.GetDefaultName());
+        Assert.Equal("MariaDb", support.ServerInformation.GetProperty("ServerType").ToString());
+        Assert.True(support.ServerInformation.ServerVersionNumber >= 100000); // its own version, after MariaDB's 5.5.5-
+        Assert.Contains("studio_test", support.GetDatabaseNames(null, true));
+        Assert.True(support.LoginEquivalentTo("host=127.0.0.1;user id=studio_test;database=STUDIO_TEST;password=other"));
+        Assert.False(support.LoginEquivalentTo("host=127.0.0.1;user id=root;database=studio_test"));
+
+        IDbScript script = support.CreateScript("SELECT 1;\nSELECT ';' AS `a;b` -- c;\n;\nDELIMITER //\nCREATE PROCEDURE p() BEGIN SELECT 1; END//\n");
+        var statements = script.Statements.Cast<ISqlStatement>().ToList();
+        Assert.Equal(new[] { "SELECT 1", "SELECT ';' AS `a;b` -- c;", "CREATE PROCEDURE p() BEGIN SELECT 1; END" }, statements.Select(s => s.Text));
+        Assert.Equal(new[] { 1, 2, 5 }, statements.Select(s => s.LineNumber));
+      }
+    }
+
+    // A password that the server refuses leaves the studio's connection support closed, with the server's error.
+    [Fact]
+    public void TheStudiosMySqlConnectionSupportStaysClosedWhenTheServerRefusesTheLogin()
+    {
+      using (var studio = new Registered())
+      {
+        IDataConnectionSupport support = studio.Support();
+        support.ConnectionString = ConnectionString.Replace("Password=studio_test", "Password=wrong");
+        Exception error = Assert.ThrowsAny<Exception>(() => support.Open());
+        Assert.Contains("Access denied", error.Message);
+        Assert.False(support.IsOpen);
+      }
+    }
+
+    // New Connection asked for the MySQL provider (as the MySQL security manager's connection list asks) opens the
+    // connection editor form with MySQL's editor, though another provider stands first; what is typed there makes a
+    // MySQL connection whose string opens on the server.
+    [Fact]
+    public void ANewConnectionOfTheMySqlProviderIsEditedWithItsEditorAndOpens()
+    {
+      using (var studio = new Registered())
+      {
+        var form = (IDataConnectionEditorForm)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("ConnectionEditor.ConnectionEditorForm", true), true);
+        var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += delegate
+        {
+          var dialog = (System.Windows.Forms.Form)form;
+          if (!dialog.Visible)
+            return;
+          timer.Stop();
+          foreach (var box in new[] { "edHost=127.0.0.1", "edPort=3306", "edUser=studio_test", "edPassword=studio_test", "edDatabase=studio_test" })
+            dialog.Controls.Find(box.Split('=')[0], true).Single().Text = box.Split('=')[1];
+          ((System.Windows.Forms.IButtonControl)dialog.Controls.Find("btOK", true)[0]).PerformClick();
+        };
+        timer.Start();
+        IDataConnection connection = form.CreateConnection(studio.Id, null);
+        Assert.Equal(studio.Id, connection.Provider);
+        Assert.Equal("studio_test", connection.SecurityInfo["Password"]);
+        ((System.Windows.Forms.Form)form).Dispose();
+        using (IDataConnectionSupport support = studio.Support())
+        {
+          support.ConnectionString = connection.ConnectionSupport.ConnectionString;
+          support.Open();
+          Assert.Equal("studio_test", support.Database);
+        }
+      }
+    }
+
+    // The start's MySQL registration in a root container of the test's own, the standalone shell and a provider list
+    // that gives the registered factory, for the test's time.
+    class Registered : IDisposable
+    {
+      static readonly Guid[] Replaced = { typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IIocContainer).GUID, typeof(IUIShell).GUID };
+      readonly object[] previous = Replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      public readonly IIocContainer Container;
+      public readonly Guid Id;
+
+      public Registered()
+      {
+        var root = new IocContainer();
+        Type registration = typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.MySql.MySqlIocModuleRegistration", true);
+        Guid id = Id = new Guid(((IocRegistrationAttribute)Attribute.GetCustomAttribute(registration, typeof(IocRegistrationAttribute))).ContainerId);
+        ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(root.CreateContainer(id));
+        Container = root[id];
+        var factory = Container.Resolve<IDatabaseProviderObjectFactory>();
+        var mySql = new Mock<IDatabaseProvider>();
+        mySql.SetupGet(d => d.Guid).Returns(id);
+        mySql.Setup(d => d.CreateObject(It.IsAny<string>())).Returns<string>(name => name == "Factory" ? factory : ((IFactory)factory).CreateObject(name));
+        // Another provider stands first in the list; only its editor can be had.
+        var first = Mock.Of<IDatabaseProvider>(d => d.Guid == Guid.NewGuid() && d.CreateObject("DataConnectionEditor") == ((IFactory)factory).CreateObject("DataConnectionEditor"));
+        var providers = new Mock<IDatabaseProviderService>();
+        providers.SetupGet(p => p.Count).Returns(2);
+        providers.Setup(p => p[0]).Returns(first);
+        providers.Setup(p => p[id]).Returns(mySql.Object);
+        ServiceManager.AddService(Replaced[0], new Mock<IShell>().Object);
+        ServiceManager.AddService(Replaced[1], providers.Object);
+        ServiceManager.AddService(Replaced[2], root);
+        ServiceManager.AddService(Replaced[3], Mock.Of<IUIShell>(u => u.GUIMode == GUIMode.Console));
+      }
+
+      public IDataConnectionSupport Support()
+      {
+        return (IDataConnectionSupport)((IFactory)Container.Resolve<IDatabaseProviderObjectFactory>()).CreateObject("DataConnectionSupport");
+      }
+
+      public void Dispose()
+      {
+        for (int i = 0; i < Replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(Replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(Replaced[i], id => null);
       }
     }
   }

@@ -128,6 +128,7 @@ namespace ConnectionEditor
 		{
 			// Stays null if the user cancels, so callers get null for a cancelled create.
 			Devart.SytaTor.IDataConnection result = null;
+			UseProvider(guidDatabaseProvider);
 			Devart.SytaTor.IDataConnectionSupport dataConnectionSupport = (Devart.SytaTor.IDataConnectionSupport)databaseProvider.CreateObject("DataConnectionSupport");
 			connection = new Devart.SytaTor.DataConnection(Devart.Shell.ServiceManager.GetService<Devart.SytaTor.IDataConnectionService>(), dataConnectionSupport);
 			// A fresh connection starts with an empty password entry before the editor loads it.
@@ -145,6 +146,7 @@ namespace ConnectionEditor
 			// The ref argument is replaced only on OK; on cancel the caller's reference stays as
 			// it was.
 			connection = dataConnection;
+			UseProvider(dataConnection.Provider);
 			connectionEditor.LoadProperties(dataConnection);
 			if (((System.Windows.Forms.Form)this).ShowDialog(owner) == System.Windows.Forms.DialogResult.OK)
 			{
@@ -153,6 +155,18 @@ namespace ConnectionEditor
 			}
 			return false;
 		}
+		/// <summary>The given provider's editor in place of the first provider's (none given: the first stays).</summary>
+		private void UseProvider(System.Guid providerId)
+		{
+			if (providerId == System.Guid.Empty || providerId == databaseProvider.Guid)
+				return;
+			databaseProvider = Devart.Shell.ServiceManager.GetService<Devart.SytaTor.IDatabaseProviderService>()[providerId];
+			groupBox.Controls.Remove((System.Windows.Forms.Control)connectionEditor);
+			connectionEditor = (Devart.SytaTor.IDataConnectionEditor)databaseProvider.CreateObject("DataConnectionEditor");
+			groupBox.Controls.Add((System.Windows.Forms.Control)connectionEditor);
+			AdjustControls();
+		}
+
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void InitializeComponent()
 		{

@@ -24,7 +24,7 @@ namespace Devart.Data.MySql
   [ToolboxItem(true)]
   [Designer("Devart.Data.MySql.Design.MySqlDataAdapterDesigner, Devart.Data.MySql.Design")]
   [DesignTimeVisible(true)]
-  internal partial class MySqlDataAdapter : DataAdapterBase, IDbDataAdapter, IDataAdapter
+  internal partial class MySqlDataAdapter : DataAdapterBase, IDbDataAdapter, IDataAdapter, global::Devart.SytaTor.Data.IDbDataAdapterExtension
   {
     private MySqlCommand selectCommand;
     private MySqlCommand insertCommand;

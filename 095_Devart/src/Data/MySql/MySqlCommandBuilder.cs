@@ -13,7 +13,7 @@ namespace Devart.Data.MySql
 	/// <include file='Doc/Common.xml' path='MyDocs/MyMembers[@name="MySqlCommandBuilder"]/Diagram/*'/>
 	[System.ComponentModel.Designer("Devart.Data.MySql.Design.MySqlCommandBuilderDesigner, Devart.Data.MySql.Design")]
 	[LocalizedDescription("DbCommandBuilder_Description")]
-	internal class MySqlCommandBuilder : MySqlCommandBuilderBase
+	internal class MySqlCommandBuilder : MySqlCommandBuilderBase, global::Devart.SytaTor.Data.IDbCommandBuilder
 	{
 		#region Fields
 

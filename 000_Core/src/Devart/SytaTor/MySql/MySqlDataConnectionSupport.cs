@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using Devart.Common;
+using Devart.Data.MySql;
+using Devart.Shell;
+using Devart.SytaTor.Data;
+
+namespace Devart.SytaTor.MySql
+{
+  /// <summary>
+  /// The MySQL provider's connection support (the "DataConnectionSupport" of its factory, IDataConnectionSupport
+  /// of its container), on 095's connection, command, adapter, data table and command builder: it opens the
+  /// connection the studio's way (002's pool), names itself by host and database, lists the server's databases
+  /// (SHOW DATABASES), splits a script at its delimiters (MySqlStatementScript). No file holds a MySQL object model (databases, tables... as DbObjects), so it
+  /// shows no object tree: it has no children, finds no database and describes no object.
+  /// </summary>
+  public class MySqlDataConnectionSupport : DataConnectionSupport
+  {
+    private string[] databaseNames;
+
+    public MySqlDataConnectionSupport()
+      : base(Constants.MySqlProviderId)
+    {
+    }
+
+    public override IServerInformation ServerInformation
+    {
+      get
+      {
+        if (base.ServerInformation == null)
+          ServerInformation = new MySqlServerInformation();
+        return base.ServerInformation;
+      }
+    }
+
+    public override Dictionary<string, string> GetSecurityInfo()
+    {
+      var builder = new MySqlConnectionStringBuilder(ConnectionString ?? string.Empty);
+      return new Dictionary<string, string>(1) { { "Password", builder.ContainsKey("Password") ? builder.Password : null } };
+    }
+
+    /// <summary>The server's databases (SHOW DATABASES), read once until forceUpdate; none while closed.</summary>
+    public override string[] GetDatabaseNames(IDbCommandExtension command, bool forceUpdate)
+    {
+      if (!IsOpen)
+        return new string[0];
+      lock (SyncRoot)
+      {
+        if (!forceUpdate && databaseNames != null)
+          return databaseNames;
+        var names = new List<string>();
+        Action<IDataReader> read = reader => { while (reader.Read()) names.Add(reader.GetString(0)); };
+        if (command != null)
+          using (IDataReader reader = command.ExecuteReader("SHOW DATABASES", ServerInformation))
+            read(reader);
+        else
+          QueryHelper.ExecuteReader(this, "SHOW DATABASES", read);
+        databaseNames = names.ToArray();
+        return databaseNames;
+      }
+    }
+
+    public override DataSet CreateDataSet()
+    {
+      return new MySqlDataSet();
+    }
+
+    public override IDbDataTable CreateDataTable()
+    {
+      var table = new MySqlDataTable();
+      table.ExtendedProperties["DataConnectionSupport"] = this;
+      return table;
+    }
+
+    public override IDbScript CreateScript(string scriptText)
+    {
+      return new MySqlStatementScript(scriptText) { CommandTimeout = ExecutionTimeout };
+    }
+
+    /// <summary>Host, with the database before it when the connection names one ("studio_test.127.0.0.1").</summary>
+    protected override string GetDefaultNameInternal()
+    {
+      var builder = new MySqlConnectionStringBuilder(ConnectionString ?? string.Empty);
+      return string.IsNullOrEmpty(builder.Database) ? builder.Host : builder.Database + "." + builder.Host;
+    }
+
+    public override IDbObject FindDatabase(string databaseName, IDbCommandExtension command)
+    {
+      return null;
+    }
+
+    protected override bool IsFatalError(DbConnectionErrorEventArgs e)
+    {
+      return IsFatalError(e.Exception);
+    }
+
+    protected override void DoInsertChild(int index, object child)
+    {
+      throw new NotSupportedException("The MySQL provider has no object tree in this build.");
+    }
+
+    public override IDbConnectionExtension CreateIDbConnection()
+    {
+      return new MySqlConnection(ConnectionString);
+    }
+
+    public override IDbCommandExtension CreateCommand(string commandText)
+    {
+      return TuneCommand(new MySqlExtendedCommand(commandText));
+    }
+
+    public override IDbCommandBuilder CreateCommandBuilder()
+    {
+      return new MySqlCommandBuilder();
+    }
+
+    public override IDbDataAdapterExtension CreateDataAdapter()
+    {
+      return new MySqlDataAdapter();
+    }
+
+    /// <summary>The same login: user, host, port and database (host and database without regard to case).</summary>
+    public override bool LoginEquivalentTo(string connectionString)
+    {
+      var other = new MySqlConnectionStringBuilder(connectionString);
+      var own = new MySqlConnectionStringBuilder(ConnectionString ?? string.Empty);
+      return ConnectionStringHelper.CompareStrings(own.UserId, other.UserId, false)
+        && ConnectionStringHelper.CompareStrings(own.Host, other.Host, true)
+        && own.Port == other.Port
+        && ConnectionStringHelper.CompareStrings(own.Database, other.Database, true);
+    }
+
+    public override IDbObject CreateObjectByType(string fullName, bool cacheObject, bool describe, bool throwError, string parentType, params string[] types)
+    {
+      if (throwError)
+        throw new NotSupportedException("The MySQL provider has no object model in this build.");
+      return null;
+    }
+
+    public override IDbObject DescribeDatabaseObject(string name, bool throwError, params string[] types)
+    {
+      return CreateObjectByType(name, true, true, throwError, null, types);
+    }
+
+    public override void CreateChildren(IList list, IDbCommandExtension command, bool force, SchemaType schemaType, IAsyncOperation asyncOperation)
+    {
+    }
+
+    public override void ClearChildren()
+    {
+      databaseNames = null;
+    }
+
+    public override object Clone()
+    {
+      var support = new MySqlDataConnectionSupport();
+      CopyTo(support);
+      return support;
+    }
+
+    public override string ToString()
+    {
+      return new MySqlConnectionStringBuilder(ConnectionString ?? string.Empty).Host;
+    }
+  }
+}

@@ -1,0 +1,43 @@
+using System;
+using Devart.Data.MySql;
+using Devart.Shell;
+using Devart.SytaTor.Common.MySql;
+
+namespace Devart.SytaTor.MySql
+{
+  /// <summary>
+  /// The MySQL provider's SQL executor (ISqlExecutor of its container): 002's executor on a MySQL connection
+  /// support, which the SQL document runs its scripts through and 006's profiler runs a statement through on its
+  /// own connection (ExternalConnection); when the run is over its readers are closed, which ReaderClosed tells.
+  /// </summary>
+  internal class MySqlExecutor : SqlExecutor, IMySqlExecutor
+  {
+    public MySqlExecutor()
+    {
+    }
+
+    protected MySqlExecutor(bool nested)
+      : base(nested)
+    {
+    }
+
+    public event MySqlDataReaderClosedEventHandler ReaderClosed;
+
+    protected override Guid EditorFactoryId
+    {
+      get { return Constants.MySqlProviderId; }
+    }
+
+    protected override SqlExecutor CreateExecutor(bool nested)
+    {
+      return new MySqlExecutor(nested);
+    }
+
+    protected override void DoWork()
+    {
+      base.DoWork();
+      if (ReaderClosed != null)
+        ReaderClosed(this);
+    }
+  }
+}

@@ -1,0 +1,24 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.MySql
+{
+  /// <summary>
+  /// Fills the MySQL provider's container at the start (the provider list reads it as a provider): the provider,
+  /// its factory, connection support, server information, executor and name rules, which 006's profiler and 019's security
+  /// pages resolve from the container by the provider's id, and the studio's product.
+  /// </summary>
+  [IocRegistration(ContainerId = Constants.MySqlProviderIdString)]
+  public class MySqlIocModuleRegistration : IIocModuleRegistration
+  {
+    public void Register(IIocContainerBuilder builder)
+    {
+      builder.RegisterSingletone<MySqlDatabaseProvider, IDatabaseProvider>();
+      builder.RegisterSingletone<MySqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
+      builder.Register<MySqlDataConnectionSupport, IDataConnectionSupport>();
+      builder.Register<MySqlServerInformation, IServerInformation>();
+      builder.Register<MySqlExecutor, ISqlExecutor>();
+      builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
+      builder.RegisterSingletone<global::ProductInfo, IProductInfo>();
+    }
+  }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Runtime.InteropServices;
+using Devart.Data.MySql;
+using Devart.Shell;
+
+namespace Devart.SytaTor.MySql
+{
+  /// <summary>
+  /// The MySQL provider's object factory (IDatabaseProviderObjectFactory of its container, which its module hands
+  /// to the provider list): its connection string, connection support, connection editor and server information;
+  /// other objects are the base factory's. Its Guid is the provider's id, under which its container is found.
+  /// </summary>
+  [Guid(Constants.MySqlProviderIdString)]
+  internal class MySqlProviderObjectFactory : DatabaseProviderObjectFactory
+  {
+    public override string Name
+    {
+      get { return "MySql"; }
+    }
+
+    public override Guid EditorFactoryId
+    {
+      get { return Constants.MySqlDocumentFactoryId; }
+    }
+
+    /// <summary>No file holds MySQL object editors.</summary>
+    public override Guid ObjectEditorFactoryId
+    {
+      get { return Guid.Empty; }
+    }
+
+    public override Guid LanguageServiceId
+    {
+      get { return Constants.LanguageServiceIdMySql; }
+    }
+
+    public override object CreateObject(string objectType)
+    {
+      switch (objectType)
+      {
+        case "ConnectionString":
+          return new MySqlConnectionStringBuilder();
+        case "DataConnectionSupport":
+          return new MySqlDataConnectionSupport();
+        case "DataConnectionEditor":
+          return new MySqlDataConnectionEditor();
+        case "ServerInformation":
+          return new MySqlServerInformation();
+      }
+      return base.CreateObject(objectType);
+    }
+  }
+}
