@@ -28,7 +28,15 @@ namespace Devart.SytaTor
 		/// <summary>
 		/// Any difference
 		/// </summary>
-		Any
+		Any,
+		// The names the MySQL profiler's views and comparers give the same kinds.
+		None = Nonsignificant,
+		Equal = Nonsignificant,
+		Less = Lesser,
+		Different = Any,
+		DurationMore = Greater,
+		DurationLess = Lesser,
+		DurationEqual = Any
 	}
 
 	/// <summary>

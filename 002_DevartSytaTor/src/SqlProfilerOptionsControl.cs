@@ -48,6 +48,16 @@ namespace Devart.SytaTor
             // designer texts with resource strings.
             InitializeComponent();
             InitializeStrings();
+            // A provider's page adds its own settings below the common ones (FillProfilerPane).
+            DTableLayoutPanel tlpMain = new DTableLayoutPanel() { Name = "tlpMain", RowCount = 1, ColumnCount = 1, AutoSize = true, Margin = new Padding(0) };
+            FillProfilerPane(tlpMain);
+            if (tlpMain.Controls.Count > 0)
+                this.tableLayoutPanel.Controls.Add(tlpMain, 0, this.tableLayoutPanel.RowCount++);
+        }
+
+        /// <summary>Fills the panel that stands below the common settings with a provider's own settings (none here).</summary>
+        protected virtual void FillProfilerPane(DTableLayoutPanel tlpMain)
+        {
         }
 
         #endregion

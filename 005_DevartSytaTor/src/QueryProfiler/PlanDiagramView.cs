@@ -422,7 +422,7 @@ namespace Devart.SytaTor.QueryProfiler
         DiagramHeight = (int)modelBuilder.Height + 30;
 
         _labelGeneralCost.BackColor = PlanOperationModelController.GetCostColor(PlanViewModel.GetProperty<double>("PercentCost"));
-        _labelGeneralCost.Text = QueryProfilerSR.TotalCost + String.Format(" <b>{0}</b>", PlanViewModel.GetProperty<double>("TotalCost"));
+        _labelGeneralCost.Text = GetTotalCostText();
       }
       finally
       {
@@ -435,6 +435,12 @@ namespace Devart.SytaTor.QueryProfiler
         _diagramLocation = new PointD(_diagram.ControllerService.RootController.WorkArea.Left - 15, _diagram.ControllerService.RootController.WorkArea.Top - 30);
         _diagram.ControllerService.InteractionService.ViewPortService.SetLocation(_diagramLocation);
       }
+    }
+
+    /// <summary>The plan's total cost as the label above the diagram shows it.</summary>
+    protected virtual string GetTotalCostText()
+    {
+      return QueryProfilerSR.TotalCost + String.Format(" <b>{0}</b>", PlanViewModel.GetProperty<double>("TotalCost"));
     }
 
     private void RegisterLayersOptions()

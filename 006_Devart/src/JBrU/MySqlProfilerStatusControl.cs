@@ -8,6 +8,7 @@ using Devart.SytaTor.MySql;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.QueryProfiler;
+using Devart.SytaTor.QueryProfiler.MySql;
 using Devart.Shell;
 using DevExpress.Utils;
 using DevExpress.XtraGrid.Columns;
@@ -17,6 +18,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using IContainer = Devart.Shell.IIocContainer;
 using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
+using SqlProfiler = Devart.SytaTor.QueryProfiler.SqlProfiler; // the query profiler part's, which merges results for comparison
 
 internal class MySqlProfilerStatusControl: SqlProfilerStatusControl, IProfilerElementView, IClipboardUser
 {	
@@ -59,7 +61,7 @@ internal class MySqlProfilerStatusControl: SqlProfilerStatusControl, IProfilerEl
 			string v = e.Value.ToString();
 			// A variable in this set gets an "actual" label; other variables get a label only when
 			// their value is global.
-			bool globalRequired = bBrq.yBrl().Contains(v);
+			bool globalRequired = MySqlQueryProfiler.ActualValueStatusVariables.Contains(v);
 			// The StatusGlobal column is taken from the bound table by source row index, so the
 			// grid's data source must be a DataTable that has this column.
 			bool statusGlobal = (bool)((DataTable)VariablesView.GridControl.DataSource!).Rows[e.ListSourceRowIndex]["StatusGlobal"];

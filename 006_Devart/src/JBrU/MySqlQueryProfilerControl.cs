@@ -17,6 +17,7 @@ using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; 
 using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
 using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
+using SqlProfiler = Devart.SytaTor.QueryProfiler.SqlProfiler; // the query profiler part's, which merges results for comparison
 
 internal class MySqlQueryProfilerControl: SqlProfilerControl
 {	

@@ -4,6 +4,7 @@ using Devart.SytaTor.MySql;
 using Devart.SytaTor.QueryProfiler.Diagram;
 using Devart.SytaTor.QueryProfiler.Diagram.Hints;
 using Devart.SytaTor.QueryProfiler.MySql.Diagram.Hints;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
 using DevExpress.Utils;
 
 namespace ML
@@ -12,10 +13,10 @@ namespace ML
 	{
 		public void Build(IPlanViewModel viewModel, SuperToolTip toolTip)
 		{
-			BuildHint(viewModel as rG, toolTip);
+			BuildHint(viewModel as PlanNode, toolTip);
 		}
 
-		public void BuildHint(rG viewModel, SuperToolTip toolTip)
+		public void BuildHint(PlanNode viewModel, SuperToolTip toolTip)
 		{
 			// Hints are cached per node type, so the same PlanHint object is shared by every node
 			// of that type.
@@ -41,7 +42,7 @@ namespace ML
 			}
 		}
 
-		private static void AddTitle(PlanHint hint, rG viewModel, HintPropertyInfo info, SuperToolTip toolTip)
+		private static void AddTitle(PlanHint hint, PlanNode viewModel, HintPropertyInfo info, SuperToolTip toolTip)
 		{
 			info.Initialize(hint.Title, viewModel);
 			ToolTipTitleDiagram toolTipTitleDiagram = new ToolTipTitleDiagram((string)info.Value);
@@ -59,7 +60,7 @@ namespace ML
 			}
 		}
 
-		private static void AddCategory(HintCategory category, rG viewModel, HintPropertyInfo info, SuperToolTip toolTip)
+		private static void AddCategory(HintCategory category, PlanNode viewModel, HintPropertyInfo info, SuperToolTip toolTip)
 		{
 			// The item count before the loop marks where this category's items begin, so the
 			// header can be inserted there afterwards.
@@ -110,25 +111,25 @@ namespace ML
 
 		private static void AddProperty(HintPropertyInfo info, SuperToolTip toolTip, string name, object value)
 		{
-			// H7 values are shown as a nested block: a title line, then each entry recursively one
+			// Nested property bags are shown as a nested block: a title line, then each entry recursively one
 			// indent level deeper.
-			if (value is H7)
+			if (value is PropertyBag)
 			{
 				info.Indent();
 				toolTip.Items.Add(new ToolTipTitleDiagram(name)
 				{
 					LeftIndent = info.GetLeftIndent()
 				});
-				H7 dictionary = value as H7;
-				foreach (string current in dictionary.Nt())
+				PropertyBag dictionary = value as PropertyBag;
+				foreach (string current in dictionary.GetNames())
 				{
-					AddProperty(info, toolTip, current, dictionary.YB<object>(current));
+					AddProperty(info, toolTip, current, dictionary.Get<object>(current));
 				}
 				// Unindent must pair with Indent above, or later properties keep the extra indent.
 				info.Unindent();
 				return;
 			}
-			// A null non-H7 value throws here when no format is set.
+			// A null value of another kind throws here when no format is set.
 			string text = (string.IsNullOrEmpty(info.ValueFormat) ? value.ToString() : string.Format(info.ValueFormat, value));
 			toolTip.Items.Add(new ToolTipPropertyItem(info.GetDisplayName(name), text)
 			{

@@ -4,6 +4,8 @@ using Devart.SytaTor.QueryProfiler;
 using Devart.SytaTor.QueryProfiler.Diagram;
 using Devart.SytaTor.QueryProfiler.MySql.Diagram;
 using Devart.SytaTor.QueryProfiler.MySql.Diagram.Hints;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
+using Devart.SytaTor;
 using Devart.SytaTor.QueryProfiler.Diagram.Hints;
 using DevExpress.Utils;
 using Devart.Diagram;
@@ -36,9 +38,9 @@ namespace ML
 
 		protected override string GetTotalCostText()
 		{
-			// Only when the view model's MO check passes is the total cost shown through the
-			// exact-cost-unknown format; otherwise the base text is used.
-			if (!((rG)PlanViewModel).MO())
+			// Only when the root's total cost is summed from its operations is the total cost shown
+			// through the exact-cost-unknown format; otherwise the base text is used.
+			if (!((PlanNode)PlanViewModel).IsTotalCostInexact())
 			{
 				return base.GetTotalCostText();
 			}

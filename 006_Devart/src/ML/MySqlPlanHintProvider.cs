@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Devart.SytaTor.MySql;
 using Devart.SytaTor.QueryProfiler.MySql;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
 using Devart.SytaTor.QueryProfiler.Diagram.Hints;
 
 namespace ML
@@ -33,10 +34,10 @@ namespace ML
 		/// </summary>
 		private static readonly IDictionary<PlanOperations, PlanHint> HintCache = new Dictionary<PlanOperations, PlanHint>();
 
-		public static PlanHint GetHint(rG viewModel)
+		public static PlanHint GetHint(PlanNode viewModel)
 		{
-			// The cache key is only the node type, yet gZx decides the shape; the first node seen
-			// of a type fixes the hint for all later ones.
+			// The cache key is the node type, which also decides IsStatement, so one hint serves every
+			// node of a type.
 			if (HintCache.TryGetValue(viewModel.NodeType, out var value))
 			{
 				return value;
@@ -46,7 +47,7 @@ namespace ML
 			return value;
 		}
 
-		private static PlanHint CreateHint(rG viewModel)
+		private static PlanHint CreateHint(PlanNode viewModel)
 		{
 			// A null title gives the general category no header.
 			HintCategory hintCategory = new HintCategory(null);
@@ -66,9 +67,9 @@ namespace ML
 				},
 				Categories = new List<HintCategory> { hintCategory }
 			};
-			// When gZx is set, only the general category is built; costs, timing, buffers and
+			// When IsStatement is set, only the general category is built; costs, timing, buffers and
 			// warnings are left out.
-			if (viewModel.gZx)
+			if (viewModel.IsStatement)
 			{
 				return planHint;
 			}

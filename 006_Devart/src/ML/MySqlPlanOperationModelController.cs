@@ -16,7 +16,7 @@ namespace ML
 			// The cost comment is re-centred on every update because its width changes with the
 			// text.
 			CommentModel comment = base.OperationModel.GetComment(CommentType.Cost);
-			comment.ForeColor = base.Skin.ModelForeColor;
+			comment.TextColor = base.Skin.ModelForeColor;
 			// Example: node width 120 and comment width 40 place the comment at x = 40.
 			comment.Location = new PointD((base.Model.Size.Width - comment.Size.Width) / 2.0, comment.Location.Y);
 			PlanNode obj = base.OperationModel.BaseModel as PlanNode;

@@ -7,6 +7,18 @@ namespace DevExpress.Data
     Ascending,
     Descending
   }
+
+  /// <summary>What a column's footer summary computes over the view's rows (Custom: only its display format is shown).</summary>
+  public enum SummaryItemType
+  {
+    Sum,
+    Min,
+    Max,
+    Count,
+    Average,
+    Custom,
+    None
+  }
 }
 
 namespace DevExpress.Data

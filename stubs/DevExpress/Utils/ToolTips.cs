@@ -199,6 +199,9 @@ namespace DevExpress.Utils
 
     public int MaxWidth { get; set; }
 
+    /// <summary>The space between two items, in pixels.</summary>
+    public int DistanceBetweenItems { get; set; } = DevExpress.Utils.ViewInfo.SuperToolTipViewInfo.ItemSpacing;
+
     public DefaultBoolean AllowHtmlText { get; set; }
 
     public bool IsEmpty

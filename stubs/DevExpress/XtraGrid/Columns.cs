@@ -263,6 +263,14 @@ namespace DevExpress.XtraGrid.Columns
 
     public object Tag { get; set; }
 
+    private GridColumnSummaryItem summaryItem;
+
+    /// <summary>The column's footer summary (shown where the view's OptionsView.ShowFooter is set).</summary>
+    public GridColumnSummaryItem SummaryItem
+    {
+      get { return summaryItem ?? (summaryItem = new GridColumnSummaryItem(this)); }
+    }
+
     private void Changed()
     {
       if (View != null)
@@ -394,6 +402,62 @@ namespace DevExpress.XtraGrid.Columns
     {
       base.InsertItem(index, item);
       item.Column.SortOrder = item.SortOrder;
+    }
+  }
+}
+
+namespace DevExpress.XtraGrid
+{
+  using DevExpress.Data;
+  using DevExpress.XtraGrid.Columns;
+
+  /// <summary>A column's footer summary: its kind, its display format and its value over the view's rows.</summary>
+  public class GridColumnSummaryItem
+  {
+    private readonly GridColumn column;
+
+    public GridColumnSummaryItem(GridColumn column)
+    {
+      this.column = column;
+    }
+
+    public SummaryItemType SummaryType { get; set; } = SummaryItemType.None;
+
+    /// <summary>The composite format of the value ("{0:F6}"); a Custom summary shows it as its text.</summary>
+    public string DisplayFormat { get; set; }
+
+    /// <summary>The summary over the rows of the column's view: a decimal for Sum, Min, Max and Average, an int for Count; null for Custom and None.</summary>
+    public object SummaryValue
+    {
+      get
+      {
+        if (column.View == null || SummaryType == SummaryItemType.Custom || SummaryType == SummaryItemType.None)
+          return null;
+        System.Collections.Generic.List<decimal> values = new System.Collections.Generic.List<decimal>();
+        for (int row = 0; row < column.View.RowCount; row++)
+        {
+          object value = column.View.GetRowCellValue(row, column);
+          if (value != null && value != System.DBNull.Value)
+            values.Add(System.Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+        switch (SummaryType)
+        {
+          case SummaryItemType.Count: return values.Count;
+          case SummaryItemType.Sum: return System.Linq.Enumerable.Sum(values);
+          case SummaryItemType.Min: return values.Count == 0 ? (object)null : System.Linq.Enumerable.Min(values);
+          case SummaryItemType.Max: return values.Count == 0 ? (object)null : System.Linq.Enumerable.Max(values);
+          default: return values.Count == 0 ? (object)null : System.Linq.Enumerable.Average(values);
+        }
+      }
+    }
+
+    /// <summary>The footer's text: the value in the display format; a Custom summary's format as it stands.</summary>
+    public string GetDisplayText()
+    {
+      if (SummaryType == SummaryItemType.None)
+        return string.Empty;
+      object value = SummaryValue;
+      return string.IsNullOrEmpty(DisplayFormat) ? System.Convert.ToString(value) : string.Format(DisplayFormat, value);
     }
   }
 }

@@ -244,7 +244,7 @@ namespace DevExpress.Utils.ViewInfo
         Size size = item.ViewInfo.CalcBestSize();
         sizes.Add(size);
         width = Math.Max(width, size.Width);
-        height += size.Height + (sizes.Count > 1 ? ItemSpacing : 0);
+        height += size.Height + (sizes.Count > 1 ? superTip.DistanceBetweenItems : 0);
       }
       return new Size(width, height);
     }
@@ -260,7 +260,7 @@ namespace DevExpress.Utils.ViewInfo
         BaseToolTipItemViewInfo vi = superTip.Items[i].ViewInfo;
         vi.Bounds = new Rectangle(Bounds.X, y, vi.FillsWidth ? Bounds.Width : sizes[i].Width, sizes[i].Height);
         vi.UpdateTextBounds();
-        y += sizes[i].Height + ItemSpacing;
+        y += sizes[i].Height + superTip.DistanceBetweenItems;
       }
     }
   }

@@ -330,6 +330,12 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public abstract class BaseView : Component, ISupportInitialize
   {
+    /// <summary>The number of rows the view shows.</summary>
+    public abstract int RowCount { get; }
+
+    /// <summary>Puts the selected rows on the clipboard.</summary>
+    public abstract void CopyToClipboard();
+
     private GridControl gridControl;
     private int updateCount;
     private int selectionLock;
@@ -612,9 +618,16 @@ namespace DevExpress.XtraGrid.Views.Base
       get { return dataController; }
     }
 
-    public int RowCount
+    public override int RowCount
     {
       get { return rows.Count; }
+    }
+
+    /// <summary>Selects every row.</summary>
+    public void SelectAll()
+    {
+      for (int i = 0; i < RowCount; i++)
+        SelectRow(i);
     }
 
     internal int ListSourceRowCount
@@ -723,7 +736,9 @@ namespace DevExpress.XtraGrid.Views.Base
         {
           if (columns[property.Name] == null)
           {
-            GridColumn column = new GridColumn { FieldName = property.Name, Name = "col" + property.Name };
+            GridColumn column = CreateColumn();
+            column.FieldName = property.Name;
+            column.Name = "col" + property.Name;
             columns.Add(column);
           }
         }
@@ -738,6 +753,12 @@ namespace DevExpress.XtraGrid.Views.Base
       {
         EndUpdate();
       }
+    }
+
+    /// <summary>A new column of the view's kind (PopulateColumns).</summary>
+    protected virtual GridColumn CreateColumn()
+    {
+      return new GridColumn();
     }
 
     public void PopulateColumns(object dataSource)

@@ -228,6 +228,8 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool AllowSort { get; set; } = true;
 
     public bool AllowQuickHideColumns { get; set; } = true;
+
+    public bool AllowBandMoving { get; set; } = true;
   }
 
   public class GridOptionsMenu
@@ -399,6 +401,25 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
+  /// <summary>Lets a handler draw a footer cell itself (Handled); Info is the cell's appearance and text, Painter draws it as the view does.</summary>
+  public class FooterCellCustomDrawEventArgs : DevExpress.XtraGrid.Views.Base.CustomDrawEventArgs
+  {
+    public FooterCellCustomDrawEventArgs(GraphicsCache cache, GridColumn column, DevExpress.XtraGrid.Drawing.FooterCellInfoArgs info)
+      : base(cache, info.Bounds, info.Appearance)
+    {
+      Column = column;
+      Info = info;
+    }
+
+    public GridColumn Column { get; private set; }
+
+    public DevExpress.XtraGrid.Drawing.FooterCellInfoArgs Info { get; private set; }
+
+    public ObjectPainter Painter { get; } = new DevExpress.XtraGrid.Drawing.FooterCellPainter();
+  }
+
+  public delegate void FooterCellCustomDrawEventHandler(object sender, FooterCellCustomDrawEventArgs e);
+
   public class GridView : ColumnView
   {
     public bool AllowEditorNullInput { get; set; }
@@ -420,6 +441,35 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool UseGdiPlusPainter { get; set; }
 
     public event DevExpress.XtraGrid.Views.Base.RowObjectCustomDrawEventHandler CustomDrawFooter;
+
+    /// <summary>Raised for each footer cell before it is drawn.</summary>
+    public event FooterCellCustomDrawEventHandler CustomDrawFooterCell;
+
+    /// <summary>The height of the band headers above the column headers (none in a plain grid view).</summary>
+    protected internal virtual int BandPanelHeight
+    {
+      get { return 0; }
+    }
+
+    /// <summary>Draws the band headers (a banded view's).</summary>
+    protected virtual void DrawBands(GraphicsCache cache, Font font)
+    {
+    }
+
+    /// <summary>The footer: each visible column's summary text, told to CustomDrawFooterCell first.</summary>
+    private void DrawFooter(GraphicsCache cache, Font font)
+    {
+      foreach (GridColumn column in VisibleColumns)
+      {
+        DevExpress.XtraGrid.Drawing.FooterCellInfoArgs info = new DevExpress.XtraGrid.Drawing.FooterCellInfoArgs(cache, viewInfo.GetFooterCellBounds(column), column.SummaryItem.GetDisplayText());
+        info.Appearance.Font = font;
+        FooterCellCustomDrawEventArgs e = new FooterCellCustomDrawEventArgs(cache, column, info);
+        if (CustomDrawFooterCell != null)
+          CustomDrawFooterCell(this, e);
+        if (!e.Handled)
+          e.Painter.DrawObject(info);
+      }
+    }
 
     /// <summary>Redraws the footer, whose summaries the CustomDrawFooter handlers write.</summary>
     public void UpdateSummary()
@@ -712,15 +762,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         row.EndEdit();
     }
 
-    /// <summary>Selects every row.</summary>
-    public void SelectAll()
-    {
-      for (int i = 0; i < RowCount; i++)
-        SelectRow(i);
-    }
-
     /// <summary>Puts the selected rows (the focused one when none is selected) on the clipboard as tab-separated text.</summary>
-    public void CopyToClipboard()
+    public override void CopyToClipboard()
     {
       int[] rows = GetSelectedRows();
       if (rows.Length == 0 && IsValidRowHandle(FocusedRowHandle))
@@ -1122,6 +1165,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             TextRenderer.DrawText(g, column.Caption, font, Rectangle.Inflate(header, -3, 0), SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
         }
       }
+      if (optionsView.ShowColumnHeaders && BandPanelHeight > 0)
+        DrawBands(cache, font);
+      if (optionsView.ShowFooter)
+        DrawFooter(cache, font);
       bool hideSelection = optionsSelection.EnableAppearanceHideSelection && !GridControl.ContainsFocus;
       bool horizontalLines = optionsView.ShowHorizontalLines != DefaultBoolean.False;
       bool verticalLines = optionsView.ShowVerticalLines != DefaultBoolean.False;
@@ -1603,7 +1650,21 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     private int HeaderHeight
     {
-      get { return !view.OptionsView.ShowColumnHeaders ? 0 : view.ColumnPanelRowHeight > 0 ? view.ColumnPanelRowHeight : view.CalcRowHeight(); }
+      get { return !view.OptionsView.ShowColumnHeaders ? 0 : view.BandPanelHeight + (view.ColumnPanelRowHeight > 0 ? view.ColumnPanelRowHeight : view.CalcRowHeight()); }
+    }
+
+    private int FooterHeight
+    {
+      get { return view.OptionsView.ShowFooter ? view.CalcRowHeight() + 2 : 0; }
+    }
+
+    /// <summary>A column's cell of the footer, along the view's bottom.</summary>
+    public Rectangle GetFooterCellBounds(GridColumn column)
+    {
+      Rectangle band;
+      if (!ColumnBands().TryGetValue(column, out band))
+        return Rectangle.Empty;
+      return new Rectangle(band.X, bounds.Bottom - FooterHeight, band.Width, FooterHeight);
     }
 
     public Rectangle RowsBounds
@@ -1611,7 +1672,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       get
       {
         EnsureBounds();
-        return new Rectangle(bounds.X, bounds.Y + HeaderHeight, bounds.Width, Math.Max(0, bounds.Height - HeaderHeight));
+        return new Rectangle(bounds.X, bounds.Y + HeaderHeight, bounds.Width, Math.Max(0, bounds.Height - HeaderHeight - FooterHeight));
       }
     }
 
@@ -1656,7 +1717,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       Rectangle band;
       if (!ColumnBands().TryGetValue(column, out band))
         return Rectangle.Empty;
-      return new Rectangle(band.X, bounds.Y, band.Width, HeaderHeight);
+      return new Rectangle(band.X, bounds.Y + view.BandPanelHeight, band.Width, HeaderHeight - view.BandPanelHeight);
     }
 
     /// <summary>Where a row lies now, or null when it is not shown.</summary>

@@ -1,7 +1,7 @@
 namespace Devart.SytaTor.MySql
 {
   /// <summary>
-  /// The MySQL security pages' messages and predefined role names. The string table was not shipped: each
+  /// The MySQL security pages' messages and predefined role names, and the MySQL profiler's headers. The string table was not shipped: each
   /// key answers its own name.
   /// </summary>
   internal static class MySqlSR
@@ -20,5 +20,9 @@ namespace Devart.SytaTor.MySql
     internal static string RoleReplicationAdmin { get { return "RoleReplicationAdmin"; } }
     internal static string RoleBackupAdmin { get { return "RoleBackupAdmin"; } }
     internal static string AllUsersFrom { get { return "AllUsersFrom {0}"; } }
+    internal static string ProfilerNodeNameProfile { get { return "ProfilerNodeNameProfile"; } }
+    internal static string SqlProfilerChangesHeader { get { return "SqlProfilerChangesHeader {0}"; } }
+    internal static string SqlProfilerCompareStatusHeader { get { return "SqlProfilerCompareStatusHeader"; } }
+    internal static string SqlProfilerCompareProfilesHeader { get { return "SqlProfilerCompareProfilesHeader {0}"; } }
   }
 }

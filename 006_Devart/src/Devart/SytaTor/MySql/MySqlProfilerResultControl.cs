@@ -6,12 +6,9 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.SytaTor;
-using Devart.SytaTor.Data.MySql;
 using Devart.SytaTor.QueryProfiler;
-using Devart.SytaTor.Resources.MySql;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
-using Devart.Shell.BaseCommandTargets;
 using Devart.Shell.Controls;
 using DevExpress.Data;
 using DevExpress.Utils;
@@ -24,6 +21,12 @@ using Math = System.Math;
 
 namespace Devart.SytaTor.MySql
 {
+  // The query profiler part's, not 002's of the same names in the enclosing Devart.SytaTor.
+  using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView;
+  using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement;
+  using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
+  using ProfilerResultBaseControl = Devart.SytaTor.QueryProfiler.ProfilerResultBaseControl;
+
   internal class MySqlProfilerResultControl : ProfilerResultBaseControl, IProfilerElementView, IClipboardUser
   {
     #region NonPublic fields declaration

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Devart.SytaTor.QueryProfiler.MySql;
 using Devart.Shell.Integration.Interfaces;
+using Devart.SytaTor.QueryProfiler.MySql.Options;
 using Tk1e;
 
 namespace Devart.SytaTor.QueryProfiler.MySql {

@@ -37,10 +37,19 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
         PlanNode root = this;
         while (root.Parent != null)
           root = root.Parent;
-        double total = root.GetProperty<double>("cost");
+        double total = root.TotalCost;
         return total <= 0 ? 0 : GetProperty<double>("cost") / total * 100;
       }
     }
+
+    /// <summary>The plan's cost below and with this node: its own cost where the server gave one, else the sum of its children's.</summary>
+    public double TotalCost => HasProperty("cost") ? GetProperty<double>("cost") : children.Sum(child => child.TotalCost);
+
+    /// <summary>True where the server gave the node no cost of its own, so that its total cost is summed from the nodes below.</summary>
+    public bool IsTotalCostInexact() => !HasProperty("cost") && children.Count > 0;
+
+    /// <summary>True for the node of a whole statement (SELECT, INSERT, UPDATE, DELETE, REPLACE), whose costs the diagram shows as the plan's total.</summary>
+    public bool IsStatement => NodeType >= PlanOperations.SelectStatement && NodeType <= PlanOperations.ReplaceStatement;
 
     public void SetProperty(string name, object value) => properties.Set(name, value);
 
@@ -48,6 +57,8 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
     {
       if (propertyName == "ObjectInfoColumn" && !properties.Contains(propertyName))
         return (T)(object)GetObjectInfo();
+      if (propertyName == PlanViewModelPropertyNames.TotalCost || propertyName == PlanViewModelPropertyNames.PercentCost)
+        return (T)(object)(propertyName == PlanViewModelPropertyNames.TotalCost ? TotalCost : PercentCost);
       return properties.Get<T>(propertyName);
     }
 
