@@ -148,5 +148,48 @@ namespace Tests
       Assert.Equal(new object[] { "1", "1" }, new[] { selects["value1"], selects["value2"] });
       Assert.Equal(ProfilerDifference.Nonsignificant, ((IDictionary<int, ProfilerDifference>)selects["IsDifferent"])[2]);
     }
+
+    // The MySQL profiler's control (as its registration gives it) shows a run's SHOW PROFILE states in its profile grid,
+    // the states' durations summed in the footer; with two results to compare, the latest two runs' durations stand
+    // side by side under the duration band, each column named by its run, and the grid can be printed.
+    [Fact]
+    public void TwoProfiledRuns_InTheMySqlProfilerControl_ShowTheirStatesAndAreComparedInBands()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
+      var options = new Devart.SytaTor.MySqlProfilerOptionGroup(); // the group the control reads its difference delta from
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
+      string query = "SELECT name FROM " + table + " WHERE id > 1";
+      ProfilerHistoryElement first = Profile(query), second = Profile(query);
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(container);
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var control = (Devart.SytaTor.QueryProfiler.SqlProfilerControl)container.Resolve<IQueryProfilerControl>();
+        control.Dock = System.Windows.Forms.DockStyle.Fill;
+        form.Controls.Add(control);
+        form.Show();
+        control.AddItem(first);
+        const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        object view = typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl).GetProperty("CurrentElementView", Private).GetValue(control);
+        Assert.Equal("MySqlProfilerResultControl", view.GetType().Name);
+        var grid = (DevExpress.XtraGrid.GridControl)view.GetType().GetField("dgProfile", Private).GetValue(view);
+        var states = (DataTable)grid.DataSource;
+        Assert.Same(first.FindElement(ProfilerElementType.QueryStats).Data, states);
+        var duration = ((DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView).Columns["duration"];
+        Assert.Equal(states.Rows.Cast<DataRow>().Sum(r => Convert.ToDecimal(r["duration"])), (decimal)duration.SummaryItem.SummaryValue);
+
+        typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl).GetField("historyAmount", Private).SetValue(control, 2);
+        control.AddItem(second);
+        var banded = (DevExpress.XtraGrid.Views.BandedGrid.BandedGridView)grid.MainView;
+        var durations = banded.Columns.Cast<DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn>().Where(c => c.FieldName.StartsWith("duration")).ToArray();
+        Assert.Equal(2, durations.Length);
+        Assert.All(durations, c => Assert.Same(banded.Bands[1], c.OwnerBand));
+        Assert.Contains(durations, c => c.Tag == second && c.Caption == control.GetHistoryElementName(second));
+        Assert.True(((Devart.SytaTor.QueryProfiler.IProfilerElementView)view).CanPrint);
+      }
+    }
   }
 }

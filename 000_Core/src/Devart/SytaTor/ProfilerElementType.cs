@@ -12,20 +12,17 @@ namespace Devart.SytaTor
     Properties,
     Props,
     ProfilerProperties,
-    ServerProperties,
     ProfilerRoot,
     ProfilingInfo,
     Status,
     StatusVarChanges,
     SessionStatistics,
-    QueryStats,
     TableIO,
     ShowProfiles,
     Plan,
     PlanTree,
     PlanXml,
     QueryPlan,
-    QueryPlanOld,
     ExecutePlan,
     ExecutionPlan,
     Explain,
@@ -36,6 +33,11 @@ namespace Devart.SytaTor
     Diagram,
     History,
     HistoryElement,
-    RequestStatement
+    RequestStatement,
+    // The MySQL profiler's names of the kinds its control shows: the status changes, the SHOW PROFILE states
+    // and the EXPLAIN rows.
+    ServerProperties = Status,
+    QueryStats = Profile,
+    QueryPlanOld = ExecutionPlan
   }
 }
