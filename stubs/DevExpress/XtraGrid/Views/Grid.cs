@@ -1167,8 +1167,6 @@ namespace DevExpress.XtraGrid.Views.Grid
       }
       if (optionsView.ShowColumnHeaders && BandPanelHeight > 0)
         DrawBands(cache, font);
-      if (optionsView.ShowFooter)
-        DrawFooter(cache, font);
       bool hideSelection = optionsSelection.EnableAppearanceHideSelection && !GridControl.ContainsFocus;
       bool horizontalLines = optionsView.ShowHorizontalLines != DefaultBoolean.False;
       bool verticalLines = optionsView.ShowVerticalLines != DefaultBoolean.False;
@@ -1230,6 +1228,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             ControlPaint.DrawFocusRectangle(g, focus);
         }
       }
+      if (optionsView.ShowFooter)
+        DrawFooter(cache, font);
     }
 
     private static void DrawCell(GraphicsCache cache, Rectangle cell, GridColumn column, object value, string text, AppearanceObject appearance, Font font, Color fore)
