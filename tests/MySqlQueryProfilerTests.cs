@@ -189,6 +189,20 @@ namespace Tests
         Assert.All(durations, c => Assert.Same(banded.Bands[1], c.OwnerBand));
         Assert.Contains(durations, c => c.Tag == second && c.Caption == control.GetHistoryElementName(second));
         Assert.True(((Devart.SytaTor.QueryProfiler.IProfilerElementView)view).CanPrint);
+
+        // The run's JSON plan is drawn on the MySQL plan diagram: the scan's box is the MySQL operation box.
+        typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl).GetMethod("ShowInfo", Private, null, new[] { typeof(ProfilerHistoryElement), typeof(IQueryProfilerElement) }, null)
+          .Invoke(control, new object[] { second, second.FindElement(ProfilerElementType.QueryPlan) });
+        var diagramView = (PlanDiagramView)typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl).GetProperty("CurrentElementView", Private).GetValue(control);
+        Assert.Equal("MySqlPlanDiagramView", diagramView.GetType().Name);
+        var diagram = (Devart.Diagram.Diagram)typeof(PlanDiagramView).GetField("_diagram", Private).GetValue(diagramView);
+        PlanOperationModel scan = ((System.Collections.IEnumerable)diagram.ModelService.RootModel.Children).OfType<PlanOperationModel>().Single(b => b.BaseModel.HasProperty("table_name"));
+        Assert.Equal("MySqlPlanOperationModel", scan.GetType().Name);
+        var tip = new DevExpress.Utils.SuperToolTip(); // the scan's hint, as the MySQL hint builder makes it
+        ((Devart.SytaTor.QueryProfiler.Diagram.Hints.IHintBuilder)Activator.CreateInstance(StudioType.Assembly.GetType("ML.MySqlHintBuilder", true), true)).Build(scan.BaseModel, tip);
+        string[] texts = tip.Items.Cast<DevExpress.Utils.BaseToolTipItem>().Select(i => (i as DevExpress.Utils.ToolTipItem)?.Text).ToArray();
+        Assert.Equal("Index Range Scan", scan.GetComment(CommentType.OperationName).Text); // the key range of "id > 1"
+        Assert.Contains("Object Name " + table, texts);
       }
     }
   }

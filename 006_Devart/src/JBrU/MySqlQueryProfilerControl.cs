@@ -24,6 +24,7 @@ internal class MySqlQueryProfilerControl: SqlProfilerControl
 	#region Fields
 
 	private MySqlProfilerResultControl resultControl;
+	private ML.MySqlPlanDiagramView planDiagramView;
 	private IList<IQueryProfilerElement> comparedElements;
 	private string comparedElementType;
 
@@ -161,6 +162,8 @@ internal class MySqlQueryProfilerControl: SqlProfilerControl
 	/// <returns>The control that is associated with the current data type.</returns>
 	protected override IProfilerElementView GetResultControl(ProfilerElementType elementType)
 	{
+		// The JSON plan (MySqlQueryProfiler's QueryPlan element) is shown on ML's plan diagram with its hints.
+		if (elementType == ProfilerElementType.QueryPlan) return planDiagramView ??= new ML.MySqlPlanDiagramView(this, new ML.MySqlHintBuilder());
 		if (elementType != ProfilerElementType.Profile) return base.GetResultControl(elementType);
 
         IProfilerElementView view = GetProfileResultControl();

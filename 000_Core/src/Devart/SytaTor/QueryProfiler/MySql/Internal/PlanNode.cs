@@ -57,6 +57,8 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
     {
       if (propertyName == "ObjectInfoColumn" && !properties.Contains(propertyName))
         return (T)(object)GetObjectInfo();
+      if (propertyName == PlanViewModelPropertyNames.NodeTypeDisplayName)
+        return (T)(object)NodeTypeDisplayName;
       if (propertyName == PlanViewModelPropertyNames.TotalCost || propertyName == PlanViewModelPropertyNames.PercentCost)
         return (T)(object)(propertyName == PlanViewModelPropertyNames.TotalCost ? TotalCost : PercentCost);
       return properties.Get<T>(propertyName);
@@ -114,6 +116,53 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
         }
       }
       return joinType == "index_merge" ? string.Empty : joinType == "system" ? "Exactly One Row" : joinType;
+    }
+
+    private static readonly Dictionary<string, string> DisplayNames = new Dictionary<string, string>
+    {
+      { "SQ_MATERIALIZED_FROM_SUBQUERY", "Derived Table" }, { "SQ_SELECT_LIST", "Materialize" }, { "index_merge", "Index Merge" },
+      { "const", "Single Row Lookup" }, { "ref", "Multiple Rows Lookup" }, { "ref_or_null", "Index Lookup" }, { "eq_ref", "Row Lookup" },
+      { "range", "Index Scan" }, { "index", "Index Scan" }, { "fulltext", "Index Search" }, { "BNL", "Block Nested-Loop" }, { "BNLH", "Block Nested-Loop" },
+      { "BKA", "Batched Key Access" }, { "BKAH", "Batched Key Access" }, { "REF", "Index Lookup" }, { "REF_OR_NULL", "Index Lookup" },
+      { "EQ_REF", "Row Lookup" }, { "PUSHED_JOIN_REF", "Row Lookup" }, { "FULL_TEXT_SEARCH", "Fulltext Search" }, { "MRR", "Multi-Range Read" },
+      { "ROWID_INTERSECTION", "Index Merge (Intersection)" }, { "ROWID_UNION", "Index Merge (Union)" }, { "FAKE_SINGLE_ROW", "Single Row" },
+      { "ZERO_ROWS_AGGREGATED", "Zero Rows (Aggregated)" }, { "UNQUALIFIED_COUNT", "Count" }, { "CONST_TABLE", "Constant Table" }, { "NESTED_LOOP_JOIN", "Nested Loop" },
+      { "NESTED_LOOP_SEMIJOIN_WITH_DUPLICATE_REMOVAL", "Nested Loop" }, { "TEMPTABLE_AGGREGATE", "Aggregate" },
+      { "MATERIALIZE_INFORMATION_SCHEMA_TABLE", "Materialize (information_schema)" }, { "WEEDOUT", "Distinct" }
+    };
+
+    /// <summary>
+    /// The node's name as the diagram's box and its hint title show it (the other version's names): a query block by its
+    /// subquery type, a table scan and a block join by their join type, a group or sort through a file sort as such, a
+    /// statement by its keyword; any other by the words of its kind ("Index Range Scan").
+    /// </summary>
+    public string NodeTypeDisplayName
+    {
+      get
+      {
+        string name, joinType = GetProperty<string>("join_type");
+        switch (NodeType)
+        {
+          case PlanOperations.QueryBlock:
+            return !HasProperty("subquery_type") ? "Query Block" : DisplayNames.TryGetValue(properties.Get<object>("subquery_type").ToString(), out name) ? name : Words(properties.Get<object>("subquery_type").ToString().Substring(3));
+          case PlanOperations.TABLE_SCAN:
+            return joinType != null && DisplayNames.TryGetValue(joinType, out name) ? name : "Table Scan";
+          case PlanOperations.BKA_JOIN:
+            return joinType == null ? "Batched Key Access" : DisplayNames.TryGetValue(joinType, out name) ? name : "Block Nested-Loop";
+          case PlanOperations.GROUP:
+          case PlanOperations.SORT:
+            return (GetProperty<bool>("using_filesort") ? "File " : string.Empty) + Words(NodeType.ToString());
+        }
+        if (NodeType >= PlanOperations.SelectStatement && NodeType <= PlanOperations.ReplaceStatement)
+          return NodeType.ToString().Replace("Statement", string.Empty).ToUpperInvariant();
+        return DisplayNames.TryGetValue(NodeType.ToString(), out name) ? name : Words(NodeType.ToString());
+      }
+    }
+
+    /// <summary>An upper case name in words: "INDEX_RANGE_SCAN" is "Index Range Scan".</summary>
+    private static string Words(string name)
+    {
+      return string.Join(" ", name.Split('_').Select(w => w.Length == 0 ? w : w.Substring(0, 1) + w.Substring(1).ToLowerInvariant()));
     }
 
     /// <summary>The table a node reads, with its alias where that differs.</summary>
