@@ -17,12 +17,14 @@ using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; 
 using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
 using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
+using SqlProfiler = Devart.SytaTor.QueryProfiler.SqlProfiler; // the query profiler part's, which merges results for comparison
 
 internal class MySqlQueryProfilerControl: SqlProfilerControl
 {	
 	#region Fields
 
 	private MySqlProfilerResultControl resultControl;
+	private ML.MySqlPlanDiagramView planDiagramView;
 	private IList<IQueryProfilerElement> comparedElements;
 	private string comparedElementType;
 
@@ -160,6 +162,8 @@ internal class MySqlQueryProfilerControl: SqlProfilerControl
 	/// <returns>The control that is associated with the current data type.</returns>
 	protected override IProfilerElementView GetResultControl(ProfilerElementType elementType)
 	{
+		// The JSON plan (MySqlQueryProfiler's QueryPlan element) is shown on ML's plan diagram with its hints.
+		if (elementType == ProfilerElementType.QueryPlan) return planDiagramView ??= new ML.MySqlPlanDiagramView(this, new ML.MySqlHintBuilder());
 		if (elementType != ProfilerElementType.Profile) return base.GetResultControl(elementType);
 
         IProfilerElementView view = GetProfileResultControl();
