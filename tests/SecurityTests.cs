@@ -430,6 +430,35 @@ namespace Tests
     }
 
     [Fact]
+    public void AGlobalPrivilegeTakenAndOneGivenOnTheGlobalPrivilegesPageAreARevokeAndGrantTheLocalServerReads()
+    {
+      var user = new MySqlUser("ann", "%", new MySqlServer().Support) { IsNotCreated = false };
+      user.SystemPrivileges.Add(new PrivilegeBase("Reload"));
+      string ddl;
+      using (var control = EditOn("MySqlSecurity.SystemPrivilegesEditor.MySqlSystemPrivilegesEditorPage", user))
+      {
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)control.Field("dgPrivileges")).MainView;
+        view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Reload"), view.Columns["Granted"], false);
+        view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Select"), view.Columns["Granted"], true);
+        ddl = control.GetCurrentAlterText(true);
+        Assert.Equal("REVOKE RELOAD ON *.* FROM 'ann'@'%';\nGRANT SELECT ON *.* TO 'ann'@'%';", ddl);
+      }
+      // studio_test holds no grant option: the server reads each statement and refuses the right, not the syntax.
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
+      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test"))
+      {
+        connection.Open();
+        foreach (string statement in ddl.Split('\n'))
+        {
+          IDbCommand command = connection.CreateCommand();
+          command.CommandText = statement;
+          var refused = Record.Exception(() => command.ExecuteNonQuery());
+          Assert.True(refused != null && refused.Message.Contains("Access denied"), refused?.Message);
+        }
+      }
+    }
+
+    [Fact]
     public void ThePrivilegesTheLocalServerShowsAreThoseThePredefinedRolesPageGrants()
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
