@@ -222,5 +222,64 @@ namespace Tests
       Assert.Equal(string.Join(Environment.NewLine, "DROP VIEW [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] decimal(10, 2) NULL", "GO",
         "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders", "GO", ""), script);
     }
+
+    // Issue 18: two scripts folders of my own as the sides of the SQL Server provider's comparison, each resolved and
+    // set as 020's source control sets a folder side (ComparisonUtils.CreateScriptFolderMetadataProvider), read into
+    // 007's repository through 016's folder source and mapper and 017's builder (the parse of each CREATE TABLE played
+    // by ScriptSupportTests' language service), paired by kind and name; the compared objects give the synchronization
+    // script.
+    [Fact]
+    public void TwoScriptsFoldersAreComparedAndTheirDifferencesScripted()
+    {
+      var root = (IocContainer)typeof(ScriptSupportTests).GetMethod("SqlServerContainer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      new Devart.SytaTor.Repository.IocModuleRegistration().Register(root);
+      ((IIocModuleRegistration)Activator.CreateInstance(typeof(Devart.SytaTor.Repository.SqlServer.SqlServerObjectBinder).Assembly
+        .GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration", true), true)).Register(root);
+      root.Register<Devart.SytaTor.Repository.DbObjectUIDGenerator, Devart.SytaTor.Repository.IDbObjectUIDGenerator>();
+      var sqlServer = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440");
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      IComparisonService service = root[sqlServer].Resolve<IComparisonService>();
+      var server = new Mock<IServerInformation>();
+      server.Setup(s => s.IsPropertySupported("DefaultSchema")).Returns(true);
+      server.Setup(s => s.GetProperty("DefaultSchema")).Returns("dbo");
+      string folders = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "compare-" + Guid.NewGuid().ToString("N"));
+      IMetadataProvider Folder(string name, params string[] scripts)
+      {
+        string folder = System.IO.Path.Combine(folders, name);
+        System.IO.Directory.CreateDirectory(folder);
+        for (int i = 0; i < scripts.Length; i++)
+          System.IO.File.WriteAllText(System.IO.Path.Combine(folder, i + ".sql"), scripts[i]);
+        IScriptFolderMetadataProvider side = service.Container.Resolve<IScriptFolderMetadataProvider>();
+        side.FolderPath = folder;
+        side.SetServerInformation(server.Object);
+        side.SchemaName = "shop";
+        return side;
+      }
+      object previous = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root); // the SQL Server binder's resolvers ask the shell's container
+      try
+      {
+        using (ISchemaComparison comparison = service.Container.Resolve<ISchemaComparison>())
+        {
+          comparison.Options = service.Container.Resolve<ISchemaComparisonOptions>();
+          comparison.SourceProvider = Folder("source", "CREATE TABLE orders (id int NOT NULL, total money)", "CREATE TABLE customers (id int, name varchar(40))");
+          comparison.TargetProvider = Folder("target", "CREATE TABLE dbo.orders (id int NOT NULL)\nCREATE TABLE customers (id int, name varchar(40))", "CREATE TABLE old (id int)");
+          IComparisonResult result = comparison.Compare(System.Threading.CancellationToken.None);
+          Assert.Equal(new[] { "dbo.orders Different", "dbo.customers Equal", "dbo.old TargetOnly" },
+            result.ComparisonObjects.Select(p => (p.Source ?? p.Target).SchemaName + "." + (p.Source ?? p.Target).Name + " " + p.State));
+          string script = service.GetAlterScript(result.ComparisonObjects.Where(p => p.Source != null).Select(p => p.Source).ToList(),
+            result.ComparisonObjects.Where(p => p.Target != null).Select(p => p.Target).ToList(), comparison.Options, false, false, false);
+          Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL", "GO", ""), script);
+        }
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
+        else
+          ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+        System.IO.Directory.Delete(folders, true);
+      }
+    }
   }
 }

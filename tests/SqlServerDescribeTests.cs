@@ -77,7 +77,7 @@ namespace Tests
       var model = context.Models.OfType<SqlPartitionFunctionModel>().Single();
       Assert.Equal(PartitionSide.Right, model.RangeSide);
       Assert.Equal(new object[] { 2020, 2021 }, model.Values);
-      var type = (DataTypeReference)model.References.Single();
+      var type = model.References.OfType<DataTypeReference>().Single(); // beside its parent
       Assert.Equal("decimal", type.Name);
       Assert.Equal(new[] { 10, 2 }, type.Sizes);
       Assert.Equal("db:shop", model.ParentUID);

@@ -10,8 +10,9 @@ namespace Devart.SytaTor.Compare
   /// The schema comparison of a provider's container: pairs the objects of its source and target by kind (ObjectType)
   /// and name (schema and name, whatever their case, as the source control matches them), and tells each pair equal
   /// when both sides' create DDL is the same text, else different; an object on one side only is source or target
-  /// only. Each side is a provider of objects already read (<see cref="IDbObjectsMetadataProvider"/>); reading a
-  /// database, a snapshot or a scripts folder into objects is in no file of the tree. It writes nothing to the status
+  /// only. Each side is a provider of objects already read (<see cref="IDbObjectsMetadataProvider"/>) or a scripts
+  /// folder (<see cref="ScriptFolderMetadataProvider"/>); reading a database or a snapshot into objects is in no file
+  /// of the tree. It writes nothing to the status
   /// bar, so <see cref="UpdateStatusBar"/> is only kept.
   /// </summary>
   public class SchemaComparison : ISchemaComparison
@@ -81,6 +82,8 @@ namespace Devart.SytaTor.Compare
     private static IEnumerable<IDbObject> GetObjects(IMetadataProvider provider)
     {
       var objects = provider as IDbObjectsMetadataProvider;
+      if (provider is ScriptFolderMetadataProvider)
+        return ((ScriptFolderMetadataProvider)provider).ReadObjects();
       if (objects == null)
         throw new NotSupportedException(string.Format("Reading the objects of a {0} for a schema comparison is in no file of the tree.", provider == null ? "null side" : provider.Type.ToString()));
       return objects.Objects.Values.SelectMany(list => list);

@@ -21,8 +21,6 @@ namespace Devart.SytaTor.DbObjectModels
       Location = location;
       Members = new DbObjectModelCollection();
       Parent = parent;
-      if (parent != null)
-        references.Add(parent);
     }
 
     public string UID { get; set; }
@@ -39,7 +37,20 @@ namespace Devart.SytaTor.DbObjectModels
 
     public ILocation Location { get; private set; }
 
-    public IDbObjectReference Parent { get; set; }
+    /// <summary>The parent is one of the model's references (the repository's binder finds it there), also when it is set after the model is made, as 016's script builder sets it.</summary>
+    public IDbObjectReference Parent
+    {
+      get { return parent; }
+      set
+      {
+        references.Remove(parent);
+        parent = value;
+        if (value != null && !references.Contains(value))
+          references.Add(value);
+      }
+    }
+
+    private IDbObjectReference parent;
 
     public DbObjectModelProperties Properties { get; } = new DbObjectModelProperties();
 

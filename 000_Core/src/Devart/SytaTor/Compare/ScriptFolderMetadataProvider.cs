@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Devart.Shell;
+
+namespace Devart.SytaTor.Compare
+{
+  /// <summary>
+  /// A side of a schema comparison read from a folder of object scripts (020's source control compares its source and
+  /// database folders through it, <c>ComparisonUtils.CreateScriptFolderMetadataProvider</c>): the scripts are read as
+  /// 020 reads a linked folder, into the container's object repository through its folder source and folder mapper
+  /// (014/016, with the provider's script object builder), the database (<see cref="SchemaName"/>) and the server's
+  /// default schema taken for names written without them; the models of the kinds the provider's transformer makes,
+  /// under the database's schemas (roots of the SQL Server repository), are its objects.
+  /// </summary>
+  public class ScriptFolderMetadataProvider : IScriptFolderMetadataProvider
+  {
+    private static readonly DbObjectType Kinds = DbObjectType.Table | DbObjectType.View | DbObjectType.Procedure | DbObjectType.Function | DbObjectType.Trigger;
+
+    private readonly IIocContainer container;
+
+    public ScriptFolderMetadataProvider(IIocContainer container)
+    {
+      this.container = container;
+    }
+
+    public StorageTypes Type
+    {
+      get { return StorageTypes.ScriptsFolder; }
+    }
+
+    public string SchemaName { get; set; }
+
+    public string FolderPath { get; set; }
+
+    public string Collation { get; set; }
+
+    public IServerInformation ServerInformation { get; private set; }
+
+    public void SetServerInformation(IServerInformation serverInformation)
+    {
+      ServerInformation = serverInformation;
+    }
+
+    /// <summary>The objects that the folder's scripts create in the database, as 020's source control repository reads a folder.</summary>
+    public IList<IDbObject> ReadObjects()
+    {
+      var source = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(FolderPath));
+      source.DefaultOwners.Add(DbObjectType.Database, SchemaName);
+      if (ServerInformation != null && ServerInformation.IsPropertySupported("DefaultSchema"))
+        source.DefaultOwners.Add(DbObjectType.Schema, (string)ServerInformation.GetProperty("DefaultSchema"));
+      var converter = container.Resolve<ISchemaObjectNameConverter>();
+      var transformer = container.Resolve<DbObjects.IDbObjectTransformer>();
+      using (IObjectRepository repository = container.Resolve<IObjectRepository>(new RepositoryOptions(source)))
+      {
+        repository.Mapper = container.Resolve<IObjectMapper>("FolderMapper", source);
+        repository.Fill();
+        return repository.GetRootObjects(DbObjectType.Schema).Where(schema => converter.Compare(schema.Parent.Name, SchemaName, ValidateOptions.None) == 0)
+          .SelectMany(schema => schema.Members.GetMembersByMask(Kinds))
+          .Select(model => transformer.ToDbObjectFromModel(container, model, ServerInformation)).ToList();
+      }
+    }
+  }
+}
