@@ -88,7 +88,7 @@ internal class VsGalleryPanel : UserControl
 	{
 		this.flPanel = new System.Windows.Forms.FlowLayoutPanel();
 		this.pbImage = new System.Windows.Forms.PictureBox();
-		this.linkGallery = new Devart.Shell.Controls.CustomLinkLabel();
+		this.linkGallery = new CustomLinkLabel();
 		this.btClose = new DevExpress.XtraEditors.CalculatorButton();
 
 		this.flPanel.SuspendLayout();

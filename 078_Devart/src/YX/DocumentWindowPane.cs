@@ -30,6 +30,12 @@ using eLC = VsWindowManager;
 using RLP = UIContextServiceManager;
 using hLH = Devart.Shell.Vs.UIContextChangedHandler;
 using VsHelper = Devart.SytaTor.Vs.VsHelper;
+using RLo = GallerySettings;
+using YLQ = VsGalleryPanel;
+using Mp = System.OLE.Automation.VARIANT;
+using VY = System.OLE.Automation.SAFEARRAYBOUND;
+using k2 = System.OLE.Automation.SAFEARRAY;
+using YX6 = Devart.Shell.Forms.ChooseFileEncodingDialog;
 
 namespace YX
 {
@@ -151,9 +157,9 @@ namespace YX
 			editorController = controller;
 			this.window = window;
 			
-			// The activation handler is added only when RLo.kjq() holds. It is removed either in
+			// The activation handler is added only when RLo.ShouldShowGalleryLink() holds. It is removed either in
 			// Dispose or when the gallery link bar hides itself.
-			if (RLo.kjq())
+			if (RLo.ShouldShowGalleryLink())
 				ServiceManager.Windows.WindowActivated += OnWindowActivated;
 
 			// The timer polls every 300 ms until the pane has a non-zero size, then hands focus to
@@ -355,10 +361,10 @@ namespace YX
 		/// </summary>
 		private void UpdateGalleryLinkBar()
 		{
-			if(!RLo.kjq())
+			if(!RLo.ShouldShowGalleryLink())
 				return;
 
-			var info = RLo.aj4();
+			var info = RLo.GetInstance();
 			var command = ServiceManager.Commands.FindCommand("OpenVisualStudioGalleyLink", "Standard");
 			if (((ICommandTarget)ServiceManager.Commands).UpdateCommand(command, info) != CommandStatus.Supported)
 				return;
@@ -417,7 +423,7 @@ namespace YX
 			if (Document.Views.Count > 1 && ActiveView.Name == Document.InitialView)
 			{
 				SetNewActiveView(null, ActiveView);
-				NDo(ActiveView);
+				OpenView(ActiveView);
 			}
 
 		}
@@ -681,7 +687,7 @@ namespace YX
 
 			// With no controller nothing is translated, and both out values stay empty and zero.
 			return editorController != null &&
-			       editorController.TranslateAccelerator(jSg().Window, message, out pguidCmdGroup, out commandId);
+			       editorController.TranslateAccelerator(Document.Window, message, out pguidCmdGroup, out commandId);
 		}
 
 		int IVsWindowPane.SaveViewState(Microsoft.VisualStudio.OLE.Interop.IStream pStream)
@@ -817,7 +823,7 @@ namespace YX
 			if (output == IntPtr.Zero || units == null)
 				return;
 			var variant = (Mp) Marshal.PtrToStructure(output, typeof(Mp));
-			if (variant.Xk != 8192)
+			if (variant.vt != 8192)
 				return;
 
 			var descriptions = new List<string>();
@@ -834,8 +840,8 @@ namespace YX
 			var data = new IntPtr[1];
 			var count  = descriptions.Count;
 			var bounds = new VY {
-				Q6 = 0,
-				N9 = count
+				lLbound = 0,
+				cElements = count
 			};
 
 			// The bounds descriptor is copied to unmanaged memory only for the array creation
@@ -843,21 +849,21 @@ namespace YX
 			var boundsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(VY)));
 			Marshal.StructureToPtr(bounds, boundsPtr, true);
 
-			var array = k2.bq(8, 1, boundsPtr);
+			var array = k2.SafeArrayCreate(8, 1, boundsPtr);
 			Marshal.FreeHGlobal(boundsPtr);
 
-			var elementSize = k2.X3(array);
-			k2.oX(array, data);
+			var elementSize = k2.SafeArrayGetElemsize(array);
+			k2.SafeArrayAccessData(array, data);
 
 			// Element addresses are computed as 32-bit values: element i sits at the data pointer
 			// plus i times the element size.
 			for (var index = 0; index < count; ++index)
 				Marshal.WriteIntPtr((IntPtr)((int)data[0] + (index * elementSize)), Marshal.StringToBSTR(descriptions[index]));
 
-			k2.KA(array);
+			k2.SafeArrayUnaccessData(array);
 
-			variant.Xk = 8200;
-			variant.Yr = (int)array;
+			variant.vt = 8200;
+			variant.variant = (int)array;
 
 			Marshal.StructureToPtr(variant, output, true);
 		}
@@ -880,8 +886,8 @@ namespace YX
 			if (input != IntPtr.Zero)
 			{
 				var variant = (Mp) Marshal.PtrToStructure(input, typeof(Mp));
-				if (variant.Xk == 3 || variant.Xk == 19)
-					position = variant.Yr;
+				if (variant.vt == 3 || variant.vt == 19)
+					position = variant.variant;
 			}
 
 			unit = new IOleUndoUnit[1];
@@ -991,7 +997,7 @@ namespace YX
 							using (var encodingDialog = new YX6())
 							{
 								encodingDialog.Encoding = supportEncoding.Encoding;
-								encodingDialog.dbD(Document.IsNew ? Document.Name : Document.Moniker);
+								encodingDialog.Path = Document.IsNew ? Document.Name : Document.Moniker;
 
 								var dialogResult = encodingDialog.ShowDialog(ServiceManager.Windows.DialogOwner);
 								if (dialogResult == DialogResult.OK)

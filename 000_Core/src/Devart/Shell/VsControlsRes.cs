@@ -2,7 +2,7 @@ namespace Devart.Shell
 {
   /// <summary>
   /// Texts of the shell's dialogs from the Visual Studio package build (the choose-file-encoding
-  /// dialog's caption, label and buttons).
+  /// dialog's caption, label and buttons, the gallery strip's link).
   /// No resource file holds these texts, so each property answers its own key, the same each time.
   /// </summary>
   public static class VsControlsRes
@@ -25,6 +25,12 @@ namespace Devart.Shell
     public static string ChooseFileEncodingDialog_this_Text
     {
       get { return "ChooseFileEncodingDialog_this_Text"; }
+    }
+
+    /// <summary>The gallery strip's link text (078's VsGalleryPanel overwrites it with its own format).</summary>
+    public static string VsGalleryPanel_linkGallery_Text
+    {
+      get { return "VsGalleryPanel_linkGallery_Text"; }
     }
   }
 }
