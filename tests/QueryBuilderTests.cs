@@ -112,9 +112,10 @@ namespace Tests
     private static readonly Guid ProviderId = new Guid("5e7d0c7e-4a51-4f0e-9c3a-0b1d2e3f4a5b");
     private readonly object previousRoot = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
 
+    private readonly IocContainer root = new IocContainer();
+
     public QueryBuilderTests()
     {
-      IocContainer root = new IocContainer();
       new IocContainer(ProviderId, root).RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>();
       ServiceManager.AddService(typeof(IIocContainer).GUID, root);
     }
@@ -302,7 +303,7 @@ namespace Tests
 
     // A builder on that connection; its statement pages (diagram and clause editors) take the studio's services, which
     // stand in: its images and mocks of the rest where no other test set them, and the shell (invariant locale) and options.
-    private static QueryBuilderControl Builder()
+    private static QueryBuilderControl Builder(IDataConnectionSupport connection = null)
     {
       if (!(ServiceManager.Images is Devart.Shell.Utils.ImageRepository)) // a mock left by another test can't make an image
         ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
@@ -326,11 +327,11 @@ namespace Tests
           mock.DefaultValue = Moq.DefaultValue.Mock;
           ServiceManager.AddService(service.GUID, mock.Object);
         }
-      return new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      return Provided(() => new QueryBuilderControl(null) { ConnectionSupport = connection ?? Connection() });
     }
 
     // The connection of a database of Customers and Orders, as the provider's connection support answers the analyzer.
-    private static IDataConnectionSupport Connection()
+    private static IDataConnectionSupport Connection(IDatabaseProviderObjectFactory providerFactory = null)
     {
       Dictionary<string, IDbTable> tables = new Dictionary<string, IDbTable>(StringComparer.OrdinalIgnoreCase) {
         { "Customers", DbObject<IDbTable>("Customers", null, "Id", "Name", "Country") },
@@ -340,6 +341,7 @@ namespace Tests
       object factory = new Fake((IMethodCallMessage call) =>
         call.MethodName != "CreateObject" ? null : (string)call.Args[0] == "LanguageService" ? language : (string)call.Args[0] == "SchemaObjectNameConverter" ? names
         : (string)call.Args[0] == "Operators" ? new Operators() : (string)call.Args[0] == "SqlGenerator" ? Provided(() => new Generator()) : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
+      factory = providerFactory ?? factory;
       return (IDataConnectionSupport)new Fake((IMethodCallMessage call) =>
         call.MethodName == "get_Factory" ? factory : call.MethodName != "CreateObjectByType" ? null : tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]]
         : (bool)call.Args[3] ? (object)new MessageException("No table " + call.Args[0]) : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
@@ -486,6 +488,20 @@ namespace Tests
       Assert.True(design.IsEmpty);
       Assert.Equal(1, assigned);
       Assert.Equal(1, changes);
+    }
+
+    // On a SQL Server connection the builder takes SQL Server's name rules, the operators and SQL Server's generator from
+    // the provider's own factory (037's), which made none of them before (the builder threw NotSupportedException).
+    [Fact]
+    public void Builder_OnASqlServerConnection_WritesItsSelectWithTheProvidersFactory()
+    {
+      new IocContainer(new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"), root).RegisterSingletone(typeof(Language), typeof(IDbLanguageService)); // 055 Constants.SqlProviderId
+      QueryBuilderControl builder = Builder(Connection(new Devart.SytaTor.SqlServer.SqlProviderObjectFactory(null)));
+      Assert.IsType<Devart.SytaTor.SqlServer.SqlServerNameConverter>(builder.RootStatement.NameConverter);
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, "Total > 100 AND Id < 5", builder));
+      Assert.Equal("SELECT *  FROM Orders o WHERE o.Total > 100 AND o.Id < 5", builder.GetStatementText(null));
+      Assert.IsType<Devart.SytaTor.SqlServer.SqlServerSqlGenerator>(builder.SqlGenerator);
     }
   }
 }

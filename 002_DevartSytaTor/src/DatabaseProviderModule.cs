@@ -210,6 +210,7 @@ namespace Devart.SytaTor {
       commandHandlersRegistered = true;
 
       RegisterCommandHandlers("ExecuteScript", CommandGroup, ExecuteScript_Invoke, null);
+      RegisterCommandHandlers("NewQuery", CommandGroup, QueryBuilder_Invoke, null);
 
       #region Project/Schema and data sync
       if (IsCommandAllowed("NewSchemaSnapshot", CommandGroup)) {

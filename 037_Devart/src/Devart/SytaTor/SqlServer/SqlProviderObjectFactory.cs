@@ -92,6 +92,12 @@ namespace Devart.SytaTor.SqlServer
 
                     return destControlWithSchema;
                 });
+            case "SchemaObjectNameConverter": // what the query builder and its analyzer ask for
+                return Instantiate(() => new SqlServerNameConverter());
+            case "Operators":
+                return Instantiate(() => new Devart.SytaTor.LanguageService.StatementExpressions.Operators());
+            case "SqlGenerator":
+                return Instantiate(() => new SqlServerSqlGenerator());
             case "ObjectFindProvider":
                 // Resolved directly from the container without Instantiate.
                 return con.Resolve<IDbObjectFindProvider>();
