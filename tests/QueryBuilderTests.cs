@@ -503,5 +503,36 @@ namespace Tests
       Assert.Equal("SELECT *  FROM Orders o WHERE o.Total > 100 AND o.Id < 5", builder.GetStatementText(null));
       Assert.IsType<Devart.SytaTor.SqlServer.SqlServerSqlGenerator>(builder.SqlGenerator);
     }
+
+    // The SQL Server provider's New Query command (its group's NewQuery, 002's handler) opens a new SQL document in
+    // its Design view, the query builder.
+    [Fact]
+    public void NewQuery_OfTheSqlServerProvider_OpensANewSqlDocumentInItsDesignView()
+    {
+      var options = new Moq.Mock<IOptionService> { DefaultValue = Moq.DefaultValue.Mock };
+      options.Setup(o => o.GetValue("Document", "WriteToSqlLog")).Returns(false);
+      var documents = new Moq.Mock<IDocumentService>();
+      Type[] replaced = { typeof(IOptionService), typeof(IDocumentService), typeof(IWindowService), typeof(ICommandService), typeof(IModuleManager) };
+      object[] previous = Array.ConvertAll(replaced, t => ServiceManager.TryGetService(t.GUID));
+      object[] mocks = { options.Object, documents.Object, new Moq.Mock<IWindowService>().Object, new Moq.Mock<ICommandService>().Object, new Moq.Mock<IModuleManager>().Object };
+      for (int i = 0; i < replaced.Length; i++)
+        ServiceManager.AddService(replaced[i].GUID, mocks[i]);
+      try
+      {
+        var module = new Devart.SytaTor.SqlServer.SqlProviderModule();
+        module.GetType().GetMethod("RegisterCommandHandlers", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(module, null);
+        var command = new Moq.Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns("NewQuery");
+        command.SetupGet(c => c.Group).Returns("Database");
+        Assert.Equal(CommandStatus.StatusHandled, ((ICommandTarget)module).InvokeCommand(command.Object, null));
+        documents.Verify(d => d.CreateDocument(Moq.It.IsAny<string>(), "Design", new Guid("2991ACCE-39DD-4AD4-825A-30FFE1445E16"), true, null, null, null));
+      }
+      finally
+      {
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i].GUID, previous[i]);
+      }
+    }
   }
 }
