@@ -176,16 +176,16 @@ namespace Tests
     }
     // The host's run of a destination or lookup over one buffer, begun behind the licence check: the connection that
     // AcquireConnections opens after it is handed in, the buffer's columns found by their lineage ids.
-    static void Hand(Devart.SSIS.SqlShim.BaseComponent component, IDbConnection connection) =>
+    internal static void Hand(Devart.SSIS.SqlShim.BaseComponent component, IDbConnection connection) =>
       typeof(Devart.SSIS.SqlShim.BaseComponent).GetField("connection", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, connection);
 
-    class Lineage : IDTSBufferManager100
+    internal class Lineage : IDTSBufferManager100
     {
       public List<int> Ids;
       public int FindColumnByLineageID(int hBufferType, int lineageID) => Ids.IndexOf(lineageID);
     }
 
-    static PipelineBuffer Run(PipelineComponent component, int inputID, List<(int LineageID, DataType Type)> columns, params object[][] rows)
+    internal static PipelineBuffer Run(PipelineComponent component, int inputID, List<(int LineageID, DataType Type)> columns, params object[][] rows)
     {
       component.BufferManager = new Lineage { Ids = columns.Select(c => c.LineageID).ToList() };
       component.PreExecute();
@@ -202,7 +202,7 @@ namespace Tests
       return buffer;
     }
 
-    static (int, DataType) Map(IDTSInput100 input, string name, int lineageID)
+    internal static (int, DataType) Map(IDTSInput100 input, string name, int lineageID)
     {
       IDTSInputColumn100 column = input.InputColumnCollection.New();
       column.LineageID = lineageID;

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Devart.Shell;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using SugarService;
 using Xunit;
 
@@ -110,6 +113,50 @@ namespace Tests
       {
         command.CommandText = "SELECT id FROM Accounts WHERE name = 'Beta'";
         Assert.Equal("b2", command.ExecuteScalar());
+      }
+    }
+
+    // 105's destination on its loader (SugarLoader): the buffer's rows are sent as records (email1 as the record's
+    // primary e-mail), their new ids handed on; an update finds the record by its id, and one with an id the service
+    // lacks goes to the error output with the service's message.
+    [Fact]
+    public void TheIntegrationServicesDestinationSendsTheRowsAsRecordsAndRedirectsAnUnknownId()
+    {
+      service.AddModule("Prospects", "id", "id", "last_name", "name", "email1", "varchar");
+      using (IDbConnection connection = Connect())
+      {
+        Func<string[], int, (ComponentMetaData100, List<(int, DataType)>)> destination = (names, output) =>
+        {
+          var component = new Devart.SSIS.Sugar.SugarDestination();
+          var metaData = new ComponentMetaData100(component) { Name = "Destination" };
+          CManagedComponentWrapper design = metaData.Instantiate();
+          design.ProvideComponentProperties();
+          design.SetComponentProperty("ObjectName", "Prospects");
+          if (output == 0)
+            design.SetComponentProperty("Action", Devart.SSIS.SqlShim.DestinationAction.Update);
+          CloudProviderTests.Hand(component, connection);
+          design.ReinitializeMetaData();
+          var columns = names.Select((name, i) => CloudProviderTests.Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
+          metaData.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+          ((Output100)metaData.OutputCollection[output]).IsAttached = true;
+          columns.Add((metaData.OutputCollection[output].OutputColumnCollection[0].LineageID, metaData.OutputCollection[output].OutputColumnCollection[0].DataType));
+          return (metaData, columns);
+        };
+        var (inserting, insertColumns) = destination(new[] { "last_name", "email1" }, 1);
+        PipelineBuffer buffer = CloudProviderTests.Run(inserting.Component, inserting.InputCollection[0].ID, insertColumns, new object[] { "Smith", "smith@example.com" }, new object[] { "Jones", null });
+        List<Dictionary<string, object>> records = service.Records("Prospects");
+        Assert.Equal(new[] { "Smith", "Jones" }, records.Select(r => (string)r["last_name"]));
+        Assert.Equal("smith@example.com", ((Dictionary<string, object>)((System.Collections.IList)records[0]["email"])[0])["email_address"]);
+        Assert.False(records[1].ContainsKey("email"));
+        buffer.CurrentRow = 1;
+        Assert.Equal(records[1]["id"] + ":" + inserting.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
+
+        var (updating, updateColumns) = destination(new[] { "id", "last_name" }, 0);
+        buffer = CloudProviderTests.Run(updating.Component, updating.InputCollection[0].ID, updateColumns, new object[] { records[0]["id"], "Smythe" }, new object[] { Guid.NewGuid().ToString(), "Nobody" });
+        Assert.Equal(new[] { "Smythe", "Jones" }, records.Select(r => (string)r["last_name"]));
+        Assert.Equal(new[] { updating.OutputCollection[1].ID, updating.OutputCollection[0].ID }, new[] { 0, 1 }.Select(buffer.GetRowOutput));
+        buffer.CurrentRow = 1;
+        Assert.Contains("Could not find record.", (string)buffer[2]);
       }
     }
   }

@@ -53,13 +53,13 @@ namespace Devart.Data.Sugar
     public SugarConnection2 Connection
     {
       get { return (SugarConnection2)base.Connection; }
-      set { SetProperty("Connection"); base.Connection = value; }
+      set { EnsureNotRunning("Connection"); base.Connection = value; }
     }
 
     public string TableName
     {
       get { return base.TableName; }
-      set { SetProperty("TableName"); base.TableName = value; }
+      set { EnsureNotRunning("TableName"); base.TableName = value; }
     }
 
     public int CommandTimeout
@@ -69,9 +69,9 @@ namespace Devart.Data.Sugar
       set {}
     }
 
-    public override void BeginLoad()
+    public override void PrepareInsert()
     {
-      if (opened)
+      if (ReadOnly)
         return;
 
       // Upsert is rejected before any connection is created.
@@ -83,10 +83,10 @@ namespace Devart.Data.Sugar
       CheckLoaderMode();
       CheckRequiredProperties();
 
-      _connectedSugarConnection = (SugarConnection)this.Connection.InternalConnection.CreateConnectedConnection();
+      _connectedSugarConnection = (SugarConnection)this.Connection.OpenConnection().GetInnerConnection();
 
-      base.dataTable = _connectedSugarConnection.Backend.GetTableInfo(this.TableName);
-      BuildFieldMapping(this.dataTable, this.Mode);
+      targetTable = _connectedSugarConnection.Parameters.GetColumn(this.TableName);
+      BuildFieldMapping(this.targetTable, this.Mode);
 
       if (Fields.Count == 0)
         HandleNoFields();
@@ -96,20 +96,20 @@ namespace Devart.Data.Sugar
       if (this.Mode == LoaderMode.Update || this.Mode == LoaderMode.Delete)
       {
         // SingleOrDefault throws if more than one field is marked primary.
-        ColumnMetadata primaryColumn = dataTable.Fields.SingleOrDefault(i => i.Primary);
+        ColumnMetadata primaryColumn = targetTable.Fields.SingleOrDefault(i => i.Primary);
 
         if (primaryColumn == null || !Fields.Contains(primaryColumn.Name))
           throw new InvalidOperationException("Id field is required to update, and delete operations."); 
       }
 
-      _exceptionArray = new List<LoadError>();
+      results = new List<ParameterValue>();
       _currentRecord = new JObject();
       // opened is set last, so a failure above leaves the loader closed.
-      opened = true;
-      firstInsert = true;
+      ReadOnly = true;
+      executed = true;
     }
 
-    public override void AddRow()
+    public override void ExecuteRow()
     {
       MapFields();
 
@@ -147,13 +147,13 @@ namespace Devart.Data.Sugar
         SaveBatch();
     }
 
-    public override void EndLoad()
+    public override void CloseCommand()
     {
-      if (!opened)
+      if (!ReadOnly)
         return;
 
       // Cleared before saving, so a second EndLoad returns at once even if saving throws.
-      opened = false;
+      ReadOnly = false;
 
       try
       {
@@ -162,16 +162,16 @@ namespace Devart.Data.Sugar
 
         // Warnings alone never fail the load. For example, 5 entries with 2 errors give a warning
         // count of 3 and pass those 2 errors.
-        if (_exceptionArray.Where(i => !i.IsWarning).ToArray().Length > 0)
-          throw new LoadException(_exceptionArray.Count - (_exceptionArray.Where(i => !i.IsWarning).ToArray().Length), _exceptionArray.Where(i => !i.IsWarning).ToArray());
+        if (results.Where(i => !i.IsNullable).ToArray().Length > 0)
+          throw new BulkLoadException(results.Count - (results.Where(i => !i.IsNullable).ToArray().Length), results.Where(i => !i.IsNullable).ToArray());
       }
       catch (Exception ex)
       {
         // LoadException passes through unchanged. Any other failure is wrapped with the localized
         // close-failed message.
-        if (ex is LoadException)
+        if (ex is BulkLoadException)
           throw;
-        throw new System.Exception(LocalizedStrings.GetString("SqlShimLoader_CloseFailed"), ex);
+        throw new System.Exception(ResourceMessages.GetString("SqlShimLoader_CloseFailed"), ex);
       }
     }
     private JObject _currentRecord;

@@ -57,7 +57,7 @@ namespace Devart.SSIS.Sugar
       column.SetDataTypeProperties(DataType.DT_GUID, 0, 0, 0, 0);
     }
 
-    internal override ComponentDescriptor Helper
+    internal override Common.ComponentBase Helper
     {
       get { return SugarComponentInfo.Instance; }
     }
