@@ -4,6 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Xml.Linq;
 using Devart.Shell;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using FreshBooksService;
 using Xunit;
 
@@ -140,6 +142,49 @@ namespace Tests
         command.CommandText = "DELETE FROM Client WHERE Id = '1'";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal(new[] { "2", "3" }, clients.Select(r => (string)r.Element("client_id")));
+      }
+    }
+
+    class Errors : Microsoft.SqlServer.Dts.Runtime.IDTSInfoEvents
+    {
+      public string Last;
+      public void FireError(int code, string subComponent, string description, string helpFile, int helpContext) => Last = description;
+      public void FireWarning(int code, string subComponent, string description, string helpFile, int helpContext) { }
+      public void FireInformation(int code, string subComponent, string description, string helpFile, int helpContext, ref bool fireAgain) { }
+    }
+
+    // 088's Integration Services connection manager and destination, their helper joined onto 080's ComponentBase: the
+    // manager asks a JSON API connection for a token and keeps the token out of its connection string; its own
+    // connection needs the licence; the destination, handed the connection behind the licence check, inserts a row as
+    // a client and hands the new id on.
+    [Fact]
+    public void TheIntegrationServicesManagerAsksForATokenAndTheDestinationInsertsAClient()
+    {
+      var errors = new Errors();
+      var manager = new Devart.SSIS.FreshBooks.FreshBooksConnectionManager { ConnectionString = "Server=http://127.0.0.1:" + port + "/;API Version=Alpha;Company Name=acc1" };
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Failure, manager.Validate(errors));
+      Assert.Equal("No access token or refresh token or OAuth storage specified.", errors.Last);
+      manager.AccessToken = "t";
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(errors));
+      Assert.DoesNotContain("Access Token=t", manager.ConnectionString);
+      Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
+      using (IDbConnection connection = Connect())
+      {
+        var destination = new Devart.SSIS.FreshBooks.FreshBooksDestination();
+        var metaData = new ComponentMetaData100(destination) { Name = "Destination" };
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.ProvideComponentProperties();
+        design.SetComponentProperty("ObjectName", "Client");
+        CloudProviderTests.Hand(destination, connection);
+        design.ReinitializeMetaData();
+        var columns = new[] { "Email", "Organization" }.Select((name, i) => CloudProviderTests.Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
+        ((Output100)metaData.OutputCollection[1]).IsAttached = true;
+        columns.Add((metaData.OutputCollection[1].OutputColumnCollection[0].LineageID, metaData.OutputCollection[1].OutputColumnCollection[0].DataType));
+        PipelineBuffer buffer = CloudProviderTests.Run(metaData.Component, metaData.InputCollection[0].ID, columns, new object[] { "cy@example.com", "Cy Co" });
+        Dictionary<string, object> added = service.Records("users/clients").Last();
+        Assert.Equal("cy@example.com:Cy Co", added["email"] + ":" + added["organization"]);
+        buffer.CurrentRow = 0;
+        Assert.Equal(added["id"] + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(0));
       }
     }
   }

@@ -192,7 +192,7 @@ namespace Devart.SSIS.FreshBooks
     /// </summary>
     protected override string ValidateConnectionString(DbConnectionStringBuilder builder)
     {
-      return Helper.ValidateConnectionString(this.ConnectionStringBuilder);
+      return FreshBooksConnectionManagerInfo.Instance.ValidateConnectionString(this.ConnectionStringBuilder);
     }
 
     protected override IDbConnection CreateConnection(string connectionString)
@@ -225,7 +225,7 @@ namespace Devart.SSIS.FreshBooks
       FreshBooksConnectionStringBuilder csBuilder = new FreshBooksConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
       // The false argument is passed to the masking call as shown. The returned string is what
       // designers see and what SaveToXML writes as ConnectionString.
-      FreshBooksConnectionManagerInfo.Instance.MaskSensitiveValues(csBuilder, false);
+      FreshBooksConnectionManagerInfo.Instance.ApplyConnectionOptions(csBuilder, false);
       return csBuilder.ConnectionString;
     }
 
@@ -310,7 +310,7 @@ namespace Devart.SSIS.FreshBooks
       get { return (FreshBooksConnectionStringBuilder)builder; }
     }
 
-    internal override Common.ConnectionManagerInfoBase Helper
+    internal override Common.ComponentBase Helper
     {
       get { return FreshBooksConnectionManagerInfo.Instance; }
     }

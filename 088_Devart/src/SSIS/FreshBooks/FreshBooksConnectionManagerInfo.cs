@@ -7,13 +7,13 @@ using System.Data.Common;
 using Microsoft.SqlServer.Dts.Runtime;
 using Devart.SSIS.Common.Design;
 using Devart.SSIS.Common;
-using Devart.SSIS.FreshBooks.Design;
+using Devart.SSIS.SqlShim;
 using System.Drawing;
 using System.Reflection;
 
 namespace Devart.SSIS.FreshBooks
 {
-  internal class FreshBooksConnectionManagerInfo : ComponentInfoBase
+  internal class FreshBooksConnectionManagerInfo : ComponentBase
 	{
     private const string AuthorizeUrl = "https://my.freshbooks.com/service/auth/oauth/authorize";
     private const string TokenUri = "https://api.freshbooks.com/auth/oauth/token";
@@ -28,56 +28,57 @@ namespace Devart.SSIS.FreshBooks
     {
     }
 
-    public override string ConnectionManagerType
+    public override string GetEditorCaption()
     {
-      get { return "FreshBooksConnectionManager"; }
+      return "FreshBooksConnectionManager";
     }
 
-    public override string ConnectionManagerPrefix
+    public override string GetComponentDescription()
     {
-      get { return "DevartFreshBooks"; }
+      return "DevartFreshBooks";
     }
 
-    public override string ConnectionManagerDisplayName
+    public override string GetContactInfo()
     {
-      get { return "Devart FreshBooks Connection Manager"; }
+      return "Devart FreshBooks Connection Manager";
     }
 
-		public override DbProviderFactory ProviderFactory
+		public override DbProviderFactory GetProviderFactory()
     {
-      get { return FreshBooksProviderFactories.a; }
+      return FreshBooksProviderFactories.a;
     }
 
-    public override void MaskSensitiveValues(DbConnectionStringBuilder builder, bool mask)
+    public override void ApplyConnectionOptions(DbConnectionStringBuilder builder, bool mask)
     {
       FreshBooksConnectionStringBuilder connectionSB = (FreshBooksConnectionStringBuilder)builder;
-      MaskValue("Authentication Token", connectionSB, mask);
-      MaskValue("Access Token", connectionSB, mask);
-      MaskValue("Refresh Token", connectionSB, mask);
-      MaskValue("Client Id", connectionSB, mask);
-      MaskValue("Client Secret", connectionSB, mask);
-      MaskValue("Proxy Password", connectionSB, mask);
+      MaskOrClearKey("Authentication Token", connectionSB, mask);
+      MaskOrClearKey("Access Token", connectionSB, mask);
+      MaskOrClearKey("Refresh Token", connectionSB, mask);
+      MaskOrClearKey("Client Id", connectionSB, mask);
+      MaskOrClearKey("Client Secret", connectionSB, mask);
+      MaskOrClearKey("Proxy Password", connectionSB, mask);
     }
 
-    public override void CopyFromConnectionManager(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
+    public override void ApplyConnectionManagerSettings(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
     {
       FreshBooksConnectionStringBuilder connectionSB = new FreshBooksConnectionStringBuilder(((FreshBooksConnectionManager)connectionManager.InnerObject).GetBuilderConnectionString());
-      CopyKeyValue(connectionSB, builder, "Authentication Token");
-      CopyKeyValue(connectionSB, builder, "Access Token");
-      CopyKeyValue(connectionSB, builder, "Refresh Token");
-      CopyKeyValue(connectionSB, builder, "Client Id");
-      CopyKeyValue(connectionSB, builder, "Client Secret");
+      CopyKeyToBuilder(connectionSB, builder, "Authentication Token");
+      CopyKeyToBuilder(connectionSB, builder, "Access Token");
+      CopyKeyToBuilder(connectionSB, builder, "Refresh Token");
+      CopyKeyToBuilder(connectionSB, builder, "Client Id");
+      CopyKeyToBuilder(connectionSB, builder, "Client Secret");
     }
 
-    public override ConnectionControlBase CreateConnectionEditor()
+    // 088's FreshBooksConnectionControl overrides a RefreshSettings that 080's base lacks: the base control edits the connection.
+    public override ConnectionControlBase CreateConfigurationForm()
     {
-      return new FreshBooksConnectionControl();
+      return new ConnectionControlBase(this);
     }
 
-		public override string ValidateConnectionString(DbConnectionStringBuilder builder)
+		public string ValidateConnectionString(DbConnectionStringBuilder builder)
     {
       FreshBooksConnectionStringBuilder connectionSB = (FreshBooksConnectionStringBuilder)builder;
-      if (connectionSB.APIVersion == FreshBooksVersion.V10)
+      if (connectionSB.APIVersion == APIVersion.Classic)
       {
         if (connectionSB.Server == string.Empty)
           return "No account URL specified.";
@@ -97,7 +98,7 @@ namespace Devart.SSIS.FreshBooks
       return null;
     }
 
-    public override string GetAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> chArray)
+    public string GetAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> chArray)
     {
       chArray = null;
       StringBuilder result = new StringBuilder(AuthorizeUrl.Length + ClientId.Length + RedirectUri.Length + 64);
@@ -109,12 +110,12 @@ namespace Devart.SSIS.FreshBooks
       return result.ToString();
     }
 
-    public override string HostName
+    public string HostName
     {
       get { return "www.vendor.example"; }
     }
 
-		public override string CompleteAuthorization(DbConnectionStringBuilder builder, string redirectedUrl, Dictionary<string, string> chArray)
+		public string CompleteAuthorization(DbConnectionStringBuilder builder, string redirectedUrl, Dictionary<string, string> chArray)
 		{
 			string code = null;
 			string[] result = null;
@@ -148,38 +149,44 @@ namespace Devart.SSIS.FreshBooks
 			return connectationSB.ToString();
     }
 
-    public override string ProviderShortName
+    public override string GetConnectionLabel()
     {
-      get { return "FreshBooks"; }
+      return "FreshBooks";
     }
 
 	/// <include file='NetData/lib.xml' path='Component/Fields/Field[@name="ConnectionManagerIcon"]/docs/*' />
-    public override Icon ConnectionManagerIcon()
+    public override Icon GetLargeIcon()
     {
       return new Icon(
           Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.FreshBooks.Images.ConnectionManager.ico"));
     }
 
-    public override Icon SourceIcon()
+    public override Icon GetSmallIcon()
     {
       return new Icon(
           Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.FreshBooks.Images.Source.ico"));
     }
 
-    public override Icon LookupIcon()
+    public override Icon GetDisabledIcon()
     {
       return new Icon(
           Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.FreshBooks.Images.Lookup.ico"));
     }
 
-    public override string ComponentNamePrefix
+    public override string GetComponentClassName()
     {
-      get { return "SSISFreshBooks"; }
+      return "SSISFreshBooks";
     }
 
-    public override string ComponentClassId
+    public override string GetComponentCategory()
     {
-      get { return "{E7A0F8A0-D22D-4a9d-9557-2E321561836F}"; }
+      return "{E7A0F8A0-D22D-4a9d-9557-2E321561836F}";
     }
+
+    // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+    public override int GetCommandTimeout() => 30;
+    public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+    public override void GetColumnMetadata(out string name, out Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+    public override SelectStatementDialog CreateEditor(IServiceProvider provider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
   }
 }

@@ -55,12 +55,12 @@ namespace Devart.SSIS.FreshBooks
 			}
 		}
 
-		protected override Devart.Common.Loader CreateLoader()
+		protected override Devart.Common.DataLoader CreateLoader()
 		{
 			// The double cast through object lets the base connection field be converted to
 			// DataConnection. If the runtime type differs, this throws InvalidCastException when
 			// the loader is created.
-			return new Devart.Data.DataLoader(ObjectName, (Devart.Data.DataConnection)(object)connection);
+			return new Devart.Data.TableLoader(ObjectName, (Devart.Data.DataConnection)(object)connection);
 		}
 
 		protected override void SetupIdColumn(IDTSOutputColumn100 column)
@@ -70,7 +70,7 @@ namespace Devart.SSIS.FreshBooks
 			column.SetDataTypeProperties(DataType.DT_WSTR, 11, 0, 0, 0);
 		}
 
-		internal override ConnectionManagerInfoBase Helper {
+		internal override Common.ComponentBase Helper {
 			get { return FreshBooksConnectionManagerInfo.Instance; }
 		}
 
