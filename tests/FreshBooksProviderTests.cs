@@ -145,7 +145,7 @@ namespace Tests
       }
     }
 
-    class Errors : Microsoft.SqlServer.Dts.Runtime.IDTSInfoEvents
+    internal class Errors : Microsoft.SqlServer.Dts.Runtime.IDTSInfoEvents
     {
       public string Last;
       public void FireError(int code, string subComponent, string description, string helpFile, int helpContext) => Last = description;

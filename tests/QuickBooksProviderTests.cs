@@ -83,5 +83,39 @@ namespace Tests
         Assert.False(Convert.ToBoolean(service.Entities("Customer").Single(c => (string)c["DisplayName"] == "Acme")["Active"]));
       }
     }
+
+    // 099's Integration Services connection manager, its helper joined onto 080's ComponentBase: the manager asks for
+    // each key, keeps the tokens and keys out of its connection string, saves them as sensitive elements and reads
+    // them back, and refuses its own connection without a licence; the helper gives them to a component's connection,
+    // which reads the stand-in.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsTheKeysApartAndGivesThemToAComponent()
+    {
+      var manager = new Devart.SSIS.QuickBooks.QuickBooksConnectionManager { ConnectionString = "Proxy Host=127.0.0.1;Proxy Port=" + port, CompanyId = "4620816365", AccessToken = "at-1", AccessTokenSecret = "ats", ConsumerKey = "ck-1" };
+      var errors = new FreshBooksProviderTests.Errors();
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Failure, manager.Validate(errors));
+      Assert.Equal("No consumer secret specified.", errors.Last);
+      manager.ConsumerSecret = "cs";
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(errors));
+      Assert.DoesNotContain("at-1", manager.ConnectionString);
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("at-1", document.SelectSingleNode("QuickBooksConnectionManager/AccessToken[@Sensitive='1']").InnerText);
+      var loaded = new Devart.SSIS.QuickBooks.QuickBooksConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => loaded.AcquireConnection(null)).Message);
+      var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartQuickBooks", loaded);
+      object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.QuickBooks.QuickBooksHelper", true).GetField("Instance").GetValue(null);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(loaded.GetType().Assembly.GetType("Devart.Data.QuickBooks.QuickBooksConnectionStringBuilder", true), loaded.ConnectionString);
+      helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+      var connection = (IDbConnection)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Data.QuickBooks.QuickBooksConnection2", true), builder.ConnectionString);
+      using (connection)
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        connection.Open();
+        command.CommandText = "SELECT CompanyName FROM Customer WHERE DisplayName = 'Brook'";
+        Assert.Equal("Brook Ltd", command.ExecuteScalar());
+      }
+    }
   }
 }

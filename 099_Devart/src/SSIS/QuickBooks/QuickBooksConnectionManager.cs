@@ -168,7 +168,7 @@ namespace Devart.SSIS.QuickBooks
       Devart.Data.QuickBooks.QuickBooksConnectionStringBuilder builder = new Devart.Data.QuickBooks.QuickBooksConnectionStringBuilder(this.ConnectionStringBuilder.ConnectionString);
       // With false, the helper applies its password handling to the four OAuth keywords and the
       // proxy password in the copy.
-      QuickBooksHelper.Instance.ApplySecurityKeywords(builder, false);
+      QuickBooksHelper.Instance.ApplyConnectionOptions(builder, false);
       return builder.ConnectionString;
     }
 
@@ -256,7 +256,7 @@ namespace Devart.SSIS.QuickBooks
       get { return (Devart.Data.QuickBooks.QuickBooksConnectionStringBuilder)this.builder; }
     }
 
-    internal override Devart.SSIS.Common.ComponentHelper Helper
+    internal override Devart.SSIS.Common.ComponentBase Helper
     {
       get { return Devart.SSIS.QuickBooks.QuickBooksHelper.Instance; }
     }

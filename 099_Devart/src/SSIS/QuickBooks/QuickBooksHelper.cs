@@ -7,7 +7,7 @@ using Microsoft.SqlServer.Dts.Runtime;
 using Devart.SSIS.Common;
 using Devart.Data.QuickBooks;
 using Devart.SSIS.Common.Design;
-using Devart.SSIS.QuickBooks.Design;
+using Devart.SSIS.SqlShim;
 
 namespace Devart.SSIS.QuickBooks
 {
@@ -26,15 +26,15 @@ namespace Devart.SSIS.QuickBooks
     }
 
     #region Overrides of ComponentBase
-    public override string GetConnectionManagerName()
+    public override string GetEditorCaption()
     {
       return QuickBooksConnectionManager.ConnectionManagerName;
     }
-    public override string GetConnectionTypeName()
+    public override string GetComponentDescription()
     {
       return QuickBooksConnectionManager.ConnectionTypeName;
     }
-    public override string GetDisplayName()
+    public override string GetContactInfo()
     {
       return QuickBooksConnectionManager.DisplayTitle;
     }
@@ -42,36 +42,38 @@ namespace Devart.SSIS.QuickBooks
     {
       return QuickBooksProviderFactory.Instance;
     }
-    public override void ApplySecurityKeywords(DbConnectionStringBuilder builder, bool ignoreStateAndPassword)
+    public override void ApplyConnectionOptions(DbConnectionStringBuilder builder, bool ignoreStateAndPassword)
     {
       // Throws InvalidCastException for any builder of another type.
       QuickBooksConnectionStringBuilder qbbuilder = (QuickBooksConnectionStringBuilder)builder;
-      this.SetPassword("Access Token", qbbuilder, ignoreStateAndPassword);
-      this.SetPassword("Access Token Secret", qbbuilder, ignoreStateAndPassword);
-      this.SetPassword("Consumer Key", qbbuilder, ignoreStateAndPassword);
-      this.SetPassword("Consumer Secret", qbbuilder, ignoreStateAndPassword);
+      this.MaskOrClearKey("Access Token", qbbuilder, ignoreStateAndPassword);
+      this.MaskOrClearKey("Access Token Secret", qbbuilder, ignoreStateAndPassword);
+      this.MaskOrClearKey("Consumer Key", qbbuilder, ignoreStateAndPassword);
+      this.MaskOrClearKey("Consumer Secret", qbbuilder, ignoreStateAndPassword);
       // The proxy password is handled here too, although the connection manager does not save it
       // as XML.
-      this.SetPassword("Proxy Password", qbbuilder, ignoreStateAndPassword);
+      this.MaskOrClearKey("Proxy Password", qbbuilder, ignoreStateAndPassword);
     }
-    public override void MapSecurityKeywords(ConnectionManager connection, DbConnectionStringBuilder builder)
+    public override void ApplyConnectionManagerSettings(ConnectionManager connection, DbConnectionStringBuilder builder)
     {
       // Maps each sensitive XML node name to its connection-string keyword.
-      this.ApplyProviderDefault(connection, builder, QuickBooksConnectionManager.AccessTokenNodeName, "Access Token");
-      this.ApplyProviderDefault(connection, builder, QuickBooksConnectionManager.AccessTokenSecretNodeName, "Access Token Secret");
+      this.CopyPropertyToBuilder(connection, builder, QuickBooksConnectionManager.AccessTokenNodeName, "Access Token");
+      this.CopyPropertyToBuilder(connection, builder, QuickBooksConnectionManager.AccessTokenSecretNodeName, "Access Token Secret");
 
-      this.ApplyProviderDefault(connection, builder, QuickBooksConnectionManager.ConsumerKeyNodeName, "Consumer Key");
-      this.ApplyProviderDefault(connection, builder, QuickBooksConnectionManager.ConsumerSecretNodeName, "Consumer Secret");
+      this.CopyPropertyToBuilder(connection, builder, QuickBooksConnectionManager.ConsumerKeyNodeName, "Consumer Key");
+      this.CopyPropertyToBuilder(connection, builder, QuickBooksConnectionManager.ConsumerSecretNodeName, "Consumer Secret");
     }
-    public override IDesignHelper CreateDesignHelper()
+    // 099's design helper (Devart.SSIS.QuickBooks.Design) is in no file: the base control edits the connection.
+    public override ConnectionControlBase CreateConfigurationForm()
     {
-      return new QuickBooksDesignHelper();
+      return new ConnectionControlBase(this);
     }
+#if SSIS_DESIGNER
     /// <summary>
     /// First step of OAuth 1.0. It gets a request token, returns the authorization URL, and passes
     /// the token and secret to CompleteAuthorization through tempData.
     /// </summary>
-    public override string BuildAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> tempData)
+    public string BuildAuthorizationUrl(DbConnectionStringBuilder builder, out Dictionary<string, string> tempData)
     {
       const string oauthCallback = "http://localhost";
 
@@ -95,7 +97,7 @@ namespace Devart.SSIS.QuickBooks
 
       return sb.ToString();
     }
-    public override string GetHostName()
+    public string GetHostName()
     {
       return "localhost";
     }
@@ -103,7 +105,7 @@ namespace Devart.SSIS.QuickBooks
     /// Second step of OAuth 1.0. It parses the callback query, checks the token, and exchanges the
     /// verifier for access credentials.
     /// </summary>
-    public override string CompleteAuthorization(DbConnectionStringBuilder builder, string query, Dictionary<string, string> tempData)
+    public string CompleteAuthorization(DbConnectionStringBuilder builder, string query, Dictionary<string, string> tempData)
     {
       string token = null;
       string oauthVerifier = null;
@@ -150,39 +152,46 @@ namespace Devart.SSIS.QuickBooks
       
       return b.ToString();
     }
+#endif
     #endregion
 
     #region Static members for design-time code
     #region Properties
 
-    public override string GetProductName()
+    public override string GetConnectionLabel()
     {
       return "QuickBooks";
     }
 
-    public override Icon GetConnectionManagerIcon()
+    public override Icon GetLargeIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.QuickBooks.Images.ConnectionManager.ico"));
     }
-    public override Icon GetSourceIcon()
+    public override Icon GetSmallIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.QuickBooks.Images.Source.ico"));
     }
-    public override Icon GetLookupIcon()
+    public override Icon GetDisabledIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.QuickBooks.Images.Lookup.ico"));
     }
 
-    public override string GetComponentName()
+    public override string GetComponentClassName()
     {
       return "SSISQuickBooks";
     }
 
-    public override string GetComponentId()
+    public override string GetComponentCategory()
     {
       // This id must stay stable, because it identifies the component.
       return "{41FFC08B-A2F7-4bb8-8B59-A255367C320E}";
     }
+
+    // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+    public override int GetCommandTimeout() => 30;
+    public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+    public override void GetColumnMetadata(out string name, out Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+    public override SelectStatementDialog CreateEditor(IServiceProvider provider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
     #endregion
     #endregion
     public static QuickBooksHelper Instance = new QuickBooksHelper();
