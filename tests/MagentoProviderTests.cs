@@ -94,5 +94,38 @@ namespace Tests
         }
       }
     }
+
+    // 090's Integration Services connection manager, its helper joined onto 080's ComponentBase: the manager asks a
+    // REST (Service Version 2) connection for its password, keeps the password out of its connection string, saves it
+    // as a sensitive element and reads it back, and refuses its own connection without a licence; the helper gives it
+    // to a component's connection, which reads the stand-in.
+    [Fact]
+    public void TheIntegrationServicesConnectionManagerKeepsThePasswordApartAndGivesItToAComponent()
+    {
+      var manager = new Devart.SSIS.Magento.MagentoConnectionManager { ConnectionString = "Domain=http://127.0.0.1:" + port + ";User=admin;Service Version=2" };
+      var errors = new FreshBooksProviderTests.Errors();
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Failure, manager.Validate(errors));
+      Assert.Equal("No login password specified.", errors.Last);
+      manager.Password = "secret1";
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(errors));
+      Assert.DoesNotContain("secret1", manager.ConnectionString);
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      var loaded = new Devart.SSIS.Magento.MagentoConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => loaded.AcquireConnection(null)).Message);
+      var connectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartMagento", loaded);
+      object helper = loaded.GetType().Assembly.GetType("Devart.SSIS.Magento.MagentoHelper", true).GetField("Instance").GetValue(null);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(loaded.GetType().Assembly.GetType("Devart.Data.Magento.MagentoConnectionStringBuilder", true), loaded.ConnectionString);
+      helper.GetType().GetMethod("ApplyConnectionManagerSettings").Invoke(helper, new object[] { connectionManager, builder });
+      var connection = (IDbConnection)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Data.Magento.MagentoConnection", true), builder.ConnectionString);
+      using (connection)
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        connection.Open();
+        command.CommandText = "SELECT TaxClassName FROM CustomerGroups WHERE Name = 'Wholesale'";
+        Assert.Equal("Retail Customer", command.ExecuteScalar());
+      }
+    }
   }
 }

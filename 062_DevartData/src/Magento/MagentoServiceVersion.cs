@@ -6,7 +6,7 @@ namespace Devart.Data.Magento
 	/// Keeps member names intact because code may look the values up by name.
 	/// </summary>
 	[Obfuscation]
-	internal enum MagentoServiceVersion
+	public enum MagentoServiceVersion
 	{
 		Ver1,
 		Ver2

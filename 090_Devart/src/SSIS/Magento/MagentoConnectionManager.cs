@@ -8,10 +8,10 @@ using Microsoft.SqlServer.Dts.Runtime;
 using Devart.Data.Magento;
 using Devart.SSIS.Attributes;
 using System.ComponentModel;
-using Devart.SSIS.Magento.Design;
 using Devart.SSIS.Common;
 using System.Resources;
 using Devart.SSIS.SqlShim;
+using ResDescriptionAttribute = Devart.SSIS.Attributes.ResDescriptionAttribute;
 
 namespace Devart.SSIS.Magento
 {
@@ -22,7 +22,7 @@ namespace Devart.SSIS.Magento
   /// </summary>
   [DtsConnection(ConnectionType = MagentoConnectionManager.ConnectionTypeName, DisplayName = MagentoConnectionManager.DisplayNameText, Description = MagentoConnectionManager.DescriptionText, IconResource = MagentoConnectionManager.IconResourceName, UITypeName = "Devart.SSIS.Magento.Design.MagentoConnectionManagerUI, Devart.SSIS.Magento.120, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701", LocalizationType = typeof(Devart.SSIS.Magento.MagentoConnectionManager), ConnectionContact = "Devart")]
   [EditorBrowsable(EditorBrowsableState.Never)]
-  public class MagentoConnectionManager: CommonConnectionManager
+  public class MagentoConnectionManager: Devart.SSIS.SqlShim.CommonConnectionManager
   {
     internal const string ConnectionManagerName = "MagentoConnectionManager";
     internal const string DisplayNameText = "Devart Magento Connection Manager";
@@ -146,7 +146,7 @@ namespace Devart.SSIS.Magento
     protected override string GetConnectionString()
     {
       MagentoConnectionStringBuilder csb = new MagentoConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
-      MagentoHelper.Instance.ApplySensitiveInfoSetting(csb, false);
+      MagentoHelper.Instance.ApplyConnectionOptions(csb, false);
       return csb.ConnectionString;
     }
 
@@ -208,7 +208,7 @@ namespace Devart.SSIS.Magento
       get { return (MagentoConnectionStringBuilder)builder; }
     }
 
-    internal override ComponentHelper Helper
+    internal override ComponentBase Helper
     {
       get { return MagentoHelper.Instance; }
     }

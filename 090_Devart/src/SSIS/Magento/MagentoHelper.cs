@@ -10,7 +10,7 @@ namespace Devart.SSIS.Magento
   /// <summary>
   /// Singleton holding product names, icons and secret handling for this provider.
   /// </summary>
-  class MagentoHelper : ProviderComponentHelper
+  class MagentoHelper : ComponentBase
   {
     #region Constructors
 
@@ -21,17 +21,17 @@ namespace Devart.SSIS.Magento
     #endregion Constructors
 
     #region Base overrides
-    public override string ConnectionManagerName()
+    public override string GetEditorCaption()
     {
       return MagentoConnectionManager.ConnectionManagerName;
     }
 
-    public override string ConnectionTypeName()
+    public override string GetComponentDescription()
     {
       return MagentoConnectionManager.ConnectionTypeName;
     }
 
-    public override string DisplayName()
+    public override string GetContactInfo()
     {
       return MagentoConnectionManager.DisplayNameText;
     }
@@ -45,30 +45,31 @@ namespace Devart.SSIS.Magento
     /// Applies the sensitive-info setting to the API key, password and proxy password keywords; the
     /// argument must be a MagentoConnectionStringBuilder or the cast throws.
     /// </summary>
-    public override void ApplySensitiveInfoSetting(DbConnectionStringBuilder builder, bool forRuntime)
+    public override void ApplyConnectionOptions(DbConnectionStringBuilder builder, bool forRuntime)
     {
       MagentoConnectionStringBuilder csb = (MagentoConnectionStringBuilder)builder;
 
-      Matcher("API Key", csb, forRuntime);
-      Matcher(ComponentHelper.PasswordKeyword, csb, forRuntime);
-      Matcher("Proxy Password", csb, forRuntime);
+      MaskOrClearKey("API Key", csb, forRuntime);
+      MaskOrClearKey(PasswordProperty, csb, forRuntime);
+      MaskOrClearKey("Proxy Password", csb, forRuntime);
     }
 
     /// <summary>
     /// Maps the XML node names used by the connection manager to the builder keywords.
     /// </summary>
-    public override void CopySecurityInfoFromPackage(Microsoft.SqlServer.Dts.Runtime.ConnectionManager connection, DbConnectionStringBuilder builder)
+    public override void ApplyConnectionManagerSettings(Microsoft.SqlServer.Dts.Runtime.ConnectionManager connection, DbConnectionStringBuilder builder)
     {
-        Matcher(connection, builder, MagentoConnectionManager.ApiKeyXmlName, "API Key");
-        Matcher(connection, builder, ComponentHelper.PasswordKeyword, ComponentHelper.PasswordKeyword);
+        CopyPropertyToBuilder(connection, builder, MagentoConnectionManager.ApiKeyXmlName, "API Key");
+        CopyPropertyToBuilder(connection, builder, PasswordProperty, PasswordProperty);
     }
 
-    public override IConnectionFormsProvider CreateDesignHelper()
+    // 090's design helper (Devart.SSIS.Magento.Design) is in no file: the base control edits the connection.
+    public override Devart.SSIS.Common.Design.ConnectionControlBase CreateConfigurationForm()
     {
-      return new Devart.SSIS.Magento.Design.MagentoDesignHelper();
+      return new Devart.SSIS.Common.Design.ConnectionControlBase(this);
     }
 
-    public override string ProductName()
+    public override string GetConnectionLabel()
     {
       return "Magento";
     }
@@ -76,19 +77,19 @@ namespace Devart.SSIS.Magento
     /// <summary>
     /// The resource name must match the embedded icon, or no stream is found.
     /// </summary>
-    public override System.Drawing.Icon GetConnectionIcon()
+    public override System.Drawing.Icon GetLargeIcon()
     {
       Assembly assembly = Assembly.GetExecutingAssembly();
       return new Icon(assembly.GetManifestResourceStream(MagentoConnectionManager.IconResourceName));
     }
 
-    public override System.Drawing.Icon GetSourceIcon()
+    public override System.Drawing.Icon GetSmallIcon()
     {
       Assembly assembly = Assembly.GetExecutingAssembly();
       return new Icon(assembly.GetManifestResourceStream("Devart.SSIS.Magento.Images.Source.ico"));
     }
 
-    public override System.Drawing.Icon GetLookupIcon()
+    public override System.Drawing.Icon GetDisabledIcon()
     {
       Assembly assembly = Assembly.GetExecutingAssembly();
       return new Icon(assembly.GetManifestResourceStream("Devart.SSIS.Magento.Images.Lookup.ico"));
@@ -100,16 +101,22 @@ namespace Devart.SSIS.Magento
     /// Also used as the product name inside licence error messages via ProductName; the prefix and
     /// class id identify the product and must stay fixed.
     /// </summary>
-    public override string ProductPrefix()
+    public override string GetComponentClassName()
     {
       return "SSISMagento";
     }
 
     // do not localize this value
-    public override string ClassId()
+    public override string GetComponentCategory()
     {
       return "{9D5E1008-8E88-4a8d-B1B0-F384CBBEE600}";
     }
+
+    // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+    public override int GetCommandTimeout() => 30;
+    public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+    public override void GetColumnMetadata(out string name, out Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => Devart.SSIS.SqlShim.SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+    public override Devart.SSIS.Common.Design.SelectStatementDialog CreateEditor(System.IServiceProvider provider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metaData, Microsoft.SqlServer.Dts.Runtime.Variables variables, Microsoft.SqlServer.Dts.Runtime.Connections connections, bool readOnly) => new Devart.SSIS.Common.Design.SelectStatementDialog();
     #endregion
 
     #region Static fields

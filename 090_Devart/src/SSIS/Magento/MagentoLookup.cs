@@ -63,10 +63,10 @@ namespace Devart.SSIS.Magento
         /// The command must be a MagentoCommand; any other IDbCommand throws InvalidCastException.
         /// </summary>
         protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType) {
-            ((MagentoCommand)commnad).Parameters.Add(pName, dbType); 
+            ((MagentoCommand)commnad).GetParameterCollection().AddParameter(pName, dbType); 
         }
 
-        internal override ComponentHelper Helper
+        internal override ComponentBase Helper
         {
             get { return MagentoHelper.Instance; }
         }
