@@ -235,7 +235,7 @@ namespace Tests
       Fetch(functions, "name,is_right_range,type_length,precision,scale,type_name,type_scale,type_precision,is_user_defined,type_schema_name",
         new object[] { "pf_year", true, 9, (byte)12, (byte)2, "decimal", (byte)0, (byte)18, false, "sys" });
       var function = context.Models.OfType<SqlPartitionFunctionModel>().Single();
-      var type = (DataTypeReference)function.References.Single();
+      var type = function.References.OfType<DataTypeReference>().Single(); // beside its parent
       Assert.Equal(new object[] { PartitionSide.Right, "decimal", 12, 2, database.UID }, new object[] { function.RangeSide, type.Name, type.Sizes[0], type.Sizes[1], function.ParentUID });
       Assert.Equal("pf_year", context.Models.OfType<SqlPartitionSchemeModel>().Single().GetReference("Source").Name);
     }

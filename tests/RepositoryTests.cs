@@ -56,13 +56,27 @@ namespace Tests
       public void Save(IList<IDbObjectModel> originalObjects, IList<IDbObjectModel> modifiedObjects = null) { }
     }
 
+    // The shell's container and the SQL Server provider's below it, filled as the start fills them (IocContainerService):
+    // the repository's exported registration (007) and its SQL Server binder's (009), each into the container its
+    // [IocRegistration] names. Gives the provider's container.
+    internal static IocContainer RegisteredContainers(IocContainer root)
+    {
+      IocContainer provider = null;
+      foreach (Type type in new[] { typeof(IocModuleRegistration), typeof(SqlServerObjectBinder).Assembly.GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration", true) })
+      {
+        string id = ((IocRegistrationAttribute)Attribute.GetCustomAttribute(type, typeof(IocRegistrationAttribute))).ContainerId;
+        IocContainer container = string.IsNullOrEmpty(id) ? root : provider = (IocContainer)root.CreateContainer(new Guid(id));
+        ((IIocModuleRegistration)Activator.CreateInstance(type, true)).Register(container);
+      }
+      return provider;
+    }
+
     private static IObjectRepository CreateRepository(Mapper mapper)
     {
       var container = new IocContainer();
       container.SetDefaultNativeContainer();
-      new IocModuleRegistration().Register(container);
-      container.Register<DbObjectBinder, IDbObjectBinder>();
-      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
+      RegisteredContainers(container);
+      container.Register<DbObjectBinder, IDbObjectBinder>(); // a provider's binder, played by the base one
       container.Register<NameConverter, ISchemaObjectNameConverter>();
       IObjectRepository repository = container.Resolve<IObjectRepository>(new RepositoryOptions(new Source()));
       repository.Mapper = mapper;
@@ -137,16 +151,13 @@ namespace Tests
     }
 
     // The SQL Server provider's repository: 009's module registration makes SqlServerObjectBinder the
-    // binder, which binds with the source's initial server (its collation, version, data folder).
+    // binder of the provider's container, which binds with the source's initial server (its collation, version, data folder).
     private static IObjectRepository CreateSqlServerRepository(Mapper mapper, IDbObjectModel initialServer)
     {
-      var container = new IocContainer();
-      container.SetDefaultNativeContainer();
-      new IocModuleRegistration().Register(container);
-      var providerModule = typeof(SqlServerObjectBinder).Assembly.GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration");
-      ((IIocModuleRegistration)Activator.CreateInstance(providerModule, true)).Register(container);
-      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
-      container.Register<NameConverter, ISchemaObjectNameConverter>();
+      var root = new IocContainer();
+      root.SetDefaultNativeContainer();
+      IocContainer container = RegisteredContainers(root);
+      container.Register<NameConverter, ISchemaObjectNameConverter>(); // the provider's (037's)
       IObjectRepository repository = container.Resolve<IObjectRepository>(new RepositoryOptions(new Source { InitialServer = initialServer }));
       repository.Mapper = mapper;
       return repository;

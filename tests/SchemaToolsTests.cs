@@ -232,11 +232,7 @@ namespace Tests
     public void TwoScriptsFoldersAreComparedAndTheirDifferencesScripted()
     {
       var root = (IocContainer)typeof(ScriptSupportTests).GetMethod("SqlServerContainer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-      new Devart.SytaTor.Repository.IocModuleRegistration().Register(root);
-      ((IIocModuleRegistration)Activator.CreateInstance(typeof(Devart.SytaTor.Repository.SqlServer.SqlServerObjectBinder).Assembly
-        .GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration", true), true)).Register(root);
-      root.Register<Devart.SytaTor.Repository.DbObjectUIDGenerator, Devart.SytaTor.Repository.IDbObjectUIDGenerator>();
-      var sqlServer = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440");
+      var sqlServer = RepositoryTests.RegisteredContainers(root).Id; // the repository and the SQL Server binder, as the start registers them
       new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
       IComparisonService service = root[sqlServer].Resolve<IComparisonService>();
       var server = new Mock<IServerInformation>();

@@ -5,6 +5,7 @@ using Devart.Shell;
 
 namespace Devart.SytaTor.Repository
 {
+	[IocRegistration]
 	public class IocModuleRegistration : IIocModuleRegistration
 	{
 		#region IIocModuleRegistration Members
@@ -16,6 +17,7 @@ namespace Devart.SytaTor.Repository
 			parent.Register<DbObjectRepository, IObjectRepository>();
 			parent.Register<ServerObjectMapper, IServerObjectMapper>();		
 			parent.Register<ServerObjectSourceConnection, IDbObjectSourceConnection>("ServerSource");
+			parent.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>(); // the UIDs the repository keys its objects by
 		}
 		#endregion
 	}

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.Compare
   /// 020 reads a linked folder, into the container's object repository through its folder source and folder mapper
   /// (014/016, with the provider's script object builder), the database (<see cref="SchemaName"/>) and the server's
   /// default schema taken for names written without them; the models of the kinds the provider's transformer makes,
-  /// under the database's schemas (roots of the SQL Server repository), are its objects.
+  /// under the database's schemas, are its objects.
   /// </summary>
   public class ScriptFolderMetadataProvider : IScriptFolderMetadataProvider
   {
@@ -55,8 +55,8 @@ namespace Devart.SytaTor.Compare
       {
         repository.Mapper = container.Resolve<IObjectMapper>("FolderMapper", source);
         repository.Fill();
-        return repository.GetRootObjects(DbObjectType.Schema).Where(schema => converter.Compare(schema.Parent.Name, SchemaName, ValidateOptions.None) == 0)
-          .SelectMany(schema => schema.Members.GetMembersByMask(Kinds))
+        return repository.GetRootObjects(DbObjectType.Database).Where(database => converter.Compare(database.Name, SchemaName, ValidateOptions.None) == 0)
+          .SelectMany(database => database.Members.GetMembersOfType(DbObjectType.Schema)).SelectMany(schema => schema.Members.GetMembersByMask(Kinds))
           .Select(model => transformer.ToDbObjectFromModel(container, model, ServerInformation)).ToList();
       }
     }

@@ -4,7 +4,8 @@ namespace Devart.SytaTor.Repository
 {
   /// <summary>
   /// Makes a model's unique id from the kinds and names of its parents and its own, outermost first
-  /// ("Database:db/Table:t"); a null model or reference gives the empty id.
+  /// ("Database:db/Table:t"); a null model or reference, and a server without a name, give the empty id (the repository
+  /// keeps a nameless server's objects under the empty id, and scripts name a database without its server).
   /// </summary>
   public class DbObjectUIDGenerator : IDbObjectUIDGenerator
   {
@@ -26,6 +27,8 @@ namespace Devart.SytaTor.Repository
 
     private static string Combine(string parentUid, DbObjectType type, string name)
     {
+      if (type == DbObjectType.Server && string.IsNullOrEmpty(name))
+        return string.Empty;
       string uid = DbObjectType.ToString(type, false) + ":" + name;
       return string.IsNullOrEmpty(parentUid) ? uid : parentUid + "/" + uid;
     }

@@ -3,6 +3,7 @@ using Devart.Shell;
 using Devart.SytaTor.Repository.Describe;
 namespace Devart.SytaTor.Repository.SqlServer
 {
+  [IocRegistration(ContainerId = Constants.SqlProviderIdString)] // the SQL Server provider's container, where its repository is resolved
   internal class IocModuleRegistration : IIocModuleRegistration
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
