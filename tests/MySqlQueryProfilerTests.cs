@@ -152,6 +152,32 @@ namespace Tests
     // The MySQL profiler's control (as its registration gives it) shows a run's SHOW PROFILE states in its profile grid,
     // the states' durations summed in the footer; with two results to compare, the latest two runs' durations stand
     // side by side under the duration band, each column named by its run, and the grid can be printed.
+    // Tools > Options as the start finds the MySQL profiler's group and page: their module in the installer's registry data.
+    [Fact]
+    public void TheMySqlProfilerOptions_FromTheRegistrysModule_AreEditedOnTheirPage()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      string root = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(StudioType.Assembly.Location), "registry", "LocalMachine", "software", "devart", "sytator studio");
+      Func<string, string, string> value = (path, name) => System.Xml.Linq.XElement.Load(System.IO.Path.Combine(root, path, "values.xml"))
+        .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
+      string module = value(System.IO.Path.Combine("options", "groups", "mysqlprofiler"), "");
+      string general = System.IO.Path.Combine("options", "pages", "mysqlprofiler", "general");
+      Assert.Equal(module, value(general, "Module"));
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("Document", "WriteToSqlLog")).Returns(false); // the module's SQL log switch
+      var provider = (IOptionProvider)StudioType.Assembly.CreateInstance(value(System.IO.Path.Combine("modules", module.ToLowerInvariant()), "Class"));
+      IOptionGroup group = provider.CreateOptionGroup("MySqlProfiler");
+      group.SetDefaults();
+      var page = (System.Windows.Forms.Control)provider.CreateOptionPage(value(general, "PageId"));
+      Mock.Get(ServiceManager.Options).Setup(o => o.StartEditGroup("MySqlProfiler")).Returns(group);
+      ((IOptionPage)page).LoadToControls();
+      var noQueryCache = (DevExpress.XtraEditors.CheckEdit)page.Controls.Find("chkNoQueryCache", true).Single();
+      Assert.True(noQueryCache.Checked);
+      noQueryCache.Checked = false;
+      ((IOptionPage)page).ApplyChanges();
+      Assert.False((bool)group.GetValue("NoQueryCache"));
+      Mock.Get(ServiceManager.Options).Verify(o => o.FinishEditGroup("MySqlProfiler", true));
+    }
+
     [Fact]
     public void TwoProfiledRuns_InTheMySqlProfilerControl_ShowTheirStatesAndAreComparedInBands()
     {

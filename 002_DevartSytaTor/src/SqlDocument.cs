@@ -1278,7 +1278,10 @@ namespace Devart.SytaTor
                     documentView.Control = this.queryBuilder as IDocumentViewControl;
                 }
 
-                if (view.Name == "Profiler")
+                // A provider that registers no SqlProfilerControl of its own (MySQL) gives the query profiler part's control, which 003's view hosts.
+                if (view.Name == "Profiler" && !container.IsRegistered<SqlProfilerControl>())
+                    documentView.Control = new SqlProfilerDocumentViewControl(container) { Document = this };
+                else if (view.Name == "Profiler")
                 {
                     profilerControl = container.Resolve<SqlProfilerControl>();
                     documentView.Control = profilerControl;

@@ -4,7 +4,8 @@ namespace Devart.Shell.Studio
   /// The studio product's shell (Program starts it): the shell's own features, then the product's,
   /// as a product's shell adds them in InitializeFeatures. Of those, the built parts ask for
   /// "VersionControl": 052's registration of the version control dialogs, which 051's module
-  /// (registered by the installer) opens. It registers the document outline tool window
+  /// (registered by the installer) opens; "QueryProfilerModule": 006's registration of the MySQL query profiler, its control
+  /// and history, and 037's execution plan command and plan files. It registers the document outline tool window
   /// and places its command in the View menu.
   /// </summary>
   internal sealed class ProductShell : StudioShell
@@ -17,6 +18,7 @@ namespace Devart.Shell.Studio
     {
       base.InitializeFeatures(features);
       features.AddFeature("VersionControl");
+      features.AddFeature("QueryProfilerModule");
     }
 
     /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>

@@ -62,5 +62,17 @@ namespace Devart.SytaTor.MySql
     protected override void RegisterHelpKeywords()
     {
     }
+
+    /// <summary>The MySQL query profiler's option group (Studio/registry: options/groups/MySqlProfiler), as the SQL provider's module makes its own.</summary>
+    public override IOptionGroup CreateOptionGroup(string id)
+    {
+      return id == "MySqlProfiler" ? new MySqlProfilerOptionGroup() : base.CreateOptionGroup(id);
+    }
+
+    /// <summary>The MySQL query profiler's General page (options/pages/MySqlProfiler/General).</summary>
+    public override IOptionPage CreateOptionPage(string id)
+    {
+      return id == "ProfilerGeneral" ? new MySqlProfilerOptionsControl() : base.CreateOptionPage(id);
+    }
   }
 }
