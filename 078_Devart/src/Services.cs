@@ -1082,6 +1082,9 @@ internal class VsToolWindow : IToolWindow
         , EnumWindowFrameHidden = 2
         , EnumWindowFrameDockedMultiInst = 3
         , EnumWindowFrameAutoHide = 4
+        // A preview (provisional) frame, which VsWindowManager never remembers as the active window;
+        // the served interop's frame modes (VSFRAMEMODE, VSFRAMEMODE2) stop at 4 and name none.
+        , Preview = 5
     }
 }
 #endregion

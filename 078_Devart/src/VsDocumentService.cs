@@ -392,6 +392,38 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 	/// Builds a sorted save list. With PromptToSave, every item starts as NoSave and only the items
 	/// the user selects get the original options back. Null means the user cancelled.
 	/// </summary>
+	/// <summary>
+	/// Saves the listed documents that have no frame to close them: each is told it is closing,
+	/// then saved unless its option is NoSave or it is unmodified; a cancel or a failed save
+	/// aborts. The caller releases the documents; this service keeps no projects to close.
+	/// </summary>
+	private void PPerformOperation2(IList<ItemSaveInfo> items, SaveOptions saveOptions, bool closeAfterSave, bool closeProjects, Action beforeCloseDocumentsCallback)
+	{
+		foreach (ItemSaveInfo item in items)
+		{
+			IDocument document = item.Item as IDocument;
+			if (document == null)
+				continue;
+			try
+			{
+				if (closeAfterSave && !item.OnClosingCalled)
+				{
+					item.OnClosingCalled = true;
+					document.OnClosing(ref item.SaveOptions);
+				}
+			}
+			catch (OperationCanceledException)
+			{
+				throw new OperationAbortedException();
+			}
+			if ((item.SaveOptions & SaveOptions.Extract) != SaveOptions.NoSave && document.Modified
+				&& !SaveDocument(document, item.SaveOptions, item.NewFileName))
+				throw new OperationAbortedException();
+		}
+		if (beforeCloseDocumentsCallback != null)
+			beforeCloseDocumentsCallback();
+	}
+
 	private IList PCollectOnPrompt(IEnumerable<IDocument> documents, SaveOptions options)
 	{
 		List<ItemSaveInfo> saveList = new List<ItemSaveInfo>();

@@ -144,7 +144,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 		if (frame == null || editor == null || document == null || document.Views == null)
 			return;
 
-		editor.UpdateFrames(document);
+		editor.Initialize(document);
 		PropertyBrowserService.OnSelectChange(frame, selObjects);
 	}
 

@@ -167,6 +167,18 @@ namespace Devart.SytaTor
         throw new MessageException(String.Format("Failed to load database provider for {0}.", DisplayName), loadFailedException);
     }
 
+    /// <summary>Sets the object factory that a host loaded for this provider.</summary>
+    public void SetFactory(IDatabaseProviderObjectFactory value)
+    {
+      factory = value;
+    }
+
+    /// <summary>Sets the exception of a host's failed load; null clears it.</summary>
+    public void SetLoadException(Exception value)
+    {
+      loadFailedException = value;
+    }
+
     /// <summary>
     /// Raises on initialization of a database provider's module with the specified module's GUID.
     /// </summary>
