@@ -289,6 +289,41 @@ namespace Tests
       }
     }
 
+    // A SQL document on a MySQL connection, as the studio joins it from the MySQL container: its editor source comes
+    // from the container's language service (MySQL's back-quoted names); its executor reads a script's parameters into
+    // its own command, and reads each result through a copy of its command that the connection support makes, which
+    // runs the typed statement on the server.
+    [Fact]
+    public void TheMySqlSqlDocumentsExecutorRunsAStatementOnTheServer()
+    {
+      using (var studio = new Registered())
+      using (var support = studio.Support())
+      {
+        IDbLanguageService language = studio.Container.ResolveDbLanguage();
+        Assert.Equal("`a b`", language.NameConverter.Validate("a b", ValidateOptions.None));
+        Assert.IsAssignableFrom<IDbSource>(language.CreateSource());
+        support.ConnectionString = ConnectionString;
+        support.Open();
+        var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
+        executor.ConnectionSupport = support;
+        Assert.Equal(0, executor.Parameters.Count);
+        var command = support.CreateCommand("SELECT 1 AS x");
+        using (IDbConnection connection = Connect())
+        using (IDataReader reader = ((IDbCommand)((DataConnectionSupport)support).CloneCommand(WithConnection(command, connection))).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("x", reader.GetName(0));
+          Assert.Equal(1L, Convert.ToInt64(reader[0]));
+        }
+      }
+    }
+
+    static T WithConnection<T>(T command, IDbConnection connection) where T : IDbCommand
+    {
+      command.Connection = connection;
+      return command;
+    }
+
     // The start's MySQL registration in a root container of the test's own, the standalone shell and a provider list
     // that gives the registered factory, for the test's time.
     class Registered : IDisposable

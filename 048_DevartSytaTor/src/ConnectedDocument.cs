@@ -1816,7 +1816,7 @@ namespace Devart.SytaTor
         private void NewConnection_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             var dataConnectionService = ServiceManager.GetService<IDataConnectionService>();
-            var connection = dataConnectionService.PromptAndAddConnection(Guid.Empty, false);
+            var connection = dataConnectionService.PromptAndAddConnection(this.Provider, false);
             if (connection != null)
             {
                 this.ConnectionSupport = connection.ConnectionSupport;

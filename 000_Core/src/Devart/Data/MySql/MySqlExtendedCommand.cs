@@ -10,13 +10,22 @@ namespace Devart.Data.MySql
   /// profiler's status and plan queries go through it and its data tables take it back as a
   /// <see cref="MySqlCommand"/>. CreateParameters makes one parameter per :name of the text.
   /// </summary>
-  internal class MySqlExtendedCommand : MySqlCommand, IDbCommandExtension
+  internal class MySqlExtendedCommand : MySqlCommand, IDbCommandExtension, System.ICloneable
   {
     public MySqlExtendedCommand() { }
 
     public MySqlExtendedCommand(string commandText) : base(commandText) { }
 
     public bool ParameterCheck { get; set; }
+
+    /// <summary>A copy that is the studio's command again (DataConnectionSupport.CloneCommand casts it back, as the executor's result tables ask).</summary>
+    object System.ICloneable.Clone()
+    {
+      var command = new MySqlExtendedCommand(CommandText) { CommandType = CommandType, Connection = Connection, CommandTimeout = CommandTimeout, ParameterCheck = ParameterCheck };
+      foreach (CommandParameter parameter in GetParameterCollection())
+        command.GetParameterCollection().Add(parameter.Clone());
+      return command;
+    }
 
     public bool IsPrepared { get; private set; }
 

@@ -13,12 +13,15 @@ namespace Devart.SytaTor.MySql
   internal class MySqlExecutor : SqlExecutor, IMySqlExecutor
   {
     public MySqlExecutor()
+      : this(false)
     {
     }
 
+    /// <summary>The command the executor reads a script's parameters into (002's UpdateParameters, before each run).</summary>
     protected MySqlExecutor(bool nested)
       : base(nested)
     {
+      paramCommand = new MySqlExtendedCommand();
     }
 
     public event MySqlDataReaderClosedEventHandler ReaderClosed;

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.MySql
 {
   /// <summary>
   /// Fills the MySQL provider's container at the start (the provider list reads it as a provider): the provider,
-  /// its factory, connection support, server information, executor and name rules, which 006's profiler and 019's security
+  /// its factory, connection support, server information, executor, name rules and language service (the SQL document's editor source), which 006's profiler and 019's security
   /// pages resolve from the container by the provider's id, and the studio's product.
   /// </summary>
   [IocRegistration(ContainerId = Constants.MySqlProviderIdString)]
@@ -18,6 +18,7 @@ namespace Devart.SytaTor.MySql
       builder.Register<MySqlServerInformation, IServerInformation>();
       builder.Register<MySqlExecutor, ISqlExecutor>();
       builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
+      builder.Register<MySqlLanguageService, IDbLanguageService>();
       builder.RegisterSingletone<global::ProductInfo, IProductInfo>();
     }
   }

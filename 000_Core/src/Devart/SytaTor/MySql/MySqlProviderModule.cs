@@ -7,8 +7,8 @@ namespace Devart.SytaTor.MySql
   /// <summary>
   /// The MySQL provider's module (registered in Studio/registry under the provider's module id, which the
   /// provider list's entry names): 002's provider module on the MySQL container, which hands the provider list its
-  /// factory. No file holds a MySQL language service (the SQL document's editor source and lexer) or MySQL help
-  /// keywords, so it makes no SQL document factory and registers no keywords.
+  /// factory, and its SQL document factory (MySqlDocumentFactory). No file holds MySQL help keywords, so it
+  /// registers none.
   /// </summary>
   [Guid("B7DD02E9-8C39-48CD-BDF1-8BF5BFAD50DE")]
   public class MySqlProviderModule : DatabaseProviderModule
@@ -51,7 +51,7 @@ namespace Devart.SytaTor.MySql
 
     protected override IDocumentFactory CreateEditorFactory()
     {
-      return null;
+      return new MySqlDocumentFactory();
     }
 
     protected override IDbMonitor CreateSqlMonitor()
