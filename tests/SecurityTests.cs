@@ -541,5 +541,62 @@ namespace Tests
         Assert.Empty(server.Executed);
       }
     }
+
+    // Security opens 019's MySQL security manager: its control reads the "MySqlOptions" group that Studio/registry gives
+    // the manager's module, and shows the tree that the MySQL container's registrations make for its connection: the
+    // accounts that the local MariaDB shows studio_test, as users, or grouped under their hosts.
+    [Fact]
+    public void TheMySqlSecurityManagersRegistrationsListTheAccountsTheLocalServerShowsByUserAndByHost()
+    {
+      Type module = typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.SecurityManager.MySql.MySqlSecurityManagerModule", true);
+      Assert.Equal(false, ((IOptionProvider)Activator.CreateInstance(module, true)).CreateOptionGroup("MySqlOptions").GetValue("GroupByHost"));
+      var root = new IocContainer();
+      IIocContainerBuilder builder = null;
+      Guid id = Guid.Empty;
+      foreach (string name in new[] { "Devart.SytaTor.MySql.MySqlIocModuleRegistration", "Devart.SytaTor.Security.MySql.MySqlSecurityIocModuleRegistration" })
+      {
+        Type registration = typeof(IOptionGroup).Assembly.GetType(name, true);
+        id = new Guid(((IocRegistrationAttribute)Attribute.GetCustomAttribute(registration, typeof(IocRegistrationAttribute))).ContainerId);
+        ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(builder = builder ?? root.CreateContainer(id));
+      }
+      Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID };
+      object[] previous = replaced.Select(service => ServiceManager.TryGetService(service)).ToArray();
+      var factory = root[id].Resolve<IDatabaseProviderObjectFactory>();
+      var mySql = Moq.Mock.Of<IDatabaseProvider>(provider => provider.Guid == id && provider.CreateObject("Factory") == factory);
+      ServiceManager.AddService(replaced[0], root);
+      ServiceManager.AddService(replaced[1], new Moq.Mock<IShell>().Object);
+      ServiceManager.AddService(replaced[2], Moq.Mock.Of<IDatabaseProviderService>(providers => providers[id] == mySql));
+      try
+      {
+        var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
+        support.ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+        var hierarchy = root[id].Resolve<ISecurityDataConnectionHierarchy>(support);
+        Assert.Contains("studio_test@localhost", Children(hierarchy, null).Select(n => n.Text + "@" + ((MySqlUser)n.NodeObject).Host));
+        hierarchy.SchemaType = SchemaType.Host;
+        INode host = Children(hierarchy, null).Single(n => n.Text == "localhost");
+        Assert.Contains("studio_test", Children(hierarchy, host).Select(n => n.Text));
+        Assert.True(((MySqlUser)hierarchy.SecurityObject.CreateDbObject("User")).IsNotCreated);
+      }
+      finally
+      {
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(replaced[i], _ => null);
+      }
+    }
+
+    static List<INode> Children(ISecurityDataConnectionHierarchy hierarchy, INode node)
+    {
+      Exception error = null;
+      EventHandler<HierarchyAsyncErrorEventArgs> failed = (sender, e) => error = e.Exception;
+      hierarchy.AsyncError += failed;
+      hierarchy.StartRefresh(node);
+      Assert.True(SpinWait.SpinUntil(() => !hierarchy.IsRefreshing, 20000));
+      hierarchy.AsyncError -= failed;
+      Assert.Null(error);
+      return hierarchy.GetChildren(node).Cast<INode>().ToList();
+    }
   }
 }

@@ -62,11 +62,12 @@ namespace Devart.Shell
     [DefaultValue(null)]
     public string HelpKeyword { get; set; }
 
+    /// <summary>The window's help context (F1), made empty when first asked for.</summary>
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public virtual IHelpContext HelpContext
     {
-      get { return this.helpContext; }
+      get { return this.helpContext ?? (this.helpContext = ServiceManager.Help == null ? null : ServiceManager.Help.CreateEmptyHelpContext()); }
       set { this.helpContext = value; }
     }
 

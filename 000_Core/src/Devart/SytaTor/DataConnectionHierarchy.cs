@@ -271,10 +271,16 @@ namespace Devart.SytaTor
         Raise(Refreshed, EventArgs.Empty);
     }
 
+    /// <summary>The object whose children are the tree's roots; null: the connection's.</summary>
+    protected virtual object RootObject
+    {
+      get { return null; }
+    }
+
     /// <summary>Reads the node's children from its object (the connection, a container or a collection) and keeps their nodes.</summary>
     private List<INode> Load(INode parentNode, bool force)
     {
-      object owner = parentNode != null ? parentNode.NodeObject : null;
+      object owner = parentNode != null ? parentNode.NodeObject : RootObject;
       var objects = new ArrayList();
       if (owner == null && databaseName != null)
         owner = ConnectionSupport.FindDatabase(databaseName, null);

@@ -153,6 +153,12 @@ namespace Devart.SytaTor.MySql
       databaseNames = null;
     }
 
+    /// <summary>A MySQL connection has no schema of its own below its database: the connection (054's DataConnection) shows all objects.</summary>
+    public override object GetProperty(string propertyName)
+    {
+      return propertyName == "CanShowCurrentSchema" ? false : base.GetProperty(propertyName);
+    }
+
     public override object Clone()
     {
       var support = new MySqlDataConnectionSupport();

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.SecurityManager.MySql
     /// </summary>
     [Module("EC421EAB-104B-4CDD-A2A9-D1C9BF5981B5", false, Feature = "SecurityManager")]
     [Guid("EC421EAB-104B-4CDD-A2A9-D1C9BF5981B5")]
-    internal class MySqlSecurityManagerModule : SecurityManagerModule
+    internal class MySqlSecurityManagerModule : SecurityManagerModule, IOptionProvider
     {
         protected override Guid ToolWindowId => Constants.MySqlSecurityManagerToolWindowGuid;
         /// <summary>
@@ -21,5 +21,10 @@ namespace Devart.SytaTor.SecurityManager.MySql
         protected override string ContextPrefix => ServiceManager.Shell.IdeType == IdeType.VS ? "MySql" : base.ContextPrefix;
 
         public override IToolWindowControl CreateToolWindowControl(Guid windowId) => windowId == ToolWindowId ? new Devart.SytaTor.Security.MySql.MySqlSecurityManagerControl() : null;
+
+        /// <summary>The "MySqlOptions" group its control reads (Studio/registry: options/groups/MySqlOptions names this module).</summary>
+        public IOptionGroup CreateOptionGroup(string id) => id == "MySqlOptions" ? new Devart.SytaTor.MySql.MySqlOptionGroup() : null;
+
+        public IOptionPage CreateOptionPage(string id) => null;
     }
 }
