@@ -12,7 +12,7 @@ namespace Devart.SytaTor.MySql
   /// is MySQL or MariaDB ("ServerType"), and the features that 006's profiler asks for by name, read from the
   /// version (SHOW PROFILES, SHOW SESSION STATUS, the query cache, ANALYZE or EXPLAIN ANALYZE, EXPLAIN FORMAT=JSON).
   /// </summary>
-  internal class MySqlServerInformation : IServerInformation
+  internal class MySqlServerInformation : IServerInformation, Devart.Shell.IPropertyProvider
   {
     private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
