@@ -171,7 +171,7 @@ namespace HZ
 
 		private static int GetCurrentTokenType(ITokenStreamEx tokens, Point position)
 		{
-			SqlToken sqlToken = ((ITokenStream)tokens).LT(1) as SqlToken;
+			SqlToken sqlToken = tokens.LT(1) as SqlToken;
 			// The first lookahead token is used when it is end-of-input or invalid (type <= 0) or
 			// when it covers the caret. Otherwise the caret sits before it and the token after it
 			// is returned.
@@ -179,7 +179,7 @@ namespace HZ
 			{
 				return sqlToken.Type;
 			}
-			return ((IIntStream)tokens).LA(2);
+			return tokens.LT(2).Type;
 		}
 
 		private static bool IsContextAccepted(ZalbeLiaFeature feature, KeywordList keywords, ContextFrame frame)
@@ -496,7 +496,7 @@ namespace HZ
 			int closingToken = this.contextStack.Peek().GetClosingToken();
 			// A closing token of 0 means the frame can be popped unconditionally. Otherwise it
 			// pops only when that token is next in the stream.
-			bool canPop = closingToken == 0 || ((IIntStream)this.parser.TokenStream).LA(1) == closingToken;
+			bool canPop = closingToken == 0 || this.parser.TokenStream.LT(1).Type == closingToken;
 			if (canPop)
 			{
 				this.contextStack.Pop();
@@ -513,7 +513,7 @@ namespace HZ
 					// Without a depth, one frame is popped, but only while input remains. At end
 					// of input (LA(1) == -1) the frame is kept so it can still supply the caret
 					// context.
-					if (((IIntStream)this.parser.TokenStream).LA(1) != -1)
+					if (this.parser.TokenStream.LT(1).Type != -1)
 					{
 						this.TryPopFrame();
 						return;

@@ -44,13 +44,15 @@ namespace Devart.SytaTor
       return null;
     }
 
-    /// <summary>Each call creates a new instance. Unknown ids return null.</summary>
+    /// <summary>Each call creates a new instance (the SQL language service is SQL Server's, the studio's own server). Unknown ids return null.</summary>
     public object GetService(Guid serviceId)
     {
       if (serviceId == typeof(IDataConnectionService).GUID)
         return new DataConnectionService();
       else if (serviceId == typeof(IDatabaseProviderService).GUID)
         return new ProviderCollection();
+      else if (serviceId == typeof(LanguageService.ILanguageService).GUID)
+        return new SqlServer.SqlServerLanguageService();
       return null;
     }
 

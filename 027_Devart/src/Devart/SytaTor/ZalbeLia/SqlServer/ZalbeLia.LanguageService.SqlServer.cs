@@ -30,6 +30,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.RegisterSingletone<SqlServerCompleteFactory, ICodeContextsFactory>(); // the contexts the completion core's collector and resolver ask for
       builder.RegisterSingletone<DeclarationsPriorityManager, IDeclarationsPriorityManager>();
       builder.RegisterSingletone<SqlServerKeywordsPriorityManager, IKeywordsPriorityManager>();
+      builder.RegisterSingletone<SqlServerKeywordComparer, System.Collections.Generic.IComparer<ICompletionItem>>(); // the keyword order (the factory's) of the core's keyword list
       // Each line maps the SQL Server implementation to the abstract service the shared code
       // resolves.
       builder.Register<SqlDeclarationResolver, IDeclarationResolver>();

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia;
+
+namespace Devart.SytaTor.LanguageService.SqlServer
+{
+  /// <summary>
+  /// SQL Server's parser as the code completion reads a statement (ISqlParser): no file holds the grammar, so it
+  /// follows the clauses of the statement's tokens (SqlServerSyntaxSchema's numbers) and tells its action targets
+  /// of the 0x20000 prefix what the context collector reads: each clause's context where its keyword ends (the
+  /// previous clause's ended), and after each token that a name may follow, that a name is expected (16).
+  /// </summary>
+  public class SqlServerParser : ISqlParser
+  {
+    private const uint Prefix = 0x20000, PushContext = 0x20003, EndContext = 0x20005, AddExpectedTokens = 0x20008;
+
+    /// <summary>The expected token the collector reads as a name.</summary>
+    private const int IdentifierExpected = 16;
+
+    private static readonly Dictionary<string, CodeContexts> Clauses = new Dictionary<string, CodeContexts>(System.StringComparer.OrdinalIgnoreCase)
+    {
+      { "select", CodeContexts.SelectColumn }, { "from", CodeContexts.TableSource }, { "join", CodeContexts.TableSource },
+      { "update", CodeContexts.Target }, { "into", CodeContexts.INSERTStatementTarget }, { "where", CodeContexts.Expression },
+      { "on", CodeContexts.JoinCondition }, { "having", CodeContexts.Having }, { "set", CodeContexts.UPDATEStatementSet }
+    };
+
+    private readonly List<ISyntaxActionTarget> targets = new List<ISyntaxActionTarget>();
+
+    private readonly SqlScriptState scriptState = new SqlScriptState();
+
+    public SqlServerParser(IServerInformation serverInformation)
+    {
+      this.ServerInformation = serverInformation;
+    }
+
+    public ITokenStreamEx TokenStream { get; set; }
+
+    public ISqlScriptState ScriptState
+    {
+      get { return this.scriptState; }
+    }
+
+    public IServerInformation ServerInformation { get; private set; }
+
+    public string LanguageName
+    {
+      get { return null; }
+    }
+
+    public void AddActionTarget(ISyntaxActionTarget target)
+    {
+      this.targets.Add(target);
+    }
+
+    public void RemoveActionTarget(ISyntaxActionTarget target)
+    {
+      this.targets.Remove(target);
+    }
+
+    public void Parse(ISqlScriptState scriptState)
+    {
+      this.Parse(scriptState, ParseOptions.Default);
+    }
+
+    /// <summary>Reads the stream to its end; GROUP BY and ORDER BY take their context at BY.</summary>
+    public void Parse(ISqlScriptState scriptState, ParseOptions options)
+    {
+      SqlServerSyntaxSchema schema = SqlServerSyntaxSchema.Instance;
+      string previous = null;
+      for (IToken token = this.TokenStream.LT(1); token != null && token.Type != SqlToken.EofType; token = this.TokenStream.LT(1))
+      {
+        options.CancellationToken.ThrowIfCancellationRequested();
+        string word = schema.IsKeyword(token.Type) ? token.Text.ToLowerInvariant() : null;
+        CodeContexts context = CodeContexts.None;
+        bool clause = word != null && Clauses.TryGetValue(word, out context);
+        if (word == "by" && (previous == "group" || previous == "order"))
+        {
+          clause = true;
+          context = previous == "group" ? CodeContexts.GroupBy : CodeContexts.OrderBy;
+        }
+        else if (word == "from" && previous == "delete")
+        {
+          context = CodeContexts.Target;
+        }
+        if (clause)
+          this.DoAction(EndContext);
+        this.TokenStream.Consume();
+        if (clause)
+          this.DoAction(PushContext, context, token.End, 0, false, false);
+        if (!schema.IsIdentifier(token.Type, false) && !TokenInfo.IsNumber(token.Type) && !TokenInfo.IsString(token.Type))
+          this.DoAction(AddExpectedTokens, token.End, new[] { IdentifierExpected }, false, null);
+        previous = word ?? token.Text;
+      }
+    }
+
+    private void DoAction(uint action, params object[] args)
+    {
+      foreach (ISyntaxActionTarget target in this.targets.ToArray())
+      {
+        if (target.Prefix == Prefix)
+          target.DoAction(action, args);
+      }
+    }
+  }
+}
