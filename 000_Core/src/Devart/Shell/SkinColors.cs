@@ -235,7 +235,6 @@ namespace Devart.Shell
     TextNormal,
     TextOnEditors,
     ThumbWindowBackground,
-    ToolTip,
     ToolTipBackground,
     ToolTipBorder,
     ToolTipText,
@@ -309,6 +308,7 @@ namespace Devart.Shell
     ColorOfShapeInDocumentCategoriesOptionsPage = CommonControlTextColor,
     BackColor = CommonControlBackColor,
     NormalTextColor = CommonControlTextColor,
-    Hyperlink = DocHyperlinkTextColor
+    Hyperlink = DocHyperlinkTextColor,
+    ToolTip = CommonInfoColor
   }
 }
