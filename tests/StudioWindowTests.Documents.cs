@@ -9,7 +9,8 @@ namespace Tests
 {
   public partial class StudioWindowTests
   {
-    // A file from the command line opens in a tab; what is typed into it is written by File > Save;
+    // A file from the command line opens in a tab; what is typed into it is written by File > Save (a
+    // typed alias dot asks the member list, which has no items here: the editor keeps the keys);
     // a later change, closed with File > Close, brings the prompt for unsaved changes, whose No
     // closes the document and leaves the file as it was saved.
     [Fact]
@@ -20,10 +21,10 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Click(500, 400); // into the editor, below the text
-        Xdotool("key Return type hello"); // the SQL editor loads no empty last line: a new line first
+        Xdotool("key Return type \"SELECT t.name FROM dbo.T t\""); // the SQL editor loads no empty last line: a new line first
         Click(215, 101); // File
         Click(230, 198); // Save
-        Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(file));
+        Assert.Equal(new[] { "select 1;", "SELECT t.name FROM dbo.T t" }, File.ReadAllLines(file));
 
         Xdotool("type world");
         Click(215, 101); // File
@@ -31,7 +32,7 @@ namespace Tests
         Click(697, 563); // No
         Exit(studio);
       }
-      Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(file));
+      Assert.Equal(new[] { "select 1;", "SELECT t.name FROM dbo.T t" }, File.ReadAllLines(file));
     }
   
 

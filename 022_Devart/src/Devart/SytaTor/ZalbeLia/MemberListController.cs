@@ -86,7 +86,7 @@ namespace Devart.SytaTor.ZalbeLia
 					if (productInfo != null)
 						productInfo.ValidateLaysense(0);
 					eventArgs.Handled = true;
-					ListMembers(eventArgs.EventId == "CompleteWord");
+					ListMembers(eventArgs.EventId == "CompleteWord", true);
 					return true;
 				case "CharTyped":
 					return OnCharTyped(((ZalbeLiaEventArgs<char>) eventArgs).Data);
@@ -112,12 +112,12 @@ namespace Devart.SytaTor.ZalbeLia
 			if (!window.Visible)
 			{
 				if (c == '.')
-					ListMembers(false);
+					ListMembers(false, false);
 			}
 			else if (char.IsLetterOrDigit(c) || c == '_')
 				UpdateFilter();
 			else if (c == '.')
-				ListMembers(false);
+				ListMembers(false, false);
 			else
 				HideWindow();
 			return false;
@@ -160,7 +160,8 @@ namespace Devart.SytaTor.ZalbeLia
 				window.SetTitle(filter);
 		}
 
-		private async void ListMembers(bool completeWord)
+		/// <summary>A command (explicit) shows the window even empty; a typed '.' only with items.</summary>
+		private async void ListMembers(bool completeWord, bool explicitRequest)
 		{
 			MemberListViewModel newModel = await hostManager.UpdateViewModelAsync<MemberListViewModel>(this, host.CaretPosition);
 			model = newModel;
@@ -174,8 +175,10 @@ namespace Devart.SytaTor.ZalbeLia
 			// Complete Word inserts the only item that the text typed leaves at once.
 			if (completeWord && window.Count == 1 && window.SelectedItem != null && !IsSelectionExists)
 				InsertItem(window.SelectedItem, InsertItemMode.CompleteWord);
-			else
+			else if (explicitRequest || window.Count > 0)
 				ShowWindow();
+			else
+				HideWindow();
 		}
 
 		/// <summary>

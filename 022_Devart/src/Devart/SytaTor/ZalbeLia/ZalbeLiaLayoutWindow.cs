@@ -132,7 +132,13 @@ namespace Devart.SytaTor.ZalbeLia
         {
           var acc = accessibleObject.Value;
         }
+        Control editor = owner == null ? null : Control.FromChildHandle(owner.Handle);
+        bool editorFocused = editor != null && editor.ContainsFocus;
         Show(owner);
+        // Mono's Form focuses itself or its active control on every Show, whatever ShowWithoutActivation
+        // says: the editor keeps the keyboard.
+        if (editorFocused && !editor.ContainsFocus)
+          editor.Focus();
       }
     }
 
