@@ -18,6 +18,7 @@ namespace Devart.SytaTor.ZalbeLia
   internal abstract class ZalbeLiaLayoutWindow : Form, ILayoutWindow
   {
     private const int WS_CHILD = 0x40000000;
+    private const int WS_POPUP = unchecked((int)0x80000000);
     private const int WM_WINDOWPOSCHANGED = 0x0047;
     private const int WM_CHANGEUISTATE = 0x0127;
     private const int WS_EX_APPWINDOW = 0x00040000;
@@ -41,7 +42,8 @@ namespace Devart.SytaTor.ZalbeLia
 
         // Assigning rather than combining drops every default frame style, leaving a bare child
         // window with no caption or border.
-        cp.Style = WS_CHILD;
+        // Mono puts a child window that has no parent under its hidden foster window: there it is a popup.
+        cp.Style = Type.GetType("Mono.Runtime") == null ? WS_CHILD : WS_POPUP;
         cp.ExStyle &= ~WS_EX_APPWINDOW;
         // WS_EX_NOACTIVATE keeps the editor focused when the popup is clicked or shown, and
         // clearing WS_EX_APPWINDOW keeps it off the taskbar.
@@ -52,6 +54,11 @@ namespace Devart.SytaTor.ZalbeLia
 
         return cp;
       }
+    }
+
+    protected override bool ShowWithoutActivation
+    {
+      get { return true; }
     }
 
     protected sealed override void WndProc(ref Message msg)
