@@ -318,6 +318,51 @@ namespace Tests
       }
     }
 
+    // The MySQL SQL document's executor runs a query as Execute does and reads its rows into the result table, whose
+    // list it indexes at PrefetchRowCount (200) to fetch that far: a result of more rows than that and one of a single
+    // row each come whole, and the first run's reader is closed, so the connection runs the second.
+    [Fact]
+    public void TheMySqlExecutorReadsResultsOfMoreRowsThanItsPrefetchAndOfOneRowWhole()
+    {
+      Guid[] shell = { typeof(IOptionService).GUID, typeof(IOutputService).GUID, typeof(IWindowService).GUID };
+      object[] previous = shell.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetValue(It.IsAny<string>(), It.IsAny<string>())).Returns(false);
+      ServiceManager.AddService(shell[0], options.Object);
+      ServiceManager.AddService(shell[1], new Mock<IOutputService>().Object);
+      ServiceManager.AddService(shell[2], new Mock<IWindowService>().Object);
+      try
+      {
+        using (var studio = new Registered())
+        using (var support = studio.Support())
+        {
+          support.ConnectionString = ConnectionString;
+          support.Open();
+          var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
+          executor.ConnectionSupport = support;
+          executor.Target = new System.Windows.Forms.Control(); // the document's window, whose thread it runs on
+          var tables = new System.Collections.Generic.List<DataTable>();
+          executor.ShowData += (sender, e) => tables.AddRange(e.Tables);
+          foreach (string sql in new[] { "SELECT seq FROM seq_1_to_300", "SELECT 1 AS x" })
+          {
+            executor.Sql = sql;
+            executor.Invoke();
+          }
+          Assert.Equal(new[] { 300, 1 }, tables.Select(t => t.Rows.Count));
+          Assert.Equal(300L, Convert.ToInt64(tables[0].Rows[299][0]));
+          Assert.Equal(1L, Convert.ToInt64(tables[1].Rows[0]["x"]));
+        }
+      }
+      finally
+      {
+        for (int i = 0; i < shell.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(shell[i], previous[i]);
+          else
+            ServiceManager.RegisterService(shell[i], id => null);
+      }
+    }
+
     static T WithConnection<T>(T command, IDbConnection connection) where T : IDbCommand
     {
       command.Connection = connection;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 using System.Runtime.Serialization;
@@ -14,9 +16,10 @@ namespace Devart.Data.MySql
   /// through FillRows and FillFromReader, applies each schema row to its column while the columns
   /// are made, and configures the identity column once the reader is closed. Update sends the
   /// changed rows back through the adapter. As the studio's IDbDataTable (the query profiler's
-  /// result tables) it opens on a reader the caller executed and fetches its rows on Fill.
+  /// result tables) it opens on a reader the caller executed and fetches its rows on Fill, or as
+  /// far as its list (IListSource.GetList) is indexed.
   /// </summary>
-  internal abstract class MySqlDataTableBase : DbDataTable, IDbDataTable
+  internal abstract class MySqlDataTableBase : DbDataTable, IDbDataTable, IListSource
   {
     private bool disposed;
     private bool suppressEvents;
@@ -32,6 +35,7 @@ namespace Devart.Data.MySql
     private IDataReader openReader;
     private bool fetchAll = true;
     private bool fetchFinished;
+    private FetchingView fetchingView;
 
     protected MySqlDataTableBase()
     {
@@ -295,12 +299,56 @@ namespace Devart.Data.MySql
         return;
       }
       IDataReader reader = openReader;
-      openReader = null;
       dataReader = reader;
       FillFromReader(reader);
+      FinishFetch();
+    }
+
+    /// <summary>The rows of the opened reader are read, ending its fetch, once it has no more.</summary>
+    private void FetchRows(int count)
+    {
+      int wanted = count - Rows.Count;
+      if (openReader != null && wanted > 0 && base.FillFromReader(openReader, 0, wanted) < wanted)
+        FinishFetch();
+    }
+
+    /// <summary>The reader is closed before FetchFinished, whose handlers may take its command's connection away.</summary>
+    private void FinishFetch()
+    {
+      IDataReader reader = openReader;
+      openReader = null;
+      reader.Close();
       fetchFinished = true;
       if (FetchFinished != null)
         FetchFinished(this, EventArgs.Empty);
+    }
+
+    /// <summary>The rows as a bound grid and the executor's prefetch index them.</summary>
+    IList IListSource.GetList()
+    {
+      return fetchingView ?? (fetchingView = new FetchingView(this));
+    }
+
+    /// <summary>A view of the table whose index first reads the opened reader's rows up to it; past the last row it gives null.</summary>
+    private sealed class FetchingView : DataView, IList
+    {
+      private readonly MySqlDataTableBase table;
+
+      public FetchingView(MySqlDataTableBase table)
+        : base(table)
+      {
+        this.table = table;
+      }
+
+      object IList.this[int index]
+      {
+        get
+        {
+          table.FetchRows(index + 1);
+          return index < Count ? this[index] : null;
+        }
+        set { throw new NotSupportedException(); }
+      }
     }
 
     public void FillForDisplay()
