@@ -301,5 +301,64 @@ namespace Tests
       Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
       Assert.Equal("An error occurred with the following error message: \"Devart SSIS Data Flow Components for Redshift is not installed.\"", refused.Message);
     }
+
+    // A cloud provider's destination (080's DestinationComponent) as the designer sets it up for an insert into the
+    // object, handed the open connection; its rows run through the host's buffer, each new id to the output.
+    static (ComponentMetaData100, PipelineBuffer) Load(Devart.SSIS.SqlShim.DestinationComponent destination, IDbConnection connection, string objectName, string[] names, params object[][] rows)
+    {
+      var metaData = new ComponentMetaData100(destination) { Name = "Destination" };
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      design.SetComponentProperty("ObjectName", objectName);
+      CloudProviderTests.Hand(destination, connection);
+      design.ReinitializeMetaData();
+      var columns = names.Select((name, i) => CloudProviderTests.Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
+      ((Output100)metaData.OutputCollection[1]).IsAttached = true;
+      columns.Add((metaData.OutputCollection[1].OutputColumnCollection[0].LineageID, metaData.OutputCollection[1].OutputColumnCollection[0].DataType));
+      return (metaData, CloudProviderTests.Run(destination, metaData.InputCollection[0].ID, columns, rows));
+    }
+
+    static object Scalar(IDbConnection connection, string text)
+    {
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = text;
+        return command.ExecuteScalar();
+      }
+    }
+
+    // 099's QuickBooks destination on its loader (joined onto 080's BulkLoader): the rows reach the service stand-in
+    // (stubs/QuickBooksService) as one batch of new customers, a select reads them back, and their ids go on.
+    [Fact]
+    public void TheQuickBooksDestinationCreatesTheRowsAsCustomers()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new QuickBooksService.AccountingService(port, "4620816365", "ck-1", "at-1"))
+      using (IDbConnection connection = Connect("QuickBooks.QuickBooksConnection2", "Company Id=4620816365;Access Token=at-1;Access Token Secret=ats;Consumer Key=ck-1;Consumer Secret=cs;Proxy Host=127.0.0.1;Proxy Port=" + port))
+      {
+        var (metaData, buffer) = Load(new Devart.SSIS.QuickBooks.QuickBooksDestination(), connection, "Customer", new[] { "DisplayName", "CompanyName" }, new object[] { "Cole", "Cole Ltd" }, new object[] { "Dunn", "Dunn plc" });
+        Assert.Equal("Dunn plc", Scalar(connection, "SELECT CompanyName FROM Customer WHERE DisplayName = 'Dunn'"));
+        buffer.CurrentRow = 1;
+        Assert.Equal(Scalar(connection, "SELECT Id FROM Customer WHERE DisplayName = 'Dunn'") + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
+      }
+    }
+
+    // 090's Magento destination on MagentoLoader (080's TableLoader on the Magento connection): each row is inserted
+    // through the provider's own insert into the store stand-in (stubs/MagentoService), and a select reads it back.
+    [Fact]
+    public void TheMagentoDestinationInsertsTheRowsAsCustomerGroups()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var store = new MagentoService.StoreService(port, "admin", "secret1"))
+      {
+        store.AddResource("customerGroups", "group");
+        using (IDbConnection connection = Connect("Magento.MagentoConnection", "Domain=http://127.0.0.1:" + port + ";User=admin;Password=secret1;Service Version=2"))
+        {
+          Load(new Devart.SSIS.Magento.MagentoDestination(), connection, "CustomerGroups", new[] { "Name", "TaxClassId" }, new object[] { "Retail", 3 }, new object[] { "Trade", 3 });
+          Assert.Equal("Trade", Scalar(connection, "SELECT Name FROM CustomerGroups WHERE TaxClassId = 3 AND Id = 2"));
+          Assert.Equal(new[] { "Retail", "Trade" }, store.Records("customerGroups").Select(r => (string)r["code"]));
+        }
+      }
+    }
   }
 }

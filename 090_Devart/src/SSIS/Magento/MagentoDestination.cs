@@ -36,7 +36,7 @@ namespace Devart.SSIS.Magento
     protected override string ConnectionType => "DevartMagento";
     protected override string ConnectionDescription => "Devart Connection Manager for Magento connections";
 
-    protected override Loader CreateLoader()
+    protected override DataLoader CreateLoader()
     {
       // Going through object lets the cast compile whatever the declared type of connection is; if
       // the connection is not a MagentoConnection, it throws InvalidCastException at run time.
@@ -51,6 +51,6 @@ namespace Devart.SSIS.Magento
       column.SetDataTypeProperties(DtsWrapper.DataType.DT_WSTR, 50, 0, 0, 0);
     }
 
-    internal override ComponentHelper Helper => MagentoHelper.Instance;
+    internal override ComponentBase Helper => MagentoHelper.Instance;
   }
 }

@@ -5,26 +5,27 @@ using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Linq;
 using Devart.Common.Devart.Data.SqlShim1296743;
+using ResourceMessages = Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages;
 using Devart.Data.Expressions;
 
 namespace Devart.Data.QuickBooks
 {
 	[ToolboxBitmap(typeof(QuickBooksLoader), "Images.QuickBooksLoader.bmp")]
 	[DesignerSerializer("Devart.Data.QuickBooks.Design.QuickBooksLoaderSerializer, Devart.Data.QuickBooks.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-	[ResourceKey("DbLoader_Description")]
+	[Devart.Common.ResourceKey("DbLoader_Description")]
 	[Designer("Devart.Data.QuickBooks.Design.QuickBooksLoaderDesigner, Devart.Data.QuickBooks.Design")]
-	internal sealed class QuickBooksLoader : DbLoader
+	internal sealed class QuickBooksLoader : BulkLoader
 	{
 		private QuickBooksConnection _connection;
 		private object[] _mappedRow;
 		private int _mappedRowCount;
 		private bool _isListTable;
 		private List<ApiField> _mappedColumns;
-		private List<Devart.Data.ColumnInfo> _mappedNonKeyColumns;
+		private List<ColumnMetadata> _mappedNonKeyColumns;
 		private Dictionary<object, object[]> _rowsForUpdate;
 		private List<SqlNode> _queryKeyValues;
 		private QbCommandExecutor _qbwRequestBuilder;
-		private QuickBooksStatement _qbCommand;
+		private ParameterCollection2 _qbCommand;
 		private QuickBooksLoaderObjectReader _loaderObjectReader;
 		private Dictionary<int, string> _parameters;
 		private string _operation;
@@ -56,7 +57,7 @@ namespace Devart.Data.QuickBooks
 		public QuickBooksLoader(string tableName, QuickBooksConnection2 connection)
 			: base(tableName, connection)
 		{
-			SetInternalOptions(25);
+			BatchSize = 25;
 		}
 
 		/// <summary>
@@ -72,7 +73,7 @@ namespace Devart.Data.QuickBooks
 		/// </summary>
 		public void SetConnection(QuickBooksConnection2 connection)
 		{
-			ValidateSetProperty("Connection");
+			EnsureNotRunning("Connection");
 			base.Connection = connection;
 		}
 
@@ -89,53 +90,53 @@ namespace Devart.Data.QuickBooks
 		/// </summary>
 		public void SetTableName(string tableName)
 		{
-			ValidateSetProperty("TableName");
+			EnsureNotRunning("TableName");
 			base.TableName = tableName;
 		}
 		
 		#region Public methods
 
-		public override void Prepare()
+		public override void PrepareInsert()
 		{
 			// Prepare runs once. Close clears the flag so the loader can be prepared again.
-			if (_loaderInitilized)
+			if (ReadOnly)
 				return;
-			ValidateProperties();
-			CreateMetaData();
-			_connection = (QuickBooksConnection)GetConnection().GetInnerConnection().GetContext();
-			_table = _connection.GetSchema().GetTable(GetTableName());
-			_isListTable = ((ColumnInfo)_table).Filterable();
+			CheckConnection();
+			InitColumnOptions();
+			_connection = (QuickBooksConnection)GetConnection().OpenConnection().GetInnerConnection();
+			targetTable = _connection.Parameters.GetColumn(GetTableName());
+			_isListTable = ((ColumnInfo)targetTable).Filterable;
 			_mappedRowCount = 0;
 
-			MapColumns(_table, LoaderMode);
+			ValidateTableForMode(targetTable, Mode);
 			if (Columns.Count == 0)
-				GetKeyColumnCount();
+				LoadSchema();
 			else
-				InitColumns();
+				ValidateColumns();
 
 			_mappedColumns = new List<ApiField>(Columns.Count);
 			_rowsForUpdate = new Dictionary<object, object[]>();
 			_parameters = new Dictionary<int, string>();
 			_queryKeyValues = new List<SqlNode>();
-			List<Devart.Data.ColumnInfo> columns = null;
-			if (LoaderMode != LoaderMode.Insert)
+			List<ColumnMetadata> columns = null;
+			if (Mode != LoaderMode.Insert)
 			{
-				_mappedNonKeyColumns = new List<Devart.Data.ColumnInfo>();
-				_mappedNonKeyColumns.Add(_table.GetField("Id"));
-				_mappedNonKeyColumns.Add(_table.GetField("SyncToken"));
+				_mappedNonKeyColumns = new List<ColumnMetadata>();
+				_mappedNonKeyColumns.Add(targetTable.GetTable("Id"));
+				_mappedNonKeyColumns.Add(targetTable.GetTable("SyncToken"));
 				// Fields required for an update that the caller did not map are added to the tail
 				// after Id and SyncToken, and are filled from the current record before each batch
 				// is sent.
-				columns = _table.Fields.Where((Devart.Data.ColumnInfo c) => ((ApiField)c).RequiredForUpdate).ToList();
+				columns = targetTable.Fields.Where((ColumnMetadata c) => ((ApiField)c).RequiredForUpdate).ToList();
 			}
 
 			for (int i = 0; i < Columns.Count; i++)
 			{
-				_mappedColumns.Add((ApiField)_table.GetField(Columns.GetColumn(i).Name));
-				if (LoaderMode != LoaderMode.Insert)
+				_mappedColumns.Add((ApiField)targetTable.GetTable(Columns[i].ParameterName));
+				if (Mode != LoaderMode.Insert)
 				{
-					if (columns.Contains((Devart.Data.ColumnInfo)_mappedColumns[i]))
-						columns.Remove((Devart.Data.ColumnInfo)_mappedColumns[i]);
+					if (columns.Contains((ColumnMetadata)_mappedColumns[i]))
+						columns.Remove((ColumnMetadata)_mappedColumns[i]);
 					if (_mappedColumns[i].IsPrimaryKey)
 						_keyColumnIndex = i;
 				}
@@ -145,7 +146,7 @@ namespace Devart.Data.QuickBooks
 			// only the caller's columns. Fields added here are appended, so the key index stays
 			// valid.
 			AddRequiredFields();
-			if (LoaderMode != LoaderMode.Insert)
+			if (Mode != LoaderMode.Insert)
 			{
 				_mappedNonKeyColumns.AddRange(columns);
 				// Row width is the mapped columns plus the tail. Insert rows have no tail.
@@ -156,16 +157,16 @@ namespace Devart.Data.QuickBooks
 			else
 				_columnCount = _mappedColumns.Count;
 
-			if (LoaderMode == LoaderMode.Update)
+			if (Mode == LoaderMode.Update)
 			{
 				// Update needs at least one non-key column, otherwise the update request would
 				// carry no values.
 				if (_mappedColumns.All((ApiField c) => c.IsPrimaryKey))
-					throw new InvalidOperationException(string.Format("There are no columns to update for the '{0}' table - all the specified columns are non-updatable columns.", _table.Name));
+					throw new InvalidOperationException(string.Format("There are no columns to update for the '{0}' table - all the specified columns are non-updatable columns.", targetTable.Name));
 			}
 
 			InitValues();
-			if (LoaderMode == LoaderMode.Update)
+			if (Mode == LoaderMode.Update)
 			{
 				_operation = "update";
 				SqlUpdate sqlUpdate = new SqlUpdate();
@@ -174,24 +175,24 @@ namespace Devart.Data.QuickBooks
 				{
 					// Columns that also appear in the tail, such as Id, become where parameters
 					// rather than set values.
-					if (!_mappedNonKeyColumns.Contains((Devart.Data.ColumnInfo)_mappedColumns[i]))
+					if (!_mappedNonKeyColumns.Contains((ColumnMetadata)_mappedColumns[i]))
 					{
 						SqlColumn sqlColumn = new SqlColumn();
-						sqlColumn.Name = _mappedColumns[i].NetName;
+						sqlColumn.Name = _mappedColumns[i].Name;
 						sqlColumn.TableName = _mappedColumns[i].Table.Name;
 						sqlUpdate.AddColumn(sqlColumn);
-						SqlParameter sqlParameter = new SqlParameter(string.Format("p{0}", i), TypeMapper.GetSqlDataType(_mappedColumns[i].PropertyType));
+						SqlParameter sqlParameter = new SqlParameter(string.Format("p{0}", i), TypeMapper.ToSqlDataType(_mappedColumns[i].DbType));
 						sqlUpdate.AddValue(sqlParameter);
 						_parameters.Add(i, sqlParameter.Name);
 					}
 				}
 				sqlUpdate.Where = GetWhereExpression(_mappedNonKeyColumns);
-				CompiledQuery request = SqlCompiler.Compile(sqlUpdate);
-				_qbCommand = QuickBooksSqlBuilder.BuildUpdateCommand((ColumnInfo)_table, sqlUpdate, request);
-				_qbwRequestBuilder = new QbCommandExecutor(_connection, _table, false);
+				IParameterCollection request = ParameterCollector.CollectParameters(sqlUpdate);
+				_qbCommand = QuickBooksSqlBuilder.BuildUpdateCommand((ColumnInfo)targetTable, sqlUpdate, request);
+				_qbwRequestBuilder = new QbCommandExecutor(_connection, targetTable, false);
 				_loaderObjectReader = new QuickBooksLoaderObjectReader(request, _parameters);
 			}
-			else if (LoaderMode == LoaderMode.Insert)
+			else if (Mode == LoaderMode.Insert)
 			{
 				_operation = "create";
 				SqlInsert sqlInsert = new SqlInsert();
@@ -199,20 +200,20 @@ namespace Devart.Data.QuickBooks
 				for (int i = 0; i < _mappedColumns.Count; i++)
 				{
 					SqlColumn sqlColumn = new SqlColumn();
-					sqlColumn.Name = _mappedColumns[i].NetName;
+					sqlColumn.Name = _mappedColumns[i].Name;
 					sqlColumn.TableName = _mappedColumns[i].Table.Name;
 					sqlInsert.AddColumn(sqlColumn);
-					SqlParameter sqlParameter = new SqlParameter(string.Format("p{0}", i), TypeMapper.GetSqlDataType(_mappedColumns[i].PropertyType));
+					SqlParameter sqlParameter = new SqlParameter(string.Format("p{0}", i), TypeMapper.ToSqlDataType(_mappedColumns[i].DbType));
 					sqlInsert.AddValue(sqlParameter);
 					_parameters.Add(i, sqlParameter.Name);
 				}
 
-				CompiledQuery request = SqlCompiler.Compile(sqlInsert);
-				_qbCommand = QuickBooksSqlBuilder.BuildInsertCommand((ColumnInfo)_table, sqlInsert, request);
-				_qbwRequestBuilder = new QbCommandExecutor(_connection, _table, false);
+				IParameterCollection request = ParameterCollector.CollectParameters(sqlInsert);
+				_qbCommand = QuickBooksSqlBuilder.BuildInsertCommand((ColumnInfo)targetTable, sqlInsert, request);
+				_qbwRequestBuilder = new QbCommandExecutor(_connection, targetTable, false);
 				_loaderObjectReader = new QuickBooksLoaderObjectReader(request, _parameters);
 			}
-			else if (LoaderMode == LoaderMode.Delete)
+			else if (Mode == LoaderMode.Delete)
 			{
 				// Tables the schema reports as filterable are removed through an update request
 				// instead of a delete request.
@@ -220,18 +221,18 @@ namespace Devart.Data.QuickBooks
 				SqlDelete sqlDelete = new SqlDelete();
 				sqlDelete.Table = new SqlTable(GetTableName());
 				sqlDelete.Where = GetWhereExpression(_mappedNonKeyColumns);
-				CompiledQuery request = SqlCompiler.Compile(sqlDelete);
-				_qbCommand = QuickBooksSqlBuilder.BuildDeleteCommand(_table, sqlDelete, request);
-				_qbwRequestBuilder = new QbCommandExecutor(_connection, _table, false);
+				IParameterCollection request = ParameterCollector.CollectParameters(sqlDelete);
+				_qbCommand = QuickBooksSqlBuilder.BuildDeleteCommand(targetTable, sqlDelete, request);
+				_qbwRequestBuilder = new QbCommandExecutor(_connection, targetTable, false);
 				_loaderObjectReader = new QuickBooksLoaderObjectReader(request, _parameters);
 			}
 			else
 			{
-				throw new InvalidOperationException(string.Format("Unsupported Loader Mode '{0}'", LoaderMode));
+				throw new InvalidOperationException(string.Format("Unsupported Loader Mode '{0}'", Mode));
 			}
-			_errors = new List<LoadResult>();
-			_loaderInitilized = true;
-			_isOpen = true;
+			results = new List<ParameterValue>();
+			ReadOnly = true;
+			executed = true;
 		}
 
 		/// <summary>
@@ -239,11 +240,11 @@ namespace Devart.Data.QuickBooks
 		/// </summary>
 		/// <param name="columnIndex">The index of the column.</param>
 		/// <param name="value">The new value of the column.</param>
-		public override void SetValue(int columnIndex, object value)
+		public override void SetParameterValue(int columnIndex, object value)
 		{
-			CheckDisposed();
+			CheckPrepared();
 			if (columnIndex < 0 || columnIndex >= Columns.Count)
-				throw new IndexOutOfRangeException(string.Format(ResourceStrings.GetString("DbLoader_ColunmWithIndexDoesNotExist"), columnIndex.ToString()));
+				throw new IndexOutOfRangeException(string.Format(ResourceMessages.GetString("DbLoader_ColunmWithIndexDoesNotExist"), columnIndex.ToString()));
 			// A null Id would break the batch key lookup in AddRow.
 			if (columnIndex == _keyColumnIndex && value == null)
 				throw new InvalidOperationException("Id field cannot be null.");
@@ -253,10 +254,10 @@ namespace Devart.Data.QuickBooks
 		/// <summary>
 		/// Adds the current row to the batch and sends the batch when it is full.
 		/// </summary>
-		public override void AddRow()
+		public override void ExecuteRow()
 		{
-			CheckDisposed();
-			if (LoaderMode != LoaderMode.Insert)
+			CheckPrepared();
+			if (Mode != LoaderMode.Insert)
 			{
 				// Non-insert rows carry a tail after the mapped columns: slot Count holds the key
 				// again, so the tail starts with Id followed by SyncToken and the
@@ -281,7 +282,7 @@ namespace Devart.Data.QuickBooks
 			_mappedRowCount++;
 			// The batch is sent once the count reaches the batch size, and the counter is reset
 			// inside ExecuteImpl.
-			if (_mappedRowCount >= _batchSize)
+			if (_mappedRowCount >= BatchSize)
 				ExecuteImpl();
 			// A fresh array is allocated because the batch dictionary holds a reference to the one
 			// just added; reusing it would overwrite queued rows.
@@ -291,30 +292,30 @@ namespace Devart.Data.QuickBooks
 		/// <summary>
 		/// The remaining rows are sent to the server and the results are checked.
 		/// </summary>
-		public override void Close()
+		public override void CloseCommand()
 		{
-			if (!_loaderInitilized)
+			if (!ReadOnly)
 				return;
 			// The flag is cleared before sending, so a second Close call returns without resending
 			// even if this one throws.
-			_loaderInitilized = false;
+			ReadOnly = false;
 			try
 			{
 				if (_rowsForUpdate.Count > 0)
 				{
 					ExecuteImpl();
 				}
-				LoadResult[] resultErrors = _errors.Where((LoadResult e) => !e.IsSuccessful).ToArray();
+				ParameterValue[] resultErrors = results.Where((ParameterValue e) => !e.IsNullable).ToArray();
 				if (resultErrors.Length > 0)
 				{
 					// The first argument is the number of successful rows, including rows from
 					// earlier batches.
-					throw new LoadException(_errors.Count - resultErrors.Length, resultErrors);
+					throw new BulkLoadException(results.Count - resultErrors.Length, resultErrors);
 				}
 			}
 			catch (Exception e)
 			{
-				if (e is LoadException)
+				if (e is BulkLoadException)
 				{
 					throw;
 				}
@@ -322,7 +323,7 @@ namespace Devart.Data.QuickBooks
 				{
 					// Non-load failures are wrapped, and the original error is kept as the inner
 					// exception.
-					throw new Exception(ResourceStrings.GetString("SqlShimLoader_CloseFailed"), e);
+					throw new Exception(ResourceMessages.GetString("SqlShimLoader_CloseFailed"), e);
 				}
 			}
 		}
@@ -337,66 +338,66 @@ namespace Devart.Data.QuickBooks
 		/// </summary>
 		private void AddRequiredFields()
 		{
-			if (LoaderMode == LoaderMode.Insert)
+			if (Mode == LoaderMode.Insert)
 			{
-				if (_table.Name == "Employee" && _mappedColumns.Find((ApiField c) => c.NetName == "PrimaryAddr_CountrySubDivisionCode") != null)
+				if (targetTable.Name == "Employee" && _mappedColumns.Find((ApiField c) => c.Name == "PrimaryAddr_CountrySubDivisionCode") != null)
 				{
-					if (_mappedColumns.Find((ApiField c) => c.NetName == "PrimaryAddr_City") == null)
-						_mappedColumns.Add((ApiField)_table.GetField("PrimaryAddr_City"));
-					if (_mappedColumns.Find((ApiField c) => c.NetName == "PrimaryAddr_PostalCode") == null)
-						_mappedColumns.Add((ApiField)_table.GetField("PrimaryAddr_PostalCode"));
+					if (_mappedColumns.Find((ApiField c) => c.Name == "PrimaryAddr_City") == null)
+						_mappedColumns.Add((ApiField)targetTable.GetTable("PrimaryAddr_City"));
+					if (_mappedColumns.Find((ApiField c) => c.Name == "PrimaryAddr_PostalCode") == null)
+						_mappedColumns.Add((ApiField)targetTable.GetTable("PrimaryAddr_PostalCode"));
 					return;
 				}
-				if (_table.Name == "Item" && _mappedColumns.Find((ApiField c) => c.NetName == "SubItem" || c.NetName == "ParentRefId") != null)
+				if (targetTable.Name == "Item" && _mappedColumns.Find((ApiField c) => c.Name == "SubItem" || c.Name == "ParentRefId") != null)
 				{
-					if (_mappedColumns.Find((ApiField c) => c.NetName == "SubItem") == null)
-						_mappedColumns.Add((ApiField)_table.GetField("SubItem"));
-					if (_mappedColumns.Find((ApiField c) => c.NetName == "ParentRefId") == null)
-						_mappedColumns.Add((ApiField)_table.GetField("ParentRefId"));
+					if (_mappedColumns.Find((ApiField c) => c.Name == "SubItem") == null)
+						_mappedColumns.Add((ApiField)targetTable.GetTable("SubItem"));
+					if (_mappedColumns.Find((ApiField c) => c.Name == "ParentRefId") == null)
+						_mappedColumns.Add((ApiField)targetTable.GetTable("ParentRefId"));
 					return;
 				}
-				if (_table.Name != "TimeActivity")
+				if (targetTable.Name != "TimeActivity")
 					return;
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "NameOf") == null)
+				if (_mappedColumns.Find((ApiField c) => c.Name == "NameOf") == null)
 					return;
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "EmployeeRefId") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("EmployeeRefId"));
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "VendorRefId") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("VendorRefId"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "EmployeeRefId") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("EmployeeRefId"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "VendorRefId") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("VendorRefId"));
 				return;
 			}
 
 			// For updates to Employee, mapping any address field pulls in every field of that
 			// address group, so the address is sent whole.
-			if (_table.Name == "Employee" && _mappedColumns.Find((ApiField c) => c.NetName.StartsWith("PrimaryAddr", StringComparison.InvariantCultureIgnoreCase)) != null)
+			if (targetTable.Name == "Employee" && _mappedColumns.Find((ApiField c) => c.Name.StartsWith("PrimaryAddr", StringComparison.InvariantCultureIgnoreCase)) != null)
 			{
-				foreach (Devart.Data.ColumnInfo field in _table.Fields.Where((Devart.Data.ColumnInfo f) => ((ApiField)f).ParentFieldName == "PrimaryAddr"))
+				foreach (ColumnMetadata field in targetTable.Fields.Where((ColumnMetadata f) => ((ApiField)f).ParentFieldName == "PrimaryAddr"))
 				{
-					if (_mappedColumns.Find((ApiField c) => c.NetName == field.Name) == null)
+					if (_mappedColumns.Find((ApiField c) => c.Name == field.Name) == null)
 						_mappedColumns.Add((ApiField)field);
 				}
 				return;
 			}
 			// Bill updates always send VendorRefId even when it was not mapped.
-			if (_table.Name == "Bill" && _mappedColumns.Find((ApiField c) => c.NetName == "VendorRefId") == null)
+			if (targetTable.Name == "Bill" && _mappedColumns.Find((ApiField c) => c.Name == "VendorRefId") == null)
 			{
-				_mappedColumns.Add((ApiField)_table.GetField("VendorRefId"));
+				_mappedColumns.Add((ApiField)targetTable.GetTable("VendorRefId"));
 				return;
 			}
-			if (_table.Name == "Item" && _mappedColumns.Find((ApiField c) => c.NetName == "SubItem" || c.NetName == "ParentRefId") != null)
+			if (targetTable.Name == "Item" && _mappedColumns.Find((ApiField c) => c.Name == "SubItem" || c.Name == "ParentRefId") != null)
 			{
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "SubItem") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("SubItem"));
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "ParentRefId") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("ParentRefId"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "SubItem") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("SubItem"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "ParentRefId") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("ParentRefId"));
 				return;
 			}
-			if (_table.Name == "TimeActivity" && _mappedColumns.Find((ApiField c) => c.NetName == "NameOf" || c.NetName == "EmployeeRefId" || c.NetName == "VendorRefId") != null)
+			if (targetTable.Name == "TimeActivity" && _mappedColumns.Find((ApiField c) => c.Name == "NameOf" || c.Name == "EmployeeRefId" || c.Name == "VendorRefId") != null)
 			{
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "EmployeeRefId") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("EmployeeRefId"));
-				if (_mappedColumns.Find((ApiField c) => c.NetName == "VendorRefId") == null)
-					_mappedColumns.Add((ApiField)_table.GetField("VendorRefId"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "EmployeeRefId") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("EmployeeRefId"));
+				if (_mappedColumns.Find((ApiField c) => c.Name == "VendorRefId") == null)
+					_mappedColumns.Add((ApiField)targetTable.GetTable("VendorRefId"));
 			}
 		}
 
@@ -407,14 +408,14 @@ namespace Devart.Data.QuickBooks
 		private void InitValues()
 		{
 			_mappedRow = new object[_columnCount];
-			if (LoaderMode != LoaderMode.Insert)
+			if (Mode != LoaderMode.Insert)
 			{
 				for (int i = 0; i < _mappedNonKeyColumns.Count; i++)
 					_mappedRow[_mappedColumns.Count + i] = _mappedNonKeyColumns[i].DefaultValue;
 			}
 		}
 
-		private SqlBinary GetWhereExpression(List<Devart.Data.ColumnInfo> columns)
+		private SqlBinary GetWhereExpression(List<ColumnMetadata> columns)
 		{
 			SqlBinary result = null;
 			for (int i = 0; i < columns.Count; i++)
@@ -426,7 +427,7 @@ namespace Devart.Data.QuickBooks
 				column.TableName = columns[i].Parent.Name;
 				newExpression.Left = column;
 
-				SqlParameter value = new SqlParameter(string.Format("p_{0}", columns[i].Name), TypeMapper.GetSqlDataType(columns[i].DbType));
+				SqlParameter value = new SqlParameter(string.Format("p_{0}", columns[i].Name), TypeMapper.ToSqlDataType(columns[i].DbType));
 				newExpression.Right = value;
 				// Where parameters are registered under indexes after the mapped columns, matching
 				// the tail layout of each row, so the object reader binds p_Id, p_SyncToken and so
@@ -448,7 +449,7 @@ namespace Devart.Data.QuickBooks
 
 		private void ExecuteImpl()
 		{
-			if (LoaderMode != LoaderMode.Insert)
+			if (Mode != LoaderMode.Insert)
 			{
 				SqlSelect select = new SqlSelect();
 				select.From = new SqlTable(GetTableName());
@@ -462,20 +463,20 @@ namespace Devart.Data.QuickBooks
 				}
 
 				SqlColumn keyColumn = new SqlColumn();
-				keyColumn.Name = _mappedColumns[_keyColumnIndex].NetName;
+				keyColumn.Name = _mappedColumns[_keyColumnIndex].Name;
 				keyColumn.TableName = _mappedColumns[_keyColumnIndex].Table.Name;
 				// A single IN query fetches the current versions of all queued keys in the batch.
 				select.Where = new SqlIn(keyColumn, _queryKeyValues, null);
 				object[] valuesForUpdate = new object[_mappedNonKeyColumns.Count];
 				using (QuickBooksSelectBuilder _selectCommand = new QuickBooksSelectBuilder((IQueryHost)_connection, select, false))
 				{
-					using (DataResult selectedReader = _selectCommand.Execute(null, CommandBehavior.Default))
+					using (IDataRecordReader selectedReader = _selectCommand.Read(null, FetchMode.Buffered))
 					{
 						// Each selected row comes back in tail order (Id, SyncToken, required
 						// fields), so valuesForUpdate[0] is the Id used to find the queued row.
 						// Rows whose Id was not queued are ignored, and queued rows with no match
 						// keep the tail defaults from InitValues.
-						while (selectedReader.Read())
+						while (selectedReader.NextResult())
 						{
 							selectedReader.GetValues(valuesForUpdate);
 							if (_rowsForUpdate.ContainsKey(valuesForUpdate[0]))
@@ -492,23 +493,23 @@ namespace Devart.Data.QuickBooks
 			}
 
 			_loaderObjectReader.Init(_rowsForUpdate);
-			List<NamedFlag> resultErrors = _qbwRequestBuilder.Execute(_qbCommand, _loaderObjectReader, _operation);
+			List<NamedFlag> resultErrors = _qbwRequestBuilder.a(_qbCommand, _loaderObjectReader, _operation);
 			// A flag that is set means success, and its name is the record Id. A cleared flag
 			// carries the error message instead.
 			foreach (NamedFlag e in resultErrors)
 			{
-				LoadResult error = default(LoadResult);
+				ParameterValue error = new ParameterValue();
 				if (e.IsEnabled)
 				{
-					error.ID = e.Name;
-					error.IsSuccessful = true;
+					error.Value = e.Name;
+					error.IsNullable = true;
 				}
 				else
 				{
-					error.Message = e.Name;
-					error.IsSuccessful = false;
+					error.Name = e.Name;
+					error.IsNullable = false;
 				}
-				_errors.Add(error);
+				results.Add(error);
 			}
 			// Clearing here keeps the next batch from resending rows or querying keys that were
 			// already sent.

@@ -63,7 +63,7 @@ namespace Devart.SSIS.QuickBooks
 
 
 
-        internal override Common.ComponentHelper Helper
+        internal override Common.ComponentBase Helper
         {
             get
             {
