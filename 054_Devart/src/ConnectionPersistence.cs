@@ -41,8 +41,8 @@ internal static class ConnectionPersistence
             {
                 DataConnection copy = (DataConnection)conn.Clone();
                 copy.Name = SytaTorUtils.MakeUniqueName(conn, conn.Name);
-                copy.SetChanged();
-                svc.AddConnection(copy);
+                copy.SetModified();
+                svc.AttachConnection(copy);
             }
             storage.CloseSubNode();
         }

@@ -158,7 +158,7 @@ internal sealed class ErrorReportHandler : ErrorHandlerBase
 					text.AppendLine("Name: " + extension.GetMetadata().GetName());
 					text.AppendLine("Author: " + extension.GetMetadata().GetAuthor());
 					text.AppendLine("Description: " + extension.GetMetadata().GetDescription());
-					text.AppendLine("SystemComponent: " + extension.GetMetadata().IsSystemComponent().ToString());
+					text.AppendLine("SystemComponent: " + extension.GetMetadata().GetSystemComponent().ToString());
 				}
 				text.AppendLine("InstallPath: " + extension.GetInstallPath());
 				text.AppendLine("State: " + extension.GetState());

@@ -14,5 +14,11 @@ namespace Devart.SytaTor
     {
       get { return "DataAnalysisItemDescription"; }
     }
+
+    /// <summary>The name a new data report file takes, before its number (the package's document service).</summary>
+    public static string DataReportMoniker
+    {
+      get { return "DataReportMoniker"; }
+    }
   }
 }

@@ -55,6 +55,15 @@ namespace Devart.SytaTor
       return parsed.ToString();
     }
 
+    /// <summary>The connection string without the given keys (the package's error report hides them).</summary>
+    public static string RemoveKeyValuePairs(string connectionString, string[] keys)
+    {
+      DbConnectionString parsed = new DbConnectionString(connectionString);
+      foreach (string key in keys)
+        parsed.modified |= parsed.values.Remove(key);
+      return parsed.ToString();
+    }
+
     public bool ContainsKey(string key)
     {
       return values.ContainsKey(key);

@@ -14,5 +14,11 @@ namespace Devart.SytaTor
     {
       get { return "NewMasterDetailCmdTooltip"; }
     }
+
+    /// <summary>The name a new master-detail file takes, before its number (the package's document service).</summary>
+    public static string MasterDetailMoniker
+    {
+      get { return "MasterDetailMoniker"; }
+    }
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.SytaTor
 {
 	[GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
 	[DebuggerNonUserCode]
-	internal class DatabaseDiagramSR
+	internal partial class DatabaseDiagramSR
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal DatabaseDiagramSR()
