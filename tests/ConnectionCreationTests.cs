@@ -59,6 +59,7 @@ namespace Tests
       ServiceManager.AddService(typeof(IWindowService).GUID, Fake.Of<IWindowService>((m, a) => m == "GetEnumerator" ? ((IEnumerable<IWindow>)new IWindow[0]).GetEnumerator() : null));
       object provider = Fake.Of<IDatabaseProvider>((m, a) => m == "get_Guid" ? (object)ProviderId : m == "get_DisplayName" ? ProviderName
         : m == "CreateObject" ? ((string)a[0] == "DataConnectionSupport" ? Support() : (string)a[0] == "DataConnectionEditor" ? new Editor() : null) : null, typeof(IFactory));
+      factory = Fake.Of<IDatabaseProviderObjectFactory>((m, a) => m == "CreateObject" ? Support() : null, typeof(IFactory));
       ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, Fake.Of<IDatabaseProviderService>((m, a) =>
         m == "get_Count" ? (object)1 : m == "get_Item" && (a[0] is int || ProviderId.Equals(a[0])) ? provider : null));
     }
@@ -136,6 +137,33 @@ namespace Tests
       Assert.Equal(names, Start().GetConnections().Select(c => c.Name));
     }
 
+    // The package's settings export of the connection list (054 ConnectionPersistence on XmlStorageGeneral): written into
+    // a setting element and read back as the settings import hands it (on the element's first child); a stored connection
+    // that the list already has is skipped, another one is added.
+    [Fact]
+    public void SettingsExport_ConnectionsReadBack_AnExistingOneSkipped()
+    {
+      DataConnectionService service = Start();
+      service.CreateConnection(ProviderId, "Data Source=a.invalid;User ID=sa", "Sales", false);
+      IDataConnection stock = service.CreateConnection(ProviderId, "Data Source=b.invalid;User ID=dev", "Stock", false);
+      Type persistence = typeof(DataConnectionService).Assembly.GetType("ConnectionPersistence", true);
+      var text = new StringWriter();
+      using (var writer = new System.Xml.XmlTextWriter(text))
+      {
+        writer.WriteStartElement("Settings");
+        persistence.GetMethod("SaveConnections").Invoke(null, new object[] { writer });
+        writer.WriteEndElement();
+      }
+      service.RemoveConnection(stock);
+
+      var reader = new System.Xml.XmlTextReader(new StringReader(text.ToString()));
+      reader.Read();
+      reader.Read();
+      persistence.GetMethod("LoadConnections").Invoke(null, new object[] { reader });
+      Assert.Equal(new[] { "Sales", "Stock" }, service.GetConnections().Select(c => c.Name));
+      Assert.Equal(System.Xml.XmlNodeType.EndElement, reader.NodeType);
+    }
+
     // The provider's connection: the secret parameters are the password; opening goes to the server through SqlClient.
     // The studio's start (README "Start"): the installer's registry data beside Studio.exe names the module of the
     // connection and provider services, which hands them as the shell asks for them (IModule.GetService); /setup loads
@@ -175,6 +203,8 @@ namespace Tests
       }
     }
 
+    static object factory;
+
     static IDataConnectionSupport Support()
     {
       string connectionString = null;
@@ -187,6 +217,8 @@ namespace Tests
         switch (m)
         {
           case "get_Provider": return ProviderId;
+          case "get_Factory": return factory;
+          case "CopyTo": ((IDataConnectionSupport)a[0]).ConnectionString = connectionString; return null;
           case "get_ConnectionString": return connectionString;
           case "set_ConnectionString": connectionString = (string)a[0]; return null;
           case "get_DataConnection": return connection;
