@@ -301,5 +301,73 @@ namespace Tests
       Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
       Assert.Equal("An error occurred with the following error message: \"Devart SSIS Data Flow Components for Redshift is not installed.\"", refused.Message);
     }
+
+    // A cloud provider's connection manager and lookup (080's bases): the manager refuses its own connection without a
+    // licence; in a package it gives the lookup's helper the secrets that its connection string leaves out, and the
+    // connection so made is handed in behind the licence check. The lookup joins each key on one column of the object
+    // and copies another: the copied value of each row, null for a row sent to No Match.
+    static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
+    {
+      Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
+      object helper = typeof(Devart.SSIS.SqlShim.BaseComponent).GetProperty("Helper", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lookup);
+      var factory = (System.Data.Common.DbProviderFactory)Call(helper, "GetProviderFactory");
+      System.Data.Common.DbConnectionStringBuilder builder = factory.CreateConnectionStringBuilder();
+      builder.ConnectionString = manager.ConnectionString;
+      Call(helper, "ApplyConnectionManagerSettings", new Package().Connections.Add(type, manager), builder);
+      using (IDbConnection connection = factory.CreateConnection())
+      {
+        connection.ConnectionString = builder.ConnectionString;
+        connection.Open();
+        var metaData = new ComponentMetaData100(lookup) { Name = "Lookup" };
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.ProvideComponentProperties();
+        design.SetComponentProperty("Lookup Object", table);
+        CloudProviderTests.Hand(lookup, connection);
+        IDTSInput100 input = metaData.InputCollection[0];
+        var columns = new List<(int, DataType)> { CloudProviderTests.Map(input, null, 1000) };
+        IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
+        reference.Name = "ReferenceColumn";
+        reference.Value = key;
+        IDTSOutput100 match = metaData.OutputCollection[0];
+        IDTSOutputColumn100 column = design.InsertOutputColumnAt(match.ID, 0, "Found", "");
+        design.SetOutputColumnProperty(match.ID, column.ID, "SourceColumn", copied);
+        columns.Add((column.LineageID, column.DataType));
+        PipelineBuffer buffer = CloudProviderTests.Run(lookup, input.ID, columns, keys.Select(k => new object[] { k }).ToArray());
+        return Enumerable.Range(0, keys.Length).Select(i => { buffer.CurrentRow = i; return buffer.GetRowOutput(i) == match.ID ? Convert.ToString(buffer[1]) : null; }).ToArray();
+      }
+    }
+
+    [Fact]
+    public void TheMailChimpLookupFindsAFolderThroughItsConnectionManager()
+    {
+      int port = 19000 + new Random().Next(1000);
+      using (var service = new MailChimpService.ChimpService(port, "0123abcd-us7"))
+      {
+        service.AddFolder("News", "campaign");
+        service.AddFolder("Layouts", "template");
+        var manager = new Devart.SSIS.MailChimp.MailChimpConnectionManager { ConnectionString = "Proxy Host=127.0.0.1;Proxy Port=" + port };
+        var errors = new FreshBooksProviderTests.Errors();
+        Assert.Equal(DTSExecResult.Failure, manager.Validate(errors));
+        Assert.Equal("No API key specified.", errors.Last);
+        manager.APIKey = "0123abcd-us7";
+        Assert.DoesNotContain("0123abcd", manager.ConnectionString);
+        Assert.Equal(new object[] { "2", null }, LookUp(manager, "DevartMailChimp", new Devart.SSIS.MailChimp.MailChimpLookup(), "Folders", "Name", "Id", "Layouts", "Sofa"));
+      }
+    }
+
+    [Fact]
+    public void TheSalesforceLookupFindsAnAccountThroughItsConnectionManager()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Ann Ltd" }, { "Industry", "Retail" } });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Bob Inc" }, { "Industry", "Energy" } });
+        var manager = new Devart.SSIS.Salesforce.SalesforceConnectionManager { ConnectionString = "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port };
+        Assert.DoesNotContain("secret1", manager.ConnectionString);
+        Assert.Equal(new object[] { null, "Energy" }, LookUp(manager, "QuadeNiaalesforce", new Devart.SSIS.Salesforce.SalesforceLookup(), "Account", "Name", "Industry", "Cid Co", "Bob Inc"));
+      }
+    }
   }
 }

@@ -8,6 +8,7 @@ using System.Data.Common;
 using System.Xml;
 using Devart.SSIS.Attributes;
 using Devart.SSIS.Common;
+using ResDescriptionAttribute = Devart.SSIS.Attributes.ResDescriptionAttribute;
 
 namespace Devart.SSIS.MailChimp
 {
@@ -22,7 +23,7 @@ namespace Devart.SSIS.MailChimp
     LocalizationType = typeof(MailChimpConnectionManager),
     ConnectionContact = "Devart")]
   [EditorBrowsable(EditorBrowsableState.Never)]
-  public class MailChimpConnectionManager : CommonConnectionManager
+  public class MailChimpConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
   {
     internal const string ConnectionManagerName = "MailChimpConnectionManager";
     internal const string ConnectionTypeName = "DevartMailChimp";
@@ -72,7 +73,7 @@ namespace Devart.SSIS.MailChimp
       get { return MailChimpConnectionManager.ConnectionManagerName; }
     }
 
-    internal override ConnectionManagerBase2 Helper
+    internal override ComponentBase Helper
     {
       get { return MailChimpConnectionManager2.Instance; }
     }
@@ -114,7 +115,7 @@ namespace Devart.SSIS.MailChimp
     {
       MailChimpConnectionStringBuilder csb = new MailChimpConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
 
-      MailChimpConnectionManager2.Instance.SanitizeConnectionString(csb, false);
+      MailChimpConnectionManager2.Instance.ApplyConnectionOptions(csb, false);
 
       return csb.ConnectionString;
     }

@@ -53,12 +53,12 @@ namespace Devart.SSIS.MailChimp
     /// </summary>
     protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
     {
-      ((MailChimpCommand)commnad).GetParameterCollection().Add(pName, dbType);
+      ((MailChimpCommand)commnad).GetParameterCollection().AddParameter(pName, dbType);
     }
     /// <summary>
     /// Supplies the shared connection-manager helper instance used by the base lookup logic.
     /// </summary>
-    internal override ConnectionManagerBase2 Helper
+    internal override ComponentBase Helper
     {
       get { return MailChimpConnectionManager2.Instance; }
     }

@@ -29,7 +29,7 @@ namespace Devart.SSIS.Salesforce
     , LocalizationType = typeof(Devart.SSIS.Salesforce.SalesforceConnectionManager)
     , ConnectionContact = "Devart")]
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class SalesforceConnectionManager : CommonConnectionManager
+    public class SalesforceConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
     {
         #region fields
         internal const string ElementName = "SalesforceConnectionManager";
@@ -256,7 +256,7 @@ namespace Devart.SSIS.Salesforce
         /// </summary>
         protected override string ValidateConnectionString(DbConnectionStringBuilder builder)
         {
-            if (Authentication == AuthenticationType.Default)
+            if (Authentication == AuthenticationType.UserNamePassword)
             {
                 if (string.IsNullOrEmpty(User))
                     return "No user name specified.";
@@ -306,7 +306,7 @@ namespace Devart.SSIS.Salesforce
         protected override string GetConnectionString()
         {
             var builder = new SalesforceConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
-            SalesforceConnectionManagerInfo.Instance.MaskSecrets(builder, false);
+            SalesforceConnectionManagerInfo.Instance.ApplyConnectionOptions(builder, false);
             return builder.ConnectionString;
         }
 
@@ -406,7 +406,7 @@ namespace Devart.SSIS.Salesforce
 
         internal SalesforceConnectionStringBuilder ConnectionStringBuilder => (SalesforceConnectionStringBuilder)builder;
 
-        internal override ConnectionManagerBase3 Helper => SalesforceConnectionManagerInfo.Instance;
+        internal override ComponentBase Helper => SalesforceConnectionManagerInfo.Instance;
         #endregion
     }
 }

@@ -62,22 +62,22 @@ namespace Devart.SSIS.Salesforce
 
     protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
     {
-      ((ParameterCollectionBase<SalesforceParameter>)((SalesforceCommand)commnad).SalesforceParameters).AddParameter(pName, dbType);
+      ((ParameterCollection3<SalesforceParameter>)((SalesforceCommand)commnad).SalesforceParameters).AddParameter(pName, dbType);
     }
 
     /// <summary>
     /// A column named ID in any letter case always matches exactly, since record IDs differing only
     /// in case are different records; other columns follow the base rule.
     /// </summary>
-    protected override bool UseCaseInsensitiveLookup(ColumnBinding cInfo)
+    protected override bool UseCaseInsensitiveLookup(SqlShim.ColumnInfo cInfo)
     {
       // Salesforce ID should be case sensitive.
-      if (cInfo.Name.ToUpper() == "ID")
+      if (cInfo.ColumnName.ToUpper() == "ID")
         return false;
       return base.UseCaseInsensitiveLookup(cInfo);
     }
 
-    internal override Common.ConnectionManagerBase3 Helper
+    internal override Common.ComponentBase Helper
     {
       get { return SalesforceConnectionManagerInfo.Instance; }
     }

@@ -16,7 +16,7 @@ namespace Devart.SSIS.BigQuery
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     [DtsConnection(ConnectionType = "DevartBigQuery", DisplayName = "Devart BigQuery Connection Manager", Description = "Devart Connection Manager for BigQuery connections", IconResource = "Devart.SSIS.BigQuery.Images.ConnectionManager.ico", UITypeName = "Devart.SSIS.BigQuery.Design.BigQueryConnectionManagerUI, Devart.SSIS.BigQuery.110, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701", LocalizationType = typeof(BigQueryConnectionManager), ConnectionContact = "Devart")]
-    public class BigQueryConnectionManager : CommonConnectionManager
+    public class BigQueryConnectionManager : Devart.SSIS.SqlShim.CommonConnectionManager
     {
         internal const string PersistName = "BigQueryConnectionManager";
         internal const string ConnectionDisplayName = "Devart BigQuery Connection Manager";
@@ -159,7 +159,7 @@ namespace Devart.SSIS.BigQuery
         protected override string GetConnectionString()
         {
             BigQueryConnectionStringBuilder maskedBuilder = new BigQueryConnectionStringBuilder(ConnectionStringBuilder.ConnectionString);
-            BigQueryConnectionManager2.Instance.ApplySecurityMask(maskedBuilder, false);
+            BigQueryConnectionManager2.Instance.ApplyConnectionOptions(maskedBuilder, false);
             return maskedBuilder.ConnectionString;
         }
 
@@ -224,7 +224,7 @@ namespace Devart.SSIS.BigQuery
             get { return (BigQueryConnectionStringBuilder)(object)builder; }
         }
 
-        internal override CommonConnectionManagerBase Helper
+        internal override ComponentBase Helper
         {
             // The same shared instance that GetConnectionString uses for masking.
             get { return BigQueryConnectionManager2.Instance; }

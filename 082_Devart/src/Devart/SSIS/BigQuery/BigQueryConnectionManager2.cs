@@ -10,7 +10,7 @@ using Microsoft.SqlServer.Dts.Runtime;
 
 using Devart.SSIS.Common;
 using Devart.SSIS.Common.Design;
-using Devart.SSIS.BigQuery.Design;
+using Devart.SSIS.SqlShim;
 using Devart.Data.BigQuery;
 
 namespace Devart.SSIS.BigQuery
@@ -19,7 +19,7 @@ namespace Devart.SSIS.BigQuery
   /// Singleton that supplies BigQuery-specific settings, credential masking and the OAuth sign-in
   /// to the shared SSIS components.
   /// </summary>
-  internal class BigQueryConnectionManager2 : ConnectionManagerBase2
+  internal class BigQueryConnectionManager2 : ComponentBase
   {
     const string USER_AUTHORIZATION_ENDPOINT = "https://accounts.google.com/o/oauth2/auth";
     const string TOKEN_SERVER_ENDPOINT = "https://accounts.google.com/o/oauth2/token";
@@ -33,17 +33,17 @@ namespace Devart.SSIS.BigQuery
 
     #region Helper Members
 
-    public override string GetManagerName()
+    public override string GetEditorCaption()
     {
       return "BigQueryConnectionManager";
     }
 
-    public override string GetProviderName()
+    public override string GetComponentDescription()
     {
       return "DevartBigQuery";
     }
 
-    public override string GetManagerDisplayName()
+    public override string GetContactInfo()
     {
       return "Devart BigQuery Connection Manager";
     }
@@ -57,42 +57,45 @@ namespace Devart.SSIS.BigQuery
     /// These keywords must match the builder's keyword aliases; proxy password comes from the
     /// common keywords.
     /// </summary>
-    public override void ApplySecurityMask(DbConnectionStringBuilder connectionStringBuilder, bool mask)
+    public override void ApplyConnectionOptions(DbConnectionStringBuilder connectionStringBuilder, bool mask)
     {
       BigQueryConnectionStringBuilder builder = (BigQueryConnectionStringBuilder)connectionStringBuilder;
-      PasswordReplacement("Client ID", builder, mask);
-      PasswordReplacement("Client Secret", builder, mask);
-      PasswordReplacement("Refresh Token", builder, mask);
-      PasswordReplacement("Proxy Password", builder, mask);
+      MaskOrClearKey("Client ID", builder, mask);
+      MaskOrClearKey("Client Secret", builder, mask);
+      MaskOrClearKey("Refresh Token", builder, mask);
+      MaskOrClearKey("Proxy Password", builder, mask);
     }
 
-    public override void CopySettingsFromManager(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
+    public override void ApplyConnectionManagerSettings(ConnectionManager connectionManager, DbConnectionStringBuilder builder)
     {
-      CopyProperty(connectionManager, builder, "ClientId", "Client ID");
-      CopyProperty(connectionManager, builder, "ClientSecret", "Client Secret");
-      CopyProperty(connectionManager, builder, "RefreshToken", "Refresh Token");
+      CopyPropertyToBuilder(connectionManager, builder, "ClientId", "Client ID");
+      CopyPropertyToBuilder(connectionManager, builder, "ClientSecret", "Client Secret");
+      CopyPropertyToBuilder(connectionManager, builder, "RefreshToken", "Refresh Token");
     }
 
-    public override ComponentEditor CreateEditor()
+    // 082's editor dialog and its UI helper are in no file: the base control edits the connection.
+    public override ConnectionControlBase CreateConfigurationForm()
     {
-      return new BigQueryConnectionStringEditorDialog();
+      return new ConnectionControlBase(this);
     }
 
-    public override ComponentUi CreateComponentUi(IServiceProvider serviceProvider, IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool flag)
-    {
-      return new BigQueryConnectionManagerUIHelper(serviceProvider, metaData, variables, connections, flag);
-    }
+    // The data-flow members, as 080's DataFlowComponentBase gives them (its query wizard is in no file).
+    public override int GetCommandTimeout() => 30;
+    public override DbCommand CreateCommand3() => GetProviderFactory().CreateCommand();
+    public override void GetColumnMetadata(out string name, out Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType dataType, out int length, out int precision, out int scale, out int codePage, System.Data.DataRow row) => SsisHelpers.ReadColumnSchema(row, out name, out dataType, out length, out precision, out scale, out codePage);
+    public override SelectStatementDialog CreateEditor(IServiceProvider provider, IDTSComponentMetaData100 metaData, Variables variables, Connections connections, bool readOnly) => new SelectStatementDialog();
 
     public override void OnConnectionOpened(DbConnection connection)
     {
       ((BigQueryConnection)connection).CheckLicense();
     }
 
+#if SSIS_DESIGNER
     /// <summary>
     /// access_type=offline together with approval_prompt=force asks Google to issue a refresh token
     /// every time, not only on the first consent. parameters is always null.
     /// </summary>
-    public override string BuildAuthorizationUrl(DbConnectionStringBuilder connectionStringBuilder, out Dictionary<string, string> parameters)
+    public string BuildAuthorizationUrl(DbConnectionStringBuilder connectionStringBuilder, out Dictionary<string, string> parameters)
     {
       parameters = null;
       StringBuilder builder = new StringBuilder();
@@ -110,7 +113,7 @@ namespace Devart.SSIS.BigQuery
     /// Must be the host part of OAUTH2_CALLBACK, which is how the browser flow spots the redirect
     /// that carries the code.
     /// </summary>
-    public override string GetRedirectHost()
+    public string GetRedirectHost()
     {
       return "www.devart.com";
     }
@@ -120,7 +123,7 @@ namespace Devart.SSIS.BigQuery
     /// that itself contains '=' is cut at the first '=', and a "code" entry without '=' throws. If
     /// there is no code, null is passed on.
     /// </summary>
-    public override string ExchangeAuthorizationCode(DbConnectionStringBuilder connectionStringBuilder, string query, Dictionary<string, string> parameters)
+    public string ExchangeAuthorizationCode(DbConnectionStringBuilder connectionStringBuilder, string query, Dictionary<string, string> parameters)
     {
       string code = null;
 
@@ -148,37 +151,39 @@ namespace Devart.SSIS.BigQuery
       }.ToString();
     }
 
-    public override string GetProviderDisplayName()
+#endif
+
+    public override string GetConnectionLabel()
     {
       return "BigQuery";
     }
 
-    public override Icon GetConnectionManagerIcon()
+    public override Icon GetLargeIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.BigQuery.Images.ConnectionManager.ico"));
     }
 
-    public override Icon GetSourceIcon()
+    public override Icon GetSmallIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.BigQuery.Images.Source.ico"));
     }
 
-    public override Icon GetLookupIcon()
+    public override Icon GetDisabledIcon()
     {
       return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.BigQuery.Images.Lookup.ico"));
     }
 
-    public override string GetComponentPrefix()
+    public override string GetComponentClassName()
     {
       return "SSISBigQuery";
     }
 
-    public override string GetComponentClassId()
+    public override string GetComponentCategory()
     {
       return "{8E190666-F1B1-48A9-AAFC-919D9BB6A794}";
     }
 
-    public override bool SupportsMetadata()
+    public override bool SupportsPreview()
     {
       return false;
     }

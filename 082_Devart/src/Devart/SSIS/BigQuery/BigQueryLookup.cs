@@ -34,7 +34,7 @@ namespace Devart.SSIS.BigQuery
 
         protected override void AddCommandParameter(IDbCommand commnad, string pName, DbType dbType)
         {
-            ((BigQueryCommand)commnad).Parameters.Add(pName, dbType);
+            ((BigQueryCommand)commnad).Parameters.AddParameter(pName, dbType);
         }
 
         protected override string Quote(string name)
@@ -45,11 +45,11 @@ namespace Devart.SSIS.BigQuery
             return string.Join(".", parts);
         }
 
-        protected override string ValueToString(object val, ColumnInfo info)
+        protected override string ValueToString(object val, SqlShim.ColumnInfo info)
         {
             string result;
 
-            switch (info.Type)
+            switch (info.DataType)
             {
                 case DataType.DT_STR: //129
                 case DataType.DT_WSTR: // 130
@@ -121,14 +121,14 @@ namespace Devart.SSIS.BigQuery
             return result;
         }
 
-        protected override string FormatCaseInsensitiveCondition(ColumnInfo cInfo, object value)
+        protected override string FormatCaseInsensitiveCondition(SqlShim.ColumnInfo cInfo, object value)
         {
             // Only the literal is upper-cased, after escaping, so the column side must be wrapped
             // in UPPER as well for both sides to compare in the same case.
-            return string.Format("UPPER({0})={1}", Quote(cInfo.Name), ValueToString(value, cInfo).ToUpper());
+            return string.Format("UPPER({0})={1}", Quote(cInfo.ColumnName), ValueToString(value, cInfo).ToUpper());
         }
 
-        internal override CommonConnectionManagerBase Helper
+        internal override ComponentBase Helper
         {
             get { return BigQueryConnectionManager2.Instance; }
         }
