@@ -369,5 +369,24 @@ namespace Tests
         Assert.Equal(new object[] { null, "Energy" }, LookUp(manager, "QuadeNiaalesforce", new Devart.SSIS.Salesforce.SalesforceLookup(), "Account", "Name", "Industry", "Cid Co", "Bob Inc"));
       }
     }
+
+    [Fact]
+    public void TheBigQueryLookupFindsARowThroughItsConnectionManager()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new BigQueryService.WarehouseService(port, "acme", "client", "secret", "refresh"))
+      {
+        service.AddTable("shop", "people", "id:INTEGER", "name:STRING", "age:INTEGER");
+        service.AddRow("shop", "people", 1, "Ann", 31);
+        service.AddRow("shop", "people", 2, "Bob", 25);
+        var manager = new Devart.SSIS.BigQuery.BigQueryConnectionManager { ConnectionString = "Client Id=client;Client Secret=secret;Project Id=acme;DataSet Id=shop;Proxy Host=127.0.0.1;Proxy Port=" + port };
+        var errors = new FreshBooksProviderTests.Errors();
+        Assert.Equal(DTSExecResult.Failure, manager.Validate(errors));
+        Assert.Equal("No refresh token specified.", errors.Last);
+        manager.RefreshToken = "refresh";
+        Assert.DoesNotContain("refresh;", manager.ConnectionString);
+        Assert.Equal(new object[] { "25", null }, LookUp(manager, "DevartBigQuery", new Devart.SSIS.BigQuery.BigQueryLookup(), "shop.people", "name", "age", "Bob", "Eve"));
+      }
+    }
   }
 }

@@ -7,7 +7,8 @@
 // given), and under "bigquery/v2/projects/{project}" with that token: "datasets" (the list), "datasets/{d}" (one),
 // "datasets/{d}/tables" (the list), "datasets/{d}/tables/{t}" (its schema), "queries" (POST: runs the statement and
 // answers its first page) and "queries/{job}?pageToken=" (the next page). The statements it runs are the plain forms
-// the provider passes on: SELECT columns FROM table [WHERE conditions joined by AND], INSERT INTO table (columns)
+// the provider passes on: SELECT columns FROM table [WHERE conditions joined by AND, such groups in parentheses joined by OR] (a
+// schema read wrapped in SELECT * FROM (...) AS result LIMIT 0), INSERT INTO table (columns)
 // VALUES (values), UPDATE table SET column = value, ... [WHERE ...], DELETE FROM table [WHERE ...]; values are
 // 'strings', numbers, NULL or @parameters. Values are held as the service sends them, as text. Errors are answered
 // as the service does: {"error": {"code", "message"}}.
@@ -245,12 +246,17 @@ namespace BigQueryService
           parameters[(string)parameter["name"]] = given.ContainsKey("value") ? Convert.ToString(given["value"], System.Globalization.CultureInfo.InvariantCulture) : null;
         }
       string defaultDataSet = request.ContainsKey("defaultDataset") ? (string)((Dictionary<string, object>)request["defaultDataset"])["datasetId"] : null;
-      List<string> words = Regex.Matches((string)request["query"], @"`[^`]*`|'(?:[^']|'')*'|@\w+|-?\d+(?:\.\d+)?|[A-Za-z_][\w.]*|<>|!=|<=|>=|[=<>(),*;]")
+      // A schema read wraps its query: SELECT * FROM (query) AS result LIMIT 0 answers the query's columns and no row.
+      string text = (string)request["query"];
+      Match schemaOnly = Regex.Match(text, @"^SELECT \* FROM \((.*)\) AS result LIMIT 0$", RegexOptions.Singleline);
+      if (schemaOnly.Success)
+        text = schemaOnly.Groups[1].Value;
+      List<string> words = Regex.Matches(text, @"`[^`]*`(?:\.`[^`]*`)*|'(?:[^']|'')*'|@\w+|-?\d+(?:\.\d+)?|[A-Za-z_][\w.]*|<>|!=|<=|>=|[=<>(),*;]")
         .Cast<Match>().Select(m => m.Value).Where(w => w != ";").ToList();
       int at = 0;
       Func<string> next = () => at < words.Count ? words[at++] : "";
       Func<string, bool> take = w => { if (at < words.Count && string.Equals(words[at], w, StringComparison.OrdinalIgnoreCase)) { at++; return true; } return false; };
-      Func<string, string> name = w => w.Trim('`');
+      Func<string, string> name = w => w.Replace("`", "");
       Func<string, string> value = w => w.StartsWith("@") ? parameters[w.Substring(1)] : w.StartsWith("'") ? w.Substring(1, w.Length - 2).Replace("''", "'") : string.Equals(w, "NULL", StringComparison.OrdinalIgnoreCase) ? null : w;
       Func<Table> from = () =>
       {
@@ -264,15 +270,25 @@ namespace BigQueryService
       };
       Func<Func<Dictionary<string, string>, bool>> where = () =>
       {
-        List<Func<Dictionary<string, string>, bool>> conditions = new List<Func<Dictionary<string, string>, bool>>();
+        // Terms joined by OR, each a comparison or a parenthesised list of comparisons joined by AND.
+        List<List<Func<Dictionary<string, string>, bool>>> terms = new List<List<Func<Dictionary<string, string>, bool>>>();
         if (take("WHERE"))
           do
           {
-            string column = name(next()), operation = next(), operand = value(next());
-            conditions.Add(row => Compare(row[column], operation, operand));
+            List<Func<Dictionary<string, string>, bool>> conditions = new List<Func<Dictionary<string, string>, bool>>();
+            bool grouped = take("(");
+            do
+            {
+              string column = name(next()), operation = next(), operand = value(next());
+              conditions.Add(row => Compare(row[column], operation, operand));
+            }
+            while (take("AND"));
+            if (grouped)
+              take(")");
+            terms.Add(conditions);
           }
-          while (take("AND"));
-        return row => conditions.All(c => c(row));
+          while (take("OR"));
+        return row => terms.Count == 0 || terms.Any(t => t.All(c => c(row)));
       };
       string verb = next().ToUpperInvariant();
       if (verb == "SELECT")
@@ -285,7 +301,7 @@ namespace BigQueryService
         List<string[]> fields = columns.Contains("*") ? table.Columns : columns.Select(c => table.Columns.First(t => t[0] == c)).ToList();
         Func<Dictionary<string, string>, bool> filter = where();
         string job = "job_" + Guid.NewGuid().ToString("N");
-        jobs[job] = new Result { Columns = fields, Rows = table.Rows.Where(filter).Select(r => fields.Select(f => r[f[0]]).ToArray()).ToList() };
+        jobs[job] = new Result { Columns = fields, Rows = table.Rows.Where(row => !schemaOnly.Success && filter(row)).Select(r => fields.Select(f => r[f[0]]).ToArray()).ToList() };
         return Page(job, 0, ref status);
       }
       int affected;
