@@ -370,6 +370,39 @@ namespace Tests
       }
     }
 
+    // 103's source on 080's SqlShim source base, its connection handed in behind the licence check: its statement's
+    // columns become the output, and the rows of the statement fill the buffer.
+    [Fact]
+    public void TheSalesforceSourceReadsTheRowsOfItsStatement()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      using (var connection = (IDbConnection)Activator.CreateInstance(typeof(MySqlSource).Assembly.GetType("Devart.Data.Salesforce.SalesforceConnection2", true), "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Ann Ltd" }, { "Industry", "Retail" } });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Bob Inc" }, { "Industry", "Energy" } });
+        connection.Open();
+        var source = new Devart.SSIS.Salesforce.SalesforceSource();
+        var metaData = new ComponentMetaData100(source) { Name = "Source" };
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.ProvideComponentProperties();
+        design.SetComponentProperty("SelectStatement", "SELECT Name, Industry FROM Account WHERE Industry = 'Energy'");
+        CloudProviderTests.Hand(source, connection);
+        design.ReinitializeMetaData();
+        var columns = metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().ToList();
+        Assert.Equal(new[] { "Name", "Industry" }, columns.Select(c => c.Name));
+        source.BufferManager = new CloudProviderTests.Lineage { Ids = columns.Select(c => c.LineageID).ToList() };
+        source.PreExecute();
+        var buffer = new PipelineBuffer(columns.Select(c => new BufferColumn { DataType = c.DataType, MaxLength = c.Length, LineageID = c.LineageID }).ToArray());
+        source.PrimeOutput(1, new[] { metaData.OutputCollection[0].ID }, new[] { buffer });
+        buffer.CurrentRow = -1;
+        Assert.True(buffer.NextRow());
+        Assert.Equal("Bob Inc:Energy", buffer[0] + ":" + buffer[1]);
+        Assert.False(buffer.NextRow());
+      }
+    }
+
     [Fact]
     public void TheBigQueryLookupFindsARowThroughItsConnectionManager()
     {

@@ -103,12 +103,12 @@ namespace Devart.SSIS.Salesforce
 			command.BulkQuery = (bool)ComponentMetaData.CustomPropertyCollection["BulkQuery"].Value;
 			// CommandTimeout is optional, so it is looked up rather than indexed and the command
 			// keeps its own timeout when absent.
-			IDTSCustomProperty100 commandTimeout = SqlShim.PropertyHelper.FindProperty(ComponentMetaData, "CommandTimeout");
+			IDTSCustomProperty100 commandTimeout = SqlShim.SsisHelpers.FindCustomProperty(ComponentMetaData, "CommandTimeout");
 			if (commandTimeout != null)
 				command.CommandTimeout = (int)Convert.ToInt32(commandTimeout.Value);
 			return command;
 		}
 
-		internal override SSIS.Common.ConnectionManagerBase3 Helper { get { return SalesforceConnectionManagerInfo.Instance; } }
+		internal override SSIS.Common.ComponentBase Helper { get { return SalesforceConnectionManagerInfo.Instance; } }
 	}
 }
