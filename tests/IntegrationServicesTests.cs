@@ -360,5 +360,125 @@ namespace Tests
         }
       }
     }
+
+    // A cloud provider's connection manager and lookup (080's bases): the manager refuses its own connection without a
+    // licence; in a package it gives the lookup's helper the secrets that its connection string leaves out, and the
+    // connection so made is handed in behind the licence check. The lookup joins each key on one column of the object
+    // and copies another: the copied value of each row, null for a row sent to No Match.
+    static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
+    {
+      Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
+      object helper = typeof(Devart.SSIS.SqlShim.BaseComponent).GetProperty("Helper", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lookup);
+      var factory = (System.Data.Common.DbProviderFactory)Call(helper, "GetProviderFactory");
+      System.Data.Common.DbConnectionStringBuilder builder = factory.CreateConnectionStringBuilder();
+      builder.ConnectionString = manager.ConnectionString;
+      Call(helper, "ApplyConnectionManagerSettings", new Package().Connections.Add(type, manager), builder);
+      using (IDbConnection connection = factory.CreateConnection())
+      {
+        connection.ConnectionString = builder.ConnectionString;
+        connection.Open();
+        var metaData = new ComponentMetaData100(lookup) { Name = "Lookup" };
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.ProvideComponentProperties();
+        design.SetComponentProperty("Lookup Object", table);
+        CloudProviderTests.Hand(lookup, connection);
+        IDTSInput100 input = metaData.InputCollection[0];
+        var columns = new List<(int, DataType)> { CloudProviderTests.Map(input, null, 1000) };
+        IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
+        reference.Name = "ReferenceColumn";
+        reference.Value = key;
+        IDTSOutput100 match = metaData.OutputCollection[0];
+        IDTSOutputColumn100 column = design.InsertOutputColumnAt(match.ID, 0, "Found", "");
+        design.SetOutputColumnProperty(match.ID, column.ID, "SourceColumn", copied);
+        columns.Add((column.LineageID, column.DataType));
+        PipelineBuffer buffer = CloudProviderTests.Run(lookup, input.ID, columns, keys.Select(k => new object[] { k }).ToArray());
+        return Enumerable.Range(0, keys.Length).Select(i => { buffer.CurrentRow = i; return buffer.GetRowOutput(i) == match.ID ? Convert.ToString(buffer[1]) : null; }).ToArray();
+      }
+    }
+
+    [Fact]
+    public void TheMailChimpLookupFindsAFolderThroughItsConnectionManager()
+    {
+      int port = 19000 + new Random().Next(1000);
+      using (var service = new MailChimpService.ChimpService(port, "0123abcd-us7"))
+      {
+        service.AddFolder("News", "campaign");
+        service.AddFolder("Layouts", "template");
+        var manager = new Devart.SSIS.MailChimp.MailChimpConnectionManager { ConnectionString = "Proxy Host=127.0.0.1;Proxy Port=" + port };
+        var errors = new FreshBooksProviderTests.Errors();
+        Assert.Equal(DTSExecResult.Failure, manager.Validate(errors));
+        Assert.Equal("No API key specified.", errors.Last);
+        manager.APIKey = "0123abcd-us7";
+        Assert.DoesNotContain("0123abcd", manager.ConnectionString);
+        Assert.Equal(new object[] { "2", null }, LookUp(manager, "DevartMailChimp", new Devart.SSIS.MailChimp.MailChimpLookup(), "Folders", "Name", "Id", "Layouts", "Sofa"));
+      }
+    }
+
+    [Fact]
+    public void TheSalesforceLookupFindsAnAccountThroughItsConnectionManager()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Ann Ltd" }, { "Industry", "Retail" } });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Bob Inc" }, { "Industry", "Energy" } });
+        var manager = new Devart.SSIS.Salesforce.SalesforceConnectionManager { ConnectionString = "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port };
+        Assert.DoesNotContain("secret1", manager.ConnectionString);
+        Assert.Equal(new object[] { null, "Energy" }, LookUp(manager, "QuadeNiaalesforce", new Devart.SSIS.Salesforce.SalesforceLookup(), "Account", "Name", "Industry", "Cid Co", "Bob Inc"));
+      }
+    }
+
+    // 103's source on 080's SqlShim source base, its connection handed in behind the licence check: its statement's
+    // columns become the output, and the rows of the statement fill the buffer.
+    [Fact]
+    public void TheSalesforceSourceReadsTheRowsOfItsStatement()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      using (var connection = (IDbConnection)Activator.CreateInstance(typeof(MySqlSource).Assembly.GetType("Devart.Data.Salesforce.SalesforceConnection2", true), "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Ann Ltd" }, { "Industry", "Retail" } });
+        service.Add("Account", new Dictionary<string, string> { { "Name", "Bob Inc" }, { "Industry", "Energy" } });
+        connection.Open();
+        var source = new Devart.SSIS.Salesforce.SalesforceSource();
+        var metaData = new ComponentMetaData100(source) { Name = "Source" };
+        CManagedComponentWrapper design = metaData.Instantiate();
+        design.ProvideComponentProperties();
+        design.SetComponentProperty("SelectStatement", "SELECT Name, Industry FROM Account WHERE Industry = 'Energy'");
+        CloudProviderTests.Hand(source, connection);
+        design.ReinitializeMetaData();
+        var columns = metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().ToList();
+        Assert.Equal(new[] { "Name", "Industry" }, columns.Select(c => c.Name));
+        source.BufferManager = new CloudProviderTests.Lineage { Ids = columns.Select(c => c.LineageID).ToList() };
+        source.PreExecute();
+        var buffer = new PipelineBuffer(columns.Select(c => new BufferColumn { DataType = c.DataType, MaxLength = c.Length, LineageID = c.LineageID }).ToArray());
+        source.PrimeOutput(1, new[] { metaData.OutputCollection[0].ID }, new[] { buffer });
+        buffer.CurrentRow = -1;
+        Assert.True(buffer.NextRow());
+        Assert.Equal("Bob Inc:Energy", buffer[0] + ":" + buffer[1]);
+        Assert.False(buffer.NextRow());
+      }
+    }
+
+    [Fact]
+    public void TheBigQueryLookupFindsARowThroughItsConnectionManager()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new BigQueryService.WarehouseService(port, "acme", "client", "secret", "refresh"))
+      {
+        service.AddTable("shop", "people", "id:INTEGER", "name:STRING", "age:INTEGER");
+        service.AddRow("shop", "people", 1, "Ann", 31);
+        service.AddRow("shop", "people", 2, "Bob", 25);
+        var manager = new Devart.SSIS.BigQuery.BigQueryConnectionManager { ConnectionString = "Client Id=client;Client Secret=secret;Project Id=acme;DataSet Id=shop;Proxy Host=127.0.0.1;Proxy Port=" + port };
+        var errors = new FreshBooksProviderTests.Errors();
+        Assert.Equal(DTSExecResult.Failure, manager.Validate(errors));
+        Assert.Equal("No refresh token specified.", errors.Last);
+        manager.RefreshToken = "refresh";
+        Assert.DoesNotContain("refresh;", manager.ConnectionString);
+        Assert.Equal(new object[] { "25", null }, LookUp(manager, "DevartBigQuery", new Devart.SSIS.BigQuery.BigQueryLookup(), "shop.people", "name", "age", "Bob", "Eve"));
+      }
+    }
   }
 }
