@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Threading;
 using Devart.SytaTor;
@@ -72,6 +73,95 @@ namespace Tests
         if (language != null)
           ServiceManager.AddService(languageId, language);
       }
+    }
+
+    // SELECT t.| FROM dbo.T t, then SELECT T.| FROM dbo.T: the SQL provider's script scope provider (as the source's
+    // target provider asks for it at a completion request) puts the statement's table sources, with their aliases,
+    // into the declaration repository under the script's moniker; the member list's data provider resolves t (and
+    // the unaliased T) to dbo.T, which a server scope of this test's own gives through IScopeProvider (no SQL Server
+    // here), and lists T's columns.
+    [Fact]
+    public void AnAliasDotAndATableNameDotListTheColumnsOfTheirTable()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID };
+      object[] previous = Array.ConvertAll(ids, id => ServiceManager.GetService(id));
+      var repository = new DeclarationRepository();
+      ServiceManager.AddService(ids[0], options.Object);
+      ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
+      ServiceManager.AddService(ids[2], new DataConnectionModule().GetService(ids[2]));
+      ServiceManager.AddService(ids[3], repository);
+      var root = new IocContainer();
+      ServiceManager.AddService(ids[4], root); // the provider containers' root, where the completion finds its factory's container
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        var container = new IocContainer(Guid.NewGuid(), root);
+        container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        var table = new CompositeDeclaration("T", DeclarationType.Table);
+        var schema = new CompositeDeclaration("dbo", DeclarationType.Schema);
+        var database = new CompositeDeclaration("db", DeclarationType.Database);
+        foreach (string column in new[] { "id", "name" })
+          table.Members.Add(new Declaration(column, DeclarationType.Column, default(Devart.Windows.Forms.Drawing.ImageResource), null) { Parent = table });
+        table.Parent = schema;
+        schema.Members.Add(table);
+        schema.Parent = database;
+        database.Members.Add(schema);
+        var server = new Devart.SytaTor.Scope(new ServerLocation("server:test", null));
+        server.AddDeclaration(database);
+        var serverProvider = new Mock<IScopeProvider>();
+        serverProvider.Setup(p => p.GetScope("server:test")).Returns(server);
+        repository.AddScope("server:test", serverProvider.Object, false);
+        var owners = new DefaultNameMap();
+        owners.SetCurrentOwner(DeclarationType.Database, "db");
+        owners.SetCurrentOwner(DeclarationType.Schema, "dbo");
+        var environment = new Mock<IZalbeLiaEnvironmentDescriptor>();
+        environment.Setup(e => e.FactoryId).Returns(container.Id);
+        environment.Setup(e => e.ActiveScope).Returns("a.sql");
+        environment.Setup(e => e.LegalScopes).Returns(new List<string> { "a.sql", "server:test" });
+        environment.Setup(e => e.GetDefaultOwners(It.IsAny<Point>())).Returns(owners);
+        var host = new Mock<IZalbeLiaWindowHost>();
+        host.Setup(h => h.EditorSource).Returns(new Mock<IDbEditorSource>().Object);
+        object collector = Activator.CreateInstance(typeof(ContextProcessData).Assembly.GetType("HZ.CodeContextCollector"), container, host.Object, CancellationToken.None);
+        var tokens = new SqlServerTokenSourceProvider();
+        Func<string, string, string, IList<IDeclaration>> members = (before, after, name) =>
+        {
+          new ScriptTargetProvider(container).Update("a.sql", tokens.GetTokens(before + after));
+          var caret = new Point(before.Length, 0);
+          var data = new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.MemberList, caret, 0), null) { RelativePosition = caret };
+          data.Context = new EntireContext { Position = caret, SyntaxContext = new MemberNames(caret, name) };
+          data.Context.CodeContext = (CodeContext)collector.GetType().GetMethod("GetCodeContext").Invoke(collector, new object[]
+            { new TokenStream(tokens.GetTokens(before)), new TokenStream(tokens.GetTokens(after)), data, new SqlScriptState(), StartParseRule.SqlScript });
+          return new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object).GetList(data.Context).Result.Select(m => m.Path.Declaration).ToList();
+        };
+
+        Assert.Equal(new[] { "id", "name" }, members("SELECT t.", " FROM dbo.T t", "t").Select(d => d.Name).OrderBy(n => n));
+        Assert.Equal(new[] { "id", "name" }, members("SELECT T.", " FROM dbo.T", "T").Select(d => d.Name).OrderBy(n => n));
+        Assert.Empty(members("SELECT u.", " FROM dbo.T t", "u"));
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+        for (int i = 0; i < ids.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(ids[i], previous[i]);
+          else
+            ServiceManager.RegisterService(ids[i], id => null);
+      }
+    }
+
+    /// <summary>The names typed before the caret's dot, as the member list's syntax context gives them.</summary>
+    private class MemberNames : Devart.SytaTor.ZalbeLia.Core.SyntaxContexts.SyntaxContext, IMemberListContext
+    {
+      public MemberNames(Point caret, string name) : base(caret, new List<string>(name.Split('.'))) { }
+      public string NextWord => null;
+      public bool IsStartQuoteTyped => false;
+      public bool IsEndQuoteTyped => false;
+      public QuoteKind StartQuote => QuoteKind.None;
+      public QuoteKind EndQuote => QuoteKind.None;
+      public bool CanAutoCommit => true;
     }
   }
 }

@@ -53,6 +53,8 @@ namespace Devart.SytaTor
         return new ProviderCollection();
       else if (serviceId == typeof(LanguageService.ILanguageService).GUID)
         return new SqlServer.SqlServerLanguageService();
+      else if (serviceId == typeof(DeclarationRepository.IDeclarationRepository).GUID)
+        return new DeclarationRepository.DeclarationRepository();
       return null;
     }
 

@@ -21,7 +21,13 @@ namespace Devart.Shell.Common
     {
       if (ReferenceEquals(a, null)) return b;
       if (ReferenceEquals(b, null)) return a;
-      return new BitSet(Or(a, b));
+      return Kinds(a, b, new BitSet(Or(a, b)));
+    }
+
+    /// <summary>A mask made of declaration kinds stays one (DbObjectType), as the completion engine casts it back.</summary>
+    private static BitSet Kinds(BitSet a, BitSet b, BitSet result)
+    {
+      return a is Devart.SytaTor.DbObjectType || b is Devart.SytaTor.DbObjectType ? Devart.SytaTor.DbObjectType.FromBits(result) : result;
     }
 
     public static BitSet operator &(BitSet a, BitSet b)
@@ -30,7 +36,7 @@ namespace Devart.Shell.Common
       ulong[] result = new ulong[System.Math.Min(a.words.Length, b.words.Length)];
       for (int i = 0; i < result.Length; i++)
         result[i] = a.words[i] & b.words[i];
-      return new BitSet(result);
+      return Kinds(a, b, new BitSet(result));
     }
 
     /// <summary>The bits in one set and not in the other.</summary>
@@ -40,7 +46,7 @@ namespace Devart.Shell.Common
       ulong[] result = new ulong[System.Math.Max(x.Length, y.Length)];
       for (int i = 0; i < result.Length; i++)
         result[i] = (i < x.Length ? x[i] : 0UL) ^ (i < y.Length ? y[i] : 0UL);
-      return new BitSet(result);
+      return Kinds(a, b, new BitSet(result));
     }
 
     /// <summary>The set moved up by that many bits (bit i becomes bit i + count).</summary>

@@ -152,6 +152,9 @@ namespace Devart.SytaTor.SqlServer
     {
       if (this.IsDirty || this.contours.Count == 0)
         this.Parse();
+      if (action == TextAction.ListMembers || action == TextAction.CompleteWord || action == TextAction.ParameterInfo || action == TextAction.QuickInfo)
+        foreach (ScriptTargetProvider provider in this.targetProviders.ToArray()) // the completion's requests: the script's scope for its names
+          provider.Update(this.Moniker, Tokenizer.GetTokens(this.TextUpTo(new Point(int.MaxValue, int.MaxValue)), true));
       foreach (TextSpan span in this.contours)
         if (span.Start.Y <= position.Y && position.Y <= span.End.Y)
           return new ScriptContext(span, this.scriptState) { Position = position };

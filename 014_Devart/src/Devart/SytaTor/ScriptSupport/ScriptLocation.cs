@@ -28,7 +28,10 @@ namespace Devart.SytaTor.ScriptSupport
 
 		public ScriptLocation(Guid providerId, string moniker, TextSpan span, LocationType type) : this(moniker, span, providerId)
 		{
+			this.type = type;
 		}
+
+		private LocationType type = LocationType.File;
 
 		public Guid ProviderId { get; set; }
 
@@ -36,15 +39,15 @@ namespace Devart.SytaTor.ScriptSupport
 
 		public IScriptLocation CreateNested(TextSpan span)
 		{
-			return new ScriptLocation(moniker, span, ProviderId) { Parent = this };
+			return new ScriptLocation(ProviderId, moniker, span, type) { Parent = this };
 		}
 
 		public LocationType Type
 		{
 			get
 			{
-				// Always File, regardless of what Moniker holds.
-				return LocationType.File;
+				// File unless the location was made with another type (an editor's script).
+				return type;
 			}
 		}
 

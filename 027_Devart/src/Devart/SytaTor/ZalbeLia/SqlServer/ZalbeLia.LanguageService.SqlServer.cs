@@ -51,6 +51,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>(); // the language service's formatter, which the completion's controllers resolve
       builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerTokenSourceProvider, ITokenSourceProvider>(); // the tokenizer the ALTER text reads
       builder.RegisterSingletone<Devart.SytaTor.LanguageService.SqlServer.SqlServerSyntaxSchema, ISyntaxSchema>(); // its token numbers, which the name generator reads
+      builder.RegisterSingletone<Devart.SytaTor.LanguageService.SqlServer.SqlServerScriptScopeProvider, Devart.SytaTor.DeclarationRepository.IScopeProviderFactory>(); // the script scopes (aliases, table sources) the source's target provider and the completion service ask for
     }
   }
 }

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Devart.Shell;
+using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.LanguageService.Lexer;
+using ScriptLocation = Devart.SytaTor.ScriptSupport.ScriptLocation;
+
+namespace Devart.SytaTor.LanguageService.SqlServer
+{
+  /// <summary>
+  /// SQL Server's script scopes, the SQL provider container's IScopeProviderFactory ("ScriptScopeProvider"; no file
+  /// holds SQL Server's built-in declarations, so for another name it gives this provider too, which has no script
+  /// there and adds no scope). No file holds the grammar's scope builder, so it reads a script's tokens: each
+  /// statement (SELECT, INSERT, UPDATE, DELETE or MERGE at the outer level) is a query scope of the script, a
+  /// SELECT in parentheses a child of its statement's, and each holds its table sources: a name after FROM, JOIN, a
+  /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
+  /// FromListItem named by the name's last part, each a reference to the table source of that name.
+  /// </summary>
+  public class SqlServerScriptScopeProvider : IScriptScopeProvider, IScopeProviderFactory
+  {
+    private static readonly HashSet<string> Statements = new HashSet<string> { "select", "insert", "update", "delete", "merge" };
+    private static readonly HashSet<string> SourceKeywords = new HashSet<string> { "from", "join", "update", "into", "delete" };
+    private readonly Dictionary<string, ISqlTokenSource> scripts = new Dictionary<string, ISqlTokenSource>(StringComparer.OrdinalIgnoreCase);
+
+    public IScopeProvider GetScopeProvider(string name)
+    {
+      return this;
+    }
+
+    public void SetScript(string moniker, ISqlTokenSource tokens)
+    {
+      lock (this.scripts)
+        this.scripts[moniker] = tokens;
+    }
+
+    public IScope GetScope(string moniker)
+    {
+      ISqlTokenSource source;
+      lock (this.scripts)
+        if (!this.scripts.TryGetValue(moniker, out source))
+          return null;
+      List<SqlToken> tokens = new List<SqlToken>();
+      while (source.NextToken())
+        if (!((SqlToken)source.CurrentToken).IsHidden)
+          tokens.Add((SqlToken)source.CurrentToken);
+      ScriptScope root = new ScriptScope(ScriptScopeType.File, new ScriptLocation(Guid.Empty, moniker, new TextSpan(Point.Empty, tokens.Count > 0 ? tokens[tokens.Count - 1].End : Point.Empty), LocationType.Script));
+      List<(int Depth, ScriptScope Scope, string Word)> open = new List<(int, ScriptScope, string)>(); // the open query scopes, their parenthesis depth and first word
+      int depth = 0;
+      bool fromList = false;
+      for (int i = 0; i < tokens.Count; i++)
+      {
+        string word = SqlServerSyntaxSchema.Instance.IsKeyword(tokens[i].Type) ? tokens[i].Text.ToLowerInvariant() : null;
+        if (tokens[i].Text == "(")
+          depth++;
+        else if (tokens[i].Text == ")")
+        {
+          Close(open, depth, tokens[i].Start);
+          depth--;
+        }
+        else if (word != null && Statements.Contains(word) && (depth == 0 ? (open.Count == 0 || word != "select" || !IsInsert(open)) : i > 0 && tokens[i - 1].Text == "("))
+        {
+          if (depth == 0)
+            Close(open, 0, tokens[i - (i > 0 ? 1 : 0)].End);
+          ScriptScope parent = open.Count > 0 ? open[open.Count - 1].Scope : root;
+          ScriptScope scope = new ScriptScope(ScriptScopeType.Query | (depth > 0 ? ScriptScopeType.CorrelatedSubquery : ScriptScopeType.None),
+            ((IScriptLocation)root.Location).CreateNested(new TextSpan(tokens[i].Start, ((IScriptLocation)root.Location).Span.End)));
+          parent.AddScope(scope);
+          open.Add((depth, scope, word));
+        }
+        if (open.Count == 0 || open[open.Count - 1].Depth != depth)
+          continue;
+        if (word != null)
+          fromList = word == "from" || (fromList && word == "join");
+        if ((word != null && SourceKeywords.Contains(word)) || (fromList && tokens[i].Text == ","))
+          i = AddSource(open[open.Count - 1].Scope, tokens, i + 1) - 1;
+      }
+      return root;
+    }
+
+    private static bool IsInsert(List<(int Depth, ScriptScope Scope, string Word)> open)
+    {
+      return open[open.Count - 1].Word == "insert";
+    }
+
+    /// <summary>Ends the open scopes of that depth or deeper where the position is.</summary>
+    private static void Close(List<(int Depth, ScriptScope Scope, string Word)> open, int depth, Point end)
+    {
+      while (open.Count > 0 && open[open.Count - 1].Depth >= depth)
+      {
+        ((IScriptLocation)open[open.Count - 1].Scope.Location).Span.End = end;
+        open.RemoveAt(open.Count - 1);
+      }
+    }
+
+    /// <summary>Adds the table source (a dotted name, AS and an alias) that starts at the index; returns the index after it.</summary>
+    private static int AddSource(ScriptScope scope, List<SqlToken> tokens, int index)
+    {
+      SqlServerSyntaxSchema schema = SqlServerSyntaxSchema.Instance;
+      List<string> names = new List<string>();
+      int start = index;
+      while (index < tokens.Count && schema.IsIdentifier(tokens[index].Type, false))
+      {
+        names.Add(tokens[index++].Text);
+        if (index + 1 < tokens.Count && tokens[index].Text == "." && schema.IsIdentifier(tokens[index + 1].Type, false))
+          index++;
+        else
+          break;
+      }
+      if (names.Count == 0)
+        return index;
+      string alias = null;
+      int asAt = index < tokens.Count && string.Equals(tokens[index].Text, "as", StringComparison.OrdinalIgnoreCase) ? index + 1 : index;
+      if (asAt < tokens.Count && schema.IsIdentifier(tokens[asAt].Type, false))
+      {
+        alias = tokens[asAt].Text;
+        index = asAt + 1;
+      }
+      IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(tokens[start].Start, tokens[index - 1].End));
+      scope.AddDeclaration(new ReferenceDeclaration(0, alias ?? names[names.Count - 1], alias != null ? DeclarationType.Alias : DeclarationType.FromListItem,
+        default(Devart.Windows.Forms.Drawing.ImageResource), location, names.ToArray(), DeclarationType.TablesSourceTypes));
+      return index;
+    }
+  }
+}
