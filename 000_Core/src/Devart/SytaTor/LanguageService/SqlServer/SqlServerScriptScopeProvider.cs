@@ -38,7 +38,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
     {
       ISqlTokenSource source;
       lock (this.scripts)
-        if (!this.scripts.TryGetValue(moniker, out source))
+        if (!this.scripts.TryGetValue(moniker, out source) || !this.scripts.Remove(moniker)) // read once: the repository keeps the scope
           return null;
       List<SqlToken> tokens = new List<SqlToken>();
       while (source.NextToken())
