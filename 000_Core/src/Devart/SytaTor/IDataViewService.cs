@@ -1,6 +1,7 @@
 namespace Devart.SytaTor
 {
   /// <summary>Makes the documents' Data views and holds the shell's data window (the view results may be redirected to).</summary>
+  [System.Runtime.InteropServices.Guid("95FD0A82-4B07-4032-8A4D-F5C2CC50DF2A")]
   public interface IDataViewService
   {
     IDataView CreateDataView();
