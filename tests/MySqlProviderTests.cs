@@ -320,7 +320,7 @@ namespace Tests
 
     // The MySQL SQL document's executor runs a query as Execute does and reads its rows into the result table, whose
     // list it indexes at PrefetchRowCount (200) to fetch that far: a result of more rows than that and one of a single
-    // row each come whole, and the first run's reader is closed, so the connection runs the second.
+    // row each come whole, and the first run's reader is closed, so the connection runs the second; the Data view shows it.
     [Fact]
     public void TheMySqlExecutorReadsResultsOfMoreRowsThanItsPrefetchAndOfOneRowWhole()
     {
@@ -351,6 +351,14 @@ namespace Tests
           Assert.Equal(new[] { 300, 1 }, tables.Select(t => t.Rows.Count));
           Assert.Equal(300L, Convert.ToInt64(tables[0].Rows[299][0]));
           Assert.Equal(1L, Convert.ToInt64(tables[1].Rows[0]["x"]));
+
+          // The document's Data view, as the data editor module's service makes it, shows the result.
+          var module = (IModule)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.DataEditor.DataEditorModule", true));
+          using (var view = (System.Windows.Forms.Control)((IDataViewService)module.GetService(typeof(IDataViewService).GUID)).CreateDataView())
+          {
+            ((IDataView)view).ViewData(new[] { null, tables[0] });
+            Assert.Same(tables[0], ((IDataView)view).DataTable);
+          }
         }
       }
       finally
