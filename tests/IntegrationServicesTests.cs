@@ -304,12 +304,14 @@ namespace Tests
 
     // A cloud provider's destination (080's DestinationComponent) as the designer sets it up for an insert into the
     // object, handed the open connection; its rows run through the host's buffer, each new id to the output.
-    static (ComponentMetaData100, PipelineBuffer) Load(Devart.SSIS.SqlShim.DestinationComponent destination, IDbConnection connection, string objectName, string[] names, params object[][] rows)
+    static (ComponentMetaData100, PipelineBuffer) Load(Devart.SSIS.SqlShim.DestinationComponent destination, IDbConnection connection, string objectName, string[] names, object[][] rows, params (string, object)[] settings)
     {
       var metaData = new ComponentMetaData100(destination) { Name = "Destination" };
       CManagedComponentWrapper design = metaData.Instantiate();
       design.ProvideComponentProperties();
       design.SetComponentProperty("ObjectName", objectName);
+      foreach (var (name, value) in settings)
+        design.SetComponentProperty(name, value);
       CloudProviderTests.Hand(destination, connection);
       design.ReinitializeMetaData();
       var columns = names.Select((name, i) => CloudProviderTests.Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
@@ -336,7 +338,7 @@ namespace Tests
       using (var service = new QuickBooksService.AccountingService(port, "4620816365", "ck-1", "at-1"))
       using (IDbConnection connection = Connect("QuickBooks.QuickBooksConnection2", "Company Id=4620816365;Access Token=at-1;Access Token Secret=ats;Consumer Key=ck-1;Consumer Secret=cs;Proxy Host=127.0.0.1;Proxy Port=" + port))
       {
-        var (metaData, buffer) = Load(new Devart.SSIS.QuickBooks.QuickBooksDestination(), connection, "Customer", new[] { "DisplayName", "CompanyName" }, new object[] { "Cole", "Cole Ltd" }, new object[] { "Dunn", "Dunn plc" });
+        var (metaData, buffer) = Load(new Devart.SSIS.QuickBooks.QuickBooksDestination(), connection, "Customer", new[] { "DisplayName", "CompanyName" }, new[] { new object[] { "Cole", "Cole Ltd" }, new object[] { "Dunn", "Dunn plc" } });
         Assert.Equal("Dunn plc", Scalar(connection, "SELECT CompanyName FROM Customer WHERE DisplayName = 'Dunn'"));
         buffer.CurrentRow = 1;
         Assert.Equal(Scalar(connection, "SELECT Id FROM Customer WHERE DisplayName = 'Dunn'") + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
@@ -354,7 +356,7 @@ namespace Tests
         store.AddResource("customerGroups", "group");
         using (IDbConnection connection = Connect("Magento.MagentoConnection", "Domain=http://127.0.0.1:" + port + ";User=admin;Password=secret1;Service Version=2"))
         {
-          Load(new Devart.SSIS.Magento.MagentoDestination(), connection, "CustomerGroups", new[] { "Name", "TaxClassId" }, new object[] { "Retail", 3 }, new object[] { "Trade", 3 });
+          Load(new Devart.SSIS.Magento.MagentoDestination(), connection, "CustomerGroups", new[] { "Name", "TaxClassId" }, new[] { new object[] { "Retail", 3 }, new object[] { "Trade", 3 } });
           Assert.Equal("Trade", Scalar(connection, "SELECT Name FROM CustomerGroups WHERE TaxClassId = 3 AND Id = 2"));
           Assert.Equal(new[] { "Retail", "Trade" }, store.Records("customerGroups").Select(r => (string)r["code"]));
         }
@@ -459,6 +461,28 @@ namespace Tests
         Assert.True(buffer.NextRow());
         Assert.Equal("Bob Inc:Energy", buffer[0] + ":" + buffer[1]);
         Assert.False(buffer.NextRow());
+      }
+    }
+
+    // 103's destination on SalesforceLoader (joined onto 000_Core's DataLoader) through the SOAP calls: the rows become
+    // accounts of the service stand-in and their new ids go on; an update by Id changes one, and a delete removes it.
+    [Fact]
+    public void TheSalesforceDestinationCreatesUpdatesAndDeletesAccounts()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      using (IDbConnection connection = Connect("Salesforce.SalesforceConnection2", "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        var (metaData, buffer) = Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Name", "Industry" }, new[] { new object[] { "Ann Ltd", "Retail" }, new object[] { "Bob Inc", "Energy" } }, ("UseBulkApi", false));
+        var accounts = service.Records("Account");
+        Assert.Equal(new[] { "Ann Ltd:Retail", "Bob Inc:Energy" }, accounts.Select(r => r["Name"] + ":" + r["Industry"]));
+        buffer.CurrentRow = 1;
+        Assert.Equal(accounts[1]["Id"] + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
+        Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id", "Industry" }, new[] { new object[] { accounts[1]["Id"], "Mining" } }, ("UseBulkApi", false), ("Action", Devart.SSIS.SqlShim.DestinationAction.Update));
+        Assert.Equal("Mining", accounts[1]["Industry"]);
+        Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id" }, new[] { new object[] { accounts[0]["Id"] } }, ("UseBulkApi", false), ("Action", Devart.SSIS.SqlShim.DestinationAction.Delete));
+        Assert.Equal(new[] { "Bob Inc" }, accounts.Select(r => r["Name"]));
       }
     }
 

@@ -87,6 +87,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
     public object Value { get; set; }
     public string TypeConverter { get; set; }
     public string UITypeEditor { get; set; }
+    public DTSCustomPropertyExpressionType ExpressionType { get; set; }
   }
 
   public class CustomPropertyCollection100 : DtsCollection100<IDTSCustomProperty100>, IDTSCustomPropertyCollection100

@@ -12,6 +12,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
   public enum DTSInsertPlacement { IP_BEFORE, IP_AFTER }
   public enum DTSUsageType { UT_READONLY, UT_READWRITE, UT_DONTUSE, UT_IGNORED = UT_DONTUSE }
   public enum DTSRowDisposition { RD_NotUsed, RD_IgnoreFailure, RD_RedirectRow, RD_FailComponent }
+  public enum DTSCustomPropertyExpressionType { CPET_NONE, CPET_NOTIFY }
 
   public interface IDTSObject100
   {
@@ -26,6 +27,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
     object Value { get; set; }
     string TypeConverter { get; set; }
     string UITypeEditor { get; set; }
+    DTSCustomPropertyExpressionType ExpressionType { get; set; }
   }
 
   public interface IDTSCustomPropertyCollection100 : IEnumerable

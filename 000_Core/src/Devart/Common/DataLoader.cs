@@ -111,6 +111,13 @@ namespace Devart.Common
         throw new InvalidOperationException("The loader's connection must be open.");
     }
 
+    /// <summary>A load needs the name of its target table.</summary>
+    protected void CheckTableName()
+    {
+      if (tableName.Length == 0)
+        throw new InvalidOperationException("The loader's table name is not set.");
+    }
+
     /// <summary>The columns are set up only while no load is prepared.</summary>
     protected void InitColumnOptions()
     {

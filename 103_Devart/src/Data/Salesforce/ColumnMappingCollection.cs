@@ -8,7 +8,7 @@ namespace Devart.Data.Salesforce
   /// the column as a string.
   /// </summary>
   [ListBindable(false)]
-  internal class ColumnMappingCollection : DataLoaderColumnCollection
+  internal class ColumnMappingCollection : ColumnCollectionBase
   {
     public new ColumnMapping this[int index]
     {
@@ -18,7 +18,7 @@ namespace Devart.Data.Salesforce
       }
       set
       {
-        base[index] = (DataLoaderColumn) value;
+        base[index] = (ColumnBase) value;
       }
     }
 
@@ -30,32 +30,32 @@ namespace Devart.Data.Salesforce
       }
       set
       {
-        base[name] = (DataLoaderColumn) value;
+        base[name] = (ColumnBase) value;
       }
     }
 
     public int AddColumn(string name, SalesforceType type)
     {
       ColumnMapping column = new ColumnMapping(name, type);
-      return this.Add((DataLoaderColumn) column);
+      return this.Add((ColumnBase) column);
     }
 
     public int AddColumn(string name, SalesforceType type, bool externalId)
     {
       ColumnMapping column = new ColumnMapping(name, type, externalId);
-      return this.Add((DataLoaderColumn) column);
+      return this.Add((ColumnBase) column);
     }
 
     public int AddTextColumn(string name)
     {
       ColumnMapping column = new ColumnMapping(name, SalesforceType.String);
-      return this.Add((DataLoaderColumn) column);
+      return this.Add((ColumnBase) column);
     }
 
     public int AddColumn(string name, bool externalId)
     {
       ColumnMapping column = new ColumnMapping(name, SalesforceType.String, externalId);
-      return this.Add((DataLoaderColumn) column);
+      return this.Add((ColumnBase) column);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ namespace Devart.Data.Salesforce
     public int AddColumn(string name, string lookupObject, string lookupField)
     {
       ColumnMapping column = new ColumnMapping(name, lookupObject, lookupField);
-      return this.Add((DataLoaderColumn) column);
+      return this.Add((ColumnBase) column);
     }
   }
 }

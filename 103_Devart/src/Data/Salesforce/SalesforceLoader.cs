@@ -32,14 +32,15 @@ namespace Devart.Data.Salesforce
     /// </summary>
     private const int MaxBufferSize = 10485760;
     private bool useBulkApi;
+    private int bufferSize;
     private int batchSize;
     private int updateStatusInterval;
     private bool parallelBatchProcessing;
     private SalesforceLoaderMode mode;
     private ISalesforceClient client;
-    private TableMetadata table;
+    private ISchemaProvider table;
     private BulkFieldInfo[] fields;
-    private FieldInfo externalIdField;
+    private ColumnMetadata externalIdField;
     private int externalIdIndex;
     private HashSet<object> externalIdValues;
     private SalesforceLoader.IBatchProcessor batchProcessor;
@@ -186,11 +187,11 @@ namespace Devart.Data.Salesforce
 
     [Description("DbLoader_BufferSize")]
     [Browsable(false)]
-    public new int BufferSize
+    public int BufferSize
     {
       get
       {
-        return base.BufferSize;
+        return this.bufferSize;
       }
       set
       {
@@ -200,8 +201,8 @@ namespace Devart.Data.Salesforce
         if (value == this.BufferSize)
           return;
         if (value > 10485760 || value < 1)
-          throw new InvalidOperationException(ErrorMessages.GetMessage("SalesforceLoader_InvalidBufferSize"));
-        base.BufferSize = value;
+          throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("SalesforceLoader_InvalidBufferSize"));
+        this.bufferSize = value;
       }
     }
 
@@ -226,9 +227,9 @@ namespace Devart.Data.Salesforce
       {
         if (!disposing)
           return;
-        this.Close();
-        this.table = (TableMetadata) null;
-        this.externalIdField = (FieldInfo) null;
+        this.CloseCommand();
+        this.table = (ISchemaProvider) null;
+        this.externalIdField = (ColumnMetadata) null;
         this.batchProcessor = (SalesforceLoader.IBatchProcessor) null;
         this.client = (ISalesforceClient) null;
         this.rowValues = (BulkFieldValue[]) null;
@@ -240,33 +241,33 @@ namespace Devart.Data.Salesforce
       }
     }
 
-    protected override string ToSalesforceName(string name)
+    protected override string QuoteColumnName(string name)
     {
       return SalesforceTypeConverter.EncodeName(name);
     }
 
-    protected override string ToDisplayName(string name)
+    protected override string UnquoteColumnName(string name)
     {
       return SalesforceTypeConverter.DecodeName(name);
     }
 
     /// <summary>Opens the loader</summary>
-    public override void Open()
+    public override void PrepareInsert()
     {
       // Calling Open a second time does nothing; it does not reload metadata or start a new job.
-      if (this.isOpened)
+      if (this.ReadOnly)
         return;
       this.CheckConnection();
       this.CheckTableName();
-      this.client = (ISalesforceClient) this.Connection.GetInnerConnection().GetClient();
+      this.client = (ISalesforceClient) this.Connection.OpenConnection().GetInnerConnection();
       // With no mappings configured, every createable field of the object becomes a column.
       if (this.Columns.Count == 0)
-        this.LoadColumns();
-      ConnectionOptions options = (ConnectionOptions) this.Connection.GetConnectionOptions();
+        this.LoadSchema();
+      Devart.Data.ConnectionOptions options = (Devart.Data.ConnectionOptions) this.Connection.GetOptions();
       // Checked after columns are loaded but before any job or batch is created, so a read-only
       // connection never sends data.
-      if (options.GetReadOnly())
-        throw new InvalidOperationException(ErrorMessages.GetMessage("Loader_ReadonlySource"));
+      if (options.ReadOnly)
+        throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("Loader_ReadonlySource"));
       this.table = this.GetTable();
       // Upsert needs both the create and the update permission, so it passes through both checks.
       if (this.mode == SalesforceLoaderMode.Insert || this.mode == SalesforceLoaderMode.Upsert)
@@ -286,14 +287,14 @@ namespace Devart.Data.Salesforce
       }
       // Only the first column marked ExternalId is used. Its values are tracked so that NextRow
       // can keep duplicate keys out of one batch.
-      this.externalIdField = (FieldInfo) null;
+      this.externalIdField = (ColumnMetadata) null;
       this.externalIdIndex = -1;
       this.externalIdValues = (HashSet<object>) null;
       this.fields = new BulkFieldInfo[this.Columns.Count];
       for (int index = 0; index < this.fields.Length; ++index)
       {
         ColumnMapping mapping = this.Columns[index];
-        FieldInfo field = this.table.GetField(mapping.Name);
+        ColumnMetadata field = this.table.GetTable(mapping.Name);
         if (mapping.ExternalId && this.externalIdField == null)
         {
           this.externalIdIndex = index;
@@ -302,16 +303,16 @@ namespace Devart.Data.Salesforce
         }
         if (mapping.IsLookup)
         {
-          TableMetadata lookupTable = this.client.GetSchema().GetTable(mapping.LookupObject);
-          FieldInfo lookupField = lookupTable.GetField(mapping.LookupField);
+          ISchemaProvider lookupTable = this.client.Parameters.GetColumn(mapping.LookupObject);
+          ColumnMetadata lookupField = lookupTable.GetTable(mapping.LookupField);
           // Flag 16384 on the target field marks it as usable as a lookup id; any other field is
           // rejected.
           if ((lookupField.ProviderFlags & 16384) != 16384)
             throw new InvalidOperationException(SalesforceLoaderMessages.GetFormattedMessage("SalesforceLoader_ColumnNotLookupId", (object) mapping.Name));
-          ConstraintBase fk = (ConstraintBase) null;
+          IKey fk = (IKey) null;
           // The mapped field must be the foreign key of a parent relation to the lookup object.
           // The relation's name is what the batch refers to.
-          foreach (ConstraintBase relation in this.table.ParentRelations)
+          foreach (IKey relation in this.table.ParentRelations)
           {
             if (string.Equals(relation.RelatedObject, lookupTable.Name, StringComparison.CurrentCultureIgnoreCase) && (object) relation.Field == (object) field)
             {
@@ -321,10 +322,10 @@ namespace Devart.Data.Salesforce
           }
           if (fk == null)
             throw new InvalidOperationException(SalesforceLoaderMessages.GetFormattedMessage("SalesforceLoader_ColumnNotFKColumn", (object) mapping.Name));
-          this.fields[index] = new BulkFieldInfo(field.Name, fk.Name, FieldTypeHelper.GetSalesforceType(lookupField), lookupTable.Name, lookupField.Name, (field.ProviderFlags & 65536) == 65536);
+          this.fields[index] = new BulkFieldInfo(field.Name, fk.Name, SalesforceTypeConverter.ToSalesforceType(lookupField.DbType), lookupTable.Name, lookupField.Name, (field.ProviderFlags & 65536) == 65536);
         }
         else
-          this.fields[index] = new BulkFieldInfo(field.Name, FieldTypeHelper.GetSalesforceType(field), field.Primary);
+          this.fields[index] = new BulkFieldInfo(field.Name, SalesforceTypeConverter.ToSalesforceType(field.DbType), field.Primary);
       }
       if (this.mode == SalesforceLoaderMode.Upsert)
       {
@@ -338,7 +339,7 @@ namespace Devart.Data.Salesforce
       // Bulk jobs on Lead or Case with no explicit rule take the object's only active assignment
       // rule, and only if the connection enables assignment rules. With zero rules, or more than
       // one, none is applied.
-      if (this.useBulkApi && (this.table.Name.ToLower() == "lead" || this.table.Name.ToLower() == "case") && string.IsNullOrEmpty(ruleId) && ((SalesforceConnectionSettings) this.Connection.GetConnectionOptions()).GetParameterStore().UseAssignmentRules)
+      if (this.useBulkApi && (this.table.Name.ToLower() == "lead" || this.table.Name.ToLower() == "case") && string.IsNullOrEmpty(ruleId) && ((SalesforceConnectionSettings) this.Connection.GetOptions()).GetParameterStore().UseAssignmentRules)
       {
         string query = string.Format("SELECT Id, SobjectType, Active FROM AssignmentRule WHERE (SobjectType = '{0}') AND (Active = True)", (object) this.table.Name);
         QueryResult queryResult = this.client.QueryAll(query);
@@ -353,7 +354,7 @@ namespace Devart.Data.Salesforce
         this.batchRowCount = 0;
         this.totalRowCount = 0;
         this.rowValues = new BulkFieldValue[this.Columns.Count];
-        this.isOpened = true;
+        this.ReadOnly = true;
       }
       catch (SalesforceException)
       {
@@ -368,12 +369,12 @@ namespace Devart.Data.Salesforce
     /// <summary>
     /// Closes the loader and releases all the associated resources.
     /// </summary>
-    public override void Close()
+    public override void CloseCommand()
     {
-      if (!this.isOpened)
+      if (!this.ReadOnly)
         return;
       // Cleared before the work below, so a failure while closing still leaves the loader closed.
-      this.isOpened = false;
+      this.ReadOnly = false;
       try
       {
         if (this.externalIdValues != null)
@@ -406,7 +407,7 @@ namespace Devart.Data.Salesforce
     {
       if (this.client == null)
         throw new InvalidOperationException(SalesforceLoaderMessages.GetMessage("SalesforceLoader_GetResultsInvalidState"));
-      if (this.isOpened)
+      if (this.ReadOnly)
         throw new InvalidOperationException(SalesforceLoaderMessages.GetFormattedMessage("SalesforceLoader_CallingMethod", (object) "GetResults"));
       // Without rows no batch was ever committed, so the processor is not asked for results.
       if (this.totalRowCount == 0)
@@ -434,9 +435,9 @@ namespace Devart.Data.Salesforce
     /// <summary>
     /// Commits the row values collected through SetValue, then clears them for the next row.
     /// </summary>
-    public override void NextRow()
+    public override void ExecuteRow()
     {
-      this.CheckOpen();
+      this.CheckPrepared();
       try
       {
         if (this.externalIdIndex != -1)
@@ -474,56 +475,56 @@ namespace Devart.Data.Salesforce
     }
 
     /// <summary>Sets the value to insert into the column with the specified index</summary>
-    public override void SetValue(int index, object value)
+    public override void SetParameterValue(int index, object value)
     {
-      this.CheckOpen();
+      this.CheckPrepared();
       // A null for a field that is neither nullable nor required is silently dropped, leaving the
       // field unset instead of sending a null.
-      if ((value == null || value == DBNull.Value) && (!this.table.GetField(this.fields[index].Name).Nullable && !this.table.GetField(this.fields[index].Name).Required))
+      if ((value == null || value == DBNull.Value) && (!this.table.GetTable(this.fields[index].Name).Nullable && !this.table.GetTable(this.fields[index].Name).Required))
         return;
       SalesforceLoaderMode mode = this.Mode;
       // In Update mode, non-updateable fields are skipped; the primary key is still kept, because
       // it identifies the record.
-      if (mode == SalesforceLoaderMode.Update && !this.table.GetField(this.fields[index].Name).Updateable && !this.table.GetField(this.fields[index].Name).Primary)
+      if (mode == SalesforceLoaderMode.Update && !this.table.GetTable(this.fields[index].Name).Updateable && !this.table.GetTable(this.fields[index].Name).Primary)
         return;
       this.rowValues[index].Value = value;
       this.rowValues[index].IsSet = true;
     }
 
-    public override void LoadColumns()
+    public override void LoadSchema()
     {
       this.CheckConnection();
       this.CheckTableName();
-      this.client = (ISalesforceClient) this.Connection.GetInnerConnection().GetClient();
-      TableMetadata metadata = this.GetTable();
+      this.client = (ISalesforceClient) this.Connection.OpenConnection().GetInnerConnection();
+      ISchemaProvider metadata = this.GetTable();
       ColumnMappingCollection mappings = this.Columns;
       mappings.Clear();
-      foreach (FieldInfo field in metadata.Fields)
+      foreach (ColumnMetadata field in metadata.Fields)
       {
         if (field.Createable)
-          mappings.Add((DataLoaderColumn) new ColumnMapping(field.Name, FieldTypeHelper.GetSalesforceType(field)));
+          mappings.Add((ColumnBase) new ColumnMapping(field.Name, SalesforceTypeConverter.ToSalesforceType(field.DbType)));
       }
     }
 
-    protected override DataLoaderColumnCollection CreateColumnCollection()
+    protected override ColumnCollectionBase CreateColumnCollection()
     {
-      return (DataLoaderColumnCollection) new ColumnMappingCollection();
+      return (ColumnCollectionBase) new ColumnMappingCollection();
     }
 
-    protected override DataLoaderColumn CreateColumn(string name, Type type)
+    protected override ColumnBase CreateColumn(string name, Type type)
     {
-      return (DataLoaderColumn) new ColumnMapping(this.ToSalesforceName(name), SalesforceLoader.GetSalesforceType(type));
+      return (ColumnBase) new ColumnMapping(this.QuoteColumnName(name), SalesforceLoader.GetSalesforceType(type));
     }
 
-    private TableMetadata GetTable()
+    private ISchemaProvider GetTable()
     {
       string name = SalesforceTypeConverter.DecodeName(this.TableName);
-      return this.client.GetSchema().GetTable(name);
+      return this.client.Parameters.GetColumn(name);
     }
 
     private void CheckNotOpen(string propertyName)
     {
-      if (this.isOpened)
+      if (this.ReadOnly)
         throw new InvalidOperationException(SalesforceLoaderMessages.GetFormattedMessage("SalesforceLoader_ChangingProperty", (object) propertyName));
     }
 
@@ -624,7 +625,7 @@ namespace Devart.Data.Salesforce
           failureCount = 0;
           foreach (Batch batch in dictionary.Values)
           {
-            ResultType state = batch.State;
+            ResultType state = batch.GetState();
             pending |= state != ResultType.Value2 && state != ResultType.Value3 && state != ResultType.Value4;
             flag |= state == ResultType.Value3 || state == ResultType.Value4;
             if (pending)
@@ -649,7 +650,7 @@ namespace Devart.Data.Salesforce
         {
           Batch batch = this.entries[index].Batch;
           // Results are only read when every batch is in state Value2 or Value3.
-          switch (batch.State)
+          switch (batch.GetState())
           {
             case ResultType.Value2:
             case ResultType.Value3:
@@ -668,13 +669,13 @@ namespace Devart.Data.Salesforce
           SalesforceLoader.BulkBatchProcessor.BatchResultEntry entry = this.entries[num1];
           // A batch that processed fewer rows than it was sent is filled with its state message as
           // failed entries. This assumes the earlier batches filled the array up to Position.
-          if (entry.Batch.NumberRecordsProcessed != entry.RowOffset)
+          if (entry.Batch.GetRecordCount() != entry.RowOffset)
           {
-            if (!string.IsNullOrEmpty(entry.Batch.StateMessage))
+            if (!string.IsNullOrEmpty(entry.Batch.GetStateMessage()))
             {
               int num2 = entry.RowOffset + collector.Position;
               for (; collector.Position < num2; ++collector.Position)
-                holder.Results[collector.Position] = new LoginResponse() { Token = (string) null, IsValid = false, Message = entry.Batch.StateMessage };
+                holder.Results[collector.Position] = new LoginResponse() { Token = (string) null, IsValid = false, Message = entry.Batch.GetStateMessage() };
             }
           }
           else

@@ -79,7 +79,7 @@ namespace Devart.SSIS.Salesforce
     {
       get
       {
-        return (int)PropertyHelper.GetCustomProperty(ComponentMetaData, "BufferSize").Value;
+        return (int)SsisHelpers.FindCustomProperty(ComponentMetaData, "BufferSize").Value;
       }
     }
 
@@ -233,7 +233,7 @@ namespace Devart.SSIS.Salesforce
         { 
         }
 
-        if (col.RelType != RelationshipUpdateType.Simple)
+        if (col.RelType != RelationshipUpdateType.None)
         {
           // ExternalId relations take the target field from the "ExternalId" property. Every other
           // non-simple mode takes it from "CachedId".
@@ -247,7 +247,7 @@ namespace Devart.SSIS.Salesforce
     }
 
 
-    protected override ColumnBinding CreateColumnInfo()
+    protected override Devart.SSIS.SqlShim.ColumnInfo CreateColumnInfo()
     {
         return new SalesforceColumnInfo();
     }
@@ -257,7 +257,7 @@ namespace Devart.SSIS.Salesforce
       // Bulk API is the default when the property is missing or has no value, for example in
       // metadata written before the property existed.
       bool useBulkApi = true;
-      IDTSCustomProperty100 p = PropertyHelper.GetCustomProperty(ComponentMetaData, "UseBulkApi");
+      IDTSCustomProperty100 p = SsisHelpers.FindCustomProperty(ComponentMetaData, "UseBulkApi");
       if (p != null && p.Value != null)
         useBulkApi = Convert.ToBoolean(p.Value);
 
@@ -285,13 +285,13 @@ namespace Devart.SSIS.Salesforce
         // field name and is in ExternalId mode. Every other column is added as a plain typed
         // field.
         if (!string.IsNullOrEmpty(sqlCol.ExternalFieldName) && sqlCol.RelType == RelationshipUpdateType.ExternalId)
-          skfLdr.Columns.Add(sqlCol.Name, sqlCol.ReferenceObject, sqlCol.ExternalFieldName);
+          skfLdr.Columns.AddColumn(sqlCol.ColumnName, sqlCol.ReferenceObject, sqlCol.ExternalFieldName);
         else
         {
           // A column is flagged as the upsert key only when its name matches the ExternalId
           // property exactly.
-          bool isExtIdColumn = (skfLdr.Mode == SalesforceLoaderMode.Upsert && sqlCol.Name == extIdProp);
-          skfLdr.Columns.Add(sqlCol.Name, ToSalesforceType(sqlCol.TypeCode), isExtIdColumn);
+          bool isExtIdColumn = (skfLdr.Mode == SalesforceLoaderMode.Upsert && sqlCol.ColumnName == extIdProp);
+          skfLdr.Columns.AddColumn(sqlCol.ColumnName, ToSalesforceType(sqlCol.DataType), isExtIdColumn);
         }
       }
 
@@ -304,10 +304,10 @@ namespace Devart.SSIS.Salesforce
       // Closing the loader sends any rows still queued and makes the per-row results available.
       try
       {
-        loader.Close();
+        loader.Load();
         loaderResults = ((SalesforceLoader)loader).GetResults();
       }
-      catch (BulkLoadException)
+      catch (Devart.Data.Salesforce.BulkLoadException)
       {
         loaderResults = ((SalesforceLoader)loader).GetResults();
       }
@@ -488,7 +488,7 @@ namespace Devart.SSIS.Salesforce
     /// <summary>
     /// Gets Helper class.
     /// </summary>
-    internal override ConnectionManagerBase3 Helper
+    internal override ComponentBase Helper
     {
       get { return SalesforceConnectionManagerInfo.Instance; }
     }
@@ -520,8 +520,9 @@ namespace Devart.SSIS.Salesforce
       return result.ToArray();
     }
 
-    internal class ExternalIdsList : StandardValuesConverterBase
+    internal class ExternalIdsList : ValueTypeConverter
     {
+#if SSIS_DESIGNER
       /// <summary>
       /// Feeds the ExternalId dropdown. When no component metadata is found, the list is empty.
       /// </summary>
@@ -561,6 +562,7 @@ namespace Devart.SSIS.Salesforce
 
         return new StandardValuesCollection(values);
       }
+#endif
     }
   }
 }

@@ -10,6 +10,7 @@ namespace Devart.Data.Salesforce.Bulk
 		private BatchStateEnum state;
 		private string stateMessage;
 		private int recordCount;
+		private int failedCount;
 
 		internal Batch(BulkJob job)
 		{
@@ -49,6 +50,11 @@ namespace Devart.Data.Salesforce.Bulk
 			return recordCount;
 		}
 
+		public int NumberRecordsFailed
+		{
+			get { return failedCount; }
+		}
+
 		internal void Update(BatchInfo info)
 		{
 			if (info == null)
@@ -58,6 +64,7 @@ namespace Devart.Data.Salesforce.Bulk
 			state = info.state;
 			stateMessage = info.stateMessage;
 			recordCount = info.numberRecordsProcessed;
+			failedCount = info.numberRecordsFailed;
 		}
 	}
 }
