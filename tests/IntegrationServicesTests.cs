@@ -316,7 +316,8 @@ namespace Tests
       design.ReinitializeMetaData();
       var columns = names.Select((name, i) => CloudProviderTests.Map(metaData.InputCollection[0], name, 1000 + i)).ToList();
       ((Output100)metaData.OutputCollection[1]).IsAttached = true;
-      columns.Add((metaData.OutputCollection[1].OutputColumnCollection[0].LineageID, metaData.OutputCollection[1].OutputColumnCollection[0].DataType));
+      if (metaData.OutputCollection[1].OutputColumnCollection.Count > 0)
+        columns.Add((metaData.OutputCollection[1].OutputColumnCollection[0].LineageID, metaData.OutputCollection[1].OutputColumnCollection[0].DataType));
       return (metaData, CloudProviderTests.Run(destination, metaData.InputCollection[0].ID, columns, rows));
     }
 
@@ -483,6 +484,24 @@ namespace Tests
         Assert.Equal("Mining", accounts[1]["Industry"]);
         Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id" }, new[] { new object[] { accounts[0]["Id"] } }, ("UseBulkApi", false), ("Action", Devart.SSIS.SqlShim.DestinationAction.Delete));
         Assert.Equal(new[] { "Bob Inc" }, accounts.Select(r => r["Name"]));
+      }
+    }
+
+    // 082's destination on 081's BigQueryLoader (joined onto 080's TableLoader) with BulkInsert off: each row is
+    // inserted through the provider's own INSERT into the warehouse stand-in, and a select reads it back.
+    [Fact]
+    public void TheBigQueryDestinationInsertsTheRowsThroughTheProvider()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new BigQueryService.WarehouseService(port, "acme", "client", "secret", "refresh"))
+      {
+        service.AddTable("shop", "people", "id:INTEGER", "name:STRING", "age:INTEGER");
+        using (IDbConnection connection = Connect("BigQuery.BigQueryConnection", "Client Id=client;Client Secret=secret;Refresh Token=refresh;Project Id=acme;DataSet Id=shop;Proxy Host=127.0.0.1;Proxy Port=" + port))
+        {
+          Load(new Devart.SSIS.BigQuery.BigQueryDestination(), connection, "people", new[] { "id", "name", "age" }, new[] { new object[] { 1, "Ann", 31 }, new object[] { 2, "Bob", 25 } }, ("BulkInsert", false));
+          Assert.Equal(new[] { "Ann:31", "Bob:25" }, service.Rows("shop", "people").Select(r => r["name"] + ":" + r["age"]));
+          Assert.Equal("25", Scalar(connection, "SELECT age FROM shop.people WHERE name = 'Bob'").ToString());
+        }
       }
     }
 

@@ -10,10 +10,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using ColumnInfo = Devart.SSIS.SqlShim.ColumnInfo;
 
 namespace Devart.SSIS.BigQuery
 {
-  [DtsPipelineComponent(ComponentType = ComponentType.Destination, DisplayName = "Devart BigQuery Destination", Description = "Loads or modifies data into an object of the BigQuery.", IconResource = "Devart.SSIS.BigQuery.Images.Destination.ico", CurrentVersion = 0)]
+  [DtsPipelineComponent(ComponentType = ComponentType.DestinationAdapter, DisplayName = "Devart BigQuery Destination", Description = "Loads or modifies data into an object of the BigQuery.", IconResource = "Devart.SSIS.BigQuery.Images.Destination.ico", CurrentVersion = 0)]
   public class BigQueryDestination : DestinationComponent
   {
     internal const string ComponentDisplayName = "Devart BigQuery Destination";
@@ -62,7 +63,7 @@ namespace Devart.SSIS.BigQuery
     {
       get
       {
-        return (int) ComponentUtils.a(this.ComponentMetaData, "UploadBatchSize").Value;
+        return (int) SsisHelpers.FindCustomProperty(this.ComponentMetaData, "UploadBatchSize").Value;
       }
     }
 
@@ -70,7 +71,7 @@ namespace Devart.SSIS.BigQuery
     {
       get
       {
-        return (bool) ComponentUtils.a(this.ComponentMetaData, "BulkInsert").Value;
+        return (bool) SsisHelpers.FindCustomProperty(this.ComponentMetaData, "BulkInsert").Value;
       }
     }
 
@@ -82,7 +83,7 @@ namespace Devart.SSIS.BigQuery
       }
     }
 
-    internal override CommonConnectionManagerBase Helper
+    internal override ComponentBase Helper
     {
       get
       {
@@ -94,7 +95,7 @@ namespace Devart.SSIS.BigQuery
     {
       base.ProvideComponentProperties();
       // BatchSize already exists in the base properties, so only its description is replaced here.
-      ComponentUtils.a(this.ComponentMetaData, "BatchSize").Description = "The max size of data uploaded to Google Cloud Storage before actually starting import.This property is applied only if BulkInsert = True.";
+      SsisHelpers.FindCustomProperty(this.ComponentMetaData, "BatchSize").Description = "The max size of data uploaded to Google Cloud Storage before actually starting import.This property is applied only if BulkInsert = True.";
       IDTSCustomProperty100 customProperty1 = this.ComponentMetaData.CustomPropertyCollection.New();
       customProperty1.Name = "UploadBatchSize";
       customProperty1.Description = "The max size of data, placed to one CSV file before uploading this file to Google Cloud Storage and starting to write data to a new CSV file.This property is applied only if BulkInsert = True.";
@@ -147,16 +148,16 @@ namespace Devart.SSIS.BigQuery
         IDTSExternalMetadataColumn100 externalMetadataColumn = columnCollection.FindObjectByID(idtsOutput100.OutputColumnCollection[(object) index].ExternalMetadataColumnID);
         // Output columns are matched to loader columns by their external metadata column name.
         // Columns with no match are skipped.
-        ColumnInfo columnInfo = ((IEnumerable<ColumnInfo>) columnsInfo).FirstOrDefault<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.c == externalMetadataColumn.Name));
+        ColumnInfo columnInfo = ((IEnumerable<ColumnInfo>) columnsInfo).FirstOrDefault<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.ColumnName == externalMetadataColumn.Name));
         if (columnInfo != null)
         {
           try
           {
-            columnInfo.ctf = this.BufferManager.FindColumnByLineageID(this.ComponentMetaData.InputCollection[(object) 0].Buffer, idtsOutput100.OutputColumnCollection[(object) index].LineageID);
+            columnInfo.TargetIndex = this.BufferManager.FindColumnByLineageID(this.ComponentMetaData.InputCollection[(object) 0].Buffer, idtsOutput100.OutputColumnCollection[(object) index].LineageID);
           }
           catch (Exception ex)
           {
-            throw new InvalidOperationException(Messages.FormatMessage("Cannot find the column with LineageID {0} in input buffer.", idtsOutput100.OutputColumnCollection[(object) index].LineageID.ToString()), ex);
+            throw new InvalidOperationException(Messages.Format("Cannot find the column with LineageID {0} in input buffer.", idtsOutput100.OutputColumnCollection[(object) index].LineageID.ToString()), ex);
           }
         }
       }
@@ -171,24 +172,25 @@ namespace Devart.SSIS.BigQuery
       string dataSetId;
       if (strArray.Length > 1)
       {
-        tableName = IdentifierQuoter.a(strArray[strArray.Length - 1]);
-        dataSetId = IdentifierQuoter.a(strArray[strArray.Length - 2]);
+        tableName = SsisHelpers.UnquoteIdentifier(strArray[strArray.Length - 1]);
+        dataSetId = SsisHelpers.UnquoteIdentifier(strArray[strArray.Length - 2]);
       }
       else
       {
-        tableName = IdentifierQuoter.a(strArray[0]);
+        tableName = SsisHelpers.UnquoteIdentifier(strArray[0]);
         dataSetId = new BigQueryConnectionStringBuilder(connection.ConnectionString).DataSetId;
       }
       // Without a dataset, the bare quoted table name is returned.
       if (string.IsNullOrEmpty(dataSetId))
-        return IdentifierQuoter.b(tableName, false);
-      return IdentifierQuoter.b(dataSetId, false) + "." + IdentifierQuoter.b(tableName, false);
+        return BigQueryReservedWords.Quote(tableName, false);
+      return BigQueryReservedWords.Quote(dataSetId, false) + "." + BigQueryReservedWords.Quote(tableName, false);
     }
 
-    protected override LoaderBase CreateLoader()
+    protected override Devart.Common.DataLoader CreateLoader()
     {
       // The bulk path is used only for Insert with BulkInsert set. Every other case, including
       // Insert without bulk, uses the row loader below.
+#if BIGQUERY_CLOUD_STORAGE
       if (this.Action == DestinationAction.Insert && this.BulkInsert)
       {
         BigQueryConnectionManager wrapper = (BigQueryConnectionManager) Microsoft.SqlServer.Dts.Runtime.DtsConvert.GetWrapper(this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager).InnerObject;
@@ -203,33 +205,34 @@ namespace Devart.SSIS.BigQuery
           storageUploadLoader.l().a(columnsInfo[index].c, ComponentUtils.a(columnsInfo[index].e), 0, 0, 0);
         return storageUploadLoader;
       }
+#endif
       BigQueryLoader loader = new BigQueryLoader(this.GetQualifiedTableName(), (DataConnection) (BigQueryConnection) connection);
-      ((DataLoader) loader).a(1);
+      loader.BatchSize = 1;
       switch (this.Action)
       {
         case DestinationAction.Insert:
-          ((DataLoader) loader).a(LoaderMode.Insert);
+          loader.Mode = LoaderMode.Insert;
           break;
         case DestinationAction.Update:
-          ((DataLoader) loader).a(LoaderMode.Update);
+          loader.Mode = LoaderMode.Update;
           break;
         case DestinationAction.Delete:
-          ((DataLoader) loader).a(LoaderMode.Delete);
+          loader.Mode = LoaderMode.Delete;
           break;
       }
       List<string> stringList = new List<string>();
       for (int index = 0; index < columnsInfo.Count; ++index)
       {
-        loader.g().a(columnsInfo[index].c, ComponentUtils.a(columnsInfo[index].e), 0, 0, 0);
+        loader.Columns.AddColumn(columnsInfo[index].ColumnName, SsisHelpers.ToDbType(columnsInfo[index].DataType), 0, 0, 0);
         // Columns flagged f are passed as the key list, which Update and Delete use to find rows.
-        if (columnsInfo[index].f)
-          stringList.Add(columnsInfo[index].c);
+        if (columnsInfo[index].IsNullable)
+          stringList.Add(columnsInfo[index].ColumnName);
       }
-      loader.a(stringList.ToArray());
+      loader.KeyFields = stringList.ToArray();
       return loader;
     }
 
-    protected override LoaderBase PrepareLoader()
+    protected override Devart.Common.DataLoader PrepareLoader()
     {
       return this.CreateLoader();
     }
@@ -241,49 +244,49 @@ namespace Devart.SSIS.BigQuery
     {
       try
       {
-        this.loader.hg();
+        this.loader.Load();
       }
-      catch (LoaderException)
+      catch (BulkLoadException)
       {
         // With redirect on, a load failure is swallowed and the rows are routed one by one below.
         // Without it, the whole buffer fails with the collected messages.
         if (!redirect)
         {
           string message = "Load failed.";
-          LoaderError[] array = ((IEnumerable<LoaderError>) ((DataLoader) this.loader).h()).Where<LoaderError>((Func<LoaderError, bool>) (r =>
+          ParameterValue[] array = ((IEnumerable<ParameterValue>) ((BulkLoader) this.loader).GetResults()).Where<ParameterValue>((Func<ParameterValue, bool>) (r =>
           {
             // Errors flagged b, or with empty text, are left out of the thrown message.
-            if (!r.b)
-              return !string.IsNullOrEmpty(r.c);
+            if (!r.IsNullable)
+              return !string.IsNullOrEmpty(r.Name);
             return false;
-          })).ToArray<LoaderError>();
+          })).ToArray<ParameterValue>();
           if (array.Length != 0)
           {
             message += "Errors:";
-            foreach (LoaderError loaderError in array)
-              message = message + Environment.NewLine + loaderError.c;
+            foreach (ParameterValue loaderError in array)
+              message = message + Environment.NewLine + loaderError.Name;
           }
           throw new Exception(message);
         }
       }
       // Only loaders that report per-row results route rows, so the bulk loader does no routing
       // here.
-      if (!(this.loader is RowErrorLoader))
+      if (!(this.loader is BulkLoader))
         return;
-      LoaderError[] results = ((DataLoader) this.loader).h();
+      ParameterValue[] results = ((BulkLoader) this.loader).GetResults();
       for (int index = 0; index < results.Length; ++index)
       {
-        if (results[index].c != null)
+        if (results[index].Name != null)
         {
           if (this.errorDescIdx != -1)
-            buffer[this.errorDescIdx] = (object) (results[index].c.Length > this.ErrorDescLenght ? results[index].c.Substring(0, this.ErrorDescLenght) : results[index].c);
+            buffer[this.errorDescIdx] = (object) (results[index].Name.Length > ErrorDescLenght ? results[index].Name.Substring(0, ErrorDescLenght) : results[index].Name);
           buffer.DirectErrorRow(errorOutput.ID, -1, -1);
         }
         else if (output != null)
         {
           // Only columns mapped to output 1 (ctf >= 0) are copied before the row is sent there.
-          foreach (ColumnInfo columnInfo in ((IEnumerable<ColumnInfo>) columnsInfo).Where<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.ctf >= 0)))
-            ComponentUtils.a(buffer, columnInfo.ctf, columnInfo.e, ComponentUtils.a(buffer, columnInfo.b, true));
+          foreach (ColumnInfo columnInfo in ((IEnumerable<ColumnInfo>) columnsInfo).Where<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.TargetIndex >= 0)))
+            SsisHelpers.SetColumnValue(buffer, columnInfo.TargetIndex, columnInfo.DataType, SsisHelpers.GetColumnValue(buffer, columnInfo.SourceIndex, true));
           buffer.DirectRow(output.ID);
         }
         buffer.NextRow();
