@@ -28,6 +28,8 @@ namespace Tests
   {
     const string ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
     static readonly Type StudioType = typeof(IOptionGroup);
+    static readonly Guid MySqlId = (Guid)StudioType.Assembly.GetType("Devart.Shell.Constants", true).GetField("MySqlProviderId",
+      System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
     readonly string table = "prof_" + Guid.NewGuid().ToString("N").Substring(0, 8);
     readonly IDbConnection connection;
     readonly object previousRoot = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
@@ -59,8 +61,7 @@ namespace Tests
       Run("CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20))");
       Run("INSERT INTO " + table + " VALUES (1, 'a'), (2, 'b'), (3, 'c')");
       var root = new IocContainer();
-      new IocContainer((Guid)StudioType.Assembly.GetType("Devart.Shell.Constants", true).GetField("MySqlProviderId",
-        System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null), root).Register(typeof(Executor), typeof(ISqlExecutor));
+      new IocContainer(MySqlId, root).Register(typeof(Executor), typeof(ISqlExecutor));
       ServiceManager.AddService(typeof(IIocContainer).GUID, root);
       ServiceManager.HandleExceptionDelegate = (sender, error) => failure = error;
     }
@@ -147,6 +148,64 @@ namespace Tests
       DataRow selects = merged.Select("variable_name = 'Com_select'").Single();
       Assert.Equal(new object[] { "1", "1" }, new[] { selects["value1"], selects["value2"] });
       Assert.Equal(ProfilerDifference.Nonsignificant, ((IDictionary<int, ProfilerDifference>)selects["IsDifferent"])[2]);
+    }
+
+    // Query Profiling mode of a MySQL SQL document, as the start joins it: the MySQL container's SqlProfiler (what
+    // SqlDocument.Profiler resolves) runs the statement of the document's executor through 006's IQueryProfiler (the
+    // root's, by 006's registration) on MariaDB and hands the run on with Completed, which the document adds to its
+    // Profiler view (003's host of 006's control).
+    [Fact]
+    public void TheMySqlDocumentsProfilingMode_GivesTheQueryProfilersRunOfItsQuery()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var options = new Devart.SytaTor.MySqlProfilerOptionGroup(); // no query cache while profiling
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("Document", It.IsIn("RedirectToDataWindow", "StopOnError"))).Returns(false); // the executor's
+      var root = (IocContainer)ServiceManager.Container;
+      IIocContainer mySql = root[MySqlId];
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.MySql.MySqlIocModuleRegistration", true))).Register((IIocContainerBuilder)mySql);
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(root);
+      var factory = mySql.Resolve<IDatabaseProviderObjectFactory>();
+      Guid[] replaced = { typeof(IErrorListService).GUID, typeof(IDatabaseProviderService).GUID }; // the error list, the provider list
+      object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      ServiceManager.AddService(replaced[0], new Mock<IErrorListService> { DefaultValue = DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[1], Mock.Of<IDatabaseProviderService>(p => p[MySqlId] == Mock.Of<IDatabaseProvider>(d => d.CreateObject("Factory") == factory)));
+      var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
+      ISynchronizeInvokeEx sync = ServiceManager.SyncInvoke;
+      ServiceManager.SyncInvoke = new SynchronizeInvokeEx(); // this thread is the UI thread
+      try
+      {
+        support.ConnectionString = ConnectionString;
+        support.Open();
+        var executor = (Devart.SytaTor.SqlExecutor)mySql.Resolve<ISqlExecutor>();
+        executor.ConnectionSupport = support;
+        executor.Sql = "SELECT name FROM " + table + " WHERE name > 'a'";
+        Devart.SytaTor.SqlProfiler profiler = mySql.Resolve<Devart.SytaTor.SqlProfiler>();
+        profiler.SqlExecutor = executor;
+        object run = null;
+        profiler.Completed += (sender, e) => run = e.Parameter;
+        profiler.Start(false); // as the document starts it; the executor and the run's events come to this thread
+        while (!profiler.IsDone)
+          System.Windows.Forms.Application.DoEvents();
+        if (failure != null)
+          throw new Xunit.Sdk.XunitException(failure.ToString());
+
+        var result = Assert.IsType<ProfilerHistoryElement>(run);
+        Assert.Equal(executor.Sql, result.SqlText);
+        Assert.Equal("1", ((DataTable)result.FindElement(ProfilerElementType.ServerProperties).Data).Select("Variable_name = 'Com_select'").Single()["Value"]);
+        Assert.NotEmpty(((DataTable)result.FindElement(ProfilerElementType.QueryStats).Data).Rows);
+        Assert.Equal(table, ((DataTable)result.FindElement(ProfilerElementType.QueryPlanOld).Data).Rows[0]["table"]);
+      }
+      finally
+      {
+        support.Dispose();
+        ServiceManager.SyncInvoke = sync;
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(replaced[i], id => null);
+      }
     }
 
     // The MySQL profiler's control (as its registration gives it) shows a run's SHOW PROFILE states in its profile grid,

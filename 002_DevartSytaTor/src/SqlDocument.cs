@@ -2240,6 +2240,9 @@ namespace Devart.SytaTor
         protected virtual void OnProfilerCompleted(AsyncOperationEventArgs e)
         {
             CreateViewControl(Views["Profiler"]);
+            if (profilerControl == null) // the query profiler part's control (MySQL): the run its IQueryProfiler gave
+                ((IQueryProfilerControl)Views["Profiler"].Control).AddItem((IQueryProfilerElement)e.Parameter);
+            else
             profilerControl.UpdateInfo(this.Profiler.ProfilerResult, ((ProfilingEventArgs)e).PlanOnly ? "ExecutionPlan" : null);
             OpenView(Views["Profiler"]);
             if (this.Window.ActiveView.Name != "Code")

@@ -19,6 +19,7 @@ namespace Devart.SytaTor.MySql
       builder.Register<MySqlExecutor, ISqlExecutor>();
       builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
       builder.Register<MySqlLanguageService, IDbLanguageService>();
+      builder.Register<QueryProfilerOperation, SqlProfiler>(); // the SQL document's profiling mode, on 006's IQueryProfiler
       builder.RegisterSingletone<global::ProductInfo, IProductInfo>();
     }
   }
