@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.Threading;
+using System.Data;
+using Devart.SytaTor.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
@@ -78,8 +80,9 @@ namespace Tests
     // SELECT t.| FROM dbo.T t, then SELECT T.| FROM dbo.T: the SQL provider's script scope provider (as the source's
     // target provider asks for it at a completion request) puts the statement's table sources, with their aliases,
     // into the declaration repository under the script's moniker; the member list's data provider resolves t (and
-    // the unaliased T) to dbo.T, which a server scope of this test's own gives through IScopeProvider (no SQL Server
-    // here), and lists T's columns.
+    // the unaliased T) to dbo.T, in the server scope that ZalbeLiaUtils.AddServerScope (the document's call) reads
+    // through a connection of this test's own (no SQL Server here) answering the catalog queries, and lists T's
+    // columns, read when first asked for (the repository's LoadUp, as the member list controller calls it).
     [Fact]
     public void AnAliasDotAndATableNameDotListTheColumnsOfTheirTable()
     {
@@ -87,7 +90,7 @@ namespace Tests
       options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
       Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID };
       object[] previous = Array.ConvertAll(ids, id => ServiceManager.GetService(id));
-      var repository = new DeclarationRepository();
+      var repository = (IDeclarationRepository)new DataConnectionModule().GetService(ids[3]);
       ServiceManager.AddService(ids[0], options.Object);
       ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
       ServiceManager.AddService(ids[2], new DataConnectionModule().GetService(ids[2]));
@@ -100,27 +103,36 @@ namespace Tests
         var container = new IocContainer(Guid.NewGuid(), root);
         container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
         ((IIocModuleRegistration)Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
-        var table = new CompositeDeclaration("T", DeclarationType.Table);
-        var schema = new CompositeDeclaration("dbo", DeclarationType.Schema);
-        var database = new CompositeDeclaration("db", DeclarationType.Database);
-        foreach (string column in new[] { "id", "name" })
-          table.Members.Add(new Declaration(column, DeclarationType.Column, default(Devart.Windows.Forms.Drawing.ImageResource), null) { Parent = table });
-        table.Parent = schema;
-        schema.Members.Add(table);
-        schema.Parent = database;
-        database.Members.Add(schema);
-        var server = new Devart.SytaTor.Scope(new ServerLocation("server:test", null));
-        server.AddDeclaration(database);
-        var serverProvider = new Mock<IScopeProvider>();
-        serverProvider.Setup(p => p.GetScope("server:test")).Returns(server);
-        repository.AddScope("server:test", serverProvider.Object, false);
+        var command = new Mock<IDbCommand>();
+        command.SetupProperty(c => c.CommandText);
+        command.Setup(c => c.CreateParameter()).Returns(() => new System.Data.SqlClient.SqlParameter());
+        command.Setup(c => c.Parameters).Returns(new System.Data.SqlClient.SqlCommand().Parameters);
+        command.Setup(c => c.ExecuteReader()).Returns(() =>
+        {
+          var rows = new DataTable();
+          bool columns = command.Object.CommandText.Contains("sys.columns");
+          foreach (string name in columns ? new[] { "name" } : new[] { "schema", "name", "type" })
+            rows.Columns.Add(name);
+          if (!columns)
+            rows.Rows.Add("dbo", "T", "U ");
+          else if (Equals(((IDataParameter)command.Object.Parameters["@schema"]).Value, "dbo") && Equals(((IDataParameter)command.Object.Parameters["@name"]).Value, "T"))
+            Array.ForEach(new[] { "id", "name" }, column => rows.Rows.Add(column));
+          return rows.CreateDataReader();
+        });
+        var connection = new Mock<IDbConnectionExtension>();
+        connection.Setup(c => c.CreateCommand()).Returns(command.Object);
+        var server = new Mock<IDataConnectionSupport>();
+        server.Setup(c => c.Provider).Returns(container.Id);
+        server.Setup(c => c.ConnectionString).Returns("Data Source=srv;Initial Catalog=db");
+        server.Setup(c => c.LockIDbConnection("db")).Returns(connection.Object);
+        ZalbeLiaUtils.AddServerScope(server.Object, "db", false, true);
         var owners = new DefaultNameMap();
         owners.SetCurrentOwner(DeclarationType.Database, "db");
         owners.SetCurrentOwner(DeclarationType.Schema, "dbo");
         var environment = new Mock<IZalbeLiaEnvironmentDescriptor>();
         environment.Setup(e => e.FactoryId).Returns(container.Id);
         environment.Setup(e => e.ActiveScope).Returns("a.sql");
-        environment.Setup(e => e.LegalScopes).Returns(new List<string> { "a.sql", "server:test" });
+        environment.Setup(e => e.LegalScopes).Returns(new List<string> { "a.sql", ZalbeLiaUtils.GetConnectionScopeMoniker(server.Object) });
         environment.Setup(e => e.GetDefaultOwners(It.IsAny<Point>())).Returns(owners);
         var host = new Mock<IZalbeLiaWindowHost>();
         host.Setup(h => h.EditorSource).Returns(new Mock<IDbEditorSource>().Object);
@@ -134,7 +146,11 @@ namespace Tests
           data.Context = new EntireContext { Position = caret, SyntaxContext = new MemberNames(caret, name) };
           data.Context.CodeContext = (CodeContext)collector.GetType().GetMethod("GetCodeContext").Invoke(collector, new object[]
             { new TokenStream(tokens.GetTokens(before)), new TokenStream(tokens.GetTokens(after)), data, new SqlScriptState(), StartParseRule.SqlScript });
-          return new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object).GetList(data.Context).Result.Select(m => m.Path.Declaration).ToList();
+          var list = new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object);
+          var result = list.GetList(data.Context);
+          if (result.IncompleteInfo.IsIncomplete && repository.LoadUp(result.IncompleteInfo).Wait(5000))
+            result = list.GetList(data.Context);
+          return result.Result.Select(m => m.Path.Declaration).ToList();
         };
 
         Assert.Equal(new[] { "id", "name" }, members("SELECT t.", " FROM dbo.T t", "t").Select(d => d.Name).OrderBy(n => n));

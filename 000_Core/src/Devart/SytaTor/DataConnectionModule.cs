@@ -54,7 +54,7 @@ namespace Devart.SytaTor
       else if (serviceId == typeof(LanguageService.ILanguageService).GUID)
         return new SqlServer.SqlServerLanguageService();
       else if (serviceId == typeof(DeclarationRepository.IDeclarationRepository).GUID)
-        return new DeclarationRepository.DeclarationRepository();
+        return new DeclarationRepository.DeclarationRepository(LanguageService.SqlServer.SqlServerServerScopeProvider.Load); // a server scope's columns read when first asked for
       return null;
     }
 

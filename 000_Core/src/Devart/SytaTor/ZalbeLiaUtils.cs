@@ -67,14 +67,26 @@ namespace Devart.SytaTor
       if (connectionSupport == null || !CanGetConnectionScopeMoniker(connectionSupport.Provider))
         return;
       string moniker = GetConnectionScopeMoniker(connectionSupport);
+      ServerScope scope;
       lock (scopes)
       {
-        ServerScope scope;
         if (!scopes.TryGetValue(moniker, out scope))
-          scopes.Add(moniker, new ServerScope(moniker, connectionSupport, databaseName, async));
+          scopes.Add(moniker, scope = new ServerScope(moniker, connectionSupport, databaseName, async));
         else if (update && (scope.Connection != connectionSupport || scope.Database != databaseName))
           scope.Update(connectionSupport, databaseName);
+        else
+          return;
       }
+      LoadServerScope(scope);
+    }
+
+    /// <summary>Hands the scope to the declaration repository, read by the provider container's "ServerScopeProvider".</summary>
+    private static void LoadServerScope(ServerScope scope)
+    {
+      IIocContainer container = ServiceManager.GetContainer(scope.ProviderId);
+      Devart.SytaTor.DeclarationRepository.IDeclarationRepository repository = ServiceManager.GetService<Devart.SytaTor.DeclarationRepository.IDeclarationRepository>();
+      if (repository != null && container.IsRegistered<Devart.SytaTor.DeclarationRepository.IScopeProviderFactory>())
+        repository.AddScope(scope.Moniker, container.Resolve<Devart.SytaTor.DeclarationRepository.IScopeProviderFactory>().GetScopeProvider("ServerScopeProvider"), scope.Async);
     }
 
     /// <summary>
@@ -86,16 +98,17 @@ namespace Devart.SytaTor
       if (connectionSupport == null || !CanGetConnectionScopeMoniker(connectionSupport.Provider))
         return;
       string moniker = GetConnectionScopeMoniker(connectionSupport);
+      ServerScope scope;
       lock (scopes)
       {
-        ServerScope scope;
         if (!scopes.TryGetValue(moniker, out scope))
           return;
         if (reload)
-          scopes[moniker] = new ServerScope(moniker, connectionSupport, databaseName, scope.Async);
+          scopes[moniker] = scope = new ServerScope(moniker, connectionSupport, databaseName, scope.Async);
         else
           scope.Update(connectionSupport, databaseName);
       }
+      LoadServerScope(scope);
     }
 
     /// <summary>The server scope added under the moniker (its location: the connection; and its database); null for none.</summary>

@@ -164,6 +164,12 @@ namespace Devart.SytaTor.ZalbeLia
 		private async void ListMembers(bool completeWord, bool explicitRequest)
 		{
 			MemberListViewModel newModel = await hostManager.UpdateViewModelAsync<MemberListViewModel>(this, host.CaretPosition);
+			// Members not read yet (a server table's columns) are loaded, and the list is made again with them.
+			if (newModel != null && newModel.IncompleteInfo != null && newModel.IncompleteInfo.IsIncomplete)
+			{
+				await ServiceManager.GetService<Devart.SytaTor.DeclarationRepository.IDeclarationRepository>().LoadUp(newModel.IncompleteInfo);
+				newModel = await hostManager.UpdateViewModelAsync<MemberListViewModel>(this, host.CaretPosition);
+			}
 			model = newModel;
 			if (model == null || model.SuppressedByUser)
 			{

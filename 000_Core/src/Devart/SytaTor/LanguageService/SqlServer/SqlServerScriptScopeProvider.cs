@@ -9,9 +9,9 @@ using ScriptLocation = Devart.SytaTor.ScriptSupport.ScriptLocation;
 namespace Devart.SytaTor.LanguageService.SqlServer
 {
   /// <summary>
-  /// SQL Server's script scopes, the SQL provider container's IScopeProviderFactory ("ScriptScopeProvider"; no file
-  /// holds SQL Server's built-in declarations, so for another name it gives this provider too, which has no script
-  /// there and adds no scope). No file holds the grammar's scope builder, so it reads a script's tokens: each
+  /// SQL Server's script scopes, the SQL provider container's IScopeProviderFactory ("ScriptScopeProvider"; for
+  /// "ServerScopeProvider" it gives a connection's scope, SqlServerServerScopeProvider; no file holds SQL Server's
+  /// built-in declarations, so for another name it gives this provider too, which has no script there and adds no scope). No file holds the grammar's scope builder, so it reads a script's tokens: each
   /// statement (SELECT, INSERT, UPDATE, DELETE or MERGE at the outer level) is a query scope of the script, a
   /// SELECT in parentheses a child of its statement's, and each holds its table sources: a name after FROM, JOIN, a
   /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
@@ -25,7 +25,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
 
     public IScopeProvider GetScopeProvider(string name)
     {
-      return this;
+      return name == "ServerScopeProvider" ? new SqlServerServerScopeProvider() : (IScopeProvider)this;
     }
 
     public void SetScript(string moniker, ISqlTokenSource tokens)
