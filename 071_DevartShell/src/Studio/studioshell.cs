@@ -863,6 +863,7 @@ namespace Devart.Shell.Studio
 			RegisterObjectWithGuid(typeof(ITextEditorService).GUID, delegate { return new StudioTextEditorService(); });
 			RegisterObjectWithGuid(typeof(IHelpService).GUID, delegate { return new BrilaBex.Help.StudioHelpService(); });
 			RegisterObjectWithGuid(typeof(IEventsService).GUID, delegate { return new EventService(); });
+			RegisterObjectWithGuid(typeof(IAnalyticsService).GUID, delegate { return new Devart.Shell.Analytics.AnalyticsService(); });
 			if (parameters.Features.Shortcuts)
 				RegisterObjectWithGuid(typeof(IShortcutManager).GUID, new ObjectCreator(CreateShortcutManager));
 			if (parameters.Features.OutputWindow)
