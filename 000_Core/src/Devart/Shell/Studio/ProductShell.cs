@@ -7,6 +7,7 @@ namespace Devart.Shell.Studio
   /// (registered by the installer) opens; "QueryProfilerModule": 006's registration of the MySQL query profiler, its control
   /// and history, and 037's execution plan command and plan files. It registers the document outline tool window
   /// and places its command in the View menu.
+  /// "QueryBuilder": the SQL document's Design view and Insert Query commands (002, 003, 048).
   /// </summary>
   internal sealed class ProductShell : StudioShell
   {
@@ -19,6 +20,7 @@ namespace Devart.Shell.Studio
       base.InitializeFeatures(features);
       features.AddFeature("VersionControl");
       features.AddFeature("QueryProfilerModule");
+      features.AddFeature("QueryBuilder");
     }
 
     /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>
