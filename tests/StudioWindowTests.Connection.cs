@@ -100,7 +100,7 @@ namespace Tests
         Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
         // The Output's General pane, where the executor and the shell write, shows its text (the start's line).
         Click(575, 101); // View
-        Click(560, 152); // Output, under the SQL document's Text
+        ClickMenuItem("ViewOutputCmdText", 524); // Output, under the SQL document's views
         int text = 0;
         using (Bitmap pane = new Bitmap(195, 11))
         {

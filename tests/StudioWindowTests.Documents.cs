@@ -56,6 +56,38 @@ namespace Tests
       }
     }
 
+    // The SQL document from the start offers its Design view (the query builder, with the product's QueryBuilder
+    // feature) in the View menu; chosen, the view bar shows its button where the greyed Show Additional Views stood.
+    [Fact]
+    public void TheSqlDocumentFromTheStartSwitchesToItsDesignView()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Assert.True(DarkPixels(448, 737, 200, 14) < 20, "a view button before the switch");
+        Click(575, 101); // View
+        ClickMenuItem("DocumentViewQueryBuilder", 524); // the Design view
+        Thread.Sleep(3000);
+        Assert.True(DarkPixels(448, 737, 200, 14) > 50, "no Design view button after the switch");
+        studio.Kill();
+        studio.WaitForExit();
+      }
+    }
+
+    static int DarkPixels(int left, int top, int width, int height)
+    {
+      using (Bitmap bar = new Bitmap(width, height))
+      {
+        using (Graphics graphics = Graphics.FromImage(bar))
+          graphics.CopyFromScreen(left, top, 0, 0, bar.Size);
+        int dark = 0;
+        for (int y = 0; y < bar.Height; y++)
+          for (int x = 0; x < bar.Width; x++)
+            dark += bar.GetPixel(x, y).GetBrightness() < 0.4f ? 1 : 0;
+        return dark;
+      }
+    }
+
     // The document tabs' strip as it is drawn (Mono reads the screen of the tests' X display).
     static string Tabs()
     {

@@ -16,7 +16,7 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Click(575, 101); // View
-        Click(600, 242); // Document Outline (docked left: a.sql, then a row a statement)
+        ClickMenuItem("ViewDocOutlineCmdText", 524); // Document Outline (docked left: a.sql, then a row a statement)
         Click(700, 400); // into the editor, below the text
         Xdotool("key End Return type GO");
         Xdotool("key Return type \"select 3\"");

@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,6 +53,59 @@ namespace Tests
       using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "mousemove " + x + " " + y + " click 1") { UseShellExecute = false }))
         xdotool.WaitForExit();
       Thread.Sleep(2000);
+    }
+
+    // Clicks the item of the open drop-down menu whose caption is the given text (its captions start at left): the
+    // caption, drawn as a menu item draws it, is looked for in the menu below the menu bar, so that items that other
+    // features add above it do not move the click.
+    static void ClickMenuItem(string caption, int left)
+    {
+      const int top = 112, height = 320, slack = 6;
+      Size size;
+      bool[,] text;
+      using (Font font = new ToolStripMenuItem().Font)
+      {
+        size = TextRenderer.MeasureText(caption, font);
+        text = Dark(size, graphics => TextRenderer.DrawText(graphics, caption, font, Point.Empty, Color.Black, Color.White));
+      }
+      Xdotool("mousemove 1200 850"); // off the menu bar, whose tool tip would stand over the first item
+      Thread.Sleep(1000);
+      Size area = new Size(size.Width + 2 * slack, height + size.Height);
+      bool[,] menu = Dark(area, graphics => graphics.CopyFromScreen(left - slack, top, 0, 0, area));
+      int bestX = 0, bestY = 0, bestMiss = int.MaxValue;
+      for (int dx = 0; dx <= 2 * slack; dx++)
+        for (int dy = 0; dy < height; dy++)
+        {
+          int miss = 0;
+          for (int x = 0; x < size.Width && miss < bestMiss; x++)
+            for (int y = 0; y < size.Height; y++)
+              miss += menu[dx + x, dy + y] != text[x, y] ? 1 : 0;
+          if (miss < bestMiss)
+          {
+            bestMiss = miss;
+            bestX = dx;
+            bestY = dy;
+          }
+        }
+      Assert.True(bestMiss < size.Width * size.Height / 14, "no menu item " + caption + ": " + bestMiss);
+      Click(left - slack + bestX + size.Width / 2, top + bestY + size.Height / 2);
+    }
+
+    static bool[,] Dark(Size size, Action<Graphics> draw)
+    {
+      using (Bitmap bitmap = new Bitmap(size.Width, size.Height))
+      {
+        using (Graphics graphics = Graphics.FromImage(bitmap))
+        {
+          graphics.Clear(Color.White);
+          draw(graphics);
+        }
+        bool[,] dark = new bool[size.Width, size.Height];
+        for (int y = 0; y < size.Height; y++)
+          for (int x = 0; x < size.Width; x++)
+            dark[x, y] = bitmap.GetPixel(x, y).GetBrightness() < 0.5f;
+        return dark;
+      }
     }
 
     static string Xdotool(string args)

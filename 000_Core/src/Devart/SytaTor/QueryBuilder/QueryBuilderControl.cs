@@ -158,6 +158,8 @@ namespace Devart.SytaTor.QueryBuilder
     public bool ParseText(string text)
     {
       SelectStatement statement;
+      if (LanguageService == null) // no connection yet: nothing reads the text
+        return false;
       try
       {
         statement = LanguageService.GetExpression(text, CodeContext.Unknown) as SelectStatement;

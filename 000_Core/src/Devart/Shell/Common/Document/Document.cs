@@ -282,7 +282,7 @@ namespace Devart.Shell.Common.Document
 
     /// <summary>
     /// Makes a view ready to be shown: it gets its control, whose changes the document's window is
-    /// told of (its modified mark), and becomes visible.
+    /// told of (its modified mark), and becomes visible in its window.
     /// </summary>
     public virtual void OpenView(IDocumentView view)
     {
@@ -292,6 +292,8 @@ namespace Devart.Shell.Common.Document
         this.CreateViewControl(view);
       this.ListenTo(view);
       view.Visible = true;
+      if (this.Window != null)
+        this.Window.OpenView(view); // its window shows it (as the host's own calls expect)
     }
 
     private void ListenTo(IDocumentView view)

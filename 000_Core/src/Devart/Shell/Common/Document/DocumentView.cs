@@ -40,6 +40,7 @@ namespace Devart.Shell.Common.Document
       this.shortcutContext = shortcutContext;
       this.imageId = imageId;
       this.showInSelector = showInSelector;
+      this.CanShowWhenHidden = showInSelector;
     }
 
     public string Name
@@ -90,7 +91,8 @@ namespace Devart.Shell.Common.Document
       get { return this.showInSelector; }
     }
 
-    /// <summary>Whether the view's command is shown while the view itself is hidden.</summary>
+    /// <summary>Whether the view's command is shown while the view itself is hidden (the View menu's entry of a SQL
+    /// document's Design view): as the document asks for its view in the selector.</summary>
     public bool CanShowWhenHidden { get; set; }
 
     public bool Visible
