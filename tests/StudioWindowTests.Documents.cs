@@ -57,7 +57,8 @@ namespace Tests
     }
 
     // The SQL document from the start offers its Design view (the query builder, with the product's QueryBuilder
-    // feature) in the View menu; chosen, the view bar shows its button where the greyed Show Additional Views stood.
+    // feature) in the View menu; chosen, the view bar shows its button where the greyed Show Additional Views stood,
+    // and the text stays shown in the split's other pane.
     [Fact]
     public void TheSqlDocumentFromTheStartSwitchesToItsDesignView()
     {
@@ -69,6 +70,7 @@ namespace Tests
         ClickMenuItem("DocumentViewQueryBuilder", 524); // the Design view
         Thread.Sleep(3000);
         Assert.True(DarkPixels(448, 737, 200, 14) > 50, "no Design view button after the switch");
+        Assert.True(DarkPixels(680, 198, 100, 14) > 20, "no text in the split's text pane"); // select 1;
         studio.Kill();
         studio.WaitForExit();
       }

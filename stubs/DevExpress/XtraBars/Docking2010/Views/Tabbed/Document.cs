@@ -173,6 +173,8 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
       if (document.Container.Parent != document.Page)
         document.Page.Controls.Add(document.Container);
       TabControl tabs = TabControl;
+      if (document.Page.IsHandleCreated)
+        tabs.CreateControl(); // Mono leaves a page's window parked when its new tab control has no window yet
       tabs.TabPages.Remove(document.Page);
       tabs.TabPages.Insert(Math.Min(Math.Max(index, 0), tabs.TabPages.Count), document.Page);
       if (selectedDocument == null)
