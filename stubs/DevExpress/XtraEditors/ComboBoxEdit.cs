@@ -220,7 +220,7 @@ namespace DevExpress.XtraEditors
       System.Windows.Forms.ComboBox box = Box;
       if (box == null)
         return;
-      int index = EditValue == null ? -1 : box.Items.IndexOf(EditValue);
+      int index = EditValue == null ? -1 : IndexOfValue(EditValue);
       UpdatingInner = true;
       try
       {
@@ -238,6 +238,12 @@ namespace DevExpress.XtraEditors
       {
         UpdatingInner = false;
       }
+    }
+
+    /// <summary>The list's index of the item that holds this value.</summary>
+    protected virtual int IndexOfValue(object value)
+    {
+      return Box.Items.IndexOf(value);
     }
 
     protected override void OnPropertiesChanged()
@@ -410,6 +416,13 @@ namespace DevExpress.XtraEditors
         ImageComboBoxItem item = value == null ? null : Properties.Items.GetItem(value);
         base.EditValue = (object)item ?? value;
       }
+    }
+
+    /// <summary>The list holds the items, the value is an item's value (or the item itself, as the list hands it).</summary>
+    protected override int IndexOfValue(object value)
+    {
+      ImageComboBoxItem item = value as ImageComboBoxItem ?? Properties.Items.GetItem(value);
+      return item == null ? -1 : Box.Items.IndexOf(item);
     }
 
     protected override void DrawListItem(DrawItemEventArgs e, object item)

@@ -159,6 +159,12 @@ namespace Devart.SytaTor.MySql
       return propertyName == "CanShowCurrentSchema" ? false : base.GetProperty(propertyName);
     }
 
+    /// <summary>The server's security objects (its "SecurityObject"): the global privileges it knows.</summary>
+    protected override Devart.SytaTor.Security.DbSecurity CreateSecurityObject()
+    {
+      return new Devart.SytaTor.Security.MySql.MySqlSecurity(this);
+    }
+
     public override object Clone()
     {
       var support = new MySqlDataConnectionSupport();

@@ -7,7 +7,7 @@ namespace Devart.SytaTor.MySql
 {
   /// <summary>
   /// The MySQL provider's object factory (IDatabaseProviderObjectFactory of its container, which its module hands
-  /// to the provider list): its connection string, connection support, connection editor and server information;
+  /// to the provider list): its connection string, connection support, connection editor, password prompt and server information;
   /// other objects are the base factory's. Its Guid is the provider's id, under which its container is found.
   /// </summary>
   [Guid(Constants.MySqlProviderIdString)]
@@ -44,6 +44,8 @@ namespace Devart.SytaTor.MySql
           return new MySqlDataConnectionSupport();
         case "DataConnectionEditor":
           return new MySqlDataConnectionEditor();
+        case "DataConnectionPromptDialog":
+          return new MySqlConnectForm();
         case "ServerInformation":
           return new MySqlServerInformation();
       }

@@ -2,7 +2,7 @@ using Devart.Shell;
 
 namespace Devart.SytaTor.Security.MySql
 {
-  /// <summary>The MySQL security manager's tree and security object, which it resolves from the MySQL container.</summary>
+  /// <summary>The MySQL security manager's tree, security object and comparison service, which it resolves from the MySQL container.</summary>
   [IocRegistration(ContainerId = Constants.MySqlProviderIdString)]
   public class MySqlSecurityIocModuleRegistration : IIocModuleRegistration
   {
@@ -10,6 +10,9 @@ namespace Devart.SytaTor.Security.MySql
     {
       builder.Register<MySqlSecurityHierarchy, ISecurityDataConnectionHierarchy>();
       builder.Register<MySqlSecurityObject, IDbSecurityObject>();
+      // The editors script a user's or role's changes through the container's comparison service (the control resolves it too).
+      builder.RegisterSingletone<Devart.SytaTor.Compare.ComparisonService, IComparisonService>();
+      builder.Register<Devart.SytaTor.Compare.ComparisonServiceParameters, IComparisonServiceParameters>();
     }
   }
 }

@@ -1,11 +1,14 @@
 using Devart.Shell;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.MySql;
 using Devart.SytaTor.MySql.Security.Design;
 
 namespace Devart.SytaTor.Security.MySql
 {
   /// <summary>
   /// The MySQL security manager's editor of a user (019's MySqlSecurityManagerControl makes it): 019's
-  /// security editor with the user's general page, the page of this version that builds.
+  /// security editor with the user's general, predefined roles and global privileges pages, the pages of this version
+  /// that build (of the pages the left-out Design user editor lists).
   /// </summary>
   public class MySqlUserEditorControl : DbObjectEditorControl, IDbSecurityEditor
   {
@@ -20,6 +23,8 @@ namespace Devart.SytaTor.Security.MySql
     {
       DbSecurityEditor editor = new MySqlSecurityEditor(container);
       editor.EditorPages["General"].EditorPageType = typeof(MySqlUserEditors.MySqlUserEditorPage);
+      editor.EditorPages.Add(new EditorPageInfo("VirtualRoles", MySqlSecurityManagerRes.MySqlUserSecurityEditorControl_tpVirtualRoles_Text, editor.ContextName, string.Empty, 1403, typeof(global::MySqlSecurity.RolesEditor.MySqlRolesEditorPage), null));
+      editor.EditorPages.Add(new EditorPageInfo("SystemPrivileges", MySqlSecurityManagerRes.MySqlRoleSecurityEditorControl_tpSystem_Text, editor.ContextName, string.Empty, 1401, typeof(global::MySqlSecurity.SystemPrivilegesEditor.MySqlSystemPrivilegesEditorPage), null));
       return editor;
     }
 
