@@ -86,8 +86,11 @@ namespace DevExpress.XtraBars
       editor.UseProperties(edit);
       editor.EditValue = editValue;
       editor.EditValueChanged += delegate { EditValue = editor.EditValue; };
+      // Only the active editor raises its settings' list events (the list changed by code on an idle bar raises none).
+      editor.InactiveInBar = true;
       editor.Enter += delegate
       {
+        editor.InactiveInBar = false;
         if (Manager != null)
           Manager.ActiveEditItemLink = link as BarEditItemLink;
         ShowingEditor?.Invoke(this, new ItemCancelEventArgs(this));
@@ -96,13 +99,14 @@ namespace DevExpress.XtraBars
       };
       editor.Leave += delegate
       {
+        editor.InactiveInBar = true;
         if (Manager != null && Manager.ActiveEditItemLink == link)
           Manager.ActiveEditItemLink = null;
       };
       BarEditItemLink editLink = link as BarEditItemLink;
       if (editLink != null)
         editLink.Editor = editor;
-      ToolStripControlHost host = new ToolStripControlHost(editor);
+      ToolStripControlHost host = new EditHost(editor);
       host.AutoSize = false;
       // Mono's host disposes its editor from its finalizer, off the UI thread, which ends the process at exit
       // once the editor was drawn; the editor is disposed with the link's tool item or its form.
@@ -125,6 +129,22 @@ namespace DevExpress.XtraBars
     internal override BarItemLink CreateLink(BarItemLinkCollection links)
     {
       return new BarEditItemLink(links, this);
+    }
+
+    /// <summary>Hosts the item's editor: the item's caption is the host's own text, the editor keeps its value.</summary>
+    private class EditHost : ToolStripControlHost
+    {
+      private string caption = string.Empty;
+
+      public EditHost(Control editor) : base(editor)
+      {
+      }
+
+      public override string Text
+      {
+        get { return caption; }
+        set { caption = value ?? string.Empty; }
+      }
     }
   }
 

@@ -64,6 +64,9 @@ namespace DevExpress.XtraEditors
     /// <summary>Enter moves the focus to the next control.</summary>
     public bool EnterMoveNextControl { get; set; }
 
+    /// <summary>An editor on a bar that is not the bar manager's active editor: it raises no list events of its settings.</summary>
+    internal bool InactiveInBar { get; set; }
+
     /// <summary>Input that a cell editor hands on to this editor, as if it came from the user.</summary>
     public void SendMouse(MouseEventArgs e)
     {

@@ -292,6 +292,8 @@ namespace DevExpress.XtraEditors
     {
       if (!UpdatingInner && Box.SelectedIndex >= 0)
         SetEditValueFromList(Box.SelectedItem);
+      if (InactiveInBar)
+        return;
       Properties.RaiseSelectedIndexChanged(this, EventArgs.Empty);
       Properties.RaiseSelectedValueChanged(this, EventArgs.Empty);
     }
