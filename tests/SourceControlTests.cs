@@ -362,6 +362,47 @@ namespace Tests
       Assert.Equal("ErrorNoRepositorySelected", Assert.IsType<MessageException>(refused).Message);
     }
 
+    // The options of a database's link, as the source control document's SetLink takes them from the source control
+    // service: made in the SQL Server provider's container, on the link's scripts folder, with a new link folder under
+    // the studio's (the "SourceControl" option group's root) and the comparison's backup turned off.
+    [Fact]
+    public void LinkOptionsAreMadeInTheProvidersContainer()
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(OptionsOfALink);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void OptionsOfALink()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      Assembly studio = StartStudio(folders[0]);
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlModule", true), true);
+      // The options service gives the module's "SourceControl" group (registered to it in Studio/registry) at its defaults.
+      IOptionGroup global = ((IOptionProvider)module).CreateOptionGroup("SourceControl");
+      global.SetDefaults();
+      var options = new Moq.Mock<IOptionService>();
+      options.Setup(o => o.GetValue("SourceControl", Moq.It.IsAny<string>())).Returns((string group, string name) => global.GetValue(name));
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.DatabaseToVersionControlLink", true), true);
+      link.Database = "shop";
+      link.RepositoryInfo = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      link.UpdateConnection("Data Source=127.0.0.1;Initial Catalog=shop", "local", new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440")); // 055 Constants.SqlProviderId
+      var service = ServiceManager.Container.Resolve<Devart.SytaTor.SourceControl.ISourceControlService>();
+      var made = (Devart.SytaTor.SourceControl.ISourceControlOptions)service.GetType().GetMethod("GetSourceControlOptions").Invoke(service, new object[] { link });
+      Assert.Equal("SqlSourceControlOptions", made.GetType().Name);
+      Assert.Equal(folders[2], made.SourceFolderPath);
+      Assert.Equal(Path.Combine(folders[0], "SourceControl"), Path.GetDirectoryName(Path.GetDirectoryName(made.DatabaseFolderPath)));
+      Assert.Equal(false, made.SchemaComparisonOptions.GetValue("BackupDatabase"));
+    }
+
     // 020's get latest and commit steps (CheckoutAlgorithmItem, CheckinAlgorithmItem), registered as its source control
     // document registers them and run as its AlgorithmUtils runs them, on a database's link to the repository: each
     // takes its client from the studio's client manager.
