@@ -371,6 +371,72 @@ namespace Tests
       }
     }
 
+    // OK in MySQL's connection editor names a new connection as the explorer shows it: its database and host, with a
+    // number while another connection holds that name.
+    [Fact]
+    public void TheMySqlEditorNamesANewConnectionByItsDatabaseAndHost()
+    {
+      using (var studio = new Registered())
+      {
+        studio.Connections.Add(Mock.Of<IDataConnection>(c => c.Name == "studio_test.127.0.0.1"));
+        var editor = (IDataConnectionEditor)((IFactory)studio.Container.Resolve<IDatabaseProviderObjectFactory>()).CreateObject("DataConnectionEditor");
+        var connection = new DataConnection(ServiceManager.GetService<IDataConnectionService>(), studio.Support());
+        editor.LoadProperties(connection);
+        foreach (var box in new[] { "edHost=127.0.0.1", "edUser=studio_test", "edDatabase=studio_test" })
+          ((System.Windows.Forms.Control)editor).Controls.Find(box.Split('=')[0], true).Single().Text = box.Split('=')[1];
+        editor.SaveProperties(connection);
+        Assert.Equal("studio_test.127.0.0.1 (2)", connection.Name);
+        ((IDisposable)editor).Dispose();
+      }
+    }
+
+    // Each statement a MySQL SQL document runs puts its message in the Output window's General pane at the executor's
+    // default output level: a query opened, an UPDATE done.
+    [Fact]
+    public void TheMySqlExecutorWritesEachStatementsMessageToTheOutput()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand create = Command(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20)); INSERT INTO " + table + " VALUES (1, 'a'), (2, 'b'), (3, 'c')"))
+        create.ExecuteNonQuery();
+      Guid[] shell = { typeof(IOptionService).GUID, typeof(IOutputService).GUID, typeof(IWindowService).GUID };
+      object[] previous = shell.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      var messages = new System.Collections.Generic.List<string>();
+      var output = new Mock<IOutputService>();
+      output.Setup(o => o.OutputString("General", It.IsAny<string>(), It.IsAny<bool>())).Callback<string, string, bool>((pane, text, activate) => messages.Add(text));
+      ServiceManager.AddService(shell[0], Mock.Of<IOptionService>(o => o.GetValue(It.IsAny<string>(), It.IsAny<string>()) == (object)false));
+      ServiceManager.AddService(shell[1], output.Object);
+      ServiceManager.AddService(shell[2], new Mock<IWindowService>().Object);
+      try
+      {
+        using (var studio = new Registered())
+        using (var support = studio.Support())
+        {
+          support.ConnectionString = ConnectionString;
+          support.Open();
+          var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
+          executor.ConnectionSupport = support;
+          executor.Target = new System.Windows.Forms.Control();
+          foreach (string sql in new[] { "SELECT 1 AS x", "UPDATE " + table + " SET name = 'z' WHERE id > 1" })
+          {
+            executor.Sql = sql;
+            executor.Invoke();
+          }
+          // (The string table answers a text's key.)
+          Assert.Equal(2, messages.Count);
+          Assert.StartsWith("MySqlExecutor: StatementInfo_QueryOpened", messages[0]);
+          Assert.StartsWith("MySqlExecutor: StatementInfo_UpdateSucceeded", messages[1]);
+        }
+      }
+      finally
+      {
+        for (int i = 0; i < shell.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(shell[i], previous[i]);
+          else
+            ServiceManager.RegisterService(shell[i], id => null);
+      }
+    }
+
     static T WithConnection<T>(T command, IDbConnection connection) where T : IDbCommand
     {
       command.Connection = connection;
@@ -381,10 +447,11 @@ namespace Tests
     // that gives the registered factory, for the test's time.
     class Registered : IDisposable
     {
-      static readonly Guid[] Replaced = { typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IIocContainer).GUID, typeof(IUIShell).GUID };
+      static readonly Guid[] Replaced = { typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IIocContainer).GUID, typeof(IUIShell).GUID, typeof(IDataConnectionService).GUID };
       readonly object[] previous = Replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
       public readonly IIocContainer Container;
       public readonly Guid Id;
+      public readonly System.Collections.ArrayList Connections = new System.Collections.ArrayList(); // the studio's connections
 
       public Registered()
       {
@@ -407,6 +474,9 @@ namespace Tests
         ServiceManager.AddService(Replaced[1], providers.Object);
         ServiceManager.AddService(Replaced[2], root);
         ServiceManager.AddService(Replaced[3], Mock.Of<IUIShell>(u => u.GUIMode == GUIMode.Console));
+        var connections = new Mock<IDataConnectionService>();
+        connections.As<System.Collections.IEnumerable>().Setup(c => c.GetEnumerator()).Returns(() => Connections.GetEnumerator());
+        ServiceManager.AddService(Replaced[4], connections.Object);
       }
 
       public IDataConnectionSupport Support()
