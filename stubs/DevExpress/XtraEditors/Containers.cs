@@ -384,6 +384,7 @@ namespace DevExpress.XtraEditors
     private SplitPanelVisibility panelVisibility;
     private SplitFixedPanel fixedPanel = SplitFixedPanel.Panel1;
     private SplitCollapsePanel collapsePanel;
+    private int wantedPosition = -1;
 
     public event EventHandler SplitterPositionChanged;
 
@@ -402,6 +403,8 @@ namespace DevExpress.XtraEditors
         if (SplitterMoved != null)
           SplitterMoved(this, EventArgs.Empty);
       };
+      // A position set before the control has its size is kept until the control grows to it.
+      split.SizeChanged += delegate { if (wantedPosition >= 0) SplitterPosition = wantedPosition; };
       Controls.Add(split);
     }
 
@@ -435,8 +438,12 @@ namespace DevExpress.XtraEditors
       {
         int size = Horizontal ? split.Width : split.Height;
         int distance = fixedPanel == SplitFixedPanel.Panel2 ? size - value - split.SplitterWidth : value;
-        if (distance > split.Panel1MinSize && distance < size - split.Panel2MinSize - split.SplitterWidth)
+        wantedPosition = value;
+        if (distance >= split.Panel1MinSize && distance <= size - split.Panel2MinSize - split.SplitterWidth)
+        {
           split.SplitterDistance = distance;
+          wantedPosition = -1;
+        }
       }
     }
 
@@ -492,6 +499,8 @@ namespace DevExpress.XtraEditors
     {
       split.Panel1MinSize = Math.Max(0, panel1.MinSize);
       split.Panel2MinSize = Math.Max(0, panel2.MinSize);
+      if (fixedPanel != SplitFixedPanel.Panel2 && SplitterPosition < split.Panel1MinSize)
+        SplitterPosition = split.Panel1MinSize;
     }
 
     public void SetPanelCollapsed(bool collapsed)
