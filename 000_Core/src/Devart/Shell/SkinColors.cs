@@ -18,7 +18,6 @@ namespace Devart.Shell
     AdvancedElementLinkColor,
     All,
     AnotherBackground,
-    Application,
     Back,
     Background,
     Background16,
@@ -309,6 +308,7 @@ namespace Devart.Shell
     BackColor = CommonControlBackColor,
     NormalTextColor = CommonControlTextColor,
     Hyperlink = DocHyperlinkTextColor,
-    ToolTip = CommonInfoColor
+    ToolTip = CommonInfoColor,
+    Application = CommonControlBackColor
   }
 }

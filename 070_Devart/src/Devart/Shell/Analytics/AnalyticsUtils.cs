@@ -24,7 +24,11 @@ namespace Devart.Shell.Analytics
 		/// </summary>
 		public static string UserId
 		{
-			get { return WindowsIdentity.GetCurrent().User.Value; }
+			get
+			{
+				try { return WindowsIdentity.GetCurrent().User.Value; }
+				catch (NotImplementedException) { return WindowsIdentity.GetCurrent().Name; } // Mono has no SID; the account name stays too
+			}
 		}
 	}
 }
