@@ -78,8 +78,6 @@ namespace Devart.Shell
     DiagramPrimaryKey,
     DiagramTable,
     DiagramText,
-    DiffGreen,
-    DiffRed,
     DirSelectorBorderColor,
     DocHyperlinkTextColor,
     EditionEntColor,
@@ -309,6 +307,8 @@ namespace Devart.Shell
     NormalTextColor = CommonControlTextColor,
     Hyperlink = DocHyperlinkTextColor,
     ToolTip = CommonInfoColor,
-    Application = CommonControlBackColor
+    Application = CommonControlBackColor,
+    DiffRed = Git_ModifiedInWorkingTree,
+    DiffGreen = Git_AddedToIndex
   }
 }
