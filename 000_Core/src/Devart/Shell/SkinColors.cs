@@ -18,7 +18,6 @@ namespace Devart.Shell
     AdvancedElementLinkColor,
     All,
     AnotherBackground,
-    Application,
     Back,
     Background,
     Background16,
@@ -79,8 +78,6 @@ namespace Devart.Shell
     DiagramPrimaryKey,
     DiagramTable,
     DiagramText,
-    DiffGreen,
-    DiffRed,
     DirSelectorBorderColor,
     DocHyperlinkTextColor,
     EditionEntColor,
@@ -309,6 +306,9 @@ namespace Devart.Shell
     BackColor = CommonControlBackColor,
     NormalTextColor = CommonControlTextColor,
     Hyperlink = DocHyperlinkTextColor,
-    ToolTip = CommonInfoColor
+    ToolTip = CommonInfoColor,
+    Application = CommonControlBackColor,
+    DiffRed = Git_ModifiedInWorkingTree,
+    DiffGreen = Git_AddedToIndex
   }
 }
