@@ -166,10 +166,11 @@ namespace Tests
       ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.MySql.MySqlIocModuleRegistration", true))).Register((IIocContainerBuilder)mySql);
       ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(root);
       var factory = mySql.Resolve<IDatabaseProviderObjectFactory>();
-      Guid[] replaced = { typeof(IErrorListService).GUID, typeof(IDatabaseProviderService).GUID }; // the error list, the provider list
+      Guid[] replaced = { typeof(IErrorListService).GUID, typeof(IDatabaseProviderService).GUID, typeof(IOutputService).GUID }; // the error list, the provider list, the Output the executor writes to
       object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
       ServiceManager.AddService(replaced[0], new Mock<IErrorListService> { DefaultValue = DefaultValue.Mock }.Object);
       ServiceManager.AddService(replaced[1], Mock.Of<IDatabaseProviderService>(p => p[MySqlId] == Mock.Of<IDatabaseProvider>(d => d.CreateObject("Factory") == factory)));
+      ServiceManager.AddService(replaced[2], new Mock<IOutputService>().Object);
       var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
       ISynchronizeInvokeEx sync = ServiceManager.SyncInvoke;
       ServiceManager.SyncInvoke = new SynchronizeInvokeEx(); // this thread is the UI thread
