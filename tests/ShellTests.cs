@@ -85,5 +85,29 @@ namespace Tests
       Assert.False(features.IsAvailable("Output"));
       Assert.False(features.IsAvailable("SaveDialogFilterLikeVS"));
     }
+
+    [Fact]
+    public void AnExportWhoseFeatureIsOffIsLeftOut()
+    {
+      // MefService.GetExports reads the feature list: 006's MySQL profiler option page (Feature "QueryProfilerModule",
+      // which the product's shell adds at the start) is listed only while its feature is on.
+      string config = Path.Combine(Path.GetDirectoryName(typeof(ShellTests).Assembly.Location), "Studio.exe.config");
+      var mef = (IMefService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.MefService", true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { config }, null);
+      ((ICacheable)mef).SaveToCache(new MemoryStream());
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Shell.FeaturesService", true);
+      typeof(ServiceManager).GetMethod("RegisterService", Type.EmptyTypes).MakeGenericMethod(typeof(IFeaturesService), type).Invoke(null, null);
+      var features = (IFeaturesContainer)ServiceManager.GetService<IFeaturesService>();
+      Func<bool> listed = () => System.Linq.Enumerable.Any(mef.GetExports<IOptionPage>(), e => e.Type.Contains("MySqlProfilerOptionsControl"));
+      try
+      {
+        Assert.False(listed());
+        features.AddFeature("QueryProfilerModule");
+        Assert.True(listed());
+      }
+      finally
+      {
+        features.Clear();
+      }
+    }
   }
 }

@@ -11,6 +11,6 @@ namespace Devart.SytaTor
     public const int Unknown = Devart.Shell.CommandLineExitCodes.Failed;
 
     /// <summary>The server could not be connected to.</summary>
-    public const int ConnectFailed = 40;
+    public const int ConnectFailed = Devart.SytaTor.CommandLineExitCodes.ServerConnectionFail;
   }
 }
