@@ -127,5 +127,13 @@ namespace Tests
         }
       }
     }
+
+    // 085's lookup through its connection manager in a package of the host: a subscriber's key by its e-mail address.
+    [Fact]
+    public void TheIntegrationServicesLookupFindsASubscriberByItsAddress()
+    {
+      var manager = new Devart.SSIS.ExactTarget.ExactTargetConnectionManager { ConnectionString = "User=admin;Password=secret1;Url=http://127.0.0.1:" + port + "/Service.asmx" };
+      Assert.Equal(new object[] { "bob", null }, IntegrationServicesTests.LookUp(manager, "DevartExactTarget", new Devart.SSIS.ExactTarget.ExactTargetLookup(), "Subscriber", "EmailAddress", "SubscriberKey", "bob@example.com", "cid@example.com"));
+    }
   }
 }

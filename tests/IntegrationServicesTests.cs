@@ -368,7 +368,7 @@ namespace Tests
     // licence; in a package it gives the lookup's helper the secrets that its connection string leaves out, and the
     // connection so made is handed in behind the licence check. The lookup joins each key on one column of the object
     // and copies another: the copied value of each row, null for a row sent to No Match.
-    static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
+    internal static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
     {
       Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
       object helper = typeof(Devart.SSIS.SqlShim.BaseComponent).GetProperty("Helper", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lookup);

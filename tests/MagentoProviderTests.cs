@@ -127,5 +127,47 @@ namespace Tests
         Assert.Equal("Retail Customer", command.ExecuteScalar());
       }
     }
+
+    // 090's lookup through its connection manager in a package of the host: a customer group's id by its name.
+    [Fact]
+    public void TheIntegrationServicesLookupFindsACustomerGroupByItsName()
+    {
+      var manager = new Devart.SSIS.Magento.MagentoConnectionManager { ConnectionString = "Domain=http://127.0.0.1:" + port + ";User=admin;Password=secret1;Service Version=2" };
+      Assert.Equal(new object[] { "2", null }, IntegrationServicesTests.LookUp(manager, "DevartMagento", new Devart.SSIS.Magento.MagentoLookup(), "CustomerGroups", "Name", "Id", "Wholesale", "Retail"));
+    }
+
+    // The Magento 1 SOAP API (Service Version 1, 090's MagentoConnection2) against the SOAP stand-in: it signs in with
+    // the API key, lists its tables, selects customers with a filter, inserts, updates and deletes.
+    [Fact]
+    public void SoapApiListsSelectsInsertsUpdatesAndDeletesCustomers()
+    {
+      using (var soap = new SoapService(port + 1000, "admin", "key1"))
+      using (var connection = (System.Data.Common.DbConnection)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Data.Magento.MagentoConnection", true), "Domain=http://127.0.0.1:" + (port + 1000) + ";User=admin;API Key=key1"))
+      {
+        soap.AddEntity("customerCustomer", "customer_id");
+        soap.Records("customerCustomer").Add(new Dictionary<string, string> { { "customer_id", "1" }, { "email", "ann@example.com" }, { "firstname", "Ann" }, { "lastname", "Lee" }, { "group_id", "1" } });
+        soap.Records("customerCustomer").Add(new Dictionary<string, string> { { "customer_id", "2" }, { "email", "bob@example.com" }, { "firstname", "Bob" }, { "lastname", "Ray" }, { "group_id", "1" } });
+        connection.Open();
+        Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => row.ItemArray.Contains("Customers"));
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "SELECT customer_id, firstname FROM Customers WHERE email = 'bob@example.com'";
+          using (IDataReader reader = command.ExecuteReader())
+          {
+            Assert.True(reader.Read());
+            Assert.Equal("2", Convert.ToString(reader.GetValue(0)));
+            Assert.Equal("Bob", reader.GetValue(1));
+            Assert.False(reader.Read());
+          }
+          command.CommandText = "INSERT INTO Customers (email, firstname, lastname, group_id) VALUES ('cid@example.com', 'Cid', 'Roe', 1)";
+          Assert.Equal(1, command.ExecuteNonQuery());
+          command.CommandText = "UPDATE Customers SET lastname = 'Moe' WHERE customer_id = '3'";
+          Assert.Equal(1, command.ExecuteNonQuery());
+          command.CommandText = "DELETE FROM Customers WHERE customer_id = '1'";
+          Assert.Equal(1, command.ExecuteNonQuery());
+        }
+        Assert.Equal(new[] { "Bob Ray", "Cid Moe" }, soap.Records("customerCustomer").Select(r => r["firstname"] + " " + r["lastname"]));
+      }
+    }
   }
 }

@@ -107,5 +107,13 @@ namespace Tests
         Assert.Equal("Webinar", command.ExecuteScalar());
       }
     }
+
+    // 093's lookup through its connection manager in a package of the host: a list's id by its name.
+    [Fact]
+    public void TheIntegrationServicesLookupFindsAListByItsName()
+    {
+      var manager = new Devart.SSIS.Marketo.MarketoConnectionManager { ConnectionString = Settings };
+      Assert.Equal(new object[] { null, "1002" }, IntegrationServicesTests.LookUp(manager, "DevartMarketo", new Devart.SSIS.Marketo.MarketoLookup(), "Lists", "Name", "Id", "Other", "Webinar"));
+    }
   }
 }

@@ -159,5 +159,16 @@ namespace Tests
         Assert.Contains("Could not find record.", (string)buffer[2]);
       }
     }
+
+    // 105's lookup through its connection manager in a package of the host: a key's record gives the copied column,
+    // a key with no record goes to no match.
+    [Fact]
+    public void TheIntegrationServicesLookupFindsABugByItsName()
+    {
+      service.AddModule("Bugs", "id", "id", "name", "name", "bug_number", "int");
+      service.Records("Bugs").Add(new Dictionary<string, object> { { "id", "c3" }, { "name", "Crash" }, { "bug_number", 7 } });
+      var manager = new Devart.SSIS.Sugar.SugarConnectionManager { ConnectionString = "Server=http://127.0.0.1:" + port + "/;User Id=admin;Password=secret" };
+      Assert.Equal(new object[] { "7", null }, IntegrationServicesTests.LookUp(manager, "QuadeNiaugar", new Devart.SSIS.Sugar.SugarLookup(), "Bugs", "name", "bug_number", "Crash", "Hang"));
+    }
   }
 }
