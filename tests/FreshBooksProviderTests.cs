@@ -118,12 +118,13 @@ namespace Tests
 
     // The classic XML API (the default API version) selects with a filter, inserts, updates and deletes.
     [Fact]
-    public void ClassicApiSelectsInsertsUpdatesAndDeletes()
+    public void ClassicApiListsSelectsInsertsUpdatesAndDeletes()
     {
       List<XElement> clients = service.Rows("client");
       using (IDbConnection connection = Connect("Authentication Token=t"))
       using (IDbCommand command = connection.CreateCommand())
       {
+        Assert.Contains(((System.Data.Common.DbConnection)connection).GetSchema("Tables").Rows.Cast<DataRow>(), row => row.ItemArray.Contains("Client"));
         command.CommandText = "SELECT Id, Organization FROM Client WHERE Email = 'bob@example.com'";
         using (IDataReader reader = command.ExecuteReader())
         {

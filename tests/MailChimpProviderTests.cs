@@ -85,11 +85,12 @@ namespace Tests
 
     // API 3.0: the campaign folders read with a filter (applied on the rows read), inserted, renamed and deleted.
     [Fact]
-    public void ApiVersion3ReadsAndChangesTheCampaignFolders()
+    public void ApiVersion3ListsReadsAndChangesTheCampaignFolders()
     {
       using (IDbConnection connection = Connect(";API Version=v3"))
       using (IDbCommand command = connection.CreateCommand())
       {
+        Assert.Contains(((System.Data.Common.DbConnection)connection).GetSchema("Tables").Rows.Cast<DataRow>(), row => row.ItemArray.Contains("CampaignFolders"));
         command.CommandText = "SELECT Id, Name FROM CampaignFolders WHERE Name = 'News'";
         using (IDataReader reader = command.ExecuteReader())
         {

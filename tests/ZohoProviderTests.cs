@@ -110,7 +110,7 @@ namespace Tests
 
     // API 2 against its stand-in (stubs/ZohoService CrmServiceV2), reached through the Proxy Host and Proxy Port settings.
     [Fact]
-    public void Api2SignsInSelectsWithAFilterInsertsUpdatesAndDeletes()
+    public void Api2SignsInListsSelectsWithAFilterInsertsUpdatesAndDeletes()
     {
       int port = 21000 + new Random().Next(1000);
       using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
@@ -122,6 +122,7 @@ namespace Tests
         using (var connection = (DbConnection)Activator.CreateInstance(type, "API Version=2;Refresh Token=refresh;Client Id=client;Client Secret=secret;Proxy Host=127.0.0.1;Proxy Port=" + port))
         {
           connection.Open();
+          Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => row.ItemArray.Contains("Leads"));
           using (DbCommand command = connection.CreateCommand())
           {
             command.CommandText = "SELECT Id, Company FROM Leads WHERE Email = 'bob@example.com'";
