@@ -487,6 +487,26 @@ namespace Tests
       }
     }
 
+    // The same destination on its default path, the Bulk API: the rows go up as a batch of a job on the stand-in,
+    // whose results hand on the new ids; an update by Id goes the same way.
+    [Fact]
+    public void TheSalesforceDestinationLoadsThroughTheBulkApiByDefault()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      using (IDbConnection connection = Connect("Salesforce.SalesforceConnection2", "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        var (metaData, buffer) = Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Name", "Industry" }, new[] { new object[] { "Ann Ltd", "Retail" }, new object[] { "Bob Inc", "Energy" } });
+        var accounts = service.Records("Account");
+        Assert.Equal(new[] { "Ann Ltd:Retail", "Bob Inc:Energy" }, accounts.Select(r => r["Name"] + ":" + r["Industry"]));
+        buffer.CurrentRow = 1;
+        Assert.Equal(accounts[1]["Id"] + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
+        Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id", "Industry" }, new[] { new object[] { accounts[1]["Id"], "Mining" } }, ("Action", Devart.SSIS.SqlShim.DestinationAction.Update));
+        Assert.Equal("Mining", accounts[1]["Industry"]);
+      }
+    }
+
     // 082's destination on 081's BigQueryLoader (joined onto 080's TableLoader) with BulkInsert off: each row is
     // inserted through the provider's own INSERT into the warehouse stand-in, and a select reads it back.
     [Fact]

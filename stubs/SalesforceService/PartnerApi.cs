@@ -7,7 +7,7 @@
 // query/queryAll (SOQL: SELECT fields FROM object [WHERE comparisons with AND/OR/NOT, LIKE, IN] [ORDER BY] [LIMIT]
 // [OFFSET]) and queryMore (pages of the QueryOptions batch size), create (each record under a new Id), update and delete
 // (ENTITY_IS_DELETED for an Id it does not hold), getServerTimestamp and logout. Every call but login must carry the
-// session id that login gave.
+// session id that login gave. The Bulk API beside it: PartnerApi.Bulk.cs.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -25,7 +25,7 @@ using System.Xml.Linq;
 
 namespace SalesforceService
 {
-  public sealed class PartnerApi : IDisposable
+  public sealed partial class PartnerApi : IDisposable
   {
     private static readonly XNamespace P = "urn:partner.soap.sforce.com", S = "urn:sobject.partner.soap.sforce.com", F = "urn:fault.partner.soap.sforce.com";
     private static readonly XNamespace Env = "http://schemas.xmlsoap.org/soap/envelope/", Xsi = "http://www.w3.org/2001/XMLSchema-instance";
@@ -134,6 +134,11 @@ namespace SalesforceService
             byte[] body = new byte[headers.ContainsKey("content-length") ? int.Parse(headers["content-length"]) : 0];
             for (int read = 0; read < body.Length; )
               read += tls.Read(body, read, body.Length - read);
+            if (line.Split(' ')[1].StartsWith("/services/async/"))
+            {
+              Bulk(tls, line, headers, body);
+              continue;
+            }
             int status = 200;
             XElement answer;
             try

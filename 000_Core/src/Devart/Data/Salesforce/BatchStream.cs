@@ -1,5 +1,5 @@
 // The body of one bulk batch upload: the open request to the batch's address and its request stream (written from SalesforceConnection's CreateBatches and AddBatch),
-// and the loader's rows written to it as CSV, a header of the fields first (written from SalesforceLoader's calls).
+// and the loader's rows written to it in the content type the job is made with (XML): an sObject a row, a lookup as its relation's element (written from SalesforceLoader's calls).
 namespace Devart.Data.Salesforce
 {
   using System;
@@ -7,6 +7,7 @@ namespace Devart.Data.Salesforce
   using System.IO;
   using System.Linq;
   using System.Net;
+  using System.Security;
   using System.Text;
   using System.Xml;
 
@@ -28,22 +29,34 @@ namespace Devart.Data.Salesforce
     public BulkFieldInfo[] Fields { get; }
 
     // Ends the upload body, so that the response can be read.
-    public void Close() => stream?.Close();
+    public void Close()
+    {
+      if (stream != null && size > 0)
+        Write("</sObjects>");
+      stream?.Close();
+    }
 
     // The bytes written so far.
     public long GetSize() => size;
 
-    // One CSV line of the row's values; the header line of the field names (a lookup as relation.field) comes first.
+    // One sObject of the row's set values (a null as xsi:nil, a lookup as <relation><field>value</field></relation>).
     public void AddRow(BulkFieldValue[] values)
     {
       if (size == 0)
-        Write(Fields.Select(f => f.RelationName != null ? f.RelationName + "." + f.LookupField : f.Name));
-      Write(values.Select((v, i) => !v.IsSet ? string.Empty : v.Value == null || v.Value == DBNull.Value ? "#N/A" : FormatValue(v.Value, Fields[i].DataType, true)));
+        Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?><sObjects xmlns=\"http://www.force.com/2009/06/asyncapi/dataload\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">");
+      Write("<sObject>" + string.Concat(values.Select((v, i) => !v.IsSet ? string.Empty : Element(Fields[i], v.Value == null || v.Value == DBNull.Value ? null : SecurityElement.Escape(FormatValue(v.Value, Fields[i].DataType, false))))) + "</sObject>");
     }
 
-    private void Write(System.Collections.Generic.IEnumerable<string> cells)
+    private static string Element(BulkFieldInfo field, string text)
     {
-      byte[] line = Encoding.UTF8.GetBytes(string.Join(",", cells) + "\n");
+      string name = field.RelationName != null ? field.LookupField : field.Name;
+      string element = text == null ? "<" + name + " xsi:nil=\"true\"/>" : "<" + name + ">" + text + "</" + name + ">";
+      return field.RelationName != null ? "<" + field.RelationName + ">" + element + "</" + field.RelationName + ">" : element;
+    }
+
+    private void Write(string text)
+    {
+      byte[] line = Encoding.UTF8.GetBytes(text);
       stream.Write(line, 0, line.Length);
       size += line.Length;
     }
