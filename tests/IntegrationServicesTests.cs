@@ -433,9 +433,12 @@ namespace Tests
     }
 
     // 103's source on 080's SqlShim source base, its connection handed in behind the licence check: its statement's
-    // columns become the output, and the rows of the statement fill the buffer.
-    [Fact]
-    public void TheSalesforceSourceReadsTheRowsOfItsStatement()
+    // columns become the output, and the rows of the statement fill the buffer, read page by page or, with BulkQuery,
+    // from a query job of the Bulk API.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheSalesforceSourceReadsTheRowsOfItsStatement(bool bulkQuery)
     {
       int port = 22000 + new Random().Next(1000);
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
@@ -450,6 +453,7 @@ namespace Tests
         CManagedComponentWrapper design = metaData.Instantiate();
         design.ProvideComponentProperties();
         design.SetComponentProperty("SelectStatement", "SELECT Name, Industry FROM Account WHERE Industry = 'Energy'");
+        design.SetComponentProperty("BulkQuery", bulkQuery);
         CloudProviderTests.Hand(source, connection);
         design.ReinitializeMetaData();
         var columns = metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().ToList();

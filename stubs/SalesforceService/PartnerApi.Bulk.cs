@@ -2,8 +2,9 @@
 // "/services/async/41.0/" on the partner service's host, 103 SalesforceConnection's PostBulkRequest): bodies gzipped
 // or plain, the session id in X-SFDC-Session (else the error InvalidSessionId). It answers the job's creation (a
 // jobInfo: its operation and object), its state change and reading, a batch of XML sObjects (each made by the job's
-// operation as the partner service's create, update and delete make records; the batch Completed at once), the job's
-// batch list and a batch's results (id, success, created, errors), in the service's XML; errors as its error element.
+// operation as the partner service's create, update and delete make records; a query job's batch is its SOQL, run on
+// the records; the batch Completed at once), the job's batch list and a batch's results (id, success, created, errors;
+// a query's result list and its records), in the service's XML; errors as its error element.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,7 +39,7 @@ namespace SalesforceService
         if (!headers.TryGetValue("x-sfdc-session", out value) || value != sessionId)
           throw new ServiceFault("InvalidSessionId", "Invalid session id");
         lock (records)
-          answer = BulkAnswer(path, body.Length == 0 ? null : XElement.Parse(Encoding.UTF8.GetString(body)));
+          answer = BulkAnswer(path, Encoding.UTF8.GetString(body));
       }
       catch (Exception e)
       {
@@ -51,9 +52,10 @@ namespace SalesforceService
       tls.Flush();
     }
 
-    // job | job/{id} | job/{id}/batch | job/{id}/batch/{batch id}/result
-    private XElement BulkAnswer(string[] path, XElement body)
+    // job | job/{id} | job/{id}/batch | job/{id}/batch/{batch id}/result[/{result id}]
+    private XElement BulkAnswer(string[] path, string text)
     {
+      XElement body = text.StartsWith("<") ? XElement.Parse(text) : null;
       if (path.Length == 1)
       {
         string id = "750" + (++lastId).ToString("D12");
@@ -69,21 +71,34 @@ namespace SalesforceService
           job.Element(A + "state").Value = (string)body.Element(A + "state");
         return job;
       }
-      if (path.Length == 3 && body == null)
+      if (path.Length == 3 && text.Length == 0)
         return new XElement(A + "batchInfoList", job.Elements(A + "batchInfo"));
       if (path.Length == 3)
       {
         if (job.Element(A + "state").Value != "Open")
           throw new ServiceFault("InvalidJobState", "Job not open");
         string operation = job.Element(A + "operation").Value, id = "751" + (++lastId).ToString("D12");
-        List<XElement> done = body.Elements(A + "sObject").Select(o => BulkSave(operation, job.Element(A + "object").Value, o)).ToList();
-        results[id] = new XElement(A + "results", done);
+        List<XElement> done = operation == "query" ? new List<XElement>() : body.Elements(A + "sObject").Select(o => BulkSave(operation, job.Element(A + "object").Value, o)).ToList();
+        results[id] = operation == "query" ? BulkQuery(id, text) : new XElement(A + "results", done);
         var info = new XElement(A + "batchInfo", new XElement(A + "id", id), new XElement(A + "jobId", path[1]), new XElement(A + "state", "Completed"),
           new XElement(A + "numberRecordsProcessed", done.Count), new XElement(A + "numberRecordsFailed", done.Count(r => r.Element(A + "success").Value == "false")));
         job.Add(info);
         return info;
       }
-      return results[path[3]];
+      return results[path[path.Length - 1] == "result" ? path[3] : path[5]];
+    }
+
+    // A query batch's SOQL (columns, object, WHERE) run on the records: its result list names one result, the records
+    // (type and Id first, as the service gives them).
+    private XElement BulkQuery(string batch, string soql)
+    {
+      var query = new Soql(soql);
+      string name = fields.Keys.First(k => string.Equals(k, query.From, StringComparison.OrdinalIgnoreCase)), result = "752" + (++lastId).ToString("D12");
+      results[result] = new XElement(A + "queryResult", new XAttribute(XNamespace.Xmlns + "xsi", Xsi), records[name].Where(r => query.Where == null || query.Where(r)).Select(r =>
+        new XElement(A + "records", new XAttribute(Xsi + "type", "sObject"), new XElement(A + "type", name),
+        query.Columns.Contains("Id", StringComparer.OrdinalIgnoreCase) ? new XElement(A + "Id", r["Id"]) : new XElement(A + "Id", new XAttribute(Xsi + "nil", true)),
+        query.Columns.Where(c => !string.Equals(c, "Id", StringComparison.OrdinalIgnoreCase)).Select(c => Get(r, c) == null ? new XElement(A + c, new XAttribute(Xsi + "nil", true)) : new XElement(A + c, Get(r, c))))));
+      return new XElement(A + "result-list", new XElement(A + "result", result));
     }
 
     // One sObject by the partner service's own create, update or delete; its result in the bulk service's form.
