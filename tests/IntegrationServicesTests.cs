@@ -368,7 +368,7 @@ namespace Tests
     // licence; in a package it gives the lookup's helper the secrets that its connection string leaves out, and the
     // connection so made is handed in behind the licence check. The lookup joins each key on one column of the object
     // and copies another: the copied value of each row, null for a row sent to No Match.
-    static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
+    internal static object[] LookUp(Devart.SSIS.SqlShim.CommonConnectionManager manager, string type, Devart.SSIS.SqlShim.LookupComponent lookup, string table, string key, string copied, params string[] keys)
     {
       Assert.Contains("is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
       object helper = typeof(Devart.SSIS.SqlShim.BaseComponent).GetProperty("Helper", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lookup);
@@ -433,9 +433,12 @@ namespace Tests
     }
 
     // 103's source on 080's SqlShim source base, its connection handed in behind the licence check: its statement's
-    // columns become the output, and the rows of the statement fill the buffer.
-    [Fact]
-    public void TheSalesforceSourceReadsTheRowsOfItsStatement()
+    // columns become the output, and the rows of the statement fill the buffer, read page by page or, with BulkQuery,
+    // from a query job of the Bulk API.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheSalesforceSourceReadsTheRowsOfItsStatement(bool bulkQuery)
     {
       int port = 22000 + new Random().Next(1000);
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
@@ -450,6 +453,7 @@ namespace Tests
         CManagedComponentWrapper design = metaData.Instantiate();
         design.ProvideComponentProperties();
         design.SetComponentProperty("SelectStatement", "SELECT Name, Industry FROM Account WHERE Industry = 'Energy'");
+        design.SetComponentProperty("BulkQuery", bulkQuery);
         CloudProviderTests.Hand(source, connection);
         design.ReinitializeMetaData();
         var columns = metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().ToList();
@@ -484,6 +488,26 @@ namespace Tests
         Assert.Equal("Mining", accounts[1]["Industry"]);
         Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id" }, new[] { new object[] { accounts[0]["Id"] } }, ("UseBulkApi", false), ("Action", Devart.SSIS.SqlShim.DestinationAction.Delete));
         Assert.Equal(new[] { "Bob Inc" }, accounts.Select(r => r["Name"]));
+      }
+    }
+
+    // The same destination on its default path, the Bulk API: the rows go up as a batch of a job on the stand-in,
+    // whose results hand on the new ids; an update by Id goes the same way.
+    [Fact]
+    public void TheSalesforceDestinationLoadsThroughTheBulkApiByDefault()
+    {
+      int port = 22000 + new Random().Next(1000);
+      using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
+      using (IDbConnection connection = Connect("Salesforce.SalesforceConnection2", "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
+      {
+        service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
+        var (metaData, buffer) = Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Name", "Industry" }, new[] { new object[] { "Ann Ltd", "Retail" }, new object[] { "Bob Inc", "Energy" } });
+        var accounts = service.Records("Account");
+        Assert.Equal(new[] { "Ann Ltd:Retail", "Bob Inc:Energy" }, accounts.Select(r => r["Name"] + ":" + r["Industry"]));
+        buffer.CurrentRow = 1;
+        Assert.Equal(accounts[1]["Id"] + ":" + metaData.OutputCollection[1].ID, buffer[2] + ":" + buffer.GetRowOutput(1));
+        Load(new Devart.SSIS.Salesforce.SalesforceDestination(), connection, "Account", new[] { "Id", "Industry" }, new[] { new object[] { accounts[1]["Id"], "Mining" } }, ("Action", Devart.SSIS.SqlShim.DestinationAction.Update));
+        Assert.Equal("Mining", accounts[1]["Industry"]);
       }
     }
 
