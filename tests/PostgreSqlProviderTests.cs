@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Devart.Shell;
 using Xunit;
 
@@ -177,6 +178,99 @@ namespace Tests
         DataTable data = new DataTable();
         Assert.Equal(250, adapter.Fill(data));
         Assert.Equal(new object[] { 250, true, false }, new[] { data.Rows[249]["n"], data.Rows[249]["even"], data.Rows[0]["even"] });
+      }
+    }
+  
+
+    // The metadata collections: a function called by name takes its parameters from "Arguments", a composite value's
+    // type is found through "Types" and "CompositeTypeAttributes", "Schemas" tells the user's schemas.
+    [Fact]
+    public void AFunctionsParametersAndACompositeValuesTypeComeFromTheMetadataCollections()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        Command(connection, "CREATE OR REPLACE FUNCTION x07_add_tax(amount numeric, rate numeric, OUT total numeric) AS 'SELECT amount * (1 + rate)' LANGUAGE sql").ExecuteNonQuery();
+        Command(connection, "DROP TYPE IF EXISTS x07_pair").ExecuteNonQuery();
+        Command(connection, "CREATE TYPE x07_pair AS (n integer, word varchar(10))").ExecuteNonQuery();
+        IDbCommand derived = Command(connection, "x07_add_tax");
+        derived.CommandType = CommandType.StoredProcedure;
+        derived.GetType().GetProperty("ParameterCheck").SetValue(derived, true);
+        derived.Prepare();
+        Assert.Equal(new object[] { "amount", ParameterDirection.Input, "rate", ParameterDirection.Input, "total", ParameterDirection.Output },
+          derived.Parameters.Cast<IDataParameter>().SelectMany(p => new object[] { p.ParameterName, p.Direction }));
+        IDbCommand call = Command(connection, "x07_add_tax", "amount", 100m, "rate", 0.2m, "total", null);
+        call.CommandType = CommandType.StoredProcedure;
+        ((IDataParameter)call.Parameters["total"]).Direction = ParameterDirection.Output;
+        ((IDataParameter)call.Parameters["total"]).DbType = DbType.Decimal;
+        call.ExecuteNonQuery();
+        Assert.Equal(120m, Convert.ToDecimal(((IDataParameter)call.Parameters["total"]).Value));
+        Type composite = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlCompositeType", true);
+        object type = composite.GetMethod("Get").Invoke(null, new object[] { "x07_pair", connection });
+        object columns = composite.GetProperty("Columns").GetValue(type);
+        Assert.Equal(new object[] { "public.x07_pair", 2 }, new[] { composite.GetProperty("FullName").GetValue(type), columns.GetType().GetProperty("Count").GetValue(columns) });
+        DataTable schemas = ((System.Data.Common.DbConnection)connection).GetSchema("Schemas");
+        Assert.Equal(new object[] { 1, 2 }, new[] { schemas.Select("name = 'pg_catalog'")[0]["nsptyp"], schemas.Select("name = 'public'")[0]["nsptyp"] });
+      }
+    }
+
+    // The bulk loader: COPY FROM STDIN in text mode (a tab in a value escaped, a null as the literal NULL) and in
+    // binary mode, the table emptied first when Truncate is set.
+    [Fact]
+    public void TheLoaderCopiesRowsIntoItsTableAsTextAndAsBinary()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        Command(connection, "CREATE TEMP TABLE loaded (id integer, name varchar(20), amount numeric(8,2))").ExecuteNonQuery();
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlLoader", true);
+        Type mode = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlLoaderMode", true);
+        foreach (string kind in new[] { "Text", "Binary" })
+        {
+          using (var loader = (IDisposable)Activator.CreateInstance(type, "loaded", connection))
+          {
+            type.GetMethod("Mode", new[] { mode }).Invoke(loader, new[] { Enum.Parse(mode, kind) });
+            type.GetMethod("Truncate", new[] { typeof(bool) }).Invoke(loader, new object[] { true });
+            type.GetMethod("Open").Invoke(loader, null);
+            for (int i = 1; i <= 3; i++)
+            {
+              object[] row = { i, i == 2 ? null : kind + "\t" + i, i * 1.5m };
+              for (int c = 0; c < row.Length; c++)
+                type.GetMethod("SetValue").Invoke(loader, new[] { c, row[c] });
+              type.GetMethod("WriteRow").Invoke(loader, null);
+            }
+            type.GetMethod("Load").Invoke(loader, null);
+          }
+          using (IDbCommand rows = Command(connection, "SELECT string_agg(id || ':' || coalesce(name, '-') || ':' || amount, ',' ORDER BY id) FROM loaded"))
+            Assert.Equal("1:" + kind + "\t1:1.50,2:-:3.00,3:" + kind + "\t3:4.50", rows.ExecuteScalar());
+        }
+      }
+    }
+
+    // The alerter listens on its connection for the channels it names; a NOTIFY from another session reaches it with
+    // its channel and payload.
+    [Fact]
+    public void TheAlerterHearsANotificationOfItsChannelFromAnotherSession()
+    {
+      using (IDbConnection listening = Connect())
+      using (IDbConnection notifying = Connect())
+      {
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlAlerter", true);
+        var alerter = (IDisposable)Activator.CreateInstance(type, listening, "x07_alert");
+        var heard = new System.Collections.Concurrent.BlockingCollection<EventArgs>();
+        System.Reflection.EventInfo notification = type.GetEvent("Notification");
+        Action<object, EventArgs> handler = (sender, e) => heard.Add(e);
+        notification.AddEventHandler(alerter, Delegate.CreateDelegate(notification.EventHandlerType, handler.Target, handler.Method));
+        try
+        {
+          type.GetMethod("Start").Invoke(alerter, null);
+          Command(notifying, "NOTIFY x07_alert, 'hello'").ExecuteNonQuery();
+          EventArgs args;
+          Assert.True(heard.TryTake(out args, 10000));
+          Assert.Equal(new object[] { "x07_alert", "hello" }, new[] { args.GetType().GetProperty("ChannelName").GetValue(args), args.GetType().GetProperty("Payload").GetValue(args) });
+        }
+        finally
+        {
+          type.GetMethod("Unlisten").Invoke(alerter, null);
+        }
       }
     }
   }

@@ -74,7 +74,7 @@ namespace Devart.Common
     /// <summary>What the server runs for the command now executing (made by BeginExecuteCore).</summary>
     protected IDisposable IndirectExecutionQueueItem { get; private set; }
 
-    /// <summary>The text the server runs: the command text, or the call of the function it names.</summary>
+    /// <summary>The text the server runs: the command text, the call of the function it names, or all rows of the table it names.</summary>
     protected string ProcessedCommandText
     {
       get { return GetCommandText(); }
@@ -82,6 +82,8 @@ namespace Devart.Common
 
     protected virtual string GetCommandText()
     {
+      if (commandType == CommandType.TableDirect)
+        return "SELECT * FROM " + commandText;
       return commandType == CommandType.StoredProcedure ? BuildFunctionCallText(commandText) : commandText;
     }
 
@@ -155,7 +157,7 @@ namespace Devart.Common
     {
       using (DbDataReader reader = ExecuteDbDataReader(CommandBehavior.Default))
       {
-        while (reader.NextResult())
+        while (!reader.IsClosed && reader.NextResult())
         {
         }
         reader.Close();

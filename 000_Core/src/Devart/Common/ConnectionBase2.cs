@@ -6,8 +6,8 @@ namespace Devart.Common
 {
   /// <summary>
   /// A provider's bulk loader (PgSqlLoader derives from it): the connection and table it loads, the columns it
-  /// loads (made by the provider, or read from the table's schema), and its Error event. The provider starts the
-  /// load on its first row (WriteRow) and ends it in Load.
+  /// loads (made by the provider, or read from the table's schema), and its Error event. The provider's Open starts
+  /// the load (PgSqlLoader.Open), WriteRow writes a row, Load ends it.
   /// </summary>
   internal abstract class ConnectionBase2 : Component
   {

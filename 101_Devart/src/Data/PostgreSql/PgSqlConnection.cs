@@ -17,7 +17,7 @@ namespace Devart.Data.PostgreSql
   [DesignerSerializer("Devart.Data.PostgreSql.Design.PgSqlConnectionSerializer, Devart.Data.PostgreSql.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [DesignTimeVisible(true)]
   [ToolboxItem(true)]
-  internal class PgSqlConnection : CoreConnection, IDbConnection, IDisposable, ICloneable
+  internal partial class PgSqlConnection : CoreConnection, IDbConnection, IDisposable, ICloneable
   {
     /// <summary>
     /// Keys into the inherited Events list. Each event stores its handlers under its own object

@@ -255,7 +255,7 @@ namespace Devart.Data.PostgreSql {
     [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.PostgreSql.Design.PgSqlLoaderSerializer, Devart.Data.PostgreSql.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
     [Devart.Common.ResourceKey("DbLoader_Description")]
     [System.ComponentModel.Designer("Devart.Data.PostgreSql.Design.PgSqlLoaderDesigner, Devart.Data.PostgreSql.Design")]
-    internal sealed class PgSqlLoader : Devart.Common.ConnectionBase2 {
+    internal sealed partial class PgSqlLoader : Devart.Common.ConnectionBase2 {
         private PgSqlLoaderMode mode = PgSqlLoaderMode.Text;
         private System.IO.MemoryStream buffer;
         private object[] values;
