@@ -198,12 +198,10 @@ namespace Tests
         derived.Prepare();
         Assert.Equal(new object[] { "amount", ParameterDirection.Input, "rate", ParameterDirection.Input, "total", ParameterDirection.Output },
           derived.Parameters.Cast<IDataParameter>().SelectMany(p => new object[] { p.ParameterName, p.Direction }));
-        IDbCommand call = Command(connection, "x07_add_tax", "amount", 100m, "rate", 0.2m, "total", null);
-        call.CommandType = CommandType.StoredProcedure;
-        ((IDataParameter)call.Parameters["total"]).Direction = ParameterDirection.Output;
-        ((IDataParameter)call.Parameters["total"]).DbType = DbType.Decimal;
-        call.ExecuteNonQuery();
-        Assert.Equal(120m, Convert.ToDecimal(((IDataParameter)call.Parameters["total"]).Value));
+        ((IDataParameter)derived.Parameters["amount"]).Value = 100m;
+        ((IDataParameter)derived.Parameters["rate"]).Value = 0.2m;
+        derived.ExecuteNonQuery();
+        Assert.Equal(new object[] { 3, 120m }, new object[] { derived.Parameters.Count, Convert.ToDecimal(((IDataParameter)derived.Parameters["total"]).Value) });
         Type composite = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlCompositeType", true);
         object type = composite.GetMethod("Get").Invoke(null, new object[] { "x07_pair", connection });
         object columns = composite.GetProperty("Columns").GetValue(type);

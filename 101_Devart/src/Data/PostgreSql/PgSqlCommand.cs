@@ -646,7 +646,7 @@ namespace Devart.Data.PostgreSql
 
         int i = 0;
         while (i < parameters.Count)
-          if (parameters.ParameterAt(i).Direction == ParameterDirection.Input)
+          if (parameters.ParameterAt(i).Direction != ParameterDirection.ReturnValue)
             parameters.RemoveAt(i);
           else
             i++;
@@ -660,8 +660,8 @@ namespace Devart.Data.PostgreSql
 
     protected override void DeriveParametersFromFunction(string text)
     {
-      // On first derivation, Parameters creates the collection. Later calls remove only the
-      // previous Input parameters.
+      // On first derivation, Parameters creates the collection. Later calls remove the previous
+      // parameters but the return value.
       if (parameters == null)
         parameters = Parameters;
       else
@@ -1064,7 +1064,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
       // types before values are sent.
       if (!queueItem.UsesExtendedQuery())
       {
-        MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, this, ProcessedCommandText);
+        MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, this, queueItem.CommandText());
         try
         {
           queueItem.AssignCursorName();
@@ -1075,7 +1075,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
             this.AssignInputParameters(bp);
           }
 
-          MonitorTrace.Trace(MonitorTracePoint.AfterEvent, this, ProcessedCommandText);
+          MonitorTrace.Trace(MonitorTracePoint.AfterEvent, this, queueItem.CommandText());
         }
         catch (Exception ex)
         {
