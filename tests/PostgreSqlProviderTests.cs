@@ -182,10 +182,10 @@ namespace Tests
     }
   
 
-    // The metadata collections: a function called by name takes its parameters from "Arguments", a composite value's
+    // The metadata collections: a function called by name takes its parameters from "Arguments", a composite
     // type is found through "Types" and "CompositeTypeAttributes", "Schemas" tells the user's schemas.
     [Fact]
-    public void AFunctionsParametersAndACompositeValuesTypeComeFromTheMetadataCollections()
+    public void AFunctionsParametersACompositeTypeAndTheSchemasComeFromTheMetadataCollections()
     {
       using (IDbConnection connection = Connect())
       {
