@@ -351,5 +351,47 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+
+    // The package's debugger service (078's VsShell registers DebuggerServiceWrapper as the shell's IDebuggerService):
+    // it answers through the host's debugger (IVsDebuggerService) and hands on its events as its own. Once a session
+    // has ended with the debugger idle, the next start is held back (cancelled and its target kept for the relaunch).
+    [Fact]
+    public void TheShellsDebuggerInTheHostAnswersThroughTheHostsDebuggerAndHoldsBackAStartAfterAnEnd()
+    {
+      var types = new[] { typeof(IGlobalsService), typeof(IOptionService), typeof(Devart.Shell.Vs.IVsDebuggerService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        ServiceManager.AddService(typeof(IGlobalsService).GUID, new GlobalsService());
+        ServiceManager.AddService(typeof(IOptionService).GUID, new Mock<IOptionService> { DefaultValue = DefaultValue.Mock }.Object);
+        var host = new Mock<Devart.Shell.Vs.IVsDebuggerService>();
+        host.Setup(d => d.IsStarted()).Returns(true);
+        host.SetupGet(d => d.Status).Returns(Devart.Shell.Debugger.DebugStatus.None);
+        ServiceManager.AddService(typeof(Devart.Shell.Vs.IVsDebuggerService).GUID, host.Object);
+        var debugger = (Devart.Shell.Debugger.IDebuggerService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("DebuggerServiceWrapper", true), new Mock<Devart.Shell.Vs.IVsServiceProvider>().Object);
+        Assert.True(debugger.IsStarted());
+        object sender = null;
+        debugger.Started += (s, e) => sender = s;
+        host.Raise(d => d.Started += null, new Devart.Shell.Debugger.DebugEventArgs(null));
+        Assert.Same(debugger, sender);
+
+        int starts = 0;
+        debugger.GetType().GetEvent("Starting").AddEventHandler(debugger, new EventHandler<Devart.Shell.Debugger.DebugStartingEventArgs>((s, e) => starts++));
+        var first = new Devart.Shell.Debugger.DebugStartingEventArgs(null);
+        host.Raise(d => d.Starting += null, first);
+        Assert.Equal(1, starts);
+        Assert.False(first.Cancel);
+        host.Raise(d => d.AfterTerminate += null, EventArgs.Empty);
+        var next = new Devart.Shell.Debugger.DebugStartingEventArgs(null);
+        host.Raise(d => d.Starting += null, next);
+        Assert.True(next.Cancel);
+        Assert.Equal(1, starts);
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
   }
 }

@@ -10,6 +10,10 @@ using Microsoft.VisualStudio.Debugger.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 using Devart.Shell.Utils;
 using EnvDTE;
+using Devart.SytaTor.ZalbeLia.Integration;
+using IDebugDocument = Devart.SytaTor.IDebugDocument;
+using VsDebugTargetInfo = Microsoft.VisualStudio.Shell.Interop.VsDebugTargetInfo;
+using EnvDTE90a;
 
 internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEvents, IDebugEventCallback2
 {
@@ -22,7 +26,7 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
     private IVsDebugger vsDebugger;
     private DTE dte;
     private DebuggerEvents dbgEvents;
-    private IDebuggerService service;
+    private IVsDebuggerService service;
     private EventHandler<DebugStartingEventArgs> _starting;
     private EventHandler<DebugEventArgs> _started;
     private EventHandler<DebugEventArgs> _resuming;
@@ -71,7 +75,7 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
 
     #region Methods
 
-    public IDebuggerService GetDebuggerService()
+    public IVsDebuggerService GetDebuggerService()
     {
         return service;
     }
@@ -144,7 +148,8 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
         info.cbSize = (uint)Marshal.SizeOf(info);
         // The IDE routes the launch to the engine whose CLSID is given here. The executable name
         // is only a label for that engine.
-        info.clsidCustom = typeof(VsDebugEngine).GUID;
+        // The engine's class id, as its [Guid] gives it (078's Vs/VsDebugEngine, left out with the debug engine's files).
+        info.clsidCustom = new Guid("60059D79-609C-4BEA-9EDC-993A347C0A1E");
         info.dlo = DEBUG_LAUNCH_OPERATION.DLO_CreateProcess;
         info.bstrCurDir = null;
         info.bstrExe = "Devart Debugger";
@@ -190,6 +195,16 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
         GetDebuggerService().RunToCursor(document, cursorPosition);
     }
 
+    public bool IsStarted()
+    {
+        return GetDebuggerService().IsStarted();
+    }
+
+    public bool IsWaiting()
+    {
+        return GetDebuggerService().IsWaiting();
+    }
+
     public bool TerminateDebug(bool askUser)
     {
         return GetDebuggerService().TerminateDebug(askUser);
@@ -220,7 +235,7 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
         return GetDebuggerService().ValidateBreakpointPosition(position, documentMoniker);
     }
 
-    private void InterceptService(IDebuggerService debuggerService)
+    private void InterceptService(IVsDebuggerService debuggerService)
     {
         service = debuggerService;
     }

@@ -16,6 +16,13 @@ namespace Devart.Shell.Vs
     public const string SelectedItems = "SelectedItems";
 
     /// <summary>
+    /// The global variable that keeps the moniker of the last debugged document, in its own casing
+    /// (078's DebuggerServiceWrapper stores it and gives it back for a moniker that differs only in
+    /// case; 078's VsDebuggerService keeps it under this name).
+    /// </summary>
+    public const string co = "LastDebugDocumentMoniker";
+
+    /// <summary>
     /// The command (group and id) with which VsProjUtil asks each project of the solution for the
     /// hierarchy item of a node. No file of the tree answers it, so a project answers "unknown
     /// group" and gives no item.

@@ -6,6 +6,9 @@ namespace Devart.SytaTor.ZalbeLia.Integration
     public interface ICallStackManager
     {
         /// <summary>The frame the paused debugger shows (null while it runs).</summary>
-        Devart.Shell.Debugger.IStackFrame CurrentFrame { get; }
+        Devart.Shell.Debugger.IStackFrame CurrentFrame { get; set; }
+
+        /// <summary>The paused session's frames, the top frame first (078's DebuggerServiceWrapper picks the host's current one from it).</summary>
+        System.Collections.Generic.IList<Devart.Shell.Debugger.IStackFrame> CallStack { get; }
     }
 }
