@@ -12,6 +12,7 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using Encoding = System.Text.Encoding;
 using IPersistFileFormat = Devart.Shell.IPersistFileFormat;
+using VsHelper = Devart.SytaTor.Vs.VsHelper;
 
 /// <summary>
 /// Document service for the Visual Studio host. Documents live in an invisible project, new files

@@ -14,7 +14,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace Devart.SytaTor.Vs
 {
-	public class VsHelper
+	public partial class VsHelper
 	{
         /// <summary>
         /// Returns null when the tool window frame yields no document view; pHier is set in finally
