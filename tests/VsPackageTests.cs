@@ -393,5 +393,43 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+
+    // The hidden project of the package's document chain (078's VsInvisibleProject) adopts a document the host asks it
+    // about, under the casing of the last debugged document's moniker when the two differ only in case
+    // (DebuggerServiceWrapper.RestoreGlobalString), so the debugger's document and the open one are the same item.
+    [Fact]
+    public void TheHiddenProjectAdoptsADocumentUnderTheCasingOfTheLastDebuggedMoniker()
+    {
+      var types = new[] { typeof(IGlobalsService), typeof(IDocumentService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var globals = new GlobalsService();
+        globals["LastDebugDocumentMoniker"] = @"C:\Work\Sales.sql";
+        ServiceManager.AddService(typeof(IGlobalsService).GUID, globals);
+        ServiceManager.AddService(typeof(IDocumentService).GUID, new Mock<IDocumentService>().Object);
+        var host = new Mock<Devart.Shell.Vs.IVsServiceProvider>();
+        host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsShellMonitorSelection))).Returns(new Mock<Microsoft.VisualStudio.Shell.Interop.IVsMonitorSelection>().Object);
+        var solution = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>();
+        object open = false;
+        solution.Setup(v => v.GetProperty(It.IsAny<int>(), out open)).Returns(0);
+        host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution))).Returns(solution.Object);
+        var project = new Devart.Shell.Vs.VsInvisibleProject(host.Object);
+
+        int found;
+        uint item;
+        var priority = new Microsoft.VisualStudio.Shell.Interop.VSDOCUMENTPRIORITY[1];
+        Assert.Equal(0, project.IsDocumentInProject(@"c:\work\sales.sql", out found, priority, out item));
+        Assert.Equal(1, found);
+        Assert.Equal(@"C:\Work\Sales.sql", project.GetItem(@"C:\Work\Sales.sql").Name);
+        project.IsDocumentInProject(@"C:\Work\Orders.sql", out found, priority, out item);
+        Assert.Equal(@"C:\Work\Orders.sql", project.GetItem(@"C:\Work\Orders.sql").Name);
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
   }
 }
