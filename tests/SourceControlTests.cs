@@ -403,6 +403,112 @@ namespace Tests
       Assert.Equal(false, made.SchemaComparisonOptions.GetValue("BackupDatabase"));
     }
 
+    // 020's New Source Control Document command on a database's link (the SQL Server provider's, to the git repository):
+    // the document opens in a window with its activity view, and its first refresh (posted half a second later) checks
+    // the scripts folder out and describes the database, whose server can't be reached here: the refresh ends failed,
+    // with the server's error in the error list, and Commit with nothing listed is refused; the document then closes
+    // and the studio's domain unloads.
+    [Fact]
+    public void SourceControlDocumentOpensOnALinkAndItsRefreshStopsAtTheServer()
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(DocumentOnALink);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void DocumentOnALink()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      var compare = typeof(TextCompareTests).GetMethod("Service", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      Assembly studio = StartStudio(folders[0]);
+      ServiceManager.AddService(typeof(ITextCompareService).GUID, compare);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      var sqlProvider = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
+      IIocContainer sql = ServiceManager.GetContainer(sqlProvider);
+      var modules = new Moq.Mock<IModuleManager>(); // the start's module manager loads the provider's module (037's)
+      modules.Setup(m => m.LoadModule(typeof(Devart.SytaTor.SqlServer.SqlProviderModule).GUID)).Returns(() => new Devart.SytaTor.SqlServer.SqlProviderModule());
+      ServiceManager.AddService(typeof(IModuleManager).GUID, modules.Object);
+      var providers = new Moq.Mock<Devart.SytaTor.IDatabaseProviderService>();
+      providers.Setup(p => p[sqlProvider]).Returns(() => sql.Resolve<Devart.SytaTor.IDatabaseProvider>());
+      ServiceManager.AddService(typeof(Devart.SytaTor.IDatabaseProviderService).GUID, providers.Object);
+      var connections = new Moq.Mock<Devart.SytaTor.IDataConnectionService>();
+      connections.Setup(c => c.GetEnumerator()).Returns(() => Enumerable.Empty<Devart.SytaTor.IDataConnection>().GetEnumerator());
+      ServiceManager.AddService(typeof(Devart.SytaTor.IDataConnectionService).GUID, connections.Object);
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlModule", true), true);
+      IOptionGroup global = ((IOptionProvider)module).CreateOptionGroup("SourceControl"); // the module's group at its defaults
+      global.SetDefaults();
+      var options = Moq.Mock.Get(ServiceManager.Options); // the compare's option host
+      options.Setup(o => o.GetValue("SourceControl", Moq.It.IsAny<string>())).Returns((string group, string name) => global.GetValue(name));
+      options.Setup(o => o.GetValue("Document", "WriteToSqlLog")).Returns(false);
+      var languages = new Moq.Mock<Devart.Shell.LanguageService.ILanguagesSupplierService>(); // the compare pane asks the database's language by its id
+      languages.Setup(l => l.GetLanguageService(Moq.It.IsAny<Guid>())).Returns(() => (Devart.Shell.LanguageService.ILanguageService)Devart.SytaTor.IocContainerExtensions.ResolveDbLanguage(sql));
+      ServiceManager.AddService(typeof(Devart.Shell.LanguageService.ILanguagesSupplierService).GUID, languages.Object);
+      var errors = new System.Collections.Generic.List<string>();
+      var errorList = new Moq.Mock<IErrorListService> { DefaultValue = Moq.DefaultValue.Mock };
+      errorList.Setup(l => l.Add(Moq.It.IsAny<IError>())).Callback((IError e) => errors.Add(e.Description));
+      ServiceManager.AddService(typeof(IErrorListService).GUID, errorList.Object);
+      var reports = new Moq.Mock<IErrorReportService>(); // the shell's error reports: a failure of the document's action is a message for its error list
+      reports.Setup(r => r.IsMessageException(Moq.It.IsAny<object>(), Moq.It.IsAny<Exception>())).Returns(true);
+      ServiceManager.AddService(typeof(IErrorReportService).GUID, reports.Object);
+      ServiceManager.AddService(typeof(IStatusBarService).GUID, new Moq.Mock<IStatusBarService>().Object); // the progress writes the step to the status bar
+      var output = new System.Collections.Generic.List<string>();
+      var outputs = new Moq.Mock<IOutputService>();
+      outputs.Setup(o => o.EndGroup("General", Moq.It.IsAny<string>(), false)).Callback((string pane, string text, bool activate) => output.Add(text));
+      ServiceManager.AddService(typeof(IOutputService).GUID, outputs.Object);
+      var messages = new System.Collections.Generic.List<string>();
+      var messageService = new Moq.Mock<IMessageService>();
+      messageService.Setup(m => m.ShowWarning(Moq.It.IsAny<System.Windows.Forms.IWin32Window>(), Moq.It.IsAny<string>())).Callback((System.Windows.Forms.IWin32Window owner, string text) => messages.Add(text));
+      ServiceManager.AddService(typeof(IMessageService).GUID, messageService.Object);
+
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.DatabaseToVersionControlLink", true), true);
+      link.Database = "shop";
+      link.RepositoryInfo = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      link.UpdateConnection("Data Source=127.0.0.1,1;Initial Catalog=shop;User ID=sa;Password=secret;Connect Timeout=3", "local", sqlProvider);
+      using (var form = new System.Windows.Forms.Form { Size = new System.Drawing.Size(1000, 700) })
+      {
+        var factory = (IDocumentFactory)Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlDocumentFactory", true), true);
+        IDocument document = null;
+        var documents = new Moq.Mock<IDocumentService>();
+        documents.Setup(d => d.CreateDocument(Moq.It.IsAny<string>(), "Design", factory.GetType().GUID, true, Moq.It.IsAny<System.Text.Encoding>(), null, null))
+          .Returns((string moniker, string view, Guid id, bool createNew, System.Text.Encoding encoding, IHierarchy hierarchy, INode item) => document = factory.CreateDocument(moniker, ref view, createNew, encoding, hierarchy, item, null));
+        var windows = new Moq.Mock<IWindowService>();
+        windows.Setup(w => w.CreateDocumentWindow(Moq.It.IsAny<IDocument>())).Returns((IDocument d) =>
+        {
+          d.Window = new Moq.Mock<IDocumentWindow>().Object;
+          form.Controls.Add((System.Windows.Forms.Control)d.Views.Cast<IDocumentView>().First().Control);
+          ((System.Windows.Forms.Control)form.Controls[0]).Dock = System.Windows.Forms.DockStyle.Fill;
+          form.Show();
+          return d.Window;
+        });
+        ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+        Invoke(module, "NewSourceControlDocument_Invoke", null, default(CommandStatus), link);
+        Assert.Equal("Source Control: shop", document.Name);
+        Pump(() => output.Count > 0);
+        Assert.Equal(new[] { "SourceControlOutput" }, output);
+        object view = form.Controls[0];
+        object presenter = view.GetType().GetProperty("Presenter").GetValue(view);
+        var tasks = (System.Collections.IEnumerable)Field(Field(presenter, "progressControlPresenter"), "<DataSource>k__BackingField");
+        var steps = tasks.Cast<Devart.SytaTor.Controls.TaskViewModel>().ToDictionary(t => t.Description, t => t.Status.ToString());
+        Assert.Equal("Completed", steps["TaskInfoCheckout"]); // the scripts folder's pull from the repository
+        Assert.Equal("Failed", steps["TaskInfoRefreshDatabaseRepository"]);
+        Assert.StartsWith("Snix_Connect", errors[0]); // SqlClient's error for a server that does not answer
+        object activity = studio.GetType("Devart.SytaTor.SourceControl.Views.DocumentView", true).GetMethod("FindOrCreateView").Invoke(((System.Windows.Forms.Control)form.Controls[0]), new object[] { studio.GetType("Devart.SytaTor.SourceControl.Views.ActivityView", true) });
+        Assert.True((bool)activity.GetType().GetProperty("ButtonsEnabled").GetValue(activity));
+        activity.GetType().GetProperty("Comment").SetValue(activity, "views");
+        Invoke(Field(activity, "presenter"), "Commit");
+        Assert.Equal(new[] { "NoObjectsMarkedForCommit" }, messages);
+        document.Dispose();
+      }
+    }
+
     // 020's get latest and commit steps (CheckoutAlgorithmItem, CheckinAlgorithmItem), registered as its source control
     // document registers them and run as its AlgorithmUtils runs them, on a database's link to the repository: each
     // takes its client from the studio's client manager.
@@ -598,7 +704,7 @@ namespace Tests
     private static void Invoke(object target, string method, params object[] arguments) =>
       target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(target, arguments);
 
-    // The shell as far as the service asks it: its config folder (other members answer null or zero).
+    // The shell as far as the service asks it: its config folder and locale (other members answer null or zero).
     private class ConfigFolderShell : RealProxy
     {
       private readonly string folder;
@@ -607,7 +713,7 @@ namespace Tests
       {
         var call = (IMethodCallMessage)msg;
         Type type = ((MethodInfo)call.MethodBase).ReturnType;
-        return new ReturnMessage(call.MethodName == "get_ConfigFolder" ? folder : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
+        return new ReturnMessage(call.MethodName == "get_ConfigFolder" ? folder : call.MethodName == "get_LocaleInfo" ? System.Globalization.CultureInfo.InvariantCulture : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
       }
     }
 

@@ -15,7 +15,8 @@ namespace Devart.Shell.Compare
 
     /// <summary>
     /// Blocks until the control's window handle exists; throws OperationCanceledException when the
-    /// control is disposed meanwhile or the calling thread is cancelled.
+    /// control is disposed meanwhile, or the calling thread is cancelled or being aborted (a worker
+    /// that catches the abort of its domain's unload and reports it here would wait for ever).
     /// </summary>
     public static void WaitHandle(Control control)
     {
@@ -23,7 +24,7 @@ namespace Devart.Shell.Compare
         throw new ArgumentNullException("control");
       while (!control.IsHandleCreated)
       {
-        if (control.IsDisposed || control.Disposing)
+        if (control.IsDisposed || control.Disposing || (Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
           throw new OperationCanceledException();
         ThreadCanceler.CheckCancel();
         Thread.Sleep(HandleWaitInterval);
