@@ -548,6 +548,43 @@ namespace Tests
     [Fact]
     public void TheMySqlSecurityManagersRegistrationsListTheAccountsTheLocalServerShowsByUserAndByHost()
     {
+      OnLocalServer(hierarchy =>
+      {
+        Assert.Contains("studio_test@localhost", Children(hierarchy, null).Select(n => n.Text + "@" + ((MySqlUser)n.NodeObject).Host));
+        hierarchy.SchemaType = SchemaType.Host;
+        INode host = Children(hierarchy, null).Single(n => n.Text == "localhost");
+        Assert.Contains("studio_test", Children(hierarchy, host).Select(n => n.Text));
+        Assert.True(((MySqlUser)hierarchy.SecurityObject.CreateDbObject("User")).IsNotCreated);
+      });
+    }
+
+    // The manager's tree (DbSecurityHierarchyControl, 043's hierarchy control) takes the hierarchy at top level and
+    // shows the accounts that it reads in the background.
+    [Fact]
+    public void TheSecurityTreeShowsTheAccountsItsHierarchyReadsInTheBackground()
+    {
+      OnLocalServer(hierarchy =>
+      {
+        if (ServiceManager.Images == null)
+          ServiceManager.AddService(typeof(IImageRepository).GUID, new ImageRepository());
+        var refreshed = new ManualResetEvent(false);
+        using (var form = new Form())
+        using (var tree = new DbSecurityHierarchyControl { Dock = DockStyle.Fill })
+        {
+          form.Controls.Add(tree);
+          // The control's window is made (its events come on its thread) but not shown: its loading text is painted
+          // in the skin's colour, which only the studio gives.
+          Assert.NotEqual(IntPtr.Zero, tree.Handle);
+          tree.Hierarchy = hierarchy;
+          hierarchy.Refreshed += (s, e) => refreshed.Set();
+          Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return refreshed.WaitOne(0); }, 20000));
+          Assert.Contains("studio_test", tree.Nodes.Cast<Crownwood.DotNetMagic.Controls.Node>().Select(n => n.Text));
+        }
+      });
+    }
+
+    static void OnLocalServer(Action<ISecurityDataConnectionHierarchy> run)
+    {
       Type module = typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.SecurityManager.MySql.MySqlSecurityManagerModule", true);
       Assert.Equal(false, ((IOptionProvider)Activator.CreateInstance(module, true)).CreateOptionGroup("MySqlOptions").GetValue("GroupByHost"));
       var root = new IocContainer();
@@ -570,12 +607,7 @@ namespace Tests
       {
         var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
         support.ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
-        var hierarchy = root[id].Resolve<ISecurityDataConnectionHierarchy>(support);
-        Assert.Contains("studio_test@localhost", Children(hierarchy, null).Select(n => n.Text + "@" + ((MySqlUser)n.NodeObject).Host));
-        hierarchy.SchemaType = SchemaType.Host;
-        INode host = Children(hierarchy, null).Single(n => n.Text == "localhost");
-        Assert.Contains("studio_test", Children(hierarchy, host).Select(n => n.Text));
-        Assert.True(((MySqlUser)hierarchy.SecurityObject.CreateDbObject("User")).IsNotCreated);
+        run(root[id].Resolve<ISecurityDataConnectionHierarchy>(support));
       }
       finally
       {

@@ -14,7 +14,7 @@ namespace Devart.SytaTor
   /// connection's children (its databases), a container's collections (a database's tables, views...) and a
   /// collection's objects, each a <see cref="DataConnectionHierarchyNode"/>. A node's children are read from the
   /// server when they are first asked for: GetChildCount answers -1 and reads them in the background, then
-  /// Refreshed (or AsyncError, with the server's error) tells the window. The structure hierarchy starts at one
+  /// their node's children invalidated and Refreshed (or AsyncError, with the server's error) tell the window. The structure hierarchy starts at one
   /// database and leaves out the collections and objects its filters skip.
   /// </summary>
   public class DataConnectionHierarchy : HierarchyBase, IDataConnectionHierarchy, IDisposable
@@ -97,12 +97,12 @@ namespace Devart.SytaTor
       return -1;
     }
 
-    /// <summary>Reads the node's children (all the roots for null) from the server again.</summary>
+    /// <summary>Reads the node's children (all the roots for null) from the server again; the window drops the old ones.</summary>
     public void StartRefresh(INode node)
     {
       lock (syncRoot)
         Forget(node);
-      NodeChildrenInvalidated?.Invoke(this, new NodeEventArgs(this, node));
+      NodeChildrenRemoved?.Invoke(this, new NodeEventArgs(this, node));
       BeginLoad(node, true);
     }
 
@@ -268,7 +268,10 @@ namespace Devart.SytaTor
       if (error != null)
         EventUtils.FireSync(AsyncError, this, new HierarchyAsyncErrorEventArgs(node, error, false, stopped, null));
       else
+      {
+        EventUtils.FireSync(NodeChildrenInvalidated, this, new NodeEventArgs(this, node));
         Raise(Refreshed, EventArgs.Empty);
+      }
     }
 
     /// <summary>The object whose children are the tree's roots; null: the connection's.</summary>
