@@ -156,7 +156,6 @@ namespace Devart.Shell
     IntelliSenseBackgroundColor,
     ItemDisabledForeText,
     ItemPressed,
-    ItemText,
     Keyword,
     Light,
     LightBorder,
@@ -250,7 +249,6 @@ namespace Devart.Shell
     WindowBackground,
     WindowBackgroundColor,
     WindowBottomLine,
-    WindowColor,
     WindowFont,
     WindowFrame,
     WindowTextColor,
@@ -309,6 +307,8 @@ namespace Devart.Shell
     ToolTip = CommonInfoColor,
     Application = CommonControlBackColor,
     DiffRed = Git_ModifiedInWorkingTree,
-    DiffGreen = Git_AddedToIndex
+    DiffGreen = Git_AddedToIndex,
+    ItemText = CommonControlTextColor,
+    WindowColor = CommonWindowColor
   }
 }

@@ -8,6 +8,7 @@ namespace Devart.Shell.Studio
   /// and history, and 037's execution plan command and plan files. It registers the document outline tool window
   /// and places its command in the View menu.
   /// "QueryBuilder": the SQL document's Design view and Insert Query commands (002, 003, 048).
+  /// "SecurityManager": 019's registration of the security manager (ISecurityManager), which its editors are made with.
   /// </summary>
   internal sealed class ProductShell : StudioShell
   {
@@ -21,6 +22,7 @@ namespace Devart.Shell.Studio
       features.AddFeature("VersionControl");
       features.AddFeature("QueryProfilerModule");
       features.AddFeature("QueryBuilder");
+      features.AddFeature("SecurityManager");
     }
 
     /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>
