@@ -153,10 +153,11 @@ namespace Devart.SytaTor.MySql
       databaseNames = null;
     }
 
-    /// <summary>A MySQL connection has no schema of its own below its database: the connection (054's DataConnection) shows all objects.</summary>
+    /// <summary>A MySQL connection has no schema of its own below its database: the connection (054's DataConnection) shows all objects.
+    /// It goes to a server, never to an embedded one ("IsEmbedded", which 019's user page unboxes).</summary>
     public override object GetProperty(string propertyName)
     {
-      return propertyName == "CanShowCurrentSchema" ? false : base.GetProperty(propertyName);
+      return propertyName == "CanShowCurrentSchema" || propertyName == "IsEmbedded" ? false : base.GetProperty(propertyName);
     }
 
     /// <summary>The server's security objects (its "SecurityObject"): the global privileges it knows.</summary>
