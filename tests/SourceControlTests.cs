@@ -406,7 +406,8 @@ namespace Tests
     // 020's New Source Control Document command on a database's link (the SQL Server provider's, to the git repository):
     // the document opens in a window with its activity view, and its first refresh (posted half a second later) checks
     // the scripts folder out and describes the database, whose server can't be reached here: the refresh ends failed,
-    // with the server's error in the error list, and Commit with nothing listed is refused; the document then closes
+    // with the server's error in the error list (the scripts folder's side stops at the database's collation, which it
+    // reads from the server before the folder), and Commit with nothing listed is refused; the document then closes
     // and the studio's domain unloads.
     [Fact]
     public void SourceControlDocumentOpensOnALinkAndItsRefreshStopsAtTheServer()
@@ -500,6 +501,8 @@ namespace Tests
         Assert.Equal("Completed", steps["TaskInfoCheckout"]); // the scripts folder's pull from the repository
         Assert.Equal("Failed", steps["TaskInfoRefreshDatabaseRepository"]);
         Assert.StartsWith("Snix_Connect", errors[0]); // SqlClient's error for a server that does not answer
+        Assert.Equal("Failed", steps["TaskInfoRefreshSourceFolderRepository"]); // the scripts folder's side reads the database's collation first
+        Assert.Contains(errors, e => e.StartsWith("ExecuteReader requires an open")); // SqlDatabase.CollationName's query, on the connection the server refused
         object activity = studio.GetType("Devart.SytaTor.SourceControl.Views.DocumentView", true).GetMethod("FindOrCreateView").Invoke(((System.Windows.Forms.Control)form.Controls[0]), new object[] { studio.GetType("Devart.SytaTor.SourceControl.Views.ActivityView", true) });
         Assert.True((bool)activity.GetType().GetProperty("ButtonsEnabled").GetValue(activity));
         activity.GetType().GetProperty("Comment").SetValue(activity, "views");

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects.SqlServer
   /// <summary>
   /// A SQL Server database: its state (online, offline, restoring, standby), encryption, files and filegroups.
   /// </summary>
-  public class SqlDatabase : SqlDbObject, IContainerObject
+  public class SqlDatabase : SqlDbObject, IContainerObject, IDatabase
   {
     private static readonly string[] SystemDatabases = { "master", "model", "msdb", "tempdb" };
 
@@ -118,6 +118,30 @@ namespace Devart.SytaTor.DbObjects.SqlServer
         }));
       folder.ItemType = itemType;
       folder.OwnerObject = this;
+      return folder;
+    }
+
+    private string collationName;
+
+    /// <summary>The database's collation from its sys.databases row (the server's where the row has none), read once.</summary>
+    public string CollationName
+    {
+      get
+      {
+        if (collationName == null)
+          QueryHelper.ExecuteReader(ConnectionSupport, "SELECT CASE WHEN collation_name IS NULL THEN SERVERPROPERTY('Collation') ELSE collation_name END FROM sys.databases WHERE name = @p0",
+            new object[] { Name }, reader => collationName = reader.Read() ? Convert.ToString(reader.GetValue(0)) : null, null);
+        return collationName;
+      }
+    }
+
+    /// <summary>The folder of the database's objects of that type (Table, View, Procedure, Function), read unless it was (anew when force); null for another type.</summary>
+    public IDbObjectCollection GetObjects(string objectType, IDbCommandExtension command, IAsyncOperation asyncOperation, bool force)
+    {
+      CreateChildren(new ArrayList(), null, false, SchemaType, null);
+      DbObjectCollection folder = Array.Find(folders, f => f.ItemType == objectType);
+      if (folder != null)
+        folder.CreateChildren(null, command, force, SchemaType, asyncOperation);
       return folder;
     }
 
