@@ -238,6 +238,57 @@ namespace Tests
       Mock.Get(ServiceManager.Options).Verify(o => o.FinishEditGroup("MySqlProfiler", true));
     }
 
+    // A run's Plan node chosen in the MySQL profiler control's history shows the query's EXPLAIN rows in the plan table
+    // view, each row's picture and description answered by the control (the view is given no SqlProfiler); with
+    // "Compare last two results" chosen, the next run is shown beside the last one.
+    [Fact]
+    public void APlanNodeChosenInTheHistory_ShowsTheExplainRowsWithTheControlsDescriptions_AndTheCompareCommandComparesTwoRuns()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
+      var options = new Devart.SytaTor.MySqlProfilerOptionGroup();
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
+      string query = "SELECT name FROM " + table + " WHERE name > 'a'";
+      ProfilerHistoryElement first = Profile(query), second = Profile(query);
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(container);
+      const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+      Type profilerControl = typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl), planControl = typeof(Devart.SytaTor.ExecutionPlanControl);
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var control = (Devart.SytaTor.QueryProfiler.SqlProfilerControl)container.Resolve<IQueryProfilerControl>();
+        form.Controls.Add(control);
+        form.Show();
+        control.AddItem(first);
+        var history = (DevExpress.XtraTreeList.TreeList)profilerControl.GetField("historyTreeView", Private).GetValue(control);
+        Func<DevExpress.XtraTreeList.Nodes.TreeListNode, object> element = n => profilerControl.GetMethod("GetProfilerElement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { n });
+        Action<ProfilerElementType> choose = type => history.SetFocusedNode(history.Nodes[0].Nodes[0].Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single(n => element(n) == first.FindElement(type)));
+        choose(ProfilerElementType.QueryPlanOld);
+        object view = profilerControl.GetProperty("CurrentElementView", Private).GetValue(control);
+        var rows = (DevExpress.XtraTreeList.TreeList)planControl.GetField("treeList", Private).GetValue(view);
+        Assert.Same(first.FindElement(ProfilerElementType.QueryPlanOld).Data, rows.DataSource);
+        DevExpress.XtraTreeList.Nodes.TreeListNode row = rows.Nodes[0];
+        Assert.Equal(ServiceManager.Images.GetImageIndex(1009), (int)typeof(DevExpress.XtraTreeList.TreeList).GetMethod("GetNodeSelectImageIndex", Private).Invoke(rows, new object[] { row }));
+        rows.SetFocusedNode(row);
+        string description = ((DevExpress.XtraEditors.MemoEdit)planControl.GetField("edDescription", Private).GetValue(view)).Text;
+        Assert.NotEmpty(description);
+        Assert.Equal(control.GetDescription(first, rows.GetDataRecordByNode(row)), description);
+
+        choose(ProfilerElementType.QueryStats); // the run's states, then "Compare last two results"
+        ((DevExpress.XtraBars.BarItem)profilerControl.GetField("btComparisonTwoResults", Private).GetValue(control)).PerformClick();
+        control.AddItem(second);
+        view = profilerControl.GetProperty("CurrentElementView", Private).GetValue(control);
+        var grid = (DevExpress.XtraGrid.GridControl)view.GetType().GetField("dgProfile", Private).GetValue(view);
+        object[] compared = ((DevExpress.XtraGrid.Views.BandedGrid.BandedGridView)grid.MainView).Columns.Cast<DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn>()
+          .Where(c => c.FieldName.StartsWith("duration")).Select(c => c.Tag).ToArray();
+        Assert.Equal(2, compared.Length);
+        Assert.Contains(first, compared);
+        Assert.Contains(second, compared);
+      }
+    }
+
     [Fact]
     public void TwoProfiledRuns_InTheMySqlProfilerControl_ShowTheirStatesAndAreComparedInBands()
     {
