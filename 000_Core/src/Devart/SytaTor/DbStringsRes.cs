@@ -381,9 +381,10 @@ namespace Devart.SytaTor
       get { return "ServerVersion"; }
     }
 
+    /// <summary>A file dialog's filter: the key with its pattern (as GlossaryRes' filters and the SQL document factory's filter entry in the registry), since a dialog refuses one without it.</summary>
     public static string SqlFileFilter
     {
-      get { return "SqlFileFilter"; }
+      get { return "SqlFileFilter|*.sql"; }
     }
 
     public static string WaitConnectionOpen
