@@ -330,6 +330,47 @@ namespace Tests
       }
     }
 
+    // 095's MySQL destination on 083's destination base and the MySQL loader (on 000_Core's BulkLoaderBase): its
+    // properties, the table's columns as external metadata, rows bulk loaded into a table of the local MariaDB; then a
+    // duplicate key fails the bulk statement, the rows go in one by one and the bad one goes to the error output.
+    [Fact]
+    public void TheMySqlDestinationBulkLoadsRowsAndRedirectsADuplicateKey()
+    {
+      var destination = new MySqlDestination();
+      var metaData = new ComponentMetaData100(destination) { Name = "MySql Destination" };
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("DesignObject,Retry Count,Retry Interval,TableName,Operation,BufferSize,BulkInsertDelayed,BulkInsertLock:BulkInsert:65536",
+        string.Join(",", metaData.CustomPropertyCollection.Cast<IDTSCustomProperty100>().Select(p => p.Name)) + ":" + metaData.CustomPropertyCollection["Operation"].Value + ":" + metaData.CustomPropertyCollection["BufferSize"].Value);
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: The name of the database object is not specified.", fired.Last());
+      using (IDbConnection connection = Connect())
+      {
+        Execute(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20), born DATE)");
+        design.SetComponentProperty("TableName", table);
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        typeof(PipelineComponentBase).GetField("connection", flags).SetValue(destination, connection);
+        typeof(PipelineComponentBase).GetField("isConnected", flags).SetValue(destination, true);
+        design.ReinitializeMetaData();
+        IDTSInput100 input = metaData.InputCollection[0];
+        var columns = new[] { "id", "name", "born" }.Select((name, i) => CloudProviderTests.Map(input, name, 1000 + i)).ToList();
+        columns.Add((metaData.OutputCollection[0].OutputColumnCollection["ErrorDescription"].LineageID, DataType.DT_WSTR));
+        Assert.Equal(DTSValidationStatus.VS_ISVALID, design.Validate());
+
+        PipelineBuffer buffer = CloudProviderTests.Run(destination, input.ID, columns, new object[] { 1, "one", new DateTime(2020, 1, 2) }, new object[] { 2, null, null });
+        Assert.Equal("1:one:2020-01-02,2::", Scalar(connection, "SELECT GROUP_CONCAT(CONCAT_WS(':', id, IFNULL(name, ''), IFNULL(born, '')) ORDER BY id) FROM " + table).ToString());
+        Assert.Equal(metaData.OutputCollection[1].ID, buffer.GetRowOutput(1));
+
+        input.ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+        buffer = CloudProviderTests.Run(destination, input.ID, columns, new object[] { 3, "three", null }, new object[] { 1, "again", null });
+        Assert.Equal("1:one,2:,3:three", Scalar(connection, "SELECT GROUP_CONCAT(CONCAT_WS(':', id, IFNULL(name, '')) ORDER BY id) FROM " + table).ToString());
+        buffer.CurrentRow = 1;
+        Assert.Equal(metaData.OutputCollection[0].ID + ":" + metaData.OutputCollection[1].ID, buffer.GetRowOutput(1) + ":" + buffer.GetRowOutput(0));
+        Assert.Contains("Duplicate entry '1'", (string)buffer[3]);
+      }
+    }
+
     // 099's QuickBooks destination on its loader (joined onto 080's BulkLoader): the rows reach the service stand-in
     // (stubs/QuickBooksService) as one batch of new customers, a select reads them back, and their ids go on.
     [Fact]

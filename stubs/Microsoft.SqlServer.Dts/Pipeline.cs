@@ -318,6 +318,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline
     public virtual void DeleteOutputColumn(int outputID, int outputColumnID) =>
       ComponentMetaData.OutputCollection.FindObjectByID(outputID).OutputColumnCollection.RemoveObjectByID(outputColumnID);
 
+    public virtual void SetOutputColumnDataTypeProperties(int iOutputID, int iOutputColumnID, DataType eDataType, int iLength, int iPrecision, int iScale, int iCodePage) =>
+      ComponentMetaData.OutputCollection.FindObjectByID(iOutputID).OutputColumnCollection.FindObjectByID(iOutputColumnID).SetDataTypeProperties(eDataType, iLength, iPrecision, iScale, iCodePage);
+
     /// <summary>Adds (read only, read write) or removes (don't use) the input column for an upstream column.</summary>
     public virtual IDTSInputColumn100 SetUsageType(int inputID, IDTSVirtualInput100 virtualInput, int lineageID, DTSUsageType usageType)
     {

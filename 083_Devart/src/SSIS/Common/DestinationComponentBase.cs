@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using Devart.Common;
 using Devart.SSIS.Common.Design;
+using Devart.SSIS.SqlShim;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using Microsoft.SqlServer.Dts.Pipeline;
@@ -24,7 +25,7 @@ namespace Devart.SSIS.Common
   {
     #region Protected members
 
-    protected BulkLoader loader;
+    protected BulkLoaderBase loader;
     protected DbCommand command;
     protected ColumnInfo[] columnsInfo;
     protected ColumnInfo[] keysInfo;
@@ -38,7 +39,7 @@ namespace Devart.SSIS.Common
         // The stored name may be an expression over package variables. When StripExpression yields
         // null, the raw property text is used as the table name.
         string table = (string)BufferValueReader.GetCustomProperty(ComponentMetaData, "TableName").Value;
-        return BufferValueReader.StripExpression<string>(table, VariableDispenser) ?? table;
+        return BufferValueReader.ResolveValue<string>(table, VariableDispenser) ?? table;
       }
     }
 
@@ -209,7 +210,7 @@ namespace Devart.SSIS.Common
       DataTable columnsInfo = null;
       try
       {
-        columnsInfo = Helper.GetSchemaTable(Table, connection, true);
+        columnsInfo = Helper.GetQuerySchema(Table, connection, true);
         // The base table name from the first schema row is preferred. When the schema is empty or
         // reports no base name, the configured name is used.
         tableName = columnsInfo.Rows.Count > 0 && columnsInfo.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value ? (string)columnsInfo.Rows[0][SchemaTableColumn.BaseTableName] : Table;
@@ -236,7 +237,7 @@ namespace Devart.SSIS.Common
       // Retrieve column meta data
       for (int i = 0; i < columnsInfo.Rows.Count; i++)
       {
-        Helper.GetColumnProperties(out colName, out dataType, out length, out scale, out precision, out codePage, columnsInfo.Rows[i]);
+        Helper.MapColumnMetadata(out colName, out dataType, out length, out scale, out precision, out codePage, columnsInfo.Rows[i]);
 
         if (extMetaDict.ContainsKey(colName))
         {
@@ -355,7 +356,7 @@ namespace Devart.SSIS.Common
         extCol = extCols.FindObjectByID(iCols[i].ExternalMetadataColumnID);
         columnsInfo[i].ColumnName = extCol.Name;
         columnsInfo[i].ParameterName = GetParameterName(columnsInfo[i].ColumnName);
-        columnsInfo[i].RecordType = BufferValueReader.GetDataRecordTypeByBufferType(extCol.DataType);
+        columnsInfo[i].RecordType = PipelineComponent.BufferTypeToDataRecordType(extCol.DataType);
         // When the reader has no mapping for the buffer type, the standard pipeline conversion is
         // used. That conversion widens the type to one that fits managed code.
         if (columnsInfo[i].RecordType == null)
@@ -406,7 +407,7 @@ namespace Devart.SSIS.Common
           extCol = extCols.FindObjectByID(keyOut.OutputColumnCollection[i].ExternalMetadataColumnID);
           keysInfo[i].ColumnName = extCol.Name;
           keysInfo[i].ParameterName = GetParameterName(keysInfo[i].ColumnName);
-          keysInfo[i].RecordType = BufferValueReader.GetDataRecordTypeByBufferType(extCol.DataType);
+          keysInfo[i].RecordType = PipelineComponent.BufferTypeToDataRecordType(extCol.DataType);
           if (keysInfo[i].RecordType == null)
             keysInfo[i].RecordType = PipelineComponent.BufferTypeToDataRecordType(extCol.DataType);
           keysInfo[i].PrimaryKey = true;
@@ -446,7 +447,7 @@ namespace Devart.SSIS.Common
       DataTable schemaTable = null;
       try
       {
-        schemaTable = Helper.GetSchemaTable(Table, connection, true);
+        schemaTable = Helper.GetQuerySchema(Table, connection, true);
         if (string.IsNullOrEmpty(tableName))
           tableName = schemaTable.Rows.Count > 0 && schemaTable.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value
             ? (string)schemaTable.Rows[0][SchemaTableColumn.BaseTableName]
@@ -482,26 +483,24 @@ namespace Devart.SSIS.Common
       command = ProviderFactory.CreateCommand();
       command.CommandType = CommandType.TableDirect;
       command.CommandText = Table;
-      command.Connection = connection;
+      command.Connection = (DbConnection)connection;
 
-      BaseDataAdapter da = (BaseDataAdapter)ProviderFactory.CreateDataAdapter();
+      DbDataAdapter da = ProviderFactory.CreateDataAdapter();
       da.SelectCommand = command;
 
-      QueryCommandBuilder builder = (QueryCommandBuilder)ProviderFactory.CreateCommandBuilder();
+      CommandBuilderBase builder = (CommandBuilderBase)ProviderFactory.CreateCommandBuilder();
       builder.DataAdapter = da;
       builder.ConflictOption = ConflictOption.OverwriteChanges;
       // Key-loading mode is turned on only when generated keys have to be read back.
       if (keysInfo != null && keysInfo.Length > 0)
-        builder.SetAllValues(KeyLoadMode.True);
-
-      builder.SkipReadOnlyColumn = true;
+        builder.SetAllValues = true;
 
       if (Operation == DestinationOperation.Update ||
           Operation == DestinationOperation.Delete)
       {
         // Sets a non-public builder field through reflection, and only when it exists in the
         // loaded provider build. The field is set for update and delete only.
-        var field = typeof(QueryCommandBuilder).GetField("clearUniqueFieldsforSSISDestinations", BindingFlags.Instance | BindingFlags.NonPublic);
+        var field = typeof(CommandBuilderBase).GetField("clearUniqueFieldsforSSISDestinations", BindingFlags.Instance | BindingFlags.NonPublic);
         if (field != null)
           field.SetValue(builder, true);
       }
@@ -514,20 +513,18 @@ namespace Devart.SSIS.Common
         case DestinationOperation.BulkInsert:
           {
             foreach (ColumnInfo dbColumn in columnsInfo)
-              whereClause.Append(Helper.QuoteName(dbColumn.ColumnName) + ";");
-            // The column lists are semicolon-separated quoted names, with the trailing separator
-            // trimmed. For example, two columns give "q1;q2" instead of "q1;q2;".
-            builder.UpdatingColumns = whereClause.ToString().TrimEnd(';');
+              whereClause.Append(Helper.QuoteIdentifier(dbColumn.ColumnName) + ";");
+            // The column lists are semicolon-separated quoted names; the builder takes them split and unquoted.
+            string[] updatingColumns = Array.ConvertAll(whereClause.ToString().TrimEnd(';').Split(';'), Helper.UnquoteIdentifier);
 
             if (Operation == DestinationOperation.Insert)
             {
               if (keysInfo != null)
               {
                 foreach (ColumnInfo col in keysInfo)
-                  orderClause.Append(Helper.QuoteName(col.ColumnName) + ";");
-                // Only per-row Insert asks the builder to refresh the key columns.
-                // ExecuteAndReadKeyValues depends on this to get a result row.
-                builder.RefreshingColumns = orderClause.ToString().TrimEnd(';');
+                  orderClause.Append(Helper.QuoteIdentifier(col.ColumnName) + ";");
+                // The builder's insert over the listed columns reads no row back, so
+                // ExecuteAndReadKeyValues finds no key values to write to the rows output.
               }
             }
 
@@ -535,7 +532,7 @@ namespace Devart.SSIS.Common
             {
               // For BulkInsert the insert command is still built. ProcessBufferUsingSingleInsert
               // needs it when the bulk load fails and rows are redirected.
-              command = builder.GetInsertCommand(true);
+              command = builder.GetInsertCommand(updatingColumns, true);
             }
             catch (Exception ex)
             {
@@ -548,7 +545,7 @@ namespace Devart.SSIS.Common
               loader = initializeLoader();
               // Key loading is switched back off once the loader exists, because bulk load never
               // returns keys.
-              builder.SetAllValues(KeyLoadMode.False);
+              builder.SetAllValues = false;
             }
             break;
           }
@@ -558,15 +555,14 @@ namespace Devart.SSIS.Common
             foreach (ColumnInfo col in columnsInfo)
             {
               if (col.PrimaryKey)
-                orderClause.Append(Helper.QuoteName(col.ColumnName) + ";");
+                orderClause.Append(Helper.QuoteIdentifier(col.ColumnName) + ";");
               else
-                whereClause.Append(Helper.QuoteName(col.ColumnName) + ";");
+                whereClause.Append(Helper.QuoteIdentifier(col.ColumnName) + ";");
             }
-            builder.UpdatingColumns = whereClause.ToString().TrimEnd(';');
-            builder.OrderingColumns = orderClause.ToString().TrimEnd(';');
+            string[] updatingColumns = Array.ConvertAll(whereClause.ToString().TrimEnd(';').Split(';'), Helper.UnquoteIdentifier);
             try
             {
-              command = builder.GetUpdateCommand(true);
+              command = builder.GetUpdateCommand(updatingColumns, true);
             }
             catch (Exception ex)
             {
@@ -581,12 +577,12 @@ namespace Devart.SSIS.Common
             foreach (ColumnInfo col in columnsInfo)
             {
               if (col.PrimaryKey)
-                orderClause.Append(Helper.QuoteName(col.ColumnName) + ";");
+                orderClause.Append(Helper.QuoteIdentifier(col.ColumnName) + ";");
             }
-            builder.OrderingColumns = orderClause.ToString().TrimEnd(';');
+            string[] orderingColumns = Array.ConvertAll(orderClause.ToString().TrimEnd(';').Split(';'), Helper.UnquoteIdentifier);
             try
             {
-              command = builder.GetDeleteCommand(true);
+              command = builder.GetDeleteCommand(orderingColumns, true);
             }
             catch (Exception ex)
             {
@@ -804,7 +800,7 @@ namespace Devart.SSIS.Common
         {
           int result = 0;
 
-          loader.Init();
+          loader.Open();
           try
           {
             while (buffer.NextRow())
@@ -812,12 +808,12 @@ namespace Devart.SSIS.Common
               nextRowForRedirection = buffer.CurrentRow;
 
               for (int i = 0; i < columnsInfo.Length; i++)
-                loader.AddColumnValue(
-                  columnsInfo[i].ColumnName, BufferValueReader.GetValue(buffer, columnsInfo[i].BufferColumnIndex));
+                loader.SetColumnValue(
+                  columnsInfo[i].ColumnName, SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex));
 
               try
               {
-                loader.CompleteRow();
+                loader.WriteRow();
               }
               catch (Exception ex)
               {
@@ -973,14 +969,14 @@ namespace Devart.SSIS.Common
       get { return null; }
     }
 
-    protected virtual BulkLoader initializeLoader()
+    protected virtual BulkLoaderBase initializeLoader()
     {
       return null;
     }
 
     internal string[] GetConnectionTables()
     {
-      return Helper.GetTablesList(connection);
+      return Helper.GetTableNames(connection);
     }
 
     /// <summary>
@@ -990,7 +986,7 @@ namespace Devart.SSIS.Common
     /// </summary>
     protected void SetParameterValue(PipelineBuffer buffer, DbCommand cmd, ColumnInfo colInfo)
     {
-      object value = BufferValueReader.GetValue(buffer, colInfo.BufferColumnIndex);
+      object value = SsisHelpers.GetColumnValue(buffer, colInfo.BufferColumnIndex);
 
       if (value == null || value == DBNull.Value)
       {
@@ -1035,7 +1031,7 @@ namespace Devart.SSIS.Common
       DataTable schemaTable = null;
       try
       {
-        schemaTable = Helper.GetSchemaTable(Table, connection, true);
+        schemaTable = Helper.GetQuerySchema(Table, connection, true);
         tableName = schemaTable.Rows.Count > 0 && schemaTable.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value ? (string)schemaTable.Rows[0][SchemaTableColumn.BaseTableName] : Table;
       }
       catch (Exception ex)
@@ -1067,13 +1063,13 @@ namespace Devart.SSIS.Common
 
       for (int i = 0; i < metadataColumns.Count; i++)
       {
-        tableColumnIndex = BufferValueReader.FindColumnIndexByName(metadataColumns[i].Name, schemaTable);
+        tableColumnIndex = SsisHelpers.FindColumnIndex(metadataColumns[i].Name, schemaTable);
         hasMatchedInput = matchedExternalMetadataColumns.ContainsKey(metadataColumns[i].ID);
         if (tableColumnIndex > -1)
         {
-          Helper.GetColumnProperties(out columnName, out dataType, out length, out scale, out precision, out codePage, schemaTable.Rows[tableColumnIndex]);
+          Helper.MapColumnMetadata(out columnName, out dataType, out length, out scale, out precision, out codePage, schemaTable.Rows[tableColumnIndex]);
 
-          if (!BufferValueReader.AreMetadataColumsEqual(metadataColumns[i], dataType, length,
+          if (!SsisHelpers.ValidateExternalColumn(metadataColumns[i], dataType, length,
             scale, precision, codePage, out warningString, false))
           {
             if (hasMatchedInput)

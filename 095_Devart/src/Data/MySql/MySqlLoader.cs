@@ -13,6 +13,7 @@ namespace Devart.Data.MySql
   using System.Data.OleDb;
   using System.Threading;
   using DbColumn = global::Devart.Common.DbColumn;
+  using global::Devart.Data.MySql.Devart.Data.MySql98838;
 
   [Designer("Devart.Data.MySql.Design.MySqlLoaderDesigner, Devart.Data.MySql.Design")]
   [ResourceDescription("DbLoader_Description")]

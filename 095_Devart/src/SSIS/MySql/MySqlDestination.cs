@@ -3,7 +3,6 @@ using System.Resources;
 using Microsoft.SqlServer.Dts.Pipeline;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.SsisEx;
 using Devart.Data.MySql;
 using Devart.Common;
 
@@ -30,7 +29,7 @@ namespace Devart.SSIS.MySql
       IDTSCustomProperty100 backedOffRetries = ComponentMetaData.CustomPropertyCollection.New();
       backedOffRetries.Name = "BufferSize";
       // The default packet size comes from a fresh loader, so it follows the loader's own default.
-      backedOffRetries.Value = loader.GetBufferSize();
+      backedOffRetries.Value = loader.MaxPacketSize;
       backedOffRetries.Description = "The size of data packet loaded to the server.";
 
       // BulkInsertDelayed
@@ -42,7 +41,7 @@ namespace Devart.SSIS.MySql
       //BulkInsertLock
       IDTSCustomProperty100 bulkInsertLock = ComponentMetaData.CustomPropertyCollection.New();
       bulkInsertLock.Name = "BulkInsertLock";
-      bulkInsertLock.Value = loader.Lock();
+      bulkInsertLock.Value = loader.Lock;
       bulkInsertLock.Description = "Determines whether to add LOCK TABLE clause before data loading.";
     }
 
@@ -59,17 +58,17 @@ namespace Devart.SSIS.MySql
       // The cast assumes the connection came from MySqlProviderFactory.
       MySqlLoader loader = new MySqlLoader(base.Table, (MySqlConnection)connection);
 
-      loader.Delayed((bool)ComponentMetaData.CustomPropertyCollection["BulkInsertDelayed"].Value);
-      loader.Lock((bool)ComponentMetaData.CustomPropertyCollection["BulkInsertLock"].Value);
-      loader.SetBufferSize((int)ComponentMetaData.CustomPropertyCollection["BufferSize"].Value);
+      loader.Delayed = (bool)ComponentMetaData.CustomPropertyCollection["BulkInsertDelayed"].Value;
+      loader.Lock = (bool)ComponentMetaData.CustomPropertyCollection["BulkInsertLock"].Value;
+      loader.MaxPacketSize = (int)ComponentMetaData.CustomPropertyCollection["BufferSize"].Value;
       // Every load runs inside a transaction.
-      loader.UseTransaction(true);
+      loader.UseTransaction = true;
 
       for (int i = 0; i < base.columnsInfo.Length; i++)
       {
         // Loader columns are added in columnsInfo order, so bulk values line up by position with
         // that array.
-        loader.Columns().Add(base.columnsInfo[i].ColumnName, MySqlUtils.TypeToMySqlType(base.columnsInfo[i].RecordType), 0, 0, 0);
+        loader.Columns.AddColumn(base.columnsInfo[i].ColumnName, global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.TypeToMySqlType(base.columnsInfo[i].RecordType), 0, 0, 0);
       }
 
       return loader;

@@ -121,10 +121,11 @@ namespace Devart.Data.MySql
         throw new InvalidOperationException(ErrorMessages.GetString("TransactionNotNull"));
     }
 
-    /// <summary>The text the command runs: a routine's call for a stored procedure, else its text.</summary>
+    /// <summary>The text the command runs: a routine's call for a stored procedure, a select of all rows for a table, else its text.</summary>
     protected string GenerateTraceTextCommand()
     {
-      return commandType == CommandType.StoredProcedure ? BuildRoutineCall(commandText) : commandText;
+      return commandType == CommandType.StoredProcedure ? BuildRoutineCall(commandText)
+        : commandType == CommandType.TableDirect ? "SELECT * FROM " + commandText : commandText;
     }
 
     protected abstract string BuildRoutineCall(string name);

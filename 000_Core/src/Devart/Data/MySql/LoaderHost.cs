@@ -27,6 +27,7 @@ namespace Devart.Data.MySql
     private object userData;
     private SessionEventHandler sessionHandlers;
     private DbCommand runningCommand;
+    private readonly System.Collections.Generic.List<BulkLoaderBase> loaders = new System.Collections.Generic.List<BulkLoaderBase>();
 
     protected LoaderHost(MySqlOptionsParser parser)
     {
@@ -134,10 +135,23 @@ namespace Devart.Data.MySql
         inner.Enlist(ambient);
     }
 
+    /// <summary>A loader open on this connection (MySqlLoader): Close ends it first, so its buffered rows are sent.</summary>
+    internal void AddLoader(BulkLoaderBase loader)
+    {
+      loaders.Add(loader);
+    }
+
+    internal void RemoveLoader(BulkLoaderBase loader)
+    {
+      loaders.Remove(loader);
+    }
+
     public override void Close()
     {
       if (state == ConnectionState.Closed)
         return;
+      foreach (BulkLoaderBase loader in loaders.ToArray())
+        loader.Close();
       InternalConnection closing = inner;
       inner = ClosedInnerConnection.Instance;
       runningCommand = null;

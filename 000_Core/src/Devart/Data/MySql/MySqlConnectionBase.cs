@@ -268,6 +268,10 @@ namespace Devart.Data.MySql
     public void SelectDatabase(string database) { ChangeDatabase(database); }
     public string GetDatabase() { return can; }
     public string GetServerVersion() { return ServerVersionText(); }
+    /// <summary>Whether the session's strings go to the server as UTF-8 (the loader then sends a Guid as its bytes).</summary>
+    public virtual bool CanEncodeStringsAsUTF8() { return GetEncoding() is UTF8Encoding; }
+    /// <summary>Whether the server (5.0 or later) takes a Guid as its text form.</summary>
+    public virtual bool CanWriteSqlGuid5x() { return int.Parse(ServerVersionText().Split('.')[0]) >= 5; }
     public string GetServerInfo() { return ServerVersionText(); }
     public string GetProtocolFlags() { return ServerVersionText(); }
     public string GetDatabaseInfo() { return ServerVersion2(); }

@@ -79,5 +79,15 @@ namespace Devart.SSIS.Common
       return column.DataType == type && column.Length == length && column.Precision == precision
         && column.Scale == scale && column.CodePage == codePage;
     }
+
+    /// <summary>A new output column in the collection, of the external column's name and type and mapped to it.</summary>
+    public static IDTSOutputColumn100 NewObject(IDTSOutputColumnCollection100 columns, IDTSExternalMetadataColumn100 externalColumn)
+    {
+      IDTSOutputColumn100 column = columns.New();
+      column.Name = externalColumn.Name;
+      column.SetDataTypeProperties(externalColumn.DataType, externalColumn.Length, externalColumn.Precision, externalColumn.Scale, externalColumn.CodePage);
+      column.ExternalMetadataColumnID = externalColumn.ID;
+      return column;
+    }
   }
 }

@@ -76,5 +76,14 @@ namespace Devart.SSIS.Common
           return true;
       return false;
     }
+
+    /// <summary>A command that ran out of time (also when wrapped): the destination fails on it instead of redirecting the row.</summary>
+    public virtual bool IsCommandTimeoutException(Exception e)
+    {
+      for (; e != null; e = e.InnerException)
+        if (e is TimeoutException)
+          return true;
+      return false;
+    }
   }
 }
