@@ -19,7 +19,7 @@ namespace Tests
   {
     static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
       typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID,
-      typeof(ICommandService).GUID, typeof(IDocumentService).GUID };
+      typeof(ICommandService).GUID, typeof(IDocumentService).GUID, typeof(ICommandBarService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -105,6 +105,53 @@ namespace Tests
       Assert.False(support.IsOpen);
       Assert.Empty(hierarchy.GetChildren(null));
     }
+    // A login cancelled while the tree reads its connection (002's connection support throws OperationCanceledException)
+    // ends the read as the user's abort, which the explorer's tree does not report as an error; a server's error is no abort.
+    [Fact]
+    public void ACancelledLoginEndsTheTreesReadAsTheUsersAbort()
+    {
+      var support = new Mock<IDataConnectionSupport>();
+      support.Setup(s => s.CreateChildren(It.IsAny<IList>(), null, It.IsAny<bool>(), It.IsAny<SchemaType>(), null)).Throws<OperationCanceledException>();
+      var hierarchy = new DataConnectionHierarchy(support.Object, true);
+      HierarchyAsyncErrorEventArgs args = null;
+      var done = new ManualResetEvent(false);
+      hierarchy.AsyncError += (s, e) => { args = e; done.Set(); };
+      Assert.Equal(-1, hierarchy.GetChildCount(null));
+      Assert.True(done.WaitOne(30000));
+      Assert.True(args.OperationWasAbortedByUser);
+      support.Setup(s => s.CreateChildren(It.IsAny<IList>(), null, It.IsAny<bool>(), It.IsAny<SchemaType>(), null)).Throws<InvalidOperationException>();
+      done.Reset();
+      hierarchy.StartRefresh(null);
+      Assert.True(done.WaitOne(30000));
+      Assert.False(args.OperationWasAbortedByUser);
+    }
+
+    // A connection's context menu in the explorer (071's command bar service asks 054's popup provider, which 035's
+    // connection list registers): the provider's commands that its updates keep visible are listed; an object that no
+    // provider serves gets the "NoCommands" item.
+    [Fact]
+    public void TheConnectionsContextMenuListsItsCommands()
+    {
+      var commands = new Mock<ICommandService>();
+      foreach (string name in new[] { "ModifyConnection", "OpenConnection", "DuplicateConnection", "BeginTransaction", "Commit", "Rollback", "AddToProject", "GroupConnectionObjects", "NoCommands" })
+      {
+        var command = new Mock<ICommand>();
+        command.SetupAllProperties();
+        command.SetupGet(c => c.Name).Returns(name);
+        command.SetupGet(c => c.Group).Returns(name == "NoCommands" ? "Standard" : "SytaTor");
+        commands.Setup(c => c.FindCommand(name, command.Object.Group)).Returns(command.Object);
+      }
+      ServiceManager.AddService(typeof(ICommandService).GUID, commands.Object);
+      var bars = (ICommandBarService)Activator.CreateInstance(typeof(ServiceManager).Assembly.GetType("Devart.Shell.Studio.StudioCommandBarService", true), true);
+      ServiceManager.AddService(typeof(ICommandBarService).GUID, bars);
+      new DataConnectionPopupProvider();
+      var connection = new DataConnection(new Mock<IDataConnectionService>().Object, Connection());
+      Func<object, string[]> menu = item => ((System.Collections.Generic.IList<CommandInfo>)bars.GetType().GetMethod("GetAvailableCommands")
+        .Invoke(bars, new object[] { null, new[] { item }, null })).Select(c => c.Command.Name).ToArray();
+      Assert.Equal(new[] { "ModifyConnection", "OpenConnection", "DuplicateConnection", "BeginTransaction", "Commit", "Rollback" }, menu(connection));
+      Assert.Equal(new[] { "NoCommands" }, menu("text"));
+    }
+
     // The explorer window (issue 13) as the start joins it: the explorer module (000_Core ObjectExplorerModule, in
     // Studio/registry) registers the explorer service in the shell's container and makes the window's control, 043's
     // tree over the connection list (035), which shows the connection of the test's own; expanding its node reads

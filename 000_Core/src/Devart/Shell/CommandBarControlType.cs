@@ -77,7 +77,8 @@ namespace Devart.Shell
     PopupButton = 59,
     PopupDropDown = 60,
     PopupEdit = 61,
-    PopupMenu = 62,
+    // 035's connection list places its New Connection submenu in a popup menu under this name.
+    PopupMenu = Menu,
     PopupMenuItem = 63,
     PopupParentCommand = 64,
     ProgressBar = 65,

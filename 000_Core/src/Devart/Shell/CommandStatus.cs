@@ -21,7 +21,6 @@ namespace Devart.Shell
     Normal = StatusNotHandled,
     Continue = StatusNotHandled,
     Pass = StatusNotHandled,
-    DefaultProcessing = StatusNotHandled,
     LeaveDefaultProcessing = StatusNotHandled,
     Ignored = StatusNotHandled,
     Unchanged = StatusNotHandled,
@@ -30,6 +29,8 @@ namespace Devart.Shell
     /// <summary>The target handled the command; no other target is asked.</summary>
     StatusHandled = 1,
     Handled = StatusHandled,
+    /// <summary>The popup targets' claim of a command (the command bar service asks them for it).</summary>
+    DefaultProcessing = StatusHandled,
     CommandHandled = StatusHandled,
     Supported = StatusHandled,
     SupportedEnabled = StatusHandled,

@@ -266,7 +266,7 @@ namespace Devart.SytaTor
       }
       Interlocked.Decrement(ref refreshing);
       if (error != null)
-        EventUtils.FireSync(AsyncError, this, new HierarchyAsyncErrorEventArgs(node, error, false, stopped, null));
+        EventUtils.FireSync(AsyncError, this, new HierarchyAsyncErrorEventArgs(node, error, false, stopped || error is OperationCanceledException, null));
       else
         Raise(Refreshed, EventArgs.Empty);
     }
