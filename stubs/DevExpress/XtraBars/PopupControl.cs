@@ -121,7 +121,10 @@ namespace DevExpress.XtraBars
         barControl.Dispose();
         barControl = null;
       }
-      if (CloseUp != null)
+      // A menu closed by a click tells its close after the clicked item has run, as the menu's owner clears the menu then.
+      if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked && ((Control)sender).IsHandleCreated)
+        ((Control)sender).BeginInvoke((MethodInvoker)delegate { if (CloseUp != null) CloseUp(this, EventArgs.Empty); });
+      else if (CloseUp != null)
         CloseUp(this, EventArgs.Empty);
     }
   }
