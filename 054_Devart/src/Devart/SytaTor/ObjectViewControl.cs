@@ -5,13 +5,15 @@ using System.Windows.Forms;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.Shell.Common.Utils;
 using Devart.SytaTor.Controls;
 using Microsoft.Win32;
-using CommonPropertyID = Devart.SytaTor.Utils.PropertyID;
-using ObjectType = Devart.SytaTor.Utils.ObjectType;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors.Repository;
-using HelpKeywords = Devart.SytaTor.Utils.CommonHelpKeywords;
+using HierarchyControl = Devart.SytaTor.UI.Tree.HierarchyControl;
+using NodeEventHandler = System.EventHandler<Devart.Shell.NodeEventArgs>;
+using ImageList = Devart.Shell.ImageConsts;
+using LineBoxVisibility = Crownwood.DotNetMagic.Controls.LineBoxVisibility;
 
 namespace Devart.SytaTor
 {
@@ -34,7 +36,7 @@ namespace Devart.SytaTor
 		private DevExpress.XtraBars.BarButtonItem btNavigateBackward;
 		private DevExpress.XtraBars.BarButtonItem btNavigateForward;
 		private DevExpress.XtraBars.Bar codeExplorerToolBar;
-		private Devart.SytaTor.Controls.HierarchyControl tvMainView;
+		private HierarchyControl tvMainView;
 		private DevExpress.XtraBars.BarAndDockingController barAndDockingController;
 
 		private readonly string instructionText;
@@ -64,17 +66,17 @@ namespace Devart.SytaTor
 			InitializeComponent();
 			InitializeTexts();
 			HelpKeyword = HelpKeywords.ObjectView;
-						VisualStyle visualStyle = ServiceManager.Windows.Style;
+						VisualStyle visualStyle = ServiceManager.VisualStyle.Style;
 			barAndDockingController.PaintStyleName = ControlsHelper.GetDevExpressStyle(visualStyle);
 			barAndDockingController.LookAndFeel.UseDefaultLookAndFeel = false;
 			barAndDockingController.LookAndFeel.Style = DevExpress.LookAndFeel.LookAndFeelStyle.Style3D;
 
 			MiscUtils.SetToolWindowControlLayout(this, tvMainView);
 			barManager.Images = ServiceManager.Images.ImageList; 
-			btStartSearch.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.FindOnGo);
-			btClearSearch.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.ClearResults);
-			btNavigateBackward.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.NavigateBack);
-			btNavigateForward.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.NavigateForward);
+			btStartSearch.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.Find);
+			btClearSearch.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.ClearAll);
+			btNavigateBackward.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.LeftArrow);
+			btNavigateForward.ImageIndex = ServiceManager.Images.GetImageIndex(ImageList.RightArrow);
 			// Handler instances are kept so that DetachProject removes exactly the delegates
 			// ViewProject added.
 			nodeDeleted = new NodeEventHandler(ProjectView_NodeDeleted);
@@ -95,7 +97,7 @@ namespace Devart.SytaTor
 			mruList.MaxCount = MaxCount;
 			// The KeyUp handler lets Enter close the editor, which commits the value and raises
 			// EditValueChanged.
-			if (ServiceManager.Shell.IdeType != "BDS" || ServiceManager.Shell.IdeType != "VS")
+			if (ServiceManager.Shell.IdeType.ToString() != "BDS" || ServiceManager.Shell.IdeType.ToString() != "VS")
 				cbSearch.Edit.KeyUp += new KeyEventHandler(cbSearch_Edit_KeyUp);
 			Tracer.Leave(id);
 		}
@@ -202,11 +204,11 @@ namespace Devart.SytaTor
 			hierarchy.StartRefresh(null);
 			foreach (string expandedPath in expandedPaths)
 			{
-				hierarchy.ExpandPath(expandedPath, true, false);
+				hierarchy.ExpandPath(expandedPath, true, false, false);
 			}
 			// selPath stays null when nothing was selected. A null result here leaves the tree
 			// without a selection.
-			node = hierarchy.ExpandPath(selPath, false, false);
+			node = hierarchy.ExpandPath(selPath, false, false, false);
 			if (node != null)
 			{
 				tvMainView.SelectNode(node, true);
@@ -246,7 +248,7 @@ namespace Devart.SytaTor
 		/// </summary>
 		private void LoadItemListFromRegistry()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.RegistryRoot + "MRU Lists\\");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\");
 			mruList.ItemList.Clear();
 			if (key != null)
 			{			
@@ -263,7 +265,7 @@ namespace Devart.SytaTor
 		/// </summary>
 		private void SaveItemListToRegistry()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.RegistryRoot + "MRU Lists\\",true);
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\",true);
 			mruList.ItemList.Clear();
 			if (key != null)
 			{
@@ -331,8 +333,8 @@ namespace Devart.SytaTor
 				tvMainView.RemoveHierarchy(currentHierarchy);
 			searchHierarchy = currentHierarchy.Search(cbSearch.EditValue.ToString());
 			tvMainView.AddHierarchy(searchHierarchy);
-			tvMainView.LineVisibility = LineBoxVisibility.Never;
-			tvMainView.BoxVisibility = LineBoxVisibility.Never;
+			tvMainView.LineVisibility = LineBoxVisibility.Nowhere;
+			tvMainView.BoxVisibility = LineBoxVisibility.Nowhere;
 			tvMainView.BorderIndent.Left = 5;
 			tvMainView.BorderIndent.Top = 3;
 			btClearSearch.Enabled = true;
@@ -351,8 +353,8 @@ namespace Devart.SytaTor
 				//Shows full information
 				tvMainView.RemoveHierarchy(searchHierarchy);
 				tvMainView.AddHierarchy(currentHierarchy);
-				tvMainView.LineVisibility = LineBoxVisibility.IfContentsExpanded;
-				tvMainView.BoxVisibility = LineBoxVisibility.IfContentsExpanded;
+				tvMainView.LineVisibility = LineBoxVisibility.Everywhere;
+				tvMainView.BoxVisibility = LineBoxVisibility.Everywhere;
 				tvMainView.BorderIndent.ResetLeft();
 				tvMainView.BorderIndent.ResetTop();
 				searchHierarchy = null;
@@ -408,7 +410,7 @@ namespace Devart.SytaTor
 				// Hidden windows defer the refresh by setting projectRefreshNeeded, which
 				// OnVisibleChanged consumes. BDS refreshes immediately even when the window is
 				// hidden.
-				if ((Visible && CanFocus) || ServiceManager.Shell.IdeType == "BDS")
+				if ((Visible && CanFocus) || ServiceManager.Shell.IdeType.ToString() == "BDS")
 				{
 					if (currentHierarchy.AllowRefresh)
 						RefreshHierarchy((IHierarchy)currentHierarchy);
@@ -435,7 +437,7 @@ namespace Devart.SytaTor
 		{
 			IProjectService projectService = ServiceManager.Projects;
 
-			IToolWindow window = ServiceManager.Windows.FindToolWindow(ConfigRes.ObjectViewWindowId);
+			IToolWindow window = ServiceManager.Windows.FindToolWindow(ToolWindows.ObjectView);
 			if (projectService.CurrentProject != null)
 			{
 				// The full caption is the window caption followed by " - " and the project name,
@@ -462,13 +464,13 @@ namespace Devart.SytaTor
 
 		private void RefreshBrowseObject()
 		{
-			IWindow w = ServiceManager.Windows.FindToolWindow(ConfigRes.ObjectViewWindowId);
+			IToolWindow w = ServiceManager.Windows.FindToolWindow(ToolWindows.ObjectView);
 			if (w == null)
 				return;
 			INode node = SelectedNode;
 			// Feeds the selected node's browse object to the window's properties. No selection
 			// clears it.
-			w.SelectedObject = (node == null) ? null : node.GetBrowseObject();
+			w.SelectedObject = (node == null) ? null : node.BrowseObject;
 		}
 
 
@@ -492,7 +494,7 @@ namespace Devart.SytaTor
 			this.barDockControlBottom = new DevExpress.XtraBars.BarDockControl();
 			this.barDockControlLeft = new DevExpress.XtraBars.BarDockControl();
 			this.barDockControlRight = new DevExpress.XtraBars.BarDockControl();
-			this.tvMainView = new Devart.SytaTor.Controls.HierarchyControl();
+			this.tvMainView = new HierarchyControl();
 			((System.ComponentModel.ISupportInitialize)(this.barManager)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.riSearch)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.barAndDockingController)).BeginInit();
