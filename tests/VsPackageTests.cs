@@ -431,5 +431,56 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+
+    // 054's package commands (SytaTorCommands, whose handlers the package's module registers on its command target):
+    // New Report opens a report under the first number no open document has, and the two comparisons show only with
+    // exactly one provider (their handlers take provider 0).
+    [Fact]
+    public void ThePackagesNewReportTakesTheFirstFreeNumberAndTheComparisonsShowOnlyWithOneProvider()
+    {
+      var types = new[] { typeof(IDatabaseProviderService), typeof(IDocumentService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var handlers = new Dictionary<string, CommandHandler[]>();
+        var target = new Mock<ICommandTarget>();
+        target.Setup(t => t.RegisterCommandHandlers(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<CommandHandler>(), It.IsAny<CommandHandler>()))
+          .Callback((string name, string group, CommandHandler invoke, CommandHandler update) => handlers[name] = new[] { invoke, update });
+        typeof(DocumentUtils).Assembly.GetType("Devart.SytaTor.Vs.SytaTorCommands").GetMethod("RegisterHandlers").Invoke(null, new object[] { target.Object });
+        int providerCount = 1;
+        var providers = new Mock<IDatabaseProviderService>();
+        providers.SetupGet(p => p.Count).Returns(() => providerCount);
+        ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, providers.Object);
+        var documents = new Mock<IDocumentService>();
+        documents.Setup(d => d.FindDocument("Document1.rdb")).Returns(new Mock<IDocument>().Object);
+        var opened = new List<string>();
+        documents.Setup(d => d.CreateDocument(It.IsAny<string>(), It.IsAny<string>(), Guid.Empty, true, null, null, null))
+          .Callback((string moniker, string view, Guid factory, bool createNew, System.Text.Encoding encoding, IHierarchy hierarchy, INode item) => opened.Add(moniker + " " + view));
+        ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+        var status = CommandStatus.StatusNotHandled;
+        handlers["NewReport"][0](new Mock<ICommand>().Object, ref status, null);
+        Assert.Equal(new[] { "Document2.rdb Code" }, opened);
+
+        foreach (int count in new[] { 1, 2 })
+        {
+          providerCount = count;
+          var command = new Mock<ICommand>();
+          command.SetupProperty(c => c.Visible);
+          command.SetupProperty(c => c.Enabled);
+          handlers["SchemaComparison"][1](command.Object, ref status, null);
+          Assert.Equal(count == 1, command.Object.Visible);
+          Assert.Equal(count == 1, command.Object.Enabled);
+        }
+      }
+      finally
+      {
+        // A service that was not there before answers none again.
+        foreach (var service in saved)
+          if (service.Value != null)
+            ServiceManager.AddService(service.Key.GUID, service.Value);
+          else
+            ServiceManager.RegisterService(service.Key.GUID, id => null);
+      }
+    }
   }
 }

@@ -27,6 +27,21 @@ namespace Devart.SytaTor
       return "SQL" + Interlocked.Increment(ref newSqlDocumentCount).ToString(System.Globalization.CultureInfo.InvariantCulture) + ".sql";
     }
 
+    /// <summary>
+    /// The moniker of a new document: the name ("Document" when none is given) followed by the first number from 1
+    /// that gives a moniker no open document has, then the extension.
+    /// </summary>
+    public static string GenerateMoniker(string name, string extension)
+    {
+      string prefix = string.IsNullOrEmpty(name) ? "Document" : name;
+      for (int i = 1; ; i++)
+      {
+        string moniker = prefix + i.ToString(System.Globalization.CultureInfo.InvariantCulture) + extension;
+        if (ServiceManager.Documents == null || ServiceManager.Documents.FindDocument(moniker) == null)
+          return moniker;
+      }
+    }
+
     /// <summary>Opens a new SQL document on the connection, holding the text.</summary>
     public static ISqlDocument OpenNewSqlDocument(string sql, IDataConnectionSupport connectionSupport)
     {
