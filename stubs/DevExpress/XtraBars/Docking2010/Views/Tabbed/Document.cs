@@ -199,6 +199,8 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         selectedDocument = null;
         if (tabControl != null && tabControl.SelectedTab != null)
           selectedDocument = tabControl.SelectedTab.Tag as Document;
+        if (selectedDocument != null)
+          ((Control)selectedDocument.Page).Visible = true; // Mono moves its index to the next page without showing it
       }
     }
 
