@@ -48,6 +48,14 @@ namespace Devart.SytaTor.MySql
           return new MySqlConnectForm();
         case "ServerInformation":
           return new MySqlServerInformation();
+        case "LanguageService": // what the query builder and its analyzer ask for, with the three below
+          return ServiceManager.GetContainer(Guid).ResolveLanguage();
+        case "SchemaObjectNameConverter":
+          return new MySqlNameConverter();
+        case "Operators":
+          return new Devart.SytaTor.LanguageService.StatementExpressions.Operators();
+        case "SqlGenerator":
+          return new MySqlSqlGenerator();
       }
       return base.CreateObject(objectType);
     }
