@@ -168,6 +168,51 @@ namespace Tests
       }
     }
 
+    // Issue 18: the execute script wizard goes on from its file page only with a script that exists and a connection
+    // (else a warning, and the page stays).
+    [Fact]
+    public void TheExecuteScriptWizardsFilePageNeedsAnExistingScriptAndAConnection()
+    {
+      Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IFeaturesService).GUID, typeof(IDataConnectionService).GUID,
+        typeof(IVisualStyleService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID };
+      object[] previous = Array.ConvertAll(replaced, ServiceManager.TryGetService);
+      var root = new IocContainer();
+      root.Register(typeof(Devart.SytaTor.UI.Presenters.DatabaseComboBoxPresenter), typeof(Devart.SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter));
+      var connections = new Mock<IDataConnectionService>();
+      connections.Setup(c => c.GetEnumerator()).Returns(() => new IDataConnection[0].GetEnumerator());
+      var style = new Mock<IVisualStyleService>();
+      style.Setup(v => v.GetColor(It.IsAny<SkinColors>())).Returns(System.Drawing.Color.White);
+      var messages = new Mock<IMessageService>();
+      object[] services = { root, new Mock<IFeaturesService>().Object, connections.Object, style.Object, new Mock<IImageRepository>().Object, messages.Object };
+      for (int i = 0; i < replaced.Length; i++)
+        ServiceManager.AddService(replaced[i], services[i]);
+      string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "x11_execute_shop.sql");
+      System.IO.File.Delete(script);
+      var wizard = new ExecuteScriptWizard { FileName = script };
+      try
+      {
+        wizard.Restart();
+        wizard.NextPage();
+        Assert.Equal("PageExecuteScriptFile", wizard.CurrentPageId);
+        Assert.Throws<OperationCanceledException>(() => wizard.NextPage());
+        messages.Verify(m => m.ShowWarning(null, It.IsAny<string>()), Times.Once());
+        System.IO.File.WriteAllText(script, "SELECT 1\r\nGO\r\n");
+        Assert.Throws<OperationCanceledException>(() => wizard.NextPage());
+        messages.Verify(m => m.ShowWarning(It.IsAny<System.Windows.Forms.IWin32Window>(), It.IsAny<string>(), It.IsAny<object[]>()));
+        Assert.Equal("PageExecuteScriptFile", wizard.CurrentPageId);
+      }
+      finally
+      {
+        wizard.Dispose();
+        System.IO.File.Delete(script);
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(replaced[i], id => null);
+      }
+    }
+
     // Issue 18: the schema comparison of the SQL Server provider's container, as the studio's registration fills it and
     // 020's source control steps resolve it: models read from scripts and a database's objects paired by kind and name,
     // and the script that brings the target to the source from the objects' own DDL (drops first, then a table before

@@ -400,9 +400,8 @@ namespace Devart.SytaTor.Wizards
 			if (!base.IsPageValid(pageId))
 				return false;
 
-			// Here pageId is compared with "PageSchemaConnection", not with the ids registered in
-			// RegisterPages.
-			if (pageId == "PageSchemaConnection")
+			// The file and connection page: the file must exist and the connection answer.
+			if (pageId == "PageExecuteScriptFile")
 			{
 				try
 				{

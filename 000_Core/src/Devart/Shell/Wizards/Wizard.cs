@@ -559,12 +559,14 @@ namespace Devart.Shell.Wizards
 
     /// <summary>
     /// Whether the wizard may run from where it stands: on a finish page, or with no page left
-    /// (Finish was pressed on the last page), or on a step that runs the wizard.
+    /// (Finish was pressed on the last page), or on or just past a step that runs the wizard (the form runs it after
+    /// leaving that step, as the execute script wizard's file page goes on to its progress page).
     /// </summary>
     protected virtual bool CanExecuteNow()
     {
       return currentPageId == null || CurrentPage is FinishPage ||
-        (GetUISequenceStep(currentPageId) & UISequenceSteps.Execute) == UISequenceSteps.Execute;
+        (GetUISequenceStep(currentPageId) & UISequenceSteps.Execute) == UISequenceSteps.Execute ||
+        (history.Count > 0 && (GetUISequenceStep(history.Peek()) & UISequenceSteps.Execute) == UISequenceSteps.Execute);
     }
 
     /// <summary>The wizard's work.</summary>
