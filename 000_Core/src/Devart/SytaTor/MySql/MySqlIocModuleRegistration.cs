@@ -21,6 +21,9 @@ namespace Devart.SytaTor.MySql
       builder.Register<MySqlLanguageService, IDbLanguageService>();
       builder.Register<QueryProfilerOperation, SqlProfiler>(); // the SQL document's profiling mode, on 006's IQueryProfiler
       builder.RegisterSingletone<global::ProductInfo, IProductInfo>();
+      builder.RegisterSingletone<MySqlWizardFactory, IWizardFactory>(); // Execute Script (002's provider module's command)
+      builder.Register<MySqlRestore, Restore>(); // the script run of the execute script wizard
+      builder.Register<Devart.SytaTor.UI.Presenters.DatabaseComboBoxPresenter, Devart.SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter>(); // its page's database list
     }
   }
 }
