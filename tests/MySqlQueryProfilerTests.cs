@@ -289,6 +289,69 @@ namespace Tests
       }
     }
 
+    // The document's Profiler view as SqlDocument keeps it: its callback leaves the view's data to the view's control.
+    class ProfilerDocument : Devart.Shell.Common.Document.Document
+    {
+      public ProfilerDocument(IDocumentViewControl control) : base(null, null, "Profiler")
+      {
+        RegisterView(new Devart.Shell.Common.Document.DocumentView("Profiler", "Profiler", "Sql", "", -1) { Control = control });
+      }
+      public void Save(System.Xml.XmlWriter writer) => SerializeDocumentViewsToXml(writer, false, (view, data) => false);
+      public Exception Load(System.Xml.XmlReader reader) => DeserializeDocumentViewsFromXml(reader, (view, data) => false);
+    }
+
+    // A profiled run is saved with the document's views (the design file's Profiler view holds the history) and read
+    // back into a new Profiler view: its states' durations come back as numbers, its EXPLAIN rows with them.
+    [Fact]
+    public void AProfiledRun_SavedWithTheDocumentsViews_IsReadBackIntoANewProfilerView()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
+      var options = new Devart.SytaTor.MySqlProfilerOptionGroup();
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
+      string query = "SELECT name FROM " + table + " WHERE id > 1";
+      ProfilerHistoryElement run = Profile(query);
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(container);
+      var root = (IocContainer)ServiceManager.Container; // the history's server version is read by the MySQL provider's server information
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.MySql.MySqlIocModuleRegistration", true))).Register((IIocContainerBuilder)root[MySqlId]);
+      var file = new System.Text.StringBuilder();
+      object documents = ServiceManager.TryGetService(typeof(IDocumentService).GUID);
+      ServiceManager.AddService(typeof(IDocumentService).GUID, new Mock<IDocumentService>().Object); // the view control listens to its saves
+      try
+      {
+      using (var view = new SqlProfilerDocumentViewControl(container))
+      using (var writer = System.Xml.XmlWriter.Create(file))
+      {
+        view.AddItem(run);
+        new ProfilerDocument(view).Save(writer);
+      }
+      using (var view = new SqlProfilerDocumentViewControl(container))
+      using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(file.ToString())))
+      {
+        reader.MoveToContent();
+        Assert.Null(new ProfilerDocument(view).Load(reader));
+        var control = view.Controls.OfType<Devart.SytaTor.QueryProfiler.SqlProfilerControl>().Single();
+        var history = (System.Collections.IEnumerable)typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl)
+          .GetField("profilerHistory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+        ProfilerHistoryElement restored = history.Cast<ProfilerHistoryElement>().Single();
+        Assert.Equal(query, restored.SqlText);
+        Func<ProfilerHistoryElement, IEnumerable<object>> durations = r => ((DataTable)r.FindElement(ProfilerElementType.QueryStats).Data).Rows.Cast<DataRow>().Select(row => row["duration"]);
+        Assert.Equal(durations(run).Select(Convert.ToDecimal).Cast<object>(), durations(restored));
+        Assert.Equal(table, ((DataTable)restored.FindElement(ProfilerElementType.QueryPlanOld).Data).Rows[0]["table"]);
+      }
+      }
+      finally
+      {
+        if (documents != null)
+          ServiceManager.AddService(typeof(IDocumentService).GUID, documents);
+        else
+          ServiceManager.RegisterService(typeof(IDocumentService).GUID, id => null);
+      }
+    }
+
     [Fact]
     public void TwoProfiledRuns_InTheMySqlProfilerControl_ShowTheirStatesAndAreComparedInBands()
     {

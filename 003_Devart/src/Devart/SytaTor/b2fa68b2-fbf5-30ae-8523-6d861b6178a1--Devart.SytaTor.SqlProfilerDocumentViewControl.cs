@@ -92,6 +92,12 @@ namespace Devart.SytaTor
             get { return ((ICommandTarget)profilerControl).ShortcutContext; }
         }
 
+        /// <summary>The commands the view has no handler for (Print, Delete, Rename, Select All) go to the profiler view inside it, which registers them.</summary>
+        protected override ICommandTarget ActiveCommandTarget
+        {
+            get { return (ICommandTarget)profilerControl; }
+        }
+
         public override string UIContext
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
+using System.Data.SqlTypes;
 using System.Runtime.Serialization;
 using Devart.Common;
 using Devart.SytaTor.Data;
@@ -285,9 +286,40 @@ namespace Devart.Data.MySql
       fetchFinished = false;
       for (int i = 0; i < reader.FieldCount; i++)
         if (!Columns.Contains(reader.GetName(i)))
-          Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+          Columns.Add(reader.GetName(i), ReturnProviderSpecificTypes ? reader.GetFieldType(i) : PlainType(reader.GetFieldType(i)));
       if (fetchAll)
         Fill();
+    }
+
+    /// <summary>The .NET type a provider type stands for, for a table that asks for no provider-specific types (ReturnProviderSpecificTypes false: the query profiler's tables).</summary>
+    private static Type PlainType(Type type)
+    {
+      if (type == typeof(MySqlDecimal)) return typeof(decimal);
+      if (type == typeof(MySqlDateTime)) return typeof(DateTime);
+      if (type == typeof(MySqlGuid)) return typeof(Guid);
+      if (type == typeof(MySqlString)) return typeof(string);
+      return type == typeof(MySqlBinary) || type == typeof(MySqlBlob) ? typeof(byte[]) : type;
+    }
+
+    /// <summary>A provider-typed value goes into a column of its plain type as that type's value (its Null as DBNull).</summary>
+    protected override void SetColumnValue(DataRow row, int columnIndex, IDataReader dataReader, int ordinal)
+    {
+      object value = dataReader.GetValue(ordinal);
+      INullable nullable = value as INullable;
+      if (columnIndex < 0 || nullable == null || Columns[columnIndex].DataType == value.GetType())
+        base.SetColumnValue(row, columnIndex, dataReader, ordinal);
+      else if (nullable.IsNull)
+        row[columnIndex] = DBNull.Value;
+      else if (value is MySqlDecimal)
+        row[columnIndex] = ((MySqlDecimal)value).ToDecimalValue();
+      else if (value is MySqlDateTime)
+        row[columnIndex] = ((MySqlDateTime)value).GetDateTime();
+      else if (value is MySqlGuid)
+        row[columnIndex] = ((MySqlGuid)value).Guid;
+      else if (value is MySqlString)
+        row[columnIndex] = ((MySqlString)value).Value;
+      else
+        row[columnIndex] = value is MySqlBinary ? ((MySqlBinary)value).Value : value is MySqlBlob ? ((MySqlBlob)value).Value : value;
     }
 
     /// <summary>Reads the rest of the opened reader's rows, or with no reader fills from the select command.</summary>

@@ -194,8 +194,8 @@ namespace Devart.Shell.Common.Document
 
     /// <summary>
     /// Writes the document's views into the design file: a "Views" element with a "View" element
-    /// (Name, Visible) for each view, holding what saveViewData writes for it. A copy (saveCopy) is
-    /// written the same way.
+    /// (Name, Visible) for each view, holding what saveViewData writes for it, or, where it answers false, the view
+    /// control's own data. A copy (saveCopy) is written the same way.
     /// </summary>
     protected void SerializeDocumentViewsToXml(System.Xml.XmlWriter writer, bool saveCopy, Func<IDocumentView, System.Xml.XmlWriter, bool> saveViewData)
     {
@@ -205,8 +205,8 @@ namespace Devart.Shell.Common.Document
         writer.WriteStartElement("View");
         writer.WriteAttributeString("Name", view.Name);
         writer.WriteAttributeString("Visible", view.Visible ? "true" : "false");
-        if (saveViewData != null)
-          saveViewData(view, writer);
+        if ((saveViewData == null || !saveViewData(view, writer)) && view.Control != null && view.Control.HasDataToSerialize)
+          view.Control.SaveToXml(writer, saveCopy); // a view the document does not write itself keeps its control's data (the profiler's history)
         writer.WriteEndElement();
       }
       writer.WriteEndElement();
@@ -214,7 +214,8 @@ namespace Devart.Shell.Common.Document
 
     /// <summary>
     /// Reads the "Views" element the reader stands on (as SerializeDocumentViewsToXml writes it):
-    /// each known view gets its Visible state and loadViewData reads its content. A view that fails
+    /// each known view gets its Visible state and loadViewData reads its content (where it answers false, the view's
+    /// control reads it). A view that fails
     /// to load does not stop the others: the first such error is given back (null when none).
     /// </summary>
     protected Exception DeserializeDocumentViewsFromXml(System.Xml.XmlReader reader, Func<IDocumentView, System.Xml.XmlReader, bool> loadViewData)
@@ -237,8 +238,8 @@ namespace Devart.Shell.Common.Document
             viewData.Read();
             try
             {
-              if (loadViewData != null)
-                loadViewData(view, viewData);
+              if ((loadViewData == null || !loadViewData(view, viewData)) && view.Control != null && !viewData.IsEmptyElement)
+                view.Control.LoadFromXml(viewData);
             }
             catch (Exception e)
             {

@@ -16,6 +16,19 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			this.columnTypesByName.Add("percentage", typeof(decimal));
 		}
 
+		/// <summary>A run's tables (its states, status changes and EXPLAIN rows, whose columns are typed above) are read back; its JSON plan, saved empty, is not.</summary>
+		protected override bool IsValidElementName(string elementName)
+		{
+			return elementName != "QueryPlan";
+		}
+
+		/// <summary>The JSON plan's node tree is no table: it is written with no content, as a plan with no data is.</summary>
+		protected override void SaveProfilerElement(System.Xml.XmlWriter writer, Devart.SytaTor.ProfilerElement element)
+		{
+			if (element.Data is System.Data.DataTable)
+				base.SaveProfilerElement(writer, element);
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override int GetServerVersionNumber(string version)
 		{
