@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Devart.Shell;
+using Devart.SytaTor;
 using Devart.SytaTor.Projects;
 using Xunit;
 using SaveOptions = Devart.Shell.SaveOptions;
@@ -62,6 +63,33 @@ namespace Tests
       Assert.Equal("NewFolder1", againFolder.Text);
       Assert.Same(againFolder, again.GetItemByMoniker(script, true).ParentNode);
       Assert.Equal(Guid.Empty, reopened.SelectProjectFactory(script));
+    }
+
+    // SQL > Execute Current (048's ConnectedDocument.ExecuteCurrent_Invoke) runs the batch under the caret, as the SQL
+    // document's editor source finds it between GO lines; a caret on a GO line runs nothing.
+    [Fact]
+    public void ExecuteCurrentTakesTheBatchUnderTheCaretBetweenGoLines()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      string file = Path.Combine(dir, "a.sql");
+      File.WriteAllText(file, "SELECT 1;\r\nGO\r\n\r\nSELECT name\r\nFROM t;\r\ngo\r\nSELECT 2;");
+      using (var form = new System.Windows.Forms.Form()) // closed, it disposes the editor and its source
+      {
+        form.Controls.Add((System.Windows.Forms.Control)editor);
+        Assert.True(editor.LoadFromFile(file));
+        var source = (IDbSource)editor.EditorSource;
+        Func<int, string> batch = line =>
+        {
+          IScriptContext context = source.TryGetScriptContext(new System.Drawing.Point(0, line), TextAction.Execute);
+          return context == null ? null : source.GetText(context, false);
+        };
+        Assert.Equal("SELECT 1;", batch(0));
+        Assert.Equal("SELECT name" + Environment.NewLine + "FROM t;", batch(4));
+        Assert.Equal("SELECT 2;", batch(6));
+        Assert.Null(batch(5));
+      }
     }
   }
 }
