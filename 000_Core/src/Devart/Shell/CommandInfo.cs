@@ -2,9 +2,10 @@ namespace Devart.Shell
 {
   /// <summary>
   /// A command to place on a command bar: the command, its position among the bar's controls, and
-  /// the kind of control that presents it. Popup providers answer lists of these.
+  /// the kind of control that presents it. Popup providers answer lists of these. A value: its default has no command
+  /// (the command bar services' empty placeholder).
   /// </summary>
-  public class CommandInfo
+  public struct CommandInfo
   {
     private ICommand command;
     private int position;

@@ -118,7 +118,7 @@ namespace Devart.Shell
     /// <summary>Whether the entry is shown for the object; every entry with a command by default.</summary>
     protected virtual bool IsCommandInfoValid(CommandInfo info, object objectItem, ICommand command)
     {
-      return info != null && info.Command != null;
+      return info.Command != null;
     }
 
     public virtual CommandStatus UpdateCommand(ICommand command, object instance)
