@@ -500,7 +500,7 @@ namespace Devart.Shell
     {
       // noCommandsInfo is a struct-like cached value. The lookup is repeated on each call until
       // the command is found.
-      if (noCommandsInfo == null || noCommandsInfo.Command == null)
+      if (noCommandsInfo.Command == null)
       {
         var noCommands = ServiceManager.Commands.FindCommand("NoCommands", "Standard");
         noCommandsInfo = new CommandInfo(noCommands, 0, CommandBarControlType.Item);
