@@ -371,6 +371,45 @@ namespace Tests
       }
     }
 
+    // 101's Redshift lookup on 083's lookup base, handed a connection to the local PostgreSQL: each key is joined on one
+    // column of the table and another is copied; a key the table lacks goes to No Match.
+    [Fact]
+    public void TheRedshiftLookupFindsARowOfThePostgreSqlTable()
+    {
+      var lookup = new Devart.SSIS.Redshift.RedshiftLookup();
+      var metaData = new ComponentMetaData100(lookup) { Name = "Redshift Lookup" };
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      using (IDbConnection connection = Connect("PostgreSql.PgSqlConnection", PgConnectionString))
+        try
+        {
+          Execute(connection, "CREATE TABLE " + table + " (id INT, name VARCHAR(20))");
+          Execute(connection, "INSERT INTO " + table + " VALUES (1, 'Ann'), (2, 'Bob')");
+          design.SetComponentProperty("Lookup Object", table);
+          var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+          typeof(PipelineComponentBase).GetField("connection", flags).SetValue(lookup, connection);
+          typeof(PipelineComponentBase).GetField("isConnected", flags).SetValue(lookup, true);
+          IDTSInput100 input = metaData.InputCollection[0];
+          var columns = new List<(int, DataType)> { CloudProviderTests.Map(input, null, 1000) };
+          IDTSCustomProperty100 reference = input.InputColumnCollection[0].CustomPropertyCollection.New();
+          reference.Name = "ReferenceColumn";
+          reference.Value = "name";
+          IDTSOutput100 match = metaData.OutputCollection[0];
+          IDTSOutputColumn100 column = design.InsertOutputColumnAt(match.ID, 0, "Found", "");
+          design.SetOutputColumnProperty(match.ID, column.ID, "SourceColumn", "id");
+          Assert.Equal(DataType.DT_I4, column.DataType);
+          columns.Add((column.LineageID, column.DataType));
+          PipelineBuffer buffer = CloudProviderTests.Run(lookup, input.ID, columns, new object[] { "Bob" }, new object[] { "Eve" });
+          buffer.CurrentRow = 0;
+          Assert.Equal(match.ID + ":2", buffer.GetRowOutput(0) + ":" + buffer[1]);
+          Assert.Equal(metaData.OutputCollection[1].ID, buffer.GetRowOutput(1));
+        }
+        finally
+        {
+          Execute(connection, "DROP TABLE IF EXISTS " + table);
+        }
+    }
+
     // 099's QuickBooks destination on its loader (joined onto 080's BulkLoader): the rows reach the service stand-in
     // (stubs/QuickBooksService) as one batch of new customers, a select reads them back, and their ids go on.
     [Fact]

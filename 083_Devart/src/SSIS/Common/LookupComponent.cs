@@ -356,10 +356,10 @@ namespace Devart.SSIS.Common {
 				// The output column's type is copied from the reference column's schema, so the
 				// buffer type matches what ReadValueFromQueryReader returns for it.
 				AcquireSchemaTable(SchemaQuery, true);
-				int index = BufferValueReader.GetSchemaTableColumnIndex(srcColumnName, schema);
+				int index = Devart.SSIS.SqlShim.SsisHelpers.FindColumnIndex(srcColumnName, schema);
 				if (index > -1) {
 					string name; DataType type; int size; int precision; int scale; int codePage;
-					Helper.GetDataTypeProperties(out name, out type, out size, out scale, out precision, out codePage, schema.Rows[index]);
+					Helper.MapColumnMetadata(out name, out type, out size, out scale, out precision, out codePage, schema.Rows[index]);
 					outputColumn.SetDataTypeProperties(type, size, precision, scale, codePage);
 				} else {
 					throw new InvalidOperationException(string.Format(LookupComponent.LookupStrings.UnableToLocateLookupColumnMessage, srcColumnName));
@@ -445,14 +445,14 @@ namespace Devart.SSIS.Common {
 			// Null keys are written as IS NULL instead of a parameter, because "=" never matches
 			// NULL in SQL.
 			if (value == null || value is DBNull) {
-				return string.Format("{0} IS NULL", Helper.Enquote(cInfo.ColumnName));
+				return string.Format("{0} IS NULL", Helper.QuoteIdentifier(cInfo.ColumnName));
 			}
 			// LIKE is used for case-insensitive string matching. The value is passed unescaped, so
 			// % or _ in a key act as wildcards.
 			if (caseInsensitiveLookup && System.Type.GetTypeCode(cInfo.RecordType) == System.TypeCode.String) {
-				return string.Format("{0} LIKE {1}", Helper.Enquote(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
+				return string.Format("{0} LIKE {1}", Helper.QuoteIdentifier(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
 			} else {
-				return string.Format("{0}={1}", Helper.Enquote(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
+				return string.Format("{0}={1}", Helper.QuoteIdentifier(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
 			}
 		}
 		
@@ -462,7 +462,7 @@ namespace Devart.SSIS.Common {
 		protected virtual string AddParameter(IDbCommand cmd, DataType type, object value) {
 			IDbDataParameter parameter = cmd.CreateParameter();
 			parameter.ParameterName = GetNewParameterName(cmd);
-			parameter.DbType = BufferValueReader.ToDbType(type);
+			parameter.DbType = Devart.SSIS.SqlShim.SsisHelpers.ToDbType(type);
 			parameter.Value = value;
 			cmd.Parameters.Add(parameter);
 			return parameter.ParameterName;
@@ -487,11 +487,11 @@ namespace Devart.SSIS.Common {
 		
 		#region SourceColumnList
 		private string[] sourceColumnNames;
-		private class SourceColumnList : Devart.SSIS.Common.Design.ValueListConverter {
+		private class SourceColumnList : Devart.SSIS.Common.Design.ValueTypeConverter {
 			
 			public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues( System.ComponentModel.ITypeDescriptorContext context) {
-				IDTSComponentMetaData100 cmd = Devart.SSIS.Common.Design.DesignTimeServices.GetComponentMetaData(context);
-				System.ComponentModel.Design.IDesignerHost host = Devart.SSIS.Common.Design.DesignTimeServices.GetDesignerHost(context);
+				IDTSComponentMetaData100 cmd = Devart.SSIS.Common.Design.DesignTimeServices.GetMetadataFromContext(context);
+				System.ComponentModel.Design.IDesignerHost host = Devart.SSIS.Common.Design.DesignTimeServices.GetDesignerHostFromContext(context);
 				string[] names = new string[0];
 				if (cmd != null) {
 					try {
@@ -500,7 +500,7 @@ namespace Devart.SSIS.Common {
 						// picker list instead of an error.
 						LookupComponent component = ((LookupComponent)(cmd.CustomPropertyCollection["DesignObject"].Value));	
 						Microsoft.SqlServer.Dts.Runtime.Connections connections = ((Microsoft.SqlServer.Dts.Runtime.Design.IDtsConnectionService)(host.GetService(typeof(Microsoft.SqlServer.Dts.Runtime.Design.IDtsConnectionService)))).GetConnections();
-						Devart.SSIS.Common.Design.DesignTimeServices.AttachConnections(cmd, connections);
+						Devart.SSIS.Common.Design.PipelineDesignHelper.BindRuntimeConnections(cmd, connections);
 						names = component.GetSourceColumns();
 						
 					} catch (System.Exception ) {
@@ -655,7 +655,7 @@ namespace Devart.SSIS.Common {
 							        // in the same order, so no new parameters are created here.
 							        // Example: three keys give "col IN (@param0,@param1,@param2)".
 							        int parameterIndex = 0;
-							        where = new System.Text.StringBuilder(string.Format("{0} IN ({1})", Helper.Enquote(inputColumnInfos[0].ColumnName)
+							        where = new System.Text.StringBuilder(string.Format("{0} IN ({1})", Helper.QuoteIdentifier(inputColumnInfos[0].ColumnName)
 							                                 , string.Join(",", inValues.Select(arg => GetNewParameterName(parameterIndex++)).ToArray())));
 							    }
 							}
@@ -826,10 +826,10 @@ namespace Devart.SSIS.Common {
 				DataType type2;                         // source type
 				AcquireSchemaTable(SchemaQuery, true);
 
-				int index = BufferValueReader.GetSchemaTableColumnIndex(refColumn, schema);
+				int index = Devart.SSIS.SqlShim.SsisHelpers.FindColumnIndex(refColumn, schema);
 				if (index > -1) {
 					string name; int size; int precision; int scale; int codePage;
-					Helper.GetDataTypeProperties(out name, out type2, out size, out scale, out precision, out codePage, schema.Rows[index]);
+					Helper.MapColumnMetadata(out name, out type2, out size, out scale, out precision, out codePage, schema.Rows[index]);
 
 					if (LookupComponent.AreTypesCompatible(type2, inputColumn.DataType)) return true;
 					OnError(LookupComponent.LookupStrings.IncompatibleDataTypesMessage,
@@ -875,7 +875,7 @@ namespace Devart.SSIS.Common {
 			} else {
 				//get the source column from the source table
 				AcquireSchemaTable(SchemaQuery, true);
-				int idx = BufferValueReader.GetSchemaTableColumnIndex(srcColumn, schema);
+				int idx = Devart.SSIS.SqlShim.SsisHelpers.FindColumnIndex(srcColumn, schema);
 				if (idx == -1) {
 					OnError(LookupComponent.LookupStrings.OutputColumnMissingInLookupMessage,
 						outputColumn.IdentificationString, srcColumn);
@@ -898,12 +898,12 @@ namespace Devart.SSIS.Common {
 			// Key columns come first and lookup columns after them; values are read by column
 			// name, so the order matters only for the SQL text. A column that is both a key and a
 			// lookup column is listed twice.
-			string columnsCommand = Helper.Enquote(inputColumnInfos[0].ColumnName);
+			string columnsCommand = Helper.QuoteIdentifier(inputColumnInfos[0].ColumnName);
 			for (int i = 1; i < inputColumnInfos.Count; i++) {
-				columnsCommand = columnsCommand + "," + Helper.Enquote(inputColumnInfos[i].ColumnName);
+				columnsCommand = columnsCommand + "," + Helper.QuoteIdentifier(inputColumnInfos[i].ColumnName);
 			}
 			for (int i = 0; i < outputColumnInfos.Count; i++) {
-				columnsCommand = columnsCommand + "," + Helper.Enquote(outputColumnInfos[i].ColumnName);
+				columnsCommand = columnsCommand + "," + Helper.QuoteIdentifier(outputColumnInfos[i].ColumnName);
 			}
 
 			return string.Format("SELECT {0} FROM {1}", columnsCommand, LookupObjectName);
@@ -922,7 +922,7 @@ namespace Devart.SSIS.Common {
 			for (int i = 0; i < inputColumnInfos.Count; i++) {
 				if (CaseInsensitiveLookup && System.Type.GetTypeCode(inputColumnInfos[i].RecordType) == System.TypeCode.String) {
 					object val;
-					val = BufferValueReader.GetValue(buffer, inputColumnInfos[i].InputColumnIndex);
+					val = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, inputColumnInfos[i].InputColumnIndex, false);
 					if (val != null) {
 						// Lower-casing matches the lower-casing in the reader-side GetKey, so
 						// cache keys compare case-insensitively on both sides.
@@ -930,7 +930,7 @@ namespace Devart.SSIS.Common {
 					}
 					keyValues[i] = val;
 				} else {
-					keyValues[i] = BufferValueReader.GetValue(buffer, inputColumnInfos[i].InputColumnIndex);
+					keyValues[i] = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, inputColumnInfos[i].InputColumnIndex, false);
 				}
 				if (keyValues[i] != null) {
 					nullValues = false;
@@ -1167,7 +1167,7 @@ namespace Devart.SSIS.Common {
 		/// Returns names of the objects available through the connection.
 		/// </summary>
 		internal string[] GetConnectionTables() {
-			return Helper.GetColumnsList(this.connection);
+			return Helper.GetTableNames(this.connection);
 		}
 		
 		/// <summary>

@@ -6,6 +6,7 @@ using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 using Devart.SSIS.Common.Design;
 using Devart.SSIS.Common;
 using Devart.SSIS.SqlShim;
+using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
 using Devart.Data.ExactTarget;
 
 namespace Devart.SSIS.ExactTarget

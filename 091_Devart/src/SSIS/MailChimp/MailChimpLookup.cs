@@ -5,6 +5,7 @@ using System.Data;
 using Devart.Common;
 using Devart.SSIS.Common;
 using Devart.SSIS.SqlShim;
+using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
 using Devart.Data.MailChimp;
 using Microsoft.SqlServer.Dts.Pipeline;
 

@@ -19,17 +19,17 @@ namespace Devart.SSIS.Redshift
 			// A null or DBNull key becomes IS NULL instead of a parameter, because "= NULL" never
 			// matches a row in SQL.
 			if (value == null || value is System.DBNull)
-				return string.Format("{0} IS NULL", Helper.QuoteIdentifierIfNeeded(cInfo.ColumnName));
+				return string.Format("{0} IS NULL", Helper.QuoteIdentifier(cInfo.ColumnName));
 			// ILIKE is used only for string-typed columns when case-insensitive lookup is on;
 			// other types always use equality. Wildcard characters in the value are not escaped
 			// here.
 			if (caseInsensitiveLookup && Type.GetTypeCode(cInfo.RecordType) == TypeCode.String)
-				return string.Format("{0} ILIKE {1}", Helper.QuoteIdentifierIfNeeded(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
+				return string.Format("{0} ILIKE {1}", Helper.QuoteIdentifier(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
 			else
-				return string.Format("{0}={1}", Helper.QuoteIdentifierIfNeeded(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
+				return string.Format("{0}={1}", Helper.QuoteIdentifier(cInfo.ColumnName), AddParameter(command, cInfo.DtsDataType, value));
 		}
 
-		internal override ComponentHelper Helper { get { return RedshiftComponent.Instance; } }
+		internal override ComponentHelperBase Helper { get { return RedshiftComponent.Instance; } }
 		/// <summary>
 		/// Rows are looked up 500 at a time, so each batch query holds up to 500 rows of key
 		/// filters.

@@ -1,5 +1,6 @@
 using Devart.SSIS.Common;
 using Devart.SSIS.SqlShim;
+using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
 using System;
 using System.Data;
 using System.Data.Common;

@@ -4,6 +4,7 @@ using System.Data;
 using Microsoft.SqlServer.Dts.Pipeline;
 
 using Devart.SSIS.SqlShim;
+using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
 using Devart.SSIS.Common;
 using Devart.Data.Bigcommerce;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Devart.Data.BigQuery;
 using Devart.SSIS.Common;
 using Devart.SSIS.SqlShim;
+using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
 using Microsoft.SqlServer.Dts.Pipeline;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;

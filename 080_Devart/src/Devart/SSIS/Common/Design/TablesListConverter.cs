@@ -8,6 +8,7 @@ using Devart.SSIS.SqlShim;
 
 namespace Devart.SSIS.Common.Design
 {
+  using LookupComponent = Devart.SSIS.SqlShim.LookupComponent;
   /// <summary>
   /// Supplies the designer drop-down of table names for a destination or lookup component; any
   /// failure yields an empty list rather than an error in the property grid.
