@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using Devart.Shell;
 using IBM.Data.DB2Types;
@@ -289,6 +290,32 @@ namespace Tests
       design.SetComponentProperty("SelectStatement", "SELECT EMPNO FROM EMPLOYEE");
       Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
       Assert.Contains("for DB2 is not installed", refused.Message);
+    }
+    // 083's DB2 destination on the built destination base (its loader DB2Loader a BulkLoaderBase through DB2's loader
+    // base): its properties and the loader's defaults, validation asks for the table; with the connection handed in
+    // behind the licence check, the table's columns are read through the client, which refuses to open it (no server).
+    [Fact]
+    public void TheDb2DestinationSetsUpItsPropertiesAndReadsItsTableThroughTheClient()
+    {
+      var destination = new Devart.SSIS.DB2.DB2Destination();
+      var metaData = new Microsoft.SqlServer.Dts.Pipeline.Wrapper.ComponentMetaData100(destination) { Name = "DB2 Destination" };
+      var fired = new System.Collections.Generic.List<string>();
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      var design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("DesignObject,Retry Count,Retry Interval,TableName,Operation,BatchSize,Timeout,BulkInsertKeepIdentity,BulkInsertTableLock,BulkInsertTruncate:BulkInsert:0",
+        string.Join(",", metaData.CustomPropertyCollection.Cast<Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSCustomProperty100>().Select(p => p.Name)) + ":" + metaData.CustomPropertyCollection["Operation"].Value + ":" + metaData.CustomPropertyCollection["BatchSize"].Value);
+      Assert.Equal(Microsoft.SqlServer.Dts.Pipeline.Wrapper.DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: The name of the database object is not specified.", fired[fired.Count - 1]);
+
+      design.SetComponentProperty("TableName", "EMPLOYEE");
+      var connection = (System.Data.Common.DbConnection)Activator.CreateInstance(Mapper.Assembly.GetType("Devart.Data.DB2.DB2Connection", true), "Server=db2.invalid:50000;Database=SAMPLE");
+      var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+      typeof(Devart.SSIS.Common.PipelineComponentBase).GetField("connection", flags).SetValue(destination, connection);
+      typeof(Devart.SSIS.Common.PipelineComponentBase).GetField("isConnected", flags).SetValue(destination, true);
+      Exception error = Assert.Throws<Exception>(() => design.ReinitializeMetaData());
+      Assert.Equal("Failed to get the schema from data source. Detailed error messages are: The connection is not open.", error.Message);
+      Assert.Contains("SQL30081N", Assert.ThrowsAny<Exception>(() => connection.Open()).Message);
     }
 }
 }

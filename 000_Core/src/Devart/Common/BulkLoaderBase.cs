@@ -93,8 +93,10 @@ namespace Devart.Common
         throw new InvalidOperationException("The loader is open.");
     }
 
-    protected abstract DbColumnCollection CreateColumnCollection();
-    protected abstract DbColumn CreateColumn(string name, Type type);
+    // Virtual, not abstract: DB2's loader base (Devart.Data.DB2.BulkLoader) stands on this one and declares these two
+    // with its own column types under the same names.
+    protected virtual DbColumnCollection CreateColumnCollection() { return new DbColumnCollection(); }
+    protected virtual DbColumn CreateColumn(string name, Type type) { throw new NotSupportedException(); }
     protected abstract string QuoteName(string identifier);
     protected abstract string EscapeName(string identifier);
   }

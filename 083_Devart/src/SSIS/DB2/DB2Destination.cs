@@ -17,7 +17,7 @@ namespace Devart.SSIS.DB2
     CurrentVersion = 0)]
   public class DB2Destination : DestinationComponentBase
   {
-    internal override ComponentHelper Helper
+    internal override ComponentHelperBase Helper
     {
       get { return Db2ComponentHelper.Instance; }
     }
@@ -69,17 +69,17 @@ namespace Devart.SSIS.DB2
       get { return Db2ProviderRegistry.Instance; }
     }
 
-    protected override BulkLoader initializeLoader()
+    protected override BulkLoaderBase initializeLoader()
     {
-      BulkCopyOptions options = BulkCopyOptions.Default;
+      IBM.Data.DB2.DB2BulkCopyOptions options = IBM.Data.DB2.DB2BulkCopyOptions.Default;
       // Each switch adds one BulkCopyOptions flag to the default set. These properties are read as
       // bool and must not be null.
       if ((bool)ComponentMetaData.CustomPropertyCollection["BulkInsertKeepIdentity"].Value)
-        options |= BulkCopyOptions.KeepIdentity;
+        options |= IBM.Data.DB2.DB2BulkCopyOptions.KeepIdentity;
       if ((bool)ComponentMetaData.CustomPropertyCollection["BulkInsertTableLock"].Value)
-        options |= BulkCopyOptions.TableLock;
+        options |= IBM.Data.DB2.DB2BulkCopyOptions.TableLock;
       if ((bool)ComponentMetaData.CustomPropertyCollection["BulkInsertTruncate"].Value)
-        options |= BulkCopyOptions.Truncate;
+        options |= IBM.Data.DB2.DB2BulkCopyOptions.Truncate;
 
       // Table and column names are quoted when needed, so names that are reserved words or contain
       // special characters still resolve.
@@ -89,7 +89,7 @@ namespace Devart.SSIS.DB2
       bulkInsert.CommandTimeout = (int)ComponentMetaData.CustomPropertyCollection["Timeout"].Value;
 
       for (int i = 0; i < columnsInfo.Length; i++)
-        bulkInsert.Columns.Add(DB2Utils.QuoteIfNeed(columnsInfo[i].ColumnName), columnsInfo[i].RecordType);
+        bulkInsert.Columns.AddColumn(DB2Utils.QuoteIfNeed(columnsInfo[i].ColumnName), columnsInfo[i].RecordType);
 
       return bulkInsert;
     }
@@ -118,7 +118,7 @@ namespace Devart.SSIS.DB2
                 while (buffer.NextRow())
                 {
                   for (int i = 0; i < columnsCount; i++)
-                    bulkInsert.WriteValue(columnsInfo[i].ColumnName, BufferValueReader.ToValue(buffer, columnsInfo[i].BufferColumnIndex));
+                    bulkInsert.WriteValue(columnsInfo[i].ColumnName, Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex));
 
                   bulkInsert.AddCurrentRow();
                   row_in_batch++;
@@ -145,7 +145,7 @@ namespace Devart.SSIS.DB2
                 while (buffer.NextRow())
                 {
                   for (int i = 0; i < columnsCount; i++)
-                    command.Parameters[columnsInfo[i].ParameterName].Value = BufferValueReader.ToValue(buffer, columnsInfo[i].BufferColumnIndex);
+                    command.Parameters[columnsInfo[i].ParameterName].Value = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex);
 
                   using (IDataReader dr = command.ExecuteReader())
                   {
@@ -168,9 +168,9 @@ namespace Devart.SSIS.DB2
                 {
                   for (int i = 0; i < columnsCount; i++)
                     if (columnsInfo[i].PrimaryKey)
-                      command.Parameters[string.Format("Original_{0}", columnsInfo[i].ParameterName)].Value = BufferValueReader.ToValue(buffer, columnsInfo[i].BufferColumnIndex);
+                      command.Parameters[string.Format("Original_{0}", columnsInfo[i].ParameterName)].Value = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex);
                     else
-                      command.Parameters[columnsInfo[i].ParameterName].Value = BufferValueReader.ToValue(buffer, columnsInfo[i].BufferColumnIndex);
+                      command.Parameters[columnsInfo[i].ParameterName].Value = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex);
 
                   command.ExecuteNonQuery();
                   buffer.DirectRow(suxes_row.ID);
@@ -184,7 +184,7 @@ namespace Devart.SSIS.DB2
                 {
                   for (int i = 0; i < columnsCount; i++)
                     if (columnsInfo[i].PrimaryKey)
-                      command.Parameters[string.Format("Original_{0}", columnsInfo[i].ParameterName)].Value = BufferValueReader.ToValue(buffer, columnsInfo[i].BufferColumnIndex);
+                      command.Parameters[string.Format("Original_{0}", columnsInfo[i].ParameterName)].Value = Devart.SSIS.SqlShim.SsisHelpers.GetColumnValue(buffer, columnsInfo[i].BufferColumnIndex);
 
                   command.ExecuteNonQuery();
                   buffer.DirectRow(suxes_row.ID);
@@ -203,7 +203,7 @@ namespace Devart.SSIS.DB2
           {
             case DTSRowDisposition.RD_FailComponent:
               throw new Exception(
-                  ComponentHelper.Format("An exception has occurred during data processing, " +
+                  ComponentHelper.FormatMessage("An exception has occurred during data processing, " +
                       "the message returned from the provider is:\r\n{0}", ex.Message), ex);
 
             case DTSRowDisposition.RD_RedirectRow:
@@ -214,7 +214,7 @@ namespace Devart.SSIS.DB2
               for (int i = 0; i < buffer.RowCount; i++)
               {
                 Db2RowError eInfo = null;
-                foreach (Db2RowError e in ex.Errors)
+                foreach (Db2RowError e in ex.GetErrorCollection())
                   if (e.InputRowIndex + succeeded_batches * ((DB2Loader)loader).BatchSize == (buffer.CurrentRow + 1))
                   {
                     eInfo = e;
@@ -240,7 +240,7 @@ namespace Devart.SSIS.DB2
           // Every other exception fails the component, whatever the error disposition. It is
           // wrapped so the provider message is shown.
           throw new Exception(
-            ComponentHelper.Format("An exception has occurred during data processing, the message returned from the provider is:\r\n{0}", ex.Message), ex);
+            ComponentHelper.FormatMessage("An exception has occurred during data processing, the message returned from the provider is:\r\n{0}", ex.Message), ex);
         }
       }
     }

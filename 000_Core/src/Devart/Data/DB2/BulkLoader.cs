@@ -10,9 +10,10 @@ namespace Devart.Data.DB2
   /// <summary>
   /// The loader base DB2Loader stands on (a version of a provider's bulk loader; 080's Devart.Data.BulkLoader is another
   /// one, on DataConnection): the destination table and its connection, the column collection the loader creates, and
-  /// the steps a host runs: Initialize, a value by column (WriteValue/SetValue), AddCurrentRow, Finish.
+  /// the steps a host runs: Initialize, a value by column (WriteValue/SetValue), AddCurrentRow, Finish. It is a
+  /// BulkLoaderBase (the loader the destination base holds), whose steps are these under its names.
   /// </summary>
-  internal abstract class BulkLoader : Component
+  internal abstract class BulkLoader : BulkLoaderBase
   {
     private string tableName = string.Empty;
     private DbConnection connection;
@@ -21,7 +22,7 @@ namespace Devart.Data.DB2
     /// <summary>True while loading: between Initialize and the end of Finish.</summary>
     protected bool isOpen;
 
-    public virtual string TableName
+    public new virtual string TableName
     {
       get { return tableName; }
       set { tableName = value ?? string.Empty; }
@@ -84,10 +85,25 @@ namespace Devart.Data.DB2
       SetValue(ordinal, value);
     }
 
-    protected virtual string QuoteName(string name)
+    protected override string QuoteName(string name)
     {
       return name;
     }
+
+    protected override string EscapeName(string name)
+    {
+      return name;
+    }
+
+    public override void Open() { Initialize(); }
+
+    public override void Close() { Finish(); }
+
+    public override void DiscoverColumns() { BuildColumns(); }
+
+    public override void SetColumnValue(int index, object value) { SetValue(index, value); }
+
+    public override void WriteRow() { AddCurrentRow(); }
 
     protected virtual string UnquoteName(string name)
     {
@@ -104,9 +120,9 @@ namespace Devart.Data.DB2
 
     public abstract void SetValue(int ordinal, object value);
 
-    protected abstract ColumnCollectionBase CreateColumnCollection();
+    protected new abstract ColumnCollectionBase CreateColumnCollection();
 
-    protected abstract LoaderColumnBase CreateColumn(string columnName, Type columnType);
+    protected new abstract LoaderColumnBase CreateColumn(string columnName, Type columnType);
 
     protected abstract void WriteRows(DataRow[] dataRows, IDataReader reader, DataColumnCollection dataColumns, IColumnMappingCollection columnMappings);
   }
