@@ -55,12 +55,12 @@ namespace Devart.SytaTor
     }
 
     /// <summary>
-    /// Opens the object in its provider's editor; with openCode on the editor's Code view.
+    /// Opens the object in its provider's object editor; with openCode on the editor's Code view.
     /// </summary>
     public static void EditObject(IHierarchy hierarchy, IDbObject dbObject, bool openCode)
     {
       IDataConnectionSupport connectionSupport = dbObject.ConnectionSupport;
-      Guid factoryId = connectionSupport != null && connectionSupport.Factory != null ? connectionSupport.Factory.EditorFactoryId : Guid.Empty;
+      Guid factoryId = connectionSupport != null && connectionSupport.Factory != null ? connectionSupport.Factory.ObjectEditorFactoryId : Guid.Empty;
       ServiceManager.UIShell.OpenEditor(GenerateObjectMoniker(dbObject), openCode ? "Code" : string.Empty, factoryId, null, hierarchy, null, true);
     }
 

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.SqlServer
 {
   /// <summary>
   /// The ids of the SQL Server provider's document factories: the SQL document (SqlDocumentFactory's Guid) and the
-  /// object editors' documents, whose factory no part of the tree holds (nothing registers under that id).
+  /// object document (SqlObjectDocumentFactory's Guid).
   /// </summary>
   public static class DocumentFactories
   {

@@ -46,6 +46,7 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlDmlObjectHelper, IDmlObjectHelper>();
             builder.RegisterSingletone<SqlDatabaseProvider, IDatabaseProvider>();
             builder.RegisterSingletone<SqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
+            builder.Register<SqlObjectEditorFactory, IDbObjectEditorFactory>(); // the object document's editor factory (no designer: DDL in its Code view)
             builder.RegisterSingletone<ObjectPaths.DbObjectPathBuilder, IDbObjectPathBuilder>();
 
             builder.Register<SqlServerWindowHostHelper, IZalbeLiaWindowHostHelper>();

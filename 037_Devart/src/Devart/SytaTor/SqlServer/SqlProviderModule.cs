@@ -89,6 +89,8 @@ namespace Devart.SytaTor.SqlServer
         {
             if (serviceId == LanguageServiceId)
                 return Instantiate(() => ServiceManager.GetContainer(Constants.SqlProviderId).ResolveLanguage());
+            if (serviceId == DocumentFactories.SqlServerObjectDocumentIdGuid) // the object document factory, once the provider (with its licence check) is made, as for the SQL document's
+                return base.GetService(ProviderId) != null ? new SqlObjectDocumentFactory() : null;
 
             return base.GetService(serviceId);
         }

@@ -98,6 +98,8 @@ namespace Devart.SytaTor.SqlServer
                 return Instantiate(() => new Devart.SytaTor.LanguageService.StatementExpressions.Operators());
             case "SqlGenerator":
                 return Instantiate(() => new SqlServerSqlGenerator());
+            case "ObjectEditorFactory": // as 035's copy of this factory answers it
+                return con.Resolve<IDbObjectEditorFactory>();
             case "ObjectFindProvider":
                 // Resolved directly from the container without Instantiate.
                 return con.Resolve<IDbObjectFindProvider>();
