@@ -19,7 +19,8 @@ namespace Tests
   {
     static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
       typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID,
-      typeof(ICommandService).GUID, typeof(IDocumentService).GUID, typeof(ICommandBarService).GUID };
+      typeof(ICommandService).GUID, typeof(IDocumentService).GUID, typeof(ICommandBarService).GUID, typeof(IFeaturesService).GUID,
+      typeof(ITextEditorService).GUID, typeof(Devart.SytaTor.IZalbeLiaService).GUID, typeof(IHelpService).GUID, typeof(IStatusBarService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -349,6 +350,60 @@ namespace Tests
       Assert.Null(run("GenerateScriptAsAlter", both));
       Assert.Null(run("GenerateScriptAsCreate", new DataConnectionHierarchyNode(new DbObjectCollection(support, "Tables", null), null, null)));
       documents.Verify(d => d.CreateDocument(It.IsAny<string>(), "Code", It.IsAny<Guid>(), true, null, null, null), Times.Exactly(4));
+    }
+
+    // The object document (issue 13): Edit Object asks the shell for the object's moniker under the object factory's
+    // ObjectEditorFactoryId; the provider module hands out that document factory, which opens the object in 001's
+    // DbObjectDocument. With no designer for SQL Server the document opens on its Code view, showing the model's DDL.
+    [Fact]
+    public void EditObjectOpensTheObjectDocumentOnItsCodeViewShowingTheModelsDdl()
+    {
+      IShell shell = ServiceManager.Shell;
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services of the code editor
+      ServiceManager.AddService(typeof(IShell).GUID, shell);
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetValue(It.IsAny<string>(), It.IsAny<string>())).Returns(false);
+      options.Setup(o => o.GetOptionGroup("Text")).Returns(ServiceManager.Options.GetOptionGroup("Text"));
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      ServiceManager.AddService(typeof(IFeaturesService).GUID, new Mock<IFeaturesService>().Object);
+      ServiceManager.AddService(typeof(ICommandService).GUID, new Mock<ICommandService>().Object);
+      ServiceManager.AddService(typeof(IDocumentService).GUID, new Mock<IDocumentService>().Object);
+      ServiceManager.AddService(typeof(Devart.SytaTor.IZalbeLiaService).GUID, new Mock<Devart.SytaTor.IZalbeLiaService>().Object);
+      ServiceManager.AddService(typeof(IHelpService).GUID, new Mock<IHelpService> { DefaultValue = DefaultValue.Mock }.Object);
+      ServiceManager.AddService(typeof(IStatusBarService).GUID, new Mock<IStatusBarService>().Object);
+      var ui = Mock.Get(ServiceManager.UIShell);
+      // The provider hands out its object factory (under this test's IDE type the provider list loads no module).
+      var sql = new Mock<IDatabaseProvider>();
+      sql.Setup(p => p.CreateObject("Factory")).Returns(provider.Resolve<IDatabaseProviderObjectFactory>());
+      Mock.Get(ServiceManager.GetService<IDatabaseProviderService>()).Setup(p => p[SqlProviderId]).Returns(sql.Object);
+      var factory = (IDocumentFactory)((IModule)new Devart.SytaTor.SqlServer.SqlProviderModule()).GetService(Devart.SytaTor.SqlServer.DocumentFactories.SqlServerObjectDocumentIdGuid);
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register((IIocContainerBuilder)provider); // the schema comparison that scripts the document's text, as the studio registers it
+      IDataConnectionSupport support = Connection();
+      new DataConnection(new Mock<IDataConnectionService>().Object, support); // the explorer's connection of the objects
+      var table = new SqlTable(provider, "Orders", "shop", "dbo", support, null) { IsNotCreated = true };
+      table.Columns.Add(new SqlColumn(null, "Id", (SqlColumnType)"int", null, null) { Nullable = false });
+      var view = new SqlView(provider, "Recent", "shop", "dbo", support, null) { Text = "CREATE VIEW dbo.Recent AS SELECT 1 AS n", IsNotCreated = true };
+      var procedure = new SqlProcedure(provider, "Touch", "shop", "dbo", support, null) { Text = "CREATE PROCEDURE dbo.Touch AS SELECT 1", IsNotCreated = true };
+      Func<IDbObject, string> open = dbObject =>
+      {
+        string moniker = DocumentUtils.GenerateObjectMoniker(dbObject), shown = null;
+        ui.Setup(u => u.OpenEditor(moniker, string.Empty, Devart.SytaTor.SqlServer.DocumentFactories.SqlServerObjectDocumentIdGuid, null, null, null, true))
+          .Returns((string m, string v, Guid id, System.Text.Encoding e, IHierarchy h, INode n, bool a) =>
+          {
+            // The document service hands the explorer's node on to the factory.
+            var document = (DbObjectDocument)factory.CreateDocument(m, ref v, false, e, h, new DataConnectionHierarchyNode(dbObject, null, null), null);
+            Assert.Equal("Code", v);
+            shown = document.Views["Code"] == null ? null : document.Text;
+            document.Dispose();
+            return null;
+          });
+        DocumentUtils.EditObject(null, dbObject, false);
+        return shown;
+      };
+
+      Assert.Equal("CREATE TABLE [dbo].[Orders] (\r\n  [Id] int NOT NULL\r\n)\r\nGO\r\n", open(table));
+      Assert.Equal("CREATE VIEW dbo.Recent AS SELECT 1 AS n\r\nGO\r\n", open(view));
+      Assert.Equal("CREATE PROCEDURE dbo.Touch AS SELECT 1\r\nGO\r\n", open(procedure));
     }
 
     static string[] Steps(Devart.Shell.Wizards.Wizard wizard)

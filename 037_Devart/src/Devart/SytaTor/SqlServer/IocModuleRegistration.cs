@@ -46,6 +46,8 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlDmlObjectHelper, IDmlObjectHelper>();
             builder.RegisterSingletone<SqlDatabaseProvider, IDatabaseProvider>();
             builder.RegisterSingletone<SqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
+            builder.Register<DataConnectionNodeFactory, INodeFactory>(); // the connection's DbObjectNodeFactory (the object document's image)
+            builder.Register<SqlScriptGenerationHelper, IDbObjectScriptGenerationHelper>(); // the comparison options of the object document's scripts
             builder.Register<SqlObjectEditorFactory, IDbObjectEditorFactory>(); // the object document's editor factory (no designer: DDL in its Code view)
             builder.RegisterSingletone<ObjectPaths.DbObjectPathBuilder, IDbObjectPathBuilder>();
 
