@@ -161,6 +161,21 @@ namespace Crownwood.DotNetMagic.Controls
       }
     }
 
+    /// <summary>Where the expand boxes are drawn (the native tree draws them everywhere or nowhere).</summary>
+    public LineBoxVisibility BoxVisibility
+    {
+      get { return ShowPlusMinus ? LineBoxVisibility.Everywhere : LineBoxVisibility.Nowhere; }
+      set { ShowPlusMinus = value != LineBoxVisibility.Nowhere; }
+    }
+
+    private readonly Indent borderIndent = new Indent();
+
+    /// <summary>The space between the border and the nodes.</summary>
+    public Indent BorderIndent
+    {
+      get { return borderIndent; }
+    }
+
     /// <summary>Where the lines between nodes are drawn (the native tree draws them everywhere or nowhere).</summary>
     public LineBoxVisibility LineVisibility
     {

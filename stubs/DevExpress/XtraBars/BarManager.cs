@@ -789,6 +789,18 @@ namespace DevExpress.XtraBars
     public void UnLockNullPressedChanging()
     {
     }
+
+    /// <summary>Ends editing in the bar editor that has the focus: the focus goes back to its bar, which takes the value.</summary>
+    public void CloseEditor()
+    {
+      System.Windows.Forms.Control control = System.Windows.Forms.Form.ActiveForm;
+      while (control is System.Windows.Forms.ContainerControl && ((System.Windows.Forms.ContainerControl)control).ActiveControl != null)
+        control = ((System.Windows.Forms.ContainerControl)control).ActiveControl;
+      while (control != null && !(control is DevExpress.XtraEditors.BaseEdit))
+        control = control.Parent;
+      if (control != null && control.Parent != null)
+        control.Parent.Focus();
+    }
   }
 
   public class CreateToolbarEventArgs : EventArgs

@@ -58,7 +58,8 @@ namespace DevExpress.XtraBars
     Random,
     Unfold,
     Slide,
-    Fade
+    Fade,
+    SlideVerticalNegative
   }
 
   public enum BarItemLinkAlignment

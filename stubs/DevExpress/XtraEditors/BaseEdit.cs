@@ -293,6 +293,12 @@ namespace DevExpress.XtraEditors
       Properties.RaiseDoubleClick(this, e);
     }
 
+    protected override void OnKeyUp(KeyEventArgs e)
+    {
+      base.OnKeyUp(e);
+      Properties.RaiseKeyUp(this, e);
+    }
+
     protected override void OnKeyDown(KeyEventArgs e)
     {
       base.OnKeyDown(e);

@@ -39,5 +39,11 @@ namespace Devart.Shell
     /// null) and answers the node of the new item.
     /// </summary>
     INode AddFileItem(INode folder, string moniker, bool openDocument, bool isNew, int imageId);
+
+    /// <summary>The declarations of the project's scripts, which its documents' sources resolve names against.</summary>
+    Devart.SytaTor.IDbDeclarationRepository Repository { get; }
+
+    /// <summary>A new object view of the project: the declarations of its scripts.</summary>
+    IProjectView CreateViewHierarchy();
   }
 }

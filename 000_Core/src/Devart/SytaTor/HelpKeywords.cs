@@ -7,6 +7,7 @@ namespace Devart.SytaTor
   /// </summary>
   public static class HelpKeywords
   {
+    public const string ObjectView = "ObjectView";
     public const string AttachDatabaseForm = "AttachDatabaseForm";
     public const string fast_code_shortcuts_ssms_titlesandtabs = "fast_code_shortcuts_ssms_titlesandtabs";
     public const string BackupDatabaseBackupOptionsPage = "BackupDatabaseBackupOptionsPage";

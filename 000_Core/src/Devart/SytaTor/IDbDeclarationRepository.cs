@@ -10,5 +10,8 @@ namespace Devart.SytaTor
 
     /// <summary>The database that unqualified names are resolved in.</summary>
     string CurrentDatabase { get; set; }
+
+    /// <summary>Raised when the declarations were read again (a script of the project was parsed).</summary>
+    event EventHandler RepositoryUpdated;
   }
 }

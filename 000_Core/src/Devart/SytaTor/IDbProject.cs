@@ -18,9 +18,6 @@ namespace Devart.SytaTor
     /// <summary>The provider of the project's database.</summary>
     Guid ProviderId { get; }
 
-    /// <summary>The declarations of the project's scripts, which its documents' sources resolve names against.</summary>
-    IDbDeclarationRepository Repository { get; }
-
     /// <summary>The scopes of the project's scripts.</summary>
     IScriptScopeProvider ScopeProvider { get; }
 

@@ -49,6 +49,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public event KeyEventHandler KeyDown;
 
+    public event KeyEventHandler KeyUp;
+
     /// <summary>Raised to the owning editor when a setting that changes its look or behaviour is set.</summary>
     internal event EventHandler PropertiesChanged;
 
@@ -368,6 +370,12 @@ namespace DevExpress.XtraEditors.Repository
     {
       if (KeyDown != null)
         KeyDown(sender, e);
+    }
+
+    protected internal virtual void RaiseKeyUp(object sender, KeyEventArgs e)
+    {
+      if (KeyUp != null)
+        KeyUp(sender, e);
     }
   }
 

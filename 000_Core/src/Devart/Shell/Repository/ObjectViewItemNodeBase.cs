@@ -18,5 +18,10 @@ namespace Devart.Shell.Repository
     {
       get { return (IDeclaration)NodeObject; }
     }
+
+    public override string Text
+    {
+      get { return Object.Name; }
+    }
   }
 }

@@ -20,6 +20,7 @@ namespace Devart.SytaTor.Projects
     private bool isNew;
     private bool modified;
     private IDataConnection connection;
+    private readonly DbProjectRepository repository = new DbProjectRepository();
 
     public DbProject(string projectPath, bool isNew)
     {
@@ -195,7 +196,7 @@ namespace Devart.SytaTor.Projects
 
     public override IDbDeclarationRepository Repository
     {
-      get { return null; }
+      get { return repository; }
     }
 
     public override IScriptScopeProvider ScopeProvider
@@ -205,6 +206,7 @@ namespace Devart.SytaTor.Projects
 
     public override void OnReparsed()
     {
+      repository.OnUpdated();
     }
 
     public override void CancelParse(IProjectItem item)

@@ -94,6 +94,11 @@ namespace Devart.SytaTor.Projects
 
     public abstract void OnReparsed();
 
+    public virtual IProjectView CreateViewHierarchy()
+    {
+      return new ProjectViewHierarchy(this, null);
+    }
+
     #endregion
 
     /// <summary>Shows the project's properties, on the page of the name (the first page when empty), for the node.</summary>

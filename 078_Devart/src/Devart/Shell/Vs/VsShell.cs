@@ -27,6 +27,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Devart.Shell.Projects;
 using Devart.Shell.TextEditor;
+using ObjectViewControl = Devart.SytaTor.ObjectViewControl;
 
 namespace Devart.Shell.Vs
 {
