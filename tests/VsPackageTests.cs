@@ -482,5 +482,79 @@ namespace Tests
             ServiceManager.RegisterService(service.Key.GUID, id => null);
       }
     }
+
+    // A project of scripts whose scope provider gives each script's declarations.
+    class ScriptProject : Devart.SytaTor.Projects.DbProject
+    {
+      public IScriptScopeProvider Scopes;
+      public ScriptProject(string path) : base(path, true) { }
+      public override IScriptScopeProvider ScopeProvider { get { return Scopes; } }
+    }
+
+    static IScope Scope(params string[] names)
+    {
+      var scope = new Mock<IScope>();
+      scope.Setup(s => s.GetAllDeclarations()).Returns(names.Select(n => Mock.Of<IDeclaration>(d => d.Name == n)).ToList());
+      return scope.Object;
+    }
+
+    // 054's object view on the current project: it shows the declarations of the project's scripts, a search shows
+    // those whose name holds the phrase (the phrase goes to the search list), the clear entry brings the full view back,
+    // and a reparse of the project refreshes the shown view.
+    [Fact]
+    public void TheObjectViewShowsTheProjectsDeclarationsSearchesThemAndRefreshesOnAReparse()
+    {
+      var types = new[] { typeof(IProjectService), typeof(IImageRepository), typeof(IMessageService), typeof(IShell), typeof(IVisualStyleService), typeof(IWindowService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        foreach (Type type in types.Skip(1))
+        {
+          var service = (Mock)Activator.CreateInstance(typeof(Mock<>).MakeGenericType(type));
+          service.DefaultValue = DefaultValue.Mock;
+          ServiceManager.AddService(type.GUID, service.Object);
+        }
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "x19objectview");
+        var project = new ScriptProject(System.IO.Path.Combine(dir, "p.sdp"));
+        project.AddFileItem(null, System.IO.Path.Combine(dir, "a.sql"), false, false, 0);
+        var scopes = new Mock<IScriptScopeProvider>();
+        scopes.Setup(p => p.GetScope(It.IsAny<string>())).Returns(() => Scope("Orders", "Customers", "OrderLines"));
+        project.Scopes = scopes.Object;
+        var projects = new Mock<IProjectService> { DefaultValue = DefaultValue.Mock };
+        projects.Setup(p => p.CurrentProject).Returns(project);
+        ServiceManager.AddService(typeof(IProjectService).GUID, projects.Object);
+        using (var form = new System.Windows.Forms.Form())
+        using (var control = new ObjectViewControl())
+        {
+          form.Controls.Add(control);
+          form.Show();
+          Func<string, object> field = name => typeof(ObjectViewControl).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+          var tree = (System.Windows.Forms.TreeView)field("tvMainView");
+          Func<string> shown = () => string.Join(",", tree.Nodes.Cast<System.Windows.Forms.TreeNode>().Select(n => n.Text));
+          Assert.Equal("Orders,Customers,OrderLines", shown());
+
+          var search = (DevExpress.XtraBars.BarEditItem)field("cbSearch");
+          search.EditValue = "order";
+          Assert.Equal("Orders,OrderLines", shown());
+          var items = ((DevExpress.XtraEditors.Repository.RepositoryItemComboBox)field("riSearch")).Items;
+          Assert.Equal("order", items[1]);
+
+          search.EditValue = items[0];
+          Assert.Equal("Orders,Customers,OrderLines", shown());
+
+          scopes.Setup(p => p.GetScope(It.IsAny<string>())).Returns(() => Scope("Orders", "Invoices"));
+          project.OnReparsed();
+          Assert.Equal("Orders,Invoices", shown());
+        }
+      }
+      finally
+      {
+        foreach (var service in saved)
+          if (service.Value != null)
+            ServiceManager.AddService(service.Key.GUID, service.Value);
+          else
+            ServiceManager.RegisterService(service.Key.GUID, id => null);
+      }
+    }
   }
 }

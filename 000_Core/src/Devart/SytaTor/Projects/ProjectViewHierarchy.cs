@@ -37,6 +37,14 @@ namespace Devart.SytaTor.Projects
       return new ProjectViewHierarchy(project, text);
     }
 
+    /// <summary>Reloads the declarations; a reload of the whole view first removes the shown ones, as a reparse gives new declarations.</summary>
+    public override void StartRefresh(INode node)
+    {
+      if (node == null)
+        ClearHierarchy();
+      base.StartRefresh(node);
+    }
+
     public override INode AddObject(object item)
     {
       throw new NotSupportedException();
