@@ -47,7 +47,8 @@ namespace Tests
       Assert.Equal(0.25f, loaded[1].Duration);
       Assert.Equal(true, loaded[1].Properties.Rows[0]["StatusGlobal"]);
       Assert.Equal("42", loaded[1].Properties.Rows[0]["Value"]);
-      ProfilerElement plan = Assert.Single(loaded[1].Elements); // only the plan is restored
+      Assert.Equal(new[] { "ExecutionPlan", "Comment" }, loaded[1].Elements.Select(e => e.Name)); // each table is restored (a JSON plan is not)
+      ProfilerElement plan = loaded[1].Elements[0];
       Assert.Equal(0.000125m, ((DataTable)plan.Data).Rows[0]["duration"]);
       Assert.Equal("executing", ((DataTable)plan.Data).Rows[0]["Status"]);
     }
