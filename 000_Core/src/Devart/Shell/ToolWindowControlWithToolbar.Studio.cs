@@ -14,6 +14,7 @@ namespace Devart.Shell
 
     protected virtual void UpdateControls()
     {
+      UpdateBoundItems();
     }
 
     private void EnsureToolbarInitialized()
