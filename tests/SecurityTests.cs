@@ -583,6 +583,55 @@ namespace Tests
       });
     }
 
+    // The security manager's Refresh (and Save, Undo) is a bar item bound to a shell command (BindButton): when the window
+    // updates its controls, the item takes the state that the window's own update handler gives the command.
+    [Fact]
+    public void AToolbarItemBoundToACommandFollowsTheStateTheWindowsHandlerGivesIt()
+    {
+      var refresh = new Moq.Mock<ICommand>();
+      refresh.SetupGet(c => c.Name).Returns("Refresh");
+      refresh.SetupGet(c => c.Group).Returns("Standard");
+      refresh.SetupProperty(c => c.Enabled, false);
+      object previous = ServiceManager.TryGetService(typeof(ICommandService).GUID);
+      ServiceManager.AddService(typeof(ICommandService).GUID, Moq.Mock.Of<ICommandService>(s => s.FindCommand("Refresh", "Standard") == refresh.Object));
+      try
+      {
+        using (var window = new BoundWindow())
+        {
+          window.Refreshing = false;
+          window.UpdateNow();
+          Assert.True(window.Item.Enabled);
+          window.Refreshing = true;
+          window.UpdateNow();
+          Assert.False(window.Item.Enabled);
+        }
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(ICommandService).GUID, previous);
+        else
+          ServiceManager.RegisterService(typeof(ICommandService).GUID, _ => null);
+      }
+    }
+
+    public class BoundWindow : ToolWindowControlWithToolbar
+    {
+      public readonly DevExpress.XtraBars.BarButtonItem Item = new DevExpress.XtraBars.BarButtonItem { Enabled = false };
+      public bool Refreshing;
+
+      public BoundWindow()
+      {
+        RegisterCommandHandlers("Refresh", "Standard", (ICommand c, ref CommandStatus s, object p) => { }, (ICommand c, ref CommandStatus s, object p) => c.Enabled = !Refreshing);
+        BindButton(Item, "Refresh", "Standard", false, false);
+      }
+
+      public void UpdateNow()
+      {
+        UpdateControls();
+      }
+    }
+
     static void OnLocalServer(Action<ISecurityDataConnectionHierarchy> run)
     {
       Type module = typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.SecurityManager.MySql.MySqlSecurityManagerModule", true);
