@@ -322,5 +322,86 @@ namespace Tests
         System.IO.Directory.Delete(folders, true);
       }
     }
+
+    // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
+    // container and hands it the provider's comparison and the database (001's project command has it made by the
+    // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs
+    // and shows the synchronization script (the parse played by ScriptSupportTests' language service).
+    [Fact]
+    public void TheSchemaComparisonWizardComparesTwoScriptsFoldersAndShowsTheScript()
+    {
+      var root = (IocContainer)typeof(ScriptSupportTests).GetMethod("SqlServerContainer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      var sqlServer = RepositoryTests.RegisteredContainers(root).Id;
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      IComparisonService service = root[sqlServer].Resolve<IComparisonService>();
+      string folders = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
+      string Folder(string name, string script)
+      {
+        string folder = System.IO.Path.Combine(folders, name);
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "a.sql"), script);
+        return folder;
+      }
+      object previous = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      var wizard = (System.Windows.Forms.Form)service[sqlServer].CreateObject("SchemaComparisonWizard");
+      try
+      {
+        ((IWizard)wizard).SetProperty("Comparison", service.Container.Resolve<ISchemaComparison>());
+        ((IWizard)wizard).SetProperty("SourceSchema", "shop");
+        var server = new Mock<IServerInformation>();
+        server.Setup(i => i.IsPropertySupported("DefaultSchema")).Returns(true);
+        server.Setup(i => i.GetProperty("DefaultSchema")).Returns("dbo");
+        ((IWizard)wizard).SetProperty("SourceDataConnectionSupport", Mock.Of<IDataConnectionSupport>(c => c.ServerInformation == server.Object));
+        wizard.Show();
+        wizard.Controls.Find("source", true)[0].Text = Folder("source", "CREATE TABLE orders (id int, total money)");
+        wizard.Controls.Find("target", true)[0].Text = Folder("target", "CREATE TABLE dbo.orders (id int)\nCREATE TABLE dbo.old (id int)");
+        ((System.Windows.Forms.Button)wizard.Controls.Find("compare", true)[0]).PerformClick();
+        var list = (System.Windows.Forms.ListView)wizard.Controls.Find("objects", true)[0];
+        Assert.Equal(new[] { "Table dbo.orders Different", "Table dbo.old TargetOnly" },
+          list.Items.Cast<System.Windows.Forms.ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<System.Windows.Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text))));
+        Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL", "GO", ""),
+          wizard.Controls.Find("script", true)[0].Text.Replace("\r\n", Environment.NewLine));
+      }
+      finally
+      {
+        wizard.Dispose();
+        if (previous != null)
+          ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
+        else
+          ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+        System.IO.Directory.Delete(folders, true);
+      }
+    }
+
+    // Issue 18: the export window that the SQL Server provider's NewSchemaSnapshot and CreateScriptsFolderOrSnapshot
+    // commands resolve from its comparison container (002's CreateScriptsForm): opened with no connection, as the
+    // started studio opens it with nothing chosen in the explorer, Create warns that a connection is needed.
+    [Fact]
+    public void TheExportWindowOfTheSnapshotCommandsNeedsAConnectionToCreate()
+    {
+      var root = new IocContainer();
+      var sqlServer = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440");
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      object previous = ServiceManager.TryGetService(typeof(IMessageService).GUID);
+      var messages = new Mock<IMessageService>();
+      ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
+      var window = (System.Windows.Forms.Form)root[sqlServer].Resolve<IComparisonService>().Container.Resolve<IDataSourceExportForm>();
+      try
+      {
+        ((IDataSourceExportForm)window).InitFromDb(null, null, StorageTypes.ScriptsFolder);
+        window.Show();
+        ((System.Windows.Forms.Button)window.Controls.Find("create", true)[0]).PerformClick();
+        messages.Verify(m => m.ShowWarning(window, It.IsAny<string>(), It.IsAny<object[]>()), Times.Once());
+      }
+      finally
+      {
+        window.Dispose();
+        if (previous != null)
+          ServiceManager.AddService(typeof(IMessageService).GUID, previous);
+        else
+          ServiceManager.RegisterService(typeof(IMessageService).GUID, id => null);
+      }
+    }
   }
 }

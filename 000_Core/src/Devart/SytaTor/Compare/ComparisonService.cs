@@ -15,9 +15,9 @@ namespace Devart.SytaTor.Compare
   /// the ALTER the source writes against the target for one that differs. Drops come first (the later kinds first),
   /// then creates and alters in the kinds' creation order; each statement ends with a GO line, as the SQL Server
   /// editor splits batches. No dependency builder or grant script is in the tree, so dependencies and grants are not
-  /// added. The comparison wizards that the indexer would make are in no file either.
+  /// added. The indexer answers the service itself as the maker of the provider's comparison wizard.
   /// </summary>
-  public class ComparisonService : IComparisonService
+  public class ComparisonService : IComparisonService, IFactory
   {
     public ComparisonService(IIocContainer container)
     {
@@ -26,7 +26,15 @@ namespace Devart.SytaTor.Compare
 
     public IFactory this[Guid providerId]
     {
-      get { throw new NotSupportedException("The schema comparison wizard is in no file of the tree."); }
+      get { return this; }
+    }
+
+    /// <summary>The provider's "SchemaComparisonWizard" (001's project command asks for it so).</summary>
+    public object CreateObject(string objectType)
+    {
+      if (objectType != "SchemaComparisonWizard")
+        throw new NotSupportedException(objectType);
+      return Container.Resolve<ISchemaComparisonWizard>();
     }
 
     public IIocContainer Container { get; private set; }

@@ -5,7 +5,7 @@ namespace Devart.SytaTor.Compare
   /// <summary>
   /// Puts the schema comparison in the SQL Server provider's container, where its callers look it up
   /// (ServiceManager.GetContainer(provider).Resolve&lt;IComparisonService&gt;().Container): the service, the comparison,
-  /// a side of objects already read, a side read from a scripts folder, the comparison's options and the service's parameters; and the provider's objects
+  /// a side of objects already read, a side read from a scripts folder, the comparison's options and the service's parameters, the comparison wizard and the export window; and the provider's objects
   /// of repository models, which the source control compares.
   /// </summary>
   [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
@@ -20,6 +20,8 @@ namespace Devart.SytaTor.Compare
       builder.Register<SchemaComparisonOptions, ISchemaComparisonOptions>();
       builder.Register<ComparisonServiceParameters, IComparisonServiceParameters>();
       builder.Register<DbObjects.SqlServer.SqlDbObjectTransformer, DbObjects.IDbObjectTransformer>();
+      builder.Register<SchemaComparisonWizard, ISchemaComparisonWizard>();
+      builder.Register<DataSourceExportForm, IDataSourceExportForm>();
     }
   }
 }
