@@ -1,12 +1,20 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
+using Moq;
 using Xunit;
 
 namespace Tests
 {
   // 024's product (the ZalbeLia add-in's ProductInfo) asks the licence manager when its type starts: with no
   // licence the user gets no product, and every use of the class fails with the licence's refusal inside.
+  // 022's add-in module: its commands as a shortcut given on Tools > Options > Keyboard invokes them.
   public class ZalbeLiaTests
   {
     [Fact]
@@ -19,6 +27,47 @@ namespace Tests
         typeRefused |= error is TypeInitializationException;
       Assert.True(typeRefused);
       Assert.IsType<LicenseException>(error);
+    }
+
+    // Clear Suggestions: the module's own handler empties the declaration repository service (with completion
+    // off in the options, nothing is sent on to the completion service).
+    [Fact]
+    public void ClearSuggestionsEmptiesTheDeclarationRepository()
+    {
+      Guid[] ids = { typeof(IFeaturesService).GUID, typeof(IDeclarationRepository).GUID, typeof(IOptionService).GUID, typeof(IAnalyticsService).GUID };
+      object[] previous = ids.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      try
+      {
+        var repository = new DeclarationRepository();
+        repository.SetScope("a.sql", Mock.Of<IScope>(s => s.Location == Mock.Of<ILocation>()));
+        ServiceManager.AddService(typeof(IFeaturesService).GUID, new Mock<IFeaturesService>().Object);
+        ServiceManager.AddService(typeof(IDeclarationRepository).GUID, repository);
+        ServiceManager.AddService(typeof(IOptionService).GUID, new Mock<IOptionService>().Object);
+        ServiceManager.AddService(typeof(IAnalyticsService).GUID, new Mock<IAnalyticsService>().Object);
+        var module = new ZalbeLiaModule();
+        module.Attach(null);
+        ((ICommandTarget)module).InvokeCommand(Mock.Of<ICommand>(c => c.Name == "ClearSuggestions" && c.Group == "ZalbeLia"), null);
+        Assert.Null(repository.GetScopeLocation("a.sql"));
+      }
+      finally
+      {
+        for (int i = 0; i < ids.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(ids[i], previous[i]);
+          else
+            ServiceManager.RegisterService(ids[i], id => null);
+      }
+    }
+
+    // Quick Info: the controllers' view model provider asks the context helper factory for the quick info
+    // controller's feature (it threw "Cannot create helper for feature: QuickInfo").
+    [Fact]
+    public void QuickInfoGetsItsContextHelper()
+    {
+      var container = new IocContainer();
+      container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter)); // as the SQL provider's
+      var factory = new ContextHelperFactory(container);
+      Assert.IsType<QuickInfoContextHelper>(factory.CreateHelper(ZalbeLiaFeature.QuickInfo, new ContextHelperCreationSettings()));
     }
   }
 }

@@ -34,6 +34,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
                     return new MemberListContextHelper(container, settings.IsSelectionExists);
                 case ZalbeLiaFeature.ObjectDescriptionPopup:
                 case ZalbeLiaFeature.ObjectDescription:
+                case ZalbeLiaFeature.QuickInfo:
                     return new QuickInfoContextHelper(container);
                 case ZalbeLiaFeature.ParameterInfo:
                     return new ParameterInfoContextHelper(container);

@@ -218,9 +218,9 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 					return 100;
 				case "RefactorRename":
 					return 500;
-				case "GoToBrace":
+				case "GotoBrace":
 				case "GoToSyntaxPair":
-				case "GoToBraceExtend":
+				case "GotoBraceExtend":
 					// With navigation disabled these commands are left to other handlers.
 					return _navigationEnabled ? 500 : 0;
 				}
@@ -262,10 +262,10 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 				case "GoToSyntaxPair":
 					GoToSyntaxPair(HighlightType.SyntaxPairs | HighlightType.InsertValues | HighlightType.Brackets, eventArgs);
 					return true;
-				case "GoToBrace":
+				case "GotoBrace":
 					GoToSyntaxPair(HighlightType.Brackets, eventArgs);
 					return true;
-				case "GoToBraceExtend":
+				case "GotoBraceExtend":
 					// Taken before navigation, so the selection runs from the old caret to the
 					// pair, ordered start before end.
 					Point syntaxPairPoint = _host.CaretPosition;

@@ -73,7 +73,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
         case "ItemInserted":
           return IsEditingMode ? 0 : 100;
         case "InsertSnippet":
-          return 500;
+          return args is InsertSnippetArgs ? 500 : 0; // the command itself carries no snippet
         case "ViewModelUpdated":
           return 100;
         case "Tab":
