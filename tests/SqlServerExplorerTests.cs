@@ -456,5 +456,23 @@ namespace Tests
       Assert.Equal(new[] { "PageSelectConnections", "PageSelectDatabases", "PageTargetDatabases", "PageTransferSettings", "PageCopyLogins",
         "PageErrorOptions", "PageProgress", "PageFinish" }, Steps(transfer));
     }
+
+    // A login cancelled while a wizard's first page loads (the copy's connections page opens its source) leaves that page
+    // the wizard's current page, so the wizard form shows it (the cancel went up through NextPage and the form drew blank).
+    [Fact]
+    public void ALoginCancelledOnTheCopyWizardsFirstPageLeavesThatPageShown()
+    {
+      ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      ServiceManager.AddService(typeof(IDataConnectionService).GUID, new DataConnectionService(false));
+      var login = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+      login.Setup(s => s.Open()).Throws<OperationCanceledException>();
+      login.Setup(s => s.DataConnection.ConnectionSupport).Returns(login.Object);
+      Type copy = typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlServer.DatabaseTransfer.TransferWizard", true);
+      var transfer = (Devart.Shell.Wizards.Wizard)Activator.CreateInstance(copy, true);
+      copy.GetProperty("SourceConnectionSupport").SetValue(transfer, login.Object);
+      transfer.Restart();
+      transfer.NextPage();
+      Assert.Equal("PageSelectConnections", transfer.CurrentPageId);
+    }
   }
 }

@@ -763,7 +763,14 @@ namespace Devart.Shell.Wizards
       SetButtonsState(WizardButtons.Cancel, true);
       SetButtonsState(WizardButtons.Next, FindNext(pageId) != null);
       SetButtonsState(WizardButtons.Finish, CanFinishFrom(pageId));
-      registration.Page.LoadState();
+      try
+      {
+        registration.Page.LoadState();
+      }
+      catch (OperationCanceledException) when (!registration.Page.IsDisposed)
+      {
+        // A login cancelled while the page loads: the page has cleared what it could not read and stays shown.
+      }
       OnStepsChanged();
     }
 

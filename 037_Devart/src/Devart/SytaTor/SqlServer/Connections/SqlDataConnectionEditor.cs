@@ -152,6 +152,9 @@ namespace Devart.SytaTor.SqlServer.Connections
             this.helpKeywords.Add(this.tpAdvanced, Devart.SytaTor.HelpKeywords.ConnectionEditorAdvanced);
 
             this.lbConnectionName.SendToBack();
+            // Labels wider than their place (the string table's key names) stay behind the boxes they stand beside.
+            foreach (System.Windows.Forms.Control label in new System.Windows.Forms.Control[] { this.lbServerName, this.lbAuthentication, this.lbUser, this.lbPassword, this.lbDatabase })
+                label.SendToBack();
 
             this.activeDirectoryIntegratedItem = new SqlDataConnectionEditor.AuthenticationItem(
                 Devart.Data.SqlServer.SqlAuthenticationMethod.ActiveDirectoryIntegrated,
