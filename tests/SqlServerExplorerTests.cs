@@ -472,6 +472,7 @@ namespace Tests
       copy.GetProperty("SourceConnectionSupport").SetValue(transfer, login.Object);
       transfer.Restart();
       transfer.NextPage();
+      login.Verify(s => s.Open());
       Assert.Equal("PageSelectConnections", transfer.CurrentPageId);
     }
   }
