@@ -213,7 +213,7 @@ internal partial class SummaryWindow2
   {
     // Navigation is disabled while a load runs, because a history move starts its own load and
     // would race the running one.
-    command.Enabled = barButtonBack.Enabled = (!IsGetSummaryInfoWorking && summaryObjectHistory.CanGoBack());
+    command.Enabled = barButtonBack.Enabled = (!IsGetSummaryInfoWorking && summaryObjectHistory.CanGoBack);
   }
 
   private void CommandNavigateForward(ICommand command, ref CommandStatus status, object commandArg)
@@ -223,7 +223,7 @@ internal partial class SummaryWindow2
 
   private void UpdateCommandNavigateForward(ICommand command, ref CommandStatus status, object commandArg)
   {
-    command.Enabled = barButtonForeward.Enabled = (!IsGetSummaryInfoWorking && summaryObjectHistory.CanGoForward());
+    command.Enabled = barButtonForeward.Enabled = (!IsGetSummaryInfoWorking && summaryObjectHistory.CanGoForward);
   }
 
   private void CommandNavigateUp(ICommand command, ref CommandStatus status, object commandArg)
@@ -278,7 +278,7 @@ internal partial class SummaryWindow2
       else
       {
         IDbObjectCollection dbObjectCollection = (IDbObjectCollection)summaryObject;
-        connectionSupport = dbObjectCollection.ConnectionSupport;
+        connectionSupport = dbObjectCollection.OwnerObject.ConnectionSupport;
 
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         BuildPath(sb, dbObjectCollection);
@@ -291,7 +291,7 @@ internal partial class SummaryWindow2
 
       // ExpandPath may return null when the path is no longer in the tree; in that case the
       // selection is left unchanged.
-      INode node = connectionSupport.Hierarchy.ExpandPath(path, false, false);
+      INode node = connectionSupport.Hierarchy.ExpandPath(path, false, false, false);
       if (node != null) hierarchyWindow.SelectNode(node, true);
     }
   }
@@ -315,7 +315,7 @@ internal partial class SummaryWindow2
       }
     }
 
-    pathBuilder.Append(collection.Name);
+    pathBuilder.Append(collection.ItemType);
   }
 
   private void UpdateCommandSynchronizeWithDbExplorer(ICommand command, ref CommandStatus status, object commandArg)

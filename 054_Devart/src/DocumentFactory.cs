@@ -221,9 +221,9 @@ internal class DocumentFactory : IDocumentFactory
 	private static Guid GetGolbalCommandFactoryId(string fileName)
 	{
 		if (ServiceManager.IsServiceLoaded(typeof (IDebuggerService)) &&
-		    ServiceManager.GetService<IDebuggerService>().IsDebugging())
+		    ServiceManager.GetService<IDebuggerService>().IsStarted())
 		{
-			foreach (IStackFrame stackFrame in ServiceManager.GetService<ICallStackManager>().CallStack)
+			foreach (IStackFrame stackFrame in ServiceManager.GetService<Devart.SytaTor.ZalbeLia.Integration.ICallStackManager>().CallStack)
 			{
 				if (MiscUtils.CompareMonikers(stackFrame.DocumentContext.Document, fileName))
 					return stackFrame.DocumentContext.EditorFactoryId;

@@ -4,6 +4,7 @@ using System.Data;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.SytaTor;
+using OperationAbortedException = Devart.Shell.OperationAbortedException;
 
 /// <summary>
 /// User Interface for the SummaryDataControl Control
@@ -113,11 +114,11 @@ internal class SummaryDataControl : Control, ISummaryPanel, ITextSearchProvider
 	}
 
 	public ITextSearchProvider GetSearchTargetByName(string targetName) {
-		return ((ITextSearchProvider)dataTableEditor).GetSearchTargetByName(targetName);
+		return dataTableEditor.GetSearchTargetByName(targetName);
 	}
 
 	public void SetSearchFilter(string filter) {
-		((ITextSearchProvider)dataTableEditor).SetSearchFilter(filter);
+		dataTableEditor.SetSearchFilter(filter);
 	}
 
 	#endregion

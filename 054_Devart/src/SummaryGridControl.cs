@@ -412,7 +412,7 @@ internal class SummaryGridControl : ToolWindowControl, ISummaryPanel
       if (installableComponent == null)
         installableComponent = new ArrayList();
 
-      installableComponent.Add(BrowseComponentBuilder.GetBrowseComponent(dbObject.ObjectType, dbObject, dbObject.FullName));
+      installableComponent.Add(Devart.Shell.Common.BrowseComponentBuilder.GetBrowseComponent(dbObject.ObjectType, dbObject, dbObject.FullName));
     }
 
     var properties = (ISelectedObjectsContainer)ServiceManager.Windows.FindToolWindow(KnownGuids.MikeGuid);

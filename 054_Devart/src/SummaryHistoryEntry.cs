@@ -134,7 +134,7 @@ internal class SummaryHistoryEntry : System.IDisposable, System.ICloneable
 	}
 
 	private void SetChainItem(IDbObjectCollection owner) {
-		this.owner = owner.ConnectionSupport;
+		this.owner = owner.OwnerObject.ConnectionSupport;
 
 		IDbObject ownerObject = owner.OwnerObject as IDbObject;
 		if (ownerObject != null) {

@@ -130,12 +130,12 @@ internal class SummaryTextControl : ToolWindowControl, ISummaryPanel, ITextSearc
         if (source == null)
         {
           source = ((ILanguageService)ServiceManager.GetContainer(this.ConnectionSupport.Provider).Resolve<IDbLanguageService>()).CreateSource() as IDbSource;
-          sourceControl.Source = (ISource)source;
+          sourceControl.Source = (IEditorSource)source;
           sourceControl.Source.Moniker = "SummaryObject";
           ((ITextEditor)sourceControl).ReadOnly = true;
         }
 
-        source.Parse(ParseRequest.ParseNow, null);
+        source.Parse(Devart.SytaTor.LanguageService.ParseOptions.Default, null);
 
         // The completion helper is created once and kept until Dispose, even if the connection
         // later changes.
@@ -239,12 +239,12 @@ internal class SummaryTextControl : ToolWindowControl, ISummaryPanel, ITextSearc
 
   public ITextSearchProvider GetSearchTargetByName(string targetName)
   {
-    return ((ITextSearchProvider)this.sourceControl).GetSearchTargetByName(targetName);
+    return ((ITextSearchProvider)this.sourceControl).SearchTarget;
   }
 
   public void SetSearchFilter(string filter)
   {
-    ((ITextSearchProvider)this.sourceControl).SetSearchFilter(filter);
+    // the built editor's search has no filter
   }
 
   #region IZalbeLiaEnvironmentDescriptorEx Members

@@ -591,8 +591,8 @@ internal partial class SummaryWindow2 : ConnectableToolWindowControl, ITextSearc
 
       // History entries reload by name through their own controller and connection, not through
       // the live object.
-      controller = historyEntry.Controller();
-      pictureBox.Image = ServiceManager.Images.GetImage(historyEntry.Index());
+      controller = historyEntry.Controller;
+      pictureBox.Image = ServiceManager.Images.GetImage(historyEntry.Index);
 
       waitTimer.Start();
 
@@ -603,15 +603,15 @@ internal partial class SummaryWindow2 : ConnectableToolWindowControl, ITextSearc
 
       controllers.Add(controller);
 
-      IDataConnectionSupport entryConnectionSupport = historyEntry.ConnectionSupport();
+      IDataConnectionSupport entryConnectionSupport = historyEntry.ConnectionSupport;
       if (!ReferenceEquals(entryConnectionSupport, ConnectionSupport))
       {
         SetConnectionSupport(entryConnectionSupport, true);
         ConnectionListHandlers.MarkConnectionListStale();
       }
 
-      controller.GetSummaryInfoAsync(this, historyEntry.ConnectionSupport(), historyEntry.OwnerName(), historyEntry.OwnerType(),
-        historyEntry.ObjectName(), historyEntry.ItemType(), GetCurrentType(), changeObject);
+      controller.GetSummaryInfoAsync(this, historyEntry.ConnectionSupport, historyEntry.OwnerName, historyEntry.OwnerType,
+        historyEntry.ObjectName, historyEntry.ItemType, GetCurrentType(), changeObject);
 
       UpdateControls();
       return;

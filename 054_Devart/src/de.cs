@@ -250,6 +250,7 @@ internal class InstalledExtensionReader
 	}
 }
 
+#if DE_VS_EDITOR_HOST // the completion host helper over Visual Studio's core editor: its host, eF's VsZalbeLiaWindowHost, is another completion host version (left out); only the left-out IocModuleRegistration registers the helper
 internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMultiHostHelper
 {
     private IScriptScopeProvider scriptScopeProvider;
@@ -356,6 +357,8 @@ internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMul
             adapter.InsertSnippet(snippet);
     }
 }
+
+#endif
 
 #if DE_EDITOR_COPIES // copies of eF/SqlEditorSettings.cs and eF/VsZalbeLiaWindowHost.cs (eF's are the ones built; ZalbeLiaHostHelper takes eF's through its using)
 /// <summary>

@@ -112,6 +112,18 @@ namespace DevExpress.XtraGrid
       get { return mainView is ColumnView; }
     }
 
+    /// <summary>Previews the print of the shown columns and rows (CreateArea) in the framework's print preview.</summary>
+    public void ShowPrintPreview()
+    {
+      using (DevExpress.XtraPrinting.PrintingSystem printingSystem = new DevExpress.XtraPrinting.PrintingSystem())
+      {
+        DevExpress.XtraPrintingLinks.PrintableComponentLink link = new DevExpress.XtraPrintingLinks.PrintableComponentLink(printingSystem);
+        link.Component = this;
+        link.CreateDocument();
+        link.ShowPreviewDialog();
+      }
+    }
+
     /// <summary>Prints the shown columns and rows of the main view, with the text they show.</summary>
     public void CreateArea(string areaName, DevExpress.XtraPrinting.BrickGraphics graph)
     {

@@ -6,6 +6,9 @@ namespace Devart.SytaTor
   {
     IDataView CreateDataView();
 
+    /// <summary>A grid editor of one table with its toolbar, on the given option group (the grid's formats).</summary>
+    IDataTableEditor CreateDataTableEditor(bool readOnly, Devart.Shell.IOptionGroup options, bool showToolbar);
+
     /// <summary>The data window's view; null while the shell has none.</summary>
     IDataView DefaultDataView { get; }
 

@@ -88,6 +88,10 @@ namespace Devart.SytaTor
     OmitWhitespace = Trim,
     /// <summary>The name is always quoted (004's select fields; second name of ForceQuote).</summary>
     DoubleQuoteAlways = ForceQuote,
+    /// <summary>The name is quoted (054's summary history; second name of Quote).</summary>
+    AddQuotes = Quote,
+    /// <summary>The name's case is checked as the server takes it (054's summary history; second name of ServerValidation).</summary>
+    ValidateCase = ServerValidation,
     /// <summary>Options of 004's callers that a provider's converter reads: no null is given back, parentheses around the name are dropped, the name is cleaned of quotes and of a fragment beyond its own, escape symbols are added, square brackets are used without checking for special characters.</summary>
     NullFree = 0x20000000000000,
     OmitParenthesis = 0x40000000000000,

@@ -326,6 +326,15 @@ namespace DevExpress.XtraGrid.Views.Base
     {
       get { return view.ListSourceRowCount; }
     }
+
+    /// <summary>The handle of the first row whose field holds the value, or GridControl.InvalidRowHandle.</summary>
+    public int FindRowByValue(string fieldName, object value)
+    {
+      for (int handle = 0; handle < view.RowCount; handle++)
+        if (Equals(view.GetRowCellValue(handle, fieldName), value))
+          return handle;
+      return GridControl.InvalidRowHandle;
+    }
   }
 
   public abstract class BaseView : Component, ISupportInitialize

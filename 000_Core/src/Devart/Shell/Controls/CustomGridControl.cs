@@ -19,6 +19,12 @@ namespace Devart.Shell.Controls
     /// <summary>The grid's shortcut menu, shown where the right mouse button is released (null: none).</summary>
     public DevExpress.XtraBars.PopupMenu PopupMenu { get; set; }
 
+    /// <summary>Whether a shortcut menu of the window may show over the grid: not while the grid is disabled or shows its own menu.</summary>
+    public bool CanShowMenu
+    {
+      get { return Enabled && PopupMenu == null; }
+    }
+
     /// <summary>Raised for each key pressed in the grid.</summary>
     public event System.Windows.Forms.KeyEventHandler ProcessGridKey;
 

@@ -5,5 +5,7 @@ namespace Devart.Shell.Debugger
     /// </summary>
     public interface IStackFrame
     {
+        /// <summary>The document the frame stands in.</summary>
+        Devart.SytaTor.ZalbeLia.Integration.IDocumentContext DocumentContext { get; }
     }
 }

@@ -8,6 +8,11 @@ namespace Devart.SytaTor.DataEditor
       return new DataViewControl();
     }
 
+    public IDataTableEditor CreateDataTableEditor(bool readOnly, Devart.Shell.IOptionGroup options, bool showToolbar)
+    {
+      return new DataTableEditorControl();
+    }
+
     public IDataView DefaultDataView
     {
       get { return null; }

@@ -42,7 +42,7 @@ namespace Devart.SytaTor.Vs
 
             MiscUtils.DoWhenServiceCreated<IDocumentService>(delegate(IDocumentService srv)
             {
-                srv.RegisterDocumentFactory(typeof(DocumentFactory).GUID, new DocumentFactory());
+                srv.RegisterDocumentFactory(typeof(global::DocumentFactory).GUID, new global::DocumentFactory());
                 Devart.Shell.Vs.IVsDocumentService vsDocSrv = srv as Devart.Shell.Vs.IVsDocumentService;
                 if (vsDocSrv != null)
                 {
