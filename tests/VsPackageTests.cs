@@ -556,5 +556,75 @@ namespace Tests
             ServiceManager.RegisterService(service.Key.GUID, id => null);
       }
     }
+
+    // The host's part for the package itself: Visual Studio's SDK sites SytaTorPackage with the host's own service
+    // provider (its command line, IDE, activity log, registry and command routing) and runs its Initialize. In a
+    // domain of its own: the package starts a whole shell, which would stay in this process's ServiceManager.
+    public class PackageHost : MarshalByRefObject, Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+    {
+      readonly Dictionary<Guid, object> services = new Dictionary<Guid, object>();
+      readonly List<Guid> asked = new List<Guid>();
+
+      public int QueryService(ref Guid service, ref Guid riid, out IntPtr ppvObject)
+      {
+        object found;
+        asked.Add(service);
+        ppvObject = services.TryGetValue(service, out found) ? System.Runtime.InteropServices.Marshal.GetIUnknownForObject(found) : IntPtr.Zero;
+        return found == null ? unchecked((int)0x80004002) : 0;
+      }
+
+      // Runs a command of the package before its shell, then sites it on an IDE whose program is the file given;
+      // gives what the command answered, what the load threw and the services the package asked the host for.
+      public string[] Run(string ideProgram)
+      {
+        var commandLine = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsAppCommandLine>();
+        int present = 0;
+        string value = null;
+        commandLine.Setup(c => c.GetOption(It.IsAny<string>(), out present, out value)).Returns(0);
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsAppCommandLine).GUID] = commandLine.Object;
+        var dte = new Mock<EnvDTE.DTE> { DefaultValue = DefaultValue.Mock };
+        dte.SetupGet(d => d.FileName).Returns(ideProgram);
+        services[typeof(EnvDTE.DTE).GUID] = dte.Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsActivityLog).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsActivityLog>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsShell).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsShell>().Object;
+        var package = new Devart.SytaTor.Vs.SytaTorPackage();
+        Guid group = Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97;
+        string exec = ((Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package).Exec(ref group, 1, 0, IntPtr.Zero, IntPtr.Zero).ToString("X");
+        string thrown = null, inShell = null;
+        try
+        {
+          ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(this);
+        }
+        catch (Exception e)
+        {
+          thrown = e.InnerException.GetType().Name + ": " + e.Message;
+          inShell = e.InnerException.StackTrace.Contains("Devart.Shell.Vs.VsShell..ctor").ToString();
+        }
+        return new[] { exec, thrown, string.Join(",", asked), inShell };
+      }
+    }
+
+    static string[] SitePackage(string ideProgram)
+    {
+      var domain = AppDomain.CreateDomain("PackageHost", null, AppDomain.CurrentDomain.SetupInformation);
+      var host = (PackageHost)domain.CreateInstanceAndUnwrap(typeof(PackageHost).Assembly.FullName, typeof(PackageHost).FullName);
+      return host.Run(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(PackageHost).Assembly.Location), ideProgram));
+    }
+
+    [Fact]
+    public void TheHostSitesThePackageWhichStartsItsShellForTheHostsIdeVersion()
+    {
+      // A Visual Studio 2015 program (14.0, the version of this interop assembly): the package takes the IDE's
+      // version and starts its shell. The shell then stops, and the load fails, reported and rethrown: in a locale
+      // with a region at the installer's data of the package (its services under the package's registry root,
+      // which this host has not), in a bare one (C.UTF-8) at the region the shell reads before.
+      string[] result = SitePackage("Microsoft.VisualStudio.Imaging.Interop.14.0.DesignTime.dll");
+      // Before its shell has a command service, a command of the host is refused (OLE_E_NOCONNECTION).
+      Assert.Equal("80040104", result[0]);
+      Assert.Equal("True", result[3]);
+      Assert.Contains(typeof(EnvDTE.DTE).GUID.ToString(), result[2]);
+      // An IDE of a version the package does not know (8.0, the version of the project aggregator) is refused before the shell.
+      Assert.Equal("InvalidOperationException: Unknown VS version.", SitePackage("Microsoft.VisualStudio.ProjectAggregator.dll")[1]);
+    }
   }
 }
