@@ -41,6 +41,8 @@ namespace Devart.SytaTor
         return new FindObjectResultsControl();
       else if (windowId == KnownGuids.NovemberGuid)
         return new DataSourceToolWindow();
+      else if (windowId == KnownGuids.MikeGuid)
+        return new SummaryWindow2();
       return null;
     }
 
@@ -55,12 +57,14 @@ namespace Devart.SytaTor
         return new SqlServer.SqlServerLanguageService();
       else if (serviceId == typeof(DeclarationRepository.IDeclarationRepository).GUID)
         return new DeclarationRepository.DeclarationRepository(LanguageService.SqlServer.SqlServerServerScopeProvider.Load); // a server scope's columns read when first asked for
+      else if (serviceId == typeof(ISummaryWindowService).GUID)
+        return new SummaryWindowService();
       return null;
     }
 
     public IOptionGroup CreateOptionGroup(string id)
     {
-      return id == "Document" ? new DocumentOptionGroup() : id == "DataEditor" ? new DataEditorOptionGroup() : null;
+      return id == "Document" ? new DocumentOptionGroup() : id == "DataEditor" ? new DataEditorOptionGroup() : id == "ObjectViewer" ? new SummaryOptionGroup() : null;
     }
 
     public IOptionPage CreateOptionPage(string id)
