@@ -295,6 +295,44 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+    // The package's Summary command (054's ShowSummary on the studio's connection module) activates the summary window
+    // that the module makes, with the summary service it serves.
+    [Fact]
+    public void TheSummaryCommandActivatesTheSummaryWindowTheModuleMakes()
+    {
+      var summaryWindow = new Guid("5AA2000E-7B79-405B-BDAC-A42D6C52097F");
+      var types = new[] { typeof(IWindowService), typeof(IHelpService), typeof(IVisualStyleService), typeof(IImageRepository), typeof(IShell), typeof(IExplorerService), typeof(IDataConnectionService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var windows = new Mock<IWindowService> { DefaultValue = DefaultValue.Mock };
+        windows.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+        foreach (Type type in types.Skip(1))
+        {
+          var service = (Mock)Activator.CreateInstance(typeof(Mock<>).MakeGenericType(type));
+          service.DefaultValue = DefaultValue.Mock;
+          ServiceManager.AddService(type.GUID, service.Object);
+        }
+        var module = new DataConnectionModule();
+        module.Attach();
+        Assert.IsType<SummaryWindowService>(module.GetService(typeof(ISummaryWindowService).GUID));
+        var window = module.CreateToolWindowControl(summaryWindow);
+        Assert.Equal("SummaryWindow2", window.GetType().Name);
+        var toolWindow = new Mock<IToolWindow>();
+        windows.Setup(w => w.FindToolWindow(summaryWindow)).Returns(toolWindow.Object);
+        var command = new Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns("ShowSummary");
+        command.SetupGet(c => c.Group).Returns("SytaTor");
+        Assert.Equal(CommandStatus.StatusHandled, module.InvokeCommand(command.Object, null));
+        toolWindow.Verify(w => w.Activate());
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
     delegate void ShowMenu(uint flags, ref Guid menu, int id, Microsoft.VisualStudio.Shell.Interop.POINTS[] at, Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget target);
 
     // The package's command bars (078's BroadcastingCommandBarManager, the command bar service VsShell makes): a
