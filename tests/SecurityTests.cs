@@ -461,29 +461,20 @@ namespace Tests
     [Fact]
     public void ThePrivilegesTheLocalServerShowsAreThoseThePredefinedRolesPageGrants()
     {
-      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
-      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test"))
+      // The server's privileges as the connection support answers its "SecurityObject" (SHOW PRIVILEGES on its own link).
+      OnLocalServer(hierarchy =>
       {
-        connection.Open();
-        var support = new Moq.Mock<IDataConnectionSupport>();
-        support.Setup(c => c.CreateCommand("SHOW PRIVILEGES")).Returns(() =>
-        {
-          IDbCommand command = connection.CreateCommand();
-          command.CommandText = "SHOW PRIVILEGES";
-          var extension = new Moq.Mock<IDbCommandExtension>();
-          extension.Setup(c => c.ExecuteReader()).Returns(command.ExecuteReader);
-          return extension.Object;
-        });
-        var user = new MySqlUser("ann", "%", new MySqlServer(new Devart.SytaTor.Security.MySql.MySqlSecurity(support.Object)).Support) { IsNotCreated = false };
+        hierarchy.ConnectionSupport.Open();
+        var security = (Devart.SytaTor.Security.MySql.MySqlSecurity)hierarchy.ConnectionSupport.GetProperty("SecurityObject");
+        var user = new MySqlUser("ann", "%", new MySqlServer(security).Support) { IsNotCreated = false };
         using (var control = EditOn("MySqlSecurity.RolesEditor.MySqlRolesEditorPage", user))
         {
           var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)control.Field("dgPrivileges")).MainView;
           view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "UserAdmin"), view.Columns["Granted"], true);
           Assert.Equal("GRANT CREATE USER, RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
         }
-      }
+      });
     }
-  
 
     // A MySQL 8 server that the user's general page also asks for its login and embedded state.
     class MySqlLoginServer : MySqlServer
@@ -637,14 +628,7 @@ namespace Tests
       Type module = typeof(IOptionGroup).Assembly.GetType("Devart.SytaTor.SecurityManager.MySql.MySqlSecurityManagerModule", true);
       Assert.Equal(false, ((IOptionProvider)Activator.CreateInstance(module, true)).CreateOptionGroup("MySqlOptions").GetValue("GroupByHost"));
       var root = new IocContainer();
-      IIocContainerBuilder builder = null;
-      Guid id = Guid.Empty;
-      foreach (string name in new[] { "Devart.SytaTor.MySql.MySqlIocModuleRegistration", "Devart.SytaTor.Security.MySql.MySqlSecurityIocModuleRegistration" })
-      {
-        Type registration = typeof(IOptionGroup).Assembly.GetType(name, true);
-        id = new Guid(((IocRegistrationAttribute)Attribute.GetCustomAttribute(registration, typeof(IocRegistrationAttribute))).ContainerId);
-        ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(builder = builder ?? root.CreateContainer(id));
-      }
+      Guid id = RegisterMySql(root);
       Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID };
       object[] previous = replaced.Select(service => ServiceManager.TryGetService(service)).ToArray();
       var factory = root[id].Resolve<IDatabaseProviderObjectFactory>();
@@ -665,6 +649,72 @@ namespace Tests
             ServiceManager.AddService(replaced[i], previous[i]);
           else
             ServiceManager.RegisterService(replaced[i], _ => null);
+      }
+    }
+
+    // The MySQL provider's and security manager's registrations in their container under the root; answers its id.
+    static Guid RegisterMySql(IocContainer root)
+    {
+      IIocContainerBuilder builder = null;
+      Guid id = Guid.Empty;
+      foreach (string name in new[] { "Devart.SytaTor.MySql.MySqlIocModuleRegistration", "Devart.SytaTor.Security.MySql.MySqlSecurityIocModuleRegistration" })
+      {
+        Type registration = typeof(IOptionGroup).Assembly.GetType(name, true);
+        id = new Guid(((IocRegistrationAttribute)Attribute.GetCustomAttribute(registration, typeof(IocRegistrationAttribute))).ContainerId);
+        ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(builder = builder ?? root.CreateContainer(id));
+      }
+      return id;
+    }
+
+    // The security manager's own user editor (000_Core's MySqlUserEditorControl, as 019's manager control makes it) on a user of a MySQL 8 server.
+    static Devart.SytaTor.Security.MySql.MySqlUserEditorControl UserEditor(MySqlUser user)
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new ImageRepository());
+      var root = new IocContainer();
+      var control = new Devart.SytaTor.Security.MySql.MySqlUserEditorControl(root[RegisterMySql(root)], null);
+      control.Initialize(user, null);
+      return control;
+    }
+
+    // A limit typed in its box on the General page and left (Tab) marks the user modified (the manager then enables Save and
+    // View Changes) and is scripted as ALTER USER. Mono's number box dropped typed text that was left without Enter.
+    [Fact]
+    public void ALimitTypedOnTheUsersGeneralPageAndLeftMarksTheUserModifiedAndIsScriptedAsAlterUser()
+    {
+      var user = new MySqlUser("ann", "%", new MySqlLoginServer().Support) { IsNotCreated = false, AuthenticationPlugin = "mysql_native_password" };
+      using (var control = UserEditor(user))
+      {
+        int changed = 0;
+        control.DbObjectChanged += delegate { changed++; };
+        var page = (Control)control.DbObjectEditor.EditorPages["General"].EditorPage;
+        Control box = page.Controls.Find("edMaxQueries", true)[0];
+        TextBox typed = box.Controls[0].Controls.OfType<TextBox>().Single();
+        typed.Text = "5";
+        Assert.Equal(0, changed);
+        typeof(Control).GetMethod("OnLostFocus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(typed, new object[] { EventArgs.Empty });
+        Assert.NotEqual(0, changed);
+        Assert.Equal("ALTER USER 'ann'@'%' WITH MAX_QUERIES_PER_HOUR 5 MAX_UPDATES_PER_HOUR 0 MAX_CONNECTIONS_PER_HOUR 0 MAX_USER_CONNECTIONS 0;", control.GetCurrentAlterText(true));
+      }
+    }
+
+    // The user editor has tabs for the predefined roles and global privileges pages; a page loads when its tab is chosen.
+    [Fact]
+    public void TheUserEditorsRolesAndGlobalPrivilegesTabsLoadTheirPagesWhenChosen()
+    {
+      var user = new MySqlUser("ann", "%", new MySqlLoginServer().Support) { IsNotCreated = false, AuthenticationPlugin = "mysql_native_password" };
+      using (var control = UserEditor(user))
+      {
+        var tabs = control.Controls.OfType<XtraTabControl>().Single();
+        Assert.Equal(new[] { "General", "VirtualRoles", "SystemPrivileges" }, tabs.TabPages.Cast<XtraTabPage>().Select(tab => (string)tab.Tag));
+        Assert.Null(control.DbObjectEditor.EditorPages["SystemPrivileges"].EditorPage);
+        Assert.NotEqual(IntPtr.Zero, tabs.Handle); // a tab is chosen on a tab control that is made
+        tabs.SelectedTabPage = (XtraTabPage)tabs.TabPages[2];
+        var page = (Control)control.DbObjectEditor.EditorPages["SystemPrivileges"].EditorPage;
+        Assert.Same(tabs.TabPages[2], page.Parent);
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)page.Controls.Find("dgPrivileges", true)[0]).MainView;
+        view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Reload"), view.Columns["Granted"], true);
+        Assert.Equal("GRANT RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
       }
     }
 

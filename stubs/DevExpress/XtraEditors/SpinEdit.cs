@@ -137,6 +137,17 @@ namespace DevExpress.XtraEditors
       this.owner = owner;
     }
 
+    /// <summary>
+    /// Leaving the box takes the number typed. Mono takes it on leaving only when it counts the text as typed by the user,
+    /// and a value set in code whose text did not change leaves the next text change counted as its own: a number typed
+    /// and left by Tab was dropped.
+    /// </summary>
+    protected override void OnLostFocus(EventArgs e)
+    {
+      ValidateEditText();
+      base.OnLostFocus(e);
+    }
+
     public override void UpButton()
     {
       if (!owner.Properties.RaiseSpin(owner, true))

@@ -84,6 +84,9 @@ namespace Devart.Shell
     {
       EnsureToolbarInitialized();
       AttachToolBar();
+      // The derived control's children came after the dock controls: these dock first (as a designer orders them), a Fill child takes what is left.
+      foreach (Control dock in new Control[] { barDockControlLeft, barDockControlRight, barDockControlBottom, barDockControlTop })
+        dock.SendToBack();
       base.OnLoad(e);
     }
 

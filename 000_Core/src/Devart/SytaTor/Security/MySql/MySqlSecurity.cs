@@ -23,10 +23,12 @@ namespace Devart.SytaTor.Security.MySql
     public MySqlSecurity(IDataConnectionSupport connection)
     {
       SystemPrivileges = new List<string>();
-      using (IDbCommandExtension command = connection.CreateCommand("SHOW PRIVILEGES"))
-      using (IDataReader reader = command.ExecuteReader())
+      // On the connection's own link: a command made alone has none (the global privileges page threw).
+      QueryHelper.ExecuteReader(connection, "SHOW PRIVILEGES", reader =>
+      {
         while (reader.Read())
           SystemPrivileges.Add(CultureInfo.InvariantCulture.TextInfo.ToTitleCase(reader.GetString(0).ToLowerInvariant()));
+      });
     }
 
     public List<string> SystemPrivileges { get; private set; }

@@ -17,6 +17,13 @@ namespace Devart.SytaTor.Security.MySql
     public MySqlUserEditorControl(IIocContainer container, ISecurityManager securityManager)
     {
       this.container = container;
+      // The pages after General get their tabs here (the Design version's designer made them); a page loads when its tab is first shown.
+      foreach (string key in new[] { "VirtualRoles", "SystemPrivileges" })
+      {
+        var tab = new DevExpress.XtraTab.XtraTabPage { Text = DbObjectEditor.EditorPages[key].Text };
+        tabControl.TabPages.Add(tab);
+        RegisterTabPage(key, DbObjectEditor.EditorPages[key].ImageId, tab);
+      }
     }
 
     protected override DbSecurityEditor CreateObjectEditor()
