@@ -95,6 +95,7 @@ namespace Tests
 
 namespace Tests
 {
+  using System.Linq;
   using System.Reflection;
   using System.Runtime.Remoting.Messaging;
   using System.Runtime.Remoting.Proxies;
@@ -502,6 +503,55 @@ namespace Tests
       builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, "Total > 100 AND Id < 5", builder));
       Assert.Equal("SELECT *  FROM Orders o WHERE o.Total > 100 AND o.Id < 5", builder.GetStatementText(null));
       Assert.IsType<Devart.SytaTor.SqlServer.SqlServerSqlGenerator>(builder.SqlGenerator);
+    }
+
+    // On a MySQL connection (made by the MySQL container's factory, as the start registers it) the builder binds a loaded
+    // query to tables, columns and keys read from MariaDB's information_schema, adds a table of it, writes its SELECT
+    // text, and refuses a table the database does not hold.
+    [Fact]
+    public void Builder_OnAMySqlConnection_BindsItsQueryToTablesReadFromMariaDb_AndWritesItsSelect()
+    {
+      IIocContainer mySql = new IocContainer(new Guid("C5A0B136-CDED-4A8B-A374-957139FDACE2"), root); // Constants.MySqlProviderId
+      new Devart.SytaTor.MySql.MySqlIocModuleRegistration().Register((IIocContainerBuilder)mySql);
+      object factory = mySql.Resolve<IDatabaseProviderObjectFactory>();
+      var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
+      Guid id = typeof(IDatabaseProviderService).GUID;
+      object previous = ServiceManager.TryGetService(id);
+      ServiceManager.AddService(id, new Fake(typeof(IDatabaseProviderService), m => new Fake(typeof(IDatabaseProvider), n => factory).GetTransparentProxy()).GetTransparentProxy());
+      try
+      {
+        Assert.Same(factory, support.Factory); // the connection's factory, kept from here on
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(id, previous);
+        else
+          ServiceManager.RegisterService(id, i => null);
+      }
+      QueryBuilderControl builder = Builder(support); // with the shell that the connection string asks
+      support.ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+      support.Open();
+      try
+      {
+        QueryHelper.ExecuteNonQuery(support, "CREATE TABLE IF NOT EXISTS qbt_authors (id INT PRIMARY KEY, name VARCHAR(40))");
+        QueryHelper.ExecuteNonQuery(support, "CREATE TABLE IF NOT EXISTS qbt_books (id INT PRIMARY KEY, author_id INT, title VARCHAR(60),"
+          + " CONSTRAINT fk_qbt_books_author FOREIGN KEY (author_id) REFERENCES qbt_authors (id))");
+        Assert.True(builder.ParseText("select a.name, title from qbt_authors a join qbt_books b on b.author_id = a.id where title like 'E%'"));
+        SelectStatement statement = builder.CurrentSelectStatement;
+        Assert.Equal("varchar(60)", ((IDbColumn)statement.SelectList[1].Reference).DataType.GetTypeString());
+        Assert.Equal(new[] { "ForeignKey", "Primary" }, statement.FromList[1].TableInfo.Constraints.Cast<IDbConstraint>().Select(c => c.Type));
+        builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "studio_test.qbt_authors a2", builder));
+        builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "a2.id", string.Empty, builder));
+        Assert.Equal("SELECT a.name, b.title, a2.id FROM studio_test.qbt_authors a2, studio_test.qbt_authors a"
+          + " Inner Join studio_test.qbt_books b ON a.id = b.author_id WHERE b.title LIKE 'E%'", builder.GetStatementText(null));
+        Assert.Throws<AnalyzerException>(() => builder.ParseText("select id from qbt_none"));
+      }
+      finally
+      {
+        QueryHelper.ExecuteNonQuery(support, "DROP TABLE IF EXISTS qbt_books, qbt_authors");
+        support.Dispose();
+      }
     }
 
     // The SQL Server provider's New Query command (its group's NewQuery, 002's handler) opens a new SQL document in

@@ -13,8 +13,8 @@ namespace Devart.SytaTor.MySql
   /// The MySQL provider's connection support (the "DataConnectionSupport" of its factory, IDataConnectionSupport
   /// of its container), on 095's connection, command, adapter, data table and command builder: it opens the
   /// connection the studio's way (002's pool), names itself by host and database, lists the server's databases
-  /// (SHOW DATABASES), splits a script at its delimiters (MySqlStatementScript). No file holds a MySQL object model (databases, tables... as DbObjects), so it
-  /// shows no object tree: it has no children, finds no database and describes no object.
+  /// (SHOW DATABASES), splits a script at its delimiters (MySqlStatementScript), and finds tables and views with their
+  /// columns and keys (DbObjects.MySql, for the query builder). It shows no object tree: it has no children and finds no database.
   /// </summary>
   public class MySqlDataConnectionSupport : DataConnectionSupport
   {
@@ -132,11 +132,31 @@ namespace Devart.SytaTor.MySql
         && ConnectionStringHelper.CompareStrings(own.Database, other.Database, true);
     }
 
+    /// <summary>
+    /// A table or view of the types asked (its database named before it, else the connection's), found in
+    /// information_schema.TABLES and described when asked; the MySQL model holds no other kinds of object.
+    /// </summary>
     public override IDbObject CreateObjectByType(string fullName, bool cacheObject, bool describe, bool throwError, string parentType, params string[] types)
     {
-      if (throwError)
-        throw new NotSupportedException("The MySQL provider has no object model in this build.");
-      return null;
+      var converter = new MySqlNameConverter();
+      string[] parts = converter.Split(fullName ?? string.Empty);
+      string database = parts.Length > 1 ? converter.ClearQuotes(parts[parts.Length - 2]) : null;
+      DbObjects.MySql.MySqlView found = null;
+      QueryHelper.ExecuteReader(this, "SELECT TABLE_SCHEMA, TABLE_NAME, TABLE_TYPE FROM information_schema.TABLES WHERE TABLE_SCHEMA = COALESCE(@p0, DATABASE()) AND TABLE_NAME = @p1",
+        new object[] { database, converter.ClearQuotes(parts[parts.Length - 1]) }, reader =>
+        {
+          if (!reader.Read())
+            return;
+          if (reader.GetString(2) == "BASE TABLE" && Array.IndexOf(types, "Table") >= 0)
+            found = new DbObjects.MySql.MySqlTable(reader.GetString(1), reader.GetString(0), this);
+          else if (reader.GetString(2) != "BASE TABLE" && Array.IndexOf(types, "View") >= 0)
+            found = new DbObjects.MySql.MySqlView(reader.GetString(1), reader.GetString(0), this);
+        }, null);
+      if (found == null && throwError)
+        throw new MessageException(new DbObjects.NotExistedException(fullName).Message);
+      if (found != null && describe)
+        found.Describe(true);
+      return found;
     }
 
     public override IDbObject DescribeDatabaseObject(string name, bool throwError, params string[] types)

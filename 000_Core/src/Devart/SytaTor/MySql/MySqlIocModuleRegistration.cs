@@ -19,6 +19,7 @@ namespace Devart.SytaTor.MySql
       builder.Register<MySqlExecutor, ISqlExecutor>();
       builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
       builder.Register<MySqlLanguageService, IDbLanguageService>();
+      builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>(); // its language service's formatter (SQL Server's, as its CreateFormatter gives), which the query builder's clause editors resolve
       builder.Register<QueryProfilerOperation, SqlProfiler>(); // the SQL document's profiling mode, on 006's IQueryProfiler
       builder.RegisterSingletone<global::ProductInfo, IProductInfo>();
       builder.RegisterSingletone<MySqlWizardFactory, IWizardFactory>(); // Execute Script (002's provider module's command)
