@@ -134,7 +134,7 @@ namespace Devart.SytaTor.MySql
 
     /// <summary>
     /// A table or view of the types asked (its database named before it, else the connection's), found in
-    /// information_schema.TABLES and described when asked; the MySQL model holds no other kinds of object.
+    /// information_schema.TABLES (the connection opened first) and described when asked; the MySQL model holds no other kinds of object.
     /// </summary>
     public override IDbObject CreateObjectByType(string fullName, bool cacheObject, bool describe, bool throwError, string parentType, params string[] types)
     {
@@ -142,6 +142,7 @@ namespace Devart.SytaTor.MySql
       string[] parts = converter.Split(fullName ?? string.Empty);
       string database = parts.Length > 1 ? converter.ClearQuotes(parts[parts.Length - 2]) : null;
       DbObjects.MySql.MySqlView found = null;
+      Open(); // as the SQL document's Design view asks before Execute opened the connection
       QueryHelper.ExecuteReader(this, "SELECT TABLE_SCHEMA, TABLE_NAME, TABLE_TYPE FROM information_schema.TABLES WHERE TABLE_SCHEMA = COALESCE(@p0, DATABASE()) AND TABLE_NAME = @p1",
         new object[] { database, converter.ClearQuotes(parts[parts.Length - 1]) }, reader =>
         {
