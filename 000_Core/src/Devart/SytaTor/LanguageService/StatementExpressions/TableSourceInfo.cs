@@ -78,6 +78,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       get { return item.Reference ?? item.Expression; }
     }
 
+    /// <summary>The grid cells that hold the item show it by its display text (as 004's own NullTableSourceInfo does).</summary>
+    public override string ToString()
+    {
+      return DisplayText;
+    }
+
     private IDbObject DbObject
     {
       get { return item.Reference as IDbObject; }
