@@ -245,7 +245,7 @@ namespace Tests
     public void APlanNodeChosenInTheHistory_ShowsTheExplainRowsWithTheControlsDescriptions_AndTheCompareCommandComparesTwoRuns()
     {
       typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
         ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
       var options = new Devart.SytaTor.MySqlProfilerOptionGroup();
       Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
@@ -306,7 +306,7 @@ namespace Tests
     public void AProfiledRun_SavedWithTheDocumentsViews_IsReadBackIntoANewProfilerView()
     {
       typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
         ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
       var options = new Devart.SytaTor.MySqlProfilerOptionGroup();
       Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));
@@ -356,7 +356,7 @@ namespace Tests
     public void TwoProfiledRuns_InTheMySqlProfilerControl_ShowTheirStatesAndAreComparedInBands()
     {
       typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
         ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
       var options = new Devart.SytaTor.MySqlProfilerOptionGroup(); // the group the control reads its difference delta from
       Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("MySqlProfiler", It.IsAny<string>())).Returns((string g, string name) => options.GetValue(name));

@@ -38,7 +38,7 @@ namespace Tests
     public void AddedRuns_AreShownInTheStatusView_AndTheLatestTwoCompared()
     {
       typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
         ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Moq.Mock<IAnalyticsService>().Object);
       using (var form = new Form())
       {
