@@ -405,5 +405,36 @@ namespace Tests
         Assert.Contains("Object Name " + table, texts);
       }
     }
+
+    // Reopening a saved .sql: the MySQL module's document factory (the .sql extension's first in the installer's data)
+    // takes the file whose design names the MySQL provider, as a saved MySQL document's does (its Profiler view then
+    // reads the history back, as above); a file with no design or another provider's it leaves to the next factory, the
+    // SQL Server one (NotSupportedException, which the document service reads as "try the next").
+    [Fact]
+    public void ASavedSqlFile_IsReopenedByTheMySqlFactoryOnlyWhereItsDesignNamesTheMySqlProvider()
+    {
+      var factory = (IDocumentFactory)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.MySql.MySqlDocumentFactory", true), true);
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "y02_" + Guid.NewGuid().ToString("N")), file = System.IO.Path.Combine(folder, "a.sql");
+      System.IO.Directory.CreateDirectory(folder);
+      System.IO.File.WriteAllText(file, "SELECT 1");
+      Func<Guid, Exception> open = provider =>
+      {
+        if (provider != Guid.Empty)
+          System.IO.File.WriteAllText(file + ".design", "<Document><Properties><DatabaseProvider>" + provider + "</DatabaseProvider></Properties></Document>");
+        string view = null;
+        return Record.Exception(() => factory.CreateDocument(file, ref view, false, System.Text.Encoding.UTF8, null, null, null));
+      };
+      try
+      {
+        Assert.IsType<NotSupportedException>(open(Guid.Empty));
+        Assert.IsType<NotSupportedException>(open((Guid)StudioType.Assembly.GetType("Devart.Shell.Constants", true).GetField("SqlProviderId", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(null))); // SQL Server's
+        Exception mySql = open(MySqlId); // made as the MySQL document (this test host has no editor for it)
+        Assert.False(mySql is NotSupportedException, mySql?.ToString());
+      }
+      finally
+      {
+        System.IO.Directory.Delete(folder, true);
+      }
+    }
   }
 }

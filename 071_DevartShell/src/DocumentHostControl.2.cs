@@ -104,7 +104,7 @@ namespace Devart.Shell
 
     /// <summary>
     /// Unsubscribes from the service events and the parent form, restores redraw if a suspend is
-    /// still pending, and disables the control before base disposal.
+    /// still pending, and disables the control before base disposal (not from the finalizer thread).
     /// </summary>
     protected override void Dispose(bool disposing)
     {
@@ -154,9 +154,9 @@ namespace Devart.Shell
         var parent = Parent as BaseFloatDocumentForm;
         if (parent != null)
           parent.MdiActivate -= new EventHandler(DocumentHostControl_ParentMdiActivate);
+        base.Enabled = false;
       }
 
-      base.Enabled = false;
       base.Dispose(disposing);
     }
 

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ProviderInfos
     /// Wraps a provider that is either described from cache (id, module id, name) or backed by a
     /// container. The real provider is resolved only when needed.
     /// </summary>
-    internal class ProviderInfo : IDatabaseProvider
+    internal class ProviderInfo : IDatabaseProvider, IFactory
     {
         IDatabaseProvider provider;
 
