@@ -281,12 +281,15 @@ namespace Tests
       foreach (var location in new[] { System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser, System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine })
         new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, location).Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
       EventHandler fill = null;
+      string[] gitKinds = null;
       fill = (sender, e) =>
       {
         var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
         if (form == null)
           return;
         System.Windows.Forms.Application.Idle -= fill;
+        var kinds = ((DevExpress.XtraEditors.ImageComboBoxEdit)form.GetType().GetField("cbSourceControlSystem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Properties.Items.Cast<DevExpress.XtraEditors.Controls.ImageComboBoxItem>();
+        gitKinds = kinds.Where(k => (VersionControlType)k.Value == VersionControlType.Git).Select(k => k.Description).ToArray();
         Invoke(form, "SetCurrentEditorType", VersionControlType.Git);
         object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         object model = editor.GetType().GetProperty("ViewModel").GetValue(editor);
@@ -305,6 +308,7 @@ namespace Tests
 
       var linked = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("shop scripts");
       Assert.Equal(folders[1], linked.ServerUri);
+      Assert.Equal(new[] { "Git" }, gitKinds); // the kinds' list names Git once (its second names are no rows of their own)
     }
 
     // 020's Link command on a database: the link wizard opens on its link page with the database's name and the stored

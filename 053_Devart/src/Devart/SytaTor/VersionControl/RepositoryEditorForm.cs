@@ -116,7 +116,7 @@ namespace Devart.SytaTor.VersionControl
             this.cbSourceControlSystem.Properties.SmallImages = list;
             // There is one combo item per enum value. The image index is -1 when the image list
             // has no key matching the value's name.
-            foreach (VersionControlType item in Enum.GetValues(typeof(VersionControlType)))
+            foreach (VersionControlType item in Enum.GetValues(typeof(VersionControlType)).Cast<VersionControlType>().Distinct())
             {
                 this.cbSourceControlSystem.Properties.Items.Add(new DevExpress.XtraEditors.Controls.ImageComboBoxItem(VersionControlUtils.GetVersionControlTypeDisplayName(item), item, list.Images.IndexOfKey(item.ToString())));
             }
