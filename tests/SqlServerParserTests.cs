@@ -28,6 +28,40 @@ namespace Tests
     [Fact]
     public void AnAliasDotGivesTheColumnContextOfTheClauseTheCaretIsIn()
     {
+      WithCollector(contextAt =>
+      {
+        CodeContext select = contextAt("SELECT a, t.");
+        Assert.Equal(CodeContexts.SelectColumn, select.Id);
+        Assert.True(select.TypeFilter.Contains(DeclarationType.Column));
+        Assert.True(select.Keywords.IsIdentifierExpected);
+        Assert.Equal(CodeContexts.Expression, contextAt("SELECT * FROM dbo.T t WHERE t.a = 1 AND t.").Id);
+        Assert.Equal(CodeContexts.JoinCondition, contextAt("SELECT * FROM dbo.T t JOIN dbo.U u ON u.a = t.").Id);
+        Assert.Equal(CodeContexts.OrderBy, contextAt("SELECT * FROM dbo.T t ORDER BY t.").Id);
+        Assert.Equal(CodeContexts.TableSource, contextAt("SELECT t.a FROM ").Id);
+        Assert.Equal(CodeContexts.SelectColumn, contextAt("SELECT * FROM (SELECT a FROM dbo.U) t WHERE t.a IN (SELECT t.").Id);
+      });
+    }
+
+    // List Members at a statement's start and after a name: the keyword list (the member list's keywords, as 022's
+    // window shows them) holds the statement's first words, then the words that may follow the clause's names.
+    [Fact]
+    public void AStatementsStartAndANameGiveTheKeywordsThatMayFollow()
+    {
+      WithCollector(contextAt =>
+      {
+        Func<string, string[]> keywords = text => contextAt(text).Keywords.Cast<ICompletionItem>().Select(k => k.Text.ToUpperInvariant()).ToArray();
+        Assert.Contains("SELECT", keywords(""));
+        Assert.Contains("DECLARE", keywords("SELECT 1; "));
+        Assert.Contains("FROM", keywords("SELECT a "));
+        Assert.Contains("WHERE", keywords("SELECT a FROM dbo.T t "));
+        Assert.DoesNotContain("FROM", keywords("SELECT a, "));
+        Assert.True(contextAt("SELECT a FROM dbo.T t ").Keywords.IsIdentifierExpected);
+      });
+    }
+
+    /// <summary>Runs the body with the code context at the end of a text, as the member list asks for it.</summary>
+    private static void WithCollector(Action<Func<string, CodeContext>> body)
+    {
       var options = new Mock<IOptionService>();
       options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
       Guid languageId = typeof(ILanguageService).GUID;
@@ -55,15 +89,7 @@ namespace Tests
             { new TokenStream(tokens.GetTokens(text)), new TokenStream(tokens.GetTokens(" ")), data, new SqlScriptState(), StartParseRule.SqlScript });
         };
 
-        CodeContext select = contextAt("SELECT a, t.");
-        Assert.Equal(CodeContexts.SelectColumn, select.Id);
-        Assert.True(select.TypeFilter.Contains(DeclarationType.Column));
-        Assert.True(select.Keywords.IsIdentifierExpected);
-        Assert.Equal(CodeContexts.Expression, contextAt("SELECT * FROM dbo.T t WHERE t.a = 1 AND t.").Id);
-        Assert.Equal(CodeContexts.JoinCondition, contextAt("SELECT * FROM dbo.T t JOIN dbo.U u ON u.a = t.").Id);
-        Assert.Equal(CodeContexts.OrderBy, contextAt("SELECT * FROM dbo.T t ORDER BY t.").Id);
-        Assert.Equal(CodeContexts.TableSource, contextAt("SELECT t.a FROM ").Id);
-        Assert.Equal(CodeContexts.SelectColumn, contextAt("SELECT * FROM (SELECT a FROM dbo.U) t WHERE t.a IN (SELECT t.").Id);
+        body(contextAt);
       }
       finally
       {
@@ -156,6 +182,60 @@ namespace Tests
         Assert.Equal(new[] { "id", "name" }, members("SELECT t.", " FROM dbo.T t", "t").Select(d => d.Name).OrderBy(n => n));
         Assert.Equal(new[] { "id", "name" }, members("SELECT T.", " FROM dbo.T", "T").Select(d => d.Name).OrderBy(n => n));
         Assert.Empty(members("SELECT u.", " FROM dbo.T t", "u"));
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+        for (int i = 0; i < ids.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(ids[i], previous[i]);
+          else
+            ServiceManager.RegisterService(ids[i], id => null);
+      }
+    }
+
+    // DECLARE @tv TABLE (id int, name nvarchar(20)) above SELECT t.| FROM @tv t: the script scope alone (no
+    // connection) holds the table variable with its columns, and the alias t lists them; a scalar variable's type is kept.
+    [Fact]
+    public void ATableVariablesAliasDotListsTheColumnsOfItsDeclare()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID };
+      object[] previous = Array.ConvertAll(ids, id => ServiceManager.GetService(id));
+      var repository = (IDeclarationRepository)new DataConnectionModule().GetService(ids[3]);
+      ServiceManager.AddService(ids[0], options.Object);
+      ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
+      ServiceManager.AddService(ids[2], new DataConnectionModule().GetService(ids[2]));
+      ServiceManager.AddService(ids[3], repository);
+      var root = new IocContainer();
+      ServiceManager.AddService(ids[4], root);
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        var container = new IocContainer(Guid.NewGuid(), root);
+        container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        var environment = new Mock<IZalbeLiaEnvironmentDescriptor>();
+        environment.Setup(e => e.FactoryId).Returns(container.Id);
+        environment.Setup(e => e.ActiveScope).Returns("b.sql");
+        environment.Setup(e => e.LegalScopes).Returns(new List<string> { "b.sql" });
+        environment.Setup(e => e.GetDefaultOwners(It.IsAny<Point>())).Returns(new DefaultNameMap());
+        var host = new Mock<IZalbeLiaWindowHost>();
+        host.Setup(h => h.EditorSource).Returns(new Mock<IDbEditorSource>().Object);
+        object collector = Activator.CreateInstance(typeof(ContextProcessData).Assembly.GetType("HZ.CodeContextCollector"), container, host.Object, CancellationToken.None);
+        var tokens = new SqlServerTokenSourceProvider();
+        string before = "DECLARE @n int, @tv TABLE (id int PRIMARY KEY, name nvarchar(20))\nSELECT t.", after = " FROM @tv t";
+        new ScriptTargetProvider(container).Update("b.sql", tokens.GetTokens(before + after));
+        var caret = new Point(9, 1);
+        var data = new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.MemberList, caret, 0), null) { RelativePosition = caret };
+        data.Context = new EntireContext { Position = caret, SyntaxContext = new MemberNames(caret, "t") };
+        data.Context.CodeContext = (CodeContext)collector.GetType().GetMethod("GetCodeContext").Invoke(collector, new object[]
+          { new TokenStream(tokens.GetTokens(before)), new TokenStream(tokens.GetTokens(after)), data, new SqlScriptState(), StartParseRule.SqlScript });
+        var result = new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object).GetList(data.Context);
+
+        Assert.Equal(new[] { "id", "name" }, result.Result.Select(m => m.Path.Declaration.Name).OrderBy(n => n));
+        Assert.Equal("nvarchar", ((ITypedDeclaration)result.Result.Select(m => m.Path.Declaration).First(d => d.Name == "name")).DataTypeInfo.Name);
       }
       finally
       {

@@ -21,7 +21,6 @@ namespace Devart.SytaTor
     CodeTemplates,
     ColumnPicker,
     ContextHelp,
-    Core,
     DataTypeCompletion,
     EnterHighlighting,
     ErrorHighlighting,
@@ -38,6 +37,8 @@ namespace Devart.SytaTor
     JoinWizard,
     ListMembers,
     MemberList,
+    /// <summary>The member list under the name the context collector gives it (it gathers keywords for it).</summary>
+    Core = MemberList,
     MemberListCompletion,
     MergeValues,
     MethodTip,

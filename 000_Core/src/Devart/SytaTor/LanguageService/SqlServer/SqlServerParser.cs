@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
@@ -9,7 +10,8 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// SQL Server's parser as the code completion reads a statement (ISqlParser): no file holds the grammar, so it
   /// follows the clauses of the statement's tokens (SqlServerSyntaxSchema's numbers) and tells its action targets
   /// of the 0x20000 prefix what the context collector reads: each clause's context where its keyword ends (the
-  /// previous clause's ended), and after each token that a name may follow, that a name is expected (16).
+  /// previous clause's ended), and after each token that a name is expected (16), after a name (a number, string,
+  /// closing parenthesis or *) and at a statement's start also the keywords that may follow there (the keyword list).
   /// </summary>
   public class SqlServerParser : ISqlParser
   {
@@ -23,6 +25,15 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       { "select", CodeContexts.SelectColumn }, { "from", CodeContexts.TableSource }, { "join", CodeContexts.TableSource },
       { "update", CodeContexts.Target }, { "into", CodeContexts.INSERTStatementTarget }, { "where", CodeContexts.Expression },
       { "on", CodeContexts.JoinCondition }, { "having", CodeContexts.Having }, { "set", CodeContexts.UPDATEStatementSet }
+    };
+
+    /// <summary>The keywords that may follow a name of the clause (by its keyword; "" a statement's first words).</summary>
+    private static readonly Dictionary<string, string> Follows = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase)
+    {
+      { "", "select insert update delete merge declare with set exec if begin create alter drop" },
+      { "select", "as from into where group order union" }, { "from", "as join inner left right full cross outer where group order union" },
+      { "join", "as on" }, { "where", "and or not in is like between group order union" }, { "on", "and or not in is like between join where" },
+      { "having", "and or not in is like between order union" }, { "by", "asc desc having order union" }
     };
 
     private readonly List<ISyntaxActionTarget> targets = new List<ISyntaxActionTarget>();
@@ -67,7 +78,8 @@ namespace Devart.SytaTor.LanguageService.SqlServer
     public void Parse(ISqlScriptState scriptState, ParseOptions options)
     {
       SqlServerSyntaxSchema schema = SqlServerSyntaxSchema.Instance;
-      string previous = null;
+      string previous = null, place = "";
+      this.DoAction(AddExpectedTokens, this.TokenStream.LT(1).Start, Expected(place, true), false, null);
       for (IToken token = this.TokenStream.LT(1); token != null && token.Type != SqlToken.EofType; token = this.TokenStream.LT(1))
       {
         options.CancellationToken.ThrowIfCancellationRequested();
@@ -88,10 +100,18 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         this.TokenStream.Consume();
         if (clause)
           this.DoAction(PushContext, context, token.End, 0, false, false);
-        if (!schema.IsIdentifier(token.Type, false) && !TokenInfo.IsNumber(token.Type) && !TokenInfo.IsString(token.Type))
-          this.DoAction(AddExpectedTokens, token.End, new[] { IdentifierExpected }, false, null);
+        place = token.Text == ";" ? "" : word != null && Follows.ContainsKey(word) ? word : place;
+        bool name = schema.IsIdentifier(token.Type, false) || TokenInfo.IsNumber(token.Type) || TokenInfo.IsString(token.Type) || token.Text == ")" || token.Text == "*";
+        this.DoAction(AddExpectedTokens, token.End, Expected(place, name || token.Text == ";"), false, null);
         previous = word ?? token.Text;
       }
+    }
+
+    /// <summary>The expected tokens: a name, with the keywords that follow the clause's names where asked.</summary>
+    private static int[] Expected(string clause, bool keywords)
+    {
+      string words = keywords ? Follows[clause] : "";
+      return words.Split(' ').Select(w => SqlServerSyntaxSchema.Instance.GetTokenNumber(w)).Where(n => n > 0).Concat(new[] { IdentifierExpected }).OrderBy(n => n).ToArray();
     }
 
     private void DoAction(uint action, params object[] args)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Devart.Shell;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService.Lexer;
@@ -15,7 +16,9 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// statement (SELECT, INSERT, UPDATE, DELETE or MERGE at the outer level) is a query scope of the script, a
   /// SELECT in parentheses a child of its statement's, and each holds its table sources: a name after FROM, JOIN, a
   /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
-  /// FromListItem named by the name's last part, each a reference to the table source of that name.
+  /// FromListItem named by the name's last part, each a reference to the table source of that name (a table
+  /// variable too). A DECLARE at the outer level adds its variables to the script's scope: a table variable with its
+  /// columns, another variable with its type.
   /// </summary>
   public class SqlServerScriptScopeProvider : IScriptScopeProvider, IScopeProviderFactory
   {
@@ -51,6 +54,12 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       for (int i = 0; i < tokens.Count; i++)
       {
         string word = SqlServerSyntaxSchema.Instance.IsKeyword(tokens[i].Type) ? tokens[i].Text.ToLowerInvariant() : null;
+        if (word == "declare" && depth == 0)
+        {
+          Close(open, 0, tokens[i - (i > 0 ? 1 : 0)].End);
+          i = AddVariables(root, tokens, i + 1) - 1;
+          continue;
+        }
         if (tokens[i].Text == "(")
           depth++;
         else if (tokens[i].Text == ")")
@@ -93,13 +102,43 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       }
     }
 
+    /// <summary>Adds the variables a DECLARE names from the index (a table variable with its columns, another with its
+    /// type); returns the index after them.</summary>
+    private static int AddVariables(ScriptScope scope, List<SqlToken> tokens, int index)
+    {
+      while (index + 1 < tokens.Count && SqlServerSyntaxSchema.Instance.IsUserVariable(tokens[index].Text))
+      {
+        SqlToken name = tokens[index++];
+        if (string.Equals(tokens[index].Text, "as", StringComparison.OrdinalIgnoreCase) && index + 1 < tokens.Count)
+          index++;
+        bool table = string.Equals(tokens[index].Text, "table", StringComparison.OrdinalIgnoreCase);
+        IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(name.Start, tokens[index].End));
+        TypedDeclaration variable = new TypedDeclaration(name.Text, table ? DeclarationType.TableVariable : DeclarationType.Variable,
+          default(Devart.Windows.Forms.Drawing.ImageResource), table ? null : new DataTypeInfo(tokens[index].Text), location);
+        scope.AddDeclaration(variable);
+        int depth = 0;
+        bool columnStart = false;
+        for (index++; index < tokens.Count && (depth > 0 || tokens[index].Text == "("); index++)
+        {
+          if (table && columnStart && SqlServerSyntaxSchema.Instance.IsIdentifier(tokens[index].Type, false) && index + 1 < tokens.Count)
+            variable.Members.Add(new ColumnDeclaration(tokens[index].Text, new DataTypeInfo(tokens[index + 1].Text), location) { Parent = variable });
+          depth += tokens[index].Text == "(" ? 1 : tokens[index].Text == ")" ? -1 : 0;
+          columnStart = depth == 1 && (tokens[index].Text == "(" || tokens[index].Text == ",");
+        }
+        if (index >= tokens.Count || tokens[index].Text != ",")
+          break;
+        index++;
+      }
+      return index;
+    }
+
     /// <summary>Adds the table source (a dotted name, AS and an alias) that starts at the index; returns the index after it.</summary>
     private static int AddSource(ScriptScope scope, List<SqlToken> tokens, int index)
     {
       SqlServerSyntaxSchema schema = SqlServerSyntaxSchema.Instance;
       List<string> names = new List<string>();
       int start = index;
-      while (index < tokens.Count && schema.IsIdentifier(tokens[index].Type, false))
+      while (index < tokens.Count && (schema.IsIdentifier(tokens[index].Type, false) || names.Count == 0 && schema.IsUserVariable(tokens[index].Text)))
       {
         names.Add(tokens[index++].Text);
         if (index + 1 < tokens.Count && tokens[index].Text == "." && schema.IsIdentifier(tokens[index + 1].Type, false))
@@ -117,8 +156,12 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         index = asAt + 1;
       }
       IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(tokens[start].Start, tokens[index - 1].End));
-      scope.AddDeclaration(new ReferenceDeclaration(0, alias ?? names[names.Count - 1], alias != null ? DeclarationType.Alias : DeclarationType.FromListItem,
-        default(Devart.Windows.Forms.Drawing.ImageResource), location, names.ToArray(), DeclarationType.TablesSourceTypes));
+      IDeclaration variable = null; // a table variable is the one its DECLARE made (the types tree holds no table variables)
+      for (IScriptScope outer = scope; outer != null && variable == null && names.Count == 1; outer = outer.ParentScope)
+        variable = outer.GetDeclarations(DeclarationType.TableVariable).FirstOrDefault(d => string.Equals(d.Name, names[0], StringComparison.OrdinalIgnoreCase));
+      DbObjectType kind = alias != null ? DeclarationType.Alias : DeclarationType.FromListItem;
+      scope.AddDeclaration(variable != null ? new ReferenceDeclaration(variable, alias ?? names[0], kind, default(Devart.Windows.Forms.Drawing.ImageResource), location, false)
+        : new ReferenceDeclaration(0, alias ?? names[names.Count - 1], kind, default(Devart.Windows.Forms.Drawing.ImageResource), location, names.ToArray(), DeclarationType.TablesSourceTypes));
       return index;
     }
   }
