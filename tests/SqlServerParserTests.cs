@@ -24,7 +24,8 @@ namespace Tests
   public class SqlServerParserTests
   {
     // SELECT t.| (and t. in the other clauses of a statement with the alias t): the code context is that clause's,
-    // so the list offers columns; the caret after FROM gives table sources instead.
+    // so the list offers columns (in WHERE with the expression's variables and functions); the caret after FROM gives
+    // table sources instead.
     [Fact]
     public void AnAliasDotGivesTheColumnContextOfTheClauseTheCaretIsIn()
     {
@@ -34,7 +35,9 @@ namespace Tests
         Assert.Equal(CodeContexts.SelectColumn, select.Id);
         Assert.True(select.TypeFilter.Contains(DeclarationType.Column));
         Assert.True(select.Keywords.IsIdentifierExpected);
-        Assert.Equal(CodeContexts.Expression, contextAt("SELECT * FROM dbo.T t WHERE t.a = 1 AND t.").Id);
+        CodeContext where = contextAt("SELECT * FROM dbo.T t WHERE t.a = 1 AND t.");
+        Assert.Equal(CodeContexts.SelectColumn, where.Id);
+        Assert.True(where.TypeFilter.Contains(DeclarationType.Variable));
         Assert.Equal(CodeContexts.JoinCondition, contextAt("SELECT * FROM dbo.T t JOIN dbo.U u ON u.a = t.").Id);
         Assert.Equal(CodeContexts.OrderBy, contextAt("SELECT * FROM dbo.T t ORDER BY t.").Id);
         Assert.Equal(CodeContexts.TableSource, contextAt("SELECT t.a FROM ").Id);
@@ -194,8 +197,8 @@ namespace Tests
       }
     }
 
-    // DECLARE @tv TABLE (id int, name nvarchar(20)) above SELECT t.| FROM @tv t: the script scope alone (no
-    // connection) holds the table variable with its columns, and the alias t lists them; a scalar variable's type is kept.
+    // DECLARE @tv TABLE (id int, name nvarchar(20)) above SELECT t.| FROM @tv t (and ... WHERE t.|): the script scope
+    // alone (no connection) holds the table variable with its columns, and the alias t lists them with their types.
     [Fact]
     public void ATableVariablesAliasDotListsTheColumnsOfItsDeclare()
     {
@@ -225,17 +228,22 @@ namespace Tests
         host.Setup(h => h.EditorSource).Returns(new Mock<IDbEditorSource>().Object);
         object collector = Activator.CreateInstance(typeof(ContextProcessData).Assembly.GetType("HZ.CodeContextCollector"), container, host.Object, CancellationToken.None);
         var tokens = new SqlServerTokenSourceProvider();
-        string before = "DECLARE @n int, @tv TABLE (id int PRIMARY KEY, name nvarchar(20))\nSELECT t.", after = " FROM @tv t";
-        new ScriptTargetProvider(container).Update("b.sql", tokens.GetTokens(before + after));
-        var caret = new Point(9, 1);
-        var data = new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.MemberList, caret, 0), null) { RelativePosition = caret };
-        data.Context = new EntireContext { Position = caret, SyntaxContext = new MemberNames(caret, "t") };
-        data.Context.CodeContext = (CodeContext)collector.GetType().GetMethod("GetCodeContext").Invoke(collector, new object[]
-          { new TokenStream(tokens.GetTokens(before)), new TokenStream(tokens.GetTokens(after)), data, new SqlScriptState(), StartParseRule.SqlScript });
-        var result = new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object).GetList(data.Context);
+        Func<string, string, IList<IDeclaration>> members = (last, after) =>
+        {
+          string before = "DECLARE @n int, @tv TABLE (id int PRIMARY KEY, name nvarchar(20))\n" + last;
+          new ScriptTargetProvider(container).Update("b.sql", tokens.GetTokens(before + after));
+          var caret = new Point(last.Length, 1);
+          var data = new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.MemberList, caret, 0), null) { RelativePosition = caret };
+          data.Context = new EntireContext { Position = caret, SyntaxContext = new MemberNames(caret, "t") };
+          data.Context.CodeContext = (CodeContext)collector.GetType().GetMethod("GetCodeContext").Invoke(collector, new object[]
+            { new TokenStream(tokens.GetTokens(before)), new TokenStream(tokens.GetTokens(after)), data, new SqlScriptState(), StartParseRule.SqlScript });
+          return new Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListDataProvider(container, environment.Object).GetList(data.Context).Result.Select(m => m.Path.Declaration).ToList();
+        };
 
-        Assert.Equal(new[] { "id", "name" }, result.Result.Select(m => m.Path.Declaration.Name).OrderBy(n => n));
-        Assert.Equal("nvarchar", ((ITypedDeclaration)result.Result.Select(m => m.Path.Declaration).First(d => d.Name == "name")).DataTypeInfo.Name);
+        IList<IDeclaration> columns = members("SELECT t.", " FROM @tv t");
+        Assert.Equal(new[] { "id", "name" }, columns.Select(d => d.Name).OrderBy(n => n));
+        Assert.Equal("nvarchar", ((ITypedDeclaration)columns.First(d => d.Name == "name")).DataTypeInfo.Name);
+        Assert.Equal(new[] { "id", "name" }, members("SELECT * FROM @tv t WHERE t.", "").Select(d => d.Name).OrderBy(n => n));
       }
       finally
       {

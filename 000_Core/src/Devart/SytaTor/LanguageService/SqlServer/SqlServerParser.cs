@@ -98,8 +98,10 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         if (clause)
           this.DoAction(EndContext);
         this.TokenStream.Consume();
+        if (clause && context == CodeContexts.Expression) // a WHERE's names are the columns of the statement's sources, its expression's (variables, functions) around them
+          this.DoAction(PushContext, CodeContexts.SelectColumn, token.End, 0, false, false);
         if (clause)
-          this.DoAction(PushContext, context, token.End, 0, false, false);
+          this.DoAction(PushContext, context, token.End, 0, false, context == CodeContexts.Expression);
         place = token.Text == ";" ? "" : word != null && Follows.ContainsKey(word) ? word : place;
         bool name = schema.IsIdentifier(token.Type, false) || TokenInfo.IsNumber(token.Type) || TokenInfo.IsString(token.Type) || token.Text == ")" || token.Text == "*";
         this.DoAction(AddExpectedTokens, token.End, Expected(place, name || token.Text == ";"), false, null);
