@@ -65,6 +65,52 @@ namespace Tests
       Assert.Equal(Guid.Empty, reopened.SelectProjectFactory(script));
     }
 
+    // File > New Project of the MySQL provider (002's provider module resolves "ProjectWizard" from the provider's
+    // container, filled by the start's registration): 001's wizard on a new project that the project service places
+    // in the documents folder; with no import only its name and options pages show, and Create saves the project.
+    [Fact]
+    public void TheMySqlProvidersNewProjectWizardWalksItsPagesAndSavesTheProject()
+    {
+      Guid[] replaced = { typeof(IProjectService).GUID, typeof(IShell).GUID, typeof(IUIShell).GUID };
+      object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      var ui = new Moq.Mock<IUIShell>();
+      try
+      {
+        ServiceManager.AddService(replaced[0], ProjectService());
+        ServiceManager.AddService(replaced[1], Moq.Mock.Of<IShell>(s => s.IdeType == IdeType.Standalone && s.LocaleInfo == System.Globalization.CultureInfo.InvariantCulture));
+        ServiceManager.AddService(replaced[2], ui.Object);
+        Type registration = typeof(IShell).Assembly.GetType("Devart.SytaTor.MySql.MySqlProjectIocModuleRegistration", true);
+        var root = new IocContainer();
+        ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(root.CreateContainer(Guid.NewGuid()));
+        var wizard = (Devart.SytaTor.Wizards.ProjectWizard)root.GetChilden().Single().Resolve<IWizard>("ProjectWizard");
+        Assert.EndsWith(Path.Combine("NewProject1", "NewProject1.dbp"), wizard.Project.ProjectPath);
+        wizard.SetProperty("ProjectPath", Path.Combine(dir, "Shop", "Shop.dbp"));
+        var connection = new Moq.Mock<IDataConnection>();
+        var support = new Moq.Mock<IDataConnectionSupport>();
+        support.SetupGet(c => c.DataConnection).Returns(connection.Object);
+        connection.SetupGet(c => c.ConnectionSupport).Returns(support.Object);
+        wizard.ConnectionSupport = support.Object;
+        wizard.Restart();
+        wizard.NextPage();
+        Assert.Equal("PageProjectName", wizard.CurrentPageId);
+        wizard.NextPage();
+        Assert.Equal("PageProjectOptions", wizard.CurrentPageId);
+        Assert.True(wizard.PrepareToExecute());
+        Assert.True(Directory.Exists(Path.Combine(dir, "Shop")));
+        wizard.DoExecute();
+        ui.Verify(u => u.SaveProject(wizard.Project, SaveOptions.NoPromt));
+        Assert.Same(connection.Object, wizard.ProjectConnection);
+      }
+      finally
+      {
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(replaced[i], id => null);
+      }
+    }
+
     // SQL > Execute Current (048's ConnectedDocument.ExecuteCurrent_Invoke) runs the batch under the caret, as the SQL
     // document's editor source finds it between GO lines; a caret on a GO line runs nothing.
     [Fact]

@@ -554,7 +554,8 @@ namespace Devart.Shell.Wizards
       else
         SetResultMessages();
       WriteResultToOutput();
-      OnExecutionDone(new WizardExecutionDoneEventArgs());
+      // A run from the last page (no page left to show, as the project wizard's Create) closes the window when it succeeds.
+      OnExecutionDone(new WizardExecutionDoneEventArgs(failure == null && currentPageId == null));
     }
 
     /// <summary>
@@ -767,10 +768,10 @@ namespace Devart.Shell.Wizards
       OnStepsChanged();
     }
 
-    /// <summary>Finish runs the wizard: allowed where a finish page can follow.</summary>
+    /// <summary>Finish runs the wizard: allowed where a finish page can follow, or on the last page when the wizard may run now (the project wizard's Create).</summary>
     private bool CanFinishFrom(string pageId)
     {
-      if ((GetUISequenceStep(pageId) & (UISequenceSteps.Execute | UISequenceSteps.Finish)) != 0)
+      if ((GetUISequenceStep(pageId) & (UISequenceSteps.Execute | UISequenceSteps.Finish)) != 0 || FindNext(pageId) == null && CanExecuteNow())
         return true;
       foreach (PageRegistration registration in pages)
       {

@@ -23,9 +23,15 @@ namespace Devart.SytaTor.Projects
       get { return "Database Projects (*.dbp)|*.dbp"; }
     }
 
-    /// <summary>Null when an existing project is asked for and the file is missing or is no project file.</summary>
+    /// <summary>
+    /// Null when an existing project is asked for and the file is missing or is no project file. A new project with
+    /// no path (001's project wizard asks so) is placed in the documents folder, as NewProject1.dbp in its own folder.
+    /// </summary>
     public IProject CreateProject(string projectPath, bool isNew)
     {
+      if (isNew && string.IsNullOrEmpty(projectPath))
+        projectPath = Devart.Shell.Utils.MiscUtils.GenerateProjectPath("NewProject", "." + Extension,
+          Devart.Shell.Common.Utils.RegUtils.GetDocumentDirectoryFromRegistry(), true);
       if (!isNew && !File.Exists(projectPath))
         return null;
       DbProject project = new DbProject(projectPath, isNew);
