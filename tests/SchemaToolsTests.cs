@@ -270,8 +270,8 @@ namespace Tests
 
     // Issue 18: two scripts folders of my own as the sides of the SQL Server provider's comparison, each resolved and
     // set as 020's source control sets a folder side (ComparisonUtils.CreateScriptFolderMetadataProvider), read into
-    // 007's repository through 016's folder source and mapper and 017's builder (the parse of each CREATE TABLE played
-    // by ScriptSupportTests' language service), paired by kind and name; the compared objects give the synchronization
+    // 007's repository through 016's folder source and mapper and 017's builder (the scripts parsed by SQL Server's source
+    // through ScriptSupportTests' language service), paired by kind and name; the compared objects give the synchronization
     // script.
     [Fact]
     public void TwoScriptsFoldersAreComparedAndTheirDifferencesScripted()
@@ -326,7 +326,7 @@ namespace Tests
     // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
     // container and hands it the provider's comparison and the database (001's project command has it made by the
     // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs
-    // and shows the synchronization script (the parse played by ScriptSupportTests' language service).
+    // and shows the synchronization script (the scripts parsed by SQL Server's source).
     [Fact]
     public void TheSchemaComparisonWizardComparesTwoScriptsFoldersAndShowsTheScript()
     {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Devart.Shell;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor;
@@ -232,52 +231,12 @@ namespace Tests
       }
     }
 
-    // No built part parses SQL (the parser is in 022-027, not in): the source plays it, raising the
-    // builder's syntax actions for each "CREATE TABLE name (column type [NOT NULL], ...)" of its text.
-    private static IDbSource Parser()
+    // SQL Server's language service, whose source parses the scripts and raises the builder's actions; a select's
+    // parse (the select analyzer's) is the test's.
+    private class Language : Devart.SytaTor.SqlServer.SqlServerLanguageService
     {
-      var source = new Mock<IDbSource> { DefaultValue = DefaultValue.Mock };
-      var text = source.As<ICodeSource>().SetupProperty(s => s.TextBuffer);
-      var providers = new List<ISyntaxTargetProvider>();
-      source.Setup(s => s.RegisterTargetProvider(It.IsAny<ISyntaxTargetProvider>())).Callback<ISyntaxTargetProvider>(providers.Add);
-      source.Setup(s => s.UnregisterTargetProvider(It.IsAny<ISyntaxTargetProvider>())).Callback<ISyntaxTargetProvider>(p => providers.Remove(p));
-      source.Setup(s => s.Parse(It.IsAny<ParseOptions>(), It.IsAny<ISqlScriptState>())).Callback<ParseOptions, ISqlScriptState>((options, state) =>
-      {
-        foreach (ISyntaxActionTarget target in providers.Select(p => p.BeforeParse(options)).Where(t => t != null))
-          foreach (System.Text.RegularExpressions.Match table in Regex.Matches(((ICodeSource)source.Object).TextBuffer.GetText(), @"CREATE TABLE ([\w.]+) \((.*)\)"))
-          {
-            target.DoAction(0x80003, new object[] { Point.Empty });
-            target.DoAction(0x80007, new object[] { "Table", table.Groups[1].Value.Split('.').ToList() });
-            foreach (string[] column in Regex.Split(table.Groups[2].Value, @",(?![^(]*\))").Select(c => c.Trim().Split(' ')))
-            {
-              target.DoAction(0x80003, new object[] { Point.Empty });
-              target.DoAction(0x80007, new object[] { "Column", column[0] });
-              target.DoAction(0x80008, new object[] { new List<string> { column[1] }, new List<string>() });
-              target.DoAction(0x80006, new object[] { "IsNotNull", column.Contains("NOT") });
-              // IDENTITY(seed,increment), as the SQL Server grammar raises it.
-              System.Text.RegularExpressions.Match identity = Regex.Match(string.Join(" ", column), @"IDENTITY\((\d+),(\d+)\)");
-              if (identity.Success)
-              {
-                target.DoAction(0x80006, new object[] { "IsIdentity" });
-                target.DoAction(0x80006, new object[] { "IdentityParameters", identity.Groups[1].Value, identity.Groups[2].Value });
-              }
-              target.DoAction(0x80004, new object[] { Point.Empty });
-            }
-            target.DoAction(0x80004, new object[] { Point.Empty });
-          }
-      });
-      return source.Object;
-    }
-
-    private class Language : IDbLanguageService
-    {
-      public ICodeFormatter CreateFormatter() { return null; }
-      public void GetDatabaseObjects(TextReader reader, DbObjectsInfo info) { }
-      public IEditorSource CreateSource() { return Parser(); }
-      public ISchemaObjectNameConverter NameConverter { get { return null; } }
       public static object Expression; // what the parse of a text answers (none: null)
-      public object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return Expression; }
-      public object GetExpression(string text, Devart.SytaTor.LanguageService.StatementExpressions.CodeContext codeContext) { return null; }
+      public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return Expression; }
     }
 
     [Fact]
@@ -337,7 +296,7 @@ namespace Tests
       connection.DefaultOwners[DbObjectType.Database] = "shop";
       var builder = new Builder(container);
       IList<IDbObjectModel> models = builder.Build(connection, null, new RepositoryOptions(connection));
-      // The parser's actions after the parse of the text (the test plays it, as above).
+      // The parser's actions as a parse raises them (the test plays them to the builder).
       Action<uint, object[]> act = (id, args) => builder.DoAction(id, args);
       act(0x80003, new object[] { Point.Empty });
       act(0x80007, new object[] { "Table", new List<string> { "t" } });
@@ -387,7 +346,7 @@ namespace Tests
         && t.GetCustomAttributes(typeof(IocRegistrationAttribute), false).Any()))
         ((IIocModuleRegistration)Activator.CreateInstance(type)).Register(container);
       container.Register(typeof(Language), typeof(IDbLanguageService));
-      container.Register(typeof(SqlSearchTests.NameConverter), typeof(ISchemaObjectNameConverter));
+      container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
       container.Register(typeof(DataTypeHelper), typeof(IDataTypeHelper));
       return container;
     }
@@ -397,7 +356,10 @@ namespace Tests
     {
       string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(folder);
-      File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE sales.orders (id int IDENTITY(100,5) NOT NULL, total money)");
+      // Parsed by SQL Server's own source over its tokens.
+      File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE sales.orders (id int IDENTITY(100, 5) NOT NULL CONSTRAINT pk PRIMARY KEY, total money,\n" +
+        "  code varchar(max) NULL, CHECK (total > 0))\nGO\nCREATE VIEW [sales].[recent] AS SELECT id FROM sales.orders\nGO\n" +
+        "CREATE PROCEDURE dbo.fill @n int AS\nCREATE TABLE #t (a int)\nGO\nGRANT SELECT, INSERT ON sales.orders TO ann");
       try
       {
         IocContainer container = SqlServerContainer();
@@ -407,22 +369,33 @@ namespace Tests
         connection.DefaultOwners[DbObjectType.Schema] = "dbo";
         IList<IDbObjectModel> models = container.Resolve<IObjectMapper>("FolderMapper", connection).Load(null, new RepositoryOptions(connection));
 
-        // A two-part name is schema.table under the default database.
-        Assert.Equal(new[] { "Database shop", "Schema sales", "Table orders", "Column id", "Column total" }, models.Select(m => m.ToString()).ToArray());
+        // A two-part name is schema.table under the default database; nothing is built in a routine's body (#t).
+        var key = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlUniqueKeyModel>().Single();
+        var check = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlCheckConstraintModel>().Single();
+        Assert.Equal(new[] { "Database shop", "Schema sales", "Table orders", "Column id", "UniqueKey pk", "Column total", "Column code", "CheckConstraint " + check.Name,
+          "View recent", "Schema dbo", "Procedure fill", "Permission ", "Permission " }, models.Select(m => m.ToString()).ToArray());
         Assert.Equal("sales", models[2].Parent.Name);
         Assert.Equal("shop", models[2].Parent.Parent.Name);
-        Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlDatabaseModel>(models[0]);
         Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlTableModel>(models[2]);
         var id = (Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[3];
         Assert.True(id.IsIdentity);
         Assert.Equal(100, id.IdentitySeed);
         Assert.Equal(5, id.IdentityIncrement);
         Assert.False(id.Nullable);
-        var total = (Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[4];
+        var total = (Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[5];
         Assert.False(total.IsIdentity);
         Assert.True(total.Nullable);
         Assert.Equal("money", total.DataType.Name);
         Assert.Equal("orders", total.Parent.Name);
+        // A key or check in a column belongs to the table; an unnamed one is system-named.
+        Assert.True(key.IsPrimary && !key.IsSystemNamed);
+        Assert.Equal("orders", key.Parent.Name);
+        Assert.True(check.IsSystemNamed);
+        Assert.Equal("total > 0", check.LogicalExpression);
+        Assert.Equal("sales", models[8].Parent.Name);
+        Assert.Equal("dbo", models[10].Parent.Name);
+        Assert.Equal(new[] { "ann SELECT orders", "ann INSERT orders" }, models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>()
+          .Select(p => p.Grantee.Name + " " + p.Permission + " " + p.Target.Name));
       }
       finally
       {

@@ -112,9 +112,12 @@ namespace Devart.SytaTor.SqlServer
       this.Parse();
     }
 
+    /// <summary>The batches, then the syntax actions of the text (a script file's buffer, else the editor's lines) to the registered targets.</summary>
     public void Parse(ParseOptions options, ISqlScriptState state)
     {
       this.Parse();
+      string text = this.lexer.Strings == null && this.TextBuffer != null ? this.TextBuffer.GetText() : this.TextUpTo(new Point(int.MaxValue, int.MaxValue));
+      SqlServerScriptReader.Raise(this.syntaxTargetProviders, options, text);
     }
 
     /// <summary>The word (a name, a variable or a [quoted] name) at the position; empty when there is none.</summary>

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// A primary key or unique constraint; the index that enforces it is its "Key_RelatedIndex"
   /// reference.
   /// </summary>
-  public class SqlUniqueKeyModel : DbObjectModel
+  public class SqlUniqueKeyModel : UniqueKeyModel
   {
     /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
     public SqlUniqueKeyModel(ObjectModelName name, ILocation location)
@@ -13,11 +13,9 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public SqlUniqueKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
-      : base(DbObjectType.UniqueKey, name, parent, location)
+      : base(name, parent, location)
     {
     }
-
-    public bool IsPrimary { get; set; }
 
     public IDbObjectReference RelatedIndex
     {

@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Devart.Shell.LanguageService;
+using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.LanguageService.Lexer;
+
+namespace Devart.SytaTor.SqlServer
+{
+  /// <summary>
+  /// The syntax actions of the script object builder (016's ScriptObjectBuilder, 017's SqlScriptObjectBuilder) that
+  /// SQL Server's source raises when it parses a script (SqlServerSource.Parse(ParseOptions, ISqlScriptState)), read
+  /// over SQL Server's tokens: CREATE TABLE with its columns (type and sizes, NULL/NOT NULL, IDENTITY(seed, step)), its
+  /// primary and unique keys and checks, named or not; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
+  /// body between AS and the batch's end, a trigger's table, the object's text); GRANT/DENY/REVOKE. Names keep their
+  /// parts (schema-qualified, a skipped part empty).
+  /// </summary>
+  internal class SqlServerScriptReader
+  {
+    private const uint Prefix = 0x80000, StartObject = 0x80003, EndObject = 0x80004, SetProperty = 0x80006, CreateModel = 0x80007, CreateTypeReference = 0x80008,
+      UpdateLocation = 0x8000C, StartBody = 0x80010, EndBody = 0x80011;
+
+    private static readonly SqlServerTokenSourceProvider Tokenizer = new SqlServerTokenSourceProvider();
+
+    private readonly List<SqlToken> tokens = new List<SqlToken>();
+    private readonly string[] lines;
+    private readonly ISyntaxActionTarget target;
+    private int index;
+    private bool objectOpen; // a view, routine or trigger that the batch's end closes
+    private bool bodyOpen;
+
+    private SqlServerScriptReader(string text, ISyntaxActionTarget target)
+    {
+      this.lines = text.Replace("\r\n", "\n").Split('\n');
+      this.target = target;
+      ISqlTokenSource source = Tokenizer.GetTokens(text, true);
+      while (source.NextToken())
+        this.tokens.Add((SqlToken)source.CurrentToken);
+    }
+
+    /// <summary>Raises the actions of the text to the builder's target of each provider that gives one for the parse.</summary>
+    public static void Raise(IEnumerable<ISyntaxTargetProvider> providers, ParseOptions options, string text)
+    {
+      foreach (ISyntaxTargetProvider provider in providers.ToArray())
+      {
+        ISyntaxActionTarget target = provider.BeforeParse(options);
+        if (target == null)
+          continue;
+        try
+        {
+          if (target.Prefix == Prefix) // the builder's actions go to the builder's targets only
+            new SqlServerScriptReader(text ?? string.Empty, target).Read();
+        }
+        finally
+        {
+          provider.AfterParse(target);
+        }
+      }
+    }
+
+    private void Read()
+    {
+      while (this.index < this.tokens.Count)
+      {
+        if (this.Is("GO") && (this.index == 0 || this.tokens[this.index - 1].End.Y < this.Token.Start.Y))
+        {
+          this.CloseObject(this.index - 1);
+          this.index++;
+        }
+        else if (this.Is("CREATE"))
+          this.ReadCreate();
+        else if (this.Is("GRANT") || this.Is("DENY") || this.Is("REVOKE"))
+          this.ReadPermission();
+        else
+          this.index++;
+      }
+      this.CloseObject(this.tokens.Count - 1);
+    }
+
+    private SqlToken Token
+    {
+      get { return this.tokens[this.index]; }
+    }
+
+    private bool Is(string text, int offset = 0)
+    {
+      int at = this.index + offset;
+      return at < this.tokens.Count && string.Equals(this.tokens[at].Text, text, StringComparison.OrdinalIgnoreCase);
+    }
+
+    private bool Take(string text)
+    {
+      if (!this.Is(text))
+        return false;
+      this.index++;
+      return true;
+    }
+
+    private void Act(uint action, params object[] args)
+    {
+      this.target.DoAction(action, args);
+    }
+
+    private Point EndOf(int last)
+    {
+      return last >= 0 && last < this.tokens.Count ? this.tokens[last].End : Point.Empty;
+    }
+
+    private bool IsName
+    {
+      get
+      {
+        if (this.index >= this.tokens.Count)
+          return false;
+        char first = this.Token.Text[0];
+        return char.IsLetter(first) || first == '_' || first == '#' || first == '[' || first == '"';
+      }
+    }
+
+    /// <summary>A name's parts (shop..orders: shop, an empty part, orders), as written.</summary>
+    private List<string> ReadName()
+    {
+      List<string> names = new List<string>();
+      while (true)
+      {
+        if (this.Is("."))
+          names.Add(string.Empty);
+        else if (this.IsName)
+          names.Add(this.tokens[this.index++].Text);
+        if (!this.Take("."))
+          return names;
+      }
+    }
+
+    /// <summary>Past the element at the current token: to the next comma or closing parenthesis outside parentheses.</summary>
+    private string Skip()
+    {
+      int start = this.index, depth = 0;
+      for (; this.index < this.tokens.Count; this.index++)
+      {
+        if (depth == 0 && (this.Is(",") || this.Is(")")))
+          break;
+        depth += this.Is("(") ? 1 : this.Is(")") ? -1 : 0;
+      }
+      return start < this.index ? this.Cut(this.tokens[start].Start, this.tokens[this.index - 1].End) : string.Empty;
+    }
+
+    /// <summary>The parenthesized list at the current token, each item's text.</summary>
+    private List<string> ReadList()
+    {
+      List<string> items = new List<string>();
+      if (!this.Take("("))
+        return items;
+      while (this.index < this.tokens.Count && !this.Take(")"))
+      {
+        items.Add(this.Skip());
+        this.Take(",");
+      }
+      return items;
+    }
+
+    private string Cut(Point start, Point end)
+    {
+      List<string> text = new List<string>();
+      for (int y = start.Y; y <= end.Y && y < this.lines.Length; y++)
+      {
+        string line = this.lines[y];
+        int from = y == start.Y ? Math.Min(start.X, line.Length) : 0;
+        int to = y == end.Y ? Math.Min(end.X, line.Length) : line.Length;
+        text.Add(line.Substring(from, Math.Max(to - from, 0)));
+      }
+      return string.Join(Environment.NewLine, text.ToArray());
+    }
+
+    private void ReadCreate()
+    {
+      int createAt = this.index;
+      SqlToken create = this.tokens[this.index++];
+      if (this.Is("OR") && this.Is("ALTER", 1))
+        this.index += 2;
+      string kind = this.Take("TABLE") ? "Table" : this.Take("VIEW") ? "View" : this.Take("PROCEDURE") || this.Take("PROC") ? "Procedure"
+        : this.Take("FUNCTION") ? "Function" : this.Take("TRIGGER") ? "Trigger" : null;
+      if (kind == null || this.bodyOpen && kind != "Table") // in a routine's body only a table (the builder takes nothing there)
+        return;
+      if (!this.bodyOpen)
+        this.CloseObject(createAt - 1);
+      this.Act(StartObject, create.Start);
+      this.Act(CreateModel, kind, this.ReadName());
+      if (kind == "Table")
+      {
+        this.ReadTable();
+        this.Act(EndObject, this.EndOf(this.index - 1));
+        return;
+      }
+      if (kind == "Trigger" && this.Take("ON") && !this.Is("DATABASE") && !this.Is("ALL"))
+        this.Act(SetProperty, "Target", this.ReadName());
+      this.objectOpen = true;
+      if (kind == "View")
+        return;
+      // The routine's body: from the first AS outside parentheses (not a parameter's "@p AS type") to the batch's end.
+      for (int depth = 0; this.index < this.tokens.Count && !this.Is("GO"); this.index++)
+      {
+        depth += this.Is("(") ? 1 : this.Is(")") ? -1 : 0;
+        if (depth == 0 && this.Is("AS") && this.tokens[this.index - 1].Type != Antlr.Runtime.TokenTypes.Variable && !this.Is("EXECUTE", -1) && !this.Is("EXEC", -1))
+        {
+          this.index++;
+          this.Act(StartBody);
+          this.bodyOpen = true;
+          return;
+        }
+      }
+    }
+
+    /// <summary>The view, routine or trigger still open ends at the token given (the batch's last).</summary>
+    private void CloseObject(int last)
+    {
+      if (!this.objectOpen)
+        return;
+      if (this.bodyOpen)
+        this.Act(EndBody);
+      this.Act(UpdateLocation, this.EndOf(last), new Func<Point, Point, string>(this.Cut));
+      this.Act(EndObject, this.EndOf(last));
+      this.objectOpen = this.bodyOpen = false;
+    }
+
+    private void ReadTable()
+    {
+      if (!this.Take("("))
+        return;
+      while (this.index < this.tokens.Count && !this.Take(")"))
+      {
+        string constraint = this.Take("CONSTRAINT") ? this.tokens[this.index++].Text : null;
+        if (!this.ReadConstraint(constraint, true))
+        {
+          if (this.IsName && constraint == null && !this.Is("INDEX") && !this.Is("FOREIGN") && !this.Is("PERIOD"))
+            this.ReadColumn();
+          this.Skip();
+        }
+        this.Take(",");
+      }
+    }
+
+    private void ReadColumn()
+    {
+      this.Act(StartObject, this.Token.Start);
+      this.Act(CreateModel, "Column", this.tokens[this.index++].Text);
+      if (!this.Is("AS"))
+        this.Act(CreateTypeReference, this.ReadName(), this.ReadList());
+      bool? notNull = null;
+      while (this.index < this.tokens.Count && !this.Is(",") && !this.Is(")"))
+      {
+        string constraint = this.Take("CONSTRAINT") ? this.tokens[this.index++].Text : null;
+        if (this.ReadConstraint(constraint, false))
+          continue;
+        if (this.Take("NOT") && this.Take("NULL"))
+          notNull = true;
+        else if (this.Take("NULL"))
+          notNull = false;
+        else if (this.Take("IDENTITY"))
+        {
+          this.Act(SetProperty, "IsIdentity");
+          List<string> parameters = this.ReadList();
+          if (parameters.Count == 2)
+            this.Act(SetProperty, "IdentityParameters", parameters[0].Replace(" ", string.Empty), parameters[1].Replace(" ", string.Empty));
+        }
+        else if (this.Take("("))
+        {
+          this.Skip();
+          this.Take(")");
+        }
+        else
+          this.index++;
+      }
+      this.Act(SetProperty, "IsNotNull", notNull == true);
+      this.Act(EndObject, this.EndOf(this.index - 1));
+    }
+
+    /// <summary>A primary or unique key or a check (a table's or a column's); false for anything else.</summary>
+    private bool ReadConstraint(string name, bool ofTable)
+    {
+      bool primary = this.Is("PRIMARY") && this.Is("KEY", 1);
+      if (!primary && !this.Is("UNIQUE") && !this.Is("CHECK"))
+        return false;
+      this.Act(StartObject, this.Token.Start);
+      object[] names = name == null ? new object[0] : new object[] { name };
+      if (this.Take("CHECK"))
+      {
+        this.Act(CreateModel, new object[] { "CheckConstraint" }.Concat(names).ToArray());
+        if (this.Take("NOT") && this.Take("FOR"))
+          this.index++;
+        if (this.Take("("))
+        {
+          this.Act(SetProperty, "SetExpression", this.Skip());
+          this.Take(")");
+        }
+      }
+      else
+      {
+        this.Act(CreateModel, new object[] { "UniqueKey" }.Concat(names).ToArray());
+        if (primary)
+          this.Act(SetProperty, "IsPrimary");
+        this.index += primary ? 2 : 1;
+        if (!this.Take("CLUSTERED"))
+          this.Take("NONCLUSTERED");
+        if (ofTable)
+          this.ReadList();
+      }
+      this.Act(EndObject, this.EndOf(this.index - 1));
+      return true;
+    }
+
+    /// <summary>GRANT/DENY/REVOKE [GRANT OPTION FOR] permission [(columns)], ... [ON [class::]target [(columns)]] TO|FROM grantee, ...</summary>
+    private void ReadPermission()
+    {
+      SqlToken statement = this.tokens[this.index++];
+      this.Act(StartObject, statement.Start);
+      this.Act(CreateModel, "Permission");
+      this.Act(SetProperty, "State", statement.Text.ToUpperInvariant());
+      if (this.Is("GRANT") && this.Is("OPTION", 1) && this.Is("FOR", 2))
+        this.index += 3;
+      while (this.IsName && !this.Is("ON") && !this.Is("TO") && !this.Is("FROM"))
+      {
+        List<string> words = new List<string>();
+        while (this.IsName && !this.Is("ON") && !this.Is("TO") && !this.Is("FROM"))
+          words.Add(this.tokens[this.index++].Text.ToUpperInvariant());
+        this.Act(SetProperty, "Permission", string.Join(" ", words.ToArray()), this.Is("(") ? this.ReadList() : null);
+        if (!this.Take(","))
+          break;
+      }
+      if (this.Take("ON"))
+      {
+        string type = null;
+        if (this.Is(":", 1) && this.Is(":", 2))
+        {
+          type = this.Token.Text.ToUpperInvariant();
+          this.index += 3;
+        }
+        List<string> names = this.ReadName();
+        this.Act(SetProperty, "Target", names, this.Is("(") ? this.ReadList() : null, type);
+      }
+      if (this.Take("TO") || this.Take("FROM"))
+        do
+          if (this.IsName)
+            this.Act(SetProperty, "Grantee", this.tokens[this.index++].Text);
+        while (this.Take(","));
+      this.Act(EndObject, this.EndOf(this.index - 1));
+    }
+  }
+}
