@@ -358,7 +358,7 @@ namespace Tests
       Directory.CreateDirectory(folder);
       // Parsed by SQL Server's own source over its tokens.
       File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE sales.orders (id int IDENTITY(100, 5) NOT NULL CONSTRAINT pk PRIMARY KEY, total money,\n" +
-        "  code varchar(max) NULL, CHECK (total > 0))\nGO\nCREATE VIEW [sales].[recent] AS SELECT id FROM sales.orders\nGO\n" +
+        "  code varchar(max) NULL, CHECK (total > 0), CONSTRAINT fk FOREIGN KEY (code) REFERENCES dbo.codes (code) ON DELETE CASCADE)\nGO\nCREATE VIEW [sales].[recent] AS SELECT id FROM sales.orders\nGO\n" +
         "CREATE PROCEDURE dbo.fill @n int AS\nCREATE TABLE #t (a int)\nGO\nGRANT SELECT, INSERT ON sales.orders TO ann");
       try
       {
@@ -373,7 +373,7 @@ namespace Tests
         var key = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlUniqueKeyModel>().Single();
         var check = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlCheckConstraintModel>().Single();
         Assert.Equal(new[] { "Database shop", "Schema sales", "Table orders", "Column id", "UniqueKey pk", "Column total", "Column code", "CheckConstraint " + check.Name,
-          "View recent", "Schema dbo", "Procedure fill", "Permission ", "Permission " }, models.Select(m => m.ToString()).ToArray());
+          "ForeignKey fk", "View recent", "Schema dbo", "Procedure fill", "Permission ", "Permission " }, models.Select(m => m.ToString()).ToArray());
         Assert.Equal("sales", models[2].Parent.Name);
         Assert.Equal("shop", models[2].Parent.Parent.Name);
         Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlTableModel>(models[2]);
@@ -392,8 +392,11 @@ namespace Tests
         Assert.Equal("orders", key.Parent.Name);
         Assert.True(check.IsSystemNamed);
         Assert.Equal("total > 0", check.LogicalExpression);
-        Assert.Equal("sales", models[8].Parent.Name);
-        Assert.Equal("dbo", models[10].Parent.Name);
+        IDbObjectModel fk = models[8];
+        Assert.Equal("orders", fk.GetReference("FK_OwnColumn").Parent.Name);
+        Assert.Equal(new[] { "dbo", "codes", "code" }, new[] { fk.GetReference("TargetObject").Parent.Name, fk.GetReference("TargetObject").Name, fk.GetReference("FK_ReferencesColumn").Name });
+        Assert.Equal("sales", models[9].Parent.Name);
+        Assert.Equal("dbo", models[11].Parent.Name);
         Assert.Equal(new[] { "ann SELECT orders", "ann INSERT orders" }, models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>()
           .Select(p => p.Grantee.Name + " " + p.Permission + " " + p.Target.Name));
       }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Devart.Shell;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
@@ -12,13 +13,13 @@ namespace Devart.SytaTor.SqlServer
   /// The syntax actions of the script object builder (016's ScriptObjectBuilder, 017's SqlScriptObjectBuilder) that
   /// SQL Server's source raises when it parses a script (SqlServerSource.Parse(ParseOptions, ISqlScriptState)), read
   /// over SQL Server's tokens: CREATE TABLE with its columns (type and sizes, NULL/NOT NULL, IDENTITY(seed, step)), its
-  /// primary and unique keys and checks, named or not; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
+  /// primary, unique and foreign keys and checks, named or not; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
   /// body between AS and the batch's end, a trigger's table, the object's text); GRANT/DENY/REVOKE. Names keep their
   /// parts (schema-qualified, a skipped part empty).
   /// </summary>
   internal class SqlServerScriptReader
   {
-    private const uint Prefix = 0x80000, StartObject = 0x80003, EndObject = 0x80004, SetProperty = 0x80006, CreateModel = 0x80007, CreateTypeReference = 0x80008,
+    private const uint Prefix = 0x80000, StartObject = 0x80003, EndObject = 0x80004, AddReference = 0x80005, SetProperty = 0x80006, CreateModel = 0x80007, CreateTypeReference = 0x80008,
       UpdateLocation = 0x8000C, StartBody = 0x80010, EndBody = 0x80011;
 
     private static readonly SqlServerTokenSourceProvider Tokenizer = new SqlServerTokenSourceProvider();
@@ -231,12 +232,9 @@ namespace Devart.SytaTor.SqlServer
       while (this.index < this.tokens.Count && !this.Take(")"))
       {
         string constraint = this.Take("CONSTRAINT") ? this.tokens[this.index++].Text : null;
-        if (!this.ReadConstraint(constraint, true))
-        {
-          if (this.IsName && constraint == null && !this.Is("INDEX") && !this.Is("FOREIGN") && !this.Is("PERIOD"))
-            this.ReadColumn();
-          this.Skip();
-        }
+        if (!this.ReadConstraint(constraint, true) && this.IsName && constraint == null && !this.Is("INDEX") && !this.Is("FOREIGN") && !this.Is("PERIOD"))
+          this.ReadColumn();
+        this.Skip();
         this.Take(",");
       }
     }
@@ -279,12 +277,28 @@ namespace Devart.SytaTor.SqlServer
     /// <summary>A primary or unique key or a check (a table's or a column's); false for anything else.</summary>
     private bool ReadConstraint(string name, bool ofTable)
     {
-      bool primary = this.Is("PRIMARY") && this.Is("KEY", 1);
-      if (!primary && !this.Is("UNIQUE") && !this.Is("CHECK"))
+      bool primary = this.Is("PRIMARY") && this.Is("KEY", 1), foreign = this.Is("FOREIGN") && this.Is("KEY", 1) || this.Is("REFERENCES");
+      if (!primary && !foreign && !this.Is("UNIQUE") && !this.Is("CHECK") || foreign && this.bodyOpen) // a reference in a body would go to the routine
         return false;
       this.Act(StartObject, this.Token.Start);
       object[] names = name == null ? new object[0] : new object[] { name };
-      if (this.Take("CHECK"))
+      if (foreign)
+      {
+        this.Act(CreateModel, new object[] { "ForeignKey" }.Concat(names).ToArray());
+        if (this.Take("FOREIGN") && this.Take("KEY"))
+          this.Act(SetProperty, "FK_OwnColumn", this.ReadList());
+        else
+          this.Act(SetProperty, "FK_OwnColumn"); // a column's own: the column
+        if (this.Take("REFERENCES"))
+        {
+          SqlToken first = this.Token;
+          List<string> table = this.ReadName();
+          this.Act(AddReference, table, new TextSpan(first.Start, this.EndOf(this.index - 1)), DbObjectType.Table, "TargetObject");
+          if (this.Is("("))
+            this.Act(SetProperty, "FK_ReferencesColumn", this.ReadList());
+        }
+      }
+      else if (this.Take("CHECK"))
       {
         this.Act(CreateModel, new object[] { "CheckConstraint" }.Concat(names).ToArray());
         if (this.Take("NOT") && this.Take("FOR"))
