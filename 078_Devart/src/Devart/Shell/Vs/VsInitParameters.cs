@@ -49,7 +49,7 @@ namespace Devart.Shell.Vs
     {
       ProductInfo = productInfo;
       string companyName = productInfo.GetString(ProductInfoString.CompanyName);
-      string productName = productInfo.GetString(ProductInfoString.ShortProductName);
+      string productName = productInfo.GetString(ProductInfoString.ProductNameShort);
 
       // With company "A" and product "B", the registry root is Software\A\B and the config folder
       // is A\B.
