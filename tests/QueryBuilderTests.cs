@@ -441,6 +441,23 @@ namespace Tests
       Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Country = 'DE'", builder.GetStatementText(null));
     }
 
+    // A column's Function cell gives its item the text with the function (the alias kept), an unchecked column leaves
+    // the select list, and a table dropped or pasted on the diagram joins FROM; all three are undone.
+    [Fact]
+    public void Actions_SetAColumnsFunctionKeepingItsAlias_TakeAColumnOut_AndAddADroppedTable()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name, c.Id AS Code from Customers c"));
+      SelectStatement statement = builder.CurrentSelectStatement;
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SetFunction, statement.SelectList[1], "COUNT(c.Id)", string.Empty, builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.RemoveFromSelectList, statement.SelectList[0], null, builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.DropTable, null, "Orders", string.Empty, builder));
+      Assert.Equal("SELECT COUNT(c.Id) AS Code FROM Customers c, Orders", builder.GetStatementText(null));
+      for (int i = 0; i < 3; i++)
+        builder.UndoManager.UndoTo(null);
+      Assert.Equal("SELECT c.Name, c.Id AS Code FROM Customers c", builder.GetStatementText(null));
+    }
+
     // The builder opens its root statement's page (004's statement control with its diagram and clause editors), and
     // tables of my own put into the statement give its SELECT text.
     [Fact]

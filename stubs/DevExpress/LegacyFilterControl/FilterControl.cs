@@ -193,7 +193,9 @@ namespace DevExpress.LegacyFiltering
         return;
       using (var cache = new GraphicsCache(e.Graphics))
       {
-        var info = new ControlGraphicsInfoArgs(cache, this, ClientRectangle);
+        var item = new RepositoryItem();
+        item.Appearance.Assign(FilterViewInfo.PaintAppearance);
+        var info = new ControlGraphicsInfoArgs(cache, this, ClientRectangle) { ViewInfo = new XtraEditors.ViewInfo.BaseEditViewInfo(item) };
         rootNode.ViewInfo.Top = FilterControlViewInfo.DefaultTopMargin;
         rootNode.ViewInfo.Left = FilterControlViewInfo.DefaultLeftMargin;
         rootNode.ClearLabelInfoViewInfo();

@@ -10,8 +10,8 @@ namespace Devart.SytaTor.QueryBuilder
   /// <summary>
   /// One change of the query builder's statement (no file held it; written from 004's callers, which make it with the
   /// kind of change, the part of the statement it acts on, the value it puts there and the builder): a table added
-  /// (a database object or a name), a join of two tables on a condition, a column picked, a criterion added to WHERE,
-  /// a grouping, a sort order. Do makes the change on the builder's statement and hands it to the undo manager, whose
+  /// (a database object or a name, also dropped or pasted on the diagram), a join of two tables on a condition, a column picked or taken out, a criterion added to WHERE,
+  /// a grouping, a sort order, a select item's text with its function (the alias kept). Do makes the change on the builder's statement and hands it to the undo manager, whose
   /// undo puts the statement's clauses back as they were (and its redo as they became). The other kinds of 004's
   /// clause editors are not written yet: they raise NotSupportedException.
   /// </summary>
@@ -79,6 +79,7 @@ namespace Devart.SytaTor.QueryBuilder
         case ActionType.Insert:
         case ActionType.InsertTable:
         case ActionType.AddTable:
+        case ActionType.DropTable:
           IDbObject dbObject = Value as IDbObject;
           statement.FromList.Add((FromListItem)Read(SelectClauseType.FromList, dbObject != null ? dbObject.Name : Value as string));
           return true;
@@ -91,6 +92,8 @@ namespace Devart.SytaTor.QueryBuilder
         case ActionType.SetInSelectList:
           statement.SelectList.Add((SelectListItem)Read(SelectClauseType.SelectList, Value as string));
           return true;
+        case ActionType.RemoveFromSelectList:
+          return statement.SelectList.Remove((SelectListItem)Target);
         case ActionType.ChangeFilter:
         case ActionType.SetFilter:
         case ActionType.AddFilter:
@@ -99,6 +102,11 @@ namespace Devart.SytaTor.QueryBuilder
           Expression where = statement.WhereList;
           SelectStatement.InsertExpression(ref where, Read(SelectClauseType.WhereList, Value as string), false);
           statement.WhereList = where;
+          return true;
+        case ActionType.SetFunction:
+          SelectListItem item = (SelectListItem)Read(SelectClauseType.SelectList, Value as string);
+          item.Alias = ((SelectListItem)Target).Alias;
+          statement.SelectList[statement.SelectList.IndexOf((SelectListItem)Target)] = item;
           return true;
         case ActionType.GroupByField:
         case ActionType.AddGroupBy:

@@ -5,7 +5,7 @@ namespace Devart.SytaTor.QueryBuilder
 {
     /// <summary>
     /// The check box of a column row on the query diagram (is the column in the select list): a button whose shape
-    /// is the three-state check shape; a click raises Click, and the row's controller sets the state from the statement.
+    /// is the three-state check shape; a click flips its state and raises Click, and the row's controller sets the state from the statement.
     /// </summary>
     public class ThreeStateCheckController : ButtonControllerBase
     {
@@ -17,6 +17,13 @@ namespace Devart.SytaTor.QueryBuilder
         {
             get { return ((ThreeStateCheckShape)Shape).CheckState; }
             set { ((ThreeStateCheckShape)Shape).CheckState = value; }
+        }
+
+        /// <summary>A click checks the box, or clears it when checked, before Click is raised (the row reads the new state).</summary>
+        protected override void OnClick(System.EventArgs e)
+        {
+            CheckState = CheckState == CheckState.Checked ? CheckState.Unchecked : CheckState.Checked;
+            base.OnClick(e);
         }
     }
 }
