@@ -17,7 +17,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
 
         /// <summary>
         /// The separate block, pair, occurrence and inner document features get no helper of their
-        /// own; the single highlight helper covers them.
+        /// own; the single highlight helper covers them. The error tooltips read the host's errors.
         /// </summary>
         public virtual ContextDetection.IContextHelper CreateHelper(ZalbeLiaFeature feature, ContextHelperCreationSettings settings) {
             switch (feature) {
@@ -27,6 +27,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
                 case ZalbeLiaFeature.SyntaxPairsHighlight:
                 case ZalbeLiaFeature.OccurrencesHighlight:
                 case ZalbeLiaFeature.InnerDocumentHighlight:
+                case ZalbeLiaFeature.ErrorTooltips:
                     return null;
                 case ZalbeLiaFeature.Highlight:
                     return new HighlightContextHelper(container);

@@ -9,6 +9,8 @@ namespace Devart.Shell.Studio
   /// and places its command in the View menu.
   /// "QueryBuilder": the SQL document's Design view and Insert Query commands (002, 003, 048).
   /// "SecurityManager": 019's registration of the security manager (ISecurityManager), which its editors are made with.
+  /// "CodeSnippets", "GoToDefinition", "RefactorRename" (047's AppFeatures): 022's ZalbeLiaModule gives the snippet
+  /// service, View > Code Snippets and Tools > Snippet Manager, and the Go To Definition/Declaration and Rename handlers.
   /// </summary>
   internal sealed class ProductShell : StudioShell
   {
@@ -23,6 +25,9 @@ namespace Devart.Shell.Studio
       features.AddFeature("QueryProfilerModule");
       features.AddFeature("QueryBuilder");
       features.AddFeature("SecurityManager");
+      features.AddFeature("CodeSnippets");
+      features.AddFeature("GoToDefinition");
+      features.AddFeature("RefactorRename");
     }
 
     /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>

@@ -7,7 +7,7 @@ using Devart.Shell;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>
-	/// Handles only the "GoToBeginEnd" event and has no window of its own, so Window is always
+	/// Handles only the "GotoBeginEnd" event (the module's command) and has no window of its own, so Window is always
 	/// null.
 	/// </summary>
 	internal class NavigateToBeginEndController : ControllerBase
@@ -22,7 +22,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public override bool ProcessEvent(ZalbeLiaEventArgs eventArgs)
 		{
-			if (eventArgs.EventId == "GoToBeginEnd")
+			if (eventArgs.EventId == "GotoBeginEnd")
 			{
 				// Blocks on the async lookup while pumping messages, so the caret moves before the
 				// event is reported as handled.
@@ -37,10 +37,10 @@ namespace Devart.SytaTor.ZalbeLia
 
 		protected override int InnerPreviewEvent(ZalbeLiaEventArgs eventArgs)
 		{
-			if (eventArgs.EventId != "GoToBeginEnd")
+			if (eventArgs.EventId != "GotoBeginEnd")
 				return 0;
 
-			// Claims "GoToBeginEnd" with priority 500 and returns 0 for every other event, so
+			// Claims "GotoBeginEnd" with priority 500 and returns 0 for every other event, so
 			// other controllers are not affected.
 			return 500;
 		}

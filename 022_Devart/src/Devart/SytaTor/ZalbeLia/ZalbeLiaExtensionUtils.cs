@@ -618,6 +618,8 @@ namespace Devart.SytaTor.ZalbeLia
           return new Devart.SytaTor.ZalbeLia.Highlight.HighlightController(container, host, hostManager);
         case ZalbeLiaFeature.DataTypeCompletion:
           return new DataTypeController(container, host, environment, hostManager, layoutManager);
+        case ZalbeLiaFeature.SuggestionBox:
+          return new NavigateToBeginEndController(container, host, environment, hostManager, layoutManager);
       }
 
       throw new ArgumentException();

@@ -40,11 +40,16 @@ namespace Devart.SytaTor.ZalbeLia
       this.RegisterCommandHandlers();
     }
 
-    /// <summary>The completion options group ("ZalbeLiaOptions"), which the completion classes read.</summary>
+    /// <summary>The completion options group ("ZalbeLiaOptions"), which the completion classes read, and SQL Server's.</summary>
     public IOptionGroup CreateOptionGroup(string id)
     {
+      if (id == "ZalbeLiaSqlServer") // the SQL Server factory's group (its OptionGroupId), which 027's left-out SqlServerCompleteModule made
+        return new SqlServer.SqlServerCompleteOptionGroup(ServiceManager.GetContainer(Constants.SqlProviderId));
       return id == "ZalbeLiaOptions" ? new Core.Features.Common.Options.ZalbeLiaOptionGroup(null) : null; // no provider's container: the provider-wide group
     }
+
+    /// <summary>The Code Snippets tool window (its registry entry names this module): 025's snippet tree control.</summary>
+    public override IToolWindowControl CreateToolWindowControl(Guid windowId) => windowId == ToolWindows.CodeSnippets ? new CodeSnippetsControl() : null;
 
     public IOptionPage CreateOptionPage(string id)
     {

@@ -16,7 +16,7 @@ namespace Devart.Shell.Common.OptionGroup
   /// </summary>
   public class OptionGroup : IOptionGroup, ICloneable
   {
-    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static; // a group's static options too (the completion group's)
+    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy; // a group's static options too (the completion group's, also in a subclass such as SQL Server's)
 
     public OptionGroup()
     {

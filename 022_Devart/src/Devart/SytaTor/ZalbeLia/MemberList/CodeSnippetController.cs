@@ -46,7 +46,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
 
     public override ZalbeLiaFeature Feature
     {
-      get { return ZalbeLiaFeature.CodeSnippet; }
+      get { return ZalbeLiaFeature.CodeSnippets; }
     }
 
     #endregion Properties
