@@ -69,5 +69,27 @@ namespace Tests
       var factory = new ContextHelperFactory(container);
       Assert.IsType<QuickInfoContextHelper>(factory.CreateHelper(ZalbeLiaFeature.QuickInfo, new ContextHelperCreationSettings()));
     }
+
+    // The error tooltips (on each caret move) and Go To Begin/End (SuggestionBox) asked the factory for a helper
+    // and threw "Cannot create helper for feature"; they get none, so their view model is built with no context.
+    [Fact]
+    public void ErrorTooltipsAndGoToBeginEndGetNoContextHelper()
+    {
+      var factory = new ContextHelperFactory(new IocContainer());
+      Assert.Null(factory.CreateHelper(ZalbeLiaFeature.ErrorTooltips, new ContextHelperCreationSettings()));
+      Assert.Null(factory.CreateHelper(ZalbeLiaFeature.SuggestionBox, new ContextHelperCreationSettings()));
+    }
+
+    // View > Code Snippets: the snippet window reads its preview and splitter options from the SQL Server
+    // factory's option group ("ZalbeLiaSqlServer", which the module makes); they are static members of its
+    // base group, which the group's GetValue did not find (null, unboxed: the window's constructor threw).
+    [Fact]
+    public void TheSqlServerCompletionGroupGivesTheSnippetWindowsOptions()
+    {
+      IOptionGroup group = new ZalbeLiaModule().CreateOptionGroup("ZalbeLiaSqlServer");
+      Assert.IsType<Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup>(group);
+      Assert.IsType<bool>(group.GetValue("ShowSnippetPreview"));
+      Assert.IsType<int>(group.GetValue("CodeSnippetsSplitterDistanceRatio"));
+    }
   }
 }

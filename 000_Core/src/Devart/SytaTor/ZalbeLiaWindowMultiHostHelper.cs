@@ -7,7 +7,7 @@ namespace Devart.SytaTor
   /// host (the adapter of ZalbeLiaWindowHostHelper) when its connection opens and removes it when
   /// the connection closes.
   /// </summary>
-  public class ZalbeLiaWindowMultiHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMultiHostHelper
+  public class ZalbeLiaWindowMultiHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMultiHostHelper, ICodeSnippetTarget
   {
     public ZalbeLiaWindowMultiHostHelper(IIocContainer container, ICodeEditor codeEditor, IZalbeLiaEnvironmentDescriptor environment)
       : base(container, codeEditor, environment, null)
@@ -28,6 +28,13 @@ namespace Devart.SytaTor
     public void RemoveAdapterHelpers()
     {
       this.Dispose();
+    }
+
+    /// <summary>A snippet chosen in the Code Snippets window (the document hands it on) goes to the completion host at the caret.</summary>
+    public void InsertSnippet(ICodeFragment snippet)
+    {
+      if (this.IsHosted)
+        this.adapter.InsertSnippet(snippet);
     }
   }
 }

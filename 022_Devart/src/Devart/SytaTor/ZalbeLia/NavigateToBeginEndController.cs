@@ -27,6 +27,7 @@ namespace Devart.SytaTor.ZalbeLia
 				// Blocks on the async lookup while pumping messages, so the caret moves before the
 				// event is reported as handled.
 				GoToBeginEnd().WaitWithPumping();
+				eventArgs.Handled = true; // the command is taken, so its key is not typed into the editor
 				return true;
 			}
 
