@@ -21,7 +21,7 @@ namespace Tests
       typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID,
       typeof(ICommandService).GUID, typeof(IDocumentService).GUID, typeof(ICommandBarService).GUID, typeof(IFeaturesService).GUID,
       typeof(ITextEditorService).GUID, typeof(Devart.SytaTor.IZalbeLiaService).GUID, typeof(IHelpService).GUID, typeof(IStatusBarService).GUID };
-    readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+    readonly ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
 
@@ -53,11 +53,7 @@ namespace Tests
 
     public void Dispose()
     {
-      for (int i = 0; i < replaced.Length; i++)
-        if (previous[i] != null)
-          ServiceManager.AddService(replaced[i], previous[i]);
-        else
-          ServiceManager.RegisterService(replaced[i], id => null);
+      ServiceRegistrations.Restore(replaced, previous);
     }
 
     IDataConnectionSupport Connection()

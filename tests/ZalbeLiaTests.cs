@@ -35,7 +35,7 @@ namespace Tests
     public void ClearSuggestionsEmptiesTheDeclarationRepository()
     {
       Guid[] ids = { typeof(IFeaturesService).GUID, typeof(IDeclarationRepository).GUID, typeof(IOptionService).GUID, typeof(IAnalyticsService).GUID };
-      object[] previous = ids.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
       try
       {
         var repository = new DeclarationRepository();
@@ -51,11 +51,7 @@ namespace Tests
       }
       finally
       {
-        for (int i = 0; i < ids.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(ids[i], previous[i]);
-          else
-            ServiceManager.RegisterService(ids[i], id => null);
+        ServiceRegistrations.Restore(ids, previous);
       }
     }
 
