@@ -42,7 +42,7 @@ namespace Tests
     static readonly Guid[] replaced = { typeof(IUIShell).GUID, typeof(IShell).GUID, typeof(IOutputService).GUID, typeof(IMessageService).GUID,
       typeof(IDocumentService).GUID, typeof(IIocContainer).GUID, typeof(IDatabaseProviderService).GUID, typeof(IDataConnectionService).GUID,
       typeof(IWindowService).GUID };
-    readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+    readonly ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
     readonly List<string> output = new List<string>();
 
     public ConnectionCreationTests()
@@ -66,11 +66,7 @@ namespace Tests
 
     public void Dispose()
     {
-      for (int i = 0; i < replaced.Length; i++)
-        if (previous[i] != null)
-          ServiceManager.AddService(replaced[i], previous[i]);
-        else
-          ServiceManager.RegisterService(replaced[i], id => null);
+      ServiceRegistrations.Restore(replaced, previous);
       Registry.CurrentUser.DeleteSubKeyTree(ProviderKey, false);
     }
 

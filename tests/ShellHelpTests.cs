@@ -39,7 +39,8 @@ namespace Tests
       var shell = (SiteShell)FormatterServices.GetUninitializedObject(typeof(SiteShell));
       typeof(ShellBase).GetField("initParameters_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
         .SetValue(shell, new StudioInitParameters((IProductInfo)Activator.CreateInstance(typeof(StudioShell).Assembly.GetType("ProductInfo", true), true)));
-      object previousShell = ServiceManager.TryGetService(typeof(IShell).GUID), previousHelp = ServiceManager.TryGetService(typeof(IHelpService).GUID);
+      Guid[] replaced = { typeof(IShell).GUID, typeof(IHelpService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
       try
       {
         var help = (HelpServiceBase)shell.GetService(typeof(IHelpService).GUID);
@@ -59,11 +60,7 @@ namespace Tests
       finally
       {
         File.Delete(SiteShell.ConfigurationFile);
-        foreach (var previous in new[] { Tuple.Create(typeof(IShell).GUID, previousShell), Tuple.Create(typeof(IHelpService).GUID, previousHelp) })
-          if (previous.Item2 != null)
-            ServiceManager.AddService(previous.Item1, previous.Item2);
-          else
-            ServiceManager.RegisterService(previous.Item1, id => null);
+        ServiceRegistrations.Restore(replaced, previous);
       }
     }
   }

@@ -16,7 +16,8 @@ namespace Tests
   // settings its pages chose.
   public class SqlServerProviderTests : IDisposable
   {
-    readonly object previousContainer = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+    static readonly Guid[] replaced = { typeof(IIocContainer).GUID };
+    readonly ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
 
     public SqlServerProviderTests()
     {
@@ -29,10 +30,7 @@ namespace Tests
 
     public void Dispose()
     {
-      if (previousContainer != null)
-        ServiceManager.AddService(typeof(IIocContainer).GUID, previousContainer);
-      else
-        ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+      ServiceRegistrations.Restore(replaced, previous);
     }
 
     static string Script(SqlBackupSettings settings)
