@@ -325,7 +325,7 @@ namespace Tests
     public void TheMySqlExecutorReadsResultsOfMoreRowsThanItsPrefetchAndOfOneRowWhole()
     {
       Guid[] shell = { typeof(IOptionService).GUID, typeof(IOutputService).GUID, typeof(IWindowService).GUID };
-      object[] previous = shell.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      ServiceInfo[] previous = ServiceRegistrations.Save(shell);
       var options = new Mock<IOptionService>();
       options.Setup(o => o.GetValue(It.IsAny<string>(), It.IsAny<string>())).Returns(false);
       ServiceManager.AddService(shell[0], options.Object);
@@ -363,11 +363,7 @@ namespace Tests
       }
       finally
       {
-        for (int i = 0; i < shell.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(shell[i], previous[i]);
-          else
-            ServiceManager.RegisterService(shell[i], id => null);
+        ServiceRegistrations.Restore(shell, previous);
       }
     }
 
@@ -399,7 +395,7 @@ namespace Tests
       using (IDbCommand create = Command(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20)); INSERT INTO " + table + " VALUES (1, 'a'), (2, 'b'), (3, 'c')"))
         create.ExecuteNonQuery();
       Guid[] shell = { typeof(IOptionService).GUID, typeof(IOutputService).GUID, typeof(IWindowService).GUID };
-      object[] previous = shell.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      ServiceInfo[] previous = ServiceRegistrations.Save(shell);
       var messages = new System.Collections.Generic.List<string>();
       var output = new Mock<IOutputService>();
       output.Setup(o => o.OutputString("General", It.IsAny<string>(), It.IsAny<bool>())).Callback<string, string, bool>((pane, text, activate) => messages.Add(text));
@@ -429,11 +425,7 @@ namespace Tests
       }
       finally
       {
-        for (int i = 0; i < shell.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(shell[i], previous[i]);
-          else
-            ServiceManager.RegisterService(shell[i], id => null);
+        ServiceRegistrations.Restore(shell, previous);
       }
     }
 
@@ -448,7 +440,7 @@ namespace Tests
     class Registered : IDisposable
     {
       static readonly Guid[] Replaced = { typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IIocContainer).GUID, typeof(IUIShell).GUID, typeof(IDataConnectionService).GUID };
-      readonly object[] previous = Replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+      readonly ServiceInfo[] previous = ServiceRegistrations.Save(Replaced);
       public readonly IIocContainer Container;
       public readonly Guid Id;
       public readonly System.Collections.ArrayList Connections = new System.Collections.ArrayList(); // the studio's connections
@@ -486,11 +478,7 @@ namespace Tests
 
       public void Dispose()
       {
-        for (int i = 0; i < Replaced.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(Replaced[i], previous[i]);
-          else
-            ServiceManager.RegisterService(Replaced[i], id => null);
+        ServiceRegistrations.Restore(Replaced, previous);
       }
     }
   }

@@ -121,7 +121,7 @@ namespace Tests
     {
       Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IFeaturesService).GUID, typeof(IDataConnectionService).GUID,
         typeof(IVisualStyleService).GUID, typeof(IImageRepository).GUID };
-      object[] previous = Array.ConvertAll(replaced, ServiceManager.TryGetService);
+      ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
       var root = new IocContainer();
       var providerContainer = new IocContainer(Guid.NewGuid(), root);
       root.Register(typeof(Devart.SytaTor.UI.Presenters.DatabaseComboBoxPresenter), typeof(Devart.SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter));
@@ -160,11 +160,7 @@ namespace Tests
       }
       finally
       {
-        for (int i = 0; i < replaced.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(replaced[i], previous[i]);
-          else
-            ServiceManager.RegisterService(replaced[i], id => null);
+        ServiceRegistrations.Restore(replaced, previous);
       }
     }
 
@@ -175,7 +171,7 @@ namespace Tests
     {
       Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IFeaturesService).GUID, typeof(IDataConnectionService).GUID,
         typeof(IVisualStyleService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID };
-      object[] previous = Array.ConvertAll(replaced, ServiceManager.TryGetService);
+      ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
       var root = new IocContainer();
       root.Register(typeof(Devart.SytaTor.UI.Presenters.DatabaseComboBoxPresenter), typeof(Devart.SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter));
       var connections = new Mock<IDataConnectionService>();
@@ -205,11 +201,7 @@ namespace Tests
       {
         wizard.Dispose();
         System.IO.File.Delete(script);
-        for (int i = 0; i < replaced.Length; i++)
-          if (previous[i] != null)
-            ServiceManager.AddService(replaced[i], previous[i]);
-          else
-            ServiceManager.RegisterService(replaced[i], id => null);
+        ServiceRegistrations.Restore(replaced, previous);
       }
     }
 
@@ -296,7 +288,7 @@ namespace Tests
         side.SchemaName = "shop";
         return side;
       }
-      object previous = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IIocContainer).GUID });
       ServiceManager.AddService(typeof(IIocContainer).GUID, root); // the SQL Server binder's resolvers ask the shell's container
       try
       {
@@ -315,10 +307,7 @@ namespace Tests
       }
       finally
       {
-        if (previous != null)
-          ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
-        else
-          ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+        ServiceRegistrations.Restore(new[] { typeof(IIocContainer).GUID }, previous);
         System.IO.Directory.Delete(folders, true);
       }
     }
@@ -342,7 +331,7 @@ namespace Tests
         System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "a.sql"), script);
         return folder;
       }
-      object previous = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IIocContainer).GUID });
       ServiceManager.AddService(typeof(IIocContainer).GUID, root);
       var wizard = (System.Windows.Forms.Form)service[sqlServer].CreateObject("SchemaComparisonWizard");
       try
@@ -366,10 +355,7 @@ namespace Tests
       finally
       {
         wizard.Dispose();
-        if (previous != null)
-          ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
-        else
-          ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+        ServiceRegistrations.Restore(new[] { typeof(IIocContainer).GUID }, previous);
         System.IO.Directory.Delete(folders, true);
       }
     }
@@ -383,7 +369,7 @@ namespace Tests
       var root = new IocContainer();
       var sqlServer = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440");
       new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
-      object previous = ServiceManager.TryGetService(typeof(IMessageService).GUID);
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IMessageService).GUID });
       var messages = new Mock<IMessageService>();
       ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
       var window = (System.Windows.Forms.Form)root[sqlServer].Resolve<IComparisonService>().Container.Resolve<IDataSourceExportForm>();
@@ -397,10 +383,7 @@ namespace Tests
       finally
       {
         window.Dispose();
-        if (previous != null)
-          ServiceManager.AddService(typeof(IMessageService).GUID, previous);
-        else
-          ServiceManager.RegisterService(typeof(IMessageService).GUID, id => null);
+        ServiceRegistrations.Restore(new[] { typeof(IMessageService).GUID }, previous);
       }
     }
   }
