@@ -165,5 +165,33 @@ namespace Tests
           ServiceManager.AddService(typeof(IOptionService).GUID, previous);
       }
     }
+
+    // A row of the member list as the built list makes it (CompletionItemsBuilder: a
+    // DeclarationCompletionItem of a table variable's column) gets its text through the list's
+    // own view (022's FlatView): a label control for its name, and its table as the parent name.
+    [Fact]
+    public void TheMemberListsViewShowsADeclarationItemsNameAndParent()
+    {
+      var assembly = typeof(CodeContext).Assembly;
+      var model = new Devart.SytaTor.ZalbeLia.Core.Features.Common.Models.DeclarationModel
+      {
+        DisplayText = "name",
+        ParentName = "@tv",
+        Type = DeclarationType.Column,
+        Path = new Devart.SytaTor.ZalbeLia.Core.Features.Common.Models.DeclarationPath(new ColumnDeclaration("name", new DataTypeInfo("nvarchar(20)"), null), 0),
+      };
+      object item = Activator.CreateInstance(assembly.GetType("Devart.SytaTor.ZalbeLia.Internal.DeclarationCompletionItem"), model, Devart.SytaTor.ZalbeLia.Internal.CompletionItemKind.Declaration);
+      var container = new Mock<IIocContainer> { DefaultValue = DefaultValue.Mock };
+      Type viewType = assembly.GetType("Devart.SytaTor.ZalbeLia.FlatView");
+      object view = Activator.CreateInstance(viewType, container.Object, System.Drawing.SystemFonts.DefaultFont);
+      var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
+      viewType.GetMethod("SpecifyColorSchema", flags).Invoke(view, new object[] { null }); // the label controls (UpdateColorSchema's last step)
+      var columns = ((TreeTable)viewType.GetMethod("GetMainTable").Invoke(view, null)).Columns;
+      object Value<T>(string column) => viewType.GetMethod("GetValue").MakeGenericMethod(typeof(T)).Invoke(view, new[] { item, columns.Single(c => c.Name == column) });
+
+      Assert.Equal("ColorizedLabelControl", viewType.GetMethod("GetControl").Invoke(view, new[] { item, columns.Single(c => c.Name == "NameColumn") })?.GetType().Name);
+      Assert.Equal("name", ((Devart.SytaTor.ZalbeLia.Core.Features.MemberList.TextColor[])Value<Devart.SytaTor.ZalbeLia.Core.Features.MemberList.TextColor[]>("NameColumn")).Single().Text);
+      Assert.Equal("@tv", Value<string>("ParentNameColumn"));
+    }
   }
 }

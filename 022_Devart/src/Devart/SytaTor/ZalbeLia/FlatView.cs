@@ -289,6 +289,9 @@ namespace Devart.SytaTor.ZalbeLia {
                 else if (item is CodeSnippetWrapper || item is CodeSnippet) {
                     cellControl = identifierControl;
                 }
+                else if (item is Internal.SqlCompletionItem sqlItem) { // the items the built list is made of (Internal.CompletionItemsBuilder)
+                    cellControl = sqlItem.GetItemType() == Internal.CompletionItemKind.Keyword ? dataTypeFlatControl : identifierControl;
+                }
             }
             return cellControl;
         }
@@ -390,7 +393,7 @@ namespace Devart.SytaTor.ZalbeLia {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string SpecifyParentName(object item) {
-            string parentName = null;
+            string parentName = (item as Internal.DeclarationCompletionItem)?.GetParentName();
             Declaration declaration = item as Declaration;
             if (declaration != null) {
                 if (IsReturnType(declaration)) {
