@@ -62,6 +62,24 @@ namespace Tests
       });
     }
 
+    // A script's CREATE FUNCTION and PROCEDURE declare their routines in its scope, with their parameters, so a call's
+    // parameter info has something to show without a server.
+    [Fact]
+    public void AScriptsCreateFunctionAndProcedureDeclareTheirRoutines()
+    {
+      var provider = new Devart.SytaTor.LanguageService.SqlServer.SqlServerScriptScopeProvider();
+      provider.SetScript("a.sql", new SqlServerTokenSourceProvider().GetTokens(
+        "CREATE FUNCTION dbo.f (@a int, @b nvarchar(10)) RETURNS int AS BEGIN RETURN @a END\nGO\nCREATE PROC p @x int, @y AS varchar(5) OUTPUT AS SELECT 1\nSELECT dbo.f(1, 2)"));
+      IScriptScope scope = (IScriptScope)provider.GetScope("a.sql");
+
+      var f = (FunctionDeclaration)scope.GetDeclarations(DeclarationType.Function).Single();
+      Assert.Equal("f", f.Name);
+      Assert.Equal(new[] { "@a int", "@b nvarchar" }, f.Members.GetMembersByMask(DeclarationType.Parameter).Select(m => m.Name + " " + ((ITypedDeclaration)m).DataTypeInfo.GetTypeString(null)).ToArray());
+      var p = (ICompositeDeclaration)scope.GetDeclarations(DeclarationType.Procedure).Single();
+      Assert.Equal(new[] { "@x", "@y" }, p.Members.GetMembersByMask(DeclarationType.Parameter).Select(m => m.Name).ToArray());
+      Assert.NotEqual(DeclarationType.None, f.Type & DeclarationType.StoredRoutine); // as parameter info picks a routine
+    }
+
     /// <summary>Runs the body with the code context at the end of a text, as the member list asks for it.</summary>
     private static void WithCollector(Action<Func<string, CodeContext>> body)
     {

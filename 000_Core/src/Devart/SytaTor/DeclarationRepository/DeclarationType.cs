@@ -64,7 +64,8 @@ namespace Devart.SytaTor.DeclarationRepository
     {
       return ReferenceEquals(type, null) ? null : DbObjectType.ToString(DbObjectType.FromBits(type), false);
     }
-    public static readonly DbObjectType StoredRoutine = Kind("StoredRoutine");
+    // Any routine: the completion reads it as a mask (type & StoredRoutine), as parameter and quick info find a function or procedure.
+    public static readonly DbObjectType StoredRoutine = Kind("StoredRoutine") | Function | TableValuedFunction | BuiltInFunction | BuiltInTableFunction | Procedure | MappedStoredRoutine;
     public static readonly DbObjectType SpatialReferenceSystem = Kind("SpatialReferenceSystem");
     public static readonly DbObjectType Role = Kind("Role");
     public static readonly DbObjectType Package = Kind("Package");

@@ -18,7 +18,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
   /// FromListItem named by the name's last part, each a reference to the table source of that name (a table
   /// variable too). A DECLARE at the outer level adds its variables to the script's scope: a table variable with its
-  /// columns, another variable with its type.
+  /// columns, another variable with its type; a CREATE FUNCTION or PROCEDURE there its routine with its parameters.
   /// </summary>
   public class SqlServerScriptScopeProvider : IScriptScopeProvider, IScopeProviderFactory
   {
@@ -58,6 +58,12 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         {
           Close(open, 0, tokens[i - (i > 0 ? 1 : 0)].End);
           i = AddVariables(root, tokens, i + 1) - 1;
+          continue;
+        }
+        if (word == "create" && depth == 0)
+        {
+          Close(open, 0, tokens[i - (i > 0 ? 1 : 0)].End);
+          i = AddRoutine(root, tokens, i + 1) - 1;
           continue;
         }
         if (tokens[i].Text == "(")
@@ -128,6 +134,63 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         if (index >= tokens.Count || tokens[index].Text != ",")
           break;
         index++;
+      }
+      return index;
+    }
+
+    /// <summary>Adds the routine a CREATE [OR ALTER] FUNCTION or PROCEDURE at the index declares (by its name's last
+    /// part; a function with its result type) with its parameters; returns the index after them (of CREATE's next word
+    /// for anything else).</summary>
+    private static int AddRoutine(ScriptScope scope, List<SqlToken> tokens, int index)
+    {
+      int start = index - 1;
+      if (index + 1 < tokens.Count && string.Equals(tokens[index].Text, "or", StringComparison.OrdinalIgnoreCase))
+        index += 2;
+      string kind = index < tokens.Count ? tokens[index].Text.ToLowerInvariant() : null;
+      bool function = kind == "function";
+      if (!function && kind != "procedure" && kind != "proc")
+        return start + 1;
+      string name = null;
+      for (index++; index < tokens.Count && SqlServerSyntaxSchema.Instance.IsIdentifier(tokens[index].Type, false); index += 2)
+      {
+        name = tokens[index].Text;
+        if (index + 1 >= tokens.Count || tokens[index + 1].Text != ".")
+        {
+          index++;
+          break;
+        }
+      }
+      if (name == null)
+        return index;
+      IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(tokens[start].Start, tokens[index - 1].End));
+      TypedDeclaration routine = function ? new FunctionDeclaration(name, DeclarationType.Function, default(Devart.Windows.Forms.Drawing.ImageResource), null, location)
+        : new TypedDeclaration(name, DeclarationType.Procedure, default(Devart.Windows.Forms.Drawing.ImageResource), null, location);
+      scope.AddDeclaration(routine);
+      int depth = 0;
+      for (; index < tokens.Count; index++)
+      {
+        string text = tokens[index].Text;
+        if (depth == 0 && (string.Equals(text, "as", StringComparison.OrdinalIgnoreCase) || string.Equals(text, "with", StringComparison.OrdinalIgnoreCase) || string.Equals(text, "returns", StringComparison.OrdinalIgnoreCase)))
+          break;
+        depth += text == "(" ? 1 : text == ")" ? -1 : 0;
+        if (depth < 0 || (function && depth == 0 && text == ")"))
+        {
+          index++;
+          break;
+        }
+        if (SqlServerSyntaxSchema.Instance.IsUserVariable(text) && index + 1 < tokens.Count)
+        {
+          int type = string.Equals(tokens[index + 1].Text, "as", StringComparison.OrdinalIgnoreCase) && index + 2 < tokens.Count ? index + 2 : index + 1;
+          routine.Members.Add(new ParameterDeclaration(text, new DataTypeInfo(tokens[type].Text), System.Data.ParameterDirection.Input, location) { Parent = routine });
+        }
+      }
+      if (function && index + 1 < tokens.Count && string.Equals(tokens[index].Text, "returns", StringComparison.OrdinalIgnoreCase))
+      {
+        bool table = string.Equals(tokens[index + 1].Text, "table", StringComparison.OrdinalIgnoreCase) || SqlServerSyntaxSchema.Instance.IsUserVariable(tokens[index + 1].Text);
+        routine.DataTypeInfo = table ? null : new DataTypeInfo(tokens[index + 1].Text);
+        if (table)
+          routine.Type = DeclarationType.TableValuedFunction;
+        index += 2;
       }
       return index;
     }
