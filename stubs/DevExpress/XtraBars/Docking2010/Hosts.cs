@@ -50,7 +50,10 @@ namespace DevExpress.XtraBars.Docking2010
     {
       base.OnEnter(e);
       BaseView view = Owner as BaseView;
-      if (view != null)
+      // Mono raises Enter before the focus has moved in; the view tells of it once the focus is inside (IsFocused).
+      if (view != null && IsHandleCreated)
+        BeginInvoke(new MethodInvoker(view.RaiseGotFocus));
+      else if (view != null)
         view.RaiseGotFocus();
     }
   }
