@@ -713,7 +713,12 @@ namespace Tests
         var page = (Control)control.DbObjectEditor.EditorPages["SystemPrivileges"].EditorPage;
         Assert.Same(tabs.TabPages[2], page.Parent);
         var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)page.Controls.Find("dgPrivileges", true)[0]).MainView;
-        view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Reload"), view.Columns["Granted"], true);
+        // Reload's Granted cell ticked in its editor (a check box, the column holding booleans) and left.
+        view.FocusedRowHandle = view.LocateByValue(0, view.Columns["Name"], "Reload");
+        view.FocusedColumn = view.Columns["Granted"];
+        view.ShowEditor();
+        ((DevExpress.XtraEditors.CheckEdit)view.ActiveEditor).Checked = true;
+        view.CloseEditor();
         Assert.Equal("GRANT RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
       }
     }

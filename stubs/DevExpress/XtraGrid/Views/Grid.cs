@@ -1013,7 +1013,8 @@ namespace DevExpress.XtraGrid.Views.Grid
       if (bounds.IsEmpty)
         return;
       RepositoryItem item = GetRowCellRepositoryItem(rowHandle, column);
-      BaseEdit editor = item == null ? new TextEdit() : item.CreateEditor();
+      // A column of booleans with no editor of its own is edited with a check box, as the grid's default editors give it.
+      BaseEdit editor = item != null ? item.CreateEditor() : column.ColumnType == typeof(bool) ? (BaseEdit)new CheckEdit() : new TextEdit();
       if (item != null && editor.Properties.GetType().IsInstanceOfType(item))
         editor.Properties.Assign(item);
       editor.Bounds = bounds;

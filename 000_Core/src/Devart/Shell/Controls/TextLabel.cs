@@ -5,14 +5,15 @@ using System.Windows.Forms;
 namespace Devart.Shell.Controls
 {
   /// <summary>
-  /// A label whose text the user can select and copy: a read-only, borderless text box that takes
-  /// its parent's background and is skipped by the Tab key.
+  /// A label whose text the user can select and copy: a read-only, borderless text box of as many
+  /// lines as its text holds, that takes its parent's background and is skipped by the Tab key.
   /// </summary>
   public class TextLabel : TextBox
   {
     public TextLabel()
     {
       ReadOnly = true;
+      Multiline = true;
       BorderStyle = BorderStyle.None;
       TabStop = false;
       Cursor = Cursors.Default;

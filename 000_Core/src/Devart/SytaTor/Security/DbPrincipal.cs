@@ -6,5 +6,11 @@ namespace Devart.SytaTor.Security
   public abstract class DbPrincipal : DbObject, IDbPrincipal
   {
     public PrivilegeCollection SystemPrivileges { get; protected set; } = new PrivilegeCollection();
+
+    /// <summary>The principal's name, as the security manager's header and tree show it.</summary>
+    public override string ToString()
+    {
+      return Name;
+    }
   }
 }
