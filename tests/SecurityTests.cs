@@ -535,13 +535,14 @@ namespace Tests
 
     // Security opens 019's MySQL security manager: its control reads the "MySqlOptions" group that Studio/registry gives
     // the manager's module, and shows the tree that the MySQL container's registrations make for its connection: the
-    // accounts that the local MariaDB shows studio_test, as users, or grouped under their hosts.
+    // accounts that the local MariaDB shows studio_test, as users, or grouped under their hosts. A user's object names
+    // itself (ToString) as the manager's header shows it.
     [Fact]
     public void TheMySqlSecurityManagersRegistrationsListTheAccountsTheLocalServerShowsByUserAndByHost()
     {
       OnLocalServer(hierarchy =>
       {
-        Assert.Contains("studio_test@localhost", Children(hierarchy, null).Select(n => n.Text + "@" + ((MySqlUser)n.NodeObject).Host));
+        Assert.Contains("studio_test@localhost", Children(hierarchy, null).Select(n => n.NodeObject + "@" + ((MySqlUser)n.NodeObject).Host));
         hierarchy.SchemaType = SchemaType.Host;
         INode host = Children(hierarchy, null).Single(n => n.Text == "localhost");
         Assert.Contains("studio_test", Children(hierarchy, host).Select(n => n.Text));

@@ -190,7 +190,8 @@ namespace Devart.Shell.ErrorReport
       if (exception == null)
         return;
       TraceException(sender, exception);
-      if (!reportingEnabled || fatalErrorReported)
+      // A cancellation (the user's No or Cancel, thrown so that the caller stops) is no error to report.
+      if (!reportingEnabled || fatalErrorReported || exception is OperationCanceledException)
         return;
       // An exception raised while a report is being shown is traced only, so that a failing
       // report dialog cannot open reports without end.
