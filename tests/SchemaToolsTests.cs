@@ -315,7 +315,8 @@ namespace Tests
     // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
     // container and hands it the provider's comparison and the database (001's project command has it made by the
     // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs
-    // and shows the synchronization script (the scripts parsed by SQL Server's source).
+    // and shows the synchronization script (the scripts parsed by SQL Server's source; a column's default constraint
+    // is written with the column).
     [Fact]
     public void TheSchemaComparisonWizardComparesTwoScriptsFoldersAndShowsTheScript()
     {
@@ -343,13 +344,13 @@ namespace Tests
         server.Setup(i => i.GetProperty("DefaultSchema")).Returns("dbo");
         ((IWizard)wizard).SetProperty("SourceDataConnectionSupport", Mock.Of<IDataConnectionSupport>(c => c.ServerInformation == server.Object));
         wizard.Show();
-        wizard.Controls.Find("source", true)[0].Text = Folder("source", "CREATE TABLE orders (id int, total money)");
+        wizard.Controls.Find("source", true)[0].Text = Folder("source", "CREATE TABLE orders (id int, total money CONSTRAINT df_total DEFAULT (0))");
         wizard.Controls.Find("target", true)[0].Text = Folder("target", "CREATE TABLE dbo.orders (id int)\nCREATE TABLE dbo.old (id int)");
         ((System.Windows.Forms.Button)wizard.Controls.Find("compare", true)[0]).PerformClick();
         var list = (System.Windows.Forms.ListView)wizard.Controls.Find("objects", true)[0];
         Assert.Equal(new[] { "Table dbo.orders Different", "Table dbo.old TargetOnly" },
           list.Items.Cast<System.Windows.Forms.ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<System.Windows.Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text))));
-        Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL", "GO", ""),
+        Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL DEFAULT (0)", "GO", ""),
           wizard.Controls.Find("script", true)[0].Text.Replace("\r\n", Environment.NewLine));
       }
       finally

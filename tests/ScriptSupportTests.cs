@@ -406,6 +406,39 @@ namespace Tests
       }
     }
 
+    // Issue 18: a column's defaults (named, unnamed, WITH VALUES) and CREATE INDEX, read by SQL Server's source into
+    // 017's default constraints and index of the table; the binder links each default to its column.
+    [Fact]
+    public void DefaultsAndIndexesOfAScriptsFolderAreReadInto017sModels()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE orders (id int CONSTRAINT df_id DEFAULT (-1) NOT NULL, made datetime DEFAULT getdate() WITH VALUES)\nGO\n" +
+        "CREATE UNIQUE NONCLUSTERED INDEX ix_made ON dbo.orders (made DESC, id)");
+      try
+      {
+        IocContainer container = SqlServerContainer();
+        var connection = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(folder));
+        connection.DefaultOwners[DbObjectType.Database] = "shop";
+        connection.DefaultOwners[DbObjectType.Schema] = "dbo";
+        IList<IDbObjectModel> models = container.Resolve<IObjectMapper>("FolderMapper", connection).Load(null, new RepositoryOptions(connection));
+
+        var defaults = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlDefaultConstraintModel>().ToArray();
+        Assert.Equal(new[] { "(-1) False False id", "getdate() True True made" }, defaults.Select(d => string.Join(" ", d.Expression, d.IsSystemNamed, d.WithValues,
+          d.GetReference("DefaultConstraint_Column").Name)));
+        Assert.Equal("df_id", defaults[0].Name);
+        var index = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlRelationalIndexModel>().Single();
+        Assert.True(index.IsUnique && !index.IsClustered);
+        Assert.Equal("ix_made", index.Name);
+        Assert.Equal("orders", index.GetReference("Parent").Name);
+        Assert.Equal(new[] { "made True", "id False" }, index.SortOrders.Select(o => o.Key + " " + (o.Value == SortDirection.Descending)));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
     private static IList<IDbObjectModel> BuildSqlServer(Action<Action<uint, object[]>> play)
     {
       IocContainer container = SqlServerContainer();

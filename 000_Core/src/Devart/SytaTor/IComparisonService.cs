@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using Devart.Shell;
 
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// A provider's schema comparison: writes the script that brings objects from one state to another.
+  /// A provider's schema comparison: writes the script that brings objects from one state to another. As a service of
+  /// the shell (001's project command asks for it so), the projects module gives it (Studio/registry).
   /// </summary>
+  [Guid("A01773FD-93DB-4E16-BA56-7AAA0DEA02DF")]
   public interface IComparisonService
   {
     /// <summary>The maker of the provider's comparison objects ("SchemaComparisonWizard"...).</summary>

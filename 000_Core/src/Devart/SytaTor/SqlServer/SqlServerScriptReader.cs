@@ -13,7 +13,8 @@ namespace Devart.SytaTor.SqlServer
   /// The syntax actions of the script object builder (016's ScriptObjectBuilder, 017's SqlScriptObjectBuilder) that
   /// SQL Server's source raises when it parses a script (SqlServerSource.Parse(ParseOptions, ISqlScriptState)), read
   /// over SQL Server's tokens: CREATE TABLE with its columns (type and sizes, NULL/NOT NULL, IDENTITY(seed, step)), its
-  /// primary, unique and foreign keys and checks, named or not; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
+  /// primary, unique and foreign keys, checks and a column's default, named or not; CREATE [UNIQUE] [NON]CLUSTERED INDEX
+  /// with its table and columns; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
   /// body between AS and the batch's end, a trigger's table, the object's text); GRANT/DENY/REVOKE. Names keep their
   /// parts (schema-qualified, a skipped part empty).
   /// </summary>
@@ -180,6 +181,12 @@ namespace Devart.SytaTor.SqlServer
       SqlToken create = this.tokens[this.index++];
       if (this.Is("OR") && this.Is("ALTER", 1))
         this.index += 2;
+      if (this.Is("UNIQUE") || this.Is("CLUSTERED") || this.Is("NONCLUSTERED") || this.Is("INDEX"))
+      {
+        if (!this.bodyOpen) // in a routine's body the builder takes nothing
+          this.ReadIndex(create, createAt);
+        return;
+      }
       string kind = this.Take("TABLE") ? "Table" : this.Take("VIEW") ? "View" : this.Take("PROCEDURE") || this.Take("PROC") ? "Procedure"
         : this.Take("FUNCTION") ? "Function" : this.Take("TRIGGER") ? "Trigger" : null;
       if (kind == null || this.bodyOpen && kind != "Table") // in a routine's body only a table (the builder takes nothing there)
@@ -211,6 +218,36 @@ namespace Devart.SytaTor.SqlServer
           return;
         }
       }
+    }
+
+    /// <summary>[UNIQUE] [CLUSTERED|NONCLUSTERED] INDEX name ON table (column [ASC|DESC], ...): 017's "Index" of the table.</summary>
+    private void ReadIndex(SqlToken create, int createAt)
+    {
+      bool unique = this.Take("UNIQUE");
+      bool? clustered = this.Take("CLUSTERED") ? true : this.Take("NONCLUSTERED") ? false : (bool?)null;
+      if (!this.Take("INDEX") || !this.IsName || !this.Is("ON", 1))
+        return;
+      this.CloseObject(createAt - 1);
+      string name = this.tokens[this.index].Text;
+      this.index += 2;
+      SqlToken first = this.Token;
+      List<string> names = this.ReadName(); // the table's parts, then the index's name
+      names.Add(name);
+      this.Act(StartObject, create.Start);
+      this.Act(CreateModel, "Index", names, new TextSpan(first.Start, this.EndOf(this.index - 1)));
+      if (unique)
+        this.Act(SetProperty, "IsUnique");
+      if (clustered.HasValue)
+        this.Act(SetProperty, "IsClustered", clustered.Value);
+      if (this.Take("("))
+        while (this.index < this.tokens.Count && !this.Take(")"))
+        {
+          SqlToken column = this.tokens[this.index++];
+          this.Act(SetProperty, "AddColumn", column.Text, this.Is("DESC") || this.Is("ASC") ? this.Token.Text : null, new TextSpan(column.Start, column.End));
+          this.Skip();
+          this.Take(",");
+        }
+      this.Act(EndObject, this.EndOf(this.index - 1));
     }
 
     /// <summary>The view, routine or trigger still open ends at the token given (the batch's last).</summary>
@@ -274,11 +311,11 @@ namespace Devart.SytaTor.SqlServer
       this.Act(EndObject, this.EndOf(this.index - 1));
     }
 
-    /// <summary>A primary or unique key or a check (a table's or a column's); false for anything else.</summary>
+    /// <summary>A primary or unique key, a check (a table's or a column's) or a column's default; false for anything else.</summary>
     private bool ReadConstraint(string name, bool ofTable)
     {
       bool primary = this.Is("PRIMARY") && this.Is("KEY", 1), foreign = this.Is("FOREIGN") && this.Is("KEY", 1) || this.Is("REFERENCES");
-      if (!primary && !foreign && !this.Is("UNIQUE") && !this.Is("CHECK") || foreign && this.bodyOpen) // a reference in a body would go to the routine
+      if (!primary && !foreign && !this.Is("UNIQUE") && !this.Is("CHECK") && (ofTable || !this.Is("DEFAULT")) || foreign && this.bodyOpen) // a reference in a body would go to the routine
         return false;
       this.Act(StartObject, this.Token.Start);
       object[] names = name == null ? new object[0] : new object[] { name };
@@ -296,6 +333,22 @@ namespace Devart.SytaTor.SqlServer
           this.Act(AddReference, table, new TextSpan(first.Start, this.EndOf(this.index - 1)), DbObjectType.Table, "TargetObject");
           if (this.Is("("))
             this.Act(SetProperty, "FK_ReferencesColumn", this.ReadList());
+        }
+      }
+      else if (this.Take("DEFAULT"))
+      {
+        this.Act(CreateModel, new object[] { "DefaultConstraint" }.Concat(names).ToArray());
+        int start = this.index;
+        if (!this.Take("-"))
+          this.Take("+");
+        if (!this.Is("("))
+          this.index++;
+        this.ReadList(); // a parenthesized value, or a function's arguments
+        this.Act(SetProperty, "SetExpression", start < this.index ? this.Cut(this.tokens[start].Start, this.EndOf(this.index - 1)) : string.Empty);
+        if (this.Is("WITH") && this.Is("VALUES", 1))
+        {
+          this.index += 2;
+          this.Act(SetProperty, "WithValues");
         }
       }
       else if (this.Take("CHECK"))

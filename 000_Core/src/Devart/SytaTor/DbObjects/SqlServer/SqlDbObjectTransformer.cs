@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects.SqlServer
   /// <summary>
   /// The SQL Server provider's object of a repository's model (020's source control repository turns the models read
   /// from scripts into the objects it compares): a table with its columns (type with its sizes, nullability, identity,
-  /// default), and views, procedures, functions and triggers with the source text the script builder kept. The
+  /// default, or its default constraint's expression), and views, procedures, functions and triggers with the source text the script builder kept. The
   /// objects stand in the model's database and schema, with no connection. Other kinds are refused.
   /// </summary>
   public class SqlDbObjectTransformer : IDbObjectTransformer
@@ -30,7 +30,7 @@ namespace Devart.SytaTor.DbObjects.SqlServer
           {
             Nullable = column.Nullable,
             IsIdentity = column is SqlColumnModel && ((SqlColumnModel)column).IsIdentity,
-            DefaultValue = column.DefaultValue
+            DefaultValue = column.DefaultValue ?? DefaultOf(column)
           });
         return table;
       }
@@ -47,6 +47,13 @@ namespace Devart.SytaTor.DbObjects.SqlServer
         throw new NotSupportedException(string.Format("A {0} model is not made into a SQL Server object.", model.Type));
       source.Text = ((DbObjectModel)model).Properties.GetProperty<string>((byte)ObjectProperty.SourceText);
       return source;
+    }
+
+    /// <summary>The expression of the column's default constraint, which the binder links to it ("DefaultObject").</summary>
+    private static string DefaultOf(IDbObjectModel column)
+    {
+      IDbObjectReference reference = column.GetReference("DefaultObject");
+      return reference != null && reference.Object is SqlDefaultModel ? ((SqlDefaultModel)reference.Object).Expression : null;
     }
 
     /// <summary>The type as a column's DDL writes it: its name, then its sizes in brackets ("decimal(10, 2)", -1 as "max").</summary>
