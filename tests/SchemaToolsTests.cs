@@ -361,6 +361,34 @@ namespace Tests
       }
     }
 
+    // Issue 18: the comparison wizard from the start: the projects module runs 001's project node command
+    // SchemaComparisonNew (group DatabaseCompare) on the current project's node, as a shortcut runs it with no node
+    // chosen: hidden with no project open, shown and enabled on the open project.
+    [Fact]
+    public void TheProjectsModuleRunsTheProjectNodesSchemaComparisonCommandOnTheCurrentProject()
+    {
+      var module = new Devart.SytaTor.Projects.ProjectsModule();
+      var projects = new Mock<IProjectService>();
+      var command = new Mock<ICommand>();
+      command.SetupAllProperties();
+      command.Setup(c => c.Name).Returns("SchemaComparisonNew");
+      command.Setup(c => c.Group).Returns("DatabaseCompare");
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IProjectService).GUID });
+      ServiceManager.AddService(typeof(IProjectService).GUID, projects.Object);
+      try
+      {
+        module.UpdateCommand(command.Object, null);
+        Assert.False(command.Object.Visible || command.Object.Enabled);
+        projects.Setup(p => p.CurrentProject).Returns(new Devart.SytaTor.Projects.DbProject(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Sales.dbp"), true));
+        module.UpdateCommand(command.Object, null);
+        Assert.True(command.Object.Visible && command.Object.Enabled);
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(new[] { typeof(IProjectService).GUID }, previous);
+      }
+    }
+
     // Issue 18: the export window that the SQL Server provider's NewSchemaSnapshot and CreateScriptsFolderOrSnapshot
     // commands resolve from its comparison container (002's CreateScriptsForm): opened with no connection, as the
     // started studio opens it with nothing chosen in the explorer, Create warns that a connection is needed.
