@@ -315,7 +315,8 @@ namespace Tests
     // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
     // container and hands it the provider's comparison and the database (001's project command has it made by the
     // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs
-    // and shows the synchronization script (the scripts parsed by SQL Server's source).
+    // and shows the synchronization script (the scripts parsed by SQL Server's source; a column's default constraint
+    // is written with the column).
     [Fact]
     public void TheSchemaComparisonWizardComparesTwoScriptsFoldersAndShowsTheScript()
     {
@@ -343,13 +344,13 @@ namespace Tests
         server.Setup(i => i.GetProperty("DefaultSchema")).Returns("dbo");
         ((IWizard)wizard).SetProperty("SourceDataConnectionSupport", Mock.Of<IDataConnectionSupport>(c => c.ServerInformation == server.Object));
         wizard.Show();
-        wizard.Controls.Find("source", true)[0].Text = Folder("source", "CREATE TABLE orders (id int, total money)");
+        wizard.Controls.Find("source", true)[0].Text = Folder("source", "CREATE TABLE orders (id int, total money CONSTRAINT df_total DEFAULT (0))");
         wizard.Controls.Find("target", true)[0].Text = Folder("target", "CREATE TABLE dbo.orders (id int)\nCREATE TABLE dbo.old (id int)");
         ((System.Windows.Forms.Button)wizard.Controls.Find("compare", true)[0]).PerformClick();
         var list = (System.Windows.Forms.ListView)wizard.Controls.Find("objects", true)[0];
         Assert.Equal(new[] { "Table dbo.orders Different", "Table dbo.old TargetOnly" },
           list.Items.Cast<System.Windows.Forms.ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<System.Windows.Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text))));
-        Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL", "GO", ""),
+        Assert.Equal(string.Join(Environment.NewLine, "DROP TABLE [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] money NULL DEFAULT (0)", "GO", ""),
           wizard.Controls.Find("script", true)[0].Text.Replace("\r\n", Environment.NewLine));
       }
       finally
@@ -357,6 +358,34 @@ namespace Tests
         wizard.Dispose();
         ServiceRegistrations.Restore(new[] { typeof(IIocContainer).GUID }, previous);
         System.IO.Directory.Delete(folders, true);
+      }
+    }
+
+    // Issue 18: the comparison wizard from the start: the projects module runs 001's project node command
+    // SchemaComparisonNew (group DatabaseCompare) on the current project's node, as a shortcut runs it with no node
+    // chosen: hidden with no project open, shown and enabled on the open project.
+    [Fact]
+    public void TheProjectsModuleRunsTheProjectNodesSchemaComparisonCommandOnTheCurrentProject()
+    {
+      var module = new Devart.SytaTor.Projects.ProjectsModule();
+      var projects = new Mock<IProjectService>();
+      var command = new Mock<ICommand>();
+      command.SetupAllProperties();
+      command.Setup(c => c.Name).Returns("SchemaComparisonNew");
+      command.Setup(c => c.Group).Returns("DatabaseCompare");
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IProjectService).GUID });
+      ServiceManager.AddService(typeof(IProjectService).GUID, projects.Object);
+      try
+      {
+        module.UpdateCommand(command.Object, null);
+        Assert.False(command.Object.Visible || command.Object.Enabled);
+        projects.Setup(p => p.CurrentProject).Returns(new Devart.SytaTor.Projects.DbProject(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Sales.dbp"), true));
+        module.UpdateCommand(command.Object, null);
+        Assert.True(command.Object.Visible && command.Object.Enabled);
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(new[] { typeof(IProjectService).GUID }, previous);
       }
     }
 
