@@ -25,7 +25,7 @@ namespace Tests
     // The shell's services are global: those the tests replace are put back after each test.
     static Type Internal(string name) => typeof(ServiceManager).Assembly.GetType(name, true);
     static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID,
-      Internal("MetadataServices.IRepositoryService").GUID, Internal("TestRunnerContracts.ITestRunner").GUID };
+      Internal("MetadataServices.IRepositoryService").GUID, Internal("TestRunnerContracts.ITestRunner").GUID, typeof(IUIShell).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.GetService(id)).ToArray();
 
     public void Dispose()
@@ -248,6 +248,40 @@ namespace Tests
       runner.GetType().GetMethod("RunTests").Invoke(runner, new object[] { new[] { Test("Shop", "Sales", "test tax", server) } });
       Assert.False(started);
       Assert.Empty(executed);
+    }
+    // "Open test" (the test windows' OpenTest, AddNewTestWizard's finish): with the framework in the test's database the
+    // procedure's object is made by the provider's transformer and the provider's document provider (both as their
+    // [IocRegistration]s put them in the SQL Server container) opens its document on its Code view on the test's connection.
+    [Fact]
+    public void OpenTest_OpensTheProceduresObjectDocumentOnItsCodeViewInTheTestsDatabase()
+    {
+      var provider = new IocContainer();
+      provider.SetDefaultNativeContainer();
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(provider);
+      new IocModuleRegistration().Register(provider);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, Fake.Of<IIocContainer>((m, a) => m == "get_Item" ? provider : null));
+      ServiceManager.AddService(Internal("MetadataServices.IRepositoryService").GUID,
+        Fake.Of(Internal("MetadataServices.IRepositoryService"), (m, a) => m == "HasTestFramework" ? Task.FromResult(true) : null));
+      var opened = new List<object[]>();
+      ServiceManager.AddService(typeof(IUIShell).GUID, Fake.Of<IUIShell>((m, a) => { if (m == "OpenEditor") opened.Add(a); return null; }));
+      Guid editors = Guid.NewGuid();
+      var factory = Fake.Of<IDatabaseProviderObjectFactory>((m, a) => m == "get_ObjectEditorFactoryId" ? (object)editors : null);
+      var local1 = Fake.Of<IDataConnection>((m, a) => m == "get_Name" ? "Local1" : null);
+      var connection = Fake.Of<IDataConnectionSupport>((m, a) => m == "get_Factory" ? factory : m == "get_DataConnection" ? local1 : null);
+      var location = new ServerLocation("Server=127.0.0.1,1", connection);
+      var test = new Devart.SytaTor.DbObjectModels.SqlServer.SqlProcedureModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(new Devart.SytaTor.SqlServer.SqlServerNameConverter()), location)
+      {
+        Name = "test tax",
+        Parent = new Devart.SytaTor.DbObjectModels.DbObjectReference { Type = DbObjectType.Schema, Name = "Sales", Location = location,
+          Parent = new Devart.SytaTor.DbObjectModels.DbObjectReference { Type = DbObjectType.Database, Name = "Shop", Location = location } },
+      };
+
+      Internal("SqlTestGeneration.TestSupportHelpers").GetMethod("OpenTestProcedureAsync").Invoke(null, new object[] { test });
+
+      var call = Assert.Single(opened);
+      Assert.Equal(@"Procedure\[Shop].[Sales].[test tax]\Local1", call[0]);
+      Assert.Equal("Code", call[1]);
+      Assert.Equal(editors, call[2]);
     }
   }
 }

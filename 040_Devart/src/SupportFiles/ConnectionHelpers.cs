@@ -151,11 +151,13 @@ namespace Devart.SytaTor.TestSupport.SqlServer
     using System.Runtime.CompilerServices;
     using Devart.Shell;
 
+    [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Register(IIocContainerBuilder parent)
         {
+            parent.Register<Devart.SytaTor.SqlServer.SqlOpenSqlDocumentProvider, IOpenSqlDocumentProvider>(); // the document "open test" resolves
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Devart.SytaTor
               fullStatus = GetStatusString();
               cbOwner.Text = fullStatus;
             }
-            else if ((Visible && CanFocus) || ConnectOnActivate)
+            else if (((Visible && CanFocus) || ConnectOnActivate) && ConnectionSupport != null) // none yet when the window was shown first by Find Object: its connection set while hidden was dropped
         {
           try
           {

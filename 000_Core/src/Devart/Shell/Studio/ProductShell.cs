@@ -11,6 +11,7 @@ namespace Devart.Shell.Studio
   /// "SecurityManager": 019's registration of the security manager (ISecurityManager), which its editors are made with.
   /// "CodeSnippets", "GoToDefinition", "RefactorRename" (047's AppFeatures): 022's ZalbeLiaModule gives the snippet
   /// service, View > Code Snippets and Tools > Snippet Manager, and the Go To Definition/Declaration and Rename handlers.
+  /// "Search": 034's registration of the SQL Server object search provider, which Find Object asks the provider for.
   /// </summary>
   internal sealed class ProductShell : StudioShell
   {
@@ -28,6 +29,7 @@ namespace Devart.Shell.Studio
       features.AddFeature("CodeSnippets");
       features.AddFeature("GoToDefinition");
       features.AddFeature("RefactorRename");
+      features.AddFeature("Search");
     }
 
     /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>
