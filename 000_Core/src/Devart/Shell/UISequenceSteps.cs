@@ -59,6 +59,11 @@ namespace Devart.Shell
     LastUserPageForImmediateExeution = 4096 | Execute,
 
     /// <summary>A page that the step count leaves out (the progress page).</summary>
-    NonCountablePage = 8192
+    NonCountablePage = 8192,
+
+    /// <summary>The schema export's steps that add objects (a project's) and that follow an export: 012's connection
+    /// page keeps its template list as it is while a wizard runs in either.</summary>
+    AddObjects = 16384,
+    AfterExport = 32768
   }
 }

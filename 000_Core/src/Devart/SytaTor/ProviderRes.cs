@@ -464,5 +464,55 @@ namespace Devart.SytaTor
     {
       get { return "SqlProfilerOptionsControl_lbSettings_Text"; }
     }
+
+    public static string SchemaExportConnectionPage_chkAppendTimestamp_Text
+    {
+      get { return "SchemaExportConnectionPage_chkAppendTimestamp_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbPath_Text
+    {
+      get { return "SchemaExportConnectionPage_lbPath_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbFileName_Text
+    {
+      get { return "SchemaExportConnectionPage_lbFileName_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbDays_Text
+    {
+      get { return "SchemaExportConnectionPage_lbDays_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbQuantityMore_Text
+    {
+      get { return "SchemaExportConnectionPage_lbQuantityMore_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbFilesOlder_Text
+    {
+      get { return "SchemaExportConnectionPage_lbFilesOlder_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbCompressionLevel_Text
+    {
+      get { return "SchemaExportConnectionPage_lbCompressionLevel_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_lbCompressionComment_Text
+    {
+      get { return "SchemaExportConnectionPage_lbCompressionComment_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_gbAutodelete_Text
+    {
+      get { return "SchemaExportConnectionPage_gbAutodelete_Text"; }
+    }
+
+    public static string SchemaExportConnectionPage_gbCompression_Text
+    {
+      get { return "SchemaExportConnectionPage_gbCompression_Text"; }
+    }
   }
 }

@@ -43,7 +43,7 @@ namespace Devart.SytaTor.Wizards
 
 		private CheckEdit chkAppendTimestamp;
 
-		private LoadProjectControl loadProjectControl;
+		private Devart.SytaTor.Controls.LoadProjectControl loadProjectControl;
 
 		private SchemaExportWizard wiz;
 		private string WizardCaption;
@@ -108,7 +108,7 @@ namespace Devart.SytaTor.Wizards
 			btBrowse.Text = "...";
 
 			wiz.TemplateSaved += SchemaExportWizard_Template_Saved;
-			loadProjectControl.LoadTemplate += wiz.OnLoadTemplate;
+			loadProjectControl.LoadTemplate += wiz.LoadTemplate;
 			loadProjectControl.SelectTemplate += loadProjectControl_SelectTemplate;
 
 			exportFolderBrowseDescription = Devart.SytaTor.ProviderSR.SchemaExportFolderBrowseDescription;
@@ -154,17 +154,17 @@ namespace Devart.SytaTor.Wizards
 
 			wiz.AppendTimestamp = chkAppendTimestamp.Checked;
 
-			wiz.SaveDirToRegistry();
+			Devart.Shell.Common.Utils.RegUtils.SetDirectoryToRegistry(wiz.ExportFolder, "DbExportFolder");
 
 			base.SaveState();
 
 			// This is the same rule for the folder: a new path re-enables the file check.
-			if (!this.wiz.CheckFileName && this.wiz.Path != this.edPath.Text)
+			if (!this.wiz.CheckFileName && this.wiz.ExportFolder != this.edPath.Text)
 			{
 				this.wiz.CheckFileName = true;
 			}
-			this.wiz.Path = this.edPath.Text;
-			this.wiz.Extension = this.lbExtension.Text;
+			this.wiz.ExportFolder = this.edPath.Text;
+			this.wiz.FileNameSuffix = this.lbExtension.Text;
 
 			this.wiz.Compression.Compress = this.gbCompression.Checked;
 			this.wiz.Compression.ArchiveComment = (string)this.edCompressionComment.EditValue;
@@ -178,14 +178,14 @@ namespace Devart.SytaTor.Wizards
 			if (gbAutodelete.Checked && gbAutodelete.Enabled)
 			{
 				this.wiz.MaxDays = (int)edOlderThan.Value;
-				this.wiz.MaxFileCount = (int)edQuantityMore.Value;
+				this.wiz.MaxFilesCount = (int)edQuantityMore.Value;
 			}
 			else
 			{
 				// Zero in both limits means no auto delete. LoadStateInternal reads this back and
 				// unchecks the group when both are zero.
 				this.wiz.MaxDays = 0;
-				this.wiz.MaxFileCount = 0;
+				this.wiz.MaxFilesCount = 0;
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace Devart.SytaTor.Wizards
 
 			CanContinue = true;
 
-			this.edPath.Text = this.wiz.Path;
+			this.edPath.Text = this.wiz.ExportFolder;
 
 			OnDatabaseChanged(DatabaseName);
 
@@ -269,7 +269,7 @@ namespace Devart.SytaTor.Wizards
 			this.cbCompressionLevel.SelectedIndex = GetCompressionLevelIndex(this.wiz.Compression.CompressionLevel);
 
 			this.edOlderThan.Value = this.wiz.MaxDays;
-			this.edQuantityMore.Value = this.wiz.MaxFileCount;
+			this.edQuantityMore.Value = this.wiz.MaxFilesCount;
 			// The group's checked state is not stored. It is derived from the limits, so any value
 			// above zero in either limit turns it on.
 			this.gbAutodelete.Checked = this.edOlderThan.Value > 0 || this.edQuantityMore.Value > 0;
@@ -745,6 +745,14 @@ namespace Devart.SytaTor.Wizards
                 }
             }
         }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void edPath_TextChanged(object sender, EventArgs e)
+		{
+			// A folder typed into the box is checked again when the page is left (as SaveState does).
+			if (wiz != null && wiz.ExportFolder != edPath.Text)
+				wiz.CheckFileName = true;
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ChkAppendTimestamp_CheckedChanged(object sender, EventArgs e)

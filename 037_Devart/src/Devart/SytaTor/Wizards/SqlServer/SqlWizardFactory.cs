@@ -70,6 +70,10 @@ namespace Devart.SytaTor.Wizards.SqlServer
                     return new SqlRestoreWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
                 case "BackupWizard":
                     return new SqlBackupWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
+                case "SchemaExportWizard":
+                    return new SqlSchemaExportWizard();
+                case "SchemaImportWizard":
+                    return new SqlSchemaImportWizard();
 #if SQL_FORMATTING_WIZARD // the formatting wizard (SqlFormattingWizard) stands in no file of the tree
                 case "SqlFormattingWizard":
                     return WizardFactory.Instantiate(() =>
