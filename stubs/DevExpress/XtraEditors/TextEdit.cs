@@ -356,14 +356,20 @@ namespace DevExpress.XtraEditors
       return button.Visible;
     }
 
+    private bool removingButtons; // a button taken away can move the focus and change the properties again
+
     private void UpdateButtons()
     {
+      if (removingButtons)
+        return;
       RepositoryItemButtonEdit p = base.Properties as RepositoryItemButtonEdit;
+      removingButtons = true;
       foreach (Button control in buttonControls)
       {
         Controls.Remove(control);
         control.Dispose();
       }
+      removingButtons = false;
       buttonControls.Clear();
       if (p == null)
         return;
