@@ -458,6 +458,58 @@ namespace Tests
       Assert.Equal("SELECT c.Name, c.Id AS Code FROM Customers c", builder.GetStatementText(null));
     }
 
+    // A left click on a column's check box in the diagram (the diagram's hit test at the 12×12 box in the column's row)
+    // picks the column into the select list and a second one takes it out; the Where editor's add button adds a clause
+    // on the first column of the query's tables (the editor's columns are the FROM items' own).
+    [Fact]
+    public void Diagram_ColumnsCheckBoxClickPicksTheColumn_AndTheWhereEditorAddsAClauseOnAColumnOfTheTables()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c"));
+      object view = typeof(QueryBuilderControl).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+      var diagram = (Devart.Diagram.Diagram)view.GetType().GetProperty("Diagram", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+      Devart.Diagram.Controller field = diagram.ControllerService.Controllers.First(c => (c.Model as IFieldModel)?.Name == "Country");
+      var box = (Devart.Diagram.ShapeBase)((Devart.Diagram.Controller)field.GetType().GetField("cbInSelect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field)).Shape;
+      var port = diagram.ControllerService.InteractionService.ViewPortService;
+      Action click = () => typeof(System.Windows.Forms.Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(diagram.ViewService.DrawService.DiagramControl,
+        new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, (int)((box.WorldBounds.Left + 6 - port.Location.XValue) * port.Scale),
+          (int)((box.WorldBounds.Top + 6 - port.Location.YValue) * port.Scale), 0) });
+      click();
+      Assert.Equal("SELECT c.Name, c.Country FROM Customers c", builder.GetStatementText(null));
+      click();
+      Assert.Equal("SELECT c.Name FROM Customers c", builder.GetStatementText(null));
+
+      var where = new WhereEditorControl(builder, EditorType.Where);
+      where.SynchronizeWithControls();
+      where.AddClause(where.RootNode);
+      Assert.Equal("c.Id", ((DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0]).FirstOperand.PropertyName);
+    }
+
+    // The Selection tab's Sort cell of a select item orders the query by the item's column.
+    [Fact]
+    public void Actions_SortCellOfASelectItem_OrdersByItsColumn()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c"));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<OrderType>(ActionType.SetOrder, builder.CurrentSelectStatement.SelectList[0], OrderType.Desc, string.Empty, builder));
+      Assert.Equal("SELECT c.Name FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
+    }
+
+    // Giving the builder its connection before anything was designed changes no undo stack, so the document (which
+    // writes the design's text back on a change) keeps its text.
+    [Fact]
+    public void Builder_GivenItsConnectionWithNothingDone_TellsOfNoChange()
+    {
+      QueryBuilderControl builder = Builder();
+      int changes = 0;
+      builder.UndoManager.Changed += (s, e) => changes++;
+      builder.ConnectionSupport = Connection();
+      Assert.Equal(0, changes);
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
+      builder.ConnectionSupport = Connection();
+      Assert.Equal(2, changes);
+    }
+
     // The builder opens its root statement's page (004's statement control with its diagram and clause editors), and
     // tables of my own put into the statement give its SELECT text.
     [Fact]

@@ -150,12 +150,12 @@ namespace Devart.SytaTor
                 }
             }
 
-            // Dropping the connection happens after base.Dispose and goes through the
+            // Dropping the connection (on Dispose, not from the finalizer) happens after base.Dispose and goes through the
             // ConnectionSupport setter. Overrides of CheckIfCanChangeConnection and
             // AssignConnectionSupport therefore still run, and codeEditor is already null by then.
             base.Dispose(disposing);
 
-            if (this.dataConnectionSupport != null)
+            if (disposing && this.dataConnectionSupport != null)
                 this.ConnectionSupport = null;
         }
         #endregion

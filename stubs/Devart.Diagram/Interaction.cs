@@ -330,6 +330,9 @@ namespace Devart.Diagram
                 done |= controller.Execute(command);
             return done;
         }
+
+        /// <summary>Gives the command to that controller (a column's check box: to its row, selected or not).</summary>
+        public override bool Execute(Controller controller) { return controller.Execute(GetAggregateCommand()); }
     }
 
     public class ActionCollection : List<Type> { }

@@ -264,6 +264,21 @@ namespace Devart.Diagram
     public abstract class InteractionShape : ShapeBase
     {
         protected InteractionShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        /// <summary>A check box that is no button draws at its Location in its host shape's coordinates: the canvas is moved to the host's origin while it paints.</summary>
+        public override void Paint(ICanvas canvas)
+        {
+            if (this is ButtonShapeBase || ParentShape == null)
+            {
+                base.Paint(canvas);
+                return;
+            }
+            PointD origin = GetWorldLocation() - Location;
+            Matrix transform = canvas.UsedGraphics.Transform;
+            canvas.UsedGraphics.TranslateTransform((float)origin.XValue, (float)origin.YValue);
+            base.Paint(canvas);
+            canvas.UsedGraphics.Transform = transform;
+        }
     }
 
     /// <summary>A shape made for a controller, or as a response of the kind it names (a selection or focus frame, a hover mark).</summary>

@@ -103,6 +103,8 @@ namespace Devart.Ole.UndoManager
     /// <summary>Null discards both stacks; a unit discards it and the units done before it.</summary>
     public void DiscardFrom(IOleUndoUnit pUU)
     {
+      if (pUU == null && undoStack.Count == 0 && redoStack.Count == 0)
+        return; // no stack changes
       bool wasClean = IsCleanState;
       if (pUU == null)
       {

@@ -115,6 +115,9 @@ namespace Devart.SytaTor.QueryBuilder
         case ActionType.SetOrderType:
         case ActionType.AddToOrder:
           return SetOrder((Expression)Target, (OrderType)(object)Value);
+        case ActionType.SetOrder: // the Sort cell of a select item: its column in its FROM item
+          SelectListItem sorted = (SelectListItem)Target;
+          return SetOrder(new Expression(null) { Reference = sorted.Reference, ParentExpression = statement.FindFromListItem(sorted) }, (OrderType)(object)Value);
         default:
           throw new NotSupportedException("The query builder action " + ActionType + " is not written yet");
       }

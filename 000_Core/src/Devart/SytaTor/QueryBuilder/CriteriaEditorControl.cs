@@ -109,8 +109,24 @@ namespace Devart.SytaTor.QueryBuilder
     /// <summary>Builds the tree anew from the statement (a derived editor adds the clause's condition).</summary>
     public virtual void SynchronizeWithControls()
     {
-      CreateFilterColumnCollection();
+      SourceControl = CreateColumnsSource();
       BuildTreeFromCondition();
+    }
+
+    /// <summary>The columns a condition can name (the source of the editor's columns): each FROM item's, as the statement names them (alias.column).</summary>
+    private System.Data.DataTable CreateColumnsSource()
+    {
+      var source = new System.Data.DataTable();
+      var select = Statement as SelectStatement;
+      if (select != null)
+        foreach (FromListItem item in select.FromList)
+          foreach (object column in item.Columns)
+          {
+            string name = item.GetIdentifier(IdentifierOptions.MarkAliases) + "." + select.GetName(column, false);
+            if (!source.Columns.Contains(name))
+              source.Columns.Add(name, typeof(string));
+          }
+      return source;
     }
 
     public virtual void Clear()

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.QueryBuilder
     {
         public ThreeStateCheckController(ControllerService controllerService) : base(controllerService) { }
 
-        protected override IShape CreateShape() { return new ThreeStateCheckShape(ControllerService.ViewService, this); }
+        protected override IShape CreateShape() { return new ThreeStateCheckShape(ControllerService.ViewService, this) { Size = new SizeD(12, 12) }; }
 
         public CheckState CheckState
         {

@@ -37,7 +37,7 @@ namespace Devart.SytaTor.QueryBuilder
       string name = names.Build(names.Validate(table.Identifier, options), field.IsAsterisk ? "*" : names.Validate(field.Name, options));
       if (((ToggleInSelectCommand)command).InSelect)
         return new Action<string>(ActionType.SelectField, null, name, QueryBuilder);
-      SelectListItem item = QueryBuilder.CurrentSelectStatement.SelectList.FirstOrDefault(i => string.Equals(i.Text, name, StringComparison.OrdinalIgnoreCase));
+      SelectListItem item = QueryBuilder.CurrentSelectStatement.SelectList.FirstOrDefault(i => string.Equals(QueryBuilder.SqlGenerator.Generate(i, false), name, StringComparison.OrdinalIgnoreCase)); // the item as written (its text is cleared once it is analysed)
       return item == null ? null : new Action<string>(ActionType.RemoveFromSelectList, item, null, QueryBuilder);
     }
   }
