@@ -87,5 +87,19 @@ namespace Tests
       Assert.IsType<bool>(group.GetValue("ShowSnippetPreview"));
       Assert.IsType<int>(group.GetValue("CodeSnippetsSplitterDistanceRatio"));
     }
+
+    // Insert Snippet: 022's snippet controller takes the buffer version when its session begins, inserts, and
+    // then reads its field offsets (of the text after its insert) at that version; a read at a version the
+    // text has not reached is refused ("The source has changed" came after every insert).
+    [Fact]
+    public void ASnippetSessionsReadsHoldAfterItsOwnInsert()
+    {
+      var host = new Mock<IZalbeLiaWindowHost>();
+      host.Setup(h => h.BufferVersion).Returns(4);
+      host.Setup(h => h.OffsetToLineColumn(12)).Returns(new System.Drawing.Point(5, 2));
+      var session = new SnippetData(new Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets.CodeSnippet(string.Empty, "t", "a", "d"), null, 3);
+      Assert.Equal(new System.Drawing.Point(5, 2), host.Object.OffsetToLineColumn(12, session.GetActiveTextBufferVersion()));
+      Assert.Throws<Devart.SytaTor.LanguageService.SourceChangedException>(() => host.Object.GetTextInRange(System.Drawing.Point.Empty, new System.Drawing.Point(5, 2), 5));
+    }
   }
 }

@@ -526,7 +526,7 @@ namespace Devart.SytaTor
 
         public void MultiReplace(IEnumerable<KeyValuePair<TextSpan, string>> replaceItems, int bufferVersion)
         {
-            if (bufferVersion != -1 && bufferVersion != this.bufferVersion)
+            if (bufferVersion > this.bufferVersion) // the version a snippet session began at holds later (ZalbeLiaWindowHostExtensions)
                 throw new Devart.SytaTor.LanguageService.SourceChangedException();
             MultiReplace(replaceItems);
         }

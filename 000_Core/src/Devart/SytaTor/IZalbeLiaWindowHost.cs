@@ -68,7 +68,7 @@ namespace Devart.SytaTor
 
     void MultiReplace(IEnumerable<KeyValuePair<TextSpan, string>> replaceItems);
 
-    /// <summary>Replaces the spans when the text is still of the version given (-1: any version); else throws SourceChangedException.</summary>
+    /// <summary>Replaces the spans when the text is of the version given or a later one (-1: any version; a snippet session's, ZalbeLiaWindowHostExtensions); else throws SourceChangedException.</summary>
     void MultiReplace(IEnumerable<KeyValuePair<TextSpan, string>> replaceItems, int bufferVersion);
 
     ICompoundAction StartCompoundAction(string name);

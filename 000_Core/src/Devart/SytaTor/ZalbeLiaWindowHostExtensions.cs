@@ -4,9 +4,11 @@ using Devart.SytaTor.LanguageService;
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// Reads of an editor window's text at a buffer version (022's snippet controller): as the
-  /// versioned MultiReplace, they hold for the version given (-1: any) and throw
-  /// SourceChangedException when the text has changed since. Built with 022 only.
+  /// Reads of an editor window's text at a buffer version (022's snippet controller): the version is
+  /// the one its snippet session began at (SnippetData), and the offsets are of the text as the
+  /// session has followed it since (its own insert, the field edits it tracks), so, as the
+  /// versioned MultiReplace, a read holds for that version or a later one (-1: any) and throws
+  /// SourceChangedException for a version the text has not reached. Built with 022 only.
   /// </summary>
   public static class ZalbeLiaWindowHostExtensions
   {
@@ -24,7 +26,7 @@ namespace Devart.SytaTor
 
     private static void CheckVersion(IZalbeLiaWindowHost host, int bufferVersion)
     {
-      if (bufferVersion != -1 && bufferVersion != host.BufferVersion)
+      if (bufferVersion > host.BufferVersion)
         throw new SourceChangedException();
     }
   }

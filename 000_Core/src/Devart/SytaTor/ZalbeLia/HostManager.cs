@@ -101,9 +101,15 @@ namespace Devart.SytaTor.ZalbeLia
     /// </summary>
     public void DoEvent(ZalbeLiaEventArgs args)
     {
+      DoEvent(args, null);
+    }
+
+    /// <summary>As DoEvent; a controller's own view model goes to that controller only (else the first taker, the smart tag's, keeps it).</summary>
+    private void DoEvent(ZalbeLiaEventArgs args, IZalbeLiaController only)
+    {
       if (disposed || args == null)
         return;
-      List<IZalbeLiaController> wanted = controllers.Values.Where(c => c != null)
+      List<IZalbeLiaController> wanted = controllers.Values.Where(c => c != null && (only == null || c == only))
         .Select(c => new KeyValuePair<IZalbeLiaController, int>(c, c.PreviewEvent(args)))
         .Where(p => p.Value > 0).OrderByDescending(p => p.Value).Select(p => p.Key).ToList();
       bool walking = EventsChain.CurrentEvent != null;
@@ -146,7 +152,7 @@ namespace Devart.SytaTor.ZalbeLia
 
     /// <summary>
     /// After the controller's delay, builds its view model at the position and hands it to the
-    /// controllers as the ViewModelUpdated event. A later start or a stop for the same controller
+    /// controller as the ViewModelUpdated event. A later start or a stop for the same controller
     /// cancels the pending one.
     /// </summary>
     public void StartUpdateViewModel(IZalbeLiaController controller, Point position)
@@ -160,7 +166,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
           if (t.Status != TaskStatus.RanToCompletion || cancellation.IsCancellationRequested)
             return;
-          SendOrPostCallback raise = state => DoEvent(new ViewModelUpdatedArgs(new List<object> { t.Result }));
+          SendOrPostCallback raise = state => DoEvent(new ViewModelUpdatedArgs(new List<object> { t.Result }), controller);
           if (uiContext != null)
             uiContext.Post(raise, null);
           else

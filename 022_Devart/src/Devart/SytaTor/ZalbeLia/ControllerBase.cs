@@ -243,7 +243,9 @@ namespace Devart.SytaTor.ZalbeLia
 
         protected ICodeToken GetPrevToken(Point position)
         {
-            return ((IDbEditorSource)host.EditorSource).GetReverseTokens(position).CurrentToken;
+            // The reverse tokens give the token at the position on their first NextToken (as 023 reads them).
+            Devart.SytaTor.LanguageService.ISqlTokenSource tokens = ((IDbEditorSource)host.EditorSource).GetReverseTokens(position);
+            return tokens.NextToken() ? tokens.CurrentToken : null;
         }
 
         public virtual bool SupportPlainText

@@ -119,7 +119,9 @@ namespace Devart.SytaTor.ZalbeLia
 
                 // Replacing the whole style with WS_CHILD drops every other window style bit the
                 // base form asked for.
-                cParams.Style = WS_CHILD;
+                // Mono puts a child window that has no parent under its hidden foster window: there it is a popup
+                // (as ZalbeLiaLayoutWindow).
+                cParams.Style = Type.GetType("Mono.Runtime") == null ? WS_CHILD : unchecked((int)0x80000000);
                 // Removing WS_EX_APPWINDOW keeps the popup off the taskbar, and WS_EX_NOACTIVATE
                 // keeps focus and the caret in the editor when the window is shown or clicked.
                 cParams.ExStyle &= ~WS_EX_APPWINDOW;
@@ -237,9 +239,14 @@ namespace Devart.SytaTor.ZalbeLia
                     _ = _accessibilityObjectWrapper.Value;
                 }
 
+                Control editor = owner == null ? null : Control.FromChildHandle(owner.Handle);
+                bool editorFocused = editor != null && editor.ContainsFocus;
                 Show(owner);
 
                 BringToFront();
+                // Mono's Form focuses itself on every Show: the editor keeps the keyboard (as ZalbeLiaLayoutWindow).
+                if (editorFocused && !editor.ContainsFocus)
+                    editor.Focus();
             }
         }
 
