@@ -607,6 +607,12 @@ namespace Tests
       {
         object found;
         asked.Add(service);
+        // Once the package's shell has its error service, this host takes the reports (it shows no dialog).
+        if (ServiceManager.HandleExceptionDelegate != null && ServiceManager.HandleExceptionDelegate != (ExceptionHandler)Report)
+        {
+          shellHandler = ServiceManager.HandleExceptionDelegate;
+          ServiceManager.HandleExceptionDelegate = Report;
+        }
         ppvObject = services.TryGetValue(service, out found) ? System.Runtime.InteropServices.Marshal.GetIUnknownForObject(found) : IntPtr.Zero;
         return found == null ? unchecked((int)0x80004002) : 0;
       }
@@ -615,17 +621,7 @@ namespace Tests
       // gives what the command answered, what the load threw and the services the package asked the host for.
       public string[] Run(string ideProgram)
       {
-        var commandLine = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsAppCommandLine>();
-        int present = 0;
-        string value = null;
-        commandLine.Setup(c => c.GetOption(It.IsAny<string>(), out present, out value)).Returns(0);
-        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsAppCommandLine).GUID] = commandLine.Object;
-        var dte = new Mock<EnvDTE.DTE> { DefaultValue = DefaultValue.Mock };
-        dte.SetupGet(d => d.FileName).Returns(ideProgram);
-        services[typeof(EnvDTE.DTE).GUID] = dte.Object;
-        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsActivityLog).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsActivityLog>().Object;
-        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsShell).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsShell>().Object;
-        var package = new Devart.SytaTor.Vs.SytaTorPackage();
+        var package = Serve(ideProgram);
         Guid group = Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97;
         string exec = ((Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package).Exec(ref group, 1, 0, IntPtr.Zero, IntPtr.Zero).ToString("X");
         string thrown = null, inShell = null;
@@ -639,6 +635,84 @@ namespace Tests
           inShell = e.InnerException.StackTrace.Contains("Devart.Shell.Vs.VsShell..ctor").ToString();
         }
         return new[] { exec, thrown, string.Join(",", asked), inShell };
+      }
+
+      delegate int FindTool(uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame);
+      readonly List<string> reported = new List<string>();
+      ExceptionHandler shellHandler;
+
+      void Report(object sender, Exception e)
+      {
+        reported.Add(e.Message);
+      }
+
+      // Sites the package on a host that serves what its shell asks at the start, then runs the package's Summary
+      // command through the shell's commands. Gives what the load threw, whether the package module loaded, what
+      // the command answered, the tool windows the shell asked the host's window shell to make, and the reports.
+      public string[] StartShell(string ideProgram)
+      {
+        var package = Serve(ideProgram);
+        string root = @"Software\Microsoft\VisualStudio\14.0";
+        var registry = new Mock<Microsoft.VisualStudio.Shell.Interop.ILocalRegistry2>();
+        registry.Setup(r => r.GetLocalRegistryRoot(out root)).Returns(0);
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SLocalRegistry).GUID] = registry.Object;
+        services[typeof(EnvDTE.IVsExtensibility).GUID] = new Mock<EnvDTE.IVsExtensibility>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsShellMonitorSelection).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsMonitorSelection>().Object;
+        services[typeof(Microsoft.VisualStudio.OLE.Interop.SOleComponentManager).GUID] = new Mock<Microsoft.VisualStudio.OLE.Interop.IOleComponentManager>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.IProfferService).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IProfferService>().Object;
+        services[typeof(Microsoft.VisualStudio.TextManager.Interop.SVsTextManager).GUID] = new Mock<Microsoft.VisualStudio.TextManager.Interop.IVsTextManager>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterEditors).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterEditors>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterPriorityCommandTarget).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterPriorityCommandTarget>().Object;
+        // The window shell holds no frames yet and makes none here: the SDK's pane collection needs the IDE's
+        // thread context (README, issue 22), so a tool window asked for is only noted.
+        var ui = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>();
+        var noFrames = new Mock<Microsoft.VisualStudio.Shell.Interop.IEnumWindowFrames>().Object;
+        ui.Setup(u => u.GetToolWindowEnum(out noFrames)).Returns(0);
+        var toolWindows = new List<string>();
+        Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame none;
+        ui.Setup(u => u.FindToolWindow(It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out none)).Returns(new FindTool((uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame) =>
+        {
+          toolWindows.Add(flags + " " + slot.ToString().ToUpperInvariant());
+          frame = null;
+          return unchecked((int)0x80004005);
+        }));
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell).GUID] = ui.Object;
+        // The IDE's main window, which the shell finds by EnumWindows on Windows only.
+        var ide = new System.Windows.Forms.Form();
+        ide.Show();
+        ServiceManager.MainWindow = ide;
+        string thrown = null, loaded = null, status = null;
+        try
+        {
+          ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(this);
+          loaded = ServiceManager.Modules.IsModuleLoaded(new Guid("B0CDE516-2603-4918-BB43-E00DABDC5F40")).ToString();
+          status = ServiceManager.Commands.InvokeCommand("ShowSummary", "SytaTor", null).ToString();
+        }
+        catch (Exception e)
+        {
+          thrown = e.ToString();
+        }
+        finally
+        {
+          if (shellHandler != null)
+            ServiceManager.HandleExceptionDelegate = shellHandler;
+        }
+        return new[] { thrown, loaded, status, string.Join(",", toolWindows), string.Join(" | ", reported) };
+      }
+
+      Devart.SytaTor.Vs.SytaTorPackage Serve(string ideProgram)
+      {
+        var commandLine = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsAppCommandLine>();
+        int present = 0;
+        string value = null;
+        commandLine.Setup(c => c.GetOption(It.IsAny<string>(), out present, out value)).Returns(0);
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsAppCommandLine).GUID] = commandLine.Object;
+        var dte = new Mock<EnvDTE.DTE> { DefaultValue = DefaultValue.Mock };
+        dte.SetupGet(d => d.FileName).Returns(ideProgram);
+        services[typeof(EnvDTE.DTE).GUID] = dte.Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsActivityLog).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsActivityLog>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsShell).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsShell>().Object;
+        return new Devart.SytaTor.Vs.SytaTorPackage();
       }
     }
 
@@ -663,6 +737,39 @@ namespace Tests
       Assert.Contains(typeof(EnvDTE.DTE).GUID.ToString(), result[2]);
       // An IDE of a version the package does not know (8.0, the version of the project aggregator) is refused before the shell.
       Assert.Equal("InvalidOperationException: Unknown VS version.", SitePackage("Microsoft.VisualStudio.ProjectAggregator.dll")[1]);
+    }
+
+    [Fact]
+    public void TheStartedShellLoadsThePackageModuleAndTheSummaryCommandAsksTheHostForItsToolWindow()
+    {
+      // The host's locale has a region and the shell reads the package's installer data (Studio/registry) and
+      // keeps its settings in a home of the test's own; the process's variables are put back afterwards.
+      string bin = System.IO.Path.GetDirectoryName(typeof(PackageHost).Assembly.Location);
+      string home = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vshost-" + Guid.NewGuid().ToString("N"))).FullName;
+      var variables = new Dictionary<string, string> { { "LANG", "en_US.UTF-8" }, { "MONO_REGISTRY_PATH", System.IO.Path.Combine(bin, "registry") }, { "HOME", home }, { "XDG_CONFIG_HOME", home }, { "XDG_DATA_HOME", home } };
+      var saved = variables.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+      try
+      {
+        foreach (var variable in variables)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        var domain = AppDomain.CreateDomain("PackageShell", null, AppDomain.CurrentDomain.SetupInformation);
+        var host = (PackageHost)domain.CreateInstanceAndUnwrap(typeof(PackageHost).Assembly.FullName, typeof(PackageHost).FullName);
+        string[] result = host.StartShell(System.IO.Path.Combine(bin, "Microsoft.VisualStudio.Imaging.Interop.14.0.DesignTime.dll"));
+        // The shell starts (its UI cache with the package module's commands), the package loads with nothing reported.
+        Assert.True(result[0] == null, result[0] + "\nreported: " + result[4]);
+        Assert.Equal("", result[4]);
+        Assert.Equal("True", result[1]);
+        // Show Summary runs through the shell's commands: the package's Summary tool window asks the host to make
+        // its frame (FTW_fForceCreate) under the pane's id.
+        Assert.Equal("Executed", result[2]);
+        Assert.Equal("524288 5AA2000E-7B79-405B-BDAC-A42D6C52097F", result[3]);
+      }
+      finally
+      {
+        foreach (var variable in saved)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        System.IO.Directory.Delete(home, true);
+      }
     }
   }
 }

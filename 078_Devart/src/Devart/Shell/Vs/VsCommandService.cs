@@ -13,6 +13,8 @@ using Devart.Shell.Controls;
 using Devart.Ole.UndoManager;
 using Devart.Shell.TextEditor.Interfaces;
 using Devart.Shell.Utils;
+using SAFEARRAY = System.OLE.Automation.SAFEARRAY;
+using SAFEARRAYBOUND = System.OLE.Automation.SAFEARRAYBOUND;
 
 namespace Devart.Shell.Vs {
 	/// <summary>
@@ -79,7 +81,7 @@ namespace Devart.Shell.Vs {
 			try {
 				ICommand command = GetCommand(ref pguidCmdGroup, (int)nCmdID);
 				if (command == null)
-					return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 
 				// Combo commands skip the target chain, because ProcessCombo invokes them through
 				// ServiceManager.Commands.
@@ -122,9 +124,9 @@ namespace Devart.Shell.Vs {
 				// CommandStatus is translated to HRESULTs here. Any status other than Unknown,
 				// NotSupported or Supported becomes E_FAIL.
 				if(status == CommandStatus.Unknown)
-					return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 				if(status == CommandStatus.NotSupported)
-					return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 				if(status != CommandStatus.Supported)
 					return VSConstants.E_FAIL;
 				return VSConstants.S_OK;
@@ -145,14 +147,14 @@ namespace Devart.Shell.Vs {
 
 				ICommand command = GetCommand(ref pguidCmdGroup, (int)prgCmds[0].cmdID);
 				if (command == null)
-					return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 
 				IListCommand combo = command as IListCommand;
 				// A combo refills its item list on every status query. Items are cleared only when
 				// FillItems was already set by an earlier query.
 				if (combo != null) {
 					if (combo.FillItems)
-						combo.Items.Clear();
+						combo.Clear();
 					combo.FillItems = true;
 				}
 
@@ -174,9 +176,9 @@ namespace Devart.Shell.Vs {
 				}
 
 				if (status == CommandStatus.Unknown)
-					return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
 				if (status == CommandStatus.NotSupported)
-					return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+					return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
 				if (status != CommandStatus.Supported)
 					return VSConstants.E_FAIL;
 
@@ -238,11 +240,11 @@ namespace Devart.Shell.Vs {
                 if (variant.vt == (short)VarEnum.VT_BSTR) {
                     string value = Marshal.PtrToStringBSTR(new IntPtr(variant.variant));
 
-					int i, count = combo.Items.Count;
+					int i, count = combo.Items.Length;
                     for (i = 0; i < count; i++) {
                         // Strings are compared by value here, so an exact, case-sensitive match
                         // selects that item.
-                        if (combo.Items[i] == value) {
+                        if (combo.Items[i].Text == value) {
                             combo.SelectedIndex = i;
                             combo.Text = value;
                             ((ICommandTarget)ServiceManager.Commands).InvokeCommand(combo, null);
@@ -270,7 +272,7 @@ namespace Devart.Shell.Vs {
 					IntPtr[] values = new IntPtr[1];
                     int elemSize, i;
 
-					int count = combo.Items.Count;
+					int count = combo.Items.Length;
 					bound.lLbound = 0;
 					bound.cElements = count;
 
@@ -281,7 +283,7 @@ namespace Devart.Shell.Vs {
 					elemSize = SAFEARRAY.SafeArrayGetElemsize(pArray);
 					SAFEARRAY.SafeArrayAccessData(pArray, values);
 					for (i = 0; i < count; i++)
-						Marshal.WriteIntPtr(new IntPtr((int)values[0] + i * elemSize), Marshal.StringToBSTR(combo.Items[i]));
+						Marshal.WriteIntPtr(new IntPtr((int)values[0] + i * elemSize), Marshal.StringToBSTR(combo.Items[i].Text));
 					SAFEARRAY.SafeArrayUnaccessData(pArray);
 			        
 					variant.vt = (short)((int)VarEnum.VT_ARRAY | (int)VarEnum.VT_BSTR);
@@ -292,10 +294,10 @@ namespace Devart.Shell.Vs {
 					string text = null;
 					// An empty list always reports an empty string. Otherwise a valid
 					// SelectedIndex takes precedence over the typed Text.
-					if (combo.Items.Count > 0) {
+					if (combo.Items.Length > 0) {
 						text = combo.Text;
-							if(combo.SelectedIndex >= 0 && combo.SelectedIndex < combo.Items.Count)
-								text = combo.Items[combo.SelectedIndex];
+							if(combo.SelectedIndex >= 0 && combo.SelectedIndex < combo.Items.Length)
+								text = combo.Items[combo.SelectedIndex].Text;
 					}
 					if (text == null)
 						text = string.Empty;

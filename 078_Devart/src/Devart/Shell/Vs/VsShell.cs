@@ -956,7 +956,7 @@ namespace Devart.Shell.Vs
     #region Register object creators
     private object CreateCommandService()
     {
-      return new CommandService();
+      return new VsCommandService();
     }
     private object CreateCommandBarService()
     {

@@ -19,8 +19,11 @@ namespace Devart.Shell.Vs
       cmd.AddCommand("Design", "Standard", "View", GlossaryRes.Design, String.Empty, -1, CommandBehaviour.Indicator);
       cmd.AddCommand("Text", "Standard", "View", GlossaryRes.Text, String.Empty, -1, CommandBehaviour.Indicator);
       cmd.AddCommand("Code", "Standard", "View", GlossaryRes.Code, String.Empty, -1, CommandBehaviour.Indicator);
-      cmd.AddCommand("CopyFullPath", "Standard", "Window", String.Empty, String.Empty, -1, CommandBehaviour.DropDown);
-      cmd.AddCommand("OpenContaningFolder", "Standard", "Window", String.Empty, String.Empty, -1, CommandBehaviour.DropDown);
+      // The built base Shell (the studio's) already adds these two; the handlers below serve them.
+      if (cmd.FindCommand("CopyFullPath", "Standard") == null)
+        cmd.AddCommand("CopyFullPath", "Standard", "Window", String.Empty, String.Empty, -1, CommandBehaviour.DropDown);
+      if (cmd.FindCommand("OpenContaningFolder", "Standard") == null)
+        cmd.AddCommand("OpenContaningFolder", "Standard", "Window", String.Empty, String.Empty, -1, CommandBehaviour.DropDown);
       cmd.AddCommand("OpenVisualStudioGalleyLink", "Standard", "Window", String.Empty, String.Empty, -1, CommandBehaviour.Indicator);
     }
 
