@@ -647,8 +647,8 @@ namespace Tests
       }
 
       // Sites the package on a host that serves what its shell asks at the start, then runs the package's Summary
-      // command through the shell's commands. Gives what the load threw, whether the package module loaded, what
-      // the command answered, the tool windows the shell asked the host's window shell to make, and the reports.
+      // command through the shell's commands and asks the package's command target. Gives what the load threw,
+      // whether the package module loaded, what the commands answered, the tool windows the shell asked the host's window shell to make, and the reports.
       public string[] StartShell(string ideProgram)
       {
         var package = Serve(ideProgram);
@@ -661,6 +661,7 @@ namespace Tests
         services[typeof(Microsoft.VisualStudio.OLE.Interop.SOleComponentManager).GUID] = new Mock<Microsoft.VisualStudio.OLE.Interop.IOleComponentManager>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.IProfferService).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IProfferService>().Object;
         services[typeof(Microsoft.VisualStudio.TextManager.Interop.SVsTextManager).GUID] = new Mock<Microsoft.VisualStudio.TextManager.Interop.IVsTextManager>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterEditors).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterEditors>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterPriorityCommandTarget).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterPriorityCommandTarget>().Object;
         // The window shell holds no frames yet and makes none here: the SDK's pane collection needs the IDE's
@@ -687,6 +688,12 @@ namespace Tests
           ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(this);
           loaded = ServiceManager.Modules.IsModuleLoaded(new Guid("B0CDE516-2603-4918-BB43-E00DABDC5F40")).ToString();
           status = ServiceManager.Commands.InvokeCommand("ShowSummary", "SytaTor", null).ToString();
+          // The host asks the package about its File > Save (the shell's Standard Save under the host's id) and
+          // about a command group it has none of.
+          Guid group = Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97, other = Guid.NewGuid();
+          var save = new[] { new Microsoft.VisualStudio.OLE.Interop.OLECMD { cmdID = 331 } };
+          var target = (Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package;
+          status += " " + target.QueryStatus(ref group, 1, save, IntPtr.Zero).ToString("X") + " " + save[0].cmdf + " " + target.QueryStatus(ref other, 1, save, IntPtr.Zero).ToString("X");
         }
         catch (Exception e)
         {
@@ -761,7 +768,8 @@ namespace Tests
         Assert.Equal("True", result[1]);
         // Show Summary runs through the shell's commands: the package's Summary tool window asks the host to make
         // its frame (FTW_fForceCreate) under the pane's id.
-        Assert.Equal("Executed", result[2]);
+        // The host's Save is the shell's: supported, not enabled with no document; another group is unknown.
+        Assert.Equal("Executed 0 1 80040104", result[2]);
         Assert.Equal("524288 5AA2000E-7B79-405B-BDAC-A42D6C52097F", result[3]);
       }
       finally
