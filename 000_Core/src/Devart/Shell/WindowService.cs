@@ -227,9 +227,10 @@ namespace Devart.Shell
     /// </summary>
     public IToolWindow RegisterToolWindow(Guid windowId, Guid moduleId, string caption, int icon)
     {
-      IToolWindow existing = this.FindToolWindow(windowId);
-      if (existing != null)
-        return existing;
+      // The list's own window: the package's FindToolWindow makes a window of no module for an unknown id.
+      foreach (object window in this.InnerList)
+        if (window is IToolWindow && ((IToolWindow)window).Id == windowId)
+          return (IToolWindow)window;
       this.toolWindowRecords.RemoveAll(r => r.WindowId == windowId);
       this.toolWindowRecords.Add(new ToolWindowRecord(windowId, moduleId, caption, icon));
       return this.CreateToolWindow(windowId, moduleId, caption, icon);
