@@ -312,6 +312,33 @@ namespace Tests
       }
     }
 
+    // Issue 18: a scripts folder side as the wizard sets it from the studio's start, with no SQL Server connected and so
+    // no server information: names written without a schema are read under SQL Server's default schema, dbo.
+    [Fact]
+    public void AScriptsFolderReadWithNoServerTakesTheDefaultSchemaDbo()
+    {
+      var root = (IocContainer)typeof(ScriptSupportTests).GetMethod("SqlServerContainer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      var sqlServer = RepositoryTests.RegisteredContainers(root).Id;
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "noserver-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "a.sql"), "CREATE TABLE orders (id int)\nCREATE TABLE sales.customers (id int)");
+      IScriptFolderMetadataProvider side = root[sqlServer].Resolve<IComparisonService>().Container.Resolve<IScriptFolderMetadataProvider>();
+      side.FolderPath = folder;
+      side.SchemaName = "shop";
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IIocContainer).GUID });
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      try
+      {
+        Assert.Equal(new[] { "dbo.orders", "sales.customers" }, ((Devart.SytaTor.Compare.ScriptFolderMetadataProvider)side).ReadObjects().Select(o => o.SchemaName + "." + o.Name).OrderBy(n => n));
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(new[] { typeof(IIocContainer).GUID }, previous);
+        System.IO.Directory.Delete(folder, true);
+      }
+    }
+
     // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
     // container and hands it the provider's comparison and the database (001's project command has it made by the
     // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.Compare
   /// database folders through it, <c>ComparisonUtils.CreateScriptFolderMetadataProvider</c>): the scripts are read as
   /// 020 reads a linked folder, into the container's object repository through its folder source and folder mapper
   /// (014/016, with the provider's script object builder), the database (<see cref="SchemaName"/>) and the server's
-  /// default schema taken for names written without them; the models of the kinds the provider's transformer makes,
+  /// default schema (with no server, dbo) taken for names written without them; the models of the kinds the provider's transformer makes,
   /// under the database's schemas, are its objects.
   /// </summary>
   public class ScriptFolderMetadataProvider : IScriptFolderMetadataProvider
@@ -47,8 +47,8 @@ namespace Devart.SytaTor.Compare
     {
       var source = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(FolderPath));
       source.DefaultOwners.Add(DbObjectType.Database, SchemaName);
-      if (ServerInformation != null && ServerInformation.IsPropertySupported("DefaultSchema"))
-        source.DefaultOwners.Add(DbObjectType.Schema, (string)ServerInformation.GetProperty("DefaultSchema"));
+      // With no server (a comparison of two folders from the start), SQL Server's default schema, dbo, as 037/038 take it then.
+      source.DefaultOwners.Add(DbObjectType.Schema, ServerInformation != null && ServerInformation.IsPropertySupported("DefaultSchema") ? (string)ServerInformation.GetProperty("DefaultSchema") : "dbo");
       var converter = container.Resolve<ISchemaObjectNameConverter>();
       var transformer = container.Resolve<DbObjects.IDbObjectTransformer>();
       using (IObjectRepository repository = container.Resolve<IObjectRepository>(new RepositoryOptions(source)))
