@@ -11,6 +11,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.SqlServer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.Shell;
 using Moq;
 using Xunit;
@@ -72,10 +73,13 @@ namespace Tests
         "CREATE FUNCTION dbo.f (@a int, @b nvarchar(10)) RETURNS int AS BEGIN RETURN @a END\nGO\nCREATE PROC p @x int, @y AS varchar(5) OUTPUT AS SELECT 1\nSELECT dbo.f(1, 2)"));
       IScriptScope scope = (IScriptScope)provider.GetScope("a.sql");
 
-      var f = (FunctionDeclaration)scope.GetDeclarations(DeclarationType.Function).Single();
+      // under owners of their database and schema, as the types tree holds routines; an omitted one is unnamed
+      Func<string, ICompositeDeclaration> schema = name => (ICompositeDeclaration)((ICompositeDeclaration)scope.GetDeclarations(DeclarationType.Database).Single(d => d.Name == ""))
+        .Members.GetMembersOfType(DeclarationType.Schema).Single(d => d.Name == name);
+      var f = (FunctionDeclaration)schema("dbo").Members.GetMembersOfType(DeclarationType.Function).Single();
       Assert.Equal("f", f.Name);
       Assert.Equal(new[] { "@a int", "@b nvarchar" }, f.Members.GetMembersByMask(DeclarationType.Parameter).Select(m => m.Name + " " + ((ITypedDeclaration)m).DataTypeInfo.GetTypeString(null)).ToArray());
-      var p = (ICompositeDeclaration)scope.GetDeclarations(DeclarationType.Procedure).Single();
+      var p = (ICompositeDeclaration)schema("").Members.GetMembersOfType(DeclarationType.Procedure).Single();
       Assert.Equal(new[] { "@x", "@y" }, p.Members.GetMembersByMask(DeclarationType.Parameter).Select(m => m.Name).ToArray());
       Assert.NotEqual(DeclarationType.None, f.Type & DeclarationType.StoredRoutine); // as parameter info picks a routine
     }
@@ -272,6 +276,107 @@ namespace Tests
           else
             ServiceManager.RegisterService(ids[i], id => null);
       }
+    }
+
+    // SELECT f( and SELECT dbo.f( typed below a script's CREATE FUNCTION dbo.f: the view model that the window's view
+    // model provider builds for the parameter info controller (as the host manager does at a typed '(') holds f with
+    // its parameters: the script's function stands under its schema dbo and an unnamed database, which the SQL Server
+    // environment names without a connection (a connection's database names it too).
+    [Fact]
+    public void ACallOfAScriptsFunctionGetsItsParameters()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID };
+      object[] previous = Array.ConvertAll(ids, id => ServiceManager.GetService(id));
+      ServiceManager.AddService(ids[0], options.Object);
+      ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
+      ServiceManager.AddService(ids[2], new DataConnectionModule().GetService(ids[2]));
+      ServiceManager.AddService(ids[3], new DataConnectionModule().GetService(ids[3]));
+      var root = new IocContainer();
+      ServiceManager.AddService(ids[4], root);
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        System.Reflection.Assembly studio = typeof(CodeContext).Assembly;
+        foreach (string registration in new[] { "Devart.SytaTor.ZalbeLia.IocModuleRegistration", "Devart.SytaTor.ZalbeLia.Core.IocModuleRegistration" })
+          ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType(registration), true)).Register(root);
+        var container = new IocContainer(Guid.NewGuid(), root);
+        container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        container.RegisterSingletone(studio.GetType("Devart.SytaTor.ZalbeLia.SqlServer.SqlServerHighlightBlocksContainer"), typeof(Devart.SytaTor.ZalbeLia.Core.Features.Highlight.IHighlightBlocksContainer)); // as 037's registration
+        Func<string, string, Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel> info = (call, database) =>
+        {
+          string[] lines = { "CREATE FUNCTION dbo.f (@a int, @b nvarchar(10)) RETURNS int AS BEGIN RETURN @a END", "GO", call };
+          var state = new SqlScriptState();
+          var document = new Mock<IZalbeLiaEnvironmentDescriptorEx>(); // the SQL document, as 048's ConnectedDocument answers
+          document.Setup(e => e.FactoryId).Returns(container.Id);
+          document.Setup(e => e.LegalScopes).Returns(new List<string> { "c.sql" });
+          document.Setup(e => e.ActiveScope).Returns("c.sql");
+          document.Setup(e => e.GetScriptState(It.IsAny<Point>())).Returns(state);
+          var owners = new DefaultNameMap();
+          owners.SetCurrentOwner(DeclarationType.Database, database);
+          document.Setup(e => e.GetDefaultOwners(It.IsAny<Point>())).Returns(owners);
+          var source = new Mock<IDbEditorSource>(); // the SQL editor's source: its last batch, its tokens and the script's scope
+          var batch = new Batch { TextSpan = new TextSpan(0, 2, call.Length, 2), State = state };
+          source.Setup(s => s.GetScriptContext(It.IsAny<Point>(), It.IsAny<TextAction>())).Returns(() =>
+          {
+            new ScriptTargetProvider(container).Update("c.sql", new SqlServerTokenSourceProvider().GetTokens(string.Join("\n", lines), true));
+            return batch;
+          });
+          source.Setup(s => s.GetTokenSource(It.IsAny<Point>(), It.IsAny<Point>())).Returns((Point start, Point end) => Tokens(lines, start, end));
+          source.Setup(s => s.GetTokenSource(batch, It.IsAny<bool>())).Returns(() => Tokens(lines, batch.TextSpan.Start, batch.TextSpan.End));
+          var host = new Mock<IZalbeLiaWindowHost>();
+          host.Setup(h => h.EditorSource).Returns(source.Object);
+          host.Setup(h => h.Lines).Returns(new Mock<IStringListEx>().Object);
+          var request = new UpdatingContextsRequest(CancellationToken.None);
+          request.AddData(new ContextRequestData(ZalbeLiaFeature.ParameterInfo, new Point(call.Length, 2), 0));
+          return (Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel)new Devart.SytaTor.ZalbeLia.Core.Features.Common.ZalbeLiaControllersViewModelProvider(
+            container, host.Object, new SqlServerEnvironmentDescriptor(document.Object)).FillContexts(request).Single().ViewModel;
+        };
+        Func<Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel, string> shown = model =>
+          string.Join(";", model.Functions.Select(f => f.Name + "(" + string.Join(", ", f.Parameters.Select(p => p.Name)) + ")"));
+
+        Assert.Equal("f(@a int, @b nvarchar)", shown(info("SELECT f(", null)));
+        Assert.Equal("f(@a int, @b nvarchar)", shown(info("SELECT dbo.f(", null)));
+        var second = info("SELECT dbo.f(1, ", "db");
+        Assert.Equal("f(@a int, @b nvarchar)", shown(second));
+        Assert.Equal(1, second.ParameterIndex);
+        Assert.Empty(info("SELECT sys.f(", null).Functions);
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+        for (int i = 0; i < ids.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(ids[i], previous[i]);
+          else
+            ServiceManager.RegisterService(ids[i], id => null);
+      }
+    }
+
+    /// <summary>The tokens of the lines that end after start, read from the text up to end, as the SQL source gives them.</summary>
+    private static ISqlTokenSource Tokens(string[] lines, Point start, Point end)
+    {
+      string text = string.Join("\n", lines.Take(end.Y + 1).Select((line, i) => i == end.Y ? line.Substring(0, Math.Min(end.X, line.Length)) : line));
+      ISqlTokenSource all = new SqlServerTokenSourceProvider().GetTokens(text);
+      var tokens = new List<Devart.SytaTor.LanguageService.Lexer.SqlToken>();
+      while (all.NextToken())
+      {
+        var token = (Devart.SytaTor.LanguageService.Lexer.SqlToken)all.CurrentToken;
+        if (token.End.Y > start.Y || token.End.Y == start.Y && token.End.X > start.X)
+          tokens.Add(token);
+      }
+      return (ISqlTokenSource)Activator.CreateInstance(all.GetType(), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { all.TextSource, tokens }, null);
+    }
+
+    /// <summary>A batch of the script, as the SQL source finds it at a position.</summary>
+    private class Batch : IScriptContext
+    {
+      public TextSpan TextSpan { get; set; }
+      public ISqlScriptState State { get; set; }
+      public StartParseRule StartRule => StartParseRule.SqlScript;
+      public bool DeclarationExpected => false;
     }
 
     /// <summary>The names typed before the caret's dot, as the member list's syntax context gives them.</summary>

@@ -961,7 +961,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       var newFilter = currentSearchTree.Clone() as IDeclarationSearchCriteria;
       foreach (var declaration in declarations)
       {
-        foreach (var node in currentSearchTree.Find(declaration.Name, caseSensitive))
+        // An unreal owner (no name of its own) stands for the current default owner of its kind, as the tree builder reads it.
+        foreach (var node in currentSearchTree.Find(declaration.IsUnreal() ? this.Parameters.DefaultOwners.GetCurrentOwner(declaration.Type) ?? declaration.Name : declaration.Name, caseSensitive))
         {
           if (this.SkipNodeMatch(node, declaration))
             continue;

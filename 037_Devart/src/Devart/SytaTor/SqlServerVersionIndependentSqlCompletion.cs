@@ -50,7 +50,8 @@ namespace Devart.SytaTor
         /// <summary>
         /// A schema already in the wrapped map is returned unchanged. Otherwise a copy gets one:
         /// from the open connection's "DefaultSchema" for the map's database, or "dbo" when there
-        /// is no connection or it is closed.
+        /// is no connection or it is closed; with no database
+        /// named either, an empty one.
         /// </summary>
         public IDefaultNameMap GetDefaultOwners(Point position)
         {
@@ -64,6 +65,8 @@ namespace Devart.SytaTor
                 withSchema[DeclarationType.Schema] = infoProvider.ConnectionSupport != null && infoProvider.ConnectionSupport.IsOpen
                     ? infoProvider.ConnectionSupport.ServerInformation.GetProperty("DefaultSchema", new object[] { tmp.GetCurrentOwner(DeclarationType.Database) }).ToString()
                     : "dbo";
+                if (withSchema.GetCurrentOwner(DeclarationType.Database) == null)
+                    withSchema[DeclarationType.Database] = string.Empty; // none named: the script's own objects stand under an unnamed one
                 tmp = withSchema;
             }
 

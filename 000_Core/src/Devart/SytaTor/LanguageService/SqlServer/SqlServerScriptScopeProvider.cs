@@ -18,7 +18,8 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
   /// FromListItem named by the name's last part, each a reference to the table source of that name (a table
   /// variable too). A DECLARE at the outer level adds its variables to the script's scope: a table variable with its
-  /// columns, another variable with its type; a CREATE FUNCTION or PROCEDURE there its routine with its parameters.
+  /// columns, another variable with its type; a CREATE FUNCTION or PROCEDURE there its routine with its parameters, under
+  /// owners of its database and schema.
   /// </summary>
   public class SqlServerScriptScopeProvider : IScriptScopeProvider, IScopeProviderFactory
   {
@@ -151,9 +152,10 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       if (!function && kind != "procedure" && kind != "proc")
         return start + 1;
       string name = null;
+      List<string> names = new List<string>();
       for (index++; index < tokens.Count && SqlServerSyntaxSchema.Instance.IsIdentifier(tokens[index].Type, false); index += 2)
       {
-        name = tokens[index].Text;
+        names.Add(name = tokens[index].Text);
         if (index + 1 >= tokens.Count || tokens[index + 1].Text != ".")
         {
           index++;
@@ -165,7 +167,26 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(tokens[start].Start, tokens[index - 1].End));
       TypedDeclaration routine = function ? new FunctionDeclaration(name, DeclarationType.Function, default(Devart.Windows.Forms.Drawing.ImageResource), null, location)
         : new TypedDeclaration(name, DeclarationType.Procedure, default(Devart.Windows.Forms.Drawing.ImageResource), null, location);
-      scope.AddDeclaration(routine);
+      // The types tree holds routines under a database and a schema: the routine stands under owners of the names it
+      // gives them, one of each a name, an empty one standing for the current default owner of its kind.
+      IDeclaration owner = null;
+      foreach (DbObjectType ownerType in new DbObjectType[] { DeclarationType.Database, DeclarationType.Schema })
+      {
+        string ownerName = names.Count > (ownerType == DeclarationType.Database ? 2 : 1) ? names[names.Count - (ownerType == DeclarationType.Database ? 3 : 2)] : string.Empty;
+        IEnumerable<IDeclaration> siblings = owner == null ? scope.GetDeclarations(ownerType) : ((ICompositeDeclaration)owner).Members.GetMembersOfType(ownerType);
+        IDeclaration next = siblings.FirstOrDefault(d => string.Equals(d.Name, ownerName, StringComparison.OrdinalIgnoreCase));
+        if (next == null)
+        {
+          next = new ScriptVirtualOwner(ownerName, ownerType, scope.Location) { Invisible = ownerName.Length == 0, Parent = owner };
+          if (owner == null)
+            scope.AddDeclaration(next);
+          else
+            ((ICompositeDeclaration)owner).Members.Add(next);
+        }
+        owner = next;
+      }
+      routine.Parent = owner;
+      ((ICompositeDeclaration)owner).Members.Add(routine);
       int depth = 0;
       for (; index < tokens.Count; index++)
       {
