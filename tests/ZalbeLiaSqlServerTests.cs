@@ -193,5 +193,32 @@ namespace Tests
       Assert.Equal("name", ((Devart.SytaTor.ZalbeLia.Core.Features.MemberList.TextColor[])Value<Devart.SytaTor.ZalbeLia.Core.Features.MemberList.TextColor[]>("NameColumn")).Single().Text);
       Assert.Equal("@tv", Value<string>("ParentNameColumn"));
     }
+
+    // The parameter info controller's window (022's ParameterInfoWindow, which its constructor makes) loads its
+    // overload counter's arrows (025's CounterControl, from the assembly's Images.*Arrow*.bmp): without them the
+    // constructor threw, so the SQL document's host had no parameter info controller.
+    [Fact]
+    public void TheParameterInfoWindowLoadsItsCounterArrows()
+    {
+      Guid styleId = typeof(IVisualStyleService).GUID;
+      object previous = ServiceManager.GetService(styleId);
+      var style = new Mock<IVisualStyleService>();
+      style.Setup(v => v.GetColor(It.IsAny<SkinColors>())).Returns(System.Drawing.Color.White);
+      ServiceManager.AddService(styleId, style.Object);
+      try
+      {
+        Type window = typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.ParameterInfoWindow");
+        using ((IDisposable)Activator.CreateInstance(window, new IocContainer(), new Mock<IZalbeLiaWindowHost>().Object))
+        {
+        }
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(styleId, previous);
+        else
+          ServiceManager.RegisterService(styleId, id => null);
+      }
+    }
   }
 }

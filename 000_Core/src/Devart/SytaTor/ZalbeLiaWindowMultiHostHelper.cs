@@ -9,6 +9,8 @@ namespace Devart.SytaTor
   /// </summary>
   public class ZalbeLiaWindowMultiHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMultiHostHelper, ICodeSnippetTarget
   {
+    private IZalbeLiaWindowHostHelper hostHelper;
+
     public ZalbeLiaWindowMultiHostHelper(IIocContainer container, ICodeEditor codeEditor, IZalbeLiaEnvironmentDescriptor environment)
       : base(container, codeEditor, environment, null)
     {
@@ -19,10 +21,31 @@ namespace Devart.SytaTor
       get { return this.adapter != null; }
     }
 
+    /// <summary>The host is made by the provider's own host helper where its container has one (SQL Server's gives
+    /// the host the document's environment with SQL Server's default owners), else by this helper.</summary>
     public void CreateAdapterHelpers(IScriptScopeProvider scopeProvider)
     {
-      if (!this.IsHosted)
+      if (this.IsHosted)
+        return;
+      this.hostHelper = this.container.IsRegistered<IZalbeLiaWindowHostHelper>() ? this.container.Resolve<IZalbeLiaWindowHostHelper>(this.container, this.codeEditor, this.environment, null) : null;
+      if (this.hostHelper == null)
         this.CreateAdapter(scopeProvider);
+      else
+      {
+        this.hostHelper.CreateAdapter(scopeProvider);
+        this.adapter = this.hostHelper.Adapter;
+      }
+    }
+
+    public override void Dispose()
+    {
+      if (this.hostHelper != null)
+      {
+        this.hostHelper.Dispose();
+        this.hostHelper = null;
+        this.adapter = null;
+      }
+      base.Dispose();
     }
 
     public void RemoveAdapterHelpers()
