@@ -7,6 +7,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 using Moq;
 using Xunit;
 
@@ -86,6 +88,77 @@ namespace Tests
       Assert.IsType<Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup>(group);
       Assert.IsType<bool>(group.GetValue("ShowSnippetPreview"));
       Assert.IsType<int>(group.GetValue("CodeSnippetsSplitterDistanceRatio"));
+    }
+
+    // Tools > Options > Text Editor > Completion: each page of the installer's entries (Studio/registry) is made by
+    // the module the entry names (022's ZalbeLiaModule, which made none) and edits the completion options group.
+    [Fact]
+    public void TheCompletionOptionPagesAreMadeByTheModuleTheirEntriesName()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      string root = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(ZalbeLiaModule).Assembly.Location), "registry", "LocalMachine", "software", "devart", "sytator studio");
+      Func<string, string, string> value = (path, name) => System.Xml.Linq.XElement.Load(System.IO.Path.Combine(path, "values.xml"))
+        .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
+      string[] pages = System.IO.Directory.GetDirectories(System.IO.Path.Combine(root, "options", "pages", "texteditor", "completion"));
+      Assert.Equal(4, pages.Length);
+      Guid[] ids = { typeof(IFeaturesService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
+      try
+      {
+        ServiceManager.AddService(ids[0], new Mock<IFeaturesService>().Object);
+        foreach (string page in pages)
+        {
+          string module = value(page, "Module");
+          Assert.Equal(typeof(ZalbeLiaModule).FullName, value(System.IO.Path.Combine(root, "modules", module.ToLowerInvariant()), "Class"));
+          var provider = (IOptionProvider)typeof(ZalbeLiaModule).Assembly.CreateInstance(typeof(ZalbeLiaModule).FullName);
+          using (var control = (System.Windows.Forms.Control)provider.CreateOptionPage(value(page, "PageId")))
+            Assert.Equal("ZalbeLiaOptions", ((IOptionPage)control).OptionGroupId);
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
+    // Go To Brace with the caret before ( or after ) in SELECT (1 + 2): the highlight context at the caret (the
+    // SQL Server source's tokens) is the bracket, and the highlight view model holds the pair, which the highlight
+    // controller moves the caret to (Go To Brace Extend selects to it).
+    [Fact]
+    public void GoToBraceFindsTheParenthesisPairAtTheCaret()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      System.IO.File.WriteAllText(file, "SELECT (1 + 2)");
+      using (var form = new System.Windows.Forms.Form())
+      {
+        form.Controls.Add((System.Windows.Forms.Control)editor);
+        Assert.True(editor.LoadFromFile(file));
+        var source = (IDbEditorSource)editor.EditorSource;
+        var root = new IocContainer();
+        foreach (string registration in new[] { "Devart.SytaTor.ZalbeLia.Core.IocModuleRegistration", "Devart.SytaTor.ZalbeLia.IocModuleRegistration" }) // 023's and 022's
+          ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType(registration), true)).Register(root);
+        var container = new IocContainer(Guid.NewGuid(), root); // as the SQL provider's
+        container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
+        container.Register(typeof(Devart.SytaTor.ZalbeLia.SqlServer.SqlServerHighlightBlocksContainer), typeof(IHighlightBlocksContainer));
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"), true)).Register(container);
+        Func<int, string> pair = x =>
+        {
+          var caret = new System.Drawing.Point(x, 0);
+          var data = new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.Highlight, caret, 0), new HighlightContextHelper(container)) { RelativePosition = caret };
+          data.Context = new EntireContext { Position = caret };
+          var tokens = source.GetTokenSource(source.GetScriptContext(caret, TextAction.Default), true);
+          new SyntaxContextDetector(container, System.Threading.CancellationToken.None).FillSyntaxContext(new System.Collections.Generic.List<ContextProcessData> { data },
+            container.Resolve<ITokenStreamProvider>().CreateTokenStream(tokens, null, false));
+          var model = (HighlightViewModel)new HighlightViewModelProvider(container, Mock.Of<IZalbeLiaEnvironmentDescriptor>(), source).GetViewModel(data);
+          model = model.Children == null ? model : model.Children.Single(m => m.Type == HighlightType.Brackets); // the end of text after ) gives none
+          return string.Join(" ", model.Fragments.Select(f => f.Start.X + "-" + f.End.X + ":" + f.NavigateTo));
+        };
+        Assert.Equal("7-8:ToFrontEdge 13-14:ToBackEdge", pair(7));
+        Assert.Equal("7-8:ToFrontEdge 13-14:ToBackEdge", pair(14));
+      }
     }
   }
 }

@@ -51,8 +51,23 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>The Code Snippets tool window (its registry entry names this module): 025's snippet tree control.</summary>
     public override IToolWindowControl CreateToolWindowControl(Guid windowId) => windowId == ToolWindows.CodeSnippets ? new CodeSnippetsControl() : null;
 
+    /// <summary>
+    /// The completion pages of Tools > Options (Text Editor > Completion in Studio/registry, the ids of the studio's
+    /// pages): each edits the completion options group that the completion classes read.
+    /// </summary>
     public IOptionPage CreateOptionPage(string id)
     {
+      switch (id)
+      {
+        case "General":
+          return new GeneralOptionPage("ZalbeLiaOptions");
+        case "Advanced":
+          return new ZalbeLiaAdvancedOptionPage("ZalbeLiaOptions");
+        case "ListMembers":
+          return new ZalbeLiaListMembersOptionsPage("ZalbeLiaOptions");
+        case "Suggestions":
+          return new SuggestionsOptionPage("ZalbeLiaOptions");
+      }
       return null;
     }
 
