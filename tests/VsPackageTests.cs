@@ -779,5 +779,99 @@ namespace Tests
         System.IO.Directory.Delete(home, true);
       }
     }
+
+    // The package's shell with project support (its features' default): ProjectUI's commands, the IDE's solution as
+    // the project service, and a project opened through the shell goes to the host's solution to create. The host
+    // serves the solution and its build manager and notes what the solution is asked; the shell's reports are kept.
+    public class ProjectHost : PackageHost, Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+    {
+      readonly Dictionary<Guid, object> own = new Dictionary<Guid, object>();
+
+      public new int QueryService(ref Guid service, ref Guid riid, out IntPtr ppvObject)
+      {
+        object found;
+        if (!own.TryGetValue(service, out found))
+          return base.QueryService(ref service, ref riid, out ppvObject);
+        ppvObject = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(found);
+        return 0;
+      }
+
+      delegate int Create(ref Guid type, string moniker, string location, string name, uint flags, ref Guid iid, out IntPtr project);
+
+      public string[] OpenProject(string ideProgram, string projectPath)
+      {
+        var solution = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>();
+        object open = false;
+        solution.Setup(s => s.GetProperty((int)Microsoft.VisualStudio.Shell.Interop.__VSPROPID.VSPROPID_IsSolutionOpen, out open)).Returns(0);
+        var created = new List<string>();
+        IntPtr none;
+        // The host has no project type for the file (the package registers none), so it makes no project.
+        solution.Setup(s => s.CreateProject(ref It.Ref<Guid>.IsAny, It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out none)).Returns(new Create((ref Guid type, string moniker, string location, string name, uint flags, ref Guid iid, out IntPtr project) =>
+        {
+          created.Add(type + " " + moniker + " " + flags);
+          project = IntPtr.Zero;
+          return unchecked((int)0x80004005);
+        }));
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution).GUID] = solution.Object;
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolutionBuildManager).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolutionBuildManager2>().Object;
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsExternalFilesManager).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsExternalFilesManager>().Object;
+        string[] started = StartShell(ideProgram);
+        var reports = new List<string>();
+        ExceptionHandler shell = ServiceManager.HandleExceptionDelegate;
+        ServiceManager.HandleExceptionDelegate = (sender, e) => reports.Add(e.Message);
+        try
+        {
+          string commands = string.Join(",", new[] { "OpenProject", "ShowProjectManager", "AddFolder", "AddNewFile" }.Where(name => ServiceManager.Commands.FindCommand(name, "Project") != null));
+          string service = ServiceManager.Projects.GetType().Name;
+          string shown = ServiceManager.Commands.InvokeCommand("ShowProjectManager", "Project", null).ToString();
+          string opened = ((IUIShell)ServiceManager.Shell).OpenProject(projectPath).ToString();
+          return new[] { started[0], started[4] + string.Join(" | ", reports), commands, service, shown, opened, string.Join(" | ", created) };
+        }
+        finally
+        {
+          ServiceManager.HandleExceptionDelegate = shell;
+        }
+      }
+    }
+
+    [Fact]
+    public void ThePackagesShellSetsUpItsProjectCommandsAndOpensADbpProjectThroughTheHostsSolution()
+    {
+      string bin = System.IO.Path.GetDirectoryName(typeof(PackageHost).Assembly.Location);
+      string home = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vsproj-" + Guid.NewGuid().ToString("N"))).FullName;
+      var variables = new Dictionary<string, string> { { "LANG", "en_US.UTF-8" }, { "MONO_REGISTRY_PATH", System.IO.Path.Combine(bin, "registry") }, { "HOME", home }, { "XDG_CONFIG_HOME", home }, { "XDG_DATA_HOME", home } };
+      var saved = variables.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+      try
+      {
+        foreach (var variable in variables)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        // A .dbp of the test's own, saved by the studio's project service.
+        string path = System.IO.Path.Combine(home, "Sales.dbp");
+        var studio = new Devart.SytaTor.Projects.StudioProjectService();
+        SaveOptions options = SaveOptions.NoPromt;
+        string fileName = null;
+        Assert.True(studio.SaveProject(studio.CreateProject(Guid.Empty, path, true), ref options, ref fileName));
+        var domain = AppDomain.CreateDomain("ProjectShell", null, AppDomain.CurrentDomain.SetupInformation);
+        var host = (ProjectHost)domain.CreateInstanceAndUnwrap(typeof(ProjectHost).Assembly.FullName, typeof(ProjectHost).FullName);
+        string[] result = host.OpenProject(System.IO.Path.Combine(bin, "Microsoft.VisualStudio.Imaging.Interop.14.0.DesignTime.dll"), path);
+        Assert.True(result[0] == null, result[0]);
+        Assert.Equal("", result[1]);
+        // ProjectUI is set up (its strings, ProjectsSR, are in), the project service is the IDE's solution's, and Show
+        // Project Manager runs.
+        Assert.Equal("OpenProject,ShowProjectManager,AddFolder,AddNewFile", result[2]);
+        Assert.Equal("SolutionProjectService", result[3]);
+        Assert.Equal("Executed", result[4]);
+        // Opening the project asks the host's solution to create it from the file (CPF_OPENFILE, no project type
+        // given); the host has none for .dbp, so nothing opens.
+        Assert.Equal("False", result[5]);
+        Assert.Equal(Guid.Empty + " " + path + " 2", result[6]);
+      }
+      finally
+      {
+        foreach (var variable in saved)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        System.IO.Directory.Delete(home, true);
+      }
+    }
   }
 }
