@@ -638,6 +638,7 @@ namespace Tests
       }
 
       delegate int FindTool(uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame);
+      delegate int CreateTool(uint flags, uint id, object pane, ref Guid type, ref Guid slot, ref Guid activate, Microsoft.VisualStudio.OLE.Interop.IServiceProvider site, string caption, int[] position, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame);
       readonly List<string> reported = new List<string>();
       ExceptionHandler shellHandler;
 
@@ -648,7 +649,8 @@ namespace Tests
 
       // Sites the package on a host that serves what its shell asks at the start, then runs the package's Summary
       // command through the shell's commands and asks the package's command target. Gives what the load threw,
-      // whether the package module loaded, what the commands answered, the tool windows the shell asked the host's window shell to make, and the reports.
+      // whether the package module loaded, what the commands answered, the tool windows the shell asked the host's
+      // window shell for (with what the package's CreateTool answered), the errors reported, and the pane and its window.
       public string[] StartShell(string ideProgram)
       {
         var package = Serve(ideProgram);
@@ -664,25 +666,45 @@ namespace Tests
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterEditors).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterEditors>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterPriorityCommandTarget).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterPriorityCommandTarget>().Object;
-        // The window shell holds no frames yet and makes none here: the SDK's pane collection needs the IDE's
-        // thread context (README, issue 22), so a tool window asked for is only noted.
+        // The IDE's task context, which its task scheduler gives the SDK (the analyzer speaks to packages).
+        var tasks = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsTaskSchedulerService2>();
+#pragma warning disable VSSDK005
+        tasks.Setup(t => t.GetAsyncTaskContext()).Returns(new Microsoft.VisualStudio.Threading.JoinableTaskContext());
+#pragma warning restore VSSDK005
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsTaskSchedulerService).GUID] = tasks.As<Microsoft.VisualStudio.Shell.Interop.IVsTaskSchedulerService>().Object;
+        // The window shell holds no frames yet: a tool window asked for is made by the package (CreateTool), whose
+        // pane gets a frame (docked), and the frame sites the pane when it is shown.
+        object pane = null;
+        var frame = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame>();
+        frame.As<Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame2>();
+        object docked = 0, caption = "Summary";
+        frame.Setup(f => f.GetProperty(It.IsAny<int>(), out caption)).Returns(0);
+        frame.Setup(f => f.GetProperty(-3008, out docked)).Returns(0);
+        frame.Setup(f => f.Show()).Callback(() => ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(this)).Returns(0);
         var ui = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>();
         var noFrames = new Mock<Microsoft.VisualStudio.Shell.Interop.IEnumWindowFrames>().Object;
         ui.Setup(u => u.GetToolWindowEnum(out noFrames)).Returns(0);
         var toolWindows = new List<string>();
-        Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame none;
-        ui.Setup(u => u.FindToolWindow(It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out none)).Returns(new FindTool((uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame) =>
+        Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame made;
+        ui.Setup(u => u.FindToolWindow(It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out made)).Returns(new FindTool((uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame found) =>
         {
-          toolWindows.Add(flags + " " + slot.ToString().ToUpperInvariant());
-          frame = null;
-          return unchecked((int)0x80004005);
+          toolWindows.Add(flags + " " + slot.ToString().ToUpperInvariant() + " " + ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).CreateTool(ref slot).ToString("X"));
+          found = pane == null ? null : frame.Object;
+          return 0;
         }));
+        ui.Setup(u => u.CreateToolWindow(It.IsAny<uint>(), It.IsAny<uint>(), It.IsAny<object>(), ref It.Ref<Guid>.IsAny, ref It.Ref<Guid>.IsAny, ref It.Ref<Guid>.IsAny, It.IsAny<Microsoft.VisualStudio.OLE.Interop.IServiceProvider>(), It.IsAny<string>(), It.IsAny<int[]>(), out made))
+          .Returns(new CreateTool((uint flags, uint id, object toolPane, ref Guid type, ref Guid slot, ref Guid activate, Microsoft.VisualStudio.OLE.Interop.IServiceProvider site, string caption, int[] position, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame created) =>
+          {
+            pane = toolPane;
+            created = frame.Object;
+            return 0;
+          }));
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell).GUID] = ui.Object;
         // The IDE's main window, which the shell finds by EnumWindows on Windows only.
         var ide = new System.Windows.Forms.Form();
         ide.Show();
         ServiceManager.MainWindow = ide;
-        string thrown = null, loaded = null, status = null;
+        string thrown = null, loaded = null, status = null, window = null;
         try
         {
           ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(this);
@@ -694,6 +716,7 @@ namespace Tests
           var save = new[] { new Microsoft.VisualStudio.OLE.Interop.OLECMD { cmdID = 331 } };
           var target = (Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package;
           status += " " + target.QueryStatus(ref group, 1, save, IntPtr.Zero).ToString("X") + " " + save[0].cmdf + " " + target.QueryStatus(ref other, 1, save, IntPtr.Zero).ToString("X");
+          window = pane == null ? null : pane.GetType().Name + " " + ((Microsoft.VisualStudio.Shell.ToolWindowPane)pane).Window.GetType().Name;
         }
         catch (Exception e)
         {
@@ -701,10 +724,15 @@ namespace Tests
         }
         finally
         {
+          // The frame closes its pane (which disposes the pane's window) and the IDE's window before the domain is
+          // left: a window left there keeps the test process from ending.
+          if (pane != null)
+            ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).ClosePane();
+          ide.Dispose();
           if (shellHandler != null)
             ServiceManager.HandleExceptionDelegate = shellHandler;
         }
-        return new[] { thrown, loaded, status, string.Join(",", toolWindows), string.Join(" | ", reported) };
+        return new[] { thrown, loaded, status, string.Join(",", toolWindows), string.Join(" | ", reported), window };
       }
 
       Devart.SytaTor.Vs.SytaTorPackage Serve(string ideProgram)
@@ -767,10 +795,11 @@ namespace Tests
         Assert.Equal("", result[4]);
         Assert.Equal("True", result[1]);
         // Show Summary runs through the shell's commands: the package's Summary tool window asks the host to make
-        // its frame (FTW_fForceCreate) under the pane's id.
-        // The host's Save is the shell's: supported, not enabled with no document; another group is unknown.
+        // its frame (FTW_fForceCreate) under the pane's id, the package makes the pane, which is sited on the frame's
+        // Show and shows the summary window its module makes. The host's Save is the shell's: supported, not enabled with no document; another group is unknown.
         Assert.Equal("Executed 0 1 80040104", result[2]);
-        Assert.Equal("524288 5AA2000E-7B79-405B-BDAC-A42D6C52097F", result[3]);
+        Assert.Equal("524288 5AA2000E-7B79-405B-BDAC-A42D6C52097F 0", result[3]);
+        Assert.Equal("SummaryPane SummaryWindow2", result[5]);
       }
       finally
       {

@@ -213,9 +213,7 @@ namespace Devart.Shell
     WindowTextColor,
     Window_Text,
     WorkAreaTextColor,
-    WorkspaceBackColor,
     WorkspaceCurrentLineColore,
-    WorkspaceForeColor,
     WorkspaceTextColor,
     // Colours that the built callers ask under their own names and that the visual style service
     // (071) answers only under these: each stands for the nearest skin colour it knows.
@@ -311,6 +309,8 @@ namespace Devart.Shell
     DiagramBackground = CommonWindowColor,
     DiagramText = CommonWindowTextColor,
     DiagramFrame = CommonDisabledTextColor,
-    DiagramHighLight = CommonHighlightColor
+    DiagramHighLight = CommonHighlightColor,
+    WorkspaceBackColor = CommonControlBackColor,
+    WorkspaceForeColor = CommonControlTextColor
   }
 }
