@@ -775,7 +775,7 @@ namespace Tests
     }
 
     [Fact]
-    public void TheStartedShellLoadsThePackageModuleAndTheSummaryCommandAsksTheHostForItsToolWindow()
+    public void TheStartedShellLoadsThePackageModuleAndTheSummaryCommandShowsItsPaneInTheHostsFrame()
     {
       // The host's locale has a region and the shell reads the package's installer data (Studio/registry) and
       // keeps its settings in a home of the test's own; the process's variables are put back afterwards.
