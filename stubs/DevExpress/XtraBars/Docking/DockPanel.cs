@@ -599,7 +599,19 @@ namespace DevExpress.XtraBars.Docking
       }
       Visible = show;
       if (splitter != null)
+      {
         splitter.Visible = show;
+        // Mono's Splitter takes every docked sibling, hidden ones too, into its drag limits: a hidden panel leaves the
+        // form's dock layout (undocked, its splitter out of the form) and takes its place again when shown.
+        base.Dock = show ? splitter.Dock : DockStyle.None;
+        if (!show && splitter.Parent != null)
+          splitter.Parent.Controls.Remove(splitter);
+        else if (show && splitter.Parent == null && Parent != null)
+        {
+          Parent.Controls.Add(splitter);
+          Parent.Controls.SetChildIndex(splitter, Parent.Controls.GetChildIndex(this));
+        }
+      }
       if (parentPanel != null && parentPanel.tabs != null)
       {
         int index = parentPanel.children.IndexOf(this);
