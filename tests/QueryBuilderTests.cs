@@ -495,6 +495,37 @@ namespace Tests
       Assert.Equal("SELECT c.Name FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
     }
 
+    // The Selection tab's grid: a second press on the focused Sort cell opens its list, and Enter on a sort orders the
+    // query; the editor that the reload of the rows closed is not validated again, and no error follows.
+    [Fact]
+    public void SelectionGrid_SecondPressOnTheSortCellOpensItsEditor_AndEnterOrdersTheQuery()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name, c.Id from Customers c"));
+      var editor = (GridEditor)Activator.CreateInstance(typeof(GridEditor).Assembly.GetType("Devart.SytaTor.QueryBuilder.SelectionEditor"), builder);
+      using (var form = new System.Windows.Forms.Form { Width = 1000, Height = 500 })
+      {
+        editor.Dock = System.Windows.Forms.DockStyle.Fill;
+        form.Controls.Add(editor);
+        form.Show();
+        editor.Synchronize();
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(GridEditor).GetField("dataGridView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+        object info = view.GetType().GetField("viewInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        var cell = (System.Drawing.Rectangle)info.GetType().GetMethod("GetCellBounds").Invoke(info, new object[] { 0, view.Columns[4] });
+        Action press = () => view.GetType().GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view,
+          new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0) });
+        press();
+        Assert.Null(view.ActiveEditor);
+        press();
+        view.ActiveEditor.EditValue = "Descending";
+        view.ActiveEditor.IsModified = true;
+        typeof(System.Windows.Forms.Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view.ActiveEditor,
+          new object[] { new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Enter) });
+        Assert.Null(view.ActiveEditor);
+        Assert.Equal("SELECT c.Name, c.Id FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
+      }
+    }
+
     // Giving the builder its connection before anything was designed changes no undo stack, so the document (which
     // writes the design's text back on a change) keeps its text.
     [Fact]

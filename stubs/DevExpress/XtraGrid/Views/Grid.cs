@@ -209,7 +209,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public bool AutoSelectAllInEditor { get; set; } = true;
 
-    /// <summary>What opens a cell's editor besides a double click or F2: a press (MouseDown, or MouseDownFocused on the focused cell), or a click (Click, MouseUp).</summary>
+    /// <summary>What opens a cell's editor besides a double click, F2 or F4: a press (MouseDown, or MouseDownFocused on the focused cell), or a click (Click, MouseUp); Default: MouseDownFocused, or Click with MultiSelect.</summary>
     public EditorShowMode EditorShowMode { get; set; }
 
     public bool SmartVertScrollBar { get; set; } = true;
@@ -746,7 +746,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         return true;
       if (!ValidateEditor())
         return false;
-      if (activeEditor.IsModified)
+      if (activeEditor != null && activeEditor.IsModified)
       {
         SetRowCellValue(editingRowHandle, editingColumn, activeEditor.EditValue);
         activeEditor.IsModified = false;
@@ -1053,9 +1053,15 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
       if (activeEditor == null || !activeEditor.IsModified)
         return true;
+      BaseEdit editor = activeEditor;
       BaseContainerValidateEditorEventArgs e = new BaseContainerValidateEditorEventArgs(activeEditor.EditValue);
+      // A handler that reloads the rows closes the editor (the focused row changes): it is not validated again, and nothing is left to write.
+      editor.IsModified = false;
       if (ValidatingEditor != null)
         ValidatingEditor(this, e);
+      if (activeEditor != editor)
+        return true;
+      editor.IsModified = true;
       if (!e.Valid)
       {
         InvalidValueExceptionEventArgs invalid = new InvalidValueExceptionEventArgs(new EditorValueException(e.ErrorText), e.ErrorText, e.Value);
@@ -1078,7 +1084,7 @@ namespace DevExpress.XtraGrid.Views.Grid
       if (!ValidateEditor())
         return false;
       BaseEdit editor = activeEditor;
-      if (editor.IsModified)
+      if (editor != null && editor.IsModified)
         SetRowCellValue(editingRowHandle, editingColumn, editor.EditValue);
       HideEditor();
       return true;
@@ -1288,14 +1294,20 @@ namespace DevExpress.XtraGrid.Views.Grid
         UnselectRow(hit.RowHandle);
       else
         SelectRow(hit.RowHandle);
-      EditorShowMode mode = optionsBehavior.EditorShowMode;
+      EditorShowMode mode = ShowMode;
       if (e.Button == MouseButtons.Left && hit.InRowCell && !extend && (e.Clicks == 2 || mode == EditorShowMode.MouseDown || (mode == EditorShowMode.MouseDownFocused && wasFocused)))
         ShowEditor();
     }
 
+    // Default opens the editor with a press on the focused cell, or with a click where rows are multi-selected.
+    private EditorShowMode ShowMode
+    {
+      get { return optionsBehavior.EditorShowMode != EditorShowMode.Default ? optionsBehavior.EditorShowMode : optionsSelection.MultiSelect ? EditorShowMode.Click : EditorShowMode.MouseDownFocused; }
+    }
+
     protected internal override void OnMouseUp(MouseEventArgs e)
     {
-      EditorShowMode mode = optionsBehavior.EditorShowMode;
+      EditorShowMode mode = ShowMode;
       if (e.Button == MouseButtons.Left && (mode == EditorShowMode.Click || mode == EditorShowMode.MouseUp) && activeEditor == null && (Control.ModifierKeys & Keys.Control) == 0)
       {
         GridHitInfo cell = CalcHitInfo(e.Location);
@@ -1335,7 +1347,10 @@ namespace DevExpress.XtraGrid.Views.Grid
         case Keys.Home: handle = 0; break;
         case Keys.End: handle = RowCount - 1; break;
         case Keys.F2:
+        case Keys.F4:
           ShowEditor();
+          if (e.KeyCode == Keys.F4 && activeEditor is PopupBaseEdit)
+            ((PopupBaseEdit)activeEditor).ShowPopup();
           e.Handled = true;
           return;
         case Keys.Tab:
