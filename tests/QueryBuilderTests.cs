@@ -485,14 +485,17 @@ namespace Tests
       Assert.Equal("c.Id", ((DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0]).FirstOperand.PropertyName);
     }
 
-    // The Selection tab's Sort cell of a select item orders the query by the item's column.
+    // The Selection tab's Sort cell of a select item orders the query by the item's column, and the Group By tab groups it.
     [Fact]
-    public void Actions_SortCellOfASelectItem_OrdersByItsColumn()
+    public void Actions_SortCellOfASelectItem_OrdersByItsColumn_AndTheGroupByTabGroupsByIt()
     {
       QueryBuilderControl builder = Builder();
       Assert.True(builder.ParseText("select c.Name from Customers c"));
       builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<OrderType>(ActionType.SetOrder, builder.CurrentSelectStatement.SelectList[0], OrderType.Desc, string.Empty, builder));
       Assert.Equal("SELECT c.Name FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
+      // The Group By tab's column moved right groups the query by it.
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.AddGroup, builder.CurrentSelectStatement.SelectList[0], string.Empty, string.Empty, builder));
+      Assert.Equal("SELECT c.Name FROM Customers c GROUP BY c.Name ORDER BY c.Name Desc", builder.GetStatementText(null));
     }
 
     // The Selection tab's grid: a second press on the focused Sort cell opens its list, and Enter on a sort orders the

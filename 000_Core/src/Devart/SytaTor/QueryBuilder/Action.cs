@@ -116,8 +116,13 @@ namespace Devart.SytaTor.QueryBuilder
         case ActionType.AddToOrder:
           return SetOrder((Expression)Target, (OrderType)(object)Value);
         case ActionType.SetOrder: // the Sort cell of a select item: its column in its FROM item
+        case ActionType.AddOrder: // the Order By tab's column moved right
           SelectListItem sorted = (SelectListItem)Target;
           return SetOrder(new Expression(null) { Reference = sorted.Reference, ParentExpression = statement.FindFromListItem(sorted) }, (OrderType)(object)Value);
+        case ActionType.AddGroup: // the Group By tab's column moved right: the select item's column in its FROM item
+          SelectListItem grouped = (SelectListItem)Target;
+          statement.GroupList.Add((GroupListItem)Read(SelectClauseType.GroupList, ColumnText(new Expression(null) { Reference = grouped.Reference, ParentExpression = statement.FindFromListItem(grouped) })));
+          return true;
         default:
           throw new NotSupportedException("The query builder action " + ActionType + " is not written yet");
       }
@@ -141,13 +146,19 @@ namespace Devart.SytaTor.QueryBuilder
       }
       if (item == null)
       {
-        FromListItem from = (FromListItem)target.ParentExpression;
-        string column = statement.NameConverter.Validate(((IDbObject)target.Reference).Name, ValidateOptions.QuoteIfNeeded);
-        item = (GroupListItem)Read(SelectClauseType.OrderList, from.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.OmitQuotation) + "." + column);
+        item = (GroupListItem)Read(SelectClauseType.OrderList, ColumnText(target));
         statement.OrderList.Add(item);
       }
       item.Order = order;
       return true;
+    }
+
+    // The column's text as the statement names it: its FROM item's name or alias, a dot and the column.
+    private string ColumnText(Expression target)
+    {
+      FromListItem from = (FromListItem)target.ParentExpression;
+      string column = statement.NameConverter.Validate(((IDbObject)target.Reference).Name, ValidateOptions.QuoteIfNeeded);
+      return from.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.OmitQuotation) + "." + column;
     }
 
     private static object Reference(Expression expression)
