@@ -485,14 +485,48 @@ namespace Tests
       Assert.Equal("c.Id", ((DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0]).FirstOperand.PropertyName);
     }
 
-    // The Selection tab's Sort cell of a select item orders the query by the item's column.
+    // The Selection tab's Sort cell of a select item orders the query by the item's column, and the Group By tab groups it.
     [Fact]
-    public void Actions_SortCellOfASelectItem_OrdersByItsColumn()
+    public void Actions_SortCellOfASelectItem_OrdersByItsColumn_AndTheGroupByTabGroupsByIt()
     {
       QueryBuilderControl builder = Builder();
       Assert.True(builder.ParseText("select c.Name from Customers c"));
       builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<OrderType>(ActionType.SetOrder, builder.CurrentSelectStatement.SelectList[0], OrderType.Desc, string.Empty, builder));
       Assert.Equal("SELECT c.Name FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
+      // The Group By tab's column moved right groups the query by it.
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.AddGroup, builder.CurrentSelectStatement.SelectList[0], string.Empty, string.Empty, builder));
+      Assert.Equal("SELECT c.Name FROM Customers c GROUP BY c.Name ORDER BY c.Name Desc", builder.GetStatementText(null));
+    }
+
+    // The Selection tab's grid: a second press on the focused Sort cell opens its list, and Enter on a sort orders the
+    // query; the editor that the reload of the rows closed is not validated again, and no error follows.
+    [Fact]
+    public void SelectionGrid_SecondPressOnTheSortCellOpensItsEditor_AndEnterOrdersTheQuery()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name, c.Id from Customers c"));
+      var editor = (GridEditor)Activator.CreateInstance(typeof(GridEditor).Assembly.GetType("Devart.SytaTor.QueryBuilder.SelectionEditor"), builder);
+      using (var form = new System.Windows.Forms.Form { Width = 1000, Height = 500 })
+      {
+        editor.Dock = System.Windows.Forms.DockStyle.Fill;
+        form.Controls.Add(editor);
+        form.Show();
+        editor.Synchronize();
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(GridEditor).GetField("dataGridView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+        object info = view.GetType().GetField("viewInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        var cell = (System.Drawing.Rectangle)info.GetType().GetMethod("GetCellBounds").Invoke(info, new object[] { 0, view.Columns[4] });
+        Action press = () => view.GetType().GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view,
+          new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0) });
+        press();
+        Assert.Null(view.ActiveEditor);
+        press();
+        view.ActiveEditor.EditValue = "Descending";
+        view.ActiveEditor.IsModified = true;
+        typeof(System.Windows.Forms.Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view.ActiveEditor,
+          new object[] { new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Enter) });
+        Assert.Null(view.ActiveEditor);
+        Assert.Equal("SELECT c.Name, c.Id FROM Customers c ORDER BY c.Name Desc", builder.GetStatementText(null));
+      }
     }
 
     // Giving the builder its connection before anything was designed changes no undo stack, so the document (which
