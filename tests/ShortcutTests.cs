@@ -98,5 +98,52 @@ namespace Tests
       Assert.Equal("Ctrl+Shift+/", KeyText(Keys.Shift | Keys.Control | Keys.OemQuestion, true));
       Assert.Equal("Ctrl+Shift+K", KeyText(Keys.Shift | Keys.Control | Keys.K, true));
     }
+
+    // The shell's keyboard hook (IKeyboardProcessor, as the hook procedure calls it): a key whose command its target
+    // takes goes no further, so it is not also typed into the focused editor; a key that no shortcut binds, and a
+    // key whose command no target takes, go on to the control.
+    [Fact]
+    public void AKeyWhoseCommandIsTakenIsSwallowedAndOtherKeysGoOnToTheControl()
+    {
+      Guid[] ids = { typeof(ICommandService).GUID, typeof(ICommandBarService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        var commands = (ICommandService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.CommandService", true), true);
+        commands.RegisterCommandGroup("Standard", Guid.Empty);
+        ICommand findNext = commands.AddCommand("FindNext", "Standard", "Edit", "Find Next", null, -1, CommandBehaviour.None);
+        ServiceManager.AddService(typeof(ICommandService).GUID, commands);
+        ServiceManager.AddService(typeof(ICommandBarService).GUID, Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.Studio.StudioCommandBarService", true), true));
+        var manager = (IShortcutManager)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ShortcutManager", true), true);
+        IShortcutContext global = manager.Contexts.Add("Global", "Global", null);
+        manager.GetType().GetField("globalContext", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, global); // as Initialize finds it
+        ((IList)manager.Schemes).Add(Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ShortcutScheme", true),
+          BindingFlags.Instance | BindingFlags.Public, null, new object[] { manager }, null));
+        using (XmlReader reader = XmlReader.Create(new StringReader("<KeyMapping Version='1.0'><ShortcutTable ContextName='Global'>"
+          + "<Shortcut Name='FindNext' Group='Standard' FirstKey='F3' /></ShortcutTable></KeyMapping>")))
+        {
+          reader.MoveToContent();
+          Call(manager, "LoadFromXml", reader);
+        }
+        Call(global, "RebuildShortcutIndexes");
+
+        CommandStatus answer = CommandStatus.Handled;
+        int invoked = 0;
+        var target = new Moq.Mock<ICommandTarget>();
+        target.Setup(t => t.UpdateCommand(findNext, null)).Callback(() => findNext.Enabled = true).Returns(() => answer);
+        target.Setup(t => t.InvokeCommand(findNext, null)).Callback(() => invoked++).Returns(() => answer);
+        var keys = (IKeyboardProcessor)manager;
+        Assert.True(keys.ProcessKey((int)Keys.F3, 0, target.Object));
+        Assert.Equal(1, invoked);
+        Assert.False(keys.ProcessKey((int)Keys.I, 0, target.Object));
+        answer = CommandStatus.NotSupported;
+        Assert.False(keys.ProcessKey((int)Keys.F3, 0, target.Object));
+        Assert.Equal(2, invoked);
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
   }
 }

@@ -597,12 +597,16 @@ namespace Devart.Shell.Studio {
 		}
 
 		protected override void InternalShow(bool activate) {
+			// A control made while the window was hidden is activated here: its placeholder activates only a control that it makes.
+			bool shownAfterCreation = activate && hostedControl != null && !Visible;
 			base.InternalShow(activate);
 			if (activate) {
 				DockPanel.Show();
 				DockPanel.Focus();
 				DockPanel.SelectNextControl(DockPanel, true, true, true, true);
 				windows.ActiveWindow = this;
+				if (shownAfterCreation)
+					hostedControl.OnToolWindowActivated();
 			} else {
 				// Without activation the panel is shown only when it or its root panel is already
 				// not hidden, so a hidden pane is not popped up.

@@ -50,6 +50,8 @@ namespace Devart.Shell
     Updated = StatusHandled,
     Result = StatusHandled,
     Command = StatusHandled,
+    /// <summary>The shortcut manager's answer of a command that its key ran: the key goes no further.</summary>
+    SFE_COMMAND_BY_PASSED = StatusHandled,
 
     /// <summary>The target does not know the command.</summary>
     StatusNotSupported = 2,
@@ -62,7 +64,6 @@ namespace Devart.Shell
     Unmatched = StatusNotSupported,
     Unavailable = StatusNotSupported,
     Unable = StatusNotSupported,
-    SFE_COMMAND_BY_PASSED = StatusNotSupported,
 
     /// <summary>No target answered: the command was handed on without an answer.</summary>
     StatusDelegated = 3,
