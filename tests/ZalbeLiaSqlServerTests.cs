@@ -220,5 +220,23 @@ namespace Tests
           ServiceManager.RegisterService(styleId, id => null);
       }
     }
+
+    // Quick info on a mouse rest reads the text position under the mouse through the editor's ScreenToText: it
+    // gave another column than the one painted there (TextToScreen) on Mono's text widths, so a rest over f of
+    // dbo.f( showed dbo's quick info, and one over @tv showed none.
+    [Fact]
+    public void AMouseRestReadsTheColumnPaintedUnderIt()
+    {
+      var edit = (System.Windows.Forms.Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      using (var form = new System.Windows.Forms.Form { Size = new System.Drawing.Size(400, 200) })
+      {
+        form.Controls.Add(edit);
+        form.Show();
+        edit.Text = "SELECT dbo.f(1, 2)";
+        Func<string, object[], object> call = (name, args) => edit.GetType().GetMethod(name, new[] { typeof(int), typeof(int) }).Invoke(edit, args);
+        var f = (System.Drawing.Point)call("TextToScreen", new object[] { 11, 0 });
+        Assert.Equal(new System.Drawing.Point(11, 0), call("ScreenToText", new object[] { f.X + 1, f.Y + 1 }));
+      }
+    }
   }
 }

@@ -455,7 +455,7 @@ namespace VelneNo.Editor
     public Point ScreenToText(int x, int y)
     {
       int lineHeight = Math.Max(Font.Height, 1);
-      int charWidth = Math.Max(TextRenderer.MeasureText("W", Font).Width - 6, 1);
+      int charWidth = Math.Max(TextRenderer.MeasureText("WW", Font).Width - TextRenderer.MeasureText("W", Font).Width, 1); // as the paint's columns
       int line = GetTopLine() + Math.Max(y, 0) / lineHeight;
       int column = Math.Max(x - GetTextBounds().Left, 0) / charWidth;
       return new Point(column, line);

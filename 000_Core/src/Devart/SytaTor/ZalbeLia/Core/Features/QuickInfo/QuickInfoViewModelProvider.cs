@@ -56,11 +56,18 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
     {
       var found = dataProvider.GetList(environment, syntaxContext, codeContext);
       var first = new RepositorySearchResult<IDeclaration>(found.Result?.FirstOrDefault(), found.IncompleteInfo, found.Version);
-      return WithUpdateInfo(builder.BuildData(first, position), found.IncompleteInfo, position, info =>
+      QuickInfoViewModel model = WithUpdateInfo(builder.BuildData(first, position), found.IncompleteInfo, position, info =>
       {
         info.SyntaxContext = syntaxContext;
         info.CodeContext = codeContext;
       });
+      // The tip stands at the name the context found, and stays while the pointer rests on it (022's QuickInfoController).
+      if (model?.UpdateInfo != null)
+      {
+        model.DispayStart = syntaxContext.Start;
+        model.Span = new Devart.Shell.TextSpan(syntaxContext.Start, syntaxContext.End);
+      }
+      return model;
     }
 
     private QuickInfoViewModel WithUpdateInfo(QuickInfoViewModel model, IIncompletesStorage incompleteInfo, Point position, System.Action<QuickInfoUpdateInfo> fill)
