@@ -177,8 +177,8 @@ namespace Devart.SytaTor.ZalbeLia
 					nextRectangle.Left = nextRectangle.Left + nextRectangle.Width;
 					nextRectangle.Top = initial.Y;
 					// Text width is measured with the same flags DrawRow uses, so the drawn text
-					// fits the measured cell.
-					nextRectangle.Size = new Size(TextRenderer.MeasureText(graphics, cell.Text, Font, nextRectangle.Size, tff).Width,
+					// fits the measured cell; with no width bound (Mono wraps at the bound it is given).
+					nextRectangle.Size = new Size(TextRenderer.MeasureText(graphics, cell.Text, Font, new Size(short.MaxValue, nextRectangle.Height), tff).Width,
 						nextRectangle.Height);
 					result.Add(nextRectangle);
 				}
