@@ -485,6 +485,27 @@ namespace Tests
       Assert.Equal("c.Id", ((DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0]).FirstOperand.PropertyName);
     }
 
+    // The Where tab's added clause gets its value in an editor opened over the value: the value closed with Enter puts
+    // the tree into the WHERE (through MakeInsertConditionAction), quoted as text.
+    [Fact]
+    public void WhereEditor_ValueTypedInTheClausesEditor_WritesTheWhereClause()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c"));
+      var where = new WhereEditorControl(builder, EditorType.Where);
+      where.SynchronizeWithControls();
+      where.AddClause(where.RootNode);
+      var clause = (DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0];
+      where.FocusInfo = new DevExpress.LegacyFiltering.FilterControlFocusInfo(clause, clause.BaseElementsNumber);
+      typeof(DevExpress.LegacyFiltering.FilterControl).GetMethod("ShowValueEditor", BindingFlags.NonPublic | BindingFlags.Instance)
+        .Invoke(where, new object[] { clause, new System.Drawing.Rectangle(10, 10, 60, 16) });
+      Assert.NotNull(where.ActiveEditor);
+      where.ActiveEditor.EditValue = "A%";
+      where.CloseValueEditor(true);
+      Assert.Null(where.ActiveEditor);
+      Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Id LIKE 'A%'", builder.GetStatementText(null));
+    }
+
     // The Selection tab's Sort cell of a select item orders the query by the item's column, and the Group By tab groups it.
     [Fact]
     public void Actions_SortCellOfASelectItem_OrdersByItsColumn_AndTheGroupByTabGroupsByIt()

@@ -218,8 +218,16 @@ namespace DevExpress.LegacyFiltering
         AddClause((GroupNode)FocusInfo.Node);
       else if (element.Type == ElementType.NodeRemove || element.Type == ElementType.GroupRemove)
         OnRemoveNode(this, EventArgs.Empty);
+      else if (element.Type == ElementType.Value && FocusInfo.Node is ClauseNode)
+        ShowValueEditor((ClauseNode)FocusInfo.Node, item.Bounds);
       else
         Invalidate();
+    }
+
+    /// <summary>A click on a clause's value (FocusInfo is on it): an owner opens its editor over the bounds.</summary>
+    protected virtual void ShowValueEditor(ClauseNode node, Rectangle bounds)
+    {
+      Invalidate();
     }
   }
 }

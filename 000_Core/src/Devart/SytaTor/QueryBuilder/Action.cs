@@ -123,6 +123,12 @@ namespace Devart.SytaTor.QueryBuilder
           SelectListItem grouped = (SelectListItem)Target;
           statement.GroupList.Add((GroupListItem)Read(SelectClauseType.GroupList, ColumnText(new Expression(null) { Reference = grouped.Reference, ParentExpression = statement.FindFromListItem(grouped) })));
           return true;
+        case ActionType.WhereCondition: // the Where tab's tree read as one condition, in place of the WHERE (null: none)
+        case ActionType.AddWhereCondition:
+          if (Equals(statement.WhereList, Value))
+            return false;
+          statement.WhereList = Value as Expression;
+          return true;
         default:
           throw new NotSupportedException("The query builder action " + ActionType + " is not written yet");
       }

@@ -334,6 +334,100 @@ namespace Devart.SytaTor.QueryBuilder
       return new Action<Expression>(partial ? ActionType.AddWhereCondition : ActionType.WhereCondition, parentExpression, insertingExpression, queryBuilder);
     }
 
+    /// <summary>Opens a text editor over the clicked value of the clause; Enter or leaving it takes the value, Escape drops it.</summary>
+    protected override void ShowValueEditor(ClauseNode clause, Rectangle bounds)
+    {
+      CloseValueEditor(false);
+      int index = FocusInfo.ElementIndex - clause.BaseElementsNumber;
+      var operand = index >= 0 && index < clause.AdditionalOperands.Count ? clause.AdditionalOperands[index] as OperandValue : null;
+      var editor = new TextEdit { Bounds = new Rectangle(bounds.X, bounds.Y - 2, Math.Max(bounds.Width, 120), bounds.Height + 4) };
+      editor.EditValue = ReferenceEquals(operand, null) ? null : operand.Value;
+      editor.KeyDown += (s, e) => { if (e.KeyCode == System.Windows.Forms.Keys.Enter || e.KeyCode == System.Windows.Forms.Keys.Escape) CloseValueEditor(e.KeyCode == System.Windows.Forms.Keys.Enter); };
+      editor.Leave += (s, e) => CloseValueEditor(true);
+      ActiveEditor = editor;
+      Controls.Add(editor);
+      editor.Focus();
+      OnOperandEditActivated(EventArgs.Empty);
+    }
+
+    /// <summary>Closes the value editor; applied, its value goes to the clause (GetNodeInfoFromRightEditor) and the tree to the statement.</summary>
+    public void CloseValueEditor(bool apply)
+    {
+      BaseEdit editor = ActiveEditor;
+      if (editor == null)
+        return;
+      Node node = FocusInfo == null ? null : FocusInfo.Node;
+      if (apply)
+        GetNodeInfoFromRightEditor(node);
+      OnOperandEditClosed(EventArgs.Empty);
+      Controls.Remove(editor);
+      editor.Dispose();
+      if (apply)
+        OnFilterChanged(FilterChangedAction.ValueChanged, node);
+    }
+
+    /// <summary>A value changed: the WHERE tree, read as one condition, goes to the statement through MakeInsertConditionAction.</summary>
+    protected override void OnFilterChanged(FilterChangedAction action, Node node)
+    {
+      base.OnFilterChanged(action, node);
+      var select = Statement as SelectStatement;
+      if (action != FilterChangedAction.ValueChanged || select == null || SelectClauseType != SelectClauseType.WhereList)
+        return;
+      string text = ConditionText(RootNode);
+      if (string.IsNullOrEmpty(text))
+        return;
+      Expression condition = queryBuilder.Analyzer.Analyze(select, SelectClauseType.WhereList, text, null);
+      DoAction(MakeInsertConditionAction(select.WhereList, condition, (CriteriaGroupNode)RootNode, false), (CriteriaGroupNode)RootNode);
+    }
+
+    // The group's clauses with a value, joined by its kind (Or, else And); a clause with an empty value is left out.
+    private string ConditionText(GroupNode group)
+    {
+      var parts = new System.Collections.Generic.List<string>();
+      foreach (INode sub in group.SubNodes)
+      {
+        var subGroup = sub as GroupNode;
+        string part = subGroup != null ? ConditionText(subGroup) : ClauseText(sub as ClauseNode);
+        if (!string.IsNullOrEmpty(part))
+          parts.Add(subGroup != null && parts.Count + group.SubNodes.Count > 1 ? "(" + part + ")" : part);
+      }
+      return string.Join(group.NodeType != null && group.NodeType.Value == 1 ? " OR " : " AND ", parts);
+    }
+
+    private string ClauseText(ClauseNode clause)
+    {
+      if (clause == null || ReferenceEquals(clause.FirstOperand, null))
+        return null;
+      string column = clause.FirstOperand.PropertyName;
+      if (clause.Operation == ClauseType.IsNull || clause.Operation == ClauseType.IsNotNull)
+        return column + (clause.Operation == ClauseType.IsNull ? " IS NULL" : " IS NOT NULL");
+      var values = new System.Collections.Generic.List<string>();
+      foreach (CriteriaOperator operand in clause.AdditionalOperands)
+      {
+        var value = operand as OperandValue;
+        string text = ReferenceEquals(value, null) ? null : Convert.ToString(value.Value);
+        if (string.IsNullOrEmpty(text))
+          return null;
+        values.Add(ValueText(text));
+      }
+      string[] names = { "Equal", "=", "NotEqual", "<>", "Greater", ">", "GreaterOrEqual", ">=", "Less", "<", "LessOrEqual", "<=", "Like", "LIKE", "NotLike", "NOT LIKE" };
+      int at = Array.IndexOf(names, clause.Operation.ToString());
+      if ((clause.Operation == ClauseType.Between || clause.Operation == ClauseType.NotBetween) && values.Count == 2)
+        return column + (clause.Operation == ClauseType.Between ? " BETWEEN " : " NOT BETWEEN ") + values[0] + " AND " + values[1];
+      return at >= 0 && at % 2 == 0 && values.Count == 1 ? column + " " + names[at + 1] + " " + values[0] : null;
+    }
+
+    // A value as SQL: a number, a quoted text or a column of the editor stays as it is (the tree shows the statement's
+    // operands so); other text is quoted.
+    private string ValueText(string text)
+    {
+      decimal number;
+      if (text.StartsWith("'") || FilterColumns[text] != null
+          || decimal.TryParse(text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out number))
+        return text;
+      return "'" + text.Replace("'", "''") + "'";
+    }
+
     protected virtual void OnOperandEditActivated(EventArgs e)
     {
       OperandEditActivated?.Invoke(this, e);
