@@ -724,11 +724,10 @@ namespace Tests
         }
         finally
         {
-          // The frame closes its pane (which disposes the pane's window) and the IDE's window before the domain is
-          // left: a window left there keeps the test process from ending.
+          // The frame closes its pane (which disposes the pane's window) before the domain is left; the IDE's
+          // window stays for the hosts that go on with the shell (ProjectHost).
           if (pane != null)
             ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).ClosePane();
-          ide.Dispose();
           if (shellHandler != null)
             ServiceManager.HandleExceptionDelegate = shellHandler;
         }

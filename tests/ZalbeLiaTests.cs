@@ -115,11 +115,12 @@ namespace Tests
         .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
       string[] pages = System.IO.Directory.GetDirectories(System.IO.Path.Combine(root, "options", "pages", "texteditor", "completion"));
       Assert.Equal(4, pages.Length);
-      Guid[] ids = { typeof(IFeaturesService).GUID };
+      Guid[] ids = { typeof(IFeaturesService).GUID, typeof(IImageRepository).GUID };
       ServiceInfo[] previous = ServiceRegistrations.Save(ids);
       try
       {
         ServiceManager.AddService(ids[0], new Mock<IFeaturesService>().Object);
+        ServiceManager.AddService(ids[1], new Devart.Shell.Utils.ImageRepository()); // the suggestions page's image (the shared host's mock has no list)
         foreach (string page in pages)
         {
           string module = value(page, "Module");
