@@ -101,5 +101,34 @@ namespace Tests
       Assert.Equal(new System.Drawing.Point(5, 2), host.Object.OffsetToLineColumn(12, session.GetActiveTextBufferVersion()));
       Assert.Throws<Devart.SytaTor.LanguageService.SourceChangedException>(() => host.Object.GetTextInRange(System.Drawing.Point.Empty, new System.Drawing.Point(5, 2), 5));
     }
+  
+
+    // Snippet field editing: the highlighter moves a field's marker with the text typed in it (so the next Tab
+    // selects the typed text and Enter copies it), shifts a marker after it and tells that the field grew.
+    [Fact]
+    public void AFieldsMarkerFollowsTheTextTypedInIt()
+    {
+      var host = new Mock<IZalbeLiaWindowHost>();
+      var highlighter = new Highlighter(host.Object);
+      var field = new EditableMarker(null, new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(9, 0)), new Devart.Shell.Common.ColoredElement(System.Drawing.Color.Red, System.Drawing.Color.Transparent, "SnippetField"));
+      var copy = new DependentMarker(null, new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), new Devart.Shell.Common.ColoredElement(System.Drawing.Color.Silver, System.Drawing.Color.Black, "DependentSnippetMarker"));
+      highlighter.AddMarker(field);
+      highlighter.AddMarker(copy);
+      IHighlightTextMarker grown = null;
+      highlighter.MarkerIncreased += (s, e) => grown = e.Value;
+      // "id" (columns 7-9) replaced by "name".
+      host.Raise(h => h.ZalbeLiaEvent += null, new TextChangedZalbeLiaArgs("TextChanged", new System.Drawing.Point(7, 0), new System.Drawing.Point(9, 0), new System.Drawing.Point(11, 0)));
+      Assert.Equal(new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(11, 0)), field.Span);
+      Assert.Equal(new TextSpan(new System.Drawing.Point(34, 0), new System.Drawing.Point(36, 0)), copy.Span);
+      Assert.Same(field, grown);
+    }
+
+    private class Highlighter : TextHighlighterBase
+    {
+      public Highlighter(IZalbeLiaWindowHost host) : base(host) { }
+      protected override void UpdateUI() { }
+      protected override bool TextToWindow(System.Drawing.Point textPoint, out System.Drawing.Point clientPoint) { clientPoint = textPoint; return true; }
+      protected override bool IsMarkerVisible(IHighlightTextMarker marker, System.Drawing.Rectangle textRect) { return true; }
+    }
   }
 }

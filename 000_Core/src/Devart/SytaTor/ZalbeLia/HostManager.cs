@@ -97,7 +97,8 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// Hands the event to the controllers that want it, the highest priority first, until one handles
     /// it. An event raised by a controller while another is processed is added under it to the chain
-    /// and handed on in turn, once the current one is done.
+    /// and handed on at once, so that it sees the properties its parent set (SnippetControllerBase's
+    /// IgnoreTextChanges); the walk then goes back to the parent.
     /// </summary>
     public void DoEvent(ZalbeLiaEventArgs args)
     {
@@ -114,23 +115,25 @@ namespace Devart.SytaTor.ZalbeLia
         .Where(p => p.Value > 0).OrderByDescending(p => p.Value).Select(p => p.Key).ToList();
       bool walking = EventsChain.CurrentEvent != null;
       EventsChain.AddEvent(wanted, args);
-      if (walking)
-        return;
       try
       {
-        while (EventsChain.MoveNextEvent())
+        // To the new event: the root, or the last child of the event being handled, whose properties
+        // (EventProperty) its controllers read while that one is still handled.
+        while (EventsChain.CurrentEvent != args && EventsChain.MoveNextEvent())
         {
-          ZalbeLiaEventArgs current = EventsChain.CurrentEvent;
-          foreach (IZalbeLiaController controller in EventsChain.CurrentControllers.ToList())
-          {
-            if (controller.ProcessEvent(current) || current.Handled)
-              break;
-          }
+        }
+        foreach (IZalbeLiaController controller in EventsChain.CurrentControllers.ToList())
+        {
+          if (controller.ProcessEvent(args) || args.Handled)
+            break;
         }
       }
       finally
       {
-        EventsChain.Reset();
+        if (walking)
+          EventsChain.MoveToParentEvent();
+        else
+          EventsChain.Reset();
       }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 namespace Devart.SytaTor.ZalbeLia
 {
@@ -30,6 +31,46 @@ namespace Devart.SytaTor.ZalbeLia
     {
       this.host = host;
       this.alpha = alpha;
+      if (host != null)
+        host.ZalbeLiaEvent += OnHostEvent;
+    }
+
+    /// <summary>
+    /// Moves the markers with a change of the text, before the controllers hear of it: a point after the changed range
+    /// shifts with it, a marker's end inside it goes to the new end, its start to the change's start. A marker that holds
+    /// the change grew (or shrank) with text typed in it (MarkerIncreased).
+    /// </summary>
+    private void OnHostEvent(object sender, ZalbeLiaEventArgs args)
+    {
+      TextChangedZalbeLiaArgs change = args as TextChangedZalbeLiaArgs;
+      if (change == null || args.EventId != "TextChanged")
+        return;
+      foreach (IHighlightTextMarker marker in markers.Values.SelectMany(list => list).ToList())
+      {
+        HighlightTextMarkerBase moved = marker as HighlightTextMarkerBase;
+        if (moved == null || Compare(marker.Span.End, change.StartPoint) < 0)
+          continue;
+        bool holds = Compare(change.StartPoint, marker.Span.Start) >= 0 && Compare(change.OldEndPoint, marker.Span.End) <= 0;
+        moved.Span = new Devart.Shell.TextSpan(Move(marker.Span.Start, change, change.StartPoint), Move(marker.Span.End, change, change.NewEndPoint));
+        if (holds)
+          OnMarkerIncreased(marker);
+      }
+    }
+
+    private static Point Move(Point point, TextChangedZalbeLiaArgs change, Point inside)
+    {
+      if (Compare(point, change.StartPoint) < 0)
+        return point;
+      if (Compare(point, change.OldEndPoint) <= 0)
+        return inside;
+      return point.Y == change.OldEndPoint.Y ? new Point(point.X - change.OldEndPoint.X + change.NewEndPoint.X, change.NewEndPoint.Y)
+        : new Point(point.X, point.Y + change.NewEndPoint.Y - change.OldEndPoint.Y);
+    }
+
+    /// <summary>Orders two text points (X the column, Y the line).</summary>
+    private static int Compare(Point a, Point b)
+    {
+      return a.Y != b.Y ? a.Y - b.Y : a.X - b.X;
     }
 
     protected IZalbeLiaWindowHost Host
@@ -192,6 +233,8 @@ namespace Devart.SytaTor.ZalbeLia
 
     public virtual void Dispose()
     {
+      if (host != null)
+        host.ZalbeLiaEvent -= OnHostEvent;
       markers.Clear();
       visibleMarkers = null;
     }

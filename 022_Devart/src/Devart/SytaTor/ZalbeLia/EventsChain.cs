@@ -86,6 +86,16 @@ namespace Devart.SytaTor.ZalbeLia
       return flag;
     }
 
+    /// <summary>
+    /// Steps back to the event that raised the current one, once the current one is handled, so
+    /// the next event it raises is added beside it.
+    /// </summary>
+    public void MoveToParentEvent()
+    {
+      if (this.CurrentNode != null && this.CurrentNode.Parent != null)
+        this.CurrentNode = this.CurrentNode.Parent;
+    }
+
     public ZalbeLiaEventArgs GetParentEvent()
     {
       EventsChain.ZalbeLiaEvent currentEvent = this.CurrentNode;
