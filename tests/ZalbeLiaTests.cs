@@ -121,6 +121,9 @@ namespace Tests
       Assert.Equal(new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(11, 0)), field.Span);
       Assert.Equal(new TextSpan(new System.Drawing.Point(34, 0), new System.Drawing.Point(36, 0)), copy.Span);
       Assert.Same(field, grown);
+      // The editor reports a deletion from the caret, its new end before its start: "na" (11-13) deleted.
+      host.Raise(h => h.ZalbeLiaEvent += null, new TextChangedZalbeLiaArgs("TextChanged", new System.Drawing.Point(11, 0), new System.Drawing.Point(11, 0), new System.Drawing.Point(9, 0)));
+      Assert.Equal(new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), copy.Span);
     }
 
     private class Highlighter : TextHighlighterBase

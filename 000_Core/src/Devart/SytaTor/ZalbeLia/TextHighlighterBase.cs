@@ -38,33 +38,40 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// Moves the markers with a change of the text, before the controllers hear of it: a point after the changed range
     /// shifts with it, a marker's end inside it goes to the new end, its start to the change's start. A marker that holds
-    /// the change grew (or shrank) with text typed in it (MarkerIncreased).
+    /// the change grew (or shrank) with text typed in it (MarkerIncreased). The editor reports a deletion from where the
+    /// caret stays, with the new end before the start (TextEditorBase.DoTextChangedAdjusting): the text removed is the
+    /// one after the start.
     /// </summary>
     private void OnHostEvent(object sender, ZalbeLiaEventArgs args)
     {
       TextChangedZalbeLiaArgs change = args as TextChangedZalbeLiaArgs;
       if (change == null || args.EventId != "TextChanged")
         return;
+      Point start = change.StartPoint, oldEnd = change.OldEndPoint, newEnd = change.NewEndPoint;
+      if (Compare(newEnd, start) < 0)
+      {
+        oldEnd = new Point(start.X + oldEnd.X - newEnd.X, start.Y + oldEnd.Y - newEnd.Y);
+        newEnd = start;
+      }
       foreach (IHighlightTextMarker marker in markers.Values.SelectMany(list => list).ToList())
       {
         HighlightTextMarkerBase moved = marker as HighlightTextMarkerBase;
-        if (moved == null || Compare(marker.Span.End, change.StartPoint) < 0)
+        if (moved == null || Compare(marker.Span.End, start) < 0)
           continue;
-        bool holds = Compare(change.StartPoint, marker.Span.Start) >= 0 && Compare(change.OldEndPoint, marker.Span.End) <= 0;
-        moved.Span = new Devart.Shell.TextSpan(Move(marker.Span.Start, change, change.StartPoint), Move(marker.Span.End, change, change.NewEndPoint));
+        bool holds = Compare(start, marker.Span.Start) >= 0 && Compare(oldEnd, marker.Span.End) <= 0;
+        moved.Span = new Devart.Shell.TextSpan(Move(marker.Span.Start, start, oldEnd, newEnd, start), Move(marker.Span.End, start, oldEnd, newEnd, newEnd));
         if (holds)
           OnMarkerIncreased(marker);
       }
     }
 
-    private static Point Move(Point point, TextChangedZalbeLiaArgs change, Point inside)
+    private static Point Move(Point point, Point start, Point oldEnd, Point newEnd, Point inside)
     {
-      if (Compare(point, change.StartPoint) < 0)
+      if (Compare(point, start) < 0)
         return point;
-      if (Compare(point, change.OldEndPoint) <= 0)
+      if (Compare(point, oldEnd) <= 0)
         return inside;
-      return point.Y == change.OldEndPoint.Y ? new Point(point.X - change.OldEndPoint.X + change.NewEndPoint.X, change.NewEndPoint.Y)
-        : new Point(point.X, point.Y + change.NewEndPoint.Y - change.OldEndPoint.Y);
+      return point.Y == oldEnd.Y ? new Point(point.X - oldEnd.X + newEnd.X, newEnd.Y) : new Point(point.X, point.Y + newEnd.Y - oldEnd.Y);
     }
 
     /// <summary>Orders two text points (X the column, Y the line).</summary>

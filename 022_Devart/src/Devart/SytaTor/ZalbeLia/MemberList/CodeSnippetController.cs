@@ -131,7 +131,8 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
       }
       base.OnCaretPositionChanged(args);
 
-      if (!args.TextModified && host.IsActive)
+      // The caret moves of the copy's own replace (IgnoreTextChanges set by the event that runs it) copy nothing again.
+      if (!args.TextModified && host.IsActive && !IgnoreTextChanges)
       {
         if (IsEditingMode)
         {
