@@ -175,5 +175,36 @@ namespace Tests
         Assert.Equal("7-8:ToFrontEdge 13-14:ToBackEdge", pair(14));
       }
     }
+
+    // Snippet field editing: the highlighter moves a field's marker with the text typed in it (so the next Tab
+    // selects the typed text and Enter copies it), shifts a marker after it and tells that the field grew.
+    [Fact]
+    public void AFieldsMarkerFollowsTheTextTypedInIt()
+    {
+      var host = new Mock<IZalbeLiaWindowHost>();
+      var highlighter = new Highlighter(host.Object);
+      var field = new EditableMarker(null, new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(9, 0)), new Devart.Shell.Common.ColoredElement(System.Drawing.Color.Red, System.Drawing.Color.Transparent, "SnippetField"));
+      var copy = new DependentMarker(null, new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), new Devart.Shell.Common.ColoredElement(System.Drawing.Color.Silver, System.Drawing.Color.Black, "DependentSnippetMarker"));
+      highlighter.AddMarker(field);
+      highlighter.AddMarker(copy);
+      IHighlightTextMarker grown = null;
+      highlighter.MarkerIncreased += (s, e) => grown = e.Value;
+      // "id" (columns 7-9) replaced by "name".
+      host.Raise(h => h.ZalbeLiaEvent += null, new TextChangedZalbeLiaArgs("TextChanged", new System.Drawing.Point(7, 0), new System.Drawing.Point(9, 0), new System.Drawing.Point(11, 0)));
+      Assert.Equal(new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(11, 0)), field.Span);
+      Assert.Equal(new TextSpan(new System.Drawing.Point(34, 0), new System.Drawing.Point(36, 0)), copy.Span);
+      Assert.Same(field, grown);
+      // The editor reports a deletion from the caret, its new end before its start: "na" (11-13) deleted.
+      host.Raise(h => h.ZalbeLiaEvent += null, new TextChangedZalbeLiaArgs("TextChanged", new System.Drawing.Point(11, 0), new System.Drawing.Point(11, 0), new System.Drawing.Point(9, 0)));
+      Assert.Equal(new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), copy.Span);
+    }
+
+    private class Highlighter : TextHighlighterBase
+    {
+      public Highlighter(IZalbeLiaWindowHost host) : base(host) { }
+      protected override void UpdateUI() { }
+      protected override bool TextToWindow(System.Drawing.Point textPoint, out System.Drawing.Point clientPoint) { clientPoint = textPoint; return true; }
+      protected override bool IsMarkerVisible(IHighlightTextMarker marker, System.Drawing.Rectangle textRect) { return true; }
+    }
   }
 }
