@@ -84,6 +84,9 @@ namespace Tests
     [Fact]
     public void TheSqlServerCompletionGroupGivesTheSnippetWindowsOptions()
     {
+      IIocContainer sql = ServiceManager.GetContainer(new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440")); // the SQL provider's, as another test may have left it
+      if (sql != null && !sql.IsRegistered<ISchemaObjectNameConverter>()) // the studio's has SQL Server's name rules (037's registration)
+        sql.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
       IOptionGroup group = new ZalbeLiaModule().CreateOptionGroup("ZalbeLiaSqlServer");
       Assert.IsType<Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup>(group);
       Assert.IsType<bool>(group.GetValue("ShowSnippetPreview"));
