@@ -639,7 +639,7 @@ namespace Tests
 
       delegate int FindTool(uint flags, ref Guid slot, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame);
       delegate int CreateTool(uint flags, uint id, object pane, ref Guid type, ref Guid slot, ref Guid activate, Microsoft.VisualStudio.OLE.Interop.IServiceProvider site, string caption, int[] position, out Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame);
-      readonly List<string> reported = new List<string>();
+      protected readonly List<string> reported = new List<string>();
       ExceptionHandler shellHandler;
 
       void Report(object sender, Exception e)
@@ -666,6 +666,7 @@ namespace Tests
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterEditors).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterEditors>().Object;
         services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterPriorityCommandTarget).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterPriorityCommandTarget>().Object;
+        services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterProjectTypes).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterProjectTypes>().Object;
         // The IDE's task context, which its task scheduler gives the SDK (the analyzer speaks to packages).
         var tasks = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsTaskSchedulerService2>();
 #pragma warning disable VSSDK005
@@ -893,6 +894,180 @@ namespace Tests
         // given); the host has none for .dbp, so nothing opens.
         Assert.Equal("False", result[5]);
         Assert.Equal(Guid.Empty + " " + path + " 2", result[6]);
+      }
+      finally
+      {
+        foreach (var variable in saved)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        System.IO.Directory.Delete(home, true);
+      }
+    }
+
+    // The package's project type in the IDE: the host takes the project factory the package registers, and its solution
+    // opens a file through the factory the package's attributes name for the file's extension (as the IDE's registry
+    // would), tells the solution's listeners and lists the project; saving a project saves its hierarchy's root.
+    public class DbpProjectHost : PackageHost, Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+    {
+      readonly Dictionary<Guid, object> own = new Dictionary<Guid, object>();
+
+      public new int QueryService(ref Guid service, ref Guid riid, out IntPtr ppvObject)
+      {
+        object found;
+        if (!own.TryGetValue(service, out found))
+          return base.QueryService(ref service, ref riid, out ppvObject);
+        ppvObject = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(found);
+        return 0;
+      }
+
+      delegate int Register(ref Guid type, Microsoft.VisualStudio.Shell.Interop.IVsProjectFactory factory, out uint cookie);
+      delegate int Advise(Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents sink, out uint cookie);
+      delegate int Create(ref Guid type, string moniker, string location, string name, uint flags, ref Guid iid, out IntPtr project);
+      delegate int Enumerate(uint flags, ref Guid kind, out Microsoft.VisualStudio.Shell.Interop.IEnumHierarchies found);
+      delegate int Next(uint count, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy[] found, out uint fetched);
+
+      // Opens the project, runs the host's Add Folder and Add Existing Item (the script chosen in the host's open
+      // dialog) on its root, saves it through the shell and opens it again; gives what was reported, the first
+      // project's hierarchy items and nodes, the file saved and the nodes of the project opened again.
+      public string[] AddFolderAndScript(string ideProgram, string projectPath, string script)
+      {
+        var factories = new Dictionary<Guid, Microsoft.VisualStudio.Shell.Interop.IVsProjectFactory>();
+        uint none;
+        var types = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRegisterProjectTypes>();
+        types.Setup(t => t.RegisterProjectType(ref It.Ref<Guid>.IsAny, It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsProjectFactory>(), out none)).Returns(new Register((ref Guid type, Microsoft.VisualStudio.Shell.Interop.IVsProjectFactory factory, out uint cookie) =>
+        {
+          factories[type] = factory;
+          cookie = 1;
+          return 0;
+        }));
+        var sinks = new List<Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents>();
+        var opened = new List<Microsoft.VisualStudio.Shell.Interop.IVsHierarchy>();
+        var solution = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolution>();
+        object open = false;
+        solution.Setup(s => s.GetProperty((int)Microsoft.VisualStudio.Shell.Interop.__VSPROPID.VSPROPID_IsSolutionOpen, out open)).Returns(0);
+        solution.Setup(s => s.AdviseSolutionEvents(It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents>(), out none)).Returns(new Advise((Microsoft.VisualStudio.Shell.Interop.IVsSolutionEvents sink, out uint cookie) =>
+        {
+          sinks.Add(sink);
+          cookie = (uint)sinks.Count;
+          return 0;
+        }));
+        IntPtr made;
+        solution.Setup(s => s.CreateProject(ref It.Ref<Guid>.IsAny, It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out made)).Returns(new Create((ref Guid type, string moniker, string location, string name, uint flags, ref Guid iid, out IntPtr project) =>
+        {
+          var kind = typeof(Devart.SytaTor.Vs.SytaTorPackage).GetCustomAttributes(typeof(Microsoft.VisualStudio.Shell.ProvideProjectFactoryAttribute), false).Cast<Microsoft.VisualStudio.Shell.ProvideProjectFactoryAttribute>().Single(a => "." + a.DefaultProjectExtension == System.IO.Path.GetExtension(moniker));
+          Guid hierarchyId = typeof(Microsoft.VisualStudio.Shell.Interop.IVsHierarchy).GUID;
+          int canceled;
+          int hr = factories[kind.FactoryType.GUID].CreateProject(moniker, location, name, flags, ref hierarchyId, out project, out canceled);
+          if (project == IntPtr.Zero)
+            return hr;
+          var hierarchy = (Microsoft.VisualStudio.Shell.Interop.IVsHierarchy)System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(project);
+          opened.Add(hierarchy);
+          sinks.ForEach(sink => sink.OnAfterOpenProject(hierarchy, 1));
+          return hr;
+        }));
+        solution.Setup(s => s.GetProjectEnum(It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, out It.Ref<Microsoft.VisualStudio.Shell.Interop.IEnumHierarchies>.IsAny)).Returns(new Enumerate((uint flags, ref Guid kind, out Microsoft.VisualStudio.Shell.Interop.IEnumHierarchies found) =>
+        {
+          var all = new Queue<Microsoft.VisualStudio.Shell.Interop.IVsHierarchy>(opened);
+          var projects = new Mock<Microsoft.VisualStudio.Shell.Interop.IEnumHierarchies>();
+          uint count;
+          projects.Setup(p => p.Next(1, It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsHierarchy[]>(), out count)).Returns(new Next((uint wanted, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy[] hierarchies, out uint fetched) =>
+          {
+            fetched = all.Count > 0 ? 1u : 0u;
+            if (fetched == 1)
+              hierarchies[0] = all.Dequeue();
+            return fetched == 1 ? 0 : 1;
+          }));
+          found = projects.Object;
+          return 0;
+        }));
+        solution.Setup(s => s.SaveSolutionElement(It.IsAny<uint>(), It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsHierarchy>(), 0)).Returns((uint options, Microsoft.VisualStudio.Shell.Interop.IVsHierarchy hierarchy, uint document) =>
+        {
+          int canceled;
+          return ((Microsoft.VisualStudio.Shell.Interop.IVsPersistHierarchyItem)hierarchy).SaveItem(Microsoft.VisualStudio.Shell.Interop.VSSAVEFLAGS.VSSAVE_Save, null, Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT, IntPtr.Zero, out canceled);
+        });
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsRegisterProjectTypes).GUID] = types.Object;
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolution).GUID] = solution.Object;
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsSolutionBuildManager).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsSolutionBuildManager2>().Object;
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsExternalFilesManager).GUID] = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsExternalFilesManager>().Object;
+        string[] started = StartShell(ideProgram);
+        // The host's open dialog (asked once the shell runs) chooses the script.
+        var ui = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>();
+        var noFrames = new Mock<Microsoft.VisualStudio.Shell.Interop.IEnumWindowFrames>().Object;
+        ui.Setup(u => u.GetToolWindowEnum(out noFrames)).Returns(0);
+        ui.Setup(u => u.GetOpenFileNameViaDlg(It.IsAny<Microsoft.VisualStudio.Shell.Interop.VSOPENFILENAMEW[]>())).Returns((Microsoft.VisualStudio.Shell.Interop.VSOPENFILENAMEW[] dialog) =>
+        {
+          System.Runtime.InteropServices.Marshal.Copy((script + "\0\0").ToCharArray(), 0, dialog[0].pwzFileName, script.Length + 2);
+          return 0;
+        });
+        own[typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell).GUID] = ui.Object;
+        var reports = new List<string>();
+        ExceptionHandler shell = ServiceManager.HandleExceptionDelegate;
+        ServiceManager.HandleExceptionDelegate = (sender, e) => reports.Add(e.ToString());
+        try
+        {
+          var uiShell = (IUIShell)ServiceManager.Shell;
+          string first = uiShell.OpenProject(projectPath).ToString();
+          var hierarchy = (Microsoft.VisualStudio.Shell.Interop.IVsUIHierarchy)opened.Single();
+          Guid commands = Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97;
+          string added = hierarchy.ExecCommand(Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT, ref commands, (uint)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.NewFolder, 0, IntPtr.Zero, IntPtr.Zero).ToString("X")
+            + " " + hierarchy.ExecCommand(Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT, ref commands, (uint)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.AddExistingItem, 0, IntPtr.Zero, IntPtr.Zero).ToString("X");
+          IProject project = ServiceManager.Projects.Projects.Single();
+          string saved = uiShell.SaveProject(project, SaveOptions.ForceSave) + " " + System.IO.File.ReadAllText(projectPath);
+          string again = uiShell.OpenProject(projectPath).ToString();
+          return new[] { started[0], string.Join(" | ", reported.Concat(reports)), first + " " + again, Items(hierarchy, Microsoft.VisualStudio.VSConstants.VSITEMID_ROOT), Nodes(project), saved, Nodes(ServiceManager.Projects.Projects.Last()) };
+        }
+        finally
+        {
+          ServiceManager.HandleExceptionDelegate = shell;
+        }
+      }
+
+      // The hierarchy's items as the IDE walks them: each caption, its children in brackets.
+      static string Items(Microsoft.VisualStudio.Shell.Interop.IVsHierarchy hierarchy, uint item)
+      {
+        object caption, child;
+        hierarchy.GetProperty(item, (int)Microsoft.VisualStudio.Shell.Interop.__VSHPROPID.VSHPROPID_Caption, out caption);
+        var children = new List<string>();
+        for (hierarchy.GetProperty(item, (int)Microsoft.VisualStudio.Shell.Interop.__VSHPROPID.VSHPROPID_FirstChild, out child); (uint)(int)(IntPtr)child != Microsoft.VisualStudio.VSConstants.VSITEMID_NIL; hierarchy.GetProperty((uint)(int)(IntPtr)child, (int)Microsoft.VisualStudio.Shell.Interop.__VSHPROPID.VSHPROPID_NextSibling, out child))
+          children.Add(Items(hierarchy, (uint)(int)(IntPtr)child));
+        return caption + (children.Count > 0 ? "[" + string.Join(",", children) + "]" : "");
+      }
+
+      static string Nodes(IProject project)
+      {
+        return string.Join(",", project.GetChildrenRecursive(null).Cast<INode>().Select(node => node.Text));
+      }
+    }
+
+    [Fact]
+    public void ThePackagesProjectTypeOpensADbpInTheHostsSolutionWhereItsCommandsAddAFolderAndAScriptAndItIsSavedAndOpenedAgain()
+    {
+      string bin = System.IO.Path.GetDirectoryName(typeof(PackageHost).Assembly.Location);
+      string home = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vsdbp-" + Guid.NewGuid().ToString("N"))).FullName;
+      var variables = new Dictionary<string, string> { { "LANG", "en_US.UTF-8" }, { "MONO_REGISTRY_PATH", System.IO.Path.Combine(bin, "registry") }, { "HOME", home }, { "XDG_CONFIG_HOME", home }, { "XDG_DATA_HOME", home } };
+      var saved = variables.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+      try
+      {
+        foreach (var variable in variables)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        // A .dbp of the test's own (saved by the studio's project service) and a script beside it.
+        string path = System.IO.Path.Combine(home, "Sales.dbp"), script = System.IO.Path.Combine(home, "Orders.sql");
+        System.IO.File.WriteAllText(script, "SELECT 1");
+        var studio = new Devart.SytaTor.Projects.StudioProjectService();
+        SaveOptions options = SaveOptions.NoPromt;
+        string fileName = null;
+        Assert.True(studio.SaveProject(studio.CreateProject(Guid.Empty, path, true), ref options, ref fileName));
+        var domain = AppDomain.CreateDomain("DbpShell", null, AppDomain.CurrentDomain.SetupInformation);
+        var host = (DbpProjectHost)domain.CreateInstanceAndUnwrap(typeof(DbpProjectHost).Assembly.FullName, typeof(DbpProjectHost).FullName);
+        string[] result = host.AddFolderAndScript(System.IO.Path.Combine(bin, "Microsoft.VisualStudio.Imaging.Interop.14.0.DesignTime.dll"), path, script);
+        Assert.True(result[0] == null, result[0]);
+        Assert.Equal("", result[1]);
+        Assert.Equal("True True", result[2]);
+        Assert.Equal("Sales[NewFolder1,Orders.sql]", result[3]);
+        Assert.Equal("Sales,NewFolder1,Orders.sql", result[4]);
+        Assert.StartsWith("True ", result[5]);
+        Assert.Contains("<Folder Name=\"NewFolder1\" />", result[5]);
+        Assert.Contains("<File Path=\"Orders.sql\" />", result[5]);
+        Assert.Equal(result[4], result[6]);
       }
       finally
       {

@@ -4,6 +4,7 @@ namespace Devart.Shell
   /// The service that runs a project's update operations (build, deploy, synchronize) one at a
   /// time in the background.
   /// </summary>
+  [System.Runtime.InteropServices.Guid("B33DDBDA-AD2C-47CC-9C0C-9DFEB99A7CCF")]
   public interface IProjectUpdateManager
   {
     /// <summary>Whether an operation is running now (another is not started meanwhile).</summary>

@@ -63,8 +63,14 @@ namespace Devart.SytaTor.Projects
       return Guid.Empty;
     }
 
+    /// <summary>
+    /// The factory's extension; for no factory (the shell's Open dialog asks so, and takes each answer as an entry of
+    /// its filter) each factory's filter.
+    /// </summary>
     public string[] GetProjectExtensions(Guid projectFactoryId)
     {
+      if (projectFactoryId == Guid.Empty)
+        return new List<IProjectFactory>(factories.Values).ConvertAll(f => f.Filter).ToArray();
       IProjectFactory factory;
       return factories.TryGetValue(projectFactoryId, out factory) ? new[] { factory.Extension } : null;
     }

@@ -49,6 +49,7 @@ namespace Devart.SytaTor.Vs
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DataSourcePane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.ScriptPreviewPane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DiagramOverviewPane))]
+    [ProvideProjectFactory(typeof(VsDbProjectFactory), "Database Project", "Database Projects (*.dbp);*.dbp", "dbp", "dbp", null)]
     [ProvideOptionPage(typeof(global::Devart.SytaTor.DebuggingGeneralOptionPage), "Debugging", "General", -1, -1, false)]
     [ProvideOptionPage(typeof(global::Devart.SytaTor.SchemaComparerGeneralOptionPage), "SchemaComparison", "General", -1, -1, false)]
     [ProvideOptionPage(typeof(global::Devart.SytaTor.DataComparerGeneralOptionPage), "DataComparison", "General", -1, -1, false)]
@@ -184,6 +185,9 @@ namespace Devart.SytaTor.Vs
 
             Devart.Shell.Utils.Tracer.WriteLine("Registering 'VsDbObjectEditorFactory'...");
             this.RegisterEditorFactory(new GenericEditorFactory());
+
+            Devart.Shell.Utils.Tracer.WriteLine("Registering 'VsDbProjectFactory'...");
+            this.RegisterProjectFactory(new VsDbProjectFactory(this));
             
             // Priority 0 lets CommandTarget see commands before the normal routing does. Dispose
             // undoes this through the stored cookie.

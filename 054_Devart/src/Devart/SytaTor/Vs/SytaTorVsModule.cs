@@ -118,6 +118,8 @@ namespace Devart.SytaTor.Vs
                 return new SummaryWindowService();
             else if (serviceId == typeof(IExplorerService).GUID)
                 return new ExplorerService();
+            else if (serviceId == Devart.SytaTor.Projects.DbProjectFactory.FactoryGuid)
+                return new Devart.SytaTor.Projects.DbProjectFactory();
 
             return null;
         }
