@@ -137,5 +137,29 @@ namespace Tests
         Assert.Null(batch(5));
       }
     }
+
+    // File > Open (071's Open dialog on the shell's document service): the project service's filter comes first, an
+    // entry of its own, so the dialog takes the filter (pairs of name and pattern).
+    [Fact]
+    public void TheOpenDialogListsTheProjectFilterBeforeTheDocumentFilters()
+    {
+      Guid id = typeof(IProjectService).GUID;
+      object previous = ServiceManager.TryGetService(id);
+      try
+      {
+        ServiceManager.AddService(id, ProjectService());
+        var documents = (IDocumentService)Activator.CreateInstance(typeof(IShell).Assembly.GetType("Devart.Shell.DocumentService", true), true);
+        string[] filter = documents.GetOpenDialogFilter(FilterUsages.OpenDocuments).Split('|');
+        Assert.Equal(new[] { "Database Projects (*.dbp)", "*.dbp" }, filter.Take(2));
+        Assert.Equal(0, filter.Length % 2);
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(id, previous);
+        else
+          ServiceManager.RegisterService(id, service => null);
+      }
+    }
   }
 }
