@@ -19,6 +19,61 @@ namespace Tests
   // 022's add-in module: its commands as a shortcut given on Tools > Options > Keyboard invokes them.
   public class ZalbeLiaTests
   {
+    // Go To Begin/End: 022's controller asks the controllers' view model provider for its feature (SuggestionBox),
+    // which the context helper factory gives the highlight's helper; 023's provider moves the caret from a BEGIN
+    // to the END that closes it and back, over the ENDs of CASE, END TRY and END CATCH (the SQL Server source's
+    // tree of blocks). BEGIN TRY is no pair of the provider's: it registers BEGIN/END alone.
+    [Fact]
+    public void GoToBeginEndMovesFromABeginToTheEndThatClosesIt()
+    {
+      Func<System.Drawing.Point, object> go = BeginEndProvider("CREATE PROCEDURE p AS\nBEGIN\n  BEGIN TRY\n    BEGIN\n      SELECT CASE WHEN 1 = 1 THEN 1 END\n    END\n  END TRY\n  BEGIN CATCH\n  END CATCH\nEND");
+      Func<int, int, string> moved = (x, y) => (go(new System.Drawing.Point(x, y)) as Devart.SytaTor.ZalbeLia.Core.Features.Navigation.NavigateToBeginEndViewModel)?.Point.ToString();
+      Assert.Equal("{X=4,Y=5}", moved(4, 3));
+      Assert.Equal("{X=9,Y=3}", moved(4, 5));
+      Assert.Equal("{X=0,Y=9}", moved(0, 1));
+      Assert.Equal("{X=5,Y=1}", moved(1, 9));
+      Assert.Null(moved(3, 2));
+      Assert.Null(moved(8, 4));
+      var container = new IocContainer();
+      container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter)); // as the SQL provider's
+      Assert.IsType<HighlightContextHelper>(new ContextHelperFactory(container).CreateHelper(ZalbeLiaFeature.SuggestionBox, new ContextHelperCreationSettings()));
+    }
+
+    // Where the caret is on no BEGIN/END pair, Go To Begin/End goes into the insert markers: a value of an INSERT's
+    // VALUES rows (a nested parenthesis inside it too) goes to its column.
+    [Fact]
+    public void GoToBeginEndOnAnInsertsValueGoesToItsColumn()
+    {
+      Func<System.Drawing.Point, object> go = BeginEndProvider("INSERT INTO t (a, b) VALUES (1, 2), (3, (4))");
+      Func<int, string> moved = x => (go(new System.Drawing.Point(x, 0)) as Devart.SytaTor.ZalbeLia.Core.Features.Navigation.NavigateToBeginEndViewModel)?.Point.X.ToString();
+      Assert.Equal("18", moved(32));
+      Assert.Equal("18", moved(41));
+      Assert.Equal("15", moved(37));
+      Assert.Null(moved(2));
+    }
+
+    /// <summary>The view model of Go To Begin/End at a caret, in a SQL Server editor holding the script.</summary>
+    private static Func<System.Drawing.Point, object> BeginEndProvider(string script)
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      System.IO.File.WriteAllText(file, script);
+      var form = new System.Windows.Forms.Form();
+      form.Controls.Add((System.Windows.Forms.Control)editor);
+      Assert.True(editor.LoadFromFile(file));
+      var root = new IocContainer();
+      foreach (string registration in new[] { "Devart.SytaTor.ZalbeLia.Core.IocModuleRegistration", "Devart.SytaTor.ZalbeLia.IocModuleRegistration" }) // 023's and 022's
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType(registration), true)).Register(root);
+      var container = new IocContainer(Guid.NewGuid(), root); // as the SQL provider's
+      container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
+      container.Register(typeof(Devart.SytaTor.ZalbeLia.SqlServer.SqlServerHighlightBlocksContainer), typeof(IHighlightBlocksContainer));
+      ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"), true)).Register(container);
+      var provider = container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("NavigateToBeginEndViewModelProvider", editor.EditorSource, editor.Lines as IStringListEx); // as the controllers' view model provider
+      return caret => provider.GetViewModel(new ContextProcessData(new ContextRequestData(ZalbeLiaFeature.SuggestionBox, caret, 0), null));
+    }
+
     [Fact]
     public void TheAddInsProductRefusesToStartWithoutALicence()
     {
@@ -68,14 +123,13 @@ namespace Tests
       Assert.IsType<QuickInfoContextHelper>(factory.CreateHelper(ZalbeLiaFeature.QuickInfo, new ContextHelperCreationSettings()));
     }
 
-    // The error tooltips (on each caret move) and Go To Begin/End (SuggestionBox) asked the factory for a helper
-    // and threw "Cannot create helper for feature"; they get none, so their view model is built with no context.
+    // The error tooltips (on each caret move) asked the factory for a helper and threw "Cannot create helper for
+    // feature"; they get none, so their view model is built with no context.
     [Fact]
-    public void ErrorTooltipsAndGoToBeginEndGetNoContextHelper()
+    public void ErrorTooltipsGetNoContextHelper()
     {
       var factory = new ContextHelperFactory(new IocContainer());
       Assert.Null(factory.CreateHelper(ZalbeLiaFeature.ErrorTooltips, new ContextHelperCreationSettings()));
-      Assert.Null(factory.CreateHelper(ZalbeLiaFeature.SuggestionBox, new ContextHelperCreationSettings()));
     }
 
     // View > Code Snippets: the snippet window reads its preview and splitter options from the SQL Server

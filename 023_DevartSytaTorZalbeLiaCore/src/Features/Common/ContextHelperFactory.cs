@@ -17,7 +17,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
 
         /// <summary>
         /// The separate block, pair, occurrence and inner document features get no helper of their
-        /// own; the single highlight helper covers them (Go To Begin/End's controller names itself SuggestionBox).
+        /// own; the single highlight helper covers them, and Go To Begin/End (its controller names itself SuggestionBox).
         /// The error tooltips read the host's errors.
         /// </summary>
         public virtual ContextDetection.IContextHelper CreateHelper(ZalbeLiaFeature feature, ContextHelperCreationSettings settings) {
@@ -29,8 +29,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
                 case ZalbeLiaFeature.OccurrencesHighlight:
                 case ZalbeLiaFeature.InnerDocumentHighlight:
                 case ZalbeLiaFeature.ErrorTooltips:
-                case ZalbeLiaFeature.SuggestionBox:
                     return null;
+                case ZalbeLiaFeature.SuggestionBox:
                 case ZalbeLiaFeature.Highlight:
                     return new HighlightContextHelper(container);
                 case ZalbeLiaFeature.MemberList:

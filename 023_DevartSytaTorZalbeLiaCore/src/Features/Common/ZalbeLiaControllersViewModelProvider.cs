@@ -44,6 +44,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
                 { ZalbeLiaFeature.QuickInfo, container.Resolve<IZalbeLiaViewModelProvider>("QuickInfoViewModelProvider", environment) },
                 { ZalbeLiaFeature.Highlight, container.Resolve<IZalbeLiaViewModelProvider>("HighlightViewModelProvider", environment, host.EditorSource) },
                 { ZalbeLiaFeature.AutoFormat, container.Resolve<IZalbeLiaViewModelProvider>("AutoFormatViewModelProvider", host.EditorSource) },
+                { ZalbeLiaFeature.SuggestionBox, container.Resolve<IZalbeLiaViewModelProvider>("NavigateToBeginEndViewModelProvider", host.EditorSource, host.Lines) }, // Go To Begin/End's controller
             };
         }
 

@@ -37,5 +37,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight
 		public IEnumerable<HighlightViewModel> Children => _children;
 		public IEnumerable<HighlightSpan> Fragments => _fragments;
 		public HighlightType Type => _type;
+		/// <summary>The insert markers' spans, each with the index of its group in Groups (IInsertMarkersDataProvider).</summary>
+		public List<HighlightViewModelItem> Items { get; set; }
+		public List<HighlightViewModelGroup> Groups { get; set; }
 	}
 }

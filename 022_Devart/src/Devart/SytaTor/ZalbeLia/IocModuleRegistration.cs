@@ -23,6 +23,8 @@ namespace Devart.SytaTor.ZalbeLia
       builder.Register<Core.Features.Highlight.HighlightViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("HighlightViewModelProvider");
       builder.Register<Core.Features.AutoFormat.AutoFormatViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("AutoFormatViewModelProvider");
       builder.Register<Core.Features.QuickInfo.QuickInfoViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("QuickInfoViewModelProvider");
+      builder.Register<Core.Features.Navigation.NavigateToBeginEndViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("NavigateToBeginEndViewModelProvider");
+      builder.Register<Core.Features.Highlight.InsertMarkersDataProvider, Core.Features.Highlight.IInsertMarkersDataProvider>();
       builder.Register<Core.Features.QuickInfo.QuickInfoViewModelProvider, Core.Features.QuickInfo.IQuickInfoDataProvider>(); // the member list's and tips' quick info
     }
   }
