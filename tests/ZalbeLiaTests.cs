@@ -202,6 +202,58 @@ namespace Tests
       Assert.Equal(new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), copy.Span);
     }
 
+    // Rename in the editor (j6's RenameController, made by 022's factory): the refactoring engine finds the script's
+    // DECLAREd variable under the caret, and the rename's snippet puts its field at the place under the caret (the
+    // script's scope holds no uses of a name yet, so it is the only place); on a keyword there is nothing to rename.
+    [Fact]
+    public void RenameFindsTheScriptsVariableUnderTheCaretAsItsSnippetsField()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(Devart.SytaTor.LanguageService.ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID, typeof(IDocumentService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
+      IServerTypesTree typesTree = Devart.SytaTor.ZalbeLia.CodeContext.TypesTree;
+      try
+      {
+        ServiceManager.AddService(ids[0], options.Object);
+        ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
+        ServiceManager.AddService(ids[2], new DataConnectionModule().GetService(ids[2]));
+        ServiceManager.AddService(ids[3], new DataConnectionModule().GetService(ids[3]));
+        var root = new IocContainer();
+        ServiceManager.AddService(ids[4], root);
+        ServiceManager.AddService(ids[5], new Mock<IDocumentService>().Object); // r.sql is not open: the addresses keep their spans
+        foreach (string registration in new[] { "Devart.SytaTor.ZalbeLia.Core.IocModuleRegistration", "Devart.SytaTor.ZalbeLia.IocModuleRegistration" })
+          ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType(registration), true)).Register(root);
+        var container = new IocContainer(Guid.NewGuid(), root);
+        container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"), true)).Register(container);
+        var environment = new Mock<IZalbeLiaEnvironmentDescriptor>();
+        environment.Setup(e => e.FactoryId).Returns(container.Id);
+        environment.Setup(e => e.ActiveScope).Returns("r.sql");
+        environment.Setup(e => e.LegalScopes).Returns(new System.Collections.Generic.List<string> { "r.sql" });
+        environment.Setup(e => e.GetDefaultOwners(It.IsAny<System.Drawing.Point>())).Returns(new DefaultNameMap());
+        string[] lines = { "DECLARE @total int", "SET @total = 1", "SELECT @total + @total" };
+        new Devart.SytaTor.LanguageService.ScriptTargetProvider(container).Update("r.sql", new Devart.SytaTor.SqlServer.SqlServerTokenSourceProvider().GetTokens(string.Join("\n", lines)));
+        var engine = container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.Refactoring.IRefactoringEngine>(environment.Object);
+        Assert.Null(engine.FindAsync(new System.Drawing.Point(1, 1)).Result); // SET: no symbol to rename
+        var model = engine.FindAsync(new System.Drawing.Point(10, 0)).Result;
+        Assert.Equal("@total", model.Path.Name);
+        var host = new Mock<IZalbeLiaWindowHost>();
+        host.Setup(h => h.CaretPosition).Returns(new System.Drawing.Point(10, 0));
+        host.Setup(h => h.LineColumnToOffset(It.IsAny<System.Drawing.Point>())).Returns((System.Drawing.Point p) => lines.Take(p.Y).Sum(l => l.Length + 1) + p.X);
+        host.Setup(h => h.OffsetToLineColumn(It.IsAny<int>())).Returns((int o) => new System.Drawing.Point(o, 0));
+        var helper = container.Resolve<Devart.SytaTor.ZalbeLia.Refactor.IRefactoringHelper>();
+        var snippet = new Devart.SytaTor.ZalbeLia.Refactor.CodeRefactoringSnippet(host.Object, model.Path.Name, model.Locations.Select(l => helper.CreateAddress(model.Path, l)).ToList());
+        Assert.Equal(new System.Drawing.Point(8, 0), snippet.Start);
+        Assert.Equal(new[] { 8 }, snippet.Substitutions.Single().Positions.Select(m => m.Position));
+      }
+      finally
+      {
+        Devart.SytaTor.ZalbeLia.CodeContext.TypesTree = typesTree;
+        ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
     private class Highlighter : TextHighlighterBase
     {
       public Highlighter(IZalbeLiaWindowHost host) : base(host) { }

@@ -444,7 +444,15 @@ namespace Devart.SytaTor
 
         public ICompoundAction StartCompoundAction(string name)
         {
-            return new CompoundAction(editor, name);
+            return compoundAction = new CompoundAction(editor, name);
+        }
+
+        private CompoundAction compoundAction;
+
+        /// <summary>Ends the compound action and undoes it as one unit (CompoundAction.Cancel).</summary>
+        public void RollbackCompoundAction()
+        {
+            compoundAction.Cancel();
         }
 
         public string GetShortcutString(string commandName, string commandGroup)

@@ -232,7 +232,7 @@ namespace j6
             return new SnippetGenerateResult(this.renameOptions.OldName, this.host.LineColumnToOffset(this.host.CaretPosition), macros);
         }
 
-        protected override async Task<bool> CanApply(ZalbeLiaEventArgs e)
+        protected override bool CanApply(ZalbeLiaEventArgs e)
         {
             var n = this.GetNewName();
             // Quotes are stripped before the empty test, so a name made only of quote characters
@@ -250,7 +250,7 @@ namespace j6
             var duplicate = DeclarationType.Aliases.Contains(this.viewModel.Path.Type);
             if (duplicate)
             {
-                duplicate = await this.refactoringEngine.IsDuplicateDeclaration(this.viewModel.Path, this.renameOptions.NewName);
+                duplicate = this.refactoringEngine.IsDuplicateDeclaration(this.viewModel.Path, this.renameOptions.NewName);
             }
             if (duplicate && !ServiceManager.Messages.AskQuestion((IWin32Window)this.host, string.Format(ProviderSR.RenameDuplicate, this.renameOptions.NewName)))
             {
@@ -272,9 +272,9 @@ namespace j6
             return true;
         }
 
-        protected override void InsertSnippet(Point startPoint, Point endPoint)
+        protected override void InsertSnippet(Point startPoint, Point endPoint, bool needReplaceText = true)
         {
-            base.InsertSnippet(startPoint, endPoint);
+            base.InsertSnippet(startPoint, endPoint, needReplaceText);
             // The first linked field is selected right away so typing replaces the old name.
             this.SelectNext(true, false);
         }
@@ -309,7 +309,7 @@ namespace j6
             var c = (IDbEditorSource)this.host.EditorSource;
             try
             {
-                await c.ParseAsync();
+                c.ParseAsync();
                 // No search is made after a cancel or when the script has syntax errors; the
                 // helper shows its own message in that case.
                 if (dialog.DialogResult != DialogResult.Cancel && !ZalbeLiaExtensionUtils.TryShowSyntaxErrorMessage(this.host, ZalbeLiaSR.RefactoringImpossibleDueToError))
@@ -383,7 +383,7 @@ namespace j6
 
             if (this.viewModel != null)
             {
-                var items = CodeRefactorPreviewForm.CreateItems(this.Container.Resolve<IRefactoringHelper>(), this.viewModel);
+                var items = this.Container.Resolve<IRefactoringHelper>().GetRefactorItems(this.viewModel).Cast<CodeRefactorItem>().ToList();
                 this.renameOptions.NewName = this.refactoringHelper.Validate(s, this.viewModel.Path.Type);
                 this.bYi(items);
             }
@@ -427,9 +427,9 @@ namespace j6
             return new Point(this.host.CaretPosition.X + inlineOffset, this.host.CaretPosition.Y);
         }
 
-        private async void PreviewChanges()
+        private void PreviewChanges()
         {
-            if (await this.CanApply(null))
+            if (this.CanApply(null))
             {
                 // Computed before the rollback, because afterwards the marker and the renamed text
                 // are gone.
@@ -437,13 +437,14 @@ namespace j6
                 // Inline edits are undone so the preview form applies the changes to the original
                 // text itself.
                 this.FinishEditing(null, true);
-                using (var frm = new CodeRefactorPreviewForm(this.Container, this.renameOptions, this.viewModel))
+                using (var model = new Devart.SytaTor.ZalbeLia.Refactor.RenameController(this.Container, this.renameOptions, this.viewModel))
+                using (var frm = new RefactorPreviewForm(model, this.renameOptions))
                 {
                     if (frm.ShowDialog() == DialogResult.OK)
                     {
                         try
                         {
-                            this.bYi(frm.Items);
+                            this.bYi(model.AllRefactorItems);
                         }
                         finally
                         {
@@ -457,27 +458,27 @@ namespace j6
 
         private void InitializeWindow()
         {
-            var wnd = (G6V)this.Window;
+            var wnd = (Devart.SytaTor.ZalbeLia.UI.Snippets.SnippetWindow)this.Window;
 
-            wnd.rM1(this.OnPreviewClick);
-            wnd.BMj("RefactorRename", "ZalbeLia", this.OnPreviewCommand, null);
+            wnd.Click += this.OnPreviewClick;
+            wnd.RegisterCommandHandlers("RefactorRename", "ZalbeLia", this.OnPreviewCommand, null);
         }
 
         private void UpdateWindowHint()
         {
-            var wnd = (G6V)this.Window;
-            IShortcutProvider shortcutProvider = null;
-            if (ServiceManager.IsServiceRegistered<IShortcutProvider>())
+            var wnd = (Devart.SytaTor.ZalbeLia.UI.Snippets.SnippetWindow)this.Window;
+            Devart.Shell.Compare.IShortcutProvider shortcutProvider = null;
+            if (ServiceManager.IsServiceRegistered<Devart.Shell.Compare.IShortcutProvider>())
             {
-                shortcutProvider = ServiceManager.GetService<IShortcutProvider>();
+                shortcutProvider = ServiceManager.GetService<Devart.Shell.Compare.IShortcutProvider>();
             }
             // A registered shortcut provider wins; otherwise the text editor keymap is read
             // directly.
             var shortcutKeyName = (shortcutProvider != null
-                                       ? shortcutProvider.GetShortcutString("RefactorRename", "ZalbeLia")
+                                       ? new[] { shortcutProvider.GetShortcutString("RefactorRename", "ZalbeLia") }
                                        : this.GetShortcutKeys("RefactorRename", "ZalbeLia"))?.FirstOrDefault();
             // Without a known shortcut the hint asks for a click.
-            wnd.QMu(shortcutKeyName != null ? string.Format(ZalbeLiaSR.ShortcutToPreviewChanges, shortcutKeyName) : ZalbeLiaSR.ClickToPreviewChanges);
+            wnd.Text = (shortcutKeyName != null ? string.Format(ZalbeLiaSR.ShortcutToPreviewChanges, shortcutKeyName) : ZalbeLiaSR.ClickToPreviewChanges);
         }
 
         private IEnumerable<string> GetShortcutKeys(string commandString, string commandGroup)
@@ -504,7 +505,7 @@ namespace j6
                 entry.FirstKey.ToString()
             };
             // A second key is listed only when the binding is a chord.
-            if (entry.SecondKey != Keys.None)
+            if (entry.SecondKey != Shortcut.None)
             {
                 bindings.Add(entry.SecondKey.ToString());
             }

@@ -76,6 +76,9 @@ namespace Devart.SytaTor
     /// <summary>Ends the compound action that StartCompoundAction began.</summary>
     void FinishCompoundAction();
 
+    /// <summary>Ends the compound action that StartCompoundAction began and undoes its edits.</summary>
+    void RollbackCompoundAction();
+
     void InsertSnippet(ICodeFragment snippet);
 
     /// <summary>The editor's own events (typed characters, caret moves, undo, paste...), which its completion handles.</summary>

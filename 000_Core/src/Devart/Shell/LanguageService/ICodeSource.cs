@@ -8,5 +8,8 @@ namespace Devart.Shell.LanguageService
 
     /// <summary>The text the source parses (a string in memory or a file).</summary>
     Devart.Shell.ITextBuffer TextBuffer { get; set; }
+
+    /// <summary>Whether the last parse found syntax errors (the rename refuses a script that has them).</summary>
+    bool HasSyntaxErrors { get; }
   }
 }

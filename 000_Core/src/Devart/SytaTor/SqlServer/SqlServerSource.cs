@@ -50,6 +50,12 @@ namespace Devart.SytaTor.SqlServer
 
     public bool IsDirty { get; set; }
 
+    /// <summary>Its parse reads the batches and tokens only and finds no syntax errors.</summary>
+    public bool HasSyntaxErrors
+    {
+      get { return false; }
+    }
+
     /// <summary>The text the source reads when it is no editor's (a script file or string).</summary>
     public ITextBuffer TextBuffer { get; set; }
 

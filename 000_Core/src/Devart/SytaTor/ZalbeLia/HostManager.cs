@@ -23,7 +23,7 @@ namespace Devart.SytaTor.ZalbeLia
     {
       ZalbeLiaFeature.MemberList, ZalbeLiaFeature.ParameterInfo, ZalbeLiaFeature.QuickInfo, ZalbeLiaFeature.SyntaxErrors,
       ZalbeLiaFeature.Statistics, ZalbeLiaFeature.Snippet, ZalbeLiaFeature.SmartTag, ZalbeLiaFeature.Navigation,
-      ZalbeLiaFeature.Highlight, ZalbeLiaFeature.DataTypeCompletion, ZalbeLiaFeature.SuggestionBox
+      ZalbeLiaFeature.Highlight, ZalbeLiaFeature.DataTypeCompletion, ZalbeLiaFeature.SuggestionBox, ZalbeLiaFeature.Rename
     };
 
     private readonly IIocContainer container;

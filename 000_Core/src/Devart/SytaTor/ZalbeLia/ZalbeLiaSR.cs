@@ -246,6 +246,31 @@ namespace Devart.SytaTor.ZalbeLia
       get { return "NavigatingToSyntaxPair"; }
     }
 
+    internal static string RefactoringController_CompoundActionName
+    {
+      get { return "RefactoringController_CompoundActionName"; }
+    }
+
+    internal static string SpecifyNewName
+    {
+      get { return "SpecifyNewName"; }
+    }
+
+    internal static string RefactoringImpossibleDueToError
+    {
+      get { return "RefactoringImpossibleDueToError"; }
+    }
+
+    internal static string ShortcutToPreviewChanges
+    {
+      get { return "ShortcutToPreviewChanges"; }
+    }
+
+    internal static string ClickToPreviewChanges
+    {
+      get { return "ClickToPreviewChanges"; }
+    }
+
     internal static string NoSymbolToRename
     {
       get { return "NoSymbolToRename"; }

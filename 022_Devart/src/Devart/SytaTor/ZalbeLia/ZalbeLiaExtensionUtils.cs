@@ -52,7 +52,6 @@ namespace Devart.SytaTor.ZalbeLia
       return actualIndex;
     }
 
-#if ZALBELIA_SYNTAX_ERROR_BOX // its one caller (j6 RenameController) is left out; the code source holds no HasSyntaxErrors
     /// <summary>
     /// Determines show sytax error box or not.
     /// </summary>
@@ -70,7 +69,6 @@ namespace Devart.SytaTor.ZalbeLia
       }
       return false;
     }
-#endif
 
     #endregion
 
@@ -620,6 +618,8 @@ namespace Devart.SytaTor.ZalbeLia
           return new DataTypeController(container, host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.SuggestionBox:
           return new NavigateToBeginEndController(container, host, environment, hostManager, layoutManager);
+        case ZalbeLiaFeature.Rename:
+          return new global::j6.RenameController(container, host, environment, hostManager, layoutManager);
       }
 
       throw new ArgumentException();

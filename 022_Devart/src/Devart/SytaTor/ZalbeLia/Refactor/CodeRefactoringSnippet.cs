@@ -3,7 +3,7 @@ using Devart.SytaTor;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {
-    public sealed class CodeRefactoringSnippet : Core.Features.CodeSnippets.CodeSnippet
+    public sealed partial class CodeRefactoringSnippet : Core.Features.CodeSnippets.CodeSnippet
     {
         private readonly Core.Features.CodeSnippets.SubstitutionMatch substitutionMatch;
 
