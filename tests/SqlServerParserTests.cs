@@ -41,7 +41,7 @@ namespace Tests
         Assert.True(where.TypeFilter.Contains(DeclarationType.Variable));
         Assert.Equal(CodeContexts.JoinCondition, contextAt("SELECT * FROM dbo.T t JOIN dbo.U u ON u.a = t.").Id);
         Assert.Equal(CodeContexts.OrderBy, contextAt("SELECT * FROM dbo.T t ORDER BY t.").Id);
-        Assert.Equal(CodeContexts.TableSource, contextAt("SELECT t.a FROM ").Id);
+        Assert.Equal(CodeContexts.QueryTableSource, contextAt("SELECT t.a FROM ").Id);
         Assert.Equal(CodeContexts.SelectColumn, contextAt("SELECT * FROM (SELECT a FROM dbo.U) t WHERE t.a IN (SELECT t.").Id);
       });
     }
@@ -356,7 +356,7 @@ namespace Tests
     }
 
     /// <summary>The tokens of the lines that end after start, read from the text up to end, as the SQL source gives them.</summary>
-    private static ISqlTokenSource Tokens(string[] lines, Point start, Point end)
+    internal static ISqlTokenSource Tokens(string[] lines, Point start, Point end)
     {
       string text = string.Join("\n", lines.Take(end.Y + 1).Select((line, i) => i == end.Y ? line.Substring(0, Math.Min(end.X, line.Length)) : line));
       ISqlTokenSource all = new SqlServerTokenSourceProvider().GetTokens(text);
@@ -371,7 +371,7 @@ namespace Tests
     }
 
     /// <summary>A batch of the script, as the SQL source finds it at a position.</summary>
-    private class Batch : IScriptContext
+    internal class Batch : IScriptContext
     {
       public TextSpan TextSpan { get; set; }
       public ISqlScriptState State { get; set; }

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.SqlServer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Contexts;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.Shell;
 using Moq;
@@ -236,6 +240,94 @@ namespace Tests
         Func<string, object[], object> call = (name, args) => edit.GetType().GetMethod(name, new[] { typeof(int), typeof(int) }).Invoke(edit, args);
         var f = (System.Drawing.Point)call("TextToScreen", new object[] { 11, 0 });
         Assert.Equal(new System.Drawing.Point(11, 0), call("ScreenToText", new object[] { f.X + 1, f.Y + 1 }));
+      }
+    }
+
+    // DECLARE @tv TABLE (...) above SELECT * FROM @tv t: a mouse rest over @tv after FROM (the SQL Server select column
+    // context, as the factory gives QueryTableSource; the core table source context offers tables only) shows the table
+    // variable's quick info at its name.
+    [Fact]
+    public void AMouseRestOverATableVariableAfterFromShowsItsQuickInfo()
+    {
+      var model = (Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.QuickInfoViewModel)ViewModelAt(ZalbeLiaFeature.QuickInfo, 15,
+        "DECLARE @tv TABLE (id int, name nvarchar(20))", "SELECT * FROM @tv t");
+      Assert.Equal("<b>@tv</b> (variable)", model.Caption);
+      Assert.Equal(new Point(14, 1), model.DispayStart);
+    }
+
+    // EXEC p| and EXEC p | below the script's CREATE PROC p: the routine's name (027's ExecuteContext) while the caret is
+    // at it, its parameters (027's ExecuteRoutineParametersContext, which allows parameter info) after the white space.
+    [Fact]
+    public void AnExecsRoutineParametersFollowTheWhiteSpaceAfterItsName()
+    {
+      Func<string, ICodeContext> context = exec => ((Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MemberListViewModel)ViewModelAt(
+        ZalbeLiaFeature.MemberList, exec.Length, "CREATE PROC p @x int, @y varchar(5) AS SELECT 1", "GO", exec)).ContextInfo.Context.CodeContext;
+      Assert.Equal(CodeContexts.Execute, context("EXEC dbo.p").Id);
+      Assert.Equal(CodeContexts.Params, context("EXEC dbo.p ").Id);
+      Assert.True(context("EXECUTE p @x = 1, ").GetProperty<bool>("ParameterInfoAllowed"));
+    }
+
+    /// <summary>
+    /// The view model that the SQL document's view model provider builds for a feature at a column of a script's last
+    /// line (as the host manager asks at a typed key or a mouse rest), the script's scope read at the request, with no
+    /// connection (the SQL Server environment's own default owners).
+    /// </summary>
+    private static object ViewModelAt(ZalbeLiaFeature feature, int column, params string[] lines)
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      var colors = new SortedList<string, Devart.Shell.Common.ColoredElement>(); // the editor's colours, which a quick info's text takes
+      foreach (string element in new[] { "Code", "DataType", "Function", "Keyword", "String" })
+        colors.Add(element, new Devart.Shell.Common.TextElement());
+      options.Setup(o => o.GetValue("Text", "FontColorsOptions")).Returns(colors);
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(ILanguageService).GUID, typeof(IDeclarationRepository).GUID, typeof(IIocContainer).GUID };
+      object[] previous = Array.ConvertAll(ids, id => ServiceManager.GetService(id));
+      var root = new IocContainer();
+      object[] services = { options.Object, new Mock<IFeaturesService>().Object, new DataConnectionModule().GetService(ids[2]), new DataConnectionModule().GetService(ids[3]), root };
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        for (int i = 0; i < ids.Length; i++)
+          ServiceManager.AddService(ids[i], services[i]);
+        System.Reflection.Assembly studio = typeof(CodeContext).Assembly;
+        foreach (string registration in new[] { "Devart.SytaTor.ZalbeLia.IocModuleRegistration", "Devart.SytaTor.ZalbeLia.Core.IocModuleRegistration" })
+          ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType(registration), true)).Register(root);
+        var container = new IocContainer(Guid.NewGuid(), root);
+        container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(studio.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        container.RegisterSingletone(studio.GetType("Devart.SytaTor.ZalbeLia.SqlServer.SqlServerHighlightBlocksContainer"), typeof(Devart.SytaTor.ZalbeLia.Core.Features.Highlight.IHighlightBlocksContainer));
+        var state = new SqlScriptState();
+        var document = new Mock<IZalbeLiaEnvironmentDescriptorEx>();
+        document.Setup(e => e.FactoryId).Returns(container.Id);
+        document.Setup(e => e.LegalScopes).Returns(new List<string> { "d.sql" });
+        document.Setup(e => e.ActiveScope).Returns("d.sql");
+        document.Setup(e => e.GetScriptState(It.IsAny<Point>())).Returns(state);
+        document.Setup(e => e.GetDefaultOwners(It.IsAny<Point>())).Returns(new DefaultNameMap());
+        int last = lines.Length - 1;
+        var batch = new SqlServerParserTests.Batch { TextSpan = new TextSpan(0, last, lines[last].Length, last), State = state };
+        var source = new Mock<IDbEditorSource>();
+        source.Setup(s => s.GetScriptContext(It.IsAny<Point>(), It.IsAny<TextAction>())).Returns(() =>
+        {
+          new ScriptTargetProvider(container).Update("d.sql", new SqlServerTokenSourceProvider().GetTokens(string.Join("\n", lines), true));
+          return batch;
+        });
+        source.Setup(s => s.GetTokenSource(It.IsAny<Point>(), It.IsAny<Point>())).Returns((Point start, Point end) => SqlServerParserTests.Tokens(lines, start, end));
+        source.Setup(s => s.GetTokenSource(batch, It.IsAny<bool>())).Returns(() => SqlServerParserTests.Tokens(lines, batch.TextSpan.Start, batch.TextSpan.End));
+        var host = new Mock<IZalbeLiaWindowHost>();
+        host.Setup(h => h.EditorSource).Returns(source.Object);
+        host.Setup(h => h.Lines).Returns(new Mock<IStringListEx>().Object);
+        var request = new UpdatingContextsRequest(System.Threading.CancellationToken.None);
+        request.AddData(new ContextRequestData(feature, new Point(column, last), 0));
+        return new ZalbeLiaControllersViewModelProvider(container, host.Object, new SqlServerEnvironmentDescriptor(document.Object)).FillContexts(request).Single().ViewModel;
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+        for (int i = 0; i < ids.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(ids[i], previous[i]);
+          else
+            ServiceManager.RegisterService(ids[i], id => null);
       }
     }
   }

@@ -7,6 +7,8 @@ using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.Utils.Text;
 using DevExpress.XtraEditors.ViewInfo;
 
 namespace DevExpress.XtraEditors
@@ -307,7 +309,7 @@ namespace DevExpress.XtraEditors
     {
       if (autoSizeMode != LabelAutoSizeMode.Vertical || Width <= 0)
         return;
-      Size size = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font, new Size(Width - Padding.Horizontal, int.MaxValue), TextFormatFlags.WordBreak);
+      Size size = allowHtmlString ? MeasureHtml(Text, Font, Width - Padding.Horizontal) : TextRenderer.MeasureText(DisplayText ?? string.Empty, Font, new Size(Width - Padding.Horizontal, int.MaxValue), TextFormatFlags.WordBreak);
       int height = size.Height + Padding.Vertical;
       if (height != Height)
         Height = height;
@@ -318,7 +320,7 @@ namespace DevExpress.XtraEditors
       // An auto-sized label keeps its text on one line (it grows sideways, not by wrapping).
       if (!allowHtmlString)
         return base.GetPreferredSize(AutoSize ? Size.Empty : proposedSize);
-      Size size = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
+      Size size = MeasureHtml(Text, Font, 0);
       return new Size(size.Width + Padding.Horizontal, size.Height + Padding.Vertical);
     }
 
@@ -340,11 +342,7 @@ namespace DevExpress.XtraEditors
       if (!allowHtmlString)
         base.OnPaint(e);
       else
-      {
-        TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix;
-        Color color = Enabled ? ForeColor : SystemColors.GrayText;
-        TextRenderer.DrawText(e.Graphics, DisplayText, Font, ClientRectangle, color, flags);
-      }
+        StringPainter.Default.DrawString(new GraphicsCache(e.Graphics), LayoutHtml(e.Graphics, Text, Font, Enabled ? ForeColor : SystemColors.GrayText, ClientRectangle));
       CalcImageBounds();
       if (CurrentImage != null)
         e.Graphics.DrawImage(CurrentImage, ViewInfo.ImageBounds);
@@ -356,6 +354,20 @@ namespace DevExpress.XtraEditors
         using (Pen pen = new Pen(LineColor.IsEmpty ? SystemColors.ControlDark : LineColor))
           e.Graphics.DrawLine(pen, x, y, Width, y);
       }
+    }
+
+    /// <summary>The HTML text laid out by the string painter (its bold, colour and other tags) in a font and colour, wrapped at a width above 0.</summary>
+    private static StringInfo LayoutHtml(Graphics graphics, string text, Font font, Color color, Rectangle bounds)
+    {
+      return StringPainter.Default.Calculate(graphics, new AppearanceObject { Font = font, ForeColor = color }, text ?? string.Empty, bounds);
+    }
+
+    /// <summary>The size of the HTML text as it is painted, wrapped at a width above 0.</summary>
+    internal static Size MeasureHtml(string text, Font font, int width)
+    {
+      using (Bitmap bitmap = new Bitmap(1, 1))
+      using (Graphics graphics = Graphics.FromImage(bitmap))
+        return LayoutHtml(graphics, text, font, Color.Empty, new Rectangle(0, 0, width, 0)).Bounds.Size;
     }
 
     protected override void OnMouseClick(MouseEventArgs e)
@@ -447,11 +459,13 @@ namespace DevExpress.XtraEditors.ViewInfo
       get { return OwnerControl != null && OwnerControl.AllowHtmlString; }
     }
 
-    /// <summary>The text's size in the owner's font (without its tags where HTML is allowed), wrapped at maxWidth in the vertical mode.</summary>
+    /// <summary>The text's size in the owner's font (an HTML text as the label paints it), wrapped at maxWidth in the vertical mode.</summary>
     public SizeF CalcTextSize(string text, bool allowHtmlString, LabelAutoSizeMode autoSizeMode, int maxWidth)
     {
-      string shown = allowHtmlString ? Regex.Replace(text ?? string.Empty, "<[^>]*>", string.Empty) : text ?? string.Empty;
+      string shown = text ?? string.Empty;
       Font font = OwnerControl != null ? OwnerControl.Font : Control.DefaultFont;
+      if (allowHtmlString)
+        return LabelControl.MeasureHtml(shown, font, autoSizeMode == LabelAutoSizeMode.Vertical ? maxWidth : 0);
       if (autoSizeMode == LabelAutoSizeMode.Vertical && maxWidth > 0)
         return TextRenderer.MeasureText(shown, font, new Size(maxWidth, int.MaxValue), TextFormatFlags.WordBreak);
       return TextRenderer.MeasureText(shown, font);

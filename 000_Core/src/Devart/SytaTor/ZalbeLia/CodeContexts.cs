@@ -153,6 +153,8 @@ namespace Devart.SytaTor.ZalbeLia
     Statistics, StatisticsColumns, SymmetricKeys, SynonymCode, Synonyms, SystemDataLimited, TableSourceContext,
     TableViewCorrelation, TemporalTables, Trigger, Triggers, TriggersAll, Types, UserDataType, UserDataset,
     UserDatasetInDatabase, UserFunctionOrHybrid, UserFunctions, UserOrBuiltInFunctions, Users, UsersOrRoles,
-    Variable, VariableOrDatabase, Views, WorkloadGroups, XmlCollections, XmlSchemaCollection
+    Variable, VariableOrDatabase, Views, WorkloadGroups, XmlCollections, XmlSchemaCollection,
+    // An EXEC statement's routine name, and its parameters after it (027's ExecuteContext and ExecuteRoutineParametersContext).
+    Execute, Params
   }
 }

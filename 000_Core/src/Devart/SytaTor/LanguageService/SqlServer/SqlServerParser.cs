@@ -11,7 +11,8 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// follows the clauses of the statement's tokens (SqlServerSyntaxSchema's numbers) and tells its action targets
   /// of the 0x20000 prefix what the context collector reads: each clause's context where its keyword ends (the
   /// previous clause's ended), and after each token that a name is expected (16), after a name (a number, string,
-  /// closing parenthesis or *) and at a statement's start also the keywords that may follow there (the keyword list).
+  /// closing parenthesis or *) and at a statement's start also the keywords that may follow there (the keyword list);
+  /// EXEC's routine parameters begin after the white space that ends its routine name.
   /// </summary>
   public class SqlServerParser : ISqlParser
   {
@@ -22,9 +23,10 @@ namespace Devart.SytaTor.LanguageService.SqlServer
 
     private static readonly Dictionary<string, CodeContexts> Clauses = new Dictionary<string, CodeContexts>(System.StringComparer.OrdinalIgnoreCase)
     {
-      { "select", CodeContexts.SelectColumn }, { "from", CodeContexts.TableSource }, { "join", CodeContexts.TableSource },
+      { "select", CodeContexts.SelectColumn }, { "from", CodeContexts.QueryTableSource }, { "join", CodeContexts.QueryTableSource },
       { "update", CodeContexts.Target }, { "into", CodeContexts.INSERTStatementTarget }, { "where", CodeContexts.Expression },
-      { "on", CodeContexts.JoinCondition }, { "having", CodeContexts.Having }, { "set", CodeContexts.UPDATEStatementSet }
+      { "on", CodeContexts.JoinCondition }, { "having", CodeContexts.Having }, { "set", CodeContexts.UPDATEStatementSet },
+      { "exec", CodeContexts.Execute }, { "execute", CodeContexts.Execute }
     };
 
     /// <summary>The keywords that may follow a name of the clause (by its keyword; "" a statement's first words).</summary>
@@ -79,6 +81,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
     {
       SqlServerSyntaxSchema schema = SqlServerSyntaxSchema.Instance;
       string previous = null, place = "";
+      bool routine = false;
       this.DoAction(AddExpectedTokens, this.TokenStream.LT(1).Start, Expected(place, true), false, null);
       for (IToken token = this.TokenStream.LT(1); token != null && token.Type != SqlToken.EofType; token = this.TokenStream.LT(1))
       {
@@ -102,6 +105,14 @@ namespace Devart.SytaTor.LanguageService.SqlServer
           this.DoAction(PushContext, CodeContexts.SelectColumn, token.End, 0, false, false);
         if (clause)
           this.DoAction(PushContext, context, token.End, 0, false, context == CodeContexts.Expression);
+        routine = clause ? context == CodeContexts.Execute : routine;
+        IToken next = this.TokenStream.LT(1);
+        if (routine && schema.IsIdentifier(token.Type, false) && next.Text != "." && next.Start != token.End) // EXEC's routine name ends at a white space: its parameters follow
+        {
+          routine = false;
+          this.DoAction(EndContext);
+          this.DoAction(PushContext, CodeContexts.Params, next.Start, 0, false, false);
+        }
         place = token.Text == ";" ? "" : word != null && Follows.ContainsKey(word) ? word : place;
         bool name = schema.IsIdentifier(token.Type, false) || TokenInfo.IsNumber(token.Type) || TokenInfo.IsString(token.Type) || token.Text == ")" || token.Text == "*";
         this.DoAction(AddExpectedTokens, token.End, Expected(place, name || token.Text == ";"), false, null);

@@ -17,7 +17,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// SELECT in parentheses a child of its statement's, and each holds its table sources: a name after FROM, JOIN, a
   /// comma of the FROM list, UPDATE, INTO or DELETE, with its alias (AS optional) as an Alias, without one as a
   /// FromListItem named by the name's last part, each a reference to the table source of that name (a table
-  /// variable too). A DECLARE at the outer level adds its variables to the script's scope: a table variable with its
+  /// variable too). A DECLARE at the outer level adds its variables to the script's scope: a table variable (a variable) with its
   /// columns, another variable with its type; a CREATE FUNCTION or PROCEDURE there its routine with its parameters, under
   /// owners of its database and schema.
   /// </summary>
@@ -120,7 +120,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
           index++;
         bool table = string.Equals(tokens[index].Text, "table", StringComparison.OrdinalIgnoreCase);
         IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(name.Start, tokens[index].End));
-        TypedDeclaration variable = new TypedDeclaration(name.Text, table ? DeclarationType.TableVariable : DeclarationType.Variable,
+        TypedDeclaration variable = new TypedDeclaration(name.Text, DeclarationType.Variable,
           default(Devart.Windows.Forms.Drawing.ImageResource), table ? null : new DataTypeInfo(tokens[index].Text), location);
         scope.AddDeclaration(variable);
         int depth = 0;
@@ -242,7 +242,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(tokens[start].Start, tokens[index - 1].End));
       IDeclaration variable = null; // a table variable is the one its DECLARE made (the types tree holds no table variables)
       for (IScriptScope outer = scope; outer != null && variable == null && names.Count == 1; outer = outer.ParentScope)
-        variable = outer.GetDeclarations(DeclarationType.TableVariable).FirstOrDefault(d => string.Equals(d.Name, names[0], StringComparison.OrdinalIgnoreCase));
+        variable = outer.GetDeclarations(DeclarationType.Variable).FirstOrDefault(d => string.Equals(d.Name, names[0], StringComparison.OrdinalIgnoreCase));
       DbObjectType kind = alias != null ? DeclarationType.Alias : DeclarationType.FromListItem;
       scope.AddDeclaration(variable != null ? new ReferenceDeclaration(variable, alias ?? names[0], kind, default(Devart.Windows.Forms.Drawing.ImageResource), location, false)
         : new ReferenceDeclaration(0, alias ?? names[names.Count - 1], kind, default(Devart.Windows.Forms.Drawing.ImageResource), location, names.ToArray(), DeclarationType.TablesSourceTypes));

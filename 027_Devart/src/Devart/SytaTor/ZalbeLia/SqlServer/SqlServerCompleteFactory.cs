@@ -140,6 +140,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 case CodeContexts.SelectColumn:
                     context = new SqlServerSelectColumnContext(codeContext);
                     break;
+                case CodeContexts.Execute:
+                    context = new ExecuteContext(codeContext);
+                    break;
+                case CodeContexts.Params:
+                    context = new ExecuteRoutineParametersContext(codeContext);
+                    break;
                 case CodeContexts.SimpleTableSourceWithChangeSource:
                     context = new SimpleTableSourceWithChangeSourceContext(codeContext);
                     break;
