@@ -708,5 +708,100 @@ namespace Tests
             ServiceManager.AddService(replaced[i].GUID, previous[i]);
       }
     }
+
+    // The diagram's control of the builder's root page, and a control method (a mouse or drag event) called on it.
+    private static Devart.Diagram.Diagram DiagramOf(QueryBuilderControl builder)
+    {
+      object view = typeof(QueryBuilderControl).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+      return (Devart.Diagram.Diagram)view.GetType().GetProperty("Diagram", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+    }
+
+    private static void Raise(Devart.Diagram.Diagram diagram, string method, EventArgs e)
+    {
+      typeof(System.Windows.Forms.Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(diagram.ViewService.DrawService.DiagramControl, new object[] { e });
+    }
+
+    // A MySQL connection's explorer tree (the hierarchy its container resolves for it) holds a Table folder of its
+    // database's tables, read from MariaDB; a table's node dragged over the builder's diagram is taken as a copy, and
+    // dropped on it adds the table to FROM (004's drop handler and transmitter).
+    [Fact]
+    public void Explorer_MySqlConnectionsTableNode_DroppedOnTheDiagram_AddsTheTableToFrom()
+    {
+      IIocContainer mySql = new IocContainer(new Guid("C5A0B136-CDED-4A8B-A374-957139FDACE2"), root); // Constants.MySqlProviderId
+      new Devart.SytaTor.MySql.MySqlIocModuleRegistration().Register((IIocContainerBuilder)mySql);
+      object factory = mySql.Resolve<IDatabaseProviderObjectFactory>();
+      var support = (IDataConnectionSupport)((IFactory)factory).CreateObject("DataConnectionSupport");
+      Guid id = typeof(IDatabaseProviderService).GUID;
+      object previous = ServiceManager.TryGetService(id);
+      ServiceManager.AddService(id, new Fake(typeof(IDatabaseProviderService), m => new Fake(typeof(IDatabaseProvider), n => factory).GetTransparentProxy()).GetTransparentProxy());
+      try
+      {
+        Assert.Same(factory, support.Factory);
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(id, previous);
+        else
+          ServiceManager.RegisterService(id, i => null);
+      }
+      QueryBuilderControl builder = Builder(support); // with the shell that the connection string asks
+      support.ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+      support.Open();
+      var connection = new Moq.Mock<IDataConnection>(); // the explorer's connection, whose name the table's moniker and the builder name
+      connection.SetupGet(c => c.Name).Returns("Local");
+      support.DataConnection = connection.Object;
+      try
+      {
+        QueryHelper.ExecuteNonQuery(support, "CREATE TABLE IF NOT EXISTS a01_authors (id INT PRIMARY KEY, name VARCHAR(40))");
+        QueryHelper.ExecuteNonQuery(support, "CREATE TABLE IF NOT EXISTS a01_books (id INT PRIMARY KEY, author_id INT, title VARCHAR(60))");
+        var hierarchy = mySql.Resolve<IDataConnectionHierarchy>(support, false);
+        INode folder = (INode)hierarchy.GetChildren(null).Cast<INode>().Single();
+        Assert.Equal("Table", folder.Text);
+        INode books = hierarchy.GetChildren(folder).Cast<INode>().Single(n => n.Text == "a01_books");
+        Assert.True(books.HasDataObject);
+        Assert.False(folder.HasDataObject);
+        Assert.True(builder.ParseText("select a.name from a01_authors a"));
+        Devart.Diagram.Diagram diagram = DiagramOf(builder);
+        var over = new System.Windows.Forms.DragEventArgs(books.CreateDataObject(), 0, 20, 20, System.Windows.Forms.DragDropEffects.All, System.Windows.Forms.DragDropEffects.None);
+        Raise(diagram, "OnDragOver", over);
+        Assert.Equal(System.Windows.Forms.DragDropEffects.Copy, over.Effect);
+        Raise(diagram, "OnDragDrop", new System.Windows.Forms.DragEventArgs(books.CreateDataObject(), 0, 20, 20, System.Windows.Forms.DragDropEffects.All, System.Windows.Forms.DragDropEffects.Copy));
+        Assert.Equal("SELECT a.name FROM studio_test.a01_authors a, studio_test.a01_books", builder.GetStatementText(null));
+      }
+      finally
+      {
+        QueryHelper.ExecuteNonQuery(support, "DROP TABLE IF EXISTS a01_books, a01_authors");
+        support.Dispose();
+      }
+    }
+
+    // A column dragged onto a column of another table in the diagram (the link the column draws, taken by the other
+    // column) joins the two tables on them (004's link transmitter: AddJoinWithoutCondition); dragged onto a column of
+    // its own table it joins nothing.
+    [Fact]
+    public void Diagram_ColumnDraggedOntoAnotherTablesColumn_JoinsTheTablesOnThem()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c, Orders o"));
+      Devart.Diagram.Diagram diagram = DiagramOf(builder);
+      var port = diagram.ControllerService.InteractionService.ViewPortService;
+      Func<string, string, System.Drawing.Point> at = (table, column) =>
+      {
+        var row = ((Devart.Diagram.ShapeBase)diagram.ControllerService.Controllers.First(c => c.Model is SelectFieldModel && ((SelectFieldModel)c.Model).Name == column
+          && ((SelectTableModel)c.Model.Parent.Parent).Identifier == table).Shape).WorldBounds;
+        return new System.Drawing.Point((int)((row.Left + row.Width / 2 - port.Location.XValue) * port.Scale), (int)((row.Top + row.Height / 2 - port.Location.YValue) * port.Scale));
+      };
+      Action<System.Drawing.Point, System.Drawing.Point> drag = (from, to) =>
+      {
+        Raise(diagram, "OnMouseDown", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, from.X, from.Y, 0));
+        Raise(diagram, "OnMouseMove", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 0, to.X, to.Y, 0));
+        Raise(diagram, "OnMouseUp", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, to.X, to.Y, 0));
+      };
+      drag(at("c", "Id"), at("c", "Country"));
+      Assert.Equal("SELECT c.Name FROM Customers c, Orders o", builder.GetStatementText(null));
+      drag(at("c", "Id"), at("o", "CustomerId"));
+      Assert.Equal("SELECT c.Name FROM Customers c Inner Join Orders o ON c.Id = o.CustomerId", builder.GetStatementText(null));
+    }
   }
 }

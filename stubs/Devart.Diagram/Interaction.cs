@@ -401,5 +401,23 @@ namespace Devart.Diagram
                 return false;
             return AllowSelfLink || targetModel != LinkCommand?.OutModel;
         }
+
+        /// <summary>
+        /// Ends the link at the mouse: the model under it, as the link's in end, takes the command (its link target
+        /// handlers may refuse it), then a controller of the command's link model, made by the diagram's factory, carries the command
+        /// out (a query's join link changes the statement, which adds the link); true when it did.
+        /// </summary>
+        public bool Complete(DiagramMouseEventArgs e)
+        {
+            if (!ProcessMouseEventArgs(e, out ILinkableModel target, out Port port) || LinkCommand?.LinkModel == null)
+                return false;
+            Controller targetController = ControllerService.GetControllerForModel(target);
+            LinkCommand.InModel = target;
+            LinkCommand.InPort = port;
+            if (!targetController.IsCommandSupported(LinkCommand) || !targetController.Execute(LinkCommand))
+                return false;
+            Type type = ControllerService.Diagram.ControllerFactoryRegistry.FindControllerType(LinkCommand.LinkModel.GetType());
+            return type != null && ((Controller)Activator.CreateInstance(type, ControllerService, LinkCommand.LinkModel)).Execute(LinkCommand);
+        }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Drawing.Drawing2D;
 
 namespace Devart.Diagram
@@ -161,9 +162,11 @@ namespace Devart.Diagram
         public IShape ParentShape { get; set; }
         public HighlightState HighlightState { get; set; }
 
-        public PointD GetWorldLocation() { return ParentShape == null ? Location : (ParentShape is ShapeBase parent ? parent.ChildOrigin : ParentShape.GetWorldLocation()) + Location; }
+        public PointD GetWorldLocation() { return ParentShape == null ? Location : (ParentShape is ShapeBase parent ? parent.ChildOrigin + parent.ChildOffset(this) : ParentShape.GetWorldLocation()) + Location; }
         /// <summary>Where the children's locations count from (a scrolled container's content moves by its scroll position).</summary>
         protected virtual PointD ChildOrigin => GetWorldLocation();
+        /// <summary>How far the container moves the child from where the child's location places it (a list puts each below the ones before it).</summary>
+        protected virtual PointD ChildOffset(ShapeBase child) => new PointD(0, 0);
         public PointD ToWorldPoint(PointD point) { return point.IsEmpty ? point : GetWorldLocation() + point; }
         public RectangleD WorldBounds => new RectangleD(GetWorldLocation(), Size);
         public virtual bool HitTest(PointD worldPoint) { return Visible && WorldBounds.Contains(worldPoint); }
@@ -353,6 +356,14 @@ namespace Devart.Diagram
         /// <summary>How far the content is scrolled (pixels), left and up.</summary>
         public PointF ScrollPosition { get; set; }
         protected override PointD ChildOrigin => GetWorldLocation() - new PointD(ScrollPosition.X, ScrollPosition.Y);
+        /// <summary>The content is a list (a table's column rows): each visible child stands below the visible ones before it.</summary>
+        protected override PointD ChildOffset(ShapeBase child)
+        {
+            double y = 0;
+            foreach (IShape before in Children.TakeWhile(c => c != child))
+                y += before.Visible ? before.Size.HeightValue : 0;
+            return new PointD(0, y);
+        }
         /// <summary>The bar part under the mouse and the one pressed, each with its bar's direction.</summary>
         public bool HighlightedShapeVertical { get; set; }
         public ScrollCommandType HighlightedShapeType { get; set; }

@@ -207,12 +207,16 @@ namespace Devart.Diagram
     {
         private readonly DrawService drawService;
         private Controller hovered;
+        private Controller pressed; // the controller the left button went down on, until a drag from it starts a link or the button goes up
+        private Point pressedAt;
+        private LinkInteractionHandler linking; // the link being drawn from the pressed controller
 
         public DiagramControl(DrawService drawService)
         {
             this.drawService = drawService;
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.Selectable, true);
             BackColor = Color.White;
+            AllowDrop = true;
         }
 
         private Diagram Diagram => drawService.ViewService.Diagram;
@@ -264,6 +268,8 @@ namespace Devart.Diagram
             base.OnMouseDown(e);
             Focus();
             var args = Translate(e);
+            pressed = e.Button == MouseButtons.Left ? args.Shape?.Controller : null;
+            pressedAt = e.Location;
             drawService.RaiseMouseDown(args);
             Diagram.ControllerService.InteractionService.ProducerService.MouseDown(args);
         }
@@ -272,6 +278,12 @@ namespace Devart.Diagram
         {
             base.OnMouseMove(e);
             var args = Translate(e);
+            // a drag from a controller that draws links (a query column) starts a link from it
+            if (pressed != null && linking == null && (Math.Abs(e.X - pressedAt.X) > SystemInformation.DragSize.Width || Math.Abs(e.Y - pressedAt.Y) > SystemInformation.DragSize.Height))
+            {
+                linking = pressed.GetInteractionHandler(null) as LinkInteractionHandler;
+                pressed = null;
+            }
             var controller = args.Shape?.Controller;
             if (controller != hovered)
             {
@@ -289,7 +301,12 @@ namespace Devart.Diagram
             var args = Translate(e);
             drawService.RaiseMouseUp(args);
             Diagram.ControllerService.InteractionService.ProducerService.MouseUp(args);
-            if (e.Button == MouseButtons.Left && FindButton(args.Shape, args.Point) is IButtonController button)
+            LinkInteractionHandler link = linking;
+            linking = null;
+            pressed = null;
+            if (link != null)
+                link.Complete(args);
+            else if (e.Button == MouseButtons.Left && FindButton(args.Shape, args.Point) is IButtonController button)
                 button.PerformButtonClick();
             if (e.Button == MouseButtons.Right)
                 Diagram.ControllerService.InteractionService.RaisePopup(e.Location);
@@ -323,6 +340,22 @@ namespace Devart.Diagram
                 ViewPort.SetScale(ViewPort.Scale * (e.Delta > 0 ? 1.25 : 0.8));
             else
                 ViewPort.SetLocation(new PointD(ViewPort.Location.XValue, ViewPort.Location.YValue - e.Delta / ViewPort.Scale / 4));
+        }
+
+        /// <summary>Data dragged over the diagram or dropped on it (an explorer's table) goes to the root controller's handlers, which set the drop's effect.</summary>
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            e.Effect = DragDropEffects.None;
+            Diagram.ControllerService.RootController?.DisplayResponse(new DragDropCommand(e, ToWorld(PointToClient(new Point(e.X, e.Y)))));
+        }
+
+        protected override void OnDragEnter(DragEventArgs e) { OnDragOver(e); }
+
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            Diagram.ControllerService.RootController?.Execute(new DragDropCommand(e, ToWorld(PointToClient(new Point(e.X, e.Y)))));
         }
 
         protected override bool IsInputKey(Keys keyData) { return true; }

@@ -5,9 +5,9 @@ namespace Devart.Shell
 {
   /// <summary>
   /// A node of a hierarchy (database explorer, project, snippets...): the object it stands for,
-  /// how it is shown, and what the user may do with it.
+  /// how it is shown, and what the user may do with it; the hierarchy window drags or copies its data (IHierarchyDropSource).
   /// </summary>
-  public interface INode
+  public interface INode : IHierarchyDropSource
   {
     /// <summary>The object the node stands for.</summary>
     object NodeObject { get; }
@@ -44,8 +44,6 @@ namespace Devart.Shell
 
     bool CanEditText { get; }
 
-    bool HasDataObject { get; }
-
     bool HasReferences { get; }
 
     bool IsAlwaysLeaf { get; set; }
@@ -57,8 +55,6 @@ namespace Devart.Shell
     bool AllowCountChildren { get; }
 
     bool ConfirmDeleteNode();
-
-    IDataObject CreateDataObject();
 
     void OnDelete(bool deleteNodeObject);
 

@@ -14,11 +14,13 @@ namespace Devart.SytaTor.MySql
   /// of its container), on 095's connection, command, adapter, data table and command builder: it opens the
   /// connection the studio's way (002's pool), names itself by host and database, lists the server's databases
   /// (SHOW DATABASES), splits a script at its delimiters (MySqlStatementScript), and finds tables and views with their
-  /// columns and keys (DbObjects.MySql, for the query builder). It shows no object tree: it has no children and finds no database.
+  /// columns and keys (DbObjects.MySql, for the query builder). Its explorer tree holds one folder, the tables of its
+  /// database; it finds no database.
   /// </summary>
   public class MySqlDataConnectionSupport : DataConnectionSupport
   {
     private string[] databaseNames;
+    private DbObjects.DbObjectCollection tables;
 
     public MySqlDataConnectionSupport()
       : base(Constants.MySqlProviderId)
@@ -165,8 +167,19 @@ namespace Devart.SytaTor.MySql
       return CreateObjectByType(name, true, true, throwError, null, types);
     }
 
+    /// <summary>The connection's children in the explorer: the folder of the tables of its database, read when it is expanded.</summary>
     public override void CreateChildren(IList list, IDbCommandExtension command, bool force, SchemaType schemaType, IAsyncOperation asyncOperation)
     {
+      if (tables == null)
+        tables = new DbObjects.DbObjectCollection(this, "Table", ReadTables);
+      list.Add(tables);
+    }
+
+    private void ReadTables(IList list, IDbCommandExtension command, bool force, SchemaType schemaType, IAsyncOperation asyncOperation)
+    {
+      Open();
+      QueryHelper.ExecuteReader(this, "SELECT TABLE_NAME, TABLE_SCHEMA FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_TYPE = @p0 ORDER BY TABLE_NAME",
+        new object[] { "BASE TABLE" }, reader => { while (reader.Read()) list.Add(new DbObjects.MySql.MySqlTable(reader.GetString(0), reader.GetString(1), this)); }, null);
     }
 
     public override void ClearChildren()

@@ -15,6 +15,7 @@ namespace Devart.SytaTor.MySql
       builder.RegisterSingletone<MySqlDatabaseProvider, IDatabaseProvider>();
       builder.RegisterSingletone<MySqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
       builder.Register<MySqlDataConnectionSupport, IDataConnectionSupport>();
+      builder.Register<DataConnectionHierarchy, IDataConnectionHierarchy>(); // the connection's explorer tree (its Hierarchy)
       builder.Register<MySqlServerInformation, IServerInformation>();
       builder.Register<MySqlExecutor, ISqlExecutor>();
       builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
