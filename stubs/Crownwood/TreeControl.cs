@@ -630,6 +630,15 @@ namespace Crownwood.DotNetMagic.Controls
       base.OnDrawNode(e);
     }
 
+    /// <summary>A left press on a node's row selects the node as the press comes in (Mono's tree selects it only when the button goes up).</summary>
+    protected override void OnMouseDown(MouseEventArgs e)
+    {
+      Node node = e.Button == MouseButtons.Left ? GetNodeAt(e.Location) : null;
+      if (node != null && node != SelectedNode)
+        SelectedNode = node;
+      base.OnMouseDown(e);
+    }
+
     protected override void OnMouseMove(MouseEventArgs e)
     {
       base.OnMouseMove(e);
