@@ -506,6 +506,112 @@ namespace Tests
       Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Id LIKE 'A%'", builder.GetStatementText(null));
     }
 
+    // The value editor over a clause's value, closed with the value given: the clause's tree goes to the statement.
+    private static void EditValue(CriteriaEditorControl editor, DevExpress.LegacyFiltering.ClauseNode clause, int operand, string value)
+    {
+      editor.FocusInfo = new DevExpress.LegacyFiltering.FilterControlFocusInfo(clause, clause.BaseElementsNumber + operand);
+      typeof(DevExpress.LegacyFiltering.FilterControl).GetMethod("ShowValueEditor", BindingFlags.NonPublic | BindingFlags.Instance)
+        .Invoke(editor, new object[] { clause, new System.Drawing.Rectangle(10, 10, 60, 16) });
+      editor.ActiveEditor.EditValue = value;
+      editor.CloseValueEditor(true);
+    }
+
+    // The Where tab's tree is drawn one line a node, so that a click on the second clause's value opens the editor over
+    // that value; the comparison (=) built from the statement is written back with the new value.
+    [Fact]
+    public void WhereEditor_TreeDrawnOneLineANode_AClickOnTheSecondClausesValueEditsIt()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c where c.Id = 1 and c.Name = 'B'"));
+      var where = new WhereEditorControl(builder, EditorType.Where) { Width = 400, Height = 200 };
+      where.SynchronizeWithControls();
+      using (var bitmap = new System.Drawing.Bitmap(400, 200))
+      using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+        typeof(System.Windows.Forms.Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
+          .Invoke(where, new object[] { new System.Windows.Forms.PaintEventArgs(graphics, where.ClientRectangle) });
+      var second = (DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[1];
+      Assert.True(second.ViewInfo.TextBounds.Top >= ((DevExpress.LegacyFiltering.Node)where.RootNode.SubNodes[0]).ViewInfo.TextBounds.Bottom);
+      var label = second.LabelInfo.ViewInfo;
+      System.Drawing.Rectangle value = Enumerable.Range(0, label.Count).Select(i => label[i])
+        .First(item => (item.InfoText.Tag as DevExpress.LegacyFiltering.NodeElement)?.Type == DevExpress.LegacyFiltering.ElementType.Value).Bounds;
+      typeof(System.Windows.Forms.Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(where,
+        new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, value.X + 2, value.Y + value.Height / 2, 0) });
+      Assert.Same(second, where.FocusInfo.Node);
+      where.ActiveEditor.EditValue = "C";
+      where.CloseValueEditor(true);
+      Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Id = 1 AND c.Name = 'C'", builder.GetStatementText(null));
+    }
+
+    // The criteria trees write what they show: a NOT group and an IN list read from the WHERE and written back, a text
+    // operator as a LIKE pattern in the HAVING, and a join's condition into its ON.
+    [Fact]
+    public void CriteriaEditors_WriteNotGroupsInListsAndTextOperators_TheHavingAndAJoinsOn()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name from Customers c where not (c.Id in (1, 2) or c.Name not like 'A%')"));
+      var where = new WhereEditorControl(builder, EditorType.Where);
+      where.SynchronizeWithControls();
+      Assert.Equal("NotOr", where.RootNode.NodeType.ToString());
+      EditValue(where, (DevExpress.LegacyFiltering.ClauseNode)where.RootNode.SubNodes[0], 1, "3");
+      Assert.Equal("SELECT c.Name FROM Customers c WHERE NOT (c.Id IN (1, 3) OR NOT c.Name LIKE 'A%')", builder.GetStatementText(null));
+
+      Assert.True(builder.ParseText("select c.Name, count(c.Id) from Customers c group by c.Name having count(c.Id) > 1"));
+      var having = new WhereEditorControl(builder, EditorType.Having);
+      having.SynchronizeWithControls();
+      having.AddClause(having.RootNode);
+      var added = (DevExpress.LegacyFiltering.ClauseNode)having.RootNode.SubNodes[1];
+      added.FirstOperand = new DevExpress.Data.Filtering.OperandProperty("c.Name");
+      added.Operation = DevExpress.LegacyFiltering.ClauseType.BeginsWith;
+      EditValue(having, added, 0, "B");
+      Assert.Equal("SELECT c.Name, count(c.Id) AS Expr1 FROM Customers c GROUP BY c.Name HAVING count(c.Id) > 1 AND c.Name LIKE 'B%'", builder.GetStatementText(null));
+
+      Assert.True(builder.ParseText("select c.Name, o.Total from Customers c join Orders o on o.CustomerId = c.Id"));
+      var joins = new JoinEditorControl(builder);
+      joins.SynchronizeWithControls();
+      var join = (DevExpress.LegacyFiltering.GroupNode)joins.RootNode.SubNodes[0];
+      joins.AddClause(join);
+      EditValue(joins, (DevExpress.LegacyFiltering.ClauseNode)join.SubNodes[1], 0, "c.Country");
+      Assert.Equal("SELECT c.Name, o.Total FROM Customers c Inner Join Orders o ON c.Id = o.CustomerId AND c.Id LIKE c.Country", builder.GetStatementText(null));
+      Assert.Equal(2, ((DevExpress.LegacyFiltering.GroupNode)((DevExpress.LegacyFiltering.GroupNode)joins.RootNode.SubNodes[0]).SubNodes[0]).SubNodes.Count);
+    }
+
+    // The Group By tab's buttons, as the tabbed editor shows the statement after each: a column moved right leaves the
+    // column list, two grouped columns change places, one goes back and an expression is added; the Order By tab's sort
+    // button turns an item's order.
+    [Fact]
+    public void GroupByTab_ButtonsMoveSwapTakeOutAndAddAnExpression_TheOrderByTabsSortButtonTurnsTheOrder()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name, c.Country from Customers c"));
+      Type type = typeof(GridEditor).Assembly.GetType("Devart.SytaTor.QueryBuilder.GroupEditor");
+      Func<StatementEditor, string, object> field = (editor, name) => type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+      Action<StatementEditor, string> click = (editor, name) => { ((DevExpress.XtraEditors.SimpleButton)field(editor, name)).PerformClick(); editor.Synchronize(); };
+      using (var form = new System.Windows.Forms.Form { Width = 600, Height = 400 })
+      {
+        var groupBy = (StatementEditor)Activator.CreateInstance(type, builder, EditorType.GroupBy);
+        var orderBy = (StatementEditor)Activator.CreateInstance(type, builder, EditorType.OrderBy);
+        form.Controls.Add(groupBy);
+        form.Controls.Add(orderBy);
+        form.Show();
+        groupBy.Synchronize();
+        click(groupBy, "btMoveRight");
+        click(groupBy, "btMoveRight");
+        Assert.Equal("SELECT c.Name, c.Country FROM Customers c GROUP BY c.Name, c.Country", builder.GetStatementText(null));
+        Assert.DoesNotContain(((DevExpress.XtraEditors.ListBoxControl)field(groupBy, "lbxColumns")).Items.Cast<object>(), item => item.ToString().Contains("Name"));
+        ((DevExpress.XtraEditors.ListBoxControl)field(groupBy, "lbxGrouping")).SelectedIndex = 1;
+        click(groupBy, "btMoveUp");
+        Assert.Equal("SELECT c.Name, c.Country FROM Customers c GROUP BY c.Country, c.Name", builder.GetStatementText(null));
+        click(groupBy, "btMoveLeft");
+        ((DevExpress.XtraEditors.TextEdit)field(groupBy, "edExpression")).Text = "c.Id";
+        click(groupBy, "btAdd");
+        Assert.Equal("SELECT c.Name, c.Country FROM Customers c GROUP BY c.Name, c.Id", builder.GetStatementText(null));
+        orderBy.Synchronize();
+        click(orderBy, "btMoveRight");
+        click(orderBy, "btSort");
+        Assert.Equal("SELECT c.Name, c.Country FROM Customers c GROUP BY c.Name, c.Id ORDER BY c.Name Desc", builder.GetStatementText(null));
+      }
+    }
+
     // The Selection tab's Sort cell of a select item orders the query by the item's column, and the Group By tab groups it.
     [Fact]
     public void Actions_SortCellOfASelectItem_OrdersByItsColumn_AndTheGroupByTabGroupsByIt()

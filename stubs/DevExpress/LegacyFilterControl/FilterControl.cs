@@ -198,9 +198,10 @@ namespace DevExpress.LegacyFiltering
         var info = new ControlGraphicsInfoArgs(cache, this, ClientRectangle) { ViewInfo = new XtraEditors.ViewInfo.BaseEditViewInfo(item) };
         rootNode.ViewInfo.Top = FilterControlViewInfo.DefaultTopMargin;
         rootNode.ViewInfo.Left = FilterControlViewInfo.DefaultLeftMargin;
+        rootNode.ViewInfo.UpdateBounds(); // each line below the last, then measured and placed there
+        rootNode.ViewInfo.ClearViewInfo();
         rootNode.ClearLabelInfoViewInfo();
         rootNode.CalcSizes(info);
-        rootNode.ViewInfo.UpdateBounds();
         rootNode.Paint(info, Painter);
       }
     }
@@ -220,8 +221,37 @@ namespace DevExpress.LegacyFiltering
         OnRemoveNode(this, EventArgs.Empty);
       else if (element.Type == ElementType.Value && FocusInfo.Node is ClauseNode)
         ShowValueEditor((ClauseNode)FocusInfo.Node, item.Bounds);
+      else if (element.Type == ElementType.Operation && FocusInfo.Node is ClauseNode || element.Type == ElementType.Group && FocusInfo.Node is GroupNode)
+        ShowOperationMenu(FocusInfo.Node, item.Bounds);
       else
         Invalidate();
+    }
+
+    /// <summary>A clause's operations (its operands made as many as the operation takes), or a group's kinds, in a menu below the bounds.</summary>
+    private void ShowOperationMenu(Node node, Rectangle bounds)
+    {
+      var menu = new ContextMenuStrip();
+      var clause = node as ClauseNode;
+      if (clause != null)
+        foreach (ClauseType type in FilterViewInfo.GetClauseMenuTypes(FilterColumns[clause.FirstOperand], clause.Operation.Values))
+          menu.Items.Add(FilterViewInfo.GetClauseMenuText(type), FilterViewInfo.GetClauseMenuImage(type), (s, e) =>
+          {
+            clause.Operation = type;
+            int count = type == ClauseType.IsNull || type == ClauseType.IsNotNull ? 0 : type == ClauseType.Between || type == ClauseType.NotBetween ? 2 : 1;
+            while (clause.AdditionalOperands.Count > count)
+              clause.AdditionalOperands.RemoveAt(clause.AdditionalOperands.Count - 1);
+            while (clause.AdditionalOperands.Count < count)
+              clause.AdditionalOperands.Add(new OperandValue());
+            OnFilterChanged(FilterChangedAction.OperationChanged, clause);
+          });
+      else
+        foreach (GroupType type in ((GroupNode)node).NodeType.Values)
+          menu.Items.Add(OperationHelper.GetMenuStringByType(type), FilterViewInfo.GetGroupMenuImage(type), (s, e) =>
+          {
+            ((GroupNode)node).NodeType = type;
+            OnFilterChanged(FilterChangedAction.GroupTypeChanged, node);
+          });
+      menu.Show(this, bounds.Left, bounds.Bottom);
     }
 
     /// <summary>A click on a clause's value (FocusInfo is on it): an owner opens its editor over the bounds.</summary>

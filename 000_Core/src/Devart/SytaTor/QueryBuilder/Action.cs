@@ -11,7 +11,8 @@ namespace Devart.SytaTor.QueryBuilder
   /// One change of the query builder's statement (no file held it; written from 004's callers, which make it with the
   /// kind of change, the part of the statement it acts on, the value it puts there and the builder): a table added
   /// (a database object or a name, also dropped or pasted on the diagram), a join of two tables on a condition, a column picked or taken out, a criterion added to WHERE,
-  /// a grouping, a sort order, a select item's text with its function (the alias kept). Do makes the change on the builder's statement and hands it to the undo manager, whose
+  /// a grouping, a sort order, a select item's text with its function (the alias kept), the Group By and Order By tabs'
+  /// items taken out, swapped and toggled, the HAVING and a join's ON from their trees. Do makes the change on the builder's statement and hands it to the undo manager, whose
   /// undo puts the statement's clauses back as they were (and its redo as they became). The other kinds of 004's
   /// clause editors are not written yet: they raise NotSupportedException.
   /// </summary>
@@ -110,6 +111,7 @@ namespace Devart.SytaTor.QueryBuilder
           return true;
         case ActionType.GroupByField:
         case ActionType.AddGroupBy:
+        case ActionType.AddGroupExpression: // the Group By tab's expression, or a column of a table
           statement.GroupList.Add((GroupListItem)Read(SelectClauseType.GroupList, Value as string));
           return true;
         case ActionType.SetOrderType:
@@ -122,6 +124,29 @@ namespace Devart.SytaTor.QueryBuilder
         case ActionType.AddGroup: // the Group By tab's column moved right: the select item's column in its FROM item
           SelectListItem grouped = (SelectListItem)Target;
           statement.GroupList.Add((GroupListItem)Read(SelectClauseType.GroupList, ColumnText(new Expression(null) { Reference = grouped.Reference, ParentExpression = statement.FindFromListItem(grouped) })));
+          return true;
+        case ActionType.AddOrderExpression:
+          statement.OrderList.Add((GroupListItem)Read(SelectClauseType.OrderList, Value as string));
+          return true;
+        case ActionType.DeleteGroupItem: // the tabs' move-left button: the item out of its list
+          return statement.GroupList.Remove((GroupListItem)Target) || statement.OrderList.Remove((GroupListItem)Target);
+        case ActionType.SwapGroups: // the tabs' move up and down: the two items change places
+          GroupItemCollection swapped = statement.GroupList.Contains((GroupListItem)Target) ? statement.GroupList : statement.OrderList;
+          int first = swapped.IndexOf((GroupListItem)Target), second = swapped.IndexOf((GroupListItem)(object)Value);
+          swapped[first] = (GroupListItem)(object)Value;
+          swapped[second] = (GroupListItem)Target;
+          return true;
+        case ActionType.ToggleOrder: // the Order By tab's sort button
+          ((GroupListItem)Target).Order = (OrderType)(object)Value;
+          return true;
+        case ActionType.HavingInsertConditionNode: // the Having tab's tree read as one condition, in place of the HAVING
+        case ActionType.HavingPutLogicalElement:
+          if (Equals(statement.HavingList, Value))
+            return false;
+          statement.HavingList = Value as Expression;
+          return true;
+        case ActionType.SetJoinCondition: // a join's ON tree read as one condition
+          ((JoinItem)Target).Condition = Value as Expression;
           return true;
         case ActionType.WhereCondition: // the Where tab's tree read as one condition, in place of the WHERE (null: none)
         case ActionType.AddWhereCondition:
@@ -237,6 +262,7 @@ namespace Devart.SytaTor.QueryBuilder
       private readonly SelectListItem[] select;
       private readonly FromListItem[] from;
       private readonly JoinItem[] joins;
+      private readonly Expression[] conditions;
       private readonly Expression where, having;
       private readonly GroupListItem[] groups, orders;
       private readonly OrderType[] orderTypes;
@@ -247,6 +273,7 @@ namespace Devart.SytaTor.QueryBuilder
         select = statement.SelectList.ToArray();
         from = statement.FromList.ToArray();
         joins = statement.JoinList.ToArray();
+        conditions = joins.Select(j => j.Condition).ToArray();
         where = statement.WhereList;
         having = statement.HavingList;
         groups = statement.GroupList.ToArray();
@@ -259,6 +286,8 @@ namespace Devart.SytaTor.QueryBuilder
         Refill(statement.SelectList, select);
         Refill(statement.FromList, from);
         Refill(statement.JoinList, joins);
+        for (int i = 0; i < joins.Length; i++)
+          joins[i].Condition = conditions[i];
         statement.WhereList = where;
         statement.HavingList = having;
         Refill(statement.GroupList, groups);

@@ -146,15 +146,20 @@ namespace Devart.SytaTor.QueryBuilder
 
     /// <summary>
     /// Adds the condition to the group (the root where null): an AND or OR list as a group of its parts (the root takes
-    /// the list's kind itself), anything else as a clause of its operator and operands.
+    /// the list's kind itself), a NOT of anything but LIKE or IN as a NotAnd or NotOr group, anything else as a clause of
+    /// its operator and operands.
     /// </summary>
     protected virtual void BuildTreeFromCondition(CriteriaGroupNode parent, Expression condition)
     {
       if (condition == null)
         return;
       CriteriaGroupNode group = parent ?? (CriteriaGroupNode)RootNode;
-      var operation = condition as MultiOperation;
-      if (operation != null && operation.Operators.Count == 1 && (operation.Operators[0] == "And" || operation.Operators[0] == "Or"))
+      var not = condition as UnaryOperation;
+      not = not != null && not.Operator == "Not" ? not : null;
+      var operation = (not != null ? not.Operand : condition) as MultiOperation;
+      string kind = operation != null && operation.Operators.Count == 1 ? operation.Operators[0] : null;
+      bool list = kind == "And" || kind == "Or";
+      if (list || (not != null && kind != "Like" && kind != "In"))
       {
         CriteriaGroupNode target = group;
         if (parent != null)
@@ -163,13 +168,14 @@ namespace Devart.SytaTor.QueryBuilder
           target.SetOwner(this, group);
           group.SubNodes.Add(target);
         }
-        target.NodeType = CriteriaGroupType.Create(operation.Operators[0], this);
+        target.NodeType = CriteriaGroupType.Create((not != null ? "Not" : "") + (kind == "Or" ? "Or" : "And"), this);
         target.Tag = condition;
-        foreach (Expression part in operation)
+        foreach (Expression part in list ? (System.Collections.Generic.IEnumerable<Expression>)operation : new[] { not.Operand })
           BuildTreeFromCondition(target, part);
         return;
       }
-      var clause = (Node)NodesFactory.Create(GetClauseType(condition), new OperandProperty(OperandText(FirstOperand(condition))), OtherOperands(condition));
+      var clause = (Node)NodesFactory.Create(GetClauseType(kind, not != null, operation), new OperandProperty(OperandText(kind != null ? operation[0] : condition)),
+        OtherOperands(kind != null ? operation : null));
       clause.SetOwner(this, group);
       group.SubNodes.Add(clause);
       var criteriaNode = clause as ICriteriaNode;
@@ -177,32 +183,30 @@ namespace Devart.SytaTor.QueryBuilder
         criteriaNode.Tag = condition;
     }
 
-    // The clause kind of a comparison (its operator's name where the tree knows it), else an equality.
-    private static ClauseType GetClauseType(Expression condition)
+    // The clause kind, named as the statement's operators name it: the comparison's operator, IN as AnyOf (NOT IN:
+    // NoneOf), NOT LIKE as NotLike, IS [NOT] NULL as IsNull/IsNotNull; None for a condition of no one operator.
+    private ClauseType GetClauseType(string kind, bool negated, MultiOperation operation)
     {
-      var operation = condition as MultiOperation;
-      string name = operation != null && operation.Operators.Count == 1 ? operation.Operators[0] : null;
-      foreach (ClauseType type in ClauseType.Equal.Values)
-        if (type.ToString() == name)
-          return type;
-      return ClauseType.Equal;
+      if (kind == "Is")
+        kind = OperandText(operation[1]).Trim().StartsWith("NOT", StringComparison.OrdinalIgnoreCase) ? "IsNotNull" : "IsNull";
+      else if (kind == "In")
+        kind = negated ? "NoneOf" : "AnyOf";
+      else if (negated)
+        kind = "NotLike";
+      return new CriteriaClauseType(kind ?? "None");
     }
 
-    private static Expression FirstOperand(Expression condition)
+    // The operands after the first: each value of an IN list; none of IS NULL.
+    private CriteriaOperator[] OtherOperands(MultiOperation operation)
     {
-      var operation = condition as MultiOperation;
-      return operation != null && operation.Count > 0 ? operation[0] : condition;
-    }
-
-    private CriteriaOperator[] OtherOperands(Expression condition)
-    {
-      var operation = condition as MultiOperation;
-      if (operation == null)
-        return new CriteriaOperator[0];
-      var operands = new CriteriaOperator[Math.Max(operation.Count - 1, 0)];
-      for (int i = 1; i < operation.Count; i++)
-        operands[i - 1] = new OperandValue(OperandText(operation[i]));
-      return operands;
+      var operands = new System.Collections.Generic.List<CriteriaOperator>();
+      for (int i = 1; operation != null && operation.Operators[0] != "Is" && i < operation.Count; i++)
+      {
+        var values = operation.Operators[0] == "In" ? operation[i] as ExpressionCollection<Expression> : null;
+        foreach (Expression operand in values ?? (System.Collections.Generic.IEnumerable<Expression>)new[] { operation[i] })
+          operands.Add(new OperandValue(OperandText(operand)));
+      }
+      return operands.ToArray();
     }
 
     private string OperandText(Expression expression)
@@ -366,21 +370,29 @@ namespace Devart.SytaTor.QueryBuilder
         OnFilterChanged(FilterChangedAction.ValueChanged, node);
     }
 
-    /// <summary>A value changed: the WHERE tree, read as one condition, goes to the statement through MakeInsertConditionAction.</summary>
+    /// <summary>
+    /// A value, operation or group kind changed, or a node was removed: the tree (on the join editor, the changed node's
+    /// join), read as one condition, goes to the statement through MakeInsertConditionAction; a clause not filled in yet
+    /// changes nothing.
+    /// </summary>
     protected override void OnFilterChanged(FilterChangedAction action, Node node)
     {
       base.OnFilterChanged(action, node);
       var select = Statement as SelectStatement;
-      if (action != FilterChangedAction.ValueChanged || select == null || SelectClauseType != SelectClauseType.WhereList)
+      var group = SelectClauseType == SelectClauseType.JoinList ? null : (CriteriaGroupNode)RootNode;
+      for (Node at = node; group == null && at != null; at = (Node)at.ParentNode)
+        if (at is JoinGroupNode && ((JoinGroupNode)at).Tag is JoinItem)
+          group = (JoinGroupNode)at;
+      if (select == null || group == null || action == FilterChangedAction.AddConditionNode || action == FilterChangedAction.AddGroupNode
+          || (node is ClauseNode && ClauseText((ClauseNode)node) == null))
         return;
-      string text = ConditionText(RootNode);
-      if (string.IsNullOrEmpty(text))
-        return;
-      Expression condition = queryBuilder.Analyzer.Analyze(select, SelectClauseType.WhereList, text, null);
-      DoAction(MakeInsertConditionAction(select.WhereList, condition, (CriteriaGroupNode)RootNode, false), (CriteriaGroupNode)RootNode);
+      string text = ConditionText(group);
+      Expression condition = string.IsNullOrEmpty(text) ? null : queryBuilder.Analyzer.Analyze(select, SelectClauseType, text, null);
+      DoAction(MakeInsertConditionAction(group == RootNode ? select[SelectClauseType] : group.Tag, condition, group, false), group);
     }
 
-    // The group's clauses with a value, joined by its kind (Or, else And); a clause with an empty value is left out.
+    // The group's clauses with a value, joined by its kind (Or, NotOr: OR, else AND; a Not kind in NOT ( )); a clause with
+    // an empty value is left out. A join's conditions are joined by AND.
     private string ConditionText(GroupNode group)
     {
       var parts = new System.Collections.Generic.List<string>();
@@ -391,30 +403,37 @@ namespace Devart.SytaTor.QueryBuilder
         if (!string.IsNullOrEmpty(part))
           parts.Add(subGroup != null && parts.Count + group.SubNodes.Count > 1 ? "(" + part + ")" : part);
       }
-      return string.Join(group.NodeType != null && group.NodeType.Value == 1 ? " OR " : " AND ", parts);
+      string kind = group is JoinGroupNode || group.NodeType == null ? "And" : group.NodeType.ToString();
+      string text = string.Join(kind.EndsWith("Or", StringComparison.Ordinal) ? " OR " : " AND ", parts);
+      return kind.StartsWith("Not", StringComparison.Ordinal) && parts.Count > 0 ? "NOT (" + text + ")" : text;
     }
 
+    // The clause as SQL, its operator's text from the statement's operators: IN and BETWEEN with their lists, a LIKE
+    // pattern for contains, begins and ends with; a clause of no operands (IS NULL, or a condition the tree does not
+    // part) as its first operand and operator; null while a value is empty.
     private string ClauseText(ClauseNode clause)
     {
       if (clause == null || ReferenceEquals(clause.FirstOperand, null))
         return null;
-      string column = clause.FirstOperand.PropertyName;
-      if (clause.Operation == ClauseType.IsNull || clause.Operation == ClauseType.IsNotNull)
-        return column + (clause.Operation == ClauseType.IsNull ? " IS NULL" : " IS NOT NULL");
+      string column = clause.FirstOperand.PropertyName, operation = clause.Operation.ToString();
       var values = new System.Collections.Generic.List<string>();
+      int pattern = Array.IndexOf(new[] { "BeginsWith", "EndsWith", "Contains", "DoesNotContain" }, operation);
       foreach (CriteriaOperator operand in clause.AdditionalOperands)
       {
         var value = operand as OperandValue;
         string text = ReferenceEquals(value, null) ? null : Convert.ToString(value.Value);
         if (string.IsNullOrEmpty(text))
           return null;
-        values.Add(ValueText(text));
+        values.Add(pattern < 0 ? ValueText(text) : "'" + (pattern == 0 ? "" : "%") + text.Trim('\'').Replace("'", "''") + (pattern == 1 ? "" : "%") + "'");
       }
-      string[] names = { "Equal", "=", "NotEqual", "<>", "Greater", ">", "GreaterOrEqual", ">=", "Less", "<", "LessOrEqual", "<=", "Like", "LIKE", "NotLike", "NOT LIKE" };
-      int at = Array.IndexOf(names, clause.Operation.ToString());
-      if ((clause.Operation == ClauseType.Between || clause.Operation == ClauseType.NotBetween) && values.Count == 2)
-        return column + (clause.Operation == ClauseType.Between ? " BETWEEN " : " NOT BETWEEN ") + values[0] + " AND " + values[1];
-      return at >= 0 && at % 2 == 0 && values.Count == 1 ? column + " " + names[at + 1] + " " + values[0] : null;
+      string sql = pattern < 0 ? Statement.Operators.ConstToString(operation) : pattern == 3 ? "NOT LIKE" : "LIKE";
+      if (values.Count == 0)
+        return (column + " " + sql).Trim();
+      if (operation == "Between" || operation == "NotBetween")
+        return values.Count == 2 ? column + " " + sql + " " + values[0] + " AND " + values[1] : null;
+      if (operation == "AnyOf" || operation == "NoneOf")
+        return column + " " + sql + " (" + string.Join(", ", values) + ")";
+      return values.Count == 1 ? column + " " + sql + " " + values[0] : null;
     }
 
     // A value as SQL: a number, a quoted text or a column of the editor stays as it is (the tree shows the statement's

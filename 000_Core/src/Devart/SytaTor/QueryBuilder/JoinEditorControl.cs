@@ -20,9 +20,10 @@ namespace Devart.SytaTor.QueryBuilder
       get { return SelectClauseType.JoinList; }
     }
 
+    /// <summary>The special root; a group of a join's condition (an AND or OR list) is a plain criteria group.</summary>
     protected override GroupNode CreateGroupNode(GroupNode currentNode)
     {
-      return new JoinGroupNode { IsRootNode = currentNode == null };
+      return currentNode == null ? new JoinGroupNode() : new CriteriaGroupNode();
     }
 
     /// <summary>A join node for each join of the statement, its condition under it.</summary>
@@ -49,6 +50,12 @@ namespace Devart.SytaTor.QueryBuilder
     private static string Identifier(FromListItem item)
     {
       return item == null ? string.Empty : item.GetIdentifier(IdentifierOptions.MarkAliases);
+    }
+
+    /// <summary>The join's ON tree, read as one condition, is set as the diagram's links set it.</summary>
+    protected override Action<Expression> MakeInsertConditionAction(Expression parentExpression, Expression insertingExpression, CriteriaGroupNode groupNode, bool partial)
+    {
+      return new Action<Expression>(ActionType.SetJoinCondition, parentExpression, insertingExpression, queryBuilder);
     }
 
     /// <summary>The ON condition of the node's join (null: none yet).</summary>

@@ -22,6 +22,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       foreach (string[] op in new[] { new[] { "Equality", "=" }, new[] { "Inequality", "<>" }, new[] { "Less", "<" }, new[] { "Greater", ">" },
         new[] { "LessOrEqual", "<=" }, new[] { "GreaterOrEqual", ">=" }, new[] { "Like", "LIKE" }, new[] { "In", "IN" }, new[] { "Is", "IS" } })
         Add(op[0], op[1], 4);
+      // The criteria editors' clause kinds (the filter's names): their SQL text, or the words a LIKE pattern is shown by.
+      foreach (string[] op in new[] { new[] { "Equal", "=" }, new[] { "NotEqual", "<>" }, new[] { "NotLike", "NOT LIKE" }, new[] { "AnyOf", "IN" },
+        new[] { "NoneOf", "NOT IN" }, new[] { "Between", "BETWEEN" }, new[] { "NotBetween", "NOT BETWEEN" }, new[] { "IsNull", "IS NULL" },
+        new[] { "IsNotNull", "IS NOT NULL" }, new[] { "Contains", "contains" }, new[] { "DoesNotContain", "does not contain" },
+        new[] { "BeginsWith", "begins with" }, new[] { "EndsWith", "ends with" } })
+        Add(op[0], op[1], 4);
       Add("Addition", "+", 5, true);
       Add("Subtraction", "-", 5);
       Add("Multiply", "*", 6, true);

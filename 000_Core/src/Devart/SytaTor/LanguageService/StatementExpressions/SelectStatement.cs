@@ -185,13 +185,15 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return null;
     }
 
-    /// <summary>The select item that a group or order item names: its reference, else the select item of the same expression.</summary>
+    /// <summary>The select item that a group or order item names: its reference, else the select item of the same expression or column.</summary>
     public SelectListItem FindSelectListItem(GroupListItem item)
     {
       SelectListItem select = item.Reference as SelectListItem;
       if (select != null && SelectList.Contains(select))
         return select;
-      return item.Expression == null ? null : SelectList.FirstOrDefault(s => s.Expression != null && s.Expression.IsEqual(item.Expression));
+      if (item.Expression == null) // a column: the select item of the same column of the same FROM item
+        return item.Reference == null ? null : SelectList.FirstOrDefault(s => s.Expression == null && s.Reference == item.Reference && FindFromListItem(s) == FindFromListItem(item));
+      return SelectList.FirstOrDefault(s => s.Expression != null && s.Expression.IsEqual(item.Expression));
     }
 
     public override IEnumerable<Expression> GetParts()
