@@ -157,6 +157,7 @@ namespace Tests
       var saved = new[] { typeof(IDatabaseProviderService), typeof(IDataConnectionService), typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService) }
         .ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
       var savedSyncInvoke = ServiceManager.SyncInvoke;
+      FindObjectControl window = null; // disposed at the end: left, its connection list would follow later tests' connection services
       Window = (provider, connection) =>
       {
         var databaseProvider = new Mock<IDatabaseProvider>();
@@ -174,7 +175,7 @@ namespace Tests
         ServiceManager.AddService(typeof(IVisualStyleService).GUID, new Mock<IVisualStyleService> { DefaultValue = DefaultValue.Mock }.Object);
 
         ServiceManager.SyncInvoke = ServiceManager.SyncInvoke ?? new SynchronizeInvokeEx();
-        var window = new FindObjectControl();
+        window = new FindObjectControl();
         ((IFindObjectControl)window).ConnectionSupport = connection.Object;
         ((IFindObjectControl)window).InitialDatabase = "Sales";
         var findWhat = (DevExpress.XtraEditors.MRUEdit)typeof(FindObjectControl).GetField("cbFindWhat", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
@@ -195,6 +196,7 @@ namespace Tests
       finally
       {
         Window = null;
+        window?.Dispose();
         ServiceManager.SyncInvoke = savedSyncInvoke;
         foreach (var service in saved.Where(service => service.Value != null))
           ServiceManager.AddService(service.Key.GUID, service.Value);

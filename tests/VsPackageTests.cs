@@ -10,13 +10,18 @@ namespace Tests
 {
   // 054's Find Object command as the studio joins it: the connection module (registered in Studio/registry) holds its
   // handler (054 CommandRegistration) and makes the search window (032) for the tool window registered there.
-  public class VsPackageTests
+  public class VsPackageTests : IDisposable
   {
+    // The tool windows a test makes are disposed after it: left, their connection lists follow the connection services
+    // that later tests register, and refill on their timers while a later test's dialog pumps messages.
+    readonly List<IDisposable> made = new List<IDisposable>();
+    public void Dispose() => made.ForEach(window => window.Dispose());
+
     static readonly Guid FindObjectWindow = new Guid("DAF1E166-7DC0-453A-B77C-511B92EB5704");
 
     // Runs Find Object through the module with the explorer's connection (database "Sales") and the node selected
     // (made for that connection); gives the search window the command showed and whether its tool window was activated.
-    static FindObjectControl FindObject(Func<IDataConnectionSupport, INode> selected, out bool activated)
+    FindObjectControl FindObject(Func<IDataConnectionSupport, INode> selected, out bool activated)
     {
       var types = new[] { typeof(IDatabaseProviderService), typeof(IDataConnectionService), typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService), typeof(IWindowService), typeof(IExplorerService) };
       var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
@@ -39,6 +44,7 @@ namespace Tests
         var module = new DataConnectionModule();
         module.Attach();
         var window = (FindObjectControl)module.CreateToolWindowControl(FindObjectWindow);
+        made.Add(window);
         bool shown = false;
         var toolWindow = new Mock<IToolWindow>();
         toolWindow.SetupGet(w => w.HostedControl).Returns(window);
@@ -168,6 +174,7 @@ namespace Tests
         // The studio's connection module makes the search window for the id the pane stands under.
         var module = new DataConnectionModule();
         var pane = OpenPane<Devart.SytaTor.Vs.FindObjectsPane>(id => (System.Windows.Forms.Control)module.CreateToolWindowControl(id));
+        made.Add((System.Windows.Forms.Control)pane.Window);
         Assert.IsType<FindObjectControl>(pane.Window);
       }
       finally
@@ -318,6 +325,7 @@ namespace Tests
         module.Attach();
         Assert.IsType<SummaryWindowService>(module.GetService(typeof(ISummaryWindowService).GUID));
         var window = module.CreateToolWindowControl(summaryWindow);
+        made.Add((IDisposable)window);
         Assert.Equal("SummaryWindow2", window.GetType().Name);
         var toolWindow = new Mock<IToolWindow>();
         windows.Setup(w => w.FindToolWindow(summaryWindow)).Returns(toolWindow.Object);
