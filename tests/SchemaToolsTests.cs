@@ -442,5 +442,36 @@ namespace Tests
         ServiceRegistrations.Restore(new[] { typeof(IMessageService).GUID }, previous);
       }
     }
+
+    // Issue 18: ALTER TABLE ... ADD in a scripts folder, read as 017's alter object of the table: the column it adds and
+    // the default it adds FOR a column are the compared table's; the next statement of the batch is still read.
+    [Fact]
+    public void AnAlterTableOfAScriptsFolderAddsItsColumnAndDefaultToTheComparedTable()
+    {
+      var root = (IocContainer)typeof(ScriptSupportTests).GetMethod("SqlServerContainer", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      var sqlServer = RepositoryTests.RegisteredContainers(root).Id;
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "alter-" + Guid.NewGuid().ToString("N"));
+      System.IO.Directory.CreateDirectory(folder);
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "a.sql"), "CREATE TABLE orders (id int, qty int)\nGO\nALTER TABLE dbo.orders ADD CONSTRAINT df_qty DEFAULT (1) FOR qty\n" +
+        "ALTER TABLE orders WITH CHECK ADD note varchar(20) NOT NULL, CONSTRAINT ck CHECK (qty > 0)\nCREATE TABLE items (code int)");
+      IScriptFolderMetadataProvider side = root[sqlServer].Resolve<IComparisonService>().Container.Resolve<IScriptFolderMetadataProvider>();
+      side.FolderPath = folder;
+      side.SchemaName = "shop";
+      ServiceInfo[] previous = ServiceRegistrations.Save(new[] { typeof(IIocContainer).GUID });
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      try
+      {
+        IList<IDbObject> objects = ((Devart.SytaTor.Compare.ScriptFolderMetadataProvider)side).ReadObjects();
+        Assert.Equal(new[] { "items", "orders" }, objects.Select(o => o.Name).OrderBy(n => n));
+        Assert.Equal(new[] { "[id] int NULL", "[qty] int NULL DEFAULT (1)", "[note] varchar(20) NOT NULL" },
+          ((SqlTable)objects.Single(o => o.Name == "orders")).Columns.Select(c => c.GetDdlText(null)));
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(new[] { typeof(IIocContainer).GUID }, previous);
+        System.IO.Directory.Delete(folder, true);
+      }
+    }
   }
 }

@@ -232,11 +232,11 @@ namespace Tests
     }
 
     // SQL Server's language service, whose source parses the scripts and raises the builder's actions; a select's
-    // parse (the select analyzer's) is the test's.
+    // parse (the select analyzer's) is SQL Server's, or the test's where it gives one.
     private class Language : Devart.SytaTor.SqlServer.SqlServerLanguageService
     {
-      public static object Expression; // what the parse of a text answers (none: null)
-      public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return Expression; }
+      public static object Expression; // what the parse of a text answers (none: SQL Server's own parse)
+      public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return Expression ?? base.GetExpression(text, startRule, state); }
     }
 
     [Fact]
@@ -373,7 +373,7 @@ namespace Tests
         var key = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlUniqueKeyModel>().Single();
         var check = models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlCheckConstraintModel>().Single();
         Assert.Equal(new[] { "Database shop", "Schema sales", "Table orders", "Column id", "UniqueKey pk", "Column total", "Column code", "CheckConstraint " + check.Name,
-          "ForeignKey fk", "View recent", "Schema dbo", "Procedure fill", "Permission ", "Permission " }, models.Select(m => m.ToString()).ToArray());
+          "ForeignKey fk", "View recent", "Column id", "Schema dbo", "Procedure fill", "Permission ", "Permission " }, models.Select(m => m.ToString()).ToArray());
         Assert.Equal("sales", models[2].Parent.Name);
         Assert.Equal("shop", models[2].Parent.Parent.Name);
         Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlTableModel>(models[2]);
@@ -396,7 +396,7 @@ namespace Tests
         Assert.Equal("orders", fk.GetReference("FK_OwnColumn").Parent.Name);
         Assert.Equal(new[] { "dbo", "codes", "code" }, new[] { fk.GetReference("TargetObject").Parent.Name, fk.GetReference("TargetObject").Name, fk.GetReference("FK_ReferencesColumn").Name });
         Assert.Equal("sales", models[9].Parent.Name);
-        Assert.Equal("dbo", models[11].Parent.Name);
+        Assert.Equal("dbo", models[12].Parent.Name);
         Assert.Equal(new[] { "ann SELECT orders", "ann INSERT orders" }, models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>()
           .Select(p => p.Grantee.Name + " " + p.Permission + " " + p.Target.Name));
       }
@@ -541,6 +541,35 @@ namespace Tests
       finally
       {
         Language.Expression = null;
+      }
+    }
+
+    // Issue 18: a view's columns are read from its SELECT by SQL Server's language service (the query builder's
+    // statement parser answers 017's select analyzer): a name matched to its table by the alias, an aliased calculation.
+    [Fact]
+    public void AViewsColumnsAreReadFromItsSelectBySqlServersLanguageService()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "big.sql"), "CREATE VIEW sales.big WITH SCHEMABINDING AS\nSELECT o.id, o.total * 2 AS twice FROM sales.orders o WHERE o.total > 100;\nGO");
+      try
+      {
+        IocContainer container = SqlServerContainer();
+        container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerLanguageService), typeof(IDbLanguageService));
+        var connection = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(folder));
+        connection.DefaultOwners[DbObjectType.Database] = "shop";
+        connection.DefaultOwners[DbObjectType.Schema] = "dbo";
+        IList<IDbObjectModel> models = container.Resolve<IObjectMapper>("FolderMapper", connection).Load(null, new RepositoryOptions(connection));
+
+        Assert.Equal(new[] { "View big", "Column id", "Column twice" }, models.Skip(2).Select(m => m.ToString()).ToArray());
+        IDbObjectReference source = models[3].References.OfType<DbObjectInaccurateReference>().Single().Candidates.Single();
+        Assert.Equal(new[] { "id", "orders", "sales" }, new[] { source.Name, source.Parent.Name, source.Parent.Parent.Name });
+        Assert.True(((Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[4]).IsComputed);
+        Assert.Equal("big", models[4].Parent.Name);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
       }
     }
   }

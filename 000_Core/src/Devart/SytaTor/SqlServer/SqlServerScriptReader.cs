@@ -15,12 +15,13 @@ namespace Devart.SytaTor.SqlServer
   /// over SQL Server's tokens: CREATE TABLE with its columns (type and sizes, NULL/NOT NULL, IDENTITY(seed, step)), its
   /// primary, unique and foreign keys, checks and a column's default, named or not; CREATE [UNIQUE] [NON]CLUSTERED INDEX
   /// with its table and columns; CREATE VIEW/PROCEDURE/FUNCTION/TRIGGER by name (a routine's
-  /// body between AS and the batch's end, a trigger's table, the object's text); GRANT/DENY/REVOKE. Names keep their
+  /// body between AS and the batch's end, a trigger's table, a view's SELECT, the object's text); GRANT/DENY/REVOKE;
+  /// ALTER TABLE ... ADD a column or constraint (a default FOR its column). Names keep their
   /// parts (schema-qualified, a skipped part empty).
   /// </summary>
   internal class SqlServerScriptReader
   {
-    private const uint Prefix = 0x80000, StartObject = 0x80003, EndObject = 0x80004, AddReference = 0x80005, SetProperty = 0x80006, CreateModel = 0x80007, CreateTypeReference = 0x80008,
+    private const uint Prefix = 0x80000, AlterObject = 0x80002, StartObject = 0x80003, EndObject = 0x80004, AddReference = 0x80005, SetProperty = 0x80006, CreateModel = 0x80007, CreateTypeReference = 0x80008,
       UpdateLocation = 0x8000C, StartBody = 0x80010, EndBody = 0x80011;
 
     private static readonly SqlServerTokenSourceProvider Tokenizer = new SqlServerTokenSourceProvider();
@@ -74,6 +75,8 @@ namespace Devart.SytaTor.SqlServer
           this.ReadCreate();
         else if (this.Is("GRANT") || this.Is("DENY") || this.Is("REVOKE"))
           this.ReadPermission();
+        else if (this.Is("ALTER") && this.Is("TABLE", 1) && !this.objectOpen)
+          this.ReadAlterTable();
         else
           this.index++;
       }
@@ -205,7 +208,10 @@ namespace Devart.SytaTor.SqlServer
         this.Act(SetProperty, "Target", this.ReadName());
       this.objectOpen = true;
       if (kind == "View")
+      {
+        this.ReadViewQuery();
         return;
+      }
       // The routine's body: from the first AS outside parentheses (not a parameter's "@p AS type") to the batch's end.
       for (int depth = 0; this.index < this.tokens.Count && !this.Is("GO"); this.index++)
       {
@@ -219,6 +225,59 @@ namespace Devart.SytaTor.SqlServer
         }
       }
     }
+
+    /// <summary>A view's SELECT, after its options and AS to the batch's end: 016's "ViewQuery", read into the view's columns (a column list names them instead).</summary>
+    private void ReadViewQuery()
+    {
+      for (int at = 0; !this.Is("(") && this.index + at < this.tokens.Count && !this.Is("GO", at); at++)
+        if (this.Is("AS", at) && this.index + at + 1 < this.tokens.Count && !this.Is("GO", at + 1))
+        {
+          int last = at + 1;
+          while (this.index + last + 1 < this.tokens.Count && !this.Is("GO", last + 1))
+            last++;
+          if (this.Is(";", last))
+            last--;
+          this.Act(SetProperty, "ViewQuery", this.Cut(this.tokens[this.index + at + 1].Start, this.tokens[this.index + last].End));
+          return;
+        }
+    }
+
+    /// <summary>
+    /// ALTER TABLE name [WITH CHECK|NOCHECK] ADD column | [CONSTRAINT name] DEFAULT expr FOR column | constraint, ...: 017's alter object of
+    /// the table, whose columns and constraints it makes the table's. Its other actions are not read.
+    /// </summary>
+    private void ReadAlterTable()
+    {
+      SqlToken alter = this.tokens[this.index];
+      this.index += 2;
+      List<string> names = this.ReadName();
+      if (this.Is("WITH") && (this.Is("CHECK", 1) || this.Is("NOCHECK", 1)))
+        this.index += 2;
+      if (!this.Take("ADD"))
+        return;
+      // The statement's tokens alone (to a ; or the next statement), as a table's parentheses bound its CREATE.
+      int end = this.index;
+      for (int depth = 0; end < this.tokens.Count && (depth > 0 || !StatementStarts.Contains(this.tokens[end].Text.ToUpperInvariant())); end++)
+        depth += this.tokens[end].Text == "(" ? 1 : this.tokens[end].Text == ")" ? -1 : 0;
+      List<SqlToken> rest = this.tokens.GetRange(end, this.tokens.Count - end);
+      this.tokens.RemoveRange(end, rest.Count);
+      this.Act(StartObject, alter.Start);
+      this.Act(AlterObject, "Table", names);
+      do
+      {
+        string constraint = this.Take("CONSTRAINT") ? this.tokens[this.index++].Text : null;
+        if (!this.ReadConstraint(constraint, false) && this.IsName && constraint == null && !this.Is("PERIOD"))
+          this.ReadColumn();
+        this.Skip();
+      }
+      while (this.Take(","));
+      this.Act(EndObject, this.EndOf(this.index - 1));
+      this.index = end;
+      this.tokens.AddRange(rest);
+    }
+
+    private static readonly HashSet<string> StatementStarts = new HashSet<string> { ";", "GO", "CREATE", "ALTER", "DROP", "GRANT", "DENY", "REVOKE", "INSERT", "SELECT",
+      "EXEC", "EXECUTE", "PRINT", "IF", "DECLARE", "USE", "BEGIN" };
 
     /// <summary>[UNIQUE] [CLUSTERED|NONCLUSTERED] INDEX name ON table (column [ASC|DESC], ...): 017's "Index" of the table.</summary>
     private void ReadIndex(SqlToken create, int createAt)
@@ -345,6 +404,8 @@ namespace Devart.SytaTor.SqlServer
           this.index++;
         this.ReadList(); // a parenthesized value, or a function's arguments
         this.Act(SetProperty, "SetExpression", start < this.index ? this.Cut(this.tokens[start].Start, this.EndOf(this.index - 1)) : string.Empty);
+        if (this.Take("FOR") && this.IsName) // an ALTER TABLE's default names its column
+          this.Act(SetProperty, "Column", this.tokens[this.index++].Text);
         if (this.Is("WITH") && this.Is("VALUES", 1))
         {
           this.index += 2;

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
   /// joins between the FROM list's items, WHERE, GROUP BY, HAVING and ORDER BY. A statement held by
   /// another node is a subquery.
   /// </summary>
-  public class SelectStatement : StatementBase
+  public class SelectStatement : StatementBase, ISelectExpression
   {
     public SelectStatement(IDbLanguageService languageService, Expression parent)
     {
@@ -548,6 +548,25 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     private void OnSubqueryChanged(object sender, StatementChangedEventArgs e)
     {
       RaiseChanged(sender, e);
+    }
+
+    /// <summary>The select list as a script's select analyzer reads it (016's SelectQueryAnalyzer, a view's columns).</summary>
+    public IEnumerable<SelectedItemInfo> GetSelectList()
+    {
+      return SelectList.Select(item => new SelectedItemInfo { Name = item.Text, Alias = item.Alias, Type = GetItemKind(item.ExpressionType) });
+    }
+
+    /// <summary>The FROM list as the analyzer reads it: a table's name, or a subquery as a calculated item.</summary>
+    public IEnumerable<SelectedItemInfo> GetFromList()
+    {
+      return FromList.Select(item => new SelectedItemInfo { Name = item.Text, Alias = item.Alias, Type = GetItemKind(item.ExpressionType) });
+    }
+
+    /// <summary>A name, a table's or all columns (t.*, *: their qualifier), a text (a literal), else a calculated item.</summary>
+    private static Devart.SytaTor.ExpressionType GetItemKind(ExpressionType type)
+    {
+      return type == ExpressionType.Reference ? Devart.SytaTor.ExpressionType.ObjectNames : type == ExpressionType.WildcardIdentifier ? Devart.SytaTor.ExpressionType.ObjectColumnNames
+        : type == ExpressionType.Expression ? Devart.SytaTor.ExpressionType.Text : Devart.SytaTor.ExpressionType.CalculatedExpression;
     }
   }
 }
