@@ -117,7 +117,7 @@ namespace Tests
       Func<string, string, string> value = (path, name) => System.Xml.Linq.XElement.Load(System.IO.Path.Combine(path, "values.xml"))
         .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
       string[] pages = System.IO.Directory.GetDirectories(System.IO.Path.Combine(root, "options", "pages", "texteditor", "completion"));
-      Assert.Equal(4, pages.Length);
+      Assert.Equal(5, pages.Length);
       Guid[] ids = { typeof(IFeaturesService).GUID, typeof(IImageRepository).GUID };
       ServiceInfo[] previous = ServiceRegistrations.Save(ids);
       try
@@ -136,6 +136,96 @@ namespace Tests
       finally
       {
         ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
+    // Text Editor > Completion > Alias: the page opens on the completion group, each exclude list's cells edited
+    // with one delete button (the button a new button editor has, not doubled), and OK writes the lists back.
+    [Fact]
+    public void TheAliasPageOpensOnTheExcludeListsAndOkWritesThemBack()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var group = (Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup)new ZalbeLiaModule().CreateOptionGroup("ZalbeLiaOptions");
+      group.ExcludeNames = new System.Collections.Generic.List<string> { "tmp" };
+      Guid[] ids = { typeof(IOptionService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
+      try
+      {
+        var options = new Mock<IOptionService> { DefaultValue = DefaultValue.Mock };
+        options.Setup(o => o.StartEditGroup("ZalbeLiaOptions")).Returns(group);
+        ServiceManager.AddService(ids[0], options.Object);
+        using (var page = (ZalbeLiaAliasOptionsPage)new ZalbeLiaModule().CreateOptionPage("Alias"))
+        {
+          page.LoadToControls();
+          var names = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(ZalbeLiaAliasOptionsPage).GetField("gvExcludeNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
+          Assert.Equal("tmp", names.GetRowCellValue(0, names.Columns[0]));
+          var edit = (DevExpress.XtraEditors.Repository.RepositoryItemButtonEdit)names.Columns[0].ColumnEdit;
+          Assert.Equal(DevExpress.XtraEditors.Controls.ButtonPredefines.Delete, Assert.Single(edit.Buttons).Kind);
+          group.ExcludeNames = null;
+          page.ApplyChanges();
+          Assert.Equal(new[] { "tmp" }, group.ExcludeNames);
+          options.Verify(o => o.FinishEditGroup("ZalbeLiaOptions", true));
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
+    // A character typed over a selection (a snippet field Tab selected) takes its place, as one undo step.
+    [Fact]
+    public void ACharacterTypedOverASelectionReplacesIt()
+    {
+      var edit = (System.Windows.Forms.Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      Action<string, object> call = (method, args) => edit.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { args.GetType() }, null).Invoke(edit, new[] { args });
+      using (var form = new System.Windows.Forms.Form())
+      {
+        form.Controls.Add(edit);
+        form.Show();
+        edit.Text = "SELECT id";
+        call("OnKeyDown", new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.End));
+        call("OnKeyDown", new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Left));
+        call("OnKeyDown", new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.Left));
+        call("OnKeyPress", new System.Windows.Forms.KeyPressEventArgs('n'));
+        Assert.Equal("SELECT n", edit.Text);
+        call("OnKeyDown", new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Z));
+        Assert.Equal("SELECT id", edit.Text);
+      }
+    }
+
+    // The pair's markers (the highlight controller's, after a caret move) show: a SQL document's completion host is
+    // made with no view of its own (ZalbeLiaWindowMultiHostHelper), and its highlighter paints on the editor's view.
+    [Fact]
+    public void TheHostsHighlighterPaintsItsMarkersOnTheEditorsView()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      System.IO.File.WriteAllText(file, "SELECT (1 + 2)");
+      using (var form = new System.Windows.Forms.Form { Size = new System.Drawing.Size(400, 200) })
+      {
+        ((System.Windows.Forms.Control)editor).Dock = System.Windows.Forms.DockStyle.Fill;
+        form.Controls.Add((System.Windows.Forms.Control)editor);
+        form.Show();
+        Assert.True(editor.LoadFromFile(file));
+        var container = new IocContainer();
+        container.Register(typeof(Devart.SytaTor.SqlServer.SqlServerNameConverter), typeof(ISchemaObjectNameConverter));
+        var host = new ZalbeLiaWindowHostAdapter(container, editor, null);
+        host.TextHighlighter.AddMarker((IHighlightTextMarker)Activator.CreateInstance(typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.Highlight.SpanHighlightMarker", true),
+          "HighlightSyntaxMarker", new TextSpan(new System.Drawing.Point(7, 0), new System.Drawing.Point(8, 0)), System.Drawing.Color.Blue));
+        System.Windows.Forms.Control view = editor.ActiveEditor;
+        using (var bitmap = new System.Drawing.Bitmap(view.Width, view.Height))
+        {
+          using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            view.GetType().GetMethod("OnPaint", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { new System.Windows.Forms.PaintEventArgs(graphics, view.ClientRectangle) });
+          System.Drawing.Point open = editor.PosToClient(0, 7), plus = editor.PosToClient(0, 10);
+          Func<System.Drawing.Point, bool> blue = p => { var c = bitmap.GetPixel(p.X + 1, p.Y + 1); return c.B > c.R + 30; };
+          Assert.True(blue(open), "the marker's span is painted");
+          Assert.False(blue(plus), "only the marker's span");
+        }
+        host.Dispose();
       }
     }
 

@@ -76,8 +76,8 @@ namespace Devart.SytaTor {
     }
 
     private void TextPaintedHandler(object sender, TextPaintEventArgs e) {
-      // The event may fire for other views, so only paints of our own editor are handled.
-      if (e.Source != nativeEditor)
+      // The event may fire for other views, so only paints of our own editor (without one, the active view) are handled.
+      if (e.Source != (nativeEditor ?? editor.ActiveEditor))
         return;
       if (markers.Count == 0) {
         // Cleared so no stale visible markers remain once the last marker is removed.

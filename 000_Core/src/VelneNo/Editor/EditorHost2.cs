@@ -440,8 +440,12 @@ namespace VelneNo.Editor
         ApplyIncrementalText(incrementalText + ch, true);
         return;
       }
-      if (!document.GetReadOnlyMode())
+      if (document.GetReadOnlyMode())
+        return;
+      if (selection.IsSelectionNone())
         document.InsertText(ch.ToString());
+      else
+        selection.ReplaceSelectionWith(ch.ToString()); // the typed character takes the selection's place
     }
 
     /// <summary>Lines that fit in the text area.</summary>

@@ -149,8 +149,19 @@ namespace DevExpress.XtraEditors.Controls
       }
     }
 
+    /// <summary>The button a new item has: the first button added takes its place, as designer code adds the item's whole set.</summary>
+    internal EditorButton DefaultButton { get; set; }
+
     protected override void InsertItem(int index, EditorButton item)
     {
+      if (DefaultButton != null && Count == 1 && this[0] == DefaultButton)
+      {
+        DefaultButton.Changed -= OnButtonChanged;
+        base.RemoveItem(0);
+        index = 0;
+      }
+      if (item != DefaultButton)
+        DefaultButton = null;
       base.InsertItem(index, item);
       item.Changed += OnButtonChanged;
       Renumber();

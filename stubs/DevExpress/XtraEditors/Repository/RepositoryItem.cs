@@ -490,6 +490,9 @@ namespace DevExpress.XtraEditors.Repository
     public RepositoryItemButtonEdit()
     {
       buttons.CollectionChanged += delegate { OnPropertiesChanged(); };
+      // A new item has one button; the popup editors here draw their own arrow.
+      if (!(this is RepositoryItemPopupBase))
+        buttons.Add(buttons.DefaultButton = new EditorButton());
     }
 
     public EditorButtonCollection Buttons

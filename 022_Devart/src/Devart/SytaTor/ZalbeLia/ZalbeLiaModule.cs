@@ -67,6 +67,8 @@ namespace Devart.SytaTor.ZalbeLia
           return new ZalbeLiaListMembersOptionsPage("ZalbeLiaOptions");
         case "Suggestions":
           return new SuggestionsOptionPage("ZalbeLiaOptions");
+        case "Alias":
+          return new ZalbeLiaAliasOptionsPage("ZalbeLiaOptions");
       }
       return null;
     }
