@@ -5,7 +5,7 @@ namespace Devart.SytaTor.Compare
   /// <summary>
   /// Puts the schema comparison in the SQL Server provider's container, where its callers look it up
   /// (ServiceManager.GetContainer(provider).Resolve&lt;IComparisonService&gt;().Container): the service, the comparison,
-  /// a side of objects already read, a side read from a scripts folder, the comparison's options and the service's parameters, the comparison wizard and the export window; and the provider's objects
+  /// a side of objects already read, a side read from a scripts folder, the comparison's options and the service's parameters, the comparison wizard and the export window; the data comparison and its wizard; and the provider's objects
   /// of repository models, which the source control compares; and the data types' helper that the script object
   /// builder reads a folder's column types with (no provider registered one).
   /// </summary>
@@ -23,6 +23,8 @@ namespace Devart.SytaTor.Compare
       builder.Register<DbObjects.SqlServer.SqlDbObjectTransformer, DbObjects.IDbObjectTransformer>();
       builder.Register<SchemaComparisonWizard, ISchemaComparisonWizard>();
       builder.Register<DataSourceExportForm, IDataSourceExportForm>();
+      builder.Register<Wizards.DataComparerWizard, IDataComparisonWizard>();
+      builder.Register<DataComparer, IDataComparison>();
       builder.Register<DbObjectModels.DataTypeHelper, DbObjectModels.IDataTypeHelper>();
     }
   }
