@@ -103,7 +103,7 @@ namespace Devart.SytaTor
         }, database);
       QueryHelper.ExecuteReader(connection, "SELECT k.table_schema, k.table_name, k.column_name FROM information_schema.table_constraints t JOIN information_schema.key_column_usage k" +
         " ON k.constraint_schema = t.constraint_schema AND k.constraint_name = t.constraint_name AND k.table_schema = t.table_schema AND k.table_name = t.table_name" +
-        " WHERE t.constraint_type = @p1 AND (t.table_schema = @p0 OR t.table_catalog = @p0) ORDER BY k.ordinal_position",
+        " WHERE t.constraint_type = @p1 AND (k.table_schema = @p0 OR k.table_catalog = @p0) ORDER BY k.ordinal_position",
         new object[] { database, "PRIMARY KEY" }, reader =>
         {
           List<string> found;
