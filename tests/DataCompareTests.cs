@@ -180,5 +180,32 @@ namespace Tests
           "COMMIT;", ""), result.Replace("\r\n", Environment.NewLine));
       }
     }
+
+    // The comparer's rules: IgnoreCase pairs the name that differs only in case as identical; the view is compared
+    // only with CompareViews, on all its columns (it has no key); the script, run on the target, leaves no difference.
+    [Fact]
+    public void TheComparerFollowsItsOptionsAndItsScriptBringsTheTargetToTheSource()
+    {
+      using (var studio = new Studio())
+      {
+        DataComparer comparer = studio.Comparer(true, false, true);
+        comparer.CheckDifferent = comparer.CheckOnlyInSource = comparer.CheckOnlyInTarget = true;
+        comparer.Compare();
+        Assert.Equal(new[] { 1, 1, 1, 1 }, comparer.Results["a08_orders"]);
+        Assert.Equal(new[] { 2, 0, 1, 1 }, comparer.Results["a08_v"]);
+        Assert.Equal(new[] { 1, 0, 1, 1 }, comparer.Results["a08_notes"]);
+
+        comparer = studio.Comparer(false, false, false);
+        comparer.CheckDifferent = comparer.CheckOnlyInSource = comparer.CheckOnlyInTarget = true;
+        comparer.Compare();
+        Assert.False(comparer.Results.ContainsKey("a08_v"));
+        foreach (string statement in comparer.Script.Split(new[] { ";" + Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries))
+          QueryHelper.ExecuteNonQuery(studio.Connections[1].ConnectionSupport, statement);
+        comparer.Compare();
+        Assert.Equal(new[] { 3, 0, 0, 0 }, comparer.Results["a08_orders"]);
+        Assert.Equal(new[] { 2, 0, 0, 0 }, comparer.Results["a08_notes"]);
+        Assert.Equal("", comparer.Script);
+      }
+    }
   }
 }
