@@ -13,8 +13,8 @@ namespace Devart.SytaTor.Controls
   /// </summary>
   public class SourceTargetControl : UserControl
   {
-    private readonly GroupBox source = new GroupBox { Name = "source", Dock = DockStyle.Left, Width = 240 };
-    private readonly GroupBox target = new GroupBox { Name = "target", Dock = DockStyle.Fill };
+    private readonly GroupBox source = new GroupBox { Name = "source", Bounds = new System.Drawing.Rectangle(0, 0, 240, 150) };
+    private readonly GroupBox target = new GroupBox { Name = "target", Bounds = new System.Drawing.Rectangle(245, 0, 240, 150) };
     private readonly ComboBox sourceConnection = new ComboBox { Name = "sourceConnection", DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name", Dock = DockStyle.Top };
     private readonly ComboBox targetConnection = new ComboBox { Name = "targetConnection", DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name", Dock = DockStyle.Top };
     private readonly ComboBox sourceSchema = new ComboBox { Name = "sourceSchema", Dock = DockStyle.Top };
@@ -30,6 +30,7 @@ namespace Devart.SytaTor.Controls
         schema.TextChanged += (s, e) => OnPropertyChanged();
       }
       Controls.AddRange(new Control[] { target, source });
+      MinimumSize = new System.Drawing.Size(target.Right, target.Bottom);
       var connections = ServiceManager.GetService<IDataConnectionService>();
       if (connections != null)
         foreach (IDataConnection connection in connections.GetConnections())
