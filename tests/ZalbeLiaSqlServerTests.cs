@@ -267,6 +267,33 @@ namespace Tests
       Assert.True(context("EXECUTE p @x = 1, ").GetProperty<bool>("ParameterInfoAllowed"));
     }
 
+    // EXEC p | below the script's CREATE PROC p (a space typed after the name asks, as a ( does): parameter info for p
+    // without parentheses (027's EXEC state through its parameter info helper), the current one moved by each comma.
+    [Fact]
+    public void AnExecsWhiteSpaceAfterTheRoutinesNameGivesItsParameterInfo()
+    {
+      Func<string, Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel> info = exec =>
+        (Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel)ViewModelAt(ZalbeLiaFeature.ParameterInfo,
+          exec.Length, "CREATE PROC p @x int, @y varchar(5) AS SELECT 1", "GO", exec);
+      var model = info("EXEC p ");
+      Assert.Equal("p", model.Functions.Single().Name);
+      Assert.Equal(new[] { "@x int", "@y varchar" }, model.Functions.Single().Parameters.Select(p => p.Name));
+      Assert.Equal(1, info("EXECUTE dbo.p @x = 1, ").ParameterIndex);
+      Assert.Null(info("EXEC p"));
+    }
+
+    // A mouse rest over @tv of SELECT * FROM @tv t lists its columns as a table's tip does (the types tree counts a
+    // variable with columns as a table source); a variable of a scalar type gets no rows.
+    [Fact]
+    public void ATableVariablesQuickInfoListsItsColumns()
+    {
+      Func<int, string, Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.QuickInfoViewModel> tip = (column, line) =>
+        (Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.QuickInfoViewModel)ViewModelAt(ZalbeLiaFeature.QuickInfo, column,
+          "DECLARE @tv TABLE (id int, name nvarchar(20)), @x int", line);
+      Assert.Equal(new[] { "id", "name" }, tip(15, "SELECT * FROM @tv t").DataTable.Select(row => row.Cells[0].Text));
+      Assert.Null(tip(8, "SELECT @x").DataTable);
+    }
+
     /// <summary>
     /// The view model that the SQL document's view model provider builds for a feature at a column of a script's last
     /// line (as the host manager asks at a typed key or a mouse rest), the script's scope read at the request, with no

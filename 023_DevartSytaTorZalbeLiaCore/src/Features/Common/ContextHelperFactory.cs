@@ -40,7 +40,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
                 case ZalbeLiaFeature.QuickInfo:
                     return new QuickInfoContextHelper(container);
                 case ZalbeLiaFeature.ParameterInfo:
-                    return new ParameterInfoContextHelper(container);
+                    return container.Resolve<ParameterInfoContextHelper>(container); // the provider's own where its container names one (SQL Server's: EXEC's calls)
                 case ZalbeLiaFeature.SmartTag:
                     return new SmartTagContextHelper(container);
             }

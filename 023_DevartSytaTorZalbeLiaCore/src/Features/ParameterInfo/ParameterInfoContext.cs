@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell;
+using Devart.SytaTor.LanguageService.Lexer;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 {
@@ -43,6 +45,20 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
                 // Quotes are stripped so that quoted and bare names match the same schema object.
                 SearchCriteria.Add(new CriteriaInfo(nameConverter.ClearQuotes(t.Item1.Text), t.Item2, null));
             }
+        }
+
+        /// <summary>
+        /// A call without parentheses (EXEC p ...): the routine's name tokens, its arguments from start to end.
+        /// </summary>
+        public ParameterInfoContext(IReadOnlyList<Tuple<IToken, MemberModifier>> tokens, Point start, Point end, Point relativePoint, int parameterIndex, ISchemaObjectNameConverter nameConverter)
+            : this(relativePoint)
+        {
+            DisplayStart = tokens[0].Item1.Start;
+            Start = start;
+            End = end;
+            CurrentParameterIndex = parameterIndex;
+            foreach (var t in tokens)
+                SearchCriteria.Add(new CriteriaInfo(nameConverter.ClearQuotes(t.Item1.Text), t.Item2, null));
         }
 
         /// <summary>

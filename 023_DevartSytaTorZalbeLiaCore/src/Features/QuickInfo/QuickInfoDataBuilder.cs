@@ -626,7 +626,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
                                : decl.Type;
                 // A reference other than a foreign key is judged by the type it points to, so an
                 // alias of a table counts as a table source.
-                return (type & container.Resolve<IServerTypesTree>().TableSourceTypes) != 0;
+                return (type & container.Resolve<IServerTypesTree>().TableSourceTypes) != 0
+                    || container.Resolve<IServerTypesTree>().IsTableSource(decl); // a variable of a table type or with columns
             }
             return false;
         }

@@ -4,7 +4,7 @@ using Devart.Shell;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>
-	/// Drives the parameter pop-up: the ParameterInfo command, an opening brace or a comma loads
+	/// Drives the parameter pop-up: the ParameterInfo command, an opening brace, a comma or a space loads
 	/// the view model for the caret into the window, and the arrows page the overloads while
 	/// more than one is shown.
 	/// </summary>
@@ -63,7 +63,7 @@ namespace Devart.SytaTor.ZalbeLia
 				case "CharTyped":
 					char c = ((ZalbeLiaEventArgs<char>) eventArgs).Data;
 					// An opening brace starts a call and a comma moves to the next argument.
-					if (c == '(' || (c == ',' && window.Visible))
+					if (c == '(' || (c == ',' && window.Visible) || (c == ' ' && !window.Visible)) // a space ends EXEC's routine name
 						UpdateWindow();
 					return false;
 			}

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
   /// <summary>
   /// SQL Server's syntax schema (the ISyntaxSchema of the SQL provider's container). No file holds the grammar
   /// that numbers its tokens, so the numbers are the ones 027's and 004's callers name (CREATE 393, FUNCTION 854,
-  /// PROC 1267, PROCEDURE 1269, TRIGGER 1638, VIEW 1710, the dot 60, the semicolon 26, the left parenthesis of
+  /// PROC 1267, PROCEDURE 1269, TRIGGER 1638, VIEW 1710, EXEC 756, EXECUTE 758, the dot 60, the semicolon 26, the left parenthesis of
   /// TokenTypes); the other keywords of the SQL editor's lexer and the other signs follow from 2000 on, all reserved.
   /// No token sets or signifiers of the grammar are known.
   /// </summary>
@@ -27,7 +27,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
       var numbers = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
       {
         { "create", 393 }, { "function", 854 }, { "proc", 1267 }, { "procedure", 1269 }, { "trigger", 1638 },
-        { "view", 1710 }, { ".", 60 }, { ";", 26 }, { "(", TokenTypes.LeftParenthesis }
+        { "view", 1710 }, { "exec", 756 }, { "execute", 758 }, { ".", 60 }, { ";", 26 }, { "(", TokenTypes.LeftParenthesis }
       };
       foreach (string text in Devart.SytaTor.SqlServer.SqlServerLexer.Keywords.OrderBy(k => k).Concat(new[] { ")", ",", "*" }))
         if (!numbers.ContainsKey(text))

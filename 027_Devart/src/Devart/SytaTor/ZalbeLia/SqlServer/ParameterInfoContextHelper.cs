@@ -3,6 +3,10 @@ using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -22,10 +26,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         #region Methods
 
+#if SQLSERVER_IDENTIFIER_STATE // SqlServerComplexIdentifierState is of 025/026's version (left out); the core's identifier state is used
         protected override ComplexIdentifierState CreateStackItem()
         {
             return new SqlServerComplexIdentifierState(this.syntaxSchema);
         }
+#endif
 
         #endregion
     }
@@ -34,8 +40,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     {
         #region Constructors
 
-        public SqlServerParameterInfoContextHelper(IZalbeLiaController controller, ISchemaObjectNameConverter nameConverter)
-            : base(controller, nameConverter)
+        public SqlServerParameterInfoContextHelper(IIocContainer container)
+            : base(container)
         {
         }
 
@@ -52,7 +58,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         /// Procedure calls get their context built here. Everything else goes to the base helper
         /// with the function call stack in place of the detector state.
         /// </summary>
-        public override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point relativePoint, IDbLanguageService languageService, out Point cutOffset, bool cutToOffset)
+        protected override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point relativePoint, out Point cutOffset)
         {
             ParameterInfoDetectorState paramState = (ParameterInfoDetectorState)state;
             if (paramState.IsProcCall)
@@ -75,7 +81,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 return context;
             }
             else
-                return base.CreateSyntaxContext(paramState.FunctionState, relativePoint, languageService, out cutOffset, cutToOffset);
+                return base.CreateSyntaxContext(paramState.FunctionState, relativePoint, out cutOffset);
         }
 
         #endregion

@@ -5,7 +5,10 @@ using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.Shell;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -26,7 +29,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         private bool waitForDot;
 
-        private IList<Tuple<IToken, MemberModifier>> tokens;
+        private IReadOnlyList<Tuple<IToken, MemberModifier>> tokens;
 
         private int parameterIndex;
 
@@ -49,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         #region Properties
 
-        public IList<Tuple<IToken, MemberModifier>> Tokens
+        public IReadOnlyList<Tuple<IToken, MemberModifier>> Tokens
         {
             get { return this.tokens; }
         }
@@ -73,7 +76,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         /// </summary>
         private bool IsTokenAfterPosition(IToken currentToken, RelativePosition currentPlace)
         {
-            return currentPlace == RelativePosition.After ||
+            return currentPlace == RelativePosition.BeforeToken ||
                    ((ICodeToken)currentToken).Type == Antlr.Runtime.Token.EOF;
         }
 
@@ -99,7 +102,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
             this.nameFound = false;
         }
 
-        public bool Update(IToken currentToken, RelativePosition currentPlace, SqlSyntaxSchema schema)
+        public bool Update(IToken currentToken, RelativePosition currentPlace, Point position)
         {
             if (IsTokenAfterPosition(currentToken, currentPlace))
                 return false;
@@ -115,7 +118,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
             {
                 // The name counts as found when nameState stops accepting tokens and the last
                 // token can begin a name.
-                if (!this.nameState.Update(currentToken, currentPlace, schema) && this.nameState.LastTokenStartsName)
+                if (!this.nameState.Update(currentToken, currentPlace, position) && this.nameState.LastTokenStartsName)
                     SetNameFound(currentToken, false);
             }
             else if (this.syntaxSchema.IsComma(((ICodeToken)currentToken).Type))
@@ -129,7 +132,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         public void UpdateOnWhitespace(IToken whitespace, RelativePosition currentPlace)
         {
-            if (IsTokenAfterPosition(whitespace, currentPlace) || currentPlace == RelativePosition.Before)
+            if (IsTokenAfterPosition(whitespace, currentPlace) || currentPlace == RelativePosition.OnTokenStart)
                 return;
 
             // Whitespace ends the name only if nameState is not expecting another identifier and
@@ -213,7 +216,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         #region Methods
 
-        public bool Update(IToken currentToken, RelativePosition currentPlace, SqlSyntaxSchema schema)
+        public bool Update(IToken currentToken, RelativePosition currentPlace, Point position)
         {
             // Only the first token is checked. After it, execTokenFound never returns to
             // UnknownTail. The keyword itself is not passed on to procedureState.
@@ -231,9 +234,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
             }
 
             if (this.execTokenFound != (byte)ExecType.Call)
-                return this.functionState.Update(currentToken, currentPlace, schema);
+                return this.functionState.Update(currentToken, currentPlace, position);
             else
-                return this.procedureState.Update(currentToken, currentPlace, schema);
+                return this.procedureState.Update(currentToken, currentPlace, position);
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 #endif
       builder.Register<SqlSnippetGenerator, SnippetGenerator>();
       builder.Register<SqlParameterInfoContentGenerator, Core.Features.ParameterInfo.IParameterInfoContentGenerator>(); // a table function's return text
+      builder.Register<SqlServerParameterInfoContextHelper, Core.Features.ParameterInfo.ParameterInfoContextHelper>(); // EXEC's calls beside those in parentheses
 #if REFACTORING_ENGINE_VALIDATE // 023's RefactoringEngine is sealed, without Validate, and resolved as IRefactoringEngine
       builder.Register<SqlRefactoringEngine, RefactoringEngine>();
 #endif
