@@ -268,7 +268,8 @@ namespace Tests
     }
 
     // EXEC p | below the script's CREATE PROC p (a space typed after the name asks, as a ( does): parameter info for p
-    // without parentheses (027's EXEC state through its parameter info helper), the current one moved by each comma.
+    // without parentheses (027's EXEC state through its parameter info helper), the current one moved by each comma;
+    // an EXEC later in the batch starts a call, a statement after the EXEC ends it.
     [Fact]
     public void AnExecsWhiteSpaceAfterTheRoutinesNameGivesItsParameterInfo()
     {
@@ -280,6 +281,8 @@ namespace Tests
       Assert.Equal(new[] { "@x int", "@y varchar" }, model.Functions.Single().Parameters.Select(p => p.Name));
       Assert.Equal(1, info("EXECUTE dbo.p @x = 1, ").ParameterIndex);
       Assert.Null(info("EXEC p"));
+      Assert.Equal("p", info("SELECT 1 EXEC p ").Functions.Single().Name); // the batch's later statement
+      Assert.Null(info("EXEC p 1 SELECT 2 "));
     }
 
     // A mouse rest over @tv of SELECT * FROM @tv t lists its columns as a table's tip does (the types tree counts a

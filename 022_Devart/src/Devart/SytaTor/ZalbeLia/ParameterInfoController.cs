@@ -63,11 +63,24 @@ namespace Devart.SytaTor.ZalbeLia
 				case "CharTyped":
 					char c = ((ZalbeLiaEventArgs<char>) eventArgs).Data;
 					// An opening brace starts a call and a comma moves to the next argument.
-					if (c == '(' || (c == ',' && window.Visible) || (c == ' ' && !window.Visible)) // a space ends EXEC's routine name
+					if (c == '(' || (c == ',' && window.Visible))
 						UpdateWindow();
+					else if (c == ' ' && !window.Visible) // a space ends EXEC's routine name
+						ShowWhenFound(hostManager.UpdateViewModelAsync<ParameterInfoViewModel>(this, host.CaretPosition));
 					return false;
 			}
 			return base.ProcessEvent(eventArgs);
+		}
+
+		/// <summary>Shows the window only once a routine is found (a space is typed everywhere).</summary>
+		private async void ShowWhenFound(System.Threading.Tasks.Task<ParameterInfoViewModel> getModelTask)
+		{
+			ParameterInfoViewModel model = await getModelTask;
+			if (model != null && model.IsValid && !window.Visible)
+			{
+				window.ShowParameterInfoWindow(getModelTask);
+				ShowWindow();
+			}
 		}
 
 		private void UpdateWindow()

@@ -40,6 +40,12 @@ namespace Devart.SytaTor.LanguageService.SqlServer
 
     private readonly List<ISyntaxActionTarget> targets = new List<ISyntaxActionTarget>();
 
+    /// <summary>True for a word that a statement may start with.</summary>
+    public static bool StartsStatement(string text)
+    {
+      return text != null && (" " + Follows[""] + " ").Contains(" " + text.ToLowerInvariant() + " ");
+    }
+
     private readonly SqlScriptState scriptState = new SqlScriptState();
 
     public SqlServerParser(IServerInformation serverInformation)

@@ -183,12 +183,15 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         private ProcedureState procedureState;
 
+        private readonly SqlSyntaxSchema syntaxSchema;
+
         #endregion
 
         #region Constructors
 
         public ParameterInfoDetectorState(SqlSyntaxSchema syntaxSchema)
         {
+            this.syntaxSchema = syntaxSchema;
             this.functionState = new SqlServerCallStackState(syntaxSchema);
             this.procedureState = new ProcedureState(syntaxSchema);
         }
@@ -218,6 +221,16 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
         public bool Update(IToken currentToken, RelativePosition currentPlace, Point position)
         {
+            // The SQL document's script context is its batch, not the statement: an EXEC (EXECUTE) before the caret
+            // starts a call wherever it stands, and a statement's first word after it ends the call.
+            int type = ((ICodeToken)currentToken).Type;
+            if ((type == ExecKeyword || type == ExecuteKeyword) && currentPlace != RelativePosition.BeforeToken)
+            {
+                this.execTokenFound = (byte)ExecType.UnknownTail;
+                this.procedureState = new ProcedureState(this.syntaxSchema);
+            }
+            else if (this.execTokenFound == (byte)ExecType.Call && Devart.SytaTor.LanguageService.SqlServer.SqlServerParser.StartsStatement(currentToken.Text))
+                this.execTokenFound = (byte)ExecType.Expression;
             // Only the first token is checked. After it, execTokenFound never returns to
             // UnknownTail. The keyword itself is not passed on to procedureState.
             if (this.execTokenFound == (byte)ExecType.UnknownTail)
