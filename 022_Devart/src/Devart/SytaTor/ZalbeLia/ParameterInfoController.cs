@@ -4,7 +4,7 @@ using Devart.Shell;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>
-	/// Drives the parameter pop-up: the ParameterInfo command, an opening brace or a comma loads
+	/// Drives the parameter pop-up: the ParameterInfo command, an opening brace, a comma or a space loads
 	/// the view model for the caret into the window, and the arrows page the overloads while
 	/// more than one is shown.
 	/// </summary>
@@ -65,9 +65,22 @@ namespace Devart.SytaTor.ZalbeLia
 					// An opening brace starts a call and a comma moves to the next argument.
 					if (c == '(' || (c == ',' && window.Visible))
 						UpdateWindow();
+					else if (c == ' ' && !window.Visible) // a space ends EXEC's routine name
+						ShowWhenFound(hostManager.UpdateViewModelAsync<ParameterInfoViewModel>(this, host.CaretPosition));
 					return false;
 			}
 			return base.ProcessEvent(eventArgs);
+		}
+
+		/// <summary>Shows the window only once a routine is found (a space is typed everywhere).</summary>
+		private async void ShowWhenFound(System.Threading.Tasks.Task<ParameterInfoViewModel> getModelTask)
+		{
+			ParameterInfoViewModel model = await getModelTask;
+			if (model != null && model.IsValid && !window.Visible)
+			{
+				window.ShowParameterInfoWindow(getModelTask);
+				ShowWindow();
+			}
 		}
 
 		private void UpdateWindow()
