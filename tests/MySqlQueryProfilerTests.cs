@@ -436,5 +436,45 @@ namespace Tests
         System.IO.Directory.Delete(folder, true);
       }
     }
+
+    // File > Print of a profiled run with no printer installed (this machine's case): the print preview shows the
+    // run's pages on the default page instead of stopping at "No printers are installed".
+    [Fact]
+    public void APrintedRun_WithNoPrinterInstalled_ShowsItsPagesInThePreview()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Mock<IAnalyticsService>().Object);
+      Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("Text", "TabSize")).Returns(4);
+      ProfilerHistoryElement run = Profile("SELECT name FROM " + table); // before the form: the profiler raises its events on the UI thread
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      ((IIocModuleRegistration)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.IocModuleRegistration", true), true)).Register(container);
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var control = (Devart.SytaTor.QueryProfiler.SqlProfilerControl)container.Resolve<IQueryProfilerControl>();
+        form.Controls.Add(control);
+        form.Show();
+        control.AddItem(run);
+        var view = (Devart.SytaTor.QueryProfiler.IProfilerElementView)typeof(Devart.SytaTor.QueryProfiler.SqlProfilerControl)
+          .GetProperty("CurrentElementView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+        int pages = -1;
+        using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+        {
+          timer.Tick += (sender, e) =>
+          {
+            var preview = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f != form && f.Modal);
+            if (preview == null)
+              return;
+            timer.Stop();
+            pages = preview.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.Count;
+            preview.Close();
+          };
+          timer.Start();
+          view.Print();
+        }
+        Assert.True(pages > 0, "pages: " + pages);
+      }
+    }
   }
 }

@@ -135,10 +135,21 @@ namespace DevExpress.XtraPrinting
     {
       get
       {
-        System.Drawing.Printing.PageSettings page = document.DefaultPageSettings;
-        Rectangle bounds = page.Bounds;
-        return new SizeF(bounds.Width - page.Margins.Left - page.Margins.Right, bounds.Height - page.Margins.Top - page.Margins.Bottom);
+        Rectangle bounds = PageBounds;
+        System.Drawing.Printing.Margins margins = PageMargins;
+        return new SizeF(bounds.Width - margins.Left - margins.Right, bounds.Height - margins.Top - margins.Bottom);
       }
+    }
+
+    /// <summary>The default page of the printer; with no printer installed, a Letter page with the default margins.</summary>
+    public Rectangle PageBounds
+    {
+      get { return document.PrinterSettings.IsValid ? document.DefaultPageSettings.Bounds : new Rectangle(0, 0, 850, 1100); }
+    }
+
+    public System.Drawing.Printing.Margins PageMargins
+    {
+      get { return document.PrinterSettings.IsValid ? document.DefaultPageSettings.Margins : new System.Drawing.Printing.Margins(); }
     }
 
     public void Dispose()

@@ -62,6 +62,11 @@ namespace DevExpress.XtraPrintingLinks
     public void ShowPreviewDialog()
     {
       PrintDocument document = printingSystem.Document;
+      if (!document.PrinterSettings.IsValid)
+      {
+        ShowPagesDialog();
+        return;
+      }
       document.BeginPrint += OnBeginPrint;
       document.PrintPage += OnPrintPage;
       try
@@ -76,6 +81,36 @@ namespace DevExpress.XtraPrintingLinks
       {
         document.BeginPrint -= OnBeginPrint;
         document.PrintPage -= OnPrintPage;
+      }
+    }
+
+    /// <summary>With no printer installed the framework prints no preview: the pages are drawn on pictures of the default page and shown.</summary>
+    private void ShowPagesDialog()
+    {
+      Rectangle bounds = printingSystem.PageBounds;
+      Margins margins = printingSystem.PageMargins;
+      Rectangle marginBounds = new Rectangle(margins.Left, margins.Top, bounds.Width - margins.Left - margins.Right, bounds.Height - margins.Top - margins.Bottom);
+      using (Form dialog = new Form { Text = "Print preview", Size = new Size(bounds.Width + 60, 700), StartPosition = FormStartPosition.CenterParent })
+      {
+        FlowLayoutPanel pages = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = SystemColors.AppWorkspace };
+        dialog.Controls.Add(pages);
+        OnBeginPrint(this, new PrintEventArgs());
+        PrintPageEventArgs page;
+        do
+        {
+          Bitmap image = new Bitmap(bounds.Width, bounds.Height);
+          using (Graphics graphics = Graphics.FromImage(image))
+          {
+            graphics.Clear(Color.White);
+            page = new PrintPageEventArgs(graphics, marginBounds, bounds, null);
+            OnPrintPage(this, page);
+          }
+          pages.Controls.Add(new PictureBox { Image = image, Size = image.Size });
+        }
+        while (page.HasMorePages);
+        dialog.ShowDialog();
+        foreach (PictureBox picture in pages.Controls)
+          picture.Image.Dispose();
       }
     }
 
