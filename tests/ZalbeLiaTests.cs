@@ -257,10 +257,19 @@ namespace Tests
     }
 
     // Rename in the editor (j6's RenameController, made by 022's factory): the refactoring engine finds the script's
-    // DECLAREd variable under the caret, and the rename's snippet puts its field at the place under the caret (the
-    // script's scope holds no uses of a name yet, so it is the only place); on a keyword there is nothing to rename.
+    // DECLAREd variable under the caret, and the rename's snippet puts its field at the place under the caret, the
+    // variable's name, and its uses after it (the script's scope holds each use as a reference); on a keyword there is
+    // nothing to rename.
     [Fact]
     public void RenameFindsTheScriptsVariableUnderTheCaretAsItsSnippetsField()
+    {
+      Assert.Null(RenamePlaces(new System.Drawing.Point(1, 1))); // SET: no symbol to rename
+      Assert.Equal(new[] { 8, 23, 41, 50 }, RenamePlaces(new System.Drawing.Point(10, 0)));
+    }
+
+    /// <summary>The offsets of the rename snippet's places (its field first) with the caret at a point of the script
+    /// "DECLARE @total int / SET @total = 1 / SELECT @total + @total", or null where there is nothing to rename.</summary>
+    private static int[] RenamePlaces(System.Drawing.Point caret)
     {
       var options = new Mock<IOptionService>();
       options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
@@ -289,17 +298,18 @@ namespace Tests
         string[] lines = { "DECLARE @total int", "SET @total = 1", "SELECT @total + @total" };
         new Devart.SytaTor.LanguageService.ScriptTargetProvider(container).Update("r.sql", new Devart.SytaTor.SqlServer.SqlServerTokenSourceProvider().GetTokens(string.Join("\n", lines)));
         var engine = container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.Refactoring.IRefactoringEngine>(environment.Object);
-        Assert.Null(engine.FindAsync(new System.Drawing.Point(1, 1)).Result); // SET: no symbol to rename
-        var model = engine.FindAsync(new System.Drawing.Point(10, 0)).Result;
+        var model = engine.FindAsync(caret).Result;
+        if (model == null)
+          return null;
         Assert.Equal("@total", model.Path.Name);
         var host = new Mock<IZalbeLiaWindowHost>();
-        host.Setup(h => h.CaretPosition).Returns(new System.Drawing.Point(10, 0));
+        host.Setup(h => h.CaretPosition).Returns(caret);
         host.Setup(h => h.LineColumnToOffset(It.IsAny<System.Drawing.Point>())).Returns((System.Drawing.Point p) => lines.Take(p.Y).Sum(l => l.Length + 1) + p.X);
         host.Setup(h => h.OffsetToLineColumn(It.IsAny<int>())).Returns((int o) => new System.Drawing.Point(o, 0));
         var helper = container.Resolve<Devart.SytaTor.ZalbeLia.Refactor.IRefactoringHelper>();
         var snippet = new Devart.SytaTor.ZalbeLia.Refactor.CodeRefactoringSnippet(host.Object, model.Path.Name, model.Locations.Select(l => helper.CreateAddress(model.Path, l)).ToList());
-        Assert.Equal(new System.Drawing.Point(8, 0), snippet.Start);
-        Assert.Equal(new[] { 8 }, snippet.Substitutions.Single().Positions.Select(m => m.Position));
+        Assert.Equal(snippet.Start.X, snippet.Substitutions.Single().Positions[0].Position);
+        return snippet.Substitutions.Single().Positions.Select(m => m.Position).ToArray();
       }
       finally
       {
@@ -314,6 +324,14 @@ namespace Tests
       protected override void UpdateUI() { }
       protected override bool TextToWindow(System.Drawing.Point textPoint, out System.Drawing.Point clientPoint) { clientPoint = textPoint; return true; }
       protected override bool IsMarkerVisible(IHighlightTextMarker marker, System.Drawing.Rectangle textRect) { return true; }
+    }
+
+    // Rename on a use of a DECLAREd variable: the script's scope holds the use as a reference that resolves to the
+    // DECLARE, so the snippet's field is the use under the caret, and the variable's name and its other uses copy it.
+    [Fact]
+    public void RenameOnAUseOfAVariableTakesItsDeclarationAndEveryUse()
+    {
+      Assert.Equal(new[] { 41, 8, 23, 50 }, RenamePlaces(new System.Drawing.Point(9, 2)));
     }
   }
 }

@@ -67,6 +67,9 @@ namespace Devart.SytaTor.LanguageService.SqlServer
           i = AddRoutine(root, tokens, i + 1) - 1;
           continue;
         }
+        if (SqlServerSyntaxSchema.Instance.IsUserVariable(tokens[i].Text) && root.GetDeclarations(DeclarationType.Variable).Any(d => string.Equals(d.Name, tokens[i].Text, StringComparison.OrdinalIgnoreCase)))
+          (open.Count > 0 ? open[open.Count - 1].Scope : root).AddReference(new ScriptReference(tokens[i].Text, // a use of a DECLAREd variable, in its statement's scope
+            ((IScriptLocation)root.Location).CreateNested(new TextSpan(tokens[i].Start, tokens[i].End)), Devart.SytaTor.ZalbeLia.CodeContexts.Variable));
         if (tokens[i].Text == "(")
           depth++;
         else if (tokens[i].Text == ")")
@@ -119,7 +122,7 @@ namespace Devart.SytaTor.LanguageService.SqlServer
         if (string.Equals(tokens[index].Text, "as", StringComparison.OrdinalIgnoreCase) && index + 1 < tokens.Count)
           index++;
         bool table = string.Equals(tokens[index].Text, "table", StringComparison.OrdinalIgnoreCase);
-        IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(name.Start, tokens[index].End));
+        IScriptLocation location = ((IScriptLocation)scope.Location).CreateNested(new TextSpan(name.Start, name.End));
         TypedDeclaration variable = new TypedDeclaration(name.Text, table ? DeclarationType.TableVariable : DeclarationType.Variable,
           default(Devart.Windows.Forms.Drawing.ImageResource), table ? null : new DataTypeInfo(tokens[index].Text), location);
         scope.AddDeclaration(variable);
