@@ -17,16 +17,17 @@ namespace VelneNo.Editor.TextSource
     }
 
     /// <summary>
-    /// Opens one update on the source, so the edits until FinishCompoundAction notify once.
+    /// Opens a group edit, so the edits until FinishCompoundAction are undone as one step; each edit still
+    /// notifies (and shows) when it is made.
     /// </summary>
     public void StartCompoundAction(string name)
     {
-      ((ITextSource)this).BeginUpdate();
+      BeginGroupEdit();
     }
 
     public void FinishCompoundAction()
     {
-      ((ITextSource)this).EndUpdate();
+      EndGroupEdit();
     }
   }
 }
