@@ -333,5 +333,30 @@ namespace Tests
     {
       Assert.Equal(new[] { 41, 8, 23, 50 }, RenamePlaces(new System.Drawing.Point(9, 2)));
     }
+
+    // A compound action of the SQL editor (Rename keeps one open while the user types in its field): each edit in it
+    // is told at once (TextChanged, which the rename's markers and the display follow), and one undo takes back all
+    // of its edits (Escape's rollback, CompoundAction.Cancel).
+    [Fact]
+    public void AnEditorsCompoundActionTellsEachEditAndIsUndoneAsOneStep()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+        form.Controls.Add((System.Windows.Forms.Control)editor);
+        editor.Text = "SET @a = @a";
+        int told = 0;
+        editor.TextChanged += (s, e) => told++;
+        editor.StartCompoundAction("Rename");
+        editor.ReplaceText(new System.Drawing.Point(9, 0), new System.Drawing.Point(11, 0), "@b");
+        Assert.NotEqual(0, told);
+        editor.ReplaceText(new System.Drawing.Point(4, 0), new System.Drawing.Point(6, 0), "@b");
+        editor.FinishCompoundAction();
+        Assert.Equal("SET @b = @b", editor.Text);
+        ((Devart.Ole.UndoManager.IOleUndoManager)editor.UndoManager).UndoTo(null);
+        Assert.Equal("SET @a = @a", editor.Text);
+      }
+    }
   }
 }

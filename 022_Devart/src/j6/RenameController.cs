@@ -264,8 +264,9 @@ namespace j6
 
         protected override bool OnCaretPositionChanged(CaretPosChangedZalbeLiaArgs e)
         {
-            // Moving the caret out of the marker without typing ends the rename and commits it.
-            if (!e.TextModified && this.CurrentMarker.Span.Contains(e.CaretPosition) != 0)
+            // Moving the caret out of the marker without typing ends the rename and commits it; the caret moves of
+            // the rename's own replace (IgnoreTextChanges set by the event that runs it) do not.
+            if (!e.TextModified && !this.IgnoreTextChanges && this.CurrentMarker.Span.Contains(e.CaretPosition) != 0)
             {
                 this.EndEditingMode();
             }
