@@ -481,5 +481,38 @@ namespace Tests
         ServiceRegistrations.Restore(Replaced, previous);
       }
     }
+
+    // Execute in a MySQL document reads a DROP for a change of the database list with MySQL's lexer (002's executor has
+    // none; it stopped there with a NullReferenceException), so the script's next statement runs and shows its rows.
+    [Fact]
+    public void AScriptsDropIsReadWithTheMySqlLexerAndItsNextStatementRuns()
+    {
+      Guid[] shell = { typeof(IOptionService).GUID, typeof(IOutputService).GUID, typeof(IWindowService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(shell);
+      ServiceManager.AddService(shell[0], Mock.Of<IOptionService>(o => o.GetValue(It.IsAny<string>(), It.IsAny<string>()) == (object)false));
+      ServiceManager.AddService(shell[1], new Mock<IOutputService>().Object);
+      ServiceManager.AddService(shell[2], new Mock<IWindowService>().Object);
+      try
+      {
+        using (var studio = new Registered())
+        using (var support = studio.Support())
+        {
+          support.ConnectionString = ConnectionString;
+          support.Open();
+          var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
+          executor.ConnectionSupport = support;
+          executor.Target = new System.Windows.Forms.Control();
+          var tables = new System.Collections.Generic.List<DataTable>();
+          executor.ShowData += (sender, e) => tables.AddRange(e.Tables);
+          executor.Sql = "DROP TABLE IF EXISTS " + table + ";\nSELECT 2 AS x;";
+          executor.Invoke();
+          Assert.Equal(2L, Convert.ToInt64(tables.Single().Rows[0]["x"]));
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(shell, previous);
+      }
+    }
   }
 }

@@ -36,6 +36,12 @@ namespace Devart.SytaTor.MySql
       return new MySqlExecutor(nested);
     }
 
+    /// <summary>The lexer 002's executor reads a DROP, USE or CALL with to tell of a database change (MySQL's words).</summary>
+    internal override Devart.Common.Lexer GetLexer(string text)
+    {
+      return new Devart.Common.Lexer(text, MySqlLexerData.Operators, MySqlLexerData.ReservedWords, Devart.Common.LexerBehavior.Default);
+    }
+
     protected override void DoWork()
     {
       base.DoWork();
