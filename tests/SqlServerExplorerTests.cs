@@ -20,7 +20,7 @@ namespace Tests
     static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
       typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID,
       typeof(ICommandService).GUID, typeof(IDocumentService).GUID, typeof(ICommandBarService).GUID, typeof(IFeaturesService).GUID,
-      typeof(ITextEditorService).GUID, typeof(Devart.SytaTor.IZalbeLiaService).GUID, typeof(IHelpService).GUID, typeof(IStatusBarService).GUID };
+      typeof(ITextEditorService).GUID, typeof(Devart.SytaTor.IZalbeLiaService).GUID, typeof(IHelpService).GUID, typeof(IStatusBarService).GUID, typeof(IOutputService).GUID };
     readonly ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -470,6 +470,39 @@ namespace Tests
       transfer.NextPage();
       login.Verify(s => s.Open());
       Assert.Equal("PageSelectConnections", transfer.CurrentPageId);
+    }
+
+    // Delete on a connection of the explorer (issue 12): the connection list's popup provider (035, on 000_Core's
+    // HierarchyPopupProvider) lists Delete in the connection's menu; run and confirmed, the list takes the connection out.
+    [Fact]
+    public void DeleteInTheConnectionsMenuAsksAndTakesTheConnectionOutOfTheList()
+    {
+      var delete = new Mock<ICommand>();
+      delete.SetupAllProperties();
+      delete.SetupGet(c => c.Name).Returns("Delete");
+      delete.SetupGet(c => c.Group).Returns("Standard");
+      var commands = new Mock<ICommandService>();
+      commands.Setup(c => c.FindCommand("Delete", "Standard")).Returns(delete.Object);
+      ServiceManager.AddService(typeof(ICommandService).GUID, commands.Object);
+      var bars = (IPopupService)Activator.CreateInstance(typeof(ServiceManager).Assembly.GetType("Devart.Shell.Studio.StudioCommandBarService", true), true);
+      ServiceManager.AddService(typeof(ICommandBarService).GUID, bars);
+      ServiceManager.AddService(typeof(IWindowService).GUID, new Mock<IWindowService>().Object);
+      ServiceManager.AddService(typeof(IOptionService).GUID, new Mock<IOptionService>().Object);
+      var documents = new Mock<IDocumentService>();
+      documents.Setup(d => d.GetEnumerator()).Returns(() => new object[0].GetEnumerator());
+      ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+      var messages = new Mock<IMessageService>();
+      messages.Setup(m => m.AskQuestionFormatted(It.IsAny<IWin32Window>(), It.IsAny<string>(), It.IsAny<object[]>())).Returns(true);
+      ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
+      ServiceManager.AddService(typeof(IOutputService).GUID, new Mock<IOutputService>().Object);
+      var list = new DataConnectionService(false);
+      var connection = list.AddConnection(Connection());
+      var menu = new ConnectionServicePopupProvider();
+      var available = (System.Collections.Generic.IList<CommandInfo>)bars.GetType().GetMethod("GetAvailableCommands").Invoke(bars, new object[] { null, new[] { connection }, menu });
+      Assert.Contains("Delete", available.Select(c => c.Command.Name));
+      bars.InvokeCommand(delete.Object, new[] { connection }, menu);
+      messages.Verify(m => m.AskQuestionFormatted(It.IsAny<IWin32Window>(), It.IsAny<string>(), It.IsAny<object[]>()), Times.Once());
+      Assert.DoesNotContain(connection, list.GetConnections());
     }
   }
 }

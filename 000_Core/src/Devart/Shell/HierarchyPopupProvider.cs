@@ -20,6 +20,7 @@ namespace Devart.Shell
     protected override void Initialize(string commandGroup, string commandPrefix)
     {
       base.Initialize(commandGroup, commandPrefix);
+      RegisterCommandInfo("Delete", "Standard", 2520, CommandBarControlType.Button);
       RegisterCommandHandlers("Delete", "Standard", DoDelete, OnDeleteUpdate);
       RegisterCommandHandlers("Rename", "Standard", OnRenameInvoke, OnRenameUpdate);
       RegisterCommandHandlers("Refresh", "Standard", OnRefreshInvoke, OnRefreshUpdate);
@@ -76,9 +77,12 @@ namespace Devart.Shell
     {
       foreach (INode node in GetNodes(instance))
       {
-        if (node.CanDeleteNode && node.ConfirmDeleteNode())
+        if (node.CanDeleteNode && node.ParentHierarchy != null)
+          node.ParentHierarchy.DeleteObject(node.NodeObject, true);
+        else if (node.CanDeleteNode && node.ConfirmDeleteNode())
           node.OnDelete(true);
       }
+      status = CommandStatus.Done;
     }
 
     protected virtual void OnRenameUpdate(ICommand command, ref CommandStatus status, object instance)

@@ -65,7 +65,7 @@ namespace Devart.SytaTor
 			RegisterCommandInfo(GroupConnectionObjectsCommand, "SytaTor", AddToProjectBasicCommandId + 30, CommandBarControlType.Command);
 			RegisterCommandHandlers(GroupConnectionObjectsCommand, "SytaTor", GroupConnectionObjectsCommand_Invoke, GroupConnectionObjectsCommand_Update);
 
-			RegisterCommandInfo(AddToProjectCommand, "SytaTor", AddToProjectCommandId - 10, CommandBarControlType.Combo);
+			RegisterCommandInfo(AddToProjectCommand, "SytaTor", AddToProjectCommandId - 10, CommandBarControlType.PopupMenu);
 			RegisterCommandHandlers(AddToProjectCommand, "SytaTor", null, AddToProjectCommand_Update);
 
 			// Five fixed slots, "AddToProject0" to "AddToProject4", so at most five projects can
