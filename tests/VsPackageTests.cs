@@ -1084,5 +1084,57 @@ namespace Tests
         System.IO.Directory.Delete(home, true);
       }
     }
+
+    // Issue 18's data compare from the package's start: the shell started by the host lists the IDE's providers
+    // (its UI cache) and the package's DataComparison command (054, SytaTorVs) reads the first one's id.
+    public class DataCompareHost : PackageHost
+    {
+      public string[] Compare(string ideProgram)
+      {
+        string[] started = StartShell(ideProgram);
+        var providers = ServiceManager.GetService<IDatabaseProviderService>();
+        if (providers == null)
+          return started;
+        string list = providers.GetType().Name + " " + providers.Count + " " + (providers is ICacheable);
+        string status;
+        try
+        {
+          status = string.Join(",", Enumerable.Range(0, providers.Count).Select(i => providers[i].Guid + " " + providers[i].DisplayName + " " + providers[i].ModuleId));
+        }
+        catch (Exception e)
+        {
+          status = e.GetType().Name + ": " + e.Message;
+        }
+        return new[] { started[0], started[4] + string.Join(" | ", reported), list, status };
+      }
+    }
+
+    [Fact]
+    public void ThePackagesDataComparisonCommandFindsTheIdesProviderFromTheShellsCache()
+    {
+      string bin = System.IO.Path.GetDirectoryName(typeof(PackageHost).Assembly.Location);
+      string home = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vsdc-" + Guid.NewGuid().ToString("N"))).FullName;
+      var variables = new Dictionary<string, string> { { "LANG", "en_US.UTF-8" }, { "MONO_REGISTRY_PATH", System.IO.Path.Combine(bin, "registry") }, { "HOME", home }, { "XDG_CONFIG_HOME", home }, { "XDG_DATA_HOME", home } };
+      var saved = variables.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
+      try
+      {
+        foreach (var variable in variables)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        var domain = AppDomain.CreateDomain("DataCompareShell", null, AppDomain.CurrentDomain.SetupInformation);
+        var host = (DataCompareHost)domain.CreateInstanceAndUnwrap(typeof(DataCompareHost).Assembly.FullName, typeof(DataCompareHost).FullName);
+        string[] result = host.Compare(System.IO.Path.Combine(bin, "Microsoft.VisualStudio.Imaging.Interop.14.0.DesignTime.dll"));
+        Assert.True(result[0] == null, result[0] + "\nreported: " + result[1]);
+        Assert.Equal("", result[1]);
+        // The IDE's providers come from the shell's cache, each with its id, name and module.
+        Assert.Equal("DatabaseProviderRegistry 2 True", result[2]);
+        Assert.Equal("aa8afe9c-7d62-4564-b477-c12e62e0f440 SQL Server ee080012-cd49-43c9-8c94-a8fafaa1525e,c5a0b136-cded-4a8b-a374-957139fdace2 MySQL b7dd02e9-8c39-48cd-bdf1-8bf5bfad50de", result[3]);
+      }
+      finally
+      {
+        foreach (var variable in saved)
+          Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+        System.IO.Directory.Delete(home, true);
+      }
+    }
   }
 }

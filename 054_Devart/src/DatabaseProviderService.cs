@@ -11,7 +11,7 @@ using System.IO;
 /// Provider list filled on first use, either from the child containers of the root container or
 /// from a cache stream.
 /// </summary>
-class DatabaseProviderList : IDatabaseProviderService
+class DatabaseProviderList : IDatabaseProviderService, ICacheable
 {
   private bool IsInitialized = false;
   private List<DatabaseProviderInfo> providers;
