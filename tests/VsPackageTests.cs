@@ -1105,6 +1105,38 @@ namespace Tests
         {
           status = e.GetType().Name + ": " + e.Message;
         }
+        // The IDE of the MySQL edition holds MySQL alone for the package: its command shows, and it opens the
+        // wizard of MySQL's comparison container (closed again here once it shows).
+        var cache = new System.IO.MemoryStream();
+        Devart.Shell.Utils.StreamHelper.WriteInt(cache, 1);
+        Devart.Shell.Utils.StreamHelper.WriteGuid(cache, new Guid("c5a0b136-cded-4a8b-a374-957139fdace2"));
+        Devart.Shell.Utils.StreamHelper.WriteGuid(cache, new Guid("b7dd02e9-8c39-48cd-bdf1-8bf5bfad50de"));
+        Devart.Shell.Utils.StreamHelper.WriteString(cache, "MySQL");
+        cache.Position = 0;
+        ((ICacheable)providers).DiscardLoadedData();
+        ((ICacheable)providers).LoadFromCache(cache);
+        string wizard = null;
+        var timer = new System.Windows.Forms.Timer { Interval = 300 };
+        timer.Tick += (s, e) =>
+        {
+          var form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Name == "WizardForm");
+          if (form == null)
+            return;
+          timer.Stop();
+          var source = (System.Windows.Forms.ComboBox)form.Controls.Find("sourceConnection", true).FirstOrDefault();
+          wizard = form.GetType().Name + " " + (source == null ? "no source" : source.Items.Count.ToString());
+          form.Close();
+        };
+        timer.Start();
+        try
+        {
+          status += " " + ServiceManager.Commands.InvokeCommand("DataComparison", "SytaTorVs", null) + " " + wizard;
+        }
+        catch (Exception e)
+        {
+          status += " " + e;
+        }
+        timer.Dispose();
         return new[] { started[0], started[4] + string.Join(" | ", reported), list, status };
       }
     }
@@ -1127,7 +1159,7 @@ namespace Tests
         Assert.Equal("", result[1]);
         // The IDE's providers come from the shell's cache, each with its id, name and module.
         Assert.Equal("DatabaseProviderRegistry 2 True", result[2]);
-        Assert.Equal("aa8afe9c-7d62-4564-b477-c12e62e0f440 SQL Server ee080012-cd49-43c9-8c94-a8fafaa1525e,c5a0b136-cded-4a8b-a374-957139fdace2 MySQL b7dd02e9-8c39-48cd-bdf1-8bf5bfad50de", result[3]);
+        Assert.Equal("aa8afe9c-7d62-4564-b477-c12e62e0f440 SQL Server ee080012-cd49-43c9-8c94-a8fafaa1525e,c5a0b136-cded-4a8b-a374-957139fdace2 MySQL b7dd02e9-8c39-48cd-bdf1-8bf5bfad50de Executed WizardForm 0", result[3]);
       }
       finally
       {
