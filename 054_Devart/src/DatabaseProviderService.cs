@@ -176,7 +176,7 @@ class DatabaseProviderList : IDatabaseProviderService, ICacheable
 /// Provider entry that resolves the real provider only when needed. The cached fields are filled
 /// only by the stream constructor.
 /// </summary>
-class DatabaseProviderInfo : IDatabaseProvider
+class DatabaseProviderInfo : IDatabaseProvider, IFactory
 {
     private IDatabaseProvider provider;
     private string nameToCache;
