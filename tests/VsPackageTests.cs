@@ -1116,16 +1116,6 @@ namespace Tests
         ((ICacheable)providers).DiscardLoadedData();
         ((ICacheable)providers).LoadFromCache(cache);
         string wizard = null;
-        var connections = ServiceManager.GetService<IDataConnectionService>();
-        try
-        {
-          foreach (string database in new[] { "studio_test", "studio1test" })
-            connections.CreateConnection(new Guid("c5a0b136-cded-4a8b-a374-957139fdace2"), "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=" + database, database, false);
-        }
-        catch (Exception e)
-        {
-          System.IO.File.WriteAllText("/tmp/a15/probe.txt", e.ToString());
-        }
         var timer = new System.Windows.Forms.Timer { Interval = 300 };
         timer.Tick += (s, e) =>
         {
