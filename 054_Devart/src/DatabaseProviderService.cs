@@ -11,7 +11,7 @@ using System.IO;
 /// Provider list filled on first use, either from the child containers of the root container or
 /// from a cache stream.
 /// </summary>
-class DatabaseProviderList : IDatabaseProviderService
+class DatabaseProviderList : IDatabaseProviderService, ICacheable
 {
   private bool IsInitialized = false;
   private List<DatabaseProviderInfo> providers;
@@ -176,7 +176,7 @@ class DatabaseProviderList : IDatabaseProviderService
 /// Provider entry that resolves the real provider only when needed. The cached fields are filled
 /// only by the stream constructor.
 /// </summary>
-class DatabaseProviderInfo : IDatabaseProvider
+class DatabaseProviderInfo : IDatabaseProvider, IFactory
 {
     private IDatabaseProvider provider;
     private string nameToCache;
