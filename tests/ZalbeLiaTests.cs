@@ -424,6 +424,23 @@ namespace Tests
       Assert.Equal(new[] { 41, 8, 23, 50 }, RenamePlaces(new System.Drawing.Point(9, 2)));
     }
 
+    // The member list's Return (the completion's insert, through the SQL editor's ReplaceText) leaves the caret after
+    // the inserted word with nothing selected, so the next typed characters follow the word.
+    [Fact]
+    public void AnInsertedCompletionItemLeavesTheCaretAfterItWithNothingSelected()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+        form.Controls.Add((System.Windows.Forms.Control)editor);
+        editor.Text = "SELECT * FROM @tv t WHERE t.";
+        editor.ReplaceText(new System.Drawing.Point(28, 0), new System.Drawing.Point(28, 0), "id");
+        Assert.True(editor.Selection.IsEmpty);
+        Assert.Equal(new System.Drawing.Point(30, 0), editor.CaretPosition);
+      }
+    }
+
     // A compound action of the SQL editor (Rename keeps one open while the user types in its field): each edit in it
     // is told at once (TextChanged, which the rename's markers and the display follow), and one undo takes back all
     // of its edits (Escape's rollback, CompoundAction.Cancel).

@@ -254,7 +254,10 @@ namespace VelneNo.Editor
     public void Insert(string text)
     {
       if (!string.IsNullOrEmpty(text))
+      {
         GetSelection().InsertText(text, SelectionType.Stream);
+        Selection.Clear(); // 080's InsertText leaves the text it inserted selected
+      }
     }
 
     /// <summary>Inserts <paramref name="text"/> at the caret; the caret stays at the insert point.</summary>

@@ -456,7 +456,7 @@ namespace Devart.SytaTor.ZalbeLia
 				new KeyValuePair<Devart.Shell.TextSpan, string>(editableMarker.Span, text)
 			}));
 			// IgnoreTextChanges stays set for the duration of the replace, so its TextChanged
-			// events do not move the session span or position.
+			// events move the session span and position but do not end the session.
 			IgnoreTextChanges = true;
 			try
 			{
@@ -629,10 +629,8 @@ namespace Devart.SytaTor.ZalbeLia
 
 		private bool OnTextChanged(TextChangedZalbeLiaArgs args)
 		{
-			if (!IgnoreTextChanges)
-			{
-				UpdateSnippetData(args.StartPoint, args.OldEndPoint, args.NewEndPoint);
-			}
+			// The copies to a field's dependents (IgnoreTextChanges) move the span and the end place too.
+			UpdateSnippetData(args.StartPoint, args.OldEndPoint, args.NewEndPoint);
 			return false;
 		}
 
@@ -642,7 +640,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			// A change that starts inside the session span, or at its end while a field is being
 			// edited that does not contain the change point, ends the session.
-			if (snippetData.SpanTextChanged().Contains(startPoint) != 0 || (snippetData.SpanTextChanged().End == startPoint && snippetData.EditedMarker() != null && snippetData.EditedMarker().Span.Contains(startPoint) != 0))
+			if (!IgnoreTextChanges && (snippetData.SpanTextChanged().Contains(startPoint) != 0 || (snippetData.SpanTextChanged().End == startPoint && snippetData.EditedMarker() != null && snippetData.EditedMarker().Span.Contains(startPoint) != 0)))
 			{
 				EndEditingMode();
 				return;
