@@ -44,6 +44,13 @@ namespace Devart.SytaTor.MySql
     public void Refresh(IDbConnectionExtension connection)
     {
       properties["ServerVersion"] = ((System.Data.Common.DbConnection)connection).ServerVersion;
+      // The server's password lifetime in days (0: never), from which 019's user page dates a default expiry.
+      if (IsPropertySupported("DefaultPasswordLifeTime"))
+        using (System.Data.IDbCommand command = ((System.Data.Common.DbConnection)connection).CreateCommand())
+        {
+          command.CommandText = "SELECT @@default_password_lifetime";
+          properties["DefaultPasswordLifeTime"] = Convert.ToInt32(command.ExecuteScalar());
+        }
     }
 
     public bool IsPropertySupported(string propertyName)
@@ -64,6 +71,8 @@ namespace Devart.SytaTor.MySql
           return IsMariaDb && version >= 100100;
         case "SupportsExplainAnalyze":
           return !IsMariaDb && version >= 80018;
+        case "DefaultPasswordLifeTime":
+          return IsMariaDb ? version >= 100403 : version >= 50704;
         case "SupportsExplainJsonFormatVersion1":
           return !IsMariaDb && version >= 50605;
         default:
