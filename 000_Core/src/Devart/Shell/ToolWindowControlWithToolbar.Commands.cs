@@ -43,7 +43,7 @@ namespace Devart.Shell
       boundItems.Add(new System.Collections.Generic.KeyValuePair<BarItem, ICommand>(item, command));
       item.ItemClick += delegate
       {
-        ServiceManager.Commands.InvokeCommand(commandName, commandGroup, this);
+        ServiceManager.Commands.InvokeCommand(command, this, new ICommandTarget[] { this });
       };
     }
   }
