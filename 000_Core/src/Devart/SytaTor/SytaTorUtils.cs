@@ -54,7 +54,7 @@ namespace Devart.SytaTor
         return connectable.ConnectionSupport.DataConnection;
       if (!orFirst)
         return null;
-      IDataConnectionService connections = ServiceManager.TryGetService<IDataConnectionService>();
+      IDataConnectionService connections = ServiceManager.GetService<IDataConnectionService>();
       return connections == null || connections.Count == 0 ? null : connections[0];
     }
 
