@@ -342,9 +342,9 @@ namespace Devart.SytaTor.Wizards
 
 		protected override string GetFinalResultText()
 		{
-			// With no terminal message, the count is reported, for example "0 errors" after a
-			// clean run.
-			if (string.IsNullOrEmpty(errorMessage))
+			// With no terminal message, the count of ignored errors is reported; a clean run has
+			// no description.
+			if (string.IsNullOrEmpty(errorMessage) && errorCount > 0)
 				return string.Format(CultureInfo.CurrentCulture, DbStringsRes.FinishPage_MessageErrorsOccured, errorCount);
 			// Several errors plus a terminal message point the user to the Output window instead
 			// of repeating one message.
