@@ -103,6 +103,7 @@ namespace Tests
         }
         Assert.Equal(2, done);
         Assert.Equal(WizardResultState.Finish, wizard.Result.State);
+        Assert.True(string.IsNullOrEmpty(wizard.Result.Description), wizard.Result.Description); // no error count beside the success
         using (var connection = (System.Data.IDbConnection)typeof(MySqlProviderTests).GetMethod("Connect", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null))
         using (var command = connection.CreateCommand())
         {
@@ -120,6 +121,25 @@ namespace Tests
         studio.Dispose();
         ServiceRegistrations.Restore(shell, previous);
         File.Delete(file);
+      }
+    }
+
+    // From a fresh start the import takes the first saved connection (its provider makes the wizard), though the
+    // connection list has not been asked for yet in the session.
+    [Fact]
+    public void TheFirstSavedConnectionIsTheCurrentOneBeforeTheConnectionListIsUsed()
+    {
+      Guid[] service = { typeof(IDataConnectionService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(service);
+      var saved = Mock.Of<IDataConnection>();
+      ServiceManager.RegisterService(service[0], _ => Mock.Of<IDataConnectionService>(s => s.Count == 1 && s[0] == saved));
+      try
+      {
+        Assert.Same(saved, SytaTorUtils.GetCurrentConnection(true));
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(service, previous);
       }
     }
 

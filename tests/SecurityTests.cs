@@ -476,6 +476,21 @@ namespace Tests
       });
     }
 
+    // Apply ends with the user's general page dating a default password expiry by the server's password lifetime,
+    // which the MySQL connection reads as it opens (a flag stood in its place, and its cast stopped Apply).
+    [Fact]
+    public void ApplyOnTheUsersGeneralPageTakesTheLocalServersPasswordLifetime()
+    {
+      OnLocalServer(hierarchy =>
+      {
+        hierarchy.ConnectionSupport.Open();
+        var user = new MySqlUser("ann", "%", hierarchy.ConnectionSupport) { IsNotCreated = false, AuthenticationPlugin = "mysql_native_password" };
+        using (var control = EditOn("MySqlUserEditors.MySqlUserEditorPage", user))
+          Assert.Equal(ApplyChangesResult.Success, control.ApplyChanges()); // nothing changed: no script runs
+        Assert.IsType<int>(hierarchy.ConnectionSupport.ServerInformation.GetProperty("DefaultPasswordLifeTime"));
+      });
+    }
+
     // A MySQL 8 server that the user's general page also asks for its login and embedded state.
     class MySqlLoginServer : MySqlServer
     {
@@ -593,6 +608,9 @@ namespace Tests
           window.Refreshing = false;
           window.UpdateNow();
           Assert.True(window.Item.Enabled);
+          // A click runs the command on this window alone, whatever window is active (a SQL document's Save would save it).
+          window.Item.PerformClick();
+          Moq.Mock.Get(ServiceManager.Commands).Verify(s => s.InvokeCommand(refresh.Object, window, Moq.It.Is<IEnumerable<ICommandTarget>>(chain => chain.Single() == window)));
           window.Refreshing = true;
           window.UpdateNow();
           Assert.False(window.Item.Enabled);
