@@ -346,6 +346,17 @@ namespace Tests
       Assert.Equal(new TextSpan(new System.Drawing.Point(32, 0), new System.Drawing.Point(34, 0)), copy.Span);
     }
 
+    // A snippet field's copies (Rename's other places of the name) are marked: the text options' colour gives their
+    // markers a dotted frame that shows.
+    [Fact]
+    public void ASnippetFieldsCopiesAreFramedInTheTextOptionsColour()
+    {
+      typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+      var colours = (System.Collections.Generic.SortedList<string, Devart.Shell.Common.ColoredElement>)ServiceManager.Options.GetOptionGroup("Text").GetValue("FontColorsOptions");
+      var copy = new DependentMarker(null, new TextSpan(new System.Drawing.Point(8, 0), new System.Drawing.Point(14, 0)), colours["DependentSnippetMarker"]);
+      Assert.True(copy.DrawBorder && copy.BorderColor.A == 255);
+    }
+
     // Rename in the editor (j6's RenameController, made by 022's factory): the refactoring engine finds the script's
     // DECLAREd variable under the caret, and the rename's snippet puts its field at the place under the caret, the
     // variable's name, and its uses after it (the script's scope holds each use as a reference); on a keyword there is

@@ -298,6 +298,8 @@ namespace j6
             if (dialog.DialogResult != DialogResult.OK)
             {
                 dialog.ShowDialog();
+                // Mono gives the keyboard back to no window when the dialog closes: the editor takes it, for the session's keys.
+                Control.FromChildHandle(this.host.Handle)?.Focus();
             }
         }
 

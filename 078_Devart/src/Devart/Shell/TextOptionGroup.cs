@@ -178,9 +178,9 @@ namespace Devart.Shell
 			textElement=new TextElement(FontStyle.Regular, Color.FromArgb(43, 145, 175), Color.Transparent, TextEditorSR.TextEditorOption_LineNumbers);
 			textElement.EnabledControls=TextElementControls.AllArray;
 			styles["LineNumbers"]=textElement;
-			// A code snippet's fields while it is edited (022's snippet controllers read them).
+			// A code snippet's fields while it is edited (022's snippet controllers read them); a field's copies are framed by dots in their fore colour.
 			styles["SnippetField"] = new TextElement(FontStyle.Regular, Color.Empty, Color.FromArgb(204, 232, 255), "SnippetField", TextElementControls.BackColorArray, true);
-			styles["DependentSnippetMarker"] = new TextElement(FontStyle.Regular, Color.Empty, Color.Transparent, "DependentSnippetMarker", TextElementControls.BackColorArray, true);
+			styles["DependentSnippetMarker"] = new TextElement(FontStyle.Regular, Color.Gray, Color.Transparent, "DependentSnippetMarker", TextElementControls.BackColorArray, true);
 			
 			// Without the advanced feature only the five basic elements exist, so code that looks
 			// up any other key must allow for the entry being absent.
@@ -301,7 +301,7 @@ namespace Devart.Shell
 			textElement.EnabledControls = TextElementControls.AllArray;
 			styles["LineNumbers"] = textElement; 
 			styles["SnippetField"] = new TextElement(FontStyle.Regular, Color.Empty, Color.FromArgb(38, 79, 120), "SnippetField", TextElementControls.BackColorArray, true);
-			styles["DependentSnippetMarker"] = new TextElement(FontStyle.Regular, Color.Empty, Color.Transparent, "DependentSnippetMarker", TextElementControls.BackColorArray, true);
+			styles["DependentSnippetMarker"] = new TextElement(FontStyle.Regular, Color.Silver, Color.Transparent, "DependentSnippetMarker", TextElementControls.BackColorArray, true);
 			
 			if (!ServiceManager.GetService<IShell>().InitParameters.Features.AdvancedFontsColorsList)
 			{
