@@ -1257,6 +1257,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         cell = new Rectangle(swatch.Right + 3, cell.Y, Math.Max(0, cell.Right - swatch.Right - 3), cell.Height);
         text = color.IsNamedColor ? color.Name : text;
       }
+      if (column.ColumnEdit != null && column.ColumnEdit.AllowHtmlDraw == DefaultBoolean.True)
+      {
+        // An HTML editor's text is markup: its tags and character references are drawn, not shown.
+        DevExpress.Utils.Text.StringPainter.Default.DrawString(cache, DevExpress.Utils.Text.StringPainter.Default.Calculate(cache.Graphics, appearance, text, Rectangle.Inflate(cell, -3, -2)));
+        return;
+      }
       TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
       flags |= appearance.TextOptions.WordWrap == WordWrap.Wrap ? TextFormatFlags.WordBreak : TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine;
       TextRenderer.DrawText(cache.Graphics, text, appearance.Font ?? font, Rectangle.Inflate(cell, -3, 0), fore, flags);
