@@ -237,7 +237,7 @@ namespace Tests
         IDbScript script = support.CreateScript("SELECT 1;\nSELECT ';' AS `a;b` -- c;\n;\nDELIMITER //\nCREATE PROCEDURE p() BEGIN SELECT 1; END//\n");
         var statements = script.Statements.Cast<ISqlStatement>().ToList();
         Assert.Equal(new[] { "SELECT 1", "SELECT ';' AS `a;b` -- c;", "CREATE PROCEDURE p() BEGIN SELECT 1; END" }, statements.Select(s => s.Text));
-        Assert.Equal(new[] { 1, 2, 5 }, statements.Select(s => s.LineNumber));
+        Assert.Equal(new[] { 0, 1, 4 }, statements.Select(s => s.LineNumber)); // from 0: the executor adds 1 for the Error List
       }
     }
 

@@ -51,7 +51,7 @@ namespace Devart.Data.SqlServer
 
       public int LineNumber { get; private set; }
 
-      public int LinePosition { get { return 1; } }
+      public int LinePosition { get { return 0; } }
 
       public int Length { get { return Text.Length; } }
 

@@ -76,7 +76,7 @@ namespace Devart.SytaTor.MySql
         }
         catch (Exception ex)
         {
-          var error = new ScriptErrorEventArgs(ex, statement.LineNumber, 1);
+          var error = new ScriptErrorEventArgs(ex, statement.LineNumber + 1, 1);
           if (Error != null)
             Error(this, error);
           if (!error.Ignore)
@@ -108,7 +108,7 @@ namespace Devart.SytaTor.MySql
       return running;
     }
 
-    /// <summary>The statements of <paramref name="text"/>, each with its offset and line; empty ones are dropped.</summary>
+    /// <summary>The statements of <paramref name="text"/>, each with its offset and line (from 0, as the SQL document's executor adds them); empty ones are dropped.</summary>
     internal static ArrayList Split(string text)
     {
       var list = new ArrayList();
@@ -168,7 +168,7 @@ namespace Devart.SytaTor.MySql
       if (trimmed.Length == 0)
         return;
       int offset = start + statement.IndexOf(trimmed, StringComparison.Ordinal);
-      int lineNumber = 1;
+      int lineNumber = 0;
       for (int k = 0; k < offset; k++)
         if (text[k] == '\n')
           lineNumber++;
