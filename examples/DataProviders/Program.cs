@@ -62,7 +62,7 @@ static class Program
     }
     catch (Exception e)
     {
-      Console.WriteLine(Environment.GetEnvironmentVariable("B01DEBUG") != null ? e.ToString() : e.GetType().FullName + ": " + e.Message);
+      Console.WriteLine(e.GetType().FullName + ": " + e.Message);
       return 1;
     }
     finally

@@ -11,8 +11,9 @@ namespace BigcommerceService
     {
       using (var store = new StoreService(int.Parse(args[0])))
       {
-        foreach (string name in new[] { "Kettle", "Toaster", "Blender" })
-          store.Add("products", new Dictionary<string, string> { { "name", name } });
+        string[] names = { "Kettle", "Toaster", "Blender" };
+        for (int i = 0; i < names.Length; i++)
+          store.Add("products", new Dictionary<string, string> { { "id", (i + 1).ToString() }, { "name", names[i] } });
         Console.WriteLine("Bigcommerce store stand-in on 127.0.0.1:" + args[0]);
         Console.In.ReadToEnd();
       }

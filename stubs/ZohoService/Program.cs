@@ -11,7 +11,7 @@ namespace ZohoService
     {
       using (var service = new CrmService(int.Parse(args[0]), "tk1"))
       {
-        service.AddModule("Leads", new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
+        service.AddModule("Leads", new[] { "Lead Owner", "OwnerLookup", "false" }, new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
         service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "1" }, { "Last Name", "Kim" }, { "Company", "Kim Bakery" }, { "Email", "kim@example.org" } });
         service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "2" }, { "Last Name", "Lou" }, { "Company", "Lou Garage" }, { "Email", "lou@example.org" } });
         Console.WriteLine("Zoho stand-in on 127.0.0.1:" + args[0]);
