@@ -282,6 +282,8 @@ namespace Tests
         new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, location).Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
       EventHandler fill = null;
       string[] gitKinds = null;
+      VersionControlType[] offered = null;
+      string folderError = null;
       fill = (sender, e) =>
       {
         var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
@@ -290,6 +292,12 @@ namespace Tests
         System.Windows.Forms.Application.Idle -= fill;
         var kinds = ((DevExpress.XtraEditors.ImageComboBoxEdit)form.GetType().GetField("cbSourceControlSystem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Properties.Items.Cast<DevExpress.XtraEditors.Controls.ImageComboBoxItem>();
         gitKinds = kinds.Where(k => (VersionControlType)k.Value == VersionControlType.Git).Select(k => k.Description).ToArray();
+        offered = kinds.Select(k => (VersionControlType)k.Value).ToArray();
+        // OK on the working folder editor with its fields empty keeps the dialog open and shows the folder's error beside it.
+        Invoke(form, "btOk_Click", null, EventArgs.Empty);
+        object folderEditor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        folderError = ((DevExpress.XtraEditors.BaseEdit)folderEditor.GetType().GetField("edDatabaseFolder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(folderEditor)).ErrorText;
+        Assert.Equal(System.Windows.Forms.DialogResult.None, form.DialogResult);
         Invoke(form, "SetCurrentEditorType", VersionControlType.Git);
         object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         object model = editor.GetType().GetProperty("ViewModel").GetValue(editor);
@@ -309,6 +317,11 @@ namespace Tests
       var linked = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("shop scripts");
       Assert.Equal(folders[1], linked.ServerUri);
       Assert.Equal(new[] { "Git" }, gitKinds); // the kinds' list names Git once (its second names are no rows of their own)
+      Assert.DoesNotContain(VersionControlType.Conversation, offered); // kinds with no editor are not offered
+      Assert.Equal(Devart.SytaTor.VersionControlSR.EmptyFolderName, folderError);
+      // The next start reads the link that the dialog wrote (a remote one: no local folder) back from vc.xml.
+      var next = (IVersionControlService)Activator.CreateInstance(studio.GetType("Devart.SytaTor.VersionControl.VersionControlService", true), true);
+      Assert.Equal(folders[1], ((GitRepositoryInfo)next.FindRepository("shop scripts")).ServerUri);
     }
 
     // 020's Link command on a database: the link wizard opens on its link page with the database's name and the stored

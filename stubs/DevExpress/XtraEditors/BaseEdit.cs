@@ -94,7 +94,7 @@ namespace DevExpress.XtraEditors
       Invalidate();
     }
 
-    /// <summary>The error the editor shows (its tool tip); empty when it has none.</summary>
+    /// <summary>The error the editor shows (the error icon beside it, the text its tool tip); empty when it has none.</summary>
     public string ErrorText
     {
       get { return errorText; }
@@ -104,11 +104,15 @@ namespace DevExpress.XtraEditors
         if (toolTip == null)
           toolTip = new ToolTip();
         toolTip.SetToolTip(this, errorText);
+        if (errorProvider == null)
+          errorProvider = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
+        errorProvider.SetError(this, errorText);
       }
     }
 
     private string errorText = string.Empty;
     private ToolTip toolTip;
+    private ErrorProvider errorProvider;
 
     /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
     protected override void OnEnter(EventArgs e)

@@ -74,12 +74,7 @@ namespace Devart.SytaTor.VersionControl
 		public override void CopyToRepositoryInfo(IRepositoryInfo repositoryInfo)
 		{
 			base.CopyToRepositoryInfo(repositoryInfo);
-			// A stored model without a local folder is rejected as an old format. Base values are
-			// already copied into repositoryInfo when this throws.
-			if (string.IsNullOrEmpty(repositoryInfo.LocalFolder))
-			{
-				throw new ObsoleteRepositoryInfoException(string.Format(CompareSR.Serialization_OldFileMessage, ServerUri));
-			}
+			// A link to a remote repository has no local folder (the repository editor clears it): it is read as it was saved.
 			GitRepositoryInfo info = (GitRepositoryInfo)repositoryInfo;
 			info.Branch = Branch;
 			info.ServerUri = ServerUri;

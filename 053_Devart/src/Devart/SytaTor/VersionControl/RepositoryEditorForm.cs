@@ -114,9 +114,9 @@ namespace Devart.SytaTor.VersionControl
         {
             ImageList list = UIUtils.GetVersionControlImageList();
             this.cbSourceControlSystem.Properties.SmallImages = list;
-            // There is one combo item per enum value. The image index is -1 when the image list
-            // has no key matching the value's name.
-            foreach (VersionControlType item in Enum.GetValues(typeof(VersionControlType)).Cast<VersionControlType>().Distinct())
+            // There is one combo item per enum value that CreateRepositoryEditor has an editor for (Conversation and
+            // Scripts Archive have none). The image index is -1 when the image list has no key matching the value's name.
+            foreach (VersionControlType item in Enum.GetValues(typeof(VersionControlType)).Cast<VersionControlType>().Distinct().Where(t => t != VersionControlType.Conversation && t != VersionControlType.ScriptsArchive))
             {
                 this.cbSourceControlSystem.Properties.Items.Add(new DevExpress.XtraEditors.Controls.ImageComboBoxItem(VersionControlUtils.GetVersionControlTypeDisplayName(item), item, list.Images.IndexOfKey(item.ToString())));
             }
@@ -271,8 +271,7 @@ namespace Devart.SytaTor.VersionControl
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static Control CreateRepositoryEditor(VersionControlType type)
         {
-            // Every VersionControlType value must have a case here. An unlisted type throws as
-            // soon as it is chosen, since PopulateImageComboBox offers every enum value.
+            // Every VersionControlType value that PopulateImageComboBox offers must have a case here.
             switch (type)
             {
                 case VersionControlType.WorkingFolder:
