@@ -183,7 +183,7 @@ namespace Tests
   
 
     // The metadata collections: a function called by name takes its parameters from "Arguments", a composite
-    // type is found through "Types" and "CompositeTypeAttributes", "Schemas" tells the user's schemas.
+    // type is found through "Types" and "CompositeTypeAttributes", "Schemas" tells the user's schemas, "Tables" lists a table.
     [Fact]
     public void AFunctionsParametersACompositeTypeAndTheSchemasComeFromTheMetadataCollections()
     {
@@ -208,6 +208,8 @@ namespace Tests
         Assert.Equal(new object[] { "public.x07_pair", 2 }, new[] { composite.GetProperty("FullName").GetValue(type), columns.GetType().GetProperty("Count").GetValue(columns) });
         DataTable schemas = ((System.Data.Common.DbConnection)connection).GetSchema("Schemas");
         Assert.Equal(new object[] { 1, 2 }, new[] { schemas.Select("name = 'pg_catalog'")[0]["nsptyp"], schemas.Select("name = 'public'")[0]["nsptyp"] });
+        Command(connection, "CREATE TABLE IF NOT EXISTS x07_listed (n integer)").ExecuteNonQuery();
+        Assert.Single(((System.Data.Common.DbConnection)connection).GetSchema("Tables", new[] { "public", "x07_listed" }).Rows);
       }
     }
 

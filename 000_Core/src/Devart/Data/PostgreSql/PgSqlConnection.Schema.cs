@@ -8,7 +8,8 @@ namespace Devart.Data.PostgreSql
   /// The connection's metadata collections (GetSchema), which no file of the provider holds; written from their
   /// callers: the function call's parameters ("Arguments": Name, DataTypeOID, DataType, Direction), the composite
   /// types ("Types": schema, name, oid; "CompositeTypeAttributes": name, oid, typetype, columnlength, typelength) and
-  /// the schema list ("Schemas": name, nsptyp, 2 for a user's schema). A restriction is a LIKE pattern; null or a
+  /// the schema list ("Schemas": name, nsptyp, 2 for a user's schema) and the tables that the provider's collection
+  /// names list ("Tables": schema, name). A restriction is a LIKE pattern; null or a
   /// missing one matches all.
   /// </summary>
   internal partial class PgSqlConnection
@@ -16,6 +17,7 @@ namespace Devart.Data.PostgreSql
     static readonly string[][] SchemaQueries =
     {
       new[] { "Schemas", "SELECT n.nspname AS name, CASE WHEN n.nspname LIKE 'pg\\_%' OR n.nspname = 'information_schema' THEN 1 ELSE 2 END AS nsptyp FROM pg_namespace n WHERE n.nspname LIKE :r0 ORDER BY 1" },
+      new[] { "Tables", "SELECT t.table_schema AS schema, t.table_name AS name FROM information_schema.tables t WHERE t.table_type = 'BASE TABLE' AND t.table_schema LIKE :r0 AND t.table_name LIKE :r1 ORDER BY 1, 2" },
       new[] { "Types", "SELECT n.nspname AS schema, t.typname AS name, t.oid::int AS oid FROM pg_type t JOIN pg_namespace n ON n.oid = t.typnamespace JOIN pg_roles o ON o.oid = t.typowner " +
         "WHERE n.nspname LIKE :r0 AND t.typname LIKE :r1 AND o.rolname LIKE :r2 AND t.typtype::text LIKE :r3 AND t.oid::text LIKE :r4 ORDER BY 1, 2" },
       new[] { "CompositeTypeAttributes", "SELECT a.attname AS name, a.atttypid::int AS oid, CASE at.typtype WHEN 'c' THEN 'composite' ELSE 'base' END AS typetype, a.atttypmod AS columnlength, at.typlen::int AS typelength " +
