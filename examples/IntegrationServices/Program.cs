@@ -49,7 +49,7 @@ static class Program
       $"SELECT id, name, born FROM {prefix}_people ORDER BY id",
       people, myManager, "Devart.Data.MySql", MySql + ";Password=" + Password, ("TableName", $"{prefix}_people"));
     using (IDbConnection my = Open("Devart.Data.MySql", MySql + ";Password=" + Password))
-      Console.WriteLine($"  MariaDB {prefix}_people now: " + string.Join(", ", Rows(my, $"SELECT id, name, born FROM {prefix}_people ORDER BY id")));
+      Console.WriteLine($"  MariaDB {prefix}_people now: " + string.Join(", ", Rows(my, $"SELECT id, name, CAST(born AS CHAR) FROM {prefix}_people ORDER BY id")));
 
     // The stand-in of a Magento 2 store on a free port of 127.0.0.1.
     var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -107,7 +107,7 @@ static class Program
   static (ComponentMetaData100, CManagedComponentWrapper) Place(Package package, PipelineComponent component, ConnectionManagerBase manager, string invariantName, string connectionString)
   {
     var metaData = new ComponentMetaData100(component) { Name = component.GetType().Name };
-    metaData.Fired += (s, e) => { if (e.Kind != "Information") Console.WriteLine($"  {metaData.Name} {e.Kind}: {e.Description}"); };
+    metaData.Fired += (s, e) => { if (e.Kind != "Information" || Environment.GetEnvironmentVariable("SSIS_INFO") != null) Console.WriteLine($"  {metaData.Name} {e.Kind}: {e.Description}"); };
     CManagedComponentWrapper design = metaData.Instantiate();
     design.ProvideComponentProperties();
     var kind = (DtsConnectionAttribute)Attribute.GetCustomAttribute(manager.GetType(), typeof(DtsConnectionAttribute));
@@ -161,7 +161,7 @@ static class Program
     IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
     foreach (IDTSOutputColumn100 column in outputColumns)
     {
-      var offered = (VirtualInputColumn100)virtualInput.VirtualInputColumnCollection.New();
+      var offered = (VirtualInputColumn100)((VirtualInputColumnCollection100)virtualInput.VirtualInputColumnCollection).New();
       offered.Name = column.Name;
       offered.LineageID = column.LineageID;
       offered.SetDataTypeProperties(column.DataType, column.Length, column.Precision, column.Scale, column.CodePage);
@@ -188,10 +188,23 @@ static class Program
     source.PostExecute();
     Console.WriteLine($"  rows read ({buffer.RowCount}): " + string.Join(", ", Enumerable.Range(0, buffer.RowCount).Select(i => Row(buffer, i, outputColumns.Count))));
 
+    // The engine hands the rows on in a buffer of their own, then an empty one that ends the rowset.
+    var rows = new PipelineBuffer(columns.ToArray());
+    for (int r = 0; r < buffer.RowCount; r++)
+    {
+      buffer.CurrentRow = r;
+      rows.AddRow();
+      for (int i = 0; i < outputColumns.Count; i++)
+        rows[i] = buffer[i];
+    }
+    buffer = rows;
     buffer.CurrentRow = -1;
     destination.BufferManager = buffers;
     destination.PreExecute();
     destination.ProcessInput(input.ID, buffer);
+    var end = new PipelineBuffer(columns.ToArray());
+    end.SetEndOfRowset();
+    destination.ProcessInput(input.ID, end);
     destination.PostExecute();
     IDTSOutput100 errorOutput = destinationMeta.OutputCollection[0];
     var redirected = Enumerable.Range(0, buffer.RowCount).Where(i => buffer.GetRowOutput(i) == errorOutput.ID).ToList();
