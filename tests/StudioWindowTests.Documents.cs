@@ -155,6 +155,55 @@ namespace Tests
       Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
     }
 
+    // Two files in tabs: the second (the last tab), typed into and closed with File > Close and No while its
+    // editor has the focus, leaves the first shown; the studio keeps running and the first file takes what is typed.
+    [Fact]
+    public void TheLastTabClosedWhileItsEditorHasTheFocusLeavesTheFirstDocumentShown()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      File.WriteAllText(Path.Combine(home, "b.sql"), "select 2;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Open(Path.Combine(home, "b.sql"));
+        Click(500, 400);
+        Xdotool("type world");
+        Click(215, 101); // File
+        Click(230, 169); // Close: the prompt (Yes, No, Cancel)
+        Click(697, 563); // No
+        Click(500, 400); // into a.sql's editor
+        Assert.False(studio.HasExited, "the studio ended after the close");
+        Xdotool("key Return type hello");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(Path.Combine(home, "a.sql")));
+      Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
+    }
+
+    // A saved MySQL .sql whose design lists the document's views (the Pivot Grid's among them, which no part of
+    // the build gives) reopens from the start as the SQL document, with its view bar under the editor.
+    [Fact]
+    public void ASavedSqlFileWhoseDesignListsItsViewsReopensAsTheSqlDocument()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      File.WriteAllText(Path.Combine(home, "a.sql.design"), "<Document><Properties><Type>SQL Document Design</Type>" +
+        "<DatabaseProvider>c5a0b136-cded-4a8b-a374-957139fdace2</DatabaseProvider></Properties><Views><View Name=\"Design\" Visible=\"false\"/>" +
+        "<View Name=\"Code\" Visible=\"true\"/><View Name=\"Profiler\" Visible=\"false\"/><View Name=\"PivotGrid\" Visible=\"false\"/></Views></Document>");
+      using (Process studio = Start("a.sql /nosplash"))
+      using (Bitmap bar = new Bitmap(800, 14))
+      {
+        using (Graphics graphics = Graphics.FromImage(bar))
+          graphics.CopyFromScreen(160, 737, 0, 0, bar.Size);
+        int dark = 0;
+        for (int y = 0; y < bar.Height; y++)
+          for (int x = 0; x < bar.Width; x++)
+            dark += bar.GetPixel(x, y).GetBrightness() < 0.4f ? 1 : 0;
+        Assert.True(dark > 50, "no view bar under the editor: " + dark);
+        Exit(studio);
+      }
+    }
+
     // The Window menu lists the open documents as its own entries; the first, chosen, becomes the
     // active document: what is typed is saved by File > Save to the first file.
     [Fact]
