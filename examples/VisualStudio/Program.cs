@@ -26,7 +26,8 @@ static class Program
   }
 }
 
-// A COM object of the IDE: its calls go to the answer given by the method's name; a call not answered gives nothing.
+// A COM object of the IDE: its calls go to the answer given by the method's name; a call not answered (or answered
+// with what the call does not return) gives nothing.
 sealed class IdeObject : RealProxy, System.Runtime.Remoting.IRemotingTypeInfo
 {
   readonly Func<string, object[], object> answer;
@@ -44,6 +45,8 @@ sealed class IdeObject : RealProxy, System.Runtime.Remoting.IRemotingTypeInfo
     object[] args = call.Args;
     object result = answer(call.MethodName, args);
     Type type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+    if (result != null && !type.IsInstanceOfType(result) && type != typeof(void))
+      result = null;
     if (result == null && type.IsValueType && type != typeof(void))
       result = Activator.CreateInstance(type);
     return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
@@ -103,6 +106,7 @@ sealed class Ide : Ole.IServiceProvider
     var tasks = new Microsoft.VisualStudio.Threading.JoinableTaskContext();
     Add<SVsTaskSchedulerService>(IdeObject.Of<IVsTaskSchedulerService>((m, a) => m == "GetAsyncTaskContext" ? tasks : null, typeof(IVsTaskSchedulerService2)));
     Add<SVsUIShell>(IdeObject.Of<IVsUIShell>(UIShell));
+    Add<SVsStatusbar>(IdeObject.Of<IVsStatusbar>((m, a) => { if (m == "SetText") reported.Add("status bar: " + a[0]); return 0; }));
   }
 
   // The IDE builds the solution and tells the listeners when it is done.
@@ -140,6 +144,8 @@ sealed class Ide : Ole.IServiceProvider
         packages.Select(p => p.CreateTool(ref slot)).ToList();
       args[2] = panes.ContainsKey(slot) ? Frame(panes[slot]) : null;
     }
+    else if (method == "GetToolWindowEnum")
+      args[0] = IdeObject.Of<IEnumWindowFrames>((m, a) => { if (m == "Next") a[2] = 0u; return 0; });
     else if (method == "CreateToolWindow")
     {
       panes[(Guid)args[4]] = args[2];
@@ -150,7 +156,13 @@ sealed class Ide : Ole.IServiceProvider
     return 0;
   }
 
-  IVsWindowFrame Frame(object pane) => IdeObject.Of<IVsWindowFrame>((m, a) => m == "Show" ? ((IVsWindowPane)pane).SetSite(this) : 0, typeof(IVsWindowFrame2));
+  // A frame is docked (its mode, property -3008) and captioned with the pane's caption.
+  IVsWindowFrame Frame(object pane) => IdeObject.Of<IVsWindowFrame>((m, a) =>
+  {
+    if (m == "GetProperty")
+      a[1] = (int)a[0] == -3008 ? 0 : (object)((Microsoft.VisualStudio.Shell.ToolWindowPane)pane).Caption;
+    return m == "Show" ? ((IVsWindowPane)pane).SetSite(this) : 0;
+  }, typeof(IVsWindowFrame2));
 
   T Site<T>() where T : IVsPackage, new()
   {
@@ -232,6 +244,7 @@ sealed class Ide : Ole.IServiceProvider
     var workspace = new Workspace(file, references);
     Add<Microsoft.VisualStudio.ComponentModelHost.SComponentModel>(IdeObject.Of<Microsoft.VisualStudio.ComponentModelHost.IComponentModel>((m, a) => m == "GetService" ? workspace : null));
     string folder = Path.GetDirectoryName(file), output = Path.Combine(folder, "bin", "Sample.dll");
+    Directory.CreateDirectory(Path.GetDirectoryName(output));
     build = () => workspace.CurrentSolution.Projects.Single().GetCompilationAsync().Result.Emit(output).Success;
     EnvDTE.Project project = IdeObject.Of<EnvDTE.Project>((m, a) => m switch
     {
@@ -246,7 +259,7 @@ sealed class Ide : Ole.IServiceProvider
     var function = IdeObject.Of<EnvDTE.CodeFunction>((m, a) => m switch
     {
       "get_Name" => "Main", "get_Language" => EnvDTE.CodeModelLanguageConstants.vsCMLanguageCSharp, "get_ProjectItem" => item, _ => null
-    });
+    }, typeof(EnvDTE.CodeElement));
     item = IdeObject.Of<EnvDTE.ProjectItem>((m, a) => m switch
     {
       "get_FileNames" => file,
@@ -268,7 +281,7 @@ sealed class Ide : Ole.IServiceProvider
         + "\n" + pane.Caption + " rows: " + string.Join(", ", view.Controls.OfType<ListBox>().Single().Items.Cast<object>())
         + view.Controls.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t != "");
     }
-    return text;
+    return text + (reported.Count > 0 ? "\nreported: " + string.Join(" | ", reported) : "");
   }
 
   // A project's properties as the IDE answers them: OutputPath (the configuration's) or OutputFileName.
