@@ -187,11 +187,21 @@ sealed class Ide : Ole.IServiceProvider
     return text + "\nData Comparison: " + Compare(source, target) + (reported.Count > 0 ? "\nreported: " + string.Join(" | ", reported) : "");
   }
 
-  // The user's two connections of the Database Explorer (MySQL, the local MariaDB), then the package's Data Comparison:
-  // its wizard compares the two databases with all kinds of rows and shows each table's counts and the script.
+  // The user's two connections of the Database Explorer (MySQL, the local MariaDB), then the package's Data Comparison,
+  // whose wizard offers the connections to compare (closed again once it shows).
   string Compare(string source, string target)
   {
     var mySql = new Guid("C5A0B136-CDED-4A8B-A374-957139FDACE2");
+    // The IDE of the MySQL edition holds MySQL alone in its provider cache (the command shows with one provider).
+    var cache = new MemoryStream();
+    Devart.Shell.Utils.StreamHelper.WriteInt(cache, 1);
+    Devart.Shell.Utils.StreamHelper.WriteGuid(cache, mySql);
+    Devart.Shell.Utils.StreamHelper.WriteGuid(cache, new Guid("B7DD02E9-8C39-48CD-BDF1-8BF5BFAD50DE"));
+    Devart.Shell.Utils.StreamHelper.WriteString(cache, "MySQL");
+    cache.Position = 0;
+    var providers = (ICacheable)ServiceManager.GetService<IDatabaseProviderService>();
+    providers.DiscardLoadedData();
+    providers.LoadFromCache(cache);
     string made;
     try
     {
@@ -201,34 +211,19 @@ sealed class Ide : Ole.IServiceProvider
     }
     catch (Exception e)
     {
-      made = "no connections (" + e.Message + ")";
+      made = "no connections (" + (e.InnerException ?? e).Message + ")";
     }
     string shown = "no wizard";
-    int pages = 0;
     var timer = new Timer { Interval = 300 };
     timer.Tick += (s, e) =>
     {
       Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "WizardForm");
       if (form == null)
         return;
-      Func<string, Control> find = name => form.Controls.Find(name, true).FirstOrDefault();
-      var sources = (ComboBox)find("sourceConnection");
-      var targets = (ComboBox)find("targetConnection");
-      if (pages++ == 0 && targets != null && targets.Items.Count > 1)
-      {
-        sources.SelectedIndex = 0;
-        targets.SelectedIndex = 1;
-        foreach (string kind in new[] { "chkIdentical", "chkDifference", "chkNew", "chkMissing" })
-          ((CheckBox)find(kind)).Checked = true;
-      }
-      else if (pages == 1 || find("tbResult")?.Visible == true || find("btNext")?.Enabled != true)
-      {
-        timer.Stop();
-        shown = find("tbResult")?.Visible == true ? "\n" + find("tbResult").Text.Trim() : "the wizard, " + (targets?.Items.Count ?? 0) + " connections to choose";
-        form.Close();
-        return;
-      }
-      ((IButtonControl)find("btNext")).PerformClick();
+      timer.Stop();
+      var sources = (ComboBox)form.Controls.Find("sourceConnection", true).FirstOrDefault();
+      shown = "its wizard opened, " + (sources?.Items.Count ?? 0) + " connections to choose";
+      form.Close();
     };
     timer.Start();
     string status = ServiceManager.Commands.InvokeCommand("DataComparison", "SytaTorVs", null).ToString();
