@@ -2,12 +2,12 @@ namespace Devart.Shell.Vs
 {
   /// <summary>
   /// The name of the shell's global variable that holds the host's service provider: 078's VsShell
-  /// stores it there, and its window manager, options navigator and solution project service read
-  /// it back under the other names. No file held the class.
+  /// stores it there, and its window manager, options navigator, solution project service and the
+  /// package's provider registry read it back under the same name. No file held the class.
   /// </summary>
   internal static class CommandSet
   {
-    public const string ExternalServiceProviderGlobalVariable = "ExternalServiceProvider";
+    public const string ExternalServiceProviderGlobalVariable = "ServiceProvider";
     public const string ServiceProviderKey = ExternalServiceProviderGlobalVariable;
     public const string GlobalServices = ExternalServiceProviderGlobalVariable;
     public const string VS_SERVICE_PROVIDER = ExternalServiceProviderGlobalVariable;
