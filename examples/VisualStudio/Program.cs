@@ -59,6 +59,7 @@ sealed class Ide : Ole.IServiceProvider
   readonly Dictionary<Guid, object> panes = new Dictionary<Guid, object>();
   readonly List<IVsPackage> packages = new List<IVsPackage>();
   readonly List<string> reported = new List<string>();
+  readonly List<string> output = new List<string>();
   EnvDTE.Document activeDocument;
   readonly List<IVsUpdateSolutionEvents> buildListeners = new List<IVsUpdateSolutionEvents>();
   Func<bool> build;
@@ -106,6 +107,12 @@ sealed class Ide : Ole.IServiceProvider
     var tasks = new Microsoft.VisualStudio.Threading.JoinableTaskContext();
     Add<SVsTaskSchedulerService>(IdeObject.Of<IVsTaskSchedulerService>((m, a) => m == "GetAsyncTaskContext" ? tasks : null, typeof(IVsTaskSchedulerService2)));
     Add<SVsUIShell>(IdeObject.Of<IVsUIShell>(UIShell));
+    Add<SVsOutputWindow>(IdeObject.Of<IVsOutputWindow>((m, a) =>
+    {
+      if (m == "GetPane")
+        a[1] = IdeObject.Of<IVsOutputWindowPane>((n, b) => { if (n.StartsWith("OutputString")) output.Add(((string)b[0]).TrimEnd()); return 0; });
+      return 0;
+    }));
     Add<SVsStatusbar>(IdeObject.Of<IVsStatusbar>((m, a) => { if (m == "SetText") reported.Add("status bar: " + a[0]); return 0; }));
   }
 
@@ -184,11 +191,12 @@ sealed class Ide : Ole.IServiceProvider
     text += "\nShow Summary: " + ServiceManager.Commands.InvokeCommand("ShowSummary", "SytaTor", null);
     foreach (var pane in panes)
       text += "; tool window " + pane.Key + ": " + pane.Value.GetType().Name + " showing " + ((Microsoft.VisualStudio.Shell.ToolWindowPane)pane.Value).Window.GetType().Name;
-    return text + "\nData Comparison: " + Compare(source, target) + (reported.Count > 0 ? "\nreported: " + string.Join(" | ", reported) : "");
+    return text + "\nData Comparison: " + Compare(source, target) + (reported.Count > 0 ? "\nreported: " + string.Join(" | ", reported) : "")
+      + (output.Count > 0 ? "\noutput window: " + string.Join(" | ", output) : "");
   }
 
   // The user's two connections of the Database Explorer (MySQL, the local MariaDB), then the package's Data Comparison,
-  // whose wizard offers the connections to compare (closed again once it shows).
+  // whose wizard compares the two databases and shows each table's counts and the script.
   string Compare(string source, string target)
   {
     var mySql = new Guid("C5A0B136-CDED-4A8B-A374-957139FDACE2");
@@ -205,6 +213,9 @@ sealed class Ide : Ole.IServiceProvider
     string made;
     try
     {
+      // In Visual Studio the provider's own package proffers its object factory under the provider's id; the IDE
+      // answers it here with the factory of the package's MySQL provider module.
+      services[mySql] = ServiceManager.Modules.LoadModule(new Guid("B7DD02E9-8C39-48CD-BDF1-8BF5BFAD50DE")).GetService(mySql);
       foreach (string database in new[] { source, target })
         ServiceManager.GetService<IDataConnectionService>().CreateConnection(mySql, "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=" + database, database, false);
       made = "connections " + source + ", " + target;
@@ -214,16 +225,45 @@ sealed class Ide : Ole.IServiceProvider
       made = "no connections (" + (e.InnerException ?? e).Message + ")";
     }
     string shown = "no wizard";
+    int page = 0;
     var timer = new Timer { Interval = 300 };
     timer.Tick += (s, e) =>
     {
       Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "WizardForm");
       if (form == null)
         return;
-      timer.Stop();
-      var sources = (ComboBox)form.Controls.Find("sourceConnection", true).FirstOrDefault();
-      shown = "its wizard opened, " + (sources?.Items.Count ?? 0) + " connections to choose";
-      form.Close();
+      Func<string, Control> find = name => form.Controls.Find(name, true).FirstOrDefault();
+      try
+      {
+        // The first page takes the two connections and all four kinds of rows, the options page stays as it is,
+        // and the finish page shows each table's counts and the script.
+        if (page == 0)
+        {
+          foreach (var pick in new[] { ("sourceConnection", source), ("targetConnection", target) })
+          {
+            var box = (ComboBox)find(pick.Item1);
+            box.SelectedItem = box.Items.Cast<object>().First(c => box.GetItemText(c) == pick.Item2);
+          }
+          foreach (string kind in new[] { "chkIdentical", "chkDifference", "chkNew", "chkMissing" })
+            ((CheckBox)find(kind)).Checked = true;
+          shown = "its wizard compared " + find("sourceConnection").Text + " (" + find("sourceSchema").Text + ") with " + find("targetConnection").Text + " (" + find("targetSchema").Text + ")";
+        }
+        else if (page == 2)
+        {
+          shown += ":\n" + find("tbResult").Text.Replace("\r\n", "\n").TrimEnd();
+          timer.Stop();
+          ((IButtonControl)find("btFinish")).PerformClick();
+          return;
+        }
+        page++;
+        ((IButtonControl)find("btNext")).PerformClick();
+      }
+      catch (Exception ex)
+      {
+        shown += " (" + ex.Message + ")";
+        timer.Stop();
+        form.Close();
+      }
     };
     timer.Start();
     string status = ServiceManager.Commands.InvokeCommand("DataComparison", "SytaTorVs", null).ToString();
