@@ -54,7 +54,7 @@ namespace RepositoryEditors2
     {
       bool valid = NameViewModel.ValidateConnection(validationType);
       if (!string.IsNullOrEmpty(repositoryInfo.RemoteFolder))
-        repositoryInfo.RemoteFolder = VersionControlFactory.CreatePath(repositoryInfo, null).TranslatePath(repositoryInfo.RemoteFolder, RepositoryPathType.OSPath);
+        repositoryInfo.RemoteFolder = VersionControlFactory.CreatePath(repositoryInfo, repositoryInfo.RemoteFolder).TranslatePath(repositoryInfo.RemoteFolder, RepositoryPathType.OSPath);
       return DatabaseFolderViewModel.Validate() & valid;
     }
 
