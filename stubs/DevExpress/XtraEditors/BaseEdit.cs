@@ -94,7 +94,10 @@ namespace DevExpress.XtraEditors
       Invalidate();
     }
 
-    /// <summary>The error the editor shows (the error icon beside it, the text its tool tip); empty when it has none.</summary>
+    /// <summary>
+    /// The error the editor shows (the error icon at its right edge, inside the editor, the text its tool tip); empty
+    /// when it has none. The icon is the editor's own child: a sibling would take a cell of a table layout.
+    /// </summary>
     public string ErrorText
     {
       get { return errorText; }
@@ -104,15 +107,19 @@ namespace DevExpress.XtraEditors
         if (toolTip == null)
           toolTip = new ToolTip();
         toolTip.SetToolTip(this, errorText);
-        if (errorProvider == null)
-          errorProvider = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
-        errorProvider.SetError(this, errorText);
+        if (errorIcon == null)
+        {
+          errorIcon = new PictureBox { Image = DefaultErrorIcon, SizeMode = PictureBoxSizeMode.Zoom, Width = 16, Dock = DockStyle.Right, Visible = false };
+          Controls.Add(errorIcon);
+        }
+        toolTip.SetToolTip(errorIcon, errorText);
+        errorIcon.Visible = errorText.Length > 0;
       }
     }
 
     private string errorText = string.Empty;
     private ToolTip toolTip;
-    private ErrorProvider errorProvider;
+    private PictureBox errorIcon;
 
     /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
     protected override void OnEnter(EventArgs e)
