@@ -283,7 +283,7 @@ namespace Tests
       EventHandler fill = null;
       string[] gitKinds = null;
       VersionControlType[] offered = null;
-      string folderError = null;
+      string folderError = null, nameError = null;
       fill = (sender, e) =>
       {
         var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
@@ -297,6 +297,15 @@ namespace Tests
         Invoke(form, "btOk_Click", null, EventArgs.Empty);
         object folderEditor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         folderError = ((DevExpress.XtraEditors.BaseEdit)folderEditor.GetType().GetField("edDatabaseFolder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(folderEditor)).ErrorText;
+        Assert.Equal(System.Windows.Forms.DialogResult.None, form.DialogResult);
+        // With a folder given and the name cleared, OK keeps the dialog open with the name's error beside it.
+        object folderModel = folderEditor.GetType().GetProperty("ViewModel").GetValue(folderEditor);
+        object folderName = folderModel.GetType().GetProperty("NameViewModel").GetValue(folderModel);
+        var folderPath = folderModel.GetType().GetProperty("DatabaseFolderViewModel").GetValue(folderModel);
+        folderPath.GetType().GetProperty("Folder").SetValue(folderPath, folders[2]);
+        folderName.GetType().GetProperty("Name").SetValue(folderName, string.Empty);
+        Invoke(form, "btOk_Click", null, EventArgs.Empty);
+        nameError = ((DevExpress.XtraEditors.BaseEdit)folderEditor.GetType().GetField("edRepositoryName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(folderEditor)).ErrorText;
         Assert.Equal(System.Windows.Forms.DialogResult.None, form.DialogResult);
         Invoke(form, "SetCurrentEditorType", VersionControlType.Git);
         object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
@@ -319,6 +328,7 @@ namespace Tests
       Assert.Equal(new[] { "Git" }, gitKinds); // the kinds' list names Git once (its second names are no rows of their own)
       Assert.DoesNotContain(VersionControlType.Conversation, offered); // kinds with no editor are not offered
       Assert.Equal(Devart.SytaTor.VersionControlSR.EmptyFolderName, folderError);
+      Assert.Equal(Devart.SytaTor.SourceControlSR.ErrorNoRepositoryNameEntered, nameError);
       // The next start reads the link that the dialog wrote (a remote one: no local folder) back from vc.xml.
       var next = (IVersionControlService)Activator.CreateInstance(studio.GetType("Devart.SytaTor.VersionControl.VersionControlService", true), true);
       Assert.Equal(folders[1], ((GitRepositoryInfo)next.FindRepository("shop scripts")).ServerUri);
