@@ -186,10 +186,9 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     {
       if (!items.Remove(document))
         return;
-      // Mono's tab control keeps its selected index on the last page it loses and reads that page then
-      // (a focused control on the page moves the focus to the tab control first): the page before it is selected first.
-      if (tabControl != null && document.Page != null && tabControl.SelectedIndex == tabControl.TabPages.Count - 1 && tabControl.SelectedTab == document.Page)
-        tabControl.SelectedIndex--;
+      // Mono's tab control keeps its selected index on the last page it loses and reads that page then.
+      if (tabControl != null && document.Page != null && tabControl.TabPages.Count == 1)
+        tabControl.SelectedIndex = -1;
       if (tabControl != null && document.Page != null)
         tabControl.TabPages.Remove(document.Page);
       if (document.Page != null)
