@@ -283,22 +283,22 @@ public sealed class UnexpectedError
 
     int exceptionTextStartPos = 0;
 
-    AddErrorReportText(result, ErrorReportInfoType.Header, errorsDuringReportGeneration);
+    AddErrorReportText(result, ErrorReportInfoType.GeneralInfo, errorsDuringReportGeneration);
 
     if (!showInfoOnly)
     {
-      AddErrorReportText(result, ErrorReportInfoType.Environment, errorsDuringReportGeneration);
-      // Captured after the environment section, so diagnostics inserted later land between
-      // environment and product details.
+      AddErrorReportText(result, ErrorReportInfoType.ExceptionInfo, errorsDuringReportGeneration);
+      // Captured after the exception section, so diagnostics inserted later land between
+      // the exception and the following sections.
       exceptionTextStartPos = result.Length;
     }
 
     AddErrorReportText(result, ErrorReportInfoType.Product, errorsDuringReportGeneration);
     AddErrorReportText(result, ErrorReportInfoType.Connection, errorsDuringReportGeneration);
-    AddErrorReportText(result, ErrorReportInfoType.Dialogs, errorsDuringReportGeneration);
-    AddErrorReportText(result, ErrorReportInfoType.Modules, errorsDuringReportGeneration);
-    AddErrorReportText(result, ErrorReportInfoType.View, errorsDuringReportGeneration);
-    AddErrorReportText(result, ErrorReportInfoType.Footer, errorsDuringReportGeneration);
+    AddErrorReportText(result, ErrorReportInfoType.WorkspaceState, errorsDuringReportGeneration);
+    AddErrorReportText(result, ErrorReportInfoType.LoadedAssemblies, errorsDuringReportGeneration);
+    AddErrorReportText(result, ErrorReportInfoType.SystemInfo, errorsDuringReportGeneration);
+    AddErrorReportText(result, ErrorReportInfoType.MiscInfo, errorsDuringReportGeneration);
 
     if (errorsDuringReportGeneration.Count > 0)
     {
@@ -310,7 +310,7 @@ public sealed class UnexpectedError
 
       // Generation errors and the additional stack are inserted at the same position, so the stack
       // text inserted later ends up before the error list; the position is 0 in show-info-only
-      // mode, because the environment section is skipped there.
+      // mode, because the exception section is skipped there.
       result.Insert(exceptionTextStartPos, sb);
     }
 
