@@ -109,5 +109,27 @@ namespace Tests
         features.Clear();
       }
     }
+
+    [Fact]
+    public void TheErrorReportShowsTheExceptionsMessage()
+    {
+      // ShellBase adds the shell's error handler to the error report service; the report asks it for each of its sections.
+      Guid[] ids = { typeof(IErrorReportService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        var reports = new Devart.Shell.ErrorReport.UnhandledExceptionBaseHelper();
+        var shell = Moq.Mock.Of<IShell>(s => s.ProductInfo == Moq.Mock.Of<IProductInfo>());
+        reports.AddErrorHandler((IErrorHandler)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ErrorReport.ShellErrorHandler", true),
+          BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { shell }, null));
+        ServiceManager.AddService(typeof(IErrorReportService).GUID, reports);
+        var report = new Devart.Shell.ErrorReport.UnexpectedError(new InvalidOperationException("The file is a folder."), reports, false, false, 2);
+        Assert.Contains("Message: The file is a folder.", report.GetReportText());
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
   }
 }
