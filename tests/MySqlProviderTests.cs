@@ -386,6 +386,26 @@ namespace Tests
       }
     }
 
+    // A connection made in MySQL's editor with the user left empty: the SQL document reads its user for the status
+    // bar under "uid" from the provider's connection string (it stopped there with "Keyword not supported: 'User Id'").
+    [Fact]
+    public void AMySqlConnectionWithAnEmptyUserGivesTheDocumentAnEmptyUser()
+    {
+      using (var studio = new Registered())
+      {
+        var factory = (IFactory)studio.Container.Resolve<IDatabaseProviderObjectFactory>();
+        var editor = (IDataConnectionEditor)factory.CreateObject("DataConnectionEditor");
+        var connection = new DataConnection(ServiceManager.GetService<IDataConnectionService>(), studio.Support());
+        editor.LoadProperties(connection);
+        ((System.Windows.Forms.Control)editor).Controls.Find("edHost", true).Single().Text = "127.0.0.1";
+        editor.SaveProperties(connection);
+        var builder = (System.Data.Common.DbConnectionStringBuilder)factory.CreateObject("ConnectionString");
+        builder.ConnectionString = connection.ConnectionSupport.ConnectionString;
+        Assert.Equal("", builder["uid"]);
+        ((IDisposable)editor).Dispose();
+      }
+    }
+
     // Each statement a MySQL SQL document runs puts its message in the Output window's General pane at the executor's
     // default output level: a query opened, an UPDATE done.
     [Fact]

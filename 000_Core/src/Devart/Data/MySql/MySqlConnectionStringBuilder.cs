@@ -46,9 +46,10 @@ namespace Devart.Data.MySql
       }
     }
 
+    /// <summary>A key's value; the user id, which a string with an empty user does not hold, answers empty.</summary>
     public override object this[string keyword]
     {
-      get { return base[GetCanonicalKey(keyword)]; }
+      get { return GetCanonicalKey(keyword) == "User Id" ? UserId : base[GetCanonicalKey(keyword)]; }
       set { base[GetCanonicalKey(keyword)] = value; }
     }
 
