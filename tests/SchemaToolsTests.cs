@@ -192,6 +192,7 @@ namespace Tests
         Assert.Equal("PageExecuteScriptFile", wizard.CurrentPageId);
         Assert.Throws<OperationCanceledException>(() => wizard.NextPage());
         messages.Verify(m => m.ShowWarning(null, It.IsAny<string>()), Times.Once());
+        Assert.Equal(System.Text.Encoding.Default.CodePage, wizard.FileEncoding.CodePage); // the list's default: the system's
         System.IO.File.WriteAllText(script, "SELECT 1\r\nGO\r\n");
         Assert.Throws<OperationCanceledException>(() => wizard.NextPage());
         messages.Verify(m => m.ShowWarning(It.IsAny<System.Windows.Forms.IWin32Window>(), It.IsAny<string>(), It.IsAny<object[]>()));

@@ -330,11 +330,12 @@ namespace Devart.SytaTor.Wizards
 			fileEncodings = new List<EncodingInfo>(FileUtils.GetSystemEncodings(true));
 
 			int count = fileEncodings.Count;
-			// Defaults to the first entry when FileEncoding is null or its code page is not in the
-			// system list.
+			// Defaults to the system's default encoding (the one a file without a byte order mark is
+			// read in) when FileEncoding is null, and to the first entry when its code page is not in
+			// the system list.
 			int selected = 0;
 
-			Encoding encoding = FileEncoding;
+			Encoding encoding = FileEncoding ?? Encoding.Default;
 
 			for (int i = 0; i < count; i++)
 			{
