@@ -284,6 +284,7 @@ namespace Tests
       string[] gitKinds = null;
       VersionControlType[] offered = null;
       string folderError = null, nameError = null;
+      int nameInk = -1;
       fill = (sender, e) =>
       {
         var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
@@ -314,6 +315,20 @@ namespace Tests
           model.GetType().GetProperty(value.Item1).SetValue(model, value.Item2);
         var name = model.GetType().GetMethod("GetSettings").Invoke(model, null);
         name.GetType().GetProperty("Name").SetValue(name, "shop scripts");
+        // The name field's own paint draws no text of its own under its text box (it stayed drawn there when typed into).
+        var nameEdit = (System.Windows.Forms.Control)editor.GetType().GetField("edRepositoryName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+        using (var bitmap = new System.Drawing.Bitmap(nameEdit.Width, nameEdit.Height))
+        {
+          using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+          {
+            graphics.Clear(System.Drawing.Color.White);
+            Invoke(nameEdit, "OnPaint", new System.Windows.Forms.PaintEventArgs(graphics, nameEdit.ClientRectangle));
+          }
+          nameInk = 0;
+          for (int y = 0; y < bitmap.Height; y++)
+            for (int x = 0; x < bitmap.Width; x++)
+              nameInk += bitmap.GetPixel(x, y).GetBrightness() < 0.3f ? 1 : 0;
+        }
         Invoke(form, "btOk_Click", null, EventArgs.Empty);
       };
       System.Windows.Forms.Application.Idle += fill;
@@ -329,6 +344,7 @@ namespace Tests
       Assert.DoesNotContain(VersionControlType.Conversation, offered); // kinds with no editor are not offered
       Assert.Equal(Devart.SytaTor.VersionControlSR.EmptyFolderName, folderError);
       Assert.Equal(Devart.SytaTor.SourceControlSR.ErrorNoRepositoryNameEntered, nameError);
+      Assert.Equal(0, nameInk);
       // The next start reads the link that the dialog wrote (a remote one: no local folder) back from vc.xml.
       var next = (IVersionControlService)Activator.CreateInstance(studio.GetType("Devart.SytaTor.VersionControl.VersionControlService", true), true);
       Assert.Equal(folders[1], ((GitRepositoryInfo)next.FindRepository("shop scripts")).ServerUri);

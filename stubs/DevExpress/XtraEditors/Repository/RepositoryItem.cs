@@ -106,7 +106,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public bool AutoHeight { get; set; }
 
-    public DefaultBoolean AllowHtmlDraw { get; set; }
+    public DefaultBoolean AllowHtmlDraw { get; set; } = DefaultBoolean.Default;
 
     public EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
 
