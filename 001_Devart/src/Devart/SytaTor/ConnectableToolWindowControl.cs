@@ -557,7 +557,7 @@ namespace Devart.SytaTor
 			{
 				OnClosing();
 			}
-			catch (OperationAbortedException)
+			catch (OperationCanceledException)
 			{
 				return false;
 			}
@@ -701,7 +701,7 @@ namespace Devart.SytaTor
 
         private void service_ConnectionRemoving(object sender, ConnectionsCancelEventArgs e)
 		{
-			// Only the connection shown in this window matters; OperationAbortedException from an
+			// Only the connection shown in this window matters; OperationCanceledException from an
 			// override cancels the removal.
 			if (!e.Cancel && ConnectionSupport != null && e.Connections.Contains(ConnectionSupport.DataConnection))
 			{
@@ -709,7 +709,7 @@ namespace Devart.SytaTor
 				{
 					OnConnectionChanging(true);
 				}
-				catch (OperationAbortedException)
+				catch (OperationCanceledException)
 				{
 					e.Cancel = true;
 				}
@@ -725,7 +725,7 @@ namespace Devart.SytaTor
 				{
 					OnConnectionChanging(false);
 				}
-				catch (OperationAbortedException)
+				catch (OperationCanceledException)
 				{
 					e.Cancel = true;
 				}

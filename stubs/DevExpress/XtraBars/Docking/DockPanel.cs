@@ -647,8 +647,12 @@ namespace DevExpress.XtraBars.Docking
           dockManager.ForgetPanel(this);
         if (splitter != null)
           splitter.Dispose();
-        if (floatForm != null)
-          floatForm.Dispose();
+        // The float form holds this panel, so it is let go before it is disposed: its
+        // disposal disposes the panel again.
+        FloatForm form = floatForm;
+        floatForm = null;
+        if (form != null)
+          form.Dispose();
       }
       base.Dispose(disposing);
     }
