@@ -742,6 +742,35 @@ namespace Tests
       }
     }
 
+    // A connectable tool window whose closing is stopped as the security manager stops it on Cancel of its "save changes?"
+    // question (DbSecurityManager.SaveChanges throws OperationCanceledException).
+    public class CancellingWindow : ConnectableToolWindowControl
+    {
+      public CancellingWindow() : base(Guid.Empty) { }
+      public override void OnClosing() => throw new OperationCanceledException();
+    }
+
+    // Cancel keeps the window: its closing (by File > Exit or its own close) is refused, no exception escapes.
+    [Fact]
+    public void CancelOnTheSaveChangesQuestionKeepsTheWindowOpen()
+    {
+      Guid[] replaced = { typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IShell).GUID, typeof(IVisualStyleService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
+      ServiceManager.AddService(replaced[0], new Moq.Mock<IDataConnectionService> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[1], new Moq.Mock<IImageRepository> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[2], new Moq.Mock<IShell> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[3], new Moq.Mock<IVisualStyleService> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      try
+      {
+        using (var window = new CancellingWindow())
+          Assert.False(window.OnToolWindowClosing());
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(replaced, previous);
+      }
+    }
+
     static List<INode> Children(ISecurityDataConnectionHierarchy hierarchy, INode node)
     {
       Exception error = null;
