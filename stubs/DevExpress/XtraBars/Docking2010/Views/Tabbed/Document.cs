@@ -186,13 +186,14 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     {
       if (!items.Remove(document))
         return;
-      // Mono's tab control keeps its selected index on the last page it loses and reads that page then.
+      // Mono's tab control keeps its selected index on the last page it loses and reads that page then, also when
+      // the page takes the active control with it (the form selects the tab control next): the document's control leaves first.
       if (tabControl != null && document.Page != null && tabControl.TabPages.Count == 1)
         tabControl.SelectedIndex = -1;
-      if (tabControl != null && document.Page != null)
-        tabControl.TabPages.Remove(document.Page);
       if (document.Page != null)
         document.Page.Controls.Remove(document.Container);
+      if (tabControl != null && document.Page != null)
+        tabControl.TabPages.Remove(document.Page);
       document.Parent = null;
       if (selectedDocument == document)
       {
