@@ -34,6 +34,31 @@ namespace Tests
       }
       Assert.Equal(new[] { "select 1;", "SELECT t.name FROM dbo.T t" }, File.ReadAllLines(file));
     }
+
+    // Two files in tabs: the second (the last tab), typed into and closed with File > Close and No while its
+    // editor has the focus, leaves the first shown; the studio keeps running and the first file takes what is typed.
+    [Fact]
+    public void TheLastTabClosedWhileItsEditorHasTheFocusLeavesTheFirstDocumentShown()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      File.WriteAllText(Path.Combine(home, "b.sql"), "select 2;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Open(Path.Combine(home, "b.sql"));
+        Click(500, 400);
+        Xdotool("type world");
+        Click(215, 101); // File
+        Click(230, 169); // Close: the prompt (Yes, No, Cancel)
+        Click(697, 563); // No
+        Click(500, 400); // into a.sql's editor
+        Assert.False(studio.HasExited, "the studio ended after the close");
+        Xdotool("key Return type hello");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(Path.Combine(home, "a.sql")));
+    }
   
 
     // A .sql from the command line opens as the SQL document (037's factory, by its editor entry): under
