@@ -17,11 +17,11 @@ namespace Tests
       Directory.Delete(home, true);
     }
 
-    int Run(string args, out string output, string devartCmd = null)
+    int Run(string args, out string output, string devartCmd = null, string lang = "en_US.UTF-8")
     {
       var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Studio.exe") + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true };
       psi.EnvironmentVariables["HOME"] = home;
-      psi.EnvironmentVariables["LANG"] = "en_US.UTF-8";
+      psi.EnvironmentVariables["LANG"] = lang;
       psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Bin, "registry");
       if (devartCmd != null)
         psi.EnvironmentVariables["DevartCmd"] = devartCmd;
@@ -51,6 +51,14 @@ namespace Tests
         Assert.Contains("/setup", output);
         Assert.Contains("/argfile", output);
       }
+    }
+
+    [Fact]
+    public void TheStudioStartsUnderTheCLocale()
+    {
+      string output;
+      Assert.Equal(0, Run("/console /help", out output, lang: "C.UTF-8"));
+      Assert.StartsWith("sytaTor Studio version ", output);
     }
 
     [Fact]

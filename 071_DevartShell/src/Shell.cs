@@ -49,7 +49,7 @@ namespace Devart.Shell
 
       // RegionInfo cannot be built from neutral, user-custom or invariant cultures. This tries the
       // current culture first, then the UI culture, and finally the installed UI culture as the
-      // last resort.
+      // last resort; where none of them has a region (the C locale), the current region is taken.
       if (IsCultureValidForRegionInfo(currentCulture))
         regionalCulture = currentCulture;
       else if (IsCultureValidForRegionInfo(CultureInfo.CurrentUICulture))
@@ -57,7 +57,7 @@ namespace Devart.Shell
       else
         regionalCulture = CultureInfo.InstalledUICulture;
 
-      var regionInfo = new RegionInfo(regionalCulture.LCID);
+      var regionInfo = IsCultureValidForRegionInfo(regionalCulture) ? new RegionInfo(regionalCulture.LCID) : RegionInfo.CurrentRegion;
 
       invariantCulture.DateTimeFormat = currentCulture.DateTimeFormat;
       invariantCulture.NumberFormat = currentCulture.NumberFormat;
