@@ -133,6 +133,18 @@ namespace Tests
       Assert.Equal(names, Start().GetConnections().Select(c => c.Name));
     }
 
+    // A saved password is written encrypted (bytes, not its text) and read back at the next start.
+    [Fact]
+    public void SavedPassword_WrittenEncrypted_ReadBackAtRestart()
+    {
+      DataConnectionService service = Start();
+      service.CreateConnection(ProviderId, "Data Source=nosuchhost.invalid;User ID=sa;Password=s3cret", "Sales", false);
+      service.SaveConnections();
+      using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ProviderKey + @"\0"))
+        Assert.IsType<byte[]>(key.GetValue("Password"));
+      Assert.Equal("s3cret", Assert.Single(Start().GetConnections()).SecurityInfo["Password"]);
+    }
+
     // The package's settings export of the connection list (054 ConnectionPersistence on XmlStorageGeneral): written into
     // a setting element and read back as the settings import hands it (on the element's first child); a stored connection
     // that the list already has is skipped, another one is added.

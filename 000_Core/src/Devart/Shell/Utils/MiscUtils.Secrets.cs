@@ -5,23 +5,24 @@ using System.Text;
 namespace Devart.Shell.Utils
 {
   /// <summary>
-  /// Secrets (passwords, tokens) kept in settings: encrypted with DES under the caller's key and vector.
+  /// Secrets (passwords, tokens) kept in settings: encrypted with RC2 under the caller's 8-byte key and vector
+  /// (DES refuses the all-zero keys that the callers hold).
   /// </summary>
   public static partial class MiscUtils
   {
-    /// <summary>The text (UTF-16) encrypted with DES-CBC under the key and vector; CryptographicException for a key DES refuses.</summary>
+    /// <summary>The text (UTF-16) encrypted with RC2-CBC under the key and vector.</summary>
     public static byte[] EncodeString(string value, byte[] key, byte[] iv)
     {
-      using (DES des = DES.Create())
-      using (ICryptoTransform encryptor = des.CreateEncryptor(key, iv))
+      using (RC2 rc2 = RC2.Create())
+      using (ICryptoTransform encryptor = rc2.CreateEncryptor(key, iv))
         return Transform(encryptor, Encoding.Unicode.GetBytes(value));
     }
 
     /// <summary>The text of bytes made by EncodeString with the same key and vector.</summary>
     public static string DecodeString(byte[] data, byte[] key, byte[] iv)
     {
-      using (DES des = DES.Create())
-      using (ICryptoTransform decryptor = des.CreateDecryptor(key, iv))
+      using (RC2 rc2 = RC2.Create())
+      using (ICryptoTransform decryptor = rc2.CreateDecryptor(key, iv))
         return Encoding.Unicode.GetString(Transform(decryptor, data));
     }
 
