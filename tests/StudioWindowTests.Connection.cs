@@ -102,14 +102,16 @@ namespace Tests
         Click(575, 101); // View
         ClickMenuItem("ViewOutputCmdText", 524); // Output, under the SQL document's views
         int text = 0;
-        using (Bitmap pane = new Bitmap(195, 11))
-        {
-          using (Graphics graphics = Graphics.FromImage(pane))
-            graphics.CopyFromScreen(130, 209, 0, 0, pane.Size);
-          for (int y = 0; y < pane.Height; y++)
-            for (int x = 0; x < pane.Width; x++)
-              text += pane.GetPixel(x, y).GetBrightness() < 0.3f ? 1 : 0;
-        }
+        for (int tries = 0; tries < 10 && text <= 20; tries++, Thread.Sleep(1000)) // the pane may still be laid out
+          using (Bitmap pane = new Bitmap(195, 11))
+          {
+            text = 0;
+            using (Graphics graphics = Graphics.FromImage(pane))
+              graphics.CopyFromScreen(130, 209, 0, 0, pane.Size);
+            for (int y = 0; y < pane.Height; y++)
+              for (int x = 0; x < pane.Width; x++)
+                text += pane.GetPixel(x, y).GetBrightness() < 0.3f ? 1 : 0;
+          }
         Assert.True(text > 20, "the Output's General pane shows no text: " + text);
         Exit(studio);
       }
