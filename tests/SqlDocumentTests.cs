@@ -1,6 +1,14 @@
 using System;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Devart.Shell;
+using Devart.Shell.Studio;
+using Devart.SytaTor;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -79,6 +87,47 @@ namespace Tests
       Call(history, "Clear");
       Assert.Equal(0, Get(history, "Count"));
       Assert.Equal("select 'new'", Get(history, "EditingItem"));
+    }
+
+    // SQL > CreateDataReport (SqlDocument.ReportCreating_Invoke): the installer's registry data names the shell's
+    // module for IDataReportService, the shell makes the report, and it shows the rows of the document's Data view as
+    // a table in the print preview: a caption row and four rows, each cell boxed (six lines across the page).
+    [Fact]
+    public void TheDataReportShowsTheRowsOfTheDataViewInThePrintPreview()
+    {
+      string services = Path.Combine(Path.GetDirectoryName(typeof(SqlDocumentTests).Assembly.Location), "registry", "LocalMachine", "software", "devart", "sytator studio", "services");
+      Assert.Contains(typeof(ShellBase).GUID.ToString("B").ToUpperInvariant(), File.ReadAllText(Path.Combine(services, typeof(IDataReportService).GUID.ToString("B"), "values.xml")));
+      var shell = (StudioShell)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(StudioShell));
+      typeof(ShellBase).GetField("initParameters_", All).SetValue(shell, new StudioInitParameters((IProductInfo)Activator.CreateInstance(typeof(StudioShell).Assembly.GetType("ProductInfo", true), true)));
+      var report = (IDataReportService)shell.GetService(typeof(IDataReportService).GUID);
+
+      var table = new DataTable();
+      table.Columns.Add("id", typeof(int));
+      table.Columns.Add("name");
+      for (int i = 1; i <= 4; i++)
+        table.Rows.Add(i, "row " + i);
+      var control = new Mock<IDocumentViewControl>();
+      control.As<IDataView>().Setup(d => d.DataTable).Returns(table);
+      var document = new Mock<IDocument>();
+      document.Setup(d => d.Views["Data"].Control).Returns(control.Object);
+      int lines = -1;
+      using (var timer = new Timer { Interval = 200 })
+      {
+        timer.Tick += (sender, e) =>
+        {
+          Form preview = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+          if (preview == null)
+            return;
+          timer.Stop();
+          var page = (Bitmap)preview.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<PictureBox>().First().Image;
+          bool[] line = Enumerable.Range(0, page.Height).Select(y => Enumerable.Range(0, page.Width).Count(x => page.GetPixel(x, y).GetBrightness() < 0.5f) > page.Width / 2).ToArray();
+          lines = Enumerable.Range(0, page.Height).Count(y => line[y] && (y == 0 || !line[y - 1]));
+          preview.Close();
+        };
+        timer.Start();
+        report.CreateReport(document.Object);
+      }
+      Assert.Equal(6, lines);
     }
   }
 }

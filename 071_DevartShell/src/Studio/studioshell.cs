@@ -862,6 +862,7 @@ namespace Devart.Shell.Studio
 			RegisterObjectWithGuid(typeof(IStatusBarService).GUID, new ObjectCreator(CreateStatusBarService));
 			RegisterObjectWithGuid(typeof(ITextEditorService).GUID, delegate { return new StudioTextEditorService(); });
 			RegisterObjectWithGuid(typeof(IHelpService).GUID, delegate { return new BrilaBex.Help.StudioHelpService(); });
+			RegisterObjectWithGuid(typeof(Devart.SytaTor.IDataReportService).GUID, delegate { return new Devart.SytaTor.DataReportService(); });
 			RegisterObjectWithGuid(typeof(IEventsService).GUID, delegate { return new EventService(); });
 			RegisterObjectWithGuid(typeof(IAnalyticsService).GUID, delegate { return new Devart.Shell.Analytics.AnalyticsService(); });
 			if (parameters.Features.Shortcuts)
