@@ -502,6 +502,42 @@ namespace Tests
       }
     }
 
+    // Parameters in a MySQL document: the MySQL container's parameters editor (which the SQL document's Parameters and
+    // its executor resolve) shows the script's :id, and the value typed into its grid selects the matching row.
+    [Fact]
+    public void TheMySqlParametersEditorTakesTheValueOfAScriptsParameter()
+    {
+      Guid[] shell = { typeof(IImageRepository).GUID, typeof(ICommandService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(shell);
+      ServiceManager.AddService(shell[0], new Devart.Shell.Utils.ImageRepository());
+      ServiceManager.AddService(shell[1], new Mock<ICommandService>().Object); // the toolbar's commands (hidden here)
+      try
+      {
+        using (var studio = new Registered())
+        using (IDbConnection connection = Connect())
+        {
+          CreateDepartments(connection);
+          var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
+          executor.Sql = "SELECT dname FROM " + table + " WHERE deptno = :id";
+          var parameter = (IDbDataParameter)executor.Parameters.Cast<IDataParameter>().Single();
+          Assert.Equal("id", parameter.ParameterName);
+          var editor = (ParametersControl)studio.Container.Resolve<IParametersControl>();
+          editor.FillControls(new[] { (IDataParameter)parameter });
+          var grid = (DevExpress.XtraGrid.Views.Base.ColumnView)typeof(ParametersControl).GetField("viewParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+          grid.SetRowCellValue(0, grid.Columns[6], "2"); // the Value column
+          Assert.True(editor.CheckParametersValid());
+          Assert.Equal("2", parameter.Value);
+          using (IDbCommand select = Command(connection, executor.Sql, "id", parameter.Value))
+            Assert.Equal("Research", select.ExecuteScalar());
+          editor.Dispose();
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(shell, previous);
+      }
+    }
+
     // Execute in a MySQL document reads a DROP for a change of the database list with MySQL's lexer (002's executor has
     // none; it stopped there with a NullReferenceException), so the script's next statement runs and shows its rows.
     [Fact]

@@ -101,6 +101,24 @@ namespace Tests
       }
     }
 
+    // The SQL Server document from the start (no connection) opens its Profiler view from the View menu: the
+    // profiler's panels take their skin colours, so no error is reported, and the view bar shows its button.
+    [Fact]
+    public void TheSqlServerDocumentOpensItsProfilerView()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(575, 101); // View
+        ClickMenuItem("Profiler", 524);
+        Thread.Sleep(3000);
+        Assert.False(File.Exists(Path.Combine(home, ".config", "Devart Error Report.txt")), "an error was reported");
+        Assert.True(DarkPixels(448, 737, 200, 14) > 50, "no Profiler view button");
+        studio.Kill();
+        studio.WaitForExit();
+      }
+    }
+
     static int DarkPixels(int left, int top, int width, int height)
     {
       using (Bitmap bar = new Bitmap(width, height))

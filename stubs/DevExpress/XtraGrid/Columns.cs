@@ -251,9 +251,12 @@ namespace DevExpress.XtraGrid.Columns
 
     public RepositoryItem ColumnEdit { get; set; }
 
+    private RepositoryItem defaultEdit;
+
+    /// <summary>The column's editor, or else a text editor of its own (made once).</summary>
     public RepositoryItem RealColumnEdit
     {
-      get { return ColumnEdit; }
+      get { return ColumnEdit ?? (defaultEdit ?? (defaultEdit = new RepositoryItemTextEdit())); }
     }
 
     public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }

@@ -85,7 +85,6 @@ namespace Devart.Shell
     Frame,
     FrameBorder,
     FrameDark,
-    Front,
     Generic,
     Git_AddedInWorkingTree,
     Git_AddedToIndex,
@@ -112,9 +111,7 @@ namespace Devart.Shell
     GridLinesColor,
     GridLinesRowColor,
     GridVertLineColor,
-    GridViewColumnHeaderDisabledBackColor,
     GroupPanelText,
-    Header,
     HighFontColor,
     Highlight,
     Highlight2,
@@ -129,7 +126,6 @@ namespace Devart.Shell
     IntelliSenseBackgroundColor,
     ItemDisabledForeText,
     ItemPressed,
-    Keyword,
     Light,
     LightBorder,
     LightColor,
@@ -311,6 +307,12 @@ namespace Devart.Shell
     DiagramFrame = CommonDisabledTextColor,
     DiagramHighLight = CommonHighlightColor,
     WorkspaceBackColor = CommonControlBackColor,
-    WorkspaceForeColor = CommonControlTextColor
+    WorkspaceForeColor = CommonControlTextColor,
+    // The SQL Server profiler's result description panel and its Show SQL link.
+    Front = CommonWindowColor,
+    Keyword = DocHyperlinkTextColor,
+    // A parameter grid's cells that can't be edited.
+    GridViewColumnHeaderDisabledBackColor = CommonDisabledControlBackColor,
+    Header = CommonDisabledTextColor
   }
 }

@@ -18,6 +18,7 @@ namespace Devart.SytaTor.MySql
       builder.Register<DataConnectionHierarchy, IDataConnectionHierarchy>(); // the connection's explorer tree (its Hierarchy)
       builder.Register<MySqlServerInformation, IServerInformation>();
       builder.Register<MySqlExecutor, ISqlExecutor>();
+      builder.Register<MySqlCommandParametersControl, IParametersControl>(); // the SQL document's Parameters and the executor's question for a script's :name values
       builder.Register<MySqlNameConverter, ISchemaObjectNameConverter>();
       builder.Register<MySqlLanguageService, IDbLanguageService>();
       builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>(); // its language service's formatter (SQL Server's, as its CreateFormatter gives), which the query builder's clause editors resolve
