@@ -60,5 +60,47 @@ namespace Tests
         Assert.Equal(new object[] { "1", "2" }, values.Select(c => selects[c.FieldName]).OrderBy(v => v).ToArray());
       }
     }
+
+    // The print preview of a run (File > Print with the profiler view active) closes on Escape and on its Close button,
+    // and gives the window back.
+    [Fact]
+    public void ThePrintPreviewOfARun_ClosesOnEscapeAndOnItsCloseButton()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Moq.Mock<IAnalyticsService>().Object);
+      Moq.Mock.Get(ServiceManager.Options).Setup(o => o.GetValue("Text", "TabSize")).Returns(4);
+      using (var form = new Form())
+      using (var timer = new Timer { Interval = 1000 })
+      {
+        var control = new SqlProfilerControl(new IocContainer()) { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        control.AddItem(Run(1, "1"));
+        var view = (SqlProfilerStatusControl)typeof(SqlProfilerControl).GetProperty("CurrentElementView", Private).GetValue(control);
+        bool escape = true;
+        int presses = 0;
+        timer.Tick += delegate
+        {
+          Form preview = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Print preview");
+          if (preview == null)
+            return;
+          if (++presses > 3)
+            preview.Close(); // not closed by the key or the button: the test fails below
+          else if (escape)
+            using (var xdotool = System.Diagnostics.Process.Start("xdotool", "key Escape"))
+              xdotool.WaitForExit();
+          else
+            ((Button)preview.CancelButton).PerformClick();
+        };
+        timer.Start();
+        view.Print();
+        Assert.Equal(1, presses);
+        escape = false;
+        presses = 0;
+        view.Print();
+        Assert.Equal(1, presses);
+      }
+    }
   }
 }

@@ -28,5 +28,27 @@ namespace Tests
       }
       Assert.Equal("x", File.ReadAllText(file).Trim());
     }
+
+    // The close button at the right of a tool window's caption closes it (the layout keeps it closed), and View opens it
+    // again.
+    [Fact]
+    public void AToolWindowClosesOnItsCaptionsCloseButtonAndViewOpensItAgain()
+    {
+      using (Process studio = Start())
+      {
+        Click(575, 101); // View
+        ClickMenuItem("ViewOutputCmdText", 523); // Output, docked at the left
+        Click(318, 151); // its caption's close button
+        Exit(studio);
+      }
+      Assert.Contains("<property name=\"Visibility\">Hidden</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Output"));
+      using (Process studio = Start())
+      {
+        Click(575, 101);
+        ClickMenuItem("ViewOutputCmdText", 523);
+        Exit(studio);
+      }
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Output"));
+    }
   }
 }

@@ -94,6 +94,8 @@ namespace DevExpress.XtraPrintingLinks
       {
         FlowLayoutPanel pages = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = SystemColors.AppWorkspace };
         dialog.Controls.Add(pages);
+        // The preview's Close button, also pressed by Escape.
+        dialog.CancelButton = new Button { Text = "Close", Dock = DockStyle.Top, DialogResult = DialogResult.Cancel, Parent = dialog };
         OnBeginPrint(this, new PrintEventArgs());
         PrintPageEventArgs page;
         do

@@ -54,6 +54,7 @@ namespace DevExpress.XtraBars.Docking
   public class DockPanel : Panel
   {
     private readonly Label caption = new Label();
+    private readonly Button closeButton = new Button { Text = "×", Dock = DockStyle.Right, Width = 20, FlatStyle = FlatStyle.Flat, TabStop = false };
     private readonly List<DockPanel> children = new List<DockPanel>();
     private readonly DockPanelOptions options = new DockPanelOptions();
     private readonly DockLayout dockLayout;
@@ -98,6 +99,11 @@ namespace DevExpress.XtraBars.Docking
         else if (options.AllowFloating && (options.FloatOnDblClick || (this.dockManager != null && this.dockManager.DockingOptions.FloatOnDblClick)))
           MakeFloat();
       };
+      // The caption's close button closes the panel; it is shown while the panel's and the manager's options ask for it.
+      closeButton.FlatAppearance.BorderSize = 0;
+      closeButton.Click += delegate { Close(); };
+      caption.Controls.Add(closeButton);
+      caption.Paint += delegate { closeButton.Visible = options.ShowCloseButton && (this.dockManager == null || this.dockManager.DockingOptions.ShowCloseButton); };
       Controls.Add(caption);
       if (createControlContainer)
       {
