@@ -350,6 +350,91 @@ namespace Tests
       Assert.Equal(folders[1], ((GitRepositoryInfo)next.FindRepository("shop scripts")).ServerUri);
     }
 
+    // New Repository's dialog opens the Vault and Perforce editors and their fields take typed input into the repository
+    // info. Vault's Test stops at the server (none can be had here) with its error; Perforce's workspace comes from the
+    // server, whose list stops with its error, so Test asks for a workspace.
+    [Fact]
+    public void NewRepositoryDialogOpensTheVaultEditorAndTestStopsAtTheServer()
+    {
+      string[] seen = TestInTheDialog(VersionControlType.Vault, "127.0.0.1:1", "edRepository");
+      Assert.Equal(new[] { "Vault", "tester", "shop" }, seen.Take(3));
+      Assert.Contains("System.Net.WebException", seen[3]);
+    }
+
+    [Fact]
+    public void NewRepositoryDialogOpensThePerforceEditorAndItsWorkspacesStopAtTheServer()
+    {
+      string[] seen = TestInTheDialog(VersionControlType.Perforce, "127.0.0.1:1", "edPassword");
+      Assert.Equal(new[] { "Perforce", "tester", "shop" }, seen.Take(3));
+      Assert.Equal(Devart.SytaTor.SourceControlSR.WorkspaceNotSet, seen[3]);
+      Assert.Contains("Connect to server failed", seen[4]);
+    }
+
+    private string[] TestInTheDialog(VersionControlType kind, string server, string field)
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root });
+        domain.SetData("input", new object[] { kind, server, field });
+        domain.DoCallBack(TestThroughTheDialog);
+        return (string[])domain.GetData("seen");
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void TestThroughTheDialog()
+    {
+      var input = (object[])AppDomain.CurrentDomain.GetData("input");
+      Assembly studio = StartStudio(((string[])AppDomain.CurrentDomain.GetData("folders"))[0]);
+      var seen = new string[5];
+      ServiceManager.HandleExceptionDelegate = (sender, e) => seen[3] = e.ToString();
+      EventHandler fill = null;
+      fill = (sender, e) =>
+      {
+        var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
+        if (form == null)
+          return;
+        System.Windows.Forms.Application.Idle -= fill;
+        try
+        {
+          Invoke(form, "SetCurrentEditorType", input[0]);
+          object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+          Func<string, System.Windows.Forms.Control> control = name => (System.Windows.Forms.Control)editor.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+          control("cbServerUrl").Text = (string)input[1];
+          control("cbUserName").Text = "tester";
+          control((string)input[2]).Text = "shop";
+          var info = ((IRepositoryEditorForm)form).RepositoryInfo;
+          var vault = info as VaultRepositoryInfo;
+          var perforce = info as PerforceRepositoryInfo;
+          seen[0] = info.VersionControl.ToString();
+          seen[1] = (vault != null ? vault.AuthenticationInfo : perforce.AuthenticationInfo).User;
+          seen[2] = vault != null ? vault.Repository : perforce.AuthenticationInfo.Password;
+          if (perforce != null)
+            try { Invoke(editor, "cbWorkspace_GetEntries", true); }
+            catch (TargetInvocationException error) { seen[4] = error.InnerException.Message; }
+          object model = editor.GetType().GetProperty("ViewModel").GetValue(editor);
+          Invoke(form, "btTest_Click", null, EventArgs.Empty);
+          for (var wait = Stopwatch.StartNew(); (bool)model.GetType().GetMethod("IsConnectionTesting").Invoke(model, null) && wait.Elapsed < TimeSpan.FromSeconds(30);)
+            System.Windows.Forms.Application.DoEvents();
+          if (perforce != null)
+            seen[3] = ((DevExpress.XtraEditors.BaseEdit)control("edWorkspace")).ErrorText;
+        }
+        finally
+        {
+          form.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+        }
+      };
+      System.Windows.Forms.Application.Idle += fill;
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.VersionControl.VersionControlModule", true), true);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      module.GetType().GetMethod("NewRepository_Invoke", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, default(CommandStatus), null });
+      AppDomain.CurrentDomain.SetData("seen", seen);
+    }
+
     // 020's Link command on a database: the link wizard opens on its link page with the database's name and the stored
     // repositories to choose from; going on with no repository chosen is refused with its message.
     [Fact]

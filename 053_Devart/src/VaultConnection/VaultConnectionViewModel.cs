@@ -46,6 +46,8 @@ namespace VaultConnection {
 			this.vaultProvider = new ConnectionSettings(container);
 			this.DatabaseFolderViewModel.PropertyChanged += DatabaseFolderViewModel_PropertyChanged;
 			this.NameViewModel.PropertyChanged += NameViewModel_PropertyChanged;
+			// The editor binds its fields before the dialog hands in the info: until then they show an empty one.
+			this.NameViewModel.RepositoryInfo = this.repositoryInfo = new VaultRepositoryInfo();
 		}
 
 		public override IRepositoryInfo RepositoryInfo {
@@ -64,6 +66,7 @@ namespace VaultConnection {
 				// This runs last so the parsed server, SSL flag and name reflect both the new info
 				// and the remembered last server.
 				this.UpdateVaultConnectionSettings();
+				this.OnPropertyChanged(() => this.Repository);
 			}
 		}
 

@@ -37,6 +37,8 @@ namespace App.PerforceConnection
 			ServerSettingsViewModel = new ConnectionSettings(GetIocContainer());
 
 			NameViewModel.PropertyChanged += NameViewModel_PropertyChanged;
+			// The editor binds its fields before the dialog hands in the info: until then they show an empty one.
+			Info = new PerforceRepositoryInfo();
 		}
 
 		public override IRepositoryInfo RepositoryInfo
@@ -73,6 +75,7 @@ namespace App.PerforceConnection
 					// default "perforce:1666".
 					SetServerUri();
 				}
+				OnPropertyChanged(() => Workspace);
 			}
 		}
 
