@@ -367,6 +367,37 @@ namespace Tests
       }
     }
 
+    // New Pivot Table in a MySQL document: the module that Studio/registry names for IPivotGridService makes the
+    // document's PivotGrid view, whose grid shows the rows of the result table that the document hands it.
+    [Fact]
+    public void ThePivotViewFromTheRegistrysModuleShowsTheRowsItIsHanded()
+    {
+      string root = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(IOptionGroup).Assembly.Location), "registry", "LocalMachine", "software", "devart", "sytator studio");
+      Func<string, string> value = path => System.Xml.Linq.XElement.Load(System.IO.Path.Combine(root, path, "values.xml")).Elements("value")
+        .Single(v => (string)v.Attribute("name") == (path.StartsWith("services") ? "Module" : "Class")).Value;
+      string module = value(System.IO.Path.Combine("services", typeof(IPivotGridService).GUID.ToString("B")));
+      var service = (IPivotGridService)((IModule)typeof(IOptionGroup).Assembly.CreateInstance(value(System.IO.Path.Combine("modules", module.ToLowerInvariant()))))
+        .GetService(typeof(IPivotGridService).GUID);
+      var rows = new DataTable();
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        using (IDbCommand select = Command(connection, "SELECT deptno, dname, loc FROM " + table))
+        using (IDataReader reader = select.ExecuteReader())
+          rows.Load(reader);
+      }
+      using (var form = new System.Windows.Forms.Form())
+      using (IDocumentViewControl pivot = service.CreatePivotGrid())
+      {
+        form.Controls.Add((System.Windows.Forms.Control)pivot);
+        form.Show();
+        ((IDataAwarable)pivot).DataTable = rows;
+        var grid = (System.Windows.Forms.DataGridView)pivot;
+        Assert.Equal(2, grid.Rows.Count);
+        Assert.Equal("Research", grid.Rows[1].Cells["dname"].Value);
+      }
+    }
+
     // OK in MySQL's connection editor names a new connection as the explorer shows it: its database and host, with a
     // number while another connection holds that name.
     [Fact]

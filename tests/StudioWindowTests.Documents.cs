@@ -180,8 +180,8 @@ namespace Tests
       Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
     }
 
-    // A saved MySQL .sql whose design lists the document's views (the Pivot Grid's among them, which no part of
-    // the build gives) reopens from the start as the SQL document, with its view bar under the editor.
+    // A saved MySQL .sql whose design lists the document's views (the Pivot Grid's among them) reopens from the
+    // start as the SQL document, with its view bar under the editor.
     [Fact]
     public void ASavedSqlFileWhoseDesignListsItsViewsReopensAsTheSqlDocument()
     {

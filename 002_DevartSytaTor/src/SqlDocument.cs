@@ -1521,8 +1521,6 @@ namespace Devart.SytaTor
             if (this.pivotGrid == null)
             {
                 IPivotGridService pivotGridService = ServiceManager.GetService<IPivotGridService>();
-                if (pivotGridService == null)
-                    return; // no part of the build gives the pivot grid: its view has no control (a saved document's views still load)
                 this.pivotGrid = pivotGridService.CreatePivotGrid();
                 this.pivotGrid.Document = this;
             }

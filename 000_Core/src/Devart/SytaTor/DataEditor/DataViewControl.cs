@@ -13,7 +13,7 @@ namespace Devart.SytaTor.DataEditor
   /// A document's Data view: a read-only grid of the first result set of an execution, or of the rows a reader gives
   /// when the view is the executor's data consumer. It keeps no page (all rows are shown) and no changes to save.
   /// </summary>
-  public class DataViewControl : UserControl, IDataView, IDocumentViewControl, IConnectable
+  public class DataViewControl : UserControl, IDataView, IDocumentViewControl, IConnectable, IDataAwarable
   {
     private readonly GridControl grid = new GridControl();
     private readonly GridView view;
@@ -54,6 +54,7 @@ namespace Devart.SytaTor.DataEditor
     public DataTable DataTable
     {
       get { return grid.DataSource as DataTable; }
+      set { grid.DataSource = value; }
     }
 
     public void NavigateTo(string columnName, int location)
