@@ -350,6 +350,64 @@ namespace Tests
       Assert.Equal(folders[1], ((GitRepositoryInfo)next.FindRepository("shop scripts")).ServerUri);
     }
 
+    // In a new repository dialog, Subversion opens its editor, whose name follows the address; Test on a file address
+    // of our own reaches the Subversion client (SharpSvn), and its answer is what the dialog shows.
+    [Fact]
+    public void SubversionEditorOpensInANewDialogAndItsTestReachesTheClient() => InStudio(OpenSubversionEditor);
+
+    // Team Foundation Server opens its editor, whose model takes the fields' input; Test stops at the client with its error.
+    [Fact]
+    public void TeamFoundationServerEditorOpensInANewDialogAndTakesInput() => InStudio(OpenTfsEditor);
+
+    private void InStudio(CrossAppDomainDelegate job)
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(job);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    // The New Repository dialog in add mode with the kind picked as the user picks it; answers the editor's view model.
+    private static object PickKind(VersionControlType type)
+    {
+      StartStudio(((string[])AppDomain.CurrentDomain.GetData("folders"))[0]);
+      var form = new RepositoryEditorForm(ServiceManager.Container) { RepositoryInfo = null };
+      var kinds = (DevExpress.XtraEditors.ImageComboBoxEdit)form.GetType().GetField("cbSourceControlSystem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+      kinds.SelectedItem = kinds.Properties.Items.Cast<DevExpress.XtraEditors.Controls.ImageComboBoxItem>().Single(k => (VersionControlType)k.Value == type);
+      object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+      return editor.GetType().GetProperty("ViewModel").GetValue(editor);
+    }
+
+    private static void OpenSubversionEditor()
+    {
+      object model = PickKind(VersionControlType.Subversion);
+      var info = (SvnRepositoryInfo)model.GetType().GetProperty("RepositoryInfo").GetValue(model);
+      string url = new Uri(((string[])AppDomain.CurrentDomain.GetData("folders"))[0]).AbsoluteUri;
+      model.GetType().GetProperty("ServerUri").SetValue(model, url);
+      Assert.Equal(new[] { url, url }, new[] { info.ServerUri.AbsoluteUri, info.Name });
+      // SharpSvn is a mixed-mode assembly: Mono can't run its native code, and the client says so instead of ending the process.
+      var answer = Assert.Throws<VersionControlException>(() => info.TestConnection(System.Threading.CancellationToken.None));
+      Assert.Equal("SharpSvn holds native code, which Mono can't run.", answer.Message);
+    }
+
+    private static void OpenTfsEditor()
+    {
+      object model = PickKind(VersionControlType.TeamFoundationServer);
+      var info = (TfsRepositoryInfo)model.GetType().GetProperty("RepositoryInfo").GetValue(model);
+      model.GetType().GetProperty("ServerUri").SetValue(model, "http://127.0.0.1:1/tfs");
+      model.GetType().GetProperty("IsWindowsAuthenticationUsed").SetValue(model, false);
+      Assert.Equal(new object[] { "http://127.0.0.1:1/tfs", true }, new object[] { info.ServerUri.AbsoluteUri, model.GetType().GetProperty("IsStandardAuthentiactionUsed").GetValue(model) });
+      // No Team Foundation client library can be had here: the client stops there.
+      var answer = Assert.Throws<VersionControlException>(() => info.TestConnection(System.Threading.CancellationToken.None));
+      Assert.Equal("The Team Foundation client libraries are not installed.", answer.Message);
+    }
+
     // 020's Link command on a database: the link wizard opens on its link page with the database's name and the stored
     // repositories to choose from; going on with no repository chosen is refused with its message.
     [Fact]

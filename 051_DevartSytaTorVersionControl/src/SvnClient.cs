@@ -36,6 +36,12 @@ namespace Devart.SytaTor.VersionControl
         protected override void ConnectInternal()
         {
             base.ConnectInternal();
+            // SharpSvn holds native code (a mixed-mode assembly), which Mono can't run: making its client would end the process.
+            System.Reflection.PortableExecutableKinds kinds;
+            System.Reflection.ImageFileMachine machine;
+            typeof(SharpSvn.SvnClient).Module.GetPEKind(out kinds, out machine);
+            if (Type.GetType("Mono.Runtime") != null && (kinds & System.Reflection.PortableExecutableKinds.ILOnly) == 0)
+                throw new VersionControlException(typeof(SharpSvn.SvnClient).Assembly.GetName().Name + " holds native code, which Mono can't run.");
             client = new SharpSvn.SvnClient();
             client.Cancel += client_Cancel;
             client.Authentication.SslServerTrustHandlers += Authentication_SslServerTrustPrompt;

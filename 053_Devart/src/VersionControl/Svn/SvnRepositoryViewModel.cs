@@ -47,7 +47,8 @@ namespace VersionControl.Svn
         // The path helper must be rebuilt first, since the ServerUri setter and the folder and
         // name handlers all translate paths through it.
         path = VersionControlFactory.CreatePath(svnRepositoryInfo);
-        NameViewModel.RepositoryInfo = DatabaseFolderViewModel.RepositoryInfo = svnRepositoryInfo;
+        // The name model takes the info first: the folder's change sets the name.
+        DatabaseFolderViewModel.RepositoryInfo = NameViewModel.RepositoryInfo = svnRepositoryInfo;
         GetAuthentication().SetAuthenticationInfo(svnRepositoryInfo.AuthenticationInfo);
         // History is loaded before the address is assigned, so the setter below can find the
         // address in the loaded list and pick its user.
@@ -192,7 +193,7 @@ namespace VersionControl.Svn
       svnRepositoryInfo.ServerUri = uri;
       if (IsNameSynced)
       {
-        NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+        NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
       }
       // A known address restores a user from its history; an unknown one leaves the current user
       // as is.
@@ -221,9 +222,10 @@ namespace VersionControl.Svn
     {
       if (e.PropertyName == BindingHelper.Name(() => DatabaseFolderViewModel.Folder))
       {
+        // The name follows the repository's address (a new repository has no local folder yet).
         if (IsNameSynced)
         {
-          NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+          NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
         }
       }
     }
@@ -232,9 +234,9 @@ namespace VersionControl.Svn
     {
       if (e.PropertyName == BindingHelper.Name(() => NameViewModel.Name))
       {
-        // The name stays tied to the folder while it is empty or still equals the folder's local
-        // path; any other edit stops it following the folder.
-        IsNameSynced = string.IsNullOrEmpty(NameViewModel.Name) || NameViewModel.Name == path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+        // The name stays tied to the folder while it is empty or still equals the name the address
+        // gives; any other edit stops it following the folder.
+        IsNameSynced = string.IsNullOrEmpty(NameViewModel.Name) || NameViewModel.Name == path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
       }
     }
   }

@@ -42,7 +42,8 @@ namespace VersionControl.Tfs
         // fails on the next line.
         tfsRepositoryInfo = (TfsRepositoryInfo)value;
         path = VersionControlFactory.CreatePath(tfsRepositoryInfo);
-        NameViewModel.RepositoryInfo = DatabaseFolderViewModel.RepositoryInfo = tfsRepositoryInfo;
+        // The name model takes the info first: the folder's change sets the name.
+        DatabaseFolderViewModel.RepositoryInfo = NameViewModel.RepositoryInfo = tfsRepositoryInfo;
         GetAuthentication().SetAuthenticationInfo(tfsRepositoryInfo.AuthenticationInfo);
         worker.Load(tfsRepositoryInfo);
         if (tfsRepositoryInfo.ServerUri != null)
@@ -170,6 +171,8 @@ namespace VersionControl.Tfs
       worker = new ConnectionSettings(container);
       DatabaseFolderViewModel.PropertyChanged += DatabaseFolderViewModel_PropertyChanged;
       NameViewModel.PropertyChanged += NameViewModel_PropertyChanged;
+      // The editor binds its controls before the dialog hands in the info: until then they show an empty one.
+      RepositoryInfo = new TfsRepositoryInfo();
     }
 
     public override void TestConnectionAsync(params Action<bool>[] callbacks)
@@ -276,7 +279,7 @@ namespace VersionControl.Tfs
       tfsRepositoryInfo.ServerUri = uri;
       if (IsNameSynced)
       {
-        NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+        NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
       }
       if (worker.Items.Contains(value))
       {
@@ -302,9 +305,10 @@ namespace VersionControl.Tfs
     {
       if (e.PropertyName == BindingHelper.Name(() => DatabaseFolderViewModel.Folder))
       {
+        // The name follows the repository's address (a new repository has no local folder yet).
         if (IsNameSynced)
         {
-          NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+          NameViewModel.Name = path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
         }
       }
     }
@@ -313,7 +317,7 @@ namespace VersionControl.Tfs
     {
       if (e.PropertyName == BindingHelper.Name(() => NameViewModel.Name))
       {
-        IsNameSynced = string.IsNullOrEmpty(NameViewModel.Name) || NameViewModel.Name == path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.Local);
+        IsNameSynced = string.IsNullOrEmpty(NameViewModel.Name) || NameViewModel.Name == path.TranslatePath(DatabaseFolderViewModel.Folder, RepositoryPathType.ServerAbsolute);
       }
     }
   }
