@@ -57,5 +57,17 @@ namespace Tests
         }
       }
     }
+
+    [Fact]
+    public void ThePrintDocumentTakesTheEditorsLines()
+    {
+      // File > Print and Page Setup set the editor's print document up first: its print control takes the editor's lines.
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      edit.Text = "select 1;\nselect 2;";
+      object printing = edit.GetType().GetProperty("Printing").GetValue(edit);
+      object document = printing.GetType().GetProperty("PrintDocument").GetValue(printing);
+      document.GetType().GetMethod("Initialize").Invoke(document, new object[] { edit, false });
+      Assert.Equal(edit.Text, ((Control)document.GetType().GetProperty("PrintEdit").GetValue(document)).Text);
+    }
   }
 }

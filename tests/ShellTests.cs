@@ -131,5 +131,16 @@ namespace Tests
         ServiceRegistrations.Restore(ids, saved);
       }
     }
+
+    [Fact]
+    public void TheErrorReportListsAnAssemblyMadeInMemoryAmongTheLoadedOnes()
+    {
+      // An assembly made in memory has no code base; the report's list of loaded assemblies names it all the same.
+      AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("MadeInMemory"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
+      var text = new StringBuilder();
+      typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ErrorReport.ShellErrorHandler", true)
+        .GetMethod("GenerateLoadedAssembliesInfo", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { text });
+      Assert.Contains("MadeInMemory, Version=0.0.0.0", text.ToString());
+    }
   }
 }

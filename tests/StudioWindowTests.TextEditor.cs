@@ -59,5 +59,31 @@ namespace Tests
       }
       Assert.StartsWith("  SELECT 1;", File.ReadAllText(file));
     }
+
+    [Fact]
+    public void PrintAndPageSetupSayThatNoPrinterIsInstalledAndPrintSetupOpensThePrintDialog()
+    {
+      // This machine has no printer: Mono answers so for Print (the page count) and in its page setup dialog.
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(215, 101); // File
+        ClickMenuItem("FilePrintCmdText", 172);
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name ^Studio$"));
+        Click(640, 461); // its OK, at the screen's centre: the first click activates the box
+        Click(640, 461);
+        Click(215, 101);
+        ClickMenuItem("FilePageSetupCmdText", 172);
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name ^Error$"));
+        Click(640, 461);
+        Click(640, 461);
+        Click(215, 101);
+        ClickMenuItem("PrintSetupCmdText", 172);
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name ^Print$"));
+        studio.Kill();
+        studio.WaitForExit();
+      }
+      Assert.False(File.Exists(Path.Combine(home, ".config", "Devart Error Report.txt")), "an error report was written");
+    }
   }
 }

@@ -344,7 +344,7 @@ namespace Devart.Shell.ErrorReport {
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly assembly in assemblies) {
                 AssemblyName assemblyName = assembly.GetName();
-                text.AppendFormat("{0} {1} {2} {3}", assemblyName.FullName, assemblyName.Version, assemblyName.CodeBase.Replace("file:///", string.Empty),
+                text.AppendFormat("{0} {1} {2} {3}", assemblyName.FullName, assemblyName.Version, assemblyName.CodeBase?.Replace("file:///", string.Empty),
                                   Environment.NewLine);
             }
         }

@@ -25,5 +25,7 @@ namespace VelneNo.Editor
     void Print();
 
     DialogResult ExecutePrintDialog(IWin32Window owner);
+
+    DialogResult ShowPageSetupDialog();
   }
 }

@@ -80,6 +80,8 @@ namespace Devart.Shell {
       RegisterCommandHandlers("Delete", "Standard", OnDelete, OnEditCommands);
       RegisterCommandHandlers("SelectAll", "Standard", OnSelectAll, OnEditCommands);
       RegisterCommandHandlers("Print", "Standard", OnPrintExecute, OnPrintStatus);
+      RegisterCommandHandlers("PageSetup", "Standard", (ICommand c, ref CommandStatus s, object p) => syntaxEdit.Printing.ShowPageSetupDialog(), OnPrintStatus);
+      RegisterCommandHandlers("PrintSetup", "Standard", (ICommand c, ref CommandStatus s, object p) => syntaxEdit.Printing.PrintDialog.ShowDialog(), OnPrintStatus);
       RegisterCommandHandlers("GotoLine", "TextEditor", OnGotoLineExecute, OnGotoLineStatus);
       RegisterCommandHandlers("LineCut", "TextEditor", OnLineCutExecute, OnLineCutStatus);
       RegisterCommandHandlers("MakeUpper", "TextEditor", OnMakeUpperExecute, OnNotReadOnlyStatus);

@@ -1470,7 +1470,7 @@ namespace VelneNo.Editor
 			try
 			{
 				this.ClearLines();
-				foreach (string text in source)
+				foreach (string text in source.GetLines())
 				{
 					this.AddText(text);
 				}
