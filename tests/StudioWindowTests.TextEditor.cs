@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -58,6 +59,52 @@ namespace Tests
         Exit(studio);
       }
       Assert.StartsWith("  SELECT 1;", File.ReadAllText(file));
+    }
+
+    // Escape in the editor, with no rename running, and in the Open dialog shows no error: the dialog closes, and the
+    // editor takes what is typed next.
+    [Fact]
+    public void EscapeInTheEditorAndInADialogShowsNoErrorAndClosesTheDialog()
+    {
+      string file = Path.Combine(home, "a.sql");
+      File.WriteAllText(file, "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(500, 400); // into the editor, below the text
+        Key("Escape");
+        Xdotool("key Return type hello"); // an error box would take these keys
+        Click(215, 101); // File
+        Click(230, 147); // Open
+        Key("Escape");
+        Assert.Equal("", Xdotool("search --onlyvisible --name OpenFileDialogCaption"));
+        Click(500, 400);
+        Xdotool("type \" world\"");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 1;", "hello world" }, File.ReadAllLines(file));
+    }
+
+    // A member list item chosen with Down and Return is inserted, and the editor takes the keys typed after it.
+    [Fact]
+    public void TheTextTypedAfterACompletionItemChosenWithDownFollowsIt()
+    {
+      string file = Path.Combine(home, "a.sql");
+      File.WriteAllText(file, "DECLARE @tv TABLE(id int, name nvarchar(10))\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(500, 400);
+        Xdotool("key ctrl+End Return type \"SELECT * FROM @tv t WHERE t.\""); // the dot opens the member list: id, name
+        Thread.Sleep(2000);
+        Key("Down");
+        Key("Return");
+        Type(" = N'x'");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal("SELECT * FROM @tv t WHERE t.name = N'x'", File.ReadAllLines(file)[1]);
     }
   }
 }

@@ -51,10 +51,10 @@ namespace j6
         {
             switch (e.EventId)
             {
-                // Escape is claimed only while the preview hint window is hidden; when it is
-                // shown, the base handling decides.
+                // Escape is claimed only while renaming and the preview hint window is hidden;
+                // when it is shown, the base handling decides.
                 case "Escape":
-                    if (!Window.Visible)
+                    if (this.IsEditingMode && !Window.Visible)
                     {
                         return 100;
                     }

@@ -488,7 +488,9 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		public bool SendKeyDown(int keyCode)
 		{
-			lbSuggestionBox.Focus();
+			// Mono gives the popup's form the keyboard on Focus, and it keeps it after the popup hides: the editor keeps it (as ShowWindow).
+			if (Type.GetType("Mono.Runtime") == null)
+				lbSuggestionBox.Focus();
 			return (int)UnsafeNativeMethods.SendMessage(lbSuggestionBox.Handle, 256, (IntPtr)keyCode, IntPtr.Zero) > 0;
 		}
 

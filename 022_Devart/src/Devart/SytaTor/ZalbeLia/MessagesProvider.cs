@@ -93,13 +93,24 @@ namespace Devart.SytaTor.ZalbeLia
 
     bool IMessageFilter.PreFilterMessage(ref Message m)
     {
-      if (activeHost == null || (m.Msg != WM_KEYDOWN && m.Msg != WM_KEYUP))
+      if (activeHost == null || (m.Msg != WM_KEYDOWN && m.Msg != WM_KEYUP) || !IsHostKey(m.HWnd))
         return false;
       Keys key = (Keys)(int)m.WParam.ToInt64() & Keys.KeyCode;
       bool keyDown = m.Msg == WM_KEYDOWN;
       bool handled = false;
       DoAction(() => handled = keyDown ? OnKeyDown(key, Control.ModifierKeys) : OnKeyUp(key, Control.ModifierKeys));
       return handled;
+    }
+
+    /// <summary>
+    /// The key is the host's while its window (or one in it) or a completion popup has the focus: activeHost stays
+    /// set (no Leave) while another form (a dialog, a dropdown) takes the keyboard, and that form's keys are its own.
+    /// </summary>
+    private bool IsHostKey(IntPtr window)
+    {
+      Control target = Control.FromChildHandle(window);
+      Control host = Control.FromHandle(activeHost.Handle);
+      return target == null || host == null || host == target || host.Contains(target) || target.FindForm() is ILayoutWindow;
     }
 
     private static bool IsControlKey(Keys key)
