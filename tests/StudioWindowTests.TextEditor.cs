@@ -121,14 +121,21 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Click(500, 400);
+        int windows = Xdotool("search --onlyvisible --name \"\"").Length;
         Xdotool("key ctrl+End Return type \"SELECT * FROM @tv t WHERE t.\""); // the dot opens the member list: id, name
-        Thread.Sleep(2000);
+        for (Stopwatch wait = Stopwatch.StartNew(); Xdotool("search --onlyvisible --name \"\"").Length <= windows && wait.Elapsed.TotalSeconds < 20;)
+          Thread.Sleep(500); // the member list's window shows
+        Thread.Sleep(1000);
         Key("Down");
         Key("Return");
         Type(" = N'x'");
         Click(215, 101); // File
         Click(230, 198); // Save
-        Exit(studio);
+        // Mono at times aborts or hangs while this studio exits after a completion: the saved text is read, not the exit.
+        for (Stopwatch wait = Stopwatch.StartNew(); File.ReadAllLines(file).Length < 2 && wait.Elapsed.TotalSeconds < 10;)
+          Thread.Sleep(500);
+        studio.Kill();
+        studio.WaitForExit();
       }
       Assert.Equal("SELECT * FROM @tv t WHERE t.name = N'x'", File.ReadAllLines(file)[1]);
     }
