@@ -49,6 +49,31 @@ namespace Tests
       Assert.Equal(new[] { "select id, name", "from people", "where name = 'bob';", "-- people again", "select * from people;" }, File.ReadAllLines(file));
     }
 
+    // A second file opened while Edit > Find's window is shown gets its tab, and Find Next finds in it.
+    [Fact]
+    public void AFileOpenedAfterFindGetsItsTabAndFindNextFindsInIt()
+    {
+      OpenSql();
+      string file = Path.Combine(home, "b.sql");
+      File.WriteAllText(file, "select 2 from second_table;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(337, 101); // Edit
+        Click(450, 322); // Find and Replace
+        Click(760, 323); // Find
+        Open(file);
+        Click(210, 252); // Find what
+        Xdotool("key ctrl+a type second");
+        Xdotool("key Return"); // Find Next
+        Thread.Sleep(2000);
+        MakeUpperAtCaret();
+        Click(215, 101); // File
+        Click(228, 241); // Save All
+        Exit(studio);
+      }
+      Assert.Equal("select 2 from SECOND_table;", File.ReadAllLines(file)[0]);
+    }
+
     // Edit > Go To: the dialog takes a line number and the caret moves to the start of that line.
     [Fact]
     public void GoToLineMovesTheCaretToTheLine()

@@ -808,7 +808,7 @@ namespace Devart.Shell
             this.SaveParameters();
         }
 
-        private void Windows_WindowActiveViewChanged(IDocumentWindow window, IDocumentView view, IDocumentView oldView)
+        private void Windows_WindowActiveViewChanged(IDocumentWindow window, IDocumentView oldView, IDocumentView view)
         {
             ITextSearchProvider control = view.Control as ITextSearchProvider;
             if (control != null)
