@@ -534,14 +534,17 @@ namespace Tests
     }
 
     // Parameters in a MySQL document: the MySQL container's parameters editor (which the SQL document's Parameters and
-    // its executor resolve) shows the script's :id, and the value typed into its grid selects the matching row.
+    // its executor resolve) shows the script's :id, its name drawn in the skin's disabled text colour (a name can't be
+    // edited there), and the value typed into its grid selects the matching row.
     [Fact]
     public void TheMySqlParametersEditorTakesTheValueOfAScriptsParameter()
     {
-      Guid[] shell = { typeof(IImageRepository).GUID, typeof(ICommandService).GUID };
+      Guid[] shell = { typeof(IImageRepository).GUID, typeof(ICommandService).GUID, typeof(IOptionService).GUID, typeof(IVisualStyleService).GUID };
       ServiceInfo[] previous = ServiceRegistrations.Save(shell);
       ServiceManager.AddService(shell[0], new Devart.Shell.Utils.ImageRepository());
       ServiceManager.AddService(shell[1], new Mock<ICommandService>().Object); // the toolbar's commands (hidden here)
+      ServiceManager.AddService(shell[2], Mock.Of<IOptionService>(o => o.GetValue("Shell", "VisualStyle") == (object)VisualStyle.Default && o.GetValue("Shell", "EnableMainFormSkin") == (object)false));
+      ServiceManager.AddService(shell[3], new VisualStyleService());
       try
       {
         using (var studio = new Registered())
@@ -554,7 +557,17 @@ namespace Tests
           Assert.Equal("id", parameter.ParameterName);
           var editor = (ParametersControl)studio.Container.Resolve<IParametersControl>();
           editor.FillControls(new[] { (IDataParameter)parameter });
-          var grid = (DevExpress.XtraGrid.Views.Base.ColumnView)typeof(ParametersControl).GetField("viewParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+          var grid = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(ParametersControl).GetField("viewParameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+          using (var picture = new System.Drawing.Bitmap(grid.GridControl.Width, grid.GridControl.Height))
+          {
+            grid.GridControl.DrawToBitmap(picture, new System.Drawing.Rectangle(System.Drawing.Point.Empty, picture.Size));
+            System.Drawing.Rectangle name = grid.GetViewInfo().GetCellBounds(0, grid.Columns[0]);
+            int drawn = 0;
+            for (int x = name.Left + 3; x < name.Right - 3; x++)
+              for (int y = name.Top + 2; y < name.Bottom - 2; y++)
+                drawn += picture.GetPixel(x, y) != picture.GetPixel(name.Left + 1, name.Top + 1) ? 1 : 0;
+            Assert.True(drawn > 10, "the name is not seen: " + drawn);
+          }
           grid.SetRowCellValue(0, grid.Columns[6], "2"); // the Value column
           Assert.True(editor.CheckParametersValid());
           Assert.Equal("2", parameter.Value);

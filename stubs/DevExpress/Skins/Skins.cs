@@ -21,8 +21,9 @@ namespace DevExpress.Skins
     public const string WindowText = "WindowText";
     public const string Highlight = "Highlight";
     public const string HighlightText = "HighlightText";
-    public const string DisabledText = "DisabledText";
-    public const string DisabledControl = "DisabledControl";
+    // Named after the system colours they stand for, which the skin's colours answer by name.
+    public const string DisabledText = "GrayText";
+    public const string DisabledControl = "Control";
     public const string InfoText = "InfoText";
     public const string Info = "Info";
     public const string HighligthText = "HighlightText";
