@@ -688,6 +688,9 @@ namespace Devart.Shell.Studio
 
                 if (toolWindow != null && toolWindow.IsControlCreated)
                     ((IToolWindowControl)toolWindow.HostedControl).OnToolWindowClosed();
+                // A tool window closed while active (by its caption button) hands the active window back to the document.
+                if (toolWindow != null && ActiveWindow == toolWindow)
+                    ActiveWindow = ActiveDocumentWindow;
             }
         }
 
