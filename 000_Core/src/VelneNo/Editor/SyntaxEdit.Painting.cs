@@ -142,9 +142,16 @@ namespace VelneNo.Editor
       }
     }
 
-    /// <summary>The outline ranges changed (the source was parsed): the view is laid out again; with <paramref name="update"/> at once.</summary>
+    /// <summary>The outline ranges changed (the source was parsed): the view is laid out again; with <paramref name="update"/> at once.
+    /// A source parsed off the UI thread (the completion's parse) hands the layout on to the control's own thread.</summary>
     protected void OnOutlineChanged(bool update)
     {
+      if (InvokeRequired)
+      {
+        if (IsHandleCreated)
+          BeginInvoke(new Action<bool>(OnOutlineChanged), update);
+        return;
+      }
       RefreshLayout();
       if (update)
         Update();
