@@ -87,15 +87,15 @@ namespace Tests
             return;
           if (++presses > 3)
             preview.Close(); // not closed by the key or the button: the test fails below
-          else if (escape)
-            using (var xdotool = System.Diagnostics.Process.Start("xdotool", "key Escape"))
+          else if (escape) // with no window manager the key goes to the window under the pointer
+            using (var xdotool = System.Diagnostics.Process.Start("xdotool", $"mousemove {preview.Left + preview.Width / 2} {preview.Top + preview.Height / 2} key Escape"))
               xdotool.WaitForExit();
           else
             ((Button)preview.CancelButton).PerformClick();
         };
         timer.Start();
         view.Print();
-        Assert.InRange(presses, 1, 3); // the key goes to the focused window: the preview may take the focus after the first press
+        Assert.InRange(presses, 1, 3); // the preview may be shown only after the first press
         escape = false;
         presses = 0;
         view.Print();
