@@ -78,7 +78,7 @@ namespace App.Navigation
                 }
                 // Skips the connection node so the path now starts at the first object type.
                 path = path.NextPath.NextPath;
-                if (path.PathValue == "Unknown")
+                if ("Unknown".Equals(path.PathValue))
                 {
                     return new NavigationResult(NavigationStatus.ObjectNotFound);
                 }
