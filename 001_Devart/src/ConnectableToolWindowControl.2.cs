@@ -81,6 +81,8 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
 			if (visualStyleService != null)
 				visualStyleService.StyleChanged -= OnStyleChanged;
 
+			ServiceManager.Shell.ModulesUnloading -= ShellModulesUnloading;
+
 			// disconnect from events
 			IDataConnectionService cms = ServiceManager.TryGetService<IDataConnectionService>();
 			if (cms != null)
@@ -378,7 +380,7 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
 	/// </summary>
     protected void PromptOrSelectConnection()
 	{
-        if (!AllowNewConnection || promptingConnection)
+        if (promptingConnection)
             return;
 
         // ConnectionComboBox takes precedence; otherwise the toolbar item's in-place editor is
@@ -387,7 +389,7 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
         int selectedIndex = comboBox.SelectedIndex;
 
         // New Connection Item
-        if (selectedIndex == 0)
+        if (AllowNewConnection && selectedIndex == 0)
         {
             IDataConnection newConnection;
 
@@ -413,7 +415,7 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
             // Shifts past the "New Connection" entry so the index matches the command's list, for
             // example combo index 3 becomes command index 2. An index of -1 (no selection) stays
             // -1 and no command is invoked.
-            if (selectedIndex > 0)
+            if (AllowNewConnection && selectedIndex > 0)
                 selectedIndex--;
 
             IListCommand commandList = ServiceManager.Commands.FindCommand("ConnectionList", "SytaTor") as IListCommand;
@@ -776,7 +778,7 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
 
 		Brush brush;
 		Brush textBrush;
-		if (e.State == DrawItemState.Selected)
+		if ((e.State & DrawItemState.Selected) != 0)
 		{
 			brush = SystemBrushes.Highlight;
 			textBrush = SystemBrushes.HighlightText;
