@@ -75,6 +75,8 @@ public partial class ConnectableToolWindowControl : ToolWindowControlWithToolbar
         service.NodeChanged -= new EventHandler<NodeEventArgs>(Service_SubNodeChanged);
       }
 
+      ServiceManager.Shell.ModulesUnloading -= new ModulesUnloadingEventHandler(Shell_ModulesUnloading);
+
       if (this.timer != null)
       {
         this.timer.Tick -= new EventHandler(this.timer_Tick);
