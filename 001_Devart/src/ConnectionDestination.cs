@@ -232,12 +232,11 @@ public partial class ConnectionDestination : DestinationControlBase, IDestinatio
   /// </summary>
   public void SetEnabled(bool value)
   {
-    // Edit and the selector can only be switched off here, not on; they keep their own state when
-    // enabling, and Edit is enabled later by SetConnection or a selection only if a connection is
-    // chosen.
+    // The selector follows the panel state; Edit is enabled only if a connection is chosen, as in
+    // SetConnection or a selection.
     enabled = btNew.Enabled = value;
-    cbConnection.Enabled = cbConnection.Enabled && value;
-    btEdit.Enabled = btEdit.Enabled && value;
+    cbConnection.Enabled = value;
+    btEdit.Enabled = (FConnection != null) && value;
   }
 
 
