@@ -861,6 +861,10 @@ namespace Devart.SytaTor
 				return;
 
 			string fn = (string)options.GetValue("LogFileName");
+			if (string.IsNullOrEmpty(absoluteFileName))
+			{
+				absoluteFileName = GenerateFileName(backupTemplate);
+			}
 			fn = FileUtils.EvaluateAbsolutePath(Path.GetDirectoryName(absoluteFileName), fn);
 
 			logFile = new LogFile(fn, Encoding.UTF8);
@@ -1010,7 +1014,7 @@ namespace Devart.SytaTor
 			}
 
 			// all backup files
-			string[] expanded = Directory.GetFiles(template.OutputDirectoryExpanded, string.Format(CultureInfo.InvariantCulture, "{0} ???????? ????.???", template.BaseFileName));
+			string[] expanded = Directory.GetFiles(template.OutputDirectoryExpanded, string.Format(CultureInfo.InvariantCulture, "{0} ???????? ????.???", Path.GetFileNameWithoutExtension(template.BaseFileName)));
 
 			// add backup files to list
 			List<string> files = new List<string>(expanded);
