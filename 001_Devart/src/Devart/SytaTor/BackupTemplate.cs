@@ -305,6 +305,7 @@ namespace Devart.SytaTor
         {
             XmlTextReader reader = null;
             Exception exception = null;
+            int lineNumber = 0;
             try
             {
                 // The reader owns the StreamReader, and closing the reader in finally also
@@ -347,7 +348,10 @@ namespace Devart.SytaTor
             finally
             {
                 if (reader != null)
+                {
+                    lineNumber = reader.LineNumber;
                     reader.Close();
+                }
             }
 
             // Parse and format errors are reported after the reader has closed, with the line
@@ -355,7 +359,7 @@ namespace Devart.SytaTor
             if (exception != null)
                 throw new MessageException(
                     string.Format(CultureInfo.CurrentCulture, DbErrorsRes.InvalidXmlFileFormat, fileName,
-                    reader == null ? 0 : reader.LineNumber, exception.Message));
+                    lineNumber, exception.Message));
         }
 
         private IDictionary<string, IList<string>> LoadBackupObjects(XmlTextReader reader)
