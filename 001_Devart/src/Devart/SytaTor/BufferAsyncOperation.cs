@@ -222,7 +222,7 @@ namespace Devart.SytaTor {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void PushCommand(int cmd) {
-			commands.Enqueue(cmd);
+			lock (commands) { commands.Enqueue(cmd); }
 			commandWaitHandle.Set();
 		}
 
@@ -231,8 +231,10 @@ namespace Devart.SytaTor {
 			// Reset before checking the count, so a command pushed after the check still sets the
 			// handle and ends the wait.
 			commandWaitHandle.Reset();
-			if (commands.Count < 1) { commandWaitHandle.WaitOne(); }
-			return commands.Dequeue();
+			int count;
+			lock (commands) { count = commands.Count; }
+			if (count < 1) { commandWaitHandle.WaitOne(); }
+			lock (commands) { return commands.Dequeue(); }
 		}
 
 	}
