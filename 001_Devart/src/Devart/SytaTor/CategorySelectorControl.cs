@@ -79,7 +79,7 @@ namespace Devart.SytaTor
 				// The "none" entry is recognised by its text, so it and Guid.Empty both mean no
 				// category.
 				if (cbCategories.SelectedItem != null && cbCategories.SelectedItem.ToString() != CommonServicesSR.None)
-					return ((ICategory)cbCategories.SelectedItem).Id;
+					return ((ICategory)((ImageComboBoxItem)cbCategories.SelectedItem).Value).Id;
 				return Guid.Empty;
 			}
 			set
@@ -177,6 +177,8 @@ namespace Devart.SytaTor
 		{
 			if (disposing && components != null)
 				components.Dispose();
+			if (disposing && updateTimer != null)
+				updateTimer.Dispose();
 			ICategoryService service = ServiceManager.GetService<ICategoryService>();
 			if (service != null)
 			{
