@@ -154,6 +154,8 @@ namespace Devart.SytaTor {
         targetFilePath = fileName;
 
       control.SaveToFile(targetFilePath);
+      if (saveCopy)
+        return;
 
       Name = Path.GetFileName(targetFilePath);
       FileName = targetFilePath;
