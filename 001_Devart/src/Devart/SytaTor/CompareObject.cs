@@ -80,7 +80,8 @@ namespace Devart.SytaTor {
     }
 
     public override int GetHashCode() {
-      return base.GetHashCode();
+      return (ObjectType == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(ObjectType)) ^
+        (Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(Name));
     }
   }
 
