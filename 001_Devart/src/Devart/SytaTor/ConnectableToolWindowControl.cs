@@ -85,6 +85,8 @@ namespace Devart.SytaTor
 					service.ConnectionRemoving -= new EventHandler<ConnectionsCancelEventArgs>(service_ConnectionRemoving);
 				}
 
+				ServiceManager.Shell.ModulesUnloading -= new ModulesUnloadingEventHandler(OnUnloading);
+
 				if (cancelTimer != null)
 				{
 					cancelTimer.Tick -= new EventHandler(cancelTimer_Tick);
