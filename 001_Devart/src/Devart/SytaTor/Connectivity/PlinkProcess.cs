@@ -72,6 +72,7 @@ namespace Devart.SytaTor.Connectivity
 				// loop below must poll the queue.
 				process.BeginErrorReadLine();
 				Stopwatch stopwatch = Stopwatch.StartNew();
+				string failureLine = null;
 				// Polls every 100 ms until the process exits, the timeout passes, or an error line
 				// settles the outcome.
 				while (!process.WaitForExit(100))
@@ -109,8 +110,10 @@ namespace Devart.SytaTor.Connectivity
 						else
 						{
 							// Any other stderr line is treated as failure; the exit code check
-							// below then reports the queued lines.
+							// below then reports this line and the queued lines.
+							failureLine = line;
 							Stop();
+							process.WaitForExit();
 							break;
 						}
 					}
@@ -119,6 +122,10 @@ namespace Devart.SytaTor.Connectivity
 				{
 					StringBuilder builder = new StringBuilder();
 					builder.AppendFormat(ProviderSR.ProcessError, argument.PlinkExePath, process.ExitCode);
+					if (failureLine != null)
+					{
+						builder.AppendFormat("{0}{1}", Environment.NewLine, failureLine);
+					}
 					errorLines.ForEach(x =>
 					{
 						builder.AppendFormat("{0}{1}", Environment.NewLine, x);
