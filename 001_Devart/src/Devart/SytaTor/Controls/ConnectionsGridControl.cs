@@ -79,7 +79,7 @@ namespace Devart.SytaTor.Controls
                 {
                     // Connections are matched by reference. If none matches, focus and selection
                     // stay as they were.
-                    if (GetRowConnection(i) == value)
+                    if (GetRowConnection(gridView.GetRowHandle(i)) == value)
                     {
                         gridView.FocusedRowHandle = gridView.GetRowHandle(i);
                         gridView.SelectRow(gridView.GetRowHandle(i));
@@ -152,7 +152,7 @@ namespace Devart.SytaTor.Controls
             // shows the image added for this row in CreateRow.
             AddImageToImageCollection((string)newRow[1]);
 
-            gridView.FocusedRowHandle = dataTable.Rows.Count - 1;
+            gridView.FocusedRowHandle = gridView.GetRowHandle(dataTable.Rows.Count - 1);
             gridView.SelectRow(gridView.FocusedRowHandle);
 
         }
@@ -182,6 +182,11 @@ namespace Devart.SytaTor.Controls
                 // The table is cleared first so that a repeated call does not duplicate rows.
                 // EndDataUpdate runs in finally so the view resumes even if the service throws.
                 dataTable.Clear();
+                images.Images.Clear();
+                if (providerCombo != null)
+                {
+                    providerCombo.Items.Clear();
+                }
                 IDataConnectionService dataConnectionService = ServiceManager.GetService<IDataConnectionService>();
                 List<Guid> connectionTypes = new List<Guid>();
                 Guid connectionType = Guid.Empty;
@@ -200,6 +205,10 @@ namespace Devart.SytaTor.Controls
                     if (selectedProviderGuid == Guid.Empty || (selectedProviderGuid != Guid.Empty && connectionType == selectedProviderGuid))
                     {
                         dataTable.Rows.Add(CreateRow(connection));
+                        if (providerCombo != null)
+                        {
+                            AddImageToImageCollection(connection.Name);
+                        }
                     }
                 }
             }
