@@ -46,7 +46,7 @@ namespace Devart.SytaTor.Controls {
 		private RepositoryItemMemoEdit riText;
 		private RepositoryItemButtonEdit riBtn;		
 		private System.Data.DataColumn dcHasDependent;
-		private Image[] images = new Image[5];
+		private Image[] images = new Image[6];
 		private IOptionGroup editedOptionGroup;
 		/// <summary>
 		/// Suppresses write-back in OnDtOptionsRowChanged while rows are being bulk-added by
@@ -78,7 +78,7 @@ namespace Devart.SytaTor.Controls {
 
 			if (!DesignMode && Devart.Shell.ServiceManager.Images != null)
 			{
-				// One image per list position, so the list holds at most five categories.
+				// One image per list position; a position without an image is drawn as text only.
 				// OnLbcDrawItem and OnLbxSelectedIndexChanged ignore indexes beyond the array.
 				images[0] = ServiceManager.Images.GetImage(20);
 				images[1] = ServiceManager.Images.GetImage(1211);
@@ -532,7 +532,7 @@ namespace Devart.SytaTor.Controls {
 			attrs = Attribute.GetCustomAttributes(optionInfo.MemberInfo, typeof(StringResourceAttribute), true);
 			StringResourceAttribute resAttr = (StringResourceAttribute)attrs[0];
 			// Editor types are created through a constructor taking (current value, caption text).
-			OptionValueEditor form = (OptionValueEditor)Activator.CreateInstance(editorType,new object[]{editedOptionGroup.GetValue(propertyName), resAttr.GetValue()});
+			using (OptionValueEditor form = (OptionValueEditor)Activator.CreateInstance(editorType,new object[]{editedOptionGroup.GetValue(propertyName), resAttr.GetValue()}))
 			if (form.ShowDialog(this) == DialogResult.OK)
 			{
 				editedOptionGroup.SetValue(propertyName,form.Result);
@@ -662,6 +662,9 @@ namespace Devart.SytaTor.Controls {
 			stringFormat.LineAlignment = StringAlignment.Center;
 			stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
 			e.Graphics.DrawString(text, e.Font, b, r, stringFormat);
+			stringFormat.Dispose();
+			b.Dispose();
+			p.Dispose();
 
 		  
 		
