@@ -388,6 +388,7 @@ namespace Devart.SytaTor.Data
 					return DbErrorsRes.DumpErrorDdlGeneration;
 
 				case "OperationDataBackup":
+				case "OperationDataBackupReadData":
 					IDbObject dbObject = dbObjects[0];
 					return string.Format(DbErrorsRes.DumpErrorBuckup, dbObject.FullName);
 
@@ -438,7 +439,7 @@ namespace Devart.SytaTor.Data
 			int localPositionConstant = mode == DumpMode.Data ? 100 : 50;
 			int positionStep;
 			positionStep = dataNextToDDL ? 0 : Convert.ToInt32(localPositionConstant / tables.Count);
-			if (mode == DumpMode.Data && dataNextToDDL)
+			if (mode == DumpMode.Data && dataNextToDDL && filterAll != null)
 				positionStep = localPositionConstant / filterAll.ObjectNames.Length;
 
 			baseConnectionSupport.Open();
