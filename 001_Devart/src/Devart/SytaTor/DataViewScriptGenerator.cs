@@ -104,7 +104,7 @@ namespace Devart.SytaTor
           object value = valueLicenseToCharge[i];
           string formatted = _dmlGenerator.FormatValue(_dmlParameters, columnInfo, value);
           string name = ValidateName(columnInfo.ColumnName);
-          script.Append(name + " = " + formatted + " AND ");
+          script.Append(name + (MiscUtils.IsNull(value) ? " IS NULL" : " = " + formatted) + " AND ");
         }
 
         // Drops the trailing " AND " (five characters) left by the last column of the row.
@@ -113,8 +113,9 @@ namespace Devart.SytaTor
 
       // Each row group appended ") OR" + newline + "("; cutting that separator but keeping one
       // character leaves the final ")" closing the group. Example: one row on columns a and b
-      // gives "WHERE (a = 1 AND b = 2)". With no rows the cut goes past the opening "(" and
-      // throws.
+      // gives "WHERE (a = 1 AND b = 2)". With no rows an ArgumentException is thrown.
+      if (script.Length == "WHERE (".Length)
+        throw new ArgumentException("At least one row is required.", nameof(rows));
       return script.ToString(0, script.Length - separator.Length + 1);
     }
 
