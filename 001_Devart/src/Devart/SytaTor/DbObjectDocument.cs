@@ -1035,7 +1035,13 @@ namespace Devart.SytaTor
 		/// </summary>
 		private bool RefreshEditorNotModifyingDbObject()
 		{
-			DbObject currentDbObject = GetCurrentParsedObject();
+			DbObject currentDbObject;
+			try {
+				currentDbObject = GetCurrentParsedObject();
+			}
+			catch (MessageException) {
+				return false;
+			}
 			if (currentDbObject == null)
 				return false;
 
@@ -1405,7 +1411,7 @@ namespace Devart.SytaTor
             if (string.Equals(viewName, "Design", StringComparison.OrdinalIgnoreCase) && this.Views["Design"] != null)
                 return "Design";
             if (string.Equals(viewName, "Data", StringComparison.OrdinalIgnoreCase) && this.Views["Data"] != null)
-                return "Design";
+                return "Data";
 
             if (string.Equals(viewName, "Text", StringComparison.OrdinalIgnoreCase) 
                 || string.Equals(viewName, "Code", StringComparison.OrdinalIgnoreCase))
@@ -1679,7 +1685,6 @@ namespace Devart.SytaTor
 
             executor.ConnectionSupport = this.ConnectionSupport;
             SytaTorUtils.AddSqlToOutput(currentObject.ConnectionSupport, currentObject, string.Empty, false);
-            ServiceManager.Wait.Start();
 
             IDbObjectEditHelper helper = this.container.Resolve<IDbObjectEditHelper>();
             service = container.Resolve<IComparisonService>();
@@ -1689,6 +1694,7 @@ namespace Devart.SytaTor
             if (createTemporaryTable)
                 helper.AskCheckNeedRebuild();
 
+            ServiceManager.Wait.Start();
             try
             {
                 // The script is produced lazily through the getter so the executor can supply its
