@@ -701,9 +701,9 @@ namespace Devart.SytaTor
 			DbObjectInfo info = new DbObjectInfo(database, String.Empty, objectName, objectType, owner, ownerType,
 				ServiceManager.GetContainer(this.connectionSupport.Provider).Resolve<ISchemaObjectNameConverter>());
 
-			// Adds a result with location 0 and no match text; matchData, owner and ownerType only
+			// Adds a result with the given location and match text; owner and ownerType only
 			// go into the DbObjectInfo.
-			AddResult(info, 0, String.Empty);
+			AddResult(info, location, matchData);
 		}
 
 		/// <summary>
