@@ -18,8 +18,8 @@ namespace Devart.SytaTor {
 
 		/// <summary>
 		/// Fields hold the effective values. The DefaultValue attributes on the properties mark
-		/// what counts as default for persistence and UI, and FormatDdlText's attribute says true
-		/// while its field starts false.
+		/// what counts as default for persistence and UI, and each matches its field's initial
+		/// value.
 		/// </summary>
 		private bool useCreateOrReplace = true;
 		private bool useSchemaNamePrefix = false;
@@ -73,7 +73,7 @@ namespace Devart.SytaTor {
 		/// GenerateComments, IncludePurge, IncludeCascadeConstraints, UseDelimiter, SplitAlterTable
 		/// and the user options are not.
 		/// </summary>
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		[Category("General")]
 		[StringResource(typeof(SR), "DdlOption_FormatDDLText")]
 		[FullDescription(typeof(SR), "DdlOptionDescription_FormatDDLText")]
