@@ -132,7 +132,7 @@ namespace Devart.SytaTor
 						{
 							// The key must equal the dictionary key used for this entry, since it
 							// is used to mark the entry processed below.
-							foundObjects.Add(this.GetObjectId(e.SortProvider.SortEntity), e.SortProvider);
+							foundObjects.Add(this.GetObjectId(e.SortProvider), e.SortProvider);
 							foundAll = true;
 						}
 					}
