@@ -385,7 +385,7 @@ namespace Devart.SytaTor
             }
 
             // GenerateOrderBy sets ClauseType to OrderBy, so it must run after FormatColumns,
-            // which checks for Insert.
+            // which checks for Select.
             string orderBy = this.GenerateOrderBy(dmlValues);
             if (!string.IsNullOrEmpty(orderBy))
                 output.Write(orderBy);
@@ -408,9 +408,9 @@ namespace Devart.SytaTor
                 return asteriskWildcardFormat;
             StringBuilder columnBuilder = new StringBuilder(256);
             List<DmlColumnInfo> QueriedColumns = GetColumnList(dmlColumns);
-            // An insert naming exactly as many distinct columns as the object has also collapses
+            // A select naming exactly as many distinct columns as the object has also collapses
             // to the asterisk.
-            if ((ClauseType == Devart.SytaTor.ClauseType.Insert) && (QueriedColumns.Count > 0) &&
+            if ((ClauseType == Devart.SytaTor.ClauseType.Select) && (QueriedColumns.Count > 0) &&
                           (QueriedColumns.Count == objectColumnsCount))
                 return asteriskWildcardFormat;
             foreach (DmlColumnInfo dmlColumn in QueriedColumns)
