@@ -65,6 +65,9 @@ namespace Devart.SytaTor
 				{
 					barManager.ItemClick -= OnItemClick;
 					barManager.Form = null;
+					if (popupMenu != null)
+						popupMenu.Dispose();
+					barManager.Dispose();
 				}
 			}
 			base.Dispose(disposing);
