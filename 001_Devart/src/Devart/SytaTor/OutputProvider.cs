@@ -221,7 +221,7 @@ namespace Devart.SytaTor
                     (builder[builder.Length - 1] == ' '))
                     builder.Length -= 1;
                 WriteLine();
-                valuesLength = builder.Length;
+                valuesLength = (builder != null) ? builder.Length : 0;
                 remainLength = initCapacity;
             }
             remainLength -= value.Length;
