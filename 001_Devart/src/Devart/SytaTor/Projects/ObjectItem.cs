@@ -103,9 +103,8 @@ namespace Devart.SytaTor.Projects
 
         public override int GetHashCode()
         {
-            // The hash is the base hash while Equals compares owner and name, so equal items can
-            // hash differently in hashed collections.
-            return base.GetHashCode();
+            // The hash follows Equals: the owner case-insensitively and the name case-sensitively.
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(owner ?? "") ^ StringComparer.CurrentCulture.GetHashCode(name ?? "");
         }
         #endregion
 
@@ -172,8 +171,8 @@ namespace Devart.SytaTor.Projects
         internal IDbObject GetDBObject()
         {
             // The cached object is reused only while connection, full name and type all still
-            // match. If DataConnection is null this line fails before the validity check below.
-            bool isChanged = dbObject == null ||
+            // match. A null DataConnection counts as changed so the validity check below reports it.
+            bool isChanged = dbObject == null || DataConnection == null ||
                 dbObject.ConnectionSupport != DataConnection.ConnectionSupport
                 || dbObject.FullName != FullName
                 || dbObject.ObjectType != Type;
