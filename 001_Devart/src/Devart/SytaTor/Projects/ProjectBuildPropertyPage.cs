@@ -477,12 +477,14 @@ namespace Devart.SytaTor.Projects
 
     private void btBrowseOutput_Click(object sender, System.EventArgs e)
     {
-      FolderBrowserDialog dlg = new FolderBrowserDialog();
-      dlg.Description = SR.BrowseOuput;
-      dlg.ShowNewFolderButton = true;
-      if (dlg.ShowDialog(ServiceManager.MainWindow) == DialogResult.OK)
+      using (FolderBrowserDialog dlg = new FolderBrowserDialog())
       {
-        edBuildOutputPath.Text = dlg.SelectedPath;
+        dlg.Description = SR.BrowseOuput;
+        dlg.ShowNewFolderButton = true;
+        if (dlg.ShowDialog(ServiceManager.MainWindow) == DialogResult.OK)
+        {
+          edBuildOutputPath.Text = dlg.SelectedPath;
+        }
       }
     }
 
@@ -592,12 +594,13 @@ namespace Devart.SytaTor.Projects
         }
         // Walks from the project folder up to the drive root. If the output path equals any of
         // these folders, it is refused; for example, with the project in C:\a\b, both C:\a\b and
-        // C:\a are rejected. The comparison is exact and case-sensitive.
+        // C:\a are rejected. The comparison ignores letter case where Windows file names do.
         DirectoryInfo cur = new DirectoryInfo(dir);
+        StringComparison comparison = Environment.OSVersion.Platform == PlatformID.Win32NT ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
         
         for (; cur != null; cur = cur.Parent)
         {
-          if (cur.FullName == basedir)
+          if (String.Equals(cur.FullName, basedir, comparison))
           {
             ServiceManager.Messages.ShowError(ServiceManager.MainWindow, DbErrorsRes.CannotBuildToProjectDirectory);
             break;
