@@ -253,9 +253,11 @@ namespace Devart.SytaTor.Projects
 
 		private void BuildOrder_Exec(ICommand command, ref CommandStatus status, object instance)
 		{
-			// A direct cast: this command is expected only on a ProjectNode whose Project is a
-			// ProjectHierarchy.
-			ProjectNode projectNode = (ProjectNode)instance;
+			// A property-grid adapter is resolved to its project node, whose Project is expected
+			// to be a ProjectHierarchy.
+			ProjectNode projectNode = instance as ProjectNode;
+			if (projectNode == null)
+				projectNode = ((DbObjectPropGridAdapter)instance).FindProjectNode();
 			((ProjectHierarchy)projectNode.Project).ShowProperties(projectNode, "ProjectBuildOrderPropertyPage");
 		}
 
