@@ -103,6 +103,8 @@ internal class PlinkProcess : IDisposable
         if (!task.Wait(1000))
           return;
         stringBuilder.Append(chArray, 0, task.Result);
+        task = this._process.StandardError.ReadAsync(chArray, 0, chArray.Length);
+        message = stringBuilder.ToString();
       }
       bool flag = message.Contains("host key does not match");
       if (message.Contains("host key is not cached") | flag)
@@ -126,6 +128,7 @@ internal class PlinkProcess : IDisposable
         // Any other stderr text is treated as a failure: the client is stopped and its exit code
         // and text are reported below.
         this.Stop();
+        this._process.WaitForExit();
         break;
       }
     }
@@ -173,7 +176,7 @@ internal class PlinkProcess : IDisposable
         return true;
       string[] strArray = result.Split(new char[3]{ ' ', '\r', '\n' });
       float result1;
-      return strArray.Length < 3 || !float.TryParse(strArray[2], NumberStyles.AllowDecimalPoint, (IFormatProvider) CultureInfo.InvariantCulture, out result1) || (double) result1 >= 0.71;
+      return strArray.Length < 3 || !float.TryParse(strArray[2], NumberStyles.AllowDecimalPoint, (IFormatProvider) CultureInfo.InvariantCulture, out result1) || result1 >= 0.71f;
     }
   }
 
