@@ -26,12 +26,21 @@ public class PlinkService
       else
       {
         // Only checked before creating a new tunnel; a local port with any active TCP connection
-        // is refused.
-        if (IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().FirstOrDefault<TcpConnectionInformation>((Func<TcpConnectionInformation, bool>) (tcp => tcp.LocalEndPoint.Port.ToString() == plinkArgument.LocalPort)) != null)
+        // or listener is refused.
+        if (IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().FirstOrDefault<TcpConnectionInformation>((Func<TcpConnectionInformation, bool>) (tcp => tcp.LocalEndPoint.Port.ToString() == plinkArgument.LocalPort)) != null
+            || IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(ep => ep.Port.ToString() == plinkArgument.LocalPort))
           throw new MessageException(string.Format(SR.PortIsUsedByAnotherApplication, (object) plinkArgument.LocalPort));
         PlinkTunnel tunnel = new PlinkTunnel(plinkArgument);
-        // If Start throws here, the tunnel is not added to the dictionary.
-        tunnel.AddConnection(connectionSupportHashCode);
+        // If Start throws here, the tunnel is disposed and not added to the dictionary.
+        try
+        {
+          tunnel.AddConnection(connectionSupportHashCode);
+        }
+        catch
+        {
+          tunnel.Dispose();
+          throw;
+        }
         this._tunnels.Add(plinkArgument, tunnel);
       }
     }
