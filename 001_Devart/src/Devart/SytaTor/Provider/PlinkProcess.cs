@@ -113,6 +113,7 @@ namespace Devart.SytaTor.Provider
                 CreateNoWindow = true,
                 UseShellExecute = false
             };
+            process?.Dispose();
             process = new Process
             {
                 StartInfo = processStartInfo
@@ -125,8 +126,9 @@ namespace Devart.SytaTor.Provider
             {
                 if (process.HasExited)
                 {
+                    processTimeout.Cancel();
                     // A zero exit code ends start-up without error.
-                    if (process.ExitCode > 0)
+                    if (process.ExitCode != 0)
                     {
                         throw new InvalidOperationException($"The process of [ {Path.GetFileName(Argument.PlinkExePath)} ] has exited with [ {process.ExitCode} ] code.");
                     }
