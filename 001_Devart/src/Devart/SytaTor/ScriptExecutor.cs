@@ -77,35 +77,40 @@ namespace Devart.SytaTor
 
         public virtual void OnAfterExecution(bool removeConnection, bool hasErrors)
         {
-            //commit transaction
-            if (this.isInsideTransaction)
+            try
             {
-                // Rolls back if any statement failed here or the caller reports errors; otherwise
-                // commits.
-                if (this.hasErrors || hasErrors)
+                //commit transaction
+                if (this.isInsideTransaction)
                 {
-                    //rollback iff there were any errors 
-                    Execute(this.RollbackTransactionText, false);
+                    // Rolls back if any statement failed here or the caller reports errors; otherwise
+                    // commits.
+                    if (this.hasErrors || hasErrors)
+                    {
+                        //rollback iff there were any errors 
+                        Execute(this.RollbackTransactionText, false);
+                    }
+                    else
+                    {
+                        //commit if there not errors
+                        Execute(this.CommitTransactionText, false);
+                    }
+                }
+            }
+            finally
+            {
+                //close/unlock connection
+                if (removeConnection)
+                {
+                    connection.Close();
+                    sqlExecutor.ConnectionSupport.RemoveIDbConnection(connection);
                 }
                 else
                 {
-                    //commit if there not errors
-                    Execute(this.CommitTransactionText, false);
+                    sqlExecutor.ConnectionSupport.UnlockIDbConnection(connection);
                 }
+                //dispose executor
+                ((IDisposable)sqlExecutor).Dispose();
             }
-
-            //close/unlock connection
-            if (removeConnection)
-            {
-                connection.Close();
-                sqlExecutor.ConnectionSupport.RemoveIDbConnection(connection);
-            }
-            else
-            {
-                sqlExecutor.ConnectionSupport.UnlockIDbConnection(connection);
-            }
-            //dispose executor
-            ((IDisposable)sqlExecutor).Dispose();
         }
 
         public void Execute(string sql)
