@@ -380,7 +380,8 @@ namespace Devart.SytaTor
             else
               StatusTextResult = SR.StatementInfo_ObjectCreated;
           }
-          StatusTextResult = string.Empty;
+          else
+            StatusTextResult = string.Empty;
         }
         else if (key == "ALTER")
         {
@@ -399,7 +400,8 @@ namespace Devart.SytaTor
             else
               StatusTextResult = SR.StatementInfo_ObjectAltered;
           }
-          StatusTextResult = string.Empty;
+          else
+            StatusTextResult = string.Empty;
         }
         else if (key == "DROP")
         {
@@ -434,7 +436,8 @@ namespace Devart.SytaTor
                 StatusTextResult = SR.StatementInfo_PackageDropped;
             }
           }
-          StatusTextResult = string.Empty;
+          else
+            StatusTextResult = string.Empty;
         }
         else if (key == "GRANT")
         {
