@@ -382,13 +382,22 @@ namespace Devart.SytaTor
 		/// <returns>Last folder node in the path (node will be created if it was not found)</returns>
 		private OptionTreeNode ResolveNodePath(System.Type resClass, string path)
 		{
-			// Each segment becomes a new folder node nested under the previous one, e.g. "A[2]\B"
+			// Each segment becomes a folder node nested under the previous one, reusing a folder
+			// already created for the same leading segments, e.g. "A[2]\B"
 			// gives folder A with RelatedIndex 2 containing folder B.
 			string[] optStrs = path.Split('\\');
 			OptionTreeNode lastNode = null;
+			string prefix = null;
 			for (int i = 0; i < optStrs.Length; i++)
 			{
 				string value = optStrs[i];
+				prefix = (i == 0) ? value : prefix + "\\" + value;
+				OptionTreeNode cached;
+				if (this.nodesPaths.TryGetValue(prefix, out cached))
+				{
+					lastNode = cached;
+					continue;
+				}
 				// Splitting "Name[3]" on both brackets gives {"Name", "3", ""}, so part 1 is the
 				// order number.
 				string[] valueParts = value.Split('[', ']');
@@ -398,9 +407,9 @@ namespace Devart.SytaTor
 				node.FolderView = true;
 				AddNode(node, (i == 0) ? null : lastNode);
 				lastNode = node;
+				// Each new folder is cached under its leading path, including the full path.
+				this.nodesPaths.Add(prefix, lastNode);
 			}
-			// Add throws on a duplicate path; callers check nodesPaths first.
-			this.nodesPaths.Add(path, lastNode);
 			return lastNode;
 		}
 
