@@ -46,12 +46,15 @@ namespace Devart.SytaTor
         }
 
         /// <summary>
-        /// Shared by double-click and Enter, so it uses the current mouse position, not the
-        /// selected node.
+        /// Used by double-click, so it uses the current mouse position, not the selected node.
         /// </summary>
         private void NavigateToNodeUnderMouse()
         {
-            Node nodeAt = base.GetNodeAt(base.PointToClient(Control.MousePosition));
+            this.NavigateToNode(base.GetNodeAt(base.PointToClient(Control.MousePosition)));
+        }
+
+        private void NavigateToNode(Node nodeAt)
+        {
             if (nodeAt != null)
             {
                 bool flag = true;
@@ -297,6 +300,7 @@ namespace Devart.SytaTor
                         this.AddNode(node2, node, ref index);
                     }
                 }
+                this.RemoveUnmatchedNodes(node);
             }
             position++;
         }
@@ -388,7 +392,7 @@ namespace Devart.SytaTor
             base.OnKeyDown(e);
             if (e.KeyCode == Keys.Return)
             {
-                this.NavigateToNodeUnderMouse();
+                this.NavigateToNode(base.SelectedNode);
             }
         }
 
