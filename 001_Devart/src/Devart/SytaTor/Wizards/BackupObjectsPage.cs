@@ -220,12 +220,13 @@ namespace Devart.SytaTor.Wizards
       if (refreshCounter != 0)
       {
         this.objectSelectControl.StopRefresh(false);
+        refreshCounter = 0;
       }
     }
 
     private void StopRefresh(bool showLoading)
     {
-      if (hierarchyRefreshed)
+      if (hierarchyRefreshed && refreshCounter > 0)
       {
         // The counter is only decremented while hierarchyRefreshed is true. After SaveState clears
         // the flag, late Refreshed or AsyncError events leave the count unchanged until the page
