@@ -82,7 +82,7 @@ namespace Devart.SytaTor.Wizards
             cbPageLength.Text = compo.PageLength.ToString(System.Globalization.CultureInfo.CurrentCulture);
             // Text is assigned before Checked so that if CheckedChanged fires, the handler finds
             // the value already in place.
-            chkPaginalMode.Checked = cbPageLength.Enabled = compo.UsePaginalMode;
+            chkPaginalMode.Checked = lbPageLength.Enabled = cbPageLength.Enabled = compo.UsePaginalMode;
             base.LoadStateInternal(reload);
         }
 
