@@ -350,7 +350,7 @@ namespace Devart.SytaTor.Wizards {
 					bool useUseStatement = false;
 					for(int index = 0; index < describedObjects.Count; index++) {
 						IDbObject dbObject = describedObjects[index];
-						if (!useUseStatement && includeUseDatabase && !string.IsNullOrEmpty(dbObject.Owner)) {
+						if (dbObject != null && !useUseStatement && includeUseDatabase && !string.IsNullOrEmpty(dbObject.Owner)) {
 							SetUse(dbObject.Owner, ";", generateComments, ddlCollection);
 							useUseStatement = true;
 						}
@@ -704,7 +704,7 @@ namespace Devart.SytaTor.Wizards {
 			}
 
 			// Null criteria mean all objects of the type for this owner. It replaces any list
-			// already stored for that owner, and later lists for that owner recreate the entry.
+			// already stored for that owner, and later lists for that owner are already covered by it.
 			if (criteria == null) {
 				schemas[owner] = null;
 				return;
@@ -712,6 +712,9 @@ namespace Devart.SytaTor.Wizards {
 
 			if(!schemas.ContainsKey(owner)) {
 				schemas.Add(owner, new SortedList<string, IList>());
+			}
+			else if(schemas[owner] == null) {
+				return;
 			}
 
 			SortedList<string, IList> schemaValues = schemas[owner];
