@@ -329,7 +329,7 @@ namespace Devart.SytaTor.Wizards
 
 			if (pageId == ObjectSelectPageId)
 			{
-				if (m_showOptions)
+				if (!m_showOptions)
 					return UISequenceSteps.Next;
 				return UISequenceSteps.Start;
 			}
@@ -394,6 +394,8 @@ namespace Devart.SytaTor.Wizards
 				IDdlCollection ddlCollection = ddlGenerator.GetDdlCollection();
 				if (ddlCollection != null)
 					lastScriptGenerated = ddlCollection.Script;
+
+				ServiceManager.Output.EndGroup(StdOutputGroups.General, ProviderSR.DdlFinishedOutput, true);
 
 				//after work
 				OnExecutionDone(new WizardExecutionDoneEventArgs(null, true));
