@@ -168,8 +168,8 @@ namespace Devart.SytaTor.Wizards
             if ( value != "" )
             {
               edLocation.Properties.Items.Add( (string)mruKey.GetValue( value ) );
-              // The check runs after the add, so up to MaxMruItems + 1 entries are loaded.
-              if ( edLocation.Properties.Items.Count > MaxMruItems )
+              // The check runs after the add, so up to MaxMruItems entries are loaded.
+              if ( edLocation.Properties.Items.Count >= MaxMruItems )
                 break;
             }
           }
@@ -252,7 +252,8 @@ namespace Devart.SytaTor.Wizards
       this.btnBrowse = new DevExpress.XtraEditors.SimpleButton();
       this.chkCreateDirectory = new DevExpress.XtraEditors.CheckEdit();
       this.lCreatedIn = new DevExpress.XtraEditors.LabelControl();
-      this.toolTip = new System.Windows.Forms.ToolTip();
+      this.components = new System.ComponentModel.Container();
+      this.toolTip = new System.Windows.Forms.ToolTip( this.components );
       this.SuspendLayout();
       //
       // lName
