@@ -135,6 +135,7 @@ namespace Devart.SytaTor.Wizards
       isSelectionInitialized = false;
       chkStructure.Checked = exportWizard.ExportStructure;
       chkData.Checked = exportWizard.ExportData;
+      bool suspended = false;
       try
       {
         // The old hierarchy is unhooked and disposed first so that its events cannot reach this
@@ -152,6 +153,7 @@ namespace Devart.SytaTor.Wizards
         // Suspends before InitializeTree so that buttons are locked until Refreshed or AsyncError
         // calls ResumeControls.
         SuspendControls();
+        suspended = true;
         objectSelectControl.InitializeTree(hierarchy);
         hierarchy.RefreshStarted += refreshStartedHandler;
         hierarchy.Refreshed += refreshedHandler;
@@ -164,7 +166,8 @@ namespace Devart.SytaTor.Wizards
         ServiceManager.HandleException(this, ex);
         // Balances the SuspendControls above, since no Refreshed event will arrive after a
         // failure.
-        ResumeControls();
+        if (suspended)
+          ResumeControls();
       }
     }
 
@@ -267,9 +270,8 @@ namespace Devart.SytaTor.Wizards
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void ResumeControls()
     {
-      // Before the first load nothing has been suspended, so decrementing here would take the
-      // count below zero.
-      if (isInitialized)
+      // When nothing is suspended, decrementing here would take the count below zero.
+      if (suspendCount > 0)
       {
         suspendCount--;
         if (suspendCount == 0)
