@@ -805,7 +805,7 @@ namespace Devart.SytaTor.Wizards
 			this.StartOutputGroup();
 			// A read-only target would make the overwrite fail, so the attribute is cleared before
 			// writing starts.
-			FileUtils.ClearReadOnlyAttribute(this.FileName);
+			FileUtils.ClearReadOnlyAttribute(Environment.ExpandEnvironmentVariables(this.FullFileName));
 			// Subscribe comes before Start so that no early progress or error event is missed.
 			this.Subscribe(true);
 			// Choosing "ignore" in the options starts the run with all non-fatal errors
