@@ -68,8 +68,9 @@ internal class FragmentExecutionOperation : BufferAsyncOperation<TextFragment>
 
     protected void OnProgress(ProgressEventArgs A_0)
     {
-        if (this.progressHandler != null)
-            this.progressHandler(this, A_0);
+        EventHandler<ProgressEventArgs> handler = this.progressHandler;
+        if (handler != null)
+            handler(this, A_0);
     }
 
     protected override void ProcessBuffer(TextFragment A_0)
