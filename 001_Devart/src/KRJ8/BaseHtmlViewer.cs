@@ -244,6 +244,9 @@ namespace KRJ8
 					IDataConnectionSupport dataConnectionSupport = getCurrentDataContext(path);
 					IDocument document = DocumentUtils.OpenEditor(moniker, editorFactoryId, dataConnectionSupport, "Code");
 					docWindow = document.Window;
+					string objectName = string.Empty;
+					Guid objectFactoryId = Guid.Empty;
+					path = calcObjectNameAndCurrentPath(path, ref objectName, ref objectFactoryId);
 				}
 			}
 			catch (System.NotImplementedException)
