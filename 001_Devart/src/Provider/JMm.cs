@@ -310,8 +310,11 @@ namespace Provider
             // have at least four dot-separated parts or this throws.
             TreeNode node = nodes.Add("Operators (" + (expression as MultiOperation).Operators.GetType().ToString().Split('[')[0].Split('.')[3] + " )");
             // The indexer assumes the expression's statement already has a colour; AddExpression
-            // registers it before this call, but a null Statement would throw.
-            node.BackColor = statementColors[expression.Statement];
+            // registers it before this call, and a null Statement keeps the default colour.
+            if (expression.Statement != null)
+            {
+                node.BackColor = statementColors[expression.Statement];
+            }
             node.Tag = (expression as MultiOperation).Operators;
             foreach (string op in (expression as MultiOperation).Operators)
             {
