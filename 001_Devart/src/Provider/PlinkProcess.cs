@@ -119,6 +119,8 @@ namespace Provider
                     }
 
                     output.Append(buffer, 0, readTask.Result);
+                    readTask = process.StandardError.ReadAsync(buffer, 0, buffer.Length);
+                    text = output.ToString();
                 }
 
                 bool keyMismatch = text.Contains("host key does not match");
@@ -127,6 +129,7 @@ namespace Provider
                 if (!text.Contains("host key is not cached") && !keyMismatch)
                 {
                     Stop();
+                    process.WaitForExit();
                     break;
                 }
 
@@ -202,7 +205,7 @@ namespace Provider
                 // below 0.71 is the only case that leaves the flag off.
                 return parts.Length < 3
                     || !float.TryParse(parts[2], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out float version)
-                    || version >= 0.71;
+                    || version >= 0.71f;
             }
         }
 
