@@ -42,7 +42,7 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
         allowChangeConnection = true;
         databaseSelectorEnabled = true;
         parserWrapper = new SqlBuffer();
-        documentEncoding = Encoding.Default;
+        documentEncoding = encoding;
         mainViewSpace = 50;
         splittedDocumentViewLayout = (bool) ServiceManager.Options.GetValue("Document", "SplittedDocumentViewLayout");
 
@@ -57,8 +57,8 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
 
         layoutModified = false;
 
-        if (encoding != null)
-            documentEncoding = encoding;
+        if (documentEncoding == null)
+            documentEncoding = Encoding.Default;
 
         // The view indexers used below look up InnerViews by the names "Code" and "Data", and
         // NormalizeViewName maps view names to them.
@@ -548,6 +548,11 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
             if (!force && !IsOperationIdle())
                 throw new MessageException(SR.CannotChangeConnectionWhileOperation);
 
+            // The document unsubscribes from the current connection's object removal before the
+            // switch, and subscribes to the new connection's object removal after it.
+            if (Connection != null)
+                Connection.DbObjectManager.ObjectRemoved -= OnDbObjectRemoved;
+
             base.SetConnection(connection, force);
 
             if (InnerViews["Data"] != null && InnerViews["Data"].Control != null)
@@ -560,14 +565,8 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
             if (sqlExecutionWrapper != null)
                 sqlExecutionWrapper.SetConnectionSupport(connection);
 
-            // The document subscribes to the new connection's object removal before unsubscribing
-            // from the current connection. At that point Connection already holds the new value
-            // after base.SetConnection, so the handler just added is the one removed again.
             if (connection != null)
                 connection.DbObjectManager.ObjectRemoved += OnDbObjectRemoved;
-
-            if (Connection != null)
-                Connection.DbObjectManager.ObjectRemoved -= OnDbObjectRemoved;
         }
 
         if (documentEncoding == null)
@@ -873,6 +872,7 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
             // The new content goes to a hidden ".tmp" file in the same folder first, so a failed
             // write leaves the existing script intact until the copy or move at the end.
             string tempFile = Path.GetDirectoryName(lpszPathName) + Path.DirectorySeparatorChar + FileUtils.AppendExtension(Path.GetFileNameWithoutExtension(lpszPathName), ".tmp");
+            bool written = false;
             try
             {
                 streamWriter = new StreamWriter(tempFile, false, GetEncoding());
@@ -895,6 +895,7 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
                         streamWriter.WriteLine(((ITextEditor) codeTextEditor).GetLine(line));
                     }
                 }
+                written = true;
             }
             finally
             {
@@ -902,17 +903,17 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
                 {
                     streamWriter.Dispose();
 
-                    // When the target exists, the temp file is copied over it and the original
-                    // attributes are put back, so a read-only or hidden script keeps its
-                    // attributes. A new target simply receives the temp file by a move.
-                    if (File.Exists(lpszPathName))
+                    // After a complete write, when the target exists, the temp file is copied over
+                    // it and the original attributes are put back, so a read-only or hidden script
+                    // keeps its attributes. A new target simply receives the temp file by a move.
+                    if (written && File.Exists(lpszPathName))
                     {
                         FileAttributes fileAttributes = File.GetAttributes(lpszPathName);
                         File.Copy(tempFile, lpszPathName, true);
                         File.SetAttributes(lpszPathName, fileAttributes);
                         File.Delete(tempFile);
                     }
-                    else
+                    else if (written)
                         File.Move(tempFile, lpszPathName);
                 }
             }
@@ -1416,6 +1417,7 @@ public class SqlDocument : SqlDocument2, ISqlDocument, ISupportEncoding, IPersis
             // When actualizeDataBaseCombo is set (database changed, list changed, or refresh
             // chosen), the list is fetched again.
             string[] databases = Connection.GetDatabaseNames(actualizeDataBaseCombo);
+            listSender.Items.Clear();
             listSender.SelectedIndex = -1;
 
             if (databases.Length > 0)
