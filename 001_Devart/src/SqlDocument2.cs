@@ -54,6 +54,7 @@ public abstract class SqlDocument2 :
 	{
 		if (deleted)
 		{
+			ServiceManager.Options.OptionsChanged -= new OptionsChangedEventHandler(OnOptionsChanged);
 			if (connectionSupport != null)
 				connectionSupport.StateChange -= new EventHandler(OnConnectionStateChange);
 			if (editor != null)
@@ -575,6 +576,7 @@ public abstract class SqlDocument2 :
 		if (connectionSupport != null)
 		{
 			ApplyScriptState(source, GetDatabaseName(), connectionSupport);
+			connectionSupport.StateChange -= new EventHandler(OnConnectionStateChange);
 			connectionSupport.StateChange += new EventHandler(OnConnectionStateChange);
 			source.ServerInformation = connectionSupport.ServerInformation;
 		}
@@ -707,6 +709,8 @@ public abstract class SqlDocument2 :
 
 		// Errors with a valid position in this document are marked right away. Errors from other
 		// documents are only shown if that document is already open.
+		if (editor == null && moniker == this.Moniker)
+			hasPendingErrors = true;
 		if (editor != null && error.Column > 0 && error.Line > 0 && moniker == this.Moniker)
 			ShowError(error);
 		else if (moniker != this.Moniker)
