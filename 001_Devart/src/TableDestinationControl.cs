@@ -82,6 +82,7 @@ public class TableDestinationControl : DatabaseDestination, ISupportInitialize
 			{
 				listOperation.a2();
 				SubscribeOperation(listOperation, false);
+				((IDisposable)listOperation).Dispose();
 				listOperation = null;
 			}
 			waitTimer.Dispose();
@@ -242,7 +243,7 @@ public class TableDestinationControl : DatabaseDestination, ISupportInitialize
 			case DestinationProperty.Object:
 				// The list is not filled yet, so the target is kept and applied by FillList when
 				// loading ends.
-				if (loadPending)
+				if (loadPending || listOperation != null)
 				{
 					pendingTarget = value;
 					return;
