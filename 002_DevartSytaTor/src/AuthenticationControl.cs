@@ -35,9 +35,10 @@ namespace Devart.SytaTor
                 this.lbCaption.Text = value;
                 // An empty caption hides its label. The user and password labels are indented by 4
                 // only under a visible caption.
-                this.lbCaption.Visible = !string.IsNullOrEmpty(this.lbCaption.Text);
-                this.lbUser.Margin = new Padding(this.lbCaption.Visible ? 4 : 0, 0, 4, 8);
-                this.lbPassword.Margin = new Padding(this.lbCaption.Visible ? 4 : 0, 0, 4, 0);
+                bool hasCaption = !string.IsNullOrEmpty(this.lbCaption.Text);
+                this.lbCaption.Visible = hasCaption;
+                this.lbUser.Margin = new Padding(hasCaption ? 4 : 0, 0, 4, 8);
+                this.lbPassword.Margin = new Padding(hasCaption ? 4 : 0, 0, 4, 0);
             }
         }
 
