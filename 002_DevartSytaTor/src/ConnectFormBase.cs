@@ -198,7 +198,8 @@ namespace Devart.SytaTor
                 {
                     if (CanChangeEnabled(ctrl))
                     {
-                        ctrl.Enabled = enable;
+                        if (!ctrl.Contains(btCancel))
+                            ctrl.Enabled = enable;
                         EnableControls(ctrl, enable);
                     }
                 }
