@@ -156,7 +156,7 @@ namespace Devart.SytaTor.Controls
       AddImageToRepository((string) newRow[columnName]);
 
       //Select new connection
-      gridView.FocusedRowHandle = dataContent.Rows.Count - 1;
+      gridView.FocusedRowHandle = gridView.GetRowHandle(dataContent.Rows.Count - 1);
       this.gridView.SelectRow(this.gridView.FocusedRowHandle);
     }
 
@@ -359,7 +359,7 @@ namespace Devart.SytaTor.Controls
         return;
       for (int i = 0; i < dataContent.Rows.Count; i++)
       {
-        if (this.GetDataConnection(i) == defaultConnection)
+        if (this.GetDataConnection(this.gridView.GetRowHandle(i)) == defaultConnection)
         {
           this.gridView.SelectRow(this.gridView.GetRowHandle(i));
           return;
