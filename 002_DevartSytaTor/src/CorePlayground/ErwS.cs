@@ -259,7 +259,8 @@ namespace CorePlayground
 				// parts. The node colour lookup also requires expression.Statement to be
 				// registered already.
 				TreeNode node = nodes.Add("Operators (" + (expression as MultiOperation).Operators.GetType().ToString().Split('[')[0].Split('.')[3] + " )");
-				node.BackColor = colors[expression.Statement];
+				if (expression.Statement != null)
+					node.BackColor = colors[expression.Statement];
 				node.Tag = (expression as MultiOperation).Operators;
 
 				foreach (string op in (expression as MultiOperation).Operators)
@@ -334,6 +335,8 @@ namespace CorePlayground
 		{
 			if (tvStatement.SelectedNode != null && tvStatement.SelectedNode.Parent != null)
 				miFind.Enabled = tvStatement.SelectedNode.Parent.Text.IndexOf("Links") == 0;
+			else if (tvStatement.SelectedNode == null)
+				miFind.Enabled = false;
 		}
 
 		private void tvStatement_MouseDown(object sender, MouseEventArgs e)
