@@ -537,13 +537,21 @@ namespace Devart.SytaTor
                             }
                             // The kill runs outside syncRoot, so a slow kill does not block
                             // LockIDbConnection or Close on other threads.
-                            KillIDbConnection(info.Entry.Connection, info.StateVersion);
-                            // IsDoomed is cleared only after the kill returns. If the kill throws,
-                            // the entry stays doomed and the worker thread ends with the rest of
-                            // the queue unprocessed.
-                            info.Entry.IsDoomed = false;
-                            if (info.PostKillAction != null)
-                                info.PostKillAction(info.PostKillActionArgs);
+                            try
+                            {
+                                KillIDbConnection(info.Entry.Connection, info.StateVersion);
+                                // IsDoomed is cleared after the kill returns. If the kill throws,
+                                // the error is reported, the entry is released and the worker
+                                // goes on with the rest of the queue.
+                                info.Entry.IsDoomed = false;
+                                if (info.PostKillAction != null)
+                                    info.PostKillAction(info.PostKillActionArgs);
+                            }
+                            catch (Exception ex)
+                            {
+                                info.Entry.IsDoomed = false;
+                                ServiceManager.HandleExceptionThreadSafe(this, ex);
+                            }
                         }
                     }).BeginInvoke(null, null);
                 }
