@@ -108,13 +108,15 @@ namespace Devart.SytaTor
                     var value = dataRow[i];
                     var convertedValue = dmlGenerator.FormatValue(dmlParameters, columnInfo, value);
                     var validatedName = nameConverter.Validate(columnInfo.ColumnName, ValidateOptions.Default);
-                    whereStatement.Append(validatedName + " = " + convertedValue + " AND ");
+                    whereStatement.Append(validatedName + (value.IsNull() ? " IS NULL" : " = " + convertedValue) + " AND ");
                 }
                 // Removes the trailing " AND " (5 characters) from the row just written.
                 whereStatement.Remove(whereStatement.Length - 5, 5).Append(or);
             }
             // Cuts the last separator but keeps its first character, the closing parenthesis. With
-            // no rows, this length becomes negative and ToString throws.
+            // no rows an ArgumentException is thrown.
+            if (whereStatement.Length == "WHERE (".Length)
+                throw new ArgumentException("At least one row is required.", nameof(rows));
             return whereStatement.ToString(0, whereStatement.Length - or.Length + 1);
         }
 
@@ -179,15 +181,15 @@ namespace Devart.SytaTor
             }
             // When the last row closed a statement, a dangling new-line plus INSERT prefix follows
             // it and is trimmed off. For example, with a batch size of 2 and 4 rows, the prefix
-            // after row 4 is removed. With a batch size of 1 and no rows, the removal runs past
-            // the start of the text.
+            // after row 4 is removed. With no rows, there is nothing to insert.
+            if (counter == 1)
+                return string.Empty;
             if (--counter % InsertStatementRowsCount == 0)
             {
                 var removeLatestValues = commandTarget.Length + Environment.NewLine.Length;
                 return builder.Remove(builder.Length - removeLatestValues, removeLatestValues).ToString();
             }
-            // Otherwise the trailing comma after the final row is replaced by the terminator. With
-            // no rows, this overwrites the last character of the prefix.
+            // Otherwise the trailing comma after the final row is replaced by the terminator.
             return builder.Replace(",", FinishStatement(), builder.Length - 1, 1).ToString();
         }
 
@@ -313,9 +315,8 @@ namespace Devart.SytaTor
                     var columnSchema = tuple.Item1;
                     var columnValue = tuple.Item2;
                     var convertedDescriptor = GetDmlColumnInfo(columnSchema);
-                    // WHERE column names are used as given and are not passed through Validate,
-                    // unlike the SET names.
-                    var name = convertedDescriptor.ColumnName;
+                    // WHERE column names are passed through Validate, like the SET names.
+                    var name = nameConverter.Validate(convertedDescriptor.ColumnName, ValidateOptions.Default);
                     var convertedValue = dmlGenerator.FormatValue(dmlParameters, convertedDescriptor, columnValue);
                     where.Append(" " + name + " = " + convertedValue);
                     if (i < whereValues.Count - 1)
