@@ -551,6 +551,13 @@ namespace Devart.SytaTor {
           errorReport.RemoveErrorHandler(errorHandler);
         errorHandler = null;
       }
+
+      IProjectService projects = ServiceManager.TryGetService<IProjectService>();
+      if (projects != null)
+        projects.ProjectAdded -= new ProjectEventHandler(Projects_ProjectAdded);
+
+      if (ServiceManager.Container.IsRegistered<IExplorerService>())
+        ServiceManager.Container.Resolve<IExplorerService>().DataObjectCreated -= new DataObjectCreatedEventHandler(Explorer_DataObjectCreated);
     }
 
     /// <summary>
@@ -815,7 +822,7 @@ namespace Devart.SytaTor {
               support = PopupProviderUtils.GetConnectionSupportByObject(objects[0], true);
               IDatabase db = PopupProviderUtils.GetDatabase(objects[0]);
               // When the node has no database, the connection's current database is used.
-              database = (db != null) ? db.Name : support.Database;
+              database = (db != null) ? db.Name : ((support != null) ? support.Database : null);
             }
             else {
               support = PopupProviderUtils.GetConnectionSupportByObject(null, true);
