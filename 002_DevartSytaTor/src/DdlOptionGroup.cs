@@ -73,7 +73,7 @@ namespace Devart.SytaTor {
     [StringResource(typeof(SR), "DdlOption_FormatDDLText")]
     [Category("General")]
     [FullDescription(typeof(SR), "DdlOptionDescription_FormatDDLText")]
-    [DefaultValue(true)]
+    [DefaultValue(false)]
     [Persistent]
     public virtual bool FormatDdlText {
       get { return formatDdlText; }
