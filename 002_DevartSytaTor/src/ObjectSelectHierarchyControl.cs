@@ -231,7 +231,7 @@ namespace Devart.SytaTor
             // the first list per type is taken.
             ClearObjects();
             foreach (string type in selectedItems.Keys)
-                if (!objects.ContainsKey(type))
+                if (!objects.ContainsKey(type) && selectedItems[type] != null)
                     objects.Add(type, new List<string>(selectedItems[type]));
 
             ServiceManager.Wait.Start();
