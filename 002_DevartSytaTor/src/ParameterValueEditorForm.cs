@@ -115,7 +115,7 @@ namespace Devart.SytaTor
 				// Before the handle exists the value is only stored; OnShown applies it as
 				// ReadOnly.
 				if (IsHandleCreated)
-					textBox.Enabled = value;
+					textBox.ReadOnly = !value;
 			}
 		}
 
