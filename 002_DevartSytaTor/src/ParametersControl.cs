@@ -734,7 +734,7 @@ namespace Devart.SytaTor
       if(column.AbsoluteIndex == colType ||
         column.AbsoluteIndex == colDirection)
       {
-        Enum dbType = GetValueFromRow(rowHandle, colType) as Enum;
+        Enum dbType = ParseDbType(GetValueFromRow(rowHandle, colParameter) as IDataParameter, GetValueFromRow(rowHandle, colType));
         if(dbType != null)
           ParameterDbTypeChanged(dbType, rowHandle);
       }
@@ -785,13 +785,26 @@ namespace Devart.SytaTor
     {
       IDataParameter param = gridRow[colParameter] as IDataParameter;
       param.ParameterName = (string)gridRow[colName];
-      SetDbType(param, (Enum)gridRow[colType]);
+      SetDbType(param, ParseDbType(param, gridRow[colType]));
       param.Direction = (ParameterDirection)gridRow[colDirection];
       return param;
     }
 
     protected virtual void OnDirectionEnter(object sender)
     {
+    }
+
+    /// <summary>
+    /// The type of a grid cell as the enumeration used by the parameter: a cell holding the value
+    /// itself answers it, one holding its name is parsed, and any other text answers null.
+    /// </summary>
+    private Enum ParseDbType(IDataParameter parameter, object typeValue)
+    {
+      Enum dbType = typeValue as Enum;
+      if (dbType != null || parameter == null || !(typeValue is string))
+        return dbType;
+      Type enumType = GetDbType(parameter).GetType();
+      return Enum.IsDefined(enumType, typeValue) ? (Enum)Enum.Parse(enumType, (string)typeValue) : null;
     }
 
     /// <summary>
