@@ -78,9 +78,9 @@ namespace Devart.SytaTor
                     cbOptionsProfile.Properties.Items.Add(group);
                 }
             }
-            // Picks the second entry when there are two or more names; with one name, Min(1, 0) =
-            // 0 selects the first.
-            cbOptionsProfile.SelectedIndex = Math.Min(1, optionGroupNames.Length - 1);
+            // Picks the second entry when there are two or more opened groups; with one group,
+            // Min(1, 0) = 0 selects the first.
+            cbOptionsProfile.SelectedIndex = Math.Min(1, optionGroups.Count - 1);
             IOptionGroup optionGroup = (IOptionGroup)cbOptionsProfile.SelectedItem;
             ddlOptionsControl.LoadOptionsGroup(optionGroup, null);
 		}
