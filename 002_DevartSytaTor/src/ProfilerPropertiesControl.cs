@@ -166,6 +166,7 @@ namespace Devart.SytaTor
 			try
 			{
 				compareTable.Columns[0].Caption = GlossaryRes.Name;
+				List<ProfilerHistoryElement> historyElements = new List<ProfilerHistoryElement>();
 				// The last column is skipped because it holds the "IsDifferent" map, and column i
 				// maps to elements[i - 1].
 				for (int i = 1; i < compareTable.Columns.Count - 1; i++)
@@ -183,6 +184,7 @@ namespace Devart.SytaTor
                         historyElement = (ProfilerHistoryElement)element;
                     }
 					compareTable.Columns[i].Caption = profilerControl.GetHistoryElementName(historyElement);
+					historyElements.Add(historyElement);
 				}
 				IsCompare = true;
 				dgPropertiesView.OptionsView.ShowColumnHeaders = true;
@@ -219,7 +221,7 @@ namespace Devart.SytaTor
 				{
                     // Column tags let SelectedResult return the run behind whichever value column
                     // has focus.
-                    dgPropertiesView.Columns[i].Tag = elements[i - 1];
+                    dgPropertiesView.Columns[i].Tag = historyElements[i - 1];
 				}
 
 				dgPropertiesView.RefreshData();
