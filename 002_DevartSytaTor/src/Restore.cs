@@ -216,7 +216,12 @@ namespace Devart.SytaTor
     {
       bool isFatalError = false;
 
-      var reader = GetReader(fileName, fileEncoding);
+      StreamReader reader = null;
+      IDbConnectionExtension dbConnection;
+      IDbScript script;
+      try
+      {
+      reader = GetReader(fileName, fileEncoding);
       // The size is measured before reading starts because progress percentages divide by it.
       totalScriptSize = GetScriptSize(reader, fileEncoding);
 
@@ -230,9 +235,15 @@ namespace Devart.SytaTor
         
       }
 
-      IDbConnectionExtension dbConnection = ConnectionSupport.LockIDbConnection(null);
+      dbConnection = ConnectionSupport.LockIDbConnection(null);
 
-      IDbScript script = CreateScript(dbConnection);
+      script = CreateScript(dbConnection);
+      }
+      catch
+      {
+        CloseReader(reader);
+        throw;
+      }
 
       try
       {
@@ -294,8 +305,7 @@ namespace Devart.SytaTor
       {
         // The archive opened for a zipped script stays open for the whole run, since the entry
         // stream reads from it.
-        if (zipFile != null)
-          zipFile.Dispose();
+        CloseReader(reader);
 
         if (!isFatalError)
           RestoreConnection(dbConnection, script);
@@ -306,6 +316,19 @@ namespace Devart.SytaTor
 
     protected virtual void AutoCreateDatabase()
     {
+    }
+
+    private void CloseReader(StreamReader reader)
+    {
+      // A stream given through SetStream belongs to the caller and is left open.
+      if (reader != null && streamSource == null)
+        reader.Dispose();
+
+      if (zipFile != null)
+      {
+        zipFile.Dispose();
+        zipFile = null;
+      }
     }
 
     public event EventHandler<ProgressEventArgs> Progress;
