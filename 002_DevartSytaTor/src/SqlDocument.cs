@@ -2311,7 +2311,7 @@ namespace Devart.SytaTor
                 }
 
                 #region Query builder data
-                if (!this.queryBuilder.IsEmpty)
+                if (this.queryBuilder != null && !this.queryBuilder.IsEmpty)
                 {
                     writer.WriteStartElement("DataDiagram");
                     ((IDocumentViewControl)this.queryBuilder).SaveToXml(writer, false);
@@ -2976,6 +2976,7 @@ namespace Devart.SytaTor
             {
                 command.Enabled = true;
                 cmd = (IListCommand)command;
+                cmd.Clear();
             }
             if (!this.AllowChangeDatabase)
             {
