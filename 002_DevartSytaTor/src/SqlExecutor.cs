@@ -508,6 +508,7 @@ namespace Devart.SytaTor
       finally
       {
         savingSourceObject = false;
+        internalStopOnError = false;
       }
     }
 
@@ -761,6 +762,8 @@ namespace Devart.SytaTor
 
               if (connectionAcquired && ExternalConnection == null)
                 ConnectionSupport.UnlockIDbConnection(command.Connection);
+              connectionAcquired = false;
+              command.Connection = null;
               return false;
             }
           }
@@ -1510,7 +1513,12 @@ namespace Devart.SytaTor
         try
         {
           if (ExecuteNonQuery)
-            statementCommand.ExecuteNonQuery();
+          {
+            // A query answers -1 (no count) and keeps the statement's own message.
+            int records = statementCommand.ExecuteNonQuery();
+            if (records >= 0)
+              statementInfo.Records = records;
+          }
           else
             reader = CommandExecuteReader(statementCommand, KeyInfoNeeded);
         }
