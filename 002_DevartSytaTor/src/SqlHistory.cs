@@ -86,7 +86,7 @@ namespace Devart.SytaTor
 
         public override int GetHashCode()
         {
-            return sqlStatement.GetHashCode();
+            return sqlStatement.TrimEnd().GetHashCode();
         }
         /// <summary>
         /// Trailing whitespace is ignored, so statements differing only in trailing spaces or
