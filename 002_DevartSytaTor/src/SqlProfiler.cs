@@ -570,7 +570,8 @@ namespace Devart.SytaTor
             }
             catch (System.Data.Common.DbException)
             {
-                // Database errors are reported as a cancel and not as a failure.
+                // Database errors after a cancel request are reported as a cancel; others fail the operation.
+                if (!CancelRequested) throw;
                 throw new OperationCanceledException();
             }
             finally
