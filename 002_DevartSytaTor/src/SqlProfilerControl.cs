@@ -372,7 +372,7 @@ namespace Devart.SytaTor {
 				this.PropertiesControl.CompareElements(results, headerText, this.Delta);
 			}
 			else if (elementName == "Status") {
-				string headerText = ProviderSR.SqlProfilerCompareStatusHeader;
+				string headerText = this.SqlProfilerCompareStatusHeader;
 				this.SetHeaderText(headerText);
 				this.PlaceProfilerControl(this.StatusControl);
 				this.StatusControl.CompareElements(results, headerText);
@@ -413,7 +413,7 @@ namespace Devart.SytaTor {
 		/// are dropped.
 		/// </summary>
 		protected virtual int GetCountOfNodesAvailableForSelection(int nodesToSelect) {
-			return MaxCountOfAutomaticallySelectedNodes - nodesToSelect;
+			return Math.Max(0, MaxCountOfAutomaticallySelectedNodes - nodesToSelect);
 		}
 
 		protected virtual int GetProfilerHistoryNodeImageId(Node root) {
@@ -1157,8 +1157,8 @@ namespace Devart.SytaTor {
 				else
 					type = profilerElement.Type;
 			}
-			// At most 10 nodes of the matching type are gathered from the new result; fewer than
-			// that can still be chosen later by the comparison limit.
+			// At most 10 nodes of the matching type are gathered from the new result; when they are
+			// more than the comparison limit, all the current selections are dropped.
 			GetNodesToSelectAutomatically(historyNode, type, nodesToSelect, 10);
 			// If nothing of the wanted type exists, one default node is always returned, so
 			// callers can index [0] safely.
@@ -1322,7 +1322,7 @@ namespace Devart.SytaTor {
 				ServiceManager.CommandBars.ShowPopup("PopupQueryProfiler", Cursor.Position, this);
 			}
 			else
-				if (Control.ModifierKeys != Keys.ControlKey) {
+				if ((Control.ModifierKeys & Keys.Control) != Keys.Control) {
 					Node nodeForMouse = this.historyTreeView.GetNodeAt(e.Location);
 					if (!this.isInNodeDetailView && nodeForMouse != null && nodeForMouse.IsSelected) {
 						nodeForMouse.Deselect();
@@ -1446,11 +1446,6 @@ namespace Devart.SytaTor {
 
 		private Node CreateHistoryItem(ProfilerHistoryElement element) {
 			string name = GetHistoryElementName(element);
-			// GetHistoryElementName already appends the duration to unnamed results, so this step
-			// adds it a second time.
-			if (element.Duration > 0 && string.IsNullOrEmpty(element.DisplayName)) {
-				name = string.Format(CultureInfo.CurrentCulture, HeaderDurationFormat, name, Math.Ceiling(element.Duration * 1000) / 1000);
-			}
 			var recordNode = new Node(name);
 			recordNode.Tag = element;
 			recordNode.Image = ServiceManager.Images.GetImage(GetProfilerHistoryNodeImageId(recordNode));
