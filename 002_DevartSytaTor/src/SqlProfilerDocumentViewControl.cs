@@ -210,6 +210,8 @@ namespace Devart.SytaTor
 
         private void OnDocumentSaved(IDocument document)
         {
+            if (!ReferenceEquals(document, sqlDocument))
+                return;
             Modified = false;
             // Subscribers are notified so the saved, unmodified state is reflected.
             if (changed != null) changed(this, EventArgs.Empty);
