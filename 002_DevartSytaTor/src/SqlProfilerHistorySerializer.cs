@@ -490,7 +490,7 @@ namespace Devart.SytaTor
 
 			// The description column is dropped on load so it can be made again from the plan
 			// rows.
-			if (dataTable != null && elementName == "ExecutionPlan" && dataTable.Columns.Contains("DescriptionField"))
+			if (dataTable != null && string.Compare(elementName, "ExecutionPlan", true, CultureInfo.InvariantCulture) == 0 && dataTable.Columns.Contains("DescriptionField"))
 			{
 				dataTable.Columns.Remove("DescriptionField");
 			}
