@@ -106,9 +106,11 @@ namespace Devart.SytaTor
         public override void ApplyChanges()
         {
             this.optionGroup.SetValue("MaxProfilerHistorySize", (int)this.seMaxHistorySize.Value);
-            // float.Parse throws FormatException when the text is not a number, for example when
+            // The stored value is kept when the text is not a number, for example when
             // it is empty.
-            this.optionGroup.SetValue("ProfilerDifferenceDelta", float.Parse(this.edProfilerDelta.Text, CultureInfo.CurrentCulture));
+            float profilerDelta;
+            if (float.TryParse(this.edProfilerDelta.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out profilerDelta))
+                this.optionGroup.SetValue("ProfilerDifferenceDelta", profilerDelta);
 			this.optionGroup.SetValue("ProfilerPrintSqlQuery", this.chkPrintSqlQuery.Checked);
 			this.optionGroup.SetValue("ProfilerShowHint", this.chkShowHint.Checked);
 
