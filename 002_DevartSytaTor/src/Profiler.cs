@@ -141,6 +141,8 @@ namespace Devart.SytaTor
 				// OnLoad.
 				visualService.StyleChanged -= new EventHandler(this.VisualStyle_StyleChanged);
 			}
+			if (disposing && this.printing != null)
+				this.printing.Dispose();
 		}
 
         protected SqlProfilerPrinting GetPrinting(IPrintable printableComponent, bool forceCreate)
@@ -224,6 +226,8 @@ namespace Devart.SytaTor
 			// component is passed in.
 			if (this.printing == null || forceCreate)
 			{
+				if (this.printing != null)
+					this.printing.Dispose();
 				this.printing = new SqlProfilerPrinting(printableComponent);
 			}
 		}

@@ -10,7 +10,7 @@ namespace Devart.SytaTor
     /// Prints a component through a PrintableComponentLink, with bold text in the marginal header
     /// and a bold name followed by a value in the report header.
     /// </summary>
-    public class SqlProfilerPrinting
+    public class SqlProfilerPrinting : IDisposable
     {
         private IPrintable component;
 	    private int tabSize = 4;
@@ -76,6 +76,21 @@ namespace Devart.SytaTor
         {
             link.CreateDocument();
 	        link.ShowPreviewDialog();
+        }
+
+        /// <summary>
+        /// Releases the link and its printing system.
+        /// </summary>
+        public void Dispose()
+        {
+            if (link == null)
+                return;
+
+            IDisposable system = link.PrintingSystem;
+            link.Dispose();
+            if (system != null)
+                system.Dispose();
+            link = null;
         }
 
         void link_CreateMarginalHeaderArea(object sender, CreateAreaEventArgs e)

@@ -10,7 +10,7 @@ using DevExpress.XtraPrinting;
 
 namespace DevExpress.XtraPrintingLinks
 {
-  public class PrintableComponentLink
+  public class PrintableComponentLink : IDisposable
   {
     private readonly PrintingSystem printingSystem;
     private readonly List<BrickGraphics> areas = new List<BrickGraphics>();
@@ -57,6 +57,12 @@ namespace DevExpress.XtraPrintingLinks
       if (handler != null)
         handler(this, new CreateAreaEventArgs(graph));
       return graph;
+    }
+
+    /// <summary>Lets go of the report's areas.</summary>
+    public void Dispose()
+    {
+      areas.Clear();
     }
 
     public void ShowPreviewDialog()
