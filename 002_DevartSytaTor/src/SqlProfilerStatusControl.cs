@@ -91,10 +91,24 @@ namespace Devart.SytaTor {
                                                                      {
                                                                        // Only unequal values are ranked, and null counts as
                                                                        // 0. For example, x=5 and y=9 gives Greater, and x=9
-                                                                       // and y=5 gives Lesser. Convert.ToInt64 throws if a
-                                                                       // differing value is not numeric.
+                                                                       // and y=5 gives Lesser. A differing value that cannot be
+                                                                       // converted to an integer is marked as Any.
                                                                        if (!Equals(x, y)) {
-                                                                         if (Convert.ToInt64(x ?? 0) <= Convert.ToInt64(y ?? 0))
+                                                                         long lx, ly;
+                                                                         try {
+                                                                           lx = Convert.ToInt64(x ?? 0);
+                                                                           ly = Convert.ToInt64(y ?? 0);
+                                                                         }
+                                                                         catch (FormatException) {
+                                                                           return ProfilerDifference.Any;
+                                                                         }
+                                                                         catch (InvalidCastException) {
+                                                                           return ProfilerDifference.Any;
+                                                                         }
+                                                                         catch (OverflowException) {
+                                                                           return ProfilerDifference.Any;
+                                                                         }
+                                                                         if (lx <= ly)
                                                                            return ProfilerDifference.Greater;
                                                                          return ProfilerDifference.Lesser;
                                                                        }
