@@ -199,6 +199,7 @@ namespace Devart.SytaTor.Wizards
         if (this.initialObject == null && Wizard.IsPropertySupported("InitialObject"))
           this.initialObject = Wizard.GetProperty("InitialObject");
         hierarchyRefreshed = false;
+        bool suspended = false;
 
         try
         {
@@ -213,6 +214,7 @@ namespace Devart.SytaTor.Wizards
           // Controls stay suspended until the hierarchy's first Refreshed or AsyncError resumes
           // them.
           SuspendControls();
+          suspended = true;
           CheckShowAll();
 
           hierarchy.RefreshStarted += this.refreshStartedHandler;
@@ -225,7 +227,8 @@ namespace Devart.SytaTor.Wizards
           // above.
           NextTimeReload();
           ServiceManager.HandleException(this, e);
-          ResumeControls();
+          if (suspended)
+            ResumeControls();
         }
       }
       else
