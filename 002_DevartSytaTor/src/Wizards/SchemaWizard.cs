@@ -32,6 +32,8 @@ namespace Devart.SytaTor.Wizards
 		{
 			get
 			{
+				if (ConnectionSupport == null || ConnectionSupport.DataConnection == null)
+					return string.Empty;
 				return ConnectionSupport.DataConnection.Name;
 			}
 			set
