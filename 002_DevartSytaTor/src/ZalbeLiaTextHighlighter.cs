@@ -116,7 +116,7 @@ namespace Devart.SytaTor {
       }
     }
 
-    public void Dispose() {
+    public override void Dispose() {
       SubscribeEvents(false);
       base.Dispose();
     }
