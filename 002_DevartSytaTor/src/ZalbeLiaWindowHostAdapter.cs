@@ -92,7 +92,9 @@ namespace Devart.SytaTor
                 editor.DragOverEditor += new DragEventHandler(editor_DragOverEditor);
                 editor.DragDropEditor += new DragEventHandler(editor_DragDropEditor);
 
-                ((IDbSource)CodeSource).LexerEnabledChanged += new EventHandler<EventArgs<bool>>(source_LexerEnabledChanged);
+                IDbSource dbSource = CodeSource as IDbSource;
+                if (dbSource != null)
+                    dbSource.LexerEnabledChanged += new EventHandler<EventArgs<bool>>(source_LexerEnabledChanged);
 
                 var filter = editor.Document as IFilterCommands;
                 if (filter != null)
@@ -117,7 +119,9 @@ namespace Devart.SytaTor
                 editor.DragOverEditor -= new DragEventHandler(editor_DragOverEditor);
                 editor.DragDropEditor -= new DragEventHandler(editor_DragDropEditor);
 
-                ((IDbSource)CodeSource).LexerEnabledChanged -= new EventHandler<EventArgs<bool>>(source_LexerEnabledChanged);
+                IDbSource dbSource = CodeSource as IDbSource;
+                if (dbSource != null)
+                    dbSource.LexerEnabledChanged -= new EventHandler<EventArgs<bool>>(source_LexerEnabledChanged);
 
                 var filter = editor.Document as IFilterCommands;
                 if (filter != null)
@@ -265,23 +269,23 @@ namespace Devart.SytaTor
 
         private void CloseUpMenuHandler(object sender, System.EventArgs e)
         {
-            // The handler is detached only when the count reaches zero, so a closing submenu does
+            // The handler is detached only from the sender that closed, so a closing submenu does
             // not detach the outer menu's handler.
+            PopupMenu menu = sender as PopupMenu;
+            if (menu != null)
+            {
+                menu.CloseUp -= new EventHandler(CloseUpMenuHandler);
+            }
+            else
+            {
+                BarSubItem item = sender as BarSubItem;
+                if (item != null)
+                {
+                    item.CloseUp -= new EventHandler(CloseUpMenuHandler);
+                }
+            }
             if (--popupCounter == 0)
             {
-                PopupMenu menu = sender as PopupMenu;
-                if (menu != null)
-                {
-                    menu.CloseUp -= new EventHandler(CloseUpMenuHandler);
-                }
-                else
-                {
-                    BarSubItem item = sender as BarSubItem;
-                    if (item != null)
-                    {
-                        item.CloseUp -= new EventHandler(CloseUpMenuHandler);
-                    }
-                }
                 RiseZalbeLiaEvent("ExitMenu");
             }
         }
