@@ -8,6 +8,7 @@ namespace CompoundUndo
     class CompoundUndoAction : ICompoundAction, IDisposable
     {
         ICodeEditor editor;
+        bool finished;
 
         #region Constructor & Destructor & IDisposable
         /// <summary>
@@ -25,6 +26,9 @@ namespace CompoundUndo
         /// </summary>
         public void Finish()
         {
+            if (this.finished)
+                return;
+            this.finished = true;
             ((ITextEditor)this.editor).FinishCompoundAction();
         }
 
