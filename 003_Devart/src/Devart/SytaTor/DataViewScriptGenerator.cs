@@ -110,7 +110,7 @@ namespace Devart.SytaTor
                     object paramValue = (object)values[i];
                     string paramTemplate = dmlGenerator.FormatValue(dmlParameters, colInfo, paramValue);
                     string newKeyName = nameConverter.Validate(colInfo.ColumnName, ValidateOptions.AddDelimiters | ValidateOptions.SupportNonLatinSymbols);
-                    builder.AppendFormat(template, newKeyName, paramTemplate);
+                    builder.AppendFormat(paramValue.IsNull() ? "{0} IS NULL AND " : template, newKeyName, paramTemplate);
                 }
                 // Removes the trailing " AND " and opens the next OR group. The final group is
                 // trimmed after the loop.
@@ -118,7 +118,9 @@ namespace Devart.SytaTor
             }
 
             // Drops the unused ") OR" + newline + "(" tail but keeps its leading ")", which closes
-            // the last group.
+            // the last group. With no rows an ArgumentException is thrown.
+            if (builder.Length == "WHERE (".Length)
+                throw new ArgumentException("At least one row is required.", nameof(rows));
             return builder.ToString(0, builder.Length - breakSign.Length + 1);
 
         }
@@ -134,7 +136,7 @@ namespace Devart.SytaTor
             {
                 string colName = (string)row[SchemaTableColumn.ColumnName];
                 IDbColumnType columnType = typesMapper.TypeToColumnType(row);
-                string columnCreation = string.Format(columnCreationTemplate, colName, columnType.GetTypeString());
+                string columnCreation = string.Format(columnCreationTemplate, nameConverter.Validate(colName, ValidateOptions.AddDelimiters | ValidateOptions.SupportNonLatinSymbols), columnType.GetTypeString());
                 // Each column definition is preceded by a comma, so the first comma is skipped
                 // when the script is assembled.
                 creationBuilder.Append(',').AppendLine().Append("    ").Append(columnCreation);
@@ -328,7 +330,7 @@ namespace Devart.SytaTor
                 foreach (int pkColNum in pkColNums)
                 {
                     DmlColumnInfo pkColInfo = CreateColumnInfo(schemaColumns[pkColNum]);
-                    string newKeyName = pkColInfo.ColumnName;
+                    string newKeyName = nameConverter.Validate(pkColInfo.ColumnName, ValidateOptions.AddDelimiters | ValidateOptions.SupportNonLatinSymbols);
                     object paramValue = values[pkColNum];
                     string paramTemplate = dmlGenerator.FormatValue(dmlParameters, pkColInfo, paramValue);
                     tmpBuilder.Append(string.Format(CultureInfo.InvariantCulture, " {0} = {1} AND", newKeyName, paramTemplate));
