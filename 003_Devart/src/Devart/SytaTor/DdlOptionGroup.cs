@@ -80,7 +80,7 @@ namespace Devart.SytaTor
         [
         StringResource(typeof(SR), "DdlOption_FormatDDLText"),
         Category("General"),
-        DefaultValue(true),
+        DefaultValue(false),
         Persistent,
         FullDescription(typeof(SR), "DdlOptionDescription_FormatDDLText")
         ]
