@@ -35,7 +35,7 @@ namespace Devart.SytaTor
         private IQueryProfilerControl profilerControl;
         private string optionGroupId;
         /// <summary>
-        /// Set by changes raised from the profiler view, cleared after a load or a save of any
+        /// Set by changes raised from the profiler view, cleared after a load or a save of this
         /// document.
         /// </summary>
         private bool modified;
@@ -53,8 +53,8 @@ namespace Devart.SytaTor
 
             HelpKeyword = DbHelpKeywords.SqlProfiler;
 
-            // Document saved events arrive for any document, not only this one, so every save
-            // clears the modified flag here.
+            // Document saved events arrive for any document, not only this one; the handler only
+            // clears the modified flag for this one.
             ServiceManager.Documents.DocumentSaved += OnDocumentSaved;
             // The handler filters by option group id, so changes to other groups do not touch this
             // view.
@@ -462,6 +462,8 @@ namespace Devart.SytaTor
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnDocumentSaved(IDocument document, string filePath)
         {
+            if (document != Document)
+                return;
             // Changed is raised after clearing the flag so listeners see the saved state when they
             // refresh the tab caption.
             Modified = false;
