@@ -168,7 +168,7 @@ namespace AkRO {
                 this.tableFilter.SelectedIndex = selectedIndex;
                 return;
             }
-            this.FillColumns();
+            this.RefreshColumns();
         }
 
         public void SetFunctionCategories(SelectClauseType type) {
@@ -202,7 +202,9 @@ namespace AkRO {
                 if (selectListItem.ExpressionType == global::Devart.SytaTor.ExpressionType.Compound && selectListItem.Statement.ExtractAggregateFunction(((CompoundExpression)selectListItem).Expression) != null) {
                     string text = sqlGenerator.Generate(((CompoundExpression)selectListItem).Expression, false);
 
-                    this.columnsListBox.Items.Add(text);
+                    if ((string)this.tableFilter.SelectedItem == global::Devart.SytaTor.QueryBuilderSR.AllTables) {
+                        this.columnsListBox.Items.Add(text);
+                    }
                     this.aggregateItems.Add(text);
                 }
             }
