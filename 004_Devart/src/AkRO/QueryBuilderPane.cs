@@ -245,9 +245,9 @@ namespace AkRO
             hasUnchecked = false;
             foreach (Devart.SytaTor.IDbColumn column in tableSource.Columns)
             {
-                // This indexer result is used without a null check, unlike FillFieldModel and
-                // FindExpression.
-                if ((Owner.ukk1()[Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.ValuesList].FindReference(column, true) == null))
+                // Without a values list every column counts as unreferenced, as in FillFieldModel
+                // and FindExpression.
+                if ((Owner.ukk1()[Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.ValuesList]?.FindReference(column, true) == null))
                 {
                     hasUnchecked = true;
                 }
