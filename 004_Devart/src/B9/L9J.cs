@@ -157,7 +157,7 @@ namespace B9 {
 					// Star type.
 					int index = ((IExpressionCollection)expr.Statement[type]).IndexOf(expr);
 					((GridEditor)editors[tabControl.SelectedTabPage]).ActivateColumn(index);
-					break;
+					return true;
 				case SelectClauseType.Where:
 					tabControl.SelectedTabPage = tpWhere;
 					return true;
@@ -175,8 +175,7 @@ namespace B9 {
 					tabControl.SelectedTabPage = tpOrderBy;
 					return true;
 			}
-			// Column and Star also end here, so they report false even after a column was
-			// activated.
+			// Only clause types not handled above end here and report false.
 			return false;
 		}
 		/// <summary>
