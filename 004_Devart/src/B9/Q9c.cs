@@ -35,7 +35,7 @@ namespace B9 {
 			} else {
 				// A row with no filter gets an empty text and no operation so values from an
 				// earlier row are not left behind.
-				record[filterOperationColumn] = null;
+				record[filterOperationColumn] = System.DBNull.Value;
 				record[filterTextColumn] = string.Empty;
 			}
 		}
