@@ -91,6 +91,7 @@ namespace DevExpress.LegacyFiltering
 			base.ClearViewInfo();
 		}
 		public override void UpdateBounds() {
+			CalcRects();
 			// Children stack below the header row, one indent to the right; each child's position
 			// is set before its UpdateBounds, so nested groups lay out from it.
 			int subNodeTop = Top + ControlViewInfo.NodeHeight;
