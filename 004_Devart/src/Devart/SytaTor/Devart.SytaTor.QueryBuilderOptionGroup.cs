@@ -12,12 +12,12 @@ namespace Devart.SytaTor
 	internal sealed class QueryBuilderOptionGroup : OptionGroup
 	{
 		/// <summary>
-		/// DefaultValue only marks the default for persistence; the auto-properties still start
-		/// false, or their enum's zero value, unless something assigns the listed value.
+		/// DefaultValue marks the default for persistence; each option also starts at the listed
+		/// value (the enums' zero values are theirs).
 		/// </summary>
 		[Persistent]
 		[DefaultValue(true)]
-		public bool QualifyColumnNameWithAlias { get; set; }
+		public bool QualifyColumnNameWithAlias { get; set; } = true;
 
 		[Description("QueryBuilderOption_EnableGrid")]
 		[Category("Common")]
@@ -54,7 +54,7 @@ namespace Devart.SytaTor
 
 		[Persistent]
 		[DefaultValue(true)]
-		public bool QualifyColumnName { get; set; }
+		public bool QualifyColumnName { get; set; } = true;
 
 		[Persistent]
 		[DefaultValue(QualificationType.AppendTable)]
