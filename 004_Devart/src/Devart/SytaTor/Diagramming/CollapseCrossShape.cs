@@ -23,13 +23,14 @@ namespace Devart.SytaTor.Diagramming
       var glyphColor = HighlightState != HighlightState.None ? Skin.ForeColorHightlight : Skin.ForeColor;
 
       var state = canvas.UsedGraphics.Save();
+      GraphicsPath path = null;
       try
       {
         canvas.UsedGraphics.SmoothingMode = SmoothingMode.AntiAlias;
         var glyphDrawSize = glyphMiddleSize + glyphInnerSmallSize;
         var x = (drawSize.Width - 2.0f * glyphDrawSize) / 2.0f;
         var y = (drawSize.Height - glyphDrawSize) / 2.0f;
-        var path = new GraphicsPath();
+        path = new GraphicsPath();
         // Collapsed draws a right-pointing triangle; expanded draws a right-angle triangle in the
         // lower-right corner, both inset by glyphMiddleSize.
         if (IsCollapsed)
@@ -66,6 +67,8 @@ namespace Devart.SytaTor.Diagramming
       finally
       {
         canvas.UsedGraphics.Restore(state);
+        if (path != null)
+          path.Dispose();
       }
     }
   }
