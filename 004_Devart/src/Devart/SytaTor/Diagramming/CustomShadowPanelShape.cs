@@ -104,7 +104,8 @@ namespace Devart.SytaTor.Diagramming
         // Moving the shape shifts the custom shadow path and its bounds by the same delta, so it
         // does not have to be rebuilt.
         var delta = (Location - oldLocation).ToPointF(MeasureConverter);
-        shadowPath.Transform(new Matrix(1, 0, 0, 1, delta.X, delta.Y));
+        using (var matrix = new Matrix(1, 0, 0, 1, delta.X, delta.Y))
+          shadowPath.Transform(matrix);
         ShadowBoundsCore.Offset(delta);
       }
     }
