@@ -53,9 +53,9 @@ namespace Devart.SytaTor
 				ServiceManager.Messages.ShowWarning(null, DiagrammingSR.CannotExportToReadOnlyFile, filename);
 				return false;
 			}
-			// File.OpenWrite does not truncate, so a smaller image written over a larger existing
-			// file keeps that file's old trailing bytes.
-			using (FileStream fileStream = File.OpenWrite(filename))
+			// FileMode.Create truncates an existing file, so no old trailing bytes remain after
+			// a smaller image is written over a larger existing file.
+			using (FileStream fileStream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None))
 				try
 				{
 					controllerService.ImageExportService.Export(filterIndex, fileStream);
