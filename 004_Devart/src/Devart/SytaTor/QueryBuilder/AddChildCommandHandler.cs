@@ -231,8 +231,10 @@ namespace Devart.SytaTor.QueryBuilder
 				QueryBuilder.EndUndoTask();
 			}
 
-			// Runs only after the undo task is closed. Models[0] must exist, so an empty paste of
-			// a select statement throws here.
+			// Runs only after the undo task is closed. A paste with no models has nothing to
+			// move.
+			if (!pasteCommand.Models.Any())
+				return true;
 			offset = FindNextLocation(pasteCommand.Models[0], pasteCommand.Models[0].Location,
 												   pasteCommand.Models[0].Size);
 			if (!offset.IsEmpty)
