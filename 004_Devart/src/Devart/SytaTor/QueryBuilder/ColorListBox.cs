@@ -214,13 +214,12 @@ namespace Devart.SytaTor.QueryBuilder
 			}
 
 			// This loop runs over offsets, which has one entry per string, while GetColors gives
-			// at most two colours. So an item with three or more strings, drawn unfocused or with
-			// HighlightFocusedItems set, throws when it reaches the third colour.
+			// at most two colours. So parts past the last colour are drawn in the last colour.
 			for (int colorIndex = 0; colorIndex < offsets.Count; colorIndex++)
 			{
 				// When the item is focused and HighlightFocusedItems is false, every part is drawn
 				// in the highlight text colour. Otherwise each part keeps its own colour.
-				Color colorToUse = (isFocused && !this.highlightFocusedItems) ? SystemColors.HighlightText : colors[colorIndex];
+				Color colorToUse = (isFocused && !this.highlightFocusedItems) ? SystemColors.HighlightText : colors[Math.Min(colorIndex, colors.Count - 1)];
 				g.DrawString(strings[colorIndex], e.Appearance.Font, e.Cache.GetSolidBrush(colorToUse), offsets[colorIndex], e.Bounds.Y, StringFormat.GenericDefault);
 			}
 
