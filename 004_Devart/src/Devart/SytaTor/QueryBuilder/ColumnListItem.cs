@@ -53,7 +53,7 @@ namespace Devart.SytaTor.QueryBuilder
 			ColumnListItem columnListItem = obj as ColumnListItem;
             // Entries sort by their display text, so the order follows ToString and can differ
             // between GROUP BY and ORDER BY.
-            return dataItem.ToString().CompareTo(columnListItem.dataItem.ToString());
+            return ToString().CompareTo(columnListItem.ToString());
 		}
 
 		public string CreateGliText()
@@ -96,9 +96,9 @@ namespace Devart.SytaTor.QueryBuilder
 		private string GetColumnName( object column )
 		{
 			if ( ( object ) from == null )
-				return owner.CurrentStatement.GetName( dataItem, false );
+				return owner.CurrentStatement.GetName( column, false );
 			if ( ( object ) from.Statement == null )
-				return dataItem.ToString();
+				return column.ToString();
 			return ( from.CreateColumnInfo( column ).GetSufficientName( owner.ScriptState.Database, false ) );
 		}
 	}
