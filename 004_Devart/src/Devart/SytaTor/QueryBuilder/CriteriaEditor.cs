@@ -174,6 +174,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		protected override void OnPropertiesChanged()
 		{
+			base.OnPropertiesChanged();
 			// Join editors keep their own width; other editors are widened to the popup's minimum
 			// width.
 			if (!fIsJoinClause)
