@@ -410,6 +410,22 @@ namespace Devart.SytaTor.QueryBuilder
     /// </summary>
     public class CriteriaFilterControlLabelInfo : FilterControlLabelInfo
     {
+        private Font m_underlineFont;
+
+        private Font m_underlineSourceFont;
+
+        private Font GetUnderlineFont(Font font)
+        {
+            if (m_underlineFont == null || !object.ReferenceEquals(m_underlineSourceFont, font))
+            {
+                if (m_underlineFont != null)
+                    m_underlineFont.Dispose();
+                m_underlineFont = new Font(font, System.Drawing.FontStyle.Underline);
+                m_underlineSourceFont = font;
+            }
+            return m_underlineFont;
+        }
+
         #region Constructors (1)
 
         public CriteriaFilterControlLabelInfo(DevExpress.LegacyFiltering.Node node)
@@ -571,7 +587,7 @@ namespace Devart.SytaTor.QueryBuilder
                     operandIndex = element.GetFocusInfo().ElementIndex == 0 ? 0 : 1;
                 }
                 if (criteriaNode != null && criteriaNode.TagIsSubQuery(operandIndex))
-                    return new Font(font, System.Drawing.FontStyle.Underline);
+                    return GetUnderlineFont(font);
             }
             return font;
         }
