@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 using DevExpress.LegacyFiltering;
 using DevExpress.Utils.Frames;
@@ -134,7 +135,12 @@ namespace Devart.SytaTor.QueryBuilder
             IntPtr hdc = graphics.GetHdc();
             UnsafeNativeMethods.DrawThemeBackground(o, hdc, part, state, ref draw, IntPtr.Zero);
             graphics.ReleaseHdc(hdc);
+            if (o != IntPtr.Zero)
+                CloseThemeData(o);
         }
+
+        [DllImport("uxtheme.dll")]
+        private static extern int CloseThemeData(IntPtr hTheme);
 
         #endregion Methods
     }
