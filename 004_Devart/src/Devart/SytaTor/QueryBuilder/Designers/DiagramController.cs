@@ -351,8 +351,8 @@ namespace Devart.SytaTor.QueryBuilder.Designers
             if (view.GetTableCache() != null)
             {
                 // Drops new tables whose identifier is already in the view's table cache. The loop
-                // stops at index 1, so the first entry is never checked against the cache.
-                for (int num = newTables.Count - 1; num > 0; num--)
+                // runs down to index 0, so every entry is checked against the cache.
+                for (int num = newTables.Count - 1; num >= 0; num--)
                 {
                     foreach (TableCacheItem cacheItem in view.GetTableCache())
                     {
