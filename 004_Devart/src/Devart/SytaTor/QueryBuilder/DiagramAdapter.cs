@@ -2263,11 +2263,11 @@ namespace Devart.SytaTor.QueryBuilder
 			// the moniker's connection.
 			TrySwitchToObject(objParts[2]);
 			List<ISelectStatementUndoUnit> actions = new List<ISelectStatementUndoUnit>(2);
-			PrepareActionsToModifyCurrentQuery(actions);
-			var action = new Action<string>(ActionType.DropTable, null, objParts[1], String.Empty, QueryBuilder);
-			actions.Add(action);
 			try
 			{
+				PrepareActionsToModifyCurrentQuery(actions);
+				var action = new Action<string>(ActionType.DropTable, null, objParts[1], String.Empty, QueryBuilder);
+				actions.Add(action);
 				QueryBuilder.ExecuteActions(actions);
 			}
 			catch (OperationCanceledException)
@@ -2281,14 +2281,16 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 			if (QueryBuilder.IsEmpty && QueryBuilder.StatementType == DesignStatementType.Insert)
 			{
-				TableDestinationForm form = new TableDestinationForm(QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport, true);
-				if (!string.IsNullOrEmpty(QueryBuilder.RootStatement.Analyzer.ScriptState.Database))
-					form.IDestination.SetProperty(DestinationProperty.Database, QueryBuilder.RootStatement.Analyzer.ScriptState.Database);
-				if (form.ShowDialog() != DialogResult.OK)
-					throw new OperationCanceledException();
-				IDbTable table = (IDbTable)form.IDestination.GetProperty(DestinationProperty.Table);
-				if (table != null)
-					actions.Add(new Action<string>(ActionType.SetTargetTable, Statement, table.FullName, string.Empty, QueryBuilder));
+				using (TableDestinationForm form = new TableDestinationForm(QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport, true))
+				{
+					if (!string.IsNullOrEmpty(QueryBuilder.RootStatement.Analyzer.ScriptState.Database))
+						form.IDestination.SetProperty(DestinationProperty.Database, QueryBuilder.RootStatement.Analyzer.ScriptState.Database);
+					if (form.ShowDialog() != DialogResult.OK)
+						throw new OperationCanceledException();
+					IDbTable table = (IDbTable)form.IDestination.GetProperty(DestinationProperty.Table);
+					if (table != null)
+						actions.Add(new Action<string>(ActionType.SetTargetTable, Statement, table.FullName, string.Empty, QueryBuilder));
+				}
 			}
 		}
 
@@ -2433,7 +2435,7 @@ namespace Devart.SytaTor.QueryBuilder
 					{
 						// A mixed selection reports GenericWithFields when any of its types is a
 						// field model, and Generic otherwise.
-						if (model.GetType() == typeof(SelectFieldModel) || type == typeof(SelectFieldModel))
+						if (Array.Exists(selections, m => m.GetType() == typeof(SelectFieldModel)))
 							return DiagramSelectionType.GenericWithFields;
 						return DiagramSelectionType.Generic;
 					}
