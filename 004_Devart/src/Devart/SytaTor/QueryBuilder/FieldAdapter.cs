@@ -123,7 +123,7 @@ namespace Devart.SytaTor.QueryBuilder
 				if (key == KeyType.Primary)
 					break; //prior
 
-				var isPrimaryKey = item.Type == "Primary";
+				var isPrimaryKey = item.Type == "Primary" || item.Type == "PrimaryKey";
 				if (isPrimaryKey || item.Type == "ForeignKey")
 					foreach (IDbColumn col in item.Columns)
 						if (col.Name == name)
@@ -210,7 +210,7 @@ namespace Devart.SytaTor.QueryBuilder
 			var exists = false;
 			foreach (IDbColumn c in from.Columns)
 			{
-				if ((diagramAdapter.Statement[SelectClauseType.Values]).FindReference(c) == null)
+				if (diagramAdapter.Statement[SelectClauseType.Values] == null || (diagramAdapter.Statement[SelectClauseType.Values]).FindReference(c) == null)
 					exists = true;
 				else
 					allChecked = true;
