@@ -43,7 +43,8 @@ namespace Devart.SytaTor.QueryBuilder
 		/// </summary>
 		public override void EraseResponse(Command command)
 		{
-			// Only the focus is cleared here; the Highlighted state set in DisplayResponse stays.
+			// Both the focus and the Highlighted state set in DisplayResponse are cleared here.
+			Controller.SetState(ControllerState.Highlighted, false);
 			Controller.SetState(ControllerState.Focused, false);
 			Controller.Refresh(true);
 		}
