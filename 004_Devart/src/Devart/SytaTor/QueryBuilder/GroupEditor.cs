@@ -143,7 +143,10 @@ namespace Devart.SytaTor.QueryBuilder
 			base.OnResize(e);
 			// Resize can arrive before InitializeComponent has created the child controls.
 			if (lbColumns == null)
+			{
+				this.ResumeLayout(false);
 				return;
+			}
 
 			// The layout never shrinks below 260x140 and scrolls instead. At the designer width
 			// 364 with 24-pixel buttons, each list is (364 - 16 - 12 - 48) / 2 = 144 wide.
@@ -187,9 +190,9 @@ namespace Devart.SytaTor.QueryBuilder
 		private void RefreshColumns()
 		{
 			SelectClauseType clause = ((this.Style == GroupEditorStyle.GroupBy) ? SelectClauseType.GroupList : SelectClauseType.OrderList);
-			ExpressionCollection<GroupListItem> list = (this.Style == GroupEditorStyle.GroupBy) ? SelectStatement.GroupList : SelectStatement.OrderList;
 			if (SelectStatement != null)
 			{
+				ExpressionCollection<GroupListItem> list = (this.Style == GroupEditorStyle.GroupBy) ? SelectStatement.GroupList : SelectStatement.OrderList;
 				foreach (SelectListItem select in SelectStatement.SelectList)
 				{
 					bool inGroup = SelectStatement.FindGroupListItem(select, clause, false) != null;
@@ -259,6 +262,8 @@ namespace Devart.SytaTor.QueryBuilder
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void RefreshGrouping()
 		{
+			// With no current select statement there is nothing to list.
+			if (SelectStatement != null)
 			foreach (GroupListItem group in (this.Style == GroupEditorStyle.GroupBy) ? SelectStatement.GroupList : SelectStatement.OrderList)
 			{
 				ColumnListItem item = null;
