@@ -85,7 +85,7 @@ namespace Devart.SytaTor.QueryBuilder
 					else
 						row[colColumnValue] = value.Expression.GetIdentifier(IdentifierOptions.Value);
 				}
-				else if (type == ExpressionType.StringLiteral || type == ExpressionType.NumberLiteral)
+				else
 				{
 					string text = this.Generate(value.Expression);
 
@@ -99,8 +99,6 @@ namespace Devart.SytaTor.QueryBuilder
 
 					row[colColumnValue] = text;
 				}
-				else
-					throw new NotImplementedException();
 				
 				row[this.colColumnDefault] = isDefault;
 
