@@ -58,6 +58,7 @@ namespace Devart.SytaTor.QueryBuilder
             path = (GraphicsPath)fillPath.Clone();
             path.Transform(matrix);
             graphics.FillPath(Brush, path);
+            path.Dispose();
          }
 
          if (Pen != null && Decoration != null)
@@ -65,6 +66,7 @@ namespace Devart.SytaTor.QueryBuilder
             path = (GraphicsPath)Decoration.Clone();
             path.Transform(matrix);
             DrawHelper.SafeDrawPath(graphics, Pen, path);
+            path.Dispose();
          }
 
          // Restores the caller's smoothing mode, which was switched to anti-alias only for this
