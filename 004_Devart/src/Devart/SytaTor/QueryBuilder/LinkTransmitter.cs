@@ -37,24 +37,30 @@ namespace Devart.SytaTor.QueryBuilder
         {
             LinkCommand linkCommand = command as LinkCommand;
             QueryBuilder.GetStatementEditor().BeginUndo();
-            bool result = base.Execute( command );
-            // A parent expression shows the temporary condition was inserted into the statement,
-            // so its join now exists and can be looked up.
-            if( temporaryCondition != null && temporaryCondition.ParentExpression != null )
+            try
             {
-                JoinItem join = StatementManipulations.FindJoinByCondition( temporaryCondition );
-                ( ( JoinLinkModel )Controller.Model ).JoinType = join.JoinType;
-                ILinkableModel outModel = linkCommand.OutModel;
-                ILinkableModel inModel = linkCommand.InModel;
-                // The update may swap or replace the end models, so the command is given the
-                // adjusted ends.
-                QueryBuilder.GetStatementEditor().UpdateJoinType( join, temporaryCondition, ref outModel, ref inModel );
-                linkCommand.OutModel = outModel;
-                linkCommand.InModel = inModel;
-            }
+                bool result = base.Execute( command );
+                // A parent expression shows the temporary condition was inserted into the statement,
+                // so its join now exists and can be looked up.
+                if( temporaryCondition != null && temporaryCondition.ParentExpression != null )
+                {
+                    JoinItem join = StatementManipulations.FindJoinByCondition( temporaryCondition );
+                    ( ( JoinLinkModel )Controller.Model ).JoinType = join.JoinType;
+                    ILinkableModel outModel = linkCommand.OutModel;
+                    ILinkableModel inModel = linkCommand.InModel;
+                    // The update may swap or replace the end models, so the command is given the
+                    // adjusted ends.
+                    QueryBuilder.GetStatementEditor().UpdateJoinType( join, temporaryCondition, ref outModel, ref inModel );
+                    linkCommand.OutModel = outModel;
+                    linkCommand.InModel = inModel;
+                }
 
-            QueryBuilder.GetStatementEditor().EndUndo();
-            return result;
+                return result;
+            }
+            finally
+            {
+                QueryBuilder.GetStatementEditor().EndUndo();
+            }
         }
 
         /// <summary>
@@ -115,7 +121,7 @@ namespace Devart.SytaTor.QueryBuilder
                     newJoin.LeftJoinItem = outListItem;
                     newJoin.RightJoinItem = inListItem;
                     newJoin.Condition = newCondition;
-                    action = new Action<Expression>( ActionType.AddJoin, condition, newCondition, QueryBuilder );
+                    action = new Action<Expression>( ActionType.AddJoin, newJoin, newCondition, QueryBuilder );
                 }
             }
             else
