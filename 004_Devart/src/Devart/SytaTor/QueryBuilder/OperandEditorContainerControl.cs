@@ -108,7 +108,7 @@ namespace Devart.SytaTor.QueryBuilder
             if (cbTableFilter.SelectedIndex != defaultSelected)
                 cbTableFilter.SelectedIndex = defaultSelected;
             else
-                OnFilterChanged();
+                UpdateColumnsList();
         }
 
         public void UpdateFunctions(SelectClauseType clauseType)
@@ -137,8 +137,9 @@ namespace Devart.SytaTor.QueryBuilder
                 {
                     var result = generator.Generate(selectItem.Expression, false);
 
-                    // add an aggregate function to list view
-                    lbxColumns.Items.Add(result);
+                    // add an aggregate function to list view in case of all table columns
+                    if ((string)cbTableFilter.SelectedItem == QueryBuilderSR.AllTables)
+                        lbxColumns.Items.Add(result);
                     // Remembered so UpdateColumnsList can re-add them after OnFilterChanged clears
                     // the list, and so the next call can remove them.
                     m_aggregates.Add(result);
