@@ -387,7 +387,7 @@ namespace Devart.SytaTor.QueryBuilder
 			// Draw item
 			for (int i = 0; i < positions.Count; ++i)
 			{
-				Color brushColor = focused && !_completionContext ? SystemColors.HighlightText : colors[i];
+				Color brushColor = focused && !_completionContext ? SystemColors.HighlightText : colors[Math.Min(i, colors.Count - 1)];
 				g.DrawString(parts[i], e.Appearance.Font, e.Cache.GetSolidBrush(brushColor), positions[i], e.Bounds.Y, StringFormat.GenericDefault);
 			}
 			e.Handled = true;
@@ -398,8 +398,8 @@ namespace Devart.SytaTor.QueryBuilder
 			List<Color> colors = new List<Color>();
 			var color = DevExpress.LookAndFeel.LookAndFeelHelper.GetSystemColor(DevExpress.LookAndFeel.UserLookAndFeel.Default.ActiveLookAndFeel, System.Drawing.SystemColors.WindowText);
 			colors.Add(color);
-			// Only two-part items get a second, grey color. The drawing loop indexes colors by
-			// part, so any other part count above one would run past this list.
+			// Only two-part items get a second, grey color. The drawing loop uses the last color
+			// for any part beyond this list.
 			if (parts.Count == 2)
 			{
 				Color color2 = Color.FromArgb(128, 129, 131);
@@ -606,11 +606,11 @@ namespace Devart.SytaTor.QueryBuilder
 		#region Event Consuming
 
 		/// <summary>
-		/// The base implementation is not called. Without typing, the editor width is fixed to the
-		/// popup minimum width.
+		/// Without typing, the editor width is fixed to the popup minimum width.
 		/// </summary>
 		protected override void OnPropertiesChanged()
 		{
+			base.OnPropertiesChanged();
 			if (_allowTyping)
 				return;
 			this.Width = this.Properties.PopupFormMinSize.Width;
