@@ -50,9 +50,6 @@ namespace Devart.SytaTor.QueryBuilder
 			finally
 			{
 				canvas.UsedGraphics.Restore(state);
-				// Smoothing is also reset to None after the restore, so later drawing is left
-				// without anti-aliasing.
-				canvas.UsedGraphics.SmoothingMode = SmoothingMode.None;
 			}
 		}
 
