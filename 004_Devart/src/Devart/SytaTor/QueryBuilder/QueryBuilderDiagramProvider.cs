@@ -316,7 +316,7 @@ namespace Devart.SytaTor.QueryBuilder
         {
             if (host.TableCache != null)
             {
-                for (int i = newTables.Count - 1; i > 0; i--)
+                for (int i = newTables.Count - 1; i >= 0; i--)
                 {
                     foreach (TableCacheItem item in host.TableCache)
                     {
@@ -652,7 +652,9 @@ namespace Devart.SytaTor.QueryBuilder
                         grouped.Add(field);
                     if (field.SortType != OrderType.None)
                         sorted.Add(field);
-                    new Action<string>(ActionType.SetFilter, null, field.Filter, string.Empty, QueryBuilder);
+                    if (!string.IsNullOrEmpty(field.Filter))
+                        result &= new Action<string>(ActionType.SetFilter, null, field.Filter, string.Empty, QueryBuilder)
+                            .Do(QueryBuilder.UndoManager) == 0;
                 }
             }
 
@@ -1297,7 +1299,7 @@ namespace Devart.SytaTor.QueryBuilder
                 // For a single moniker, a pending table carrying the drop location is created.
                 // BuildTable picks it up as the model for the new table, so the table appears
                 // where the paste happened.
-                pendingTable = new SimpleTableModel();
+                pendingTable = Builder.CreateTableModel();
                 pendingTable.Location = diagram.ViewService.ViewUtils.ScreenToWorldPoint(location);
                 AddObject(moniker, false);
             }
@@ -1396,20 +1398,22 @@ namespace Devart.SytaTor.QueryBuilder
         {
             if (QueryBuilder.IsEmpty && QueryBuilder.StatementType == DesignStatementType.InsertResults)
             {
-                TableDestinationForm form = new TableDestinationForm(QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport, true);
-                if (!string.IsNullOrEmpty(QueryBuilder.RootStatement.Analyzer.ScriptState.Database))
-                    ((IBindablePropertyProvider<DestinationProperty>)form.IDestination).SetProperty(
-                        DestinationProperty.Database, QueryBuilder.RootStatement.Analyzer.ScriptState.Database);
+                using (TableDestinationForm form = new TableDestinationForm(QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport, true))
+                {
+                    if (!string.IsNullOrEmpty(QueryBuilder.RootStatement.Analyzer.ScriptState.Database))
+                        ((IBindablePropertyProvider<DestinationProperty>)form.IDestination).SetProperty(
+                            DestinationProperty.Database, QueryBuilder.RootStatement.Analyzer.ScriptState.Database);
 
-                // Cancelling the dialog aborts the whole add through the exception that AddObject
-                // catches. A confirmed dialog with no table chosen adds the source table without a
-                // target.
-                if (form.ShowDialog() != DialogResult.OK)
-                    throw new OperationCanceledException();
+                    // Cancelling the dialog aborts the whole add through the exception that AddObject
+                    // catches. A confirmed dialog with no table chosen adds the source table without a
+                    // target.
+                    if (form.ShowDialog() != DialogResult.OK)
+                        throw new OperationCanceledException();
 
-                IDbTable table = (IDbTable)((IBindablePropertyProvider<DestinationProperty>)form.IDestination).GetProperty(DestinationProperty.Table);
-                if (table != null)
-                    actions.Add(new Action<string>(ActionType.SetTargetTable, CurrentStatement, table.FullName, string.Empty, QueryBuilder));
+                    IDbTable table = (IDbTable)((IBindablePropertyProvider<DestinationProperty>)form.IDestination).GetProperty(DestinationProperty.Table);
+                    if (table != null)
+                        actions.Add(new Action<string>(ActionType.SetTargetTable, CurrentStatement, table.FullName, string.Empty, QueryBuilder));
+                }
             }
         }
 
