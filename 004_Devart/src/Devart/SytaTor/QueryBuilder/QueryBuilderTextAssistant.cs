@@ -339,6 +339,9 @@ namespace Devart.SytaTor.QueryBuilder
                     throw new ArgumentException("Invalid parent object for field model.");
             }
 
+            if (filter == null)
+                return null;
+
             // Builds an undo unit that sets the filter to null, starting from the filter's current
             // operation.
             return new Action<Expression>(ActionType.SetFilterInfo, filter.Operation, null, BuilderAssistant.QueryBuilder);   
