@@ -125,7 +125,7 @@ namespace Devart.SytaTor.QueryBuilder
 				}
 				// Rebinding a non-empty model makes the existing shapes pick up the new theme; an
 				// empty diagram is skipped.
-				if (((ITreeItem<IModel>)base.ModelService.RootModel).Children.Count > 0)
+				if (base.ModelService.RootModel != null && ((ITreeItem<IModel>)base.ModelService.RootModel).Children.Count > 0)
 				{
 					base.ModelService.RemoveModelBinding();
 					base.ModelService.RestoreModelBinding();
