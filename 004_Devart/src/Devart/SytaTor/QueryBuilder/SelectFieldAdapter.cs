@@ -29,6 +29,7 @@ namespace Devart.SytaTor.QueryBuilder
 			// Reset every derived property first, so a column that is no longer in the statement
 			// shows no leftover alias, grouping, sort or filter.
 			selectFieldModel.Alias = string.Empty;
+			selectFieldModel.Aggregate = string.Empty;
 			selectFieldModel.Grouped = false;
 			selectFieldModel.SortType = OrderType.None;
 			selectFieldModel.Filter = null;
