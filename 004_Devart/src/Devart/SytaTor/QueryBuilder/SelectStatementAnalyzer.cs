@@ -949,6 +949,7 @@ namespace Devart.SytaTor.QueryBuilder
                         {
                             if (string.IsNullOrEmpty(alias))
                             {
+                                generateAlias = false;
                                 if (selectList[i].IsEqual(selectList[j]))
                                 {
                                     generateAlias = true;
