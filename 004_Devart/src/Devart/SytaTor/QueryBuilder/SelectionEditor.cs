@@ -238,7 +238,7 @@ namespace Devart.SytaTor.QueryBuilder
 						GroupListItem queryItem = SelectStatement.FindGroupListItem(selectItem, SelectClauseType.Order, false);
 						if (queryItem != null)
 						{
-							if (queryItem.Order == OrderType.Asc)
+							if (queryItem.Order != OrderType.Desc)
 								row[colSort] = GlossaryRes.Ascending;
 							else
 								row[colSort] = GlossaryRes.Descending;
@@ -798,9 +798,10 @@ namespace Devart.SytaTor.QueryBuilder
 		[MethodImpl(MethodImplOptions.NoInlining)]
         private void dataGridView_FocusedRowChanged(object sender, FocusedRowChangedEventArgs e)
         {
-			// On focus changes the button states are only refreshed for Insert and StoredProcedure
-			// statements.
-			if (queryBuilder.CurrentStatementType == DesignStatementType.Insert ||
+			// On focus changes the button states are only refreshed for Select, Insert and
+			// StoredProcedure statements.
+			if (queryBuilder.CurrentStatementType == DesignStatementType.Select ||
+				queryBuilder.CurrentStatementType == DesignStatementType.Insert ||
 				queryBuilder.CurrentStatementType == DesignStatementType.StoredProcedure)
 			{
 				UpdateExtraColumns();
