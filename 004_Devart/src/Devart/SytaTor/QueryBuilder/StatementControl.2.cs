@@ -39,6 +39,7 @@ namespace Devart.SytaTor.QueryBuilder
         private IList<TableCacheItem> internalCache;
         private SelectClauseType selectClauseType;
         private ViewBookmark viewPort = ViewBookmark.Empty;
+        private Control sizeParent;
         public event EventHandler<StatementChangedEventArgs> SelectStatementChanged;
         #endregion
 
@@ -274,8 +275,10 @@ namespace Devart.SytaTor.QueryBuilder
             {
                 ServiceManager.Options.OptionsChanged -= new EventHandler<OptionsChangedEventArgs>(Options_OptionsChanged);
                 ServiceManager.VisualStyle.StyleChanged -= new EventHandler(VisualStyle_StyleChanged);
+                queryBuilder.HelpContextCreated -= new EventHandler(QueryBuilder_HelpContextCreated);
+                queryBuilder.DocumentAssigned -= new EventHandler(queryBuilder_DocumentAssigned);
                 // The option and style handlers are removed here. The query builder handlers added
-                // in the constructor are not removed in this method.
+                // in the constructor are removed here as well.
                 DiagramAdapter.Dispose();
                 if (components != null)
                     components.Dispose();
@@ -871,7 +874,7 @@ namespace Devart.SytaTor.QueryBuilder
             {
                 // The name is wrapped in quotes, and "'...'" stands in when no target table is set
                 // yet. For example, the table Orders gives "INSERT INTO <href>'Orders'</href>".
-                dbobjName = Statement[SelectClauseType.TargetTable] != null
+                dbobjName = Statement[SelectClauseType.TargetTable] != null && ((TableExpression)(Statement[SelectClauseType.TargetTable])).DbObject != null
                     ? string.Format(CultureInfo.CurrentCulture, "'{0}'", ((TableExpression)(Statement[SelectClauseType.TargetTable])).DbObject.Name)
                     : "'...'";
                 text = string.Format(CultureInfo.CurrentCulture, text, dbobjName);
@@ -953,6 +956,7 @@ namespace Devart.SytaTor.QueryBuilder
                     }
                 }
             }
+            form.Dispose();
         }
 
         void lbTargetTable_MouseUp(object sender, MouseEventArgs e)
@@ -1071,7 +1075,10 @@ namespace Devart.SytaTor.QueryBuilder
             base.OnParentChanged(e);
 
             // Each new parent gets a size handler, so a resize of the host also resizes this page.
-            // The handler is not removed from the previous parent.
+            // The handler is removed from the previous parent.
+            if (sizeParent != null)
+                sizeParent.SizeChanged -= new EventHandler(Parent_SizeChanged);
+            sizeParent = Parent;
             if (Parent != null)
                 Parent.SizeChanged += new EventHandler(Parent_SizeChanged);
         }
