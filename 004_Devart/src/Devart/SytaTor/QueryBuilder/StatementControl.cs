@@ -120,8 +120,10 @@ namespace Devart.SytaTor.QueryBuilder
             if (disposing)
             {
                 // The options handler is removed because the options service outlives this
-                // control. The handlers on qb are not removed here.
+                // control. The handlers on qb are removed as well.
                 ServiceManager.Options.OptionsChanged -= new EventHandler<OptionsChangedEventArgs>(OptionsChanging);
+                qb.HelpContextCreated -= new EventHandler(qb_HelpContextCreated);
+                qb.DocumentAssigned -= new EventHandler(qb_DocumentAssigned);
                 commandHelper.Dispose();
                 if (components != null)
                 {
@@ -394,7 +396,7 @@ namespace Devart.SytaTor.QueryBuilder
             // clickable link that opens the table chooser.
             if (targetText.IndexOf('{') > -1)
             {
-                string targetObjectName = Statement[SelectClauseType.TargetTable] != null ? string.Format(CultureInfo.CurrentCulture, "'{0}'", ((TableExpression)Statement[SelectClauseType.TargetTable]).DbObject.Name) : "'...'";
+                string targetObjectName = Statement[SelectClauseType.TargetTable] != null && ((TableExpression)Statement[SelectClauseType.TargetTable]).DbObject != null ? string.Format(CultureInfo.CurrentCulture, "'{0}'", ((TableExpression)Statement[SelectClauseType.TargetTable]).DbObject.Name) : "'...'";
 
                 targetText = string.Format(CultureInfo.CurrentCulture, targetText, targetObjectName);
             }
@@ -909,11 +911,16 @@ namespace Devart.SytaTor.QueryBuilder
             }
         }
 
+        private Control sizeParent;
+
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
-            // A handler is added on every parent change and never removed from the old parent, so
-            // a control that moves between parents gets several.
+            // A handler is added on every parent change and removed from the old parent, so
+            // only the current parent is watched.
+            if (sizeParent != null)
+                sizeParent.SizeChanged -= new EventHandler(Parent_SizeChanged);
+            sizeParent = this.Parent;
             if (this.Parent != null)
                 this.Parent.SizeChanged += new EventHandler(Parent_SizeChanged);
         }
