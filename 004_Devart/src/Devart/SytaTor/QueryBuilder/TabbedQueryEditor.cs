@@ -136,7 +136,7 @@ namespace Devart.SytaTor.QueryBuilder
     /// <summary>
     /// Brings this panel forward and selects the tab that edits the clause holding the expression.
     /// For SelectList and SetList it also activates the expression's column in the grid editor.
-    /// That branch falls through to return false, while the other handled clauses return true.
+    /// Every handled clause returns true.
     /// </summary>
     public bool Navigate(Devart.SytaTor.LanguageService.StatementExpressions.Expression expression)
     {
@@ -172,7 +172,7 @@ namespace Devart.SytaTor.QueryBuilder
           // editor is used.
           int ind = expression.Statement[selectClauseType].IndexOf(expression);
           (statementEditors[tabControl.SelectedTabPage] as GridEditor).ActivateColumn(ind);
-          break;
+          return true;
         case Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.Where:
           tabControl.SelectedTabPage = tpWhere;
           return true;
@@ -287,7 +287,7 @@ namespace Devart.SytaTor.QueryBuilder
 
       // The Enter event that would raise the priority may already have fired before the contexts
       // existed, so it is raised here directly.
-      if (this.ContainsFocus)
+      if (this.ContainsFocus && this.helpContexts[tabControl.SelectedTabPage] != null)
         ((Devart.Shell.IHelpContext)this.helpContexts[tabControl.SelectedTabPage]).Priority = Shell.HelpContextPriority.High;
     }
 
@@ -602,9 +602,10 @@ namespace Devart.SytaTor.QueryBuilder
       {
         // The previous page's context drops to None and the new page's context is raised. This
         // only happens while focus is inside, matching the Enter and Leave handlers.
-        if(e.PrevPage != null)
+        if(e.PrevPage != null && this.helpContexts[e.PrevPage] != null)
           (this.helpContexts[e.PrevPage] as Shell.IHelpContext).Priority = Shell.HelpContextPriority.None;
-        (this.helpContexts[e.Page] as Shell.IHelpContext).Priority = Shell.HelpContextPriority.High;
+        if (this.helpContexts[e.Page] != null)
+          (this.helpContexts[e.Page] as Shell.IHelpContext).Priority = Shell.HelpContextPriority.High;
       }
     }
 
