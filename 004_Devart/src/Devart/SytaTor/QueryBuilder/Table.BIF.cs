@@ -216,10 +216,10 @@ namespace Devart.SytaTor.QueryBuilder
 				if(string.IsNullOrEmpty(text))
 					text = string.Empty;
 
-				// With nothing selected and no statement at the caret, the span runs from the
-				// caret to the end of the text, so on OK everything after the caret is replaced.
+				// With nothing selected and no statement at the caret, the span is empty at the
+				// caret, so on OK the query is inserted there.
 				if(textSpan == null)
-					textSpan = new TextSpan(editor.CaretPosition, editor.OffsetToLineColumn(editor.Text.Length));
+					textSpan = new TextSpan(editor.CaretPosition, editor.CaretPosition);
 
 				// When Initialize returns false the dialog is never shown; ParseText as written
 				// always returns true.
@@ -319,7 +319,7 @@ namespace Devart.SytaTor.QueryBuilder
 		protected override void OnVisibleChanged(EventArgs e)
 		{
 			// Layout runs inside BeginUpdate/EndUpdate so the diagram is redrawn once instead of
-			// after each shape moves. base.OnVisibleChanged is called only on this branch.
+			// after each shape moves. base.OnVisibleChanged is called on both branches.
 			if(Visible && queryBuilderControl != null && queryBuilderControl.DiagramAdapter != null)
 			{
 				queryBuilderControl.DiagramAdapter.Diagram.ViewService.DrawService.BeginUpdate();
@@ -333,6 +333,8 @@ namespace Devart.SytaTor.QueryBuilder
 					queryBuilderControl.DiagramAdapter.Diagram.ViewService.DrawService.EndUpdate();
 				}
 			}
+			else
+				base.OnVisibleChanged(e);
 		}
 
 		#endregion
