@@ -118,7 +118,8 @@ namespace Devart.SytaTor.QueryBuilder
 
 					// The tick is defined around the origin and then moved to the box centre,
 					// raised by one step.
-					path.Transform(new Matrix(1, 0, 0, 1, location.X + delta, location.Y + delta - step));
+					using (Matrix matrix = new Matrix(1, 0, 0, 1, location.X + delta, location.Y + delta - step))
+						path.Transform(matrix);
 
 					Pen pen2 = this.viewService.Palette.GetCenterPenPx(foreColor, 1.8f);
 					DrawHelper.SafeDrawPath(canvas, this.viewService.Palette.GetCenterPenPx(solidBrush.Color, 3f), path);
