@@ -109,7 +109,7 @@ namespace Devart.SytaTor.QueryBuilder
             {
                 SelectStatement selectStatement = null;
                 // For an INSERT the conditions belong to its subquery.
-                if (this.Statement.StatementType == DesignStatementType.Insert)
+                if (this.Statement is InsertStatement)
                 {
                     selectStatement = ((InsertStatement)this.Statement).SubQuery;
                 }
@@ -216,11 +216,12 @@ namespace Devart.SytaTor.QueryBuilder
             {				
                 this.RememberFocusChangeInfo(this.RootNode, 0);
                 Expression expression = null;
+                SelectStatement selectStatement = this.Statement is InsertStatement
+                    ? ((InsertStatement)this.Statement).SubQuery
+                    : this.Statement as SelectStatement;
 
                 if (this.editorType == EditorType.Where)
                 {
-                    SelectStatement selectStatement = this.Statement as SelectStatement;
-
                     if (selectStatement != null)
                         expression = selectStatement.WhereList;
                     else
@@ -228,7 +229,7 @@ namespace Devart.SytaTor.QueryBuilder
                 }
                 else
                 {
-                    expression = ((SelectStatement)this.Statement).HavingList;
+                    expression = selectStatement.HavingList;
                 }
 
                 if (expression != null)
