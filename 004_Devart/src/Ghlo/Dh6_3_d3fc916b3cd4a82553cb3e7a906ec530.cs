@@ -53,7 +53,7 @@ namespace Ghlo
                 {
                     // The order type is set here, not taken from the action's name, so check this
                     // value when changing how the action sorts.
-                    orderCommand = new OrderCommand(Devart.SytaTor.OrderType.ByDescending);
+                    orderCommand = new OrderCommand(Devart.SytaTor.OrderType.ByAscending);
                 }
                 return orderCommand;
             }
@@ -95,7 +95,7 @@ namespace Ghlo
             {
                 if (orderCommand == null)
                 {
-                    orderCommand = new OrderCommand(OrderType.ByAscending);
+                    orderCommand = new OrderCommand(OrderType.ByDescending);
                 }
                 return orderCommand;
             }
