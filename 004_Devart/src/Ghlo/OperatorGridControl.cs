@@ -122,6 +122,7 @@ namespace Ghlo
 			stringFormat.LineAlignment = StringAlignment.Center;
 			Color systemColor = LookAndFeelHelper.GetSystemColor(DevExpress.LookAndFeel.UserLookAndFeel.Default.ActiveLookAndFeel, SystemColors.WindowText);
 			graphics.DrawString(e.DisplayText, operatorsView.Appearance.Row.Font, e.Cache.GetSolidBrush(((gridCellInfo.State & GridRowCellState.FocusedCell) != 0) ? SystemColors.HighlightText : systemColor), e.Bounds, stringFormat);
+			stringFormat.Dispose();
 			// Marks the cell as fully painted so the grid skips its default drawing.
 			e.Handled = true;
 		}
