@@ -86,10 +86,11 @@ namespace Ghlo
         }
 
         /// <summary>
-        /// Clears only pre-focus. Pre-selected remains as DisplayResponse left it.
+        /// Clears the pre-selected and pre-focus states that DisplayResponse set.
         /// </summary>
         public override void EraseResponse(Command command)
         {
+            base.Controller.SetState(ControllerState.PreSelected, false);
             base.Controller.SetState(ControllerState.PreFocused, false);
             base.Controller.Refresh(true);
         }
