@@ -24,11 +24,11 @@ namespace LinkShapes
             get
             {
                 // Null means not yet fetched; the handler runs once and its result is cached. With
-                // no subscriber this call throws.
+                // no subscriber no hint is returned.
                 if (this.hintText == null)
                 {
                     HintEventArgs hintEventArgs = new HintEventArgs();
-                    this.HintRequested(this, hintEventArgs);
+                    this.HintRequested?.Invoke(this, hintEventArgs);
                     this.hintText = hintEventArgs.Hint;
                 }
                 return this.hintText;
