@@ -75,6 +75,7 @@ namespace MaskedEdit {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnPropertiesChanged() {
+            base.OnPropertiesChanged();
             // With auto-detect off, the editor width follows the popup minimum width and cannot
             // shrink below it.
             if (!this.popupFormMinWidthAutoDetect) {
@@ -97,7 +98,7 @@ namespace MaskedEdit {
             if (!removeSelection)
                 tokenRange = default(Pair<int, int>);
             else
-                tokenRange = WordRangeFinder.JMdlbigshg(result.ToString(), 0, false);
+                tokenRange = WordRangeFinder.JMdlbigshg(result.ToString(), SelectionStart, false);
             if (tokenRange == default(Pair<int, int>)) {
                 int oldPos = SelectionStart;
                 this.Text = result.ToString();
