@@ -134,6 +134,7 @@ namespace OperatorGrid
             Color textColor = LookAndFeelHelper.GetSystemColor(UserLookAndFeel.Default.ActiveLookAndFeel, SystemColors.WindowText);
             gr.DrawString(e.DisplayText, gvOperators.Appearance.Row.Font, 
                 e.Cache.GetSolidBrush(selectedCell ? SystemColors.HighlightText : textColor), e.Bounds, sf);
+            sf.Dispose();
 
             // Marking handled stops the default drawing from painting over the centred text.
             e.Handled = true;
