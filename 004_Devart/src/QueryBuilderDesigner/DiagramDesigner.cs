@@ -188,7 +188,7 @@ namespace QueryBuilderDesigner
                 // Walks backwards so that RemoveAt does not shift the entries still to be checked.
                 // Entries whose identifier matches a cached table name are dropped from newTables,
                 // so they are not laid out again.
-                for (int i = newTables.Count - 1; i > 0; i--)
+                for (int i = newTables.Count - 1; i >= 0; i--)
                 {
                     foreach (TableCacheItem item in host.W9dBaULQqT())
                     {
@@ -518,7 +518,10 @@ namespace QueryBuilderDesigner
                     {
                         sortedFields.Add(child);
                     }
-                    new StringAction(ActionType.AddFilter, null, child.Filter, string.Empty, QueryBuilder);
+                    if (!string.IsNullOrEmpty(child.Filter))
+                    {
+                        result &= 0 == new StringAction(ActionType.AddFilter, null, child.Filter, string.Empty, QueryBuilder).Do((IOleUndoManager)QueryBuilder.Vv6T4W8BkM());
+                    }
                 }
             }
             // Sorting by the stored indexes keeps the original column, GROUP BY and ORDER BY
