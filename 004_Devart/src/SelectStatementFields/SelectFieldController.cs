@@ -91,10 +91,11 @@ namespace SelectStatementFields
     {
       bool hasColumnsAsGroup = false;
       bool hasColumnsAsSeparatedFields = false;
+      var values = QueryStatementHost.GetOperationManager()[SelectClauseType.Values];
 
       foreach (IDbColumn column in tableSource.Columns)
       {
-        if (QueryStatementHost.GetOperationManager()[SelectClauseType.Values].FindReference(column, true) == null)
+        if (values == null || values.FindReference(column, true) == null)
           hasColumnsAsSeparatedFields = true;
         else
           hasColumnsAsGroup = true;
