@@ -46,6 +46,8 @@ namespace StatementControls
 
         private SelectClauseType clauseType;
 
+        private Control sizeChangedParent;
+
         #endregion
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -116,6 +118,12 @@ namespace StatementControls
                 // Unsubscribes from the global options service so it does not keep this control
                 // alive after disposal.
                 ServiceManager.Options.OptionsChanged -= optionsChangedHandler;
+                builderControl.HelpContextCreated -= this.OnHelpContextCreated;
+                builderControl.DocumentAssigned -= this.OnDocumentAssigned;
+                if (statementItem != null)
+                {
+                    statementItem.Changed -= this.OnStatementItemChanged;
+                }
 
                 tableDiagram.Dispose();
                 if (components != null)
@@ -394,7 +402,7 @@ namespace StatementControls
             {
                 // With no INTO clause the header shows '...' as a clickable placeholder so the
                 // target table can still be chosen.
-                string startString = (GetStatement()[SelectClauseType.Into] != null) ?
+                string startString = (GetStatement()[SelectClauseType.Into] != null && ((TableExpression)GetStatement()[SelectClauseType.Into]).DbObject != null) ?
                     string.Format(System.Globalization.CultureInfo.CurrentCulture,
                     "'{0}'", ((TableExpression)GetStatement()[SelectClauseType.Into]).DbObject.Name) : "'...'";
 
@@ -1022,6 +1030,7 @@ namespace StatementControls
                     }
                 }
             }
+            dlg.Dispose();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -1040,6 +1049,11 @@ namespace StatementControls
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
+            if (sizeChangedParent != null)
+            {
+                sizeChangedParent.SizeChanged -= this.OnParentSizeChanged;
+            }
+            sizeChangedParent = this.Parent;
             // Parent resizes are forwarded as this control's own resize.
             if (this.Parent != null)
             {
