@@ -157,6 +157,7 @@ namespace sfuW
                     }
                 }
             }
+            dtf.Dispose();
         }
 
         private void Options_OptionsChanged(object sender, OptionsChangedEventArgs e)
@@ -180,12 +181,17 @@ namespace sfuW
 
         /// <summary>
         /// Each parent change adds a SizeChanged subscription on the new parent. The old parent's
-        /// subscription is not removed.
+        /// subscription is removed.
         /// </summary>
+        private Control _sizeChangedParent;
+
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
 
+            if (_sizeChangedParent != null)
+                _sizeChangedParent.SizeChanged -= new EventHandler(Parent_SizeChanged);
+            _sizeChangedParent = this.Parent;
             if (this.Parent != null)
                 this.Parent.SizeChanged += new EventHandler(Parent_SizeChanged);
         }
