@@ -129,6 +129,7 @@ namespace uydpXtPdMKtdBTFHtAF
             // skips layout until they exist.
             if (lbColumns == null)
             {
+                ResumeLayout(false);
                 return;
             }
 
@@ -201,10 +202,10 @@ namespace uydpXtPdMKtdBTFHtAF
         private void SynchronizeGrouping()
         {
             SelectClauseType selectClauseType = (GetMode() == GroupEditorModes.GroupEditorMode.GroupBy) ? SelectClauseType.GroupList : SelectClauseType.OrderList;
-            ExpressionCollection<GroupListItem> groupItems = (GetMode() == GroupEditorModes.GroupEditorMode.GroupBy ? SelectStatement.GroupList : SelectStatement.OrderList);
-
             if (SelectStatement != null)
             {
+                ExpressionCollection<GroupListItem> groupItems = (GetMode() == GroupEditorModes.GroupEditorMode.GroupBy ? SelectStatement.GroupList : SelectStatement.OrderList);
+
                 foreach (SelectListItem selectListItem in SelectStatement.SelectList)
                 {
                     bool containsInGroupList = SelectStatement.FindGroupListItem(selectListItem, selectClauseType, false) != null;
@@ -277,6 +278,8 @@ namespace uydpXtPdMKtdBTFHtAF
 
         private void SynchronizeSelecting()
         {
+            // With no current select statement there is nothing to list.
+            if (SelectStatement != null)
             foreach (GroupListItem item in ((this.m_editorType == GroupEditorModes.GroupEditorMode.GroupBy) ? SelectStatement.GroupList : SelectStatement.OrderList))
             {
                 EditorItems.EditorItem groupColumn = null;
