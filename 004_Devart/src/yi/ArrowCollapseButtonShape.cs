@@ -27,7 +27,7 @@ internal class ArrowCollapseButtonShape : ThemedCollapseButtonShape
 		try
 		{
 			c.UsedGraphics.SmoothingMode = SmoothingMode.AntiAlias;
-			GraphicsPath graphicsPath = new GraphicsPath();
+			using GraphicsPath graphicsPath = new GraphicsPath();
 			if (((ShapeBase)this).IsCollapsed)
 			{
 				graphicsPath.AddLines(new PointF[3]
