@@ -117,7 +117,10 @@ namespace yi
 						new PointF(-1f * unit, quarter),
 						new PointF(5f * unit, -5f * unit)
 					});
-					graphicsPath.Transform(new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, pointF.X + half, pointF.Y + half - unit));
+					using (System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix(1f, 0f, 0f, 1f, pointF.X + half, pointF.Y + half - unit))
+					{
+						graphicsPath.Transform(matrix);
+					}
 					Pen centerPenPx = viewService.Palette.GetCenterPenPx(foreColor, 1.8f);
 					// A wide halo pen is drawn first, then the thinner tick over it, so the tick
 					// stands out against the fill.
