@@ -30,6 +30,7 @@ namespace yi
 				backColor = Skin.BackColorHighlight;
 				borderColor = Skin.BorderColorHightLight;
 			}
+			SmoothingMode callerSmoothingMode = canvas.UsedGraphics.SmoothingMode;
 			GraphicsState gstate = canvas.UsedGraphics.Save();
 			canvas.UsedGraphics.SmoothingMode = SmoothingMode.AntiAlias;
 			try
@@ -42,8 +43,8 @@ namespace yi
 			finally
 			{
 				canvas.UsedGraphics.Restore(gstate);
-				// The smoothing mode is also reset explicitly after the restore.
-				canvas.UsedGraphics.SmoothingMode = SmoothingMode.None;
+				// The smoothing mode is also reset explicitly to the caller's mode after the restore.
+				canvas.UsedGraphics.SmoothingMode = callerSmoothingMode;
 			}
 		}
 
