@@ -103,14 +103,13 @@ namespace yi
 
         /// <summary>
         /// Each offset is the running sum of the widths of the parts before it. Example: widths 30
-        /// and 40 with Bounds.X 5 give offsets 5, 35, 75.
+        /// and 40 give offsets 0, 30, 70.
         /// </summary>
         private List<float> GetOffsets(List<string> parts, ListBoxDrawItemEventArgs e)
         {
             List<float> offsets = new List<float>();
-            // Starting at Bounds.X means the draw call adds Bounds.X to offsets that already
-            // include it, shifting the text right by that amount.
-            float num = e.Bounds.X;
+            // Offsets start at zero because the draw call adds Bounds.X itself.
+            float num = 0f;
             foreach (string s in parts)
             {
                 offsets.Add(num);
