@@ -43,7 +43,7 @@ namespace yi
                 string part = parts[index];
                 // The separator goes before every part except the first, so an empty list yields
                 // an empty string.
-                if (builder.Length > 0)
+                if (index > 0)
                     builder.Append(separator);
                 if (index == 0 && format == "html")
                     builder.AppendFormat(formatProvider, "<b>{0}</b>", (object)part);
