@@ -66,10 +66,9 @@ namespace yi
         {
             get
             {
-                // The getter reads Appearance.HAlignment while the setter writes
-                // Appearance.TextOptions.HAlignment, so a set value is not read back through this
-                // path.
-                switch (memoEdit.Properties.Appearance.HAlignment)
+                // The getter reads Appearance.TextOptions.HAlignment, the same property the setter
+                // writes, so a set value is read back through this path.
+                switch (memoEdit.Properties.Appearance.TextOptions.HAlignment)
                 {
                     case HorzAlignment.Center:
                         return HorizontalAlignment.Center;
