@@ -215,9 +215,8 @@ namespace yi
             }
             else
             {
-                // Unlike the empty-input path, this refills without adding back the aggregate
-                // aliases.
-                FillColumnsList();
+                // As in the empty-input path, this refills and adds back the aggregate aliases.
+                RefreshColumnsList();
             }
         }
         #endregion
@@ -257,7 +256,8 @@ namespace yi
                     (selectList.Statement.ExtractAggregateFunction(selectList.Expression) != null))
                 {
                     var text = generator.Generate(selectList.Expression, false);
-                    lbxColumns.Items.Add(text);
+                    if ((string)cbTableFilter.SelectedItem == QueryBuilderSR.AllTables)
+                        lbxColumns.Items.Add(text);
                     aggregateAliases.Add(text);
                 }
             }
