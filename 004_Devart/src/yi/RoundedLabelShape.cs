@@ -66,7 +66,10 @@ internal class RoundedLabelShape : LabelShape
 		base.OnLocationChanged(c);
 		PointF pointF = (((Shape)this).Location - c).ToPointF(((Shape)this).MeasureConverter);
 		// Moves the cached outline by the location delta, where a size change rebuilds it.
-		RoundPath.Transform(new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y));
+		using (Matrix matrix = new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y))
+		{
+			RoundPath.Transform(matrix);
+		}
 	}
 
 	protected override void OnSizeChanged(SizeD c)
@@ -114,6 +117,7 @@ internal class RoundedLabelShape : LabelShape
 
 	private void BuildRoundPath(RectangleF c, float e)
 	{
+		RoundPath?.Dispose();
 		RoundPath = ViewUtils.GetRoundRect(c, e);
 	}
 
@@ -138,7 +142,11 @@ internal class RoundedLabelShape : LabelShape
 				break;
 			}
 		}
-		clipRegion = new Region(ViewUtils.GetRoundRect(((RectangleBase)this).ClientArea, num));
+		clipRegion?.Dispose();
+		using (GraphicsPath clipPath = ViewUtils.GetRoundRect(((RectangleBase)this).ClientArea, num))
+		{
+			clipRegion = new Region(clipPath);
+		}
 	}
 
 	private StringFormat GetStringFormat()
