@@ -27,6 +27,7 @@ namespace yi
 			// Resets the select-specific values so nothing from an earlier statement survives when
 			// the column is no longer referenced.
 			selectFieldModel.Alias = string.Empty;
+			selectFieldModel.Aggregate = string.Empty;
 			selectFieldModel.Grouped = false;
 			selectFieldModel.SortType = OrderType.None;
 			selectFieldModel.Filter = null;
