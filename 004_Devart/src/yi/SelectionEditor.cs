@@ -298,7 +298,7 @@ namespace yi
                         GroupListItem groupByListItem = SelectStatement.FindGroupListItem(selectListItem, SelectClauseType.Order, false);
                         if (groupByListItem != null)
                         {
-                            currentRow[colSort] = groupByListItem.Order == OrderType.Asc ? GlossaryRes.Ascending : GlossaryRes.Descending;
+                            currentRow[colSort] = groupByListItem.Order == OrderType.Desc ? GlossaryRes.Descending : GlossaryRes.Ascending;
                         }
                     }
                 }
