@@ -94,7 +94,10 @@ internal class ShadowedDashedPanelShape : DashedBorderPanelShape
 		{
 			// Shifts the cached path and rectangle by the move delta instead of rebuilding them.
 			PointF pointF = (((Shape)this).Location - c).ToPointF(((Shape)this).MeasureConverter);
-			shadowPath.Transform(new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y));
+			using (Matrix matrix = new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y))
+			{
+				shadowPath.Transform(matrix);
+			}
 			shadowRect.Offset(pointF);
 		}
 	}
