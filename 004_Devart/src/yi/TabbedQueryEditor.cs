@@ -156,7 +156,7 @@ namespace yi
 				}
 				int index = expression.Statement[selectClauseType].IndexOf(expression);
 				((GridEditor)editors[tabControl.SelectedPage]).ActivateColumn(index);
-				break;
+				return true;
 			case SelectClauseType.Where:
 				tabControl.SelectedPage = tpWhere;
 				return true;
@@ -250,7 +250,7 @@ namespace yi
 			AddHelpContext(tpUpdate, DbHelpKeywords.QueryEditorUpdateTab);
 			// Enter has already fired when focus is inside, so the selected page's context is
 			// raised here.
-			if (this.ContainsFocus)
+			if (this.ContainsFocus && helpContexts[tabControl.SelectedPage] != null)
 			{
 				((IHelpContext)helpContexts[tabControl.SelectedPage]).Priority = HelpContextPriority.Normal;
 			}
@@ -478,11 +478,14 @@ namespace yi
 			{
 				return;
 			}
-			if (e.OldPage != null)
+			if (e.OldPage != null && helpContexts[e.OldPage] != null)
 			{
 				((IHelpContext)helpContexts[e.OldPage]).Priority = HelpContextPriority.Disallowed;
 			}
-			((IHelpContext)helpContexts[e.Page]).Priority = HelpContextPriority.Normal;
+			if (helpContexts[e.Page] != null)
+			{
+				((IHelpContext)helpContexts[e.Page]).Priority = HelpContextPriority.Normal;
+			}
 		}
 
 		private void OnSelectedPageChanging(object sender, SelectedPageChangingEventArgs e)
