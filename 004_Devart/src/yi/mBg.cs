@@ -212,7 +212,7 @@ namespace yi
         {
             if (host.BcP() != null)
             {
-                for (int i = newTables.Count - 1; i > 0; i--)
+                for (int i = newTables.Count - 1; i >= 0; i--)
                 {
                     foreach (TableCacheItem item in host.BcP())
                     {
@@ -654,7 +654,8 @@ namespace yi
                         groupByFieldModels.Add(field);
                     if (field.SortType != OrderType.None)
                         orderByFieldModels.Add(field);
-                    new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, field.Filter, QueryBuilder);
+                    if (!string.IsNullOrEmpty(field.Filter))
+                        ok &= new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, field.Filter, QueryBuilder).Do(QueryBuilder.XZM()) == 0;
                 }
             }
 
@@ -1712,18 +1713,20 @@ namespace yi
         {
             if (QueryBuilder.IsEmpty && QueryBuilder.StatementType == DesignStatementType.Insert)
             {
-                DestinationTableForm destinationTableForm = new DestinationTableForm(Devart.SytaTor.QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport.Provider);
-                destinationTableForm.BeginInit();
-                destinationTableForm.ConnectionSupport = QueryBuilder.ConnectionSupport;
-                if (!string.IsNullOrEmpty(QueryBuilder.KqJ().Analyzer.ScriptState.Database))
-                    destinationTableForm.Database = QueryBuilder.KqJ().Analyzer.ScriptState.Database;
-                destinationTableForm.EndInit();
-                if (destinationTableForm.ShowDialog() != DialogResult.OK)
-                    throw new OperationCanceledException();
+                using (DestinationTableForm destinationTableForm = new DestinationTableForm(Devart.SytaTor.QueryBuilderSR.ChooseTable, QueryBuilder.ConnectionSupport.Provider))
+                {
+                    destinationTableForm.BeginInit();
+                    destinationTableForm.ConnectionSupport = QueryBuilder.ConnectionSupport;
+                    if (!string.IsNullOrEmpty(QueryBuilder.KqJ().Analyzer.ScriptState.Database))
+                        destinationTableForm.Database = QueryBuilder.KqJ().Analyzer.ScriptState.Database;
+                    destinationTableForm.EndInit();
+                    if (destinationTableForm.ShowDialog() != DialogResult.OK)
+                        throw new OperationCanceledException();
 
-                IDbTable wselectedTable = (IDbTable)destinationTableForm.SelectedObject;
-                if (wselectedTable != null)
-                    actions.Add(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SetInsertInto, rjm(), wselectedTable.FullName, QueryBuilder));
+                    IDbTable wselectedTable = (IDbTable)destinationTableForm.SelectedObject;
+                    if (wselectedTable != null)
+                        actions.Add(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SetInsertInto, rjm(), wselectedTable.FullName, QueryBuilder));
+                }
             }
         }
 
