@@ -126,7 +126,7 @@ namespace Devart.SytaTor.Diagram.Main.Basics.Diagram
 					_onStyleChanged(visualStyleService, e);
 				// Rebinding makes existing models pick up the new theme; with no children this is
 				// skipped.
-				if (ModelService.RootModel.Children.Count > 0)
+				if (ModelService.RootModel != null && ModelService.RootModel.Children.Count > 0)
 				{
 					ModelService.RemoveModelBinding();
 					ModelService.RestoreModelBinding();
