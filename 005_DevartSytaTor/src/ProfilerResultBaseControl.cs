@@ -150,9 +150,9 @@ namespace Devart.SytaTor
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected void SetDrawingStyle(AppearanceObject appearance, ProfilerDifference profilerDifference)
 		{
-			// Unset leaves the appearance untouched; any other value makes the text bold, and only
+			// Nonsignificant leaves the appearance untouched; any other value makes the text bold, and only
 			// Greater and Lesser also set a color.
-			if (profilerDifference != ProfilerDifference.Unset)
+			if (profilerDifference != ProfilerDifference.Nonsignificant)
 			{
 				appearance.Font = VisualStyleConstants.FontUIBold;
 				if (profilerDifference == ProfilerDifference.Greater)
