@@ -392,7 +392,10 @@ namespace QueryProfiler.Controls
                 // Shifts the existing path and bounds by the move delta instead of rebuilding
                 // them. A move of (5,3) translates both by (5,3).
                 PointF pointF = (base.Location - oldValue).ToPointF(base.MeasureConverter);
-                _shadowPath.Transform(new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y));
+                using (Matrix matrix = new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y))
+                {
+                    _shadowPath.Transform(matrix);
+                }
                 _resizeBounds.Offset(pointF);
             }
         }
@@ -471,7 +474,10 @@ namespace QueryProfiler.Controls
             // A move only translates the path by the delta. A size change (OnSizeChanged) rebuilds
             // it from scratch.
             PointF pointF = (base.Location - oldValue).ToPointF(base.MeasureConverter);
-            GetPath().Transform(new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y));
+            using (Matrix matrix = new Matrix(1f, 0f, 0f, 1f, pointF.X, pointF.Y))
+            {
+                GetPath().Transform(matrix);
+            }
         }
 
         protected override void OnSizeChanged(SizeD oldValue)
@@ -518,6 +524,7 @@ namespace QueryProfiler.Controls
 
         private void CreatePath(RectangleF bounds, float roundRadius)
         {
+            GetPath()?.Dispose();
             SetPath(ViewUtils.GetRoundRect(bounds, roundRadius));
         }
 
@@ -539,7 +546,11 @@ namespace QueryProfiler.Controls
                     num -= Pen.Width;
                 }
             }
-            _clientRegion = new Region(ViewUtils.GetRoundRect(base.ClientArea, num));
+            _clientRegion?.Dispose();
+            using (GraphicsPath clipPath = ViewUtils.GetRoundRect(base.ClientArea, num))
+            {
+                _clientRegion = new Region(clipPath);
+            }
         }
 
         private StringFormat CreateStringFormat()
@@ -659,7 +670,7 @@ namespace QueryProfiler.Controls
             try
             {
                 canvas.UsedGraphics.SmoothingMode = SmoothingMode.AntiAlias;
-                GraphicsPath graphicsPath = new GraphicsPath();
+                using GraphicsPath graphicsPath = new GraphicsPath();
                 if (base.IsCollapsed)
                 {
                     graphicsPath.AddLines(new PointF[3]
@@ -925,7 +936,7 @@ namespace QueryProfiler.Controls
             get
             {
                 // Near and any other value read as Left, and Far reads as Right.
-                return _memoEdit.Properties.Appearance.HAlignment switch
+                return _memoEdit.Properties.Appearance.TextOptions.HAlignment switch
                 {
                     HorzAlignment.Center => HorizontalAlignment.Center,
                     HorzAlignment.Far => HorizontalAlignment.Right,
