@@ -89,6 +89,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram.Hints
                 break;
               }
             }
+            position++;
             onNextLine(ref position, ref startSubstring, currentWordWidth);
           }
         }
