@@ -31,8 +31,8 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
     public Font ItemFont { get; private set; }
 
     /// <summary>
-    /// Cached pens keep the colour they were made with, so a later LinkColor change is not applied
-    /// by this method.
+    /// Cached pens keep the colour they were made with; UpdateFromVisualService clears the cache,
+    /// so pens asked for after it take the new LinkColor.
     /// </summary>
     public Pen GetLinkPen(int width)
     {
@@ -49,6 +49,9 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
       ModelForeColor = visualService.GetColor(SkinColors.MainWindowText);
       // Links use the highlight colour at alpha 180 so they are slightly translucent.
       LinkColor = Color.FromArgb(180, visualService.GetColor(SkinColors.HighlightTextMenu));
+      foreach (var pen in linkPenCache.Values)
+        pen.Dispose();
+      linkPenCache.Clear();
     }
   }
 }
