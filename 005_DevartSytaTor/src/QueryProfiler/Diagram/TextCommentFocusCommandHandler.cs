@@ -27,7 +27,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
       {
         // Throws if the controller is not a PlanOperationCommentModelController.
         var holderModel = (this.Controller as PlanOperationCommentModelController).HolderModel;
-        this.ControllerService.GetControllerForModel(holderModel).DisplayResponse(command);
+        this.ControllerService.GetControllerForModel(holderModel)?.DisplayResponse(command);
       }
     }
 
