@@ -70,6 +70,8 @@ namespace Devart.SytaTor.QueryProfiler
 
           _diagram.Dispose();
         }
+
+        _imageRepository?.Dispose();
       }
 
       base.Dispose(disposing);
