@@ -136,7 +136,7 @@ namespace Devart.SytaTor.QueryProfiler
         /// </summary>
         public bool CanCut
         {
-            get { return true; }
+            get { return false; }
         }
 		
         /// <summary>
@@ -144,8 +144,8 @@ namespace Devart.SytaTor.QueryProfiler
         /// </summary>
         public void Cut()
         {
-            // The editor is read-only, so cut and paste always throw even though CanCut and
-            // CanPaste report true.
+            // The editor is read-only, so cut and paste always throw; CanCut and CanPaste
+            // report false so they are not offered.
             throw new NotSupportedException();
 		}
 		
@@ -154,7 +154,7 @@ namespace Devart.SytaTor.QueryProfiler
         /// </summary>
         public bool CanPaste
         {
-            get { return true; }
+            get { return false; }
         }
 
         /// <summary>
