@@ -69,7 +69,7 @@ namespace DatabaseNavigation
 
 				path = path.NextPath.NextPath;
 
-				if (path.PathValue == "Unknown")
+				if ("Unknown".Equals(path.PathValue))
 					return new NavigationResult(NavigationStatus.Failed);
 				editorFactoryId = connection.Factory.EditorFactoryId;
 
