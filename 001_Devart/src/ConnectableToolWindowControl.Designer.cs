@@ -115,7 +115,7 @@ partial class ConnectableToolWindowControl
       (e.Item != null && e.Item.ToString() != text))
     {
       Brush backgroundBrush, foregroundBrush;
-      if (e.State == DrawItemState.Selected)
+      if ((e.State & DrawItemState.Selected) != 0)
       {
         backgroundBrush = SystemBrushes.Highlight;
         foregroundBrush = SystemBrushes.HighlightText;

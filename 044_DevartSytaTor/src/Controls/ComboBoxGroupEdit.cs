@@ -116,7 +116,7 @@ namespace Devart.SytaTor.Controls
         // Ordinary items are shifted right by one font height so they read as indented under their
         // heading.
         r.Offset(e.Appearance.Font.Height, 0);
-        if (e.State == DrawItemState.Selected)
+        if ((e.State & DrawItemState.Selected) != 0)
           e.Cache.FillRectangle(e.Appearance.BackColor, r);
         e.Cache.DrawString(e.Item.ToString(), e.Appearance.Font, new SolidBrush(e.Appearance.ForeColor), r, e.Appearance.GetStringFormat());
         e.Handled = true;

@@ -394,7 +394,7 @@ namespace Devart.Shell {
       // item is drawn here in the regular font.
       if (highlightItem == null || (e.Item != highlightItem && !e.Item.Equals(highlightItem))) {
         Brush brush, ftext;
-        if (e.State == DrawItemState.Selected) {
+        if ((e.State & DrawItemState.Selected) != 0) {
           brush = SystemBrushes.Highlight;
           ftext = SystemBrushes.HighlightText;
         }

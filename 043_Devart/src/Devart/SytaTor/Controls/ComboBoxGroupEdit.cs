@@ -101,7 +101,7 @@ namespace Devart.SytaTor.Controls
 				// Regular items are shifted right by one font height, so they appear indented
 				// under their heading.
 				bounds.Offset(c.Appearance.Font.Height, 0);
-				if (c.State == DrawItemState.Selected)
+				if ((c.State & DrawItemState.Selected) != 0)
 				{
 					c.Cache.FillRectangle(c.Appearance.BackColor, bounds);
 				}
