@@ -96,6 +96,8 @@ namespace Devart.SytaTor.Controls
         // Detach from the connection service first so no service event reaches a control that is
         // being torn down.
         connectionServiceHandle.TryDispose();
+        if (ServiceManager.Shell != null)
+          ServiceManager.Shell.ModulesUnloading -= new ModulesUnloadingEventHandler(Shell_ModulesUnloading);
 
         if (updateTimer != null)
         {

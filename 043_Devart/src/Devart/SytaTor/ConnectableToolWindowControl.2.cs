@@ -84,6 +84,7 @@ namespace Devart.SytaTor
 					connectionService.ConnectionModifying -= connectionService_ConnectionModifying;
 					connectionService.ConnectionRemoving -= connectionService_ConnectionRemoving;
 				}
+				ServiceManager.Shell.ModulesUnloading -= new ModulesUnloadingEventHandler(Shell_ModulesUnloading);
 
 				if (_updateTimer != null)
 				{

@@ -83,6 +83,7 @@ namespace Devart.SytaTor
                     ds.ConnectionModifying -= service_ConnectionModifying;
                     ds.ConnectionRemoving -= service_ConnectionRemoving;
                 }
+                ServiceManager.Shell.ModulesUnloading -= Shell_ModulesUnloading;
 
                 if (timerUpdateConnectionList != null)
                 {
