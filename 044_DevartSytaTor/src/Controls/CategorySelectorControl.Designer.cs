@@ -20,7 +20,7 @@ namespace Devart.SytaTor.Controls {
         public System.Guid CategoryId {
             get {
                 if (cbCategories.SelectedItem != null && cbCategories.SelectedItem.ToString() != CommonServicesSR.None) {
-                    return ((Devart.Shell.ICategory)cbCategories.SelectedItem).Id;
+                    return ((Devart.Shell.ICategory)((DevExpress.XtraEditors.Controls.ImageComboBoxItem)cbCategories.SelectedItem).Value).Id;
                 }
                 return System.Guid.Empty;
             }

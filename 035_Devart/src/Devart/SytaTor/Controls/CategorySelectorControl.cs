@@ -51,7 +51,7 @@ namespace Devart.SytaTor.Controls
 				// The None entry, or no selection, maps to Guid.Empty.
 				if (cbCategories.SelectedItem != null && cbCategories.SelectedItem.ToString() != Devart.SytaTor.CommonServicesSR.None)
 				{
-					return ((Devart.Shell.ICategory)cbCategories.SelectedItem).Id;
+					return ((Devart.Shell.ICategory)((DevExpress.XtraEditors.Controls.ImageComboBoxItem)cbCategories.SelectedItem).Value).Id;
 				}
 				return System.Guid.Empty;
 			}

@@ -54,9 +54,10 @@ namespace Devart.SytaTor.Controls
 		{
 			get
 			{
-				// SelectedItem is cast straight to ICategory, so this getter expects the combo to
-				// hold categories themselves; Guid.Empty is returned when nothing is selected.
-				var category = (ICategory)cbCategories.SelectedItem;
+				// Items are ImageComboBoxItem wrappers whose Value holds the ICategory; Guid.Empty is
+				// returned for None or when nothing is selected.
+				var item = cbCategories.SelectedItem as ImageComboBoxItem;
+				var category = item == null ? null : item.Value as ICategory;
 				return category == null ? Guid.Empty : category.Id;
 			}
 			set
