@@ -211,6 +211,34 @@ namespace Tests
       }
     }
 
+    // The connection editor's category box (035's selector) holds image combo items that wrap the provider's
+    // categories: a chosen category is read back by its id when the editor is closed with OK.
+    [Fact]
+    public void TheConnectionEditorsCategoryBoxGivesTheChosenCategorysId()
+    {
+      Guid[] ids = { typeof(ICategoryService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        Guid id = Guid.NewGuid();
+        var category = Fake.Of<ICategory>((m, a) => m == "get_Id" ? (object)id : m == "get_Name" ? "Production" : null);
+        var categories = Fake.Of<ICategoryProvider>((m, a) => m == "GetCategories" ? new[] { category } : null);
+        var images = Fake.Of<ICategoryImageProvider>((m, a) => m == "GetImage" ? new System.Drawing.Bitmap(16, 16) : null);
+        ServiceManager.AddService(typeof(ICategoryService).GUID, Fake.Of<ICategoryService>((m, a) =>
+          m == "GetCategoryProvider" ? categories : m == "GetCategoryImageProvider" ? (object)images : null));
+        using (var selector = new Devart.SytaTor.Controls.CategorySelectorControl(ProviderId))
+        {
+          Assert.Equal(Guid.Empty, selector.CategoryId);
+          selector.CategoryId = id;
+          Assert.Equal(id, selector.CategoryId);
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
+
     static object factory;
 
     static IDataConnectionSupport Support()
