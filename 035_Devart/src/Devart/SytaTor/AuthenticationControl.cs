@@ -39,8 +39,8 @@ namespace Devart.SytaTor
         lbCaption.Visible = !String.IsNullOrEmpty(lbCaption.Text);
         // With a caption shown, the field labels are indented 4 pixels under it; without one they
         // sit flush at 0. The bottom margin of 8 keeps the gap between the user and password rows.
-        lbUser.Margin = new Padding(lbCaption.Visible ? 4 : 0, 0, 4, 8);
-        lbPassword.Margin = new Padding(lbCaption.Visible ? 4 : 0, 0, 4, 0);
+        lbUser.Margin = new Padding(!String.IsNullOrEmpty(lbCaption.Text) ? 4 : 0, 0, 4, 8);
+        lbPassword.Margin = new Padding(!String.IsNullOrEmpty(lbCaption.Text) ? 4 : 0, 0, 4, 0);
       }
     }
 
