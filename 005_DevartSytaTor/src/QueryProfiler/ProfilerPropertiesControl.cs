@@ -189,6 +189,7 @@ namespace Devart.SytaTor.QueryProfiler
 			try
 			{
 				data.Columns[0].Caption = GlossaryRes.Name;
+				List<ProfilerHistoryElement> historyElements = new List<ProfilerHistoryElement>();
 				// Data columns run from 1 to Count - 2. Element i - 1 feeds column i, and the last
 				// column is "IsDifferent".
 				for (int i = 1; i < data.Columns.Count - 1; i++)
@@ -206,6 +207,7 @@ namespace Devart.SytaTor.QueryProfiler
 					}
 
 					data.Columns[i].Caption = profilerControl.GetHistoryElementName(profilerHistoryElement);
+					historyElements.Add(profilerHistoryElement);
 				}
 
 				IsCompare = true;
@@ -233,10 +235,10 @@ namespace Devart.SytaTor.QueryProfiler
 				// Column 0 is tagged with the first element, so SelectedResult is never null after
 				// a comparison, even with the name column focused.
 				dgPropertiesView.Columns[0].Tag = elements[0];
-				// Grid columns follow the table's order, so column i shows element i - 1.
+				// Grid columns follow the table's order, so column i shows the run of element i - 1.
 				// SelectedResult reads this tag.
 				for (int i = 1; i < dgPropertiesView.Columns.Count - 1; i++)
-					dgPropertiesView.Columns[i].Tag = elements[i - 1];
+					dgPropertiesView.Columns[i].Tag = historyElements[i - 1];
 
 				dgPropertiesView.RefreshData();
 				RaiseSelectedResultChanged();
