@@ -295,6 +295,20 @@ namespace Tests
       public void OnConnectionStringChanged() => Change?.Invoke(this, EventArgs.Empty);
     }
 
+    // The login form while its attempt runs (Connect pressed, ConnectFormBase greys its controls): Connect is greyed,
+    // and Stop, which ends an attempt on a server that does not answer, stays enabled with the panel that holds it.
+    [Fact]
+    public void TheLoginFormKeepsStopEnabledWhileItsAttemptRuns()
+    {
+      using (var form = new ConnectFormBase())
+      {
+        typeof(ConnectFormBase).GetMethod("EnableControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, false });
+        Func<string, Control> button = name => (Control)typeof(ConnectFormBase).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        Assert.False(button("btConnect").Enabled);
+        Assert.True(button("btCancel").Enabled, "Stop is greyed while the attempt runs");
+      }
+    }
+
     // An interface answered by a function of the member's name and arguments (a value type's default otherwise).
     class Fake : RealProxy, IRemotingTypeInfo
     {
