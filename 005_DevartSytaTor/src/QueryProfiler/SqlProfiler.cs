@@ -382,8 +382,9 @@ namespace Devart.SytaTor.QueryProfiler
             }
             catch (DbException)
             {
-                // Any provider error while reading is turned into cancellation, so callers see one
-                // kind of failure.
+                // A provider error after a cancel request is turned into cancellation; others go on
+                // to the caller, which reports them.
+                if (!IsCancelling) throw;
                 throw new OperationCanceledException();
             }
             finally
