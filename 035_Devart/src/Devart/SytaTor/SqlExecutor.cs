@@ -485,6 +485,7 @@ namespace Devart.SytaTor
             finally
             {
                 savingObjectSource = false;
+                executingForSourceSaving = false;
             }
         }
 
@@ -737,6 +738,8 @@ namespace Devart.SytaTor
                                     break;
                                 if (connectionAcquired && ExternalConnection == null)
                                     ConnectionSupport.UnlockIDbConnection(command.Connection);
+                                connectionAcquired = false;
+                                command.Connection = null;
                                 return false;
                             }
                         }
@@ -1463,7 +1466,7 @@ namespace Devart.SytaTor
                 try
                 {
                     if (ExecuteNonQuery)
-                        statementCommand.ExecuteNonQuery();
+                        statementInfo.Records = statementCommand.ExecuteNonQuery();
                     else
                         reader = CommandExecuteReader(statementCommand, KeyInfoNeeded);
                 }

@@ -313,7 +313,7 @@ namespace Devart.SytaTor.SqlServer
       {
         if (ExecuteNonQuery)
         {
-          ((IDbCommand)statementCommand).ExecuteNonQuery();
+          statementInfo.Records = ((IDbCommand)statementCommand).ExecuteNonQuery();
         }
         else
         {
