@@ -469,7 +469,7 @@ namespace Devart.SytaTor.QueryProfiler
                     }
                 case ProfilerElementType.Status:
                     {
-                        string text = Devart.SytaTor.ProviderSR.SqlProfilerCompareStatusHeader;
+                        string text = SqlProfilerCompareStatusHeader;
                         SetHeaderText(text);
 
                         PlaceViewOfElement(StatusControl);
