@@ -79,7 +79,18 @@ namespace Devart.SytaTor.QueryProfiler
       foreach (IQueryProfilerElement result in results)
         tables.Add((DataTable)result.Data);
       return SqlProfiler.MergeTablesForComparison(tables, new List<string> { "value" }, 0, (key, x, y) =>
-        Equals(x, y) ? ProfilerDifference.Nonsignificant : Convert.ToInt64(x ?? 0) <= Convert.ToInt64(y ?? 0) ? ProfilerDifference.Greater : ProfilerDifference.Lesser);
+      {
+        if (Equals(x, y))
+          return ProfilerDifference.Nonsignificant;
+        try
+        {
+          return Convert.ToInt64(x ?? 0) <= Convert.ToInt64(y ?? 0) ? ProfilerDifference.Greater : ProfilerDifference.Lesser;
+        }
+        catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+        {
+          return ProfilerDifference.Any; // a text or decimal value that differs
+        }
+      });
     }
 
     /// <summary>Prints the grid or tree with the query text of a single run where the control allows it (005's print, not 002's option group).</summary>
