@@ -41,6 +41,8 @@ namespace Devart.SytaTor.SchemaTools
         {
             get
             {
+                if (ConnectionSupport == null || ConnectionSupport.DataConnection == null)
+                    return string.Empty;
                 return ConnectionSupport.DataConnection.Name;
             }
             set
