@@ -173,8 +173,8 @@ namespace Devart.SytaTor.QueryBuilder
         #region Public Methods
         
         /// <summary>
-        /// Selects the tab that edits the given expression. It returns true only for the clause
-        /// kinds handled by a direct return.
+        /// Selects the tab that edits the given expression. It returns true for each clause kind
+        /// handled here.
         /// </summary>
         public bool NavigateTo(Expression item)
         {
@@ -207,7 +207,7 @@ namespace Devart.SytaTor.QueryBuilder
                     // every page chosen above must host one.
                     int index = ((IExpressionCollection)item.Statement[SelectClauseType.SelectList]).IndexOf(item);
                     ((GridEditor)(object)Editors[tabControl.SelectedTabPage]).ActivateColumn(index);
-                    break;
+                    return true;
                 case SelectClauseType.Where:
                     tabControl.SelectedTabPage = tpWhere;
                     return true;
