@@ -1466,7 +1466,11 @@ namespace Devart.SytaTor
                 try
                 {
                     if (ExecuteNonQuery)
-                        statementInfo.Records = statementCommand.ExecuteNonQuery();
+                    {
+                        int records = statementCommand.ExecuteNonQuery();
+                        if (records >= 0)
+                            statementInfo.Records = records;
+                    }
                     else
                         reader = CommandExecuteReader(statementCommand, KeyInfoNeeded);
                 }

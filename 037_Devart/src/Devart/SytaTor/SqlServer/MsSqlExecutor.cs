@@ -313,7 +313,9 @@ namespace Devart.SytaTor.SqlServer
       {
         if (ExecuteNonQuery)
         {
-          statementInfo.Records = ((IDbCommand)statementCommand).ExecuteNonQuery();
+          int records = ((IDbCommand)statementCommand).ExecuteNonQuery();
+          if (records >= 0)
+            statementInfo.Records = records;
         }
         else
         {
