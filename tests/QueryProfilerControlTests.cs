@@ -23,13 +23,15 @@ namespace Tests
   {
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-    static ProfilerHistoryElement Run(int minute, string selects)
+    static ProfilerHistoryElement Run(int minute, string selects, string cost = null)
     {
       var status = new DataTable("Status");
       status.Columns.Add("variable_name");
       status.Columns.Add("value");
       status.Rows.Add("Com_select", selects);
       status.Rows.Add("Handler_read_rnd_next", "4");
+      if (cost != null)
+        status.Rows.Add("Last_query_cost", cost);
       return new ProfilerHistoryElement("SELECT name FROM prof_x", new DateTime(2026, 12, 15, 15, minute, 0), 0.25f, null,
         new[] { new ProfilerElement(ProfilerElementType.Status, status) });
     }
@@ -58,6 +60,30 @@ namespace Tests
         Assert.Contains(values, c => c.Tag == second && c.Caption == control.GetHistoryElementName(second));
         DataRow selects = ((DataTable)grid.GridControl.DataSource).Select("variable_name = 'Com_select'").Single();
         Assert.Equal(new object[] { "1", "2" }, values.Select(c => selects[c.FieldName]).OrderBy(v => v).ToArray());
+      }
+    }
+
+    // A status value that differs between two runs and is no integer (MariaDB's Last_query_cost) is compared and
+    // marked as different, instead of failing the comparison.
+    [Fact]
+    public void TwoRunsWhoseStatusHoldsADecimalValue_AreComparedWithThatRowMarkedDifferent()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      if (ServiceManager.TryGetService<IAnalyticsService>() == null)
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Moq.Mock<IAnalyticsService>().Object);
+      using (var form = new Form())
+      {
+        var control = new SqlProfilerControl(new IocContainer()) { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        typeof(SqlProfilerControl).GetField("historyAmount", Private).SetValue(control, 2);
+        control.AddItem(Run(1, "1", "1.399000"));
+        control.AddItem(Run(2, "1", "2.599000"));
+        var view = (SqlProfilerStatusControl)typeof(SqlProfilerControl).GetProperty("CurrentElementView", Private).GetValue(control);
+        var grid = (ColumnView)typeof(Devart.SytaTor.SqlProfilerStatusControl).GetField("dgVariablesView", Private).GetValue(view);
+        DataRow cost = ((DataTable)grid.GridControl.DataSource).Select("variable_name = 'Last_query_cost'").Single();
+        Assert.Equal(new object[] { "1.399000", "2.599000" }, new[] { cost["value1"], cost["value2"] }.OrderBy(v => v).ToArray());
+        Assert.Contains(ProfilerDifference.Any, ((System.Collections.Generic.IDictionary<int, ProfilerDifference>)cost["IsDifferent"]).Values);
       }
     }
 
