@@ -27,6 +27,7 @@ namespace QueryBuilderBridge
 
 			//Reset modifiers
 			selectField.Alias = string.Empty;
+			selectField.Aggregate = string.Empty;
 			selectField.Grouped = false;
 			selectField.SortType = OrderType.None;
 			selectField.Filter = null;
