@@ -202,7 +202,7 @@ namespace chgM {
 					if (IsSortRequired(item, true)) {
 						var sortItem = SelectStatement.FindGroupListItem(item, SelectClauseType.OrderBy, false);
 						if (sortItem != null) {
-							row[sorts] = (sortItem.Order == OrderType.Ascending ? GlossaryRes.Ascending : GlossaryRes.Descending);
+							row[sorts] = (sortItem.Order == OrderType.Descending ? GlossaryRes.Descending : GlossaryRes.Ascending);
 						}
 					}
 				}
