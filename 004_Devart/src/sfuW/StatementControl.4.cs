@@ -284,7 +284,7 @@ namespace sfuW
             // Only DML templates contain a placeholder, so SELECT skips the name lookup.
             if (templ.IndexOf('{') > -1)
             {
-                tableName = this.Statement[SelectClauseType.TargetTable] != null ?
+                tableName = this.Statement[SelectClauseType.TargetTable] != null && ((TableExpression)this.Statement[SelectClauseType.TargetTable]).DbObject != null ?
                     string.Format(CultureInfo.CurrentCulture, "'{0}'", ((TableExpression)this.Statement[SelectClauseType.TargetTable]).DbObject.Name) : "'...'";
                 templ = string.Format(CultureInfo.CurrentCulture, templ, tableName);
             }
