@@ -31,6 +31,8 @@ namespace sfuW
                 // Unsubscribe from the static options event, otherwise the global service keeps
                 // this control alive and keeps recoloring a disposed diagram.
                 Devart.Shell.ServiceManager.Options.OptionsChanged -= new System.EventHandler<Devart.Shell.OptionsChangedEventArgs>(this.Options_OptionsChanged);
+                _parentControl.HelpContextCreated -= new System.EventHandler(this.QueryBuilder_HelpContextCreated);
+                _parentControl.DocumentAssigned -= new System.EventHandler(this.QueryBuilder_DocumentAssigned);
 
                 // The controller is always created in the constructor through InitializeDiagram,
                 // so it is not null-checked here.
