@@ -347,7 +347,7 @@ namespace Devart.SytaTor.QueryBuilder
 
             // If focus is already inside, the Enter event has passed, so the selected page's
             // context is raised here instead.
-            if (this.ContainsFocus)
+            if (this.ContainsFocus && pageHelpContexts[tabControl.SelectedTabPage] != null)
             {
                 ((IHelpContext)pageHelpContexts[tabControl.SelectedTabPage]).Priority = HelpContextPriority.Focused;
             }
@@ -441,9 +441,10 @@ namespace Devart.SytaTor.QueryBuilder
             {
                 // Help priorities move with the tab only while focus is inside this control.
                 // Otherwise TabbedQueryEditor_Enter applies them later.
-                if (e.PrevPage != null)
+                if (e.PrevPage != null && pageHelpContexts[e.PrevPage] != null)
                     ((IHelpContext)pageHelpContexts[e.PrevPage]).Priority = HelpContextPriority.NotInitialized;
-                ((IHelpContext)pageHelpContexts[e.Page]).Priority = HelpContextPriority.Focused;
+                if (pageHelpContexts[e.Page] != null)
+                    ((IHelpContext)pageHelpContexts[e.Page]).Priority = HelpContextPriority.Focused;
             }
         }
 
