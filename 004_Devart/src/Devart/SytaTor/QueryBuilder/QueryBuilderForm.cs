@@ -324,9 +324,9 @@ namespace Devart.SytaTor.QueryBuilder
 
                 if (selectionRange == null)
                 {
-                    // With no statement context under the caret, the replaced range runs from the
-                    // caret to the end of the text.
-                    selectionRange = new Devart.Shell.TextSpan(editor.CaretPosition, editor.OffsetToLineColumn(editor.Text.Length));
+                    // With no statement context under the caret, the range is empty at the caret,
+                    // so the designed query is inserted there.
+                    selectionRange = new Devart.Shell.TextSpan(editor.CaretPosition, editor.CaretPosition);
                 }
 
                 if (queryDesignerForm.Initialize(connectionSupport, sqlEditorSource.GetScriptState(editor.CaretPosition, TextAction.PreferPrevious), queryText) 
