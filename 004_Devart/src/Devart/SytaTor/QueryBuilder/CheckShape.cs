@@ -119,7 +119,8 @@ namespace Devart.SytaTor.QueryBuilder
 						new PointF( 5 * indicatorPointSize, 	-5 * indicatorPointSize)});
 					// The tick is built around the origin and then moved to the box centre, raised
 					// by one point unit.
-					path.Transform(new Matrix(1, 0, 0, 1, ptPx.X + boxSize, ptPx.Y + boxSize - indicatorPointSize));
+					using (Matrix matrix = new Matrix(1, 0, 0, 1, ptPx.X + boxSize, ptPx.Y + boxSize - indicatorPointSize))
+						path.Transform(matrix);
 
 					Pen pen = viewService.Palette.GetCenterPenPx(foreGround, 1.8f);
 					// A wider, semi-transparent pen in the back colour is drawn first to outline
