@@ -378,6 +378,17 @@ namespace Tests
       Assert.Equal("SELECT c.Name FROM Customers c", Sql(load("select c.Name from Customers c, dual")));
     }
 
+    // Only the repeat of an equal item gets a generated alias: a further, different item keeps its own name.
+    [Fact]
+    public void Analyze_AliasesTheRepeatOfAnEqualItem_NotTheItemsAfterIt()
+    {
+      SelectStatement statement = (SelectStatement)Parse("select c.Name, c.Name, c.Id from Customers c");
+      new SelectStatementAnalyzer(Connection()).ResolveReferences(statement);
+
+      Assert.False(string.IsNullOrEmpty(statement.SelectList[1].Alias));
+      Assert.True(string.IsNullOrEmpty(statement.SelectList[2].Alias));
+    }
+
     [Fact]
     public void Analyze_ReadsWhatTheDesignerAddsClauseByClause_IntoTheSelectItBuilds()
     {
