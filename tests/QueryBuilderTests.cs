@@ -667,6 +667,25 @@ namespace Tests
       }
     }
 
+    // An ORDER BY entry with no direction sorts ascending, and the Selection tab's Sort cell says so.
+    [Fact]
+    public void SelectionGrid_SortCellOfAnOrderWithNoDirection_ShowsAscending()
+    {
+      QueryBuilderControl builder = Builder();
+      Assert.True(builder.ParseText("select c.Name, c.Id from Customers c order by c.Name, c.Id desc"));
+      var editor = (GridEditor)Activator.CreateInstance(typeof(GridEditor).Assembly.GetType("Devart.SytaTor.QueryBuilder.SelectionEditor"), builder);
+      using (var form = new System.Windows.Forms.Form { Width = 1000, Height = 500 })
+      {
+        editor.Dock = System.Windows.Forms.DockStyle.Fill;
+        form.Controls.Add(editor);
+        form.Show();
+        editor.Synchronize();
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(GridEditor).GetField("dataGridView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+        Assert.Equal("Ascending", view.GetRowCellValue(0, view.Columns[4]));
+        Assert.Equal("Descending", view.GetRowCellValue(1, view.Columns[4]));
+      }
+    }
+
     // Giving the builder its connection before anything was designed changes no undo stack, so the document (which
     // writes the design's text back on a change) keeps its text.
     [Fact]
