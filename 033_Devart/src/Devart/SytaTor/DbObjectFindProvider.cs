@@ -649,7 +649,7 @@ namespace Devart.SytaTor
     {
       DbObjectInfo info = new DbObjectInfo(database, string.Empty, objectName, objectType, owner, ownerType,
           ((IIocContainer)ServiceManager.GetContainer(connectionSupport.Provider)).Resolve<ISchemaObjectNameConverter>());
-      AddResult(info, 0, String.Empty);
+      AddResult(info, location, matchData);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
