@@ -326,9 +326,10 @@ namespace Devart.SytaTor
 
 		private void UpdateStatementStatus()
 		{
-			// isDml is cleared first so a previous classification cannot carry over to the new
-			// text.
+			// isDml and the status are cleared first so a previous classification cannot carry
+			// over to the new text.
 			isDml = false;
+			statusText = string.Empty;
 			Lexer lexer = new Lexer(statementText, 
 									LexerBehavior.SkipWhiteSpace | 
 									LexerBehavior.SkipComment   | 
@@ -414,7 +415,8 @@ namespace Devart.SytaTor
 						else
 							statusText = SR.StatementInfo_ObjectCreated;
 					}
-					statusText = string.Empty;
+					else
+						statusText = string.Empty;
 				}
 				else if (text0 == "ALTER")
 				{
@@ -433,7 +435,8 @@ namespace Devart.SytaTor
 						else
 							statusText = SR.StatementInfo_ObjectAltered;
 					}
-					statusText = string.Empty;
+					else
+						statusText = string.Empty;
 				}
 				else if (text0 == "DROP")
 				{
@@ -468,7 +471,8 @@ namespace Devart.SytaTor
 								statusText = SR.StatementInfo_PackageDropped;
 						}
 					}
-					statusText = string.Empty;
+					else
+						statusText = string.Empty;
 				}
 				else if (text0 == "GRANT")
 					statusText = SR.StatementInfo_GrantSucceeded;

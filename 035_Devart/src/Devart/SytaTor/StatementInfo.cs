@@ -419,6 +419,7 @@ namespace Devart.SytaTor
         void SetStatementStatus()
         {
             isDml = false;
+            reportStatus = string.Empty;
 
             // Only the leading keywords are examined. The first token must be an identifier,
             // otherwise no specific status is chosen.
@@ -499,7 +500,8 @@ namespace Devart.SytaTor
                         else
                             reportStatus = SR.StatementInfo_ObjectCreated;
                     }
-                    reportStatus = string.Empty;
+                    else
+                        reportStatus = string.Empty;
                 }
 
                 else if (tokenValue == "ALTER")
@@ -519,7 +521,8 @@ namespace Devart.SytaTor
                         else
                             reportStatus = SR.StatementInfo_ObjectAltered;
                     }
-                    reportStatus = string.Empty;
+                    else
+                        reportStatus = string.Empty;
                 }
 
                 else if (tokenValue == "DROP")
@@ -555,7 +558,8 @@ namespace Devart.SytaTor
                                 reportStatus = SR.StatementInfo_PackageDropped;
                         }
                     }
-                    reportStatus = string.Empty;
+                    else
+                        reportStatus = string.Empty;
                 }
 
                 else if (tokenValue == "GRANT")
