@@ -74,13 +74,16 @@ namespace Devart.SytaTor.Controls {
         #region BaseClass Overrides
 
         /// <summary>
-        /// Unhooks the click handler and detaches the bar manager from this control before the base
-        /// disposes the children.
+        /// Unhooks the click handler, detaches the bar manager from this control and disposes it and
+        /// its popup menu before the base disposes the children.
         /// </summary>
         protected override void Dispose(bool disposing) {
             if(disposing && barManager != null) {
                 barManager.ItemClick -= new DevExpress.XtraBars.ItemClickEventHandler(barManager_ItemClick);
                 barManager.Form = null;
+                if(popupMenu != null)
+                    popupMenu.Dispose();
+                barManager.Dispose();
             }
             base.Dispose(disposing);
         }
