@@ -438,7 +438,7 @@ namespace Tests
     }
 
     // Each statement a MySQL SQL document runs puts its message in the Output window's General pane at the executor's
-    // default output level: a query opened, an UPDATE done.
+    // default output level: a query opened, an UPDATE done, a table altered.
     [Fact]
     public void TheMySqlExecutorWritesEachStatementsMessageToTheOutput()
     {
@@ -463,15 +463,16 @@ namespace Tests
           var executor = (SqlExecutor)studio.Container.Resolve<ISqlExecutor>();
           executor.ConnectionSupport = support;
           executor.Target = new System.Windows.Forms.Control();
-          foreach (string sql in new[] { "SELECT 1 AS x", "UPDATE " + table + " SET name = 'z' WHERE id > 1" })
+          foreach (string sql in new[] { "SELECT 1 AS x", "UPDATE " + table + " SET name = 'z' WHERE id > 1", "ALTER TABLE " + table + " ADD note VARCHAR(10)" })
           {
             executor.Sql = sql;
             executor.Invoke();
           }
           // (The string table answers a text's key.)
-          Assert.Equal(2, messages.Count);
+          Assert.Equal(3, messages.Count);
           Assert.StartsWith("MySqlExecutor: StatementInfo_QueryOpened", messages[0]);
           Assert.StartsWith("MySqlExecutor: StatementInfo_UpdateSucceeded", messages[1]);
+          Assert.StartsWith("MySqlExecutor: StatementInfo_TableAltered", messages[2]);
         }
       }
       finally
