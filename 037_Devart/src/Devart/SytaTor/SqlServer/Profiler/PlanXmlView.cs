@@ -139,11 +139,11 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		public bool CanCut
 		{
-			get { return true; }
+			get { return false; }
 		}
 
 		/// <summary>
-		/// CanCut and CanPaste report true, yet Cut and Paste both throw.
+		/// The editor is read-only: Cut and Paste throw, so CanCut and CanPaste report false.
 		/// </summary>
 		public void Cut()
 		{
@@ -152,7 +152,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		public bool CanPaste
 		{
-			get { return true; }
+			get { return false; }
 		}
 
 		public void Paste()
