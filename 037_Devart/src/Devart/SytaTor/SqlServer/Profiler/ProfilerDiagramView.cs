@@ -65,6 +65,8 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 			if (diagramPopupProvider != null)
 				diagramPopupProvider.Dispose();
+			if (imageRepository != null)
+				imageRepository.Dispose();
 			if (diagram == null)
 				return;
 			HideHint();
