@@ -34,8 +34,8 @@ namespace Devart.SytaTor.QueryBuilder
 		private EventHandler<HintEventArgs> OnGetHint;
 
 		/// <summary>
-		/// The hint is built lazily by HintRequest handlers and cached; at least one handler must
-		/// be attached before the first read. Only null may be assigned, which clears the cache.
+		/// The hint is built lazily by HintRequest handlers and cached; with no handler there is no
+		/// hint. Only null may be assigned, which clears the cache.
 		/// </summary>
 		string IShape.HintText
 		{
@@ -44,7 +44,7 @@ namespace Devart.SytaTor.QueryBuilder
 				if (fHintText == null)
 				{
 					HintEventArgs args = new HintEventArgs();
-					OnGetHint(this, args);
+					OnGetHint?.Invoke(this, args);
 					fHintText = args.Hint;
 				}
 				return fHintText;

@@ -34,9 +34,8 @@ namespace Devart.SytaTor.QueryBuilder
                 if (hintText == null)
                 {   
                     JoinLinkShapeEventArgs e = new JoinLinkShapeEventArgs();
-                    // The event is raised without a null check, so a read with no subscriber
-                    // throws.
-                    this.HintRequested(this, e);
+                    // With no subscriber no hint is returned.
+                    this.HintRequested?.Invoke(this, e);
                     hintText = e.Hint;
                 }
                 return hintText;
