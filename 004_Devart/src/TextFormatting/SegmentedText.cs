@@ -48,9 +48,9 @@ namespace TextFormatting {
             // An empty list gives an empty string.
             for (int i = 0; i < strings.Count; i++) {
                 string t = strings[i];
-                // The separator goes only between non-empty output, so {"a","b"} with ", " gives
-                // "a, b".
-                if (result.Length > 0)
+                // The separator goes before every segment but the first, so {"a","b"} with ", "
+                // gives "a, b" and {"","b"} gives ", b".
+                if (i > 0)
                     result.Append(separator);
                 // Only format "html" bolds the first segment, giving "<b>a</b>, b"; any other
                 // format, including null from ToString(), leaves all segments plain.
