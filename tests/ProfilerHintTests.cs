@@ -113,7 +113,7 @@ namespace Tests
       Assert.Equal("aaa|bbb|ccc", Text(words, Lines(words, 42, 7))); // "aaa bbb" is 49 wide
       Assert.Equal("aaa bbb ccc", Text(words, Lines(words, 77, 7)));
       const string longWord = "abcdefghij";
-      Assert.Equal("abcde|fghij", Text(longWord, Lines(longWord, 42, 7))); // six fit; the cut backs off one
+      Assert.Equal("abcdef|ghij", Text(longWord, Lines(longWord, 42, 7))); // six fit
       const string breaks = "ab\ncd";
       Assert.Equal("ab|cd", Text(breaks, Lines(breaks, 100, 7)));
     }

@@ -75,6 +75,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 								break;
 							}
 						}
+						position++;
 						AddLine(ref position, ref lineStart, width);
 					}
 				}
