@@ -43,5 +43,20 @@ namespace Tests
         Assert.IsType<PlanOperationModelController>(diagram.ControllerService.GetControllerForModel(boxes[0]));
       }
     }
+
+    // A hint value word wider than the hint is split by characters, and each line takes every character that fits.
+    [Fact]
+    public void HintWordWiderThanTheLine_FillsEachLine()
+    {
+      var parserType = typeof(PlanOperationModel).Assembly.GetType("Devart.SytaTor.QueryProfiler.Diagram.Hints.TextLineParser", true);
+      System.Func<string, int, int[]> lengths = (text, width) =>
+      {
+        var parser = System.Activator.CreateInstance(parserType, 15, new System.Drawing.Rectangle(0, 0, width + 2, 100));
+        return ((IEnumerable)parserType.GetMethod("Parse").Invoke(parser, new object[] { text, Enumerable.Repeat(10, text.Length).ToArray() }))
+          .Cast<object>().Select(l => (int)l.GetType().GetProperty("Length").GetValue(l)).ToArray();
+      };
+      Assert.Equal(new[] { 3, 3, 2 }, lengths("abcdefgh", 30)); // three characters of 10 pixels fit
+      Assert.Equal(new[] { 1, 1, 1 }, lengths("abc", 10)); // one fits: the line still moves on
+    }
   }
 }
