@@ -43,13 +43,15 @@ namespace Tests
     sealed class Studio : IDisposable
     {
       static readonly Guid[] Replaced = { typeof(IIocContainer).GUID, typeof(IDatabaseProviderService).GUID, typeof(IDataConnectionService).GUID, typeof(IDocumentService).GUID, typeof(IVisualStyleService).GUID, typeof(IImageRepository).GUID };
-      readonly ServiceInfo[] previous = ServiceRegistrations.Save(Replaced);
+      readonly ServiceInfo[] previous;
       public readonly IIocContainer Container;
       public readonly IDataConnection[] Connections;
 
       public Studio()
       {
         typeof(TextCompareTests).GetMethod("Service", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // the shared host services
+        // Saved after the host services are in, so that putting them back keeps those for the classes that run later.
+        previous = ServiceRegistrations.Save(Replaced);
         var root = new IocContainer();
         IIocContainerBuilder mySql = root.CreateContainer(MySqlId);
         new Devart.SytaTor.MySql.MySqlIocModuleRegistration().Register(mySql);
