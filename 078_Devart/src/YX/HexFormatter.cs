@@ -22,9 +22,9 @@ namespace YX
 		private byte bytesPerBlock = 8;//number of bytes in a block
 		private byte updateInterval = 100;//number of lines before the update event
 		private char unprintableChar = '.';
-		private Thread thread = null;
+		private volatile Thread thread = null;
 		private bool finished=false;
-		private bool cancelled = false;
+		private volatile bool cancelled = false;
 		private string text = String.Empty;
 		#endregion Fields
 
@@ -116,7 +116,7 @@ namespace YX
 				int lines = 0;
 				// Pre-increment keeps i the index of the byte just appended; cancellation is
 				// polled once per byte.
-				while (++i < length && !this.cancelled)
+				while (++i < length && this.IsCurrentRun())
 				{
 					//convert hex byte to two digited hex string
 					hexLine.AppendFormat(byteFormat, this.data[i]);
@@ -141,7 +141,7 @@ namespace YX
 						asciiLine.Remove(0, asciiLine.Length);
 
 						//if is time to update the text
-						if (++lines == this.updateInterval)
+						if (++lines == this.updateInterval && this.IsCurrentRun())
 						{
 							this.text = result.ToString();
 							this.OnUpdate(EventArgs.Empty);
@@ -157,9 +157,10 @@ namespace YX
 					}
 				}
 				//if the operation was cancelled, clear the results
-				if (this.cancelled)
+				if (!this.IsCurrentRun())
 				{
-					this.text = String.Empty;
+					if (this.thread == null)
+						this.text = String.Empty;
 					return;
 				}
 				//if some bytes are left insert them into results
@@ -199,6 +200,11 @@ namespace YX
 			return 8;
 		}
 
+		private bool IsCurrentRun()
+		{
+			return !this.cancelled && this.thread == Thread.CurrentThread;
+		}
+
 		/// <summary>
 		/// Converts to printable char. if symbol isn't  printable returns '.'
 		/// </summary>
@@ -208,7 +214,7 @@ namespace YX
 		{
 			byte code= Encoding.ASCII.GetBytes(new char[] { c })[0];
 			// Encoding.ASCII maps bytes above 127 to '?', so only control codes are replaced here.
-			if (code < 32 || code > 127)
+			if (code < 32 || code >= 127)
 				return this.unprintableChar;
 			return c;
 		}
