@@ -205,7 +205,8 @@ namespace YX
 								detectInfo_.QGn = true;
 
 								SaveOptions detectOptions_ = detectInfo_.jG1 & SaveOptions.PromptUserMask;
-								if ((options & SaveOptions.PromptUser) != 0 || (((IDocument)detectInfo_.GG0).Modified &&
+								if ((options & SaveOptions.PromptUser) != 0 || ((((IDocument)detectInfo_.GG0).IsNew ||
+									((IDocument)detectInfo_.GG0).Modified) &&
 									detectOptions_ == SaveOptions.Modified) || detectOptions_ == SaveOptions.SaveAs)
 								{
 									if (!parentAdded_)
@@ -791,9 +792,9 @@ namespace YX
 
 				IPersistFileFormat persistFileFormat = document as IPersistFileFormat;
 
-				// A new file-backed document always gets a target path in the current host folder,
-				// even if the caller passed another moniker.
-				if ((persistFileFormat != null) && document.IsNew)
+				// A new file-backed document without a target path from the caller gets one in the
+				// current host folder.
+				if ((persistFileFormat != null) && document.IsNew && string.IsNullOrEmpty(newMoniker))
 					newMoniker = Path.Combine (hostFolder, Path.GetFileName(document.Moniker));
 
 				if (options == SaveOptions.NoSave)
@@ -1010,15 +1011,23 @@ namespace YX
 				windowService_.EnterModalMode (IntPtr.Zero);
 
 			DialogResult res_;
+			string fileName_;
+			int filterIndex_;
+			Encoding dialogEncoding_;
 
 			try
 			{
 				res_ = saveDialog_.ShowDialog(windowService_ != null ? windowService_.DialogOwner : ServiceManager.MainWindow);
+				fileName_ = saveDialog_.FileName;
+				filterIndex_ = saveDialog_.FilterIndex;
+				dialogEncoding_ = saveDialog_.Encoding;
 			}
 			finally
 			{
 				if (windowService_ != null)
 					windowService_.LeaveModalMode ();
+				saveDialog_.FileOk -= new System.ComponentModel.CancelEventHandler(SaveDialogFileOk);
+				saveDialog_.Dispose();
 			}
 
 			this.dialogDocument = null;
@@ -1029,9 +1038,9 @@ namespace YX
 			if (res_ != DialogResult.OK)
 				return false;
 
-			path = saveDialog_.FileName;
-			index = saveDialog_.FilterIndex - 1;
-			encoding = saveDialog_.Encoding;
+			path = fileName_;
+			index = filterIndex_ - 1;
+			encoding = dialogEncoding_;
 
 			return true;
 		}
