@@ -103,10 +103,13 @@ namespace YX
 			IVsOutputWindowPane iVsOutputWindowPane = null;
 			Dictionary<string, IVsOutputWindowPane> dictionary;
             // A per-thread redirection wins over the shared pane and is never stored in panes.
-            if (threadPanes.TryGetValue(Thread.CurrentThread, out dictionary) && dictionary.TryGetValue(name, out iVsOutputWindowPane))
-			{
-				return iVsOutputWindowPane;
-			}
+            lock (threadPanes)
+            {
+                if (threadPanes.TryGetValue(Thread.CurrentThread, out dictionary) && dictionary.TryGetValue(name, out iVsOutputWindowPane))
+                {
+                    return iVsOutputWindowPane;
+                }
+            }
             iVsOutputWindowPane = (IVsOutputWindowPane)panes[name];
 			// Double-checked creation: the unlocked read is rechecked under the lock, so two
 			// threads cannot both create and Add the same name, which would make Hashtable.Add
@@ -296,28 +299,31 @@ namespace YX
 		{
 			Thread currentThread = Thread.CurrentThread;
 			Dictionary<string, IVsOutputWindowPane> dictionary;
-            if (!threadPanes.TryGetValue(currentThread, out dictionary))
-			{
-				if (outputPane == null)
-				{
-					return;
-				}
-				dictionary = new Dictionary<string, IVsOutputWindowPane>();
-                threadPanes[currentThread] = dictionary;
-			}
-			if (outputPane == null)
-			{
-				dictionary.Remove(name);
-				if (dictionary.Count == 0)
-				{
-                    threadPanes.Remove(currentThread);
-					return;
-				}
-			}
-			else
-			{
-				dictionary[name] = outputPane;
-			}
+            lock (threadPanes)
+            {
+                if (!threadPanes.TryGetValue(currentThread, out dictionary))
+                {
+                    if (outputPane == null)
+                    {
+                        return;
+                    }
+                    dictionary = new Dictionary<string, IVsOutputWindowPane>();
+                    threadPanes[currentThread] = dictionary;
+                }
+                if (outputPane == null)
+                {
+                    dictionary.Remove(name);
+                    if (dictionary.Count == 0)
+                    {
+                        threadPanes.Remove(currentThread);
+                        return;
+                    }
+                }
+                else
+                {
+                    dictionary[name] = outputPane;
+                }
+            }
 		}
 	}
 }
