@@ -88,6 +88,10 @@ namespace YX
 
       if (selection.GetCurrentSelection(out hierarchyPtr, out itemid, out multiItemSelect, out selectionContainerPtr) != VSConstants.S_OK)
         return 0;
+      if (selectionContainerPtr != IntPtr.Zero)
+        Marshal.Release(selectionContainerPtr);
+      if (hierarchyPtr != IntPtr.Zero)
+        Marshal.Release(hierarchyPtr);
 
       int result = 0;
       if (multiItemSelect != null)
@@ -132,7 +136,7 @@ namespace YX
       // handler sees what earlier ones wrote.
       if (updateStartingHandlers != null)
       {
-        foreach (EventHandler<ProjectUpdateStartingEventArgs> d in updateStartingHandlers)
+        foreach (EventHandler<ProjectUpdateStartingEventArgs> d in updateStartingHandlers.ToArray())
         {
           d(this, project);
           if (project.Cancel)
