@@ -12,6 +12,7 @@ using Devart.Shell;
 using Devart.Shell.Utils;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using Assembly = System.Reflection.Assembly;
 
 namespace YX
@@ -346,7 +347,16 @@ namespace YX
       foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
       {
         AssemblyName name = assembly.GetName();
-        object[] objArray = new object[4]{ (object) name.FullName, (object) name.Version, (object) name.CodeBase.Replace("file:///", string.Empty), (object) Environment.NewLine };
+        string codeBase;
+        try
+        {
+          codeBase = name.CodeBase.Replace("file:///", string.Empty);
+        }
+        catch (Exception)
+        {
+          codeBase = string.Empty;
+        }
+        object[] objArray = new object[4]{ (object) name.FullName, (object) name.Version, (object) codeBase, (object) Environment.NewLine };
         sb.AppendFormat("{0} {1} {2} {3}", objArray);
       }
     }
@@ -404,13 +414,16 @@ namespace YX
       YX.ShellErrorHandler.AppendUacInfo(sb);
     }
 
+    [DllImport("gdi32.dll")]
+    private static extern bool DeleteDC(IntPtr hdc);
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static void AppendScreenInfo(StringBuilder sb, Screen screen, ref int displayNumber)
     {
       sb.AppendFormat("Display{0}: {1}x{2}", (object) displayNumber, (object) screen.Bounds.Width, (object) screen.Bounds.Height);
       IntPtr srcDC = UnsafeNativeMethods.CreateDC((string) null, screen.DeviceName, (string) null, IntPtr.Zero);
       int deviceCaps = UnsafeNativeMethods.GetDeviceCaps(srcDC, WinUtils.LOGPIXELSX);
-      UnsafeNativeMethods.ReleaseDC(IntPtr.Zero, srcDC);
+      YX.ShellErrorHandler.DeleteDC(srcDC);
       // LOGPIXELSX is compared with 96, the 100% baseline. A value of 144 is printed as 150% DPI.
       sb.AppendFormat(", {0}% DPI", (object) ((double) deviceCaps / 96.0 * 100.0)).AppendLine();
       // The counter is shared through ref so displays are numbered consecutively across both call
