@@ -74,14 +74,14 @@ namespace YX
 				return false;
 			}
 			int num = uiHierarchyWindow.ExpandItem(hierarchy, itemId, flags);
-			// Flag bits in the low nibble (mask 15) raise SelectionChanged. Bits in mask 3 raise
+			// Select and unselect requests raise SelectionChanged. Expand and collapse requests raise
 			// NodeStateChanged. Both fire only on a success HRESULT, where a negative value means
 			// failure.
-			if (num >= 0 && ((int)flags & 15) != 0 && selectionChanged != null)
+			if (num >= 0 && (flags == SelectAppendFlags || flags == SelectExclusiveFlags || flags == UnselectFlags) && selectionChanged != null)
 			{
 				selectionChanged(this, null);
 			}
-			if (num >= 0 && ((int)flags & 3) != 0 && nodeStateChanged != null)
+			if (num >= 0 && (flags == EXPANDFLAGS.EXPF_ExpandFolder || flags == EXPANDFLAGS.EXPF_CollapseFolder) && nodeStateChanged != null)
 			{
 				nodeStateChanged(this, new NodeStateChangeEventArgs(node, CheckState.Unchecked, null));
 			}
@@ -317,7 +317,7 @@ namespace YX
 			{
 				if (text != string.Empty)
 				{
-					text += "\u0001";
+					text = text.Insert(0, "\u0001");
 				}
 				text = text.Insert(0, node.EditText);
 				node = node.ParentNode;
