@@ -166,7 +166,8 @@ internal partial class UIContextsService: Devart.Shell.IUIContextsService, Devar
 			
 			// BeginUpdate/EndUpdate wraps the whole batch so the bar manager redraws once;
 			// EndUpdate runs in finally even if a context throws.
-			barManager.BeginUpdate();
+			if (barManager != null)
+				barManager.BeginUpdate();
 			// isApplying makes SetUIContextActive and SetUIContextChangesSuspense return early
 			// while contexts are being switched, so re-entrant calls from context handlers are
 			// ignored.
@@ -187,7 +188,8 @@ internal partial class UIContextsService: Devart.Shell.IUIContextsService, Devar
 			
 			} finally {
 				isApplying = false;
-				barManager.EndUpdate();
+				if (barManager != null)
+					barManager.EndUpdate();
 			}
 		
 			pendingStates.Clear();
