@@ -70,10 +70,24 @@ namespace YX
         /// </summary>
         private static void EnsureLoaded()
         {
-            if (categories == null)
+            if (categories == null || categories.Count == 0)
             {
                 categories = new Dictionary<string, rXg>();
-                LoadCategories(Registry.LocalMachine.OpenSubKey(registryRoot));
+                using (RegistryKey root = Registry.LocalMachine.OpenSubKey(registryRoot))
+                {
+                    if (root != null)
+                    {
+                        try
+                        {
+                            LoadCategories(root);
+                        }
+                        catch
+                        {
+                            categories = null;
+                            throw;
+                        }
+                    }
+                }
             }
         }
 
@@ -97,7 +111,10 @@ namespace YX
             }
             foreach (String subKeyName in key.GetSubKeyNames())
             {
-                LoadCategories(key.OpenSubKey(subKeyName));
+                using (RegistryKey subKey = key.OpenSubKey(subKeyName))
+                {
+                    LoadCategories(subKey);
+                }
             }
         }
     }
