@@ -201,6 +201,8 @@ namespace YX
 						num1 = int.Parse(moniker.Substring(num2, filenameExtensionIndex - num2));
 						moniker = moniker.Remove(num2, filenameExtensionIndex - num2).Insert(num2, "<name>");
 					}
+					else
+						moniker = moniker.Insert(num2, "<name>");
 					filenameIndexInPath = num2;
 				}
                 if (filenameIndexInPath >= 0)
@@ -264,6 +266,7 @@ namespace YX
 									}
 									catch
 									{
+										num1++;
 										continue;
 									}
 									break;
