@@ -365,7 +365,7 @@ namespace YX
 
             if (elementid == (uint)VSConstants.VSSELELEMID.SEID_WindowFrame || elementid == (uint)VSConstants.VSSELELEMID.SEID_DocumentFrame)
             {
-                if (newValue is IVsWindowFrame)
+                if (newValue == null || newValue is IVsWindowFrame)
                 {
                     IVsWindowFrame frame = (IVsWindowFrame)newValue;
 
