@@ -480,7 +480,7 @@ namespace YX
       {
         int i = 0;
         if (pane.Position >= 0)
-          while (i < FOrderedPanes.Count && pane.Position >= FOrderedPanes[i].Position)
+          while (i < FOrderedPanes.Count && FOrderedPanes[i].Position >= 0 && pane.Position >= FOrderedPanes[i].Position)
             i++;
         else
           i = FOrderedPanes.Count;
