@@ -395,6 +395,8 @@ namespace rC
 					hier.SetProperty(itemId, (int)__VSHPROPID.VSHPROPID_Name, document.Moniker);
 					hier.SetProperty(itemId, (int)__VSHPROPID.VSHPROPID_Caption, document.Name);
 				}
+				if (ppunkDocData != IntPtr.Zero)
+					Marshal.Release(ppunkDocData);
 			}
 
 
