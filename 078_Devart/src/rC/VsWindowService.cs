@@ -91,7 +91,7 @@ namespace rC
             {
                 // Unknown persistence slots get a new tool window wrapper added to the list, so
                 // later lookups find the same instance.
-                toolWindow = new HWE(this.serviceProvider, Guid.Empty, persistenceSlot, null, null);
+                toolWindow = new HWE(this.serviceProvider, persistenceSlot, Guid.Empty, null, null);
                 InnerList.Add(toolWindow);
             }
             return toolWindow;
@@ -159,6 +159,11 @@ namespace rC
 				{
 					hierarchy = hier;
 					itemId = hierItemId;
+				}
+				if (ppunkDocData != IntPtr.Zero)
+				{
+					Marshal.Release(ppunkDocData);
+					ppunkDocData = IntPtr.Zero;
 				}
 				((kWA) ServiceManager.Documents).qOZ(document, hierarchy, itemId);
 				// Window creation failures are traced, not rethrown; a null result then goes to
@@ -299,7 +304,7 @@ namespace rC
 			// Only window and document frame changes matter; all else returns S_OK untouched.
 			if (elementid == (uint)VSConstants.VSSELELEMID.SEID_WindowFrame || elementid == (uint)VSConstants.VSSELELEMID.SEID_DocumentFrame)
 			{
-				if (newValue is IVsWindowFrame)
+				if (newValue == null || newValue is IVsWindowFrame)
 				{
 					IVsWindowFrame frame = (IVsWindowFrame)newValue;
 					if ((lastActiveWindow is HWE) && !((HWE)lastActiveWindow).BuL())
