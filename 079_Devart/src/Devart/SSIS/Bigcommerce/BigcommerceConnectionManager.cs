@@ -152,16 +152,19 @@ namespace Devart.SSIS.Bigcommerce
 
         protected override void UpdateConnectionString(string value)
         {
+            var authenticationToken = LocalAuthenticationToken;
+            var clientId = LocalClientId;
+            var accessToken = LocalAccessToken;
             ConnectionStringBuilder.ConnectionString = value;
             // Empty secrets in the incoming string don't overwrite values already held. This lets
             // a connection string saved without secrets be loaded without wiping secrets restored
             // from sensitive XML.
-            if (ConnectionStringBuilder.AuthenticationToken != string.Empty)
-                AuthenticationToken = ConnectionStringBuilder.AuthenticationToken;
-            if (ConnectionStringBuilder.ClientId != string.Empty)
-                ClientId = ConnectionStringBuilder.ClientId;
-            if (ConnectionStringBuilder.AccessToken != string.Empty)
-                AccessToken = ConnectionStringBuilder.AccessToken;
+            if (ConnectionStringBuilder.AuthenticationToken == string.Empty)
+                AuthenticationToken = authenticationToken;
+            if (ConnectionStringBuilder.ClientId == string.Empty)
+                ClientId = clientId;
+            if (ConnectionStringBuilder.AccessToken == string.Empty)
+                AccessToken = accessToken;
         }
 
         protected override string GetConnectionString()
