@@ -63,6 +63,11 @@ namespace Antlr.Runtime
                         // The handler must be set whenever SpecialStates holds non-negative
                         // entries.
                         s = SpecialStateHandler(this, specialState, input);
+                        if (s == -1)
+                        {
+                            NoViableAlt(s, input);
+                            return 0;
+                        }
                         input.Consume();
 
                         continue;
