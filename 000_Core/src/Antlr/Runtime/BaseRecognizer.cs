@@ -160,13 +160,9 @@ namespace Antlr.Runtime
       return e.Message;
     }
 
-    /// <summary>
-    /// RecognitionError's constructor keeps the token's line in its char position and the token's
-    /// column in its line; the header names them the usual way round.
-    /// </summary>
     public virtual string GetErrorHeader(RecognitionError e)
     {
-      return "line " + e.GetCharPosition() + ":" + e.GetLine();
+      return "line " + e.GetLine() + ":" + e.GetCharPosition();
     }
 
     private static string GetTokenErrorDisplay(IToken token)

@@ -61,8 +61,8 @@ namespace Antlr.Runtime
       {
         this.lastToken = ((ITokenStream) input).LastToken;
         this.Token = ((ITokenStream) input).LT(1);
-        this.Line = this.Token.CharPositionInLine;
-        this.charPosition = this.Token.Line;
+        this.Line = this.Token.Line;
+        this.charPosition = this.Token.CharPositionInLine;
       }
       if (input is ITreeInput)
       {
@@ -70,15 +70,15 @@ namespace Antlr.Runtime
         if (!(this.Node is ITree2))
           return;
         this.Token = ((ITree2) this.Node).GetToken();
-        this.Line = this.Token.CharPositionInLine;
-        this.charPosition = this.Token.Line;
+        this.Line = this.Token.Line;
+        this.charPosition = this.Token.CharPositionInLine;
         return;
       }
       if (input is ICharStream)
       {
         this.Symbol = input.LA(1);
-        this.Line = ((ICharStream) input).CharPositionInLine;
-        this.charPosition = ((ICharStream) input).Line;
+        this.Line = ((ICharStream) input).Line;
+        this.charPosition = ((ICharStream) input).CharPositionInLine;
         return;
       }
       this.Symbol = input.LA(1);
