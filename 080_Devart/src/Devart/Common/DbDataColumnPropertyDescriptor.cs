@@ -27,7 +27,7 @@ namespace Devart.Common
 
       public override bool IsReadOnly {
          get {
-            return column.ReadOnly;
+            return column != null && column.ReadOnly;
          }
       }
 
@@ -108,6 +108,8 @@ namespace Devart.Common
 
       public override TypeConverter Converter { 
          get { 
+            if (column == null)
+               return base.Converter;
             var dataType = column.DataType;
             // Inherited attributes count, the first TypeConverterAttribute wins, and a new
             // converter is created on each read.
