@@ -49,8 +49,9 @@ namespace Devart.Common {
             return item;
         }
         public SqlIdentifier AddQualified(string schema, string table, string name, string alias, bool quote) {
-            // When quote is true, each part is quoted separately, including the alias.
-            SqlIdentifier item = new SqlIdentifier(quote ? this.Quote(schema) : schema, quote ? this.Quote(table) : table, quote ? this.Quote(name) : name, quote ? this.Quote(alias) : alias);
+            // When quote is true, each part is quoted separately, including the alias; a null or
+            // empty schema, table or alias is passed on unquoted.
+            SqlIdentifier item = new SqlIdentifier(quote && !string.IsNullOrEmpty(schema) ? this.Quote(schema) : schema, quote && !string.IsNullOrEmpty(table) ? this.Quote(table) : table, quote ? this.Quote(name) : name, quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias);
             this.AppendItem(item);
             return item;
         }
