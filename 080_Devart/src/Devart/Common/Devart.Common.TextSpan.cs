@@ -26,7 +26,7 @@ namespace Devart.Common {
         [SpecialName]
         internal int GetLength() {
             // End is inclusive: Start 10 and End 14 give a length of 5.
-            if (this.IsValid())
+            if (this.IsValid() && !this.IsOpenEnded())
                 return this.End - Start + 1;
             else return ToString().Length;
         }
