@@ -150,15 +150,17 @@ namespace Devart.Common.Devart.Data.SqlShim1294312 {
 						if (manager.ValidateConnection(obj, true)) {
 							Unlock();
 						} else {
-							Destroy(obj);
+							Discard(obj);
 							obj = CreateConnection(request);
+							Interlocked.Increment(ref totalCount);
 						}
 					}
 					// A connection that closed while idle is replaced rather than returned, so
 					// callers only get open connections.
 					if (!IsOpen(obj)) {
-						Destroy(obj);
+						Discard(obj);
 						obj = CreateConnection(request);
+						Interlocked.Increment(ref totalCount);
 					}
 					PoolTracer.a(request.h().hy(), MonitorTracePoint.AfterEvent, (IDbConnection)request, ((options != null) ? options.id(true) : string.Empty), (object)this);
 					return obj;
@@ -400,7 +402,10 @@ namespace Devart.Common.Devart.Data.SqlShim1294312 {
 			if (immediate) {
 				OnTimer((object)null);
 			} else {
-				timer = CreateTimer(period);
+				Timer previous = Interlocked.Exchange(ref timer, CreateTimer(period));
+				if (previous != null) {
+					previous.Dispose();
+				}
 			}
 		}
 
