@@ -54,7 +54,18 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = m_minPoolSize;
+                hash = hash * 31 + m_poolingEnabled.GetHashCode();
+                hash = hash * 31 + m_timeout.GetHashCode();
+                hash = hash * 31 + m_maxPoolSize;
+                hash = hash * 31 + m_maxRetries;
+                hash = hash * 31 + m_validateConnections.GetHashCode();
+                hash = hash * 31 + m_logEnabled.GetHashCode();
+                hash = hash * 31 + m_hasTimeout.GetHashCode();
+                return hash;
+            }
         }
 
         public int GetMinPoolSize() { return m_minPoolSize; }
