@@ -96,6 +96,7 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
             }
             catch (InvalidOperationException)
             {
+                counter = null;
             }
         }
 
