@@ -47,9 +47,12 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
         /// </summary>
         public static TransactionRegistry FindRegistry(Transaction transaction)
         {
-            TransactionRegistry result;
-            Transactions.TryGetValue(transaction, out result);
-            return result;
+            lock (Transactions)
+            {
+                TransactionRegistry result;
+                Transactions.TryGetValue(transaction, out result);
+                return result;
+            }
         }
 
         /// <summary>
