@@ -56,7 +56,11 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 			// Iterates by index over every slot, including empty ones, which WeakEntry.Notify
 			// skips.
 			for (int i = 0; i < m_refList.Count; i++)
-				m_refList[i].Notify(type, kind, data, this);
+			{
+				WeakEntry entry = m_refList[i];
+				entry.Notify(type, kind, data, this);
+				m_refList[i] = entry;
+			}
 		}
 
 		public void Clear()
