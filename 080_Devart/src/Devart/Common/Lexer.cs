@@ -82,7 +82,7 @@ namespace Devart.Common {
       this.blockCommentStart = "/*";
       this.blockCommentEnd = "*/";
       this.nonCommentPrefix = null;
-      this.decimalSeparator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+      this.decimalSeparator = System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
       this.identifierChar1 = '$';
       this.identifierChar2 = '#';
       this.customTokenLength = DefaultCustomTokenLength;
@@ -293,7 +293,7 @@ namespace Devart.Common {
           break;
         default:
           // Only two custom identifier characters fit, because each is stored in its own field.
-          throw new ArgumentNullException("Lexer does not support more than two custom identifier chars.");
+          throw new ArgumentException("Lexer does not support more than two custom identifier chars.", "value");
       }
     }
 
@@ -997,7 +997,7 @@ namespace Devart.Common {
           if (!this.discardValue) {
             str = GetTokenValue();
 
-            if ((this.options & LexerOptions.DoubledStringQuotes) != 0)
+            if (str != null && (this.options & LexerOptions.DoubledStringQuotes) != 0)
               str = str.Replace(new string(customQuoteChar, 2), customQuoteChar.ToString());
           }
           else
@@ -1086,10 +1086,10 @@ namespace Devart.Common {
         }
 
         string identifierValue = GetTokenValue();
-        if ((this.options & LexerOptions.UpperCaseIdentifiers) != 0) {
+        if (identifierValue != null && (this.options & LexerOptions.UpperCaseIdentifiers) != 0) {
           identifierValue = identifierValue.ToUpper(this.culture);
         } 
-        else if ((this.options & LexerOptions.LowerCaseIdentifiers) != 0) {
+        else if (identifierValue != null && (this.options & LexerOptions.LowerCaseIdentifiers) != 0) {
           identifierValue = identifierValue.ToLower(this.culture);
         }
         
@@ -1157,11 +1157,14 @@ namespace Devart.Common {
           try {
             if (numberVal != null) {
               // An invariant '.' separator parses under the invariant culture. Any other separator
-              // parses under the current culture.
+              // parses with that separator as the decimal separator.
               if (this.decimalSeparator == System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
                 numberVal = Convert.ToDecimal(numberVal, System.Globalization.NumberFormatInfo.InvariantInfo);
-              else
-                numberVal = Convert.ToDecimal(numberVal, System.Globalization.NumberFormatInfo.CurrentInfo);
+              else {
+                System.Globalization.NumberFormatInfo numberFormat = (System.Globalization.NumberFormatInfo)System.Globalization.NumberFormatInfo.InvariantInfo.Clone();
+                numberFormat.NumberDecimalSeparator = this.decimalSeparator;
+                numberVal = Convert.ToDecimal(numberVal, numberFormat);
+              }
             }
           } catch {
           }
@@ -1233,8 +1236,8 @@ namespace Devart.Common {
     }
 
     /// <summary>
-    /// CR LF counts as a single line break. The LF is skipped, and newLine becomes the next
-    /// character, which has not been consumed.
+    /// CR LF counts as a single line break: a CR followed by LF is not a break itself, the LF that
+    /// comes next is, so both characters are read and kept as they are.
     /// </summary>
     private bool NewLine(ref char newLine) {
       if (newLine == '\n')
@@ -1242,11 +1245,7 @@ namespace Devart.Common {
       else {
         if (newLine == '\r') {
           // CR + LF
-          if (this.PeekChar() == '\n') {
-            this.Skip(1);
-            newLine = this.PeekChar();
-          }
-          return true;
+          return this.PeekChar() != '\n';
         }
         else
           return false;
