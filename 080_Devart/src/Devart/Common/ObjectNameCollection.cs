@@ -67,9 +67,8 @@ namespace Devart.Common
 
 		public ObjectName2 CreateItem(string schema, string name, string alias, bool quote)
 		{
-			// Every part is quoted, so a null or empty alias still becomes a pair of quote
-			// characters.
-			ObjectName2 item = new ObjectName2(quote ? this.QuoteName(schema) : schema, quote ? this.QuoteName(name) : name, quote ? this.QuoteName(alias) : alias);
+			// The name is quoted; a null or empty schema or alias is passed on unquoted.
+			ObjectName2 item = new ObjectName2(quote && !string.IsNullOrEmpty(schema) ? this.QuoteName(schema) : schema, quote ? this.QuoteName(name) : name, quote && !string.IsNullOrEmpty(alias) ? this.QuoteName(alias) : alias);
 			this.AppendItem(item);
 			return item;
 		}
