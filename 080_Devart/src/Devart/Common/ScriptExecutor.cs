@@ -212,8 +212,9 @@ namespace Devart.Common
         /// </summary>
         public virtual void Cancel()
         {
-            if (_command != null)
-                _command.Cancel();
+            IDbCommand command = _command;
+            if (command != null)
+                command.Cancel();
             Abort();
         }
 
@@ -599,21 +600,23 @@ namespace Devart.Common
 
         protected void RaiseError(StatementErrorEventArgs e)
         {
-            // Reads the field twice; a handler removed in between can leave it null at the call.
-            if (this._executionError != null)
-                _executionError(this, e);
+            // Reads the field once so a handler removed concurrently cannot leave it null at the call.
+            ClientEventHandler handler = this._executionError;
+            if (handler != null)
+                handler(this, e);
         }
 
         protected void RaiseStatementExecuted(SqlStatement st)
         {
-            if (_executionCompleted != null)
+            ParserEventHandler handler = _executionCompleted;
+            if (handler != null)
             {
                 string commandText;
                 long startOffset, length;
                 int lineNumber, linePosition;
                 SqlStatementKind statementType;
                 SetExecutionError(st, out commandText, out startOffset, out length, out lineNumber, out linePosition, out statementType);
-                _executionCompleted(this, new StatementExecutedEventArgs(commandText, startOffset, length, lineNumber, linePosition, statementType));
+                handler(this, new StatementExecutedEventArgs(commandText, startOffset, length, lineNumber, linePosition, statementType));
             }
         }
 
