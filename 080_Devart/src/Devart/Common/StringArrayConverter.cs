@@ -16,7 +16,7 @@ namespace Devart.Common
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            if (destinationType == typeof(string[])) return true;
+            if (destinationType == typeof(string)) return true;
 
             return base.CanConvertTo(context, destinationType);
         }
