@@ -330,6 +330,7 @@ namespace Devart.Data
 			List<SqlColumn> GetNames(SqlInput input, HashSet<string> names)
 			{
 				List<SqlColumn> result = null;
+				string ownerAlias = input.Alias;
 
 				switch (input.Type)
 				{
@@ -362,7 +363,7 @@ namespace Devart.Data
 								SqlColumn column = new SqlColumn();
 								column.Name = c.Alias ?? c.Name;
 								column.Alias = Resolve(column.Name, names);
-								column.OwnerAlias = select.Alias;
+								column.OwnerAlias = ownerAlias;
 								column.ColumnType = c.ColumnType;
 								result.Add(column);
 							}
@@ -466,7 +467,9 @@ namespace Devart.Data
 				if (context.InputsByAlias != null)
 				{
 					foreach (SqlInput input in context.InputsByAlias.Values)
-						if (ResolveInput(input, column.Name, out columnType))
+					{
+						SqlDataType inputType;
+						if (ResolveInput(input, column.Name, out inputType))
 						{
 							// Here the column has no owner, so a name found in more than one input
 							// of the scope is an error.
@@ -474,7 +477,9 @@ namespace Devart.Data
 								AmbiguousColumn(column.OwnerAlias, column.Name);
 
 							node = input;
+							columnType = inputType;
 						}
+					}
 				}
 
 				if (node == null)
