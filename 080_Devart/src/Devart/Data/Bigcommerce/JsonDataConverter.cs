@@ -46,11 +46,11 @@ namespace Devart.Data.Bigcommerce
         value = Newtonsoft.Json.Linq.JArray.Parse((string)value);
       else if (column.DbType == System.Data.DbType.Date || column.DbType == System.Data.DbType.DateTime)
       {
-        // With a default offset, the value is read as local time, re-labelled with that offset and
+        // With a default offset, the value is taken as it stands, labelled with that offset and
         // shifted to UTC. For example, 10:00 at offset +02:00 is sent as 08:00 +0000.
         if (_defaultTimeZoneOffset != null)
         {
-          DateTimeOffset d = new DateTimeOffset(((DateTime)value).ToLocalTime().Ticks, _defaultTimeZoneOffset.Value);
+          DateTimeOffset d = new DateTimeOffset(((DateTime)value).Ticks, _defaultTimeZoneOffset.Value);
           value = d.UtcDateTime;
           return "\"" + ((DateTime)value).ToString("ddd, dd MMM yyyy HH:mm:ss +0000", CultureInfo.InvariantCulture) + "\"";
         }
@@ -179,7 +179,7 @@ namespace Devart.Data.Bigcommerce
 
       /// <summary>
       /// Writes "name": {...} with every non-empty value as a quoted string, or "name": null when
-      /// none are set. Values are not JSON-escaped.
+      /// none are set. Values are JSON-escaped.
       /// </summary>
       public override string ResolveJson(IParameterCollection paramdata)
       {
@@ -194,7 +194,7 @@ namespace Devart.Data.Bigcommerce
               sb.Append("{");
             else
               sb.Append(",");
-            sb.AppendFormat("\"{0}\": \"{1}\"", pair.Value.StoreHash, Convert.ToString(val, CultureInfo.InvariantCulture));
+            sb.AppendFormat("\"{0}\": {1}", pair.Value.StoreHash, Newtonsoft.Json.JsonConvert.ToString(Convert.ToString(val, CultureInfo.InvariantCulture)));
             isEmpty = false;
           }
         }
