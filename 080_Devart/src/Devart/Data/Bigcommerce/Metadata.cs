@@ -601,7 +601,7 @@ namespace Devart.Data.Bigcommerce
       dbColumn.IsIndexed = true;
       dbColumn = CreateColumn(dbTable, "ParentOrderProductId", "parent_order_product_id", NativeType.Integer, true, false);
       dbColumn.IsIndexed = true;
-      dbColumn = CreateColumn(dbTable, "IsBundledProduct", "is_bundled_product ", NativeType.Boolean, true, false);
+      dbColumn = CreateColumn(dbTable, "IsBundledProduct", "is_bundled_product", NativeType.Boolean, true, false);
       dbColumn.IsIndexed = true;
       CreateColumn(dbTable, "BinPickingNumber", "bin_picking_number", NativeType.String, true, false);
       dbColumn = CreateColumn(dbTable, "AppliedDiscounts", "applied_discounts", NativeType.Array, false, false);
