@@ -32,11 +32,12 @@ namespace Devart.Data.Cache
     }
 
     /// <summary>
-    /// IsClosed returns the wrapped reader's HasRows, and HasRows returns endOfData.
+    /// IsClosed returns the wrapped reader's HasRows (false once it is released), and HasRows
+    /// returns endOfData.
     /// </summary>
     public override bool IsClosed
     {
-      get { return reader.HasRows; }
+      get { return reader != null && reader.HasRows; }
     }
 
     public override bool HasRows
