@@ -275,8 +275,14 @@ namespace Devart.Data
 									// Cleared before the reset so a second session loss on the
 									// rerun throws instead of looping.
 									retryOnSessionLoss = false;
-									this.ResetConnection();
-									canReset = true;
+									try
+									{
+										this.ResetConnection();
+									}
+									finally
+									{
+										canReset = true;
+									}
 									continue;
 								}
 							}
