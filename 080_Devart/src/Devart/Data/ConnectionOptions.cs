@@ -98,7 +98,7 @@ namespace Devart.Data
 		internal ConnectionOptions(string connectionString, Hashtable keywords)
 			: base(connectionString, keywords, false)
 		{
-			persistSecurityInfo = this.a("persistSecurityInfo", false);
+			persistSecurityInfo = this.a("persist security info", false);
 			pooling = this.a("pooling", true);
 			minPoolSize = this.a("min pool size", 0);
 			maxPoolSize = this.a("max pool size", 100);
