@@ -31,7 +31,7 @@ namespace Devart.Data
     public static string QuoteIdentifier(string name)
     {
       if (NeedsQuoting(name))
-        return "\"" + name + "\"";
+        return "\"" + name.Replace("\"", "\"\"") + "\"";
       else
         return name;
     }
@@ -174,17 +174,33 @@ namespace Devart.Data
     {
       int offset = 65519;
       StringBuilder sb = new StringBuilder();
-      var partsNum = value.Length / offset;
-      for (int i = 0; i <= partsNum; i++)
+      int start = 0;
+      while (start < value.Length)
       {
-        // A fixed cut can split a %XX escape or a surrogate pair across two chunks, so each chunk
-        // is decoded on its own.
-        if (i < partsNum)
-          sb.Append(Uri.UnescapeDataString(value.Substring(offset * i, offset)));
-        else
-          sb.Append(Uri.UnescapeDataString(value.Substring(offset * i)));
+        // The cut is moved back so that no %XX escape, escaped multi-byte sequence or surrogate
+        // pair is split across two chunks.
+        int end = GetUnescapeChunkEnd(value, start, Math.Min(start + offset, value.Length));
+        sb.Append(Uri.UnescapeDataString(value.Substring(start, end - start)));
+        start = end;
       }
       return sb.ToString();
+    }
+
+    private static int GetUnescapeChunkEnd(string value, int start, int end)
+    {
+      if (end >= value.Length)
+        return value.Length;
+      int cut = end;
+      if (cut - 1 > start && value[cut - 1] == '%')
+        cut -= 1;
+      else if (cut - 2 > start && value[cut - 2] == '%')
+        cut -= 2;
+      while (cut - 3 > start && value[cut] == '%' && cut + 1 < value.Length
+        && "89ABab".IndexOf(value[cut + 1]) >= 0 && value[cut - 3] == '%')
+        cut -= 3;
+      if (cut - 1 > start && Char.IsHighSurrogate(value[cut - 1]))
+        cut -= 1;
+      return cut > start ? cut : end;
     }
 
     /// <summary>
@@ -247,15 +263,15 @@ namespace Devart.Data
         {
           string str;
           if (uri.AbsolutePath.IndexOf(apiVersionInCloud) > -1)
-            str = uri.Scheme + "://" + uri.Host + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(apiVersionInCloud));
+            str = uri.GetLeftPart(UriPartial.Authority) + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(apiVersionInCloud));
           else
-            str = uri.Scheme + "://" + uri.Host + uri.AbsolutePath;
+            str = uri.GetLeftPart(UriPartial.Authority) + uri.AbsolutePath;
           if (str[str.Length - 1] != '/')
             str += "/";
           uri = new Uri(str, UriKind.Absolute);
         }
         else
-          uri = new Uri(uri.Scheme + "://" + uri.Host, UriKind.Absolute);
+          uri = new Uri(uri.GetLeftPart(UriPartial.Authority), UriKind.Absolute);
       }
 
       return uri.AbsoluteUri;
