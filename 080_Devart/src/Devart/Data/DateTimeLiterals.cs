@@ -9,20 +9,23 @@ namespace Devart.Data
         private static volatile string[] dateFormats;
         private static volatile CultureInfo cachedCulture;
         static readonly object syncRoot = new object();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<CultureInfo, string[]> formatsByCulture = new System.Runtime.CompilerServices.ConditionalWeakTable<CultureInfo, string[]>();
 
         private static string[] GetDateFormats()
         {
-            // The cache is rebuilt whenever the current culture changes; the second check under
-            // the lock keeps a thread that waited from rebuilding it again.
-            if (dateFormats == null || cachedCulture != CultureInfo.CurrentCulture)
+            // Patterns are cached per culture; the second check under the lock keeps a thread
+            // that waited from building them again.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            string[] formats;
+            if (!formatsByCulture.TryGetValue(culture, out formats))
                 lock(syncRoot)
                 {
-                    if (dateFormats == null || cachedCulture != CultureInfo.CurrentCulture)
+                    if (!formatsByCulture.TryGetValue(culture, out formats))
                     {
-                        cachedCulture = CultureInfo.CurrentCulture;
+                        cachedCulture = culture;
                         // Current-culture patterns are merged with invariant ones and three
                         // ISO-style patterns; the set drops duplicates.
-                        System.Collections.Generic.HashSet<string> result = new System.Collections.Generic.HashSet<string>(CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns());
+                        System.Collections.Generic.HashSet<string> result = new System.Collections.Generic.HashSet<string>(culture.DateTimeFormat.GetAllDateTimePatterns());
                         foreach (string item in CultureInfo.InvariantCulture.DateTimeFormat.GetAllDateTimePatterns())
                             result.Add(item);
                         if (!result.Contains("yyyy-MM-dd HH:mm:ss.FFF"))
@@ -31,10 +34,12 @@ namespace Devart.Data
                             result.Add("yyyy-MM-dd HH:mm:ss.FFFZ");
                         if (!result.Contains("yyyy-MM-ddTHH:mm:ss.FFFZ"))
                             result.Add("yyyy-MM-ddTHH:mm:ss.FFFZ");
-                        dateFormats = System.Linq.Enumerable.ToArray(result);
+                        formats = System.Linq.Enumerable.ToArray(result);
+                        dateFormats = formats;
+                        formatsByCulture.Add(culture, formats);
                     }
                 }
-            return dateFormats;
+            return formats;
         }
 
         internal static SqlNode Rewrite(SqlNode sql, IParameterCollection parameterCollection, bool useUtc)
