@@ -3,6 +3,7 @@ namespace Devart.Data.Expressions
     using Devart.Data.SQLite;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Text;
 
     /// <summary>
@@ -404,9 +405,9 @@ namespace Devart.Data.Expressions
                             break;
                         }
                     default:
-                        // Numbers and other types rely on ToString, so the output follows the
-                        // current culture's formatting.
-                        this.sb.Append(expr.Value.ToString());
+                        // Numbers and other types are formatted with the invariant culture, so
+                        // the decimal separator is always a period.
+                        this.sb.Append(Convert.ToString(expr.Value, CultureInfo.InvariantCulture));
                         break;
                 }
             }
