@@ -27,9 +27,10 @@ namespace Devart.Data.Expressions
 
     public override object Clone()
     {
-      // Passing Key back to the constructor also restores Unique, but Unique set by itself on a
-      // non-key column is lost in the clone.
+      // Passing Key back to the constructor also restores Unique, and Unique set by itself on a
+      // non-key column is copied below.
       SqlColumnDeclaration result = new SqlColumnDeclaration(Name, DataType, Key, NotNull);
+      result.Unique = Unique;
       result.Precision = Precision;
       result.Scale = Scale;
       result.Length = Length;
