@@ -32,7 +32,7 @@ namespace Devart.Data.Expressions
 			// Force is set explicitly.
 			SqlRefreshTable clone = new SqlRefreshTable(TableName);
 			clone.FullRefresh = FullRefresh;
-			clone.Force = false;
+			clone.Force = Force;
 			return clone;
 		}
 
