@@ -33,13 +33,14 @@ namespace Devart.Data.Expressions
     }
 
     /// <summary>
-    /// CustomQuery is not copied, so a clone never reports IsDefiningQuery.
+    /// CustomQuery is copied, so a clone keeps IsDefiningQuery.
     /// </summary>
     public override object Clone()
     {
       SqlTable m = new SqlTable();
       m.Alias = this.Alias;
       m.Name = this.Name;
+      m.CustomQuery = this.CustomQuery;
       return (object) m;
     }
 
