@@ -19,9 +19,9 @@ namespace Devart.Data.Expressions
 
     public override object Clone()
     {
-      // The clone copies the name and cloned column declarations only, so IsTemp is not carried
-      // over and starts as false.
+      // The clone copies the name, the temp flag and cloned column declarations.
       SqlTableDeclaration result = new SqlTableDeclaration(this.Name);
+      result.IsTemp = this.IsTemp;
       foreach (SqlColumnDeclaration column in ColumnDeclarations)
         result.ColumnDeclarations.Add((SqlColumnDeclaration)column.Clone());
       return result;
