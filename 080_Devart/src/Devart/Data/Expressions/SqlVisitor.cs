@@ -281,8 +281,9 @@ namespace Devart.Data.Expressions
 
     internal virtual void VisitStoredProcedure(SqlStoredProcedure expr)
     {
-      for (int i = 0; i < expr.Arguments.Count; i++)
-        Visit(expr.Arguments[i]);
+      if (expr.Arguments != null)
+        for (int i = 0; i < expr.Arguments.Count; i++)
+          Visit(expr.Arguments[i]);
     }
 
     #endregion
