@@ -340,7 +340,7 @@ namespace Devart.Data
 				if ( !string.IsNullOrEmpty(A_1) )
 					cy = cy.Where(k => string.Equals(k.ForeignKeyName, A_1));
 				if ( !string.IsNullOrEmpty(A_2) )
-					cy = cy.Where(k => string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, A_2));
+					cy = cy.Where(k => k.Object.Metadata.Contains(k.RelatedObject) && k.Object.Metadata.GetColumn(k.RelatedObject).HasTable(k.RelatedField) && string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, A_2));
 				if ( !string.IsNullOrEmpty(A_3) )
 					cy = cy.Where(k => string.Equals(k.RelatedObject, A_3));
 				foreach ( var da in cy )
@@ -617,7 +617,7 @@ namespace Devart.Data
 					// A nested condition must have conditions on both sides, such as an And of two
 					// comparisons. Both sides must rewrite successfully.
 					case SqlNodeType.Binary:
-						if ( cx != SqlNodeType.Binary )
+						if ( cx != SqlNodeType.Binary || expr.Operation != BinaryOperation.And )
 							return null;
 						 cz = Visit(expr.Left);
 						 da = Visit(expr.Right);
@@ -651,16 +651,24 @@ namespace Devart.Data
 					case SqlNodeType.Parameter:
 						if ( cx != SqlNodeType.Column )
 							return null;
+						SqlColumn de = (SqlColumn)expr.Right;
+						ColumnMetadata df = table.GetTable(de.Name);
+						if ( filteredColumns.Contains(df.Name) )
+							return null;
+						if ( !df.Filterable )
+							return null;
+						if ( expr.Operation != BinaryOperation.Equals )
+							return null;
 						// The sides are swapped so the column ends up on the left and the value on
-						// the right, which is the order CollectFilterConditions expects. This path
-						// does not check filterability or the operator, and does not record the
-						// column.
+						// the right, which is the order CollectFilterConditions expects. The same
+						// filterability, operator and single-use checks apply as for a column first.
 						cz = Visit(expr.Right);
 						if ( cz == null )
 							return null;
 						da = Visit(expr.Left);
 						if ( da == null )
 							return null;
+						filteredColumns.Add(df.Name);
 						break;
 					default:
 						return null;
