@@ -77,7 +77,7 @@ namespace Devart.Data.Internal.Parser
 		}
 		protected override bool IsTokenAccepted(int kind)
 		{
-			return (kind != KindIdentifier && kind != KindWhitespace && kind != KindSystemVariable && kind != KindNewLine);
+			return (kind != KindComment && kind != KindWhitespace && kind != KindSystemVariable && kind != KindNewLine);
 		}
 		public override int ScanToken(int state, int position, string text, ref int reserved_identifier_counter, ref int reserved_depth_counter, ref int max_reserved_depth_counter)
 		{
