@@ -357,7 +357,7 @@ namespace Devart.Data.Internal.Parser
     protected virtual Stream OpenSchemaStream() => (Stream) null;
 
     /// <summary>
-    /// Stops at the end of a TokenSigns element or at end of input, and ignores unknown elements.
+    /// Stops at the end of a TokenSignifiers element or at end of input, and ignores unknown elements.
     /// Missing attributes leave null, except the string escape, which falls back to "\0".
     /// </summary>
     private void ReadTokenSignifiers(XmlTextReader reader)
@@ -365,7 +365,7 @@ namespace Devart.Data.Internal.Parser
       reader.MoveToContent();
       while (reader.Read())
       {
-        if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "TokenSigns")
+        if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == "TokenSignifiers")
           break;
         if (reader.NodeType == XmlNodeType.Element)
         {
