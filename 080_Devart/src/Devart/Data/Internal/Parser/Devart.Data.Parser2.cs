@@ -54,6 +54,7 @@ namespace Devart.Data.Internal.Parser
 			Columns = new List<SqlColumn>();
 			GroupBy = new List<SqlNode>();
 			OrderBy = new List<OrderItem>();
+			IsDistinct = false;
 		}
 		
 		/// <summary>
