@@ -20,7 +20,7 @@ namespace Devart.Data.Internal.Parser
 
 		public static string Unquote(string s)
 		{
-			if (s == null || s.Length == 0)
+			if (s == null || s.Length < 2)
 				return s;
 
 			int lastChar = s.Length - 1;
