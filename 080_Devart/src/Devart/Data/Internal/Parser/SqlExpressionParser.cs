@@ -344,7 +344,7 @@ namespace Devart.Data.Internal.Parser
 			// When top is null, _GetPriority gives 0, so this branch runs only if an operator is
 			// pending.
 			if (priority1 <= priority2)
-				((SqlLike)node).Argument = _SetOpToNode(top);
+				((SqlLike)node).Argument = _SetOpToNode(nodes.Pop());
 			else
 				((SqlLike)node).Argument = parseResult;
 
@@ -368,7 +368,7 @@ namespace Devart.Data.Internal.Parser
 			int priority1 = _GetPriority(node);
 			int priority2 = _GetPriority(top);
 			if (priority1 <= priority2)
-				((SqlBetween)node).Argument = _SetOpToNode(top);
+				((SqlBetween)node).Argument = _SetOpToNode(nodes.Pop());
 
 			if (isNot)
 				node = new SqlUnary(UnaryOperation.Not, node);
@@ -396,7 +396,7 @@ namespace Devart.Data.Internal.Parser
 			int priority1 = _GetPriority(node);
 			int priority2 = _GetPriority(top);
 			if (priority1 <= priority2)
-				((SqlIn)node).Argument = _SetOpToNode(top);
+				((SqlIn)node).Argument = _SetOpToNode(nodes.Pop());
 
 			if (isNot)
 				node = new SqlUnary(UnaryOperation.Not, node);
@@ -487,7 +487,7 @@ namespace Devart.Data.Internal.Parser
 		{
 			// Lowercased so keyword case does not matter; an unknown operator throws
 			// KeyNotFoundException.
-			return unaryOperations[o.ToLower()];
+			return unaryOperations[o.ToLowerInvariant()];
 		}
 
 		private static BinaryOperation _CreateBinaryOperation(string o)
