@@ -49,10 +49,9 @@ namespace Devart.Data.Internal.Parser
         else
           stringBuilder.Append(lineSeparator);
       }
-      // This always removes exactly two characters, which matches the trailing "\r\n" only when
-      // the last separator is two characters long.
-      if (stringBuilder.Length >= 2)
-        stringBuilder.Remove(stringBuilder.Length - 2, 2);
+      // This removes the separator that was appended after the last line.
+      if (Count != 0)
+        stringBuilder.Remove(stringBuilder.Length - GetLineSeparatorAt(Count - 1).Length, GetLineSeparatorAt(Count - 1).Length);
       return stringBuilder.ToString();
     }
     /// <summary>
@@ -92,7 +91,7 @@ namespace Devart.Data.Internal.Parser
       }
       // A trailing empty line is added when the text ends with a separator or yields no lines, so
       // there is always a line to continue on. For example, "a\r\n" gives the lines "a" and "".
-      if (Count != 0 && !string.IsNullOrEmpty(GetLine(Count - 1)))
+      if (Count != 0 && text[length - 1] != '\r' && text[length - 1] != '\n')
         return;
       Add(string.Empty);
     }
