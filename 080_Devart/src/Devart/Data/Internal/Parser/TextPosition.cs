@@ -30,7 +30,8 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		public void CopyFrom(TextPosition p) {
-			Shift(p.GetLine(), p.GetColumn());
+			SetLine(p.GetLine());
+			SetColumn(p.GetColumn());
 		}
 
 		public void Shift(int LineDelta, int ColumnDelta) {
