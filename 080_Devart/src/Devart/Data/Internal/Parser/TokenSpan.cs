@@ -62,16 +62,16 @@ namespace Devart.Data.Internal.Parser {
 		/// negative result is the distance before start and a positive one the distance past end.
 		/// </summary>
 		public int CompareToPosition(TextPosition p) {
-			int CompareResult = p.GetColumn() - start.GetColumn();
+			int CompareResult = p.GetLine() - start.GetLine();
 			if (CompareResult < 0) return CompareResult;
 			if (CompareResult == 0)
-				CompareResult = p.GetLine() - start.GetLine();
+				CompareResult = p.GetColumn() - start.GetColumn();
 			if (CompareResult < 0) return CompareResult;
 
-			int EndComp = p.GetColumn() - end.GetColumn();
+			int EndComp = p.GetLine() - end.GetLine();
 			if (EndComp > 0) return EndComp;
 			if (EndComp == 0)
-				EndComp = p.GetLine() - end.GetLine();
+				EndComp = p.GetColumn() - end.GetColumn();
 			if (EndComp > 0) return EndComp;
 			return 0;
 		}
@@ -106,8 +106,8 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		private static int ComparePositions(TextPosition P1, TextPosition P2) {
-			if (P1.GetColumn() != P2.GetColumn()) return P1.GetColumn() - P2.GetColumn();
-			return P1.GetLine() - P2.GetLine();
+			if (P1.GetLine() != P2.GetLine()) return P1.GetLine() - P2.GetLine();
+			return P1.GetColumn() - P2.GetColumn();
 		}
 		#endregion
 	}
