@@ -114,10 +114,12 @@ namespace Devart.Data
       JToken v = GetToken(i);
       if (v.Type == JTokenType.Date)
       {
-        // Date tokens are always returned as UTC. A plain DateTime is relabelled as UTC with the
-        // same ticks and is not converted.
+        // Date tokens are always returned as UTC. A local DateTime is converted to UTC; any other
+        // plain DateTime is relabelled as UTC with the same ticks.
         if (((JValue)v).Value is DateTimeOffset)
           return ((DateTimeOffset)v).UtcDateTime;
+        else if (((DateTime)v).Kind == DateTimeKind.Local)
+          return ((DateTime)v).ToUniversalTime();
         else
           return new DateTime(((DateTime)v).Ticks, DateTimeKind.Utc);
       }
