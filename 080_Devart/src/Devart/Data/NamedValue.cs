@@ -43,11 +43,13 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// The hash comes from the base class and takes none of the three compared fields into account.
+    /// The hash is built from Name, Value and Flag, the same fields that Equals compares.
     /// </summary>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      int hash = Name == null ? 0 : Name.GetHashCode();
+      hash = hash * 31 + (Value == null ? 0 : Value.GetHashCode());
+      return hash * 31 + (Flag ? 1 : 0);
     }
 
     public void Read(BinaryReader reader)
