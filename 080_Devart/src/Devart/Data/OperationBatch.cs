@@ -80,16 +80,20 @@ namespace Devart.Data
         // rather than closing the results again.
         if (_error != null)
           throw _error;
-        try
+        for (int i = 0; i < _results.Length; i++)
         {
-          for (int i = 0; i < _results.Length; i++)
+          try
+          {
             _results[i].Close();
+          }
+          catch (Exception ex)
+          {
+            if (_error == null)
+              _error = ex;
+          }
         }
-        catch (Exception ex)
-        {
-          _error = ex;
-          throw;
-        }
+        if (_error != null)
+          throw _error;
       }
     }
   }
