@@ -52,7 +52,7 @@ namespace Devart.Data
       NumericPrecision = (short)field.Precision;
       NumericScale = (short)field.Scale;
       Size = field.Length;
-      Table = field.Parent.Name;
+      Table = field.Parent?.Name;
       EnumValues = field.EnumValues;
     }
 
