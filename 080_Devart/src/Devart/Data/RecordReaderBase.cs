@@ -156,11 +156,12 @@ namespace Devart.Data
 
 		public int GetValues(object[] values)
 		{
-			for (int i = 0; i < values.Length; i++)
+			int count = Math.Min(values.Length, FieldCount);
+			for (int i = 0; i < count; i++)
 			{
 				values[i] = !IsDBNull(i) ? GetValue(i) : null;
 			}
-			return values.Length;
+			return count;
 		}
 
 		protected string ResolveEnumName(ColumnMetadata field, string value)
