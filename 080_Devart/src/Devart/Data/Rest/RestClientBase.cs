@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Globalization;
 using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
@@ -72,9 +73,9 @@ namespace Devart.Data.Rest
         foreach (KeyValuePair<string, string> header in headers)
         {
           // If-Modified-Since is a restricted header and must be set via the property; the value
-          // is parsed in the current culture and converted to UTC.
+          // is parsed in the invariant culture and converted to UTC.
           if (header.Key == "If-Modified-Since")
-            request.IfModifiedSince = DateTime.Parse(header.Value).ToUniversalTime();
+            request.IfModifiedSince = DateTime.Parse(header.Value, CultureInfo.InvariantCulture).ToUniversalTime();
           else
             request.Headers[header.Key] = header.Value;
         }
