@@ -179,6 +179,7 @@ namespace Devart.Data.SQLite
         finally
         {
           insertTransaction = null;
+          insertAccumulator = 0;
         }
 
         InternalConnection internalConnection = this.Connection.GetNativeConnection();
