@@ -129,6 +129,9 @@ namespace Devart.Data.SQLite
         { }
       }
 
+      if (startIndex < 0 || startIndex > arg1.Length)
+        return 0;
+
       return arg1.IndexOf(arg0, startIndex) + 1;
     }
     #endregion
