@@ -40,14 +40,14 @@ namespace Devart.Data.SQLite
 
       // Scale factor 10^|precision|, e.g. precision -2 gives 100, so 1234 becomes Truncate(12.34)
       // * 100 = 1200.
-      int decFactor = (int)Math.Pow(10, Math.Abs(precision));
+      decimal decFactor = (decimal)Math.Pow(10, Math.Min(Math.Abs(precision), 28));
 
       // Integer inputs keep an integer result type. A non-negative precision cannot remove digits
       // from them, so the value returns unchanged.
       if (arg0.GetType() == typeof(short) || arg0.GetType() == typeof(int))
       {
         if (precision >= 0 || number == 0)
-          return (int)arg0;
+          return Convert.ToInt32(arg0);
         else
           return (int)(decimal.Truncate(number / decFactor) * decFactor);
       }
@@ -64,9 +64,10 @@ namespace Devart.Data.SQLite
       if (number == 0)
         return (double)0;
 
-      // E.g. 3.14159 with precision 2 gives Truncate(314.159) / 100 = 3.14.
+      // E.g. 3.14159 with precision 2 gives 3 + Truncate(14.159) / 100 = 3.14. Only the fraction
+      // is scaled, so a large factor cannot overflow.
       if (precision >= 0)
-        return decimal.Truncate(number * decFactor) / decFactor;
+        return decimal.Truncate(number) + decimal.Truncate((number - decimal.Truncate(number)) * decFactor) / decFactor;
 
       return decimal.Truncate(number / decFactor) * decFactor;
     }
