@@ -157,12 +157,15 @@ namespace Devart.Data.SQLite
         /// <include file='doc/include/SQLiteCommand.xml' path='doc/method[@name="Prepare"]/*'/>
         public override void Prepare() {
             // Prepare always runs with binding by name, and the caller's BindByName setting is
-            // restored afterwards. If base.Prepare throws, the restore line is skipped and
-            // BindByName stays true.
+            // restored afterwards, even if base.Prepare throws.
             bool oldValue = BindByName;
             BindByName = true;
-            base.Prepare();
-            BindByName = oldValue;
+            try {
+                base.Prepare();
+            }
+            finally {
+                BindByName = oldValue;
+            }
         }
 
         /// <summary>
@@ -196,8 +199,7 @@ namespace Devart.Data.SQLite
                 char ch = preprocessedSql[i];
                 switch (ch)
                 {
-                    // Only tab and newline end a line comment; a carriage return alone does not.
-                    case '\t':
+                    // Only newline ends a line comment; a carriage return alone does not.
                     case '\n':
                         inLineComment = false;
                         break;
@@ -208,15 +210,15 @@ namespace Devart.Data.SQLite
                         inSQLiteQuotedIdentifier = !inSQLiteQuotedIdentifier;
                         break;
                     case '-':
-                        // The lookahead reads i + 1 without a bounds check. A '-' as the last
-                        // character looks past the end of the text.
-                        if (!inMultilineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && preprocessedSql[i + 1] == '-')
+                        // The lookahead checks i + 1 against the length, so a '-' as the last
+                        // character starts nothing.
+                        if (!inMultilineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && i + 1 < sqlLength && preprocessedSql[i + 1] == '-')
                         {
                             inLineComment = true;
                         }
                         break;
                     case '/':
-                        if (!inLineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && preprocessedSql[i + 1] == '*')
+                        if (!inLineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && i + 1 < sqlLength && preprocessedSql[i + 1] == '*')
                         {
                             inMultilineComment = true;
                         }
@@ -228,7 +230,7 @@ namespace Devart.Data.SQLite
                         }
                         break;
                     case '*':
-                        if (!inLineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && inMultilineComment && preprocessedSql[i + 1] == '/')
+                        if (!inLineComment && !inSQLiteString && !inSQLiteQuotedIdentifier && inMultilineComment && i + 1 < sqlLength && preprocessedSql[i + 1] == '/')
                         {
                             inMultilineComment = false;
                         }
@@ -387,8 +389,9 @@ namespace Devart.Data.SQLite
         /// <returns>A new SQL statement with limit sentence.</returns>
         private string BuildLimitSql(string sql, int firstRecord, int maxRecords)
         {
-            // Zero means no limit and no skip. Negative values append nothing either. Example: 10
-            // and 20 become "... LIMIT 20 OFFSET 10", while 5 and 0 become "... OFFSET 5".
+            // Zero means no limit and no skip. Negative values add no clause of their own either.
+            // Example: 10 and 20 become "... LIMIT 20 OFFSET 10", while 5 and 0 become
+            // "... LIMIT -1 OFFSET 5".
             if (maxRecords == 0 && firstRecord == 0) return sql;
 
             StringBuilder sqlBuilder = new StringBuilder(sql);
@@ -399,6 +402,8 @@ namespace Devart.Data.SQLite
             }
 
             if (firstRecord > 0){
+                if (maxRecords <= 0)
+                    sqlBuilder.Append("\r\n LIMIT -1");
                 sqlBuilder.Append("\r\n OFFSET ");
                 sqlBuilder.Append(firstRecord);
             }
