@@ -85,6 +85,7 @@ namespace Devart.Data.SQLite
       else {
         // The identity select is appended as a second statement, so the insert and the lookup run
         // in one command text.
+        base.ExecuteCommandWithIdentity(command, modifierNames, withWhereClause, statement);
         command.CommandText = command.CommandText + ";" + idCommand;
         // The cached schema row for insert statements is dropped, so it cannot be reused with the
         // extended command text.
