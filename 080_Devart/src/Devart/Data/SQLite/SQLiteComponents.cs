@@ -244,11 +244,11 @@ namespace Devart.Data.SQLite {
 
     /// <summary>
     /// The mapping is serialized only when it holds something: a column mapping, a non-empty data
-    /// set table name, or a non-null source table.
+    /// set table name, or a non-empty source table.
     /// </summary>
     private bool ShouldSerializeTableMapping() {
       return TableMapping != null &&
-        (TableMapping.ColumnMappings.Count > 0 || TableMapping.DataSetTable != "" || TableMapping.SourceTable != null);
+        (TableMapping.ColumnMappings.Count > 0 || TableMapping.DataSetTable != "" || !string.IsNullOrEmpty(TableMapping.SourceTable));
     }
 
     #endregion
@@ -428,15 +428,16 @@ namespace Devart.Data.SQLite {
     /// Fills all column values of the row from the current data reader.
     /// </summary>
     protected override void FillRowValues(DataRow row) {
-      // Every reader field goes through SetColumnValue, including fields that have no mapped
-      // column. Those fields are passed columnIndex -1.
+      // Every reader field with a mapped column goes through SetColumnValue. Fields that have no
+      // mapped column get columnIndex -1 and are skipped.
       int fieldCount = FDataReader.FieldCount;
       for (int ordinal = 0; ordinal < fieldCount; ordinal++) {
         object mapped = FColumnOrdinals[ordinal];
         int columnIndex = -1;
         if (mapped != null)
           columnIndex = (int)mapped;
-        SetColumnValue(row, columnIndex, FDataReader, ordinal);
+        if (columnIndex >= 0)
+          SetColumnValue(row, columnIndex, FDataReader, ordinal);
       }
     }
 
@@ -519,13 +520,23 @@ namespace Devart.Data.SQLite {
       // again, so the connection ends in the same state it started in. A connection that was
       // already open is left open.
       CommandBehavior commandBehavior = FillCommandBehavior;
+      bool opened = false;
       if (selectCommand.Connection != null && selectCommand.Connection.State == ConnectionState.Closed) {
         selectCommand.Connection.Open();
-        commandBehavior = CommandBehavior.CloseConnection;
+        opened = true;
+        commandBehavior |= CommandBehavior.CloseConnection;
       }
       // Paging is passed through to the reader as startRecord and maxRecords.
-      SQLiteDataReader dataReader =
-        ((SQLiteCommand)selectCommand).ExecuteSQLiteReader(commandBehavior, startRecord, maxRecords);
+      SQLiteDataReader dataReader;
+      try {
+        dataReader =
+          ((SQLiteCommand)selectCommand).ExecuteSQLiteReader(commandBehavior, startRecord, maxRecords);
+      }
+      catch {
+        if (opened)
+          selectCommand.Connection.Close();
+        throw;
+      }
       try {
         return ((SQLiteDataAdapter)Adapter).FillTableFromReader(this, dataReader);
       }
