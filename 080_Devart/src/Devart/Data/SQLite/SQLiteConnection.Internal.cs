@@ -207,7 +207,7 @@ namespace Devart.Data.SQLite
     internal static string ReadUtf16Terminated(IntPtr connectionHandle)
     {
       // Note: Returns a physical copy
-      return Marshal.PtrToStringAnsi(SQLiteNative.sqlite3_errmsg(connectionHandle));
+      return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_errmsg(connectionHandle));
     }
 
     /// <summary>
@@ -337,7 +337,7 @@ namespace Devart.Data.SQLite
     {
       int result=SQLiteNative.sqlite3_finalize(stmt.GetHandle());
       if(result>0)
-        throw new ColumnDefinition(result,ReadUtf16Terminated(stmt.GetHandle()));
+        throw new ColumnDefinition(result,(string)null);
     }
 
     internal int GetParameterCount(SqlStatement stmt)
@@ -823,7 +823,8 @@ namespace Devart.Data.SQLite
 
     internal void ResultError(IntPtr ctx,string value)
     {
-      SQLiteNative.sqlite3_result_error(ctx,SQLiteConverter.ToUtf8Bytes(value),value.Length);
+      byte[] bytes=SQLiteConverter.ToUtf8Bytes(value);
+      SQLiteNative.sqlite3_result_error(ctx,bytes,bytes.Length-1);
     }
 
     internal void ReadUtf16String(IntPtr ctx,int value)
