@@ -220,6 +220,7 @@ namespace Devart.Data.SQLite
         try
         {
           sql.ExecuteNonQuery();
+          SetActiveTransaction(null);
         }
         catch (Exception ex)
         {
@@ -549,18 +550,25 @@ namespace Devart.Data.SQLite
       if (State != ConnectionState.Open)
           throw new System.InvalidOperationException("Database must be opened before exporting it.");
 
-      var command = CreateSQLiteCommand();
-
-      // The file name and key are embedded as SQL literals. Their single quotes are doubled, e.g.
-      // O'Neil becomes O''Neil.
-      command.CommandText = string.Format("ATTACH DATABASE '{0}' AS encrypted KEY '{1}'", EscapeLiteral(fileName), EscapeLiteral(key));
-      command.ExecuteNonQuery();
-      // sqlcipher_export copies the main database into the attached encrypted one. It must run
-      // between ATTACH and DETACH.
-      command.CommandText = "SELECT sqlcipher_export('encrypted')";
-      command.ExecuteNonQuery();
-      command.CommandText = "DETACH DATABASE encrypted";
-      command.ExecuteNonQuery();
+      using (var command = CreateSQLiteCommand())
+      {
+        // The file name and key are embedded as SQL literals. Their single quotes are doubled, e.g.
+        // O'Neil becomes O''Neil.
+        command.CommandText = string.Format("ATTACH DATABASE '{0}' AS encrypted KEY '{1}'", EscapeLiteral(fileName), EscapeLiteral(key));
+        command.ExecuteNonQuery();
+        try
+        {
+          // sqlcipher_export copies the main database into the attached encrypted one. It must run
+          // between ATTACH and DETACH.
+          command.CommandText = "SELECT sqlcipher_export('encrypted')";
+          command.ExecuteNonQuery();
+        }
+        finally
+        {
+          command.CommandText = "DETACH DATABASE encrypted";
+          command.ExecuteNonQuery();
+        }
+      }
     }
 
     private static string EscapeLiteral(string value)
