@@ -103,7 +103,7 @@ namespace Devart.Data.SQLite
 			keywords.Add("max page count", "max page count");
 			keywords.Add("read uncommitted", "read uncommitted");
 			keywords.Add("short column names", "short column names");
-			keywords.Add("sync mode", "sync mode");
+			keywords.Add("sync mode", "synchronous");
 			keywords.Add("synchronous", "synchronous");
 			keywords.Add("temp store", "temp store");
 			keywords.Add("temp store directory", "temp store directory");
