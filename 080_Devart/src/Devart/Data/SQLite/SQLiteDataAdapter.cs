@@ -270,8 +270,8 @@ namespace Devart.Data.SQLite
 
         // the DataTable expects column names to be unique
         int columnIndex = columnNames.IndexOf(columnName);
-        // A duplicate name gets the smallest numeric suffix unused by the table, the earlier names
-        // and every reader field: fields "id", "id", "id1" yield "id", "id2", "id1".
+        // A duplicate name gets the smallest numeric suffix unused by the earlier names and every
+        // reader field: fields "id", "id", "id1" yield "id", "id2", "id1".
         if (0 <= columnIndex)
         {
           int columnOffset = 1;
@@ -280,7 +280,7 @@ namespace Devart.Data.SQLite
             string possibleColumnName = columnName + columnOffset.ToString();
             bool fieldFound = false;
 
-            if (!(dataTable.Columns[possibleColumnName] == null && columnNames.IndexOf(possibleColumnName) < 0))
+            if (columnNames.IndexOf(possibleColumnName) >= 0)
               fieldFound = true;
             else
               for (int j = 0; j < fieldCount; ++j)
@@ -308,6 +308,11 @@ namespace Devart.Data.SQLite
         string columnName = (string)columnNames[i];
         bool createColumn = false;
 
+        // Mapping is applied before the existence check, so that check and new columns both use
+        // the DataSet name.
+        if (tableMapping != null && tableMapping.ColumnMappings.Contains(columnName))
+          columnName = tableMapping.ColumnMappings[columnName].DataSetColumn;
+
         // dataTable was preconfigured and the column already exists, continue
         int columnIndex = dataTable.Columns.IndexOf(columnName);
         // A column that already exists is reused and mapped to its current index. createColumn set
@@ -318,11 +323,6 @@ namespace Devart.Data.SQLite
           if (fieldMap != null)
             fieldMap[i] = columnIndex;
         }
-
-        // Mapping is applied after the existence check, so that check uses the source name while
-        // new columns take the DataSet name.
-        if (tableMapping != null && tableMapping.ColumnMappings.Contains(columnName))
-          columnName = tableMapping.ColumnMappings[columnName].DataSetColumn;
 
         if (!createColumn)
         {
