@@ -70,8 +70,13 @@ namespace Devart.Data.SQLite
 			Type type = System.Type.GetType(srvSignature, false);
 			if (type == null) { //try to load .Entity library
 				// Assembly.Load throws if the assembly cannot be found, so a missing entity
-				// library surfaces as an exception here rather than a null result.
-				System.Reflection.Assembly asm = System.Reflection.Assembly.Load(srvTypeName2);
+				// library is caught here and yields a null result.
+				System.Reflection.Assembly asm = null;
+				try {
+					asm = System.Reflection.Assembly.Load(srvTypeName2);
+				}
+				catch (System.IO.FileNotFoundException) {
+				}
 				if (asm != null)
 					type = asm.GetType("Devart.Data.SQLite.Entity.SQLiteEntityProviderServices");
 			}
@@ -152,6 +157,7 @@ namespace Devart.Data.SQLite
 				{
 					e.Dispose();
 				}
+				list.Clear();
 			}
 			else
 				invalidated = false;
