@@ -98,7 +98,7 @@ namespace Devart.Data.SQLite
     /// </summary>
     ~SQLiteDataReader()
     {
-      Dispose(true);
+      Dispose(false);
     }
 
     void IDisposable.Dispose()
@@ -177,12 +177,12 @@ namespace Devart.Data.SQLite
         // Errors are traced and signalled on the native connection, then rethrown with the
         // original stack. The connection's error event is raised only for ColumnDefinition
         // exceptions.
-        InternalConnection internalConnection = this.GetConnection().GetNativeConnection();
+        InternalConnection internalConnection = this.sqlite;
         SQLiteMonitor.TraceException(ex, internalConnection);
         ColumnDefinition innerException = ex as ColumnDefinition;
 
         internalConnection.SignalExceptionOccurred(ex);
-        if (innerException != null)
+        if ((innerException != null) && (this.connection != null))
           this.connection.RaiseError(this, innerException);
         throw;
       }
