@@ -386,7 +386,7 @@ namespace Devart.Data.SQLite
                 // A join or multi-table query cannot be mapped to a single INSERT target.
                 throw new InvalidOperationException(ErrorMessages.GetString("QueryShouldSelectDataFromOneTable"));
             }
-            SQLiteCommand command = new SQLiteCommand(interpretator.ToString(), this.Connection);
+            using (SQLiteCommand command = new SQLiteCommand(interpretator.ToString(), this.Connection))
             using (SQLiteDataReader reader = command.ExecuteSQLiteReader())
             {
                 this.WriteInserts(reader, interpretator.GetTableHashtable().GetByIndex(0).GetSchemaName(), interpretator.GetTableHashtable().GetByIndex(0).GetTableName(), writer);
@@ -564,6 +564,7 @@ namespace Devart.Data.SQLite
                 {
                     reader.Close();
                 }
+                command.Dispose();
             }
         }
 
