@@ -105,12 +105,12 @@ namespace Devart.Data.SQLite
 		}
 
 		/// <summary>
-		/// For a value-type T0, a group with no steps gives a null state and this cast throws
-		/// rather than returning default(T0).
+		/// For a value-type T0, a group with no steps gives a null state and default(T0) is
+		/// passed instead.
 		/// </summary>
 		protected sealed override object FinalizeResult(SQLiteConnection connection, object state)
 		{
-			return this.OnFinal(connection, (T0)state);
+			return this.OnFinal(connection, state == null ? default(T0) : (T0)state);
 		}
 	}
 
@@ -142,7 +142,7 @@ namespace Devart.Data.SQLite
 
 		protected sealed override object FinalizeResult(SQLiteConnection connection, object state)
 		{
-			return this.OnFinal(connection, (T1)state);
+			return this.OnFinal(connection, state == null ? default(T1) : (T1)state);
 		}
 	}
 
@@ -174,7 +174,7 @@ namespace Devart.Data.SQLite
 
 		protected sealed override object FinalizeResult(SQLiteConnection connection, object state)
 		{
-			return this.OnFinal(connection, (T2)state);
+			return this.OnFinal(connection, state == null ? default(T2) : (T2)state);
 		}
 	}
 
