@@ -507,7 +507,8 @@ namespace Devart.Data.SQLite
 			DataTable dataTypes = new DataTable("DataTypes");
 			// The table is loaded from the embedded XML resource. If the resource name changes,
 			// the stream is null and ReadXml fails.
-			dataTypes.ReadXml(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.Data.SQLite.SQLiteDataTypes.xml"));
+			using (Stream dataTypesStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.Data.SQLite.SQLiteDataTypes.xml"))
+				dataTypes.ReadXml(dataTypesStream);
 			return dataTypes;
 		}
 
@@ -546,7 +547,7 @@ namespace Devart.Data.SQLite
 					conn.ServerVersion,							// DataSourceProductVersion 
 					((SQLiteConnection)conn).GetNativeConnection().GetNormalizedServerVersion(),	// DataSourceProductVersionNormalized 
 					3,                                          // GroupByBehavior 
-					@"(^\`\p{Lo}\p{Lu}\p{Ll}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Nd}@$#_]*$)|(^\`[^\`\0]|\`\`+\`$)|(^\"" + [^\""\0]|\""\""+\""$)",  // IdentifierPattern 
+					@"(^[\p{Lo}\p{Lu}\p{Ll}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Nd}@$#_]*$)|(^\`[^\`\0]|\`\`+\`$)|(^\""[^\""\0]|\""\""+\""$)",  // IdentifierPattern 
 					1,                                          // IdentifierCase					
 					false,                                      // OrderByColumnsInSelect					
 					":{0}",										// ParameterMarkerFormat 
@@ -978,7 +979,7 @@ namespace Devart.Data.SQLite
 				catalog = SQLiteUtils.UnQuoteName(restrictions[0]);
 
 			string name = null;
-			if (restrictions != null && restrictions.Length > 1)
+			if (restrictions != null && restrictions.Length > 1 && restrictions[1] != "'%'")
 				name = SQLiteUtils.UnQuoteName(restrictions[1]);
 
 			DataTable views = new DataTable("Views");
