@@ -115,6 +115,7 @@ namespace Devart.Data.SQLite
             this.Direction = direction;
             this.SourceColumn = srcColumn;
             this.SourceVersion = srcVersion;
+            this.SourceColumnNullMapping = sourceColumnNullMapping;
             this.Value = value;
         }
 
