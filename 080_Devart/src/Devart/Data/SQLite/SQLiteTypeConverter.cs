@@ -102,7 +102,8 @@ namespace Devart.Data.SQLite
             /*VarNumeric*/     53,
 			/*AnsiStringFixedLength*/ DBNull.Value,
 			/*StringFixedLength*/ DBNull.Value,
-			/*unused*/         DBNull.Value
+			/*unused*/         DBNull.Value,
+			/*Xml*/            DBNull.Value
 		};
 
 		/// <summary>
@@ -135,7 +136,8 @@ namespace Devart.Data.SQLite
             /*VarNumeric*/     0,
 			/*AnsiStringFixedLength*/ DBNull.Value,
 			/*StringFixedLength*/ DBNull.Value,
-			/*unused*/         DBNull.Value
+			/*unused*/         DBNull.Value,
+			/*Xml*/            DBNull.Value
 		};
 
 
@@ -385,7 +387,7 @@ namespace Devart.Data.SQLite
 			if (value is byte[])
 				return new System.Guid((byte[])value);
 
-			if (value is SQLiteBlob)
+			if (value is SQLiteBlob && !(value is SQLiteString))
 				return new System.Guid(((SQLiteBlob)value).GetBytes2());
 
 			if (value is SQLiteString)
@@ -532,6 +534,7 @@ namespace Devart.Data.SQLite
 						return "'" + value.ToString().Replace("'", "''") + "'";
 					case DbType.Int64:
 					case DbType.UInt64:
+					case DbType.UInt32:
 						// UInt64 shares the Int64 path, so the text is produced by
 						// Convert.ToInt64.
 						return Convert.ToInt64(value, CultureInfo.InvariantCulture).ToString();
@@ -541,7 +544,6 @@ namespace Devart.Data.SQLite
 					case DbType.Byte:
 					case DbType.SByte:
 					case DbType.UInt16:
-					case DbType.UInt32:
 						// Booleans also go through Convert.ToInt32, so true is written as 1 and
 						// false as 0.
 						return Convert.ToInt32(value, CultureInfo.InvariantCulture).ToString();
@@ -554,10 +556,10 @@ namespace Devart.Data.SQLite
 						// separator is always '.', whatever the current culture.
 						return Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("g15", CultureInfo.InvariantCulture.NumberFormat);
 					case DbType.Binary:
-						if (value is SQLiteBlob)
+						if (value is SQLiteBlob && !(value is SQLiteString))
 							value = ((SQLiteBlob)value).GetBytes2();
                         else if (value is SQLiteString)
-                            value = ((SQLiteBlob)value).GetBytes2();
+                            value = ((SQLiteString)value).GetContentStream().ToArray();
 						else if (value is Guid)
 							value = ((Guid)value).ToByteArray();
 						// Binary values become a hex blob literal, so bytes 0x01 and 0xAB give
@@ -696,7 +698,7 @@ namespace Devart.Data.SQLite
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return IsNull ? 0 : GetText().GetHashCode();
 		}
 		System.Xml.Schema.XmlSchema IXmlSerializable.GetSchema()
 		{
@@ -710,7 +712,8 @@ namespace Devart.Data.SQLite
 			{
 				// Text read from XML goes into Content as bytes from the encoding of
 				// EncodingProvider.GetEncoding, and StringValue is left unchanged.
-				Content = new System.IO.MemoryStream(Devart.Data.SQLite.EncodingProvider.GetEncoding().GetBytes(reader.ReadElementString()));
+				byte[] bytes = Devart.Data.SQLite.EncodingProvider.GetEncoding().GetBytes(reader.ReadElementString());
+				Content = new System.IO.MemoryStream(bytes, 0, bytes.Length, true, true);
 				NullFlag = false;
 			}
 		}
@@ -754,7 +757,7 @@ namespace Devart.Data.SQLite
 			// A null string sorts before any non-null one.
 			if (IsNull)
 			{
-				if (!value.IsNull)
+				if (value != null && !value.IsNull)
 					return -1;
 				else
 					return 0;
@@ -922,11 +925,11 @@ namespace Devart.Data.SQLite
 		/// <returns>The array of <i>Byte</i> representing the current <i>SQLiteBlob</i> object.</returns>
 		public byte[] GetBytes2()
 		{
-			// Returns MemoryStream.GetBuffer, which is the stream's own array and not a copy.
+			// Returns a copy of the stream's bytes, exactly Length long.
 			if (NullFlag || Content == null) 
 				return null;
 			else
-                return Content.GetBuffer();
+                return Content.ToArray();
 		}
 
 		/// <summary>
@@ -1014,7 +1017,8 @@ namespace Devart.Data.SQLite
 				// An empty element leaves the previous content and null flag unchanged.
 				if(!string.IsNullOrEmpty(str))
 				{
-					Content = new MemoryStream(Convert.FromBase64String(str));
+					byte[] bytes = Convert.FromBase64String(str);
+					Content = new MemoryStream(bytes, 0, bytes.Length, true, true);
 					NullFlag = false;				
 				}
 			}
