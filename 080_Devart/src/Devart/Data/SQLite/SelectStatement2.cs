@@ -300,7 +300,7 @@ namespace Devart.Data.SQLite
             {
               ArrayList list1 = new ArrayList();
               string newValue = GenerateClause(unique, list1);
-              foreach(ModifierRange h1 in modifierRanges)
+              foreach(ModifierRange h1 in list1)
               {
                 h1.dpu = h1.dpu + firstPos;
                 h1.b = h1.b + firstPos;
