@@ -288,7 +288,11 @@ namespace Devart.Data.SQLite
 						NativeApi.BindBlob(this, index, ((Guid)val).ToByteArray());
 					}
 					else
+					{
+						if (val is byte[])
+							val = new Guid((byte[])val);
 						NativeApi.BindText(this, index, val.ToString());
+					}
 					break;
 				default :
 					NativeApi.BindText(this, index, val.ToString());
