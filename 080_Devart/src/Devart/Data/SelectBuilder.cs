@@ -174,8 +174,8 @@ namespace Devart.Data
 
       internal override void VisitUnary(SqlUnary expr)
       {
-        // Depth counts enclosing NOTs; a comparison under NOT cannot be pushed down as a plain
-        // filter.
+        // Depth counts enclosing NOTs and ORs; a comparison under either cannot be pushed down as a
+        // plain filter.
         if (expr.Operation == UnaryOperation.Not)
           state.Depth++;
 
@@ -209,12 +209,18 @@ namespace Devart.Data
               GetColumnContext((SqlColumn)expr.Left, expr.Right, expr.Operation);
           else if (expr.Right.Type == SqlNodeType.Column)
             if (expr.Left.Type == SqlNodeType.Constant)
-              GetColumnContext((SqlColumn)expr.Right, (SqlConstant)expr.Left, expr.Operation);
+              GetColumnContext((SqlColumn)expr.Right, (SqlConstant)expr.Left, ReverseOperation(expr.Operation));
             else
               GetColumnContext((SqlColumn)expr.Right, expr.Left, expr.Operation);
 
 
+        if (expr.Operation == BinaryOperation.Or)
+          state.Depth++;
+
         base.VisitBinary(expr);
+
+        if (expr.Operation == BinaryOperation.Or)
+          state.Depth--;
       }
 
       internal override void VisitCase(SqlCase expr)
@@ -256,7 +262,7 @@ namespace Devart.Data
           // Once a table is unfiltered it stays so; later comparisons add nothing.
           if (selectsByName.TryGetValue(caseSensitive ? column.TableName : column.TableName.ToUpper(), out select) && !unfilteredSelects.Contains(select))
           {
-            // Under NOT the table is marked unfiltered and loses its filter, since a negated
+            // Under NOT or OR the table is marked unfiltered and loses its filter, since such a
             // condition cannot be pushed down as written.
             if (state.Depth > 0)
             {
@@ -311,7 +317,7 @@ namespace Devart.Data
             {
               SqlColumn otherColumn = (SqlColumn)other;
               if (!string.IsNullOrEmpty(otherColumn.TableName) && !string.Equals(column.TableName, otherColumn.TableName, StringComparison.CurrentCultureIgnoreCase))
-                dropFilter = !selectsByName.TryGetValue(caseSensitive ? otherColumn.TableName : otherColumn.TableName.ToUpper(), out otherSelect) && operation == BinaryOperation.Equals;
+                dropFilter = !selectsByName.TryGetValue(caseSensitive ? otherColumn.TableName : otherColumn.TableName.ToUpper(), out otherSelect) || operation != BinaryOperation.Equals;
             }
 
             if (dropFilter)
@@ -325,6 +331,23 @@ namespace Devart.Data
               }
             }
           }
+        }
+      }
+
+      private static BinaryOperation ReverseOperation(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+        case BinaryOperation.LessThan:
+          return BinaryOperation.GreaterThan;
+        case BinaryOperation.LessThanOrEquals:
+          return BinaryOperation.GreaterThanOrEquals;
+        case BinaryOperation.GreaterThan:
+          return BinaryOperation.LessThan;
+        case BinaryOperation.GreaterThanOrEquals:
+          return BinaryOperation.LessThanOrEquals;
+        default:
+          return operation;
         }
       }
 
@@ -391,8 +414,8 @@ namespace Devart.Data
 
       internal override void VisitColumn(SqlColumn expr)
       {
-        // Any column that has a table name is added, whichever table it names.
-        if (!string.IsNullOrEmpty(expr.TableName))
+        // Only columns that name this collector's table are added.
+        if (!string.IsNullOrEmpty(expr.TableName) && string.Equals(expr.TableName, table.Name, ((SchemaObjectCache)schema).IsCaseSensitive() ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
         {
           string columnName = expr.Name.ToUpper();
           if (columnNames.Add(columnName))
