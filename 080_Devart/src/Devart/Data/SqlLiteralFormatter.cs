@@ -33,6 +33,7 @@ namespace Devart.Data
         /// </summary>
         protected SqlLiteralFormatter()
         {
+            this.parameterIndices = new Dictionary<string, int>();
         }
 
         internal virtual string QuoteMark()
