@@ -157,7 +157,7 @@ namespace Devart.Data
       row[DbMetaDataColumnNames.DataSourceProductVersionNormalized] = ((DataConnection) connection).OpenConnection().GetVersionString();
       // Parameters are written with a ':' prefix, so parameter "id" becomes ":id".
       row[DbMetaDataColumnNames.ParameterMarkerFormat] = ":{0}";
-      row[DbMetaDataColumnNames.ParameterMarkerPattern] = @"@[\p{Lo}\p{Lu}\p{Ll}\p{Lm}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Lm}\p{Nd}\uff3f_@#\$]*(?=\s+|$)";
+      row[DbMetaDataColumnNames.ParameterMarkerPattern] = @"[:@][\p{Lo}\p{Lu}\p{Ll}\p{Lm}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Lm}\p{Nd}\uff3f_@#\$]*(?=\s+|$)";
       // Parameter names are capped at 255 characters.
       row[DbMetaDataColumnNames.ParameterNameMaxLength] = 255;
       row[DbMetaDataColumnNames.ParameterNamePattern] = @"^[\p{Lo}\p{Lu}\p{Ll}\p{Lm}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Lm}\p{Nd}\uff3f_@#\$]*(?=\s+|$)";
