@@ -108,7 +108,7 @@ namespace Devart.Data
         }
         else if (left.Type == SqlNodeType.Constant && right.Type == SqlNodeType.Column)
           ContextualizeConstant((SqlConstant)left, (SqlColumn)right);
-        else if (left.Type == SqlNodeType.Unary)
+        else if (left.Type == SqlNodeType.Unary && ((SqlUnary)left).Argument.Type == SqlNodeType.Column)
           if (right.Type == SqlNodeType.Constant)
             ContextualizeConstant((SqlConstant)right, (SqlColumn)((SqlUnary)left).Argument);
           else if (right.Type == SqlNodeType.Parameter)
