@@ -133,11 +133,11 @@ namespace Devart.DbMonitor {
 		} 
 
 		public void WriteInt(int msg) {
-			// HostToNetworkOrder already gives big-endian bytes on little-endian hosts; the swap
-			// covers big-endian hosts.
-			byte[] data = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(msg));
+			// GetBytes yields host order; the swap turns little-endian bytes into big-endian
+			// network order.
+			byte[] data = BitConverter.GetBytes(msg);
 
-			if (!BitConverter.IsLittleEndian)
+			if (BitConverter.IsLittleEndian)
 				SwapBytes(data);
 
 			stream.Write(data, 0, 4);
