@@ -537,8 +537,16 @@ namespace Devart.SSIS.Common.Design
                         return false;
                     }
 
-                    VirtualColumnItem source = (VirtualColumnItem)InputColumns.Items[InputColumns.Items.IndexOf(inputColumn)];
-                    VirtualColumnItem dest = (VirtualColumnItem)ReferenceColumns.Items[ReferenceColumns.Items.IndexOf(referenceColumn)];
+                    int sourceIndex = InputColumns.Items.IndexOf(inputColumn);
+                    int destIndex = ReferenceColumns.Items.IndexOf(referenceColumn);
+                    if (sourceIndex == -1 || destIndex == -1)
+                    {
+                        errorMessage = string.Format("The column named {0} is not available.", sourceIndex == -1 ? inputColumn : referenceColumn);
+                        return false;
+                    }
+
+                    VirtualColumnItem source = (VirtualColumnItem)InputColumns.Items[sourceIndex];
+                    VirtualColumnItem dest = (VirtualColumnItem)ReferenceColumns.Items[destIndex];
 
                     // Input and reference columns are compared by their DTS data types. The
                     // reference types come from the lookup object's schema.
