@@ -173,9 +173,9 @@ namespace Devart.SSIS.Common.Design
 
         public void StopHostScan()
         {
-            // Only a thread still running is aborted; one that has finished or not yet started is
-            // left alone.
-            if (_threadUpdate != null && _threadUpdate.ThreadState == System.Threading.ThreadState.Running)
+            // Only a thread still alive, running or blocked, is aborted; one that has finished or
+            // not yet started is left alone.
+            if (_threadUpdate != null && _threadUpdate.IsAlive)
                 _threadUpdate.Abort();
         }
 
