@@ -63,6 +63,8 @@ namespace Devart.SSIS.Common.Design
     {
       if (m_connectionEditor != null)
       {
+        if (container != null)
+          container.Dispose();
         pnConnectionFrame.Controls.Clear();
 
         container = m_connectionEditor.CreateConfigurationForm();
