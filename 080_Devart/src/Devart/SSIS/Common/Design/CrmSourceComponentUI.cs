@@ -43,9 +43,12 @@ namespace Devart.SSIS.Common.Design
         {
             // true only when the dialog closes with OK, which tells the designer the component
             // changed.
-            if (new CrmSource(sp, componentMetadata, vars, cons, true).ShowDialog(parentWindow) == DialogResult.OK)
+            using (var form = new CrmSource(sp, componentMetadata, vars, cons, true))
             {
-                return true;
+                if (form.ShowDialog(parentWindow) == DialogResult.OK)
+                {
+                    return true;
+                }
             }
             return false;
         }
