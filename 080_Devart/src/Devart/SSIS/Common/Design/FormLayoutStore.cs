@@ -68,7 +68,8 @@ namespace Devart.SSIS.Common.Design
 			   form.Location = new Point((int)registryKey.GetValue(FormLayoutStore.LocationXKey, (object)form.Location.X), (int)registryKey.GetValue(FormLayoutStore.LocationYKey, (object)form.Location.Y));
 			   int num1 = (int)registryKey.GetValue(FormLayoutStore.WidthKey, (object)-1);
 			   int num2 = (int)registryKey.GetValue(FormLayoutStore.HeightKey, (object)-1);
-			   form.Size = new Size(num1, num2);
+			   if (num1 != -1 && num2 != -1)
+				  form.Size = new Size(num1, num2);
 			   return true;
 			}
 		 }
