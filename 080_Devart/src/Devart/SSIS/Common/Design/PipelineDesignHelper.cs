@@ -41,10 +41,10 @@ namespace Devart.SSIS.Common.Design
       foreach (IDTSRuntimeConnection100 runtimeConnection in metaData.RuntimeConnectionCollection)
       {
         string id = runtimeConnection.ConnectionManagerID;
-        if (!string.IsNullOrEmpty(id))
+        if (!string.IsNullOrEmpty(id) && cmts.Contains(id))
         {
-          // Unlike GetRuntimeConnectionManager, this indexes without a Contains check, so an ID
-          // that is not present makes the indexer fail.
+          // As in GetRuntimeConnectionManager, an ID that is not present in the package
+          // is skipped.
           ConnectionManager cm = cmts[id];
           runtimeConnection.ConnectionManager = DtsConvert.GetExtendedInterface(cm);
         }
