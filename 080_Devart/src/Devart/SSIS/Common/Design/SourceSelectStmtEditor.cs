@@ -43,10 +43,12 @@ namespace Devart.SSIS.Common.Design
       ComponentBase dlg1 = ComponentHelperFactory.GetConnectionEditor(metadata);
       if (dlg1 == null)
         return null;
-      SelectStatementDialog pe = dlg1.CreateEditor(provider, metadata, vars, service.GetConnections(), false);
-      if (pe.ShowDialog() == DialogResult.OK)
+      using (SelectStatementDialog pe = dlg1.CreateEditor(provider, metadata, vars, service.GetConnections(), false))
       {
-        return pe.SelectedItem;
+        if (pe.ShowDialog() == DialogResult.OK)
+        {
+          return pe.SelectedItem;
+        }
       }
 
       // Cancelling keeps the current property value.
