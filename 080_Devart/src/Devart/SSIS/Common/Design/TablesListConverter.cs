@@ -45,8 +45,14 @@ namespace Devart.SSIS.Common.Design
           PipelineDesignHelper.BindRuntimeConnections(compMetaData, connections);
 
           designCallback.AcquireConnections(null);
-          tablesNames = designCallback.GetTables();
-          designCallback.ReleaseConnections();
+          try
+          {
+            tablesNames = designCallback.GetTables();
+          }
+          finally
+          {
+            designCallback.ReleaseConnections();
+          }
         }
       }
       catch (Exception)
