@@ -26,12 +26,13 @@ namespace Devart.SSIS
 			StringBuilder stringBuilder = new StringBuilder();
 			if (!useJson)
 			{
-				// Values are inserted as given, without URL or JSON escaping.
+				// Form values are URL-encoded, except the code, which callers take still encoded from
+				// the redirect's query; JSON values are inserted as given, without escaping.
 				stringBuilder.Append("code=").Append(code);
 				stringBuilder.Append("&grant_type=authorization_code");
-				stringBuilder.Append("&client_id=").Append(clientId);
-				stringBuilder.Append("&client_secret=").Append(clientSecret);
-				stringBuilder.Append("&redirect_uri=").Append(redirectUri);
+				stringBuilder.Append("&client_id=").Append(Uri.EscapeDataString(clientId ?? ""));
+				stringBuilder.Append("&client_secret=").Append(Uri.EscapeDataString(clientSecret ?? ""));
+				stringBuilder.Append("&redirect_uri=").Append(Uri.EscapeDataString(redirectUri ?? ""));
 			}
 			else
 			{
