@@ -195,6 +195,7 @@ namespace Devart.SSIS.SqlShim
                 // failure.
                 if ((null != reader) && !reader.IsClosed)
                     reader.Close();
+                cmd.Dispose();
             }
         }
 
