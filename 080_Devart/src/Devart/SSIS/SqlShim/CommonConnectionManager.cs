@@ -82,7 +82,15 @@ namespace Devart.SSIS.SqlShim
 			// ConnectionString omits them.
 			AddSecurityInfoToConnectionStringBuilder();
 			var connection = (IDbConnection)CreateConnection(builder.ConnectionString);
-			connection.Open();
+			try
+			{
+				connection.Open();
+			}
+			catch
+			{
+				connection.Dispose();
+				throw;
+			}
 			return connection;
 		}
 
