@@ -978,8 +978,12 @@ namespace Devart.SSIS.SqlShim
 			catch (DbException exc)
 			{
 				// Database errors are routed using the input's error disposition. The buffer row
-				// at the time of the failure is the one that is redirected.
-				HandleLookupError(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, exc.Message, -1, exc);
+				// at the time of the failure and every later row of the buffer are redirected.
+				do
+				{
+					HandleLookupError(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, exc.Message, -1, exc);
+				}
+				while (buffer.NextRow());
 			}
 			catch (ServiceSelectException)
 			{
@@ -1460,7 +1464,7 @@ namespace Devart.SSIS.SqlShim
 				return "'" + val.ToString().Replace("'", "''") + "'";
 
 			if (Type.GetTypeCode(info.ColumnType) == TypeCode.DateTime)
-				return "'" + val.ToString() + "'";
+				return string.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.FFF}'", val);
 
 			if (Type.GetTypeCode(info.ColumnType) == TypeCode.Decimal || Type.GetTypeCode(info.ColumnType) == TypeCode.Double)
 				return "'" + Convert.ToDecimal(val, NumberFormatInfo.InvariantInfo).ToString(NumberFormatInfo.InvariantInfo) + "'";
