@@ -201,6 +201,8 @@ namespace Devart.SSIS.SqlShim
 		public override void PostExecute()
 		{
 			base.PostExecute();
+			if (command != null)
+				command.Dispose();
 			command = null;
 			columns = null;
 		}
@@ -270,7 +272,10 @@ namespace Devart.SSIS.SqlShim
 					if (columnInfo.MaxLength > 0)
 						if (val.Length > columnInfo.MaxLength)
 							val = val.Substring(0, columnInfo.MaxLength);
-					buffer.SetString(ci.TargetIndex, val);
+					if (dataType == DataType.DT_NTEXT)
+						buffer.AddBlobData(ci.TargetIndex, System.Text.Encoding.Unicode.GetBytes(val));
+					else
+						buffer.SetString(ci.TargetIndex, val);
 					break;
 				case DataType.DT_GUID:
 					buffer.SetGuid(ci.TargetIndex, reader.GetGuid(reader.GetOrdinal(ci.ColumnName)));
