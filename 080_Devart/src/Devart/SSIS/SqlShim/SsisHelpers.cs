@@ -19,13 +19,14 @@ namespace Devart.SSIS.SqlShim
 		public static string ReplaceVariableTokens(IDTSVariableDispenser100 vDispenser, string sql)
 		{
 			bool done = false;
+			int searchFrom = 0;
 			while (!done)
 			{
-				int start = sql.IndexOf("<@");
+				int start = sql.IndexOf("<@", searchFrom);
 				int finish = -1;
 				string variable = String.Empty;
 				string value = String.Empty;
-				// The loop continues only after a successful replacement; a value that itself
+				// The loop continues after a replacement or an unknown token; a value that itself
 				// contains a "<@...>" token is expanded again on the next pass.
 				done = true;
 
@@ -43,6 +44,12 @@ namespace Devart.SSIS.SqlShim
 						// Replace substitutes every occurrence of the same token at once, not just
 						// the one found.
 						sql = sql.Replace(variable, value);
+						searchFrom = 0;
+						done = false;
+					}
+					else
+					{
+						searchFrom = finish + 1;
 						done = false;
 					}
 				}
