@@ -406,7 +406,7 @@ internal partial class SqlExpressionParser : Devart.Data.Internal.Parser.SqlPars
                 // The result is the lowercased operator text, which ParseUnionClause2 compares
                 // with "except" and "intersect". The "unionall" text exists only through the flag
                 // below.
-                r = tn.Text.ToLower();
+                r = tn.Text.ToLowerInvariant();
                 if (b)
                     r = "unionall";
             }
