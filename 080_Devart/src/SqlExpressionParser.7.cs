@@ -553,7 +553,7 @@ internal partial class SqlExpressionParser : SqlParserBase
 				// When no join-type token was captured, the only path is a bare token 157, so the
 				// default join type is "inner"; a captured token yields its lower-cased text.
 				SqlToken token = typeToken as SqlToken;
-				if (token != null) return_value = token.Text.ToLower();
+				if (token != null) return_value = token.Text.ToLowerInvariant();
 				else return_value = "inner";
 			}
 		}
