@@ -37,7 +37,7 @@ namespace VelneNo.Editor
 
 		/// <summary>
 		/// The command handler wins over the action handler. The action form adds the argument in
-		/// parentheses, and it throws if Argument is null.
+		/// parentheses, which stay empty if Argument is null.
 		/// </summary>
 		public override string ToString()
 		{
@@ -45,7 +45,7 @@ namespace VelneNo.Editor
 				return this.CommandHandler.Target.GetType().Name + "." + this.CommandHandler.Method.Name;
 			
             if ( this.ActionHandler != null )
-				return this.ActionHandler.Target.GetType().Name + "." + this.ActionHandler.Method.Name + "(" + this.Argument.ToString() + ")";
+				return this.ActionHandler.Target.GetType().Name + "." + this.ActionHandler.Method.Name + "(" + this.Argument + ")";
 
 			return base.ToString();		
 		}
