@@ -49,11 +49,13 @@ namespace VelneNo.Editor
 			Font = new Font(Defaults.UiFontName, Defaults.BaseFontSize);
 		}
 		/// <summary>
-		/// Деструктор.
+		/// Освобождает ресурсы.
 		/// </summary>
-		~CompletionDropDown()
+		/// <param name="disposing">Истина - если освобождаются управляемые ресурсы.</param>
+		protected override void Dispose(bool disposing)
 		{
-			if (refreshTimer != null) refreshTimer.Dispose();
+			if (disposing && refreshTimer != null) refreshTimer.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#endregion
@@ -126,6 +128,8 @@ namespace VelneNo.Editor
 			// DetailPopupView create a fresh popup.
 			if (Visible)
 				Close(false);
+			if (detailPopup != null)
+				detailPopup.Dispose();
 			detailPopup = null;
 		}
 		/// <summary>
