@@ -123,6 +123,7 @@ internal partial class PopupController : b
 			// Closing the modal dialog raises Closed, which nulls the field, so a local reference
 			// is kept for Dispose.
 			Form form = dialog;
+			dialog.Visible = false;
 			DialogResult dialogResult = dialog.ShowDialog();
 			form.Dispose();
 			return dialogResult;
