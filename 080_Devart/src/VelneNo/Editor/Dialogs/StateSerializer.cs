@@ -17,6 +17,10 @@ internal class StateSerializer : e
 	{
 		try
 		{
+			System.IO.MemoryStream buffer = new System.IO.MemoryStream();
+			System.IO.StreamWriter bufferWriter = new System.IO.StreamWriter(buffer);
+			new System.Xml.Serialization.XmlSerializer(this.GetStateType()).Serialize(bufferWriter, this.GetStateObject());
+			bufferWriter.Flush();
 			// FileMode.Create truncates an existing file before writing.
 			System.IO.Stream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 			try
@@ -24,7 +28,7 @@ internal class StateSerializer : e
 				System.IO.StreamWriter writer = new System.IO.StreamWriter(stream);
 				try
 				{
-					this.WriteTo(writer);
+					buffer.WriteTo(stream);
 					return;
 				}
 				finally
