@@ -209,8 +209,8 @@ namespace VelneNo.Editor
 							DrawOutlineLine(painter, x + (size >> 1), y + size, x + (size >> 1), top + lineHeight);
 						}
 					}
-					owner.PaintDecorations(painter, rect, DrawPhase.End2, DrawFlags.Gutter | DrawFlags.OutlineButton, paintState);
 				}
+				owner.PaintDecorations(painter, rect, DrawPhase.End2, DrawFlags.Gutter | DrawFlags.OutlineButton, paintState);
 			}
 			finally
 			{
