@@ -180,7 +180,7 @@ namespace VelneNo.Editor
 					int num2 = 0;
 					if (group.GetLine() == position.Y)
 					{
-						num2 = (group.GetMarkers().ftv(position.X, out num, this.columnBoundComparer) ? (num + 1) : group.GetMarkers().Count);
+						num2 = (group.GetMarkers().ftv(position.X, out num, this.columnBoundComparer) ? (num + 1) : 0);
 					}
 					for (int k = num2; k < group.GetMarkers().Count; k++)
 					{
