@@ -482,15 +482,15 @@ namespace VelneNo.Editor
 			}
 		}
 		/// <summary>
-		/// Returns one more than the largest offset, or 0 for an empty list. If an int.MaxValue
-		/// item is present, the sum overflows: unchecked it wraps to int.MinValue.
+		/// Returns one more than the largest offset, or 0 for an empty list. Items whose offset
+		/// is int.MaxValue are not counted.
 		/// </summary>
 		public int NextFreeId()
 		{
 			int num = -1;
 			foreach (AnnotationBase current in this)
 			{
-				if (current.Offset() > num)
+				if (current.Offset() != 2147483647 && current.Offset() > num)
 				{
 					num = current.Offset();
 				}
