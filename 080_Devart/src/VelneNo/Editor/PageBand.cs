@@ -389,11 +389,10 @@ namespace VelneNo.Editor
         if (this.mirrorPages == value)
           return;
         this.mirrorPages = value;
-        // This calls the page item directly, so unlike the other setters it notifies even while an
-        // update is open.
+        // Like the other setters, this notifies only when no update is open.
         if (this.pageItem == null)
           return;
-        this.pageItem.NotifyChanged();
+        this.NotifyChanged();
       }
     }
 
