@@ -475,7 +475,7 @@ namespace VelneNo.Editor
                 if (this.document != null)
                 {
                     if (this.document.LayoutMode() != LayoutMode.a)
-                        result = this.paperSize.Width - (this.leftMargin + this.rightMargin);
+                        result = ((!this.landscape) ? this.paperSize.Width : this.paperSize.Height) - (this.leftMargin + this.rightMargin);
                     // The gutter width is subtracted in every layout mode.
                     result -= ((Gutter)this.document.Host().ao9()).GetTotalWidth();
                 }
