@@ -36,9 +36,9 @@ internal partial class EditorPrintDocument : PrintDocument
 	{
 		printRenderer.Bounds = rect;
 		((TextEditor)printRenderer.GetView()).ScrollToCaret(true);
-		// The line count less one is taken as the number of units to print, so 121 lines with 40
-		// lines per page gives 120 units and three pages.
-		int totalUnits = printRenderer.GetView().GetLineCount() - 1;
+		// The line count is taken as the number of units to print, so 121 lines with 40
+		// lines per page gives 121 units and four pages.
+		int totalUnits = printRenderer.GetView().GetLineCount();
 		// Clamped to at least one line per page so the division and remainder below never divide
 		// by zero when the bounds are too small for a whole line.
 		unitsPerPage = System.Math.Max(printRenderer.GetLinesPerPage(), 1);
@@ -96,7 +96,7 @@ internal partial class EditorPrintDocument : PrintDocument
 			{
 				// A range past the end is cut to the pages that exist: pages 3 to 10 of a 5-page
 				// document print 3 pages, not 8.
-				_pageCount = System.Math.Min(_pageCount, this.PrinterSettings.ToPage - this.PrinterSettings.FromPage + 1);
+				_pageCount = System.Math.Min(_pageCount - (this.PrinterSettings.FromPage - 1), this.PrinterSettings.ToPage - this.PrinterSettings.FromPage + 1);
 				// The header and footer page index starts at the first requested page, so printing
 				// from page 3 labels the first sheet as page 3.
 				_afterFieldPageIndex = this.PrinterSettings.FromPage - 1;
@@ -508,7 +508,7 @@ internal partial class EditorPrintManager : IGdPrinter
 			_pageSetupDialog = new PageSetupDialog();
 			_pageSetupDialog.Document = _printDocument;
 			_pageSetupDialog.PrinterSettings = _printerSettings;
-			_pageSetupDialog.PageSettings = new PageSettings();
+			_pageSetupDialog.PageSettings = _printDocument.DefaultPageSettings;
 		}
 		return _pageSetupDialog;
 	}
