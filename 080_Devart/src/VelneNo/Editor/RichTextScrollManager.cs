@@ -651,7 +651,7 @@ namespace VelneNo.Editor
 						SetVerticalOffset(value);
 					if ((flags & cn.c) != 0)
 					{
-						value = ((flags & cn.b) != 0) ? GetVerticalOffset() : GetVerticalScrollBar().Value;
+						value = ((flags & cn.b) != 0) ? GetVerticalOffset() : value;
 						host.aoi(value);
 					}
 
