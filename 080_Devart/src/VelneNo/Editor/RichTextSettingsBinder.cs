@@ -18,7 +18,7 @@ namespace VelneNo.Editor
 
 		private int zoomFactor = Defaults.MaxByteValue;
 
-		private cn range;
+		private cn range = Defaults.DefaultScrollFlags;
 
 		/// <summary>
 		/// The lists have no owner, so changing them triggers no update on a scroll manager.
@@ -154,9 +154,8 @@ namespace VelneNo.Editor
 		{
 			if (scrollManager == null)
 			{
-				// Detached, this returns the default flags rather than the stored range, so a
-				// value set while detached is not read back.
-				return Defaults.DefaultScrollFlags;
+				// Detached, this returns the stored range, which starts as the default flags.
+				return range;
 			}
 			return scrollManager.GetFlags();
 		}
