@@ -165,6 +165,12 @@ namespace VelneNo.Editor {
     ~RulerControl() {
       drawPen.Dispose();
     }
+
+    protected override void Dispose(bool disposing) {
+      if (disposing)
+        drawPen.Dispose();
+      base.Dispose(disposing);
+    }
     #endregion
 
     #region Implementation Methods IRulerSettings
@@ -521,17 +527,17 @@ namespace VelneNo.Editor {
       if ((controlSplit & ControlSplit.Approach) != 0) {
         switch (unitSplit) {
         case ValueSplit.Centimeter:
-          // The multiplications and divisions are integer operations, so the result is already
-          // truncated before Floor or Ceiling. For example, in inches at 96 dpi: 100 * 4 / 96 = 4,
-          // and 4 * 96 / 4 = 96.
-          if (numIn > numOut) result = (int)Math.Floor((double)(sizeIn * ConstFullSize * ConstIncrease / (sizeUnit * 100)));
-          else result = (int)Math.Ceiling((double)(sizeIn * ConstFullSize * ConstIncrease / (sizeUnit * 100)));
+          // The divisions inside Floor and Ceiling are done in floating point, so the rounding
+          // direction holds; the conversion back uses integer operations. For example, in inches at
+          // 96 dpi: 100 * 4 / 96 floors to 4, and 4 * 96 / 4 = 96.
+          if (numIn > numOut) result = (int)Math.Floor((double)sizeIn * ConstFullSize * ConstIncrease / (sizeUnit * 100));
+          else result = (int)Math.Ceiling((double)sizeIn * ConstFullSize * ConstIncrease / (sizeUnit * 100));
 
           sizeIn = (int)Math.Round((double)(result * sizeUnit * 100 / (ConstFullSize * ConstIncrease)));
           break;
         case ValueSplit.Inche:
-          if (numIn > numOut) result = (int)Math.Floor((double)(sizeIn * ConstIncrease / sizeUnit));
-          else result = (int)Math.Ceiling((double)(sizeIn * ConstIncrease / sizeUnit));
+          if (numIn > numOut) result = (int)Math.Floor((double)sizeIn * ConstIncrease / sizeUnit);
+          else result = (int)Math.Ceiling((double)sizeIn * ConstIncrease / sizeUnit);
           sizeIn = (int)Math.Round((double)(result * sizeUnit / ConstIncrease));
           break;
         }
