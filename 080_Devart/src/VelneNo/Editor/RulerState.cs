@@ -62,8 +62,9 @@ namespace VelneNo.Editor
 			this.SetHideRuler(hideRuler);
 			this.SetShowOutline(showOutline);
 			// A state that was never captured holds null tab stops, and passing null to the ruler
-			// makes SetTabStops throw.
-			this.SetTabStops(tabStops);
+			// makes SetTabStops throw, so the ruler keeps its own tab stops in that case.
+			if (tabStops != null)
+				this.SetTabStops(tabStops);
 			this.SetDotColor(dotColor);
 			this.SetShowGuides(showGuides);
 		}
