@@ -64,6 +64,8 @@ namespace VelneNo.Editor
 					if (IsBreakChar(A_0, i + j - 1)) 
 					{
 						num3 = j;
+						int num4;
+						num2 = LayoutText(A_0, A_1, i, j, num, out num4, true, false, true);
 						break;
 					}
 				}
