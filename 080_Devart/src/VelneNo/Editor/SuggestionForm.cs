@@ -433,7 +433,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 		{
 			return;
 		}
-		if (anchorControl != null && anchorControl.Bounds.Contains(Control.MousePosition))
+		if (anchorControl != null && (anchorControl.Parent != null ? anchorControl.Parent.RectangleToScreen(anchorControl.Bounds) : anchorControl.Bounds).Contains(Control.MousePosition))
 		{
 			if (sender != anchorControl)
 			{
