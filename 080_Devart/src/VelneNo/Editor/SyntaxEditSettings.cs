@@ -706,6 +706,7 @@ namespace VelneNo.Editor
       }
     }
 
+    [XmlIgnore]
     public ContextMenu PopupMenu
     {
       get
