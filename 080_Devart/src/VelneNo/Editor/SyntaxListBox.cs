@@ -170,7 +170,7 @@ internal class SyntaxListBox : System.Windows.Forms.ListBox {
     // from it.
     this.meas.Invalidate();
     this.meas.SetFont(this.Font);
-    this.UpdateLayout();
+    this.RefreshAndSelect(this.SelectedIndex);
   }
   //*************************************************************************
 
