@@ -184,8 +184,8 @@ namespace VelneNo.Editor
 
     /// <summary>
     /// Two styles match only when their kinds are equal and their entries share a font style. When
-    /// compareColors is set, their fore and back colors must also match, unless the control's fore
-    /// color overrides them anyway. An entry against null never matches; two nulls always do.
+    /// compareColors is set, their back colors must also match, and their fore colors too unless
+    /// the control's fore color overrides them. An entry against null never matches; two nulls always do.
     /// </summary>
     public bool IsSameStyle(int firstStyle, int secondStyle, bool compareColors)
     {
@@ -205,8 +205,8 @@ namespace VelneNo.Editor
         if (t_hlA != t_hlB)
         {
           if (t_hlA != null && t_hlB != null && t_hlA.a1z() == t_hlB.a1z())
-            if (compareColors && !m_UseControlForeColor)
-              return t_hlA.a1v() == t_hlB.a1v() && t_hlA.a1x() == t_hlB.a1x();
+            if (compareColors)
+              return (m_UseControlForeColor || t_hlA.a1v() == t_hlB.a1v()) && t_hlA.a1x() == t_hlB.a1x();
             else
               return true;
           else
@@ -327,7 +327,7 @@ namespace VelneNo.Editor
         if (!measureWidth)
         {
           if (t_ilen >= 0)
-            t_in = graphics.ol(text, 0, t_ilen);
+            t_in = graphics.ol(text, start, t_ilen);
           else
             t_in = graphics.ok(text);
           if (length > t_ilen)
@@ -336,12 +336,15 @@ namespace VelneNo.Editor
         }
         else
         {
-          t_in = graphics.om(text, width, out count, exact);
+          if (t_ilen >= 0)
+            t_in = graphics.oo(text, start, t_ilen, width, out count, exact);
+          else
+            t_in = graphics.om(text, width, out count, exact);
         }
       }
       else
       {
-        int t_iA = (ushort)styles[0];
+        int t_iA = (ushort)styles[t_ilen > 0 ? start : 0];
         int t_iB = t_iA;
         int t_iC = start;
         for (int t_iD = start + 1; t_iD < start + t_ilen; t_iD++)
@@ -381,7 +384,7 @@ namespace VelneNo.Editor
           {
             TokenKind t_ilA = TokenKind.Plain;
             IEntry t_hlB = GetSyntaxAt(t_iB, ref t_ilA);
-            if (t_hlB != null)
+            if (t_hlB != null && !m_SyntaxDisabled)
             {
               graphics.x(AdjustFontStyle(t_hlB.a1z(), t_ilA));
               t_in += graphics.op(' ', length - t_ilen);
