@@ -278,7 +278,7 @@ namespace VelneNo.Editor
 				}
 			}
 		}
-		private int enumIndex;
+		private int enumIndex = -1;
 		private bool editingEnabled;
 		private VelneNo.Editor.RangeList markers;
 		private TextEditor.SpanList spans;
@@ -323,6 +323,7 @@ namespace VelneNo.Editor
 		}
 		public System.Collections.IEnumerator GetEnumerator()
 		{
+			this.Reset();
 			return this;
 		}
 		public object Current
@@ -345,9 +346,9 @@ namespace VelneNo.Editor
 		}
 		public void Reset()
 		{
-			// Sets the index to 0, but MoveNext increments before reading, so the first line read
-			// after Reset is line 1.
-			this.enumIndex = 0;
+			// Sets the index to -1, and MoveNext increments before reading, so the first line read
+			// after Reset is line 0.
+			this.enumIndex = -1;
 		}
 		public int GetDisplayLineCount()
 		{
