@@ -878,8 +878,8 @@ namespace VelneNo.Editor
       {
         Rectangle rect = this.GetSelectionRectangle();
 
-        // The loop stops before Bottom, so the selection's last line is never checked.
-        for (int w = rect.Top; w < this.GetSelectionRectangle().Bottom; w++)
+        // The loop runs through Bottom, so the selection's last line is checked too.
+        for (int w = rect.Top; w <= this.GetSelectionRectangle().Bottom; w++)
           if (this.host.GetDocument().IsLineLocked(w))
             return true;
       }
