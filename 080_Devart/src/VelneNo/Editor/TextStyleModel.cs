@@ -166,7 +166,7 @@ namespace VelneNo.Editor
         {
             // Custom brackets are reported only while the editor's document uses its defaults;
             // otherwise this always returns false.
-            if (((SyntaxEditor) tab).IsDocumentDefault())
+            if (tab != null && ((SyntaxEditor) tab).IsDocumentDefault())
                 return !(AreSameChars(Text(), Defaults.OpenBrackets));
             else
                 return false;
@@ -177,7 +177,7 @@ namespace VelneNo.Editor
         /// </summary>
         public bool HasCustomPlaceholder()
         {
-            if (((SyntaxEditor) tab).IsDocumentDefault())
+            if (tab != null && ((SyntaxEditor) tab).IsDocumentDefault())
                 return !(AreSameChars(Placeholder(), Defaults.CloseBrackets));
             else
                 return false;
@@ -236,8 +236,7 @@ namespace VelneNo.Editor
 		[System.Runtime.CompilerServices.SpecialName]
 		public char[] Text()
 		{
-			// With no editor attached the getter returns null, and HasCustomText would pass that
-			// null to AreSameChars.
+			// With no editor attached the getter returns null.
 			if (tab == null)
 				return null;
 			else
