@@ -69,12 +69,12 @@ namespace VelneNo.Editor
     }
 
     /// <summary>
-    /// Moves both the start and, when there is one, the end of the linked range. As written the
-    /// method always returns true.
+    /// Moves both the start and, when there is one, the end of the linked range. Returns true
+    /// only when either point moved.
     /// </summary>
     protected override bool AdjustCell(int x, int y, int dx, int dy, CaretPosition cell)
     {
-      bool changed = true;
+      bool changed = false;
       LinkedSegment segment = (LinkedSegment) cell;
       Point position = new Point(Math.Max(segment.Column, 0), segment.Line);
       if (VelneNo.Common.GeometryHelper.a(x, y, dx, dy, ref position, false))
