@@ -73,8 +73,7 @@ namespace VelneNo.Editor
 					// Skips the LF of a CRLF pair so the pair does not produce an extra empty
 					// line.
 					if (A_0[i] == '\r' && i < length - 1 && A_0[i + 1] == '\n') i = i + 1;
-					i = i + 1;
-					num = i;
+					num = i + 1;
 				}
 			}
 			AppendRange(A_0, A_1, num, length - num);
