@@ -270,7 +270,7 @@ namespace VelneNo.Syntax
 			System.Text.RegularExpressions.Match match = rule.a3d().Match(text);
 
 			int position = 0;
-			int newState = 0;
+			int newState = state;
 			int style = 0;
 
 			while(match.Success)
