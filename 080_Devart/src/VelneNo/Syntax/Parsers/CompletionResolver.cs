@@ -261,7 +261,7 @@ namespace VelneNo.Syntax.Parsers
 						object baseType = this.EvaluateSymbol(node.GetParent(), node.GetParent().GetPosition(), null, baseName, out flags);
 						if (baseType is SyntaxNode2)
 						{
-							SyntaxNode2 found = this.ResolveInto((NodeList)null, (SyntaxNode2)baseType, name, position, typesOnly, includeBase);
+							SyntaxNode2 found = this.ResolveChildren((NodeList)null, visited, (SyntaxNode2)baseType, name, position, typesOnly, includeBase);
 							if (results != null)
 							{
 								if (found != null) results.Add(found);
@@ -1642,7 +1642,10 @@ namespace VelneNo.Syntax.Parsers
 			}
 
 			foreach (SourceFile file in GetChildren())
+			{
 				result = this.FindSymbolInScope(file.GetRootNode(), name, flags);
+				if (result != null) break;
+			}
 
 			return result;
 		}
