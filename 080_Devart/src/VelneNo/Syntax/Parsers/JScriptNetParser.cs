@@ -576,8 +576,8 @@ namespace VelneNo.Syntax.Parsers
 				NodeAnnotation typeList = node.a90(NetNodeType.TypeList.ToString());
 				// Further names after commas are appended to any TypeList already attached by
 				// "extends"; for example extends A implements B, C gives the text "A,B,C". The
-				// first name after "implements" is never appended.
-				string types = typeList != null ? (string)typeList.ba6() : string.Empty;
+				// first name after "implements" is appended as well.
+				string types = typeList != null ? (string)typeList.ba6() + "," + name : name;
 				while(eh() == (int)JavaScriptLexerToken.Comma)
 				{
 					AdvanceToken();
