@@ -516,9 +516,10 @@ namespace VelneNo.Syntax.Parsers
 				}
 
 				string lIdentifier;
-				iResult = ReadArrayType(out lIdentifier);
-				if (iResult)
+				if (ReadArrayType(out lIdentifier))
 					type_parameter_head += lIdentifier;
+				else
+					iResult = false;
 				
 				// A list element that fails to parse is left out of the text without failing the
 				// whole suffix.
@@ -629,6 +630,7 @@ namespace VelneNo.Syntax.Parsers
         protected override bool ParseModifiers(ref NodeCollection aNode)
         {
             bool iRes = false;
+            bool bFailed = false;
             while (IsModifier(CurrentToken()) || IsAnnotationStart())
             {
                 iRes = true;
@@ -642,7 +644,7 @@ namespace VelneNo.Syntax.Parsers
                     SyntaxNode2 Attr = null;
 
                     if (!ParseAnnotationArguments(ref Attr, ref eof))
-                        iRes = false;
+                        bFailed = true;
 
                     // eof is false when '@' was not followed by a name, as in "@interface". The
                     // loop stops and leaves '@' unconsumed, so ParseAnnotationType can take it.
@@ -659,7 +661,7 @@ namespace VelneNo.Syntax.Parsers
                 }
             }
 			
-            return iRes;
+            return iRes && !bFailed;
         }
 
         protected virtual bool IsAnnotationStart()
@@ -1734,8 +1736,10 @@ namespace VelneNo.Syntax.Parsers
             bool iRes = false;
 
             SyntaxNode2 aNode = new SyntaxNode(CurrentPosition(), CurrentText(), NodeForEachVariable);
+            bool bTyped = false;
 
             NodeStack().Push(aNode);
+            PushAnchor();
             try
             {
                 NodeCollection Modifier = null;
@@ -1749,6 +1753,7 @@ namespace VelneNo.Syntax.Parsers
                 if (ReadArrayType(out strType) && ReadIdentifier(out strName))
                 {
                     iRes = true;
+                    bTyped = true;
                     aNode.SetText(strName);
                     aNode.AddToken(new SyntaxProperty(lPos, Enum.GetName(typeof(NetNodeType), NetNodeType.Type), strType));
 
@@ -1760,6 +1765,7 @@ namespace VelneNo.Syntax.Parsers
             }
             finally
             {
+                PopAnchor(!bTyped);
                 NodeStack().Pop();
             }
 
@@ -1890,8 +1896,9 @@ namespace VelneNo.Syntax.Parsers
                         else
                             iRes = false;
 
-                        if (AcceptTokenCode(TokenOpenParen))
+                        if (CurrentToken() == TokenOpenParen)
                         {
+                            ReadStatement();
                             while (!Eof())
                             {
                                 SyntaxNode2 argument = null;
@@ -1911,8 +1918,6 @@ namespace VelneNo.Syntax.Parsers
                             if (!AcceptToken(CsLexerToken.Close_parens))
                                 iRes = false;
                         }
-                        else
-                            iRes = false;
                     }
                     else
                         bParsed = false;
@@ -1948,10 +1953,9 @@ namespace VelneNo.Syntax.Parsers
             {
                 if (ReadIdentifier(out strName))
                 {
-                    aNode = new SyntaxNode(lPos, strName, NodeAnnotationArgument);
-
                     if (CurrentToken() == TokenAssign)
                     {
+                        aNode = new SyntaxNode(lPos, strName, NodeAnnotationArgument);
                         ReadStatement();
                         bNamed = true;
                     }
