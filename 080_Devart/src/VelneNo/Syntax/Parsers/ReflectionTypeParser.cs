@@ -176,7 +176,7 @@ namespace VelneNo.Syntax.Parsers
 		protected virtual string GetParameterModifier(ParameterInfo parameter)
 		{			
 			if (parameter.IsOut) return "out";
-			else if(parameter.IsRetval) return "ref";
+			else if(parameter.ParameterType.IsByRef) return "ref";
 			return string.Empty;
 		}
 
@@ -832,7 +832,7 @@ namespace VelneNo.Syntax.Parsers
 				// display name. Assembly.Load throws when the name cannot be resolved.
 				FileInfo file = new FileInfo(name);
 				if (file.Exists) 
-					assembly = Assembly.LoadFile(name);
+					assembly = Assembly.LoadFile(file.FullName);
 				else assembly = Assembly.Load(name);
 			}
 			if (assembly != null) this.RegisterAssembly(assembly);
@@ -1100,12 +1100,11 @@ namespace VelneNo.Syntax.Parsers
 						return string.Empty;
 				}
 
-				// Only MethodInfo gets a parameter list, so constructor keys never include one and
-				// match only parameterless constructor entries. A method with no parameters keeps
+				// Methods and constructors get a parameter list. A method with no parameters keeps
 				// its bare name, for example "M:System.Object.ToString".
-				if (member is MethodInfo)
+				if (member is MethodBase)
 				{
-					ParameterInfo[] parameters = ((MethodInfo) member).GetParameters();
+					ParameterInfo[] parameters = ((MethodBase) member).GetParameters();
 					if (parameters.Length > 0)
 					{
 						string parameterList = string.Empty;					
@@ -1123,12 +1122,12 @@ namespace VelneNo.Syntax.Parsers
 				}
 
 				// LookupComment returns empty, not null, when a key is missing, and null only when
-				// the type has no assembly, so the declaring-type and base-type lookups below run
-				// only in that case.
+				// the type has no assembly. The declaring-type lookup runs when the first lookup
+				// yields null or empty; the base-type lookups run only on null.
 				object comment = null;
 				Type type = (member is Type) ? (Type) member : member.ReflectedType;
 				if (type != null) comment = XmlDocComments.LookupComment(kind, type, memberName, suffix);
-				if (comment == null && member.DeclaringType != null) comment = XmlDocComments.LookupComment(kind, member.DeclaringType, memberName, suffix);			
+				if ((comment == null || comment.ToString() == string.Empty) && member.DeclaringType != null) comment = XmlDocComments.LookupComment(kind, member.DeclaringType, memberName, suffix);			
 				// When neither the reflected nor the declaring type yields a comment, walk up the
 				// base-type chain; each step still looks up member.DeclaringType, so every
 				// iteration repeats the same key.
