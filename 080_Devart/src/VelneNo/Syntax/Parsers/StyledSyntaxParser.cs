@@ -451,8 +451,9 @@ namespace VelneNo.Syntax.Parsers
       case NetNodeType.Namespace:
         if (parentType != NetNodeType.Unit && parentType != NetNodeType.Namespace)
         {
-          // An error is recorded here but result is left true, so callers do not see this
-          // placement as a failure.
+          // An error is recorded here and result becomes false, so callers see this placement as
+          // a failure.
+          result=false;
           this.AddGenericError();
           break;
         }
