@@ -1341,8 +1341,10 @@ namespace VelneNo.Syntax.Parsers
 				result = false;
 
 			string suffix;
-			if (!this.ParseArgumentSuffixes(out suffix))
+			if (this.ParseArgumentSuffixes(out suffix))
 				name = name + suffix;
+			else
+				result = false;
 
 			return result;
 		}
@@ -1999,6 +2001,7 @@ namespace VelneNo.Syntax.Parsers
 			finally
 			{
 				this.NodeStack().Pop();
+				this.EndTentativeParse(false);
 			}
 
 			elseNode.Range.SetEnd(TokenStart);
@@ -2463,7 +2466,7 @@ namespace VelneNo.Syntax.Parsers
 				ret = this.ExpectSingleToken((int)VbScriptLexerToken.Wend);
 				this.AdvanceToken();
 
-				if (headerValid)
+				if (headerValid && !ret)
 					_while_node.AddProperty(new SyntaxProperty(TokenStart, Literals.ClosingHintKey,
 							"\r\n" + VbScriptLexerToken.Wend.ToString()));
 
@@ -2865,7 +2868,7 @@ namespace VelneNo.Syntax.Parsers
 				leftOperand = this.CreateNode(this.TokenPosition(), this.TokenString(), 132, leftOperand);
 				this.AdvanceToken();
 
-				SyntaxNode2 rightOperand = new SyntaxNode();
+				SyntaxNode2 rightOperand = null;
 				if (!this.ParseOrExpression(ref rightOperand))
 					result = false;
 
