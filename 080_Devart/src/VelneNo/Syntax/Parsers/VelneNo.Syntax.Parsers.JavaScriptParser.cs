@@ -361,7 +361,13 @@ namespace VelneNo.Syntax.Parsers
 					if (LookAheadChar() == '=')
 					{
 						this.tokenizerPosition += 1;
-						tokenId = JavaScriptLexerToken.Op_ne;
+						if (LookAheadChar() == '=')
+						{
+							this.tokenizerPosition += 1;
+							tokenId = JavaScriptLexerToken.Op_op_ne;
+						}
+						else
+							tokenId = JavaScriptLexerToken.Op_ne;
 					}
 					else
 						tokenId = JavaScriptLexerToken.Bang;
@@ -506,6 +512,8 @@ namespace VelneNo.Syntax.Parsers
 						else
 							tokenizerPosition += 1;
 					}
+					else
+						tokenizerPosition += 1;
 					tokenId = (int)JavaScriptLexerToken.Float_Literal;
 				}
 			}
@@ -851,9 +859,9 @@ namespace VelneNo.Syntax.Parsers
 			found = node != null ? CompletionResolver.FindEnclosingType(node) : null;
 			if (found != null)
 			{
-				NodeAnnotation blockStart = node.FindAnnotation(Literals.BlockStartKey);
-				location = blockStart != null ? blockStart.Location() : node.StartPoint();
-				return node;
+				NodeAnnotation blockStart = found.FindAnnotation(Literals.BlockStartKey);
+				location = blockStart != null ? blockStart.Location() : found.StartPoint();
+				return found;
 			}
 			return null;
 		}
@@ -1962,10 +1970,16 @@ namespace VelneNo.Syntax.Parsers
 					if (!ParseCatchClause())
 						result = false;
 				}
-				else
+				else if (TokenId() != (int)JavaScriptLexerToken.Finally)
 				{
 					ReportUnexpectedToken((int)JavaScriptLexerToken.Catch);
 					result = false;
+				}
+				if (TokenId() == (int)JavaScriptLexerToken.Finally)
+				{
+					AdvanceToken();
+					if (!ParseBlock())
+						result = false;
 				}
 			}
 			finally
@@ -2414,14 +2428,14 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual bool ParsePostIncrement(ref SyntaxNode2 relatedNode)
 		{
-			relatedNode = new SyntaxNode(CurrTokenPoint(), CurrTokenString(), 163);
+			relatedNode = CreateChildNode(CurrTokenPoint(), CurrTokenString(), 163, relatedNode);
 			AdvanceToken();
 			return true;
 		}
 
 		protected virtual bool ParsePostDecrement(ref SyntaxNode2 relatedNode)
 		{
-			relatedNode = new SyntaxNode(CurrTokenPoint(), CurrTokenString(), 164);
+			relatedNode = CreateChildNode(CurrTokenPoint(), CurrTokenString(), 164, relatedNode);
 			AdvanceToken();
 			return true;
 		}
@@ -2501,10 +2515,10 @@ namespace VelneNo.Syntax.Parsers
 			bool result = true;
 			relatedNode = new SyntaxNode(CurrTokenPoint(), string.Empty, 179);
 			AdvanceToken();
-			while (!IsEOF())
+			while (!IsEOF() && TokenId() != (int)JavaScriptLexerToken.Close_brace)
 			{
 				// Each property node holds the key expression and then the value expression. An
-				// empty "{}" reports a missing key and ':' before the closing brace is matched.
+				// empty "{}" reads no property and goes straight to the closing brace.
 				SyntaxNode2 property = new SyntaxNode(CurrTokenPoint(), string.Empty, 13);
 				relatedNode.AddChild(property);
 				SyntaxNode2 part = null;
