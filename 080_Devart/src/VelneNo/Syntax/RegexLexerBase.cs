@@ -667,9 +667,23 @@ namespace VelneNo.Syntax
 
 									this.GetFormatter().BuildList(run, point, list, info, name, flags, ref selected);
 
+									object selectedItem = selected >= 0 && selected < list.Count ? list.GetItemAt(selected) : null;
+
 									// The list must be sorted first: FindItemIndex reads positions
 									// from the list as it now stands, and cw receives one of them.
 									this.SortTokens(list);
+
+									if (selectedItem != null)
+									{
+										for (int i = 0; i < list.Count; i++)
+										{
+											if (object.ReferenceEquals(list.GetItemAt(i), selectedItem))
+											{
+												selected = i;
+												break;
+											}
+										}
+									}
 
 									if (!isText && list.Count > 0)
 									{
