@@ -140,10 +140,13 @@ internal class SyntaxCategory : ILexer, ICloneable
     }
     set
     {
-      IEntry entry;
-      this.TryGetItem(name, out entry);
-      // Only the local variable is reassigned, so the setter leaves the items array unchanged.
-      entry = value;
+      // The first style with a matching name is replaced; nothing changes when no style matches.
+      for (int i = 0; i < this.items.Length; i++) {
+        if (this.items[i].Name == name) {
+          this.items[i] = (SyntaxStyle)value;
+          return;
+        }
+      }
     }
   }
 
@@ -164,9 +167,12 @@ internal class SyntaxCategory : ILexer, ICloneable
     result.title = this.title;
     result.active = this.active;
     result.items = copies;
-    // The font is cloned and assigned through the property, which also sets the clone's name, size
-    // and style fields from it.
+    // The font is cloned and assigned through the property; the name, size and style fields are then
+    // copied from the source so they match it.
     result.Font = (Font)this.Font.Clone();
+    result.FontFamilyName = this.FontFamilyName;
+    result.EmSize = this.EmSize;
+    result.DefaultStyle = this.DefaultStyle;
     return result;
   }
 } // class SyntaxCategory
