@@ -164,7 +164,7 @@ namespace VelneNo.Syntax
 						continue;
 					}
 
-					((SyntaxNode)element).RemoveIntersecting(rectangle, comparer);
+					if (((SyntaxNode)element).RemoveIntersecting(rectangle, comparer)) rval = true;
 				}
 			}
 			
