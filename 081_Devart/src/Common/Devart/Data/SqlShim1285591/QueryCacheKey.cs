@@ -47,12 +47,23 @@ namespace Devart.Common.Devart.Data.SqlShim1285591
     }
 
     /// <summary>
-    /// Base hashing is identity-based, so equal keys do not share a hash code and won't match in a
+    /// Hashing uses the readonly options only, so equal keys share a hash code and match in a
     /// dictionary.
     /// </summary>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked
+      {
+        int hash = fetchSize;
+        hash = hash * 31 + isCached.GetHashCode();
+        hash = hash * 31 + timeout.GetHashCode();
+        hash = hash * 31 + startRow;
+        hash = hash * 31 + rowLimit;
+        hash = hash * 31 + isForwardOnly.GetHashCode();
+        hash = hash * 31 + isExclusive.GetHashCode();
+        hash = hash * 31 + hasTimeout.GetHashCode();
+        return hash;
+      }
     }
 
     public int FetchSize
