@@ -209,7 +209,7 @@ namespace Devart.Data.BigQuery
     {
       System.Func<bool> fn = () =>
         {
-          string uriString = string.Format("https://www.googleapis.com/storage/v1/b/{0}/o/{1}", System.Uri.EscapeUriString(bucketName), System.Uri.EscapeUriString(objectName));
+          string uriString = string.Format("https://www.googleapis.com/storage/v1/b/{0}/o/{1}", System.Uri.EscapeUriString(bucketName), System.Uri.EscapeDataString(objectName));
           Client.SendRequest(uriString, "DELETE", null, null, null, authenticator);
           return true;
         };
@@ -242,7 +242,7 @@ namespace Devart.Data.BigQuery
         this.ExecuteWithRetry<bool>(action);
       }
       Dictionary<string, string> dictionary = new Dictionary<string, string>();
-      long num2 = 0L;
+      long num2 = -1L;
       while (true)
       {
         System.Func<bool> fn = () =>
@@ -263,13 +263,13 @@ namespace Devart.Data.BigQuery
             throw;
           if (!this.IsTransientError(ex))
             throw;
-          // Returns the end of the range the server has, 0 when it reports nothing, and -1 when
-          // its Range header cannot be read. A -1 is below any earlier offset, so the error is
+          // Returns the offset after the range the server has, 0 when it reports nothing, and -1 when
+          // its Range header cannot be read. A -1 is never past the last resume point, so the error is
           // rethrown.
           long num3 = this.QueryUploadedRange(text, num);
-          // Resumes only if the server's progress has not gone backwards from the last resume
+          // Resumes only if the server's progress has moved forward from the last resume
           // point.
-          if (num3 >= num2)
+          if (num3 > num2)
           {
             num2 = num3;
             content.Seek(num2, SeekOrigin.Begin);
@@ -333,14 +333,14 @@ namespace Devart.Data.BigQuery
       }
       if (!string.IsNullOrEmpty(range))
       {
-        // Takes the number after the dash, so "bytes=0-524287" gives 524287.
+        // Takes the number after the dash plus one, so "bytes=0-524287" gives 524288.
         int num = range.IndexOf('-');
         if (num > 0 && num < range.Length - 1)
         {
           string s = range.Substring(num + 1);
           long result = 0L;
           if (long.TryParse(s, out result))
-            return result;
+            return result + 1L;
         }
       }
       return -1L;
