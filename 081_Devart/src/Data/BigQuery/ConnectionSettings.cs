@@ -219,7 +219,7 @@ namespace Devart.Data.BigQuery
 
 		public override int GetHashCode()
 		{
-			return ((((base.GetHashCode() | this.refreshToken.GetHashCode()) | this.clientId.GetHashCode()) | this.clientSecret.GetHashCode()) | this.projectId.GetHashCode()) | this.dataSetId.GetHashCode() | this.useLegacySql.GetHashCode() | (this.primaryKeyColumn ?? "").GetHashCode() | this.defaultBucket.GetHashCode();
+			return ((((base.GetHashCode() | this.refreshToken.GetHashCode()) | this.clientId.GetHashCode()) | this.clientSecret.GetHashCode()) | this.projectId.GetHashCode()) | this.dataSetId.GetHashCode() | this.useLegacySql.GetHashCode() | StringComparer.OrdinalIgnoreCase.GetHashCode(this.primaryKeyColumn ?? "") | StringComparer.OrdinalIgnoreCase.GetHashCode(this.defaultBucket);
 		}
 	}
 }
