@@ -174,6 +174,14 @@ namespace Tests
       Assert.Contains("Lookup", fired.Last());
       Assert.Contains("for BigCommerce is not installed", Assert.ThrowsAny<Exception>(() => design.AcquireConnections(null)).Message);
     }
+
+    [Fact]
+    public void TheIntegrationServicesManagerKeepsItsTokenWhenItsConnectionStringIsSetAgain()
+    {
+      var manager = new Devart.SSIS.Bigcommerce.BigcommerceConnectionManager { AuthenticationType = Devart.Data.Bigcommerce.AuthenticationType.Basic, Server = "http://127.0.0.1:" + port + "/", UserId = "u", AuthenticationToken = "t" };
+      manager.ConnectionString = manager.ConnectionString; // handed back without the token, as a package expression does
+      Assert.Equal(DTSExecResult.Success, manager.Validate(null));
+    }
     // The host's run of a destination or lookup over one buffer, begun behind the licence check: the connection that
     // AcquireConnections opens after it is handed in, the buffer's columns found by their lineage ids.
     internal static void Hand(Devart.SSIS.SqlShim.BaseComponent component, IDbConnection connection) =>

@@ -155,15 +155,18 @@ namespace Devart.SSIS.Bigcommerce
 
 		protected override void UpdateConnectionString(string value)
 		{
+			var authenticationToken = LocalAuthenticationToken;
+			var clientId = LocalClientId;
+			var accessToken = LocalAccessToken;
 			ConnectionStringBuilder.ConnectionString = value;
 			// An incoming connection string with a secret left empty does not clear the value
 			// already held; only a non-empty secret overwrites it.
-			if (!(ConnectionStringBuilder.AuthenticationToken == String.Empty))
-				AuthenticationToken = ConnectionStringBuilder.AuthenticationToken;
-			if (!(ConnectionStringBuilder.ClientId == String.Empty))
-				ClientId = ConnectionStringBuilder.ClientId;
-			if (!(ConnectionStringBuilder.AccessToken == String.Empty))
-				AccessToken = ConnectionStringBuilder.AccessToken;
+			if (ConnectionStringBuilder.AuthenticationToken == String.Empty)
+				AuthenticationToken = authenticationToken;
+			if (ConnectionStringBuilder.ClientId == String.Empty)
+				ClientId = clientId;
+			if (ConnectionStringBuilder.AccessToken == String.Empty)
+				AccessToken = accessToken;
 		}
 
 		protected override string GetConnectionString()
