@@ -382,7 +382,7 @@ namespace Devart.Shell
         if (pane.Position < 0)
           index = sortedPanes.Count;
         else
-          while (index < sortedPanes.Count && pane.Position >= sortedPanes[index].Position)
+          while (index < sortedPanes.Count && sortedPanes[index].Position >= 0 && pane.Position >= sortedPanes[index].Position)
             index++;
 
         sortedPanes.Insert(index, pane);
