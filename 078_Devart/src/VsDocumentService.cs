@@ -257,6 +257,8 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 					index = int.Parse(moniker.Substring(i, flag - i));
 					moniker = moniker.Remove(i, flag - i).Insert(i, "<name>");
 				}
+				else
+					moniker = moniker.Insert(i, "<name>");
 				is1 = i;
 			}
 
