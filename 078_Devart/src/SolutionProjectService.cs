@@ -131,6 +131,10 @@ internal sealed class SolutionProjectService : AbstractProjectService, IProjectU
 		{
 			return 0;
 		}
+		if (selectionContainerPtr != IntPtr.Zero)
+			Marshal.Release(selectionContainerPtr);
+		if (hierarchyPtr != IntPtr.Zero)
+			Marshal.Release(hierarchyPtr);
 		int count = 0;
 		// A multi-selection is present only when more than one item is selected. Items whose
 		// hierarchy gives no name are not counted.
@@ -182,7 +186,7 @@ internal sealed class SolutionProjectService : AbstractProjectService, IProjectU
 		{
 			return false;
 		}
-		foreach (EventHandler<ProjectUpdateStartingEventArgs> eventHandler in updateStarting)
+		foreach (EventHandler<ProjectUpdateStartingEventArgs> eventHandler in updateStarting.ToArray())
 		{
 			eventHandler(this, e);
 			if (e.Cancel)
