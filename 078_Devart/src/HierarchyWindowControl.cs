@@ -53,11 +53,11 @@ internal class HierarchyWindowControl : Control, IHierarchyWindow
 			return false;
 
 		bool succeeded = solutionExplorer.ExpandItem(hierarchy, itemId, flags) >= 0;
-		// Flag masks 15 and 3 decide which events follow a successful call; an event fires only
-		// when the window call returned a non-negative result.
-		if (succeeded && ((int)flags & 15) != 0 && SelectionChanged != null)
+		// Select and unselect requests raise SelectionChanged, expand and collapse requests
+		// NodeStateChanged; an event fires only when the window call returned a non-negative result.
+		if (succeeded && (flags == EXPANDFLAGS.EXPF_SelectItem || flags == EXPANDFLAGS.EXPF_AddSelectItem || flags == EXPANDFLAGS.EXPF_UnSelectItem) && SelectionChanged != null)
 			SelectionChanged(this, null);
-		if (succeeded && ((int)flags & 3) != 0 && NodeStateChanged != null)
+		if (succeeded && (flags == EXPANDFLAGS.EXPF_ExpandFolder || flags == EXPANDFLAGS.EXPF_CollapseFolder) && NodeStateChanged != null)
 			NodeStateChanged(this, new NodeStateChangeEventArgs(node, CheckState.Unchecked, null));
 		return succeeded;
 	}
