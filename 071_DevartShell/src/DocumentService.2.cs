@@ -928,9 +928,9 @@ namespace Devart.Shell
 				#region Set new moniker if necessary
 				string oldMoniker = document.Moniker;
 				IPersistFileFormat persistFileFormat = document as IPersistFileFormat;
-				// New file-backed documents are given a moniker in the default directory that
-				// keeps their current file name.
-				if (persistFileFormat != null && document.IsNew)
+				// New file-backed documents without a target name from the caller are given a
+				// moniker in the default directory that keeps their current file name.
+				if (persistFileFormat != null && document.IsNew && string.IsNullOrEmpty(newMoniker))
 					newMoniker = Path.Combine(defaultDirectory, Path.GetFileName(document.Moniker));
 				#endregion
 
