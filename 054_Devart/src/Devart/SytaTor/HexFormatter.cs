@@ -355,7 +355,7 @@ namespace Devart.SytaTor
 		private char MakePrintableChar(char ch)
 		{
 			byte ascii_code = Encoding.ASCII.GetBytes(new char[] { ch })[0];
-			if (ascii_code < 32 || ascii_code > 127)
+			if (ascii_code < 32 || ascii_code >= 127)
 				return _substitutionChar;
 			return ch;
 		}

@@ -213,7 +213,7 @@ namespace Devart.Shell {
 		}
 		private char ConvertCharacter(char c) {
 			byte b = Encoding.ASCII.GetBytes(new char[] { c })[0];
-			if (b < ' ' || b > '\x7F') {
+			if (b < ' ' || b >= '\x7F') {
 				return PlaceHolder;
 			} else {
 				return c;

@@ -256,9 +256,9 @@ internal sealed class HexFormatter: IDisposable {
 
   private char ToPrintable(char c) {
     byte code = Encoding.ASCII.GetBytes(new char[] {c}) [0];
-    // Control codes, and anything outside 32 through 127 after ASCII conversion, are shown as the
+    // Control codes, DEL included, and anything outside 32 through 126 after ASCII conversion, are shown as the
     // placeholder character.
-    if (code < 32 || code > 127) {
+    if (code < 32 || code >= 127) {
       return unprintableChar;
     }
     return c;
