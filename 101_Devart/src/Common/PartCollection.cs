@@ -69,9 +69,8 @@ namespace Devart.Common
 
 		public NamePart AddQualifiedQuoted(string database, string schema, string name, string alias, bool quote)
 		{
-			// Quoting wraps every field, empty ones too, so an empty alias turns into a bare pair
-			// of quotes that rendering will emit.
-			NamePart part = new NamePart((quote ? this.Quote(database) : database), (quote ? this.Quote(schema) : schema), (quote ? this.Quote(name) : name), (quote ? this.Quote(alias) : alias));
+			// Quoting wraps the name and every other field that is not null or empty.
+			NamePart part = new NamePart((quote && !string.IsNullOrEmpty(database) ? this.Quote(database) : database), (quote && !string.IsNullOrEmpty(schema) ? this.Quote(schema) : schema), (quote ? this.Quote(name) : name), (quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias));
 			this.AddPart(part);
 			return part;
 		}
@@ -85,7 +84,7 @@ namespace Devart.Common
 
 		public NamePart AddFullQuoted(string server, string database, string schema, string name, string alias, bool quote)
 		{
-			NamePart part = new NamePart((quote ? this.Quote(server) : server), (quote ? this.Quote(database) : database), (quote ? this.Quote(schema) : schema), (quote ? this.Quote(name) : name), (quote ? this.Quote(alias) : alias));
+			NamePart part = new NamePart((quote && !string.IsNullOrEmpty(server) ? this.Quote(server) : server), (quote && !string.IsNullOrEmpty(database) ? this.Quote(database) : database), (quote && !string.IsNullOrEmpty(schema) ? this.Quote(schema) : schema), (quote ? this.Quote(name) : name), (quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias));
 			this.AddPart(part);
 			return part;
 		}

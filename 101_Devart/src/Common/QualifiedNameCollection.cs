@@ -91,9 +91,8 @@ namespace Devart.Common
 
 		public QualifiedName AddDatabaseNameQuoted(string database, string name, string alias, bool quote)
 		{
-			// With quote set, every part is wrapped, including an empty alias, which then prints
-			// as a bare pair of quotes.
-			QualifiedName qualifiedName = new QualifiedName((quote ? this.Quote(database) : database), (quote ? this.Quote(name) : name), (quote ? this.Quote(alias) : alias));
+			// With quote set, the name and every other part that is not null or empty are wrapped.
+			QualifiedName qualifiedName = new QualifiedName((quote && !string.IsNullOrEmpty(database) ? this.Quote(database) : database), (quote ? this.Quote(name) : name), (quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias));
 			this.AddItem(qualifiedName);
 			return qualifiedName;
 		}
@@ -113,7 +112,7 @@ namespace Devart.Common
 
 		public QualifiedName AddFullNameQuoted(string server, string database, string name, string alias, bool quote)
 		{
-			QualifiedName qualifiedName = new QualifiedName((quote ? this.Quote(server) : server), (quote ? this.Quote(database) : database), (quote ? this.Quote(name) : name), (quote ? this.Quote(alias) : alias));
+			QualifiedName qualifiedName = new QualifiedName((quote && !string.IsNullOrEmpty(server) ? this.Quote(server) : server), (quote && !string.IsNullOrEmpty(database) ? this.Quote(database) : database), (quote ? this.Quote(name) : name), (quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias));
 			this.AddItem(qualifiedName);
 			return qualifiedName;
 		}

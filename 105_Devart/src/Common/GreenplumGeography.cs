@@ -224,7 +224,7 @@ namespace Devart.Common
 
 		public ObjectName2 Create(string schema, string name, string alias, bool quote)
 		{
-			var newTable = new ObjectName2(quote ? Quote(schema) : schema, quote ? Quote(name) : name, quote ? Quote(alias) : alias);
+			var newTable = new ObjectName2(quote && !string.IsNullOrEmpty(schema) ? Quote(schema) : schema, quote ? Quote(name) : name, quote && !string.IsNullOrEmpty(alias) ? Quote(alias) : alias);
 			this.Add(newTable);
 			return newTable;
 		}
@@ -238,7 +238,7 @@ namespace Devart.Common
 
     public ObjectName2 Create(string catalog, string schema, string name, string alias, bool quote)
     {
-      var newTable = new ObjectName2(quote ? Quote(catalog) : catalog, quote ? Quote(schema) : schema, quote ? Quote(name) : name, quote ? Quote(alias) : alias);
+      var newTable = new ObjectName2(quote && !string.IsNullOrEmpty(catalog) ? Quote(catalog) : catalog, quote && !string.IsNullOrEmpty(schema) ? Quote(schema) : schema, quote ? Quote(name) : name, quote && !string.IsNullOrEmpty(alias) ? Quote(alias) : alias);
 			this.Add(newTable);
 			return newTable;
 		}

@@ -61,7 +61,7 @@ namespace Devart.Common {
             return item;
         }
         public SqlIdentifier AddQualified(string catalog, string schema, string table, string name, string alias, bool quote) {
-            SqlIdentifier item = new SqlIdentifier(quote ? this.Quote(catalog) : catalog, quote ? this.Quote(schema) : schema, quote ? this.Quote(table) : table, quote ? this.Quote(name) : name, quote ? this.Quote(alias) : alias);
+            SqlIdentifier item = new SqlIdentifier(quote && !string.IsNullOrEmpty(catalog) ? this.Quote(catalog) : catalog, quote && !string.IsNullOrEmpty(schema) ? this.Quote(schema) : schema, quote && !string.IsNullOrEmpty(table) ? this.Quote(table) : table, quote ? this.Quote(name) : name, quote && !string.IsNullOrEmpty(alias) ? this.Quote(alias) : alias);
             this.AppendItem(item);
             return item;
         }

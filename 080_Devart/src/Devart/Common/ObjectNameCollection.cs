@@ -82,7 +82,7 @@ namespace Devart.Common
 
 		public ObjectName2 CreateItem(string catalog, string schema, string name, string alias, bool quote)
 		{
-			ObjectName2 item = new ObjectName2(quote ? this.QuoteName(catalog) : catalog, quote ? this.QuoteName(schema) : schema, quote ? this.QuoteName(name) : name, quote ? this.QuoteName(alias) : alias);
+			ObjectName2 item = new ObjectName2(quote && !string.IsNullOrEmpty(catalog) ? this.QuoteName(catalog) : catalog, quote && !string.IsNullOrEmpty(schema) ? this.QuoteName(schema) : schema, quote ? this.QuoteName(name) : name, quote && !string.IsNullOrEmpty(alias) ? this.QuoteName(alias) : alias);
 			this.AppendItem(item);
 			return item;
 		}
