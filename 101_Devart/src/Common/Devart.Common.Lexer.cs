@@ -91,7 +91,7 @@ namespace Devart.Common
             blockCommentStart = "/*";
             blockCommentEnd = "*/";
             commentException = null;
-            decimalSeparator = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            decimalSeparator = NumberFormatInfo.InvariantInfo.NumberDecimalSeparator;
             identifierChar1 = '$';
             identifierChar2 = '#';
             nameLength = 3;
@@ -842,7 +842,7 @@ namespace Devart.Common
                         s1 = GetTokenText();
 
                         // Collapses doubled quotes, e.g. it''s becomes it's.
-                        if((options & ParseOptions.DoubledStringQuotes) != 0)
+                        if(s1 != null && (options & ParseOptions.DoubledStringQuotes) != 0)
                             s1 = s1.Replace(new string(quoteChars[i], 2), quoteChars[i].ToString());
                     }
                     else
@@ -900,7 +900,7 @@ namespace Devart.Common
                 }
                 
                 String s = GetTokenText();
-                if(((options & ParseOptions.DoubledIdentifierQuotes) != 0) && q1)
+                if(s != null && ((options & ParseOptions.DoubledIdentifierQuotes) != 0) && q1)
 					s = s.Replace(new string(closingQuote, 2), closingQuote.ToString());
                 return new LexToken(SqlTokenKind.Identifier, s, 0, start, position, lineStart, line, newLineStart, newLine);
             }
@@ -926,9 +926,9 @@ namespace Devart.Common
                     while(char.IsLetterOrDigit(ch) || ch == '_' || ch == this.identifierChar1 || (ch == this.identifierChar2));
                 }
                 String vr = GetTokenText();
-                if((options & ParseOptions.UpperCase) != 0)
+                if(vr != null && (options & ParseOptions.UpperCase) != 0)
                     vr = vr.ToUpper(this.culture);
-                else if((options & ParseOptions.LowerCase) != 0)
+                else if(vr != null && (options & ParseOptions.LowerCase) != 0)
                     vr = vr.ToLower(this.culture);
                 return new LexToken(SqlTokenKind.Identifier, vr, 0, start, position, lineStart, line, newLineStart, newLine);
             }
@@ -998,7 +998,11 @@ namespace Devart.Common
 					if(this.GetDecimalSeparator() == NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
 						number = Convert.ToDecimal(number, NumberFormatInfo.InvariantInfo);
 					else
-					    number = Convert.ToDecimal(number, NumberFormatInfo.CurrentInfo);
+					{
+					    NumberFormatInfo format = (NumberFormatInfo)NumberFormatInfo.InvariantInfo.Clone();
+					    format.NumberDecimalSeparator = this.GetDecimalSeparator();
+					    number = Convert.ToDecimal(number, format);
+					}
                 }
                 catch {}
 
@@ -1070,8 +1074,8 @@ namespace Devart.Common
         }
 
         /// <summary>
-        /// Treats LF, CR, or CRLF as one break. For CRLF the LF is consumed and ch becomes the
-        /// following char.
+        /// Treats LF, CR, or CRLF as one break. For CRLF the break is the LF, which is read after
+        /// the CR, so both chars are kept.
         /// </summary>
         private bool IsNewLine(ref char ch)
         {
@@ -1079,12 +1083,7 @@ namespace Devart.Common
                 return true;
             else if(ch == '\r')
             {
-                if(PeekScanChar() == '\n')
-                {
-                    this.SkipScanChar(1);
-                    ch = this.PeekScanChar(); 
-                }
-                return true;
+                return PeekScanChar() != '\n';
             }
             else
                 return false;
@@ -1281,7 +1280,7 @@ namespace Devart.Common
                     break;
                 default :
                     // Any length above two is rejected.
-                    throw new ArgumentNullException("Lexer does not support more than two custom identifier chars.");
+                    throw new ArgumentException("Lexer does not support more than two custom identifier chars.", "value");
             }
         }
 

@@ -1058,7 +1058,7 @@ namespace Devart.Common {
         string value = GetTokenValue();
         // Doubled quotes are collapsed only when a doubled pair was actually found, which avoids a
         // Replace call for every identifier.
-        if ((this.options & LexerOptions.DoubledIdentifierQuotes) != 0 && isInnerQuoted)
+        if (value != null && (this.options & LexerOptions.DoubledIdentifierQuotes) != 0 && isInnerQuoted)
           value = value.Replace(new string(customQuoteChar, 2), customQuoteChar.ToString());
 
         return new ValueToken(TokenType.Identifier, value, 0, InitialPosition, this.position, LastLine, LastPosition, Line, Position);
