@@ -248,7 +248,7 @@ namespace Devart.Data.Internal.Parser
 			// the flag again.
 			if (ConnectionHelper.g(modifier))
 				return;
-			if (modifier.ToLower() == "distinct")
+			if (modifier.ToLowerInvariant() == "distinct")
 				IsDistinct = true;
 		}
 		

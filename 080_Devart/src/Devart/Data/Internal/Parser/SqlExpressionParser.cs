@@ -492,7 +492,7 @@ namespace Devart.Data.Internal.Parser
 
 		private static BinaryOperation _CreateBinaryOperation(string o)
 		{
-			return binaryOperations[o.ToLower()];			
+			return binaryOperations[o.ToLowerInvariant()];			
 		}
 
 		private static SqlAggregationType _CreateAggregationType(string o)
