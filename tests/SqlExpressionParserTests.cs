@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -72,6 +74,25 @@ namespace Tests
       Assert.Equal("SqlDelete", delete.GetType().Name);
       Assert.Equal("orders", Field(Field(delete, "Table"), "Name"));
       Assert.Equal("SqlBinary", Field(delete, "Where").GetType().Name);
+    }
+
+    [Fact]
+    public void KeywordsAreReadTheSameUnderATurkishCulture()
+    {
+      CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+      try
+      {
+        object select = Parse("SELECT a FROM orders INNER JOIN items ON orders.id = items.id");
+        object union = Parse("SELECT a FROM orders INTERSECT SELECT a FROM items");
+
+        Assert.Equal("Inner", Field(Field(select, "From"), "JoinType").ToString());
+        Assert.Equal("Intersect", Field(union, "UnionType").ToString());
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = culture;
+      }
     }
 
     [Fact]
