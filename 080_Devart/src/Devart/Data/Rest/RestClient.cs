@@ -30,8 +30,8 @@ namespace Devart.Data.Rest
 		public Newtonsoft.Json.Linq.n RequestJsonObject(string url, string method, string contentType, IRestRequestFilter filter = null)
 		{
 			HttpWebResponse response = this.SendRequest(url, method, null, contentType, null, filter);
-			// Any status other than 200 parses leniently: unparsable text becomes an object
-			// holding a "status" field instead of an exception.
+			// A 200 reply parses leniently: unparsable text becomes an object holding a "status"
+			// field instead of an exception. Any other status parses strictly.
 			return this.ParseJsonObject(response, response.StatusCode != HttpStatusCode.OK);
 		}
 
