@@ -96,6 +96,23 @@ namespace Tests
     }
 
     [Fact]
+    public void DistinctOfTheFirstSelectOfAUnionStaysOnIt()
+    {
+      object union = Parse("SELECT DISTINCT a FROM t UNION SELECT b FROM u");
+
+      Assert.Equal("SqlUnion", union.GetType().Name);
+      Assert.True((bool)Field(Field(union, "Left"), "IsDistinct"));
+      Assert.False((bool)Field(Field(union, "Right"), "IsDistinct"));
+    }
+
+    [Fact]
+    public void LikeAndInTakeTheWholeSumOnTheirLeft()
+    {
+      Assert.Equal("SqlLike", Field(Parse("SELECT a FROM t WHERE b + 1 LIKE 'x'"), "Where").GetType().Name);
+      Assert.Equal("SqlIn", Field(Parse("SELECT a FROM t WHERE b + 1 IN (2, 3)"), "Where").GetType().Name);
+    }
+
+    [Fact]
     public void SyntaxErrorIsReportedWithItsPosition()
     {
       InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => Parse("SELECT FROM orders"));
