@@ -267,10 +267,10 @@ namespace Devart.Data.SQLite
 					NativeApi.BindDouble(this, index, Convert.ToDouble(val, CultureInfo.CurrentCulture));
 					break;
 				case DbType.Binary:
-					if (val is SQLiteBlob)
+					if (val is SQLiteBlob && !(val is SQLiteString))
 						NativeApi.BindBlob(this, index, ((SQLiteBlob)val).GetBytes2());
 					else if (val is SQLiteString)
-						NativeApi.BindBlob(this, index, ((SQLiteBlob)val).GetBytes2());
+						NativeApi.BindBlob(this, index, ((SQLiteString)val).GetContentStream().ToArray());
 					else if (val is Guid)
 						NativeApi.BindBlob(this, index, ((Guid)val).ToByteArray());
 					else
