@@ -70,6 +70,52 @@ namespace Tests
     }
 
     [Fact]
+    public void RowsAreSkippedWithoutALimitAndTruncatedToTenDecimals()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        foreach (string text in new[] { "CREATE TABLE n (v INTEGER)", "INSERT INTO n VALUES (1)", "INSERT INTO n VALUES (2)", "INSERT INTO n VALUES (3)" })
+          using (IDbCommand create = Command(connection, text))
+            create.ExecuteNonQuery();
+        // Skip one row, no limit: SQLite takes OFFSET only after a LIMIT.
+        using (IDbCommand select = Command(connection, "SELECT v FROM n ORDER BY v"))
+        using (var reader = (IDataReader)select.GetType().GetMethod("ExecuteSQLiteReader", new[] { typeof(CommandBehavior), typeof(int), typeof(int) })
+          .Invoke(select, new object[] { CommandBehavior.Default, 1, 0 }))
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(2L, Convert.ToInt64(reader.GetValue(0)));
+          Assert.True(reader.Read());
+          Assert.False(reader.Read());
+        }
+        using (IDbCommand truncate = Command(connection, "SELECT Truncate(1.23456789012345, 10)"))
+          Assert.Equal(1.2345678901, Convert.ToDouble(truncate.ExecuteScalar()), 12);
+      }
+    }
+
+    [Fact]
+    public void AMappedColumnIsFilledAgainIntoTheSameColumn()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        foreach (string text in new[] { "CREATE TABLE dept (deptno INTEGER, dname TEXT)", "INSERT INTO dept VALUES (10, 'Accounting')" })
+          using (IDbCommand create = Command(connection, text))
+            create.ExecuteNonQuery();
+        var factory = (System.Data.Common.DbProviderFactory)connection.GetType().Assembly.GetType("Devart.Data.SQLite.SQLiteProviderFactory", true).GetField("Instance").GetValue(null);
+        using (var adapter = factory.CreateDataAdapter())
+        {
+          adapter.SelectCommand = (System.Data.Common.DbCommand)Command(connection, "SELECT deptno, dname FROM dept");
+          adapter.TableMappings.Add("Table", "dept").ColumnMappings.Add("dname", "Name");
+          var data = new DataSet();
+          adapter.Fill(data);
+          adapter.Fill(data);
+          Assert.Equal(new[] { "deptno", "Name" }, new[] { data.Tables["dept"].Columns[0].ColumnName, data.Tables["dept"].Columns[1].ColumnName });
+          Assert.Equal(2, data.Tables["dept"].Columns.Count);
+          Assert.Equal("Accounting", data.Tables["dept"].Rows[0]["Name"]);
+        }
+      }
+    }
+
+    [Fact]
     public void AWrongStatementIsReportedAsAnError()
     {
       using (IDbConnection connection = Connect())
