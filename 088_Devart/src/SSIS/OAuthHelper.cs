@@ -22,15 +22,16 @@ namespace Devart.SSIS
         throw new InvalidOperationException("Authorization failed.");
 
       StringBuilder postData = new StringBuilder();
-      // The Alpha grant endpoint takes a JSON body, the classic one form-encoded fields; values
-      // are inserted without escaping, so content_type must match the branch chosen.
+      // The Alpha grant endpoint takes a JSON body, the classic one form-encoded fields, so
+      // content_type must match the branch chosen. Form values are URL-encoded, except the code,
+      // which comes still encoded from the redirect's query; JSON values go in as they are.
       if (!isAlpha)
       {
         postData.Append("code=").Append(code);
         postData.Append("&grant_type=authorization_code");
-        postData.Append("&client_id=").Append(client_id);
-        postData.Append("&client_secret=").Append(client_secret);
-        postData.Append("&redirect_uri=").Append(redirect_uri);
+        postData.Append("&client_id=").Append(Uri.EscapeDataString(client_id ?? ""));
+        postData.Append("&client_secret=").Append(Uri.EscapeDataString(client_secret ?? ""));
+        postData.Append("&redirect_uri=").Append(Uri.EscapeDataString(redirect_uri ?? ""));
       }
       else
       {

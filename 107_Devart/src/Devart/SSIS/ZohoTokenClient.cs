@@ -33,14 +33,15 @@ namespace Devart.SSIS
                 throw new InvalidOperationException("Authorization failed.");
             var cont = new StringBuilder();
 
-            // Values go in as they are, with no URL or JSON escaping.
+            // Form values are URL-encoded, except the code, which comes still encoded from the
+            // redirect's query; JSON values go in as they are.
             if (!isJsonFormat)
             {
                 cont.Append("code=").Append(authorizationCode);
                 cont.Append("&grant_type=authorization_code");
-                cont.Append("&client_id=").Append(clientId);
-                cont.Append("&client_secret=").Append(clientSecret);
-                cont.Append("&redirect_uri=").Append(redirectUri);
+                cont.Append("&client_id=").Append(Uri.EscapeDataString(clientId ?? ""));
+                cont.Append("&client_secret=").Append(Uri.EscapeDataString(clientSecret ?? ""));
+                cont.Append("&redirect_uri=").Append(Uri.EscapeDataString(redirectUri ?? ""));
             }
             else
             {
