@@ -35,8 +35,8 @@ namespace Devart.SSIS.Common.Design
             if (helper == null) return null;
             // The designer gets package variables and all package connections, so the query can
             // reference them.
-            DesignerBase q = helper.CreateDesigner(provider, metadata, vars, svc.GetConnections(), false);
-            if (q.ShowDialog() == DialogResult.OK) return q.SqlCommand;
+            using (DesignerBase q = helper.CreateDesigner(provider, metadata, vars, svc.GetConnections(), false))
+                if (q.ShowDialog() == DialogResult.OK) return q.SqlCommand;
 
             // Cancelling keeps the previous statement unchanged.
             return value;
