@@ -501,7 +501,7 @@ namespace Devart.SSIS.SqlShim
 					buffer.SetBytes(column, (byte[])value);
 					break;
 				case DataType.DT_NTEXT:
-					buffer.SetString(column, Convert.ToString(value));
+					buffer.AddBlobData(column, System.Text.Encoding.Unicode.GetBytes(Convert.ToString(value)));
 					break;
 				case DataType.DT_R4:
 					buffer.SetSingle(column, Convert.ToSingle(value));
