@@ -479,6 +479,28 @@ namespace Tests
       }
     }
 
+    // The source's statement takes package variables as "<@Name>" tokens: a "<@" that names no variable (here
+    // PostgreSQL's contained-by operator) stays as written, and the tokens after it are still replaced.
+    [Fact]
+    public void TheStatementsVariableTokensAreReplacedPastOneThatNamesNoVariable()
+    {
+      var package = new Package();
+      package.Variables.Add("MaxId", false, "User", 5);
+      Type helpers = typeof(MySqlSource).Assembly.GetType("Devart.SSIS.SqlShim.SsisHelpers", true);
+      object sql = helpers.GetMethod("ReplaceVariableTokens").Invoke(null, new object[] { package.VariableDispenser, "SELECT * FROM t WHERE tags <@ '{a,b}' AND id > <@MaxId>" });
+      Assert.Equal("SELECT * FROM t WHERE tags <@ '{a,b}' AND id > 5", sql);
+    }
+
+    // A date key goes into the cloud lookup's query as an ISO literal with its fraction of a second, which the
+    // providers read alike in every culture.
+    [Fact]
+    public void TheLookupWritesADateKeyAsAnIsoLiteral()
+    {
+      var info = new Devart.SSIS.SqlShim.ColumnInfo { ColumnType = typeof(DateTime) };
+      var valueToString = typeof(Devart.SSIS.SqlShim.LookupComponent).GetMethod("ValueToString", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+      Assert.Equal("'2026-05-06 09:18:52.25'", valueToString.Invoke(new Devart.SSIS.MailChimp.MailChimpLookup(), new object[] { new DateTime(2026, 5, 6, 9, 18, 52, 250), info }));
+    }
+
     [Fact]
     public void TheMailChimpLookupFindsAFolderThroughItsConnectionManager()
     {
