@@ -1087,7 +1087,10 @@ namespace VelneNo.Editor
 					painter.SetBackColor((backBrush is SolidBrush) ? ((SolidBrush)backBrush).Color : Defaults.ControlFaceColor);
 					paintState.Reset();
 					if (owner.PaintDecorations(painter, rect, DrawPhase.Begin2, DrawFlags.Gutter, paintState))
+					{
+						owner.PaintDecorations(painter, rect, DrawPhase.End2, DrawFlags.Gutter, paintState);
 						return;
+					}
 
 					DrawLines(painter, new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height), line);
 					int width = GetFullImagesWidth() - GetAnnotationAreaWidth();

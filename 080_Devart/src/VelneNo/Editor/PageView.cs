@@ -200,8 +200,8 @@ namespace VelneNo.Editor
                         if (!editor.PaintDecorations(canvas, rectangle, DrawPhase.Begin2, DrawFlags.x, state))
                         {
                             canvas.o8(rectangle.Left, rectangle.Bottom - 1, rectangle.Right - 1, rectangle.Bottom - 1, this.document.BorderColor(), 1, System.Drawing.Drawing2D.DashStyle.Dot);
-                            editor.PaintDecorations(canvas, rectangle, DrawPhase.End2, DrawFlags.x, state);
                         }
+                        editor.PaintDecorations(canvas, rectangle, DrawPhase.End2, DrawFlags.x, state);
                     }
                 }
                 else
@@ -249,8 +249,8 @@ namespace VelneNo.Editor
                             rectangle4 = new Rectangle(num2, Math.Min(rectangle.Bottom + this.footerBand.av9().Y, rectangle2.Bottom - this.footerBand.av7().Height), num3 - num2, this.footerBand.av7().Height);
                             this.footerBand.avt(canvas, rectangle4, this.PageIndex, this.document.PageCount(), this.showHeader);
                         }
-                        editor.PaintDecorations(canvas, rectangle2, DrawPhase.End2, DrawFlags.x, state);
                     }
+                    editor.PaintDecorations(canvas, rectangle2, DrawPhase.End2, DrawFlags.x, state);
                     // The text is always drawn at scale 1, whether or not a decoration handler
                     // took over the frame drawing.
                     editor.a(canvas, this.gap, new Rectangle(0, 0, rectangle.Width, rectangle.Height), rectangle.Location, 1f, 1f, true, false);
