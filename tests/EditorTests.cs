@@ -69,5 +69,25 @@ namespace Tests
       document.GetType().GetMethod("Initialize").Invoke(document, new object[] { edit, false });
       Assert.Equal(edit.Text, ((Control)document.GetType().GetProperty("PrintEdit").GetValue(document)).Text);
     }
+
+    [Fact]
+    public void APrintCountsAPageForTheLastLine()
+    {
+      // One line more than a page holds takes a second page, so the last line is printed.
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      object printing = edit.GetType().GetProperty("Printing").GetValue(edit);
+      object document = printing.GetType().GetProperty("PrintDocument").GetValue(printing);
+      MethodInfo count = Array.Find(document.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic),
+        m => m.Name == "CalculatePageCount" && m.GetParameters().Length == 3);
+      var page = new Rectangle(0, 0, 600, 200);
+      document.GetType().GetMethod("Initialize").Invoke(document, new object[] { edit, false });
+      object[] args = { document.GetType().GetProperty("PrintEdit").GetValue(document), page, 0 };
+      count.Invoke(document, args);
+      int linesPerPage = (int)args[2];
+      edit.Text = string.Join("\n", Array.ConvertAll(new int[linesPerPage + 1], i => "select 1;"));
+      document.GetType().GetMethod("Initialize").Invoke(document, new object[] { edit, false });
+      args = new object[] { document.GetType().GetProperty("PrintEdit").GetValue(document), page, 0 };
+      Assert.Equal(2, count.Invoke(document, args));
+    }
   }
 }
