@@ -130,7 +130,7 @@ namespace VelneNo.Editor {
             base.OnFontChanged(e);
             this.graphicsContext.Reset();
             this.graphicsContext.SetFont(this.Font);
-            this.UpdateLayout();
+            this.RefreshAndSelect(this.SelectedIndex);
         }
 
         protected override void OnKeyDown(KeyEventArgs e) {
