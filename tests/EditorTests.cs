@@ -89,5 +89,35 @@ namespace Tests
       args = new object[] { document.GetType().GetProperty("PrintEdit").GetValue(document), page, 0 };
       Assert.Equal(2, count.Invoke(document, args));
     }
+
+    [Fact]
+    public void TheDisplayLinesEnumerateFromTheFirstLineEachTime()
+    {
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      edit.Text = "select 1;\nselect 2;";
+      var lines = (System.Collections.IEnumerable)edit.GetType().GetProperty("DisplayLines").GetValue(edit);
+      for (int pass = 0; pass < 2; pass++)
+        Assert.Equal(new[] { "select 1;", "select 2;" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<string>(lines)));
+    }
+
+    [Fact]
+    public void ASelectionThatEndsOnALockedLineCannotBeCutOrPastedOver()
+    {
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      using (var form = new Form { Size = new Size(400, 200) })
+      {
+        edit.Dock = DockStyle.Fill;
+        form.Controls.Add(edit);
+        form.Show();
+        edit.Text = "select 1;\nselect 2;\nselect 3;";
+        object document = Call(edit, "GetDocument");
+        document.GetType().GetMethod("SetLineLocked").Invoke(document, new object[] { 1, true });
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Home));
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Down));
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Right));
+        object selection = Call(edit, "GetSelection");
+        Assert.False((bool)selection.GetType().GetMethod("CanPasteSelection").Invoke(selection, null));
+      }
+    }
   }
 }
