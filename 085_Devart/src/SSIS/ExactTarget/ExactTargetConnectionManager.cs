@@ -263,18 +263,20 @@ namespace Devart.SSIS.ExactTarget
       // since VS 2008 does not read the persisted ConnectionString property when
       // opening the SSIS Data Flow editor.
 
+      var password = LocalPassword;
+      var appClientSecret = LocalAppClientSecret;
       // The builder's connection string may not contain the password and the app client secret
       ConnectionStringBuilder.ConnectionString = value;
 
       // An incoming string without a password leaves the stored password as it is, so importing a
       // masked or secret-free string never erases a password loaded from the Sensitive XML entry.
-      if (ConnectionStringBuilder.Password != string.Empty)
-        Password = ConnectionStringBuilder.Password;
+      if (ConnectionStringBuilder.Password == string.Empty)
+        Password = password;
 
       // Same rule for the client secret: an empty value in the imported string keeps the current
       // secret.
-      if (ConnectionStringBuilder.AppClientSecret != string.Empty)
-        AppClientSecret = ConnectionStringBuilder.AppClientSecret;
+      if (ConnectionStringBuilder.AppClientSecret == string.Empty)
+        AppClientSecret = appClientSecret;
     }
 
     protected override string GetConnectionString()

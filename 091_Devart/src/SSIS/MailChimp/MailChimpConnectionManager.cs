@@ -100,10 +100,11 @@ namespace Devart.SSIS.MailChimp
     /// </summary>
     protected override void UpdateConnectionString(string value)
     {
+      var apiKey = APIKey;
       ConnectionStringBuilder.ConnectionString = value;
 
-      if (ConnectionStringBuilder.APIKey != string.Empty)
-        this.APIKey = ConnectionStringBuilder.APIKey;
+      if (ConnectionStringBuilder.APIKey == string.Empty)
+        this.APIKey = apiKey;
       this.APIVersion = ConnectionStringBuilder.APIVersion;
     }
 

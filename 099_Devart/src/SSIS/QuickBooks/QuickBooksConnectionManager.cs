@@ -148,15 +148,19 @@ namespace Devart.SSIS.QuickBooks
     /// </summary>
     protected override void UpdateConnectionString(string value)
     {
+      var accessToken = this.AccessToken;
+      var accessTokenSecret = this.AccessTokenSecret;
+      var consumerKey = this.ConsumerKey;
+      var consumerSecret = this.ConsumerSecret;
       this.ConnectionStringBuilder.ConnectionString = value;
-      if (this.ConnectionStringBuilder.AccessToken != string.Empty)
-        this.AccessToken = this.ConnectionStringBuilder.AccessToken;
-      if (this.ConnectionStringBuilder.AccessTokenSecret != string.Empty)
-        this.AccessTokenSecret = this.ConnectionStringBuilder.AccessTokenSecret;
-      if (this.ConnectionStringBuilder.ConsumerKey != string.Empty)
-        this.ConsumerKey = this.ConnectionStringBuilder.ConsumerKey;
-      if (this.ConnectionStringBuilder.ConsumerSecret != string.Empty)
-        this.ConsumerSecret = this.ConnectionStringBuilder.ConsumerSecret;
+      if (this.ConnectionStringBuilder.AccessToken == string.Empty)
+        this.AccessToken = accessToken;
+      if (this.ConnectionStringBuilder.AccessTokenSecret == string.Empty)
+        this.AccessTokenSecret = accessTokenSecret;
+      if (this.ConnectionStringBuilder.ConsumerKey == string.Empty)
+        this.ConsumerKey = consumerKey;
+      if (this.ConnectionStringBuilder.ConsumerSecret == string.Empty)
+        this.ConsumerSecret = consumerSecret;
     }
 
     /// <summary>

@@ -284,19 +284,25 @@ namespace Devart.SSIS.Salesforce
         /// </summary>
         protected override void UpdateConnectionString(string value)
         {
+            var password = LocalPassword;
+            var securityToken = LocalSecurityToken;
+            var proxyPassword = LocalProxyPassword;
+            var clientId = LocalClientId;
+            var clientSecret = LocalClientSecret;
+            var refreshToken = LocalRefreshToken;
             ConnectionStringBuilder.ConnectionString = value;
-            if (ConnectionStringBuilder.Password != string.Empty)
-                Password = ConnectionStringBuilder.Password;
-            if (ConnectionStringBuilder.SecurityToken != string.Empty)
-                SecurityToken = ConnectionStringBuilder.SecurityToken;
-            if (ConnectionStringBuilder.ProxyPassword != string.Empty)
-                ProxyPassword = ConnectionStringBuilder.ProxyPassword;
-            if (ConnectionStringBuilder.ClientId != string.Empty)
-                ClientId = ConnectionStringBuilder.ClientId;
-            if (ConnectionStringBuilder.ClientSecret != string.Empty)
-                ClientSecret = ConnectionStringBuilder.ClientSecret;
-            if (ConnectionStringBuilder.RefreshToken != string.Empty)
-                RefreshToken = ConnectionStringBuilder.RefreshToken;
+            if (ConnectionStringBuilder.Password == string.Empty)
+                Password = password;
+            if (ConnectionStringBuilder.SecurityToken == string.Empty)
+                SecurityToken = securityToken;
+            if (ConnectionStringBuilder.ProxyPassword == string.Empty)
+                ProxyPassword = proxyPassword;
+            if (ConnectionStringBuilder.ClientId == string.Empty)
+                ClientId = clientId;
+            if (ConnectionStringBuilder.ClientSecret == string.Empty)
+                ClientSecret = clientSecret;
+            if (ConnectionStringBuilder.RefreshToken == string.Empty)
+                RefreshToken = refreshToken;
         }
 
         /// <summary>

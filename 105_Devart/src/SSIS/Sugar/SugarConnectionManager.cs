@@ -106,9 +106,10 @@ namespace Devart.SSIS.Sugar
 		/// </summary>
 		protected override void UpdateConnectionString(string value)
 		{
+			var password = Password;
 			this.ConnectionStringBuilder.ConnectionString = value;
-			if (ConnectionStringBuilder.Password != string.Empty)
-				Password = ConnectionStringBuilder.Password;
+			if (ConnectionStringBuilder.Password == string.Empty)
+				Password = password;
 		}
 
 		/// <summary>

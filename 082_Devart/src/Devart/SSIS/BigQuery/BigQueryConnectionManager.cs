@@ -143,13 +143,16 @@ namespace Devart.SSIS.BigQuery
         /// </summary>
         protected override void UpdateConnectionString(string value)
         {
+            var clientId = ClientId;
+            var clientSecret = ClientSecret;
+            var refreshToken = RefreshToken;
             ConnectionStringBuilder.ConnectionString = value;
-            if (ConnectionStringBuilder.ClientId != string.Empty)
-                ClientId = ConnectionStringBuilder.ClientId;
-            if (ConnectionStringBuilder.ClientSecret != string.Empty)
-                ClientSecret = ConnectionStringBuilder.ClientSecret;
-            if (ConnectionStringBuilder.RefreshToken != string.Empty)
-                RefreshToken = ConnectionStringBuilder.RefreshToken;
+            if (ConnectionStringBuilder.ClientId == string.Empty)
+                ClientId = clientId;
+            if (ConnectionStringBuilder.ClientSecret == string.Empty)
+                ClientSecret = clientSecret;
+            if (ConnectionStringBuilder.RefreshToken == string.Empty)
+                RefreshToken = refreshToken;
         }
 
         /// <summary>

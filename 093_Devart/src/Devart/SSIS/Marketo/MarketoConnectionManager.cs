@@ -104,16 +104,19 @@ namespace Devart.SSIS.Marketo
     /// </summary>
     protected override void UpdateConnectionString(string value)
     {
+      var clientId = ClientId;
+      var clientSecret = ClientSecret;
+      var domain = Domain;
       ConnectionStringBuilder.ConnectionString = value;
 
-      if (ConnectionStringBuilder.ClientId != string.Empty)
-        ClientId = ConnectionStringBuilder.ClientId;
+      if (ConnectionStringBuilder.ClientId == string.Empty)
+        ClientId = clientId;
 
-      if (ConnectionStringBuilder.ClientSecret != string.Empty)
-        ClientSecret = ConnectionStringBuilder.ClientSecret;
+      if (ConnectionStringBuilder.ClientSecret == string.Empty)
+        ClientSecret = clientSecret;
 
-      if (ConnectionStringBuilder.Domain != string.Empty)
-        Domain = ConnectionStringBuilder.Domain;
+      if (ConnectionStringBuilder.Domain == string.Empty)
+        Domain = domain;
 
       UseBulkExtract = ConnectionStringBuilder.UseBulkExtract;
     }
