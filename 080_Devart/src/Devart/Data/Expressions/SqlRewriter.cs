@@ -259,6 +259,7 @@ namespace Devart.Data.Expressions {
 
 		internal virtual SqlNode VisitColumnDeclaration(SqlColumnDeclaration declaration) {
 			SqlColumnDeclaration val = new SqlColumnDeclaration(declaration.Name, declaration.DataType, declaration.Key, declaration.NotNull);
+			val.Unique = declaration.Unique;
 			val.Precision = declaration.Precision;
 			val.Scale = declaration.Scale;
 			val.Length = declaration.Length;
@@ -334,6 +335,8 @@ namespace Devart.Data.Expressions {
 		internal virtual SqlNode VisitStoredProcedure(SqlStoredProcedure expr) {
 			SqlStoredProcedure val = new SqlStoredProcedure();
 			val.Name = expr.Name;
+			if (expr.Arguments == null)
+				return (SqlNode)val;
 			val.Arguments = new List<SqlNode>(expr.Arguments.Count);
 			for (int i = 0; i < expr.Arguments.Count; i++) {
 				val.Arguments.Add(Visit(expr.Arguments[i]));
