@@ -71,6 +71,40 @@ namespace Tests
       }
     }
 
+    // A server setting with a path keeps its port when the path is cut off.
+    [Fact]
+    public void ServerWithAPathKeepsItsPort()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Bigcommerce.BigcommerceConnection2", true);
+      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + "/shop/;User Id=u;Authentication Token=t;Authentication Type=Basic"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        connection.Open();
+        command.CommandText = "SELECT Id FROM Products WHERE Name = 'Desk'";
+        Assert.Equal(2L, Convert.ToInt64(command.ExecuteScalar()));
+      }
+    }
+
+    // The columns of a star over a UNION in FROM belong to the UNION's alias (the last ones here), so a join beside it
+    // reads them.
+    [Fact]
+    public void StarOverAUnionJoinedToATableReadsTheUnionColumns()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT * FROM (SELECT Name FROM Products WHERE Id = 1 UNION SELECT Name FROM Products WHERE Id = 2) AS u JOIN Products AS p ON p.Name = u.Name ORDER BY p.Id";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Lamp", reader.GetValue(reader.FieldCount - 1));
+          Assert.True(reader.Read());
+          Assert.Equal("Desk", reader.GetValue(reader.FieldCount - 1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
     [Fact]
     public void InsertUpdateAndDeleteChangeTheStoreRecords()
     {
