@@ -724,7 +724,7 @@ namespace Devart.Data.BigQuery
 
 			/// <summary>
 			/// Accepts column = constant or column = parameter, a constant or parameter compared
-			/// with a column, and AND/OR-style nodes that join two binary nodes. Anything else
+			/// with a column, and AND nodes that join two binary nodes. Anything else
 			/// returns null.
 			/// </summary>
 			internal override SqlNode VisitBinary(SqlBinary expr)
@@ -767,13 +767,24 @@ namespace Devart.Data.BigQuery
 					case SqlNodeType.Parameter:
 						if (rightType != SqlNodeType.Column)
 							return null;
+						SqlColumn rColumn = (SqlColumn)expr.Right;
+						ColumnMetadata rColumnInfo = this.currentTable.GetTable(rColumn.Name);
+						if (columnsForFilter.Contains(rColumnInfo.Name))
+							return null;
+						if (!rColumnInfo.Filterable)
+							return null;
+						if (expr.Operation != BinaryOperation.Equals)
+							return null;
 						// The sides are swapped so the column always ends up on the left, which is
 						// the form CollectEqualityFilters relies on.
 						left = Visit(expr.Right); if (left == null) return null;
 						right = Visit(expr.Left); if (right == null) return null;
+						columnsForFilter.Add(rColumnInfo.Name);
 						break;
 					case SqlNodeType.Binary:
 						if (rightType != SqlNodeType.Binary)
+							return null;
+						if (expr.Operation != BinaryOperation.And)
 							return null;
 						left = Visit(expr.Left);
 						right = Visit(expr.Right);
