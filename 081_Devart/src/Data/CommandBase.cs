@@ -178,7 +178,7 @@ namespace Devart.Data
             {
               // Values are bound at read time, not in BeginExecution, so a retry picks up the
               // current parameter values.
-              parameterContext.fd(parameters[index].ParameterName).brt(ConvertParameterValue(parameters[index]));
+              parameterContext.fd(parameters[index].ParameterName.ToLower()).brt(ConvertParameterValue(parameters[index]));
             }
           }
           KeyPair compiled = (KeyPair)statement;
@@ -263,7 +263,7 @@ namespace Devart.Data
     }
     /// <summary>
     /// Scans the text once to collect parameter markers, skipping comments, quoted strings and
-    /// quoted names. Tab and newline end a line comment; a backslash-escaped quote is not
+    /// quoted names. A newline ends a line comment; a backslash-escaped quote is not
     /// recognised, so it toggles string state.
     /// </summary>
     private string ExtractParameters(string text)
@@ -288,22 +288,27 @@ namespace Devart.Data
           case '\t':
           case '\n':
           {
-            inLineComment = false;
+            if (current == '\n')
+            {
+              inLineComment = false;
+            }
             break;
           }
           case '"':
           case '`':
           {
-            inQuotedName = !inQuotedName;
+            if (!inLineComment && !inBlockComment && !inString)
+            {
+              inQuotedName = !inQuotedName;
+            }
             break;
           }
           case '-':
           {
             if (!inBlockComment && !inString && !inQuotedName)
             {
-              // Reads one character ahead, so a trailing '-' at the very end of the text indexes
-              // past the builder and throws.
-              if (builder[position + 1] == '-')
+              // Reads one character ahead when the text has one.
+              if (position + 1 < length && builder[position + 1] == '-')
               {
                 inLineComment = true;
               }
@@ -533,6 +538,10 @@ namespace Devart.Data
 
       if (parameter.DbType == DbType.DateTime || parameter.DbType == DbType.Time)
       {
+        if (parameter.Value is TimeSpan)
+        {
+          return parameter.Value;
+        }
         // A string value must parse as a date, or this throws. Outside UTC mode the value is
         // treated as local time and converted to UTC.
         DateTime value = parameter.Value is DateTime ? (DateTime)parameter.Value : DateTime.Parse((string)parameter.Value);
