@@ -373,15 +373,17 @@ namespace Devart.Data
       {
         switch (sb[n])
         {
-          // A tab also ends a line comment.
+          // Only a newline ends a line comment; a tab does not.
           case '\n':
-          case '\t':
             fLineComment = false;
+            break;
+          case '\t':
             break;
           case '\"':
           case '`':
             // Double quotes and backticks both toggle one shared quoted-identifier state.
-            fQuotedIdentifier = !fQuotedIdentifier;
+            if (!fLineComment && !fSlashStarComment && !fLiteral)
+              fQuotedIdentifier = !fQuotedIdentifier;
             break;
           case '-':
             if (!fSlashStarComment && !fLiteral && !fQuotedIdentifier && n + 1 < len && sb[n + 1] == '-')
