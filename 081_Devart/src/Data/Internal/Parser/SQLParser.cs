@@ -339,7 +339,8 @@ namespace Devart.Data.Internal.Parser
         }
         public void CopyFrom(TextPosition other)
         {
-            this.Offset(other.Column, other.Line);
+            this.Column = other.Column;
+            this.Line = other.Line;
         }
         /// <summary>
         /// Changes this instance in place. Called on a value returned by a property such as
