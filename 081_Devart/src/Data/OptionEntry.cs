@@ -36,14 +36,18 @@ namespace Devart.Data
 
       OptionEntry o = (OptionEntry)obj;
 
-      // Equality compares all three fields, but GetHashCode is the base one, so equal entries may
-      // hash differently in hash-based collections.
+      // Equality compares all three fields, the same fields that GetHashCode combines.
       return string.Equals(Name, o.Name) && string.Equals(Value, o.Value) && Equals(IsDefault, o.IsDefault);
     }
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked
+      {
+        int hash = Name != null ? Name.GetHashCode() : 0;
+        hash = hash * 31 + (Value != null ? Value.GetHashCode() : 0);
+        return hash * 31 + IsDefault.GetHashCode();
+      }
     }
     
     public void LoadFrom(BinaryReader br)
