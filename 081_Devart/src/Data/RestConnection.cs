@@ -322,8 +322,14 @@ namespace Devart.Data
                 {
                   this.canResetSession = false;
                   resetOnExpiry = false;
-                  this.ResetSession();
-                  this.canResetSession = true;
+                  try
+                  {
+                    this.ResetSession();
+                  }
+                  finally
+                  {
+                    this.canResetSession = true;
+                  }
                   continue;
                 }
               }
