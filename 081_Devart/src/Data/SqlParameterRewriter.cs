@@ -11,6 +11,7 @@ namespace Devart.Data
     {
         private static volatile string[] _dateTimeFormats;
         private static volatile CultureInfo _cultureInfo;
+        private static volatile Tuple<CultureInfo, string[]> _formatsCache;
 
         private class ParameterRewriter : SqlRewriter
         {
@@ -126,16 +127,18 @@ namespace Devart.Data
 
         /// <summary>
         /// Patterns are rebuilt when the CurrentCulture object changes, compared by reference. The
-        /// lock uses double-checking, and the volatile fields let the unlocked read see a fully
-        /// built array.
+        /// lock uses double-checking, and the culture and its array are published together in one
+        /// volatile reference, so the unlocked read sees a matching, fully built pair.
         /// </summary>
         private static string[] GetDateTimeFormats()
         {
-            if (_dateTimeFormats == null || !object.ReferenceEquals(_cultureInfo, CultureInfo.CurrentCulture))
+            var cache = _formatsCache;
+            if (cache == null || !object.ReferenceEquals(cache.Item1, CultureInfo.CurrentCulture))
             {
                 lock (_syncRoot)
                 {
-                    if (_dateTimeFormats == null || !object.ReferenceEquals(_cultureInfo, CultureInfo.CurrentCulture))
+                    cache = _formatsCache;
+                    if (cache == null || !object.ReferenceEquals(cache.Item1, CultureInfo.CurrentCulture))
                     {
                         _cultureInfo = CultureInfo.CurrentCulture;
 
@@ -158,11 +161,13 @@ namespace Devart.Data
                             patternsSet.Add("yyyy-MM-ddTHH:mm:ss.FFFZ");
 
                         _dateTimeFormats = patternsSet.ToArray();
+                        cache = Tuple.Create(_cultureInfo, _dateTimeFormats);
+                        _formatsCache = cache;
                     }
                 }
             }
 
-            return _dateTimeFormats;
+            return cache.Item2;
         }
 
         private static readonly object _syncRoot = new object();
