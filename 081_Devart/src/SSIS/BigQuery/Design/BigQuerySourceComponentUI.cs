@@ -48,10 +48,12 @@ namespace Devart.SSIS.BigQuery.Design
         /// </summary>
         public bool Edit(IWin32Window parentWindow, Variables vars, Connections cons)
         {
-            BigQuerySourceEditor editor = new BigQuerySourceEditor(this.sp, this.componentMetadata, vars, cons, true);
-            if (editor.ShowDialog(parentWindow) == DialogResult.OK)
+            using (BigQuerySourceEditor editor = new BigQuerySourceEditor(this.sp, this.componentMetadata, vars, cons, true))
             {
-                return true;
+                if (editor.ShowDialog(parentWindow) == DialogResult.OK)
+                {
+                    return true;
+                }
             }
             return false;
         }
