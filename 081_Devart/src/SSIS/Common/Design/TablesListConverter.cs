@@ -47,8 +47,14 @@ namespace Devart.SSIS.Common.Design
                         // nothing to open.
                         DesignTimeHelper.BindConnections(metadata, connections);
                         customComponent.AcquireConnections(null);
-                        tables = customComponent.GetTables();
-                        customComponent.ReleaseConnections();
+                        try
+                        {
+                            tables = customComponent.GetTables();
+                        }
+                        finally
+                        {
+                            customComponent.ReleaseConnections();
+                        }
                     }
                 }
                 catch (Exception)
