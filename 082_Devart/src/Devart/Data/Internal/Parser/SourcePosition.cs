@@ -44,12 +44,13 @@ namespace Devart.Data.Internal.Parser
         }
 
         /// <summary>
-        /// Adds other's offset and line to this position; only from Zero does the result equal
+        /// Copies other's offset and line to this position; the result equals
         /// other.
         /// </summary>
         public void Assign(SourcePosition other)
         {
-            this.Advance(other.GetOffset(), other.GetLine());
+            this.SetOffset(other.GetOffset());
+            this.SetLine(other.GetLine());
         }
 
         /// <summary>
