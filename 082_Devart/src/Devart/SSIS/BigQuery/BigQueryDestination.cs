@@ -123,9 +123,8 @@ namespace Devart.SSIS.BigQuery
       if (this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager != null)
       {
         BigQueryConnectionManager wrapper = (BigQueryConnectionManager) Microsoft.SqlServer.Dts.Runtime.DtsConvert.GetWrapper(this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager).InnerObject;
-        // Inserts need a bucket even when BulkInsert is false, because the check only looks at the
-        // action.
-        if (this.Action == DestinationAction.Insert && string.IsNullOrEmpty(wrapper.CloudStorageBucketName))
+        // Only bulk inserts need a bucket, because only the bulk loader uploads to Cloud Storage.
+        if (this.Action == DestinationAction.Insert && this.BulkInsert && string.IsNullOrEmpty(wrapper.CloudStorageBucketName))
         {
           this.OnError("The name of the Cloud Storage bucket is not specified.", new object[0]);
           return DTSValidationStatus.VS_ISBROKEN;
@@ -248,12 +247,13 @@ namespace Devart.SSIS.BigQuery
       }
       catch (BulkLoadException)
       {
-        // With redirect on, a load failure is swallowed and the rows are routed one by one below.
-        // Without it, the whole buffer fails with the collected messages.
-        if (!redirect)
+        // With redirect on and a loader that reports per-row results, a load failure is swallowed
+        // and the rows are routed one by one below. Otherwise, the whole buffer fails with the
+        // collected messages.
+        if (!redirect || !(this.loader is BulkLoader))
         {
           string message = "Load failed.";
-          ParameterValue[] array = ((IEnumerable<ParameterValue>) ((BulkLoader) this.loader).GetResults()).Where<ParameterValue>((Func<ParameterValue, bool>) (r =>
+          ParameterValue[] array = ((IEnumerable<ParameterValue>) (this.loader is BulkLoader ? ((BulkLoader) this.loader).GetResults() : new ParameterValue[0])).Where<ParameterValue>((Func<ParameterValue, bool>) (r =>
           {
             // Errors flagged b, or with empty text, are left out of the thrown message.
             if (!r.IsNullable)
