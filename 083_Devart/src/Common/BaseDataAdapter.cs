@@ -43,7 +43,17 @@ namespace Devart.Common
             }
             // The range is passed to the command, so paging is applied by ExecuteDataReaderRange
             // rather than by skipping rows in the adapter.
-            DbDataReader reader = command.ExecuteDataReaderRange(behavior, startRecord, maxRecords);
+            DbDataReader reader;
+            try
+            {
+                reader = command.ExecuteDataReaderRange(behavior, startRecord, maxRecords);
+            }
+            catch
+            {
+                if (behavior == CommandBehavior.CloseConnection)
+                    command.Connection.Close();
+                throw;
+            }
             try
             {
                 return FillFromDataReader(dataTable, reader);
