@@ -1141,7 +1141,11 @@ namespace Devart.Common
             if (this.GetDecimalSeparator() == NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
               number = Convert.ToDecimal(number, NumberFormatInfo.InvariantInfo);
             else
-              number = Convert.ToDecimal(number, NumberFormatInfo.CurrentInfo);
+            {
+              NumberFormatInfo format = (NumberFormatInfo)NumberFormatInfo.InvariantInfo.Clone();
+              format.NumberDecimalSeparator = this.GetDecimalSeparator();
+              number = Convert.ToDecimal(number, format);
+            }
           }
         }
         catch {}
@@ -1236,11 +1240,17 @@ namespace Devart.Common
 
       if (ch == '\r')
       {
+        StringBuilder builder = this.lexemeBuilder;
+
         if (this.PeekChar() == '\n') 
         {
           // A CR LF pair counts as one line break; the LF is skipped here.
           this.Skip(1);
-          ch = this.PeekChar();
+
+          if (builder != null)
+            builder.Append(ch);
+
+          ch = '\n';
         }
         return true; 
       }
@@ -1442,7 +1452,7 @@ namespace Devart.Common
           break;
         default:            
           // Only two custom identifier chars fit into the two fields.
-          throw new ArgumentNullException("Lexer does not support more than two custom identifier chars.");
+          throw new ArgumentException("Lexer does not support more than two custom identifier chars.", "value");
       }
     }
 
