@@ -57,7 +57,15 @@ namespace Devart.Common
 
 		public override int GetHashCode()
 		{
- 			return base.GetHashCode();
+			int hash = m_incrementSize;
+			hash = unchecked(hash * 31 + m_enlist.GetHashCode());
+			hash = unchecked(hash * 31 + m_lifetime.GetHashCode());
+			hash = unchecked(hash * 31 + m_minSize);
+			hash = unchecked(hash * 31 + m_maxSize);
+			hash = unchecked(hash * 31 + m_pooling.GetHashCode());
+			hash = unchecked(hash * 31 + m_reset.GetHashCode());
+			hash = unchecked(hash * 31 + m_hasLifetime.GetHashCode());
+			return hash;
 		}
 
 		public int IncrementSize()
