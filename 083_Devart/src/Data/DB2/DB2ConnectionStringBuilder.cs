@@ -377,8 +377,8 @@ namespace Devart.Data.DB2
       {
         // The values are read through the typed properties, so unset options show their defaults
         // rather than being left out.
-        return new object[] { Database, MaxPoolSize, MinPoolSize, Pooling, TransactionScopeLocal, Enlist, ValidateConnection,
-				DefaultCommandTimeout, GuidMapping, UserID, Password, Server, ConnectionLifetime,
+        return new object[] { Pooling, MaxPoolSize, MinPoolSize, TransactionScopeLocal, Enlist, ValidateConnection,
+				DefaultCommandTimeout, GuidMapping, UserID, Password, ConnectionLifetime, Server, Database,
 				PersistSecurityInfo, ConnStrPwdEncrypt, EnsureDefaultDFRM, ConnectTimeout, IsolationLevel,
 				CurrentSchema, CLISchema, SysSchema, DBName, TableType, SchemaList, MapDate, MapTime,
 				MapTimestamp, StaticLatch, Graphic, ConvertToLong, Authentication, Instance, Interrupt,
