@@ -584,6 +584,13 @@ namespace Devart.Data.DB2
 				}
 				throw new InvalidOperationException();
 			}
+			catch (TargetInvocationException e)
+			{
+				IBM.Data.DB2.DB2Exception inner = e.InnerException as IBM.Data.DB2.DB2Exception;
+				if (inner != null)
+					throw Db2BulkException.Wrap(inner);
+				throw;
+			}
 			catch (IBM.Data.DB2.DB2Exception e)
 			{
 				throw Db2BulkException.Wrap(e);
