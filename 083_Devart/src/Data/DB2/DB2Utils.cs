@@ -143,6 +143,9 @@ namespace Devart.Data.DB2
 
       int lastChar = name.Length - 1;
 
+      if (lastChar == 0 && (name[0] == '`' || name[0] == '"'))
+        return string.Empty;
+
       if (name[0] == '`' && name[lastChar] == '`')
       {
         name = name.Remove(lastChar, 1);
