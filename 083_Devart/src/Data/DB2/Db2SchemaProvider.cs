@@ -276,9 +276,9 @@ namespace Devart.Data.DB2
             }
             else
             {
-                // ToUpper uses the current culture.
+                // ToUpperInvariant uses the invariant culture.
                 if (!catalog.StartsWith("\""))
-                    catalog = catalog.ToUpper();
+                    catalog = catalog.ToUpperInvariant();
             }
 
             return catalog;
