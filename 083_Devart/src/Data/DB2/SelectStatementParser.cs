@@ -196,6 +196,8 @@ namespace Devart.Data.DB2
           text.Append(groupItem.jj((string) null) + ",");
         text.Remove(text.Length - 1, 1);
       }
+      if (byt != null && byt.ToString().Length != 0)
+        text.Append(" HAVING " + byt);
       if (this.g().Count > 0)
       {
         text.Append(" ORDER BY ");
@@ -225,7 +227,7 @@ namespace Devart.Data.DB2
     protected override bool h4()
     {
       // The existing text is patched in place when this condition holds; otherwise the whole
-      // statement is regenerated, dropping any clause BuildText does not emit, such as HAVING.
+      // statement is regenerated, dropping any clause BuildText does not emit.
       if (this.d().a().b().l())
       {
         this.UpdateText();
