@@ -531,8 +531,8 @@ namespace Devart.DbMonitor
     public void WriteInt(int value)
     {
       // On a little-endian host this yields big-endian bytes, so 1000 goes out as 00 00 03 E8.
-      byte[] b = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(value));
-      if (!BitConverter.IsLittleEndian)
+      byte[] b = BitConverter.GetBytes(value);
+      if (BitConverter.IsLittleEndian)
         Array.Reverse(b);
       FStream.Write(b, 0, 4);
     }
