@@ -232,6 +232,7 @@ namespace Devart.SSIS.Common
             {
                 if (reader != null && !reader.IsClosed)
                     reader.Close();
+                command.Dispose();
             }
         }
 
@@ -264,7 +265,7 @@ namespace Devart.SSIS.Common
                     // Waits grow linearly with each failed attempt. With a 5 second interval the
                     // pauses are 5 s, 10 s, 15 s and so on, so the total wait rises quickly with a
                     // large Retry Count.
-                    System.Threading.Thread.Sleep((this.RetryInterval * 1000) * (retriesCount + 1));
+                    System.Threading.Thread.Sleep((this.RetryInterval * 1000) * retriesCount);
                 }
 
                 try
