@@ -27,12 +27,12 @@ namespace Devart.SSIS.Common.Design
 			IDtsConnectionService svc = (IDtsConnectionService)host.GetService(typeof(IDtsConnectionService));
             Package package = host.RootComponent as Package;
             // Outside a package designer (for example, no root Package) the edit is abandoned and
-            // null is returned.
-            if (package == null) return null;
+            // the current value is returned.
+            if (package == null) return value;
             Variables vars = package.Variables;
 
             ComponentHelperBase helper = BufferValueReader.GetComponentHelper(metadata);
-            if (helper == null) return null;
+            if (helper == null) return value;
             // The designer gets package variables and all package connections, so the query can
             // reference them.
             using (DesignerBase q = helper.CreateDesigner(provider, metadata, vars, svc.GetConnections(), false))
