@@ -1059,7 +1059,7 @@ namespace Devart.SSIS.Common
       // Holds the set of external column IDs that have a mapped input column.
       Hashtable matchedExternalMetadataColumns = new Hashtable(ComponentMetaData.InputCollection[0].InputColumnCollection.Count);
       for (int i = 0; i < ComponentMetaData.InputCollection[0].InputColumnCollection.Count; i++)
-        matchedExternalMetadataColumns.Add(ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID, null);
+        matchedExternalMetadataColumns[ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID] = null;
 
       for (int i = 0; i < metadataColumns.Count; i++)
       {
