@@ -396,6 +396,11 @@ namespace Devart.SSIS.Common {
 		private string selectAllCommand;
 		
 		/// <summary>
+		/// Keys that the reference table returned more than once.
+		/// </summary>
+		private HashSet<object> ambiguousKeys;
+		
+		/// <summary>
 		/// Tracks whether to use in operator.
 		/// </summary>
 		protected virtual bool UseInOperatorIfPossible {
@@ -571,6 +576,7 @@ namespace Devart.SSIS.Common {
 			// LookupCache throws unless CacheSize is between 2 and 10000, so an out-of-range
 			// property fails here, before any row is processed.
 			cache = new LookupComponent.LookupCache(CacheSize);
+			ambiguousKeys = new HashSet<object>();
 		}
 		
 		/// <summary>
@@ -639,10 +645,10 @@ namespace Devart.SSIS.Common {
 						// go to the first row in the batch
 						buffer.CurrentRow = currentRow;
 						
-						// alreadyFound holds keys that the reader returned more than once in this
-						// query; their rows go to ProcessError as ambiguous. It is filled only
+						// alreadyFound holds keys that the reader returned more than once in any
+						// query so far; their rows go to ProcessError as ambiguous. It is filled only
 						// when UseFirstMatchInMultipleResults is false.
-						HashSet<object> alreadyFound = new HashSet<object>();
+						HashSet<object> alreadyFound = ambiguousKeys;
 
 						if (where.Length > 0) {
 							if (useOptimizedIn) {
@@ -746,8 +752,11 @@ namespace Devart.SSIS.Common {
 				}
 			} catch (System.Data.Common.DbException e) {
 				// A database error during the query is handled with the input's error disposition;
-				// with redirect, only the current row is sent to the error output.
-				ProcessError(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, e.Message, -1, e);
+				// with redirect, every row not yet routed is sent to the error output.
+				buffer.CurrentRow = currentRow;
+				do {
+					ProcessError(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, e.Message, -1, e);
+				} while (buffer.NextRow());
 			} catch (System.Exception e) {
 				OnError(e.Message);
 				throw;
