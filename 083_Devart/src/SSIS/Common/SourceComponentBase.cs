@@ -203,6 +203,7 @@ namespace Devart.SSIS.Common
         public override void PostExecute()
         {
             base.PostExecute();
+            if (command != null) command.Dispose();
             command = null;
             cols = null;
         }
