@@ -49,6 +49,7 @@ namespace Devart.SSIS.DB2.Design
 		private Button btLicenseInfo;
 
 		private string m_oldConnectionString = "";
+		private string m_oldSchemaConnectionString = "";
 		#endregion
 
 		#region Name delegates
@@ -198,7 +199,7 @@ namespace Devart.SSIS.DB2.Design
 
 		private void cbSchema_DropDown(object sender, EventArgs e)
 		{
-			if (!Devart.Common.CommonHelpers.CompareNativeConnStrings(m_oldConnectionString, m_connString.ConnectionString))
+			if (!Devart.Common.CommonHelpers.CompareNativeConnStrings(m_oldSchemaConnectionString, m_connString.ConnectionString))
 				FillSchema();
 		}
 
@@ -240,7 +241,7 @@ namespace Devart.SSIS.DB2.Design
 		/// </summary>
 		private void FillSchema()
 		{
-			this.m_oldConnectionString = m_connString.ConnectionString;
+			this.m_oldSchemaConnectionString = m_connString.ConnectionString;
 			cbSchema.Items.Clear();
 			DB2Connection conn = null;
 			try
@@ -322,6 +323,14 @@ namespace Devart.SSIS.DB2.Design
 			}
 		}
 
+		private void ScanFailedCallback(object par)
+		{
+			m_isServerListLoaded = false;
+			m_scanningThread = null;
+			if (IsConnected == true)
+				cbDataSource.Items.Clear();
+		}
+
 		private void WaitSleepingCallback(object par)
 		{
 			if (IsConnected == true)
@@ -350,7 +359,14 @@ namespace Devart.SSIS.DB2.Design
 				if (IsConnected == true)
 					cbDataSource.Invoke(new ControlInvokeDelegate(FillDataSourceTreadCallback), new object[] { lServers });
 			}
-			catch { }
+			catch
+			{
+				try
+				{
+					this.Invoke(new ControlInvokeDelegate(ScanFailedCallback), new object[] { null });
+				}
+				catch { }
+			}
 			finally
 			{
 				try
