@@ -51,13 +51,14 @@ namespace Devart.SSIS.DB2.Design
 		/// </summary>
 		private bool EditSqlConnection(IWin32Window parentWindow)
 		{
-            ConnectionManagerForm ui = new ConnectionManagerForm(connectionManager, Db2ComponentHelper.Instance); 
-
+            using (ConnectionManagerForm ui = new ConnectionManagerForm(connectionManager, Db2ComponentHelper.Instance))
+            {
 			if (ui.ShowDialog(parentWindow) == DialogResult.OK)
 			{
 				return true;
 			}
 			return false;
+            }
 		}	
 	}
 }
