@@ -56,7 +56,7 @@ namespace Devart.SSIS.DB2.Design
         string resultQuery;
         if (serverType == ServerType2.As400)
         {
-          if (showSysNodes) resultQuery = @"SELECT TABLE_SCHEMA, TABLE_NAME, TYPE = 'V'
+          if (showSysNodes) resultQuery = @"SELECT TABLE_SCHEMA, TABLE_NAME, TYPE
           FROM QSYS2.SYSTABLES
           WHERE (TYPE = 'T' OR TYPE = 'V') AND SYSTEM_TABLE = 'N' AND TABLE_SCHEMA NOT IN ('SYSCAT', 'SYSFUN', 'SYSPROC', 'SYSPUBLIC', 'SYSIBM', 'SYSIBMADM', 'SYSSTAT', 'SYSTOOLS', 'SQLJ', 'DB2ADMIN', 'SYSTEM', 'QSYS2')
           ORDER BY TABLE_SCHEMA, TABLE_NAME";
