@@ -192,19 +192,25 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// An escape sequence such as %41 that falls across a 65519 boundary is split between two
-    /// pieces, and each piece is unescaped on its own.
+    /// A piece boundary of up to 65519 characters that would fall inside a run of escape sequences
+    /// such as %41 is moved back before that run, and each piece is unescaped on its own.
     /// </summary>
     public static string UnescapeDataStringChunked(string data)
     {
       int chunkSize = 65519;
       StringBuilder result = new StringBuilder();
-      int parts = data.Length / chunkSize;
-      for (int i = 0; i <= parts; i++)
-        if (i < parts)
-          result.Append(Uri.UnescapeDataString(data.Substring(chunkSize * i, chunkSize)));
-        else
-          result.Append(Uri.UnescapeDataString(data.Substring(chunkSize * i)));
+      int start = 0;
+      while (start < data.Length)
+      {
+        int end = Math.Min(start + chunkSize, data.Length);
+        int split = end;
+        while (split < data.Length && split > start && (data[split - 1] == '%' || (split >= 2 && data[split - 2] == '%') || (data[split] == '%' && split >= 3 && data[split - 3] == '%')))
+          split--;
+        if (split == start)
+          split = end;
+        result.Append(Uri.UnescapeDataString(data.Substring(start, split - start)));
+        start = split;
+      }
       return result.ToString();
     }
 
@@ -262,9 +268,9 @@ namespace Devart.Data
         {
           string servicePath;
           if (uri.AbsolutePath.IndexOf(apiVersion) > -1)
-            servicePath = uri.Scheme + "://" + uri.Host + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(apiVersion));
+            servicePath = uri.Scheme + "://" + uri.Authority + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(apiVersion));
           else
-            servicePath = uri.Scheme + "://" + uri.Host + uri.AbsolutePath;
+            servicePath = uri.Scheme + "://" + uri.Authority + uri.AbsolutePath;
 
           if (servicePath[servicePath.Length - 1] != '/')
             servicePath = servicePath + "/";
@@ -272,7 +278,7 @@ namespace Devart.Data
           uri = new Uri(servicePath, UriKind.Absolute);
         }
         else
-          uri = new Uri(uri.Scheme + "://" + uri.Host, UriKind.Absolute);
+          uri = new Uri(uri.Scheme + "://" + uri.Authority, UriKind.Absolute);
       }
 
       return uri.AbsoluteUri;
