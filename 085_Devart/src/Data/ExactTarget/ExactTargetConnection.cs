@@ -76,9 +76,9 @@ namespace Devart.Data.ExactTarget
 				string text;
 				// All four keys must be present, or nothing is restored and false is returned; the
 				// first three outputs may already be written when a later key is missing.
-				if (values.TryGetValue("accessToken", out accessToken) && values.TryGetValue("refreshKey", out this.RefreshKey) && values.TryGetValue("legacyAuthToken", out this.legacyAuthToken) && values.TryGetValue("webServiceUri", out text))
+				if (values.TryGetValue("accessToken", out accessToken) && values.TryGetValue("refreshKey", out this.RefreshKey) && values.TryGetValue("legacyAuthToken", out this.legacyAuthToken) && values.TryGetValue("webServiceUri", out text) && text != null)
 				{
-					// A stored null or malformed address makes this constructor throw.
+					// A stored malformed address makes this constructor throw.
 					this.webServiceUri = new Uri(text);
 					return true;
 				}
