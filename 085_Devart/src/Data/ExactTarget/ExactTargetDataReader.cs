@@ -197,7 +197,7 @@ namespace Devart.Data.ExactTarget
                 // Clamping to MaxValue and then adding the lifetime would overflow if the lifetime
                 // is positive.
                 if (time > maxValue)
-                    time = DateTime.MaxValue;
+                    time = maxValue;
                 time = time.Add(ExactTargetConnection.SessionLifetime);
                 strValue = time.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             }
