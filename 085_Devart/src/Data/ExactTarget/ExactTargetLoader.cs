@@ -31,9 +31,7 @@ namespace Devart.Data.ExactTarget
     private MetaDictionaryField[] _parameters;
     private XmlPropertyFormatter _exactTargetDMLBulk;
     /// <summary>
-    /// Rows waiting for the next Flush. In insert mode the key is the running row number; otherwise
-    /// it is the value of a key column, so two rows with the same key value in one batch make
-    /// Dictionary.Add throw.
+    /// Rows waiting for the next Flush, keyed by the running row number in every mode.
     /// </summary>
     private Dictionary<object, object[]> _rowValues;
     private List<int> _keys;
@@ -253,15 +251,8 @@ namespace Devart.Data.ExactTarget
     {
       AssertIsOpen();
 
-      if (Mode != LoaderMode.Insert)
-      {
-        // With more than one key column, the same row is added once for each key value and so is
-        // sent more than once; equal values in two key columns collide.
-        foreach (int key in _keys)
-          _rowValues.Add(_values[key], _values);
-      }
-      else
-        _rowValues.Add(_itemsCount, _values);
+      // Each row is added once under its running row number, whatever its key values are.
+      _rowValues.Add(_itemsCount, _values);
 
       _itemsCount++;
       // Once BatchSize rows are buffered, Flush sends them and sets the count back to 0.
