@@ -25,12 +25,13 @@ namespace Devart.Data.ExactTarget
             // Works on a clone so the caller's statement keeps its ORDER BY, WHERE and other
             // clauses.
             SqlSelect stmt = (SqlSelect)statement.Clone();
-            // When there is an ORDER BY, first try the statement without only that clause as a
-            // native query; if that rewrite succeeds, filtering and grouping stay on the service
-            // side.
+            // When there is an ORDER BY, first try the statement without that clause and the row
+            // limit as a native query; if that rewrite succeeds, filtering and grouping stay on the
+            // service side.
             if (stmt.OrderBy != null)
             {
                 stmt.OrderBy = null;
+                stmt.Limit = null;
                 SqlSelect newStatement = SelectRewriter.Rewrite(this.GetMetadataSource(), stmt);
                 if (newStatement != null)
                     return newStatement;
