@@ -162,6 +162,7 @@ namespace Devart.Data.ExactTarget
                 SqlNodeType rightType = expr.Right.Type;
 
                 SqlNode left, right;
+                BinaryOperation operation = expr.Operation;
                 switch (leftType)
                 {
                     case SqlNodeType.Binary:
@@ -228,8 +229,9 @@ namespace Devart.Data.ExactTarget
                             case SqlNodeType.Column:
                                 {
                                     // A constant-on-the-left comparison is normalized so the
-                                    // column comes first, but the operator is copied unchanged.
-                                    // For example, 5 < col becomes col < 5.
+                                    // column comes first, and the operator is mirrored.
+                                    // For example, 5 < col becomes col > 5.
+                                    operation = Mirror(operation);
                                     left = (SqlNode)Visit(expr.Right);
                                     if (left == null)
                                         return null;
@@ -247,22 +249,32 @@ namespace Devart.Data.ExactTarget
                 }
 
                 SqlBinary res = new SqlBinary();
-                res.Operation = expr.Operation;
+                res.Operation = operation;
                 res.Left = left;
                 res.Right = right;
                 return res;
             }
 
+            private static BinaryOperation Mirror(BinaryOperation operation)
+            {
+                switch (operation)
+                {
+                    case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+                    case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+                    case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+                    case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+                    default: return operation;
+                }
+            }
+
             internal override SqlNode VisitUnary(SqlUnary expr)
             {
-                // IS NULL and IS NOT NULL fall to the null return, so they are never pushed down;
-                // only other unary operations on a filterable column are kept.
+                // Only IS NULL and IS NOT NULL on a filterable column are pushed down; other
+                // unary operations fall to the null return.
                 switch (expr.Operation)
                 {
                     case UnaryOperation.IsNotNull:
                     case UnaryOperation.IsNull:
-                        break;
-                    default:
                         if (expr.Argument.Type != SqlNodeType.Column)
                             return null;
                         ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetTable(((SqlColumn)expr.Argument).Name);
@@ -275,6 +287,8 @@ namespace Devart.Data.ExactTarget
                         res.Argument = argument;
                         res.Operation = expr.Operation;
                         return res;
+                    default:
+                        break;
                 }
                 return null;
             }
