@@ -29,13 +29,14 @@ namespace Devart.Data.Expressions
         }
 
         /// <summary>
-        /// CustomQuery is not copied, so a clone never reports IsDefiningQuery.
+        /// CustomQuery is copied, so a clone keeps IsDefiningQuery.
         /// </summary>
         public override object Clone()
         {
             SqlTable tbl = new SqlTable();
             tbl.Alias = this.Alias;
             tbl.Name = this.Name;
+            tbl.CustomQuery = this.CustomQuery;
             return tbl;
         }
         
