@@ -30,7 +30,10 @@ namespace Devart.Data
           keySelectCommand.Dispose();
           keySelectCommand = null;
         }
-        returningCommand = null;
+        if (returningCommand != null) {
+          returningCommand.Dispose();
+          returningCommand = null;
+        }
         if (updateCommand != null) {
           updateCommand.Dispose();
           updateCommand = null;
@@ -154,7 +157,7 @@ namespace Devart.Data
           bool isNull = type == SqlNodeType.Null;
           if (!isNull && type == SqlNodeType.Constant) {
             object constant = ((SqlConstant)value).Value;
-            isNull = value == null || EmptyStringIsNull && constant is string && string.IsNullOrEmpty((string)constant);
+            isNull = constant == null || EmptyStringIsNull && constant is string && string.IsNullOrEmpty((string)constant);
           }
           if (isNull)
             throw new InvalidOperationException(string.Format("Column '{0}' does not accept NULL values.", column.Name));
@@ -222,6 +225,8 @@ namespace Devart.Data
         // Required-column parameters continue the index after the user values, e.g. with 2 values
         // the first required one is prefix + "2".
         int index = update.Values.Count;
+        if (prefix == null)
+          prefix = "_" + Guid.NewGuid().ToString("N");
         requiredParameters = new Dictionary<string, ColumnMetadata>();
         foreach (ColumnMetadata required in requiredColumns) {
           string name = prefix + index.ToString();
