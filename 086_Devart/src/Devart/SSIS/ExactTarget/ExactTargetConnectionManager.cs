@@ -161,14 +161,16 @@ namespace Devart.SSIS.ExactTarget {
 
         /// <summary>
         /// Assigning the string replaces every value, so a string saved without secrets would leave
-        /// them empty; secrets are written back only when the incoming string carries one.
+        /// them empty; the secrets held before are written back when the incoming string carries none.
         /// </summary>
         protected override void UpdateConnectionString(string value) {
+            string password = LocalPassword;
+            string appClientSecret = LocalAppClientSecret;
             ConnectionStringBuilder.ConnectionString = value;
-            if (ConnectionStringBuilder.Password != string.Empty)
-                Password = ConnectionStringBuilder.Password;
-            if (ConnectionStringBuilder.AppClientSecret != string.Empty)
-                AppClientSecret = ConnectionStringBuilder.AppClientSecret;
+            if (ConnectionStringBuilder.Password == string.Empty)
+                Password = password;
+            if (ConnectionStringBuilder.AppClientSecret == string.Empty)
+                AppClientSecret = appClientSecret;
         }
 
         /// <summary>
