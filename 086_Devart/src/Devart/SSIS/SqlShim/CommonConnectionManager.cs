@@ -76,7 +76,13 @@ namespace Devart.SSIS.SqlShim {
 			EnsureLicensed();
 			AddSecurityInfoToConnectionStringBuilder();
 			IDbConnection conn = CreateConnection(builder.ConnectionString);
-            conn.Open();
+            try {
+                conn.Open();
+            }
+            catch {
+                conn.Dispose();
+                throw;
+            }
 			return conn;
         }
 
