@@ -187,8 +187,7 @@ namespace Devart.Data.FreshBooks
       set
       {
         // The value is stored as its integer, so the connection string holds 0 or 1 rather than
-        // the name. ConvertToAPIVersion only accepts the enum itself or its name, so that number
-        // has to come back through a path that keeps the enum type.
+        // the name. ConvertToAPIVersion accepts that number as well as the enum itself or its name.
         SetProperty("API Version", (int)value);
         apiVersion = value;
       }
@@ -310,16 +309,16 @@ namespace Devart.Data.FreshBooks
       if (!loginOnly)
         return base.EquivalentTo((DbConnectionStringBuilder)connectionStringBuilder);
 
-      // Every string, including secrets, is compared with the third argument set to true, so
-      // values that differ only in letter case are treated as equal.
+      // Credentials are compared with the third argument set to false, so they must match exactly;
+      // the other strings are compared with it set to true, ignoring letter case.
       return
         ConnectionStringUtil.StringEquals(Server, builder.Server, true) &&
-        ConnectionStringUtil.StringEquals(AuthenticationToken, builder.AuthenticationToken, true) &&
+        ConnectionStringUtil.StringEquals(AuthenticationToken, builder.AuthenticationToken, false) &&
         APIVersion == builder.APIVersion &&
-        ConnectionStringUtil.StringEquals(ClientId, builder.ClientId, true) &&
-        ConnectionStringUtil.StringEquals(ClientSecret, builder.ClientSecret, true) &&
-        ConnectionStringUtil.StringEquals(AccessToken, builder.AccessToken, true) &&
-        ConnectionStringUtil.StringEquals(RefreshToken, builder.RefreshToken, true) &&
+        ConnectionStringUtil.StringEquals(ClientId, builder.ClientId, false) &&
+        ConnectionStringUtil.StringEquals(ClientSecret, builder.ClientSecret, false) &&
+        ConnectionStringUtil.StringEquals(AccessToken, builder.AccessToken, false) &&
+        ConnectionStringUtil.StringEquals(RefreshToken, builder.RefreshToken, false) &&
         ConnectionStringUtil.StringEquals(OAuthStorage, builder.OAuthStorage, true) &&
         ConnectionStringUtil.StringEquals(CompanyName, builder.CompanyName, true);
     }
@@ -478,12 +477,14 @@ namespace Devart.Data.FreshBooks
         // An empty or missing value means Classic, the same as the default.
         case "":
         case "classic":
+        case "0":
           return APIVersion.Classic;
         case "alpha":
+        case "1":
           return APIVersion.Alpha;
       }
 
-      // Any other text, including a numeric string such as "1", is rejected.
+      // Any other text, including a numeric string such as "2", is rejected.
       throw new ArgumentException("Invalid APIVersion.");
     }
   }
