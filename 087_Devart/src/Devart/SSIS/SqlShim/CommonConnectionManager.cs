@@ -88,7 +88,15 @@ namespace Devart.SSIS.SqlShim
       EnsureProductActivated();
       AddSecurityInfoToConnectionStringBuilder();
       IDbConnection aConnection = CreateConnection(builder.ConnectionString);
-      aConnection.Open();
+      try
+      {
+        aConnection.Open();
+      }
+      catch
+      {
+        aConnection.Dispose();
+        throw;
+      }
       return aConnection;
     }
 
