@@ -31,7 +31,7 @@ namespace Devart.Data.FreshBooksClassic
             XmlTableInfo table;
             // Keys are stored upper-cased, so lookups ignore case. A name that is null or empty
             // throws ArgumentNullException before any lookup.
-            if (!tables.TryGetValue(objectName.ToUpper(), out table))
+            if (!tables.TryGetValue(objectName.ToUpperInvariant(), out table))
                 throw new InvalidOperationException(string.Format("Virtual Object '{0}' does not exist.", objectName));
 
             return table;
@@ -42,7 +42,7 @@ namespace Devart.Data.FreshBooksClassic
             if (string.IsNullOrEmpty(objectName))
                 throw new ArgumentNullException("objectName");
 
-            return tables.ContainsKey(objectName.ToUpper());
+            return tables.ContainsKey(objectName.ToUpperInvariant());
         }
 
         protected override EntityDefinition CreateDefinition()
@@ -643,7 +643,7 @@ namespace Devart.Data.FreshBooksClassic
 
             // Dictionary.Add throws when the upper-cased name already exists, so Contact and Line
             // must keep distinct names.
-            tables.Add(contact.Name.ToUpper(), contact);
+            tables.Add(contact.Name.ToUpperInvariant(), contact);
         }
 
         private void AddLineObject()
@@ -667,7 +667,7 @@ namespace Devart.Data.FreshBooksClassic
             CreateField(line, "Tax2Percent", "tax2_percent", NativeType.String, false, false, false);
             CreateField(line, "Type", "type", NativeType.String, false, false, false);
 
-            tables.Add(line.Name.ToUpper(), line);
+            tables.Add(line.Name.ToUpperInvariant(), line);
         }
 
         /// <summary>
