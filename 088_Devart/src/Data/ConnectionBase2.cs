@@ -233,7 +233,7 @@ namespace Devart.Data {
 		}
 
 		protected T ExecuteWithRetry<T>(bool reauthorize, Func<T> action) {
-			return ExecuteWithRetry<T>(true, GetMaxRetryCount(), action);
+			return ExecuteWithRetry<T>(reauthorize, GetMaxRetryCount(), action);
 		}
 
 		/// <summary>
@@ -262,7 +262,12 @@ namespace Devart.Data {
 								isAuthorized = false;
 								reauthorize = false;
 
-								Authenticate();
+								try {
+									Authenticate();
+								} catch (Exception authEx) {
+									isAuthorized = true;
+									throw TranslateException(authEx);
+								}
 								isAuthorized = true;
 
 								continue;
