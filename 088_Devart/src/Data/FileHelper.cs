@@ -39,8 +39,8 @@ namespace Devart.Data
 
     public static string[] ReadAllLinesRetry(string path, int delay = 100, int retries = 10)
     {
-      // The list is created outside the loop, so lines read before a failed attempt stay in it and
-      // are added again on retry.
+      // The list is created outside the loop and emptied at the start of each attempt, so lines
+      // read before a failed attempt are not kept.
       List<string> lines = new List<string>();
       while (true)
       {
@@ -48,6 +48,7 @@ namespace Devart.Data
         try
         {
           reader = new StreamReader(File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read));
+          lines.Clear();
           while (!reader.EndOfStream)
             lines.Add(reader.ReadLine());
           break;
