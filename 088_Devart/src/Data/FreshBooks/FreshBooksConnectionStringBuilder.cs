@@ -241,7 +241,8 @@ namespace Devart.Data.FreshBooks
       get { return apiVersion; }
       set
       {
-        // Stored as its int value in the key map. GetAt returns the enum read from the field.
+        // Stored as its int value in the key map, which ConvertToAPIVersion reads back. GetAt
+        // returns the enum read from the field.
         SetValue("API Version", (int)value);
         apiVersion = value;
       }
@@ -496,7 +497,7 @@ namespace Devart.Data.FreshBooks
           FreshbooksTimeZone = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.APIVersion:
-          // Accepts the enum itself or text in any letter case. An unknown name throws
+          // Accepts the enum itself, its number or text in any letter case. An unknown name throws
           // ArgumentException.
           APIVersion = ConvertToAPIVersion(value);
           break;
@@ -596,13 +597,15 @@ namespace Devart.Data.FreshBooks
       if (value is APIVersion)
         return (APIVersion)value;
 
-      // Lowercased text is matched, e.g. "ALPHA" gives Alpha. An empty or missing value gives
-      // Classic.
+      // Lowercased text or the stored number is matched, e.g. "ALPHA" or "1" gives Alpha. An empty
+      // or missing value gives Classic.
       switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
       {                                   
         case "":
+        case "0":
         case "classic":
           return APIVersion.Classic;
+        case "1":
         case "alpha":
           return APIVersion.Alpha;
       }
