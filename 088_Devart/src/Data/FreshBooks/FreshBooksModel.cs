@@ -115,9 +115,8 @@ namespace Devart.Data.FreshBooks
 			SetupColumn(table, "PrefersEmail", "pref_email", NativeType.Boolean, false, false, true);
 			SetupColumn(table, "PrefersGmail", "pref_gmail", NativeType.Boolean, false, false, true);
 			SetupColumn(table, "VatName", "vat_name", NativeType.String, false, false, true, 30);
-			// The VAT number is typed as an integer here, while Invoice carries VATNumber as a
-			// 30-character string.
-			SetupColumn(table, "VatNumber", "vat_number", NativeType.Integer, false, false, true);
+			// The VAT number is typed as a 30-character string, as Invoice carries VATNumber.
+			SetupColumn(table, "VatNumber", "vat_number", NativeType.String, false, false, true, 30);
 			SetupColumn(table, "AccountingSystemId", "accounting_systemid", NativeType.String, false, true);
 			SetupColumn(table, "NumLogins", "num_logins", NativeType.Integer, false, true);
 			SetupColumn(table, "SignupDate", "signup_date", NativeType.Datetime, false, true);
@@ -713,7 +712,7 @@ namespace Devart.Data.FreshBooks
 			column = SetupColumn(table, "Billable", "billable", NativeType.Boolean, false, false, false, true);
 			column.TypeInfo.AddField(new FilterItem(FilterType.Equals, "billable"));
 			// Task also has two columns referencing Tax. The suffix rule in the relation builders
-			// applies only to the Item/Tax pair.
+			// applies to the Task/Tax pair as well as the Item/Tax pair.
 			column = SetupColumn(table, "Tax1", "tax1", NativeType.Integer, false, false, true);
 			column.DefaultValue = "Tax";
 			column = SetupColumn(table, "Tax2", "tax2", NativeType.Integer, false, false, true);
@@ -849,7 +848,7 @@ namespace Devart.Data.FreshBooks
 				// Item has two columns, Tax1 and Tax2, that both point at Tax. The field name is
 				// appended to keep their relation names apart: "Items_Tax_Tax1" and
 				// "Items_Tax_Tax2". Without the suffix both would be named "Items_Tax".
-				if ((table.Name == "Item") && (itable.Name == "Tax"))
+				if (((table.Name == "Item") || (table.Name == "Task")) && (itable.Name == "Tax"))
 					str2 = "_" + parentColumn.Name;
 
 				// The relation name has the form "{table}s_{parent}{suffix}". For example,
@@ -883,7 +882,7 @@ namespace Devart.Data.FreshBooks
 					// This is the mirror of the Item/Tax suffix rule, giving child names
 					// "Tax_Items_Tax1" and "Tax_Items_Tax2" so the two links through Tax1 and Tax2
 					// do not collide.
-					if ((table.Name == "Tax") && (itable.Name == "Item"))
+					if ((table.Name == "Tax") && ((itable.Name == "Item") || (itable.Name == "Task")))
 						str2 = "_" + column.Name;
 					// The child relation name has the form "{table}_{child}s{suffix}". For
 					// example, Client with Expense.ClientId gives "Client_Expenses".
