@@ -532,10 +532,10 @@ namespace Devart.Data.FreshBooks
 
                 if (table.IsCacheable && hasSettings)
                 {
-                    // Both filter strings start with "?", so this text lands after whatever
-                    // separator came before, and after it every later parameter is joined with
+                    // The first filter opens the query with "?" and the second is joined with
+                    // "&", and after it every later parameter is joined with
                     // "&".
-                    writer.Add("?search[vis_state]=0?search[vis_state]=1");
+                    writer.Add("?search[vis_state]=0&search[vis_state]=1");
                     isFirstParameter = false;
                 }
 
