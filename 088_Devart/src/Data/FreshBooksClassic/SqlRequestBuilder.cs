@@ -322,7 +322,7 @@ namespace Devart.Data.FreshBooksClassic {
           XmlNodeInfo column = (XmlNodeInfo)_cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
           string name = column.ElementName;
           // Date filters map to range elements: equality writes both "_from" and "_to" with the
-          // same value, ">=" writes "_from", and any other operator writes "_to".
+          // same value, ">" and ">=" write "_from", and any other operator writes "_to".
           if (name == "updated" || name == "date") {
             if (node.Operation == Devart.Data.Expressions.BinaryOperation.Equals) {
               string name_from = name + "_from";
@@ -333,7 +333,7 @@ namespace Devart.Data.FreshBooksClassic {
               xml.EndTag();
             }
             else
-              name = node.Operation == Devart.Data.Expressions.BinaryOperation.GreaterThanOrEquals ? name + "_from" : name + "_to";
+              name = (node.Operation == Devart.Data.Expressions.BinaryOperation.GreaterThanOrEquals || node.Operation == Devart.Data.Expressions.BinaryOperation.GreaterThan) ? name + "_from" : name + "_to";
           }
 
           xml.StartInlineElement(name, "");
