@@ -331,7 +331,9 @@ namespace Devart.Data.FreshBooksClassic
       else
         metadata = ((FreshBooksModel)mc.Table.Metadata).GetTable(mc.LookupKey);
 
-      using (ElementDataReader reader = new ElementDataReader(metadata, element))
+      ElementDataReader elementReader = new ElementDataReader(metadata, element);
+      elementReader.DateTimeConverter.TimeZone = DateTimeConverter.TimeZone;
+      using (ElementDataReader reader = elementReader)
       while (reader.NextResult())
       {
         JObject o = new JObject();
