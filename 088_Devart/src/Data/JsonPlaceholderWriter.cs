@@ -92,7 +92,7 @@ namespace Devart.Data {
                 // Strings are parsed with the current culture, while the DateTime, DateTime2 and
                 // Time output below uses the invariant culture.
                 DateTime dt = Value is string ? DateTime.Parse((string)Value) : (DateTime)Value;
-                Value = dt.ToString(DateFormat());
+                Value = dt.ToString(DateFormat(), CultureInfo.InvariantCulture);
                 break;
               }
             case DbType.DateTime:
@@ -670,7 +670,7 @@ namespace Devart.Data {
       public override string RenderCustomValue(IParameterCollection RecordInfo) {
         object value = RecordInfo.GetField(Index()).GetValue();
         // An empty or null value gives null, so RenderPlaceholder drops this array element.
-        if(value == null || value is string && string.IsNullOrEmpty((string)value))
+        if(value == null || Convert.IsDBNull(value) || value is string && string.IsNullOrEmpty((string)value))
           return null;
 
         var builder = new StringBuilder();
