@@ -224,11 +224,12 @@ namespace Devart.Data
     /// <returns>count of affected rows.</returns>
     public int GetValues(object[] values)
     {
-      // Fills as many slots as the array holds, not FieldCount, and stores null rather than DBNull
+      // Fills as many slots as both the array and FieldCount allow, and stores null rather than DBNull
       // for null fields.
-      for (int i = 0; i < values.Length; i++)
+      int count = Math.Min(values.Length, FieldCount);
+      for (int i = 0; i < count; i++)
         values[i] = this.IsDBNull(i) ? null : this.GetValue(i);
-      return values.Length;
+      return count;
     }
 
     protected string ResolveEnumName(ColumnDefinition column, string value)
