@@ -61,14 +61,17 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// Nothing reloads here; the next access to Objects does. Clearing happens outside the lock.
+    /// Nothing reloads here; the next access to Objects does. Clearing happens under the lock.
     /// </summary>
     public void ResetCache()
     {
-      if (_isInitialized)
+      using (RecursionGuard.Lock(GetLock()))
       {
-        _objects.Clear();
-        _isInitialized = false;
+        if (_isInitialized)
+        {
+          _objects.Clear();
+          _isInitialized = false;
+        }
       }
     }
 
@@ -221,11 +224,22 @@ namespace Devart.Data
 
     private bool LoadAll(string content, Action<BinaryReader> load)
     {
-      byte[] bytes = Convert.FromBase64String(content);
+      byte[] bytes;
+      try
+      {
+        bytes = Convert.FromBase64String(content);
+      }
+      catch (FormatException)
+      {
+        return false;
+      }
 
-      // 28 bytes is the two 4-byte version ints plus the 20-byte hash; blobs of 28 bytes or less
-      // skip the hash check.
-      if (bytes.Length > 28)
+      // 28 bytes is the two 4-byte version ints plus the 20-byte hash; shorter blobs are
+      // rejected.
+      if (bytes.Length < 28)
+        return false;
+
+      if (bytes.Length >= 28)
       {
         // Compute checksum
         byte[] checksum = new SHA1Managed().ComputeHash(bytes, 0, bytes.Length - 20);
