@@ -78,7 +78,15 @@ namespace Devart.SSIS.SqlShim
 
       IDbConnection connection = CreateConnection(builder.ConnectionString);
 
-      connection.Open();
+      try
+      {
+        connection.Open();
+      }
+      catch
+      {
+        connection.Dispose();
+        throw;
+      }
 
       return connection;
     }
