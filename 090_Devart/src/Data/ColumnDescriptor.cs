@@ -33,7 +33,7 @@ namespace Devart.Data
       NumericPrecision = (short)field.Precision;
       NumericScale = (short)field.Scale;
       Size = field.Length;
-      Table = field.Parent.Name;
+      Table = field.Parent != null ? field.Parent.Name : null;
       EnumValues = field.EnumValues;
     }
 
