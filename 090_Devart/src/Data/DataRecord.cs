@@ -260,11 +260,12 @@ namespace Devart.Data
 		/// <returns>Number of column values copied into array.</returns>
 		public int GetValues(object[] values)
 		{
-			// Fills exactly values.Length slots starting at column 0, whatever FieldCount is.
+			// Fills at most FieldCount slots starting at column 0.
 			// Database nulls become null rather than DBNull.Value.
-			for (int i = 0; i < values.Length; i++)
+			int count = Math.Min(values.Length, FieldCount);
+			for (int i = 0; i < count; i++)
 				values[i] = IsDBNull(i) ? null : GetValue(i);
-			return values.Length;
+			return count;
 		}
 
 		/// <summary>
