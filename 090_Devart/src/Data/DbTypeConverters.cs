@@ -116,7 +116,7 @@ namespace Devart.Data
 			converters.Add(DbType.Decimal, new DecimalConverter());
 			converters.Add(DbType.Single, new SingleConverter());
 			converters.Add(DbType.Int16, new Int16Converter());
-			converters.Add(DbType.Int32, new Int16Converter());
+			converters.Add(DbType.Int32, new Int32Converter());
 			converters.Add(DbType.Int64, new Int64Converter());
 			converters.Add(DbType.String, sc1);
 			converters.Add(DbType.StringFixedLength, sc1);
