@@ -312,11 +312,12 @@ namespace Devart.Data.Expressions {
     }
 
     /// <summary>
-    /// IsTemp is not copied, so every clone has IsTemp false.
+    /// IsTemp is copied, so a clone keeps the temporary flag of the source.
     /// </summary>
     public override object Clone()
     {
       SqlTableDeclaration td = new SqlTableDeclaration(Name);
+      td.IsTemp = IsTemp;
       foreach (var cd in ColumnDeclarations)
         td.ColumnDeclarations.Add((SqlColumnDeclaration)cd.Clone());
       return td;
@@ -359,9 +360,10 @@ namespace Devart.Data.Expressions {
 
     public override object Clone()
     {
-      // Passing Key to the constructor brings back Unique only for key columns; an explicitly set
-      // Unique on a non-key column is not copied.
+      // Passing Key to the constructor brings back Unique only for key columns; Unique is then
+      // copied explicitly so a non-key column keeps it too.
       SqlColumnDeclaration cd = new SqlColumnDeclaration(Name, DataType, Key, NotNull);
+      cd.Unique = Unique;
       cd.Precision = Precision;
       cd.Scale = Scale;
       cd.Length = Length;
@@ -423,8 +425,8 @@ namespace Devart.Data.Expressions {
     {
       SqlRefreshTable rt = new SqlRefreshTable(TableName);
       rt.FullRefresh = FullRefresh;
-      // The clone always gets Force false, whatever the source or constructor default was.
-      rt.Force = false;
+      // The clone gets the Force value of the source.
+      rt.Force = Force;
       return rt;
     }
 
