@@ -33,7 +33,7 @@ namespace Devart.Data.Expressions
         #region Cloneable members
 
         /// <summary>
-        /// Only Alias and Name are copied; CustomQuery and the other base state take their defaults
+        /// Only Alias, Name and CustomQuery are copied; the other base state takes its defaults
         /// in the clone.
         /// </summary>
         public override object Clone()
@@ -41,6 +41,7 @@ namespace Devart.Data.Expressions
             SqlTable table = new SqlTable();
             table.Alias = Alias;
             table.Name = Name;
+            table.CustomQuery = CustomQuery;
 
             return table;
         }
