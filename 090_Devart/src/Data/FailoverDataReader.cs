@@ -126,6 +126,8 @@ namespace Devart.Data
         }
         try
         {
+          if (this.variantReader != null)
+            this.variantReader.Dispose();
           this.variantReader = this.variantQueries[this.variantIndex].ik(this.queryParameters, ExecutionContext.a);
           // The map is copied with ToList before writing because assigning to a dictionary while
           // enumerating it throws.
