@@ -194,9 +194,9 @@ namespace Devart.Data.Magento
               finally
               {
                 // The response stream is rewound in finally so that TranslateException can read
-                // the body again. This only works when the stream supports seeking; otherwise Seek
-                // throws.
-                s.Seek(0, SeekOrigin.Begin);
+                // the body again. This is only done when the stream supports seeking.
+                if (s.CanSeek)
+                  s.Seek(0, SeekOrigin.Begin);
               }
             }
           }
