@@ -491,7 +491,7 @@ namespace Devart.Data.Magento
         }
 
         if (table.Name == "Customers" && (name == "firstname" || name == "lastname")) {
-          column.Nullable = true;
+          column.Nullable = false;
           column.Required = true;
           continue;
         }
