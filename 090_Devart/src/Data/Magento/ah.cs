@@ -153,11 +153,22 @@ namespace Devart.Common.Devart.Data.SqlShim1319183
         }
 
         /// <summary>
-        /// Uses the reference hash, so two settings that are equal can still hash differently.
+        /// Hashes the immutable fields, so two settings that are equal hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = this.maxResultSetRowCount;
+                hash = hash * 31 + this.formatQueryStrings.GetHashCode();
+                hash = hash * 31 + this.queryExecutionTimelimit.GetHashCode();
+                hash = hash * 31 + this.maxParameterValueStringLength;
+                hash = hash * 31 + this.maxSqlStringLength;
+                hash = hash * 31 + this.priorityHighLevel.GetHashCode();
+                hash = hash * 31 + this.showStackTrace.GetHashCode();
+                hash = hash * 31 + this.hasTimelimit.GetHashCode();
+                return hash;
+            }
         }
 
         public int MaxRetries()
