@@ -304,21 +304,17 @@ namespace Devart.Data.Magento2
             break;
 
           // A constant or parameter on the left is accepted only when the right side is a column,
-          // as in 5 = col.
+          // as in 5 = col. It is turned round (5 < col becomes col > 5) and checked as the
+          // column's own condition, so the filter keeps the column on its left.
           case SqlNodeType.Constant:
           case SqlNodeType.Parameter:
-            switch (rightType) {
-              case SqlNodeType.Column:
-                right = Visit(expr.Right);
-                if (right == null)
-                  return null;
-                left = Visit(expr.Left);
-                break;
-              default:
-                return null;
-            }
-
-            break;
+            if (rightType != SqlNodeType.Column)
+              return null;
+            var mirrored = new SqlBinary();
+            mirrored.Operation = MirrorOperation(expr.Operation);
+            mirrored.Left = expr.Right;
+            mirrored.Right = expr.Left;
+            return VisitBinary(mirrored);
 
           default:
             return null;
@@ -329,6 +325,16 @@ namespace Devart.Data.Magento2
         result.Left = left;
         result.Right = right;
         return result;
+      }
+
+      private static BinaryOperation MirrorOperation(BinaryOperation operation) {
+        switch (operation) {
+          case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+          case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+          default: return operation;
+        }
       }
 
       internal override SqlNode VisitUnary(SqlUnary expr) {
@@ -454,9 +460,9 @@ namespace Devart.Data.Magento2
         if (!entity.GetIsReadOnly())
           return null;
 
-        // Subqueries, empty value lists and a missing argument are rejected; only a literal list
-        // such as col IN (1, 2) is translated.
-        if (expr.IsSubquery || expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null)
+        // Subqueries, empty value lists and a missing or non-column argument are rejected; only a
+        // literal list such as col IN (1, 2) is translated.
+        if (expr.IsSubquery || expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null || expr.Argument.Type != SqlNodeType.Column)
           return null;
 
         var m = (ApiField) entity.GetTable(((SqlColumn) expr.Argument).Name);
