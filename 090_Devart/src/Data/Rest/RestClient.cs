@@ -108,7 +108,9 @@ namespace Devart.Data.Rest
             XDocument document = ReadXml(response, true);
             throw new InvalidResponseException(message, ex, response.StatusCode, document);
           }
-          throw new RestResponseException(message, ex, response.StatusCode, (JContainer) null);
+          HttpStatusCode statusCode = response.StatusCode;
+          response.Close();
+          throw new RestResponseException(message, ex, statusCode, (JContainer) null);
         }
         throw new RestResponseException(message, ex);
       }
