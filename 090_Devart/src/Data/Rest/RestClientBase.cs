@@ -30,7 +30,13 @@ namespace Devart.Data.Rest
       var orig = ServicePointManager.ServerCertificateValidationCallback;
       if (cb == null)
         cb = ValidateCertificate_Callback;
-      ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Delegate.Combine(orig, cb);
+      ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+      {
+        var request = sender as HttpWebRequest;
+        if (orig != null && (request == null || !(request.RequestUri is ServiceUri)))
+          return orig(sender, certificate, chain, errors);
+        return cb(sender, certificate, chain, errors);
+      };
     }
 
     private static RemoteCertificateValidationCallback cb = null;
