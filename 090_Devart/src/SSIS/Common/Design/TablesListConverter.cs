@@ -48,10 +48,16 @@ namespace Devart.SSIS.Common.Design
                         DTS.Connections connections = ((DTSDESIGN.IDtsConnectionService)designerHost.GetService(typeof(DTSDESIGN.IDtsConnectionService))).GetConnections();
                         DesignHelper.SetConnectionManager(componentMetaData, connections);
                         component.AcquireConnections(null);
-                        // If GetTables throws, ReleaseConnections below is skipped, and only the
-                        // connection manager binding is undone in finally.
-                        tables = component.GetTables();
-                        component.ReleaseConnections();
+                        // ReleaseConnections runs even if GetTables throws, and the connection
+                        // manager binding is undone in the outer finally.
+                        try
+                        {
+                            tables = component.GetTables();
+                        }
+                        finally
+                        {
+                            component.ReleaseConnections();
+                        }
                     }
                 }
                 catch (Exception)
