@@ -85,7 +85,7 @@ namespace Devart.SSIS.Magento
 
     [Category("Behavior")]
     [DisplayName("Service Version")]
-    [ResDescription("MailChimpConnectionString_ServiceVersion")]
+    [ResDescription("MagentoConnectionString_ServiceVersion")]
     [RefreshProperties(RefreshProperties.All)]
     public MagentoServiceVersion ServiceVersion
     {
