@@ -135,7 +135,7 @@ namespace Devart.Common.Devart.Data.SqlShim1560838
       ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
       if (builder == null)
         return;
-      if (PropertyType == typeof (string) && value.Equals(String.Empty))
+      if (PropertyType == typeof (string) && String.Empty.Equals(value))
         value = null;
       builder[DisplayName] = value;
       if (GetRefreshOnChange())
