@@ -229,8 +229,14 @@ namespace Devart.Data
                 {
                   canReset = false;
                   allowReset = false;
-                  this.ResetState();
-                  canReset = true;
+                  try
+                  {
+                    this.ResetState();
+                  }
+                  finally
+                  {
+                    canReset = true;
+                  }
                   continue;
                 }
               }
