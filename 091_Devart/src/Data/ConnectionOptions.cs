@@ -36,7 +36,7 @@ namespace Devart.Data
 
     internal ConnectionOptions(string connectionstring, Hashtable parameters) : base(connectionstring, parameters, false)
     {
-      persistSecurityInfo = GetBool("persistSecurityInfo", false);
+      persistSecurityInfo = GetBool("persist security info", false);
       pooling = GetBool("pooling", true);
       minPoolSize = GetInt("min pool size", 0);
       maxPoolSize = GetInt("max pool size", 100);
@@ -251,7 +251,9 @@ namespace Devart.Data
         proxyUrl.Append(GetProxyUser());
       if (!string.IsNullOrEmpty(GetProxyPassword()))
         proxyUrl.Append(":").Append(GetProxyPassword());
-      proxyUrl.Append("@").Append(GetProxyHost());
+      if (!string.IsNullOrEmpty(GetProxyUser()) || !string.IsNullOrEmpty(GetProxyPassword()))
+        proxyUrl.Append("@");
+      proxyUrl.Append(GetProxyHost());
       proxyUrl.Append(":").Append(GetProxyPort());
       return proxyUrl.ToString();
     }
