@@ -195,14 +195,15 @@ namespace Devart.Data
         }
 
         /// <summary>
-        /// Fills exactly values.Length slots, so the array must not be longer than FieldCount;
+        /// Fills at most FieldCount slots, leaving any extra array slots untouched;
         /// nulls are stored as null, not DBNull.Value.
         /// </summary>
         public int GetValues(object[] values)
         {
-            for (int i = 0; i < values.Length; i++)
+            int count = Math.Min(values.Length, FieldCount);
+            for (int i = 0; i < count; i++)
                 values[i] = IsDBNull(i) ? null : GetValue(i);
-            return values.Length;
+            return count;
         }
 
         public virtual bool GetBoolean(int i)
