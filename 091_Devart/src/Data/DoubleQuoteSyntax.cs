@@ -11,6 +11,8 @@ namespace Devart.Data
     {
       base.QuotePrefix = GetQuoteCharacters()[0].ToString();
       base.QuoteSuffix = GetQuoteCharacters()[0].ToString();
+      // CompareRowVersion is the default; a value set later is read back through ConflictOption.
+      base.ConflictOption = System.Data.ConflictOption.CompareRowVersion;
     }
 
     public override string CatalogSeparator
@@ -53,7 +55,7 @@ namespace Devart.Data
     {
       get
       {
-        return System.Data.ConflictOption.CompareRowVersion;
+        return base.ConflictOption;
       }
       set
       {
