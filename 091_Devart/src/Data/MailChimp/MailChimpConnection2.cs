@@ -19,6 +19,7 @@ namespace Devart.Data.MailChimp
       ConnectionOptions.RegisterKeywords(keys);
 
       keys.Add("api key", "api key");
+      keys.Add("APIKey", "api key");
       keys.Add("API Version", "API Version");
       keys.Add("APIVersion", "API Version");
       keys.Add("MergeFieldsDetectionBehavior", "Merge Fields Detection Behavior");
