@@ -176,7 +176,7 @@ namespace Devart.Data.MailChimpV2
         desktop = (JArray) jsonObject["desktop"];
       else
       {
-        desktop = new JArray {jsonObject["desktop"]};
+        desktop = jsonObject["desktop"] != null ? new JArray {jsonObject["desktop"]} : null;
       }
       if (desktop != null)
         foreach (JObject desktopItems in desktop)
@@ -189,7 +189,7 @@ namespace Devart.Data.MailChimpV2
         mobile = (JArray)jsonObject["mobile"];
       else
       {
-        mobile = new JArray { jsonObject["mobile"] };
+        mobile = jsonObject["mobile"] != null ? new JArray { jsonObject["mobile"] } : null;
       }
       if (mobile != null)
         foreach (JObject mobileItems in mobile)
