@@ -97,7 +97,7 @@ namespace Devart.Data.MailChimpV2
 				// Update and Delete find members by Id, so Id must be mapped. Insert and Upsert
 				// need ListId because a new member has no Id to look its list up from. Otherwise
 				// the Id to ListId map is loaded once here.
-				if ((Mode != LoaderMode.Insert) && _idIndex == -1)
+				if ((Mode == LoaderMode.Update || Mode == LoaderMode.Delete) && _idIndex == -1)
 					throw new InvalidOperationException(string.Format("The Id field is required for update and delete operations."));
 				if (_listIdIndex == -1)
 				{
@@ -156,7 +156,7 @@ namespace Devart.Data.MailChimpV2
 				// Without a ListId value, the list comes from the Id lookup. An unknown Id is
 				// stored with an "Error:" text as its value, so the lookup below never throws and
 				// the row ends up in the error results.
-				if (_listIdIndex == -1 || !CurrentValues.ContainsKey(_mappings[_listIdIndex]))
+				if (_listIdIndex == -1 || !CurrentValues.ContainsKey(_mappings[_listIdIndex]) || (CurrentValues[_mappings[_listIdIndex]] == null) || (CurrentValues[_mappings[_listIdIndex]] == DBNull.Value))
 				{
 					if (_existingIds == null)
 						ReadListIds();
