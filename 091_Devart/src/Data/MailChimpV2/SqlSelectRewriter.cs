@@ -274,16 +274,16 @@ namespace Devart.Data.MailChimpV2
               break;
             }
           // A constant on the left is swapped so the column comes first, e.g. 5 = a becomes a = 5;
-          // the operator itself is not mirrored.
+          // the operator is mirrored, e.g. 5 > a becomes a < 5, and the column checks then apply.
           case SqlNodeType.Constant:
           case SqlNodeType.Parameter:
             if (right != SqlNodeType.Column)
               return null;
-            lres = Visit(expr.Right);
-            if (lres == null)
-              return null;
-            rres = Visit(expr.Left);
-            break;
+            SqlBinary mirrored = new SqlBinary();
+            mirrored.Operation = MirrorOperation(expr.Operation);
+            mirrored.Left = expr.Right;
+            mirrored.Right = expr.Left;
+            return VisitBinary(mirrored);
           default:
             return null;
         }
@@ -292,6 +292,18 @@ namespace Devart.Data.MailChimpV2
         binary.Left = lres;
         binary.Right = rres;
         return binary;
+      }
+
+      private static BinaryOperation MirrorOperation(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+          case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+          default: return operation;
+        }
       }
 
       internal override SqlNode VisitUnary(SqlUnary expr)
