@@ -36,9 +36,9 @@ namespace Devart.Data
       this.NumericPrecision = (short) A_0.Precision;
       this.NumericScale = (short) A_0.Scale;
       this.Size = A_0.Length;
-      // Needs A_0.Parent, and throws when it is null, even though the uniqueness check above
-      // allows a null parent.
-      this.Table = A_0.Parent.Name;
+      // Takes the name of A_0.Parent, and stays null when the column has no parent table,
+      // as the uniqueness check above allows.
+      this.Table = A_0.Parent != null ? A_0.Parent.Name : null;
       this.EnumValues = A_0.EnumValues;
     }
 
