@@ -17,12 +17,12 @@ namespace Devart.Data
     {
       // Pattern lists depend on the current culture, so the cache is rebuilt whenever the thread
       // culture differs from the one it was built for.
-      if (dateTimeFormats == null || cachedCulture != CultureInfo.CurrentCulture)
+      string[] result;
       {
         lock (syncObject)
         {
-          // Checked again under the lock so two threads that both saw a stale cache build it only
-          // once.
+          // Checked under the lock so the cache is built only once and is read together with the
+          // culture it was built for.
           if (dateTimeFormats == null || cachedCulture != CultureInfo.CurrentCulture)
           {
             cachedCulture = CultureInfo.CurrentCulture;
@@ -40,9 +40,10 @@ namespace Devart.Data
             // Published last, after cachedCulture, so a reader never sees a half-filled set.
             dateTimeFormats = formats.ToArray();
           }
+          result = dateTimeFormats;
         }
       }
-      return dateTimeFormats;
+      return result;
     }
 
     private static readonly object syncObject = new object();
