@@ -448,7 +448,7 @@ namespace Devart.Data
       SqlShimConnectionStringBuilder scsb = connectionStringBuilder as SqlShimConnectionStringBuilder;
       if (scsb == null)
         return false;
-      return base.EquivalentTo(connectionStringBuilder);
+      return base.EquivalentTo(connectionStringBuilder, loginOnly);
     }
 
     public override bool Remove(string keyword)
