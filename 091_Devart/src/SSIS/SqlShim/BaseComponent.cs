@@ -182,6 +182,7 @@ namespace Devart.SSIS.SqlShim
 			{
 				if (reader != null && !reader.IsClosed)
 					reader.Close();
+				command.Dispose();
 			}
 		}
 		
