@@ -65,7 +65,15 @@ namespace Devart.SSIS.SqlShim
       IDbConnection conn = CreateConnection(builder.ConnectionString);
 
       // The opened connection belongs to the caller and is closed through ReleaseConnection.
-      conn.Open();
+      try
+      {
+        conn.Open();
+      }
+      catch
+      {
+        conn.Dispose();
+        throw;
+      }
 
       return conn;
     }
