@@ -650,7 +650,7 @@ namespace VelneNo.Common {
         }
 
         public virtual void DrawRoundRectangle(int x, int y, int width, int height, int ellipseWidth, int ellipseHeight) {
-            aa.RoundRect(this.hdc, x, y, width + 1, height + 1, ellipseWidth + 1, ellipseHeight + 1);
+            aa.RoundRect(this.hdc, x, y, x + width + 1, y + height + 1, ellipseWidth + 1, ellipseHeight + 1);
         }
 
         public virtual void DrawFrame(int x, int y, int width, int height, Color color) {
