@@ -148,11 +148,12 @@ namespace Devart.Data
 
     public int GetValues(object[] values)
     {
-      // Fills only as many slots as the array holds; an array longer than FieldCount reaches
-      // indexes past the last field.
-      for (int index = 0; index < values.Length; ++index)
+      // Fills only as many slots as both the array and the field list hold, and returns that
+      // count.
+      int count = Math.Min(values.Length, this.FieldCount);
+      for (int index = 0; index < count; ++index)
         values[index] = this.IsDBNull(index) ? (object) null : this.GetValue(index);
-      return values.Length;
+      return count;
     }
 
     public virtual bool GetBoolean(int i) => throw new NotImplementedException();
