@@ -102,8 +102,11 @@ namespace Devart.Data.Expressions
 		/// </summary>
 		internal virtual void VisitSelect(SqlSelect expr)
 		{
-			for (int i = 0; i < expr.Columns.Count; i++)
-				this.Visit(expr.Columns[i]);
+			if (expr.Columns != null)
+			{
+				for (int i = 0; i < expr.Columns.Count; i++)
+					this.Visit(expr.Columns[i]);
+			}
 
 			if (expr.From != null)
 				this.Visit(expr.From);
