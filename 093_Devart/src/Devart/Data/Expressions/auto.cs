@@ -241,6 +241,7 @@ internal sealed class SqlTableDeclaration : SqlNode
     public override object Clone()
     {
         var s = new SqlTableDeclaration(Name);
+        s.IsTemp = IsTemp;
         foreach (var columnDeclaration in ColumnDeclarations)
             s.ColumnDeclarations.Add((SqlColumnDeclaration)columnDeclaration.Clone());
         return s;
@@ -335,7 +336,7 @@ internal sealed class SqlRefreshTable : SqlNode
     }
     public override object Clone()
     {
-        return new SqlRefreshTable(TableName) { FullRefresh = FullRefresh, Force = false };
+        return new SqlRefreshTable(TableName) { FullRefresh = FullRefresh, Force = Force };
     }
     internal override SqlNode Accept(SqlRewriter visitor)
     {
