@@ -32,7 +32,12 @@ namespace Devart.Data
             dynamicSelectData = null;
           }
 
-          returningSelectData = null;
+          if (returningSelectData != null)
+          {
+            returningSelectData.Dispose();
+            returningSelectData = null;
+          }
+
           resultMap = null;
         }
       }
