@@ -100,11 +100,10 @@ namespace Devart.Data
 							break;
 
 						case DbType.Date:
-							// DateTime.Parse uses the current culture here, while the DateTime and
-							// Time branches format with InvariantCulture; only this branch formats
-							// with the current culture.
+							// DateTime.Parse uses the current culture here, while formatting uses
+							// InvariantCulture as in the DateTime and Time branches.
 							DateTime td = (a_value is String) ? DateTime.Parse((string)a_value) : (DateTime)a_value;
-							a_value = td.ToString(DateFormat);
+							a_value = td.ToString(DateFormat, System.Globalization.CultureInfo.InvariantCulture);
 							break;
 						case DbType.DateTime:
 						case DbType.DateTime2:
@@ -254,12 +253,15 @@ namespace Devart.Data
 		protected override string FormatArrayPlaceholder(ArrayPlaceholder a_placeholder, object a_value)
 		{
 			// For null, an empty string or DBNull the result is "[]". Any other value must parse
-			// as a JSON object; a JSON array fails JObject.Parse and produces the FormatException.
+			// as a JSON object or array; other text produces the FormatException.
 			if (a_value is DBNull || String.IsNullOrEmpty(a_value as string))
 				return "[]";
 			try
 			{
-				return JObject.Parse(a_value.ToString()).ToString();
+				JToken token = JToken.Parse(a_value.ToString());
+				if (!(token is JObject) && !(token is JArray))
+					throw new FormatException();
+				return token.ToString();
 			}
 			catch
 			{
@@ -720,10 +722,9 @@ namespace Devart.Data
 			public override string BuildConditionalText(IParameterCollection a_params)
 			{
 				object value = a_params[Position].Value;
-				// Null or empty input returns null, and FormatPlaceholder then drops this array
-				// element together with its separator. DBNull is not caught here; it goes on to
-				// FormatValue and is written as "".
-				if (value == null || (value is string && String.IsNullOrEmpty((string)value)))
+				// Null, DBNull or empty input returns null, and FormatPlaceholder then drops this
+				// array element together with its separator.
+				if (value == null || value is DBNull || (value is string && String.IsNullOrEmpty((string)value)))
 					return null;
 				StringBuilder res = new StringBuilder();
 				res.AppendLine();
