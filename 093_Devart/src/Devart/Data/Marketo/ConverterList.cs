@@ -550,11 +550,15 @@ namespace Devart.Data.Marketo
 
 
 
+			// A range wider than the 300 values the service takes in one filter stays a BETWEEN.
+			if ((long)end - start >= 300)
+				return false;
+
 			result = new SqlIn(column, new List<SqlNode>(), null);
 
-			for (int i = start; i <= end; ++i)
+			for (long i = start; i <= end; ++i)
 
-				result.Expressions.Add(new SqlConstant(i));
+				result.Expressions.Add(new SqlConstant((int)i));
 
 
 
@@ -797,6 +801,11 @@ namespace Devart.Data.Marketo
         {
 
 			SqlBinary result = (SqlBinary)binary.Clone();
+
+            // A constant on the left is moved to the right together with the mirrored operator.
+            if ((result.Operation == BinaryOperation.GreaterThanOrEquals || result.Operation == BinaryOperation.LessThanOrEquals)
+                && result.Left.Type != SqlNodeType.Column && result.Right.Type == SqlNodeType.Column)
+                result = new SqlBinary(result.Operation == BinaryOperation.GreaterThanOrEquals ? BinaryOperation.LessThanOrEquals : BinaryOperation.GreaterThanOrEquals, result.Right, result.Left);
 
             switch (result.Operation)
             {
