@@ -48,9 +48,8 @@ namespace Devart.Data.Marketo
 			JObject resultJsonSqlField = null;
 			try
 			{
-				// The whole text is lowercased before parsing, so property names and string values
-				// both reach the output in lower case.
-				resultJsonSqlField = JObject.Parse(((string)value).ToLower());
+				// Property names are lowercased after parsing; string values keep their case.
+				resultJsonSqlField = (JObject)LowerPropertyNames(JObject.Parse((string)value));
 				// In Empty (update) mode an empty object such as {} yields null, the same as no value.
 				if (this.Mode == JsonMode.Empty && resultJsonSqlField.Count == 0)
 					return null;
@@ -72,6 +71,27 @@ namespace Devart.Data.Marketo
 				return resultJsonSqlField.ToString().Replace("\n", string.Empty).Replace("\r", string.Empty);
 			else
 				throw new NotImplementedException("Wrong combination field - placeholder");
+		}
+
+		private static JToken LowerPropertyNames(JToken token)
+		{
+			JObject obj = token as JObject;
+			if (obj != null)
+			{
+				JObject result = new JObject();
+				foreach (JProperty property in obj.Properties())
+					result[property.Name.ToLower()] = LowerPropertyNames(property.Value);
+				return result;
+			}
+			JArray array = token as JArray;
+			if (array != null)
+			{
+				JArray result = new JArray();
+				foreach (JToken item in array)
+					result.Add(LowerPropertyNames(item));
+				return result;
+			}
+			return token;
 		}
 	}
 }
