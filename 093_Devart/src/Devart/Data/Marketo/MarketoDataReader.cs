@@ -94,10 +94,15 @@ namespace Devart.Data.Marketo
           {
             readerIndex = 0;
             readerValid = streamReader.Read(buffer, 0, buffer.Length);
+            if (skipLeadingLf && readerValid > 0 && buffer[0] == '\n')
+              readerIndex = 1;
+            skipLeadingLf = false;
 
             if (readerValid == 0)
             {
               eof = true;
+              if (sb.Length > 0)
+                fields[field++] = sb.ToString() != "null" ? sb.ToString() : null;
               break;
             }
           }
@@ -113,7 +118,9 @@ namespace Devart.Data.Marketo
               ++readerIndex;
 
               // Skip '\n' when last field in record ends with "\r\n"
-              if (c == '\r' && readerIndex < readerValid && buffer[readerIndex] == '\n')
+              if (c == '\r' && readerIndex >= readerValid)
+                skipLeadingLf = true;
+              else if (c == '\r' && buffer[readerIndex] == '\n')
                 ++readerIndex;
 
               if (sb.Length > 0 && sb.ToString() != "null")
@@ -153,6 +160,7 @@ namespace Devart.Data.Marketo
       }
 
       private bool eof;
+      private bool skipLeadingLf;
       private int readerValid;
       private int readerIndex;
       private StreamReader streamReader;
