@@ -102,7 +102,7 @@ namespace Devart.Data.Marketo
                         throw new InvalidOperationException(string.Format("Table '{0}' does not support DELETE operation.", TargetObject.Name));
                     break;
                 case LoaderMode.Insert:
-                    if (!TargetObject.Queryable)
+                    if (!TargetObject.Creatable)
                         throw new InvalidOperationException(string.Format("Table '{0}' does not support INSERT operation.", TargetObject.Name));
                     break;
                 case LoaderMode.Update:
@@ -229,6 +229,7 @@ namespace Devart.Data.Marketo
                     message = string.Join("\r\n", result.reasons.Select(e => e.message).ToArray());
                 batchResults.Add(new BatchResult { Message = message, Id = id, Succeeded = succeeded });
             }
+            pendingRows.Clear();
         }
 
         public override void AddValue(int index, object value)
