@@ -193,8 +193,8 @@ namespace Devart.Data.Marketo
 			}
 
 			/// <summary>
-			/// Merges the top-level properties of every response into one object; JObject.Add
-			/// throws if a later response repeats a property name.
+			/// Merges the top-level properties of every response into one object; arrays under a
+			/// repeated property name are concatenated and other values take the later response's value.
 			/// </summary>
 			private JObject ExecuteBatchJson(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
@@ -206,7 +206,7 @@ namespace Devart.Data.Marketo
 					JObject jObject2 = (JObject)base.GetConnection().CreateBulkExport(command, parameters).First;
 					foreach (JProperty current in jObject2.Properties())
 					{
-						jObject.Add(current);
+						jObject.Merge(new JObject(current), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Concat });
 					}
 				}
 				return jObject;
