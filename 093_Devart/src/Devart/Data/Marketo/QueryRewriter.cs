@@ -151,7 +151,8 @@ namespace Devart.Data.Marketo
 			string parameterName = "@p_Id";
 			parameters.Add(parameterName, DbType.Int32, null);
 			SqlSelect activitySelect = select.Clone() as SqlSelect;
-			activitySelect.Where = new SqlBinary(BinaryOperation.Equals, typeColumn, new SqlParameter(parameterName, SqlDataType.Unknown));
+			SqlNode typeCondition = new SqlBinary(BinaryOperation.Equals, typeColumn, new SqlParameter(parameterName, SqlDataType.Unknown));
+			activitySelect.Where = activitySelect.Where != null ? new SqlBinary(BinaryOperation.And, activitySelect.Where, typeCondition) : typeCondition;
 			PagedGetRequest activityRequest = new PagedGetRequest(store, activitySelect, parameters);
 			CompositeQuery query = new CompositeQuery(typesRequest, activityRequest);
 			query.SelectColumns(new string[] { "Id" });
