@@ -69,10 +69,13 @@ namespace Devart.Data
         /// </summary>
         public void ClearCache()
         {
-            if (this.loaded)
+            using (a6.b(this.cacheLock))
             {
-                this.objects.Clear();
-                this.loaded = false;
+                if (this.loaded)
+                {
+                    this.objects.Clear();
+                    this.loaded = false;
+                }
             }
         }
 
@@ -184,12 +187,20 @@ namespace Devart.Data
 
         private void ReadObjects(BinaryReader reader)
         {
-            int num = reader.ReadInt32();
-            for (int i = 0; i < num; i++)
+            try
             {
-                string text = reader.ReadString();
-                ObjectDefinition cbVar = this.AddObject(text);
-                cbVar.Read(reader);
+                int num = reader.ReadInt32();
+                for (int i = 0; i < num; i++)
+                {
+                    string text = reader.ReadString();
+                    ObjectDefinition cbVar = this.AddObject(text);
+                    cbVar.Read(reader);
+                }
+            }
+            catch
+            {
+                this.objects.Clear();
+                throw;
             }
         }
 
@@ -258,8 +269,7 @@ namespace Devart.Data
                         return false;
                     if (binaryReader.ReadInt32() != this.DataVersion())
                         return false;
-                    // Errors thrown by read are not caught, and objects added before the error
-                    // stay in the dictionary.
+                    // Errors thrown by read are not caught here.
                     read(binaryReader);
                     return true;
                 }
