@@ -75,7 +75,7 @@ namespace Devart.Data
 
     public virtual void SetMaxRetries(int value) => maxRetries = value;
 
-    public bool IsOpen => this.options.IsCustomUrl;
+    public bool IsOpen => this.session != null;
 
     public void Open()
     {
