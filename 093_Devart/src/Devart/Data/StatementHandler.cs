@@ -79,6 +79,7 @@ namespace Devart.Data
         TargetTable = null;
         Context2 = default(TContext);
       }
+      base.Dispose2(disposing);
     }
 
     protected virtual IDataRecordReader ChainParameters(IParameterBatch batch)
