@@ -160,7 +160,7 @@ namespace Devart.Data
 				case DbType.DateTime2:
 					return (value is string ? DateTime.Parse((string)value) : (DateTime)value).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
 				case DbType.Time:
-					return (value is string ? DateTime.Parse((string)value) : (DateTime)value).ToString(TimeFormat, CultureInfo.InvariantCulture);
+					return (value is string ? DateTime.Parse((string)value) : value is TimeSpan ? DateTime.MinValue.Add((TimeSpan)value) : (DateTime)value).ToString(TimeFormat, CultureInfo.InvariantCulture);
 				case DbType.Binary:
 					// Null or empty byte arrays, and non-array values, all become an empty string
 					// rather than NullText.
