@@ -257,6 +257,7 @@ namespace Devart.SSIS.SqlShim
                 // The reader is closed whether or not the schema read succeeded.
                 if (reader != null && reader.IsClosed == false)
                     reader.Close();
+                cmd.Dispose();
             }
         }
         #endregion
