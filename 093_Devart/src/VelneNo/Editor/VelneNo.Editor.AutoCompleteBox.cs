@@ -355,7 +355,7 @@ namespace VelneNo.Editor
 
         protected override int GetItemCount()
         {
-            return this.ListControl.CurrentIndex;
+            return this.ListControl.Items.Count;
         }
 
         protected virtual void OnListKeyDown(object sender, KeyEventArgs e)
@@ -427,6 +427,8 @@ namespace VelneNo.Editor
                             if (StartPoint.X < text.Length)
                                 text = point.X < text.Length ? text.Substring(StartPoint.X, point.X - StartPoint.X)
                                     : text.Substring(StartPoint.X);
+                            else
+                                text = string.Empty;
                         }
                     }
                 }
