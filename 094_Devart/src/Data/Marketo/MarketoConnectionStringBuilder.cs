@@ -80,6 +80,8 @@ namespace Devart.Data.Marketo
       this.clientId = string.Empty;
       this.clientSecret = string.Empty;
       this.domain = string.Empty;
+      this.requestLimitWindow = 20;
+      this.requestLimitCount = 100;
       this.useBulkExtract = false;
 
       // A null or empty string leaves every field at its default.
@@ -262,8 +264,8 @@ namespace Devart.Data.Marketo
           break;
         
         case Keywords.LimitWindow:
-          // Resetting restores a window of 20 and a count of 100. The constructor does not set
-          // these fields, so they stay 0 until a reset or an explicit value.
+          // Resetting restores a window of 20 and a count of 100. The constructor sets the same
+          // defaults.
           this.requestLimitWindow = 20;
           break;
         case Keywords.LimitCount:
