@@ -117,13 +117,16 @@ namespace Devart.SSIS.Marketo
     /// </summary>
     protected override void UpdateConnectionString(string value)
 		{
+			string clientId = this.ClientId;
+			string clientSecret = this.ClientSecret;
+			string domain = this.Domain;
 			this.ConnectionStringBuilder.ConnectionString = value;
-			if (this.ConnectionStringBuilder.ClientId != string.Empty)
-				this.ClientId = this.ConnectionStringBuilder.ClientId;
-			if (this.ConnectionStringBuilder.ClientSecret != string.Empty)
-				this.ClientSecret = this.ConnectionStringBuilder.ClientSecret;
-			if (this.ConnectionStringBuilder.Domain != string.Empty)
-				this.Domain = this.ConnectionStringBuilder.Domain;
+			if (this.ConnectionStringBuilder.ClientId == string.Empty && !string.IsNullOrEmpty(clientId))
+				this.ClientId = clientId;
+			if (this.ConnectionStringBuilder.ClientSecret == string.Empty && !string.IsNullOrEmpty(clientSecret))
+				this.ClientSecret = clientSecret;
+			if (this.ConnectionStringBuilder.Domain == string.Empty && !string.IsNullOrEmpty(domain))
+				this.Domain = domain;
 
 			this.UseBulkExtract = this.ConnectionStringBuilder.UseBulkExtract;
 		}
