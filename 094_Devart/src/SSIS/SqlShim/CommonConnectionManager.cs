@@ -71,7 +71,15 @@ namespace Devart.SSIS.SqlShim
 			// connection would open without credentials.
 			this.AddSecurityInfoToConnectionStringBuilder();
 			IDbConnection connection = this.CreateConnection(this.builder.ConnectionString);
-			connection.Open();
+			try
+			{
+				connection.Open();
+			}
+			catch
+			{
+				connection.Dispose();
+				throw;
+			}
 			return connection;
 		}
 
