@@ -173,9 +173,8 @@ namespace Devart.Common
             get { return name; }
             set
             {
-                // This checks the current field, not the incoming value. Because the field starts
-                // as empty, this check never throws, and a null value is accepted.
-                if (name == null)
+                // A null name is rejected.
+                if (value == null)
                     throw new ArgumentNullException("name");
 
                 name = value;
