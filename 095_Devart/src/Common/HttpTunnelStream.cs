@@ -82,14 +82,14 @@ namespace Devart.Common
       HttpWebRequest webReq = null;
       int num = 0;
       this.connectEvent = new ManualResetEvent(false);
-      // Not reset between rounds, so later rounds start with the already doubled wait and may skip
-      // the loop entirely.
+      // Reset to 100 ms at the start of every round.
       int num1 = 100;
       bool flag;
       bool answer;
       do
       {
         this.connectEvent.Reset();
+        num1 = 100;
         ThreadPool.QueueUserWorkItem(new WaitCallback(this.StubCallback));
         flag = false;
         answer = false;
@@ -263,9 +263,15 @@ namespace Devart.Common
         Stream requestStream = httpWebRequest.GetRequestStream();
         requestStream.Write(buffer, offset, count);
         requestStream.Close();
-        Stream responseStream = httpWebRequest.GetResponse().GetResponseStream();
-        this.ReadTunnelingResponse(responseStream, true);
-        HttpTunnelStream.AbortRequest(httpWebRequest);
+        try
+        {
+          Stream responseStream = httpWebRequest.GetResponse().GetResponseStream();
+          this.ReadTunnelingResponse(responseStream, true);
+        }
+        finally
+        {
+          HttpTunnelStream.AbortRequest(httpWebRequest);
+        }
         this.StartPollTimer();
       }
       finally
@@ -448,13 +454,16 @@ namespace Devart.Common
     /// </summary>
     private void StartPollTimer()
     {
-      if (this.pollTimer != null)
+      lock (this.syncRoot)
       {
-        this.pollTimer.Change(this.pollInterval, this.pollInterval);
-      }
-      else
-      {
-        this.pollTimer = new Timer(new TimerCallback(this.PollCallback), null, this.pollInterval, this.pollInterval);
+        if (this.pollTimer != null)
+        {
+          this.pollTimer.Change(this.pollInterval, this.pollInterval);
+        }
+        else
+        {
+          this.pollTimer = new Timer(new TimerCallback(this.PollCallback), null, this.pollInterval, this.pollInterval);
+        }
       }
     }
 
@@ -464,15 +473,15 @@ namespace Devart.Common
     /// </summary>
     private void PollCallback(object state)
     {
-      if (this.pollTimer != null)
-      {
-        this.pollTimer.Dispose();
-        this.pollTimer = null;
-      }
       object critical = this.syncRoot;
       Monitor.Enter(critical);
       try
       {
+        if (this.pollTimer != null)
+        {
+          this.pollTimer.Dispose();
+          this.pollTimer = null;
+        }
         HttpWebRequest req = this.CreateRequest(this.url, 'l', "GET");
         try
         {
