@@ -425,7 +425,7 @@ namespace Devart.Data.MySql
               text = text + this.offsetValue.ToString() + ",";
             text += this.countValue.ToString();
             sql.Insert(this.start, text);
-            delta += text.Length - 1;
+            delta += text.Length;
             this.end = this.start + text.Length - 1;
           }
         }
@@ -446,14 +446,15 @@ namespace Devart.Data.MySql
           {
             if (this.offsetValue.IsEmpty)
             {
+              LimitClause.UpdateValue(sql, ref delta, this.countValue, -1);
               if (this.offsetValue.HasStart)
               {
                 // Drops the text between the count and the offset.
-                sql.Remove(this.countValue.end + delta, this.offsetValue.end - this.countValue.end);
-                delta -= this.offsetValue.end - this.countValue.end;
+                int removed = this.offsetValue.end + delta - this.countValue.end;
+                sql.Remove(this.countValue.end, removed);
+                delta -= removed;
                 this.offsetValue.start = this.offsetValue.end = -1;
               }
-              LimitClause.UpdateValue(sql, ref delta, this.countValue, -1);
             }
             else
             {
@@ -475,7 +476,7 @@ namespace Devart.Data.MySql
           {
             // Offset goes in front of the count when it was absent, hence the count's start as
             // insert point.
-            LimitClause.UpdateValue(sql, ref delta, this.offsetValue, this.countValue.start);
+            LimitClause.UpdateValue(sql, ref delta, this.offsetValue, this.countValue.start + delta);
             LimitClause.UpdateValue(sql, ref delta, this.countValue, -1);
           }
           this.end += delta;
@@ -599,7 +600,7 @@ namespace Devart.Data.MySql
           // A single value before the end of the statement is the count with no offset.
           rowCount = offset;
           offset = new LimitValue();
-          end = token.e - 1;
+          end = rowCount.end - 1;
         }
         else
           return null;
