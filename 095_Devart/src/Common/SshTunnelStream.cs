@@ -155,7 +155,7 @@ namespace Devart.Common
     {
       if (SqlStringHelper.g(names))
         return (Devart.Security.Ssh.CipherAlgorithm[]) Enum.GetValues(typeof (Devart.Security.Ssh.CipherAlgorithm));
-      string[] strArray = names.Split(':');
+      string[] strArray = names.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
       System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
       for (int index = 0; index < strArray.Length; ++index)
       {
@@ -205,7 +205,12 @@ namespace Devart.Common
     /// </summary>
     private void ParseKeyUrl(string url, out Devart.Security.StorageType t, out string name)
     {
-      if (url.StartsWith("file://"))
+      if (url == null)
+      {
+        t = Devart.Security.StorageType.File;
+        name = null;
+      }
+      else if (url.StartsWith("file://"))
       {
         t = Devart.Security.StorageType.File;
         name = url.Substring(7, url.Length - 7);
