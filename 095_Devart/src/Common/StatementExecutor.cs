@@ -170,8 +170,12 @@ namespace Devart.Common
 		}
 		public virtual void Cancel()
 		{
-			if (command != null)
-				command.Cancel();
+			lock (commandLock)
+			{
+				IDbCommand currentCommand = command;
+				if (currentCommand != null)
+					currentCommand.Cancel();
+			}
 			RequestStop();
 		}
 
@@ -216,10 +220,13 @@ namespace Devart.Common
 						}
 						finally
 						{
-							if(command != null)
+							lock (commandLock)
 							{
-								command.Dispose();
-								command = null;
+								if(command != null)
+								{
+									command.Dispose();
+									command = null;
+								}
 							}
 						}
 					}
@@ -546,6 +553,7 @@ namespace Devart.Common
 		private const int defaultTimeout = 30;
 		protected bool TimeoutOverridden;
 		private IDbCommand command;
+		private readonly object commandLock = new object();
 		int commandTimeout = defaultTimeout;
 	}
 }
