@@ -368,7 +368,7 @@ namespace Devart.Data.MySql
 
           if (schemaType != null)
           {
-              if (TableMappings == null || TableMappings.Count == 0 || !TableMappings.Contains(dataTable.TableName))
+              if (TableMappings == null || TableMappings.Count == 0 || TableMappings.IndexOfDataSetTable(dataTable.TableName) < 0)
               {
                   this.identityColumn = dataTable.Columns[schemaType];
               }
@@ -508,12 +508,12 @@ namespace Devart.Data.MySql
         throw new ArgumentNullException("connection");
 
       // Servers older than 4.1, where version 4.1.0 maps to 40100, and embedded connections run
-      // each command separately. The return value is then the count from the last command only.
+      // each command separately. The return value is then the sum of the counts of all commands.
       if(CollationHelper.GetVersionNumber(connection.GetBaseServerVersion()) < 40100 || CollationHelper.GetVersionNumber(connection.GetEffectiveServerVersion()) < 40100 || connection.GetEmbedded())
       {
         int ret=0;
         foreach(MySqlCommand comm in batch)
-          ret = comm.ExecuteNonQuery();
+          ret += comm.ExecuteNonQuery();
 
         return ret;
       }
