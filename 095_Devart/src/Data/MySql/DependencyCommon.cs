@@ -90,20 +90,23 @@ namespace Devart.Data.MySql
     /// <param name="command"></param>
     public void RegisterCommand(MySqlCommand command)
     {
-      // The other monitors are scanned without taking _connections.SyncRoot.
-      foreach (var o in _connections)
+      // The other monitors are scanned under _connections.SyncRoot.
+      lock (_connections.SyncRoot)
       {
-        var di = (DependencyMonitor)o;
-        foreach (MySqlCommand c in di._commands)
+        foreach (var o in _connections)
         {
-          if (c == command)
+          var di = (DependencyMonitor)o;
+          foreach (MySqlCommand c in di._commands)
           {
-            throw new InvalidOperationException("This command object is already associated with another dependency object.");
+            if (c == command)
+            {
+              throw new InvalidOperationException("This command object is already associated with another dependency object.");
+            }
           }
         }
-      }
 
-      _commands.Add(command);
+        _commands.Add(command);
+      }
     }
 
     public static void StartConnectionString(string connectionString)
@@ -294,9 +297,10 @@ namespace Devart.Data.MySql
               // effect.
               subscriber.LastChecksum = hash;
               _hasChanges = true;
-              // No null check is made here, so a change found while no ChangedHandler is attached
-              // throws out of Check.
-              _onNotification(this, new ChangeNotificationArgs(subscriber.Command, subscriber.TableName, name));
+              // A change found while no ChangedHandler is attached notifies no one.
+              var onNotification = _onNotification;
+              if (onNotification != null)
+                onNotification(this, new ChangeNotificationArgs(subscriber.Command, subscriber.TableName, name));
             }
           }
 
@@ -343,7 +347,8 @@ namespace Devart.Data.MySql
             if (cnstate[command.GetConnection()] == null)
             {
               cnstate[command.GetConnection()] = command.GetConnection().State;
-              command.GetConnection().Open();
+              if (command.GetConnection().State == ConnectionState.Closed)
+                command.GetConnection().Open();
             }
           }
 
@@ -497,13 +502,13 @@ namespace Devart.Data.MySql
               var buf = new StringBuilder();
               for (var i = 0; i < reader.FieldCount; i++)
               {
-                buf.Append(reader.GetString(i));
+                buf.Append(reader.IsDBNull(i) ? null : reader.GetString(i));
               }
               hash = buf.ToString();
             }
             else
             {
-              hash = reader.GetString(GetFieldIndex(e.CheckMode));
+              hash = reader.IsDBNull(GetFieldIndex(e.CheckMode)) ? null : reader.GetString(GetFieldIndex(e.CheckMode));
             }
 
             // Changed.
