@@ -505,9 +505,9 @@ namespace Devart.Data.MySql
                 charsetId = serverCharsetId;
             else if (charsetId == CharsetMap.NoneId || charsetId == CharsetMap.UnknownId)
             {
+                local_8 = charsetId == CharsetMap.NoneId ? 8 : ResolveCharsetId(string.Empty, unicode, ServerVersion);
                 charsetId = 0;
                 local_7 = true;
-                local_8 = charsetId == CharsetMap.NoneId ? 8 : ResolveCharsetId(string.Empty, unicode, ServerVersion);
             }
             if ((A_6 & 512) != 0)
             {
@@ -888,6 +888,8 @@ namespace Devart.Data.MySql
                 while (A_4 > 0L)
                 {
                     int local_0 = A_0.Read(A_3, 11, (int)(A_4 > 8181L ? 8181L : A_4));
+                    if (local_0 <= 0)
+                        break;
                     PacketStream.b(A_3, local_0);
                     A_4 -= (long)local_0;
                 }
