@@ -129,6 +129,10 @@ namespace Devart.Data.MySql.Devart.Data.MySql98838
 					code = 4012;
 					break;
 
+        case "\\G":
+					code = 4007;
+					break;
+
         case "\\P":
 					code = 4013;
 					break;
