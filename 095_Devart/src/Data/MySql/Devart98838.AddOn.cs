@@ -330,8 +330,8 @@ namespace Devart.Data.MySql {
 		}
 		private bool ShouldSerializeTableMapping() {
 			// The mapping is serialized only when it differs from an empty one: it has column
-			// mappings, a non-empty DataSetTable, or a non-null SourceTable.
-			return TableMapping != null && (TableMapping.ColumnMappings.Count > 0 || TableMapping.DataSetTable != "" || TableMapping.SourceTable != null);
+			// mappings, a non-empty DataSetTable, or a non-empty SourceTable.
+			return TableMapping != null && (TableMapping.ColumnMappings.Count > 0 || TableMapping.DataSetTable != "" || !string.IsNullOrEmpty(TableMapping.SourceTable));
 		}
 
 		public MySqlConnection DataConnection { get { return (MySqlConnection)Connector; } set { base.SetConnector(value); } }
@@ -342,14 +342,22 @@ namespace Devart.Data.MySql {
 
 		protected override int FillRows(DbCommand command, int startRecord, int maxRecords) {
 			CommandBehavior behavior = ReaderBehavior;
+			bool opened = false;
 			// A connection opened here is closed again when the reader is disposed. This happens
-			// because CloseConnection replaces ReaderBehavior.
+			// because CloseConnection is added to ReaderBehavior.
 			if (command.Connection != null && command.Connection.State == ConnectionState.Closed) {
 				command.Connection.Open();
-				behavior = CommandBehavior.CloseConnection;
+				opened = true;
+				behavior |= CommandBehavior.CloseConnection;
 			}
-			using (MySqlDataReader reader = ((MySqlCommand)command).ExecuteReaderWithLimits(behavior, startRecord, maxRecords)) {
-				return FillFromReader(reader, startRecord, maxRecords);
+			try {
+				using (MySqlDataReader reader = ((MySqlCommand)command).ExecuteReaderWithLimits(behavior, startRecord, maxRecords)) {
+					return FillFromReader(reader, startRecord, maxRecords);
+				}
+			} catch {
+				if (opened)
+					command.Connection.Close();
+				throw;
 			}
 		}
 
