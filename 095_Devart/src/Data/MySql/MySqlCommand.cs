@@ -159,8 +159,8 @@ namespace Devart.Data.MySql
 
     protected override String BuildRoutineCall(String name)
     {
-      // The first character of the server version must be at least "5" for stored routines.
-      if (connection.GetBaseServerVersion().Substring(0, 1).CompareTo("5") < 0)
+      // The server version must be at least 5.0 for stored routines.
+      if (CollationHelper.GetServerVersion(connection.GetBaseServerVersion()) < 50000)
         throw new NotSupportedException("Stored procedures are not supported in server " + connection.GetBaseServerVersion());
 
       // The parameter list is fetched again from the server. Saved user parameters are added back
@@ -179,8 +179,12 @@ namespace Devart.Data.MySql
         {
           for (int i = 0; i < savedParams.Length; i++)
           {
-            if (userParams.Contains(savedParams[i].ParameterName))
-              userParams.Add(savedParams[i]);
+            int index = userParams.IndexOf(savedParams[i].ParameterName);
+            if (index >= 0)
+            {
+              userParams.RemoveAt(index);
+              userParams.Insert(index, savedParams[i]);
+            }
           }
         }
       }
@@ -314,7 +318,7 @@ namespace Devart.Data.MySql
         return;
       
       SqlStringHelper.CheckConnection(connection);
-      if (connection.GetBaseServerVersion().Substring(0, 1).CompareTo("5") < 0)
+      if (CollationHelper.GetServerVersion(connection.GetBaseServerVersion()) < 50000)
             throw new NotSupportedException("Stored procedures are not supported in server " + connection.GetBaseServerVersion());
 
       // Names are lowercased with the invariant culture when the connection is Unicode, and with
