@@ -236,7 +236,7 @@ namespace Devart.Data.MySql
 
         HttpTunnelOptions GetHttpTunnelOptions()
         {
-            if (ConnectionOptions.GetProtocol() == MySqlProtocol.Http || ConnectionOptions.GetProtocol() == MySqlProtocol.HttpSsl &&
+            if ((ConnectionOptions.GetProtocol() == MySqlProtocol.Http || ConnectionOptions.GetProtocol() == MySqlProtocol.HttpSsl) &&
                 !string.IsNullOrEmpty(ConnectionOptions.GetHttpUrl()))
             {
                 // Any HTTP compression value above zero turns on zlib compression in the tunnel.
