@@ -31,10 +31,11 @@ namespace Devart.Data.MySql
         // error.
         StatementResultBase.FreeBuffer(ref allocatedBuffer, ref allocatedSize);
 
-        if (NativeBindings.LegacyApi.mysql_stmt_close(handle) != 0)
-          ResultHelper.RaiseError(bufferPointer);
-
+        int closeResult = NativeBindings.LegacyApi.mysql_stmt_close(handle);
         state = ResultSetBase.FetchState.Pending;
+
+        if (closeResult != 0)
+          ResultHelper.RaiseError(bufferPointer);
       }
     }
 
@@ -364,7 +365,7 @@ namespace Devart.Data.MySql
         // The null bitmap has one bit per parameter, rounded up to whole bytes: 10 parameters give
         // (10+7)/8 = 2 bytes.
         dataPacket.WriteRepeated(0, (parameterCount + 7)/8);
-        dataPacket.WriteBoolean(true);
+        dataPacket.WriteBoolean(parametersBound);
 
         if (parameterCount != 0)
         {
