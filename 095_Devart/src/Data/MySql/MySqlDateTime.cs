@@ -327,6 +327,14 @@ namespace Devart.Data.MySql
 
 		object IConvertible.ToType(Type conversionType, IFormatProvider provider)
 		{
+			if (conversionType != null) {
+				if (conversionType.IsInstanceOfType(this))
+					return this;
+
+				if (conversionType.IsEnum || Type.GetTypeCode(conversionType) == TypeCode.Object)
+					throw new InvalidCastException(string.Format(provider, ErrorMessages.GetString("InvalidCast_FromTo"), "MySqlDateTime", conversionType.Name));
+			}
+
 			return System.Convert.ChangeType(this, conversionType, provider);
 		}
 
@@ -499,7 +507,7 @@ namespace Devart.Data.MySql
 
 		/// <summary>
 		/// The platform parser is tried first. Zero or partial dates that it rejects fall back to
-		/// the fixed pattern "yyyy-MM-dd HH:mm:ss". The format argument is not used.
+		/// the given format, or to the fixed pattern "yyyy-MM-dd HH:mm:ss" when none is given.
 		/// </summary>
 		public static MySqlDateTime ParseWithFallback(string s, string format, IFormatProvider provider)
 		{
@@ -508,7 +516,7 @@ namespace Devart.Data.MySql
 			if (DateTime.TryParse(s, provider, DateTimeStyles.None, out result))
 				return new MySqlDateTime(result);
 
-			return ParseExact(s, "yyyy-MM-dd HH:mm:ss", provider);
+			return ParseExact(s, string.IsNullOrEmpty(format) ? "yyyy-MM-dd HH:mm:ss" : format, provider);
 		}
 		#endregion // ConvertFromString methods
 
@@ -764,7 +772,7 @@ namespace Devart.Data.MySql
 
 							string[] monthNames = z == 3 ? dfi.AbbreviatedMonthNames : dfi.MonthNames;
 							for (int i = 0; i < monthNames.Length; i++) {
-								if (String.Compare(dfi.AbbreviatedMonthNames[i], sVal, StringComparison.OrdinalIgnoreCase) == 0) {
+								if (String.Compare(monthNames[i], sVal, StringComparison.OrdinalIgnoreCase) == 0) {
 									iMonth = i + 1;
 									break;
 								}
@@ -869,8 +877,9 @@ namespace Devart.Data.MySql
 					case 'F' :
 					case 'f' :
 						// With 'f' the exact digit count is required. With 'F' fewer digits are
-						// allowed. Extra digits are cut to the pattern length, then the value is
-						// padded to six. For example, "12" with "ff" gives 120000 µs.
+						// allowed. Extra digits are cut to the pattern length and to at most six,
+						// then the value is padded to six. For example, "12" with "ff" gives
+						// 120000 µs.
 						fSeconds = format[fIndex] == 'f';
 						z = 1;
 						while (++fIndex < format.Length && (format[fIndex] == 'f' || format[fIndex] == 'F'))
@@ -887,8 +896,8 @@ namespace Devart.Data.MySql
 						if (sVal.Length < z && fSeconds)
 							throw new FormatException(InvalidDateTimeMessage);
 
-						if (sVal.Length > z)
-							sVal = sVal.Substring(0, z);
+						if (sVal.Length > Math.Min((int)z, 6))
+							sVal = sVal.Substring(0, Math.Min((int)z, 6));
 
 						if (sVal.Length < 6)
 							sVal = sVal + 0.ToString(string.Format("D{0}", 6 - sVal.Length));
@@ -905,7 +914,8 @@ namespace Devart.Data.MySql
 						if (z != 3)
 							throw new FormatException(InvalidFormatMessage);
 
-						if (s[fIndex] == '+' || s[fIndex] == '-') {
+						if (index < s.Length && (s[index] == '+' || s[index] == '-')) {
+							bool tzNegative = s[index] == '-';
 							// start at index + 1 and move to the first time != number
 							pLength = index = index + 1;
 
@@ -939,6 +949,8 @@ namespace Devart.Data.MySql
 							// The offset is added to the parsed fields as-is, not subtracted to
 							// convert to UTC.
 							timeZone = new TimeSpan(iTzHour, iTzMinute, 0);
+							if (tzNegative)
+								timeZone = timeZone.Negate();
 						}
 						break;
 					// AM/PM
@@ -993,8 +1005,12 @@ namespace Devart.Data.MySql
 						fIndex++;
 						break;
 					// Any other pattern character, such as a separator, must appear unchanged in
-					// the input.
+					// the input, except a '.' before an 'F' fraction, which may be absent.
 					default :
+						if (format[fIndex] == '.' && fIndex + 1 < format.Length && format[fIndex + 1] == 'F' && (index >= s.Length || s[index] != '.')) {
+							fIndex++;
+							break;
+						}
 						if (index >= s.Length || s[index] != format[fIndex])
 							throw new FormatException(InvalidDateTimeMessage);
 
