@@ -66,7 +66,14 @@ namespace Devart.Data.MySql
     public void LoadDataFileWithOptions(string file, LoadDataOptions options)
     {
       FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read);
-      this.LoadDataStreamWithOptions(stream, options);
+      try
+      {
+        this.LoadDataStreamWithOptions(stream, options);
+      }
+      finally
+      {
+        stream.Close();
+      }
     }
     public void LoadDataStream(Stream stream)
     {
@@ -319,8 +326,8 @@ namespace Devart.Data.MySql
           case MySqlType.DateTime:
             tempStr = '\'' + Convert.ToDateTime(value).ToString(DateTimeFormat, System.Globalization.DateTimeFormatInfo.InvariantInfo) + '\'';
             break;
-          // A TimeSpan of 1 day, 2 h, 3 min, 4 s and 5 ms is written as '1 2:3:4.5'. The parts are
-          // not zero-padded, and milliseconds are written as a plain number.
+          // A TimeSpan of 1 day, 2 h, 3 min, 4 s and 5 ms is written as '1 2:3:4.005'. The parts are
+          // not zero-padded, except milliseconds, which are always written with three digits.
           case MySqlType.Time:
             {
               TimeSpan span;
@@ -334,7 +341,7 @@ namespace Devart.Data.MySql
                     + span.Hours.ToString() + ':'
                     + span.Minutes.ToString() + ':'
                     + span.Seconds.ToString() + '.'
-                    + span.Milliseconds.ToString() + '\'';
+                    + span.Milliseconds.ToString("000") + '\'';
               break;
             }
           case MySqlType.TimeStamp:
@@ -355,7 +362,8 @@ namespace Devart.Data.MySql
                 }
                 else
                 {
-                  binaryData = ((MySqlGuid)value).ToByteArray();
+                  byte[] guidBytes = ((MySqlGuid)value).ToByteArray();
+                  binaryData = CollationHelper.escape_string_as_bytes(guidBytes, guidBytes.Length);
                 }
               }
               else if (value is Guid)
@@ -378,11 +386,11 @@ namespace Devart.Data.MySql
                   }
                   else
                   {
-                    tempStr = (((MySqlGuid)value).Guid).ToString("D");
+                    tempStr = '\'' + (((MySqlGuid)value).Guid).ToString("D") + '\'';
                   }
                 }
                 else if (value is Guid)
-                  tempStr = ((Guid)value).ToString("D");
+                  tempStr = '\'' + ((Guid)value).ToString("D") + '\'';
                 else
                   binaryData = EscapeGuidText(value);
               }
