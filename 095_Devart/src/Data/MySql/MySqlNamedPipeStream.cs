@@ -56,7 +56,7 @@ namespace Devart.Data.MySql
         throw new NamedPipeException(ErrorMessages.a("NamedPipeWaitError", this.host == "." ? "localhost" : this.host, this.pipeName, lastError1));
       this.handle = NativeMethods.CreateFile(str, num1, 0U, null, 3U, 0U, 0U);
       if (this.handle == -1)
-        throw new NamedPipeException(ErrorMessages.a("NamedPipeOpenError", this.host == "." ? "localhost" : this.host, this.pipeName, lastError1));
+        throw new NamedPipeException(ErrorMessages.a("NamedPipeOpenError", this.host == "." ? "localhost" : this.host, this.pipeName, NativeMethods.GetLastError()));
     }
 
     protected override void ClosePipe()
@@ -93,6 +93,7 @@ namespace Devart.Data.MySql
       if (this.handle == 0)
         throw new ObjectDisposedException("Named Pipe Stream", ErrorMessages.a("StreamAlreadyClosed"));
       uint lpNumberOfBytesWritten = 0;
+      int num2 = count;
       bool flag1;
       // Small writes from offset zero go directly; others are copied in chunks of at most 65535
       // bytes, stopping at the first failed chunk.
@@ -122,7 +123,7 @@ namespace Devart.Data.MySql
         ClosePipe();
         throw new NamedPipeException(ErrorMessages.a("WriteToStreamFailed"));
       }
-      if ((long) lpNumberOfBytesWritten < (long) count)
+      if ((long) lpNumberOfBytesWritten < (long) num2)
         throw new IOException("Unable to write entire buffer to stream");
     }
   }
