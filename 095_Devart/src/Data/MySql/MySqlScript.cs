@@ -233,6 +233,8 @@ namespace Devart.Data.MySql
 			object value = Source.GetKeywords()[keyDelimiter];
 			if (value != null)
 				oldValue = (int)value;
+			else
+				oldValue = -1;
 			Source.GetKeywords()[keyDelimiter] = 10010;
 			Source.SetMaxTokenLength((keyDelimiter.Length < 3) ? 3 : keyDelimiter.Length);
 		}
