@@ -59,6 +59,7 @@ namespace Devart.Data.MySql
       socketConnector.g(this.timeout > 1000 ? this.timeout / 1000 : this.timeout);
       socketConnector.h();
       this.stream = socketConnector.i();
+      this.connector = socketConnector;
     }
 
     protected override void Disconnect()
