@@ -189,9 +189,9 @@ namespace Devart.Data.MySql
 
         case MySqlFieldType.Binary:
         case MySqlFieldType.VarBinary:
-          // Only the first byte of a binary value decides the result; an empty array would throw
-          // here.
-          return ConvertToByteArray(buffer, offset, length)[0] != 0;
+          // Only the first byte of a binary value decides the result; an empty value gives
+          // false.
+          return length > 0 && ConvertToByteArray(buffer, offset, length)[0] != 0;
 
         case MySqlFieldType.Float:
         case MySqlFieldType.Double:
@@ -344,7 +344,7 @@ namespace Devart.Data.MySql
         case 12:
           year = ParseInt32(buffer, offset, 2);
           return new MySqlDateTime(
-            year > 70 ? 1900 + year : 2000 + year, // year
+            year >= 70 ? 1900 + year : 2000 + year, // year
             ParseInt32(buffer, offset + 2, 2),       // month
             ParseInt32(buffer, offset + 4, 2),       // day
             ParseInt32(buffer, offset + 6, 2),       // hour
@@ -354,7 +354,7 @@ namespace Devart.Data.MySql
         case 10:
           year = ParseInt32(buffer, offset, 2);
           return new MySqlDateTime(
-            year > 70 ? 1900 + year : 2000 + year, // year
+            year >= 70 ? 1900 + year : 2000 + year, // year
             ParseInt32(buffer, offset + 2, 2),       // month
             ParseInt32(buffer, offset + 4, 2),       // day
             ParseInt32(buffer, offset + 6, 2),       // hour
@@ -368,21 +368,21 @@ namespace Devart.Data.MySql
         case 6:
           year = ParseInt32(buffer, offset, 2);
           return new MySqlDateTime(
-            year > 70 ? 1900 + year : 2000 + year, // year
+            year >= 70 ? 1900 + year : 2000 + year, // year
             ParseInt32(buffer, offset + 2, 2),       // month
             ParseInt32(buffer, offset + 4, 2));      // day
         // 4 characters is "yyMM"; the day defaults to 1.
         case 4:
           year = ParseInt32(buffer, offset, 2);
           return new MySqlDateTime(
-            year > 70 ? 1900 + year : 2000 + year, // year
+            year >= 70 ? 1900 + year : 2000 + year, // year
             ParseInt32(buffer, offset + 2, 2),       // month
             1);                                    // day
         // 2 characters is a bare two-digit year; month and day default to 1.
         case 2:
           year = ParseInt32(buffer, offset, 2);
           return new MySqlDateTime(
-            year > 70 ? 1900 + year : 2000 + year, // year
+            year >= 70 ? 1900 + year : 2000 + year, // year
             1,                                     // month
             1);                                    // day
         // Odd lengths are not a compact format and fall through to the FormatException.
@@ -428,7 +428,7 @@ namespace Devart.Data.MySql
       
       // Binary TIME layout: a sign byte at 0 that is not read here, then a 4-byte day count and
       // one byte each for hour, minute and second; the 12-byte form adds 4 more bytes at offset 8.
-      // That last value is passed to the TimeSpan constructor's milliseconds argument.
+      // That last value is a microsecond count, added to the span as ticks.
       if (TargetType == DbType.Time)
       {
         switch (length)
@@ -436,7 +436,7 @@ namespace Devart.Data.MySql
           case 8:
             return new TimeSpan(ByteReader.ReadInt32(buffer, offset + 1), (int)buffer[offset + 5], (int)buffer[offset + 6], (int)buffer[offset + 7]);
           case 12:
-            return new TimeSpan(ByteReader.ReadInt32(buffer, offset + 1), (int)buffer[offset + 5], (int)buffer[offset + 6], (int)buffer[offset + 7], ByteReader.ReadInt32(buffer, offset + 8));
+            return new TimeSpan(ByteReader.ReadInt32(buffer, offset + 1), (int)buffer[offset + 5], (int)buffer[offset + 6], (int)buffer[offset + 7]) + new TimeSpan(ByteReader.ReadInt32(buffer, offset + 8) * TicksPerMicrosecond);
           default:
             throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), GetDataTypeName(), typeof(DateTime)));
         }
