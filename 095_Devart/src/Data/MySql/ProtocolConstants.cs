@@ -66,13 +66,12 @@ namespace Devart.Data.MySql
       public const int ClientSsl = 0x800;
 
       /// <summary>
-      /// This shares the value 0x8000 with ClientPluginAuth, so a set 0x8000 bit matches both
-      /// names.
+      /// This uses the value 0x8000, which is distinct from ClientPluginAuth.
       /// </summary>
       public const int ClientSecureConnection = 0x8000;	/* New 4.1 authentication */
       public const int ClientReserved14 = 0x4000;	/* Old flag for 4.1 protocol  */
-      public const int ClientPluginAuth = 0x8000;
-      public const int ClientMultiResults = 0x10000;
+      public const int ClientPluginAuth = 0x80000;
+      public const int ClientMultiResults = 0x20000;
 
       /// <summary>
       /// Server status flags are bits in the status word of server replies, separate from the
@@ -80,7 +79,7 @@ namespace Devart.Data.MySql
       /// </summary>
       public const int ServerInTransaction = 0x1;
       public const int ServerAutoCommit = 0x2;
-      public const int ServerMoreResults = 0x4;
+      public const int ServerMoreResults = 0x8;
       public const int ServerNoGoodIndexUsed = 0x8;
       public const int ServerNoIndexUsed = 0x10;
       public const int ServerCursorExists = 0x20;
