@@ -26,6 +26,7 @@ namespace Devart.Data.MySql
 		private string sql;
 		private bool wholeScript;
 		private string limitParameterName;
+		private string currentTerminator = ";";
 		/// <summary>
 		/// Marks the default-params pass for the limit argument.
 		/// </summary>
@@ -578,6 +579,7 @@ namespace Devart.Data.MySql
 		public void Reset()
 		{
 			wholeScript = false;
+			currentTerminator = ";";
 			position = 0;
 			unnamedParameterIndex = 0;
 			if (buildStatements && command.HasParameters())
@@ -675,7 +677,7 @@ namespace Devart.Data.MySql
 			int returnValueEnd = -1;
 			bool commentedQuery = false;
 			b1 outputType = b1.a;
-			string terminatador = ";";
+			string terminatador = this.currentTerminator;
 			bool waitForDeclarationStart = false;
 			char lastParamType = '\0';
 			int paramIndex;
@@ -1070,7 +1072,7 @@ namespace Devart.Data.MySql
 														paramBytes = CollationHelper.a(paramBytes, paramBytes.Length);
 														paramBytesLength = paramBytes.Length;
 													}
-													paramStr = "'";
+													paramStr = paramBytes != null ? "'" : "''";
 													break;
 												case MySqlType.Float:
 													float floatVal = Convert.ToSingle(value);
@@ -1179,9 +1181,9 @@ namespace Devart.Data.MySql
 															Guid guid = (Guid)value;
 															paramBytes = guid.ToByteArray();
 														}
+														else	// any other value is read as the text of a Guid
+															paramBytes = new Guid(value.ToString()).ToByteArray();
 
-														// If the value is neither MySqlGuid nor Guid,
-														// paramBytes is null at this point.
 														paramBytes = CollationHelper.a(paramBytes, paramBytes.Length);
 														paramBytesLength = paramBytes.Length;
 													}
@@ -1207,7 +1209,9 @@ namespace Devart.Data.MySql
 													}
 													else
 													{
-														paramBytes = command.GetEncoding().GetBytes(value.ToString());
+														string stringValue = value.ToString();
+														CollationHelper.a(ref stringValue);
+														paramBytes = command.GetEncoding().GetBytes(stringValue);
 														paramBytesLength = paramBytes.Length;
 													}
 													paramStr = "'";
@@ -1230,7 +1234,7 @@ namespace Devart.Data.MySql
 
 									//copy the sql text before the paramater
 									//into the resultant byte [] array
-									int minsize = (int)(resultStream.Position) + (tokenStart - index - 1 + paramStr.Length) * 2;
+									int minsize = (int)(resultStream.Position) + (tokenStart - index - 1 + paramStr.Length) * 3;
 									if (paramBytes != null)		//Added more space for the additional marks
 										minsize += paramBytesLength + 1;
 									// Capacity is raised by hand only above 16 MB. Below that,
@@ -1370,6 +1374,7 @@ namespace Devart.Data.MySql
 									scriptIndex = ReadDelimiter(scriptIndex, out delimiter);
 									index = scriptIndex;
 									terminatador = delimiter;
+									this.currentTerminator = delimiter;
 									checkFirstTokenAfterStmtComplete = true;
 									continue;
 								}
