@@ -106,7 +106,7 @@ namespace Devart.Data.MySql
 
     public override int FieldCount()
     {
-      return (int) NativeBindings.NativeApi.mysql_num_rows(statementPointer);
+      return NativeBindings.NativeApi.mysql_num_fields(statementPointer);
     }
 
     public override bool IsOpen()
@@ -116,7 +116,7 @@ namespace Devart.Data.MySql
 
     public override int RowCount()
     {
-      return NativeBindings.NativeApi.mysql_field_count(resultPointer);
+      return (int) NativeBindings.NativeApi.mysql_num_rows(statementPointer);
     }
   }
 }
