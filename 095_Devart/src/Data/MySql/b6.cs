@@ -432,6 +432,8 @@ namespace Devart.Data.MySql
 				case MySqlFieldType.Year:
 				case MySqlFieldType.NewDecimal:
 				case MySqlFieldType.String:
+				case MySqlFieldType.Long:
+				case MySqlFieldType.VarString:
 					return type;
 
 				case MySqlFieldType.ULongLong:
@@ -772,6 +774,9 @@ namespace Devart.Data.MySql
 			ReleaseBuffer();
 
 			// The pinned buffer is freed before the native result is released.
+			if (statementPointer != IntPtr.Zero)
+				NativeBindings.Instance.mysql_free_result(statementPointer);
+
 			if (NativeBindings.Instance.mysql_stmt_free_result(statementHandle) != 0)
 				ResultHelper.ThrowError(resultPointer);
 
