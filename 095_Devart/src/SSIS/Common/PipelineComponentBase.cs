@@ -295,9 +295,9 @@ namespace Devart.SSIS.Common
                         needRetry = true;
                         ++retryCount;
 
-                        // The call runs at most RetryCount times, or once if the count is 0 or 1.
+                        // The call runs at most RetryCount + 1 times, or once if the count is 0.
                         // After that the last exception is thrown again with its stack kept.
-                        if (retryCount >= RetryCount)
+                        if (retryCount > RetryCount)
                         {
                             throw;
                         }                        
