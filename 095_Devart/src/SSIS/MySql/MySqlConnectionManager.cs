@@ -183,14 +183,18 @@ namespace Devart.SSIS.MySql
     }
 
     /// <summary>
-    /// Returns the connection string without the password.
+    /// Returns the connection string without the passwords.
     /// </summary>
     /// <returns>The connection string.</returns>
     protected override string GetConnectionString()
     {
-      // A copy is edited, so removing the password leaves the stored builder unchanged.
+      // A copy is edited, so removing the passwords leaves the stored builder unchanged.
       MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(connStrBuilder.ConnectionString);
       builder.Remove(password);
+      builder.Remove("SSH Password");
+      builder.Remove("SSH Passphrase");
+      builder.Remove("Proxy Password");
+      builder.Remove("HTTP Password");
       return builder.ConnectionString;
     }
 
