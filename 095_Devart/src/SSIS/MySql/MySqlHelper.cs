@@ -303,7 +303,13 @@ namespace Devart.SSIS.MySql
                 return true;
             }
 
-            return e is MySqlError && IsTransientError((MySqlError)e);
+            MySqlException mySqlException = e as MySqlException;
+            if (mySqlException == null)
+            {
+                return false;
+            }
+            int eNum = mySqlException.Number;
+            return eNum == ConnectionLostErrorCode || eNum == PacketOutOfOrderErrorCode || eNum == NetworkErrorCode || eNum == ConnectionFailedErrorCode;
         }
 
         public override string GetDtsTag()
