@@ -129,8 +129,8 @@ namespace Devart.Common
 
 		override protected void WriteTunnel(byte[] buffer, int offset, int count)
 		{
-			// Up to three sends with a 10 ms pause between them; if all three fail, nothing is
-			// thrown, so the data is lost without notice.
+			// Up to three sends with a 10 ms pause between them; if all three fail, the last
+			// error is rethrown.
 			int attempts = 3;
 			int sleepPeriod = 10;
 
@@ -143,6 +143,8 @@ namespace Devart.Common
 					}
 					catch
 					{
+						if (i == attempts - 1)
+							throw;
 						System.Threading.Thread.Sleep(sleepPeriod);
 						continue;
 					}
@@ -158,7 +160,7 @@ namespace Devart.Common
 
 			// Entries are ':'-separated and applied in order; "ALL" adds every cipher, "-X"
 			// removes one, and "X" or "+X" adds one once. "ALL" may add duplicates. An empty entry
-			// makes [0] throw.
+			// is reported as an unsupported algorithm.
 			string[] algorithm_names = algorithmsString.Split(new char[] { ':' });
 			System.Collections.ArrayList algorithms = new System.Collections.ArrayList();
 
@@ -168,7 +170,7 @@ namespace Devart.Common
 				if (algorithm_names[i] == "ALL")
 					algorithms.AddRange(Enum.GetValues(typeof(SshCipher)));
 				else
-					if (algorithm_names[i][0] == '-')
+					if (algorithm_names[i].StartsWith("-"))
 						algorithms.Remove(GetSshCipherAlgorithm(algorithm_names[i]));
 					else
 						if (!algorithms.Contains(GetSshCipherAlgorithm(algorithm_names[i])))
