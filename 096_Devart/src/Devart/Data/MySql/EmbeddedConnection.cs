@@ -230,13 +230,14 @@ namespace Devart.Data.MySql
         {
           if (adp > 0)
           {
+            bool failed = false;
             for (int i = 0; i < adp; i++)
             {
-              // A failure on one statement throws at once, so the remaining statements stay open
-              // and the count is not reset.
+              // A failure on one statement is recorded and reported after every statement has been
+              // closed and the count reset.
               if (bk.b.mysql_stmt_close(bfl[i]) != 0)
               {
-                ThrowLastError(bfk);
+                failed = true;
               }
             }
 
@@ -247,6 +248,10 @@ namespace Devart.Data.MySql
               bfl = new IntPtr[8];
             }
             adp = 0;
+            if (failed)
+            {
+              ThrowLastError(bfk);
+            }
           }
         }
         finally
@@ -258,7 +263,10 @@ namespace Devart.Data.MySql
 
     public override void ChangeUser(string user, string password, string database)
     {
-      bk.b.mysql_change_user(bfk, user, password, database);
+      if (bk.b.mysql_change_user(bfk, user, password, database) != 0)
+      {
+        ThrowLastError(bfk);
+      }
     }
 
     public static void ThrowLastError(IntPtr handle)
