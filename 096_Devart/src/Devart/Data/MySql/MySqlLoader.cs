@@ -78,11 +78,10 @@ namespace Devart.Data.MySql
 			if (file == null || file == "")
 				throw new ArgumentNullException("file");
 
-			// The stream is closed by LoadFromStreamInternal after the load, whether or not the
+			// The stream is closed after the load, whether or not the
 			// load succeeds.
-			FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
-
-			LoadDataFromStream(fileStream, options);
+			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
+				LoadDataFromStream(fileStream, options);
 		}
 		/// <include file='../../../../doc/include/MySqlLoader.xml' path='MySqlLoader/LoadFromStream/doc/*'/>
 		public void LoadDataFromStream(Stream stream)
@@ -137,9 +136,8 @@ namespace Devart.Data.MySql
 			if (file == null || file == "")
 				throw new ArgumentNullException("file");
 
-			FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
-
-			LoadXmlFromStream(fileStream, options);
+			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
+				LoadXmlFromStream(fileStream, options);
 		}
 		/// <include file='../../../../doc/include/MySqlLoader.xml' path='MySqlLoader/ExecuteStream/doc/*'/>
 		public void LoadXmlFromStream(Stream stream)
@@ -393,10 +391,8 @@ namespace Devart.Data.MySql
 						{
 							if (((INullable)columnValue).IsNull)
 							{
-								// A null MySqlBinary ends up as byte data, and AppendRow wraps
-								// byte data in quotes, so it is sent as the text 'NULL' rather
-								// than SQL NULL.
-								resultArray = Connection.ClientEncoding.GetBytes("NULL");
+								// A null MySqlBinary is sent as SQL NULL.
+								resultString = "NULL";
 								break;
 							}
 							byte[] binValue = ((MySqlBinary)columnValue).Value;
@@ -445,13 +441,14 @@ namespace Devart.Data.MySql
 							else
 								time = (TimeSpan)columnValue;
 
-							// Fields are not zero padded; 1 day 2:03:04.005 becomes '1 2:3:4.5',
-							// so milliseconds below 100 lose their place value.
-							resultString = "'" + time.Days.ToString() + " " +
-								time.Hours.ToString() + ":" +
-								time.Minutes.ToString() + ":" +
-								time.Seconds.ToString() + "." +
-								time.Milliseconds.ToString() + "'";
+							// Fields other than milliseconds are not zero padded; 1 day 2:03:04.005
+							// becomes '1 2:3:4.005'. A negative span gets a single leading sign.
+							TimeSpan absTime = time.Duration();
+							resultString = "'" + (time < TimeSpan.Zero ? "-" : "") + absTime.Days.ToString() + " " +
+								absTime.Hours.ToString() + ":" +
+								absTime.Minutes.ToString() + ":" +
+								absTime.Seconds.ToString() + "." +
+								absTime.Milliseconds.ToString("000") + "'";
 						}
 						break;
 					case MySqlType.TimeStamp:
@@ -482,6 +479,7 @@ namespace Devart.Data.MySql
 									Array.Reverse(resultArray, 4, 2);
 									Array.Reverse(resultArray, 6, 2);
 								}
+								resultArray = MySqlMisc.EncodeByteArray(resultArray, resultArray.Length);
 								break;
 							}
 							if (columnValue is Guid)
@@ -493,6 +491,7 @@ namespace Devart.Data.MySql
 									Array.Reverse(resultArray, 4, 2);
 									Array.Reverse(resultArray, 6, 2);
 								}
+								resultArray = MySqlMisc.EncodeByteArray(resultArray, resultArray.Length);
 								break;
 							}
 						}
@@ -690,8 +689,7 @@ namespace Devart.Data.MySql
 			if (!string.IsNullOrEmpty(options.Columns))
 			{
 				command.Append("(");
-				// Columns is a ';'-separated list; empty entries are skipped, but a leading empty
-				// entry still leaves a comma right after the '('.
+				// Columns is a ';'-separated list; empty entries are skipped.
 				string[] col = options.Columns.Split(new char[] { ';' });
 				if (col.Length > 0)
 				{
@@ -700,7 +698,7 @@ namespace Devart.Data.MySql
 
 					for (int i = 1; i < col.Length; i++)
 						if (!string.IsNullOrEmpty(col[i]))
-							command.AppendFormat(",{0}", col[i]);
+							command.AppendFormat(command[command.Length - 1] == '(' ? "{0}" : ",{0}", col[i]);
 				}
 				command.Append(") ");
 			}
