@@ -165,12 +165,13 @@ namespace Devart.Data.MySql
 
       // Reads the handler field once and tests it; a handler removed by another thread between the
       // test and the call can still be invoked.
-      if (awy != null)
+      ch handler = awy;
+      if (handler != null)
       {
         cg executeArgs = new cg(token.e(), token.f(), token.g(), token.h(), token.i(), token.j(), ((ci)token).a());
         // Only the first subscriber's reader and result are used; when no handler is attached the
         // default result is returned with a null reader.
-        awy(this, executeArgs);
+        handler(this, executeArgs);
         reader = executeArgs.a();
         return executeArgs.j();
       }
@@ -186,9 +187,8 @@ namespace Devart.Data.MySql
         if (options != null)
         {
           this.a(options.l());
-          // Stores false even though the block is entered only when the flag is already false, so
-          // the flag stays false after the state is applied.
-          axp = false;
+          // Marks the state as applied so it is not applied again.
+          axp = true;
         }
       }
     }
@@ -227,6 +227,10 @@ namespace Devart.Data.MySql
       if (value != null)
       {
         aww = (int)value;
+      }
+      else
+      {
+        aww = -1;
       }
 
       // The new key is mapped to 10010, the same code ConvertOptionStringToType returns for it,
