@@ -1161,7 +1161,7 @@ namespace Devart.Common
 						break;
 					default:
 						// Only zero, one or two custom identifier characters are accepted.
-						throw new ArgumentNullException("Lexer does not support more than two custom identifier chars.");
+						throw new ArgumentException("Lexer does not support more than two custom identifier chars.", "value");
 				}
 			}
 		}
