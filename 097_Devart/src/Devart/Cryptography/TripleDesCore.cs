@@ -13,7 +13,7 @@ namespace Devart.Cryptography
 			new KeySizes(64, 64, 0)
 		};
     private static KeySizes[] s_legalKeySizes = new KeySizes[] {
-			new KeySizes(64, 64, 0)
+			new KeySizes(128, 192, 64)
 		};
 
     // constructor(s)
@@ -125,6 +125,7 @@ namespace Devart.Cryptography
     public override void GenerateKey()
     {
       KeyValue = Common.CryptoUtilities.GenerateRandomBytes(TRIPLE_DES_KEY_LENGTH);
+      Key = KeyValue;
     }
 
     public override byte[] Key
