@@ -93,9 +93,9 @@ namespace Devart.Data.Oracle
 					short ind;
 					g().a(f().OCICollGetElem(g().i(), g().j(), dsw, i, out exists, out element, out elind));
 					ind = elind == IntPtr.Zero ? (short)-1 : Marshal.ReadInt16(elind);
-					// A scalar slot can be overwritten only if it exists and its indicator is 0,
-					// so a slot that is currently null is rejected.
-					if (!exists || ind != 0)
+					// A scalar slot can be overwritten only if it exists and has an indicator;
+					// a slot that is currently null may be filled.
+					if (!exists || elind == IntPtr.Zero)
 						throw new InvalidOperationException();
 					if (value == null || value == DBNull.Value)
 					{
@@ -154,8 +154,10 @@ namespace Devart.Data.Oracle
 
 		public void Remove(object value)
 		{
-			// If the value is not found, IndexOf returns -1 and the delete is tried at index -1.
-			RemoveAt(IndexOf(value));
+			// If the value is not found, IndexOf returns -1 and nothing is removed.
+			int index = IndexOf(value);
+			if (index >= 0)
+				RemoveAt(index);
 		}
 
 		public void RemoveAt(int i)
@@ -174,7 +176,7 @@ namespace Devart.Data.Oracle
 		public bool Contains(object value)
 		{
 			for (int i = 0; i < Count; i++)
-				if (this[i] == value)
+				if (object.Equals(this[i], value))
 					return true;
 			return false;
 		}
@@ -182,7 +184,7 @@ namespace Devart.Data.Oracle
 		public int IndexOf(object value)
 		{
 			for (int i = 0; i < Count; i++)
-				if (this[i] == value)
+				if (object.Equals(this[i], value))
 					return i;
 			return -1;
 		}
