@@ -181,7 +181,8 @@ namespace Devart.Data.Oracle
 			{
 				if(index == GetRows().Count && pendingItem != null)
 					pendingItem = (ObjectPropertyDescriptor)value;
-				GetRows()[index] = ((ObjectPropertyDescriptor)value).GetCurrentValue();
+				else
+					GetRows()[index] = ((ObjectPropertyDescriptor)value).GetCurrentValue();
 			}
 		}
 
@@ -256,7 +257,8 @@ namespace Devart.Data.Oracle
 			values.RemoveAt(index);
 			// The cache is trimmed in step so cached wrappers stay aligned with their element
 			// indexes.
-			GetItemCache().RemoveAt(index);
+			if(index < GetItemCache().Count)
+				GetItemCache().RemoveAt(index);
 			this.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
 		}
 
