@@ -132,21 +132,21 @@ namespace Devart.Data.Oracle{
             // The pair count must equal the number of key/value entries written below. Each
             // condition here mirrors one of the writes, so the two must change together.
             uint pairCount = 0;
-            // The five client attributes are counted only when non-empty, but all five are always
+            // The five client attributes are always counted, since all five are always
             // written below. This count and those writes must be kept in step.
-            if (this.Terminal().Length > 0){
+            if (this.Terminal() != null){
                 pairCount += 1;
             }
-            if (this.Program().Length > 0){
+            if (this.Program() != null){
                 pairCount += 1;
             }
-            if (this.Machine().Length > 0){
+            if (this.Machine() != null){
                 pairCount += 1;
             }
-            if (this.OsUser().Length > 0){
+            if (this.OsUser() != null){
                 pairCount += 1;
             }
-            if (this.ProcessId().Length > 0){
+            if (this.ProcessId() != null){
                 pairCount += 1;
             }
             if (passwordHash != null && passwordHash.Length != 0){
