@@ -142,8 +142,8 @@ namespace Devart.Data.Oracle
                         case OracleDbType.NVarChar:
                         case OracleDbType.Raw:
                         case OracleDbType.VarChar:
-                            if (mi.Ordinal > 0)
-                                sumTypeSizes += mi.Ordinal;
+                            if (mi.Size > 0)
+                                sumTypeSizes += mi.Size;
                             else
                                 // 4000 is max for any non long type
                                 sumTypeSizes += 4000;
@@ -240,6 +240,7 @@ namespace Devart.Data.Oracle
             _buffers.Clear();
 
             _insertCommand.ArrayLength = bufferCount;
+            _insertCommand.ExecuteNonQuery();
         }
 
         protected override void CommitTransaction()
