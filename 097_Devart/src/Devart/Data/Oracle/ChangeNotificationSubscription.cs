@@ -104,11 +104,15 @@ namespace Devart.Data.Oracle
         Environment.Check(this.Native.OCIHandleFree(this.Handle, 13u));
         this.Handle = new HandleRef();
         this.registered = false;
+        if (this.callbackHandle.IsAllocated) {
+          this.callbackHandle.Free();
+        }
         // closed is raised only after the handle is cleared, so handlers see the subscription as
         // unregistered.
         if (closed != null) {
           closed(this, null);
         }
+        closed -= new EventHandler(Environment.RemoveSubscription);
       }
     }
 
@@ -236,7 +240,11 @@ namespace Devart.Data.Oracle
       this.ReadNotification(descriptor, args);
 
       if (this.notificationReceived != null) {
-        this.notificationReceived(this, args);
+        try {
+          this.notificationReceived(this, args);
+        }
+        catch {
+        }
       }
 
       if (this.OneShot)
