@@ -128,7 +128,7 @@ namespace Devart.Data.Oracle
             }
             set
             {
-                if (_sourceColumn == null)
+                if (value == null)
                     throw new ArgumentNullException();
 
                 _sourceColumn = value;
