@@ -76,7 +76,7 @@ namespace Devart.Data.Oracle{
                             }
                         }
                         namesBuffer = this.PacketReader.ReadChunkedBytes();
-                        if (namesBuffer == null || bufferLength == 0){
+                        if (namesBuffer == null && bufferLength != 0){
                             NetProtocol.ThrowUnknownError(210);
                         }
                         int offset = 0;
