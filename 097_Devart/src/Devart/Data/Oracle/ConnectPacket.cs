@@ -49,7 +49,8 @@ namespace Devart.Data.Oracle
         /// </summary>
         public override void WriteHeader()
         {
-            var descriptorLength = this.descriptor.Length;
+            var descriptorBytes = connection.p().GetBytes(this.descriptor);
+            var descriptorLength = descriptorBytes.Length;
             var total = 34 + descriptorLength;
             outputBuffer[8] = 1;
             outputBuffer[9] = 52;
@@ -87,9 +88,8 @@ namespace Devart.Data.Oracle
                 outputBuffer[32] = 4;
                 outputBuffer[33] = 4;
             }
-            // The length copied is the character count; an encoding that yields more bytes than
-            // characters would truncate the descriptor.
-            System.Buffer.BlockCopy(connection.p().GetBytes(this.descriptor), 0, outputBuffer, 34, descriptorLength);
+            // The length copied is the encoded byte count of the descriptor.
+            System.Buffer.BlockCopy(descriptorBytes, 0, outputBuffer, 34, descriptorLength);
             length = total;
             base.WriteHeader();
         }
