@@ -404,11 +404,11 @@ namespace Devart.Data.Oracle
       if (dbType == OracleDbType.TimeStampTZ)
       {
         // Bit 0x40 in byte 11 marks an offset that was written without shifting the time to UTC
-        // (see WriteTimeStamp with keepLocalTime). The remaining hour bits are masked out instead
-        // of de-biased.
+        // (see WriteTimeStamp with keepLocalTime). That flag bit is masked out of the hour byte
+        // before de-biasing.
         if ((buffer[offset + 11] & 0x40) != 0)
         {
-          zoneHours = buffer[offset + 11] & 0x2b;
+          zoneHours = (buffer[offset + 11] & 0x3F) - 20;
           zoneMinutes = buffer[offset + 12] - 60;
         }
         else
@@ -988,7 +988,7 @@ namespace Devart.Data.Oracle
       if ((flags & 1) == 0)
       {
         // A header with flag 2 and no object type carries no type id, except for code 110.
-        if ((flags & 2) != 0 && typeCode != 110)
+        if ((flags & 2) != 0 && (flags & 4) == 0 && typeCode != 110)
           return;
 
         byte[] typeId = reader.ReadBytes(16);
