@@ -116,12 +116,13 @@ namespace Devart.Data.Oracle
         private void WriteCompressed(int value, byte kind)
         {
             var index = 4;
-            // A negative value never reaches zero through the arithmetic right shift, so index
-            // would run below zero; only non-negative values fit this form.
-            while (value != 0)
+            // The value is shifted as unsigned at its own width, so it always reaches zero
+            // within the four bytes available.
+            var remaining = kind == 1 ? (uint) (ushort) value : (uint) value;
+            while (remaining != 0)
             {
-                buffer[index] = (byte) value;
-                value >>= 8;
+                buffer[index] = (byte) remaining;
+                remaining >>= 8;
                 index--;
             }
             buffer[index] = (byte) (4 - index);
