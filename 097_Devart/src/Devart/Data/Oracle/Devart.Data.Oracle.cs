@@ -336,7 +336,7 @@ namespace Devart.Data.Oracle
                                             {
                                                 string str2 = Encoding.UTF8.GetString(raw, 0, raw.Length);
                                                 charCount = str2.Length;
-                                                converted = new byte[charCount];
+                                                converted = new byte[base.dqm.p().GetByteCount(str2)];
                                                 base.dqm.p().GetBytes(str2, 0, charCount, converted, 0);
                                                 chunk.b(converted);
                                             }
@@ -347,7 +347,10 @@ namespace Devart.Data.Oracle
                                         {
                                             base.PacketReader.d();
                                         }
-                                        chunk.b((int)indicator);
+                                        if (chunk != null)
+                                        {
+                                            chunk.b((int)indicator);
+                                        }
                                         break;
                                     }
 
@@ -747,9 +750,9 @@ namespace Devart.Data.Oracle
                         }
                         if (column.n >= 2)
                         {
-                            // Casting to ushort drops the high bits before the range check, so a
-                            // magnitude of 65537 passes as 1.
-                            uint magnitude = (ushort)NumberFormatter.b(this.scratch, 0, length, out sign);
+                            // The full magnitude is range-checked, so a magnitude of 65537 raises
+                            // an error.
+                            uint magnitude = NumberFormatter.b(this.scratch, 0, length, out sign);
                             if (magnitude > 0x7fff)
                             {
                                 throw new OverflowException("Value was either too large or too small for an Int16.");
@@ -777,8 +780,8 @@ namespace Devart.Data.Oracle
                             this.CopyPrevious(column, valueOffset, prevValueOffset, prevLengthOffset, length);
                             break;
                         }
-                        // Unsigned types only reject a negative sign. Same ushort truncation for
-                        // widths below 4.
+                        // Unsigned types only reject a negative sign; widths below 4 are cut to 16 bits,
+                        // unchecked.
                         length = base.PacketReader.a(this.scratch, 0, 0x100);
                         if (length > 0)
                         {
