@@ -147,12 +147,12 @@ namespace Devart.Data.Oracle
 						int num4 = 0;
 						if (array3 != null && i < array3.Length)
 						{
-							num4 = i + 1;
+							num4 = array3[i];
 						}
 						int num5 = 0;
 						if (array2 != null && i < array2.Length)
 						{
-							num5 = i;
+							num5 = array2[i];
 						}
 						OracleBatchError column = new OracleBatchError(num4, num5, @string);
 						array[i] = column;
