@@ -221,7 +221,7 @@ namespace Devart.Data.Oracle
 				// same case.
 				if (!this.HasOption(Devart.Data.Oracle.LoaderMode.g))
 				{
-					sql.Append("   SELECT c.owner, c.table_name, c.constraint_name, c.constraint_type\n");
+					sql.Append((this.HasOption(Devart.Data.Oracle.LoaderMode.h) && this.HasOption(Devart.Data.Oracle.LoaderMode.i) ? "  (" : "   ") + "SELECT c.owner, c.table_name, c.constraint_name, c.constraint_type\n");
 					sql.Append("   FROM user_constraints c\n");
 					sql.Append("   WHERE c.constraint_type = 'P'\n");
 
