@@ -89,15 +89,17 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// Releases the statement used by this <see cref="LazyDataReader"/>
-		/// when no reader has taken it over.
+		/// when no reader has taken it over, or closes the reader that owns it.
 		/// </summary>
 		/// <param name="disposing">True when called from Dispose or Close.</param>
 		private void Dispose(bool disposing)
 		{
-			// Once a reader exists it owns the statement, so the statement is released here only
-			// if no reader was ever created.
+			// Once a reader exists it owns the statement, so the statement is released directly only
+			// if no reader was ever created; otherwise the reader is closed.
 			if (statement != null && reader == null)
 				statement.Dispose();
+			else if (disposing && reader != null)
+				reader.Close();
 			// Runs on every call, so after an explicit Dispose or Close the finalizer does not
 			// repeat the release.
 			GC.SuppressFinalize(this);
@@ -110,8 +112,7 @@ namespace Devart.Data.Oracle
 
 		public void Close()
 		{
-			// Close only releases an unused statement; an open reader stays open until it is
-			// closed through IDataReader.Close.
+			// Close releases an unused statement, or closes the reader that owns it.
 			Dispose(true);
 		}
 
