@@ -212,7 +212,8 @@ namespace Devart.Data.Rest
     static RestClientBase()
     {
       RemoteCertificateValidationCallback previousValidator = ServicePointManager.ServerCertificateValidationCallback;
-      ServicePointManager.ServerCertificateValidationCallback = previousValidator + ServerCertificateValidationCallback;
+      ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+        previousValidator != null && !((sender as HttpWebRequest)?.RequestUri is IgnoreCertValidationUri) ? previousValidator(sender, certificate, chain, errors) : ServerCertificateValidationCallback(sender, certificate, chain, errors);
     }
 
     internal RestClientBase(IWebProxy proxy, bool ignoreCertificateUntrusted = false, bool ignoreCertificateNameMismatch = false)

@@ -24,15 +24,16 @@ namespace Devart.Data.Rest
     public abstract HttpWebResponse SendRequest(string url, string method = "GET", Stream content = null, string contentType = null, Dictionary<string, string> headers = null, IRestRequestFilter filter = null, int? timeout = null, int? maxRetries = null, int? retryDelay = null, string accept = null);
 
     /// <summary>
-    /// The callback is appended to any handler already installed, once per AppDomain. With a
-    /// multicast delegate, the last handler's result decides.
+    /// The callback is set once per AppDomain: it decides for this client's own requests, and a
+    /// handler already installed keeps deciding for every other request.
     /// </summary>
     static RestClientBase()
     {
       RemoteCertificateValidationCallback previous = ServicePointManager.ServerCertificateValidationCallback;
       if (validationCallback == null)
         validationCallback = new RemoteCertificateValidationCallback(ValidateServerCertificate);
-      ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Delegate.Combine(previous, validationCallback);
+      ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+        previous != null && !((sender as HttpWebRequest)?.RequestUri is RestUri) ? previous(sender, certificate, chain, errors) : validationCallback(sender, certificate, chain, errors);
     }
 
     internal RestClientBase(IWebProxy proxy, bool validateHostName = false, bool allowUntrustedRoot = false)
