@@ -150,7 +150,9 @@ namespace Devart.Data.Rest
 						XDocument xDocument = this.LoadXmlResponse(result, true);
 						throw new RestException2(text, ex, result.StatusCode, xDocument);
 					}
-					throw new RestResponseException(text, ex, result.StatusCode, null);
+					HttpStatusCode statusCode = result.StatusCode;
+					result.Close();
+					throw new RestResponseException(text, ex, statusCode, null);
 				}
 				throw new RestResponseException(text, ex);
 			}
