@@ -115,6 +115,8 @@ namespace Devart.Data
         }
         try
         {
+          if (_currentReader != null)
+            _currentReader.Dispose();
           _currentReader = _shimCommands[_currentCommandIndex].Read(_parameters, FetchMode.Buffered);
           // Cached ordinals that point at the previous command reader are redirected to the new
           // one, keeping the same column position.
