@@ -160,7 +160,7 @@ namespace Devart.Data.Magento
         }
     }
     [DisplayName("Service Version")]
-    [ResDescription("MailChimpConnectionString_ServiceVersion")]
+    [ResDescription("MagentoConnectionString_ServiceVersion")]
     [Category("Behavior")]
     [DefaultValue(DefaultServiceVersion)]
 	[RefreshProperties(RefreshProperties.All)]
