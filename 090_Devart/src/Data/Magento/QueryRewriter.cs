@@ -278,14 +278,14 @@ namespace Devart.Data.Magento
                         switch (rightType)
                         {
                             case SqlNodeType.Column:
-                                // The operands are swapped so the column always ends up on the
-                                // left. The operation is kept as it is, so 5 < col is emitted as
-                                // col < 5.
-                                left = Visit(expr.Right);
-                                if (left == null) return null;
-                                right = Visit(expr.Left);
-                                if (right == null) return null;
-                                break;
+                                // The condition is turned round so the column ends up on the
+                                // left (5 < col becomes col > 5), and is checked as the column's
+                                // own condition.
+                                SqlBinary mirrored = new SqlBinary();
+                                mirrored.Operation = MirrorOperation(expr.Operation);
+                                mirrored.Left = expr.Right;
+                                mirrored.Right = expr.Left;
+                                return VisitBinary(mirrored);
                             default:
                                 return null;
                         }
@@ -301,6 +301,18 @@ namespace Devart.Data.Magento
                 result.Right = right;
 
                 return result;
+            }
+
+            private static BinaryOperation MirrorOperation(BinaryOperation operation)
+            {
+                switch (operation)
+                {
+                    case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+                    case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+                    case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+                    case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+                    default: return operation;
+                }
             }
 
             /// <summary>
