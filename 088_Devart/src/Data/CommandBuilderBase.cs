@@ -13,6 +13,7 @@ namespace Devart.Data
       // Prefix and suffix are the same double quote, as in "Invoice".
       base.QuotePrefix = GetQuoteChars()[0].ToString();
       base.QuoteSuffix = GetQuoteChars()[0].ToString();
+      base.ConflictOption = ConflictOption.CompareRowVersion;
     }
 
     protected override bool IsQuoteCharacter(string value, bool isPrefix)
@@ -65,8 +66,8 @@ namespace Devart.Data
 
     public override ConflictOption ConflictOption
     {
-      // Always reports CompareRowVersion, whatever was set.
-      get { return ConflictOption.CompareRowVersion; }
+      // CompareRowVersion unless another value is set.
+      get { return base.ConflictOption; }
       set { base.ConflictOption = value; }
     }
 

@@ -18,6 +18,7 @@ namespace Devart.Data
       // The prefix and suffix are the same character, so "name" is quoted as "name".
       this.QuotePrefix = this.GetQuoteChars()[0].ToString();
       this.QuoteSuffix = this.GetQuoteChars()[0].ToString();
+      base.ConflictOption = ConflictOption.CompareRowVersion;
     }
 
     protected override bool IsQuoteDelimiter(string value, bool isPrefix)
@@ -97,14 +98,13 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// Reads always give CompareRowVersion, whatever was assigned; the assigned value is still
-    /// passed to the base.
+    /// CompareRowVersion unless another value is assigned; the assigned value is read back.
     /// </summary>
     public override ConflictOption ConflictOption
     {
       get
       {
-        return ConflictOption.CompareRowVersion;
+        return base.ConflictOption;
       }
       set
       {

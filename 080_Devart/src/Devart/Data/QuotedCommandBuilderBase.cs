@@ -15,6 +15,7 @@ namespace Devart.Data
     {
       base.QuotePrefix = QuoteCharacters[0].ToString();
       base.QuoteSuffix = QuoteCharacters[0].ToString();
+      base.ConflictOption = ConflictOption.CompareRowVersion;
     }
 
     protected override bool IsQuoteCharacter(string value, bool strict)
@@ -69,12 +70,11 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// The getter always reports CompareRowVersion; the setter's value is stored on the base but
-    /// never read back through this property.
+    /// CompareRowVersion unless another value is set; the value set is read back.
     /// </summary>
     public override ConflictOption ConflictOption
     {
-      get { return ConflictOption.CompareRowVersion; }
+      get { return base.ConflictOption; }
       set { base.ConflictOption = value; }
     }
 

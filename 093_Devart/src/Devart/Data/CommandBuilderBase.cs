@@ -29,6 +29,8 @@ namespace Devart.Data
 
 			this.QuoteSuffix = this.GetQuoteCharacters[0].ToString();
 
+			base.ConflictOption = ConflictOption.CompareRowVersion;
+
 		}
 
 
@@ -122,9 +124,8 @@ namespace Devart.Data
 
 		{
 
-			// Always reports row-version comparison; a set value is stored in the base but never
-			// read back here.
-			get { return ConflictOption.CompareRowVersion; }
+			// Row-version comparison unless another value is set.
+			get { return base.ConflictOption; }
 
 			set { base.ConflictOption = value; }
 
