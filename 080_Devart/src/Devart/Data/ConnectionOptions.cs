@@ -259,7 +259,11 @@ namespace Devart.Data
 			{
 				stringBuilder.Append(":").Append(ProxyPassword);
 			}
-			stringBuilder.Append("@").Append(InitializationCommand);
+			if (!string.IsNullOrEmpty(ProxyUser) || !string.IsNullOrEmpty(ProxyPassword))
+			{
+				stringBuilder.Append("@");
+			}
+			stringBuilder.Append(InitializationCommand);
 			stringBuilder.Append(":").Append(ProxyPort);
 			return stringBuilder.ToString();
 		}
