@@ -650,7 +650,7 @@ namespace VelneNo.Common
 		}
 		public virtual void DrawRoundRect(int x, int y, int width, int height, int ellipseWidth, int ellipseHeight)
 		{
-			BinaryConverter.RoundRect(hdc, x, y, width + 1, height + 1, ellipseWidth + 1, ellipseHeight + 1);
+			BinaryConverter.RoundRect(hdc, x, y, x + width + 1, y + height + 1, ellipseWidth + 1, ellipseHeight + 1);
 		}
 		public virtual void DrawRectangleOutline(int x, int y, int width, int height, Color color)
 		{
