@@ -52,7 +52,7 @@ namespace Devart.Data
         internal ConnectionOptions(string connectionString, Hashtable keywords)
             : base(connectionString, keywords, false)
         {
-            this.persistSecurityInfo = GetOption("persistSecurityInfo", false);
+            this.persistSecurityInfo = GetOption("persist security info", false);
             this.pooling = GetOption("pooling", true);
             this.minPoolSize = GetOption("min pool size", 0);
             this.maxPoolSize = GetOption("max pool size", 100);
@@ -206,7 +206,8 @@ namespace Devart.Data
             var stringBuilder = new StringBuilder("http://");
             if (!string.IsNullOrEmpty(this.GetProxyUser())) stringBuilder.Append(this.GetProxyUser());
             if (!string.IsNullOrEmpty(this.GetProxyPassword())) stringBuilder.Append(":").Append(this.GetProxyPassword());
-            stringBuilder.Append("@").Append(this.GetProxyHost());
+            if (!string.IsNullOrEmpty(this.GetProxyUser()) || !string.IsNullOrEmpty(this.GetProxyPassword())) stringBuilder.Append("@");
+            stringBuilder.Append(this.GetProxyHost());
             stringBuilder.Append(":").Append(this.GetProxyPort());
             return stringBuilder.ToString();
         }

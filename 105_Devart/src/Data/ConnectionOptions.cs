@@ -30,7 +30,7 @@ namespace Devart.Data
     internal ConnectionOptions(string connectionString, System.Collections.Hashtable consts)
       : base(connectionString, consts, false)
     {
-      persistsecurityinfo = this.GetBool("persistSecurityInfo", false); ;
+      persistsecurityinfo = this.GetBool("persist security info", false); ;
       pooling = this.GetBool("pooling", true);
       minPoolSize = this.GetInt32("min pool size", 0);
       maxPoolSize = this.GetInt32("max pool size", 100);
@@ -170,7 +170,9 @@ namespace Devart.Data
         proxyHostUri.Append(GetProxyUserId());
       if (!string.IsNullOrEmpty(GetProxyPassword()))
         proxyHostUri.Append(":").Append(GetProxyPassword());
-      proxyHostUri.Append("@").Append(GetProxyHost());
+      if (!string.IsNullOrEmpty(GetProxyUserId()) || !string.IsNullOrEmpty(GetProxyPassword()))
+        proxyHostUri.Append("@");
+      proxyHostUri.Append(GetProxyHost());
       proxyHostUri.Append(":").Append(GetProxyPort());
       return proxyHostUri.ToString();
     }
