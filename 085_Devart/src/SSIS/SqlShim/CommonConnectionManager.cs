@@ -99,7 +99,15 @@ namespace Devart.SSIS.SqlShim
       // connection would open without credentials.
       AddSecurityInfoToConnectionStringBuilder();
       IDbConnection conn = CreateConnection(builder.ConnectionString);
-      conn.Open();
+      try
+      {
+        conn.Open();
+      }
+      catch
+      {
+        conn.Dispose();
+        throw;
+      }
 
       return conn;
     }

@@ -76,7 +76,15 @@ namespace Devart.SSIS.SqlShim
       EnsureLicensed();
       AddSecurityInfoToConnectionStringBuilder();
       System.Data.IDbConnection connection = CreateConnection(this.builder.ConnectionString);
-      connection.Open();
+      try
+      {
+        connection.Open();
+      }
+      catch
+      {
+        connection.Dispose();
+        throw;
+      }
       return connection;
     }
 

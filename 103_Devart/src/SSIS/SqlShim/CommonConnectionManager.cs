@@ -86,7 +86,15 @@ namespace Devart.SSIS.SqlShim
 
       // The returned connection is open and belongs to the caller. It is expected to come back
       // through ReleaseConnection.
-      nativeConnection.Open();
+      try
+      {
+        nativeConnection.Open();
+      }
+      catch
+      {
+        nativeConnection.Dispose();
+        throw;
+      }
 
       return nativeConnection;
     }

@@ -82,7 +82,15 @@ namespace Devart.SSIS.SqlShim
 
 			AddSecurityInfoToConnectionStringBuilder();
 			IDbConnection connection = CreateConnection(builder.ConnectionString);
-			connection.Open();
+			try
+			{
+				connection.Open();
+			}
+			catch
+			{
+				connection.Dispose();
+				throw;
+			}
 
 			return connection;
 		}

@@ -66,7 +66,15 @@ namespace Devart.SSIS.SqlShim
       EnsureProductActivated();
       AddSecurityInfoToConnectionStringBuilder();
       IDbConnection connection = CreateConnection(builder.ConnectionString);
-      connection.Open();
+      try
+      {
+        connection.Open();
+      }
+      catch
+      {
+        connection.Dispose();
+        throw;
+      }
       return connection;
     }
 

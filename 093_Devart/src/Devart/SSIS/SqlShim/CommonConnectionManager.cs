@@ -72,7 +72,15 @@ namespace Devart.SSIS.SqlShim
       AddSecurityInfoToConnectionStringBuilder();
 
       var conn = CreateConnection(builder.ConnectionString);
-      conn.Open();
+      try
+      {
+        conn.Open();
+      }
+      catch
+      {
+        conn.Dispose();
+        throw;
+      }
       return conn;
     }
 

@@ -169,9 +169,16 @@ namespace Devart.SSIS.SqlShim
 
       // Create the connection object.
       IDbConnection connection = CreateConnection(builder.ConnectionString);
-      // A failure to open propagates to the caller; the connection object is not closed or
-      // disposed here in that case.
-      connection.Open();
+      // A failure to open disposes the connection object and propagates to the caller.
+      try
+      {
+        connection.Open();
+      }
+      catch
+      {
+        connection.Dispose();
+        throw;
+      }
       return connection;
     }
 

@@ -82,7 +82,15 @@ namespace Devart.SSIS.SqlShim {
       AddSecurityInfoToConnectionStringBuilder();
 
       IDbConnection conn = CreateConnection(builder.ConnectionString);
-      conn.Open();
+      try
+      {
+        conn.Open();
+      }
+      catch
+      {
+        conn.Dispose();
+        throw;
+      }
       
       return conn;
     }
