@@ -198,6 +198,7 @@ namespace Devart.SSIS.SqlShim
 				// Closed in finally, so a failed GetSchemaTable does not leave the reader open.
 				if (reader != null && reader.IsClosed == false)
 					reader.Close();
+				command.Dispose();
 			}
 		}
 		#endregion

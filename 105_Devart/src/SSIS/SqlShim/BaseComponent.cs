@@ -187,6 +187,7 @@ namespace Devart.SSIS.SqlShim
       {
         if (rdr != null && !rdr.IsClosed)
           rdr.Close();
+        cmd.Dispose();
       }
     }
 

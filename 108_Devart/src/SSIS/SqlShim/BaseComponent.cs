@@ -196,6 +196,7 @@ namespace Devart.SSIS.SqlShim
                 // The reader is closed on both success and failure.
                 if (reader != null && !reader.IsClosed)
                     reader.Close();
+                command.Dispose();
             }
         }
 
