@@ -45,7 +45,7 @@ namespace Devart.Data
             this.NumericPrecision = (short)field.Precision;
             this.NumericScale = (short)field.Scale;
             this.Size = field.Length;
-            this.Table = field.Parent.Name;
+            this.Table = field.Parent != null ? field.Parent.Name : null;
             this.EnumValues = field.EnumValues;
         }
         #endregion
