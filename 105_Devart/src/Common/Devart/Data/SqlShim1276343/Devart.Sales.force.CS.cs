@@ -189,9 +189,8 @@ namespace Devart.Common.Devart.Data.SqlShim1276343
             if (pList == null)
                 return;
 
-            // An empty string is stored as null for string properties; value must not be null
-            // here, since Equals is called on it.
-            if (PropertyType == typeof(String) && value.Equals(String.Empty))
+            // An empty string is stored as null for string properties, and null clears the value.
+            if (PropertyType == typeof(String) && String.Empty.Equals(value))
                 value = null;
 
             pList[DisplayName] = value;
