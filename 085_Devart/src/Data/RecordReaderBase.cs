@@ -190,14 +190,15 @@ namespace Devart.Data
         }
 
         /// <summary>
-        /// Fills as many slots as the array holds and maps database nulls to null rather than
-        /// DBNull.Value; the array must not be longer than FieldCount.
+        /// Fills as many slots as both the array and the field list hold and maps database nulls to
+        /// null rather than DBNull.Value.
         /// </summary>
         public int GetValues(object[] values)
         {
-            for (int i = 0; i < values.Length; i++)
+            int count = Math.Min(values.Length, FieldCount);
+            for (int i = 0; i < count; i++)
                 values[i] = IsDBNull(i) ? null : GetValue(i);
-            return values.Length;
+            return count;
         }
 
         public virtual bool GetBoolean(int i)

@@ -146,15 +146,16 @@ namespace Devart.Data
     }
 
     /// <summary>
-    /// Fills only as many slots as the array holds, starting at ordinal 0, and stores null for DB
-    /// nulls.
+    /// Fills only as many slots as both the array and the field list hold, starting at ordinal 0,
+    /// and stores null for DB nulls.
     /// </summary>
     public int GetValues(object[] values)
     {
-      for (int i = 0; i < values.Length; i++)
+      int count = Math.Min(values.Length, FieldCount);
+      for (int i = 0; i < count; i++)
         values[i] = IsDBNull(i) ? null : GetValue(i);
 
-      return values.Length;
+      return count;
     }
 
     public virtual bool GetBoolean(int i) { throw new NotSupportedException(); }
