@@ -332,21 +332,15 @@ namespace Devart.Data.MailChimp
                             }
                             break;
                         }
-                    // A comparison written as constant op column is stored with the column on the
-                    // left, but the operator is not mirrored and no filter checks are run on the
-                    // column.
+                    // A comparison written as constant op column is checked as column op constant,
+                    // with the operator mirrored (5 > x becomes x < 5).
                     case SqlNodeType.Constant:
                     case SqlNodeType.Parameter:
                         {
                             if (rType != SqlNodeType.Column)
                                 return null;
 
-                            left = this.Visit(expr.Right);
-                            if (left == null)
-                                return null;
-
-                            right = this.Visit(expr.Left);
-                            break;
+                            return this.VisitBinary(new SqlBinary(MirrorOperation(expr.Operation), expr.Right, expr.Left));
                         }
                     default:
                         return null;
@@ -357,6 +351,18 @@ namespace Devart.Data.MailChimp
                 sqlBinary.Left = left;
                 sqlBinary.Right = right;
                 return sqlBinary;
+            }
+
+            private static BinaryOperation MirrorOperation(BinaryOperation operation)
+            {
+                switch (operation)
+                {
+                    case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+                    case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+                    case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+                    case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+                    default: return operation;
+                }
             }
 
             internal override SqlNode VisitUnary(SqlUnary expr)
