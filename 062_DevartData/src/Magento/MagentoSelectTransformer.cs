@@ -241,21 +241,25 @@ namespace Devart.Data.Magento
 						if (rightType != SqlNodeType.Column)
 							return null;
 
-						// Operands are swapped so the column ends up on the left, but the
-						// operation is kept unchanged.
-						leftNode = Visit(expr.Right);
-						if (leftNode == null)
-							return null;
-
-						rightNode = Visit(expr.Left);
-						if (rightNode == null)
-							return null;
-
-						break;
+						// Operands are swapped so the column ends up on the left, and the
+						// operation is mirrored.
+						return VisitBinary(new SqlBinary { Operation = MirrorOperation(expr.Operation), Left = expr.Right, Right = expr.Left });
 					default:
 						return null;
 				}
 				return new SqlBinary { Operation = expr.Operation, Left = leftNode, Right = rightNode };
+			}
+
+			private static BinaryOperation MirrorOperation(BinaryOperation operation)
+			{
+				switch (operation)
+				{
+					case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+					case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+					case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+					case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+					default: return operation;
+				}
 			}
 
 			internal override SqlNode VisitUnary(SqlUnary expr)

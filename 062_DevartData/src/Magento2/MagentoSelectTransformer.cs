@@ -332,12 +332,8 @@ namespace Devart.Data.Magento2
               return null;
 
             // A constant or parameter on the left is swapped to the right, so the column is always
-            // on the left. The operator itself is copied unchanged.
-            left = Visit(expr.Right);
-            if (left == null)
-              return null;
-            right = Visit(expr.Left);
-            break;
+            // on the left, and the operator is mirrored.
+            return VisitBinary(new SqlBinary { Operation = MirrorOperation(expr.Operation), Left = expr.Right, Right = expr.Left });
           default:
             return null;
         }
@@ -348,6 +344,18 @@ namespace Devart.Data.Magento2
         binary.Right = right;
 
         return binary;
+      }
+
+      private static BinaryOperation MirrorOperation(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+          case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+          default: return operation;
+        }
       }
 
       internal override SqlNode VisitUnary(SqlUnary expr)

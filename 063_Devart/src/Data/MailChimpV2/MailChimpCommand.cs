@@ -781,9 +781,8 @@ namespace Devart.Data.MailChimpV2
 						right = Visit(expr.Right);
 						break;
 					// A condition written as constant-on-the-left is normalized so the column
-					// comes first, e.g. 5 = Id becomes Id = 5. The operator is copied unchanged,
-					// so 5 < Id keeps "<", and that operator is never checked against the field's
-					// filter modes on this path.
+					// comes first, with the operator mirrored: 5 = Id becomes Id = 5, 5 < Id becomes
+					// Id > 5, and the column's filter checks then apply.
 					case SqlNodeType.Constant:
 					case SqlNodeType.Parameter:
 						if (rightType != SqlNodeType.Column)
@@ -791,14 +790,7 @@ namespace Devart.Data.MailChimpV2
 							return null;
 						}
 
-						left = Visit(expr.Right);
-						if (left == null)
-						{
-							return null;
-						}
-
-						right = Visit(expr.Left);
-						break;
+						return VisitBinary(new SqlBinary { Operation = MirrorOperation(expr.Operation), Left = expr.Right, Right = expr.Left });
 					default:
 						return null;
 				}
@@ -809,6 +801,18 @@ namespace Devart.Data.MailChimpV2
 				node.Right = right;
 
 				return node;
+			}
+
+			private static BinaryOperation MirrorOperation(BinaryOperation operation)
+			{
+				switch (operation)
+				{
+					case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+					case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+					case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+					case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+					default: return operation;
+				}
 			}
 
 			internal override SqlNode VisitUnary(SqlUnary expr)
