@@ -46,6 +46,20 @@ namespace Tests
       }
     }
 
+    // The compact spelling of the API key option, which the connection string builder accepts too.
+    [Fact]
+    public void ConnectsWithTheCompactApiKeySpelling()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MailChimp.MailChimpConnection3", true);
+      using (var connection = (IDbConnection)Activator.CreateInstance(type, "APIKey=0123abcd-us7;Proxy Host=127.0.0.1;Proxy Port=" + port))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        connection.Open();
+        command.CommandText = "SELECT Name FROM Folders WHERE \"Type\" = 'campaign'";
+        Assert.Equal("News", command.ExecuteScalar());
+      }
+    }
+
     [Fact]
     public void SelectWithFilterReadsTheFoldersOfThatType()
     {
