@@ -763,7 +763,7 @@ namespace Devart.Data.Oracle
                             break;
                         }
                         {
-                            uint magnitude = (ushort)NumberFormatter.b(this.scratch, 0, length, out sign);
+                            uint magnitude = NumberFormatter.b(this.scratch, 0, length, out sign);
                             if (magnitude > 0x7f)
                             {
                                 throw new OverflowException("Value was either too large or too small for an Int8.");
