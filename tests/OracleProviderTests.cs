@@ -219,6 +219,19 @@ namespace Tests
       Assert.Throws<InvalidOperationException>(() => command.ExecuteNonQuery());
     }
 
+    // The session's first form writes 2- and 4-byte numbers compressed: a length byte, then the significant bytes. An
+    // unsigned one above the signed maximum (a LOB checksum, say) takes all its bytes.
+    [Fact]
+    public void AnUnsignedNumberAboveTheSignedMaximumGoesOnTheWireCompressedInAllItsBytes()
+    {
+      object wire = Activator.CreateInstance(Wire, true);
+      object writer = Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.PacketWriter", true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { wire }, null);
+      writer.GetType().GetMethod("WriteUB4").Invoke(writer, new object[] { 0xDEADBEEFu });
+      writer.GetType().GetMethod("WriteUInt16").Invoke(writer, new object[] { (ushort)0xFFFF });
+      var sent = (byte[])Wire.GetField("dfk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wire);
+      Assert.Equal(new byte[] { 4, 0xDE, 0xAD, 0xBE, 0xEF, 2, 0xFF, 0xFF }, sent.Skip(10).Take(8).ToArray());
+    }
+
     // 097's Integration Services connection manager and helper in the host's hands (stubs/Microsoft.SqlServer.Dts): the
     // manager keeps the password apart and is refused without a licence; the helper gives a schema row of each kind of
     // Oracle column its data flow type.
