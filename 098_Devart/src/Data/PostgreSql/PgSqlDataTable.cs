@@ -497,12 +497,12 @@ internal class
   protected override int FillFromCommand(DbCommand command, int startRecord, int maxRecords)
   {
     CommandBehavior behaviour = GetFillCommandBehavior();
-    // A connection this method opens is closed by the reader through CloseConnection; this
-    // replaces the usual fill behavior.
+    // A connection this method opens is closed by the reader through CloseConnection, added to
+    // the usual fill behavior.
     if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
     {
       command.Connection.Open();
-      behaviour = CommandBehavior.CloseConnection;      
+      behaviour |= CommandBehavior.CloseConnection;      
     }
 
     ResetReaderState();

@@ -544,7 +544,7 @@ namespace Devart.Data.PostgreSql
 		}
 
 		/// <summary>
-		/// Opens a closed connection and switches to CloseConnection so that closing the reader
+		/// Opens a closed connection and adds CloseConnection so that closing the reader
 		/// also closes the connection. The reader is closed even if filling fails.
 		/// </summary>
 		protected override int kn(DbCommand command, int startRecord, int maxRecords)
@@ -553,7 +553,7 @@ namespace Devart.Data.PostgreSql
 			if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
 			{
 				command.Connection.Open();
-				commandBehavior = CommandBehavior.CloseConnection;
+				commandBehavior |= CommandBehavior.CloseConnection;
 			}
 			this.kq();
 			PgSqlDataReader dataReader = ((PgSqlCommand)command).ExecuteDataReaderPaged(commandBehavior, startRecord, maxRecords);

@@ -780,7 +780,7 @@ namespace Devart.Data.Oracle
       if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
       {
         command.Connection.Open();
-        mode2 = CommandBehavior.CloseConnection;
+        mode2 |= CommandBehavior.CloseConnection;
       }
 
       OracleDataReader myreader = ((OracleCommand)command).ExecuteReader(mode2);
