@@ -118,10 +118,9 @@ namespace Devart.SSIS.Common
                     {
                         failover = true;
                         retry++;
-                        // RetryCount counts total attempts, not extra ones. A count of 3 gives at
-                        // most 3 calls in all, and a count of 0 or 1 gives a single call with no
-                        // retry.
-                        if (retry >= RetryCount)
+                        // RetryCount counts extra attempts. A count of 3 gives at most 4 calls in
+                        // all, and a count of 0 gives a single call with no retry.
+                        if (retry > RetryCount)
                             throw;
                     }
                     else

@@ -260,9 +260,9 @@ namespace Devart.SSIS.Common
 					{
 						needReconnect = true;
 						i++;
-						// RetryCount is the total number of attempts. With a count of 3 the call
-						// runs at most 3 times, and a count of 0 or 1 means no retry.
-						if (i < RetryCount)
+						// RetryCount is the number of retries. With a count of 3 the call runs at
+						// most 4 times, and a count of 0 means no retry.
+						if (i <= RetryCount)
 							continue;
 						else
 							throw;
