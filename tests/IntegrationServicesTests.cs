@@ -129,6 +129,22 @@ namespace Tests
     }
 
     [Fact]
+    public void ARetryCountOfOneCallsALostOperationOnceMore()
+    {
+      var (source, metaData) = NewSource();
+      metaData.CustomPropertyCollection["Retry Count"].Value = 1;
+      metaData.CustomPropertyCollection["Retry Interval"].Value = 0;
+      const System.Reflection.BindingFlags inside = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+      using (IDbConnection connection = Connect())
+      {
+        typeof(PipelineComponentBase).GetField("connection", inside).SetValue(source, connection);
+        int calls = 0;
+        Func<int> call = () => ++calls == 1 ? throw new InvalidOperationException("lost", new System.Net.Sockets.SocketException(10054)) : calls;
+        Assert.Equal(2, typeof(PipelineComponentBase).GetMethod("FailoverCall", inside).MakeGenericMethod(typeof(int)).Invoke(source, new object[] { call }));
+      }
+    }
+
+    [Fact]
     public void TheHelperGivesEachColumnOfAQueryItsDataFlowType()
     {
       object helper = Helper();
