@@ -357,19 +357,19 @@ namespace Devart.Data
         char current = sb[pos];
         switch (current)
         {
-          // Only tab and newline end a line comment; a bare carriage return does not.
-          case '\t':
+          // Only a newline ends a line comment; a tab or a bare carriage return does not.
           case '\n':
             inLineComment = false;
             break;
           case '"':
           case '`':
-            inQuotedName = !inQuotedName;
+            if (!inLineComment && !inBlockComment && !inString)
+              inQuotedName = !inQuotedName;
             break;
           case '-':
-            // The character after the current one is read without a length check, so a trailing
-            // '-', '/' or '*' reads past the end of the text.
-            if (!inBlockComment && !inString && !inQuotedName && sb[pos + 1] == '-')
+            // The character after the current one is read without a length check for '/' and
+            // '*', so a trailing '/' or '*' reads past the end of the text.
+            if (!inBlockComment && !inString && !inQuotedName && pos + 1 < length && sb[pos + 1] == '-')
               inLineComment = true;
             break;
           case '/':
@@ -565,6 +565,8 @@ namespace Devart.Data
       {
         // String values for DateTime or Time types are parsed with the current culture; any other
         // non-DateTime value makes the cast throw.
+        if (parameter.Value is TimeSpan)
+          return parameter.Value;
         DateTime value = parameter.Value is DateTime ? (DateTime)parameter.Value : DateTime.Parse((string)parameter.Value);
         if (((ConnectionOptions)connection.GetOptions()).UtcDates)
           return value;
