@@ -339,14 +339,14 @@ namespace Devart.Data
 				char current = text[position];
 				switch (current)
 				{
-					// Tab also ends a line comment here, as well as newline.
-					case '\t':
+					// Only a newline ends a line comment; a tab does not.
 					case '\n':
 						inLineComment = false;
 						break;
 					case '"':
 					case '`':
-						inQuotedName = !inQuotedName;
+						if (!inLineComment && !inBlockComment && !inString)
+							inQuotedName = !inQuotedName;
 						break;
 					case '-':
 						if (!inBlockComment && !inString && !inQuotedName && position + 1 < length && text[position + 1] == '-')
