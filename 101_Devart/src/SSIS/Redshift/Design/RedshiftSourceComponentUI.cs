@@ -43,10 +43,12 @@ namespace Devart.SSIS.Redshift.Design
     /// </summary>
     public bool Edit(IWin32Window parentWindow, Variables vars, Connections cons)
     {
-      RedshiftSourceEditor dlg = new RedshiftSourceEditor(sp, componentMetadata, vars, cons, true);
-      if (dlg.ShowDialog(parentWindow) == DialogResult.OK)
+      using (RedshiftSourceEditor dlg = new RedshiftSourceEditor(sp, componentMetadata, vars, cons, true))
       {
-        return true;
+        if (dlg.ShowDialog(parentWindow) == DialogResult.OK)
+        {
+          return true;
+        }
       }
       return false;
     }
