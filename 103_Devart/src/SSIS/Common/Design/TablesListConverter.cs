@@ -43,8 +43,14 @@ namespace Devart.SSIS.Common.Design
                         DesignHelper.AttachConnections(metadata, connections);
                         // Acquire connections now.
                         component.AcquireConnections(null);
-                        values = component.GetTables();
-                        component.ReleaseConnections();
+                        try
+                        {
+                            values = component.GetTables();
+                        }
+                        finally
+                        {
+                            component.ReleaseConnections();
+                        }
                     }
                 }
                 catch (Exception)
