@@ -128,9 +128,9 @@ namespace Devart.SSIS.BigQuery
                 Microsoft.SqlServer.Dts.Runtime.Wrapper.IDTSConnectionManager100 cm = base.ComponentMetaData.RuntimeConnectionCollection[0].ConnectionManager;
                 ConnectionManager connMgr = DtsConvert.GetWrapper(cm);
                 BigQueryConnectionManager bqConnmgr = ((BigQueryConnectionManager)connMgr.InnerObject);
-                // The bucket is required for every Insert, even when BulkInsert is false, because
-                // this check does not read that flag.
-                if (Action == SqlShim.DestinationAction.Insert && string.IsNullOrEmpty(bqConnmgr.CloudStorageBucketName))
+                // Only bulk inserts need a bucket, because only the bulk loader uploads to Cloud
+                // Storage.
+                if (Action == SqlShim.DestinationAction.Insert && BulkInsert && string.IsNullOrEmpty(bqConnmgr.CloudStorageBucketName))
                 {
                     OnError("The name of the Cloud Storage bucket is not specified.");
                     return DTSValidationStatus.VS_ISBROKEN;
@@ -264,9 +264,9 @@ namespace Devart.SSIS.BigQuery
 			}
 			catch (LoadException)
 			{
-				// With redirect on, a failed load is not raised; its rows are sent to the error
-				// output below instead.
-				if (!redirect)
+				// With redirect on and a loader that reports per-row errors, a failed load is not
+				// raised; its rows are sent to the error output below instead.
+				if (!redirect || !(loader is ErrorAwareLoader))
 				{
 					string message = "Load failed.";
 					// Only errors that have text and are not flagged with b are listed in the
