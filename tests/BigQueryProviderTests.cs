@@ -67,6 +67,39 @@ namespace Tests
     }
 
     [Fact]
+    public void InformationSchemaFiltersOnTwoColumnsJoinedByOrKeepRowsMatchingEither()
+    {
+      using (DbConnection connection = Connect())
+      using (DbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT COLUMN_NAME FROM SYS_COLUMNS WHERE TABLE_NAME = 'people' OR COLUMN_NAME = 'id'";
+        using (DbDataReader reader = command.ExecuteReader())
+        {
+          var names = new System.Collections.Generic.List<string>();
+          while (reader.Read())
+            names.Add(reader.GetString(0));
+          Assert.Equal(new[] { "id", "name", "age" }, names);
+        }
+      }
+    }
+
+    [Fact]
+    public void ACommandThatEndsWithALineCommentPreparesAndRuns()
+    {
+      using (DbConnection connection = Connect())
+      using (DbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT name FROM shop.people WHERE age > 30 --";
+        command.Prepare();
+        using (DbDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Ann", reader.GetString(0));
+        }
+      }
+    }
+
+    [Fact]
     public void SelectWithFilterReadsTheMatchingRowsPageByPage()
     {
       using (DbConnection connection = Connect())
