@@ -48,8 +48,13 @@ namespace Devart.Data
 
     public override int GetHashCode()
     {
-      // Uses the base hash, which ignores the fields compared in Equals.
-      return base.GetHashCode();
+      // Combines the fields compared in Equals.
+      unchecked
+      {
+        int hash = Name != null ? Name.GetHashCode() : 0;
+        hash = hash * 31 + (Value != null ? Value.GetHashCode() : 0);
+        return hash * 31 + IsActive.GetHashCode();
+      }
     }
 
     /// <summary>
