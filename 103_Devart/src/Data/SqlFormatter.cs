@@ -175,7 +175,7 @@ namespace Devart.Data
         case DbType.DateTime2:
           return (val is string ? DateTime.Parse((string)val) : ((DateTime)val)).ToString(this.DateTimeFormat, CultureInfo.InvariantCulture);
         case DbType.Time:
-          return (val is string ? DateTime.Parse((string)val) : ((DateTime)val)).ToString(this.TimeFormat, CultureInfo.InvariantCulture);
+          return (val is string ? DateTime.Parse((string)val) : val is TimeSpan ? DateTime.MinValue.Add((TimeSpan)val) : ((DateTime)val)).ToString(this.TimeFormat, CultureInfo.InvariantCulture);
         case DbType.Binary:
           {
             var vb = val as byte[];

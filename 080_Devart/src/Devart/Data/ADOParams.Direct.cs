@@ -223,7 +223,7 @@ namespace Devart.Data
           object paramDateTimeValue = (value is string ? DateTime.Parse((string)value) : (DateTime)value);
           return ((DateTime)paramDateTimeValue).ToString(GetDateTimeFormat(), CultureInfo.InvariantCulture);
         case DbType.Time:
-          object paramTimeValue = (value is string ? DateTime.Parse((string)value) : (DateTime)value);
+          object paramTimeValue = (value is string ? DateTime.Parse((string)value) : value is TimeSpan ? DateTime.MinValue.Add((TimeSpan)value) : (DateTime)value);
           return ((DateTime)paramTimeValue).ToString(GetTimeFormat(), CultureInfo.InvariantCulture);
         case DbType.Binary:
           // A null or empty array, or any value that is not a byte[], yields an empty string

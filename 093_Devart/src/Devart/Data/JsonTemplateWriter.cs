@@ -111,7 +111,7 @@ namespace Devart.Data
 							a_value = tt.ToString(DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
 							break;
 						case DbType.Time:
-							DateTime tt0 = (a_value is String) ? DateTime.Parse((string)a_value) : (DateTime)a_value;
+							DateTime tt0 = (a_value is String) ? DateTime.Parse((string)a_value) : (a_value is TimeSpan) ? DateTime.MinValue.Add((TimeSpan)a_value) : (DateTime)a_value;
 							a_value = tt0.ToString(TimeFormat, System.Globalization.CultureInfo.InvariantCulture);
 							break;
 
