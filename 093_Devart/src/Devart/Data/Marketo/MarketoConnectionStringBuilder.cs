@@ -70,6 +70,8 @@ namespace Devart.Data.Marketo
       this.clientId = string.Empty;
       this.clientSecret = string.Empty;
       this.domain = string.Empty;
+      this.requestLimitWindow = 20;
+      this.requestLimitCount = 100;
       this.useBulkExtract = false;
 
       if (!string.IsNullOrEmpty(connectionString))
