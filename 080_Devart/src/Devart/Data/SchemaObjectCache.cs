@@ -52,10 +52,13 @@ namespace Devart.Data
 
     public void Clear()
     {
-      if (loaded)
+      using (ReaderWriterLockExtensions.WriteLock(lockObject))
       {
-        objects.Clear();
-        loaded = false;
+        if (loaded)
+        {
+          objects.Clear();
+          loaded = false;
+        }
       }
     }
 
@@ -174,12 +177,20 @@ namespace Devart.Data
 
     private void ReadObjects(BinaryReader reader)
     {
-      int count = reader.ReadInt32();
-      for (int index = 0; index < count; index++)
+      try
       {
-        string name = reader.ReadString();
-        EntityDefinition definition = AddObject(name);
-        definition.Read(reader);
+        int count = reader.ReadInt32();
+        for (int index = 0; index < count; index++)
+        {
+          string name = reader.ReadString();
+          EntityDefinition definition = AddObject(name);
+          definition.Read(reader);
+        }
+      }
+      catch
+      {
+        objects.Clear();
+        throw;
       }
     }
 
