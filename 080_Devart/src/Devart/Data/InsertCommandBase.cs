@@ -32,7 +32,11 @@ namespace Devart.Data
             insertExecutor.Dispose();
             insertExecutor = null;
           }
-          returningExecutor = null;
+          if (returningExecutor != null)
+          {
+            returningExecutor.Dispose();
+            returningExecutor = null;
+          }
           extraParameters = null;
         }
       }

@@ -78,6 +78,7 @@ namespace Devart.Data
         TargetTable = null;
         Result = default(T1);
       }
+      base.ReleaseResources(disposing);
     }
 
     protected virtual IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection source)
