@@ -99,8 +99,9 @@ namespace Devart.Data.Expressions
     /// </summary>
     internal virtual void VisitSelect(SqlSelect expr)
     {
-      for (int i = 0; i < expr.Columns.Count; i++)
-        Visit(expr.Columns[i]);
+      if (expr.Columns != null)
+        for (int i = 0; i < expr.Columns.Count; i++)
+          Visit(expr.Columns[i]);
 
       if (expr.From != null)
         Visit(expr.From);
