@@ -266,6 +266,7 @@ internal sealed class BulkQueryReader : RecordReaderBase
     private string[] fields;
     private StringBuilder builder;
     private bool endOfStream;
+    private bool skipLineFeed;
 
     public CsvResultReader(System.IO.Stream stream, int fieldCount)
     {
@@ -317,6 +318,10 @@ internal sealed class BulkQueryReader : RecordReaderBase
         {
           this.position = 0;
           this.length = this.reader.Read(this.buffer, 0, this.buffer.Length);
+          // The line feed of a CRLF whose carriage return ended the previous read.
+          if (this.skipLineFeed && this.length > 0 && this.buffer[0] == '\n')
+            this.position = 1;
+          this.skipLineFeed = false;
           if (this.length == 0)
           {
             this.endOfStream = true;
@@ -329,7 +334,9 @@ internal sealed class BulkQueryReader : RecordReaderBase
           if (ch == '\n' || ch == '\r')
           {
             ++this.position;
-            if (ch == '\r' && this.position < this.length && this.buffer[this.position] == '\n')
+            if (ch == '\r' && this.position >= this.length)
+              this.skipLineFeed = true;
+            else if (ch == '\r' && this.buffer[this.position] == '\n')
               ++this.position;
             rowEnded = true;
           }
