@@ -80,6 +80,25 @@ namespace Tests
         Assert.Empty(service.Programs);
       }
     }
+    // The bulk extract's CSV reader: a record's CRLF split by the 4096-char read, and a last record with no line break.
+    [Fact]
+    public void TheBulkExtractReaderReadsACrlfSplitByTheBufferAndALastRecordWithoutLineBreak()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Marketo.MarketoDataReader+CsvResultReader", true);
+      byte[] csv = System.Text.Encoding.ASCII.GetBytes(new string('x', 4093) + ",1\r\nb,2");
+      using (var reader = (IDisposable)Activator.CreateInstance(type, new System.IO.MemoryStream(csv), 2))
+      {
+        Func<bool> next = () => (bool)type.GetMethod("ReadNextRecord").Invoke(reader, null);
+        Func<int, string> field = i => (string)type.GetMethod("GetField").Invoke(reader, new object[] { i });
+        Assert.True(next());
+        Assert.Equal("1", field(1));
+        Assert.True(next());
+        Assert.Equal("b", field(0));
+        Assert.Equal("2", field(1));
+        Assert.False(next());
+      }
+    }
+
     // 093's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the host
     // (stubs/Microsoft.SqlServer.Dts): the client keys kept apart and saved as sensitive; the helper gives them to a
     // component's connection, which reads the stand-in; the manager's own connection needs the licence.
