@@ -77,6 +77,7 @@ namespace Devart.SSIS.Common
             {
                 if (reader != null && !reader.IsClosed)
                     reader.Close();
+                command.Dispose();
             }
         }
         /// <summary>

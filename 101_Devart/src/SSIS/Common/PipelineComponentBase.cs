@@ -222,6 +222,7 @@ namespace Devart.SSIS.Common
 			{
 				if (reader != null && !reader.IsClosed)
 					reader.Close();
+				cmd.Dispose();
 			}
 		}
 
