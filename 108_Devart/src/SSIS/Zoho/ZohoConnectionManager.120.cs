@@ -178,15 +178,19 @@ namespace Devart.SSIS.Zoho
     /// </summary>
     protected override void UpdateConnectionString(string value)
     {
+      string securityToken = this.LocalSecurityToken;
+      string refreshToken = this.LocalRefreshToken;
+      string clientId = this.LocalClientId;
+      string clientSecret = this.LocalClientSecret;
       this.ConnectionStringBuilder.ConnectionString = value;
-      if (this.ConnectionStringBuilder.SecurityToken != string.Empty)
-        this.SecurityToken = this.ConnectionStringBuilder.SecurityToken;
-      if (this.ConnectionStringBuilder.RefreshToken != string.Empty)
-        this.RefreshToken = this.ConnectionStringBuilder.RefreshToken;
-      if (this.ConnectionStringBuilder.ClientId != string.Empty)
-        this.ClientId = this.ConnectionStringBuilder.ClientId;
-      if (this.ConnectionStringBuilder.ClientSecret != string.Empty)
-        this.ClientSecret = this.ConnectionStringBuilder.ClientSecret;
+      if (this.ConnectionStringBuilder.SecurityToken == string.Empty && !string.IsNullOrEmpty(securityToken))
+        this.SecurityToken = securityToken;
+      if (this.ConnectionStringBuilder.RefreshToken == string.Empty && !string.IsNullOrEmpty(refreshToken))
+        this.RefreshToken = refreshToken;
+      if (this.ConnectionStringBuilder.ClientId == string.Empty && !string.IsNullOrEmpty(clientId))
+        this.ClientId = clientId;
+      if (this.ConnectionStringBuilder.ClientSecret == string.Empty && !string.IsNullOrEmpty(clientSecret))
+        this.ClientSecret = clientSecret;
     }
 
     /// <summary>

@@ -189,25 +189,28 @@ namespace Devart.SSIS.Zoho
     }
 
     /// <summary>
-    /// Assigning the text parses every keyword into the builder. Only non-empty secrets are then
-    /// assigned again through the write-only properties. An empty one leaves whatever the parse
-    /// produced.
+    /// Assigning the text parses every keyword into the builder. A secret that the text leaves
+    /// empty keeps the value it had before, so a string without secrets does not wipe them.
     /// </summary>
     protected override void UpdateConnectionString(string value)
     {
+      string securityToken = LocalSecurityToken;
+      string refreshToken = LocalRefreshToken;
+      string clientId = LocalClientId;
+      string clientSecret = LocalClientSecret;
       ConnectionStringBuilder.ConnectionString = value;
 
-      if (ConnectionStringBuilder.SecurityToken != String.Empty)
-        SecurityToken = ConnectionStringBuilder.SecurityToken;
+      if (ConnectionStringBuilder.SecurityToken == String.Empty && !String.IsNullOrEmpty(securityToken))
+        SecurityToken = securityToken;
         
-      if (ConnectionStringBuilder.RefreshToken != String.Empty)
-        RefreshToken = ConnectionStringBuilder.RefreshToken;
+      if (ConnectionStringBuilder.RefreshToken == String.Empty && !String.IsNullOrEmpty(refreshToken))
+        RefreshToken = refreshToken;
         
-      if (ConnectionStringBuilder.ClientId != String.Empty)
-        ClientId = ConnectionStringBuilder.ClientId;
+      if (ConnectionStringBuilder.ClientId == String.Empty && !String.IsNullOrEmpty(clientId))
+        ClientId = clientId;
         
-      if (ConnectionStringBuilder.ClientSecret != String.Empty)
-        ClientSecret = ConnectionStringBuilder.ClientSecret;
+      if (ConnectionStringBuilder.ClientSecret == String.Empty && !String.IsNullOrEmpty(clientSecret))
+        ClientSecret = clientSecret;
     }
 
     /// <summary>
