@@ -39,7 +39,18 @@ namespace Devart.Common
 
       // The page bounds go to the command, not to Fill, so FillTable reads every row the reader
       // yields.
-      DbDataReader reader = cmd.ExecuteReader(behavior, startRecord, maxRecords);
+      DbDataReader reader;
+      try
+      {
+        reader = cmd.ExecuteReader(behavior, startRecord, maxRecords);
+      }
+      catch
+      {
+        // A connection opened above is closed again when the select fails, as no reader holds it.
+        if (behavior == CommandBehavior.CloseConnection)
+          cmd.Connection.Close();
+        throw;
+      }
 
       try
       {
