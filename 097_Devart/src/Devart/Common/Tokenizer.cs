@@ -876,7 +876,11 @@ namespace Devart.Common
 						if (this.DecimalSeparator == System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator)
 							obj = Convert.ToDecimal((string)obj, System.Globalization.NumberFormatInfo.InvariantInfo);
 						else
-							obj = Convert.ToDecimal((string)obj, System.Globalization.NumberFormatInfo.CurrentInfo);
+						{
+							System.Globalization.NumberFormatInfo format = (System.Globalization.NumberFormatInfo)System.Globalization.NumberFormatInfo.InvariantInfo.Clone();
+							format.NumberDecimalSeparator = this.DecimalSeparator;
+							obj = Convert.ToDecimal((string)obj, format);
+						}
 					}
 				}
 				catch
