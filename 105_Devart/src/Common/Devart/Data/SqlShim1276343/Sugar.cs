@@ -186,7 +186,9 @@ namespace Devart.Common.Devart.Data.SqlShim1276343
             return this.maxRetries == other.maxRetries && this.enlist == other.enlist && this.lifetime == other.lifetime && this.maxPoolSize == other.maxPoolSize && this.minPoolSize == other.minPoolSize && this.pooling == other.pooling && this.reset == other.reset && this.hasLifetime == other.hasLifetime && this.isMarked == other.isMarked;
         }
 
-        public override int GetHashCode() => base.GetHashCode();
+        // The mark flag stays out of the hash, so equal option sets hash alike.
+        public override int GetHashCode() => unchecked((((this.maxRetries * 31 + this.minPoolSize) * 31 + this.maxPoolSize) * 31 + this.lifetime.GetHashCode()) * 31
+            + (this.pooling ? 1 : 0) + (this.enlist ? 2 : 0) + (this.reset ? 4 : 0) + (this.hasLifetime ? 8 : 0));
 
         [SpecialName]
         public int MaxRetries() => this.maxRetries;
