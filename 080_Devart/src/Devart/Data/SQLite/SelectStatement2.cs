@@ -193,6 +193,8 @@ namespace Devart.Data.SQLite
         }
         stb.Remove(stb.Length - 1, 1);
       }
+      if (dqk != null && dqk.Length != 0)
+        stb.Append(" HAVING " + dqk);
       if (this.i().Count > 0)
       {
         stb.Append(" ORDER BY ");
