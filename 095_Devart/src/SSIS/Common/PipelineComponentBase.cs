@@ -274,9 +274,8 @@ namespace Devart.SSIS.Common
                     catch { }
 
                     // The wait grows by RetryInterval seconds each time. With an interval of 5,
-                    // the waits are 10 s, then 15 s, and so on, because retryCount has already
-                    // gone up.
-                    Thread.Sleep(RetryInterval * 1000 * (retryCount + 1));
+                    // the waits are 5 s, then 10 s, and so on.
+                    Thread.Sleep(RetryInterval * 1000 * retryCount);
                 }
 
                 try

@@ -101,7 +101,7 @@ namespace Devart.SSIS.Common
                     try { connection.Close(); }
                     catch { }
                     // make retry-logic
-                    System.Threading.Thread.Sleep(RetryInterval * 1000 * (retry + 1));
+                    System.Threading.Thread.Sleep(RetryInterval * 1000 * retry);
                 }
                 // now open connection and call worker method
                 try

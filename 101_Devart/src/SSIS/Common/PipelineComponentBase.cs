@@ -241,9 +241,9 @@ namespace Devart.SSIS.Common
 						connection.Close();
 					}
 					catch { }
-					// The wait grows linearly, for example interval 5 gives waits of 10 s, then 15
+					// The wait grows linearly, for example interval 5 gives waits of 5 s, then 10
 					// s, and so on.
-					Thread.Sleep(RetryInterval * 1000 * (i + 1));
+					Thread.Sleep(RetryInterval * 1000 * i);
 				}
 
 				try
