@@ -581,7 +581,7 @@ namespace Devart.SSIS.SqlShim
             IDTSExternalMetadataColumnCollection100 extCols = ComponentMetaData.InputCollection[0].ExternalMetadataColumnCollection;
             Hashtable uniqueInputCols = new Hashtable(ComponentMetaData.InputCollection[0].InputColumnCollection.Count);
             for (int i = 0; i < ComponentMetaData.InputCollection[0].InputColumnCollection.Count; i++)
-                uniqueInputCols.Add(ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID, null);
+                uniqueInputCols[ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID] = null;
 
             for (int i = 0; i < extCols.Count; i++)
             {

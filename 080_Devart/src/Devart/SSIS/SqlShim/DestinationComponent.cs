@@ -588,7 +588,7 @@ namespace Devart.SSIS.SqlShim
             IDTSExternalMetadataColumnCollection100 metadataColumns = ComponentMetaData.InputCollection[0].ExternalMetadataColumnCollection;
            Hashtable usedMetadataColumns = new Hashtable(ComponentMetaData.InputCollection[0].InputColumnCollection.Count);
             for (int j = 0; j < ComponentMetaData.InputCollection[0].InputColumnCollection.Count; j++)
-                usedMetadataColumns.Add(ComponentMetaData.InputCollection[0].InputColumnCollection[j].ExternalMetadataColumnID, null);
+                usedMetadataColumns[ComponentMetaData.InputCollection[0].InputColumnCollection[j].ExternalMetadataColumnID] = null;
             for (int i = 0; i < metadataColumns.Count; i++)
             {
                 idx = SsisHelpers.FindColumnIndex(metadataColumns[i].Name, schema);
