@@ -63,6 +63,9 @@ namespace Tests
       Assert.Equal(false, Property("Pooling"));
       Assert.Equal("String", Property("FitHighPrecisionType").ToString());
       Assert.Equal("SAMPLE", builder["initial catalog"]);
+      var values = builder.Values.Cast<object>().ToList();
+      var keys = builder.Keys.Cast<string>().ToList();
+      Assert.Equal(new object[] { false, "SAMPLE" }, new[] { values[keys.IndexOf("Pooling")], values[keys.IndexOf("Database")] });
 
       builder.Remove("Max Pool Size");
       Assert.Equal(100, Property("MaxPoolSize"));

@@ -384,6 +384,10 @@ namespace Tests
         buffer.CurrentRow = 1;
         Assert.Equal(metaData.OutputCollection[0].ID + ":" + metaData.OutputCollection[1].ID, buffer.GetRowOutput(1) + ":" + buffer.GetRowOutput(0));
         Assert.Contains("Duplicate entry '1'", (string)buffer[3]);
+        // Input columns not yet mapped to a table column all carry external column 0; validation still answers.
+        CloudProviderTests.Map(input, null, 1100);
+        CloudProviderTests.Map(input, null, 1101);
+        Assert.Equal(DTSValidationStatus.VS_ISVALID, design.Validate());
       }
     }
 
