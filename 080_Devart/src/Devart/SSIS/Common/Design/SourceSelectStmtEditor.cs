@@ -34,15 +34,15 @@ namespace Devart.SSIS.Common.Design
       IDtsConnectionService service = (IDtsConnectionService)host.GetService(typeof(IDtsConnectionService));
       Package pkg = host.RootComponent as Package;
 
-      // Returns null rather than the old value when the designer root is not a package or no
-      // connection editor exists.
+      // Keeps the old value when the designer root is not a package or no connection editor
+      // exists.
       if (pkg == null)
-        return null;
+        return value;
       Variables vars = pkg.Variables;
 
       ComponentBase dlg1 = ComponentHelperFactory.GetConnectionEditor(metadata);
       if (dlg1 == null)
-        return null;
+        return value;
       using (SelectStatementDialog pe = dlg1.CreateEditor(provider, metadata, vars, service.GetConnections(), false))
       {
         if (pe.ShowDialog() == DialogResult.OK)
