@@ -428,16 +428,17 @@ namespace Devart.Data.FreshBooks
 
       if (loginOnly)
       {
-        // Every field compared here goes through StrCompare with true, and APIVersion is compared
-        // by value. FreshbooksTimeZone and IncludeDeleted are left out of the login-only check.
+        // Credentials are compared with the third argument false, so they must match exactly; the
+        // other strings ignore letter case, and APIVersion is compared by value. FreshbooksTimeZone
+        // and IncludeDeleted are left out of the login-only check.
         return
           ConnectionHelper.c(this.Server, csb.Server, true) &&
-          ConnectionHelper.c(this.AuthenticationToken, csb.AuthenticationToken, true) &&
+          ConnectionHelper.c(this.AuthenticationToken, csb.AuthenticationToken, false) &&
           this.APIVersion == csb.APIVersion &&
-          ConnectionHelper.c(this.ClientId, csb.ClientId, true) &&
-          ConnectionHelper.c(this.ClientSecret, csb.ClientSecret, true) &&
-          ConnectionHelper.c(this.AccessToken, csb.AccessToken, true) &&
-          ConnectionHelper.c(this.RefreshToken, csb.RefreshToken, true) &&
+          ConnectionHelper.c(this.ClientId, csb.ClientId, false) &&
+          ConnectionHelper.c(this.ClientSecret, csb.ClientSecret, false) &&
+          ConnectionHelper.c(this.AccessToken, csb.AccessToken, false) &&
+          ConnectionHelper.c(this.RefreshToken, csb.RefreshToken, false) &&
           ConnectionHelper.c(this.OAuthStorage, csb.OAuthStorage, true) &&
           ConnectionHelper.c(this.CompanyName, csb.CompanyName, true);
       }
