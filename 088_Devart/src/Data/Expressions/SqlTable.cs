@@ -32,14 +32,15 @@ namespace Devart.Data.Expressions
     }
     
     /// <summary>
-    /// CustomQuery and Scoped are not copied; a cloned table never counts as a defining query, and
-    /// Scoped comes back true from the constructor.
+    /// CustomQuery is copied, so a clone keeps IsDefiningQuery; Scoped is not, and comes back true
+    /// from the constructor.
     /// </summary>
     public override object Clone()
     {
       SqlTable clone = new SqlTable();
       clone.Alias = this.Alias;
       clone.Name = this.Name;
+      clone.CustomQuery = this.CustomQuery;
       return clone;
     }
 
