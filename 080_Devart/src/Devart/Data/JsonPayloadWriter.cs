@@ -87,11 +87,10 @@ namespace Devart.Data
 							}
 						case DbType.Date:
 							{
-								// The string is parsed with the current culture. Unlike the
-								// DateTime and Time branches, the format is also applied with the
-								// current culture.
+								// The string is parsed with the current culture; the format is
+								// applied with the invariant culture.
 								DateTime d = value is String ? DateTime.Parse((string)value) : (DateTime)value;
-								value = d.ToString(this.GetDateFormat());
+								value = d.ToString(this.GetDateFormat(), System.Globalization.CultureInfo.InvariantCulture);
 								break;
 							}
 						case DbType.DateTime2:
@@ -645,9 +644,9 @@ namespace Devart.Data
 			public override string ResolveJson(IParameterCollection context)
 			{
 				object value = context[GetPosition()].Value;
-				// A null or empty value makes the whole sub-object absent; RenderPlaceholder then
-				// drops the placeholder and passes its prefix on. DBNull is not checked here.
-				if (value == null || (value is String && String.IsNullOrEmpty((string)value)))
+				// A null, DBNull or empty value makes the whole sub-object absent; RenderPlaceholder
+				// then drops the placeholder and passes its prefix on.
+				if (value == null || Convert.IsDBNull(value) || (value is String && String.IsNullOrEmpty((string)value)))
 					return null;
 				else
 				{
