@@ -240,16 +240,23 @@ namespace Devart.Data
 
     private bool TryDeserialize(string data, Action<BinaryReader> readAction)
     {
-      byte[] bytes = Convert.FromBase64String(data);
-
-      // Validate checksum
-      if (bytes.Length > 28)
+      byte[] bytes;
+      try
       {
-        byte[] hash = new SHA1Managed().ComputeHash(bytes, 0, bytes.Length - 20);
-        for (int position = bytes.Length - 20, hashIndex = 0; position < bytes.Length; position++, hashIndex++)
-          if (bytes[position] != hash[hashIndex])
-            return false;
+        bytes = Convert.FromBase64String(data);
       }
+      catch (FormatException)
+      {
+        return false;
+      }
+
+      // Validate checksum; a blob shorter than the two version ints and the hash is refused
+      if (bytes.Length < 28)
+        return false;
+      byte[] hash = new SHA1Managed().ComputeHash(bytes, 0, bytes.Length - 20);
+      for (int position = bytes.Length - 20, hashIndex = 0; position < bytes.Length; position++, hashIndex++)
+        if (bytes[position] != hash[hashIndex])
+          return false;
 
       using (MemoryStream stream = new MemoryStream(bytes))
       {
