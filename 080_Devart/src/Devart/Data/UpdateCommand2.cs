@@ -169,7 +169,7 @@ namespace Devart.Data
               break;
             case SqlNodeType.Constant:
               object objectValue = ((SqlConstant)value).Value;
-              isnull = (value == null || (TreatEmptyStringAsNull && objectValue is string && string.IsNullOrEmpty((string)objectValue)));
+              isnull = (objectValue == null || (TreatEmptyStringAsNull && objectValue is string && string.IsNullOrEmpty((string)objectValue)));
               break;
           }
 
@@ -314,6 +314,8 @@ namespace Devart.Data
         // Extra-column parameters continue numbering after the user values, so with three values
         // the first one ends in 3.
         int i = builder.Values.Count;
+        if (parName == null)
+          parName = "_" + Guid.NewGuid().ToString("N");
         otherParameters = new Dictionary<string, ColumnMetadata>();
         foreach (ColumnMetadata k in otherKeys)
         {
