@@ -47,7 +47,7 @@ namespace Devart.Data
       ITable result;
       // Keys are upper-cased unless case-sensitive, so "invoices" and "INVOICES" resolve to the
       // same object.
-      if (!objects.TryGetValue(IsCaseSensitive ? objectName : objectName.ToUpper(), out result))
+      if (!objects.TryGetValue(IsCaseSensitive ? objectName : objectName.ToUpperInvariant(), out result))
         throw new InvalidOperationException(string.Format("Object '{0}' does not exist.", objectName));
       return result;
     }
@@ -57,7 +57,7 @@ namespace Devart.Data
       if (string.IsNullOrEmpty(objectName))
         throw new ArgumentNullException("objectName");
 
-      return Objects.ContainsKey(IsCaseSensitive ? objectName : objectName.ToUpper());
+      return Objects.ContainsKey(IsCaseSensitive ? objectName : objectName.ToUpperInvariant());
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ namespace Devart.Data
     {
       SchemaObject obj = CreateObjectInstance();
       obj.Name = name;
-      _objects.Add(IsCaseSensitive ? name : name.ToUpper(), obj);
+      _objects.Add(IsCaseSensitive ? name : name.ToUpperInvariant(), obj);
       return obj;
     }
 

@@ -36,7 +36,7 @@ namespace Devart.Data
       ISchemaProvider result;
       // Names are stored upper-cased unless the cache is case sensitive, so lookups must fold the
       // same way.
-      if (!allObjects.TryGetValue(IsCaseSensitive() ? objectName : objectName.ToUpper(), out result))
+      if (!allObjects.TryGetValue(IsCaseSensitive() ? objectName : objectName.ToUpperInvariant(), out result))
         throw new InvalidOperationException(string.Format("Object '{0}' does not exist.", objectName));
 
       return result;
@@ -47,7 +47,7 @@ namespace Devart.Data
       if (string.IsNullOrEmpty(objectName))
         throw new ArgumentNullException("objectName");
 
-      return GetObjects().ContainsKey(IsCaseSensitive() ? objectName : objectName.ToUpper());
+      return GetObjects().ContainsKey(IsCaseSensitive() ? objectName : objectName.ToUpperInvariant());
     }
 
     public void Clear()
@@ -78,7 +78,7 @@ namespace Devart.Data
     {
       EntityDefinition definition = CreateDefinition();
       definition.Name(name);
-      objects.Add(IsCaseSensitive() ? name : name.ToUpper(), definition);
+      objects.Add(IsCaseSensitive() ? name : name.ToUpperInvariant(), definition);
       return definition;
     }
     internal EntityDefinition AddDefaultObject(string name)
