@@ -67,6 +67,19 @@ namespace Tests
       }
     }
 
+    // Include Deleted asks for active and deleted records, the two vis_state filters joined in one query string.
+    [Fact]
+    public void IncludeDeletedReadsTheDeletedClientsToo()
+    {
+      service.Records("users/clients")[0]["vis_state"] = 1;
+      using (IDbConnection connection = Connect("API Version=Alpha;Access Token=t;Include Deleted=true"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT COUNT(*) FROM Client";
+        Assert.Equal(2, Convert.ToInt32(command.ExecuteScalar()));
+      }
+    }
+
     [Fact]
     public void InsertUpdateAndDeleteChangeTheServiceRecords()
     {
