@@ -25,12 +25,13 @@ namespace Devart.Data.Rest
         public abstract HttpWebResponse SendRequest(string uri, string method = "GET", Stream stream = null, string accept = null, Dictionary<string, string> headers = null, IRestRequestFilter loader = null, int? timeout = new int?(), int? connectTimeout = new int?(), int? readWriteTimeout = new int?(), string contentType = null);
         static HttpClientBase()
         {
-            // Runs once per AppDomain and adds this check to the process-wide callback. It
-            // therefore also sees handshakes of requests this class did not create, and those pass
-            // here only when there are no policy errors.
-            ServicePointManager.ServerCertificateValidationCallback = 
-                (RemoteCertificateValidationCallback) Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, 
-                    validate ?? (validate = new RemoteCertificateValidationCallback(ValidateServerCertificate)));
+            // Runs once per AppDomain: this check decides for this class's own requests, and a
+            // handler already installed keeps deciding for every other request.
+            RemoteCertificateValidationCallback previous = ServicePointManager.ServerCertificateValidationCallback;
+            if (validate == null)
+                validate = new RemoteCertificateValidationCallback(ValidateServerCertificate);
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                previous != null && !((sender as HttpWebRequest)?.RequestUri is ValidatedUri) ? previous(sender, certificate, chain, errors) : validate(sender, certificate, chain, errors);
         }
 
         /// <summary>
