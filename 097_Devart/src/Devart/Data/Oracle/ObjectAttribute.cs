@@ -4,8 +4,7 @@ using System.Data;
 namespace Devart.Data.Oracle
 {
 	/// <summary>
-	/// Describes one attribute of an object type. A non-null ObjectType marks a nested attribute,
-	/// which the copy logic skips.
+	/// Describes one attribute of an object type. A non-null ObjectType marks a nested attribute.
 	/// </summary>
 	internal class ObjectAttribute : MarshalByRefObject
 	{

@@ -427,6 +427,9 @@ namespace Devart.Data.Oracle
 				if (arrayList != null && arrayList.GetPendingItem() == this)
 				{
 					arrayList.CommitNewItem();
+					Value = GetCurrentValue();
+					isEdited = false;
+					isNew = false;
 				}
 			}
 			else if (isEdited)
@@ -435,6 +438,7 @@ namespace Devart.Data.Oracle
 				isEdited = false;
 				OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, -1));
 			}
+			editValue = null;
 			copyPending = false;
 		}
 
@@ -506,12 +510,9 @@ namespace Devart.Data.Oracle
 				for (int i = 0; i < attributes.Count; i++)
 				{
 					ObjectAttribute attribute = attributes[i];
-					// Only scalar attributes are copied; nested attributes are not copied into the
-					// working copy.
-					if (attribute.ObjectType == null)
-					{
-						copy.SetRawValue(attribute, original.GetRawValue(attribute));
-					}
+					// All attributes are copied; nested attributes share their values with the
+					// original.
+					copy.SetRawValue(attribute, original.GetRawValue(attribute));
 				}
 			}
 			else if (Value is ICloneable)
@@ -537,10 +538,7 @@ namespace Devart.Data.Oracle
 				for (int i = 0; i < attributes.Count; i++)
 				{
 					ObjectAttribute attribute = attributes[i];
-					if (attribute.ObjectType == null)
-					{
-						target.SetRawValue(attribute, source.GetRawValue(attribute));
-					}
+					target.SetRawValue(attribute, source.GetRawValue(attribute));
 				}
 				// Object values are updated in place, so the array slot assignment below is
 				// skipped.
