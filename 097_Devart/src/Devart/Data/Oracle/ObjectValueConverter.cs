@@ -329,8 +329,8 @@ namespace Devart.Data.Oracle
 			switch (dbType)
 			{
 				case DbType.AnsiString:
-				case DbType.Byte:
-				case DbType.SByte:
+				case DbType.String:
+				case DbType.StringFixedLength:
 				case DbType.AnsiStringFixedLength:
 					this.EnsureObjectBuffer();
 					{
