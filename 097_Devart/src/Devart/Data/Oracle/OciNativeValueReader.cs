@@ -525,20 +525,28 @@ namespace Devart.Data.Oracle
                             IntPtr descriptor;
                             Check(ocidrv.OCIDescriptorAlloc(lenv, out descriptor, datetimeType, 0u, 0u));
 
-                            byte[] timeZone = null;
-                            int timeZoneLength = 0;
-                            // A time zone is only sent for TimeStampTZ values. For every other
-                            // type a null buffer with length 0 is passed.
-                            if (timeStamp.GetDbType() == OracleDbType.TimeStampTZ)
+                            try
                             {
-                                timeZone = this.GetConnection().GetSession().GetEncoding().GetBytes(timeStamp.GetTimeZone());
-                                timeZoneLength = timeZone.Length;
-                            }
+                                byte[] timeZone = null;
+                                int timeZoneLength = 0;
+                                // A time zone is only sent for TimeStampTZ values. For every other
+                                // type a null buffer with length 0 is passed.
+                                if (timeStamp.GetDbType() == OracleDbType.TimeStampTZ)
+                                {
+                                    timeZone = this.GetConnection().GetSession().GetEncoding().GetBytes(timeStamp.GetTimeZone());
+                                    timeZoneLength = timeZone.Length;
+                                }
 
-                            Check(ocidrv.OCIDateTimeConstruct(lenv, lerrh, descriptor, (short)timeStamp.GetYear(),
-                                (byte)timeStamp.GetMonth(), (byte)timeStamp.GetDay(), (byte)timeStamp.GetHour(),
-                                (byte)timeStamp.GetMinute(), (byte)timeStamp.GetSecond(), (uint)timeStamp.GetFraction(),
-                                timeZone, (uint)timeZoneLength));
+                                Check(ocidrv.OCIDateTimeConstruct(lenv, lerrh, descriptor, (short)timeStamp.GetYear(),
+                                    (byte)timeStamp.GetMonth(), (byte)timeStamp.GetDay(), (byte)timeStamp.GetHour(),
+                                    (byte)timeStamp.GetMinute(), (byte)timeStamp.GetSecond(), (uint)timeStamp.GetFraction(),
+                                    timeZone, (uint)timeZoneLength));
+                            }
+                            catch
+                            {
+                                ocidrv.OCIDescriptorFree(descriptor, datetimeType);
+                                throw;
+                            }
                             NativeBuffer.WriteIntPtr(ba, start, descriptor);
                             return;
                         }
