@@ -558,10 +558,10 @@ namespace Devart.Data.Oracle {
 
     internal static uint SwapUInt32Bytes(uint date) {
       uint ret = 0;
-      for (int i = 0; i <= 2; i++) {
+      for (int i = 0; i <= 3; i++) {
+        ret <<= 8;
         ret |= (date & 0xFF);
         date >>= 8;
-        ret <<= 8;
       }
       return ret;
     }
