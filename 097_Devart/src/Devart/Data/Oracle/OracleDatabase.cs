@@ -22,9 +22,9 @@ namespace Devart.Data.Oracle
     }
     ~OracleDatabase()
     {
-      // The finalizer goes through Dispose, which calls Release(true) and so may dispose the
-      // managed connection from the finalizer thread.
-      this.Dispose();
+      // The finalizer calls Release(false), so the managed connection is not touched from the
+      // finalizer thread.
+      this.Release(false);
     }
     public void Dispose()
     {
@@ -75,11 +75,12 @@ namespace Devart.Data.Oracle
     }
     private void Reconnect()
     {
-      // The old connection is disposed before the new one is made, so a failing open leaves the
-      // field pointing at a disposed connection.
+      // The new connection is made before the old one is disposed, so a failing open leaves the
+      // field pointing at the old connection.
+      OracleConnection connection = OracleDatabase.CreateConnection(this.connectionString);
       if (this.connection != null)
         this.connection.Dispose();
-      this.connection = OracleDatabase.CreateConnection(this.connectionString);
+      this.connection = connection;
     }
     private static OracleConnection CreateConnection(string connectionString)
     {
@@ -92,7 +93,15 @@ namespace Devart.Data.Oracle
       }
       catch
       {
-        connection.OpenPreliminary();
+        try
+        {
+          connection.OpenPreliminary();
+        }
+        catch
+        {
+          connection.Dispose();
+          throw;
+        }
       }
       return connection;
     }
@@ -344,12 +353,19 @@ namespace Devart.Data.Oracle
         if (this.ServerVersion.Major < 12)
           return false;
         OracleCommand command = this.connection.CreateInternalCommand();
-        command.CommandText = "SELECT 1 FROM V$PDBS WHERE CON_ID = SYS_CONTEXT('USERENV', 'CON_ID')";
-        object obj = command.ExecuteScalar();
-        if (obj == null && obj == DBNull.Value)
-          return false;
-        else
-          return Convert.ToInt32(obj) == 1;
+        try
+        {
+          command.CommandText = "SELECT 1 FROM V$PDBS WHERE CON_ID = SYS_CONTEXT('USERENV', 'CON_ID')";
+          object obj = command.ExecuteScalar();
+          if (obj == null && obj == DBNull.Value)
+            return false;
+          else
+            return Convert.ToInt32(obj) == 1;
+        }
+        finally
+        {
+          command.Dispose();
+        }
       }
     }
   }
