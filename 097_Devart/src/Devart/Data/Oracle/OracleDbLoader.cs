@@ -214,7 +214,24 @@ namespace Devart.Data.Oracle
 					throw;
 				}
 			}
-			base.Dispose(disposing);
+			finally
+			{
+				base.Dispose(disposing);
+			}
+		}
+
+		private static int CompareVersions(string a, string b)
+		{
+			string[] x = (a ?? "").Split('.');
+			string[] y = (b ?? "").Split('.');
+			for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+			{
+				int p = 0, q = 0;
+				if (i < x.Length) int.TryParse(x[i], out p);
+				if (i < y.Length) int.TryParse(y[i], out q);
+				if (p != q) return p.CompareTo(q);
+			}
+			return 0;
 		}
 
 		/// <summary>
@@ -237,9 +254,8 @@ namespace Devart.Data.Oracle
 			}
 			else
 			{
-				// The versions are compared as plain strings (ordinal-by-culture), not
-				// numerically.
-				if (this.GetConnection().IsEntityConnection || (this.GetConnection().IsServerVersionSpecified && (string.Compare(this.GetConnection().ServerVersionString, "10.2.0.1") < 0 || string.Compare(this.GetConnection().GetConnectionVersion().NlsVersion, "10.02") < 0)))
+				// The versions are compared numerically, part by part.
+				if (this.GetConnection().IsEntityConnection || (this.GetConnection().IsServerVersionSpecified && (OracleDbLoader.CompareVersions(this.GetConnection().ServerVersionString, "10.2.0.1") < 0 || OracleDbLoader.CompareVersions(this.GetConnection().GetConnectionVersion().NlsVersion, "10.02") < 0)))
 				{
 					flag = false;
 				}
@@ -341,9 +357,8 @@ namespace Devart.Data.Oracle
 								oracleLoaderColumn.ParameterName = text;
 								oracleLoaderColumn.DbType = (OracleDbType)schemaTable.Rows[num]["ProviderType"];
 								int num2 = (int)schemaTable.Rows[num]["ColumnSize"];
-								// Ordinal is set to the reported column size, not the column
-								// position.
-								oracleLoaderColumn.Ordinal = num2;
+								// Ordinal is set to the column position.
+								oracleLoaderColumn.Ordinal = num;
 								OracleDbType type = oracleLoaderColumn.DbType;
 								// BLOB and CLOB get a fixed size of 32767 instead of the reported
 								// size.
