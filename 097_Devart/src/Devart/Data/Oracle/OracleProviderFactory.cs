@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return false;
+				return true;
 			}
 		}
 
@@ -113,8 +113,15 @@ namespace Devart.Data.Oracle
 				{
 					text2 = string.Format(str2, str4);
 					// Assembly.Load throws when the assembly is missing rather than returning
-					// null, so a failed first candidate ends the search here.
-					assembly = Assembly.Load(text2);
+					// null, so that case is caught and the next candidate is tried.
+					try
+					{
+						assembly = Assembly.Load(text2);
+					}
+					catch (System.IO.FileNotFoundException)
+					{
+						assembly = null;
+					}
 					if (assembly != null)
 					{
 						break;
