@@ -315,7 +315,7 @@ END;";
             Options.MaxRetries = reader.GetDouble(1);
             Options.RetryDelay = reader.GetDouble(2);
             Options.RetentionTime = reader.GetDouble(3);
-            Options.Comment = reader.GetString(4);
+            Options.Comment = reader.IsDBNull(4) ? null : reader.GetString(4);
             // The table name is schema-qualified only when it belongs to a different user than the
             // connection's. That keeps it in the same form the QueueTableName setter would
             // produce.
