@@ -712,10 +712,10 @@ namespace Devart.Data.Oracle
             {
                 lock (this.WireStream)
                 {
-                    this.Connect(loginInfo, NetProtocol.TraceEnabled);
-
                     try
                     {
+                        this.Connect(loginInfo, NetProtocol.TraceEnabled);
+
                         bool externalAuth = false;
 
                         // An empty password is allowed only for external authentication, which
@@ -821,30 +821,39 @@ namespace Devart.Data.Oracle
                         this.PendingCommand = null;
                     }
 
-                    // The monitor is re-entrant and already held by this thread, so this nested
-                    // lock cannot deadlock.
-                    lock (this.WireStream)
+                    try
                     {
-                        if (this.WireStream.IsOpen)
+                        // The monitor is re-entrant and already held by this thread, so this nested
+                        // lock cannot deadlock.
+                        lock (this.WireStream)
                         {
-                            this.WireStream.SetTimeout(this.connectionTimeout);
-                            FunctionCallRequest request = new FunctionCallRequest(this.WireStream);
-                            request.SetFunctionCode(9);
-                            request.WriteRequest();
-                            try
+                            if (this.WireStream.IsOpen)
                             {
-                                request.ReadResponse();
-                            }
-                            catch (OracleException)
-                            {
+                                this.WireStream.SetTimeout(this.connectionTimeout);
+                                FunctionCallRequest request = new FunctionCallRequest(this.WireStream);
+                                request.SetFunctionCode(9);
+                                request.WriteRequest();
+                                try
+                                {
+                                    request.ReadResponse();
+                                }
+                                catch (OracleException)
+                                {
+                                }
                             }
                         }
                     }
-
-                    this.serverVersion = "";
-	                this.isLoggedOn = false;
-                    this.sessionState = null;
-                    this.deferredCursors.Clear();
+                    finally
+                    {
+                        this.serverVersion = "";
+                        this.isLoggedOn = false;
+                        this.sessionState = null;
+                        this.deferredCursors.Clear();
+                        if (WireStream.IsOpen)
+                        {
+                            WireStream.Close();
+                        }
+                    }
                 }
 
                 if (WireStream.IsOpen)
