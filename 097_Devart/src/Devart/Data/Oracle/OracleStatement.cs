@@ -94,9 +94,8 @@ namespace Devart.Data.Oracle
         char c = aString[aStart];
         switch (c)
         {
-          // A tab also ends a line comment here, not only a newline.
+          // Only a newline ends a line comment.
           case '\n':
-          case '\t':
             inLineComment = false;
             break;
           case '-':
@@ -283,8 +282,8 @@ namespace Devart.Data.Oracle
       int paramEndPos = -1;
 
       StringBuilder sqlBuilder = new StringBuilder(aSql);
-      // Names and keywords are cut from this snapshot, not from sqlBuilder, which StringToNString
-      // may lengthen.
+      // Names and keywords are cut from this snapshot, which is taken again whenever
+      // StringToNString lengthens sqlBuilder.
       string oldSql = sqlBuilder.ToString();
 
       int length = aSql != null ? aSql.Length : 0;
@@ -312,7 +311,14 @@ namespace Devart.Data.Oracle
             // into the escaped Unicode form. This only happens on terminator-style streams at
             // server version 10000 or above.
             if (q && da.IsTerminator() && da.GetServerVersionNumeric() >= 10000)
+            {
+              int lengthBefore = sqlBuilder.Length;
               StringToNString(sqlBuilder, paramEndPos - 1, startPos - paramEndPos + 1);
+              int grown = sqlBuilder.Length - lengthBefore;
+              startPos += grown;
+              length += grown;
+              oldSql = sqlBuilder.ToString();
+            }
             break;
           case ':':
             if (sqlKind == LexemKind.Create || startPos <= paramEndPos)
@@ -823,10 +829,12 @@ namespace Devart.Data.Oracle
                       {
                         if (bDescr.CharsetForm == 2)
                         {
-                          bool b = bufferSize <= 4000;
-                          bufferSize *= NetProtocol.GetCharByteCount(da.GetDACharSet());
-                          if (b && bufferSize > 4000)
-                            bufferSize = 4000;
+                          bool b = bDescr.Size <= 4000;
+                          int charSize = bDescr.Size * NetProtocol.GetCharByteCount(da.GetDACharSet());
+                          if (b && charSize > 4000)
+                            charSize = 4000;
+                          if (charSize > bufferSize)
+                            bufferSize = charSize;
                         }
                         else if (!NetProtocol.IsFixedWidthCharset(da.GetBindOraCharSetID()) && bDescr.TypeMode == 0)
                         {
@@ -837,10 +845,12 @@ namespace Devart.Data.Oracle
                         }
                         else
                         {
-                          bool b = bufferSize <= 4000;
-                          bufferSize *= NetProtocol.GetCharByteCount(da.GetBindOraCharSetID());
-                          if (b && bufferSize > 4000)
-                            bufferSize = 4000;
+                          bool b = bDescr.Size <= 4000;
+                          int charSize = bDescr.Size * NetProtocol.GetCharByteCount(da.GetBindOraCharSetID());
+                          if (b && charSize > 4000)
+                            charSize = 4000;
+                          if (charSize > bufferSize)
+                            bufferSize = charSize;
                         }
                         int maxSize;
                         // When the server charset is transient and differs from the bind charset,
