@@ -29,7 +29,7 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// Placeholders are replaced in GetTraceFilePath. {_TRACEID} becomes "_" plus the trace id, or
-    /// nothing when there is no id. For example, service "ORCL", spid "1234" and trace id "Run1"
+    /// nothing when there is no id. For example, instance "ORCL", spid "1234" and trace id "Run1"
     /// give "orcl_ora_1234_run1.trc".
     /// </summary>
     private const string FileNameFormat = "{SID}_ora_{SPID}{_TRACEID}.trc";
@@ -88,7 +88,8 @@ namespace Devart.Data.Oracle
     protected override void Dispose(bool disposing)
     {
       // Any exception from DisposeCore propagates, and base.Dispose is then not reached.
-      this.DisposeCore();
+      if (disposing)
+        this.DisposeCore();
       base.Dispose(disposing);
     }
 
@@ -96,8 +97,8 @@ namespace Devart.Data.Oracle
     {
       try
       {
-        // Only the session trace bit is checked here. PL/SQL tracing is left as it is.
-        if ((_state & TraceState.EnabledQueryTiming) == TraceState.EnabledQueryTiming)
+        // Only the session trace bit and the connection state are checked here. PL/SQL tracing is left as it is.
+        if ((_state & TraceState.EnabledQueryTiming) == TraceState.EnabledQueryTiming && this._conn != null && this._conn.State == ConnectionState.Open)
         {
           // StopTrace needs an open connection and throws otherwise. The finally block still
           // detaches the connection.
@@ -194,14 +195,14 @@ namespace Devart.Data.Oracle
         if (r.Read())
         {
           traceSID = r.GetString(0);
-          traceID = r.GetString(1);
+          traceID = r.IsDBNull(1) ? "" : r.GetString(1);
           if (traceID == null)
             traceID = "";
         }
       }
-      // The service name, lower-cased with the invariant culture, is used as the leading part of
+      // The instance name, lower-cased with the invariant culture, is used as the leading part of
       // the file name.
-      cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'service_names'";
+      cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'instance_name'";
       string servicename = (string)cmd.ExecuteScalar();
       cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'user_dump_dest'";
       // The dump destination and the file name are joined with a backslash.
