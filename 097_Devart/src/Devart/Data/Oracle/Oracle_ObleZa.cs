@@ -208,10 +208,14 @@ namespace Devart.Data.Oracle
         }
 
         /// <summary>
-        /// The generic Remove reports true whatever the base list did.
+        /// The generic Remove reports whether the item was in the list.
         /// </summary>
         bool ICollection<ColumnDescriptor>.Remove(ColumnDescriptor item)
         {
+            if (!this.Contains(item))
+            {
+                return false;
+            }
             this.RemoveColumn(item);
             return true;
         }
@@ -547,7 +551,7 @@ namespace Devart.Data.Oracle
             {
                 return true;
             }
-            return base.CanConvertTo(context, sourceType);
+            return base.CanConvertFrom(context, sourceType);
         }
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
@@ -638,7 +642,7 @@ namespace Devart.Data.Oracle
             {
                 return true;
             }
-            return base.CanConvertTo(context, sourceType);
+            return base.CanConvertFrom(context, sourceType);
         }
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
@@ -695,7 +699,7 @@ namespace Devart.Data.Oracle
             {
                 return true;
             }
-            return base.CanConvertTo(context, sourceType);
+            return base.CanConvertFrom(context, sourceType);
         }
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
