@@ -72,9 +72,8 @@ namespace Devart.Data.Oracle
                 DataReaderBase reader = session.CreateReader(this.typeInfo.TypeCode, 0, null, this.typeInfo);
                 reader.iw(values);
                 reader.a(connection);
-                // The value is read from data at columns[0].m, not from fetchData, which received
-                // the fetch.
-                return reader.d(data, columns[0].m, false);
+                // The value is read from fetchData at columns[0].m, which received the fetch.
+                return reader.d(fetchData, columns[0].m, false);
             }
         }
 
