@@ -169,7 +169,7 @@ namespace Devart.Data.Oracle
 		}
 		public override void SetValue(int index, object value, LoaderColumnCollection columns)
 		{
-			if (index > columns.Count)
+			if (index >= columns.Count)
 			{
 				throw new System.IndexOutOfRangeException(string.Format(Devart.Common.ResourceLookup.a("ColumnWithIndexDoesNotExist"), index));
 			}
