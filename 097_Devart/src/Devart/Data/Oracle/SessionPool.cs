@@ -18,6 +18,8 @@ namespace Devart.Data.Oracle
       IntPtr handle;
       this.environment.Check(this.environment.Api().OCIHandleAlloc(this.environment.EnvHandle(), out handle, 27U, 0U, 0U));
       this.poolHandle = new System.Runtime.InteropServices.HandleRef((object) this, handle);
+      try
+      {
       System.Text.Encoding encoding = environment.GetEncoding();
       int dataSourceLength;
       byte[] dataSourceBytes = Devart.Common.IntParser.GetBytes(encoding, dataSource, out dataSourceLength);
@@ -37,12 +39,19 @@ namespace Devart.Data.Oracle
       this.environment.Check(this.environment.Api().OCIAttrSet(this.poolHandle, 27, ref getMode, 0, 309, this.environment.ErrorHandle()));
       // The name OCI assigns is what connections use to reach this pool.
       this.poolName = OracleIdentifierUtils.PtrToString(namePointer, nameLength, this.environment.GetEncoding());
+      }
+      catch
+      {
+        this.environment.Api().OCIHandleFree(this.poolHandle, 27U);
+        throw;
+      }
     }
 
     public void Dispose()
     {
       // Nothing marks the pool as destroyed here, so a second Dispose calls OCI again.
       this.environment.Check(this.environment.Api().OCISessionPoolDestroy(this.poolHandle, this.environment.ErrorHandle(), 0U));
+      this.environment.Check(this.environment.Api().OCIHandleFree(this.poolHandle, 27U));
     }
 
     public string PoolName
