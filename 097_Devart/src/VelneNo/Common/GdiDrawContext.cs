@@ -169,7 +169,7 @@ namespace VelneNo.Common
 				{
 					// width is now the overshoot, which is negative; if more than half of the
 					// character falls past the limit, the character is left out.
-					if (exact || width <= -charWidth2 / 2)
+					if (exact || width * 2 < -charWidth2)
 					{
 						break;
 					}
@@ -433,8 +433,8 @@ namespace VelneNo.Common
 		}
 		/// <summary>
 		/// Returns one shared array filled with a single value, used as the per-character advance
-		/// widths for ExtTextOut. It is only rebuilt when a longer one is needed, so it can be
-		/// longer than requested. When value is negative and the font is fixed pitch, LineHeight()
+		/// widths for ExtTextOut. It is only rebuilt when a longer one or a different value is
+		/// needed, so it can be longer than requested. When value is negative and the font is fixed pitch, LineHeight()
 		/// is used instead; when value is negative and the font is not fixed pitch, the result is
 		/// null.
 		/// </summary>
@@ -442,9 +442,9 @@ namespace VelneNo.Common
 		{
 			if (IsFixedPitch() || value >= 0)
 			{
-				// The array is reused as is when it is already long enough, even if it was filled
-				// with a different value.
-				if (cachedArrayLength < length)
+				// The array is reused as is when it is already long enough and filled with the
+				// same value.
+				if (cachedArrayLength < length || (length > 0 && cachedArray[0] != ((value >= 0) ? value : LineHeight())))
 				{
 					ClearCachedArray();
 					cachedArrayLength = length;
@@ -605,7 +605,9 @@ namespace VelneNo.Common
 			{
 				SetBackColor(color);
 				SetOutlineColor(color);
+				IntPtr previousBrush = BinaryConverter.SelectObject(hdc, brushHandle);
 				BinaryConverter.Polygon(hdc, points, points.Length);
+				BinaryConverter.SelectObject(hdc, previousBrush);
 			}
 			finally
 			{
