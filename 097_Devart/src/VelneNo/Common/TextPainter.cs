@@ -47,6 +47,7 @@ namespace VelneNo.Common
                 // The screen context only serves to create a compatible surface and is released at
                 // once, whether or not creation succeeded.
                 BinaryConverter.ReleaseDC(IntPtr.Zero, screenDC);
+                defaultFont.Dispose();
             }
 
             ApplyDefaults();
@@ -228,7 +229,7 @@ namespace VelneNo.Common
             if (val == null)
             {
                 val = CreateForegroundBrush(color);
-                foregroundColors.Add(color, val);
+                foregroundColors[color] = val;
             }
             return val;
         }
@@ -239,7 +240,7 @@ namespace VelneNo.Common
             if (val == null)
             {
                 val = CreateBackgroundBrush(color);
-                backgroundColors.Add(color, val);
+                backgroundColors[color] = val;
             }
             return val;
         }
