@@ -543,7 +543,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void EnsureLineComputed(int line)
 		{
-			if (m_firstUnparsedLine < line)
+			if (m_firstUnparsedLine <= line)
 			{
 				RecomputeLineStates(m_firstUnparsedLine, line);
 				m_firstUnparsedLine = line + 1;
@@ -2140,9 +2140,9 @@ namespace VelneNo.Editor
 						m_state |= EditorState.e;
 					}
 					m_modified = true;
-					// A first changed line of 0 is not applied here, so m_firstUnparsedLine is not
-					// moved back to 0 by this check.
-					if (m_firstChanged > 0)
+					// A first changed line of -1 means no line was recorded, so m_firstUnparsedLine
+					// is not moved back by this check.
+					if (m_firstChanged >= 0)
 					{
 						m_firstUnparsedLine = Math.Min(m_firstUnparsedLine, m_firstChanged);
 					}
