@@ -92,7 +92,7 @@ namespace VelneNo.Editor
 				{
 					for (int i = 0; i < this.GetPageCount(); i++)
 					{
-						BatchCommand page = this.GetPage(i);
+						BatchCommand page = (BatchCommand) this.GetPage(i);
 						if (page.azw())
 						{
 							page.aza(this.margins);
@@ -197,7 +197,7 @@ namespace VelneNo.Editor
 			// from the page before it through ay2.
 			while (A_0 >= this.GetPageCount())
 			{
-				this.AddNewPage().ay2(this.GetPage(this.GetPageCount() - 2));
+				this.AddNewPage().ay2((BatchCommand) this.GetPage(this.GetPageCount() - 2));
 			}
 			return (this.GetPage(A_0) as Page);
 		}
@@ -474,7 +474,7 @@ namespace VelneNo.Editor
 				int num2 = Math.Max(this.FindPageIndexAtPoint(A_1.Location), 0);
 				while (num2 < this.GetPageCount())
 				{
-					BatchCommand page = this.GetPage(num2);
+					BatchCommand page = (BatchCommand) this.GetPage(num2);
 					page.ayx(A_0);
 					num = page.azo().Bottom + 1;
 					if (this.showPageGap)
@@ -828,7 +828,7 @@ namespace VelneNo.Editor
 			{
 				this.AddNewPage();
 			}
-			return this.GetPage(0);
+			return (BatchCommand) this.GetPage(0);
 		}
 
 		public void SetFirstPage(BatchCommand A_0)
@@ -887,7 +887,7 @@ namespace VelneNo.Editor
 		{
 			// Content height runs to the bottom of the last page plus its bottom gap. With no
 			// pages, a first page is created.
-			BatchCommand page = (this.GetPageCount() > 0) ? this.GetPage(this.GetPageCount() - 1) : this.GetFirstPage();
+			BatchCommand page = (this.GetPageCount() > 0) ? (BatchCommand) this.GetPage(this.GetPageCount() - 1) : this.GetFirstPage();
 			return page.azn().Y + page.azo().Height + page.azh();
 		}
 
