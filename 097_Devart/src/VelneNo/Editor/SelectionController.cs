@@ -479,7 +479,7 @@ namespace VelneNo.Editor
             }
             Rectangle rectangle = this.GetSelectionRect();
             int top = rectangle.Top;
-            while (top < this.GetSelectionRect().Bottom)
+            while (top <= this.GetSelectionRect().Bottom)
             {
                 if (this.owner.GetDocument().IsLineLocked(top))
                 {
@@ -1704,10 +1704,18 @@ namespace VelneNo.Editor
             try
             {
                 int position = view.PointToPosition(point);
+                int selectionEnd = view.PointToPosition(new Point(this.selectionRect.Right, this.selectionRect.Bottom));
+                LineCollection lines = this.owner.GetLines();
+                int textEnd = view.PointToPosition(new Point(lines.GetLineLength(lines.Count - 1), lines.Count - 1));
                 string text = this.GetSelectedText();
                 if (move)
                 {
                     deleted = this.DeleteSelection();
+                    if (deleted && (position >= selectionEnd))
+                    {
+                        lines = this.owner.GetLines();
+                        position -= textEnd - view.PointToPosition(new Point(lines.GetLineLength(lines.Count - 1), lines.Count - 1));
+                    }
                 }
                 view.SetCaretPosition(view.PositionToPoint(position));
                 if (deleted)
@@ -1731,10 +1739,10 @@ namespace VelneNo.Editor
 
         public void SetSelection(SelectionType type, Rectangle rect)
         {
-            // The current type is checked again against the allowed modes before the update. A
+            // The requested type is checked against the allowed modes before the update. A
             // mode change made by SetIndentMode then demotes an existing Stream or Block selection
             // even when the caller passes the same rectangle.
-            this.ValidateSelectionType(ref this.selectionType);
+            this.ValidateSelectionType(ref type);
             bool changed = false;
             this.UpdateSelectionState(ref this.selectionType, type, ref this.selectionRect, rect, ref changed);
             // While a batch is open the event is held back here. EndBatchUpdate raises it once,
