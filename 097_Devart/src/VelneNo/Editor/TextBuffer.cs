@@ -41,6 +41,7 @@ namespace VelneNo.Editor
 		{
 			this.lines = new ArrayList();
 			this.lineSeparator = "\r\n";
+			this.enumIndex = -1;
 			this.tabStops = new int[] { EditorConstants.dc };
 			this.tabColumns = new ArrayList();
 			this.tabSeparators = new char[] { '\t' };
@@ -362,7 +363,7 @@ namespace VelneNo.Editor
 				stringBuilder.Append(line.sc() + this.lineSeparator);
 			}
 			// Removes the separator after the last line, so N lines are joined by N-1 separators.
-			if (stringBuilder.Length >= 2)
+			if (this.lines.Count > 0)
 			{
 				stringBuilder.Remove(stringBuilder.Length - this.lineSeparator.Length, this.lineSeparator.Length);
 			}
@@ -451,7 +452,7 @@ namespace VelneNo.Editor
 		
 		public void Reset()
 		{
-			this.enumIndex = 0;
+			this.enumIndex = -1;
 		}
 		
 		public int Count
