@@ -413,7 +413,7 @@ namespace VelneNo.Editor
       }
       else
       {
-        int itemIndex = (ushort)tokenOffsets[0];
+        int itemIndex = (ushort)tokenOffsets[len > 0 ? startIndex : 0];
         int tokenIndex = itemIndex;
         int lastIndex = startIndex;
         for (int currentIndex = startIndex + 1; currentIndex < startIndex + len; ++currentIndex)
