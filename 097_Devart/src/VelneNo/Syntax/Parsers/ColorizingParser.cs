@@ -20,7 +20,7 @@ namespace VelneNo.Syntax.Parsers
 		protected Point				currentPosition;
 		protected Point				savedPosition;
 
-		protected BorderStyleFlags	pendingNodes;
+		protected XmlNodeList	pendingNodes;
 
 		public ColorizingParser()
 		{
@@ -402,7 +402,10 @@ namespace VelneNo.Syntax.Parsers
 						}
 					}
 					else
+					{
 						AddMissingUnitError();
+						result = false;
+					}
 					break;
 				case NetNodeType.Class:
 				case NetNodeType.Struct:
