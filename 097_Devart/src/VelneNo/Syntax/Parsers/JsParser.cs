@@ -419,8 +419,8 @@ namespace VelneNo.Syntax.Parsers
 				// outcome, because it overwrites ret.
 				if (GetToken() == QuestionToken)
 				{
-					ReadNextToken();
 					typeArgs = typeArgs + GetTokenText();
+					ReadNextToken();
 					if (GetToken() == (int)JavaOnlyToken.Extends || GetToken() == (int)JavaOnlyToken.Super)
 					{
 						typeArgs = typeArgs + GetTokenText();
@@ -776,7 +776,12 @@ namespace VelneNo.Syntax.Parsers
 					string name;
 					// A partly read name, such as 'import a.;', still creates an import node so
 					// the outline shows it, while the list is marked as failed.
-					if (this.ParseUsingName(out name) || name != string.Empty)
+					bool nameParsed = this.ParseUsingName(out name);
+					if (!nameParsed)
+					{
+						ret = false;
+					}
+					if (nameParsed || name != string.Empty)
 					{
 						SyntaxRegion usingNode = new SyntaxNode(tmpPos, name, ImportNode);
 						this.AddNodeToCurrent(usingNode);
@@ -1589,7 +1594,17 @@ namespace VelneNo.Syntax.Parsers
 				{
 					// A for-each header is tried first. When it fails, the same tokens continue
 					// into the classic 'init; cond; iter' form.
-					if (!this.ParseForeachHeader2())
+					bool foreachParsed = false;
+					SaveCaret();
+					try
+					{
+						foreachParsed = this.ParseForeachHeader2();
+					}
+					finally
+					{
+						RestoreCaret(!foreachParsed);
+					}
+					if (!foreachParsed)
 					{
 						if (GetToken() != (int)CsLexerToken.Semicolon && !this.ParseForInitializer())
 						{
@@ -1812,10 +1827,11 @@ namespace VelneNo.Syntax.Parsers
 						{
 							ret = false;
 						}
-						// An annotation without '(...)' marks the result false, but the node is
+						// An annotation without '(...)' is a marker annotation, and the node is
 						// kept.
-						if (this.AcceptToken((int)CsLexerToken.Open_parens))
+						if (GetToken() == (int)CsLexerToken.Open_parens)
 						{
+							ReadNextToken();
 							while (!IsEof())
 							{
 								SyntaxRegion argumentNode = null;
@@ -1837,10 +1853,6 @@ namespace VelneNo.Syntax.Parsers
 							{
 								ret = false;
 							}
-						}
-						else
-						{
-							ret = false;
 						}
 					}
 					else
@@ -1873,11 +1885,11 @@ namespace VelneNo.Syntax.Parsers
 			{
 				if (this.ParseName(out name))
 				{
-					node = new SyntaxNode(tmpPos, name, AnnotationArgumentNode);
 					// 'name = value' arguments are detected by lookahead. Without '=', the caret
 					// goes back to the name so the whole argument is parsed as a value expression.
 					if (GetToken() == (int)CsLexerToken.Assign)
 					{
+						node = new SyntaxNode(tmpPos, name, AnnotationArgumentNode);
 						ReadNextToken();
 						named = true;
 					}
