@@ -149,13 +149,21 @@ namespace VelneNo.Syntax.Parsers
 			if (!loadedAssemblies.Contains(assembly))
 			{
 				loadedAssemblies[assembly] = assembly;
-				// If GetTypes throws, types read before the failure stay registered and the
-				// assembly stays marked as loaded.
+				// If some types cannot be loaded, the types that did load are still registered.
 				try
 				{
-					foreach (Type type in assembly.GetTypes())
+					Type[] types;
+					try
 					{
-						if (!IsHiddenType(type))
+						types = assembly.GetTypes();
+					}
+					catch (ReflectionTypeLoadException e)
+					{
+						types = e.Types;
+					}
+					foreach (Type type in types)
+					{
+						if (type != null && !IsHiddenType(type))
 						{
 							RegisterType(type, false);
 							if (type.Namespace != null && type.Namespace != string.Empty)
