@@ -373,7 +373,7 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public void SetLineArray(string[] value)
 		{
-			if (this.m_OwnSource == null)
+			if (this.m_OwnSource == null || this.m_OwnSource.Count > 0)
 			{
 				this.m_OwnSource = new LineList();
 			}
