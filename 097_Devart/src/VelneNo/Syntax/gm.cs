@@ -255,12 +255,11 @@ namespace VelneNo.Syntax
         }
 
         /// <summary>
-        /// Inserted categories get no owner, unlike AddCategory, so GetFullPath stops at them until
-        /// RefreshCategories runs.
+        /// Inserted categories get this list as owner, like AddCategory.
         /// </summary>
         public ICategory InsertCategory(int index)
         {
-            ICategory category = new Category2();
+            ICategory category = new Category2((ICategoryList)this);
             Insert(index, category);
             return category;
         }
