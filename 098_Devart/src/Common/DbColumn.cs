@@ -39,7 +39,7 @@ namespace Devart.Common
 
       set 
       {
-        if (FName == null)
+        if (value == null)
           throw new ArgumentNullException("name");
         FName = value;
       }
