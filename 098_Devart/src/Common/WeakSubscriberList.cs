@@ -62,7 +62,10 @@ namespace Devart.Common
     {
       for (int i = 0; i < FList.Count; i++)
       {
-        FList[i].Dispatch(signature, data, obj, this);
+        WeakSubscriberEntry entry = FList[i];
+        entry.Dispatch(signature, data, obj, this);
+        if (!entry.IsAlive)
+          FList[i] = entry;
       }
     }
 
