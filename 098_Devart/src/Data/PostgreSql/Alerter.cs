@@ -186,8 +186,8 @@ namespace Devart.Data.PostgreSql
         // A null payload sends a bare NOTIFY; an empty string sends an empty payload.
         if (sABell != null)
           sSQL += string.Format(", E'{0}'", sABell.Replace("\\", "\\\\").Replace("'", "''"));
-        PgSqlCommand nc = new PgSqlCommand(sSQL, Connection);
-        nc.ExecuteNonQuery();
+        using (PgSqlCommand nc = new PgSqlCommand(sSQL, Connection))
+          nc.ExecuteNonQuery();
       }
     }
 
@@ -269,7 +269,8 @@ namespace Devart.Data.PostgreSql
       }
       finally {
         // Flags are reset even if Start throws, so a later BeginInit is not ignored.
-        _monitoringEnabled = false;
+        if (Site == null)
+          _monitoringEnabled = false;
         _isInitializing = false;
       }
     }
