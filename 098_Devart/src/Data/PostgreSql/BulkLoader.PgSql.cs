@@ -204,6 +204,8 @@ namespace Devart.Data.PostgreSql
         command.a(ActiveConnection);
 
         PgSqlDataReader reader = command.a(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo);
+        try
+        {
         
         DataTable schema = reader.BuildSchemaTable(false);
         
@@ -232,7 +234,11 @@ namespace Devart.Data.PostgreSql
           Columns.Add(column);
         }
         
-        reader.Close();
+        }
+        finally
+        {
+          reader.Close();
+        }
       }
     }
 
@@ -243,7 +249,7 @@ namespace Devart.Data.PostgreSql
     {
       this.q();
 
-      if (index > Columns.Count)
+      if (index >= Columns.Count)
         throw new IndexOutOfRangeException(
           string.Concat((string)"Column with index ", 
           index, 
@@ -309,6 +315,11 @@ namespace Devart.Data.PostgreSql
                   case '\t':
                     res.Append('\\');
                     res.Append('\t');
+                    break;
+
+                  case '\\':
+                    res.Append('\\');
+                    res.Append('\\');
                     break;
                   default:
                     
