@@ -393,7 +393,7 @@ namespace Devart.Data.PostgreSql
 
       // In ADO.NET a CommandTimeout of 0 means no time limit, so a savepoint command waits as long
       // as the server takes. The name goes through QuoteIfNeed before it is put into the SQL text.
-      new PgSqlCommand("SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }.ExecuteNonQuery();
+      using (PgSqlCommand cmd = new PgSqlCommand("SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }) cmd.ExecuteNonQuery();
     }
 
   /// <summary>
@@ -409,7 +409,7 @@ namespace Devart.Data.PostgreSql
       CheckDisposed();
       Devart.Common.ConnectionStringUtils.CheckConnectionOpen(pgSqlConnection);
 
-      new PgSqlCommand("ROLLBACK TO SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }.ExecuteNonQuery();
+      using (PgSqlCommand cmd = new PgSqlCommand("ROLLBACK TO SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }) cmd.ExecuteNonQuery();
     }
 
   /// <summary>
@@ -425,7 +425,7 @@ namespace Devart.Data.PostgreSql
       CheckDisposed();
       Devart.Common.ConnectionStringUtils.CheckConnectionOpen(pgSqlConnection);
 
-      new PgSqlCommand("RELEASE SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }.ExecuteNonQuery();
+      using (PgSqlCommand cmd = new PgSqlCommand("RELEASE SAVEPOINT " + PgSqlUtils.QuoteIfNeed(name), pgSqlConnection) { CommandTimeout = 0 }) cmd.ExecuteNonQuery();
     }
 
     /// <summary>
@@ -556,6 +556,7 @@ namespace Devart.Data.PostgreSql
       ParameterName = parameterName;
       PgType = PgSqlType.Row;
       Direction = direction;
+      IsNullable = isNullable;
       SourceColumn = sourceColumn;
       SourceVersion = sourceVersion;
       Value = value;
