@@ -9,7 +9,6 @@ namespace Devart.Data.PostgreSql
   /// Typed view over DbColumnCollection. Its indexers cast, so any entry that is not a
   /// PgSqlNameHelper throws on read.
   /// </summary>
-  [DefaultMember("Item")]
   [ListBindable(false)]
   internal class PgSqlColumnCollection : Devart.Common.DbColumnCollection
   {
