@@ -472,8 +472,8 @@ namespace Devart.Data.PostgreSql
     /// </summary>
     internal DataTable BuildSchemaTable(bool withDefaults)
     {
-      // The cached table is reused. A path that returns early (the catalog query fails, or a
-      // statement text is missing) does not cache, so the next call builds the table again.
+      // The cached table is reused. A path that returns early (a statement text is missing) does
+      // not cache, so the next call builds the table again.
       if (m_schemaTable.Count > m_loader.GetCurrentResultSet())
       {
         return (DataTable)m_schemaTable[m_loader.GetCurrentResultSet()];
@@ -722,9 +722,9 @@ namespace Devart.Data.PostgreSql
         }
         catch
         {
-          // A failed catalog query gives the schema table built so far, empty here, rather than an
-          // exception.
-          return schemaTable;
+          // A failed catalog query leaves no catalog rows, so every column is built from the wire
+          // description below rather than raising an exception.
+          columnExpList = new SchemaSelectClause(parser, "select ", true);
         }
         finally
         {
@@ -908,7 +908,7 @@ namespace Devart.Data.PostgreSql
           }
           catch
           {
-            return null;
+            dt = new DataTable();
           }
           finally
           {
