@@ -640,7 +640,7 @@ WHERE relkind = 'r' AND ns.nspname = '{0}' AND relname = '{1}' ";
 
 						foreach (TableInfo tableFromSchema in tempList)
 						{
-							if (tableFromSchema.Name == table[0])
+							if (tableFromSchema.Name == table[table.Length - 1])
 							{
 								info.Tablespace = tableFromSchema.Tablespace;
 								info.HasOids = tableFromSchema.HasOids;
@@ -691,7 +691,7 @@ WHERE relkind = 'r' AND ns.nspname = '{0}' AND relname = '{1}' ";
 							// version 10, because WriteData reads identitymode to leave identity
 							// columns out of the INSERT.
 							if (IncludeSchema || string.Compare(Connection.GetServerProvider().ServerVersion, "10.00") >= 0)
-								columns = Connection.GetSchema("Columns", new string[] { schemaName, (fullTable.Length > 1 ? fullTable[1] : fullTable[0]) });
+								columns = Connection.GetSchema("Columns", new string[] { schemaName, PgSqlUtils.UnQuoteName(fullTable.Length > 1 ? fullTable[1] : fullTable[0]) });
 
 							// Grants are written only when users were dumped, because GetGrants
 							// emits GRANTs only for dumped users.
@@ -929,17 +929,17 @@ order by depCount desc", EscapeLiteral(schemaName));
 
 								PgSqlCommand seqCmd = new PgSqlCommand("", this.Connection);
 								// Before server version 10, the sequence's own relation holds its
-								// settings. From version 10 they live in pg_sequence, and seqstart
-								// is read as last_value.
+								// settings. From version 10 they live in pg_sequence, and last_value
+								// is still read from the sequence's own relation.
 								if (PgSqlUtils.NormalizeServerVersion(this.Connection.ServerVersion).CompareTo("10.00") < 0)
 								{
 									seqCmd.CommandText = "SELECT last_value, increment_by, max_value, min_value, cache_value, is_cycled FROM " + quotedNspname + "." + quotedRelname;
 								}
 								else
 								{
-									seqCmd.CommandText = string.Format(@"SELECT seqstart as last_value, seqincrement as increment_by, seqmax as max_value, seqmin as min_value, seqcache as cache_value, seqcycle as is_cycled from pg_sequence
+									seqCmd.CommandText = string.Format(@"SELECT (SELECT last_value FROM {2}.{3}) as last_value, seqincrement as increment_by, seqmax as max_value, seqmin as min_value, seqcache as cache_value, seqcycle as is_cycled from pg_sequence
                                                 JOIN pg_class cl ON cl.oid=seqrelid
-                                                JOIN pg_namespace na ON na.oid=cl.relnamespace where na.nspname like '{0}' AND cl.relname like '{1}'", EscapeLiteral(nspname), EscapeLiteral(relname));
+                                                JOIN pg_namespace na ON na.oid=cl.relnamespace where na.nspname like '{0}' AND cl.relname like '{1}'", EscapeLiteral(nspname), EscapeLiteral(relname), quotedNspname, quotedRelname);
 								}
 
 								using (PgSqlDataReader seqRdr = seqCmd.ExecuteReader())
@@ -1060,12 +1060,12 @@ order by depCount desc", EscapeLiteral(schemaName));
 
 					string bodyQuote;
 					// SQL-language bodies are written as ordinary string literals with doubled
-					// quotes. Other languages use $BODY$ dollar quoting, so their bodies are
+					// quotes and backslashes. Other languages use $BODY$ dollar quoting, so their bodies are
 					// written unchanged.
 					if (string.Compare(language, "sql", true) == 0)
 					{
 						bodyQuote = "'";
-						body = body.Replace("'", "''");
+						body = body.Replace("\\", "\\\\").Replace("'", "''");
 					}
 					else
 						bodyQuote = "$BODY$";
@@ -1295,16 +1295,17 @@ order by depCount desc", EscapeLiteral(schemaName));
 							nspName = PgSqlUtils.QuoteIfNeed(nspName);
 							// pg_get_triggerdef may leave the table and function unqualified. The
 							// schema is inserted after the first " ON " and after " EXECUTE
-							// PROCEDURE " so the script does not depend on search_path.
+							// PROCEDURE " or " EXECUTE FUNCTION " so the script does not depend on search_path.
 							if (!def.Contains(" ON " + nspName + "."))
 							{
 								int tifindex = def.IndexOf(" ON ");
 								def = def.Insert(tifindex + " ON ".Length, nspName + ".");
 							}
-							if (!def.Contains(" EXECUTE PROCEDURE " + nspName + "."))
+							string execKeyword = def.Contains(" EXECUTE FUNCTION ") ? " EXECUTE FUNCTION " : " EXECUTE PROCEDURE ";
+							if (!def.Contains(execKeyword + nspName + "."))
 							{
-								int proindex = def.IndexOf(" EXECUTE PROCEDURE ");
-								def = def.Insert(proindex + " EXECUTE PROCEDURE ".Length, nspName + ".");
+								int proindex = def.IndexOf(execKeyword);
+								def = def.Insert(proindex + execKeyword.Length, nspName + ".");
 							}
 							sw.Write(def + ";\n");
 						}
@@ -1497,7 +1498,8 @@ order by depCount desc", EscapeLiteral(schemaName));
                                  LEFT JOIN pg_constraint con ON con.contypid = t.oid
                                  WHERE t.typtype = 'd'
                                  AND NOT (n.nspname IN ('information_schema') OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_%", this.Connection) + @"
-                                 OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_temp_%%", this.Connection) + ") AND n.nspname " + schemaList;
+                                 OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_temp_%%", this.Connection) + ") AND n.nspname " + schemaList + " ORDER BY n.nspname, t.typname";
+				string lastDomain = null;
 
                 using (PgSqlDataReader rdr = cmd.ExecuteReader())
                 {
@@ -1530,6 +1532,15 @@ order by depCount desc", EscapeLiteral(schemaName));
 							owner = PgSqlUtils.QuoteIfNeed(owner);
 							consName = PgSqlUtils.QuoteIfNeed(consName);
 						}
+
+						string domainKey = nspname + "." + typname;
+						if (domainKey == lastDomain)
+						{
+							if (!string.IsNullOrEmpty(consName) && !string.IsNullOrEmpty(consDef))
+								sw.Write("ALTER DOMAIN {0} ADD CONSTRAINT {1} {2};\n", domainKey, consName, consDef);
+							continue;
+						}
+						lastDomain = domainKey;
 
 						sw.Write("\nCREATE DOMAIN {0}.{1}", nspname, typname);
 						sw.Write("\n  AS {0}{1}", btypname, GetDimensions(basetype, typtypmod));
@@ -2000,8 +2011,9 @@ order by depCount desc", EscapeLiteral(schemaName));
 
 			using (PgSqlCommand cmd = new PgSqlCommand(string.Empty, Connection))
 			{
-				cmd.CommandText = "SELECT rel.relname as Name, ns.nspname as Schema, des.description, rel.relhasoids as HasOids"
+				cmd.CommandText = "SELECT rel.relname as Name, ts.spcname as Tablespace, des.description, rel.relhasoids as HasOids"
 								+ " FROM pg_class rel"
+								+ " LEFT JOIN pg_tablespace ts ON ts.oid = rel.reltablespace"
 								+ " INNER JOIN pg_namespace ns ON relnamespace = ns.oid"
 								+ " LEFT OUTER JOIN pg_description des ON des.objoid=rel.oid AND des.objsubid = 0 WHERE relkind = 'r' AND ns.nspname='" + EscapeLiteral(schemaName) + "'";
 
@@ -2039,7 +2051,7 @@ order by depCount desc", EscapeLiteral(schemaName));
             string aggregateName;
             string inputType;
 
-            DataTable aggregates = Connection.GetSchema("aggregatefunctions", new string[] { null, Connection.UserName });
+            DataTable aggregates = Connection.GetSchema("aggregatefunctions", new string[] { null, null, Connection.UserName });
             foreach (DataRow dr in aggregates.Rows)
             {
                 aggregateName = dr["function"] as string;
@@ -2078,10 +2090,11 @@ order by depCount desc", EscapeLiteral(schemaName));
                                   INNER JOIN pg_namespace n ON n.oid = cls.relnamespace
                                 WHERE NOT (n.nspname IN ('information_schema') OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_%", this.Connection) + @"
                                   OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_temp_%%", this.Connection) + ") AND n.nspname LIKE '" + EscapeLiteral(schemaName) + @"'
-                                  AND cls.relname " + tableList + @" 
-                                  AND NOT tgisconstraint";
+                                  AND cls.relname " + tableList;
                     if (PgSqlUtils.NormalizeServerVersion(this.Connection.ServerVersion).CompareTo("09.00") >= 0)
 						cmd.CommandText += " AND NOT tgisinternal;";
+                    else
+						cmd.CommandText += " AND NOT tgisconstraint;";
                     using (PgSqlDataReader rdr = cmd.ExecuteReader())
                     {
 						if (rdr.HasRows)
@@ -2357,7 +2370,7 @@ order by depCount desc", EscapeLiteral(schemaName));
 					{
 						string lanname = rdr.GetString(rdr.GetOrdinal("lanname"));
 
-						sw.Write("DROP PROCEDURAL {0} LANGUAGE {1};\n", 
+						sw.Write("DROP PROCEDURAL LANGUAGE {0} {1};\n", 
                             (Connection.GetServerProvider().ServerVersion.CompareTo("08.02") >= 0 ? "IF EXISTS" : ""),
                             (this.UseDoubleQuotes ? PgSqlUtils.QuoteName(lanname) : PgSqlUtils.QuoteIfNeed(lanname)));
 					}
@@ -2590,7 +2603,7 @@ order by depCount desc", EscapeLiteral(schemaName));
                             sw.Write(",");
 
                         // The statement length is measured as the growth of the underlying writer.
-                        // Writers other than StringWriter and StreamWriter report 0, so for them
+                        // Writers other than StringWriter and StreamWriter over a seekable stream report 0, so for them
                         // only the initial INSERT prefix counts towards MaxInsertLength.
                         int t = GetLengthOfStreamWriter(sw);
                         sw.Write("(");
@@ -2680,7 +2693,7 @@ order by depCount desc", EscapeLiteral(schemaName));
                     }
                     catch
                     {
-                        sw.Write("NULL");
+                        throw;
                     }
 
                     // OID columns are recorded so that SaveLargeObjects can export the referenced
@@ -3056,7 +3069,13 @@ order by depCount desc", EscapeLiteral(schemaName));
 			if (sw is StringWriter)
 				return ((StringWriter)sw).GetStringBuilder().Length;
 			if (sw is StreamWriter)
-				return (int)((StreamWriter)sw).BaseStream.Length;
+			{
+				StreamWriter writer = (StreamWriter)sw;
+				if (!writer.BaseStream.CanSeek)
+					return 0;
+				writer.Flush();
+				return (int)writer.BaseStream.Length;
+			}
 			return 0;
 		}
 
