@@ -77,7 +77,7 @@ namespace Devart.Data.PostgreSql
     
 		public override int GetHashCode() 
 		{
-			return base.GetHashCode();
+			return RowType.GetHashCode();
 		}
 
 		#region Index [
@@ -147,6 +147,7 @@ namespace Devart.Data.PostgreSql
 		public void ClearValues() 
 		{ 
 			table.Clear(); 
+			_need_recreate_text = true;
 		}
 
 
@@ -384,10 +385,12 @@ namespace Devart.Data.PostgreSql
 						endForValues -= chars;
 
 						chars = CountEqualsCharsFromBeginEnd(b, startForValues, endForValues, (byte)'"');
+						chars = Math.Min(chars, (endForValues - startForValues) / 2);
 						startForValues += chars;
 						endForValues -= chars;
 
 						chars = CountEqualsCharsFromBeginEnd(b, startForValues, endForValues, (byte)'\'');
+						chars = Math.Min(chars, (endForValues - startForValues) / 2);
 						startForValues += chars;
 						endForValues -= chars;
 					}
