@@ -44,15 +44,20 @@ namespace Devart.Data.PostgreSql
 		
 		internal static PgSqlTypeInfo FindCached(int oid)
 		{
+			lock (table)
+			{
 			if(table.Contains(oid))
 				return (PgSqlTypeInfo)table[oid];
 			else
 				return null;
+			}
 		}
 
 		
 		internal static PgSqlTypeInfo FindByName(string rowType)
 		{
+			lock (table)
+			{
 			IDictionaryEnumerator iterator = table.GetEnumerator();
 			
 			while (iterator.MoveNext())
@@ -73,6 +78,7 @@ namespace Devart.Data.PostgreSql
 				if (string.Compare(prt.GetQualifiedName().ToLower(), rowType.ToLower(), StringComparison.CurrentCultureIgnoreCase) == 0)
 					return prt;
 			}
+			}
             
 			return null;
 		}
@@ -86,7 +92,9 @@ namespace Devart.Data.PostgreSql
 			if (conn == null) return null;
 			
 			PgSqlTypeInfo res = FindCached(oid);
-			if (res != null) return res;
+			if (res != null && res.GetConnection() != null
+				&& res.GetConnection().Database == conn.Database
+				&& res.GetConnection().GetHost() == conn.GetHost()) return res;
 			
 			if (PgSqlTypeMap.IsSimpleType(oid)) return null;
 			
@@ -164,10 +172,13 @@ namespace Devart.Data.PostgreSql
 			LoadAttributes(res, dt);
 
 			// A reload replaces the cached entry for the same oid.
+			lock (table)
+			{
 			if (!table.Contains(OID))
 				table.Add(OID, res);
 			else 
 				table[OID] = res;
+			}
 			
 			return res;
 		}
@@ -224,9 +235,10 @@ namespace Devart.Data.PostgreSql
 
 		public override bool Equals(object value)
 		{
-			// Throws when value is not a PgSqlTypeInfo. With connections on both sides, the
+			// Returns false when value is not a PgSqlTypeInfo. With connections on both sides, the
 			// database, host and oid must all match.
-			PgSqlTypeInfo other = (PgSqlTypeInfo)value;
+			PgSqlTypeInfo other = value as PgSqlTypeInfo;
+			if (other == null) return false;
 			if (GetConnection() != null && other.GetConnection() != null)
 			{
 				if (GetConnection().Database == other.GetConnection().Database
@@ -241,7 +253,7 @@ namespace Devart.Data.PostgreSql
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return oid;
 		}
 
 		internal PgSqlConnection GetConnection()
