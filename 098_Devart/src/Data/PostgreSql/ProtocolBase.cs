@@ -257,6 +257,7 @@ namespace Devart.Data.PostgreSql
         {
           if (ex is PgSqlException)
           {
+            this.stream.a();
             if (certificate != null)
               this.stream = new ServerStream(host, port, timeout, null, certificate, ValidationCallback, SelectionCallback, settings, streamOption, streamFlag);
             else if (ssl.a() == SslMode.Require || ssl.a() == SslMode.Prefer)
@@ -277,6 +278,7 @@ namespace Devart.Data.PostgreSql
           {
             if (ssl.a() == SslMode.Allow)
             {
+              stream.a();
               stream = new ServerStream(host, port, timeout, ssl, null, null, null, settings, streamOption, streamFlag);
               try
               {
@@ -290,6 +292,7 @@ namespace Devart.Data.PostgreSql
             }
             else if (ssl.a() == SslMode.Prefer)
             {
+              stream.a();
               stream = new ServerStream(host, port, timeout, null, null, null, null, settings, streamOption, streamFlag);
               SendStartupMessage(database, user);
               Authenticate(user, password, integratedSecurity);
