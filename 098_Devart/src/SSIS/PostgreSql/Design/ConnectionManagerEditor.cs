@@ -57,6 +57,7 @@ namespace Devart.SSIS.PostgreSql.Design
     EventHandler cbDataSourceTextChanged = null;
     PostgreSqlHelper postgreSqlHelper = null;
     string oldConnectionString = "";
+    string oldSchemaConnectionString = "";
 
     #endregion
 
@@ -196,7 +197,7 @@ namespace Devart.SSIS.PostgreSql.Design
 
     private void cbSchema_DropDown(object sender, EventArgs e)
     {
-      if (!ConnectionStringUtils.EQ(this.oldConnectionString,
+      if (!ConnectionStringUtils.EQ(this.oldSchemaConnectionString,
                       this.pgSqlConnStrBuilder.ConnectionString))
         this.AddSchemasToCombo();
     }
@@ -241,8 +242,8 @@ namespace Devart.SSIS.PostgreSql.Design
 
     private void AddSchemasToCombo()
     {
-      // The databases and schemas lists share one record of the last connection string used.
-      this.oldConnectionString = this.pgSqlConnStrBuilder.ConnectionString;
+      // The schemas list keeps its own record of the last connection string used.
+      this.oldSchemaConnectionString = this.pgSqlConnStrBuilder.ConnectionString;
       this.cbSchema.Items.Clear();
       try
       {
