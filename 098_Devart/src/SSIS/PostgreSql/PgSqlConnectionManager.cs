@@ -199,9 +199,10 @@ namespace Devart.SSIS.PostgreSql
 
     protected override String GetConnectionString()
     {
-      // Works on a copy so the stored password survives; only the Password keyword is removed.
+      // Works on a copy so the stored passwords survive; only the password keywords are removed.
       PgSqlConnectionStringBuilder builder = new PgSqlConnectionStringBuilder(this.connStrBuilder.ConnectionString);
       builder.Remove(PASSWORD_ATTR);
+      builder.Remove("Proxy Password");
       return builder.ConnectionString;
     }
 
