@@ -97,8 +97,8 @@ namespace Devart.SSIS.PostgreSql
             switch (sqlType)
             {
                 // Composite, array, large-object, geometric and range types have no pipeline type
-                // of their own and are carried as Unicode strings. Length is left at 0 and the
-                // method returns at once.
+                // of their own and are carried as Unicode text streams, which take no length, so
+                // length is left at 0 and the method returns at once.
                 case Devart.Data.PostgreSql.PgSqlType.Row:
                 case Devart.Data.PostgreSql.PgSqlType.Array:
                 case Devart.Data.PostgreSql.PgSqlType.LargeObject:
@@ -115,7 +115,7 @@ namespace Devart.SSIS.PostgreSql
                 case Devart.Data.PostgreSql.PgSqlType.TimeStampTZRange:
                 case Devart.Data.PostgreSql.PgSqlType.DateRange:
                 case Devart.Data.PostgreSql.PgSqlType.BigIntRange:
-                    dataType = Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType.DT_WSTR;
+                    dataType = Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType.DT_NTEXT;
                     return;
                 case Devart.Data.PostgreSql.PgSqlType.ByteA:
                     bool isLong = (bool)dr[System.Data.Common.SchemaTableColumn.IsLong];
