@@ -258,11 +258,19 @@ namespace Devart.Data
     /// <param name="blob">BASE64 string with all cached schema objects status of selected connection.</param>
     private bool BufferToData(string blob, Action<BinaryReader> dataReader)
     {
-      byte[] buffer = Convert.FromBase64String(blob);
-      bool isConsistent = true;
+      byte[] buffer;
+      try
+      {
+        buffer = Convert.FromBase64String(blob);
+      }
+      catch (FormatException)
+      {
+        return false;
+      }
+      // Buffers shorter than 28 bytes cannot hold both versions and the hash, so they are rejected.
+      bool isConsistent = buffer.Length >= 28;
 
-      // Buffers of 28 bytes or fewer skip the hash check and rely on the version checks alone.
-      if (buffer.Length > 28)
+      if (isConsistent)
       {
         byte[] hash = (new SHA1Managed()).ComputeHash(buffer, 0, buffer.Length - 20);
         for (int i = buffer.Length - 20, j = 0; i < buffer.Length; ++i, ++j)
