@@ -98,6 +98,8 @@ namespace Devart.Data.QuickBooks
       {
         QuickBooksConnectionStringBuilder2 builder = new QuickBooksConnectionStringBuilder2(this);
         builder.c(Common.bu.j);
+        builder.c("access token secret");
+        builder.c("consumer secret");
         return builder.c("Password");
       }
       else
