@@ -158,7 +158,7 @@ namespace Devart.Data.QuickBooks
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_CustomerRefId", "*", "ItemBasedExpenseLineDetail.CustomerRef", "value", NativeType.Reference, false, false, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_CustomerRefName", "*", "ItemBasedExpenseLineDetail.CustomerRef", "name", NativeType.Attr, false, true, false, false, 0);
       bb = this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_BillableStatus", "*", "ItemBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-      this.SetAllowedValues(bb, "Billable,NotBillable,HasBeenBil");
+      this.SetAllowedValues(bb, "Billable,NotBillable,HasBeenBilled");
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_TaxInclusiveAmt", "*", "ItemBasedExpenseLineDetail", "TaxInclusiveAmt", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_CustomerRefId", "*", "AccountBasedExpenseLineDetail.CustomerRef", "value", NativeType.Reference, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_CustomerRefName", "*", "AccountBasedExpenseLineDetail.CustomerRef", "name", NativeType.Attr, false, true, false, false, 0);
@@ -167,7 +167,7 @@ namespace Devart.Data.QuickBooks
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_AccountRefId", "*", "AccountBasedExpenseLineDetail.AccountRef", "value", NativeType.Reference, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_AccountRefName", "*", "AccountBasedExpenseLineDetail.AccountRef", "name", NativeType.Attr, false, true, false, false, 0);
       bb = this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_BillableStatus", "*", "AccountBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-      this.SetAllowedValues(bb, "Billable,NotBillable,HasBeenBil");
+      this.SetAllowedValues(bb, "Billable,NotBillable,HasBeenBilled");
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_PercentBased", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "PercentBased", NativeType.Boolean, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_Value", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_Percent", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
