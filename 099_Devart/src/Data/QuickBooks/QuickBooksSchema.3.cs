@@ -141,7 +141,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "CashBackMemo", "*", "CashBack", "Memo", NativeType.String, false, false, false, false, 1000);
 			AddNativeFieldWithUpdate(table, "TotalAmt", NativeType.Double, false, false, true, true, 0);
 			BuildMappedField(table, "HomeTotalAmt", "*", "", "", NativeType.Double, false, true, false, false, 0);
-			field = BuildMappedField(table, "TransactionLocationType", "*", "", "", NativeType.Double, false, false, false, false, 0);
+			field = BuildMappedField(table, "TransactionLocationType", "*", "", "", NativeType.Enum, false, false, false, false, 50);
 			SetAllowedValues(field, "WithinFrance,FranceOverseas,OutsideFranceWithEU,OutsideEU");
 			field = BuildMappedField(table, "GlobalTaxCalculation", "*", "", "", NativeType.Enum, false, true, false, false, 50);
 			SetAllowedValues(field, "TaxExcluded,TaxInclusive,NotApplicable");
