@@ -69,7 +69,7 @@ namespace Devart.Data.QuickBooks
 			column = BuildMappedField(table, "ItemBasedExpenseLineDetail_BillableStatus", "*", "ItemBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
 			// Allowed values are one comma-separated string with no spaces. The same list is set
 			// for AccountBasedExpenseLineDetail_BillableStatus, so change both together.
-			SetAllowedValues(column, "Billable,NotBillable,HasBeenBil");
+			SetAllowedValues(column, "Billable,NotBillable,HasBeenBilled");
 			BuildMappedField(table, "ItemBasedExpenseLineDetail_TaxInclusiveAmt", "*", "ItemBasedExpenseLineDetail", "TaxInclusiveAmt", NativeType.Double, false, false, false, false, 0);
 			// The account-based block repeats the item-based layout. It has no ItemRef, UnitPrice,
 			// PriceLevelRef or Qty, and it adds AccountRef and TaxAmount.
@@ -80,7 +80,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "AccountBasedExpenseLineDetail_AccountRefId", "*", "AccountBasedExpenseLineDetail.AccountRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(table, "AccountBasedExpenseLineDetail_AccountRefName", "*", "AccountBasedExpenseLineDetail.AccountRef", "name", NativeType.Attr, false, true, false, false, 0);
 			column = BuildMappedField(table, "AccountBasedExpenseLineDetail_BillableStatus", "*", "AccountBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-			SetAllowedValues(column, "Billable,NotBillable,HasBeenBil");
+			SetAllowedValues(column, "Billable,NotBillable,HasBeenBilled");
 			BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_PercentBased", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "PercentBased", NativeType.Boolean, false, false, false, false, 0);
 			BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_Value", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_Percent", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
@@ -114,7 +114,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "ToAccountRefName", "ToAccountRef", "ToAccountRef", "name", NativeType.Attr, false, true, false, false, 0);
 			// Amount is the only native column in this method with the first flag set.
 			AddNativeFieldWithUpdate(table, "Amount", NativeType.Double, true, false, false, false, 0);
-			ApiField column = BuildMappedField(table, "TransactionLocationType", "*", String.Empty, String.Empty, NativeType.Double, false, false, false, false, 0);
+			ApiField column = BuildMappedField(table, "TransactionLocationType", "*", String.Empty, String.Empty, NativeType.Enum, false, false, false, false, 50);
 			SetAllowedValues(column, "WithinFrance,FranceOverseas,OutsideFranceWithEU,OutsideEU");
 			// The currency pair goes through AddMappedFieldFlagged rather than BuildMappedField.
 			// The Name half sets the second flag, as the other Name columns do.
