@@ -317,7 +317,7 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(metaTable, "SubDepartment", "*", "", "", NativeType.Boolean, false, true, false, false, 0);
       col_ = BuildMappedField(metaTable, "ParentRefId", "ParentRef", "ParentRef", "value", NativeType.Reference, false, false, false, false, 0);
       col_.IsUpdatable = true;
-      BuildMappedField(metaTable, "ParentRefName", "ParentRef", "ParentRef", "Name", NativeType.Attr, false, true, false, false, 0);
+      BuildMappedField(metaTable, "ParentRefName", "ParentRef", "ParentRef", "name", NativeType.Attr, false, true, false, false, 0);
       AddNativeFieldFlagged(metaTable, "FullyQualifiedName", NativeType.String, false, true, 1000);
     }
 
