@@ -51,8 +51,8 @@ namespace Devart.Data.QuickBooks
       schemaField.IsUpdatable = (false);
  
       schemaField = (ApiField)schemaObject.AddField("MetaData_LastUpdatedTime");
-      // LastUpdatedTime gets ApiName "*" rather than a dotted path like CreateTime.
-      schemaField.ApiName = "*";
+      // LastUpdatedTime gets a dotted ApiName path like CreateTime.
+      schemaField.ApiName = "MetaData.LastUpdatedTime";
       schemaField.ParentFieldName = "MetaData";
       schemaField.ChildFieldName = "LastUpdatedTime";
       schemaField.ParentNodes = new []{"MetaData"};
