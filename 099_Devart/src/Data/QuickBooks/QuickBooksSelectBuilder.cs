@@ -95,7 +95,7 @@ namespace Devart.Data.QuickBooks
         if (CheckSelectorWhere(sqlBetween.Argument))
           return true;
       }
-      else if (whereExpr.Type == SqlNodeType.Column && ((SqlColumn)whereExpr).Name.ToLower() == "active")
+      else if (whereExpr.Type == SqlNodeType.Column && ((SqlColumn)whereExpr).Name.ToLowerInvariant() == "active")
         return true;
       return false;
     }
