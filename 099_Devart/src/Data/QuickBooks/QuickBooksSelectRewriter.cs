@@ -359,7 +359,7 @@ namespace Devart.Data.QuickBooks
       {
         // A unary node is kept only when it wraps a column on a string column whose native type is
         // not Char.
-        if (expr.Operation != UnaryOperation.IsNotNull && expr.Operation != UnaryOperation.IsNull && expr.Argument.Type != SqlNodeType.Column)
+        if (expr.Operation != UnaryOperation.IsNotNull && expr.Operation != UnaryOperation.IsNull || expr.Argument.Type != SqlNodeType.Column)
           return (SqlNode)null;
         SqlUnary sqlUnary = (SqlUnary)base.VisitUnary(expr);
         if (sqlUnary.Argument == null)
