@@ -127,23 +127,24 @@ namespace Devart.Data
       }
 
       /// <summary>
-      /// Expects the WHERE to be a tree of SqlBinary nodes. A null or non-binary WHERE makes the
-      /// cast fail.
+      /// Expects the WHERE to be a tree of SqlBinary nodes. A null WHERE yields no names; a
+      /// non-binary WHERE makes the cast fail.
       /// </summary>
       protected virtual string[] GetWhereKeyNames(SqlNode where)
       {
         List<string> names = new List<string>();
-        CollectKeyNames((SqlBinary) where, names);
+        if (where != null)
+          CollectKeyNames((SqlBinary) where, names);
         return names.ToArray();
       }
 
       /// <summary>
-      /// Recurses until a node's left side is a parameter, then records the name from the right
+      /// Recurses until a node's right side is a parameter, then records the name from the right
       /// side. Every other node is assumed to be binary on both sides.
       /// </summary>
       private static void CollectKeyNames(SqlBinary node, List<string> names)
       {
-        if (node.Left.Type == SqlNodeType.Parameter)
+        if (node.Right.Type == SqlNodeType.Parameter)
         {
           names.Add(((SqlParameter) node.Right).Name);
           return;
@@ -359,7 +360,7 @@ namespace Devart.Data
           if (!isNull && nodeType == SqlNodeType.Constant)
           {
             object constant = ((SqlConstant) valueNode).Value;
-            isNull = valueNode == null || this.TreatsEmptyStringAsNull && constant is string && string.IsNullOrEmpty((string) constant);
+            isNull = constant == null || this.TreatsEmptyStringAsNull && constant is string && string.IsNullOrEmpty((string) constant);
           }
 
           if (isNull)
