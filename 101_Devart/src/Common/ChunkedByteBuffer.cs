@@ -40,6 +40,8 @@ namespace Devart.Common
                     r = Math.Min(_writePos - _readPos, count);
                 else
                     r = Math.Min(m_nBuffSize - _readPos, count);
+                if (r <= 0)
+                    throw new ArgumentException("There is not enough data to read.");
 
                 Buffer.BlockCopy(buff, _readPos, buffer, index, r);
                 _readPos += r;
