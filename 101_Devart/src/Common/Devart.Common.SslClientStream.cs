@@ -245,7 +245,10 @@ namespace Devart.Common
     /// </summary>
     protected override int ReadBytes(byte[] buffer, int offset, int count)
     {
-      SocketStream stream = this.session.GetStream();
+      SslSession session = this.session;
+      if (session == null)
+        return 0;
+      SocketStream stream = session.GetStream();
       if (stream == null)
         return 0;
       try
