@@ -126,7 +126,7 @@ namespace Devart.Common
 					break;
 				}
 			}
-			if (index + 1 < last)
+			if (index < last && index + 1 < parts.Count)
 			{
 				span.StartIndex = ((PositionedClause)parts[index]).StartIndex;
 				span.EndIndex = ((PositionedClause)parts[index + 1]).StartIndex;
