@@ -71,6 +71,7 @@ namespace Devart.Common
     private HostKeyVerification hostKeyVerification;
     private bool strictMode;
     private SshChannelStream stream;
+    private SshSession session;
     private int connectRetries;
     private ConnectionParameters credentialStore;
     private CertificateSet certificateStore;
@@ -135,6 +136,7 @@ namespace Devart.Common
       CurrentStep = "ConnectoToSSHServer";
       // CurrentStep is set before each phase so that a timeout can report which phase stalled.
       SshSession link = ConnectionPool.Acquire(settings);
+      this.session = link;
       CurrentStep = "ConnectoToMySqlServer";
       this.stream = link.Connect(this.remoteHost, this.remotePort);
       this.stream.ReadTimeout = this.connectRetries;
@@ -163,6 +165,11 @@ namespace Devart.Common
       if (this.stream != null)
         this.stream.Close();
       this.stream = null;
+      if (this.session != null)
+      {
+        ConnectionPool.Release(this.session);
+        this.session = null;
+      }
     }
 
     protected override int ReadBytes(byte[] buffer, int pos, int count)
@@ -190,8 +197,8 @@ namespace Devart.Common
     }
 
     /// <summary>
-    /// Up to three attempts with 10 ms pauses. After the third failure the error is dropped and the
-    /// data is not sent, and a null stream writes nothing.
+    /// Up to three attempts with 10 ms pauses. After the third failure the error is thrown to the
+    /// caller, and a null stream writes nothing.
     /// </summary>
     protected override void OnWrite(byte[] buffer, int offset, int count)
     {
@@ -207,6 +214,8 @@ namespace Devart.Common
           }
           catch
           {
+            if (i == attemptCount - 1)
+              throw;
             System.Threading.Thread.Sleep(waitTime);
             continue;
           }
