@@ -56,8 +56,8 @@ namespace Devart.Common
           rrr = OnData.WaitOne(new TimeSpan(0, 0, 0, 0, -1), false);
  
         // Ready becoming true while waiting also signals the event, so a read woken that way
-        // returns 0 instead of reading.
-        if (!rrr || handler.IsReady)
+        // returns 0 when nothing is buffered.
+        if (!rrr || (handler.IsReady && handler.Buffer.Length == 0))
           return 0;
       }
 
@@ -66,7 +66,7 @@ namespace Devart.Common
 
     public void Write(Byte[] buffer, Int32 offset, Int32 count)
     {
-      // Writes are silently dropped when IsOpen is false, which is when no end of stream has been
+      // Writes are silently dropped when IsOpen is false, which is when end of stream has been
       // received.
       if (!IsOpen)
         return;
@@ -76,8 +76,8 @@ namespace Devart.Common
     
     public Boolean IsOpen
     {
-      // Returns the end-of-stream flag itself, not its inverse.
-      get { return ((ChannelCallbacks)FChannel.EventHandler).IsEofReceived; }
+      // Returns the inverse of the end-of-stream flag.
+      get { return !((ChannelCallbacks)FChannel.EventHandler).IsEofReceived; }
     }
 
     /// <summary>
