@@ -184,16 +184,16 @@ namespace Devart.Cryptography
             FipsMode.FipsAlgorithmPolicyVariable = 0;
           }
 
-          // When the registry value exists, its raw number replaces the legacy result.
+          // When the registry value exists as a DWORD, it replaces the legacy result as 0 or 1.
           using (RegistryKey key = Registry.LocalMachine.OpenSubKey(
             LsaRegLoc, false))
           {
             if (null != key)
             {
               object fipsAlgorithmPolicy = key.GetValue("FIPSAlgorithmPolicy");
-              if (fipsAlgorithmPolicy != null)
+              if (fipsAlgorithmPolicy is int)
               {
-                FipsMode.FipsAlgorithmPolicyVariable = (int)fipsAlgorithmPolicy;
+                FipsMode.FipsAlgorithmPolicyVariable = (int)fipsAlgorithmPolicy != 0 ? 1 : 0;
               }
             }
           }
