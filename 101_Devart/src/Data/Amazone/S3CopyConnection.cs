@@ -347,7 +347,7 @@ namespace Devart.Data.Amazone
 		{
 			t();
 
-			if (index > Columns.Count)
+			if (index < 0 || index >= Columns.Count)
 				throw new IndexOutOfRangeException("Column with index " + index + " does not exist.");
 			SourceRow[index] = value;
 		}
@@ -423,7 +423,7 @@ namespace Devart.Data.Amazone
 						else if (SourceRow[i] is DateTimeOffset)
 							value = ((DateTimeOffset)SourceRow[i]).UtcDateTime;
 						else value = (DateTime)SourceRow[i];
-						temp = value.ToString("HH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture);
+						temp = SourceRow[i] is DateTimeOffset ? value.ToString("HH:mm:ss.fffffff", CultureInfo.InvariantCulture) + "+00:00" : value.ToString("HH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture);
 					}
 					else if (Columns.a(i).a() == PgSqlType.ByteA)
 						temp = ConnectionStringHelper.a((byte[])SourceRow[i]);
