@@ -93,8 +93,12 @@ namespace Devart.Data.PostgreSql
                 return;
             }
 
-            text.Remove(this.Start, this.End - this.Start + 1);
-            text.Insert(this.Start, this.ToString());
+            this.Shift(shift);
+            int oldLength = this.End - this.Start + 1;
+            string replacement = this.ToString();
+            text.Remove(this.Start, oldLength);
+            text.Insert(this.Start, replacement);
+            shift += replacement.Length - oldLength;
         }
 
         public override string ToString()
