@@ -189,8 +189,8 @@ namespace Devart.Data.PostgreSql
                     commandText += string.Format(@", E'{0}'", payload.Replace(@"\", @"\\").Replace("'", "''"));
                 }
 
-                PgSqlCommand p_PgSqlCommand = new PgSqlCommand(commandText, this.Connection);
-                p_PgSqlCommand.ExecuteNonQuery();
+                using (PgSqlCommand p_PgSqlCommand = new PgSqlCommand(commandText, this.Connection))
+                    p_PgSqlCommand.ExecuteNonQuery();
             }
         }
 
@@ -290,8 +290,8 @@ namespace Devart.Data.PostgreSql
 
             try
             {
-                // Applies a deferred Active = true only outside a designer; the flag is reset
-                // either way so a later Active read does not report a stale value.
+                // Applies a deferred Active = true only outside a designer; there the flag is then
+                // reset so a later Active read does not report a stale value.
                 if (fAutoRegister)
                 {
                     if (this.Site == null)
@@ -300,7 +300,8 @@ namespace Devart.Data.PostgreSql
             }
             finally
             {
-                fAutoRegister = false;
+                if (this.Site == null)
+                    fAutoRegister = false;
                 isLoading = false;
             }
         }
