@@ -84,7 +84,7 @@ namespace Devart.Data.PostgreSql
       for (int i = 0; i < indices.Length; i++)
       {
         if (indices[i] > this.dimensions[i] || indices[i] < 1)
-          new ArgumentOutOfRangeException("Index was outside the bounds of the array.");
+          throw new ArgumentOutOfRangeException("Index was outside the bounds of the array.");
       }
       if (indices.Length == this.GetRank())
         return this.GetElement(indices);
@@ -210,6 +210,8 @@ namespace Devart.Data.PostgreSql
     /// </summary>
     public override int GetHashCode()
     {
+      if (this.IsNull)
+        return 0;
       int hash = this.GetRank() ^ this.GetElementType().GetHashCode();
       for (int i = 0; i < this.GetRank(); i++)
         hash ^= this.dimensions[i] ^ this.lowerBounds[i];
@@ -564,8 +566,21 @@ namespace Devart.Data.PostgreSql
           value = value.Substring(1, value.Length - 2);
         else if (value.Length > 3 && value[0] == '\\' && value[1] == '"' && value[value.Length - 2] == '\\' && value[value.Length - 1] == '"')
           value = value.Substring(2, value.Length - 4);
+        if (IsQuotedType(elementType))
+          value = UnescapeElement(value);
       }
       return value;
+    }
+    private static string UnescapeElement(string value)
+    {
+      StringBuilder builder = new StringBuilder(value.Length);
+      for (int i = 0; i < value.Length; i++)
+      {
+        if (value[i] == '\\' && i + 1 < value.Length)
+          i++;
+        builder.Append(value[i]);
+      }
+      return builder.ToString();
     }
     private static string EscapeElement(string value, PgSqlType elementType)
     {
