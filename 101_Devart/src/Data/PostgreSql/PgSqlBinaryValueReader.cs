@@ -866,16 +866,18 @@ namespace Devart.Data.PostgreSql {
 
                 for (; i < ndigits; i++) {
                     val_ptr = BitConverter.ToUInt16(val1, i * 2);
-                    // Each group is prepended without zero-padding to 4 digits.
-                    strval = val_ptr + strval;
+                    // Each group is prepended zero-padded to 4 digits.
+                    strval = val_ptr.ToString("D4", CultureInfo.InvariantCulture) + strval;
                 }
-                // Trailing zeros are stripped before the decimal point is placed by scale.
-                strval = strval.TrimEnd('0');
+                // The decimal point is placed from the weight, which counts the integer digits.
+                int intDigits = weight + 4;
 
-                if (scale >= strval.Length)
-                    strval = "0." + strval;
+                if (intDigits <= 0)
+                    strval = "0." + new string('0', -intDigits) + strval;
+                else if (intDigits >= strval.Length)
+                    strval = strval.PadRight(intDigits, '0');
                 else
-                    strval = strval.Insert(strval.Length - scale, ".");
+                    strval = strval.Insert(intDigits, ".");
                 
                 res = decimal.Parse(strval, CultureInfo.InvariantCulture);
 
@@ -1121,7 +1123,7 @@ namespace Devart.Data.PostgreSql {
             }
             if (length == 12) {
                 int timezone = IPAddress.HostToNetworkOrder(BitConverter.ToInt32(val, 8 + position));
-                return new DateTimeOffset(value, new TimeSpan(0, 0, -1 * timezone));
+                return new DateTimeOffset(DateTime.SpecifyKind(value, DateTimeKind.Unspecified), new TimeSpan(0, 0, -1 * timezone));
             }
             return new DateTimeOffset(value);
         }
@@ -1143,10 +1145,10 @@ namespace Devart.Data.PostgreSql {
         }
 
         /// <summary>
-        /// This value is read without a byte-order conversion, unlike the other integer readers.
+        /// The bytes are reversed into host order, like the other unsigned readers.
         /// </summary>
         protected override uint GetUInt32(byte[] val, int position, int length) {
-            return BitConverter.ToUInt32(val, position);
+            return BitConverter.ToUInt32(PgSqlUtils.GetReversedBytes(val, position, 4, true), 0);
         }
 
         protected override int GetInt32Value(byte[] val, int position, int length) {
@@ -1196,9 +1198,8 @@ namespace Devart.Data.PostgreSql {
                 position += 4;
                 int valuelen = GetInt32Value(val, position, 4);
                 position += 4;
-                // A length of 0 is stored as null, the same as -1 (NULL). No value bytes are
-                // consumed in either case.
-                if (valuelen > 0) {
+                // A length of -1 (NULL) is stored as null, and no value bytes are consumed.
+                if (valuelen >= 0) {
                     result[column] = PgSqlField.CreateCached(Connection, DataTypeMap.c(column.Oid, Connection), column.Oid, TextFormat, Encoding, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder).GetValue(val, position, valuelen);
                     position += valuelen;
                 }
