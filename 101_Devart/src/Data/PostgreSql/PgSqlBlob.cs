@@ -38,6 +38,7 @@ namespace Devart.Data.PostgreSql
       }
       Data = new System.IO.MemoryStream(bytes.Length);
       Data.Write(bytes, 0, bytes.Length);
+      Data.Position = 0;
     }
 
     /// <summary>
@@ -129,7 +130,11 @@ namespace Devart.Data.PostgreSql
 
     public object Clone()
     {
-      return this;
+      if (NullFlag || Data == null)
+        return new PgSqlBlob(NullFlag);
+      PgSqlBlob clone = new PgSqlBlob(Data.ToArray());
+      clone.Data.Position = Data.Position;
+      return clone;
     }
 
     /// <summary>
@@ -234,7 +239,7 @@ namespace Devart.Data.PostgreSql
         return;
       }
 
-      writer.WriteString(Convert.ToBase64String(GetBytes()));
+      writer.WriteString(Convert.ToBase64String(GetBytes(), 0, (int)Length));
     }
 
     #endregion
