@@ -51,20 +51,20 @@ namespace Devart.Data.PostgreSql
 		}
 
 		/// <summary>
-		/// With an owner, the name is the owning composite's FullName, not this column's own type.
+		/// With a nested composite type, the name is that composite's FullName; otherwise it is this column's own type.
 		/// </summary>
 		public string TypeName
 		{
 			get
 			{
 				string result;
-				if (this.owner == null)
+				if (this.Composite == null)
 				{
 					result = PgSqlUtils.PgSqlTypeToString(this.Type);
 				}
 				else
 				{
-					result = this.owner.FullName;
+					result = this.Composite.FullName;
 				}
 				return result;
 			}
