@@ -174,6 +174,7 @@ namespace Devart.Data.PostgreSql
         switch (cmdStrChar)
         {
           case '\t':
+            break;
           case '\n':
             passThr_EOL_Comment = false;
             break;
@@ -270,7 +271,7 @@ namespace Devart.Data.PostgreSql
                             if (!ConnectionStringHelper.IsAllDigits(newParameterName))
                               continue;
                             n = Int32.Parse(newParameterName);
-                            if (inputParameters.Count == 0 || n < 0 || n > inputParameters.Count)
+                            if (inputParameters.Count == 0 || n < 1 || n > inputParameters.Count)
                               continue;
                             newParam = (PgSqlParameter)inputParameters[n - 1];
                             newParameterName = newParam.ParameterName;
@@ -504,7 +505,7 @@ namespace Devart.Data.PostgreSql
       bool exec_storedprocedure = false;
       // A Row return value selects "SELECT f(...)" instead of "SELECT * from f(...)". Any Output
       // or InputOutput parameter stops the scan and forces the SELECT * form.
-      foreach (PgSqlParameter p in parameters)
+      foreach (PgSqlParameter p in Parameters)
       {
         if (p.Direction == ParameterDirection.Output || p.Direction == ParameterDirection.InputOutput)
         {
