@@ -79,6 +79,8 @@ namespace Devart.Data.PostgreSql
 		/// </summary>
 		internal static PgSqlCompositeType GetCachedByName(string name)
 		{
+			lock (PgSqlCompositeType.cache.SyncRoot)
+			{
             IDictionaryEnumerator dictionaryEnumerator = PgSqlCompositeType.cache.GetEnumerator();
 			while (dictionaryEnumerator.MoveNext())
 			{
@@ -101,6 +103,7 @@ namespace Devart.Data.PostgreSql
 				}
 			}
 			return null;
+			}
         }
 
         /// <summary>
@@ -117,7 +120,7 @@ namespace Devart.Data.PostgreSql
             else
             {
                 PgSqlCompositeType cached = PgSqlCompositeType.GetCachedById(oid);
-                if (cached != null)
+                if (cached != null && cached.Connection != null && cached.Connection.Database == connection.Database && cached.Connection.Host == connection.Host && cached.Connection.Port == connection.Port)
                 {
                     result = cached;
                 }
@@ -230,6 +233,8 @@ namespace Devart.Data.PostgreSql
 				compositeType.SetSchemaName(schemaName);
 				compositeType.SetName(name);
 				PgSqlCompositeType.FillAttributes(compositeType, schema);
+				lock (PgSqlCompositeType.cache.SyncRoot)
+				{
 				if (!PgSqlCompositeType.cache.Contains(oid))
 				{
 					PgSqlCompositeType.cache.Add(oid, compositeType);
@@ -237,6 +242,7 @@ namespace Devart.Data.PostgreSql
 				else
 				{
 					PgSqlCompositeType.cache[oid] = compositeType;
+				}
 				}
 				result = compositeType;
 			}
@@ -318,12 +324,11 @@ namespace Devart.Data.PostgreSql
 		}
 
 		/// <summary>
-		/// Uses the reference hash, so two instances that Equals calls equal can still hash
-		/// differently.
+		/// Hashes on the oid, so two instances that Equals calls equal hash the same.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.oid;
 		}
 
 		internal PgSqlConnection Connection
