@@ -449,7 +449,8 @@ namespace Devart.Data.PostgreSql
         // While open (outside design mode) this queries the server on every read. Otherwise it
         // falls back to the configured Initial Schema.
         if (!DesignMode && State != ConnectionState.Closed)
-          return Convert.ToString(new PgSqlCommand("select current_schema()", this).ExecuteScalar());
+          using (PgSqlCommand command = new PgSqlCommand("select current_schema()", this))
+            return Convert.ToString(command.ExecuteScalar());
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
@@ -464,12 +465,14 @@ namespace Devart.Data.PostgreSql
           // keeps its old Initial Schema, so a reconnect returns to it.
           if (!DesignMode && State != ConnectionState.Closed)
           {
-            DbCommand command = new PgSqlCommand("select set_config('search_path', :path, false)", this);
-            DbParameter parameter = command.CreateParameter();
-            parameter.ParameterName = "path";
-            parameter.Value = value;
-            command.Parameters.Add(parameter);
-            command.ExecuteNonQuery();
+            using (DbCommand command = new PgSqlCommand("select set_config('search_path', :path, false)", this))
+            {
+              DbParameter parameter = command.CreateParameter();
+              parameter.ParameterName = "path";
+              parameter.Value = value;
+              command.Parameters.Add(parameter);
+              command.ExecuteNonQuery();
+            }
             return;
           }
           Close();
@@ -580,9 +583,9 @@ namespace Devart.Data.PostgreSql
         {
           // The server is touched only while open. A closed connection just records the flag,
           // which Open applies for older servers.
+          FAutoCommit = value;
           if (State == ConnectionState.Open)
             SyncAutoCommit();
-          FAutoCommit = value;
         }
       }
     }
