@@ -395,9 +395,8 @@ namespace Devart.Data.PostgreSql
       {
         if (dataTable.TableName != null && TableMappings != null && TableMappings.Count != 0 && TableMappings.Contains(dataTable.TableName))
         {
-          // Contains looks the name up as a source table, but GetByDataSetTable looks it up as a
-          // data-set table; these match only when the two names are the same.
-          DataTableMapping dataTableMapping = TableMappings.GetByDataSetTable(dataTable.TableName);
+          // Contains and the indexer both look the name up as a source table.
+          DataTableMapping dataTableMapping = TableMappings[dataTable.TableName];
           if (dataTableMapping.ColumnMappings.Contains(dataColumnName))
             dataColumn = dataTable.Columns[dataTableMapping.ColumnMappings[dataColumnName].DataSetColumn];
           else
@@ -429,8 +428,7 @@ namespace Devart.Data.PostgreSql
 
     /// <summary>
     /// The schema is built from the reader before the base fill so the composite columns and the
-    /// index map exist when rows arrive. Afterwards only the first top-level composite column is
-    /// expanded, because of the break statements.
+    /// index map exist when rows arrive. Afterwards each top-level composite column is expanded.
     /// </summary>
     private int FillSchemaFromReaderMSDN(DataTable dataTable, PgSqlDataReader dataReader,
       DataSet dataSet, string srcTable, int startRecord, int maxRecords)
@@ -487,7 +485,7 @@ namespace Devart.Data.PostgreSql
             string colName = column.ColumnName;
             PgSqlCompositeType res = (PgSqlCompositeType)itemList[colName];
             this.FillMembers(colName + ".", column, dataTable, res.Columns, nonTypedOnly);
-            break;
+            continue;
           }
         }
       }
@@ -723,8 +721,8 @@ namespace Devart.Data.PostgreSql
       if (connection == null)
         throw new ArgumentNullException("connection");
 
-      // For Ver30 or Undefined the commands run one by one and only the last command's row count
-      // is returned.
+      // For Ver30 or Undefined the commands run one by one and the sum of their row counts is
+      // returned.
       if (connection.Protocol == ProtocolVersion.Ver30 || connection.Protocol == ProtocolVersion.Undefined)
       {
         int result = 0;
@@ -732,7 +730,7 @@ namespace Devart.Data.PostgreSql
         {
           try
           {
-            result = command.ExecuteNonQuery();
+            result += command.ExecuteNonQuery();
           }
           catch (Exception ex)
           {
