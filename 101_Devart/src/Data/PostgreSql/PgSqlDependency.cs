@@ -66,7 +66,14 @@ namespace Devart.Data.PostgreSql
 				throw new ArgumentNullException("connectionString");
 			PgSqlConnection conn = new PgSqlConnection(connectionString);
 			conn.Open();
-			StartOnConnection(conn);
+			try
+			{
+				StartOnConnection(conn);
+			}
+			finally
+			{
+				conn.Close();
+			}
 		}
 
 		public void StartOnConnection(PgSqlConnection connection)
@@ -79,7 +86,6 @@ namespace Devart.Data.PostgreSql
 			// connection stays free; the clone copies its isolation level.
 			_connectionMain = (PgSqlConnection)connection.Clone();
       _connectionMain.SetIsolationLevel(connection.GetIsolationLevel());
-			_connectionMain.Open();
 			foreach (PgSqlCommand cmd in _cmdList)
 			{
         // Every command needs its own open connection because Init runs a schema-only query on
@@ -89,6 +95,7 @@ namespace Devart.Data.PostgreSql
         if (cmd.Connection.State != ConnectionState.Open)
 					throw new InvalidOperationException("All connections must be opened.");
 			}
+			_connectionMain.Open();
 			Init();
 		}
 
@@ -111,7 +118,7 @@ namespace Devart.Data.PostgreSql
 			if (_connectionMain.State != System.Data.ConnectionState.Open)
 				return;
 
-			// Schema tables are gathered only on the first start; a later restart reuses them.
+			// Schema tables are gathered when none are stored; Stop clears them for the next start.
 			if (_tables.Count == 0)
 			{
 				foreach (PgSqlCommand cmd in _cmdList)
@@ -173,9 +180,9 @@ namespace Devart.Data.PostgreSql
 			if (_onListenError != null)
 			{
 				PgSqlErrorEventArgs args = new PgSqlErrorEventArgs(e.Exception);
-				// Handlers run asynchronously, so IsHandled is read before they can call
-				// SetHandled and is normally false.
-				_onListenError.BeginInvoke(this, args, null, null);
+				// Handlers run synchronously, so IsHandled is read after they can call
+				// SetHandled.
+				_onListenError(this, args);
 				e.Handled = args.IsHandled();
 			}
 		}
@@ -207,10 +214,13 @@ namespace Devart.Data.PostgreSql
 		{
 			if (_feedback != null)
 			{
-				// Stops listening; the main connection clone is not closed here. Calling again is
+				// Stops listening and closes the main connection clone. Calling again is
 				// harmless since the alerter is cleared.
 				_feedback.Unlisten();
 				_feedback = null;
+				_connectionMain.Close();
+				_tables.Clear();
+				_listenedTables.Clear();
 			}
 		}
 
