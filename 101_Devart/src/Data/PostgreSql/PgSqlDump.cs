@@ -170,7 +170,7 @@ WHERE relkind = 'r' AND ns.nspname = '{0}' AND relname = '{1}' ";
         if (value)
           Options = Options | DumpOptions.Constraints;
         else
-          Options = Options ^ DumpOptions.Constraints;
+          Options = Options & ~DumpOptions.Constraints;
       }
     }
 
@@ -567,11 +567,12 @@ WHERE relkind = 'r' AND ns.nspname = '{0}' AND relname = '{1}' ";
               tab = new TableInfo(string.Concat(PgSqlUtils.QuoteIfNeed(arrTblName[0]), ".", PgSqlUtils.QuoteIfNeed(arrTblName[1])), string.Empty);
 
             // Tablespace, comment and OID flag are copied from the catalog row whose name equals
-            // the first dotted part.
+            // the last dotted part.
             foreach (TableInfo descriptionTab in tablesDescription)
-              if (descriptionTab.Name == arrTblName[0])
+              if (descriptionTab.Name == arrTblName[arrTblName.Length - 1])
               {
                 tab.Schema = descriptionTab.Schema;
+                tab.Tablespace = descriptionTab.Tablespace;
                 tab.Description = descriptionTab.Description;
                 tab.HasOids = descriptionTab.HasOids;
                 break;
@@ -798,8 +799,7 @@ order by depCount desc", EscapeLiteral(sch));
                                   AND n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern(sch, Connection) + @" " + sort + @"
                                 ORDER BY n.nspname, c.relname";
 
-          // Any failure while dumping sequences for a schema is swallowed, and the rest of that
-          // schema's sequences is skipped.
+          // Any failure while dumping sequences for a schema is passed on to the caller.
           try
           {
             using (PgSqlDataReader reader = command.ExecuteDataReader())
@@ -839,9 +839,9 @@ order by depCount desc", EscapeLiteral(sch));
                 if (PgSqlUtils.NormalizeServerVersion(Connection.ServerVersion).CompareTo("10.00") < 0)
                   GetSeqInformationCommand.CommandText = @"SELECT last_value, increment_by, max_value, min_value, cache_value, is_cycled FROM " + lcNspName + "." + lcSeqName;                 
                 else
-                  GetSeqInformationCommand.CommandText = string.Format(@"SELECT seqstart as last_value, seqincrement as increment_by, seqmax as max_value, seqmin as min_value, seqcache as cache_value, seqcycle as is_cycled from pg_sequence
+                  GetSeqInformationCommand.CommandText = string.Format(@"SELECT (SELECT last_value FROM {2}) as last_value, seqincrement as increment_by, seqmax as max_value, seqmin as min_value, seqcache as cache_value, seqcycle as is_cycled from pg_sequence
                                                 JOIN pg_class cl ON cl.oid=seqrelid
-                                                JOIN pg_namespace na ON na.oid=cl.relnamespace where na.nspname like '{0}' AND cl.relname like '{1}'", EscapeLiteral(nspName), EscapeLiteral(seqName));
+                                                JOIN pg_namespace na ON na.oid=cl.relnamespace where na.nspname like '{0}' AND cl.relname like '{1}'", EscapeLiteral(nspName), EscapeLiteral(seqName), lcNspName + "." + lcSeqName);
 
                 using (PgSqlDataReader readerp = GetSeqInformationCommand.ExecuteDataReader())
                 {
@@ -871,8 +871,7 @@ order by depCount desc", EscapeLiteral(sch));
                   writer.Write(string.Format("\n MAXVALUE {0}", maxValue));
                 if (cacheValue != 1) writer.Write(string.Format("\n CACHE {0}", cacheValue));
                 // The sequence is recreated to start one step after the value read. For example,
-                // last_value 41 gives START 42. On servers from 10.00 on, the value read is
-                // seqstart rather than the current position.
+                // last_value 41 gives START 42.
                 writer.Write(string.Format("\n START {0}", ++last_value));
                 if (isCycled) writer.Write("\n CYCLE");
                 writer.Write(";\n");
@@ -924,6 +923,7 @@ order by depCount desc", EscapeLiteral(sch));
           }
           catch
           {
+            throw;
           }
 
           continue;
@@ -1148,10 +1148,12 @@ WHERE l.lanispl";
                                  LEFT JOIN pg_constraint con ON con.contypid = t.oid
                                  WHERE t.typtype = 'd'
                                  AND NOT (n.nspname IN ('information_schema') OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_%", Connection) + @"
-                                 OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_temp_%%", Connection) + @") AND n.nspname " + pattern;
+                                 OR n.nspname LIKE " + PgSqlUtils.FormatObjectNameLikePattern("pg_temp_%%", Connection) + @") AND n.nspname " + pattern + @"
+                                 ORDER BY n.nspname, t.typname";
 
         using (PgSqlDataReader reader = command.ExecuteDataReader())
         {
+          string lastDomain = null;
           while (reader.Read())
           {
             string typName = reader.GetString(reader.GetOrdinal("typname"));
@@ -1183,6 +1185,16 @@ WHERE l.lanispl";
               typOwner = PgSqlUtils.QuoteIfNeed(typOwner);
               constraintName = PgSqlUtils.QuoteIfNeed(constraintName);
             }
+
+            // Further constraint rows of the same domain are added to the domain already written.
+            string domainKey = typSchema + "." + typName;
+            if (domainKey == lastDomain)
+            {
+              if (!string.IsNullOrEmpty(constraintName) && !string.IsNullOrEmpty(constraintDef))
+                writer.Write("ALTER DOMAIN {0} ADD CONSTRAINT {1} {2};\n", domainKey, constraintName, constraintDef);
+              continue;
+            }
+            lastDomain = domainKey;
 
             writer.Write("\nCREATE DOMAIN {0}.{1}", typSchema, typName);
             writer.Write("\n  AS {0}{1}", typBaseTypeName, ConstructDataModifier(typBaseType, typtypmod));
@@ -1437,17 +1449,18 @@ WHERE l.lanispl";
               nspname = PgSqlUtils.QuoteIfNeed(nspname);
 
               // pg_get_triggerdef omits the schema of the table and function when it is on the
-              // search path. The schema is inserted after " ON " and " EXECUTE PROCEDURE " so the
-              // trigger restores into the right schema.
+              // search path. The schema is inserted after " ON " and " EXECUTE PROCEDURE " (or
+              // " EXECUTE FUNCTION ") so the trigger restores into the right schema.
               if (!def.Contains(@" ON " + nspname + "."))
               {
                 int i = def.IndexOf(" ON ");
                 def = def.Insert(i + " ON ".Length, nspname + ".");
               }
-              if (!def.Contains(@" EXECUTE PROCEDURE " + nspname + "."))
+              string execKeyword = def.Contains(" EXECUTE FUNCTION ") ? " EXECUTE FUNCTION " : " EXECUTE PROCEDURE ";
+              if (!def.Contains(execKeyword + nspname + "."))
               {
-                int i = def.IndexOf(" EXECUTE PROCEDURE ");
-                def = def.Insert(i + " EXECUTE PROCEDURE ".Length, nspname + ".");
+                int i = def.IndexOf(execKeyword);
+                def = def.Insert(i + execKeyword.Length, nspname + ".");
               }
 
               writer.Write(def + ";\n");
@@ -1579,9 +1592,9 @@ WHERE l.lanispl";
     {
       foreach (KeyValuePair<string, string> schema in schemas)
       {
-        // System schemas and those whose names start with "public" are not created, since they
-        // already exist on a fresh database.
-        if (schema.Key != "information_schema" && !schema.Key.StartsWith("pg_") && !schema.Key.StartsWith("pg_temp_") && !schema.Key.StartsWith("public"))
+        // System schemas and the public schema are not created, since they already exist on a
+        // fresh database.
+        if (schema.Key != "information_schema" && !schema.Key.StartsWith("pg_") && !schema.Key.StartsWith("pg_temp_") && schema.Key != "public")
           WriteSchema(schema.Key, schema.Value, writer);
       }
     }
@@ -1652,6 +1665,7 @@ WHERE l.lanispl";
         }
         finally
         {
+          stream.Close();
           Connection.EndInternalTransaction();
         }
       }
@@ -1687,6 +1701,7 @@ WHERE l.lanispl";
       public string Schema;
       public bool HasOids;
       public string Description;
+      public string Tablespace;
       public TableInfo(string Name, string Schema, string Description = null, bool HasOids = false)
       {
         this.Name = Name;
@@ -1724,12 +1739,17 @@ WHERE l.lanispl";
 
       using(PgSqlCommand command = new PgSqlCommand(string.Empty, Connection))
       {
-        command.CommandText = "SELECT rel.relname as Name, ns.nspname as Schema, des.description, rel.relhasoids as HasOids FROM pg_class rel"
+        command.CommandText = "SELECT rel.relname as Name, ns.nspname as Schema, des.description, rel.relhasoids as HasOids, ts.spcname as Tablespace FROM pg_class rel"
           + " INNER JOIN pg_namespace ns ON relnamespace = ns.oid LEFT OUTER JOIN pg_description des ON des.objoid=rel.oid AND des.objsubid = 0"
+          + " LEFT OUTER JOIN pg_tablespace ts ON ts.oid = rel.reltablespace"
           + " WHERE relkind = 'r' AND ns.nspname='" + EscapeLiteral(schemaName) + "'";
         PgSqlDataReader reader = command.ExecuteDataReader();
         while(reader.Read())
-          tables.Add(new TableInfo(reader.GetString(0), reader.GetString(1), reader.GetString(2), reader.GetBoolean(3)));
+        {
+          TableInfo info = new TableInfo(reader.GetString(0), reader.GetString(1), reader.GetString(2), reader.GetBoolean(3));
+          info.Tablespace = reader.GetString(4);
+          tables.Add(info);
+        }
         reader.Close();
       }
       return tables.ToArray();
@@ -1896,9 +1916,9 @@ WHERE l.lanispl";
       if (tableDescription.HasOids)
         writer.Write(" WITH OIDS");
 
-      // The Schema field of TableInfo is written as the tablespace name here.
-      if (!string.IsNullOrEmpty(tableDescription.Schema) && _includeTablespaces)
-        writer.Write(string.Format(" TABLESPACE {0}", tableDescription.Schema));
+      // The Tablespace field of TableInfo is written as the tablespace name here.
+      if (!string.IsNullOrEmpty(tableDescription.Tablespace) && _includeTablespaces)
+        writer.Write(string.Format(" TABLESPACE {0}", QuoteNames ? PgSqlUtils.QuoteName(tableDescription.Tablespace) : PgSqlUtils.QuoteIfNeed(tableDescription.Tablespace)));
 
       writer.Write(";\n");
 
@@ -2048,7 +2068,7 @@ WHERE l.lanispl";
             }
             catch
             {
-              writer.Write("NULL");
+              throw;
             }
 
             // Every distinct non-null OID column value is remembered so that WriteLargeObjects can
@@ -2352,7 +2372,7 @@ WHERE l.lanispl";
           string lanName = reader.GetString(reader.GetOrdinal("lanname"));
 
           // IF EXISTS is only written for servers from 8.2 on, where it is accepted.
-          writer.Write("DROP PROCEDURAL {0} LANGUAGE {1};\n", (Connection.GetPlugin().ServerVersion.CompareTo("08.02") >= 0 ? "IF EXISTS" : ""), (QuoteNames ? PgSqlUtils.QuoteName(lanName) : PgSqlUtils.QuoteIfNeed(lanName)));
+          writer.Write("DROP PROCEDURAL LANGUAGE {0} {1};\n", (Connection.GetPlugin().ServerVersion.CompareTo("08.02") >= 0 ? "IF EXISTS" : ""), (QuoteNames ? PgSqlUtils.QuoteName(lanName) : PgSqlUtils.QuoteIfNeed(lanName)));
         }
       }
     }
@@ -2794,7 +2814,7 @@ WHERE l.lanispl";
       string nameAggregate = null;
       string inputTypename = null;
 
-      DataTable aggregates = Connection.GetSchema("aggregatefunctions", new string[] { null, Connection.Username });
+      DataTable aggregates = Connection.GetSchema("aggregatefunctions", new string[] { null, null, Connection.Username });
       foreach (DataRow row in aggregates.Rows)
       {
         nameAggregate = row["function"] as string;
