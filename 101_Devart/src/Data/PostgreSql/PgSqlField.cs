@@ -41,33 +41,32 @@ namespace Devart.Data.PostgreSql
 				throw new PgSqlException("FieldType == 0");
 
 			bool utf8 = encoding == Encoding.UTF8;
-			// The cache key is typeOID plus a band offset that encodes text or binary format,
-			// UTF-8 or not, and (for binary only) integer datetimes. Each band is 10000 wide, so a
-			// type OID of 10000 or more can collide with another band's entry; for example OID
-			// 10001 in band 0 and OID 1 in band 10000 share key 10001.
+			// The band offset encodes text or binary format, UTF-8 or not, and (for binary only)
+			// integer datetimes. The cache key keeps typeOID and the band apart, so no type OID can
+			// collide with another band's entry.
 			int keyOffset = textFormat ? utf8 ? 50000 : 40000 : (utf8 ? (integerDatetimes ? 30000 : 20000) : (integerDatetimes ? 10000 : 0));
+			string key = typeOID + ":" + keyOffset + ":" + hexEncoded + ":" + useDateTimeOffset + ":" + reverseByteOrder;
 			// The lock guards both the lookup and the Add, so two threads cannot each build a
 			// field for the same key and have the second Add throw on a duplicate key.
 			lock (smDict)
 			{
 				PgSqlField result = null;
-				// The key leaves out hexEncoded and useDateTimeOffset, so a cached field keeps the
-				// values it was built with even when a later connection differs in those settings.
-				result = (PgSqlField)smDict[typeOID + keyOffset];
-				if (result == null)
+				// The key includes hexEncoded, useDateTimeOffset and reverseByteOrder, and an entry
+				// built for another connection is replaced rather than changed.
+				result = (PgSqlField)smDict[key];
+				if (result == null || result.Connection != conn)
 				{
 					if (textFormat)
 						result = new PgSqlField(conn, type, typeOID, textFormat, encoding, hexEncoded, useDateTimeOffset, reverseByteOrder);
 					else
 						result = new PgSqlBinaryValueReader(conn, type, typeOID, encoding, integerDatetimes, hexEncoded, useDateTimeOffset, reverseByteOrder);
 
-					smDict.Add(typeOID + keyOffset, result);
+					smDict[key] = result;
 				}
 				else
 				{
-					// A cached instance is shared, so Connection and ReverseByteOrder are
-					// overwritten on every reuse; a caller holding the field sees the values of
-					// whichever connection asked for it last.
+					// A cached instance is reused only by the connection it was built for, so
+					// these assignments keep the values it already holds.
 					result.Connection = conn;
 					result.ReverseByteOrder = reverseByteOrder;
 				}
@@ -1307,10 +1306,10 @@ namespace Devart.Data.PostgreSql
 			// offset; for example timeZone -3600 gives +01:00.
 			if (timeZone != int.MaxValue)
 				return new DateTimeOffset(2000, 1, resDay, arrayDateTime[0], arrayDateTime[1], arrayDateTime[2],
-					(int)seconds, new TimeSpan(0, 0, -1 * timeZone));
+					(int)(seconds * 1000), new TimeSpan(0, 0, -1 * timeZone));
 			else
 				return new DateTime(2000, 1, resDay, arrayDateTime[0], arrayDateTime[1], arrayDateTime[2],
-					(int)seconds);
+					(int)(seconds * 1000));
 		}
 
 		protected virtual PgSqlInterval ParseInterval(byte[] bytes, int offset, int count)
@@ -1367,15 +1366,14 @@ namespace Devart.Data.PostgreSql
 		/// <summary>
 		/// Builds the amount from the digits alone and then divides by 100, so the text must always
 		/// carry exactly two fraction digits. "$1,234.56" gives 123456/100 = 1234.56, but "$5"
-		/// gives 0.05. Any '-' anywhere makes it negative. The int accumulator overflows silently
-		/// past about 21 million dollars.
+		/// gives 0.05. Any '-' anywhere makes it negative. The amount is accumulated as a decimal.
 		/// </summary>
 		protected virtual decimal ParseMoney(byte[] bytes, int offset, int count)
 		{
 			string value = GetRawText(bytes, offset, count);
 
 			bool sign = false;
-			int money = 0;
+			decimal money = 0;
 			foreach (char ch in value.ToCharArray())
 				if (ch == '-')
 					sign = true;
