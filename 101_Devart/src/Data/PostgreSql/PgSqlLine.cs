@@ -105,11 +105,15 @@ namespace Devart.Data.PostgreSql
 				PgSqlPoint first = PgSqlPoint.a(value, ref num);
 				num = value.IndexOf(",", num) + 1;
 				PgSqlPoint second = PgSqlPoint.a(value, ref num);
-				// The two-point form is scaled so that B is -1. For example, (0,0),(1,2) gives
+				// The two-point form is scaled so that B is -1, or A is -1 for a vertical line. For example, (0,0),(1,2) gives
 				// A=2, B=-1, C=0, because 2x - y = 0 holds at both points.
 				double num2 = first.b() - second.b();
 				double num3 = second.a() - first.a();
 				double num4 = (first.a() - second.a()) * first.b() + (second.b() - first.b()) * first.a();
+				if (num3 == 0.0)
+				{
+					return new PgSqlLine(-1.0, 0.0, first.a());
+				}
 				return new PgSqlLine(-1.0 * (num2 / num3), -1.0 * (num3 / num3), -1.0 * (num4 / num3));
 			}
 			value = value.TrimStart(new char[]{'{'}).TrimEnd(new char[]{'}'});
