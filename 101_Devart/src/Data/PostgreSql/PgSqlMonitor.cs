@@ -41,10 +41,13 @@ namespace Devart.Data.PostgreSql
 
                 // A key is the name plus both handlers, so the same alerter subscribing twice to a
                 // name is ignored, while different alerters each get an entry.
-                if (this.FHashTable.ContainsKey(notification))
-                    continue;
+                lock (this.FHashTable.SyncRoot)
+                {
+                    if (this.FHashTable.ContainsKey(notification))
+                        continue;
 
-                this.FHashTable.Add(notification, null);
+                    this.FHashTable.Add(notification, null);
+                }
 
                 this.AddMonitorNotification(notification.Text);
             }
@@ -57,12 +60,15 @@ namespace Devart.Data.PostgreSql
                 PoolKey objNotification = new PoolKey(AlertNames[Lv1], handler_Notification, handler_Error);
                 if (FHashTable.ContainsKey(objNotification))
                 {
-                    FHashTable.Remove(objNotification);
                     StringComparison strComp = StringComparison.InvariantCulture;
                     int Count = 0;
-                    foreach (object hashCont in FHashTable.Keys)
-                        if (String.Compare(((PoolKey)hashCont).Text, objNotification.Text, strComp) == 0)
-                            Count++;
+                    lock (FHashTable.SyncRoot)
+                    {
+                        FHashTable.Remove(objNotification);
+                        foreach (object hashCont in FHashTable.Keys)
+                            if (String.Compare(((PoolKey)hashCont).Text, objNotification.Text, strComp) == 0)
+                                Count++;
+                    }
                     // UNLISTEN is sent only when no other subscriber still uses that channel name.
                     if (Count < 1) 
                         this.RemoveMoniorNotification(objNotification.Text);
@@ -99,8 +105,8 @@ namespace Devart.Data.PostgreSql
             finally
             {
                 Monitor.Exit(this.FProtocol);
+                this.fManualEvent.Set();
             }
-            this.fManualEvent.Set();
         }
 
         private void RemoveMoniorNotification(string AlertName)
@@ -123,6 +129,16 @@ namespace Devart.Data.PostgreSql
                 Monitor.Exit(this.FProtocol);
             }
             this.fManualEvent.Set();
+        }
+
+        private PoolKey[] GetKeysSnapshot()
+        {
+            lock (this.FHashTable.SyncRoot)
+            {
+                PoolKey[] keys = new PoolKey[this.FHashTable.Count];
+                this.FHashTable.Keys.CopyTo(keys, 0);
+                return keys;
+            }
         }
 
         private void StartNotificationThread()
@@ -184,7 +200,7 @@ namespace Devart.Data.PostgreSql
 
                     // Every subscriber's error handler sees the same args; if any sets Handled the
                     // listener stops, unless it is already stopping.
-                    foreach (PoolKey objConnectionHandler in FHashTable.Keys)
+                    foreach (PoolKey objConnectionHandler in this.GetKeysSnapshot())
                     {
                         objConnectionHandler.Scope(this.FConnection, lostException);
                         isLost |= lostException.Handled;
@@ -205,7 +221,7 @@ namespace Devart.Data.PostgreSql
 
             // Dispatched on the listener thread to every subscriber whose channel name matches
             // exactly, case-sensitive under invariant culture.
-            foreach (PoolKey notificationAlerter in FHashTable.Keys)
+            foreach (PoolKey notificationAlerter in this.GetKeysSnapshot())
             {
                 StringComparison strComp = StringComparison.InvariantCulture;
                 if (String.Compare(notificationAlerter.Text, Notification.Channel, strComp) == 0)
