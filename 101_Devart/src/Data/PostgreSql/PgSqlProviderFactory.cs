@@ -123,9 +123,16 @@ namespace Devart.Data.PostgreSql
 				Assembly providerAssembly = null;
 				foreach (string efVersion in efVersions)
 				{
-					// Assembly.Load throws when the assembly cannot be found, so a miss on the
-					// first name stops the loop before the second one is tried.
-					providerAssembly = Assembly.Load(string.Format(strAssemblyLocation, efVersion));
+					// Assembly.Load throws when the assembly cannot be found; that miss is caught
+					// so the next name is still tried.
+					try
+					{
+						providerAssembly = Assembly.Load(string.Format(strAssemblyLocation, efVersion));
+					}
+					catch (System.IO.FileNotFoundException)
+					{
+						providerAssembly = null;
+					}
 					if (providerAssembly != null)
 						break;
 				}
