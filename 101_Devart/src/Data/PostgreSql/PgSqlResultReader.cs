@@ -213,9 +213,9 @@ namespace Devart.Data.PostgreSql
 
         public bool IsNullField ( int row ,  int column ) { if ( this.UsesColumnPairs (  ) ) {
                     int pairIndex = row * 2;
-                    // A zero length in the pair layout means NULL, so empty non-null values cannot
+                    // A negative length in the pair layout means NULL, so empty non-null values can
                     // be told apart from NULL in this mode.
-                    return ( ( int[] ) rowValues[ pairIndex ] )[ column + columnCount ] == 0; } return rowValues[ row * columnCount + column ] == null; }
+                    return ( ( int[] ) rowValues[ pairIndex ] )[ column + columnCount ] < 0; } return rowValues[ row * columnCount + column ] == null; }
 
         /// <summary>
         /// Converts a single buffered result whose every column is a cursor reference into a list
@@ -309,7 +309,7 @@ namespace Devart.Data.PostgreSql
                 if ( target != null ) { read = byteSource.a ( target , index , count );
                     count -= read;
                     index += read;
-                    total += read; } else count -= byteSource.d ( count );
+                    total += read; } else { read = byteSource.d ( count ); count -= read; total += read; }
 
                 next =  count > 0 && byteSource.h (  ) > 0; } return total; }
 
@@ -325,7 +325,7 @@ namespace Devart.Data.PostgreSql
                 bool more = true; bool next; for (  ; more ; more = next ) {
                     byteSource.c ( 5 );
                     start = byteSource.f (  ); read = this.Protocol (  ) . ReadBuffered ( byteSource.d (  ) , start , byteSource.g (  ) - start , out received );
-                    byteSource.a ( 0 , start + read ); total += PgSqlUtils.EscapedBinaryStringToBytes ( byteSource , null , 0 , count ); skipped = skipped + ( byteSource.f (  ) - byteSource.b (  ) ); next =
+                    byteSource.a ( 0 , start + read ); total += PgSqlUtils.EscapedBinaryStringToBytes ( byteSource , null , 0 , count - total ); skipped = skipped + ( byteSource.f (  ) - byteSource.b (  ) ); next =
                         total < count && received > 0; }
             } return total; }
 
@@ -368,7 +368,7 @@ namespace Devart.Data.PostgreSql
             byte[] values = new byte[ data.Length - count * 4 ];
             int source = 0;
             // Lengths of zero or below leave the start at 0 and copy nothing; IsNullField reads a
-            // zero length as NULL.
+            // negative length as NULL.
             int destination = 0; for ( int i = 0; i < count; i++ ) { int length = PgSqlBinaryValueReader.ReadBigEndianInt32 ( data , source ); positions[ i + count ] = length; source += 4; if ( length > 0 ) { System.Buffer.BlockCopy ( data , source , values , destination , length ); positions[ i ] =
                         destination; source += length; destination += length; } }
             target . Add ( positions );
