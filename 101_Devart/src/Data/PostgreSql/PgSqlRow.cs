@@ -51,16 +51,16 @@ namespace Devart.Data.PostgreSql
             if (false == obj is Devart.Data.PostgreSql.PgSqlRow) return false;
             Devart.Data.PostgreSql.PgSqlRow other = (Devart.Data.PostgreSql.PgSqlRow)obj;
             if (other.Descriptor != this.Descriptor) return false;
-            // Only as many columns as this row has stored values are compared, so columns never
-            // touched here are not checked on the other row.
-            for (int i = 0; i < this.values.Count; i++) if (false == this[i].Equals(other[i])) return false;
+            // Every column of the descriptor is compared, reading the stored values without
+            // registering missing ones.
+            for (int i = 0; i < this.descriptor.Columns.Count; i++) if (false == object.Equals(PgSqlUtils.PgSqlValueToValue(this.values[this.descriptor.Columns[i]]), PgSqlUtils.PgSqlValueToValue(other.values[this.descriptor.Columns[i]]))) return false;
             return true;
         }
 
         public override int GetHashCode()
         {
-            // Hash comes from the base object while Equals compares descriptor and values.
-            return base.GetHashCode();
+            // Hash comes from the descriptor, which rows that compare equal always share.
+            return this.descriptor.GetHashCode();
         }
 
         public object this[string name]
@@ -91,8 +91,7 @@ namespace Devart.Data.PostgreSql
         {
             get
             {
-                // Reading a missing column registers it with a null value, which raises the stored
-                // value count used by Equals.
+                // Reading a missing column registers it with a null value.
                 object value = this.values[column];
                 if (false == this.values.Contains(column)) this.values.Add(column, null);
                 return PgSqlUtils.PgSqlValueToValue(value);
@@ -140,6 +139,7 @@ namespace Devart.Data.PostgreSql
 
         public void ClearValues()
         {
+            this.isModified = true;
             this.values.Clear();
         }
 
@@ -321,7 +321,7 @@ namespace Devart.Data.PostgreSql
             for (; position < descriptor.Columns.Count; position++)
             {
                 column = descriptor.Columns[position];
-                if (starts[position] != ends[position])
+                if (position < starts.Length && starts[position] != ends[position])
                 {
                     int fieldEnd = ends[position];
                     int fieldStart = starts[position];
@@ -329,6 +329,7 @@ namespace Devart.Data.PostgreSql
                     // then matching single quotes are stripped from both ends together.
                     int skipped = CountRepeated(data, fieldStart, fieldEnd, (byte)32, false);
                     fieldStart = fieldStart + skipped;
+                    int trimmedStart = fieldStart;
                     if (fieldStart != fieldEnd)
                     {
                         skipped = CountRepeated(data, fieldStart, fieldEnd, (byte)32, true);
@@ -341,8 +342,8 @@ namespace Devart.Data.PostgreSql
                         fieldEnd = fieldEnd - skipped;
                     }
                     end = fieldEnd - fieldStart;
-                    // An unquoted or quoted literal NULL both become a database null.
-                    if (encoding.GetString(data, fieldStart, end) == "NULL") row[column] = null;
+                    // An unquoted literal NULL becomes a database null; a quoted one stays text.
+                    if (fieldStart == trimmedStart && encoding.GetString(data, fieldStart, end) == "NULL") row[column] = null;
                     else
                     {
                         // Server format flags default to false unless the connection is a live
@@ -373,7 +374,7 @@ namespace Devart.Data.PostgreSql
             // The third argument is the exclusive end index, but it is used here as a length.
             int last = start + length - 1;
             int count = 0;
-            for (int i = start; i <= last; i++)
+            for (int i = start; i < last - i; i++)
             {
                 if (data[i] != symbol || data[last - i] != symbol)
                 {
@@ -439,9 +440,8 @@ namespace Devart.Data.PostgreSql
                 value = this[column];
                 if (value is string)
                 {
-                    // Strings are unquoted before conversion so quoted names are not sent with
-                    // their quotes.
-                    value = PgSqlUtils.UnQuoteName(value.ToString());
+                    // Strings are passed to the conversion as they are, quotes included.
+                    value = value.ToString();
                 }
 
                 buffers[i] = PgSqlUtils.ParamValueToBytes(this.connection.InternalConnection.NormalizedVersion, encoding, column.PgType, value, column.Oid, this.connection.GetInternalConnection().IntegerDatetimes);
@@ -518,9 +518,9 @@ namespace Devart.Data.PostgreSql
                     }
                     else if (PgSqlUtils.IsTextTypes(column.PgType))
                     {
-                        // Text is quoted when empty, so it is not read as null, or when it holds a
-                        // character that has meaning in composite or array syntax.
-                        if (text == string.Empty ||
+                        // Text is quoted when empty or the word NULL, so it is not read as null, or
+                        // when it holds a character that has meaning in composite or array syntax.
+                        if (text == string.Empty || text == "NULL" ||
                             text.IndexOfAny(new char[] { '{', '}', ',', '\"', ' ', '(', ')' }) != -1)
                         {
                             text = text.Replace("\"", "\"\"");
