@@ -32,8 +32,8 @@ namespace Devart.Data.PostgreSql
             if (defaultValueAttribute == null)
                 return false;
             // Reset is offered only when a DefaultValue attribute exists and the current value
-            // already equals that default.
-            return defaultValueAttribute.Value.Equals(GetValue(component));
+            // differs from that default.
+            return !defaultValueAttribute.Value.Equals(GetValue(component));
         }
 
         public override object GetValue(object component)
@@ -527,7 +527,7 @@ namespace Devart.Data.PostgreSql
 
         /// <summary>
         /// The data row is updated and refreshed before the edit copy is merged back, so the merge
-        /// lands on the current stored value.
+        /// lands on the current stored value; a scalar value is written to the row after the merge.
         /// </summary>
         private void ApplyEditCache()
         {
@@ -549,6 +549,8 @@ namespace Devart.Data.PostgreSql
                 value = ((ICloneable)newValue).Clone();
             else
                 value = newValue;
+            if (objectEx == null)
+                MakeModifiedObjectTree();
 
             try
             {
