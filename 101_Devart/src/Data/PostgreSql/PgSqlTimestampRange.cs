@@ -14,7 +14,7 @@ namespace Devart.Data.PostgreSql
       Zero = new PgSqlTimestampRange(PgSqlTimeStamp.MinValue, PgSqlTimeStamp.MinValue);
     }
     public PgSqlTimestampRange(PgSqlTimeStamp lower, PgSqlTimeStamp upper)
-      : this(lower, true, upper, true)
+      : this(lower, true, upper, false)
     {
     }
     /// <summary>
