@@ -14,7 +14,7 @@ namespace Devart.Data.PostgreSql
       Zero = new PgSqlTimestampTzRange(PgSqlTimeStamp.MinValue, PgSqlTimeStamp.MinValue);
     }
     public PgSqlTimestampTzRange(PgSqlTimeStamp lower, PgSqlTimeStamp upper)
-      : this(lower, true, upper, true)
+      : this(lower, true, upper, false)
     {
     }
     /// <summary>
