@@ -1024,9 +1024,8 @@ namespace Devart.Data.PostgreSql
 			else if (type == typeof(BitArray))
 			{
 				BitArray bitarr = (BitArray)value;
-				// This allocates 4 bytes per bit, which is more than CopyTo needs, and the extra
-				// bytes stay zero.
-				byte[] vals = new byte[bitarr.Length * 4];
+				// This allocates one byte per eight bits, rounded up, which is what CopyTo needs.
+				byte[] vals = new byte[(bitarr.Length + 7) / 8];
 				CopyBitArray(bitarr, vals, 0);
 				return vals;
 			}
@@ -1506,7 +1505,7 @@ namespace Devart.Data.PostgreSql
 				case 790: // type money
 					// A leading '$' is removed before parsing money.
 					if (value is string && ((string)value).Trim().StartsWith("$"))
-						return Convert.ToDecimal(((string)value).Trim().Substring(1, ((string)value).Length - 1), CultureInfo.InvariantCulture);
+						return Convert.ToDecimal(((string)value).Trim().Substring(1), CultureInfo.InvariantCulture);
 					else
 						return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
 				case 16: // type bool
@@ -2425,7 +2424,7 @@ namespace Devart.Data.PostgreSql
 						decimal decimalVal = 0;
 						if (val is string)
 							if (((string)val).Trim().StartsWith("$"))
-								decimalVal = Convert.ToDecimal(((string)val).Trim().Substring(1, ((string)val).Length - 1), CultureInfo.InvariantCulture);
+								decimalVal = Convert.ToDecimal(((string)val).Trim().Substring(1), CultureInfo.InvariantCulture);
 							else
 								decimalVal = Convert.ToDecimal(((string)val).Trim(), CultureInfo.InvariantCulture);
 						else
@@ -3243,7 +3242,7 @@ namespace Devart.Data.PostgreSql
 						if (val != null && val is string)
 						{
 							if (((string)val).Trim().StartsWith("$"))
-								val = ((string)val).Trim().Substring(1, ((string)val).Length - 1);
+								val = ((string)val).Trim().Substring(1);
 							valMon = Convert.ToDecimal((string)val, CultureInfo.InvariantCulture);
 						}
 						else
@@ -3750,6 +3749,8 @@ namespace Devart.Data.PostgreSql
 									// "26:00:00" gives 1 day and 2 hours.
 									if (delimetrs == 0 && u >= 24)
 									{
+										if (days == int.MinValue)
+											days = 0;
 										days += u / 24;
 										u = u % 24;
 									}
