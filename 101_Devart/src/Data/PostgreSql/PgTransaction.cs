@@ -150,27 +150,33 @@ namespace Devart.Data.PostgreSql
     {
       CheckDisposed();
       ConnectionStringHelper.CheckTransactionNeed(connection);
-      PgSqlCommand command = new PgSqlCommand("SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection);
-      command.CommandTimeout = 0;
-      command.ExecuteNonQuery();
+      using (PgSqlCommand command = new PgSqlCommand("SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection))
+      {
+        command.CommandTimeout = 0;
+        command.ExecuteNonQuery();
+      }
     }
 
     public void RollbackToSavepoint(string savepointName)
     {
       CheckDisposed();
       ConnectionStringHelper.CheckTransactionNeed(connection);
-      PgSqlCommand command = new PgSqlCommand("ROLLBACK TO SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection);
-      command.CommandTimeout = 0;
-      command.ExecuteNonQuery();
+      using (PgSqlCommand command = new PgSqlCommand("ROLLBACK TO SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection))
+      {
+        command.CommandTimeout = 0;
+        command.ExecuteNonQuery();
+      }
     }
 
     public void ReleaseSavepoint(string savepointName)
     {
       CheckDisposed();
       ConnectionStringHelper.CheckTransactionNeed(connection);
-      PgSqlCommand command = new PgSqlCommand("RELEASE SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection);
-      command.CommandTimeout = 0;
-      command.ExecuteNonQuery();
+      using (PgSqlCommand command = new PgSqlCommand("RELEASE SAVEPOINT " + PgSqlUtils.QuoteIfNeed(savepointName), connection))
+      {
+        command.CommandTimeout = 0;
+        command.ExecuteNonQuery();
+      }
     }
 
     protected override DbConnection DbConnection
