@@ -240,6 +240,11 @@ namespace Devart.Data.PostgreSql
                 query.Remove(query.Length - 1, 1);
             }
 
+            if (this.HavingText != null && this.HavingText.Length != 0)
+            {
+                query.Append(" HAVING " + this.HavingText);
+            }
+
             if (this.OrderBy().Count > 0)
             {
                 query.Append(" ORDER BY ");
