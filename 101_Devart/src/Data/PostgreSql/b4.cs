@@ -174,6 +174,7 @@ internal abstract class ProtocolHandler {
       {
         if (ex is PgSqlException)
         {
+          stream.Reset();
           if (certificateOptions != null)
             stream = new PacketStream(host, port, timeout, null, certificateOptions, CertificateValidator, ClientCertificateSelector, log, sendTimeout, receiveSocketBufferSize);
           else if (clientInfo.GetSslMode() == SslMode.Require || clientInfo.GetSslMode() == SslMode.Prefer)
@@ -191,6 +192,7 @@ internal abstract class ProtocolHandler {
         if (certificateOptions == null && clientInfo.GetSslMode() != SslMode.Disable) {
           if (clientInfo.GetSslMode() == SslMode.Allow) {
             // If the server supports SSL, retry the connection
+            stream.Reset();
             stream = new PacketStream(host, port, timeout, clientInfo, null, null, null, log, sendTimeout, receiveSocketBufferSize);
             try {
               SendStartupPacket(database, userName);
@@ -202,6 +204,7 @@ internal abstract class ProtocolHandler {
           }
           else if (clientInfo.GetSslMode() == SslMode.Prefer) {
             // If not, retry the connection without SSL
+            stream.Reset();
             stream = new PacketStream(host, port, timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
             SendStartupPacket(database, userName);
             Authenticate(userName, password, integratedSecurity);
