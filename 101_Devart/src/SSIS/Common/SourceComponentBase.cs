@@ -230,6 +230,8 @@ namespace Devart.SSIS.Common
 		public override void PostExecute()
 		{
 			base.PostExecute();
+			if (cmd != null)
+				cmd.Dispose();
 			cmd = null;
 			metaData = null;
 		}
