@@ -37,6 +37,7 @@ namespace Devart.SSIS.Redshift.Design
 		private AmazonS3BucketRegion _s3BucketRegion;
 
 		private string _dataChangeStamp = "";
+		private string _schemaChangeStamp = "";
 		private RedshiftComponent _component;
 
 		public RedshiftConnectionManagerEditor(ConnectionManager connectionManager, RedshiftComponent component)
@@ -173,7 +174,7 @@ namespace Devart.SSIS.Redshift.Design
 
 		private void cbSchema_DropDown(object sender, EventArgs e)
 		{
-			if (!ConnectionStringHelper.AreEqual(_dataChangeStamp, _connectionStringBuilder.ConnectionString))
+			if (!ConnectionStringHelper.AreEqual(_schemaChangeStamp, _connectionStringBuilder.ConnectionString))
 				InitSchemaCombo();
 		}
 
@@ -238,7 +239,7 @@ namespace Devart.SSIS.Redshift.Design
 
 		private void InitSchemaCombo()  // Have the specified combo box list all the schmas known to the specified server.
 		{
-			_dataChangeStamp = _connectionStringBuilder.ConnectionString;
+			_schemaChangeStamp = _connectionStringBuilder.ConnectionString;
 
 			cbSchema.Items.Clear();
 			try
