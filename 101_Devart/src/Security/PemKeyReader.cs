@@ -23,6 +23,8 @@ namespace Devart.Security {
       string type = "";
       byte[] encodedKey = null;
       PemKeyReader.ParsePem(data, ref type, ref encodedKey);
+      if (type != PrivateKey && type != RSAPrivateKey)
+        throw new System.Exception("Invalid PK Encoded type.");
 
       long pos = 0;
 
@@ -150,8 +152,8 @@ namespace Devart.Security {
         else
           throw new Exception("Invalid character in IV string.");
 
-        // The odd-index character fills the high nibble, so "1A" gives 0xA1 rather than 0x1A.
-        outputIV[i / 2] |= (byte)(val << ((i & 1) == 1 ? 4 : 0));
+        // The even-index character fills the high nibble, so "1A" gives 0x1A.
+        outputIV[i / 2] |= (byte)(val << ((i & 1) == 0 ? 4 : 0));
       }
       return outputIV;
     }
