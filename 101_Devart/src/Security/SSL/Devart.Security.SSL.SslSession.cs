@@ -34,7 +34,8 @@ namespace Devart.Security.SSL
       if (this.GetCurrentStream() == null)
       {
         // Made with ownsSocket false, so closing the stream leaves the socket to Disconnect.
-        this.SetStream(new SocketStream(this.GetSocket(), false));
+        if (!this.IsClosing() && this.GetSocket().n())
+          this.SetStream(new SocketStream(this.GetSocket(), false));
       }
       else
       {
