@@ -145,6 +145,7 @@ namespace Devart.Security.SSL
 					if (numBytes == 0) 
 					{
 						hasPriorityData = true;
+						if (userWriteRequest != null && userWriteRequest.f != null && !userWriteRequest.f.IsCompleted) userWriteRequest.f.dwb(null);
 						return;
 					}
 
@@ -251,7 +252,11 @@ namespace Devart.Security.SSL
 		protected AsyncWriteResult EnqueueWrite(byte[] buffer, int offset, int count, AsyncWriteResult result, AsyncWriteMode mode)
 		{
 			int position = sendQueue.Count;
-			if (mode == AsyncWriteMode.InternalUse) position = 0;
+			if (mode == AsyncWriteMode.InternalUse)
+			{
+				position = 0;
+				while (position < sendQueue.Count && ((ai)sendQueue[position]).g == AsyncWriteMode.InternalUse) position++;
+			}
 			ai writeRequest = new ai(buffer, offset, count, result, mode);
 			sendQueue.Insert(position, writeRequest);
 
@@ -485,6 +490,7 @@ namespace Devart.Security.SSL
 				for (int i = 0; i < sendQueue.Count; i++)
 				{
 					currentWrite = (ai)sendQueue[i];
+					if (currentWrite.f == null) continue;
 					completedSendQueue.Add(currentWrite);
 					currentWrite.f.dwb(exception);
 				}
@@ -596,10 +602,10 @@ namespace Devart.Security.SSL
 			{
 				if (asyncResultShutdown == null) return null;
 				ar = asyncResultShutdown;
-				asyncResultShutdown = null;
 			}
 
 			if (!ar.IsCompleted) ar.AsyncWaitHandle.WaitOne();
+			lock (this) if (asyncResultShutdown == ar) asyncResultShutdown = null;
 			return ar;
 		}
 
