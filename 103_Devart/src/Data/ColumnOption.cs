@@ -48,7 +48,9 @@ namespace Devart.Data {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                return (((this.GetName() != null ? this.GetName().GetHashCode() : 0) * 397) ^ (this.GetValue() != null ? this.GetValue().GetHashCode() : 0)) * 397 ^ this.GetIsDefault().GetHashCode();
+            }
         }
 
         public void Read(BinaryReader reader) {
