@@ -160,17 +160,18 @@ namespace Devart.Data
 
     /// <summary>
     /// Escapes each chunk on its own and joins the results, so any input length is accepted. A
-    /// length that is an exact multiple of the chunk size adds an empty last chunk, which escapes
-    /// to nothing.
+    /// chunk never ends between the two halves of a surrogate pair.
     /// </summary>
     public static string EscapeUriDataChunked(string value)
     {
       StringBuilder result = new StringBuilder();
-      int chunks = value.Length / UriChunkSize;
-      for (int i = 0; i <= chunks; i++)
+      for (int start = 0; start < value.Length; )
       {
-        string chunk = i < chunks ? value.Substring(UriChunkSize * i, UriChunkSize) : value.Substring(UriChunkSize * i);
-        result.Append(Uri.EscapeDataString(chunk));
+        int length = Math.Min(UriChunkSize, value.Length - start);
+        if (length < value.Length - start && char.IsHighSurrogate(value[start + length - 1]))
+          length--;
+        result.Append(Uri.EscapeDataString(value.Substring(start, length)));
+        start += length;
       }
       return result.ToString();
     }
@@ -178,11 +179,24 @@ namespace Devart.Data
     public static string UnescapeUriDataChunked(string value)
     {
       StringBuilder result = new StringBuilder();
-      int chunks = value.Length / UriChunkSize;
-      for (int i = 0; i <= chunks; i++)
+      for (int start = 0; start < value.Length; )
       {
-        string chunk = i < chunks ? value.Substring(UriChunkSize * i, UriChunkSize) : value.Substring(UriChunkSize * i);
-        result.Append(Uri.UnescapeDataString(chunk));
+        int length = Math.Min(UriChunkSize, value.Length - start);
+        if (length < value.Length - start)
+        {
+          // The cut moves back to the '%' of an escape it would split, and then past each escaped
+          // UTF-8 continuation byte, so no escape or escaped multi-byte character is split.
+          int end = start + length;
+          if (end - 1 > start && value[end - 1] == '%')
+            end -= 1;
+          else if (end - 2 > start && value[end - 2] == '%')
+            end -= 2;
+          while (end - 3 > start && value[end] == '%' && end + 1 < value.Length && "89ABab".IndexOf(value[end + 1]) >= 0 && value[end - 3] == '%')
+            end -= 3;
+          length = end - start;
+        }
+        result.Append(Uri.UnescapeDataString(value.Substring(start, length)));
+        start += length;
       }
       return result.ToString();
     }
@@ -229,15 +243,15 @@ namespace Devart.Data
         {
           string baseUrl;
           if (uri.AbsolutePath.IndexOf(pathMarker) > -1)
-            baseUrl = uri.Scheme + "://" + uri.Host + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(pathMarker));
+            baseUrl = uri.Scheme + "://" + uri.Authority + uri.AbsolutePath.Substring(0, uri.AbsolutePath.IndexOf(pathMarker));
           else
-            baseUrl = uri.Scheme + "://" + uri.Host + uri.AbsolutePath;
+            baseUrl = uri.Scheme + "://" + uri.Authority + uri.AbsolutePath;
           if (baseUrl[baseUrl.Length - 1] != '/')
             baseUrl += "/";
           uri = new Uri(baseUrl, UriKind.Absolute);
         }
         else
-          uri = new Uri(uri.Scheme + "://" + uri.Host, UriKind.Absolute);
+          uri = new Uri(uri.Scheme + "://" + uri.Authority, UriKind.Absolute);
       }
       return uri.AbsoluteUri;
     }
