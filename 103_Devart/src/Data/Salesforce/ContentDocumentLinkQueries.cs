@@ -479,10 +479,15 @@ namespace Devart.Data.Salesforce
         _result.AppendText(expr.Name);
         _result.AppendText("(");
 
-        // Arguments are written with no separator, which is only correct for one-argument
-        // functions.
+        // Arguments are written separated by commas.
+        bool comma = false;
         foreach (var p in expr.Arguments)
+        {
+          if (comma)
+            _result.AppendText(", ");
           Visit(p);
+          comma = true;
+        }
 
         _result.AppendText(")");
       }
