@@ -46,6 +46,7 @@ namespace Devart.Data.Salesforce
 
 		public SalesforceParameter(string parameterName, object value)
 		{
+			_dataType = UnknownType;
 			ParameterName = parameterName;
 			Value = value;
 		}
@@ -58,6 +59,7 @@ namespace Devart.Data.Salesforce
 
 		public SalesforceParameter(string parameterName)
 		{
+			_dataType = UnknownType;
 			ParameterName = parameterName;
 		}
 
@@ -112,8 +114,10 @@ namespace Devart.Data.Salesforce
 			bool isNullable, string sourceColumn, DataRowVersion sourceVersion,
 			object value)
 		{
+			_dataType = UnknownType;
 			ParameterName = parameterName;
 			Direction = direction;
+			IsNullable = isNullable;
 			SourceColumn = sourceColumn;
 			SourceVersion = sourceVersion;
 			Value = value;
@@ -170,8 +174,8 @@ namespace Devart.Data.Salesforce
 		/// </summary>
 		public override void ResetDbType()
 		{
-			// Reset stores Binary, not UnknownType, so inference from Value stops after a reset.
-			_dataType = SalesforceType.Binary;
+			// Reset stores UnknownType, so DbType infers from Value again after a reset.
+			_dataType = UnknownType;
 		}
 
 		/// <summary>
