@@ -125,11 +125,12 @@ namespace Devart.Data.Salesforce
     }
     private void OnChanged(string key, object value)
     {
-      // With no handlers attached a change is silent; the field is read twice here, unlike the
-      // result types which copy it once.
-      if (this.changeHandler == null)
+      // With no handlers attached a change is silent; the field is copied once here, like the
+      // result types.
+      LogEventHandler handler = this.changeHandler;
+      if (handler == null)
         return;
-      this.changeHandler(key, value);
+      handler(key, value);
     }
     public object Clone()
     {
