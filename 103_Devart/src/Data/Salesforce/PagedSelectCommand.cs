@@ -260,6 +260,10 @@ namespace Devart.Data.Salesforce
                 if (select.GroupBy != null)
                     return false;
 
+                foreach (SqlColumn column in select.Columns)
+                    if (column.IsExpression && column.Expression.Type == SqlNodeType.AggregateFunction)
+                        return false;
+
                 if ("ContentDocumentLink".Equals(th.Name))
                     return false;
 
