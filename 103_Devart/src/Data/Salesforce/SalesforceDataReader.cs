@@ -54,7 +54,7 @@ namespace Devart.Data.Salesforce {
         protected virtual QueryResult FetchNextResult(QueryResult previous) {
             // A further page is fetched only while the server says the query is not done;
             // otherwise null ends reading.
-            if (!this.result.done) {
+            if (this.result != null && !this.result.done) {
                 return this.client.QueryNext(this.result.queryLocator);
             }
 
