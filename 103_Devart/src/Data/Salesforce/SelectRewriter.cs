@@ -143,7 +143,7 @@ namespace Devart.Data.Salesforce
       private bool ConvertJoins(out SqlNode join, out Dictionary<string, string> aliasDictionary)
       {
         join = null;
-        aliasDictionary = new Dictionary<string, string>();
+        aliasDictionary = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         // All join types are checked before any join is converted, so a failure leaves no partial
         // state from this method.
@@ -445,6 +445,7 @@ namespace Devart.Data.Salesforce
 
         SqlNode node1 = null;
         SqlNode node2 = null;
+        BinaryOperation operation = expr.Operation;
 
         SqlNodeType leftNodeType = expr.Left.Type;
         SqlNodeType rightNodeType = expr.Right.Type;
@@ -493,11 +494,12 @@ namespace Devart.Data.Salesforce
               case SqlNodeType.Column:
               case SqlNodeType.CoreFunction:
                 // For a constant on the left, the column is visited first and placed on the left.
-                // For example, 5 < Amount becomes Amount < 5 while keeping the same operator.
+                // For example, 5 < Amount becomes Amount > 5 with the operator mirrored.
                 node1 = Visit(expr.Right);
                 if (node1 is null)
                   return null;
                 node2 = Visit(expr.Left);
+                operation = Mirror(expr.Operation);
                 break;
               default:
                 return null;
@@ -510,7 +512,7 @@ namespace Devart.Data.Salesforce
                 // A column = column comparison is never kept as a condition. In a join it only
                 // records which columns link the tables, with the side on the joined table taken
                 // as the related key.
-                if (!checkFK && this.checkJoin && (expr.Operation == BinaryOperation.Equals))
+                if (!checkFK && this.checkJoin && (expr.Operation == BinaryOperation.Equals) && this.orCounter == 0 && this.notCounter == 0)
                 {
                   SqlColumn leftColumn = Visit(expr.Left) as SqlColumn;
                   if (leftColumn is null)
@@ -586,7 +588,7 @@ namespace Devart.Data.Salesforce
           return null;
 
         SqlBinary binaryExpr = new SqlBinary();
-        binaryExpr.Operation = expr.Operation;
+        binaryExpr.Operation = operation;
         binaryExpr.Left = node1;
         binaryExpr.Right = node2;
 
@@ -619,6 +621,23 @@ namespace Devart.Data.Salesforce
         return binaryExpr;
       }
 
+      private static BinaryOperation Mirror(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.LessThan:
+            return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals:
+            return BinaryOperation.GreaterThanOrEquals;
+          case BinaryOperation.GreaterThan:
+            return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals:
+            return BinaryOperation.LessThanOrEquals;
+          default:
+            return operation;
+        }
+      }
+
       internal override SqlNode VisitCase(SqlCase expr) => null;
 
       internal override SqlNode VisitCoreFunction(SqlCoreFunction expr)
@@ -630,6 +649,8 @@ namespace Devart.Data.Salesforce
           return null;
 
         SqlNode argument = Visit(expr.Arguments[0]);
+        if (argument is null)
+          return null;
         string name = expr.Name;
         List<SqlNode> arguments = new List<SqlNode>();
         arguments.Add(argument);
