@@ -219,7 +219,7 @@ namespace Devart.Data
           // "g29" keeps a decimal's full precision. For example, 1.50m prints as "1.5".
           return Convert.ToDecimal(val, CultureInfo.InvariantCulture).ToString("g29", CultureInfo.InvariantCulture.NumberFormat);
         case DbType.Single:
-          return Convert.ToSingle(val, CultureInfo.InvariantCulture).ToString("g15", CultureInfo.InvariantCulture.NumberFormat);
+          return Convert.ToSingle(val, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture.NumberFormat);
         case DbType.SByte:
           return Convert.ToSByte(val).ToString(CultureInfo.InvariantCulture);
         case DbType.Int16:
