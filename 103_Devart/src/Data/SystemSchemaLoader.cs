@@ -18,15 +18,15 @@ namespace Devart.Data
     { }
 
     /// <summary>
-    /// System tables get the same capability flags as each other: only SetCreatable is true.
+    /// System tables get the same capability flags as each other: only SetQueryable is true.
     /// </summary>
     protected override TableSchema CreateSystemTable()
     {
       TableSchema result = base.CreateSystemTable();
-      result.SetCreatable(true);
+      result.SetCreatable(false);
       result.SetUpdatable(false);
       result.SetDeletable(false);
-      result.SetQueryable(false);
+      result.SetQueryable(true);
       return result;
     }
 
