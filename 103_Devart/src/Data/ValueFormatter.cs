@@ -176,7 +176,7 @@ namespace Devart.Data
 						return GetQuote() + text.Replace(GetQuote(), escapedQuote) + GetQuote();
 					}
 					if (style == QuoteStyle.Quoted)
-						return "\"" + value.ToString() + "\"";
+						return "\"" + value.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 					return value.ToString();
 
 				case DbType.Binary:
@@ -200,6 +200,8 @@ namespace Devart.Data
 				case DbType.Date:
 					// Uses the current culture and needs an actual DateTime; a string value throws
 					// here.
+					if (style == QuoteStyle.Quoted)
+						return "\"" + ((DateTime)value).ToString(GetDateFormat()) + "\"";
 					return ((DateTime)value).ToString(GetDateFormat());
 
 				case DbType.DateTime:
@@ -208,13 +210,13 @@ namespace Devart.Data
 					DateTime dateTime = value is string ? DateTime.Parse((string)value) : (DateTime)value;
 					if (style == QuoteStyle.Quoted)
 						return "\"" + dateTime.ToString(IsoDateTimeFormat) + "\"";
-					return dateTime.ToString(GetDateTimeFormat());
+					return dateTime.ToString(GetDateTimeFormat(), CultureInfo.InvariantCulture);
 
 				case DbType.Time:
 					DateTime time = value is string ? DateTime.Parse((string)value) : (DateTime)value;
 					if (style == QuoteStyle.Quoted)
 						return "\"" + time.ToString(IsoDateTimeFormat) + "\"";
-					return time.ToString(GetTimeFormat());
+					return time.ToString(GetTimeFormat(), CultureInfo.InvariantCulture);
 
 				case DbType.Guid:
 					if (style == QuoteStyle.Quoted)
