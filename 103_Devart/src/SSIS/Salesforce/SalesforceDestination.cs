@@ -547,8 +547,14 @@ namespace Devart.SSIS.Salesforce
             DesignHelper.SetConnections(componentMetacata, connections);
 
             destination.AcquireConnections(null);
-            values = destination.GetFlaggedColumnNames(null);
-            destination.ReleaseConnections();
+            try
+            {
+              values = destination.GetFlaggedColumnNames(null);
+            }
+            finally
+            {
+              destination.ReleaseConnections();
+            }
           }
           catch (Exception ex)
           {   
