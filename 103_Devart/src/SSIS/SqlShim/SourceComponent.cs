@@ -172,6 +172,7 @@ namespace Devart.SSIS.SqlShim {
         public override void PostExecute()
         {
             base.PostExecute();
+            command?.Dispose();
             command = null;
             columnInfos = null;
         }
