@@ -44,12 +44,17 @@ namespace Devart.Data.SQLite
 
     public static DatabaseSnapshot FromConnectionString(string connectionString)
     {
-      // The connection is not closed if reading the snapshot throws.
+      // The connection is closed even if reading the snapshot throws.
       ParseContext connection = new ParseContext(connectionString);
       connection.Open();
-      DatabaseSnapshot snapshot = DatabaseSnapshot.ReadSnapshot(connection);
-      connection.Close();
-      return snapshot;
+      try
+      {
+        return DatabaseSnapshot.ReadSnapshot(connection);
+      }
+      finally
+      {
+        connection.Close();
+      }
     }
 
     public static DatabaseSnapshot ReadSnapshot(ParseContext connection)
@@ -69,9 +74,14 @@ namespace Devart.Data.SQLite
     {
       ParseContext connection = new ParseContext(connectionString);
       connection.Open();
-      DatabaseSnapshot snapshot = DatabaseSnapshot.ReadDatabaseSnapshot(databaseName, connection);
-      connection.Close();
-      return snapshot;
+      try
+      {
+        return DatabaseSnapshot.ReadDatabaseSnapshot(databaseName, connection);
+      }
+      finally
+      {
+        connection.Close();
+      }
     }
 
     public static DatabaseSnapshot ReadDatabaseSnapshot(string databaseName, ParseContext connection)
@@ -99,10 +109,10 @@ namespace Devart.Data.SQLite
     {
       // Both arrays are pinned so their addresses stay fixed during the native comparison; the
       // handles are always freed in finally.
-      GCHandle gcHandle1 = GCHandle.Alloc((object) this.rawSnapshot, GCHandleType.Pinned);
-      IntPtr ppSnapshot1 = gcHandle1.AddrOfPinnedObject();
       GCHandle gcHandle2 = GCHandle.Alloc((object) other.rawSnapshot, GCHandleType.Pinned);
       IntPtr ppSnapshot2 = gcHandle2.AddrOfPinnedObject();
+      GCHandle gcHandle1 = GCHandle.Alloc((object) this.rawSnapshot, GCHandleType.Pinned);
+      IntPtr ppSnapshot1 = gcHandle1.AddrOfPinnedObject();
       try
       {
         return NativeMethods.sqlite3_snapshot_cmp(ppSnapshot1, ppSnapshot2);
