@@ -245,7 +245,7 @@ namespace Devart.Data.SQLite
             }
             if (value is TextValue)
             {
-              this.NativeApi.a(this, position, ((BlobValue) value).o());
+              this.NativeApi.a(this, position, Encoding.UTF8.GetBytes(value.ToString()));
               break;
             }
             if (value is string)
