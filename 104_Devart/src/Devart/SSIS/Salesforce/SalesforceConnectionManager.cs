@@ -298,19 +298,19 @@ namespace Devart.SSIS.Salesforce
 		}
 
 		/// <summary>
-		/// Puts the field-held secrets back into the builder before a connection is created. A
-		/// secret already present in the builder takes priority over the field.
+		/// Puts the field-held secrets back into the builder before a connection is created. The
+		/// field value replaces any secret already present in the builder.
 		/// </summary>
 		private void PrepareSecurity() {
-			if (builder.Password == "")
+			if (builder.Password != Password)
 				builder.Password = Password;
-			if (builder.SecurityToken == "")
+			if (builder.SecurityToken != SecurityToken)
 				builder.SecurityToken = SecurityToken;
-			if (builder.ProxyPassword == "")
+			if (builder.ProxyPassword != ProxyPassword)
 				builder.ProxyPassword = ProxyPassword;
-			if (builder.ClientSecret == "")
+			if (builder.ClientSecret != ClientSecret)
 				builder.ClientSecret = ClientSecret;
-			if (builder.RefreshToken == "")
+			if (builder.RefreshToken != RefreshToken)
 				builder.RefreshToken = RefreshToken;
 		}
 
