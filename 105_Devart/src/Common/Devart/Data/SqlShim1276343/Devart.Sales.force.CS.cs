@@ -462,7 +462,7 @@ namespace Devart.Data.Sugar
 
             /// <summary>
             /// The column's metadata is looked up only when the table has the field, and may be
-            /// null. GetConstantValue reads it in its first test without a null check.
+            /// null. GetConstantValue checks it for null before reading it.
             /// </summary>
             private JToken GetValue(SqlNode mask, SqlColumn column)
             {
@@ -493,7 +493,7 @@ namespace Devart.Data.Sugar
                 // For choice and multi-choice fields, the display name in the constant is mapped
                 // to its stored value; surrounding quotes and spaces are removed first. A name
                 // with no match is sent as the trimmed text.
-                if ((objectContext.NativeType == ChoiceFieldType || objectContext.NativeType == MultiChoiceFieldType) && 
+                if (objectContext != null && (objectContext.NativeType == ChoiceFieldType || objectContext.NativeType == MultiChoiceFieldType) && 
                     !string.IsNullOrEmpty(constant.Value as string) && objectContext.EnumValues != null)
                 {
                     string value = ((string)constant.Value).Trim().TrimStart('"').TrimEnd('"');
