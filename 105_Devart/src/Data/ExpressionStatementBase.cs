@@ -95,6 +95,7 @@ namespace Devart.Data
 				this.Table = null;
 				this.Output = default(T1);
 			}
+			base.ReleaseState(disposing);
 		}
 
 		protected virtual ConnectionContext WrapEnumerator(IParameterCursor cursor)
