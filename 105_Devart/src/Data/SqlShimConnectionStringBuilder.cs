@@ -458,8 +458,8 @@ namespace Devart.Data
       SqlShimConnectionStringBuilder builder = connectionStringBuilder as SqlShimConnectionStringBuilder;
       if (builder == null)
         return false;
-      // Only builders of this family are compared; the loginOnly flag is not passed on.
-      return base.EquivalentTo(connectionStringBuilder);
+      // Only builders of this family are compared; the loginOnly flag is passed on.
+      return base.EquivalentTo(connectionStringBuilder, loginOnly);
     }
 
     public override bool Remove(string keyword)
