@@ -267,6 +267,34 @@ namespace Devart.Data.Sugar
 					case SqlNodeType.Null:
 						if (rightNodeType != SqlNodeType.Column)
 							return null;
+						if (!IsRelational(expr.Operation))
+							return null;
+						if (!this.table.GetTable(((SqlColumn)expr.Right).Name).Filterable)
+							return null;
+						if (containsOrFilter)
+						{
+							ColumnMetadata rightInfo = table.GetTable(((SqlColumn)expr.Right).Name);
+							if (rightInfo.Primary)
+								return null;
+							if (rightInfo.DbType == System.Data.DbType.Decimal)
+							{
+								try
+								{
+									decimal decValue;
+									if (((SqlConstant)expr.Left).Value is string)
+										decValue = decimal.Parse((string)((SqlConstant)expr.Left).Value, System.Globalization.CultureInfo.InvariantCulture);
+									else
+										decValue = Convert.ToDecimal(((SqlConstant)expr.Left).Value);
+
+									if (decimal.Ceiling(decValue) != decValue)
+										return null;
+								}
+								catch
+								{
+									return null;
+								}
+							}
+						}
 						right = Visit(expr.Right);
 						if (right == null)
 							return null;
