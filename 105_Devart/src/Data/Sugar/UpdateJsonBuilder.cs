@@ -325,10 +325,9 @@ namespace Devart.Data.Sugar
       else if (value is Double)
         str = ((Double)value).ToString("g15", CultureInfo.InvariantCulture.NumberFormat);
 
-      if (value is decimal)
+      else if (value is decimal)
         str = ((decimal)value).ToString("g29", CultureInfo.InvariantCulture.NumberFormat);
-
-      if (value is Single)
+      else if (value is Single)
         str = ((Single)value).ToString("g15", CultureInfo.InvariantCulture.NumberFormat);
       else
         str = ((IConvertible)value).ToString(CultureInfo.InvariantCulture);
