@@ -28,6 +28,7 @@ namespace Devart.SSIS.Common
       externalCol.Precision = outputColumn.Precision;
       externalCol.Length = outputColumn.Length;
       externalCol.Scale = outputColumn.Scale;
+      externalCol.CodePage = outputColumn.CodePage;
 
       outputColumn.ExternalMetadataColumnID = externalCol.ID;
     }
