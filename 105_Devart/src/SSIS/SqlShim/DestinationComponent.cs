@@ -496,12 +496,12 @@ namespace Devart.SSIS.SqlShim
             }
 
             // The loader's Errors array is read as one entry per submitted row, in submission
-            // order: an entry with a Message sends its row to the error output, and otherwise its
+            // order: a non-warning entry with a Message sends its row to the error output, and otherwise its
             // Value is written to the buffer as the new record id.
             inserrors = ((BulkLoader)loader).Errors;
             for (int i = 0; i < inserrors.Length; i++)
             {
-                if (inserrors[i].Message != null)
+                if (inserrors[i].Message != null && !inserrors[i].IsWarning)
                 {
                     // The error text is cut to ErrorDescLenght (1024) characters because the
                     // ErrorDescription column was declared as DT_WSTR of that length. For example,
