@@ -131,10 +131,10 @@ namespace Devart.SSIS.Sugar.Design
             DatabaseLabel.Visible = false;
             DatabaseCombo.Visible = false;
 
-            // Each hidden row is taken as 33 pixels tall; the three rows give 33 * 3 = 99 pixels
+            // Each hidden row is taken as 33 pixels tall; the two rows give 33 * 2 = 66 pixels
             // removed from both the height and the minimum height.
             int lineHeight = 33;
-            ReduceHeight(lineHeight * 3);
+            ReduceHeight(lineHeight * 2);
         }
 
         #endregion
