@@ -209,8 +209,8 @@ namespace Devart.SSIS.Zoho.Design
             }
             else
             {
-                lbSecurityToken.Text = "&Refersh Token";
-                SecurityTokenTextBox.Tag = "Refersh Token";
+                lbSecurityToken.Text = "&Refresh Token";
+                SecurityTokenTextBox.Tag = "Refresh Token";
                 tbAccessToken.ReadOnly = true;
                 cbRefreshToken.Enabled = true;
                 cbTimeZone.Enabled = false;
