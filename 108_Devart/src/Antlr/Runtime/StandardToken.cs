@@ -92,9 +92,9 @@ namespace Antlr.Runtime
       string txt = GetText();
       if (txt != null)
       {
-        txt = txt.Replace("\n", "\\\\n");
-        txt = txt.Replace("\r", "\\\\r");
-        txt = txt.Replace("\t", "\\\\t");
+        txt = txt.Replace("\n", "\\n");
+        txt = txt.Replace("\r", "\\r");
+        txt = txt.Replace("\t", "\\t");
       }
       else
       {
