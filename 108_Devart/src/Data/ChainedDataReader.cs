@@ -140,6 +140,9 @@ namespace Devart.Data
         }
 
         // call child procedure
+        if (childReader != null)
+          childReader.Dispose();
+        childReader = null;
         try
         {
           childReader = childCommands[childIndex].Read(parameters, FetchMode.Buffered);
@@ -167,7 +170,11 @@ namespace Devart.Data
           if (ex is SqlShimException && ((SqlShimException)ex).IsFatal)
             throw;
           if (skipErrorResults)
+          {
+            if (childReader != null)
+              childReader.Dispose();
             childReader = null;
+          }
           else
             throw;
         }
