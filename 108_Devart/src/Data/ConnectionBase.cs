@@ -215,8 +215,8 @@ namespace Devart.Data {
     }
 
     protected T ExecuteWithRetry<T>(bool needInit, Func<T> operation) {
-      // needInit is not passed on, so every caller gets re-login on 401.
-      return ExecuteWithRetryAttempts<T>(true, GetMaxRetries(), operation);
+      // needInit decides whether a 401 triggers a re-login.
+      return ExecuteWithRetryAttempts<T>(needInit, GetMaxRetries(), operation);
     }
 
     /// <summary>
@@ -233,14 +233,18 @@ namespace Devart.Data {
         catch (Exception ex) {
           if (IsUnauthorized(ex)) {
             if (check) {
-              // _needInitConnection keeps concurrent callers from logging in at the same time. If
-              // Login throws, the flag stays false and later 401s stop attempting re-login.
+              // _needInitConnection keeps concurrent callers from logging in at the same time. The
+              // flag is set again whether Login returns or throws.
               lock (this.initConnectionLock) {
                 if (this._needInitConnection) {
                   this._needInitConnection = false;
                   check = false;
-                  Login();
-                  this._needInitConnection = true;
+                  try {
+                    Login();
+                  }
+                  finally {
+                    this._needInitConnection = true;
+                  }
                   continue;
                 }
               }
