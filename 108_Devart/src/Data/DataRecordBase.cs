@@ -178,11 +178,11 @@ namespace Devart.Data
 
     public int GetValues(object[] values)
     {
-      // Fills exactly values.Length slots and reports that count, even when it differs from
-      // FieldCount.
-      for (int index = 0; index < values.Length; index++)
-        values[index] = IsDBNull(index) ? null : GetValue(index);
-      return values.Length;
+      // Fills the smaller of values.Length and FieldCount slots and reports that count.
+      int count = Math.Min(values.Length, FieldCount);
+      for (int index = 0; index < count; index++)
+        values[index] = IsDBNull(index) ? DBNull.Value : GetValue(index);
+      return count;
     }
 
     public virtual bool GetBoolean(int i)
