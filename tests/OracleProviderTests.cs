@@ -64,8 +64,9 @@ namespace Tests
     static bool IsOpen(object wire) => (bool)Wire.GetProperty("IsOpen").GetValue(wire, null);
 
     // A listener of one connection: it takes the connect packet (its descriptor goes to `descriptor`) and answers
-    // with a packet of the given type and body.
-    static int Listen(byte type, byte[] body, StringBuilder descriptor)
+    // with a packet of the given type and body; given `then`, it answers the next packet with it and sets `hungUp`
+    // when the client closes its end.
+    static int Listen(byte type, byte[] body, StringBuilder descriptor, byte[] then = null, ManualResetEvent hungUp = null)
     {
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
@@ -86,6 +87,21 @@ namespace Tests
           body.CopyTo(answer, 8);
           stream.Write(answer, 0, answer.Length);
           stream.Read(packet, 0, 1);
+          if (then != null)
+          {
+            stream.Write(then, 0, then.Length);
+            stream.ReadTimeout = 10000;
+            try
+            {
+              while (stream.Read(packet, 0, packet.Length) > 0)
+              {
+              }
+              hungUp.Set();
+            }
+            catch (IOException)
+            {
+            }
+          }
         }
         listener.Stop();
       }) { IsBackground = true }.Start();
@@ -165,12 +181,20 @@ namespace Tests
       refused = Assert.ThrowsAny<DbException>(() => connection.Open());
       Assert.Equal(3113, refused.GetType().GetProperty("Code").GetValue(refused, null));
       Assert.Equal(ConnectionState.Closed, connection.State);
+      // One that answers the negotiation with a message the session doesn't know: the failed open closes its socket.
+      var hungUp = new ManualResetEvent(false);
+      port = Listen(2, new byte[] { 1, 59, 0, 0, 32, 0, 8, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, new StringBuilder(), new byte[] { 0, 11, 0, 0, 6, 0, 0, 0, 0, 0, 99 }, hungUp);
+      connection.ConnectionString = "Server=127.0.0.1;Port=" + port + ";Service Name=XE;User Id=scott;Password=tiger;Connection Timeout=5";
+      Assert.ThrowsAny<Exception>(() => connection.Open());
+      Assert.Equal(ConnectionState.Closed, connection.State);
+      Assert.True(hungUp.WaitOne(10000));
 
       // The command hands its text and parameters to the provider's statement (here on a session not logged on):
-      // binds outside literals and comments, in a block each once, ":=" none; a bind without a parameter, or a
-      // parameter without a bind (an unquoted name is upper-cased), is the statement's ORA-01036.
+      // binds outside literals and comments (a line comment ends at its newline), in a block each once, ":=" none; a
+      // bind without a parameter, or a parameter without a bind (an unquoted name is upper-cased), is the statement's
+      // ORA-01036.
       DbCommand command = connection.CreateCommand();
-      command.CommandText = "begin :count := 0; select x into :\"Name\" from t where a = ':lit' and b = :dept and c = :dept; -- :gone\n end;";
+      command.CommandText = "begin :count := 0; select x into :\"Name\" from t where a = ':lit' and b = :dept and c = :dept; -- :gone\n -- note\t:gone\n end;";
       foreach (string name in new[] { "dept", "\"Name\"" })
       {
         DbParameter parameter = command.CreateParameter();
