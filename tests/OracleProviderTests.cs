@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 using System.IO;
@@ -242,6 +243,41 @@ namespace Tests
       Assert.Equal("begin :result := pkg.total(:dept); end;", command.GetType().GetProperty("ProcessedCommandText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(command, null));
       Assert.Throws<InvalidOperationException>(() => command.ExecuteNonQuery());
     }
+
+    // An object value bound to a grid is edited through a working copy; each edit starts from the value's current
+    // attributes, so a change made to the value between two edits stays.
+    [Fact]
+    public void EachEditOfAnObjectValueStartsFromItsCurrentAttributes()
+    {
+      const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+      object type = Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.OracleTypeInfo", true), "SCOTT", "ADDRESS");
+      object attributes = type.GetType().GetField("Attributes").GetValue(type);
+      Type attributeType = Studio.GetType("Devart.Data.Oracle.ObjectAttribute", true);
+      foreach (string name in new[] { "CITY", "STREET" })
+      {
+        object attribute = Activator.CreateInstance(attributeType, true);
+        attributeType.GetField("Name", all).SetValue(attribute, name);
+        attributeType.GetField("DbType", all).SetValue(attribute, Enum.Parse(Studio.GetType("Devart.Data.Oracle.OracleDbType", true), "VarChar"));
+        attributes.GetType().GetMethod("AddAttribute", all).Invoke(attributes, new[] { attribute });
+      }
+      object value = Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.LoaderStringValue", true), type);
+      object view = Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.ObjectPropertyDescriptor", true), all, null, new object[] { value, type, false, null }, null);
+      PropertyDescriptorCollection columns = ((ITypedList)view).GetItemProperties(null);
+      var edit = (IEditableObject)view;
+      edit.BeginEdit();
+      columns["CITY"].SetValue(view, "Oslo");
+      edit.EndEdit();
+      Assert.Equal("Oslo", Attribute(value, "CITY"));
+      value.GetType().GetMethod("SetAttributeValue", new[] { typeof(string), typeof(object) }).Invoke(value, new object[] { "CITY", "Bergen" });
+      edit.BeginEdit();
+      columns["STREET"].SetValue(view, "Main");
+      Assert.Equal("Bergen", columns["CITY"].GetValue(view));
+      edit.EndEdit();
+      Assert.Equal(new[] { "Bergen", "Main" }, new[] { Attribute(value, "CITY"), Attribute(value, "STREET") });
+    }
+
+    static object Attribute(object value, string name) =>
+      value.GetType().GetMethod("GetAttributeValue", new[] { typeof(string) }).Invoke(value, new object[] { name });
 
     // The session's first form writes 2- and 4-byte numbers compressed: a length byte, then the significant bytes. An
     // unsigned one above the signed maximum (a LOB checksum, say) takes all its bytes.
