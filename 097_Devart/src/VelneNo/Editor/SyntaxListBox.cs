@@ -102,8 +102,8 @@ namespace VelneNo.Editor {
                     }
                     for (int column = 0; column < this.syntaxList.GetColumnCount(); column++) {
                         int width = 0;
-                        if (this.syntaxList.IsColumnVisible(column)) {
-                            IStyledItem styledItem = (column < this.styledItems.Count) ? this.GetStyledItem(column) : null;
+                        IStyledItem styledItem = (column < this.styledItems.Count) ? this.GetStyledItem(column) : null;
+                        if (((styledItem == null) || styledItem.GetIsVisible()) && this.syntaxList.IsColumnVisible(column)) {
                             for (int row = 0; row < this.syntaxList.Count; row++) {
                                 // Filters on the item key here but on the item text when adding
                                 // rows, so the two must agree for widths to match the visible
