@@ -156,12 +156,12 @@ namespace VelneNo.Common {
                     for (int index = start; index < start + length; ++index) {
                         int charWidth = ((f)(object)font).b(text[index]);
                         // width goes negative at the first character that overflows. That
-                        // character is counted only when partial characters are allowed and less
-                        // than half of it sticks out. For example, charWidth=8 with 3 remaining
-                        // gives width -5, which is at most -4, so it is dropped.
+                        // character is counted only when partial characters are allowed and at
+                        // least half of it fits. For example, charWidth=8 with 3 remaining
+                        // gives width -5, more than half sticking out, so it is dropped.
                         width -= charWidth;
                         if (width < 0) {
-                            if (wholeCharsOnly || width <= -charWidth / 2) {
+                            if (wholeCharsOnly || width * 2 < -charWidth) {
                                 break;
                             }
 
