@@ -441,14 +441,13 @@ namespace VelneNo.Common {
         }
 
         /// <summary>
-        /// The buffer only grows and is reused for smaller requests. Its contents are filled only
-        /// when it is created, so a later call with a different width gets the old values if the
-        /// buffer is already big enough. It returns null when pitch is not fixed and no explicit
+        /// The buffer only grows and is reused for smaller requests filled with the same width; a
+        /// different width fills it anew. It returns null when pitch is not fixed and no explicit
         /// width is given.
         /// </summary>
         protected internal int[] GetCharWidthBuffer(int size, int width) {
             if (this.UsesFixedPitch() || width >= 0) {
-                if (this.charWidthBufferSize < size) {
+                if (this.charWidthBufferSize < size || (size > 0 && this.charWidthBuffer[0] != (width >= 0 ? width : this.a7()))) {
                     this.ClearCharWidthBuffer();
                     this.charWidthBufferSize = size;
                     charWidthBuffer = new int[this.charWidthBufferSize];
