@@ -604,7 +604,9 @@ namespace VelneNo.Common {
             try {
                 this.ax(color);
                 this.az(color);
+                IntPtr previousBrush = aa.SelectObject(this.hdc, this.backgroundBrush);
                 aa.a(this.hdc, points, points.Length);
+                aa.SelectObject(this.hdc, previousBrush);
             } finally {
                 this.ax(previousBackColor);
                 this.az(previousPenColor);
