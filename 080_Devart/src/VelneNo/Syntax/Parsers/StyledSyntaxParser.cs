@@ -1327,14 +1327,23 @@ namespace VelneNo.Syntax.Parsers
       if (loadedAssemblies.Contains(assembly))
         return;
 
-      // The assembly is marked loaded before its types are read, so if GetTypes throws, the
-      // assembly stays registered with only part of its types or none.
+      // The assembly is marked loaded before its types are read; if some types cannot be loaded,
+      // the types that did load are still registered.
       loadedAssemblies[assembly]=assembly;
 
       try 
       {
-        foreach (System.Type type in assembly.GetTypes())
-          if (!TypeRegistry.IsHiddenType(type))
+        System.Type[] types;
+        try
+        {
+          types = assembly.GetTypes();
+        }
+        catch (System.Reflection.ReflectionTypeLoadException e)
+        {
+          types = e.Types;
+        }
+        foreach (System.Type type in types)
+          if (type != null && !TypeRegistry.IsHiddenType(type))
           {
             TypeRegistry.RegisterTypeEntry(type, false);
             
