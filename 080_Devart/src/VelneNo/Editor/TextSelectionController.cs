@@ -1651,9 +1651,9 @@ namespace VelneNo.Editor
 
     public void SetSelection(SelectionType type, Rectangle rect)
     {
-      // Revalidates the current type against indentMode first, so a mode change cannot leave a
+      // Validates the requested type against indentMode first, so a mode change cannot leave a
       // disallowed type.
-      this.ValidateSelectionType(ref this.selectionType);
+      this.ValidateSelectionType(ref type);
 
       bool changed = false;
       this.UpdateSelectionState(ref this.selectionType, type, ref this.selectionRect, rect, ref changed);
