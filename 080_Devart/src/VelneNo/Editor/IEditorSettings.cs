@@ -540,7 +540,7 @@ namespace VelneNo.Editor
 
 		public void ResetEnumerator()
 		{
-			this.enumIndex = 0;
+			this.enumIndex = -1;
 		}
 
 		public int Count
@@ -1812,7 +1812,7 @@ namespace VelneNo.Editor
 
 		private bool trimTrailing;
 
-		private int enumIndex;
+		private int enumIndex = -1;
 
 		private StringBuilder builder;
 
