@@ -63,13 +63,13 @@ namespace Devart.Data.Internal.Parser
       return result;
     }
     /// <summary>
-    /// The new lines are appended to ownLines, which is reused across calls, so a second call adds
-    /// to the lines already there rather than replacing them.
+    /// ownLines is reused across calls and cleared first, so a second call replaces the lines.
     /// </summary>
     public virtual void SetSourceLines(string[] lines)
     {
       if (ownLines == null)
         ownLines = new TextLines();
+      ownLines.Clear();
       sourceLines = ownLines;
       foreach (string str in lines)
         sourceLines.Add(str);
