@@ -874,8 +874,12 @@ namespace VelneNo.Syntax.Parsers
                     Point lPos = CurrentPosition();
                     string StrImportName;
                     // An import is kept if its name parsed, or if at least part of the name was
-                    // read. This lets completion work on unfinished lines such as "import java.".
-                    if (ParseImportName(out StrImportName) || StrImportName != String.Empty)
+                    // read. This lets completion work on unfinished lines such as "import java.",
+                    // while the list is marked as failed.
+                    bool bNamed = ParseImportName(out StrImportName);
+                    if (!bNamed)
+                        iRes = false;
+                    if (bNamed || StrImportName != String.Empty)
                     {
                         SyntaxNode2 importNode = new SyntaxNode(lPos, StrImportName, NodeImport);
                         AppendNode(importNode);
