@@ -483,7 +483,7 @@ namespace VelneNo.Editor
 
 		public void ParseToLine(int line)
 		{
-			if (parsedLine < line)
+			if (parsedLine <= line)
 			{
 				ReparseRange(parsedLine, line);
 				// parsedLine is one past the last parsed line. This is why EndEdit lowers it, and
