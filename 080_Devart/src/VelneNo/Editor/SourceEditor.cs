@@ -1783,9 +1783,8 @@ namespace VelneNo.Editor
 					if (!modified) editState |= EditEventKind.ModifiedChanged;
 					modified = true;
 					// Moving parsedLine back makes the next ParseToLine re-run from the first
-					// changed line. Line 0 (firstChangedLine == 0) does not lower it, and neither
-					// does -1, which means nothing changed.
-					if (firstChangedLine > 0) parsedLine = Math.Min(parsedLine, firstChangedLine);
+					// changed line, line 0 included; -1 means nothing changed and does not lower it.
+					if (firstChangedLine >= 0) parsedLine = Math.Min(parsedLine, firstChangedLine);
 				}
 				if ((editState & EditEventKind.TextChanged) != 0 || (editState & EditEventKind.ModifiedChanged) != 0) this.ClearUndoFlagCache();
 				if (buffer.Count != editStartLineCount) editState |= EditEventKind.LineCountChanged;
