@@ -128,5 +128,39 @@ namespace Tests
           File.Delete(file);
         }
     }
+
+    // The display lines parse up to the last line they lay out, the first one included; an edit on the first line
+    // (opening a block comment) colours the lines after it anew.
+    [Fact]
+    public void TheSqlEditorColoursItsFirstLineAndTheLinesAfterAnEditOfIt()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      File.WriteAllText(file, "SELECT name\r\nFROM shop -- x");
+      var edit = (System.Windows.Forms.Control)editor.GetType().GetProperty("SyntaxEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor, null);
+      using (var form = new System.Windows.Forms.Form { Size = new Size(400, 200) })
+        try
+        {
+          ((System.Windows.Forms.Control)editor).Dock = System.Windows.Forms.DockStyle.Fill;
+          form.Controls.Add((System.Windows.Forms.Control)editor);
+          form.Show();
+          Assert.True(editor.LoadFromFile(file));
+          Func<int, short[]> parsed = n => { Call(Call(edit, "GetDocument"), "ParseToLine", n); return (short[])Call(Call(Call(Call(edit, "GetDocument"), "GetDocument"), "GetItem", n), "GetStyles"); };
+          Assert.True(parsed(0)[0] > 0);
+          short[] second = parsed(1);
+          Assert.NotEqual(second[0], second[10]);
+          Call(edit, "OnKeyDown", new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Home));
+          Call(edit, "OnKeyPress", new System.Windows.Forms.KeyPressEventArgs('/'));
+          Call(edit, "OnKeyPress", new System.Windows.Forms.KeyPressEventArgs('*'));
+          Assert.Equal("/*SELECT name", editor.GetLine(0));
+          Assert.Equal(second[10], parsed(1)[0]);
+        }
+        finally
+        {
+          File.Delete(file);
+        }
+    }
 }
 }
