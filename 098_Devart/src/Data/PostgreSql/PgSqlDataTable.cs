@@ -412,7 +412,8 @@ internal class
   public override DataTable Clone()
   {
     PgSqlDataTable result = (PgSqlDataTable)base.Clone();
-    // Nested mode is copied explicitly so the clone uses the same column layout.
+    // Flat and nested modes are copied explicitly so the clone uses the same column layout.
+    result.SetFlatMode(GetFlatMode());
     result.SetNestedMode(GetNestedMode());
     return result;
   }
