@@ -499,16 +499,28 @@ internal class
   {
     CommandBehavior behaviour = GetFillCommandBehavior();
     // A connection this method opens is closed by the reader through CloseConnection, added to
-    // the usual fill behavior.
+    // the usual fill behavior. When the query fails before a reader exists, it is closed here.
+    bool openedHere = false;
     if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
     {
       command.Connection.Open();
+      openedHere = true;
       behaviour |= CommandBehavior.CloseConnection;      
     }
 
     ResetReaderState();
     
-    PgSqlDataReader reader = ((PgSqlCommand)command).ExecuteReader(behaviour, startRecord, maxRecords);
+    PgSqlDataReader reader;
+    try
+    {
+      reader = ((PgSqlCommand)command).ExecuteReader(behaviour, startRecord, maxRecords);
+    }
+    catch
+    {
+      if (openedHere)
+        command.Connection.Close();
+      throw;
+    }
     try
     {
       // The reader is closed in finally even if Fill throws, which also closes a connection opened
