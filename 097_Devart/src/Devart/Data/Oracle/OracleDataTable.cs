@@ -772,18 +772,31 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// A connection that was closed is opened here, and CloseConnection hands its closing to the
-    /// reader, which the finally block always closes.
+    /// reader, which the finally block always closes. When the query fails before a reader
+    /// exists, the connection is closed here.
     /// </summary>
     protected override int Fill(DbCommand command, int mode, int totalRecords)
     {
       CommandBehavior mode2 = FillCommandBehavior;
+      bool openedHere = false;
       if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
       {
         command.Connection.Open();
+        openedHere = true;
         mode2 |= CommandBehavior.CloseConnection;
       }
 
-      OracleDataReader myreader = ((OracleCommand)command).ExecuteReader(mode2);
+      OracleDataReader myreader;
+      try
+      {
+        myreader = ((OracleCommand)command).ExecuteReader(mode2);
+      }
+      catch
+      {
+        if (openedHere)
+          command.Connection.Close();
+        throw;
+      }
       myreader.SetSchemaMode(accessMode);
       myreader.SetDetectFields(true);
       try
