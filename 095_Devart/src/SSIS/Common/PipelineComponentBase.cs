@@ -248,6 +248,7 @@ namespace Devart.SSIS.Common
                 {
                     reader.Close();
                 }
+                cmd.Dispose();
             }
         }
 
