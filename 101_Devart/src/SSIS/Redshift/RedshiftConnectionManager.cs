@@ -257,7 +257,7 @@ namespace Devart.SSIS.Redshift
       // These keys are removed because SaveSecurityInfoToXml stores them on their own as nodes
       // marked Sensitive.
       stringBuilder.Remove("Password");
-      stringBuilder.Remove("ProxyPassword");
+      stringBuilder.Remove("Proxy Password");
       return stringBuilder.ConnectionString;
     }
 
