@@ -214,8 +214,8 @@ namespace Devart.SSIS.Redshift
         case PgSqlType.DateRange:
         case PgSqlType.BigIntRange:
           // Geometric, composite, array, large-object and range types are passed through as
-          // DT_WSTR with length 0.
-          type = DataType.DT_WSTR;
+          // DT_NTEXT, which takes no length.
+          type = DataType.DT_NTEXT;
           break;
         default:
           // Any provider type not listed above stops the mapping with an exception naming the type
