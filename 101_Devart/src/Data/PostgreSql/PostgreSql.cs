@@ -445,6 +445,7 @@ namespace Devart.Data.PostgreSql {
                 schemaCommand.CommandType = System.Data.CommandType.TableDirect;
                 schemaCommand.SetConnection(this.Connection());
                 PgSqlDataReader schemaReader = schemaCommand.ExecuteDataReader(System.Data.CommandBehavior.SchemaOnly | System.Data.CommandBehavior.KeyInfo);
+                try {
                 System.Data.DataTable schemaTable = schemaReader.BuildSchemaTable(false);
                 for (int i = 0; i < schemaTable.Rows.Count; i++) {
                     PgSqlType dataType = DataTypeMap.GetPgSqlType((int)schemaTable.Rows[i]["ProviderType"], this.Connection());
@@ -463,7 +464,10 @@ namespace Devart.Data.PostgreSql {
                         this.Columns().Add(column);
                     }
                 }
-                schemaReader.Close();
+                }
+                finally {
+                    schemaReader.Close();
+                }
             }
         }
 
