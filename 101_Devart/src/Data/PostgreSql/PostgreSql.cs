@@ -486,7 +486,8 @@ namespace Devart.Data.PostgreSql {
             System.IO.MemoryStream row = new System.IO.MemoryStream();
             // Text COPY format puts columns on one line separated by tab (9) and ends the row with
             // a newline (10). Embedded CR, LF and tab are backslash-escaped below so they cannot
-            // end the field or the row early.
+            // end the field or the row early, and a backslash is doubled so it is not read as an
+            // escape.
             if (textMode) {
                 for (int i = 0; i < this.Columns().Count; i++) {
                     string text;
@@ -521,6 +522,10 @@ namespace Devart.Data.PostgreSql {
                                 case '\t':
                                     escaped.Append('\\');
                                     escaped.Append('\t');
+                                    continue;
+                                case '\\':
+                                    escaped.Append('\\');
+                                    escaped.Append('\\');
                                     continue;
                                 default:
                                     escaped.Append(text[j]);
