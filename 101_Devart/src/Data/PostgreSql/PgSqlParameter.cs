@@ -121,6 +121,7 @@ namespace Devart.Data.PostgreSql
       ParameterName = parameterName;
       SetPgSqlType(PgSqlType.Row);
       Direction = direction;
+      IsNullable = isNullable;
       SourceColumn = sourceColumn;
       SourceVersion = sourceVersion;
       Value = value;
