@@ -544,9 +544,9 @@ namespace Devart.Data.PostgreSql
         }
         catch
         {
-          // A failed catalog query returns the partly built, empty schema table without caching
-          // it, so the next call tries again.
-          return schemaTable;
+          // A failed catalog query leaves no catalog rows, so every column is built from the wire
+          // description below.
+          parts = new PartCollection(statement, "select ", true);
         }
         finally
         {
@@ -697,7 +697,7 @@ namespace Devart.Data.PostgreSql
           }
           catch
           {
-            return null;
+            columnInfo = new DataTable();
           }
           finally
           {
