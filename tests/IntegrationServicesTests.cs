@@ -182,6 +182,7 @@ namespace Tests
       design.ProvideComponentProperties();
       Assert.Equal("Devart PostgreSql", metaData.RuntimeConnectionCollection[0].Name);
       metaData.RuntimeConnectionCollection[0].ConnectionManager = new Package().Connections.Add("DevartPostgreSql", new PgSqlConnectionManager { ConnectionString = PgConnectionString });
+      Assert.DoesNotContain("Password", new PgSqlConnectionManager { ConnectionString = PgConnectionString + ";Proxy Password=hidden" }.ConnectionString);
       Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
       Assert.Equal("Error: The SQL statement is not specified.", fired.Last());
       Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
