@@ -69,7 +69,7 @@ namespace Devart.Data.QuickBooks
       // Enum. The same list is passed in the account-based block and in the purchase-order line
       // table.
       field = BuildMappedField(table, "ItemBasedExpenseLineDetail_BillableStatus", "*", "ItemBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-      SetAllowedValues(field, "Billable,NotBillable,HasBeenBil");
+      SetAllowedValues(field, "Billable,NotBillable,HasBeenBilled");
       BuildMappedField(table, "ItemBasedExpenseLineDetail_TaxInclusiveAmt", "*", "ItemBasedExpenseLineDetail", "TaxInclusiveAmt", NativeType.Double, false, false, false, false, 0);
       // Account-based detail columns follow the same naming scheme. The purchase-order line table
       // has only the item-based block, not this one.
@@ -80,7 +80,7 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(table, "AccountBasedExpenseLineDetail_AccountRefId", "*", "AccountBasedExpenseLineDetail.AccountRef", "value", NativeType.Reference, false, false, false, false, 0);
       BuildMappedField(table, "AccountBasedExpenseLineDetail_AccountRefName", "*", "AccountBasedExpenseLineDetail.AccountRef", "name", NativeType.Attr, false, true, false, false, 0);
       field = BuildMappedField(table, "AccountBasedExpenseLineDetail_BillableStatus", "*", "AccountBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-      SetAllowedValues(field, "Billable,NotBillable,HasBeenBil");
+      SetAllowedValues(field, "Billable,NotBillable,HasBeenBilled");
       BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_PercentBased", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "PercentBased", NativeType.Boolean, false, false, false, false, 0);
       BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_Value", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
       BuildMappedField(table, "AccountBasedExpenseLineDetail_MarkupInfo_Percent", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
@@ -227,7 +227,7 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(table, "ItemBasedExpenseLineDetail_CustomerRefId", "*", "ItemBasedExpenseLineDetail.CustomerRef", "value", NativeType.Reference, false, false, false, false, 0);
       BuildMappedField(table, "ItemBasedExpenseLineDetail_CustomerRefName", "*", "ItemBasedExpenseLineDetail.CustomerRef", "name", NativeType.Attr, false, true, false, false, 0);
       field = BuildMappedField(table, "ItemBasedExpenseLineDetail_BillableStatus", "*", "ItemBasedExpenseLineDetail", "BillableStatus", NativeType.String, false, false, false, false, 50);
-      SetAllowedValues(field, "Billable,NotBillable,HasBeenBil");
+      SetAllowedValues(field, "Billable,NotBillable,HasBeenBilled");
       BuildMappedField(table, "ItemBasedExpenseLineDetail_TaxInclusiveAmt", "*", "ItemBasedExpenseLineDetail", "TaxInclusiveAmt", NativeType.Double, false, false, false, false, 0);
     }
 
