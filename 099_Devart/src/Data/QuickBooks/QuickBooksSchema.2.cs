@@ -151,7 +151,7 @@ namespace Devart.Data.QuickBooks
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_MarkupInfo_Value", "*", "ItemBasedExpenseLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_MarkupInfo_Percent", "*", "ItemBasedExpenseLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_MarkupInfo_PriceLevelRefId", "*", "ItemBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "value", NativeType.Reference, false, true, false, false, 0);
-      this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_MarkupInfo_PriceLevelRefName", "*", "ItemBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "Name", NativeType.Attr, false, true, false, false, 0);
+      this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_MarkupInfo_PriceLevelRefName", "*", "ItemBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "name", NativeType.Attr, false, true, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_Qty", "*", "ItemBasedExpenseLineDetail", "Qty", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_TaxCodeRefId", "*", "ItemBasedExpenseLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
       this.BuildMappedField(ba, "ItemBasedExpenseLineDetail_TaxCodeRefName", "*", "ItemBasedExpenseLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
@@ -172,7 +172,7 @@ namespace Devart.Data.QuickBooks
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_Value", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_Percent", "*", "AccountBasedExpenseLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_PriceLevelRefId", "*", "AccountBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "value", NativeType.Reference, false, true, false, false, 0);
-      this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_PriceLevelRefName", "*", "AccountBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "Name", NativeType.Attr, false, true, false, false, 0);
+      this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_MarkupInfo_PriceLevelRefName", "*", "AccountBasedExpenseLineDetail.MarkupInfo.PriceLevelRef", "name", NativeType.Attr, false, true, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_TaxAmount", "*", "AccountBasedExpenseLineDetail", "TaxAmount", NativeType.Double, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_TaxCodeRefId", "*", "AccountBasedExpenseLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
       this.BuildMappedField(ba, "AccountBasedExpenseLineDetail_TaxCodeRefName", "*", "AccountBasedExpenseLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);

@@ -73,7 +73,7 @@ namespace Devart.Data.QuickBooks
 			// with underscores. "SalesItemLineDetail.MarkupInfo.PriceLevelRef" plus "value"
 			// becomes SalesItemLineDetail_MarkupInfo_PriceLevelRefId.
 			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefId", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "value", NativeType.Reference, false, true, false, false, 0);
-			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefName", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "Name", NativeType.Attr, false, true, false, false, 0);
+			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefName", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_Qty", "*", "SalesItemLineDetail", "Qty", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_TaxCodeRefId", "*", "SalesItemLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_TaxCodeRefName", "*", "SalesItemLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
@@ -326,7 +326,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_Value", "*", "SalesItemLineDetail.MarkupInfo", "Value", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_Percent", "*", "SalesItemLineDetail.MarkupInfo", "Percent", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefId", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "value", NativeType.Reference, false, true, false, false, 0);
-			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefName", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "Name", NativeType.Attr, false, true, false, false, 0);
+			BuildMappedField(table, "SalesItemLineDetail_MarkupInfo_PriceLevelRefName", "*", "SalesItemLineDetail.MarkupInfo.PriceLevelRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_Qty", "*", "SalesItemLineDetail", "Qty", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_TaxCodeRefId", "*", "SalesItemLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(table, "SalesItemLineDetail_TaxCodeRefName", "*", "SalesItemLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
