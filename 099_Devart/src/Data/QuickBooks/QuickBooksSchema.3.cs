@@ -86,7 +86,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "DescriptionLineDetail_TaxCodeRefId", "*", "DescriptionLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(table, "DescriptionLineDetail_TaxCodeRefName", "*", "DescriptionLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefId", "*", "DiscountLineDetail.Discount.DiscountRef", "value", NativeType.Reference, false, true, false, false, 0);
-			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefName", "*", "DiscountLineDetail.Discount.DiscountRef", "Name", NativeType.Attr, false, true, false, false, 0);
+			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefName", "*", "DiscountLineDetail.Discount.DiscountRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_PercentBased", "*", "DiscountLineDetail", "PercentBased", NativeType.Boolean, false, false, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_DiscountPercent", "*", "DiscountLineDetail", "DiscountPercent", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_DiscountAccountRefId", "*", "DiscountLineDetail.DiscountAccountRef", "value", NativeType.Reference, false, true, false, false, 0);
@@ -336,7 +336,7 @@ namespace Devart.Data.QuickBooks
 			BuildMappedField(table, "DescriptionLineDetail_TaxCodeRefId", "*", "DescriptionLineDetail.TaxCodeRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(table, "DescriptionLineDetail_TaxCodeRefName", "*", "DescriptionLineDetail.TaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefId", "*", "DiscountLineDetail.Discount.DiscountRef", "value", NativeType.Reference, false, true, false, false, 0);
-			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefName", "*", "DiscountLineDetail.Discount.DiscountRef", "Name", NativeType.Attr, false, true, false, false, 0);
+			BuildMappedField(table, "DiscountLineDetail_Discount_DiscountRefName", "*", "DiscountLineDetail.Discount.DiscountRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_PercentBased", "*", "DiscountLineDetail", "PercentBased", NativeType.Boolean, false, false, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_DiscountPercent", "*", "DiscountLineDetail", "DiscountPercent", NativeType.Double, false, false, false, false, 0);
 			BuildMappedField(table, "DiscountLineDetail_DiscountAccountRefId", "*", "DiscountLineDetail.DiscountAccountRef", "value", NativeType.Reference, false, true, false, false, 0);
