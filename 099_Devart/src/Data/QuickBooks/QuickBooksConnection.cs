@@ -57,7 +57,7 @@ namespace Devart.Data.QuickBooks
       // share one; param is placed before minorversion and must carry its own leading "&" because
       // it is appended as is.
       string requestUri = string.Format("{0}/company/{1}/{2}?requestid={3}{4}{5}", 
-        this._RestService, this._connection.CompanyId, operation.ToLower(), GuidString, param, s_minor);
+        this._RestService, this._connection.CompanyId, operation.ToLowerInvariant(), GuidString, param, s_minor);
       JToken jResp = null;
       try
       {
@@ -243,7 +243,7 @@ namespace Devart.Data.QuickBooks
         FaultList messages = GetErrorList(httpEx, out msgType);
         // Only "service" faults with code 3001 cause a retry; the call blocks for 10 seconds
         // before returning true.
-        if (msgType.ToLower() == "service" && messages.Count > 0)
+        if (msgType.ToLowerInvariant() == "service" && messages.Count > 0)
         {
           foreach (Fault msg in messages)
           {
