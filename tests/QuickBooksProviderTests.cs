@@ -64,6 +64,18 @@ namespace Tests
     }
 
     [Fact]
+    public void SelectReadsTheNameOfAReference()
+    {
+      service.Add("Department", new Dictionary<string, object> { { "Name", "Retail" }, { "ParentRef", new Dictionary<string, object> { { "value", "7" }, { "name", "Sales" } } } });
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT ParentRefName FROM Department WHERE Name = 'Retail'";
+        Assert.Equal("Sales", command.ExecuteScalar());
+      }
+    }
+
+    [Fact]
     public void InsertUpdateAndDeleteChangeTheCustomers()
     {
       using (IDbConnection connection = Connect())
