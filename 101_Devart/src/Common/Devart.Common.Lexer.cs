@@ -1176,7 +1176,7 @@ namespace Devart.Common
 
         public bool IsStreamSource()
 		{
-			return this.text == null;
+			return this.reader != null;
 		}
 
         public string GetText()
