@@ -129,7 +129,7 @@ namespace Devart.Common
 					break;
 				}
 			}
-			if ((index + 1) < countClause)
+			if (index < countClause && (index + 1) < owner.Count)
 			{
 				tmp.Start = ((SelectColumn)owner[index]).Start;
 				tmp.End = ((SelectColumn)owner[index + 1]).Start;

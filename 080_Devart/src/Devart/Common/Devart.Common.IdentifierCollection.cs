@@ -84,7 +84,7 @@ namespace Devart.Common {
         /// <summary>
         /// The limit is the index of the last entry with a start position, or Count if none has
         /// one. Unlike AddGap, ends are not extended by one. For entries 0-2, 5-7 and 9-11, index 0
-        /// gives 0..5 and index 1 gives 2..7.
+        /// gives 0..5 and index 1 gives 5..9.
         /// </summary>
         internal static void ComputeGap(IList items, IList spans, int index) {
             TextSpan gap = new TextSpan();
@@ -95,7 +95,7 @@ namespace Devart.Common {
                     break;
                 }
             }
-            if (index + 1 < limit) {
+            if (index < limit && index + 1 < items.Count) {
                 gap.Start = ((TextSpan)items[index]).Start;
                 gap.End = ((TextSpan)items[index + 1]).Start;
             }
