@@ -122,7 +122,7 @@ namespace Devart.Common
     }
 
     /// <summary>
-    /// Tries up to three times 10 ms apart; if all fail the data is dropped without an error.
+    /// Tries up to three times 10 ms apart; if all fail the last error is thrown.
     /// </summary>
     protected override void Send(byte[] buffer, int offset, int count)
     {
@@ -138,6 +138,8 @@ namespace Devart.Common
           }
           catch
           {
+            if (index == num - 1)
+              throw;
             System.Threading.Thread.Sleep(millisecondsTimeout);
             continue;
           }
