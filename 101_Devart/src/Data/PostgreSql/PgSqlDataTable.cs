@@ -341,8 +341,7 @@ namespace Devart.Data.PostgreSql
 		}
 
 		/// <summary>
-		/// In expanded mode each reader field is handled here; a field missing from cwp gets index
-		/// -1.
+		/// In expanded mode each reader field is handled here; a field missing from cwp is skipped.
 		/// </summary>
 		protected override void kg(DataRow dataRow)
 		{
@@ -357,7 +356,8 @@ namespace Devart.Data.PostgreSql
 					{
 						num = (int)obj;
 					}
-					this.kf(dataRow, num, this.cvt, i);
+					if (num >= 0)
+						this.kf(dataRow, num, this.cvt, i);
 				}
 			}
 			else
