@@ -439,12 +439,13 @@ namespace Devart.Data.PostgreSql
 		}
 
 		/// <summary>
-		/// NestedRows is copied by hand; FlatColumns keeps the constructor default in the clone.
+		/// NestedRows and FlatColumns are copied by hand.
 		/// </summary>
 		public override DataTable Clone()
 		{
 			PgSqlDataTable table = (PgSqlDataTable)base.Clone();
 			table.NestedRows = this.NestedRows;
+			table.FlatColumns = this.FlatColumns;
 			return table;
 		}
 
