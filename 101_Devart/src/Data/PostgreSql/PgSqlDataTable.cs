@@ -546,18 +546,30 @@ namespace Devart.Data.PostgreSql
 
 		/// <summary>
 		/// Opens a closed connection and adds CloseConnection so that closing the reader
-		/// also closes the connection. The reader is closed even if filling fails.
+		/// also closes the connection. The reader is closed even if filling fails, and the
+		/// connection opened here is closed when the query itself fails.
 		/// </summary>
 		protected override int kn(DbCommand command, int startRecord, int maxRecords)
 		{
 			CommandBehavior commandBehavior = this.b3();
-			if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
+			bool opened = command.Connection != null && command.Connection.State == ConnectionState.Closed;
+			if (opened)
 			{
 				command.Connection.Open();
 				commandBehavior |= CommandBehavior.CloseConnection;
 			}
-			this.kq();
-			PgSqlDataReader dataReader = ((PgSqlCommand)command).ExecuteDataReaderPaged(commandBehavior, startRecord, maxRecords);
+			PgSqlDataReader dataReader;
+			try
+			{
+				this.kq();
+				dataReader = ((PgSqlCommand)command).ExecuteDataReaderPaged(commandBehavior, startRecord, maxRecords);
+			}
+			catch
+			{
+				if (opened)
+					command.Connection.Close();
+				throw;
+			}
 			int result;
 			try
 			{
