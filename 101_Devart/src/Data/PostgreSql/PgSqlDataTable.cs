@@ -804,8 +804,8 @@ namespace Devart.Data.PostgreSql
 
 		/// <summary>
 		/// The schema is cached in cxk. Without a reader, a schema-only query runs, but only when
-		/// KeyInfo behaviour is requested. On failure, a connection that was opened here is closed
-		/// before rethrowing.
+		/// KeyInfo behaviour is requested. A connection that was opened here is closed afterwards,
+		/// and on failure before rethrowing.
 		/// </summary>
 		protected override DataTable kr()
 		{
@@ -829,6 +829,10 @@ namespace Devart.Data.PostgreSql
 							using (PgSqlDataReader reader = this.SelectCommand.ExecuteDataReader(this.b3() | CommandBehavior.SchemaOnly | CommandBehavior.SequentialAccess))
 							{
 								this.cxk = reader.GetSchemaTable();
+							}
+							if (flag)
+							{
+								this.SelectCommand.Connection.Close();
 							}
 						}
 						catch
