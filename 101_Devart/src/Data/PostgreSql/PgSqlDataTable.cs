@@ -120,12 +120,12 @@ namespace Devart.Data.PostgreSql
 			this.cxq = new PgSqlDataAdapter();
 			this.cxq.SelectCommand = this.cvo;
 			this.cxr = new PgSqlCommandBuilder((PgSqlDataAdapter)this.cxq);
-			((PgSqlDataAdapter)this.cxq).AddInternalRowUpdatedHandler(new PgSqlRowUpdatedEventHandler2(this.OnRowUpdating));
-			((PgSqlDataAdapter)this.cxq).AddInternalRowUpdatingHandler(new PgSqlRowUpdatedEventHandler(this.OnRowUpdated));
+			((PgSqlDataAdapter)this.cxq).AddInternalRowUpdatedHandler(new PgSqlRowUpdatedEventHandler2(this.OnRowUpdated));
+			((PgSqlDataAdapter)this.cxq).AddInternalRowUpdatingHandler(new PgSqlRowUpdatedEventHandler(this.OnRowUpdating));
 			base.kb();
 		}
 
-		private void OnRowUpdated(object sender, PgSqlRowUpdatedEventArgs e)
+		private void OnRowUpdated(object sender, PgSqlRowUpdatedEventArgs2 e)
 		{
 			if (this.rowUpdated != null)
 			{
@@ -133,7 +133,7 @@ namespace Devart.Data.PostgreSql
 			}
 		}
 
-		private void OnRowUpdating(object sender, PgSqlRowUpdatedEventArgs2 e)
+		private void OnRowUpdating(object sender, PgSqlRowUpdatedEventArgs e)
 		{
 			if (this.rowUpdating != null)
 			{
@@ -756,24 +756,24 @@ namespace Devart.Data.PostgreSql
 			}
 		}
 
-		public void AddRowUpdated(PgSqlRowUpdatedEventHandler handler)
+		public void AddRowUpdated(PgSqlRowUpdatedEventHandler2 handler)
 		{
-			this.rowUpdated = (PgSqlRowUpdatedEventHandler)System.Delegate.Combine(this.rowUpdated, handler);
+			this.rowUpdated = (PgSqlRowUpdatedEventHandler2)System.Delegate.Combine(this.rowUpdated, handler);
 		}
 
-		public void RemoveRowUpdated(PgSqlRowUpdatedEventHandler handler)
+		public void RemoveRowUpdated(PgSqlRowUpdatedEventHandler2 handler)
 		{
-			this.rowUpdated = (PgSqlRowUpdatedEventHandler)System.Delegate.Remove(this.rowUpdated, handler);
+			this.rowUpdated = (PgSqlRowUpdatedEventHandler2)System.Delegate.Remove(this.rowUpdated, handler);
 		}
 
-		public void AddRowUpdating(PgSqlRowUpdatedEventHandler2 handler)
+		public void AddRowUpdating(PgSqlRowUpdatedEventHandler handler)
 		{
-			this.rowUpdating = (PgSqlRowUpdatedEventHandler2)System.Delegate.Combine(this.rowUpdating, handler);
+			this.rowUpdating = (PgSqlRowUpdatedEventHandler)System.Delegate.Combine(this.rowUpdating, handler);
 		}
 
-		public void RemoveRowUpdating(PgSqlRowUpdatedEventHandler2 handler)
+		public void RemoveRowUpdating(PgSqlRowUpdatedEventHandler handler)
 		{
-			this.rowUpdating = (PgSqlRowUpdatedEventHandler2)System.Delegate.Remove(this.rowUpdating, handler);
+			this.rowUpdating = (PgSqlRowUpdatedEventHandler)System.Delegate.Remove(this.rowUpdating, handler);
 		}
 
 		internal bool InternalMode
@@ -915,9 +915,9 @@ namespace Devart.Data.PostgreSql
 
 		internal Hashtable CompositeTypes;
 
-		private PgSqlRowUpdatedEventHandler2 rowUpdating;
+		private PgSqlRowUpdatedEventHandler rowUpdating;
 
-		private PgSqlRowUpdatedEventHandler rowUpdated;
+		private PgSqlRowUpdatedEventHandler2 rowUpdated;
 
 		private bool connectionSet;
 
