@@ -127,8 +127,8 @@ namespace Devart.Data.PostgreSql
             finally
             {
                 Monitor.Exit(this.FProtocol);
+                this.fManualEvent.Set();
             }
-            this.fManualEvent.Set();
         }
 
         private PoolKey[] GetKeysSnapshot()
