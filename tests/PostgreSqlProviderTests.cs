@@ -166,6 +166,54 @@ namespace Tests
       }
     }
 
+    // With AutoCommit off the connection holds its changes in a transaction that another session does not see; turning
+    // it on again commits them.
+    [Fact]
+    public void ChangesWaitForTheCommitWhileAutoCommitIsOff()
+    {
+      using (IDbConnection writing = Connect())
+      using (IDbConnection reading = Connect())
+      {
+        string table = CreateDepartments(writing);
+        try
+        {
+          System.Reflection.PropertyInfo autoCommit = writing.GetType().GetProperty("AutoCommit");
+          autoCommit.SetValue(writing, false);
+          Command(writing, "DELETE FROM " + table).ExecuteNonQuery();
+          using (IDbCommand count = Command(reading, "SELECT count(*) FROM " + table))
+          {
+            Assert.Equal(2, Convert.ToInt32(count.ExecuteScalar()));
+            autoCommit.SetValue(writing, true);
+            Assert.Equal(0, Convert.ToInt32(count.ExecuteScalar()));
+          }
+        }
+        finally
+        {
+          Drop(writing, table);
+        }
+      }
+    }
+
+    // Numerics of eight digit groups (of four decimal digits each), with inner groups below 1000 and a last group that
+    // ends in a zero, as a reader and an adapter read them.
+    [Fact]
+    public void ALongNumericKeepsItsDigits()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand select = Command(connection, "SELECT 1.0001000000000000000000000001::numeric AS n, 1.000100000000000000000000001::numeric AS m"))
+      {
+        using (IDataReader reader = select.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(new[] { 1.0001000000000000000000000001m, 1.000100000000000000000000001m }, new[] { reader.GetDecimal(0), reader.GetDecimal(1) });
+        }
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlDataAdapter", true);
+        DataTable data = new DataTable();
+        ((System.Data.Common.DbDataAdapter)Activator.CreateInstance(type, select)).Fill(data);
+        Assert.Equal(new object[] { 1.0001000000000000000000000001m, 1.000100000000000000000000001m }, data.Rows[0].ItemArray);
+      }
+    }
+
     // DbDataAdapter.Fill reads with SequentialAccess: the rows are streamed in batches of 100 from a portal.
     [Fact]
     public void AnAdapterFillsEveryStreamedRowWithItsBooleanValues()
