@@ -204,8 +204,8 @@ namespace Devart.Data
         {
             if (string.IsNullOrEmpty(this.GetProxyHost())) return null;
             var stringBuilder = new StringBuilder("http://");
-            if (!string.IsNullOrEmpty(this.GetProxyUser())) stringBuilder.Append(this.GetProxyUser());
-            if (!string.IsNullOrEmpty(this.GetProxyPassword())) stringBuilder.Append(":").Append(this.GetProxyPassword());
+            if (!string.IsNullOrEmpty(this.GetProxyUser())) stringBuilder.Append(Uri.EscapeDataString(this.GetProxyUser()));
+            if (!string.IsNullOrEmpty(this.GetProxyPassword())) stringBuilder.Append(":").Append(Uri.EscapeDataString(this.GetProxyPassword()));
             if (!string.IsNullOrEmpty(this.GetProxyUser()) || !string.IsNullOrEmpty(this.GetProxyPassword())) stringBuilder.Append("@");
             stringBuilder.Append(this.GetProxyHost());
             stringBuilder.Append(":").Append(this.GetProxyPort());

@@ -253,11 +253,11 @@ namespace Devart.Data
 			StringBuilder stringBuilder = new StringBuilder("http://");
 			if (!string.IsNullOrEmpty(ProxyUser))
 			{
-				stringBuilder.Append(ProxyUser);
+				stringBuilder.Append(Uri.EscapeDataString(ProxyUser));
 			}
 			if (!string.IsNullOrEmpty(ProxyPassword))
 			{
-				stringBuilder.Append(":").Append(ProxyPassword);
+				stringBuilder.Append(":").Append(Uri.EscapeDataString(ProxyPassword));
 			}
 			if (!string.IsNullOrEmpty(ProxyUser) || !string.IsNullOrEmpty(ProxyPassword))
 			{
