@@ -305,8 +305,14 @@ namespace Devart.Data
 			// Forces parameter extraction during Prepare, then restores the caller's setting.
 			bool parameterCheck = ParameterCheck;
 			ParameterCheck = true;
-			base.Prepare();
-			ParameterCheck = parameterCheck;
+			try
+			{
+				base.Prepare();
+			}
+			finally
+			{
+				ParameterCheck = parameterCheck;
+			}
 		}
 
 		protected override void ParseParameters(string sql)

@@ -326,9 +326,14 @@ namespace Devart.Data
     {
       bool parameterCheck = GetParameterCheck();
       SetParameterCheck(true);
-      base.Prepare();
-      // The setting is not restored if base.Prepare throws.
-      SetParameterCheck(parameterCheck);
+      try
+      {
+        base.Prepare();
+      }
+      finally
+      {
+        SetParameterCheck(parameterCheck);
+      }
     }
 
     protected override void ParseParameters(string text)
