@@ -375,8 +375,8 @@ namespace Devart.Data
 					case '@':
 						if (!inLineComment && !inBlockComment && !inString && !inQuotedName)
 						{
-							// Position moves past the name; the loop's own increment then skips
-							// the character that ended it.
+							// Position moves past the name, and back one where a name was found, so
+							// the loop's own increment lands on the character that ended it.
 							nameStart = position = position + 1;
 							for (; position < length; position++)
 							{
@@ -446,6 +446,7 @@ namespace Devart.Data
 									}
 									found.Add(parameter);
 								}
+								position--;
 							}
 						}
 						break;

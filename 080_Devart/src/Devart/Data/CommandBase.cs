@@ -394,8 +394,8 @@ namespace Devart.Data
           case '@':
             if (!inLineComment && !inBlockComment && !inString && !inQuotedName)
             {
-              // pos is left at the first character that is not part of the name; the pos++ at the
-              // end of the loop then skips that character.
+              // pos is left at the first character that is not part of the name, and moved back one
+              // where a name was found, so the pos++ at the end of the loop lands on that character.
               nameStart = pos = pos + 1;
               for (; pos < length; pos++)
               {
@@ -474,6 +474,7 @@ namespace Devart.Data
                 }
                 else
                   parameter = found[foundIndex];
+                pos--;
               }
             }
             break;
