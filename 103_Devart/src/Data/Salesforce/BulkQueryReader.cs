@@ -237,8 +237,8 @@ internal sealed class BulkQueryReader : RecordReaderBase
     List<Batch> batchList = new List<Batch>();
     batchList.Add(batch);
     List<Batch> batches = batchList;
-    // The list only holds the first batch, so the loop skips it by id and the queue stays empty
-    // here.
+    this.pendingBatches.Enqueue(batch);
+    // The list only holds the first batch, which is queued directly, so the loop skips it by id.
     if (batches.Count > 0)
     {
       foreach (Batch otherBatch in batches)
