@@ -331,7 +331,7 @@ internal sealed class BulkQueryReader : RecordReaderBase
         while (this.position < this.length && !rowEnded)
         {
           char ch = this.buffer[this.position];
-          if (ch == '\n' || ch == '\r')
+          if (!inQuotes && (ch == '\n' || ch == '\r'))
           {
             ++this.position;
             if (ch == '\r' && this.position >= this.length)
