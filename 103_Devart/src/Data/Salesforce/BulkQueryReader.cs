@@ -343,8 +343,14 @@ internal sealed class BulkQueryReader : RecordReaderBase
           else if (inQuotes)
           {
             // A quote closes the field unless it is followed by another quote; at the end of the
-            // buffer it is treated as closing, so a doubled quote split across two reads is not
-            // joined.
+            // buffer the next read is joined behind it first, so a doubled quote split across two
+            // reads is kept.
+            if (ch == '"' && this.position == this.length - 1)
+            {
+              this.buffer[0] = ch;
+              this.position = 0;
+              this.length = this.reader.Read(this.buffer, 1, this.buffer.Length - 1) + 1;
+            }
             if (ch == '"' && (this.position >= this.length - 1 || this.buffer[this.position + 1] != '"'))
             {
               // An empty quoted field leaves the slot at the string.Empty set at the start of the
