@@ -262,7 +262,7 @@ namespace Devart.Data
           // "1.5".
           return Convert.ToDecimal(value, CultureInfo.InvariantCulture).ToString("g29", CultureInfo.InvariantCulture.NumberFormat);
         case DbType.Single:
-          return Convert.ToSingle(value, CultureInfo.InvariantCulture).ToString("g15", CultureInfo.InvariantCulture.NumberFormat);
+          return Convert.ToSingle(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture.NumberFormat);
         case DbType.SByte:
           // In the Convert calls below, out-of-range values throw OverflowException.
           return Convert.ToSByte(value).ToString(CultureInfo.InvariantCulture);
