@@ -74,7 +74,7 @@ namespace Devart.Data
         internal virtual string DateTimeFormat()
         {
             // T and Z are copied literally, and no UTC conversion happens. The ':' in these
-            // formats is the current culture's time separator.
+            // formats is written as a colon whatever the current culture.
             return "yyyy-MM-ddTHH:mm:ssZ";
         }
 
@@ -226,13 +226,13 @@ namespace Devart.Data
                     DateTime oDateTime = value is String ? DateTime.Parse((string)value) : (DateTime)value;
                     if (constraint == FormatConstraint.BrokenJSON)
                         return "\"" + oDateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffK") + "\"";
-                    return oDateTime.ToString(this.DateTimeFormat());
+                    return oDateTime.ToString(this.DateTimeFormat(), CultureInfo.InvariantCulture);
                 case System.Data.DbType.Time:
                     DateTime oTime = value is String ? DateTime.Parse((string)value) : (DateTime)value;
                     // In JSON mode a time is written as a full date and time.
                     if (constraint == FormatConstraint.BrokenJSON)
                         return "\"" + oTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffK") + "\"";
-                    return oTime.ToString(this.TimeFormat());
+                    return oTime.ToString(this.TimeFormat(), CultureInfo.InvariantCulture);
                 case System.Data.DbType.Guid:
                     if (constraint == FormatConstraint.BrokenJSON)
                         return "\"" + new Guid(Convert.ToString(value, CultureInfo.InvariantCulture)).ToString("D", CultureInfo.InvariantCulture) + "\"";
