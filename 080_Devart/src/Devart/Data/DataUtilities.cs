@@ -158,15 +158,18 @@ namespace Devart.Data
     public static string EscapeDataStringChunked(string value)
     {
       // Escapes in chunks of 65519 characters, e.g. 140000 characters are processed as 65519,
-      // 65519 and 8962. An empty string still does one pass and returns empty.
+      // 65519 and 8962; a chunk that would end between the two halves of a surrogate pair ends
+      // one character earlier. An empty string returns empty.
       int offset = 65519;
       StringBuilder sb = new StringBuilder();
-      var partsNum = value.Length / offset;
-      for (int i = 0; i <= partsNum; i++)
-        if (i < partsNum)
-          sb.Append(Uri.EscapeDataString(value.Substring(offset * i, offset)));
-        else
-          sb.Append(Uri.EscapeDataString(value.Substring(offset * i)));
+      for (int start = 0; start < value.Length; )
+      {
+        int length = Math.Min(offset, value.Length - start);
+        if (length < value.Length - start && Char.IsHighSurrogate(value[start + length - 1]))
+          length--;
+        sb.Append(Uri.EscapeDataString(value.Substring(start, length)));
+        start += length;
+      }
       return sb.ToString();
     }
 
