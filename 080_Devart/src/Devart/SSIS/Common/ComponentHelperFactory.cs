@@ -30,6 +30,7 @@ namespace Devart.SSIS.Common
 			ec.Precision = outputColumn.Precision;
 			ec.Length = outputColumn.Length;
 			ec.Scale = outputColumn.Scale;
+			ec.CodePage = outputColumn.CodePage;
 			outputColumn.ExternalMetadataColumnID = ec.ID;
 		}
 
