@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Devart.SSIS
@@ -34,7 +35,7 @@ namespace Devart.SSIS
             var cont = new StringBuilder();
 
             // Form values are URL-encoded, except the code, which comes still encoded from the
-            // redirect's query; JSON values go in as they are.
+            // redirect's query; JSON values are written as JSON strings.
             if (!isJsonFormat)
             {
                 cont.Append("code=").Append(authorizationCode);
@@ -46,11 +47,11 @@ namespace Devart.SSIS
             else
             {
                 cont.AppendLine("{");
-                cont.AppendLine("\"code\":\"" + authorizationCode + "\",");
+                cont.AppendLine("\"code\":" + JsonConvert.ToString(authorizationCode) + ",");
                 cont.AppendLine("\"grant_type\":\"authorization_code\",");
-                cont.AppendLine("\"client_id\":\"" + clientId + "\",");
-                cont.AppendLine("\"client_secret\":\"" + clientSecret + "\",");
-                cont.AppendLine("\"redirect_uri\":\"" + redirectUri + "\"");
+                cont.AppendLine("\"client_id\":" + JsonConvert.ToString(clientId ?? "") + ",");
+                cont.AppendLine("\"client_secret\":" + JsonConvert.ToString(clientSecret ?? "") + ",");
+                cont.AppendLine("\"redirect_uri\":" + JsonConvert.ToString(redirectUri ?? ""));
                 cont.AppendLine("}");
             }
             var data = Encoding.UTF8.GetBytes(cont.ToString());
