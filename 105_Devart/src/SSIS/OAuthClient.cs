@@ -25,13 +25,13 @@ namespace Devart.SSIS
 			StringBuilder requestData = new StringBuilder();
 			if (!isJsonParam)
 			{
-				// Values are appended unencoded, so they must already be valid for the form or
-				// JSON body.
+				// Values are URL-encoded, except the code, which comes still encoded from the
+				// redirect's query.
 				requestData.Append("code=").Append(code);
 				requestData.Append("&grant_type=authorization_code");
-				requestData.Append("&client_id=").Append(clientId);
-				requestData.Append("&client_secret=").Append(clientSecret);
-				requestData.Append("&redirect_uri=").Append(redirectUri);
+				requestData.Append("&client_id=").Append(Uri.EscapeDataString(clientId ?? ""));
+				requestData.Append("&client_secret=").Append(Uri.EscapeDataString(clientSecret ?? ""));
+				requestData.Append("&redirect_uri=").Append(Uri.EscapeDataString(redirectUri ?? ""));
 			}
 			else
 			{

@@ -20,13 +20,13 @@ namespace Devart.SSIS
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             if (!jsonEncoded)
             {
-                // Values are joined without URL encoding, so a value containing & or = changes the
-                // form fields that are sent.
+                // Values are URL-encoded, except the code, which comes still encoded from the
+                // redirect's query.
                 sb.Append("code=").Append(code);
                 sb.Append("&grant_type=authorization_code");
-                sb.Append("&client_id=").Append(clientId);
-                sb.Append("&client_secret=").Append(clientSecret);
-                sb.Append("&redirect_uri=").Append(redirectUrl);
+                sb.Append("&client_id=").Append(Uri.EscapeDataString(clientId ?? ""));
+                sb.Append("&client_secret=").Append(Uri.EscapeDataString(clientSecret ?? ""));
+                sb.Append("&redirect_uri=").Append(Uri.EscapeDataString(redirectUrl ?? ""));
             }
             else
             {
