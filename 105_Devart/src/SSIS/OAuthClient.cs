@@ -38,11 +38,11 @@ namespace Devart.SSIS
 				// Only the closing redirect_uri line omits the trailing comma, keeping the object
 				// valid JSON.
 				requestData.AppendLine("{");
-				requestData.AppendLine("\"code\":\"" + code + "\",");
+				requestData.AppendLine("\"code\":" + Newtonsoft.Json.JsonConvert.ToString(code) + ",");
 				requestData.AppendLine("\"grant_type\":\"authorization_code\",");
-				requestData.AppendLine("\"client_id\":\"" + clientId + "\",");
-				requestData.AppendLine("\"client_secret\":\"" + clientSecret + "\",");
-				requestData.AppendLine("\"redirect_uri\":\"" + redirectUri + "\"");
+				requestData.AppendLine("\"client_id\":" + Newtonsoft.Json.JsonConvert.ToString(clientId ?? "") + ",");
+				requestData.AppendLine("\"client_secret\":" + Newtonsoft.Json.JsonConvert.ToString(clientSecret ?? "") + ",");
+				requestData.AppendLine("\"redirect_uri\":" + Newtonsoft.Json.JsonConvert.ToString(redirectUri ?? ""));
 				requestData.AppendLine("}");
 
 			}

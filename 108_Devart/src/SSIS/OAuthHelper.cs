@@ -30,14 +30,13 @@ namespace Devart.SSIS
             }
             else
             {
-                // The JSON is built by concatenation; a quote or backslash inside a value makes
-                // the body invalid.
+                // Each value is written as a JSON string.
                 sb.AppendLine("{");
-                sb.AppendLine("\"code\":\"" + code + "\",");
+                sb.AppendLine("\"code\":" + Newtonsoft.Json.JsonConvert.ToString(code) + ",");
                 sb.AppendLine("\"grant_type\":\"authorization_code\",");
-                sb.AppendLine("\"client_id\":\"" + clientId + "\",");
-                sb.AppendLine("\"client_secret\":\"" + clientSecret + "\",");
-                sb.AppendLine("\"redirect_uri\":\"" + redirectUrl + "\"");
+                sb.AppendLine("\"client_id\":" + Newtonsoft.Json.JsonConvert.ToString(clientId ?? "") + ",");
+                sb.AppendLine("\"client_secret\":" + Newtonsoft.Json.JsonConvert.ToString(clientSecret ?? "") + ",");
+                sb.AppendLine("\"redirect_uri\":" + Newtonsoft.Json.JsonConvert.ToString(redirectUrl ?? ""));
                 sb.AppendLine("}");
             }
 
