@@ -96,7 +96,7 @@ namespace Antlr.Runtime
             if (txt != null)
             {
                 // Line breaks and tabs are escaped so each token prints on one line.
-                txt = txt.Replace("\n", "\\\\n").Replace("\r", "\\\\r").Replace("\t", "\\\\t");
+                txt = txt.Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
             }
             else
             {

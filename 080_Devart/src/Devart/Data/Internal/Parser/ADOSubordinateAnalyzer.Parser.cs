@@ -142,8 +142,8 @@ namespace Antlr.Runtime {
 		}
 
 		/// <summary>
-		/// Control characters are escaped so the text stays on one line: a newline prints as two
-		/// backslashes followed by n. The channel part is added only when the channel field is
+		/// Control characters are escaped so the text stays on one line: a newline prints as a
+		/// backslash followed by n. The channel part is added only when the channel field is
 		/// positive.
 		/// </summary>
 		public override string ToString() {
@@ -152,7 +152,7 @@ namespace Antlr.Runtime {
 				channelStr = ",channel=" + channel;
 			string txt = Text;
 			if (txt != null)
-				txt = txt.Replace("\n", "\\\\n").Replace("\r", "\\\\r").Replace("\t", "\\\\t");
+				txt = txt.Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
 			else
 				txt = "<no text>";
 			return "[@" + Channel + "," + StartIndex + ":" + StopIndex + "='" + txt + "',<" + TokenType + ">" + channelStr + "," + line + ":" + Line + "]";
