@@ -117,6 +117,7 @@ namespace Devart.Data
         {
           if (_currentReader != null)
             _currentReader.Dispose();
+          _currentReader = null;
           _currentReader = _shimCommands[_currentCommandIndex].Read(_parameters, FetchMode.Buffered);
           // Cached ordinals that point at the previous command reader are redirected to the new
           // one, keeping the same column position.
@@ -141,7 +142,11 @@ namespace Devart.Data
           if (ex is SqlShimException && ((SqlShimException)ex).IsFatal)
             throw;
           if (_allowPartiallyExecution)
+          {
+            if (_currentReader != null)
+              _currentReader.Dispose();
             _currentReader = null;
+          }
           else
             throw;
         }
