@@ -49,7 +49,12 @@ namespace Devart.Data
 
     public override bool IsClosed
     {
-      get { return !exhausted; }
+      get
+      {
+        if (rows == null)
+          rows = (List<Dictionary<String, System.Object>>)provider.bna(parameters);
+        return rows.Count > 0;
+      }
     }
 
     /// <summary>
@@ -61,7 +66,7 @@ namespace Devart.Data
       if (exhausted)
         return false;
 
-      if (rowIndex < 0)
+      if (rows == null)
         rows = (List<Dictionary<String, System.Object>>)provider.bna(parameters);
       
       rowIndex++;
@@ -185,14 +190,15 @@ namespace Devart.Data
 
     /// <summary>
     /// Looks up a picklist option by Name, then by Value, both case-insensitively. A value that
-    /// matches neither is returned as stored. A null value throws at ToString when options exist.
+    /// matches neither is returned as stored. A null or missing value is returned as null.
     /// </summary>
     private object GetMappedValue(int index)
     {
       FieldDefinition cf = GetFields()[index];
-      object value = rows[rowIndex][GetFields()[index].Name];
+      object value;
+      rows[rowIndex].TryGetValue(GetFields()[index].Name, out value);
 
-      if (cf.EnumValues == null || cf.EnumValues.Length == 0)
+      if (value == null || cf.EnumValues == null || cf.EnumValues.Length == 0)
         return value;
 
       EnumOption jt = cf.EnumValues.FirstOrDefault(i => string.Equals(i.Name, value.ToString(), StringComparison.InvariantCultureIgnoreCase)) ??
