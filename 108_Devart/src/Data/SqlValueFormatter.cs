@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Text;
 
 namespace Devart.Data
 {
@@ -164,9 +165,9 @@ namespace Devart.Data
 			case DbType.Binary:
 			{
 				byte[] array = value as byte[];
-				// An empty byte array formats the same as null, as an empty string, even in the
-				// JSON-quoted context.
-				if (array != null && array.Length > 0)
+				// An empty byte array formats the same as null, as an empty string, except in the
+				// JSON-quoted context where it becomes an empty quoted string.
+				if (array != null && (array.Length > 0 || context == SqlValueFormatter.ValueQuoting.JsonQuoted))
 				{
 					return (context == SqlValueFormatter.ValueQuoting.JsonQuoted) ? ("\"" + Convert.ToBase64String(array) + "\"") : Convert.ToBase64String(array);
 				}
@@ -180,16 +181,16 @@ namespace Devart.Data
 				// JSON needs lowercase true/false; bool.ToString gives "True"/"False".
 				return ((IConvertible)value).ToBoolean(CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture).ToLower();
 			case DbType.Date:
-				return ((DateTime)value).ToString(this.DateFormat());
+				return ((value is string) ? DateTime.Parse((string)value) : ((DateTime)value)).ToString(this.DateFormat());
 			case DbType.DateTime:
 			case DbType.DateTime2:
 			{
-				// Strings are parsed with the current culture, but DateTime values are used as
-				// they are, with no zone change.
+				// Strings are parsed with the current culture. DateTime values keep their zone in
+				// the JSON context.
 				DateTime dateTime = (value is string) ? DateTime.Parse((string)value) : ((DateTime)value);
-				// Unquoted output appends a literal Z without converting to UTC. For example, a
-				// local 2020-01-02 03:04:05 becomes "2020-01-02T03:04:05Z".
-				return (context == SqlValueFormatter.ValueQuoting.JsonQuoted) ? ("\"" + dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffK") + "\"") : dateTime.ToString(this.IsoDateTimeFormat());
+				// Unquoted output converts local values to UTC and appends a literal Z; values of
+				// unspecified kind are written as they are.
+				return (context == SqlValueFormatter.ValueQuoting.JsonQuoted) ? ("\"" + dateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffK") + "\"") : (dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime).ToString(this.IsoDateTimeFormat());
 			}
 			case DbType.Time:
 			{
@@ -240,20 +241,20 @@ namespace Devart.Data
 			case DbType.AnsiString:
 			case DbType.String:
 			case DbType.AnsiStringFixedLength:
-				// Unquoted strings are wrapped in single quotes with embedded quotes escaped, so
-				// O'Neil becomes 'O\'Neil'. An empty Quote() override returns the text unwrapped.
+				// Unquoted strings are wrapped in single quotes with embedded backslashes and
+				// quotes escaped, so O'Neil becomes 'O\'Neil'. An empty Quote() override returns
+				// the text unwrapped.
 				if (context == SqlValueFormatter.ValueQuoting.Unquoted)
 				{
 					if (!string.IsNullOrEmpty(this.Quote()))
 					{
-						return this.Quote() + value.ToString().Replace(this.Quote(), this.EscapedQuote()) + this.Quote();
+						return this.Quote() + value.ToString().Replace("\\", "\\\\").Replace(this.Quote(), this.EscapedQuote()) + this.Quote();
 					}
 				}
 				else if (context == SqlValueFormatter.ValueQuoting.JsonQuoted)
 				{
-					// The text is inserted as it stands, so embedded double quotes or backslashes
-					// are not escaped.
-					return "\"" + value.ToString() + "\"";
+					// Embedded double quotes, backslashes and control characters are escaped.
+					return "\"" + SqlValueFormatter.EscapeJson(value.ToString()) + "\"";
 				}
 				return value.ToString();
 			}
@@ -266,6 +267,27 @@ namespace Devart.Data
 		protected static bool IsNull(object value)
 		{
 			return value == null || value is DBNull;
+		}
+
+		private static string EscapeJson(string text)
+		{
+			StringBuilder sb = new StringBuilder(text.Length);
+			foreach (char c in text)
+			{
+				if (c == '"' || c == '\\')
+				{
+					sb.Append('\\').Append(c);
+				}
+				else if (c < ' ')
+				{
+					sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
 		}
 
 		/// <summary>
