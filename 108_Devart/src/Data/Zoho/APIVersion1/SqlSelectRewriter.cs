@@ -312,14 +312,12 @@ namespace Devart.Data.Zoho.APIVersion1
             if (right_type != SqlNodeType.Column)
               return null;
             // Constant-first comparisons are swapped so the column is always on the left; the
-            // operator itself is copied unchanged.
-            left = Visit(expr.Right);
-            if (left == null)
-              return null;
-            right = Visit(expr.Left);
-            if (right == null)
-              return null;
-            break;
+            // operator is mirrored and the swapped comparison goes through the column checks.
+            SqlBinary swapped = new SqlBinary();
+            swapped.Operation = Mirror(expr.Operation);
+            swapped.Left = expr.Right;
+            swapped.Right = expr.Left;
+            return VisitBinary(swapped);
           default:
             return null;
         }
@@ -330,6 +328,23 @@ namespace Devart.Data.Zoho.APIVersion1
         result.Right = right;
 
         return result;
+      }
+
+      private static BinaryOperation Mirror(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.LessThan:
+            return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals:
+            return BinaryOperation.GreaterThanOrEquals;
+          case BinaryOperation.GreaterThan:
+            return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals:
+            return BinaryOperation.LessThanOrEquals;
+          default:
+            return operation;
+        }
       }
 
       private static bool IsComparison(BinaryOperation operation)
