@@ -150,8 +150,8 @@ namespace Devart.Data.Zoho
 
           currentPage++;
 
-          // A null reply leaves hasMorePages unchanged. After the first page this can repeat the
-          // loop with the next page number.
+          // A null reply means there are no more records, so it ends the loop.
+          hasMorePages = false;
           if (raw != null) {
             JArray recordIdObjects = (JArray)raw["data"];
 
