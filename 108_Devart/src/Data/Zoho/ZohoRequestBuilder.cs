@@ -614,7 +614,7 @@ namespace Devart.Data.Zoho
           case BinaryOperation.Equals:
             return "equals";
           case BinaryOperation.GreaterThanOrEquals:
-            return "starts_with";
+            return "greater_equal";
           default:
             throw new InvalidOperationException($"Unsupported BinaryOperation operator '{operation.ToString()}'.");
         }
