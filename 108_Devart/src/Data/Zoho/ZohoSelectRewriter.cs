@@ -404,13 +404,14 @@ namespace Devart.Data.Zoho
             break;
           case SqlNodeType.Constant:
           case SqlNodeType.Parameter:
-            // value = column is turned into column = value. The operator is not mirrored, so a
-            // constant on the left of an ordering comparison keeps its original direction.
+            // value = column is turned into column = value, the operator mirrored (5 <= col becomes
+            // col >= 5), and checked in that form.
             if (rightType != SqlNodeType.Column) return null;
-            left = Visit(expr.Right);
-            if (left == null) return null;
-            right = Visit(expr.Left);
-            break;
+            SqlBinary swapped = new SqlBinary();
+            swapped.Operation = MirrorOperation(expr.Operation);
+            swapped.Left = expr.Right;
+            swapped.Right = expr.Left;
+            return VisitBinary(swapped);
           default:
             return null;
         }
@@ -421,6 +422,19 @@ namespace Devart.Data.Zoho
         target.Right = right;
         return target;
       }
+
+      private static BinaryOperation MirrorOperation(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+          case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+          default: return operation;
+        }
+      }
+
       internal override SqlNode VisitUnary(SqlUnary expr)
       {
         return null;
