@@ -192,8 +192,8 @@ namespace Devart.Shell
         public string GetArgumentsLine()
         {
             StringBuilder sb = new StringBuilder();
-            // AppendFormat treats braces in the name as format items.
-            sb.AppendFormat(optionSign + Name);
+            // Braces in the name are appended as they are.
+            sb.Append(optionSign).Append(Name);
             if (Attributes.Count > 0)
             {
                 foreach (ICommandLineOption option in this.Attributes)
