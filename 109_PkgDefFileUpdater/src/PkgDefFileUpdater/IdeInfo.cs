@@ -234,8 +234,8 @@ namespace PkgDefFileUpdater
         return;
       }
 
-      // The stream returned by File.Create is not closed here.
-      File.Create(path);
+      // The stream returned by File.Create is closed at once.
+      File.Create(path).Dispose();
     }
 
     public override string GetExtensionsFolder(Settings settings)
