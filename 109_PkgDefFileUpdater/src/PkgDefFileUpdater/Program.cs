@@ -209,7 +209,8 @@ namespace PkgDefFileUpdater
           // The wait is capped at 2 minutes per IDE; the process is not killed when the wait runs
           // out.
           int timeout = 2 * 60 * 1000;//2 minutes
-          Process.Start(idePath, "/setup").WaitForExit(timeout);
+          using (Process process = Process.Start(idePath, "/setup"))
+            process.WaitForExit(timeout);
         }
       }
     }
