@@ -23,14 +23,14 @@ namespace PkgDefFileUpdater
       // through unchanged and reports no change.
       if (line.Contains("\"PkgDefSearchPath\""))
       {
-        int pathIndex = line.IndexOf(Settings.InstallDir);
+        int length;
+        int pathIndex = FindPath(line, Settings.InstallDir, out length);
         if (Settings.Remove)
         {
           // A match at index 0 is not treated as found, since the path is expected after the value
           // name and the opening quote.
           if (result = pathIndex > 0)
           {
-            int length = Settings.InstallDir.Length;
             // Removing the trailing ';' with the path keeps the list from gaining an empty entry,
             // e.g. "a;X;b" becomes "a;b".
             if (line[pathIndex + length] == ';')
@@ -56,6 +56,28 @@ namespace PkgDefFileUpdater
         }
       }
       return result;
+    }
+
+    // Returns the index of the path only where it forms a whole entry of the list, with or without
+    // a trailing slash, or -1; length is that of the entry.
+    private static int FindPath(string line, string path, out int length)
+    {
+      int index = line.IndexOf(path);
+      while (index >= 0)
+      {
+        int end = index + path.Length;
+        if (end < line.Length && (line[end] == '\\' || line[end] == '/'))
+          end++;
+        if (index > 0 && (line[index - 1] == ';' || line[index - 1] == '\"') &&
+            end < line.Length && (line[end] == ';' || line[end] == '\"'))
+        {
+          length = end - index;
+          return index;
+        }
+        index = line.IndexOf(path, index + 1);
+      }
+      length = 0;
+      return -1;
     }
   }
 }
