@@ -106,6 +106,19 @@ namespace Tests
     }
 
     [Fact]
+    public void AnInstallDirThatStartsAnotherEntryIsAddedAndRemovedWhole()
+    {
+      string list = "\"PkgDefSearchPath\"=\"$ApplicationExtensionsFolder$;/opt/dbforge2;\"";
+      string file = Write("devenv.pkgdef", "[$Initialization$]", list);
+      string args = "/file:" + file + " /installdir:/opt/dbforge /product:dbForge /idetype:VS2015", output;
+
+      Run(args, out output);
+      Assert.Equal(list.Insert(list.Length - 1, "/opt/dbforge;"), File.ReadAllLines(file)[1]);
+      Run(args + " /remove", out output);
+      Assert.Equal(list, File.ReadAllLines(file)[1]);
+    }
+
+    [Fact]
     public void SettingsReadAWindowsInstallerCommandLine()
     {
       object s = Settings("\"C:\\Setup\\PkgDefFileUpdater.exe\" /file \"C:\\Program Files\\Devart\\x.pkgdef\" /installdir:\"C:\\Program Files\\Devart\" /product dbForge /remove /exp /idetype vs2013");
