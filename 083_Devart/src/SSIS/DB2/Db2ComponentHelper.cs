@@ -102,7 +102,7 @@ namespace Devart.SSIS.DB2
         public override DataTable GetQuerySchema(string table, IDbConnection connection, bool isCommand)
         {
             DataTable dt = null;
-            Db2Command cmd = new Db2Command(table, (DB2Connection)connection);
+            using Db2Command cmd = new Db2Command(table, (DB2Connection)connection);
             // isCommand true means the string is a table name, read with TableDirect. False means
             // it is query text.
             cmd.CommandType = isCommand ? CommandType.TableDirect : CommandType.Text;

@@ -92,7 +92,7 @@ namespace Devart.SSIS.MySql
         public override DataTable GetQuerySchema(string command, IDbConnection connection, bool isTable)
         {
             DataTable schemaTable = null;
-            MySqlCommand cmd = new MySqlCommand(command, (MySqlConnection)(connection));
+            using MySqlCommand cmd = new MySqlCommand(command, (MySqlConnection)(connection));
             cmd.CommandType = isTable ? CommandType.TableDirect : CommandType.Text;
             using (MySqlDataReader reader = cmd.ExecuteReaderBehavior(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
             {

@@ -70,8 +70,8 @@ namespace Devart.SSIS.PostgreSql
         public override System.Data.DataTable GetSchemaTable(string CommandText, System.Data.IDbConnection conn, bool isCommandTableDirect)
         {
             System.Data.DataTable dt = null;
-            // The command is not disposed here; only the reader is closed by the using block.
-            Devart.Data.PostgreSql.PgSqlCommand cmd = new Devart.Data.PostgreSql.PgSqlCommand(CommandText, (Devart.Data.PostgreSql.PgSqlConnection)conn);
+            // The command is disposed with the reader, on success or failure.
+            using Devart.Data.PostgreSql.PgSqlCommand cmd = new Devart.Data.PostgreSql.PgSqlCommand(CommandText, (Devart.Data.PostgreSql.PgSqlConnection)conn);
             cmd.CommandType = (isCommandTableDirect ? System.Data.CommandType.TableDirect : System.Data.CommandType.Text);
             // SchemaOnly returns column metadata without rows, and KeyInfo adds key and base-table
             // columns to the schema table.

@@ -72,7 +72,7 @@ namespace Devart.SSIS.Redshift
     public override DataTable GetSourceSchemaTable(string sqlOrTableName, IDbConnection connection, bool isTableName)
     {
       DataTable dataTable = (DataTable) null;
-      PgSqlCommand pgSqlCommand = new PgSqlCommand(sqlOrTableName, (PgSqlConnection) connection);
+      using PgSqlCommand pgSqlCommand = new PgSqlCommand(sqlOrTableName, (PgSqlConnection) connection);
       // TableDirect treats the text as a table name rather than a query.
       pgSqlCommand.CommandType = isTableName ? CommandType.TableDirect : CommandType.Text;
       // SchemaOnly with KeyInfo returns column metadata and key flags without fetching rows; the

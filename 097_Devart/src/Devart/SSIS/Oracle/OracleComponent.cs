@@ -99,7 +99,7 @@ namespace Devart.SSIS.Oracle
 		{
 			DataTable dataTable = null;
 			// The connection must be an OracleConnection, or the cast throws InvalidCastException.
-			OracleCommand oracleCommand = new OracleCommand(aTable, (OracleConnection)aConnection);
+			using OracleCommand oracleCommand = new OracleCommand(aTable, (OracleConnection)aConnection);
 			oracleCommand.CommandType = (isTableName ? CommandType.TableDirect : CommandType.Text);
 			using (OracleDataReader oracleDataReader = oracleCommand.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
 			{
