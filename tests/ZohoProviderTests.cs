@@ -153,6 +153,39 @@ namespace Tests
         }
       }
     }
+    // A last full page of 200 deleted ids is followed by an empty answer (204), which ends the paging.
+    [Fact]
+    public void Api2GetDeletedEndsAfterAFullLastPage()
+    {
+      int port = 21000 + new Random().Next(1000);
+      using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
+      {
+        service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" });
+        for (int i = 1; i <= 200; i++)
+          service.Records("Leads").Add(new Dictionary<string, object> { { "id", i.ToString() }, { "Last_Name", "L" + i }, { "Company", "C" } });
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
+        using (var connection = (DbConnection)Activator.CreateInstance(type, "API Version=2;Refresh Token=refresh;Client Id=client;Client Secret=secret;Proxy Host=127.0.0.1;Proxy Port=" + port))
+        {
+          connection.Open();
+          Assert.Equal(200, Execute(connection, "DELETE FROM Leads WHERE Company = 'C'"));
+          var ids = System.Threading.Tasks.Task.Run(() =>
+          {
+            var read = new List<string>();
+            using (DbCommand command = connection.CreateCommand())
+            {
+              command.CommandText = "CALL getdeleted('Leads', NULL)";
+              using (DbDataReader reader = command.ExecuteReader())
+                while (reader.Read())
+                  read.Add(reader.GetValue(0).ToString());
+            }
+            return read;
+          });
+          Assert.True(ids.Wait(TimeSpan.FromSeconds(60)));
+          Assert.Equal(200, ids.Result.Count);
+        }
+      }
+    }
+
     // 107's Integration Services connection manager (on 080's CommonConnectionManager) in a package of the
     // host (stubs/Microsoft.SqlServer.Dts): the token kept apart, saved as sensitive, and given to a component's
     // connection by the helper, which opens on the stand-in; the manager's own connection needs the licence.
