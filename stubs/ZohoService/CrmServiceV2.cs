@@ -5,7 +5,7 @@
 // "https://www.zohoapis.com", with the header "Authorization: Zoho-oauthtoken {access_token}". The proxy takes the tunnel
 // (CONNECT) itself and speaks TLS with a certificate made for both hosts when it starts (openssl), added to this user's
 // Mono trust store ("~/.config/.mono/new-certs/Trust") and taken out on Dispose. Under "/crm/v2/" it answers
-// "settings/modules", "settings/fields?module=", "{module}" and "{module}/search?criteria=(Field:equals:value)" (and/or of
+// "settings/modules", "settings/fields?module=", "{module}" and "{module}/search?criteria=(Field:equals:value)" (or starts_with, greater_equal; and/or of
 // such) with "per_page"/"page" (204 and no body when nothing is found), POST "{module}" (each record of "data" stored under
 // a new "id"), PUT "{module}" or "{module}/{id}" (the fields of the records named by id) and DELETE "{module}?ids=" or
 // "{module}/{id}" (the ids kept for "{module}/deleted"); each write answers {"data": [{"code": "SUCCESS", "details": {"id"}, "status": "success"}]}.
@@ -244,6 +244,9 @@ namespace ZohoService
       {
         case "equals": return value == parts[2];
         case "starts_with": return value != null && value.StartsWith(parts[2]);
+        case "greater_equal":
+          decimal number, wanted;
+          return value != null && (decimal.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out number) && decimal.TryParse(parts[2], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out wanted) ? number >= wanted : string.CompareOrdinal(value, parts[2]) >= 0);
         default: throw new InvalidOperationException("Unknown operator " + parts[1]);
       }
     }
