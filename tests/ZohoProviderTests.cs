@@ -213,5 +213,33 @@ namespace Tests
           Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Leads") >= 0);
       }
     }
+
+    // API 2: >= on a number column goes to the search endpoint as greater_equal.
+    [Fact]
+    public void Api2SelectsWithGreaterOrEqualOnANumber()
+    {
+      int port = 21000 + new Random().Next(1000);
+      using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
+      {
+        service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" }, new[] { "Employees", "integer" });
+        service.Records("Leads").Add(new Dictionary<string, object> { { "id", "11" }, { "Last_Name", "Ann" }, { "Company", "Ann Ltd" }, { "Employees", 5 } });
+        service.Records("Leads").Add(new Dictionary<string, object> { { "id", "12" }, { "Last_Name", "Bob" }, { "Company", "Bob Inc" }, { "Employees", 60 } });
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
+        using (var connection = (DbConnection)Activator.CreateInstance(type, "API Version=2;Refresh Token=refresh;Client Id=client;Client Secret=secret;Proxy Host=127.0.0.1;Proxy Port=" + port))
+        {
+          connection.Open();
+          using (DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = "SELECT Company FROM Leads WHERE Employees >= 50";
+            using (DbDataReader reader = command.ExecuteReader())
+            {
+              Assert.True(reader.Read());
+              Assert.Equal("Bob Inc", reader.GetString(0));
+              Assert.False(reader.Read());
+            }
+          }
+        }
+      }
+    }
   }
 }
