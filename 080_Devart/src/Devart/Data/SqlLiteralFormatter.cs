@@ -200,9 +200,9 @@ namespace Devart.Data
                     return value.ToString();
                 case System.Data.DbType.Binary:
                     byte[] byteArray = value as byte[];
-                    // A null, empty or non-byte[] value gives empty text, unquoted even in JSON
-                    // mode.
-                    if (byteArray != null && byteArray.Length > 0)
+                    // A null or non-byte[] value gives empty text; an empty array gives empty text,
+                    // or an empty quoted string in JSON mode.
+                    if (byteArray != null && (byteArray.Length > 0 || constraint == FormatConstraint.BrokenJSON))
                     {
                         if (constraint == FormatConstraint.BrokenJSON)
                             return "\"" + Convert.ToBase64String(byteArray) + "\"";
