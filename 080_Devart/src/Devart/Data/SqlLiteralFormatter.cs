@@ -217,9 +217,8 @@ namespace Devart.Data
                         return this.FalseText();
                     return this.TrueText();
                 case System.Data.DbType.Date:
-                    // The value must be a DateTime, since text is not parsed here. The result is
-                    // never quoted.
-                    return ((DateTime)value).ToString(this.DateFormat());
+                    // Text is parsed with the current culture. The result is never quoted.
+                    return (value is String ? DateTime.Parse((string)value) : (DateTime)value).ToString(this.DateFormat());
                 case System.Data.DbType.DateTime:
                 case System.Data.DbType.DateTime2:
                     // Text is parsed with the current culture.
