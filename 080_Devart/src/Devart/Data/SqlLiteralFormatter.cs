@@ -73,8 +73,8 @@ namespace Devart.Data
 
         internal virtual string DateTimeFormat()
         {
-            // T and Z are copied literally, and no UTC conversion happens. The ':' in these
-            // formats is written as a colon whatever the current culture.
+            // T and Z are copied literally; local values are converted to UTC first. The ':' in
+            // these formats is written as a colon whatever the current culture.
             return "yyyy-MM-ddTHH:mm:ssZ";
         }
 
@@ -225,7 +225,7 @@ namespace Devart.Data
                     DateTime oDateTime = value is String ? DateTime.Parse((string)value) : (DateTime)value;
                     if (constraint == FormatConstraint.BrokenJSON)
                         return "\"" + oDateTime.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffK") + "\"";
-                    return oDateTime.ToString(this.DateTimeFormat(), CultureInfo.InvariantCulture);
+                    return (oDateTime.Kind == DateTimeKind.Local ? oDateTime.ToUniversalTime() : oDateTime).ToString(this.DateTimeFormat(), CultureInfo.InvariantCulture);
                 case System.Data.DbType.Time:
                     DateTime oTime = value is String ? DateTime.Parse((string)value) : (DateTime)value;
                     // In JSON mode a time is written as a full date and time.
