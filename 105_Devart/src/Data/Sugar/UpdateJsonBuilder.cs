@@ -280,8 +280,7 @@ namespace Devart.Data.Sugar
 
     /// <summary>
     /// Null becomes "". A string date is parsed with the current culture, and a DateTimeOffset is
-    /// converted to UTC first. The "Z" in the pattern is literal and is appended whatever the
-    /// DateTime's Kind is.
+    /// converted to UTC first, as is a local DateTime. The "Z" in the pattern is literal.
     /// </summary>
     internal static string FormatValue(ColumnMetadata field, object value)
     {
@@ -297,7 +296,7 @@ namespace Devart.Data.Sugar
         if (field.DbType == DbType.Date)
           return dtValue.ToString("yyyy-MM-dd");
         else
-          return dtValue.ToString("yyyy-MM-ddTHH:mm:ssZ");
+          return (dtValue.Kind == DateTimeKind.Local ? dtValue.ToUniversalTime() : dtValue).ToString("yyyy-MM-ddTHH:mm:ssZ");
       }
       else if (field.DbType == DbType.Boolean)
         return Convert.ToBoolean(value).ToString().ToLowerInvariant();
