@@ -33,21 +33,26 @@ namespace Devart.Data
     public override bool HasRows
     {
       // HasRows and IsClosed return the inverse of the usual meaning: HasRows becomes true only
-      // once the rows are used up.
+      // once the rows are used up, and IsClosed tells whether the result has rows.
       get { return _closed; }
     }
 
     public override bool IsClosed
     {
-      get { return !_closed; }
+      get
+      {
+        if (_rows == null)
+          _rows = (List<Dictionary<string, object>>)_parentReader.GetValue(_parameters);
+        return _rows.Count > 0;
+      }
     }
 
     public override bool NextResult()
     {
       if (_closed) return false;
-      // Rows are built from the current parameters only before the first row, so later parameter
-      // changes are not seen by this reader.
-      if (_index < 0)
+      // Rows are built from the current parameters only once, so later parameter changes are not
+      // seen by this reader.
+      if (_rows == null)
         _rows = (List<Dictionary<string, object>>)_parentReader.GetValue(_parameters);
 
       _index++;
