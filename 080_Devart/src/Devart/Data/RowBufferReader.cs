@@ -171,10 +171,10 @@ namespace Devart.Data
     private object GetRawValue(int i)
     {
       ColumnInfo prop = Schema[i];
-      // The indexer throws if the current row has no field with this column name; IsDBNull reports
-      // such a field as null.
-      object value = _rows[_index][Schema[i].Name];
-      if (prop.EnumValues == null || prop.EnumValues.Length == 0)
+      // A field that the current row lacks is read as null, as IsDBNull reports it.
+      object value;
+      _rows[_index].TryGetValue(Schema[i].Name, out value);
+      if (value == null || prop.EnumValues == null || prop.EnumValues.Length == 0)
         return value;
 
       // Enum values are matched by name first and then by value, ignoring case, and always
