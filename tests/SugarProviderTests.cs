@@ -69,6 +69,30 @@ namespace Tests
     }
 
     [Fact]
+    public void SelectWithADateParameterGivenAsTextReadsTheMatchingRecord()
+    {
+      service.AddModule("Meetings", "id", "id", "name", "name", "date_start", "date");
+      service.Records("Meetings").Add(new Dictionary<string, object> { { "id", "m1" }, { "name", "Kick-off" }, { "date_start", "2020-01-02" } });
+      service.Records("Meetings").Add(new Dictionary<string, object> { { "id", "m2" }, { "name", "Review" }, { "date_start", "2020-03-04" } });
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT id, name FROM Meetings WHERE date_start = @day";
+        IDbDataParameter day = command.CreateParameter();
+        day.ParameterName = "day";
+        day.DbType = DbType.Date;
+        day.Value = "2020-03-04";
+        command.Parameters.Add(day);
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("m2", reader.GetString(0));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
     public void InsertUpdateAndDeleteChangeTheServiceRecords()
     {
       List<Dictionary<string, object>> accounts = service.Records("Accounts");
