@@ -116,9 +116,7 @@ namespace Tests
         Click(230, 198); // Save
         Exit(studio);
       }
-      string[] lines = File.ReadAllLines(file);
-      Assert.Equal("From users", lines[1]);
-      Assert.Equal("select * from users;", lines[4]);
+      Assert.Equal(new[] { "select id, name", "From users", "where name = 'bob';", "-- users again", "select * from users;" }, File.ReadAllLines(file));
     }
   }
 }
