@@ -34,13 +34,13 @@ namespace Devart.SytaTor.QueryProfiler
 				_capacity = value;
 				if (_capacity > 0)
 				{
-					// Lowering the cap trims from the end instead, keeping the oldest entries;
+					// Lowering the cap trims from the front, as Add does, keeping the newest entries;
 					// Changed fires only when something was actually removed, and a non-positive
 					// value removes nothing.
 					var lowering = _capacity < this.Elements.Count;
 					while (_capacity < this.Elements.Count)
 					{
-						this.Elements.RemoveAt(this.Count - 1);
+						this.Elements.RemoveAt(0);
 					}
 
 					if (lowering)
