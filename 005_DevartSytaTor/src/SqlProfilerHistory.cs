@@ -141,10 +141,10 @@ namespace Devart.SytaTor
                 if(this.capacity > 0)
                 {
                     bool removed = this.capacity < this.Elements.Count;
-                    // Trimming here drops entries from the end of the list, the most recently
-                    // added ones. With capacity 3 and 5 entries, the last two are removed.
+                    // Trimming here drops entries from the front of the list, the oldest
+                    // ones. With capacity 3 and 5 entries, the first two are removed.
                     while(this.capacity < this.Elements.Count)
-                        this.Elements.RemoveAt(this.Count - 1);
+                        this.Elements.RemoveAt(0);
 
                     // Changed is raised once after the whole trim, and only if something was
                     // removed.
