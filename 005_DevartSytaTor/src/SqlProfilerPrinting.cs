@@ -67,8 +67,20 @@ namespace Devart.SytaTor
 		{
 			// The document is built first so the header event handlers see the texts set
 			// beforehand.
-			_PrintableComponentLink.CreateDocument();
-			_PrintableComponentLink.ShowPreviewDialog();
+			try
+			{
+				_PrintableComponentLink.CreateDocument();
+				_PrintableComponentLink.ShowPreviewDialog();
+			}
+			finally
+			{
+				IDisposable ps = _PrintableComponentLink.PrintingSystem;
+				_PrintableComponentLink.Dispose();
+				if (ps != null)
+				{
+					ps.Dispose();
+				}
+			}
 		}
 
 		private void _printableComponentLink_CreateMarginalHeaderArea(object sender, CreateAreaEventArgs e)
