@@ -162,6 +162,7 @@ namespace Devart.SytaTor.MySql
 			if (CurrentElementView == viewDiagramResult)
 			{
 				viewDiagramResult.LayoutDiagrams(elements);
+				currentElements = null;
 				return;
 			}
 			string mode = elements[0].ElementType.ToString();
