@@ -350,9 +350,9 @@ namespace Devart.SytaTor.MySql
       dgCompareProfileView.PopulateColumns();
 
       // This indexes by position. It lands on the first duration column only if the table puts
-      // "state" first and each run has its own duration column right after it, so results.Count is
-      // the column count before it. A different column order sorts another column.
-      dgCompareProfileView.Columns[results.Count].SortOrder = ColumnSortOrder.Descending;
+      // "state" first and each run has its own duration column right after it. A different column
+      // order sorts another column.
+      dgCompareProfileView.Columns[1].SortOrder = ColumnSortOrder.Descending;
 
       HeaderText = headerText;
       // In compare mode there is no single result. SelectedResult comes from the focused column's
@@ -380,10 +380,6 @@ namespace Devart.SytaTor.MySql
             column.DisplayFormat.FormatType = FormatType.Custom;
             column.SummaryItem.SummaryType = SummaryItemType.Sum;
             column.SummaryItem.DisplayFormat = "{0:F6}";
-            // The sum is read while columns are being set up, and its order in durations follows
-            // column order, which the totals comparison below relies on to pair index 0 with the
-            // first run.
-            durations.Add((decimal)column.SummaryItem.SummaryValue);
 
             column.OwnerBand = bandDuration;
             // The suffix on "durationN" and "percentageN" is 1-based, while results is 0-based. A
@@ -439,6 +435,15 @@ namespace Devart.SytaTor.MySql
       finally
       {
         dgCompareProfileView.EndUpdate();
+      }
+
+      // The sums are read once the columns are set up and the update has ended, and their
+      // order in durations follows column order, which the totals comparison below relies on
+      // to pair index 0 with the first run.
+      foreach (BandedGridColumn column in dgCompareProfileView.Columns)
+      {
+        if (column.FieldName.StartsWith("duration", StringComparison.Ordinal))
+          durations.Add((decimal)column.SummaryItem.SummaryValue);
       }
 
       dgCompareProfileView.BestFitColumns();
