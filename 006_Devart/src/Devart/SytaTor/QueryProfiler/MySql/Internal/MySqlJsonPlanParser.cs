@@ -175,8 +175,8 @@ PlanOps result;
 switch ( sqlCmd ) {
 case "index_scan": result = PlanOps.INDEX_SCAN; break;
 case "index_merge": result = PlanOps.INDEX_MERGE; break;
-// index_lookup maps to REF_OR_NULL, not REF; access_type "lookup" maps to REF.
-case "index_lookup": result = PlanOps.REF_OR_NULL; break;
+// index_lookup maps to REF, as does access_type "lookup".
+case "index_lookup": result = PlanOps.REF; break;
 case "index_range_scan": result = PlanOps.INDEX_RANGE_SCAN; break;
 case "dynamic_index_range_scan": result = PlanOps.DYNAMIC_INDEX_RANGE_SCAN; break;
 case "index_skip_scan": result = PlanOps.INDEX_SKIP_SCAN; break;
