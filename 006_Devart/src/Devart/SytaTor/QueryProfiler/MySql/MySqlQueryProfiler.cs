@@ -283,6 +283,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			{
 				// Non-explainable statements are not run through the executor, so the snapshot is
 				// taken here directly to keep the before/after pair complete.
+				this.ExecuteCommand(command, statement.Text);
 				readStatusAfter(this);
 			}
 			if (base.IsCancelling)
@@ -460,6 +461,10 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				}
 				return result;
 			});
+			if (profilerResults == null)
+			{
+				return null;
+			}
 			return new ProfilerHistoryElement(this.queryText, System.DateTime.Now, duration, this.GetPropertiesTable(), profilerResults.ToArray())
 			{
 				ServerVersionNumber = base.ConnectionSupport.ServerInformation.ServerVersionNumber
