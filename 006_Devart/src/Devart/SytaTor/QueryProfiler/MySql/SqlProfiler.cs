@@ -122,7 +122,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 		/// <summary>
 		/// Runs the statement through the provider executor, with fetching limited by
 		/// OnAfterDataTableOpened. It then returns the EXPLAIN result, using the parameter values
-		/// the executor collected.
+		/// the executor collected, or null for ALTER and DROP statements.
 		/// </summary>
 		private DataTable CollectStatusVarChanges(CancelableCommand command, ISqlStatement statement, MySqlDataReaderClosedEventHandler onReaderClosed)
 		{
@@ -140,7 +140,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				executor.ReaderClosed += onReaderClosed;
 				executor.Start(true);
 
-				return GetExecutionPlanData(command, statement, executor.Parameters);
+				return CheckIsExecutionPlanAllowed(statement) ? null : GetExecutionPlanData(command, statement, executor.Parameters);
 			}
 		}
 
@@ -180,6 +180,8 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			if (IsCancelling)
 				return null;
 			bool queryCacheSupported = CheckForQueryCache(command);
+			try
+			{
 			if (IsCancelling)
 				return null;
 
@@ -217,6 +219,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			{
 				if (!IsCancelling)
 				{
+					ExecNonQuery(command, statement.Text);
 					newStatusTable =
 						ConnectionSupport.ServerInformation.
 							IsPropertySupported("SupportsSeparateShowStatus") //NOTRANS
@@ -240,11 +243,17 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			if (IsCancelling)
 				return null;
 
+			}
+			finally
+			{
 			// The cache type is restored only after every profiling query has run, so those
-			// queries ran under the chosen setting.
+			// queries ran under the chosen setting; after a cancel too, through the original
+			// command, which a cancelled token does not skip.
 			if (queryCacheSupported)
 			{
-				ExecNonQuery(command, "SET @@SESSION.QUERY_CACHE_TYPE = @OLD_QUERY_CACHE_TYPE;");//NOTRANS
+				command.OriginalCommand.CommandText = "SET @@SESSION.QUERY_CACHE_TYPE = @OLD_QUERY_CACHE_TYPE;";//NOTRANS
+				command.OriginalCommand.ExecuteNonQuery();
+			}
 			}
 
 			elements.Add(new ProfilerElement(ProfilerElementType.StatusVarChanges, GetStatusChanges(oldStatusTable, newStatusTable, showStatusWithSession)));
