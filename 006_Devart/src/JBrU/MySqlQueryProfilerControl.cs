@@ -308,8 +308,8 @@ internal class MySqlQueryProfilerControl: SqlProfilerControl
                     // Title-cases each space-separated part and joins the parts without a space,
                     // so "DEPENDENT SUBQUERY" becomes "DependentSubquery". Two spaces in a row
                     // leave an empty part, and part[0] then throws.
-                    builder.AppendFormat("{0}{1}", char.ToUpper(part[0], CultureInfo.CurrentCulture), 
-						part.Substring(1).ToLower(CultureInfo.CurrentCulture));
+                    builder.AppendFormat("{0}{1}", char.ToUpper(part[0], CultureInfo.InvariantCulture), 
+						part.Substring(1).ToLower(CultureInfo.InvariantCulture));
                 }
                 builder.Append('_');
             }
