@@ -508,6 +508,9 @@ namespace Tk1e
                         case "data_read_per_join":
                             pk5L.Peek().zk5i("data_size", reader.ReadAsString());
                             break;
+                        default:
+                            reader.Skip();
+                            break;
                     }
                 }
             }
