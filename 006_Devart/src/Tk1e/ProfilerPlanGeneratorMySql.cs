@@ -209,11 +209,10 @@ namespace Tk1e
             {
               nodes.Push(new wk5w());
               nodes.Peek().zk5i("NodeType", PlanOperations.NESTED_LOOP_JOIN);
+              // The node is opened by an array, so it closes on EndArray. Each element object
+              // brings its own false entry; this true entry then attaches the join node when the
+              // array ends.
               nodeScopes.Push(true);
-              // The node is opened by an array, so it closes on EndArray. The inner false entry is
-              // taken first by the closing brace of the array's elements; the outer true entry
-              // then attaches the join node when the array ends.
-              nodeScopes.Push(false);
             }
             else
               reader.Skip();
@@ -277,7 +276,10 @@ namespace Tk1e
             break;
           case "materialized":
             if (reader.Read() && reader.TokenType == JsonToken.StartObject)
+            {
               subqueryTypes.Push(SubqueryTypes.SQ_MATERIALIZED_FROM_SUBQUERY);
+              nodeScopes.Push(false);
+            }
             else
               reader.Skip();
             break;
@@ -294,10 +296,8 @@ namespace Tk1e
           case "subqueries":
             if (reader.Read() && reader.TokenType == JsonToken.StartArray)
             {
-              // Two false entries: the first is taken by the first element's closing brace and the
-              // second by the array's close. Each element's own nodes attach through their own
-              // true scopes.
-              nodeScopes.Push(false);
+              // One false entry, taken by the array's close; each element object brings its own
+              // false entry. Each element's own nodes attach through their own true scopes.
               nodeScopes.Push(false);
             }
             else
@@ -306,7 +306,6 @@ namespace Tk1e
           case "query_specifications":
             if (reader.Read() && reader.TokenType == JsonToken.StartArray)
             {
-              nodeScopes.Push(false);
               nodeScopes.Push(false);
             }
             else
@@ -318,6 +317,14 @@ namespace Tk1e
             reader.Skip();
             break;
         }
+      }
+      else if (reader.TokenType == JsonToken.StartObject)
+      {
+        // An object that is an array element gets a false entry, so its closing brace only
+        // balances the stack.
+        string path = reader.Path;
+        if (path.Length > 1 && path.EndsWith("]") && char.IsDigit(path[path.Length - 2]))
+          nodeScopes.Push(false);
       }
       else if (reader.TokenType == JsonToken.EndObject)
       {
