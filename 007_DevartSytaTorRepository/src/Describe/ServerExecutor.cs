@@ -164,7 +164,7 @@ namespace Devart.SytaTor.Repository.Describe
 
         /// <summary>
         /// Moves to the next context and closes the previous reader first. With an empty list the
-        /// index stays at -1, and the method returns true because -1 &lt; 0.
+        /// index stays at -1, and the method returns false.
         /// </summary>
         public bool NextBatch()
         {
@@ -173,7 +173,7 @@ namespace Devart.SytaTor.Repository.Describe
                 this.CloseDataReader();
                 this.currentItemIndex++;
             }
-            return this.currentItemIndex < this.executionList.Count;
+            return this.currentItemIndex >= 0 && this.currentItemIndex < this.executionList.Count;
         }
 
         /// <summary>
@@ -205,7 +205,19 @@ namespace Devart.SytaTor.Repository.Describe
                         // NextResult steps past it so that the following readers stay aligned with
                         // their own result sets.
                         if (this.combineInBatches)
-                            result = this.NextQueryInBatch();
+                        {
+                            if (item.ReaderIndex == 0)
+                            {
+                                connectionWasPreviouslySet = false;
+                                this.connectionChanged |= this.PrepareConnectionForItem(item);
+                                connectionWasPreviouslySet = true;
+                                result = this.ExecuteItemInternal(item);
+                                this.CloseDataReader();
+                                this.dataReader = result;
+                            }
+                            else
+                                result = this.NextQueryInBatch();
+                        }
                         else
                             this.CloseDataReader();
                     }
@@ -217,7 +229,7 @@ namespace Devart.SytaTor.Repository.Describe
                         if (item.ReaderIndex == 0)
                         {
                             connectionWasPreviouslySet = false;
-                            this.connectionChanged = this.PrepareConnectionForItem(item);
+                            this.connectionChanged |= this.PrepareConnectionForItem(item);
                             connectionWasPreviouslySet = true;
                             result = this.combineInBatches ? this.ExecuteItemInternal(item) : this.ExecuteQuery(serverReader, item.Database);
                         }
