@@ -113,7 +113,7 @@ namespace Devart.SytaTor.Repository
 		{
 			// Uses the resolved parent if there is one, and otherwise falls back to the binder's
 			// parent model.
-			var model = modelInfo.Model.Parent.Object??modelInfo.ParentModel;
+			var model = (modelInfo.Model.Parent != null ? modelInfo.Model.Parent.Object : null)??modelInfo.ParentModel;
 			if (model != null)
 			{
 				var column = model.Members.GetMembersOfType(DbObjectType.Column).
