@@ -61,10 +61,10 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
                 IndexModel targetIndex = null;
 
-                // The last unique index containing every target column wins; with several
+                // The last unique index made of exactly the target columns wins; with several
                 // candidates, order decides.
                 foreach (var idxModel in allIndexes)
-                    if (idxModel.Columns.Select(r => r.Object).Intersect(allTargetColumns).Count() == allTargetColumns.Count)
+                    if (idxModel.Columns.Count() == allTargetColumns.Count && idxModel.Columns.Select(r => r.Object).Intersect(allTargetColumns).Count() == allTargetColumns.Count)
                         targetIndex = idxModel;
 
                 if (targetIndex != null)
