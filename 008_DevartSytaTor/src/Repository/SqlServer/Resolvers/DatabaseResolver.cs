@@ -78,7 +78,7 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
     private int GetCompatibilityLevel(int c)
     {
       // Maps a server version number to a compatibility level, e.g. 10500000 gives 100. An
-      // unlisted version is returned as it is, so the result is then not a level.
+      // unlisted version is mapped from its major version number.
       switch (c)
       {
         case 8000000:
@@ -97,7 +97,7 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
         case 13000000:
           return 130;
         default:
-          return c;
+          return c / 1000000 * 10;
       }
     }
 
