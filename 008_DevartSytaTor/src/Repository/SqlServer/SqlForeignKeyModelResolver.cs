@@ -66,9 +66,10 @@ namespace Devart.SytaTor.Repository.SqlServer
 				IndexModel uniqueIndex = null;
 				foreach (IndexModel uniqueIdx in uniqueIndices)
 				{
-					// An index matches when it contains every referenced column, and extra index
-					// columns are allowed. There is no break, so the last matching index wins.
-					if (uniqueIdx.Columns.Select(c => c.Object).Intersect(referencedColumns).Count() == referencedColumns.Count)
+					// An index matches when its columns are exactly the referenced columns, and extra
+					// index columns are not allowed. There is no break, so the last matching index wins.
+					if (uniqueIdx.Columns.Count() == referencedColumns.Count
+						&& uniqueIdx.Columns.Select(c => c.Object).Intersect(referencedColumns).Count() == referencedColumns.Count)
 					{
 						uniqueIndex = uniqueIdx;
 					}
