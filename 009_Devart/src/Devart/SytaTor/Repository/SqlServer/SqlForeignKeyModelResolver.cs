@@ -62,9 +62,9 @@ namespace Devart.SytaTor.Repository.SqlServer
         IndexModel indexModel = null;
         foreach (IndexModel candidate in enumerable)
         {
-          // A unique index qualifies when it contains every referenced column; with several
+          // A unique index qualifies when its columns are exactly the referenced columns; with several
           // matches the last one wins.
-          if (candidate.Columns.Select((IDbObjectReference r) => r.Object).Intersect(list).Count<IDbObjectModel>() == list.Count)
+          if (candidate.Columns.Count<IDbObjectReference>() == list.Count && candidate.Columns.Select((IDbObjectReference r) => r.Object).Intersect(list).Count<IDbObjectModel>() == list.Count)
           {
             indexModel = candidate;
           }
