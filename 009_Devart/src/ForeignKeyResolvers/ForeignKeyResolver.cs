@@ -74,9 +74,9 @@ namespace ForeignKeyResolvers
 				foreach (IndexModel u in indexReferences)
 				{
 					// The last matching unique index wins. Matching needs every referenced column
-					// in the index, but the index may have extra columns: referencing (A) matches
+					// in the index and no extra columns: referencing (A) does not match
 					// index (A, B).
-					if (u.Columns.Select(c => c.Object).Intersect(columns).Count() == columns.Count)
+					if (u.Columns.Count() == columns.Count && u.Columns.Select(c => c.Object).Intersect(columns).Count() == columns.Count)
 						tableIndex = u;
 				}
 
