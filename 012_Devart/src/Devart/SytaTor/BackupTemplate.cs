@@ -205,6 +205,7 @@ namespace Devart.SytaTor
     {
       XmlTextReader reader = null;
       Exception exception1 = null;
+      int lineNumber = 0;
       try
       {
         reader = new XmlTextReader(new StreamReader(fileName));
@@ -244,12 +245,15 @@ namespace Devart.SytaTor
       finally
       {
         if (reader != null)
+        {
+          lineNumber = reader.LineNumber;
           reader.Close();
+        }
       }
-      // Reported after the finally, so the reader is already closed; its LineNumber still reads
-      // the last position.
+      // Reported after the finally, so the reader is already closed; the line number was taken
+      // before closing it.
       if (exception1 != null)
-        throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.InvalidXmlFileFormat, fileName, (reader != null) ? reader.LineNumber : 0, exception1.Message));
+        throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.InvalidXmlFileFormat, fileName, lineNumber, exception1.Message));
     }
 
     private void ReadDatabaseObjects(XmlTextReader reader)
