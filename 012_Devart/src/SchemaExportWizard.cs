@@ -1015,7 +1015,7 @@ Devart.SytaTor.Wizards
 
 			StartOutputGroup();
 
-         FileUtils.ClearReadOnlyAttribute(base.FileName);
+         FileUtils.ClearReadOnlyAttribute(Environment.ExpandEnvironmentVariables(FullFileName));
 			Subscribe(true);
 
          // IgnoreAll in the options is applied up front. OnError then never prompts.
