@@ -133,7 +133,7 @@ namespace Devart.SytaTor.SchemaTools.CopyDatabase
 				sourceConnectionOptionsReader.GetParametersDescription());
 			optionsDescriptions.Add(SourceDatabaseKey, SchemaToolsSR.CmdLineOptionSourceDatabase);
 			optionsDescriptions.Add(TargetKey, SchemaToolsSR.CmdLineOptionTarget + Environment.NewLine + Environment.NewLine +
-				sourceConnectionOptionsReader.GetParametersDescription());
+				targetConnectionOptionsReader.GetParametersDescription());
 			optionsDescriptions.Add(TargetDatabaseKey, SchemaToolsSR.CmdLineOptionTargetDatabase);
 			optionsDescriptions.Add(DataKey, SchemaToolsSR.CmdLineOptionData);
 			optionsDescriptions.Add(RecreateKey, SchemaToolsSR.CmdLineOptionRecreate);
