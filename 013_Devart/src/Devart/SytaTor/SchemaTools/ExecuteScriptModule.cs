@@ -71,11 +71,13 @@ namespace Devart.SytaTor.SchemaTools
             view.Presenter = container.Resolve<IRunScriptViewPresenter>();
             view.Presenter.ViewModel = container.Resolve<IRunScriptViewModel>();
             view.Presenter.View = view;
-            var form = new RunScriptOnMultipleTargetsForm(view);
-            // Execution happens only after the dialog closed with OK, which OnClosing allows only
-            // when the view validated.
-            if (form.ShowDialog(ServiceManager.MainWindow) == System.Windows.Forms.DialogResult.OK)
-                view.Presenter.OnExecute();
+            using (var form = new RunScriptOnMultipleTargetsForm(view))
+            {
+                // Execution happens only after the dialog closed with OK, which OnClosing allows only
+                // when the view validated.
+                if (form.ShowDialog(ServiceManager.MainWindow) == System.Windows.Forms.DialogResult.OK)
+                    view.Presenter.OnExecute();
+            }
         }
 
         private void RunScriptOnMultipleTargets_Update(ICommand command, ref CommandStatus status, object instance)
