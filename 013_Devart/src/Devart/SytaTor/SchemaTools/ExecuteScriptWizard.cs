@@ -258,7 +258,7 @@ namespace Devart.SytaTor.SchemaTools
 
         protected virtual void InitProgressMessage()
         {
-            progressMessage = FileUtils.GetShortPath(FileName, 150) + Environment.NewLine +
+            progressMessage = FileUtils.GetShortPath(FileName, 150).Replace("{", "{{").Replace("}", "}}") + Environment.NewLine +
                 Devart.SytaTor.SR.ExecutingScript;
             restoreBeginHeader = String.Format(Devart.SytaTor.SR.SqlDocument_ExecutionStarted, ConnectionSupport.GetDefaultName());
         }
@@ -434,7 +434,7 @@ namespace Devart.SytaTor.SchemaTools
         {
             if (!base.IsPageValid(pageId))
                 return false;
-            if (pageId == "PageSchemaConnection")
+            if (pageId == "PageSchemaConnection" || pageId == "PageExecuteScriptFile")
             {
                 try
                 {
