@@ -280,6 +280,8 @@ namespace Devart.SytaTor.SchemaTools
 							              	objectName,
 							              	ValidateOptions.Unquoted | ValidateOptions.NotAddQuoteIfNoSymbols);
 							IDbObject dbObject = manager.CreateObjectByType(name, false, false, false, type);
+							if (dbObject == null)
+								continue;
 							INode selectedNode = hierarchy.ExpandPath(dbObject.GetPath(SchemaType.Database), false, true, true);
 							if (selectedNode != null)
 								hcObjects.SetNodeChecked(selectedNode, System.Windows.Forms.CheckState.Checked);
@@ -508,14 +510,14 @@ namespace Devart.SytaTor.SchemaTools
 			{
 				if (checkedObjects.ContainsKey(collectionItemType))
 					checkedObjects[collectionItemType].Remove(excludeNodeItemType);
-				// The type test compares the unchecked node's parent with itself, so every node in
-				// the list that has a parent is re-added.
+				// The type test keeps only nodes whose parent collection has the same item type as
+				// the unchecked node's parent, so only those nodes are re-added.
 				foreach (INode node in nodes)
 				{
 					if (node.ParentNode != null)
 					{
 
-						IDbObjectCollection subCollection = excludeNode.ParentNode.NodeObject as IDbObjectCollection;
+						IDbObjectCollection subCollection = node.ParentNode.NodeObject as IDbObjectCollection;
 						string subCollectionItemType = null;
 						if (subCollection != null)
 							subCollectionItemType = subCollection.ItemType;
@@ -717,7 +719,7 @@ namespace Devart.SytaTor.SchemaTools
 		void hcObjects_NodeStateChanged(object sender, NodeStateChangeEventArgs e)
 		{
 			OnLock();
-			if (e.CheckState != CheckState.Checked && e.Node.ParentNode != null)
+			if (e.CheckState != CheckState.Checked && e.Node != null && e.Node.ParentNode != null)
 			{
 				// Update items in dictionary
 				UpdateNodesInDictionary(e.CheckedNode, e.Node);
@@ -760,7 +762,10 @@ namespace Devart.SytaTor.SchemaTools
 			INode node = e.Node.Tag as INode;
 			if (node == null)
 				return;
-			string itemType = ((IDbObjectCollection)node.NodeObject).ItemType;
+			IDbObjectCollection nodeCollection = node.NodeObject as IDbObjectCollection;
+			if (nodeCollection == null)
+				return;
+			string itemType = nodeCollection.ItemType;
 			if (!checkedObjects.ContainsKey(itemType))
 				return;
 			IDataConnectionHierarchy connectionObjects = hierarchy as IDataConnectionHierarchy;
