@@ -165,8 +165,9 @@ namespace Devart.SytaTor.SchemaTools
 			{
 				var buffer = this._buffer;
 				var ix = this.ReadPosition;
+				var value = buffer[ix];
 				this.ReadPosition = ix + 1;
-				return buffer[ix];
+				return value;
 			}
 			else
 				return -1;
