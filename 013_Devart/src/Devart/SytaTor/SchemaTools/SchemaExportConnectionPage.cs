@@ -834,7 +834,7 @@ namespace Devart.SytaTor.SchemaTools
       this.m_Wizard.Compression.Password = this.edPassword.EditValue?.ToString();
       // Limits are saved only while auto delete is both checked and enabled; otherwise 0 and 0 are
       // stored, and LoadStateInternal reads two zeros back as auto delete off.
-      if (this.ckAutodelete.Checked && this.tlpAutoDelete.Enabled)
+      if (this.ckAutodelete.Checked && this.ckAutodelete.Enabled && this.tlpAutoDelete.Enabled)
       {
         this.m_Wizard.MaxDays = (int) this.edOlderThan.Value;
         this.m_Wizard.MaxCount = (int) this.edQuantityMore.Value;
