@@ -765,7 +765,7 @@ namespace Devart.SytaTor.SchemaTools
                     {
                         // A file that does not exist yet is allowed. Only the results listed below
                         // count as a valid path.
-                        ValidatePathResult validationResult = FileUtils.ValidatePath(ref templateFileName, dialog.InitialDirectory, ValidatePathOptions.FileMustExist);
+                        ValidatePathResult validationResult = FileUtils.ValidatePath(ref templateFileName, dialog.InitialDirectory, default(ValidatePathOptions));
                         // if the path or filename are not valid then show a warning and do not proceed with the assignment
                         if (validationResult != ValidatePathResult.Success && validationResult != ValidatePathResult.CurrentDirectoryChanged && validationResult != ValidatePathResult.EnvironmentNotUpdated)
                         {
