@@ -535,16 +535,17 @@ namespace Devart.SytaTor.SchemaTools.Views
 
 		private void edFileName_ButtonClick(object sender, ButtonPressedEventArgs e)
 		{
-			var dialog = new OpenFileDialog
+			using (var dialog = new OpenFileDialog
 			{
 				FileName = Presenter.ViewModel.ScriptFileName,
 				Filter = DbStringsRes.SqlFileFilter + "|" + GlossaryRes.AnyFileFilter,
 				FilterIndex = 1,
-			};
-
-			if (dialog.ShowDialog(this) == DialogResult.OK)
+			})
 			{
-				this.edFileName.Text = dialog.FileName;
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					this.edFileName.Text = dialog.FileName;
+				}
 			}
 		}
 
