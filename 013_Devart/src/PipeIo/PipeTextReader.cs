@@ -172,6 +172,9 @@ namespace PipeIo {
 			StringBuilder builder = new StringBuilder ();
 			do {
 				DataAvailablePoint ();
+				if (endOfStream && Get_StreamPosition () == CurrentBlockEnd) {
+					break;
+				}
 				// Appends only what is left of each block; the end of the block is always in step
 				// with the current fields.
 				builder.Append (internalBuffer, Get_StreamPosition (), CurrentBlockEnd - Get_StreamPosition ());
