@@ -54,7 +54,10 @@ namespace tD
 				{
 					// Cancellation stops new items from starting; copies already running see the
 					// token through the engine.
-					token.ThrowIfCancellationRequested();
+					if (token.IsCancellationRequested)
+					{
+						break;
+					}
 					// Waits for a free slot before starting the next item, so the loop itself
 					// throttles.
 					await semaphore.WaitAsync();
@@ -74,6 +77,7 @@ namespace tD
 				}
 				// Finishes after every started copy ends and rethrows their failures.
 				await Task.WhenAll(tasks);
+				token.ThrowIfCancellationRequested();
 			}, token);
 		}
 		
