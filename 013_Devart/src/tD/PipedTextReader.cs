@@ -136,10 +136,11 @@ namespace tD
 			{
 				char[] array = this.internalBuffer;
 				int num = this.GetReadPosition();
-				// Advance before returning the character. The array was captured first because the
-				// hand-off can block here until the next chunk replaces internalBuffer.
+				char result = array[num];
+				// Take the character before advancing, because the hand-off can block here until
+				// the writer refills the array or the next chunk replaces internalBuffer.
 				this.SetReadPosition(num + 1);
-				return array[num];
+				return result;
 			}
 		}
 		
