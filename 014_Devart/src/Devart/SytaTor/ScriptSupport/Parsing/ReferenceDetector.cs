@@ -43,9 +43,9 @@ namespace Devart.SytaTor.ScriptSupport.Parsing
 					break;
 
 				case 131079:
-					// Returns the index of the newest context, or 0 when none exist; that index
+					// Returns the index of the newest context, or -1 when none exist; that index
 					// can later be passed back to the remove action.
-					result = contextInfos.Count > 0 ? contextInfos.Count - 1 : 0;
+					result = contextInfos.Count - 1;
 					break;
 
 				case 131075:
