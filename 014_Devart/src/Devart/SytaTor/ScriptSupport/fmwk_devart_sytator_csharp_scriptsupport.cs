@@ -77,14 +77,16 @@ namespace Devart.SytaTor.ScriptSupport
         public IList<SelectItem> Analyze(string query, ISqlScriptState state, IList<string> defaultOwners)
         {
             this.defaultOwners = defaultOwners;
+            selectList.Clear();
+            fromList.Clear();
             ILanguageService service = ServiceManager.GetService<ILanguageService>();
             expression = service.GetExpression(query, StartParseRule.Query, state) as ISelectExpression;
             // The FROM list must be built first, because ResolveParents matches each select item
             // against fromList.
             ExtractFromList();
             ExtractSelectList();
-            // A read-only wrapper over the internal list, not a copy.
-            return selectList.AsReadOnly();
+            // A read-only wrapper over a copy of the internal list.
+            return new List<SelectItem>(selectList).AsReadOnly();
         }
 
         private void ExtractSelectList()
