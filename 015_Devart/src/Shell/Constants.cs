@@ -701,14 +701,14 @@ namespace Devart.Shell
 
 		/// <summary>
 		/// Versions are encoded as integers, for example 10 is 100000 and 12 is 120000, so versions
-		/// are compared numerically. OracleServerVersion11R2 is 1120000, which is larger than
-		/// OracleServerVersion12, so a "version &gt;= 12" check would also pass for this value.
+		/// are compared numerically. OracleServerVersion11R2 is 112000, which lies between
+		/// OracleServerVersion11 and OracleServerVersion12.
 		/// </summary>
 		public const int OracleServerVersion8i = 81500;
 		public const int OracleServerVersion9 = 90000;
 		public const int OracleServerVersion10 = 100000;
 		public const int OracleServerVersion11 = 110000;
-		public const int OracleServerVersion11R2 = 1120000;
+		public const int OracleServerVersion11R2 = 112000;
 		public const int OracleServerVersion12 = 120000;
 
 		public const string SystemIndexString = "systemNamedIndex";
