@@ -1336,7 +1336,7 @@ namespace Devart.SytaTor.ScriptSupport
 			var ex = new ScriptObjectBuilderException(error, model);
 			// The error is thrown only when there is no handler, or the handler does not accept
 			// it.
-			if (errorTarget == null || errorTarget.ProcessException(ex, ErrorCategory.ParsingError))
+			if (errorTarget != null && errorTarget.ProcessException(ex, ErrorCategory.ParsingError))
 				return;
 			throw ex;
 		}
