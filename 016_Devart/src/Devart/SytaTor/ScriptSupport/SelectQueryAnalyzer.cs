@@ -21,6 +21,8 @@ namespace Devart.SytaTor.ScriptSupport
 
 		public IList<SelectItem> Analyze(string query, ISqlScriptState state, IList<string> defaultOwners) {
 			this.defaultOwners = defaultOwners;
+			selectList = new List<SelectItem>();
+			fromList = new List<OwnerItem>();
 
 			IDbLanguageService parser = container.ResolveDbLanguage();
 			selectStatement = parser.GetExpression(query, StartParseRule.SelectExpression3, state) as ISelectExpression;
