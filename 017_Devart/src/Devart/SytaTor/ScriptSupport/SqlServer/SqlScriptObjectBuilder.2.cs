@@ -117,7 +117,7 @@ namespace Devart.SytaTor.ScriptSupport.SqlServer
                     // Only a true value changes PageVerify. When the option is off, the earlier
                     // setting is kept.
                     if ((bool)parameters[1])
-                        database.PageVerify = PageVerification.Checksum;
+                        database.PageVerify = PageVerification.TornPageDetection;
                     break;
                 case "PageVerify" :
                     database.PageVerify = ParseUtils.ParsePageVerify((string)parameters[1]);
