@@ -75,9 +75,9 @@ namespace Devart.SytaTor.ScriptSupport.SqlServer
 					break;
 				case "Password":
 					GetCurrentObject.Password = (string)parameters[1];
-					// HasPassword is set true only when the password text is null or empty, so a
-					// non-empty password leaves it false.
-					GetCurrentObject.HasPassword = string.IsNullOrEmpty(GetCurrentObject.Password);
+					// HasPassword is set true only when the password text is not null or empty, so
+					// an empty password leaves it false.
+					GetCurrentObject.HasPassword = !string.IsNullOrEmpty(GetCurrentObject.Password);
 					break;
 				case "SID":
 					GetCurrentObject.Sid = (string)parameters[1];
