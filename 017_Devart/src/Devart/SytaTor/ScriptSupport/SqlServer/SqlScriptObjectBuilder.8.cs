@@ -575,7 +575,7 @@ namespace Devart.SytaTor.ScriptSupport.SqlServer
                             break;
                     }
                 }
-                this.isInvalid = (!hasName || levelNames != levelTypes || levelNames == 2 || levelNames == 4 || levelNames == 6);
+                this.isInvalid = (!hasName || levelNames != levelTypes || levelNames == 2 || levelNames == 4 || levelNames == 5 || levelNames == 6);
                 return base.Validate();
             }
 
