@@ -147,6 +147,7 @@ namespace Devart.SytaTor.ScriptSupport.SqlServer
 						// Column-level permissions need the target resolved as a table source, so
 						// the type is switched only when at least one column is present.
 						targetReference.Type = DbObjectType.TableSource;
+						current = null;
 						foreach (IDbObjectReference column in columns)
 						{
 							SqlPermissionModel permission = GetPermission(ref current, endPosition);
