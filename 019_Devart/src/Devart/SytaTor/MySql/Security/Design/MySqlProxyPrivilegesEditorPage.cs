@@ -290,7 +290,7 @@ namespace Devart.SytaTor.MySql.Security.Design
       {
           // The text is read as "user@host". Without '@' the host is '%'. For example, "bob@10.%"
           // gives user "bob" and host "10.%". Any further '@' parts are joined onto the host with
-          // the '@' removed.
+          // the '@' kept.
           string[] parts = NameConverter.DoubleStringQuoteRevert(basedOn).Split('@');
           privilege.ProxiedUser = NameConverter.ClearStringQuotes(parts[0]);
           if (parts.Length == 1)
@@ -299,7 +299,7 @@ namespace Devart.SytaTor.MySql.Security.Design
           {
               privilege.ProxiedHost = NameConverter.ClearStringQuotes(parts[1]);
               for (int i = 2; i < parts.Length; i++)
-                  privilege.ProxiedHost += parts[i];
+                  privilege.ProxiedHost += "@" + parts[i];
           }
       }
       // The grant flag is copied even when the user cell is blank.
