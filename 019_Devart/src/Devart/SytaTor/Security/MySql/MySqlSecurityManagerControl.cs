@@ -107,7 +107,7 @@ namespace Devart.SytaTor.Security.MySql
           // Where several hosts match, '%' is taken first, then 'localhost', then any other; LIMIT
           // 1 keeps only that one.
           QueryHelper.ExecuteReader(ConnectionSupport,
-            String.Format("SELECT host FROM mysql.user WHERE user = 'root' ORDER BY CASE host WHEN '%' THEN 1 WHEN 'localhost' THEN 2 ELSE 3 END LIMIT 1", userId),
+            String.Format("SELECT host FROM mysql.user WHERE user = '{0}' ORDER BY CASE host WHEN '%' THEN 1 WHEN 'localhost' THEN 2 ELSE 3 END LIMIT 1", userId),
             delegate(IDataReader reader)
             {
               if (reader.Read())
