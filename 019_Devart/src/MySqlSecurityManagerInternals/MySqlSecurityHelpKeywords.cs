@@ -12,12 +12,12 @@ namespace MySqlSecurityManagerInternals
     {
         /// <summary>
         /// Static field initializers run before this body, so the page keys below are already set
-        /// here although they are declared later. The tables are registered only when the IDE type
-        /// is Remote; in every other IDE nothing is registered.
+        /// here although they are declared later. The tables are registered in every IDE type
+        /// except Remote; in the Remote IDE nothing is registered.
         /// </summary>
         static MySqlSecurityHelpKeywords()
         {
-            if (ServiceManager.Shell.IdeType != IdeType.Remote) return;
+            if (ServiceManager.Shell.IdeType == IdeType.Remote) return;
             Hashtable keywordTable = new Hashtable();
             
             // Page keys must be unique, because Hashtable.Add throws on a duplicate key.
