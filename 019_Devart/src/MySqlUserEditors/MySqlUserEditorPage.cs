@@ -295,8 +295,13 @@ namespace MySqlUserEditors
             if (this.CurrentUser.ExpireMode == ExpireMode.Default)
             {
                 // After applying, the shown expiry date is estimated from the local clock. It uses
-                // the server's default lifetime or the chosen interval.
-                this.CurrentUser.ExpireDate = DateTime.Now.AddDays((int)this.CurrentUser.ServerInformation.GetProperty("DefaultPasswordLifeTime"));
+                // the server's default lifetime or the chosen interval. A default lifetime of zero
+                // means the password never expires, so the date is left as it is.
+                int defaultLifeTime = (int)this.CurrentUser.ServerInformation.GetProperty("DefaultPasswordLifeTime");
+                if (defaultLifeTime > 0)
+                {
+                    this.CurrentUser.ExpireDate = DateTime.Now.AddDays(defaultLifeTime);
+                }
             }
             else if (this.CurrentUser.ExpireMode == ExpireMode.Interval)
             {
