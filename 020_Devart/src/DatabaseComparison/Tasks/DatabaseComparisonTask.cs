@@ -28,16 +28,17 @@ namespace DatabaseComparison.Tasks {
                 // The two baseline comparisons do not depend on each other, so they run on
                 // separate tasks and hand their results back through the captured locals.
                 Task taskCompareDbDf = new Task(() => comparisonResultDbDf = ComparisonWorkflows.ComparisonCommands.CompareObjects(GetScope().GetReader().GetObjects(), GetScope().GetWriter().GetObjects(), GetScope().GetRegistry(), cancellationToken, compareDbDfInfo), cancellationToken);
-                Task taskCompareSfDf = new Task(() => comparisonResultSfDf = ComparisonWorkflows.ComparisonCommands.CompareObjects(GetScope().GetSourceFolderReader().GetObjects(), GetScope().GetWriter().GetObjects(), GetScope().GetRegistry(), cancellationToken, compareDbDfInfo), cancellationToken);
+                Task taskCompareSfDf = new Task(() => comparisonResultSfDf = ComparisonWorkflows.ComparisonCommands.CompareObjects(GetScope().GetSourceFolderReader().GetObjects(), GetScope().GetWriter().GetObjects(), GetScope().GetRegistry(), cancellationToken, compareSfDfInfo), cancellationToken);
                 // Checked before starting so that a cancelled run never launches either
                 // comparison.
                 cancellationToken.ThrowIfCancellationRequested();
                 taskCompareDbDf.Start();
                 taskCompareSfDf.Start();
+                IComparisonResult commonResult = null;
+                try {
                 // Both results must be complete before objects can be paired across them.
                 System.Threading.Tasks.Task.WaitAll(new[] {taskCompareDbDf, taskCompareSfDf});
                 cancellationToken.ThrowIfCancellationRequested();
-                IComparisonResult commonResult = null;
                 var dbObjectsA = new List<Devart.SytaTor.IDbObject>();
                 var dbObjectsB = new List<Devart.SytaTor.IDbObject>();
                 // The direct database-to-folder comparison runs only when at least one object
@@ -50,9 +51,12 @@ namespace DatabaseComparison.Tasks {
                 // Classification consumes the lists: matched objects are removed from the folder
                 // and common results as they are paired.
                 ClassifyChanges(comparisonResultDbDf, comparisonResultSfDf, commonResult, cancellationToken);
+                }
+                finally {
                 comparisonResultDbDf.TryDispose();
                 comparisonResultSfDf.TryDispose();
                 commonResult.TryDispose();
+                }
 	    }
 
 	    private void ClassifyChanges(Devart.SytaTor.Compare.IComparisonResult dbResult, Devart.SytaTor.Compare.IComparisonResult sourceFolderResult, Devart.SytaTor.Compare.IComparisonResult commonResult, CancellationToken cancellationToken) {
