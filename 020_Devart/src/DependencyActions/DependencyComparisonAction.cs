@@ -181,14 +181,12 @@ namespace DependencyActions
             var comparisonResult = (Devart.SytaTor.Compare.IComparisonResult) null;
             var actionParams = parameters;
             var tasks = new List<Task>();
-            // Picked before the tasks start, so the Changed comparison reads a fixed source
-            // instead of checking the workflow type on a worker thread.
-            var previousStateObjects = GetContext().GetSettings().WorkflowType == Devart.SytaTor.SourceControl.DatabaseDevelopmentModelType.Development
-                                           ? GetOptions().GetWriter().GetDbObjects()
-                                           : GetOptions().GetSnapshot().GetDbObjects();
+            // The source is picked before the tasks start, so the Changed comparison does not check
+            // the workflow type on a worker thread; its objects are read once the loads finish.
+            var useWriterState = GetContext().GetSettings().WorkflowType == Devart.SytaTor.SourceControl.DatabaseDevelopmentModelType.Development;
 
-            // The load tasks and the comparison run at the same time, and all of them share the
-            // registry concurrently.
+            // The load tasks and the comparison run at the same time (a Changed comparison first
+            // waits for the loads), and all of them share the registry concurrently.
             if (originalSchemaStep != null)
             {
                 tasks.Add(Task.Factory.StartNew(() =>
@@ -213,6 +211,7 @@ namespace DependencyActions
                     getDependentObjectsParams.GetCancellationToken(),
                     calculatedStep)));
             }
+            var loadTasks = tasks.ToArray();
             if (compareStep != null)
             {
                 // The comparison result is captured from the worker thread; it becomes readable
@@ -240,6 +239,10 @@ namespace DependencyActions
                                     compareStep);
                                 break;
                             case AlgorithmType.Changed:
+                                Task.WaitAll(loadTasks);
+                                var previousStateObjects = useWriterState
+                                                               ? GetOptions().GetWriter().GetDbObjects()
+                                                               : GetOptions().GetSnapshot().GetDbObjects();
                                 comparisonResult = ComparisonCommands.CompareObjects(previousStateObjects,
                                                                       GetOptions().GetReader().GetDbObjects(),
                                                                       GetOptions().GetRegistry(),
