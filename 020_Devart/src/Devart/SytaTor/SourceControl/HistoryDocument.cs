@@ -229,6 +229,15 @@ namespace Devart.SytaTor.SourceControl
                 {
                     cancellationSource.Cancel();
                 }
+
+                if (disposing)
+                {
+                    if (this.repository != null)
+                    {
+                        this.repository.Dispose();
+                        this.repository = null;
+                    }
+                }
             }
 
             public void LoadObjects(IDatabaseToVersionControlLink link, IEnumerable<IDbObject> dbObjects)
@@ -268,6 +277,9 @@ namespace Devart.SytaTor.SourceControl
                 this.wcGetRevisions = Devart.Windows.Forms.Utils.WaitOverlayControl.Show(this);
 
                 var files = new List<string>();
+                // Created before the task starts, so Dispose can cancel it at any time and the
+                // token handed to the progress object is the one Dispose cancels.
+                cancellationSource = new CancellationTokenSource();
                 var getFilesTask = new Task(
                     () =>
                     {
@@ -283,9 +295,6 @@ namespace Devart.SytaTor.SourceControl
                             source.DefaultOwners.Add(DbObjectType.Schema, (string)serverInformation.GetProperty("DefaultSchema"));
                         }
 
-                        // Created on the background thread, before Fill, so the token handed to
-                        // the progress object is the one Dispose cancels.
-                        cancellationSource = new CancellationTokenSource();
                         var options = new RepositoryOptions(source)
                         {
                             ErrorHandler = new ErrorHandler()
@@ -331,10 +340,20 @@ namespace Devart.SytaTor.SourceControl
                             Devart.Windows.Forms.Utils.WaitOverlayControl.Close(ref this.wcGetRevisions);
                         }
 
+                        if (task.IsFaulted)
+                        {
+                            var exception = task.Exception.GetBaseException();
+                            if (!cancellationSource.IsCancellationRequested)
+                            {
+                                ServiceManager.HandleExceptionThreadSafe(this, exception);
+                            }
+
+                            return;
+                        }
+
                         // When the panel was disposed, Dispose cancels this source, so this throws
                         // and the continuation ends as canceled before Initialize can touch a
-                        // disposed view. The source is created inside the background task, so it
-                        // is read here only after that task has finished.
+                        // disposed view. The source is created before the background task starts.
                         cancellationSource.Token.ThrowIfCancellationRequested();
 
                         this.Initialize(this.container, this.repositoryInfo, files);
