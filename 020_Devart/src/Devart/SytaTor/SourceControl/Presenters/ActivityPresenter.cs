@@ -645,7 +645,7 @@ namespace Devart.SytaTor.SourceControl.Presenters
 			List<ISourceControlItemViewModel> dependentItems = new List<ISourceControlItemViewModel>();
 			// Drops dependents that already correspond to a ticked row, since they are part of the
 			// operation anyway.
-			dependentObjects = dependentObjects.Where(d => allItems.FirstOrDefault(item => item.Checked && (d.Source ?? d.Target) == item.ComparisonObject) == null);
+			dependentObjects = dependentObjects.Where(d => allItems.FirstOrDefault(item => item.Checked && (d.Source ?? d.Target) == (item.ComparisonObject.Source ?? item.ComparisonObject.Target)) == null);
 			// A list copy is needed because CollectItem removes matched entries. Whatever remains
 			// has no row in the list.
 			List<ISchemaComparisonObject> dependentObjectsCopy = new List<ISchemaComparisonObject>(dependentObjects);
