@@ -22,6 +22,7 @@ namespace Devart.SytaTor.SourceControl.Presenters
 		private SourceControl sourceControl;
 		private bool isBusy;
 		private DocumentView view;
+		private IDataConnectionSupport connection;
 
 
 		/// <summary>
@@ -48,11 +49,8 @@ namespace Devart.SytaTor.SourceControl.Presenters
 			// The handler runs on every state change but only redraws while the connection is open
 			// and the panel still exists, so a late event after close does not touch a disposed
 			// control.
-			connection.StateChange += (s, e) =>
-			{
-				if (connection.IsOpen && !view.TopPanel.IsDisposed)
-					UpdateTopPanel(view.TopPanel, Model.Link, connection);
-			};
+			this.connection = connection;
+			connection.StateChange += OnConnectionStateChange;
 			view.RegisterView(SourceControlSR.ActivityViewCaption, 2707, typeof(Views.ActivityView));
 			// Busy is set before the delayed first refresh and stays set until EndWaiting is
 			// called.
@@ -95,6 +93,8 @@ namespace Devart.SytaTor.SourceControl.Presenters
 		/// </summary>
 		internal void DisposeSourceControl()
 		{
+			if (this.connection != null)
+				this.connection.StateChange -= OnConnectionStateChange;
 			if (this.SourceControl != null)
 			{
 				this.SourceControl.ProgressListener = null;
@@ -143,6 +143,12 @@ namespace Devart.SytaTor.SourceControl.Presenters
 		internal void Refresh()
 		{
 			this.View.DoRefresh();
+		}
+
+		private void OnConnectionStateChange(object sender, EventArgs e)
+		{
+			if (this.connection.IsOpen && !this.View.TopPanel.IsDisposed)
+				UpdateTopPanel(this.View.TopPanel, Model.Link, this.connection);
 		}
 
 		/// <summary>
