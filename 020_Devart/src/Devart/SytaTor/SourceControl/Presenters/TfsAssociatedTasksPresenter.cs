@@ -117,10 +117,10 @@ namespace Devart.SytaTor.SourceControl.Presenters
         {
             Dictionary.Clear();
             // Rows whose work item was never chosen keep Task at 0 and are skipped. Two rows with
-            // the same number make Add throw partway, leaving only the earlier rows stored.
+            // the same number store one entry, holding the later row's association type.
             foreach (TfsAssociatedTaskViewModel task in Tasks.Where(task => task.Task > 0))
             {
-                Dictionary.Add(task.Task, task.AssociationType);
+                Dictionary[task.Task] = task.AssociationType;
             }
         }
 
