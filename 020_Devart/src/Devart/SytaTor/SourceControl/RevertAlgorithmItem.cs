@@ -61,10 +61,9 @@ namespace Devart.SytaTor.SourceControl
                                 File.Delete(addedFilePath);
 
                             string directoryPath = Path.GetDirectoryName(addedFilePath);
-                            // A folder is removed only when it has no files left and is not the
-                            // repository root. Subfolders are not counted, and the recursive
-                            // delete removes them too.
-                            if (!Equals(client.RepositoryInfo.LocalFolder, directoryPath) && !Directory.EnumerateFiles(directoryPath).Any())
+                            // A folder is removed only when it has no files or subfolders left and
+                            // is not the repository root.
+                            if (!Equals(client.RepositoryInfo.LocalFolder, directoryPath) && !Directory.EnumerateFileSystemEntries(directoryPath).Any())
                             {
                                 Directory.Delete(directoryPath, true);
                             }
