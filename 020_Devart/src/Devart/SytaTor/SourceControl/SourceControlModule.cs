@@ -157,12 +157,14 @@ namespace Devart.SytaTor.SourceControl
             // has no link.
             IDatabaseToVersionControlLink link = PopupProviderUtils.GetLinkToVersionControl((IDatabase)instance);
             Guard.ArgumentNotNull(link, "link");
-            UnlinkDialogForm form = new UnlinkDialogForm(link);
-            // The link is removed only on an explicit Yes from the dialog.
-            if (form.ShowDialog() == DialogResult.Yes)
+            using (UnlinkDialogForm form = new UnlinkDialogForm(link))
             {
-                ISourceControlService service = IocContainerExtentions.Resolve<ISourceControlService>(ServiceManager.Container);
-                service.RemoveLink(link);
+                // The link is removed only on an explicit Yes from the dialog.
+                if (form.ShowDialog() == DialogResult.Yes)
+                {
+                    ISourceControlService service = IocContainerExtentions.Resolve<ISourceControlService>(ServiceManager.Container);
+                    service.RemoveLink(link);
+                }
             }
         }
 
