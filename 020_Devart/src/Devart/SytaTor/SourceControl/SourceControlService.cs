@@ -307,7 +307,9 @@ namespace Devart.SytaTor.SourceControl
                 return;
 
             // The index is passed only for removals. Add and Replace events carry no position.
-            var args = position != null ? new NotifyCollectionChangedEventArgs(action, link, position.Value) : new NotifyCollectionChangedEventArgs(action, link);
+            var args = position != null ? new NotifyCollectionChangedEventArgs(action, link, position.Value)
+                : action == NotifyCollectionChangedAction.Replace ? new NotifyCollectionChangedEventArgs(action, (object)link, (object)link)
+                : new NotifyCollectionChangedEventArgs(action, link);
             linksChanged(this, args);
         }
 
