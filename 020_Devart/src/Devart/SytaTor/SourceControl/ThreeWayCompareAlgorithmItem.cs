@@ -146,7 +146,7 @@ namespace Devart.SytaTor.SourceControl
 
         private bool CompareDbRepositoryAndFileSystem(IComparisonObject comparisonObjectDbDf, IComparisonObject comparisonObjectSfDf, IComparisonResult comparisonResultDbSf)
         {
-            if (comparisonResultDbSf == null)
+            if (comparisonResultDbSf == null || comparisonObjectSfDf == null)
                 return false;
 
             IComparisonObject comparisonObjectDbSf = GetComparisonObjectByNameAndRemove(comparisonObjectDbDf, comparisonResultDbSf.ComparisonObjects);
@@ -162,7 +162,7 @@ namespace Devart.SytaTor.SourceControl
             if (comparisonObjectDbDf.State == ComparisonState.NotEqual && comparisonObjectSfDf.State == ComparisonState.NotEqual
                 || comparisonObjectDbDf.State == ComparisonState.NotImplemented && comparisonObjectSfDf.State == ComparisonState.NotImplemented)
             {
-                if (comparisonObjectDbSf.State == ComparisonState.NotImplemented)
+                if (comparisonObjectDbSf.State == ComparisonState.NotEqual)
                 {
                     SourceControlModel.ConflictedObjects.Add(new ComparisonObject(comparisonObjectDbSf));
                 }
