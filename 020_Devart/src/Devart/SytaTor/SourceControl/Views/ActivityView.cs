@@ -317,8 +317,8 @@ namespace Devart.SytaTor.SourceControl.Views
 			const int WM_CONTEXTMENU = 0x007B;
 			if (m.Msg == WM_CONTEXTMENU)
 			{
-				// ToInt32 can overflow on 64-bit if LParam holds a large value.
-				if (m.LParam.ToInt32() == -1)
+				// Only the low 32 bits are compared, so a large 64-bit LParam cannot overflow.
+				if (unchecked((int)m.LParam.ToInt64()) == -1)
 				{
 					if (tlpCommitHeader.ContainsFocus)
 					{
@@ -526,14 +526,14 @@ namespace Devart.SytaTor.SourceControl.Views
 
 		/// <summary>
 		/// Zero gives Unchecked and all rows give Checked; anything in between gives Indeterminate.
-		/// The count covers the whole data source but is compared with DataRowCount, so under a
-		/// filter this result depends on both.
+		/// The count covers the whole data source and is compared with its item count, so a
+		/// filter does not change the result.
 		/// </summary>
 		private CheckState GetCheckStateFromCheckedCount(CheckColumnGridView gridView, int checkedCount)
 		{
 			if (checkedCount == 0)
 				return CheckState.Unchecked;
-			if (checkedCount == gridView.DataRowCount)
+			if (checkedCount == ((IList)gridView.DataSource).Count)
 				return CheckState.Checked;
 			return CheckState.Indeterminate;
 		}
@@ -588,12 +588,12 @@ namespace Devart.SytaTor.SourceControl.Views
 		/// <summary>
 		/// Paints a small square of the border colour at the bottom-right of the comment box as a
 		/// resize grip. Its side is borderSize, and it is centred on the corner, so half of it
-		/// falls outside the clip area.
+		/// falls outside the box.
 		/// </summary>
 		private void edComment_Paint(object sender, PaintEventArgs e)
 		{
 			using (SolidBrush brush = new SolidBrush(borderColor))
-				e.Graphics.FillRectangle(brush, new Rectangle(e.ClipRectangle.Width - borderSize / 2, e.ClipRectangle.Height - borderSize / 2, borderSize, borderSize));
+				e.Graphics.FillRectangle(brush, new Rectangle(((Control)sender).Width - borderSize / 2, ((Control)sender).Height - borderSize / 2, borderSize, borderSize));
 		}
 
 		/// <summary>
