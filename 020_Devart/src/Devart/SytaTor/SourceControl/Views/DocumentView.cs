@@ -255,6 +255,12 @@ internal class DocumentView : ToolWindowControl, IDocumentViewControl
             this.components.Dispose();
         }
 
+        if (disposing && (this.nameFont != null))
+        {
+            this.nameFont.Dispose();
+            this.nameFont = null;
+        }
+
         base.Dispose(disposing);
     }
 
