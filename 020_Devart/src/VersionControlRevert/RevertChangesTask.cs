@@ -53,9 +53,9 @@ namespace VersionControlRevert
 							}
 							string directoryName = Path.GetDirectoryName(text);
 							// Removes the folder once its last file is gone, but never the
-							// repository's local root. A folder that still holds only subfolders
-							// is deleted recursively as well.
-							if (!object.Equals(versionControlClient.RepositoryInfo.LocalFolder, directoryName) && !Directory.EnumerateFiles(directoryName).Any<string>())
+							// repository's local root. A folder that still holds subfolders
+							// is kept.
+							if (!object.Equals(versionControlClient.RepositoryInfo.LocalFolder, directoryName) && !Directory.EnumerateFileSystemEntries(directoryName).Any<string>())
 							{
 								Directory.Delete(directoryName, true);
 							}
