@@ -35,7 +35,7 @@ namespace DatabaseFiles
       model.IsPrimary = reader.GetBoolean(reader.GetOrdinal("is_primary"));
       model.FileName = reader.GetString(reader.GetOrdinal("physical_name"));
       // Sizes arrive in 8 KB pages. For example, 128 pages become 1024 KiB.
-      model.Size = new UnitByte((long) (reader.GetInt32(reader.GetOrdinal("size")) * 8), BinaryPrefixes.Kibi);
+      model.Size = new UnitByte((long) reader.GetInt32(reader.GetOrdinal("size")) * 8L, BinaryPrefixes.Kibi);
       // Percent growth keeps the raw number. Otherwise growth is counted in pages like size, so 16
       // becomes 128 KiB.
       if (reader.GetBoolean(reader.GetOrdinal("is_percent_growth")))
