@@ -89,7 +89,7 @@ WHERE issqlrole = 0 AND isapprole = 0";
         new ObjectModelName(Context.NameConverter), GetNextFolderName());
 
       user.Name = reader.GetString(reader.GetOrdinal("name"));
-      user.IsWindowUser = reader.GetBoolean(reader.GetOrdinal("is_windows_user"));
+      user.IsWindowUser = reader.GetInt32(reader.GetOrdinal("is_windows_user")) != 0;
 
       // Azure rows have no login_name column, so it is read only for other servers.
       if (!CheckSqlServerAzure())
@@ -106,8 +106,8 @@ WHERE issqlrole = 0 AND isapprole = 0";
       if (CheckSqlServer2012() && !CheckSqlServerAzure())
       {
         user.DefaultLanguage = DataReaderHelper.GetValue<string>(reader, "default_language", string.Empty);
-        // Any authentication type other than 0 counts as having a password.
-        user.HasPassword = (reader.GetInt32(reader.GetOrdinal("authentication_type")) != 0) ? true : false;
+        // Only database authentication (type 2) counts as having a password.
+        user.HasPassword = (reader.GetInt32(reader.GetOrdinal("authentication_type")) == 2) ? true : false;
       }
 
       SetDefaultSchema(user, DataReaderHelper.GetValue<string>(reader, "default_schema", string.Empty));
