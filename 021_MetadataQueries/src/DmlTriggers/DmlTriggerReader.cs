@@ -105,7 +105,7 @@ ORDER BY schema_name, trigger_name";
                 // Joining sql_modules only for 'TR' and assembly_modules only for 'TA' leaves
                 // exactly one source non-null per trigger. ISNULL then picks the EXECUTE AS
                 // principal from whichever module exists. With this join a CLR trigger always has
-                // a NULL definition, so it is reported as encrypted.
+                // a NULL definition, so only 'TR' triggers are checked for encryption.
                 dmlTriggerQuery = @"SELECT
       SCHEMA_NAME(o.schema_id) AS schema_name
     , t.name AS trigger_name
@@ -117,7 +117,7 @@ ORDER BY schema_name, trigger_name";
     , t.parent_class
     , t.type
     , sm.definition AS trigger_definition
-    , CAST(CASE WHEN sm.definition IS NULL THEN 1 ELSE 0 END AS BIT) AS encrypted
+    , CAST(CASE WHEN t.type = 'TR' AND sm.definition IS NULL THEN 1 ELSE 0 END AS BIT) AS encrypted
     , am.assembly_class
     , am.assembly_method
     , a.name AS assembly_name
