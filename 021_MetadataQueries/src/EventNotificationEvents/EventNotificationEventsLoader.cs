@@ -67,7 +67,7 @@ ORDER BY obj_id";
 FROM sys.server_events e 
 LEFT JOIN sys.server_event_notifications en
   ON e.object_id = en.object_id
-WHERE en.object_id != NULL
+WHERE en.object_id IS NOT NULL
 ORDER BY obj_id";
             }
 
@@ -79,6 +79,8 @@ ORDER BY obj_id";
         {
             // lastIndex carries the previous match forward between rows, so rows ordered by obj_id
             // let the lookup resume where it stopped.
+            if (r.IsDBNull(r.GetOrdinal("name")))
+                return;
             var model = (SqlEventNotificationModel)DataReaderHelper.FindModelByName(notifications, r.GetString(r.GetOrdinal("name")), ref lastIndex);
             model.Events.Add(r.GetString(r.GetOrdinal("type_desc")));
         }
