@@ -54,7 +54,8 @@ ORDER BY
       base.Read(reader, model);
       // The queue comes from a left join, so this is empty when the notification's parent is not a
       // queue.
-      string qname = reader.GetString(reader.GetOrdinal("queue_name"));
+      int qnameOrdinal = reader.GetOrdinal("queue_name");
+      string qname = reader.IsDBNull(qnameOrdinal) ? null : reader.GetString(qnameOrdinal);
       // When there is no queue name, the base reader's parent stays as it is.
       if (!string.IsNullOrEmpty(qname))
       {
