@@ -61,7 +61,7 @@ ORDER BY fc.[name]";
             {
                 model.AccentSensitivity = r.GetBoolean(r.GetOrdinal("accent_sensitivity"));
                 model.IsDefault = r.GetBoolean(r.GetOrdinal("is_default"));
-                model.FileGroup = r.GetString(r.GetOrdinal("filegroup"));
+                model.FileGroup = r.IsDBNull(r.GetOrdinal("filegroup")) ? null : r.GetString(r.GetOrdinal("filegroup"));
             }
         }
     }
