@@ -86,13 +86,13 @@ ORDER BY schema_name, tbl.name",
             var model = (SqlFullTextIndexModel)parent;
 
             string columnName = r.GetString(r.GetOrdinal("column_name"));
-            string typeColumnName = r.GetString(r.GetOrdinal("type_column_name"));
-            string language = r.GetString(r.GetOrdinal("language"));
+            string typeColumnName = r.IsDBNull(r.GetOrdinal("type_column_name")) ? null : r.GetString(r.GetOrdinal("type_column_name"));
+            string language = System.Convert.ToString(r.GetValue(r.GetOrdinal("language")), System.Globalization.CultureInfo.InvariantCulture);
             bool semantics = false;
 
             if (Is2012())
             {
-                semantics = r.GetBoolean(r.GetOrdinal("statistical_semantics"));
+                semantics = System.Convert.ToInt32(r.GetValue(r.GetOrdinal("statistical_semantics"))) != 0;
             }
 
             var columnRef = CreateChildReference(parent, columnName, DbObjectType.Column, "TargetColumns");
