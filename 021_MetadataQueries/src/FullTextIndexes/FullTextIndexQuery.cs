@@ -81,7 +81,7 @@ ORDER BY USER_NAME(tbl.uid), tbl.name",
 			string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 			string parentName = indexInfo.Name = reader.GetString(reader.GetOrdinal("parent_name"));
 			string catalogName = reader.GetString(reader.GetOrdinal("fulltext_catalog"));
-			indexInfo.IsDisabled = reader.GetBoolean(reader.GetOrdinal("is_enabled"));
+			indexInfo.IsDisabled = !reader.GetBoolean(reader.GetOrdinal("is_enabled"));
 			FillCheckTrackingState(reader, indexInfo);
 			FillPopulationType(reader, indexInfo);
 			indexInfo.AddReference(this.CreateReferenceInType(name, DbObjectType.Index, "Index_PrimaryIndex", this.GetNamespace()));
