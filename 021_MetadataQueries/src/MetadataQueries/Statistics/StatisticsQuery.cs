@@ -84,7 +84,7 @@ ORDER BY schema_name, o.name, s.name", K4RZyJn7KL(), B93ZaFTMjb());
 
       if (xgAZdcaITn())
       {
-        iDbObjectModel.FilterPredicate = idr.GetString(idr.GetOrdinal("filter_definition"));
+        iDbObjectModel.FilterPredicate = idr.IsDBNull(idr.GetOrdinal("filter_definition")) ? null : idr.GetString(idr.GetOrdinal("filter_definition"));
       }
       
       if (XdqZf4RJYL())
