@@ -35,7 +35,7 @@ FROM
 INNER JOIN sys.key_encryptions ke WITH(NOLOCK) ON ke.key_id = sk.symmetric_key_id
 LEFT JOIN sys.asymmetric_keys ak WITH(NOLOCK) ON ke.thumbprint = ak.thumbprint AND ke.crypt_type = 'EPUA'
 LEFT JOIN sys.certificates c WITH(NOLOCK) ON ke.thumbprint = c.thumbprint AND ke.crypt_type = 'EPUC'
-LEFT JOIN sys.symmetric_keys sk1 WITH(NOLOCK) ON ke.thumbprint = ak.thumbprint AND ke.crypt_type = 'ESKS'
+LEFT JOIN sys.symmetric_keys sk1 WITH(NOLOCK) ON ke.thumbprint = sk1.key_guid AND ke.crypt_type = 'ESKS'
 ORDER BY sk.name";
       }
       throw new NotSupportedException();
@@ -84,7 +84,7 @@ ORDER BY sk.name";
 
       // crypt_name is a COALESCE over outer joins and can be NULL when no matching object is
       // found, hence the check.
-      s = idr.GetString(idr.GetOrdinal("crypt_name"));
+      s = idr.IsDBNull(idr.GetOrdinal("crypt_name")) ? null : idr.GetString(idr.GetOrdinal("crypt_name"));
       if (s != null)
       {
         iDbObjectModel.AddReference(zxkxIEXRja(s, referenceType));
