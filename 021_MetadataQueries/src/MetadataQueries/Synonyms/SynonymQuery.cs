@@ -74,7 +74,13 @@ ORDER BY schemas.name, syn.name";
     /// </summary>
     DbObjectType ReadBaseObjectType(IDataReader idr)
     {
-      string typeName = idr.GetString(idr.GetOrdinal("base_object_type"));
+      int typeOrdinal = idr.GetOrdinal("base_object_type");
+      if (idr.IsDBNull(typeOrdinal))
+      {
+        return DbObjectType.SchemaLevelObjects;
+      }
+
+      string typeName = idr.GetString(typeOrdinal);
       DbObjectType objectType = rEDxgSOl4v(typeName);
       if (objectType != DbObjectType.Unknown)
       {
