@@ -41,7 +41,7 @@ namespace NumberedProcedures
       ((SqlStoredRoutineModel) model).IsEncrypted = ReaderValueHelper.GetValueOrDefault<bool>(reader, "encrypted", false);
       // The definition text is stored through the shared string cache rather than a plain
       // property.
-      DbObjectModelExtensions.SetCachedString((IDbObjectModel) model, (byte) 2, reader.GetString(reader.GetOrdinal("definition")), this.GetStringCache());
+      DbObjectModelExtensions.SetCachedString((IDbObjectModel) model, (byte) 2, reader.IsDBNull(reader.GetOrdinal("definition")) ? (string) null : reader.GetString(reader.GetOrdinal("definition")), this.GetStringCache());
       // Extended properties are looked up as those of a procedure.
       this.FillExtendedProperties((IDbObjectModel) model, DbObjectType.Procedure);
     }
