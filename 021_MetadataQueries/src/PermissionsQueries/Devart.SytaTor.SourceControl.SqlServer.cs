@@ -378,7 +378,7 @@ ORDER BY sp.name";
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private IDbObjectReference CreateColumnReference(IDbObjectReference target, IDataReader reader)
 		{
-			string columnName = reader.GetString(reader.GetOrdinal("column_name"));
+			string columnName = reader.IsDBNull(reader.GetOrdinal("column_name")) ? null : reader.GetString(reader.GetOrdinal("column_name"));
 			// When the column name is empty, the grant is on the whole object, so no column
 			// reference is created.
 			if (string.IsNullOrEmpty(columnName))
@@ -418,7 +418,7 @@ namespace DataTypePermissions
   t.name as target_name,
   sp.name AS grantee,
   ssp.name AS owner_name
-FROM (SELECT * FROM sys.database_permissions WITH (NOLOCK)) AS p
+FROM (SELECT * FROM sys.database_permissions WITH (NOLOCK) WHERE class = 6) AS p
 INNER JOIN sys.database_principals sp WITH (NOLOCK) ON sp.principal_id = p.grantee_principal_id
 INNER JOIN sys.types t WITH (NOLOCK) ON t.user_type_id = p.major_id
 LEFT JOIN sys.database_principals ssp WITH (NOLOCK) ON ssp.principal_id = p.grantor_principal_id
@@ -592,7 +592,7 @@ ORDER BY
 			string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 			procedure.Name = procedureName;
 			// The number tells apart the bodies that share one procedure name.
-			procedure.Number = reader.GetInt32(reader.GetOrdinal("procedure_number"));
+			procedure.Number = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("procedure_number")));
 			// The parent is the procedure itself, found by schema and name, so each numbered body
 			// is attached to its base procedure.
 			procedure.Parent = OH2x9Wk2yw(schemaName, procedureName, DbObjectType.Procedure, null);
