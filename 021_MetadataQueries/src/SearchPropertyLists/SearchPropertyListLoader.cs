@@ -63,7 +63,7 @@ namespace SearchPropertyLists
         this.currentList = (SqlSearchPropertyListModel) ReaderValueHelper.FindModelByName(this.searchPropertyLists, name, ref this.listIndex);
       }
       SqlSearchProperty sqlSearchProperty = new SqlSearchProperty();
-      sqlSearchProperty.Description = reader.GetString(reader.GetOrdinal("property_description"));
+      sqlSearchProperty.Description = reader.IsDBNull(reader.GetOrdinal("property_description")) ? null : reader.GetString(reader.GetOrdinal("property_description"));
       sqlSearchProperty.IntId = reader.GetInt32(reader.GetOrdinal("property_int_id"));
       sqlSearchProperty.Name = reader.GetString(reader.GetOrdinal("property_name"));
       sqlSearchProperty.SetGuid = reader.GetGuid(reader.GetOrdinal("property_set_guid"));
