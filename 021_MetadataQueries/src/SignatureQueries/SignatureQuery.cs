@@ -47,7 +47,7 @@ ORDER BY schema_name, object_name";
 			Devart.SytaTor.DbObjectType cryptoType = GetCryptoType(cryptType);
 			// password_specified is 1 when the key's private key is encrypted with a password
 			// ('PW'), otherwise 0.
-			bool passwordSpecified = reader.GetBoolean(reader.GetOrdinal("password_specified"));
+			bool passwordSpecified = System.Convert.ToBoolean(reader.GetValue(reader.GetOrdinal("password_specified")));
 			string objectName = reader.GetString(reader.GetOrdinal("object_name"));
 			Devart.SytaTor.IDbObjectReference parentReference, cryptoReference;
 			// Assemblies are not schema scoped, so they get a name-only reference. Every other
