@@ -241,7 +241,7 @@ ORDER BY
   COALESCE(CAST(f.status & 16 AS bit), 0) filegroup_default,
   tf.groupname AS text_filegroup,
   COALESCE(CAST(tf.status & 16 AS bit), 0) AS text_filegroup_default,
-  (OBJECTPROPERTY(result_objects.id, 'IsMSShipped') + OBJECTPROPERTY(result_objects.id, 'IsSystemTable')) AS is_system_table
+  CAST(CASE WHEN (OBJECTPROPERTY(result_objects.id, 'IsMSShipped') + OBJECTPROPERTY(result_objects.id, 'IsSystemTable')) > 0 THEN 1 ELSE 0 END AS bit) AS is_system_table
 FROM
   dbo.sysobjects AS result_objects WITH(NOLOCK)
   LEFT JOIN dbo.sysindexes AS i WITH(NOLOCK) ON i.id = result_objects.id AND i.indid < 2
@@ -257,6 +257,7 @@ LEFT JOIN (
   WHERE i.indid = 255
 ) AS tf
   ON result_objects.id = tf.id
+WHERE result_objects.type IN ('U', 'S')
 ORDER BY
   schema_name,
   table_name";
@@ -315,15 +316,15 @@ ORDER BY
 
             if (IsSql2012OrLater() && !isAzureSqlDb)
             {
-                item.DirectoryName = d.GetString(d.GetOrdinal("directory_name"));
-                item.FileCollation = d.GetString(d.GetOrdinal("filename_collation"));
+                item.DirectoryName = DataReaderHelper.GetValueOrDefault<string>(d, "directory_name", null);
+                item.FileCollation = DataReaderHelper.GetValueOrDefault<string>(d, "filename_collation", null);
                 item.IsEnabled = DataReaderHelper.GetValueOrDefault<bool>(d, "is_enabled", false);
             }
 
             if (((Devart.Shell.IPropertyProvider)GetServerProperties()).IsPropertySupported("SupportsMemoryOptimizedData"))
             {
                 item.MemoryOptimization = d.GetBoolean(d.GetOrdinal("is_memory_optimized"));
-                item.Durability = d.GetBoolean(d.GetOrdinal("durability"));
+                item.Durability = d.GetByte(d.GetOrdinal("durability")) != 0;
             }
 
             AddModel(item, schemaName, null);
