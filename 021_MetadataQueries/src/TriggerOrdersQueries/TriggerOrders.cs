@@ -46,7 +46,7 @@ CollectionQueryBase.ConvertDbTypesToString(DbObjectType.Table | DbObjectType.Vie
         : String.Format(
 @"SELECT
   users.name AS schema_name,
-  owners.name AS trigger_name,
+  objects.name AS trigger_name,
   OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,
   OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,
   OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,
