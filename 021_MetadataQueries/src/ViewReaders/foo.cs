@@ -49,7 +49,7 @@ namespace ViewReaders
 			sqlViewModel.ModifyDate = DataReaderHelper.GetNullable<DateTime>(reader, "modify_date", DateTime.MinValue);
 			sqlViewModel.AnsiQuotes = reader.GetBoolean(reader.GetOrdinal("uses_quoted_identifier"));
 			sqlViewModel.AnsiNulls = reader.GetBoolean(reader.GetOrdinal("uses_ansi_nulls"));
-			sqlViewModel.IsEncrypted = DataReaderHelper.GetNullable<bool>(reader, "is_encrypted", false);
+			sqlViewModel.IsEncrypted = DataReaderHelper.GetNullable<bool>(reader, (this.Is2005OrHigher() && !this.IsBackup) ? "is_encrypted" : "encrypted", false);
 			// The pre-2005 query returns none of these columns, so they are read only for 2005 or
 			// later, or for a backup. Reading them otherwise would fail on a missing ordinal.
 			if (this.Is2005OrHigher() || this.IsBackup)
