@@ -69,6 +69,7 @@ namespace App.ContextProcessing
                 }
                 else
                 {
+                    data.Context = null;
                     hasMissing = true;
                 }
             }
@@ -165,10 +166,15 @@ namespace App.ContextProcessing
             Size delta = this.GetStatementDelta(position, statementSpan);
             Point relativePosition = position - delta;
             ISqlScriptState scriptState = this.environment.GetScriptState(position);
+            List<ContextProcessData> pending = new List<ContextProcessData>(dataList.Count);
             foreach (ContextProcessData data in dataList)
             {
-                // Each item gets a fresh context here, replacing any custom context set just
-                // above.
+                // Each item without a custom context gets a fresh context here.
+                if (data.Context != null)
+                {
+                    continue;
+                }
+                pending.Add(data);
                 data.Context = new EntireContext();
                 data.Context.Position = position;
                 data.Context.StatementSpan = statementSpan;
@@ -176,8 +182,8 @@ namespace App.ContextProcessing
                 data.Context.Environment = this.environment;
                 data.RelativePosition = relativePosition;
             }
-            this.FillSyntaxContexts(dataList, text, scriptState, delta);
-            foreach (ContextProcessData data in dataList)
+            this.FillSyntaxContexts(pending, text, scriptState, delta);
+            foreach (ContextProcessData data in pending)
             {
                 // Runs after syntax detection because code detection reads the syntax context and
                 // the UpdateCodeContext status it sets.
