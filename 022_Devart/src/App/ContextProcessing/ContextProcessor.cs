@@ -69,6 +69,7 @@ namespace App.ContextProcessing
                 }
                 else
                 {
+                    data.Context = null;
                     needsDetection = true;
                 }
             }
@@ -151,8 +152,7 @@ namespace App.ContextProcessing
 
         /// <summary>
         /// Steps run in order: an early return when nothing changed, then when every entry got a
-        /// custom context. After that each entry gets a new context, which also replaces any custom
-        /// context from the earlier step.
+        /// custom context. After that each entry without a custom context gets a new context.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ProcessGroup(List<ContextProcessData> dataList, GroupKey key)
@@ -174,19 +174,25 @@ namespace App.ContextProcessing
             Size offset = GetStatementOffset(position, statementSpan);
             Point relativePosition = position - offset;
             ISqlScriptState scriptState = environment.GetScriptState(position);
+            List<ContextProcessData> detectList = new List<ContextProcessData>(dataList.Count);
             foreach (ContextProcessData data in dataList)
             {
+                if (data.Context != null)
+                {
+                    continue;
+                }
                 data.Context = new EntireContext();
                 data.Context.Position = position;
                 data.Context.StatementSpan = statementSpan;
                 data.Context.Host = host;
                 data.Context.Environment = environment;
                 data.RelativePosition = relativePosition;
+                detectList.Add(data);
             }
             // Syntax detection must finish first, because code detection reads its search criteria
             // and status.
-            UpdateSyntaxContexts(dataList, text, scriptState, offset);
-            foreach (ContextProcessData data in dataList)
+            UpdateSyntaxContexts(detectList, text, scriptState, offset);
+            foreach (ContextProcessData data in detectList)
             {
                 UpdateCodeContext(data, text, relativePosition, scriptState.AnsiQuotes);
             }
