@@ -656,6 +656,8 @@ namespace App.TreeGrid
 							int num = toIndex - fromIndex;
 							SetCurrentIndex(currentIndex - num, RowNavigationKind.CheckPosition, reset: false);
 						}
+						UpdateScrollSize();
+						UpdateVisibleRange(base.VerticalScroll.Value);
 					}
 					Invalidate();
 				}
@@ -1064,6 +1066,10 @@ namespace App.TreeGrid
 			appliedFilterText = filterText;
 			// Changing from null to empty text, or to the same text, does not refilter. Inside
 			// BeginUpdate the new text is stored but applied only when rows are next rebuilt.
+			if (IsUpdating() && rowFilter != null && text != appliedFilterText)
+			{
+				itemsChangedDuringUpdate = true;
+			}
 			if (string.IsNullOrEmpty(text) && string.IsNullOrEmpty(appliedFilterText) || text == appliedFilterText || rowFilter == null || IsUpdating())
 			{
 				return;
@@ -1604,6 +1610,7 @@ namespace App.TreeGrid
 				rowHeight = dataSource.QBhN1ngR85() + 2;
 				indentWidth = dataSource.qgnNa9G6vJ();
 				ColumnBorder columnBorder = ColumnBorder.Top | ColumnBorder.Bottom | ColumnBorder.Line;
+				hasRowLines = false;
 				for (int i = 0; i < rootTable.Columns.Count; i++)
 				{
 					if ((rootTable.Columns[i].Border & columnBorder) != 0)
@@ -1881,7 +1888,7 @@ namespace App.TreeGrid
 				for (int j = 0; j < treeTable.Columns.Count; j++)
 				{
 					TreeTableColumn treeTableColumn = treeTable.Columns[j];
-					treeTableColumn.R2ZSmHuLxx(treeTableColumn.o3rSwupPJX() + num3 * num2);
+					treeTableColumn.R2ZSmHuLxx(GetColumnLeft(treeTable, j));
 					if (treeTableColumn.SizeType == ColumnSizeType.Sparse)
 					{
 						treeTableColumn.HkTSGeR0T4(treeTableColumn.MkpSQA6BbS() + num2);
@@ -2026,10 +2033,9 @@ namespace App.TreeGrid
 					}
 					else if (treeTableRow.ParentRow != null)
 					{
-						// The parent sits at least Index rows above, because it comes before all
-						// its earlier siblings. Any of those that are expanded push it further up,
-						// so the search goes on upwards.
-						for (num = currentIndex - treeTableRow.Index; num >= 0; num--)
+						// The parent comes before all its earlier siblings and their expanded
+						// rows, so the search goes upwards from the row above.
+						for (num = currentIndex - 1; num >= 0; num--)
 						{
 							if (object.ReferenceEquals(rows[num], treeTableRow.ParentRow))
 							{
