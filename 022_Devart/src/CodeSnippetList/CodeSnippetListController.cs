@@ -127,8 +127,12 @@ namespace CodeSnippetList
 
 		private bool OnSnippetTab(ZalbeLiaEventArgs args)
 		{
-			// Assumes an item is selected; the cast fails if the list holds none.
+			// With no item selected, Tab is left unhandled.
 			TemplateItem item = (TemplateItem)this.ListView.GetSelectedItem();
+			if (item == null)
+			{
+				return false;
+			}
 
 			this.HideWindow();
             hostManager.DoEvent(new InsertSnippetArgs("InsertSnippet", item.Snippet, this.textSpan));
