@@ -74,10 +74,10 @@ namespace CodeSnippetProviders
                     {
                         try
                         {
-                            // A missing ProviderId becomes an empty string, which the Guid
-                            // constructor rejects with FormatException; that exception is not
-                            // caught here and ends the whole load.
-                            System.Guid providerId = new System.Guid(key.GetValue(@"ProviderId", string.Empty).ToString());
+                            // A missing ProviderId becomes an empty Guid, so the entry is skipped
+                            // below.
+                            string providerIdText = key.GetValue(@"ProviderId", string.Empty).ToString();
+                            System.Guid providerId = providerIdText.Length == 0 ? System.Guid.Empty : new System.Guid(providerIdText);
                             string directoryPath = key.GetValue(@"DirectoryPath", string.Empty).ToString();
                             // Entries with no folder or an empty id are skipped.
                             if (string.IsNullOrEmpty(directoryPath) || providerId == System.Guid.Empty)
@@ -212,7 +212,12 @@ namespace CodeSnippetProviders
                         {
                             // Every key with a matching ProviderId is updated, so duplicate
                             // entries all get the new path.
-                            System.Guid keyProviderId = new System.Guid ( key.GetValue ( @"ProviderId", string.Empty ).ToString ( ) );
+                            string keyProviderIdText = key.GetValue ( @"ProviderId", string.Empty ).ToString ( );
+                            if (keyProviderIdText.Length == 0)
+                            {
+                                continue;
+                            }
+                            System.Guid keyProviderId = new System.Guid ( keyProviderIdText );
                             if (keyProviderId != providerId)
                             {
                                 continue;
@@ -281,10 +286,15 @@ namespace CodeSnippetProviders
             [global::System.Runtime.CompilerServices.MethodImpl ( global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             public void Dispose()
             {
-                // Only the name enumerator is disposed; rootKey stays open.
+                // The name enumerator is disposed and rootKey is closed.
                 if (subKeyNames != null)
                 {
                     subKeyNames.Dispose();
+                }
+                if (rootKey != null)
+                {
+                    rootKey.Close();
+                    rootKey = null;
                 }
             }
             
@@ -318,12 +328,11 @@ namespace CodeSnippetProviders
                     {
                         try
                         {
-                            // After the copy the current-user branch should have names, so the
-                            // recursive Reset reads them; if the copy throws, enumeration goes on
+                            // After the copy the current-user branch should have names, so they
+                            // are read again; if the copy throws, enumeration goes on
                             // with whatever was read from the current user.
                             CopyLocalMachineSettings();
-                            this.Reset ( );
-                            return;
+                            array = ReadSnippetKeyNames(Microsoft.Win32.Registry.CurrentUser, RegistryHive.CurrentUser);
                         }
                         catch (ArgumentException err)
                         {
@@ -357,6 +366,10 @@ namespace CodeSnippetProviders
             {
                 // Sets rootKey as a side effect; Current opens subkeys relative to the branch read
                 // most recently.
+                if (rootKey != null)
+                {
+                    rootKey.Close();
+                }
                 rootKey = baseKey.OpenSubKey(Devart.Shell.ServiceManager.Shell.GetRegistryRoot(hive) + @"\CodeSnippets", false);
                 if (rootKey != null)
                 {
@@ -369,12 +382,27 @@ namespace CodeSnippetProviders
             private void CopyLocalMachineSettings()
             {
                 RegistryKey userKey = Registry.CurrentUser.CreateSubKey(GetSnippetsRegistryPath(Microsoft.Win32.RegistryHive.CurrentUser));
-                RegistryKey machineKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GetSnippetsRegistryPath(Microsoft.Win32.RegistryHive.LocalMachine));
-                // The user branch is created if it is missing, but OpenSubKey returns null when
-                // the machine branch is absent.
-                RegUtils.CloneBranch ( machineKey , userKey );
-                machineKey.Close ( );
-                userKey.Close();
+                try
+                {
+                    RegistryKey machineKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GetSnippetsRegistryPath(Microsoft.Win32.RegistryHive.LocalMachine));
+                    // The user branch is created if it is missing, but OpenSubKey returns null when
+                    // the machine branch is absent.
+                    if (machineKey != null)
+                    {
+                        try
+                        {
+                            RegUtils.CloneBranch ( machineKey , userKey );
+                        }
+                        finally
+                        {
+                            machineKey.Close ( );
+                        }
+                    }
+                }
+                finally
+                {
+                    userKey.Close();
+                }
             }
         }
     }
