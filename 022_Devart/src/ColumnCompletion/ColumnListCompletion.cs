@@ -85,8 +85,8 @@ namespace ColumnCompletion
 		private LocalOwners CreateLocalOwnersForLevels()
 		{
 			LocalOwners localOwners = null;
-			// Returns null when there are neither outer owners nor levels.
-			if (this.localOwners != null || this.Levels.Count > 0)
+			// Returns null when there are no outer owners.
+			if (this.localOwners != null)
 			{
 				localOwners = (LocalOwners)this.localOwners.Clone();
 				for (int i = 0; i < this.Levels.Count; i++)
@@ -149,7 +149,7 @@ namespace ColumnCompletion
 			ColumnInfo parentInfo = null;
 			// Parents already among the statement's local owners are not listed again, so they add
 			// nothing after FROM or before the column list.
-			if (parent != null && !this.localOwners.Contains(parent))
+			if (parent != null && (this.localOwners == null || !this.localOwners.Contains(parent)))
 			{
 				System.Predicate<ColumnInfo> predicate = delegate(ColumnInfo info)
 				{
