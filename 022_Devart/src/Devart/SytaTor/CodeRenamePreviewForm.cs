@@ -259,12 +259,16 @@ namespace Devart.SytaTor
 		}
 
 		/// <summary>
-		/// Unticked items keep their original span, since their text was not replaced.
+		/// Unticked items keep their original width, since their text was not replaced.
 		/// </summary>
 		private static TextSpan GetMarkerSpan(CodeRefactorItemNode item, int shift)
 		{
 			if (!item.PerformRenaming)
-				return item.Address.TextSpan;
+				return new TextSpan(item.Address.TextSpan.Start, item.Address.TextSpan.End)
+				{
+					Left = item.Address.TextSpan.Left + shift,
+					Right = item.Address.TextSpan.Right + shift
+				};
 			var result = new TextSpan(item.Address.TextSpan.Start, item.Address.TextSpan.End)
 			{
 				Left = item.Address.TextSpan.Left + shift
