@@ -112,8 +112,10 @@ namespace Devart.SytaTor
         public void UpdateHierarchy(SytaTorHierarchy hierarchy, bool revert)
         {
             SytaTorHierarchy current = null;
-            // ProviderId is read before the null check, so a null hierarchy throws here, not in
-            // the return below.
+            // A null hierarchy returns before ProviderId is read.
+            if (hierarchy == null)
+                return;
+
             Guid providerId = hierarchy.ProviderId;
 
             if (hierarchy == null || !folders.TryGetValue(providerId, out current) || current == null)
