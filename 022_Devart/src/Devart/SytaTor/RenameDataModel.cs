@@ -244,14 +244,13 @@ namespace Devart.SytaTor
 
 		private void CreateGroupNodes(IEnumerable<CodeRefactorItem> results)
 		{
-			// Throws on an empty item list; the object node takes its declaration type from the
-			// first item.
-			objectNode = new En6M(string.Empty, null, LnB6.Object, results.First().DeclarationType);
+			// The object node takes its declaration type from the first item, if there is one.
+			objectNode = new En6M(string.Empty, null, LnB6.Object, results.FirstOrDefault()?.DeclarationType);
 			
 			if(renameOptions.LookInStrings)
 				stringsNode = new En6M(GlossaryRes.Strings, null, LnB6.ResultGroup, null);
 
-			if (renameOptions.LookInStrings)
+			if (renameOptions.LookInComments)
 				commentsNode = new En6M(GlossaryRes.Comments, null, LnB6.ResultGroup, null);
 		}
 
