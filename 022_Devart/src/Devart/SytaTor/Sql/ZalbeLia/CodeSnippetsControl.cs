@@ -375,7 +375,7 @@ namespace Devart.SytaTor.Sql.ZalbeLia
             InitDocument();
          }
 
-         if (zalbeLiaWindowHostHelper.Adapter != null)
+         if (zalbeLiaWindowHostHelper != null && zalbeLiaWindowHostHelper.Adapter != null)
          {
             zalbeLiaWindowHostHelper.Adapter.InsertSnippet(snippet);
          }
@@ -478,10 +478,7 @@ namespace Devart.SytaTor.Sql.ZalbeLia
             return;
          }
 
-         if (ActiveHierarchy.GetUserFolder().Exists)
-         {
-            btRefresh.Enabled = btNewFolder.Enabled = true;
-         }
+         btRefresh.Enabled = btNewFolder.Enabled = ActiveHierarchy.GetUserFolder().Exists;
 
          btDelete.Enabled = hierarchyControl.SelectedNodes.Count > 0;
          btPreview.Down = !splitContainer.Collapsed;
