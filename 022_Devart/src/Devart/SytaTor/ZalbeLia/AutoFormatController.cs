@@ -109,6 +109,7 @@ namespace Devart.SytaTor.ZalbeLia
 			if (newTokenText == tokenInfo.Text)
 				return;
 
+			m_previewTextChanged = true;
 			host.ReplaceTextWithRestoreSelection(tokenInfo.Start, tokenInfo.End, newTokenText);
 		}
 
