@@ -109,8 +109,8 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     /// <summary>
-    /// Malformed XML is swallowed: fields read before the error remain and positions are not
-    /// filled. DTD processing is prohibited.
+    /// Malformed XML is swallowed and leaves the snippet invalid: code is cleared, other fields
+    /// read before the error remain and positions are not filled. DTD processing is prohibited.
     /// </summary>
     public void Load(string path)
     {
@@ -207,6 +207,7 @@ namespace Devart.SytaTor.ZalbeLia
       }
       catch (XmlException)
       {
+        code = null;
       }
     }
 
