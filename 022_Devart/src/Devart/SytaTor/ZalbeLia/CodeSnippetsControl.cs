@@ -109,10 +109,10 @@ namespace Devart.SytaTor.ZalbeLia
           cbLanguageSelector.EditValue = hierarchyForAdd;
         }
         hierarchyControl.AddHierarchy(hierarchyForAdd);
-        // Preview and New Folder stay disabled, as set in InitializeComponent, unless the root
+        // Refresh and New Folder stay disabled, as set in InitializeComponent, unless the root
         // exists on disk.
         if (hierarchyForAdd.GetRoot().Exists) {
-          btPreview.Enabled = btNewFolder.Enabled = true;
+          btRefresh.Enabled = btNewFolder.Enabled = true;
         }
         if (hierarchyControl.SelectedNodes.Count > 0) {
           btDelete.Enabled = true;
@@ -375,8 +375,8 @@ namespace Devart.SytaTor.ZalbeLia
       if (editorPreview.Source == null) {
         UpdateSnippetManager();
       }
-      // This assumes UpdateSnippetManager has created adapterHelperProvider at least once.
-      if (adapterHelperProvider.Adapter != null) {
+      // adapterHelperProvider stays null when the language service does not support the preview.
+      if (adapterHelperProvider != null && adapterHelperProvider.Adapter != null) {
         adapterHelperProvider.Adapter.InsertSnippet(snippet);
       }
     }
