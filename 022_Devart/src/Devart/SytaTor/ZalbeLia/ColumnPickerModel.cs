@@ -47,7 +47,7 @@ namespace Devart.SytaTor.ZalbeLia
 		private LocalOwners GetLocalOwners()
 		{
 			LocalOwners localOwners = null;
-			if (_localOwners != null || _addedOwners.Count > 0)
+			if (_localOwners != null)
 			{
 				localOwners = _localOwners.Clone() as LocalOwners;
 				for (int i = 0; i < _addedOwners.Count; i++)
@@ -100,7 +100,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			Declaration parent = (Declaration)column.Parent;
 			ColumnInfo info = null;
-			if (parent != null && !_localOwners.Contains(parent))
+			if (parent != null && (_localOwners == null || !_localOwners.Contains(parent)))
 			{
 				// Each table not yet in the query is added once, and every picked column of that
 				// table shares this entry.
