@@ -53,6 +53,7 @@ namespace Devart.SytaTor.ZalbeLia.Completion
 			{
 				this.bestMatchType = MatchType.None;
 				this.bestWeight = 0;
+				this.bestIndex = -1;
 			}
 		}
 
