@@ -119,7 +119,7 @@ namespace Devart.SytaTor.ZalbeLia
 				// the dot so "a..b" stays three parts.
 				if (this.lastMemberAccess != 0 || this.ShouldAddEmptyToken(currentToken))
 				{
-					this.tokens.Add(new Tuple<IToken, MemberModifier>(new EmptyToken(currentToken.Start), this.lastMemberAccess));
+					this.tokens.Add(new Tuple<IToken, MemberModifier>(new EmptyToken(currentToken.Start), memberAccess));
 				}
 			}
 			else
