@@ -196,8 +196,8 @@ namespace Devart.SytaTor.ZalbeLia.Controls
 			Invalidate();
 			// Each wheel notch reports a Delta of 120, so one notch scrolls three rows, for
 			// example 3 * 18 * 120 / 120 = 54 pixels with an 18-pixel row. A negative Delta
-			// scrolls down, and a larger Delta scrolls a shorter distance.
-			int value = VerticalScroll.Value - 3 * RowHeight * 120 / e.Delta;
+			// scrolls down, and a larger Delta scrolls a longer distance.
+			int value = VerticalScroll.Value - 3 * RowHeight * e.Delta / 120;
 
 			if (value < VerticalScroll.Minimum)
 				value = VerticalScroll.Minimum;
@@ -957,7 +957,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls
 					column.X = column.X + numberOfStretchedColumns * delta;
 					if (column.SizeMode == ColumnSizeMode.Fill)
 					{
-						column.Width = column.Width + delta;
+						column.DisplayWidth = column.Width = column.Width + delta;
 						table.Width = table.Width + delta;
 						numberOfStretchedColumns++;
 					}
@@ -1174,9 +1174,9 @@ namespace Devart.SytaTor.ZalbeLia.Controls
 			else if (selectedRow.ParentRow != null)
 			{
 				int index;
-				// A parent always sits above its child, and at least Level rows above it. The
-				// search starts there and walks up.
-				for (index = _selectedRow - selectedRow.Level; index >= 0; index--)
+				// A parent always sits above its child. The search starts at the row above and
+				// walks up.
+				for (index = _selectedRow - 1; index >= 0; index--)
 				{
 					if (_model.GetRow(index) == selectedRow.ParentRow)
 						break;
