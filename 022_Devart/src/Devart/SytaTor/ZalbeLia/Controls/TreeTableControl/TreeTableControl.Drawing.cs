@@ -356,7 +356,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
                 for (int j = 0; j < treeTable.Columns.Count; j++)
                 {
                     TreeTableColumn treeTableColumn = treeTable.Columns[j];
-                    treeTableColumn.ActualPosition += num3 * num2;
+                    treeTableColumn.ActualPosition = GetColumnPosition(treeTable, j);
                     if (treeTableColumn.SizeType == ColumnSizeType.Sparse)
                     {
                         treeTableColumn.ActualWidth = treeTableColumn.MeasuredWidth + num2;
