@@ -49,7 +49,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 		public override void Paint(PaintGridCellEventArgs e)
 		{
 			var viewCell = e.ViewCell;
-			string str = GetValueAsFormattedString(e);
+			string str = GetValueAsFormattedString(viewCell);
 
 			Size sizeString = MeasureString(e.Graphics, str);
 			// Nothing is drawn for text that measures as empty.
