@@ -333,9 +333,9 @@ namespace Devart.SytaTor.ZalbeLia
                         {
                             // if there is the same element in referrer - do not copy
                             IList<IDeclaration> list;
-                            // A member kind is copied only when the target has none of that kind,
-                            // so the target's own members always take precedence.
-                            if (targetToCopyMembers.Members.IsEmpty || !targetToCopyMembers.Members.TryGetMembersOfType(kv.Key, out list))
+                            // A member kind other than columns is copied only when the target has
+                            // none of that kind, so the target's own members always take precedence.
+                            if (targetToCopyMembers.Members.IsEmpty || kv.Key == DeclarationType.Column || !targetToCopyMembers.Members.TryGetMembersOfType(kv.Key, out list))
                             {
                                 // Columns already declared on the target (for example an alias
                                 // column list) are bound by position to the source columns instead
@@ -381,6 +381,8 @@ namespace Devart.SytaTor.ZalbeLia
             if (typedDeclaration.NeedResolve)
             {
                 string[] name = NameConverter.Split(typedDeclaration.DataTypeInfo.GetSearchName());
+                if (name == null)
+                    return false;
                 Point location = GetPosition(typedDeclaration);
                 IDeclaration localOwner = GetLocalOwner(typedDeclaration);
                 IList<IDeclaration> found = FindDeclarations(name, location, environment.LegalScopes, defaultOwners,
@@ -969,9 +971,8 @@ namespace Devart.SytaTor.ZalbeLia
         {
             var result = new List<ResolveMatchNode>(); 
 
-            // rootNode is dereferenced before the null test in the else branch, so a null root
-            // throws here rather than reaching that test.
-            if (rootNode.Children != null)
+            // A null root yields no ends.
+            if (rootNode != null && rootNode.Children != null)
             {
                 foreach (var node in rootNode.Children)
                 {
