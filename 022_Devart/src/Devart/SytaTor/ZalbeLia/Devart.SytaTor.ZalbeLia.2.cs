@@ -66,10 +66,13 @@ namespace Devart.SytaTor.ZalbeLia
 				if (codeContext.TypeFilter != null && codeContext.TypeFilter != DeclarationType.None)
 				{
 					IRepositorySearchResult<IList<IDeclaration>> repositorySearchResult = this.SearchDeclarations(out localOwners, memberListContext, codeContext);
-					arrayList.AddRange((ICollection)repositorySearchResult.Result);
-					// The list stays marked as loading while the repository reports incomplete
-					// results. OnChanged clears the flag once declarations arrive.
-					this.IsLoading = repositorySearchResult.IncompleteInfo.IsIncomplete;
+					if (repositorySearchResult != null)
+					{
+						arrayList.AddRange((ICollection)repositorySearchResult.Result);
+						// The list stays marked as loading while the repository reports incomplete
+						// results. OnChanged clears the flag once declarations arrive.
+						this.IsLoading = repositorySearchResult.IncompleteInfo.IsIncomplete;
+					}
 				}
 				// Keywords are offered only before any search text is typed and when no opening
 				// quote is typed. Once the user filters, only declarations match.
