@@ -124,7 +124,7 @@ ExpandRoutineAsync(routineDesc);
 }
 /// <summary>
 /// Subscribing and unsubscribing are tied to the read-only flag so that the scope handler is
-/// attached exactly while the editor is locked.
+/// attached only while the editor is locked.
 /// </summary>
 void SetReadOnly(bool value) {
 IDeclarationRepository repos=
@@ -160,6 +160,7 @@ Environment=fEnvironment
 var routineDeclStrategy=new OriginalDeclarationSearchStrategy(routine,strategyParams);
 var declarationResult=repos.GetDeclarations(routineDeclStrategy,fEnvironment.LegalScopes);
 if(CanExpandRoutine(declarationResult,searchResult,routine)) {
+repos.ScopeUpdated-=OnScopesUpdated;
 var substitutionText=await GetRoutineSubstitutionText(routine,routineDesc);
 if(substitutionText!=null){
 substitutionText.Apply(fHost,routineDesc.TextSpan);fExpanded=true;
