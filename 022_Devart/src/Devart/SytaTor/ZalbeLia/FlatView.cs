@@ -151,7 +151,7 @@ namespace Devart.SytaTor.ZalbeLia {
                 dataTypeControl = new ColorizedLabelControl(selectionForeColor, textFont, formatter, "TextCase_DataType");
                 keywordControl = new TreeLabelControl(builtinFunctionColor, selectionForeColor, textFont, formatter, "TextCase_Builtin");
                 dataTypeFlatControl = new TreeLabelControl(keywordColor, selectionForeColor, textFont, formatter, "TextCase_Keyword");
-                parentControl = new TreeLabelControl(stringColor, stringColor, textFont, formatter, string.Empty);
+                parentControl = new TreeLabelControl(stringColor, selectionForeColor, textFont, formatter, string.Empty);
                 identifierFlatControl = new TreeLabelControl(operatorColor, selectionForeColor, textFont, formatter, string.Empty);
                 parentFlatControl = new ColorizedLabelControl(selectionForeColor, textFont, formatter, string.Empty);
             }
