@@ -256,7 +256,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 					_textEdited = true;
 					return false;
 				case "CaretPositionChanged":
-					return IsActive() && this.OnCaretPositionChanged((CaretPosChangedZalbeLiaArgs)eventArgs);
+					return this.OnCaretPositionChanged((CaretPosChangedZalbeLiaArgs)eventArgs);
 				case "ViewModelUpdated":
 					return this.OnViewModelUpdated((ViewModelUpdatedArgs)eventArgs);
 				case "GoToSyntaxPair":
