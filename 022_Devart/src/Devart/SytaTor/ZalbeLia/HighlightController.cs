@@ -201,26 +201,30 @@ public class HighlightController : IZalbeLiaController, IDisposable
         // True only when an insert-column span exists and the caret is outside it; null anywhere
         // in the chain counts as not left.
         bool caretLeftInsertSpan = insertColumnsInfo?.cshp()?.CurrentSpan?.Contains(windowHost.CaretPosition) == false;
-        bool caretInsideMarkers = true;
+        bool caretInsideMarkers = false;
         if (visibleMarkers != null)
         {
             foreach (ysxA.OccurrenceMarker item in visibleMarkers.OfType<ysxA.OccurrenceMarker>())
             {
-                if (!item.Span.Contains(caretPosition))
+                if (item.Span.Contains(caretPosition))
                 {
-                    caretInsideMarkers = false;
+                    caretInsideMarkers = true;
                     break;
                 }
             }
         }
 
-        // When the caret has left the active insert-column span, nothing is refreshed, leaving
-        // that span's markers in place.
-        if (!caretLeftInsertSpan)
+        // When the caret has left the active insert-column span, the cached spans are dropped so
+        // they are looked up again for the new position.
+        if (caretLeftInsertSpan)
         {
-            // Detection restarts only when the caret is inside every visible occurrence marker or
-            // in block selection; moving outside any marker leaves current highlights.
-            if (caretInsideMarkers || windowHost.IsBlockSelection)
+            insertColumnsInfo = null;
+        }
+
+        {
+            // Detection restarts when the caret is outside every visible occurrence marker or in
+            // block selection; moving inside a marker leaves current highlights.
+            if (!caretInsideMarkers || windowHost.IsBlockSelection)
             {
                 RestartUpdateContext();
             }
@@ -310,10 +314,26 @@ public class HighlightController : IZalbeLiaController, IDisposable
                 return;
             }
 
-            insertColumnsTask = occurrenceFinder.NsoF();
-            insertColumnsInfo = await insertColumnsTask;
-            insertColumnsTask = null;
-            if (!isDisposed)
+            try
+            {
+                insertColumnsTask = occurrenceFinder.NsoF();
+                insertColumnsInfo = await insertColumnsTask;
+            }
+            catch (Exception ex)
+            {
+                insertColumnsInfo = null;
+                Tracer.WriteInfoLine("Insert columns lookup failed: {0}", ex.Message);
+            }
+            finally
+            {
+                insertColumnsTask = null;
+            }
+
+            if (isDisposed)
+            {
+                return;
+            }
+
             {
                 // The caret may have moved while awaiting, so the newer position is used to pick
                 // the current span.
@@ -385,8 +405,7 @@ public class HighlightController : IZalbeLiaController, IDisposable
         RemoveMarkers();
         SubscribeToOptions(false);
         occurrenceFinder.Dispose();
-        // Set last; an insert-column lookup that finishes afterwards sees it and keeps the caret
-        // position it captured before awaiting.
+        // Set last; an insert-column lookup that finishes afterwards sees it and adds no markers.
         isDisposed = true;
     }
 }
