@@ -82,7 +82,7 @@ namespace Devart.SytaTor.ZalbeLia
 				else
 				{
 					var col = exp.SubQuery.SelectList;
-					for (i = 0; i < col.Count; i++)
+					for (i = 0; i < (col?.Count ?? 0); i++)
 					{
 						if (col[i]?.TextSpan?.Contains(a) == 0)
 						{
@@ -90,7 +90,7 @@ namespace Devart.SytaTor.ZalbeLia
 						}
 					}
 
-					if (i < col.Count && i < exp.ValuesList.Count && exp.ValuesList[i].Column.TextSpan != null)
+					if (i < (col?.Count ?? 0) && i < exp.ValuesList.Count && exp.ValuesList[i].Column?.TextSpan != null)
 					{
 						currResult.Spans.Add(exp.ValuesList[i].Column.TextSpan);
 						currResult.CurrentSpan = col[i].TextSpan;
