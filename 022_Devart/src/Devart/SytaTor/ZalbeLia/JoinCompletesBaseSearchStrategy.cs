@@ -283,7 +283,7 @@ namespace Devart.SytaTor.ZalbeLia
             if (root != null && root.Type == DeclarationType.LinkedServer
                 || options.IsOptionSupported("IncludeDefaultSchema")
                 && !(bool)options.GetValue("IncludeDefaultSchema")
-                && root.Type == DeclarationType.Database
+                && root != null && root.Type == DeclarationType.Database
                 && NameConverter.Compare(defaultNames.GetCurrentOwner(DeclarationType.Database), root.Name) == 0)
             {
                 // we don't need full name
