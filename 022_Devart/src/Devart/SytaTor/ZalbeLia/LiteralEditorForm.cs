@@ -70,7 +70,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			get
 			{
-				return edName.Text;
+				return edName.Text.Trim();
 			}
 		}
 
