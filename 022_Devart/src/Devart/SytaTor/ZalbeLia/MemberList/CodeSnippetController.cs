@@ -23,6 +23,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
     #region Fields
     readonly SnippetGenerator snippetGenerator;
     int bufferVersion;
+    CodeSnippet foundSnippet;
     #endregion Fields
 
     #region Constructors
@@ -216,7 +217,8 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
         ICodeFragment fragment = ServiceManager.GetService<ICodeSnippetService>().FindSnippet(environment.FactoryId, word)?.FirstOrDefault();
         if (fragment != null)
         {
-          CreateSnippetData((CodeSnippet)fragment, host.TextHighlighter);
+          foundSnippet = (CodeSnippet)fragment;
+          base.CreateSnippetData(foundSnippet, host.TextHighlighter);
           return true;
         }
       }
@@ -280,6 +282,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
       bool res = AddResultToList();
       if (res)
       {
+        CreateSnippetData(foundSnippet, host.TextHighlighter);
         // The token before the caret is the shortcut word that GetFilterWord just matched.
         ICodeToken token = GetPrevToken(host.CaretPosition);
         InsertSnippet(token.TextSpan.Start, token.TextSpan.End);
