@@ -220,7 +220,10 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
 			base.SetupVisualStyle(visualStyle);
 			// The "Code" entry from the editor font and colour options can be missing. In that
 			// case the form's own colours are used.
-			var element = ((SortedList<string, ColoredElement>)ServiceManager.Options.GetValue("Text", "FontColorsOptions"))?["Code"];
+			var fontColors = (SortedList<string, ColoredElement>)ServiceManager.Options.GetValue("Text", "FontColorsOptions");
+			ColoredElement element = null;
+			if (fontColors != null)
+				fontColors.TryGetValue("Code", out element);
 
 			Color edgeColor = element != null ? element.BackColor : BackColor;
 			// A transparent editor background cannot be used as a base, so the skin separator
@@ -378,15 +381,14 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
 
 		protected override void Dispose(bool disposing)
 		{
-			// borderLine is only disposed when components is non-null, because both sit under the
-			// same check.
+			// borderLine is disposed whenever disposing is true, whether or not components is set.
 			if (disposing && components != null)
 			{
 				components.Dispose();
-
-				if (borderLine != null)
-					borderLine.Dispose();
 			}
+
+			if (disposing && borderLine != null)
+				borderLine.Dispose();
 
 			base.Dispose(disposing);
 		}
