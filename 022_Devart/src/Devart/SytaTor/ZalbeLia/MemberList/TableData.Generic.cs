@@ -106,7 +106,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
 				typeTextCell = new TableCell(_font, formatter, "TextCase_DataType");
 				builtinNameColumn = new TextColumn(FunctionColor, FunctionColor, _font, formatter, "TextCase_Builtin");
 				keywordsNameColumn = new TextColumn(KeywordColor, KeywordColor, _font, formatter, "TextCase_Keyword");
-				stringName = new TextColumn(StringColor, KeywordColor, _font, formatter, string.Empty);
+				stringName = new TextColumn(StringColor, StringColor, _font, formatter, string.Empty);
 				operatorNameColumn = new TextColumn(OperatorColor, OperatorColor, _font, formatter, string.Empty);
 				snippetColumn = new TableCell(_font, formatter, string.Empty);
 				dataTypeNameColumn = new TextColumn(DataTypeColor, DataTypeColor, Font, formatter, "TextCase_DataType");
