@@ -434,7 +434,10 @@ namespace Devart.SytaTor.ZalbeLia
 				BackColor = (lbSuggestionBox.BackColor = (lbNotification.BackColor = color2.ChangeBrightness(0.05f)));
 				color = color2.ChangeBrightness(0.2f);
 				lbNotification.ForeColor = foreColor;
-				textElement = (Devart.Shell.Common.TextElement)sortedList["SelectedLine"];
+				if (sortedList != null)
+				{
+					textElement = (Devart.Shell.Common.TextElement)sortedList["SelectedLine"];
+				}
 				if (textElement != null)
 				{
 					lbSuggestionBox.SelectionColor = ((Devart.Shell.Common.ColoredElement)textElement).BackColor;
