@@ -85,7 +85,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 					// Later matching siblings overwrite the result, so the last successful match
 					// is returned, not the first.
-					result = GetDeclaration( member, path, ++index );
+					result = GetDeclaration( member, path, index + 1 );
 					if ( result is null )
 					{
 						var mdbRef = member as IDeclarationReference;
@@ -93,7 +93,7 @@ namespace Devart.SytaTor.ZalbeLia
 						// search continues in the referenced declaration at the same depth.
 						if ( mdbRef is object && mdbRef.State == ReferenceState.MemoryDatabase )
 						{
-							result = GetDeclaration( mdbRef.ReferencedDeclaration, path, index );
+							result = GetDeclaration( mdbRef.ReferencedDeclaration, path, index + 1 );
 						}
 					}
 				}
