@@ -80,7 +80,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
             ScriptScope scriptScope = scope as ScriptScope;
             // A subquery table is kept only when its own text start lies inside the scope, so a
             // derived table is not offered as an owner outside the query that contains it.
-            return subquery == null || scriptScope == null || scriptScope.TextSpan.Contains(((Declaration)subquery).Properties.GetProperty<TextSpan>("TextSpan").Start) != 0;
+            return subquery == null || scriptScope == null || scriptScope.TextSpan.Contains(((Declaration)subquery).Properties.GetProperty<TextSpan>("TextSpan").Start) == 0;
         }
         return true;
     }
