@@ -68,6 +68,7 @@ namespace Devart.SytaTor.ZalbeLia
             finally
             {
                 g.SmoothingMode = oldSmoothMode;
+                roundedRectangle.Dispose();
             }
         }
 
@@ -85,6 +86,7 @@ namespace Devart.SytaTor.ZalbeLia
             finally
             {
                 g.SmoothingMode = oldSmoothMode;
+                roundedRectangle.Dispose();
             }
         }
 
