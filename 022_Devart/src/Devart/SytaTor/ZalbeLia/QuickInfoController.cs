@@ -182,13 +182,14 @@ namespace Devart.SytaTor.ZalbeLia
                 var start = span.Start;
                 var end = span.End;
 
-                // On a single line only the column range matters; a span over several lines is
-                // tested as a rectangle from start to end.
+                // On a single line only the column range matters; a span over several lines covers
+                // its first line from the start column, any lines between, and its last line up to the end column.
                 if (start.Y == end.Y)
                     return (caretPosition.Y == start.Y) && (caretPosition.X >= start.X) && (caretPosition.X <= end.X);
 
-                var toolTipRect = new Rectangle(start, new Size(end.X - start.X, end.Y - start.Y));
-                return toolTipRect.Contains(caretPosition);
+                return (caretPosition.Y >= start.Y) && (caretPosition.Y <= end.Y)
+                    && (caretPosition.Y > start.Y || caretPosition.X >= start.X)
+                    && (caretPosition.Y < end.Y || caretPosition.X <= end.X);
             }
 
             return false;
