@@ -88,6 +88,10 @@ namespace Devart.SytaTor.ZalbeLia
 			if ((declaration.Type & DeclarationType.MappedObjects) != DeclarationType.None)
 			{
 				IDeclarationReference mappedReference = (IDeclarationReference)declaration;
+				if (mappedReference.ReferencedDeclaration == null)
+				{
+					return null;
+				}
 				return CreateDeclarationQuickInfo((Declaration)mappedReference.ReferencedDeclaration, position);
 			}
 			QuickInfoData result = new QuickInfoData
