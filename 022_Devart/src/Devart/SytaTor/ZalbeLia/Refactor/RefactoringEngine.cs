@@ -138,6 +138,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
       if (nextResult.IncompleteInfo.IsIncomplete)
       {
         await repository.LoadUp(nextResult);
+        nextResult = repository.GetDeclarations<IDeclaration>(searchStrategy, new List<string> { environment.ActiveScope });
       }
       return nextResult.Result;
     }
