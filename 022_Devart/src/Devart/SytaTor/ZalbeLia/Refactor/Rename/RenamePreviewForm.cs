@@ -113,13 +113,12 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
 
         protected void SelectFirstItem()
         {
-            // The guard covers only the selection; AfterSelect is still called with the first
-            // node.
+            // The guard covers both the selection and the AfterSelect call with the first node.
             if (tlChanges.Nodes.Count > 0)
             {
                 tlChanges.Nodes[0].Selected = true;
+                AfterSelect(tlChanges.Nodes[0]);
             }
-            AfterSelect(tlChanges.Nodes[0]);
         }
 
         protected virtual string GetTextForMarker(IRefactorItem item)
@@ -307,6 +306,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
                     if (previous != null && previous.Address.TextSpan == item.Address.TextSpan)
                     {
                         marker = previous.TextMarker;
+                        item.TextMarker = marker;
                     }
                     previous = item;
                     if (marker == null)
