@@ -210,7 +210,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			if (options.LookInStrings)
 				stringsNode = new DeclarationNode(GlossaryRes.Strings, null, RefactorNodeType.Category);
 
-			if (options.LookInStrings)
+			if (options.LookInComments)
 				commentsNode = new DeclarationNode(GlossaryRes.Comments, null, RefactorNodeType.Category);
 		}
 
