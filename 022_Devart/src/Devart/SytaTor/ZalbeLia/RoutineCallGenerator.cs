@@ -149,7 +149,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			// Only quote-style calls get placeholders. The extra offset puts the caret inside the
 			// first pair of quotes.
-			if (function.GetProperty<bool>("UseStringQuotesInCall"))
+			if (function != null && function.GetProperty<bool>("UseStringQuotesInCall"))
 			{
 				caretOffset += 1;
 				int requiredParameterCount = function.Members.GetMembersOfType(DeclarationType.Parameter).Count;
