@@ -331,7 +331,7 @@ namespace Devart.SytaTor.ZalbeLia
           foreach (string columnName in primaryKeyIndex.Columns)
           {
             // Key columns not among the passed declarations are skipped. If none match, the
-            // criteria become an empty string, and the placeholder is not restored.
+            // placeholder text is kept.
             IDeclaration column = declarations.FirstOrDefault(candidate => candidate.Name == columnName);
 
             if (column == null)
@@ -347,7 +347,8 @@ namespace Devart.SytaTor.ZalbeLia
             primaryKeyCriteria.AppendFormat("{0} = {1}", name, columnDefaultValue);
           }
 
-          type = primaryKeyCriteria.ToString();
+          if (primaryKeyCriteria.Length > 0)
+            type = primaryKeyCriteria.ToString();
         }
       }
 
