@@ -599,7 +599,7 @@ namespace Devart.SytaTor.ZalbeLia
 				// it was on a field.
 				bool flag = IsCaretOnItem();
 				SetTextToReferences();
-				if (flag)
+				if (flag && snippetData != null)
 				{
 					host.CaretPosition = snippetData.GetPostition();
 				}
