@@ -36,11 +36,12 @@ namespace Devart.SytaTor.ZalbeLia
 			{
 				if (key == null)
 				{
-					// Creates the key with the default path, then tries again. If the key still
-					// cannot be opened, for example because the root key is missing, this recurses
-					// without end.
+					// Creates the key with the default path, then tries once more. If the key still
+					// cannot be opened, for example because the root key is missing, the path is
+					// not stored.
 					WriteDefaultPath();
-					SetPath(path);
+					using (RegistryKey retryKey = OpenProviderKey(true))
+						retryKey?.SetValue(DirectoryPathValueName, path);
 					return;
 				}
 
