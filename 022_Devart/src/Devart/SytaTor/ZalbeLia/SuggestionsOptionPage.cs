@@ -135,7 +135,7 @@ namespace Devart.SytaTor.ZalbeLia
 			chkAutorefresh = new DCheckEdit { Name = "chkAutorefresh", Text = ZalbeLiaRes.SuggestionsOptionPage_cbAutorefresh_Properties_Caption };
 			pane.Controls.Add(chkAutorefresh, 0, 0);
 
-			edRefreshInterval = new DSpinEdit { Name = "edRefreshInterval", Width = 50 };
+			edRefreshInterval = new DSpinEdit { Name = "edRefreshInterval", Width = 50, Enabled = false };
 			edRefreshInterval.Properties.IsFloatValue = false;
 			// The mask with the spin edit's limits allows whole numbers from 1 to 60 only. The
 			// label next to it shows the unit.
