@@ -388,9 +388,11 @@ namespace Devart.SytaTor.ZalbeLia
             if (internalRowIndex >= 0 && internalRowIndex < _visibleItems.Count && predicate != null)
             {
                 var row = _visibleItems[internalRowIndex];
+                int rowLevel = GetTable(row).Level;
                 for (int i = internalRowIndex + 1; i < _visibleItems.Count; i++)
                 {
-                    if (_visibleItems[i].ParentRow != row) break;
+                    if (GetTable(_visibleItems[i]).Level <= rowLevel) break;
+                    else if (_visibleItems[i].ParentRow != row) continue;
                     else if (!predicate(i)) break;
                 }
             }
@@ -544,9 +546,8 @@ namespace Devart.SytaTor.ZalbeLia
                         SelectRowInternal(_selectedIndex - coefficient, SelectMode.Always, false);
                     }
                 }
-                // Collapse only invalidates; content size and visible bounds are not recomputed
-                // here.
-                Invalidate();
+                // Collapse recomputes content size and visible bounds, then invalidates.
+                RecalculateClientView(internalRowIndex);
             }
         }
 
@@ -1822,7 +1823,7 @@ namespace Devart.SytaTor.ZalbeLia
                             var column = table.Columns[j];
                             // Each column shifts right by the total extra width already given to
                             // the sparse columns before it.
-                            column.ActualPosition += step * strechDiff;
+                            column.ActualPosition = GetActualTableColumnPosition(table, j);
 
                             // widen sparse columns and accumulate the step only for them
                             if (column.SizeType == ColumnSizeType.Sparse)
@@ -1959,10 +1960,9 @@ namespace Devart.SytaTor.ZalbeLia
                     }
                     else if (row.ParentRow != null)
                     {
-                        // A child row's Index is its position among its siblings, so the parent
-                        // must lie at or before this offset. The loop walks back from there to
-                        // find it.
-                        int parentIndex = _selectedIndex - row.Index;
+                        // The parent lies somewhere before the child row. The loop walks back
+                        // from the previous row to find it.
+                        int parentIndex = _selectedIndex - 1;
                         for (; parentIndex >= 0; parentIndex--)
                         {
                             if (_visibleItems[parentIndex] == row.ParentRow)
