@@ -207,6 +207,7 @@ namespace Devart.SytaTor.ZalbeLia
                 info.ImageIndex = info.ImageIndex + 8;
             }
             ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+            info.Cache.Dispose();
         }
 
         /// <summary>
@@ -356,6 +357,7 @@ namespace Devart.SytaTor.ZalbeLia
             // Image 1 of the skin element is the expanded look and 0 the collapsed one.
             info.ImageIndex = isExpanded ? 1 : 0;
             ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+            info.Cache.Dispose();
         }
 
         public override void PaintItem(PaintItemEventArgs e)
