@@ -416,7 +416,7 @@ namespace Devart.SytaTor.ZalbeLia
 			this.SetQualification(zalbeLiaOptionGroup.QualificationType);
 			this.chkReverseOrderInJoinCondition.Checked = zalbeLiaOptionGroup.ReverseOrderInJoinCondition;
 			this.chkInsertingParentheses.Checked = zalbeLiaOptionGroup.EnableInsertingParentheses;
-			this.SetQuoting();
+			this.SetQuoting(zalbeLiaOptionGroup.QuoteIdentifiers);
 		}
 
 		private void SetQualification(QualificationType qualification)
@@ -451,14 +451,14 @@ namespace Devart.SytaTor.ZalbeLia
 			return ZalbeLiaSR.ZalbeLiaAdvancedPage_QuoteWhenNeeded;
 		}
 
-		private void SetQuoting()
+		private void SetQuoting(QuoteCondition quoteIdentifiers)
 		{
 			this.rbQuoteAllways.Text = ZalbeLiaSR.ZalbeLiaAdvancedPage_QuoteAllways;
 			this.rbQuoteIfConcursWithSystem.Text = ZalbeLiaSR.ZalbeLiaAdvancedPage_QuoteWhenIntersectsWithReserved;
 			this.rbQuoteIfRequired.Text = this.GetQuotesRequiredText();
 			this.lbQuoteIdenitifers.Text = this.QuoteIdentifiersLabelText;
 			// An unrecognised value leaves all three quoting radios as they were.
-			switch (this.group.QuoteIdentifiers)
+			switch (quoteIdentifiers)
 			{
 			case QuoteCondition.Allways:
 				this.rbQuoteAllways.Checked = true;
