@@ -43,9 +43,9 @@ namespace Devart.SytaTor.ZalbeLia
 
 				// These left offsets are used only for the "ru" locale, where the first column
 				// needs more width.
-				cbEnableSmartTag.Left = 230;
+				cbEnableSmartTag.Left = 330;
 				cbEnableSnippets.Left = 330;
-				cbEnableNavigation.Left = 230;
+				cbEnableNavigation.Left = 330;
 
 				pnTestOptions.ResumeLayout();
 			}
