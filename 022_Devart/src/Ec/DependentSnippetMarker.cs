@@ -17,9 +17,9 @@ namespace Ec
 			this.macros = macros;
 			base.Type = HighlightMarkerType.Bounded;
 			base.DrawBackground = false;
-			// A color with alpha below 255 is used as given; a fully opaque color, including the
-			// default Color.Black, falls back to a theme default.
-			bool flag = color.A != byte.MaxValue;
+			// A color with non-zero alpha is used as given; a fully transparent color, including the
+			// empty default color, falls back to a theme default.
+			bool flag = color.A != 0;
 			if (flag)
 			{
 				base.BorderColor = color;
