@@ -223,7 +223,7 @@ namespace G6
 				{
 					list.Insert(0, next);
 				}
-				else if (array.Length > list.Count - 1)
+				else if (list.Count > 0 && array.Length > list.Count - 1)
 				{
 					list.Insert(0, array[list.Count - 1]);
 				}
