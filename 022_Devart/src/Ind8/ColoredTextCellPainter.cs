@@ -50,7 +50,7 @@ return PaintUtils.MeasureText(gr,text,font);
 }
 
 public override int SoxK(Graphics gr,gnsy args){
-String text=GetText(args);
+String text=GetFormattedText(args);
 Size ssize=MeasureText(gr,text);
 
 return ssize.Width;
