@@ -110,7 +110,7 @@ namespace Ind8
         {
             var codeFormatter = container.Resolve<ICodeFormatter>();
             // Without a selection background, the controls take no selected-line colour, and
-            // builtin, keyword and parent-name controls reuse their foreground colour as the
+            // builtin, keyword, string and parent-name controls reuse their foreground colour as the
             // second colour.
             if (IsSelectionBackgroundDisabled())
             {
@@ -118,7 +118,7 @@ namespace Ind8
                 dataTypeTextControl = new gn9Z(itemFont, codeFormatter, "TextCase_DataType");
                 builtinTextControl = new fnEi(functionColor, functionColor, itemFont, codeFormatter, "TextCase_Builtin");
                 keywordTextControl = new fnEi(keywordColor, keywordColor, itemFont, codeFormatter, "TextCase_Keyword");
-                stringTextControl = new fnEi(stringColor, keywordColor, itemFont, codeFormatter, string.Empty);
+                stringTextControl = new fnEi(stringColor, stringColor, itemFont, codeFormatter, string.Empty);
                 parentNameControl = new fnEi(operatorColor, operatorColor, itemFont, codeFormatter, string.Empty);
                 specialItemControl = new gn9Z(itemFont, codeFormatter, string.Empty);
             }
