@@ -34,15 +34,18 @@ namespace Ind8
 
         /// <summary>
         /// Copy constructor used by Clone. The current-owner table gets a fresh copy. The
-        /// default-owner table is a new SortedList, but its List&lt;string&gt; values are the same
-        /// instances as the source's. So Add for a type that both maps already hold changes both
-        /// maps.
+        /// default-owner table is a new SortedList, and each of its List&lt;string&gt; values is a
+        /// copy of the source's, so Add on one map does not change the other.
         /// </summary>
         private DefaultNameMap(DefaultNameMap owner)
         {
             currentOwners = new SortedList<BitSet, string>(owner.currentOwners);
             if (owner.defaultOwners != null)
+            {
                 defaultOwners = new SortedList<BitSet, List<string>>(owner.defaultOwners);
+                foreach (KeyValuePair<BitSet, List<string>> pair in owner.defaultOwners)
+                    defaultOwners[pair.Key] = new List<string>(pair.Value);
+            }
             if (owner.nameConverter != null)
                 nameConverter = owner.nameConverter;
         }
