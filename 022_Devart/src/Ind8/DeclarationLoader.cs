@@ -38,11 +38,13 @@ public async void yoxy(IWaitable obj)
 if(cancellationSource!=null&&!cancellationSource.IsCancellationRequested)
 return;
 obj.BeginWait();
+var source=new CancellationTokenSource();
+cancellationSource=source;
 
 try{
-using(cancellationSource=new CancellationTokenSource())
+using(source)
 {
-var cancellationToken=cancellationSource.Token;
+var cancellationToken=source.Token;
 
 await ProcessRequestsAsync(cancellationToken);
 }
@@ -51,8 +53,9 @@ finally{
 obj.EndWait();
 
 // The using block has already disposed this source, and disposing twice is harmless. Clearing the
-// field lets the next yoxy call start a new run.
-cancellationSource.Dispose();
+// field, unless a newer run has already replaced it, lets the next yoxy call start a new run.
+source.Dispose();
+if(cancellationSource==source)
 cancellationSource=null;
 }
 }
