@@ -29,6 +29,7 @@ elementInfo.Cache=new GraphicsCache(gr);
 // reverse of the bitmap order in ImageGroupButtonCellPainter.
 elementInfo.ImageIndex=(expanded ? 1 : 0);
 ObjectPainter.DrawObject(elementInfo.Cache,SkinElementPainter.Default,elementInfo);
+elementInfo.Cache.Dispose();
 }
 
 public override void Yoxp(CellPaintArgs args){
