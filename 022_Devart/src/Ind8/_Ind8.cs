@@ -400,12 +400,8 @@ namespace Ind8
 
         private int ApplyFilter(IList<On3d> nodesForFiltering)
         {
-            // A fresh filter over the source list resets the count of context rows; narrowing an
-            // existing result keeps it.
-            if (nodesForFiltering == this._sourceNodes)
-            {
-                this._rootPosition = 0;
-            }
+            // Every rebuild counts its context rows again, so the count starts from zero.
+            this._rootPosition = 0;
 
             this._treeNodes = this.BuildNodes(nodesForFiltering, out int firstItemIndex);
             return firstItemIndex;
@@ -469,12 +465,13 @@ namespace Ind8
         {
             firstItemIndex = -1;
             var newNodes = new List<On3d>(nodes.Count);
+            var nodeSet = new HashSet<On3d>(nodes);
 
             foreach (var node in nodes)
             {
-                // Only root nodes are processed here; child nodes are emitted through their
-                // parent.
-                if (node.in38() != null)
+                // Nodes whose parent is also in the list are skipped; they are emitted through
+                // their parent.
+                if (node.in38() != null && nodeSet.Contains(node.in38()))
                 {
                     continue;
                 }
@@ -642,18 +639,24 @@ namespace Ind8
                 return;
             }
 
-            this._treeNodes.RemoveAt(index);
-            // The node and the row right after it are removed; the node is re-added by BuildNodes
-            // together with its rebuilt children, so the reported change is the added count minus
-            // these two rows.
-            this._treeNodes.RemoveAt(index);
+            int level = this.GetLevel(node);
+            int removedCount = 1;
+            while (index + removedCount < this._treeNodes.Count && this.GetLevel(this._treeNodes[index + removedCount]) > level)
+            {
+                removedCount++;
+            }
+
+            // The node and all its visible descendant rows are removed; the node is re-added by
+            // BuildNodes together with its rebuilt children, so the reported change is the added
+            // count minus the removed rows.
+            this._treeNodes.RemoveRange(index, removedCount);
 
             List<On3d> nodesToAdd = this.BuildNodes(new List<On3d> { node }, out _);
             int addedCount = this.InsertNodes(nodesToAdd, index);
             OnlS eventArgs = new OnlS();
-            // Net change in row count: rows inserted by the rebuild minus the two rows removed
-            // just above. For example, a rebuild that inserts five rows reports three.
-            eventArgs.jnlR(addedCount - 2);
+            // Net change in row count: rows inserted by the rebuild minus the rows removed
+            // just above.
+            eventArgs.jnlR(addedCount - removedCount);
             // Rows are reported as starting after the rebuilt node itself, which sits at index.
             eventArgs.Knln(index + 1);
             this.CountChanged?.Invoke(this, eventArgs);
