@@ -247,7 +247,7 @@ namespace ItYa
       // A transparent editor background has nothing to lighten, so the skin's primary colour
       // stands in.
       if (backColor == Color.Transparent)
-        backColor = vs.GetColor(SkinColors.Primary);
+        backColor = vs != null ? vs.GetColor(SkinColors.Primary) : this.BackColor;
 
       this.BackColor = _hintLabel.BackColor = _list.BackColor = backColor.ChangeBrightness(0.05f);
 
