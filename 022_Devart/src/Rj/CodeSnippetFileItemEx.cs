@@ -71,12 +71,12 @@ namespace Rj
         public bool NeedSave => needSave;
 
         [Browsable(true)]
-        public string Description => snippet.Description;
+        public string Description => snippet?.Description;
 
         [Browsable(true)]
-        public string Shortcut => snippet.Shortcut;
+        public string Shortcut => snippet?.Shortcut;
         [Browsable(true)]
-        public string Title => snippet.Title;
+        public string Title => snippet?.Title;
 
         #endregion
 
