@@ -230,16 +230,15 @@ namespace Devart.SytaTor.QueryProfiler
 
         public void BeginUpdate()
         {
-            // Each BeginUpdate replaces the overlay handle, so nested calls keep only the latest
-            // one. Calls must be paired with EndUpdate.
-            waitOverlayHandle = WaitOverlayControl.Show(this, 300);
+            // Only the outermost BeginUpdate shows the overlay, so nested calls share one handle.
+            // Calls must be paired with EndUpdate.
+            if (updateCount == 0)
+                waitOverlayHandle = WaitOverlayControl.Show(this, 300);
             updateCount++;
         }
 
         public void EndUpdate()
         {
-            WaitOverlayControl.Close(ref waitOverlayHandle);
-
             updateCount--;
             // Clamps the count at zero so that an extra EndUpdate cannot leave the control stuck
             // in update mode.
@@ -250,6 +249,7 @@ namespace Devart.SytaTor.QueryProfiler
 
             if (updateCount == 0)
             {
+                WaitOverlayControl.Close(ref waitOverlayHandle);
                 RefreshHistory(DefaultProfileElementType, false);
             }
         }
