@@ -232,9 +232,9 @@ namespace Devart.SytaTor.QueryProfiler
 					dgPropertiesView.Columns[0].Fixed = DevExpress.XtraGrid.Columns.FixedStyle.Left;
 				else
 					dgPropertiesView.Columns[0].Fixed = DevExpress.XtraGrid.Columns.FixedStyle.None;
-				// Column 0 is tagged with the first element, so SelectedResult is never null after
+				// Column 0 is tagged with the first element's run, so SelectedResult is never null after
 				// a comparison, even with the name column focused.
-				dgPropertiesView.Columns[0].Tag = elements[0];
+				dgPropertiesView.Columns[0].Tag = historyElements[0];
 				// Grid columns follow the table's order, so column i shows the run of element i - 1.
 				// SelectedResult reads this tag.
 				for (int i = 1; i < dgPropertiesView.Columns.Count - 1; i++)
