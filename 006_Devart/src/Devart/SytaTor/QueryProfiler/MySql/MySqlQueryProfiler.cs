@@ -259,6 +259,8 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				return null;
 			}
 			bool queryCacheTypeSet = this.SetQueryCacheType(command);
+			try
+			{
 			if (base.IsCancelling)
 			{
 				return null;
@@ -322,12 +324,19 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			{
 				return null;
 			}
-			if (queryCacheTypeSet)
-			{
-				this.ExecuteCommand(command, "SET @@SESSION.QUERY_CACHE_TYPE = @OLD_QUERY_CACHE_TYPE;");
-			}
 			list.Add(new ProfilerElement(ProfilerElementType.ServerProperties, base.GetStatusChanges(statusBefore, statusAfter, globalStatusOnly)));
 			return list;
+			}
+			finally
+			{
+			// Set back on every way out, a cancel too, through the original command, which a
+			// cancelled token does not skip.
+			if (queryCacheTypeSet)
+			{
+				command.OriginalCommand.CommandText = "SET @@SESSION.QUERY_CACHE_TYPE = @OLD_QUERY_CACHE_TYPE;";
+				command.OriginalCommand.ExecuteNonQuery();
+			}
+			}
 		}
 
 		private DataTable GetQueryStats(CancelableCommand command, ref float duration)
