@@ -504,6 +504,9 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 						return result;
 					});
 
+			// A cancelled run gives no list.
+			if (elementList == null)
+				return null;
 
 			return new ProfilerHistoryElement(queryText, DateTime.Now, totalDuration, GetPropertiesTable(), elementList.ToArray()) { ServerVersionNumber = this.ConnectionSupport.ServerInformation.ServerVersionNumber };
 		}
