@@ -608,6 +608,9 @@ namespace Devart.SytaTor.QueryProfiler
         protected virtual IQueryProfilerElement StartInternal()
         {
             var historyElement = GetProfilerInfo();
+            // A cancelled run gives no element.
+            if (historyElement == null)
+                return null;
             // The run time is stored as text in the current culture's long time and short date
             // format, e.g. "14:05:09 21.03.2019" in some cultures.
             historyElement.Properties.Rows.Add(new object[] { ColumnNameProfilingResultTime, ConvertDateToString(historyElement.Date) });
