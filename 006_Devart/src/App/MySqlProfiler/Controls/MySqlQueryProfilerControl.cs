@@ -289,7 +289,7 @@ namespace App.MySqlProfiler.Controls
 				foreach (string tstr in temp)
 				{
 					// Consecutive spaces give an empty word and tstr[0] throws.
-					sb.AppendFormat("{0}{1}", Char.ToUpper(tstr[0], CultureInfo.CurrentCulture), tstr.Substring(1).ToLower(CultureInfo.CurrentCulture));
+					sb.AppendFormat("{0}{1}", Char.ToUpper(tstr[0], CultureInfo.InvariantCulture), tstr.Substring(1).ToLower(CultureInfo.InvariantCulture));
 				}
 				sb.Append('_');
 			}

@@ -288,7 +288,7 @@ namespace Devart.SytaTor.MySql
 				foreach (string word in part.Split(' '))
 				{
 					// Two spaces in a row give an empty word, and word[0] throws on it.
-					builder.AppendFormat("{0}{1}", char.ToUpper(word[0], CultureInfo.CurrentCulture), word.Substring(1).ToLower(CultureInfo.CurrentCulture));
+					builder.AppendFormat("{0}{1}", char.ToUpper(word[0], CultureInfo.InvariantCulture), word.Substring(1).ToLower(CultureInfo.InvariantCulture));
 				}
 				builder.Append('_');
 			}
