@@ -15,7 +15,8 @@ namespace Devart.SytaTor
       {
         grid.MainView = new GridView(grid);
         grid.DataSource = data == null ? null : data.DataTable;
-        new SqlProfilerPrinting(grid).ShowPrintPreview();
+        using (SqlProfilerPrinting printing = new SqlProfilerPrinting(grid))
+          printing.ShowPrintPreview();
       }
     }
   }
