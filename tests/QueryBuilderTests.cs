@@ -68,6 +68,18 @@ namespace Tests
     }
 
     [Fact]
+    public void History_LoweredCapacity_KeepsTheNewestResults()
+    {
+      SqlProfilerHistory history = new SqlProfilerHistory(null);
+      ProfilerHistoryElement first = Result("a", 1, 1), second = Result("b", 2, 1), third = Result("c", 3, 1);
+      history.AddRange(new IQueryProfilerElement[] { first, second, third });
+
+      history.Capacity = 2;
+
+      Assert.Equal(new IQueryProfilerElement[] { second, third }, history);
+    }
+
+    [Fact]
     public void Compare_MergesTwoResultsOnTheKey_OneValueColumnEach_DifferencesAgainstTheFirst()
     {
       DataTable before = StatusTable("Handler_read_next", 10, "Select_scan", 1);
