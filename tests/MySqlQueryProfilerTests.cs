@@ -68,9 +68,9 @@ namespace Tests
 
     Exception failure;
 
-    ProfilerHistoryElement Profile(string query)
+    ProfilerHistoryElement Profile(string query, SqlStatementType type = SqlStatementType.Select)
     {
-      var result = (ProfilerHistoryElement)Profiler(query).Profile(query, false).Result;
+      var result = (ProfilerHistoryElement)Profiler(query, type).Profile(query, false).Result;
       if (failure != null)
         throw new Xunit.Sdk.XunitException(failure.ToString());
       return result;
@@ -94,9 +94,9 @@ namespace Tests
       }
     }
 
-    IQueryProfiler Profiler(string query)
+    IQueryProfiler Profiler(string query, SqlStatementType type = SqlStatementType.Select)
     {
-      var statement = Mock.Of<ISqlStatement>(s => s.Text == query && s.StatementType == SqlStatementType.Select);
+      var statement = Mock.Of<ISqlStatement>(s => s.Text == query && s.StatementType == type);
       var server = new Mock<IServerInformation>();
       server.Setup(s => s.IsPropertySupported(It.IsIn("SupportsProfiling", "SupportsSeparateShowStatus", "SupportsAnalyze"))).Returns(true);
       server.Setup(s => s.GetProperty("ServerType")).Returns(MySqlServerType.MariaDb);
@@ -148,6 +148,23 @@ namespace Tests
       DataRow selects = merged.Select("variable_name = 'Com_select'").Single();
       Assert.Equal(new object[] { "1", "1" }, new[] { selects["value1"], selects["value2"] });
       Assert.Equal(ProfilerDifference.Nonsignificant, ((IDictionary<int, ProfilerDifference>)selects["IsDifferent"])[2]);
+    }
+
+    // A statement that EXPLAIN does not take, such as CREATE, is run by the profiler itself.
+    [Fact]
+    public void AStatementWithNoPlan_ProfiledOnMariaDb_IsRun()
+    {
+      string created = table + "_c";
+      try
+      {
+        ProfilerHistoryElement run = Profile("CREATE TABLE " + created + " (id INT)", SqlStatementType.Create);
+        Assert.Null(run.FindElement(ProfilerElementType.QueryPlan));
+        Run("SELECT id FROM " + created); // fails where the table was not made
+      }
+      finally
+      {
+        Run("DROP TABLE IF EXISTS " + created);
+      }
     }
 
     // Query Profiling mode of a MySQL SQL document, as the start joins it: the MySQL container's SqlProfiler (what
