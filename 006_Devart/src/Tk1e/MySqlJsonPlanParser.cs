@@ -175,16 +175,14 @@ namespace Tk1e
                             reader.Skip();
                         }
                         break;
-                    // Two entries are pushed for one node. Only the true one, consumed after the
-                    // false above it, attaches the join to its parent. The false entry absorbs a
-                    // closing token without attaching anything.
+                    // The join node closes on EndArray, whose true entry attaches it to its
+                    // parent. Each element object brings its own false entry.
                     case "nested_loop":
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             pk5L.Push(new wk5w());
                             pk5L.Peek().zk5i("NodeType", PlanOperations.NESTED_LOOP_JOIN);
                             attachOnClose.Push(true);
-                            attachOnClose.Push(false);
                         }
                         else
                         {
@@ -289,26 +287,26 @@ namespace Tk1e
                             reader.Skip();
                         }
                         break;
-                    // Only records the role here. The query_block inside creates the node, and no
-                    // attachOnClose entry is pushed, because that block's own close does the
-                    // attaching.
+                    // Records the role here. The query_block inside creates the node and its own
+                    // close does the attaching, so this object pushes a false entry.
                     case "materialized_from_subquery":
                         if (reader.Read() && reader.TokenType == JsonToken.StartObject)
                         {
                             subqueryTypes.Push(SubqueryTypes.SQ_MATERIALIZED_FROM_SUBQUERY);
+                            attachOnClose.Push(false);
                         }
                         else
                         {
                             reader.Skip();
                         }
                         break;
-                    // Pushes no node, only two false entries, so closes within the list do not
-                    // attach or pop nodes belonging to the enclosing step. Subqueries inside
-                    // attach themselves through their own query_block entry.
+                    // Pushes no node, only a false entry for the array's close, and each element
+                    // object brings its own, so closes within the list do not attach or pop nodes
+                    // belonging to the enclosing step. Subqueries inside attach themselves through
+                    // their own query_block entry.
                     case "attached_subqueries":
                         if(reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
-                            attachOnClose.Push(false);
                             attachOnClose.Push(false);
                         }
                         else
@@ -321,20 +319,18 @@ namespace Tk1e
                         if(reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             attachOnClose.Push(false);
-                            attachOnClose.Push(false);
                         }
                         else
                         {
                             reader.Skip();
                         }
                         break;
-                    // Besides the two balancing entries, pushes the role that the query blocks in
+                    // Besides the balancing entry, pushes the role that the query blocks in
                     // this list will carry. The following *_subqueries cases differ only in that
                     // role.
                     case "order_by_subqueries":
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
-                            attachOnClose.Push(false);
                             attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_ORDER_BY);
                         }
@@ -347,7 +343,6 @@ namespace Tk1e
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             attachOnClose.Push(false);
-                            attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_GROUP_BY);
                         }
                         else
@@ -358,7 +353,6 @@ namespace Tk1e
                     case "having_subqueries":
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
-                            attachOnClose.Push(false);
                             attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_HAVING);
                         }
@@ -371,7 +365,6 @@ namespace Tk1e
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             attachOnClose.Push(false);
-                            attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_SELECT_LIST);
                         }
                         else
@@ -382,7 +375,6 @@ namespace Tk1e
                     case "insert_values_subqueries":
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
-                            attachOnClose.Push(false);
                             attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_INSERT_VALUES);
                         }
@@ -395,7 +387,6 @@ namespace Tk1e
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             attachOnClose.Push(false);
-                            attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_INSERT_UPDATE);
                         }
                         else
@@ -407,7 +398,6 @@ namespace Tk1e
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
                             attachOnClose.Push(false);
-                            attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_UPDATE_VALUE);
                         }
                         else
@@ -418,7 +408,6 @@ namespace Tk1e
                     case "optimized_away_subqueries":
                         if (reader.Read() && reader.TokenType == JsonToken.StartArray)
                         {
-                            attachOnClose.Push(false);
                             attachOnClose.Push(false);
                             subqueryTypes.Push(SubqueryTypes.SQ_OPTIMIZED_AWAY);
                         }
@@ -433,6 +422,14 @@ namespace Tk1e
                         reader.Skip();
                         break;
                 }
+            }
+            else if (reader.TokenType == JsonToken.StartObject)
+            {
+                // An object that is an array element gets a false entry, so its closing brace only
+                // balances the stack.
+                string path = reader.Path;
+                if (path.Length > 1 && path.EndsWith("]") && char.IsDigit(path[path.Length - 2]))
+                    attachOnClose.Push(false);
             }
             else if (reader.TokenType == JsonToken.EndObject)
             {
