@@ -91,7 +91,7 @@ namespace Devart.SytaTor.Repository.SqlServer
 
 		/// <summary>
 		/// Known ServerVersion values map to a compatibility level, for example 10500000 to 100 and
-		/// 11001440 to 110. Any other value is returned unchanged.
+		/// 11001440 to 110. Any other value is mapped from its major version number.
 		/// </summary>
 		private int ConvertServerVersion(int serverVersion)
 		{
@@ -113,7 +113,7 @@ namespace Devart.SytaTor.Repository.SqlServer
 				case 13000000:
 					return 130;
 				default:
-					return serverVersion;
+					return serverVersion / 1000000 * 10;
 			}
 		}
 

@@ -99,8 +99,8 @@ namespace Devart.SytaTor.Repository.SqlServer
     }
 
     /// <summary>
-    /// Maps known server version numbers to compatibility levels; any other value is returned
-    /// unchanged.
+    /// Maps known server version numbers to compatibility levels; any other value is mapped
+    /// from its major version number.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private int ConvertServerVersion(int serverVersion)
@@ -123,7 +123,7 @@ namespace Devart.SytaTor.Repository.SqlServer
         case 13000000:
           return 130;
         default:
-          return serverVersion;
+          return serverVersion / 1000000 * 10;
       }
     }
 
