@@ -685,7 +685,7 @@ namespace Devart.SytaTor
             OnLock();
             // Any state other than Checked, Indeterminate included, on a child node removes it
             // from its group.
-            if (e.CheckState != CheckState.Checked && e.Node.ParentNode != null)  //if node unchecked
+            if (e.CheckState != CheckState.Checked && e.Node != null && e.Node.ParentNode != null)  //if node unchecked
                 DeleteNodeInGroup(e.CheckedNode, e.Node);
             else
                 if (e.Node != null) //Only one was changed
@@ -714,11 +714,11 @@ namespace Devart.SytaTor
         private void hcObjects_NodeExpand(TreeControl tc, NodeEventArgs e)
         {
             Shell.INode node = e.Node.Tag as Shell.INode;
-            if (node == null)
+            if (node == null || !(node.NodeObject is IDbObjectCollection))
                 return;
 
-            // The expanded node's object is assumed to be a collection. Only groups present in the
-            // selection are restored.
+            // Only a collection's children are restored, and only for groups present in the
+            // selection.
             string typeName = ((IDbObjectCollection)node.NodeObject).ItemType;
             if (!objects.ContainsKey(typeName))
                 return;
