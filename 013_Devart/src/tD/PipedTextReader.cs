@@ -177,6 +177,10 @@ namespace tD
 			do
 			{
 				this.WaitForData();
+				if (this.isCompleted && this.GetReadPosition() == this.GetBufferEnd())
+				{
+					break;
+				}
 				// Appends whatever remains of the current chunk. Example: offset 10, count 5,
 				// position 12 appends 3 characters.
 				obj.Append(this.internalBuffer, this.GetReadPosition(), this.GetBufferEnd() - this.GetReadPosition());

@@ -207,6 +207,8 @@ namespace Devart.SytaTor.SchemaTools
 			do
 			{
 				this.WaitForData();
+				if (_completed && ReadPosition == BufferEnd)
+					break;
 				res.Append(_buffer, ReadPosition, BufferEnd - ReadPosition);
 				ReadPosition = BufferEnd;
 			} while (!_completed);
