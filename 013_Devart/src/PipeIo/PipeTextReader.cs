@@ -128,12 +128,12 @@ namespace PipeIo {
 		{
 			DataAvailablePoint ();
 			if (Get_StreamPosition () < CurrentBlockEnd) {
-				// The array and position are taken first because Set_StreamPosition may block and
-				// come back with a newer block in the fields.
-				char[] buffer = internalBuffer;
+				// The char is taken first because Set_StreamPosition may block and come back after
+				// the writer reused the array or a newer block replaced the fields.
 				int position = Get_StreamPosition ();
+				char value = internalBuffer [position];
 				Set_StreamPosition (position + 1);
-				return buffer [position];
+				return value;
 			}
 			else
 				return -1;
