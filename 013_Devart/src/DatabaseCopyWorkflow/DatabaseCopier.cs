@@ -48,7 +48,9 @@ namespace DatabaseCopyWorkflow {
                     // Cancellation is checked before each new item starts, so items already
                     // waiting on the throttler still begin once a slot frees unless cancelled
                     // first.
-                    token.ThrowIfCancellationRequested();
+                    if (token.IsCancellationRequested) {
+                        break;
+                    }
                     await throttler.WaitAsync();
 
                     tasks.Add(Task.Run(async () => {
@@ -63,6 +65,7 @@ namespace DatabaseCopyWorkflow {
                 // Waits for every started copy; if any failed or was cancelled, the exception is
                 // rethrown here after all tasks finish.
                 await Task.WhenAll(tasks);
+                token.ThrowIfCancellationRequested();
             }, token);
         }
 
