@@ -45,8 +45,8 @@ namespace ReferenceDetection
 					IgnoreNextReference();
 					break;
 				case "ContextDetection.GetContextIndex":
-					// Returns 0 both for an empty stack and for a single context.
-					result = context.Count > 0 ? context.Count - 1 : 0 ;
+					// The index of the innermost context, -1 for an empty stack.
+					result = context.Count - 1;
 					break;
 				case "ContextDetection.StartContext":
 					AddToStack((String) args[0], (Point) args[1]);

@@ -64,9 +64,9 @@ namespace ScriptSupport
 					ResetReferenceChunk();
 					break;
 				case GetExecutionContextIndexCommand:
-					// The index of the top context, or 0 when the stack is empty; it can be passed
+					// The index of the top context, or -1 when the stack is empty; it can be passed
 					// back as the boundary argument of a pop.
-					result = stack.Count > 0 ? stack.Count - 1 : 0;
+					result = stack.Count - 1;
 					break;
 				case PushExecutionContextCommand:
 					PushExecutionContext((CodeContexts)args[0], (Point)args[1]);

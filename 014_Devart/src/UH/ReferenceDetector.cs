@@ -99,9 +99,9 @@ namespace UH
                         break;
                     }
                 case GetCountCommand:
-                    // The first context entry is not counted, so one entry reports 0, the same as
-                    // none; three entries report 2.
-                    result = codeContext.Count > 0 ? codeContext.Count - 1 : 0;
+                    // The index of the last context entry, -1 when there is none; three entries
+                    // report 2.
+                    result = codeContext.Count - 1;
                     break;
                 case AddCodeContextCommand:
                     OnAddCodeContext((CodeContexts)args[0], (Point)args[1]);

@@ -45,8 +45,8 @@ namespace W8eK
                     ResetReferenceChunk();
                     break;
                 case 131079u:
-                    // Index of the top context; an empty stack also reports 0.
-                    result = contexts.Count > 0 ? contexts.Count - 1 : 0;
+                    // Index of the top context; an empty stack reports -1.
+                    result = contexts.Count - 1;
                     break;
                 case 131075u:
                     PushContext((CodeContexts)args[0], (Point)args[1]);

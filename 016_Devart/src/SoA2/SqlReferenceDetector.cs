@@ -74,9 +74,9 @@ namespace SoA2 {
 					Suspend();
 					break;
 				case 131079u:
-					// Reports the index of the last context mark, or 0 when there are none, so a
+					// Reports the index of the last context mark, or -1 when there are none, so a
 					// caller can later pass it to RemoveContexts.
-					o = ((contexts.Count <= 0) ? ((object)0) : ((object)(contexts.Count - 1)));
+					o = contexts.Count - 1;
 					break;
 				case 131075u:
 					AddContext((CodeContexts)n[0], (Point)n[1]);

@@ -45,8 +45,8 @@ namespace Devart.SytaTor.ScriptSupport
 					IgnoreNextReference();
 					break;
 				case GetContextCountActionId:
-					// Reports the count less one, with zero when no context has been started.
-					result = contexts.Count > 0 ? contexts.Count - 1 : 0;
+					// Reports the count less one, -1 when no context has been started.
+					result = contexts.Count - 1;
 					break;
 				case StartContextActionId:
 					StartContext((string)parameters[0], (Point)parameters[1]);
