@@ -215,6 +215,30 @@ namespace Tests
       Assert.Empty(customers.Dependencies);
     }
 
+    // A foreign key names the unique index made of exactly its columns, not a later, wider one; a database takes
+    // the level of a server version that no list names (SQL Server 2019) from its major version.
+    [Fact]
+    public void AForeignKeyTakesTheIndexOfExactlyItsColumnsAndADatabaseTheLevelOfANewerServer()
+    {
+      var fk = new SqlForeignKeyModel("fk_orders_customers", TableRef("orders")) { TargetTable = TableRef("customers", "TargetObject") };
+      fk.AddReference(Ref(DbObjectType.Column, "id", TableRef("customers"), "FK_ReferencesColumn"));
+      var exact = new SqlRelationalIndexModel("ux_id", TableRef("customers", "Parent")) { IsUnique = true };
+      exact.AddReference(Ref(DbObjectType.Column, "id", TableRef("customers"), "TargetColumns"));
+      var wider = new SqlRelationalIndexModel("ux_id_code", TableRef("customers", "Parent")) { IsUnique = true };
+      wider.AddReference(Ref(DbObjectType.Column, "id", TableRef("customers"), "TargetColumns"));
+      wider.AddReference(Ref(DbObjectType.Column, "code", TableRef("customers"), "TargetColumns"));
+      var db = new SqlDatabaseModel("shop", new DbObjectReference(DbObjectType.Server, ""));
+      var mapper = new Mapper();
+      mapper.Models.AddRange(new IDbObjectModel[] { new SqlServerModel(""), db, new DbObjectModel(DbObjectType.Schema, "dbo", SqlDb()),
+        new SqlTableModel("orders", Dbo()), new SqlTableModel("customers", Dbo()), new SqlColumnModel("id", TableRef("customers")),
+        new SqlColumnModel("code", TableRef("customers")), exact, wider, fk });
+
+      CreateSqlServerRepository(mapper, new SqlServerModel("") { ServerVersion = 15000000 }).Fill();
+
+      Assert.Equal("ux_id", fk.ReferencedConstraint);
+      Assert.Equal(150, db.CompatibilityLevel);
+    }
+
     // A filegroup declared DEFAULT takes the default from PRIMARY, and a table that names no storage goes
     // to it; a FILESTREAM filegroup keeps out of the choice.
     [Fact]
