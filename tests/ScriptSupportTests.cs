@@ -481,6 +481,24 @@ namespace Tests
       Assert.Equal(DbObjectType.ServerPrincipals, server.Grantee.Type);
     }
 
+    // GRANT SELECT ON orders (id, total): the whole target's model and one more a column, each made once.
+    [Fact]
+    public void AGrantOnColumnsKeepsTheTargetsModelAndAddsOneAColumn()
+    {
+      var permissions = BuildSqlServer(act =>
+      {
+        act(0x80003, new object[] { Point.Empty });
+        act(0x80007, new object[] { "Permission" });
+        act(0x80006, new object[] { "State", "GRANT" });
+        act(0x80006, new object[] { "Permission", "SELECT", null });
+        act(0x80006, new object[] { "Grantee", "ann" });
+        act(0x80006, new object[] { "Target", new List<string> { "dbo", "orders" }, new List<string> { "id", "total" }, null });
+        act(0x80004, new object[] { new Point(40, 0) });
+      }).OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>().ToList();
+
+      Assert.Equal(new[] { null, "id", "total" }, permissions.Select(p => p.TargetColumn == null ? null : p.TargetColumn.Name));
+    }
+
     // CREATE DATABASE: sizes read with their units (a growth in %), and a primary filegroup that names no file
     // gets the default one, named after the database.
     [Fact]
