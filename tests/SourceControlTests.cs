@@ -756,6 +756,48 @@ namespace Tests
       });
     }
 
+    // 020's revert step on the link (RevertAlgorithmItem): an added script is deleted, and its folder goes with it only
+    // when nothing is left there, so a subfolder that holds other local scripts stays.
+    [Fact]
+    public void RevertingAnAddedScriptKeepsTheSubfoldersBesideIt()
+    {
+      Directory.CreateDirectory(Path.Combine(scripts, "new", "old"));
+      File.WriteAllText(Path.Combine(scripts, "new", "views.sql"), "CREATE VIEW v AS SELECT 1;\n");
+      File.WriteAllText(Path.Combine(scripts, "new", "old", "procs.sql"), "CREATE PROCEDURE p AS SELECT 1;\n");
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(RevertAnAddedScript);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+      Assert.False(File.Exists(Path.Combine(scripts, "new", "views.sql")));
+      Assert.True(File.Exists(Path.Combine(scripts, "new", "old", "procs.sql")));
+    }
+
+    private static void RevertAnAddedScript()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      Assembly studio = StartStudio(folders[0]);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      Type Part(string name) => studio.GetType("Devart.SytaTor.SourceControl." + name, true);
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(Part("DatabaseToVersionControlLink"), true);
+      link.RepositoryInfo = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      Part("SourceControlModel").GetProperty("Link").SetValue(model, link);
+      object properties = Activator.CreateInstance(Part("SourceControlProperties"), ServiceManager.Container, model);
+      object steps = Part("SourceControlProperties").GetProperty("AlgorithmItems").GetValue(properties);
+      object itemType = Enum.Parse(Part("AlgorithmItemType"), "Revert");
+      steps.GetType().GetMethod("Register").Invoke(steps, new[] { itemType, Part("RevertAlgorithmItem"), 1 });
+      object step = steps.GetType().GetMethod("LockAlgorithmItem").Invoke(steps, new[] { itemType });
+      step.GetType().GetProperty("RevisionItems").SetValue(step, new IRevisionItem[] { new RevisionItemStub(ChangeType.Added, "new/views.sql") });
+      object info = Activator.CreateInstance(Part("TaskInfo"), itemType, Enum.Parse(Part("DataSourceType"), "SourceFolder"), Enum.Parse(Part("DataSourceType"), "None"));
+      step.GetType().GetMethod("Execute").Invoke(step, new[] { System.Threading.CancellationToken.None, info });
+    }
+
     // The commit and get latest lists keep what the user checked: a new comparison's pairs are matched to the checked
     // ones by name, schema and kind (case aside), and the others are taken out of the script (020's ComparisonUtils).
     [Fact]
@@ -782,6 +824,41 @@ namespace Tests
       Part("Utils.ComparisonUtils").GetMethod("FilterComparisonResult", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { result.Object, checkedList });
       Assert.Equal(new[] { true, false, false }, pairs.Select(p => p.IncludeInScript));
       Assert.All(pairs, p => Assert.False(p.IncludedAsDependency));
+    }
+
+    // The three-way comparison (020's ThreeWayCompareAlgorithmItem) sorts the database's and the scripts' changes
+    // against the last synchronized state: a table altered on both sides and still different between them is a
+    // conflict, and a view made in the database alone, with no script counterpart, does not stop the sorting.
+    [Fact]
+    public void ATableAlteredDifferentlyInTheDatabaseAndTheScriptsIsAConflict()
+    {
+      Devart.SytaTor.Comparison.Data.IComparisonObject Pair(string name, string type, Devart.SytaTor.Compare.ComparisonState state)
+      {
+        var dbObject = new Moq.Mock<Devart.SytaTor.IDbObject>();
+        dbObject.SetupGet(o => o.Name).Returns(name);
+        dbObject.SetupGet(o => o.SchemaName).Returns("dbo");
+        dbObject.SetupGet(o => o.ObjectType).Returns(type);
+        var pair = new Moq.Mock<Devart.SytaTor.Comparison.Data.IComparisonObject>();
+        pair.SetupGet(o => o.Source).Returns(dbObject.Object);
+        pair.SetupGet(o => o.State).Returns(state);
+        return pair.Object;
+      }
+      Devart.SytaTor.Compare.IComparisonResult Result(params Devart.SytaTor.Comparison.Data.IComparisonObject[] pairs)
+      {
+        var result = new Moq.Mock<Devart.SytaTor.Compare.IComparisonResult>();
+        result.SetupGet(r => r.ComparisonObjects).Returns(pairs.ToList());
+        return result.Object;
+      }
+      var altered = Devart.SytaTor.Compare.ComparisonState.Different;
+      var databaseToBase = Result(Pair("Orders", "Table", altered), Pair("Recent", "View", Devart.SytaTor.Compare.ComparisonState.SourceOnly));
+      var scriptsToBase = Result(Pair("Orders", "Table", altered));
+      var databaseToScripts = Result(Pair("Orders", "Table", altered));
+      Type Part(string name) => typeof(Devart.SytaTor.SourceControl.ISourceControlService).Assembly.GetType("Devart.SytaTor.SourceControl." + name, true);
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      object compare = Activator.CreateInstance(Part("ThreeWayCompareAlgorithmItem"), model, null);
+      compare.GetType().GetMethod("BuildResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(compare, new object[] { databaseToBase, scriptsToBase, databaseToScripts, System.Threading.CancellationToken.None });
+      var conflicts = ((System.Collections.IEnumerable)Part("SourceControlModel").GetProperty("ConflictedObjects").GetValue(model)).Cast<object>();
+      Assert.Equal(new[] { "Orders" }, conflicts.Select(c => ((Devart.SytaTor.IDbObject)c.GetType().GetProperty("Source").GetValue(c)).Name));
     }
 
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
