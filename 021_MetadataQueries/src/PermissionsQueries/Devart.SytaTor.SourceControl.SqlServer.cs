@@ -597,7 +597,7 @@ ORDER BY
 			// is attached to its base procedure.
 			procedure.Parent = OH2x9Wk2yw(schemaName, procedureName, DbObjectType.Procedure, null);
 			procedure.IsEncrypted = DataReaderHelper.lVXxoG2eE3(reader, "encrypted", false);
-			procedure.SetCachedString(2, reader.GetString(reader.GetOrdinal("definition")), WVkxsrSX7h());
+			procedure.SetCachedString(2, reader.IsDBNull(reader.GetOrdinal("definition")) ? null : reader.GetString(reader.GetOrdinal("definition")), WVkxsrSX7h());
 			TgOxA9q9SP(procedure, DbObjectType.Procedure);
 		}
 	}
