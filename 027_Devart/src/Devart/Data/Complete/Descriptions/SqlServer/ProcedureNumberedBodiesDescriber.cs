@@ -76,13 +76,13 @@ ORDER BY
 			var procName = reader.GetString(reader.GetOrdinal("procedure_name"));
 			var schName = reader.GetString(reader.GetOrdinal("schema_name"));
 			desc.Name = procName;
-			desc.Number = reader.GetInt32(reader.GetOrdinal("procedure_number"));
+			desc.Number = DescriberHelper.GetValueOrDefault(reader, "procedure_number", 0);
 			desc.Parent = GetIdentifierModel(schName, procName, DbObjectType.Procedure);
 			// Falls back to false if the column cannot be read.
 			desc.IsEncrypted = DescriberHelper.GetValueOrDefault(reader, "encrypted", false);
-			// Slot 2 of the description cache holds the body text, and definition is expected to
-			// be non-null.
-			desc.SetCachedString(2, reader.GetString(reader.GetOrdinal("definition")), GetDescriptionCache());
+			// Slot 2 of the description cache holds the body text; an encrypted body's definition
+			// is NULL and gives no text.
+			desc.SetCachedString(2, DescriberHelper.GetValueOrDefault<string>(reader, "definition", null), GetDescriptionCache());
 
 			// Added as an extending model under Procedure, so bodies attach to the existing
 			// procedure and do not replace it.
