@@ -28,7 +28,7 @@ namespace App.EventNotifications {
 			base.Read(reader, property);
 			// The queue columns come from LEFT JOINs. An event notification that is not bound to a
 			// queue leaves queue_name without a value, and the check below skips that row.
-			string queueName = reader.GetString(reader.GetOrdinal("queue_name"));
+			string queueName = reader.IsDBNull(reader.GetOrdinal("queue_name")) ? null : reader.GetString(reader.GetOrdinal("queue_name"));
 			if ((string.IsNullOrEmpty(queueName) == false)) {
 				string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 				// The queue becomes the parent of the event notification that owns this property,
@@ -174,7 +174,7 @@ namespace App.TriggerOrders {
                     ? 
                     "SELECT\r\n  schemas.name AS schema_name,\r\n  triggers.name AS trigger_name,\r\n  trigger_events.type_desc AS event_type,\r\n  trigger_events.is_first AS is_first,\r\n  trigger_events.is_last AS is_last\r\nFROM sys.triggers as triggers\r\n  INNER JOIN sys.trigger_events as trigger_events WITH(NOLOCK)\r\n    ON triggers.object_id = trigger_events.object_id\r\n  INNER JOIN sys.objects AS objects WITH(NOLOCK)\r\n    ON objects.object_id = triggers.parent_id\r\n  INNER JOIN sys.schemas AS schemas WITH(NOLOCK)\r\n    ON schemas.schema_id = objects.schema_id\r\nWHERE\r\n  RTRIM(objects.type) IN ({0}) AND parent_class = 1\r\nORDER BY schemas.name, triggers.name"
                     : 
-                    "SELECT\r\n  users.name AS schema_name,\r\n  owners.name AS trigger_name,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstInsertTrigger') as is_first_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastInsertTrigger')  as is_last_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstUpdateTrigger') as is_first_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastUpdateTrigger')  as is_last_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstDeleteTrigger') as is_first_delete,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastDeleteTrigger')  as is_last_delete\r\nFROM dbo.sysobjects as objects WITH(NOLOCK)\r\n  INNER JOIN dbo.sysusers AS users WITH(NOLOCK) ON objects.uid = users.uid\r\n  INNER JOIN dbo.sysobjects AS owners WITH(NOLOCK) ON owners.id = objects.parent_obj\r\nWHERE\r\n  objects.type = 'TR' AND RTRIM(owners.type) IN ({0})\r\nORDER BY users.name, objects.name", 
+                    "SELECT\r\n  users.name AS schema_name,\r\n  objects.name AS trigger_name,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstInsertTrigger') as is_first_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastInsertTrigger')  as is_last_insert,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstUpdateTrigger') as is_first_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastUpdateTrigger')  as is_last_update,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsFirstDeleteTrigger') as is_first_delete,\r\n  OBJECTPROPERTY(objects.id, 'ExecIsLastDeleteTrigger')  as is_last_delete\r\nFROM dbo.sysobjects as objects WITH(NOLOCK)\r\n  INNER JOIN dbo.sysusers AS users WITH(NOLOCK) ON objects.uid = users.uid\r\n  INNER JOIN dbo.sysobjects AS owners WITH(NOLOCK) ON owners.id = objects.parent_obj\r\nWHERE\r\n  objects.type = 'TR' AND RTRIM(owners.type) IN ({0})\r\nORDER BY users.name, objects.name", 
                 SqlObjectReaderBase.GetTypeCodes(DbObjectType.Table | DbObjectType.View));
 		}
 		
@@ -258,7 +258,7 @@ namespace App.Users {
 		public override void Read(IDataReader reader) {
             SqlUserModel user = new SqlUserModel(new ObjectModelName(Context.NameConverter), GetDatabaseModel());
             user.Name = reader.GetString(reader.GetOrdinal("name"));
-			user.IsWindowUser = reader.GetBoolean(reader.GetOrdinal("is_windows_user"));
+			user.IsWindowUser = reader.GetInt32(reader.GetOrdinal("is_windows_user")) != 0;
             if (!IsAzureDatabase()) {
                 user.LoginName = ReaderValueHelper.GetValueOrDefault<string>(reader, "login_name", string.Empty);
 			}
@@ -267,9 +267,9 @@ namespace App.Users {
             if (SupportsContainedUsers() && !IsAzureDatabase())
             {
 				user.DefaultLanguage = ReaderValueHelper.GetValueOrDefault<string>(reader, "default_language", string.Empty);
-				// Any non-zero authentication_type counts as having a password. This column is
+				// Only database authentication (type 2) counts as having a password. This column is
 				// present only in the contained-users query.
-				user.HasPassword = reader.GetInt32(reader.GetOrdinal("authentication_type")) != 0;
+				user.HasPassword = reader.GetInt32(reader.GetOrdinal("authentication_type")) == 2;
             }
 			SetDefaultSchema(user, ReaderValueHelper.GetValueOrDefault<string>(reader, "default_schema", string.Empty));
             
