@@ -45,7 +45,7 @@ namespace o9CP
 		{
 			SqlUserModel sqlUserModel = new SqlUserModel(new ObjectModelName(this.Context.NameConverter), base.w9Ss());
 			sqlUserModel.Name = reader.GetString(reader.GetOrdinal("name"));
-			sqlUserModel.IsWindowUser = reader.GetBoolean(reader.GetOrdinal("is_windows_user"));
+			sqlUserModel.IsWindowUser = reader.GetInt32(reader.GetOrdinal("is_windows_user")) != 0;
 			// Here login_name is read under the same check that dropped it from the first query.
 			if (!base.y9NC())
 			{
@@ -60,8 +60,8 @@ namespace o9CP
 			if (base.f9NL() && !base.y9NC())
 			{
 				sqlUserModel.DefaultLanguage = y9SL.j9Sj<string>(reader, "default_language", string.Empty);
-				// A nonzero authentication_type is recorded as having a password.
-				sqlUserModel.HasPassword = (reader.GetInt32(reader.GetOrdinal("authentication_type")) != 0);
+				// Only database authentication (type 2) is recorded as having a password.
+				sqlUserModel.HasPassword = (reader.GetInt32(reader.GetOrdinal("authentication_type")) == 2);
 			}
 			this.c9Nl(sqlUserModel, y9SL.j9Sj<string>(reader, "default_schema", string.Empty));
 			this.s9eA(sqlUserModel, null);
