@@ -82,11 +82,11 @@ ORDER BY schemas.name, objects.name",
 			var i = (SqlFullTextIndexModel)p;
 
 			var col = r.GetString(r.GetOrdinal("column_name"));
-			var tcn = r.GetString(r.GetOrdinal("type_column_name"));
-			var L = r.GetString(r.GetOrdinal("language"));
+			var tcn = r.IsDBNull(r.GetOrdinal("type_column_name")) ? null : r.GetString(r.GetOrdinal("type_column_name"));
+			var L = System.Convert.ToString(r.GetValue(r.GetOrdinal("language")), System.Globalization.CultureInfo.InvariantCulture);
 			bool ss = false;
 			if (IsVersion2012())
-				ss = r.GetBoolean(r.GetOrdinal("statistical_semantics"));
+				ss = System.Convert.ToInt32(r.GetValue(r.GetOrdinal("statistical_semantics"))) != 0;
 
 			IDbObjectReference cf = CreateReference(p, col, DbObjectType.Column, "TargetColumns");
 			IDbObjectReference tct = null;

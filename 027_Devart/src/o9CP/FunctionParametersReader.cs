@@ -54,7 +54,7 @@ ORDER BY schema_name, function_name, pm.colid;";
   0 AS is_readonly,
 #endif#
   t.name AS type_name,
-  t.precision AS type_precision,
+  p.precision AS type_precision,
   p.scale AS type_scale,
   t.is_nullable,
   t.is_user_defined,

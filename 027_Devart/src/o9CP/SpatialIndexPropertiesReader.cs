@@ -91,10 +91,10 @@ ORDER BY
                 // rather than replaced.
                 if (model.TesselationGrid == null)
                     model.TesselationGrid = new Dictionary<string, string>(4);
-                model.TesselationGrid["LEVEL_1"] = reader.GetString(reader.GetOrdinal("grid_level1"));
-                model.TesselationGrid["LEVEL_2"] = reader.GetString(reader.GetOrdinal("grid_level2"));
-                model.TesselationGrid["LEVEL_3"] = reader.GetString(reader.GetOrdinal("grid_level3"));
-                model.TesselationGrid["LEVEL_4"] = reader.GetString(reader.GetOrdinal("grid_level4"));
+                model.TesselationGrid["LEVEL_1"] = reader.IsDBNull(reader.GetOrdinal("grid_level1")) ? null : reader.GetString(reader.GetOrdinal("grid_level1"));
+                model.TesselationGrid["LEVEL_2"] = reader.IsDBNull(reader.GetOrdinal("grid_level2")) ? null : reader.GetString(reader.GetOrdinal("grid_level2"));
+                model.TesselationGrid["LEVEL_3"] = reader.IsDBNull(reader.GetOrdinal("grid_level3")) ? null : reader.GetString(reader.GetOrdinal("grid_level3"));
+                model.TesselationGrid["LEVEL_4"] = reader.IsDBNull(reader.GetOrdinal("grid_level4")) ? null : reader.GetString(reader.GetOrdinal("grid_level4"));
                 model.CellsPerObject = reader.GetInt32(reader.GetOrdinal("cells_per_object"));
             }
         }

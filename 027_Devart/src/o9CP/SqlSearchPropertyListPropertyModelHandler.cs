@@ -58,7 +58,7 @@ namespace o9CP
                 currentList = (SqlSearchPropertyListModel)(object)y9SL.u9Sy(propertyLists, name, ref listIndex);
             }
             SqlSearchProperty property = new SqlSearchProperty();
-            property.Description = reader.GetString(reader.GetOrdinal("property_description"));
+            property.Description = reader.IsDBNull(reader.GetOrdinal("property_description")) ? null : reader.GetString(reader.GetOrdinal("property_description"));
             property.IntId = reader.GetInt32(reader.GetOrdinal("property_int_id"));
             property.Name = reader.GetString(reader.GetOrdinal("property_name"));
             property.SetGuid = reader.GetGuid(reader.GetOrdinal("property_set_guid"));

@@ -93,7 +93,7 @@ ORDER BY schema_name, o.name, s.name", this.h9Ns(), N953());
                 model.IsSystem = model.IsSystem || reader.GetBoolean(reader.GetOrdinal("is_auto"));
             }
             if(this.X9N4())
-               model.FilterPredicate = reader.GetString(reader.GetOrdinal("filter_definition"));      
+               model.FilterPredicate = reader.IsDBNull(reader.GetOrdinal("filter_definition")) ? null : reader.GetString(reader.GetOrdinal("filter_definition"));      
             if(this.t9NX())
                model.IsIncremental = reader.GetBoolean(reader.GetOrdinal("is_incremental"));
             this.t9Hc(model, schemaName, parentName);

@@ -88,6 +88,8 @@ ORDER BY schemas.name, syn.name", K9N2(this.P9Dm()), K9N2(this.l9Dc()));
         /// <param name="reader">data reader</param>
         private Devart.SytaTor.DbObjectType GetBaseObjectType(IDataReader reader)
         {
+            if (reader.IsDBNull(reader.GetOrdinal("base_object_type")))
+                return Devart.SytaTor.DbObjectType.SchemaLevelObjects;
             var baseObjectType = M9Ni.x9N1(reader.GetString(reader.GetOrdinal("base_object_type")), false);
             // An unrecognised base type falls back to SchemaLevelObjects so the target still has a
             // usable type.
