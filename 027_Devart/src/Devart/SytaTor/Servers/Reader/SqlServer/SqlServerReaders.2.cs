@@ -117,7 +117,7 @@ ORDER BY schema_name, trigger_name";
     , t.type
     , t.object_id
     , sm.definition AS trigger_definition
-    , CAST(CASE WHEN sm.definition IS NULL THEN 1 ELSE 0 END AS BIT) AS encrypted
+    , CAST(CASE WHEN t.type = 'TR' AND sm.definition IS NULL THEN 1 ELSE 0 END AS BIT) AS encrypted
     , am.assembly_class
     , am.assembly_method
     , a.name AS assembly_name

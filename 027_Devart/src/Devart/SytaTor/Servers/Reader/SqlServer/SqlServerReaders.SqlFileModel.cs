@@ -76,7 +76,7 @@ ORDER BY
                               {
                                 IsPrimary = reader.GetBoolean(reader.GetOrdinal("is_primary")),
                                 FileName = reader.GetString(reader.GetOrdinal("physical_name")),
-                                Size = new UnitByte(reader.GetInt32(reader.GetOrdinal("size")) * 8, BinaryPrefixes.Kilobyte)
+                                Size = new UnitByte((long) reader.GetInt32(reader.GetOrdinal("size")) * 8, BinaryPrefixes.Kilobyte)
                               };
         // In percent mode growth is a plain percentage, so it is kept without a unit.
         if (reader.GetBoolean(reader.GetOrdinal("is_percent_growth")))

@@ -64,7 +64,7 @@ ORDER BY fc.[name]";
           model.IsDefault = reader.GetBoolean(reader.GetOrdinal("is_default"));
           // The filegroup comes from a LEFT JOIN, so this value can be NULL when the catalog has
           // no data space.
-          model.FileGroup = reader.GetString(reader.GetOrdinal("filegroup"));
+          model.FileGroup = reader.IsDBNull(reader.GetOrdinal("filegroup")) ? null : reader.GetString(reader.GetOrdinal("filegroup"));
         }
       }
     }
