@@ -36,7 +36,7 @@ namespace NumberedProcedures
       string name = reader.GetString(reader.GetOrdinal("procedure_name"));
       string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
       ((DbObjectModel) model).Name = name;
-      model.Number = reader.GetInt32(reader.GetOrdinal("procedure_number"));
+      model.Number = System.Convert.ToInt32(reader.GetValue(reader.GetOrdinal("procedure_number")));
       ((DbObjectModel) model).Parent = this.GetSqlObjectReference(schemaName, name, DbObjectType.Procedure, (string) null);
       ((SqlStoredRoutineModel) model).IsEncrypted = ReaderValueHelper.GetValueOrDefault<bool>(reader, "encrypted", false);
       // The definition text is stored through the shared string cache rather than a plain
