@@ -76,14 +76,14 @@ ORDER BY
 			string sprocName = reader.GetString(reader.GetOrdinal("procedure_name"));
 			string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 			procedure.Name = sprocName;
-			procedure.Number = reader.GetInt32(reader.GetOrdinal("procedure_number"));
+			procedure.Number = System.Convert.ToInt32(reader.GetValue(reader.GetOrdinal("procedure_number")));
 			// The parent is the procedure of the same schema and name, so every numbered body
 			// hangs under one procedure.
 			procedure.Parent = SearchForObject(schemaName, sprocName, DbObjectType.Procedure, null);
 			procedure.IsEncrypted = ModelHelpers.GetField<bool>(reader, "encrypted", false);
 			// The definition is stored in cache slot 2 through the loader's cache type instead of
 			// a plain property.
-			procedure.SetCachedString(2, reader.GetString(reader.GetOrdinal("definition")), GetCacheType());
+			procedure.SetCachedString(2, reader.IsDBNull(reader.GetOrdinal("definition")) ? null : reader.GetString(reader.GetOrdinal("definition")), GetCacheType());
 			
 			ReadInternal(procedure, DbObjectType.Procedure);
         }

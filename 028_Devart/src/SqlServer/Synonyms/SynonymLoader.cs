@@ -77,6 +77,8 @@ ORDER BY schemas.name, syn.name", Context.NameConverter.ValidateString(GetObject
 		{
 			// An unknown base type falls back to SchemaLevelObjects so that the target reference
 			// still gets a usable type.
+			if (reader.IsDBNull(reader.GetOrdinal("base_object_type")))
+				return DbObjectType.SchemaLevelObjects;
 			var type = SqlLoaderBase.GetDbObjectTypeByDbTypeName(reader.GetString(reader.GetOrdinal("base_object_type")), false);
 			if (type != DbObjectType.Unknown)
 				return type;
