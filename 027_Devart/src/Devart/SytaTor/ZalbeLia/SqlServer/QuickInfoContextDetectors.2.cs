@@ -74,7 +74,7 @@ WHERE
   RTRIM(objects.type) IN ({0}) AND parent_class = 1 AND triggers.name = N{1} AND schemas.name = N{2}
 ORDER BY schemas.name, triggers.name" : @"SELECT
   users.name AS schema_name,
-  owners.name AS trigger_name,
+  objects.name AS trigger_name,
   OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,
   OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,
   OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,
@@ -88,7 +88,7 @@ FROM dbo.sysobjects as objects WITH(NOLOCK)
   INNER JOIN dbo.sysusers AS users WITH(NOLOCK) ON objects.uid = users.uid
   INNER JOIN dbo.sysobjects AS owners WITH(NOLOCK) ON owners.id = objects.parent_obj
 WHERE
-  objects.type = 'TR' AND RTRIM(owners.type) IN ({0}) AND owners.name = N{1} AND users.name = N{2}
+  objects.type = 'TR' AND RTRIM(owners.type) IN ({0}) AND objects.name = N{1} AND users.name = N{2}
 ORDER BY users.name, objects.name",
           MakeList(DbObjectType.Table | DbObjectType.View),
           NameStr(Referee),

@@ -149,9 +149,9 @@ ORDER BY
         view.Properties.SetProperty(255, (long)GetValue(reader, "object_id", -1));
         view.AnsiQuotes = reader.GetBoolean(reader.GetOrdinal("uses_quoted_identifier"));
         view.AnsiNulls = reader.GetBoolean(reader.GetOrdinal("uses_ansi_nulls"));
-        // Only the 2008 query aliases the column is_encrypted; the other queries name it
-        // encrypted, so the default false applies to them.
-        view.IsEncrypted = GetValue<bool>(reader, "is_encrypted", false);
+        // Only the 2008 query aliases the column is_encrypted; the backup and older queries name
+        // it encrypted.
+        view.IsEncrypted = GetValue<bool>(reader, (IsSql2008 || IsSql2008Azure) && !IsBackup ? "is_encrypted" : "encrypted", false);
 
         // These columns exist only in the backup and 2008 queries, so this condition must stay in
         // step with GetQuery.

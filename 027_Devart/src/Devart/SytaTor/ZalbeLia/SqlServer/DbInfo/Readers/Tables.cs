@@ -311,15 +311,15 @@ ORDER BY
 
       if (IsSqlServer2012Family() && !isAzure)
       {
-        tableModel.DirectoryName = reader.GetString(reader.GetOrdinal("directory_name"));
-        tableModel.FileCollation = reader.GetString(reader.GetOrdinal("filename_collation"));
+        tableModel.DirectoryName = GetValue<string>(reader, "directory_name", null);
+        tableModel.FileCollation = GetValue<string>(reader, "filename_collation", null);
         tableModel.IsEnabled = GetValue<bool>(reader, "is_enabled", false);
       }
 
       if (((IPropertyProvider)GetDbObject()).IsPropertySupported("SupportsMemoryOptimizedData"))
       {
         tableModel.MemoryOptimization = reader.GetBoolean(reader.GetOrdinal("is_memory_optimized"));
-        tableModel.Durability = reader.GetBoolean(reader.GetOrdinal("durability"));
+        tableModel.Durability = reader.GetByte(reader.GetOrdinal("durability")) != 0;
       }
 
       AddModel(tableModel, schemaName, null);
