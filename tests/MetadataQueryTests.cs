@@ -170,6 +170,60 @@ namespace Tests
       Assert.Equal(new object[] { "ck_qty", "([qty]>(0))", false, "order_lines", "sales" }, new object[] { check.Name, check.LogicalExpression, check.Enabled, check.Parent.Name, check.Parent.Parent.Name });
     }
 
+    private static void Server(ServerReaderContext context, int version, bool memoryOptimizedData = false)
+    {
+      var info = new Moq.Mock<IServerInformation>();
+      info.SetupGet(i => i.ServerVersionNumber).Returns(version);
+      info.Setup(i => i.GetProperty("IsSqlAzure")).Returns(false);
+      info.As<IPropertyProvider>().Setup(p => p.IsPropertySupported("SupportsMemoryOptimizedData")).Returns(memoryOptimizedData);
+      context.ServerInfo = info.Object;
+    }
+
+    // A table that is no file table has NULL file table columns, and durability is a tinyint (1: schema only).
+    [Fact]
+    public void TablesAreListedOnAServerWithMemoryOptimizedTables()
+    {
+      ServerReaderContext context = CreateContext();
+      Server(context, 13000000, true);
+      IServerReader tables = Create("SqlServer.TableListing.TableListingReader");
+      context.AddReader(tables);
+      Fetch(tables, "table_name,schema_name,directory_name,filename_collation,is_enabled,create_date,modify_date,is_memory_optimized,durability,text_filegroup,text_filegroup_default," +
+        "filegroup,filegroup_default,partition_scheme,partition_column,filestream_filegroup,filestream_partition_scheme,filestream_filegroup_default,principal_name,lock_escalation,change_tracking,track_columns_updated,is_system_table",
+        new object[] { "orders", "sales", null, null, null, new DateTime(2020, 1, 2), new DateTime(2020, 1, 3), false, (byte)0, "", true, "PRIMARY", true, "", "", "", "", true, "", "TABLE", false, false, false },
+        new object[] { "carts", "sales", null, null, null, new DateTime(2020, 1, 2), new DateTime(2020, 1, 3), true, (byte)1, "", true, "", false, "", "", "", "", true, "", "TABLE", false, false, false });
+
+      var orders = context.Models.OfType<SqlTableModel>().Single(t => t.Name == "orders");
+      Assert.Equal(new object[] { "sales", null, false, false }, new object[] { orders.Parent.Name, orders.DirectoryName, orders.MemoryOptimization, orders.Durability });
+      var carts = context.Models.OfType<SqlTableModel>().Single(t => t.Name == "carts");
+      Assert.Equal(new object[] { true, true }, new object[] { carts.MemoryOptimization, carts.Durability });
+    }
+
+    // is_windows_user is an integer CASE result; authentication_type 1 is a user of a login, 2 a user with a password,
+    // 3 a Windows user; a grant on a whole table has no column (NULL from the left join).
+    [Fact]
+    public void UsersAndTheirGrantsOnWholeTablesAreRead()
+    {
+      ServerReaderContext context = CreateContext();
+      Server(context, 13000000);
+      IServerReader users = Create("DatabaseUsersQueries.DatabaseUsers"), grants = Create("ObjectPermissions.ObjectPermissionsQuery");
+      context.AddReader(users);
+      context.AddReader(grants);
+      Fetch(users, "name,is_windows_user,login_name,certificate_name,asym_key_name,authentication_type,default_schema,default_language",
+        new object[] { "clerk", 0, "clerk", null, null, 1, "sales", "us_english" },
+        new object[] { "shop_app", 0, null, null, null, 2, "dbo", "us_english" },
+        new object[] { @"CORP\ann", 1, @"CORP\ann", null, null, 3, "dbo", "us_english" });
+      Fetch(grants, "state,permission_name,target_schema,target_name,target_type,column_name,grantee,owner_name",
+        new object[] { "G", "SELECT", "sales", "orders", "U", null, "clerk", "dbo" },
+        new object[] { "G", "UPDATE", "sales", "orders", "U", "note", "clerk", "dbo" });
+
+      var read = context.Models.OfType<SqlUserModel>().ToDictionary(u => u.Name);
+      Assert.Equal(new[] { false, false, true }, new[] { read["clerk"].IsWindowUser, read["shop_app"].IsWindowUser, read[@"CORP\ann"].IsWindowUser });
+      Assert.Equal(new[] { false, true, false }, new[] { read["clerk"].HasPassword, read["shop_app"].HasPassword, read[@"CORP\ann"].HasPassword });
+      var select = context.Models.OfType<SqlPermissionModel>().Single(p => p.Permission == "SELECT");
+      Assert.Equal(new object[] { "orders", DbObjectType.Table, "sales", null, "clerk" }, new object[] { select.Target.Name, select.Target.Type, select.Target.Parent.Name, select.TargetColumn, select.Grantee.Name });
+      Assert.Equal("note", context.Models.OfType<SqlPermissionModel>().Single(p => p.Permission == "UPDATE").TargetColumn.Name);
+    }
+
     // The source control's describe of a linked database (020's refresh step resolves "SourceControlServerReaderProvider"
     // from the SQL Server provider's container): 021's provider fills a server context with its readers, gated by the
     // server's version and Azure; the database reader makes the linked database the root of the readers after it, the
