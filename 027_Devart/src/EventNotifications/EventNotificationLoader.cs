@@ -19,7 +19,7 @@ namespace EventNotifications
 		/// </summary>
 		protected override void Read(IDataReader dataReader, SqlExtendedPropertyModel model) {
 			base.Read(dataReader, model);
-			var queueName = dataReader.GetString(dataReader.GetOrdinal("queue_name"));
+			var queueName = dataReader.IsDBNull(dataReader.GetOrdinal("queue_name")) ? null : dataReader.GetString(dataReader.GetOrdinal("queue_name"));
 			// The queue columns come from LEFT JOINs, so a notification without a matching queue
 			// leaves no queue reference.
 			if (!string.IsNullOrEmpty(queueName))

@@ -23,7 +23,7 @@ namespace o9CP
         protected override void Read(IDataReader reader, SqlExtendedPropertyModel property)
         {
             base.Read(reader, property);
-            string queueName = reader.GetString(reader.GetOrdinal("queue_name"));
+            string queueName = reader.IsDBNull(reader.GetOrdinal("queue_name")) ? null : reader.GetString(reader.GetOrdinal("queue_name"));
             // The schema is read only when a queue name is present, because the two columns come
             // from the same join.
             if (!string.IsNullOrEmpty(queueName))
