@@ -36,7 +36,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer.DbInfo.Readers
 FROM sys.check_constraints AS c WITH(NOLOCK)
   INNER JOIN sys.table_types AS o WITH(NOLOCK) ON c.parent_object_id = o.type_table_object_id
   INNER JOIN sys.schemas AS schemas WITH(NOLOCK) ON o.schema_id = schemas.schema_id
-  INNER JOIN sys.columns AS cols WITH (NOLOCK) ON cols.column_id = c.parent_column_id AND cols.object_id = c.parent_object_id
+  LEFT JOIN sys.columns AS cols WITH (NOLOCK) ON cols.column_id = c.parent_column_id AND cols.object_id = c.parent_object_id
 #if(is_2012&&!is_azure)#
   LEFT JOIN sys.filetable_system_defined_objects fsd WITH (NOLOCK) ON fsd.parent_object_id = c.parent_object_id AND fsd.object_id = c.object_id
 #endif#
