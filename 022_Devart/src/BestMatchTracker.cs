@@ -47,8 +47,8 @@ class BestMatchTracker
     }
 
     /// <summary>
-    /// false clears only the current candidate. true also drops the best type and score. Neither
-    /// resets the best or current index.
+    /// false clears only the current candidate. true also drops the best type, score and index.
+    /// Neither resets the current index.
     /// </summary>
     public void Reset(bool alltoo)
     {
@@ -58,6 +58,7 @@ class BestMatchTracker
         {
             _type = MatchType.None;
             _score = 0;
+            _bestIndex = -1;
         }
     }
 
