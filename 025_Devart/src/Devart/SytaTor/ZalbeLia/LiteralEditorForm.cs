@@ -46,7 +46,7 @@ namespace Devart.SytaTor.ZalbeLia {
 		}
 
 		public string LiteralId {
-			get { return edName.Text; }
+			get { return edName.Text.Trim(); }
 		}
 
 		public string LiteralTooltip {
@@ -71,7 +71,7 @@ namespace Devart.SytaTor.ZalbeLia {
 		}
 
 		private void btOk_Click(object sender, EventArgs e) {
-			// The checks run on the trimmed name. LiteralId still returns the text as typed.
+			// The checks run on the trimmed name, the one LiteralId returns.
 			string macroses = edName.Text.Trim();
 
 			if(String.IsNullOrEmpty(macroses)) {

@@ -43,7 +43,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public string LiteralId
 		{
-			get { return txtName.Text; }
+			get { return txtName.Text.Trim(); }
 		}
 
 		public string LiteralTooltip
@@ -77,8 +77,7 @@ namespace Devart.SytaTor.ZalbeLia
 		
 		private void OnOKButtonClick(object sender, EventArgs args)
 		{
-			// Only the trimmed name is checked, but LiteralId returns the untrimmed text, so
-			// callers may see surrounding spaces.
+			// The trimmed name is checked, the one LiteralId returns.
 			string id = txtName.Text.Trim();
 
 			if (string.IsNullOrEmpty(id))
