@@ -235,7 +235,7 @@ namespace gp
                 stringsNode = new FileServiceResultNode( GlossaryRes.Strings, null, Hoi.String );
             }
 
-            if ( options.LookInStrings )
+            if ( options.LookInComments )
             {
                 commentsNode = new FileServiceResultNode( GlossaryRes.Comments, null, Hoi.String );
             }
