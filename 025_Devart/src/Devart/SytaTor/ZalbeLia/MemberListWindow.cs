@@ -360,10 +360,10 @@ namespace Devart.SytaTor.ZalbeLia
 
 				lbNotification.ForeColor = defForeColor;
 
-				// The text elements are used here without a null check. A null list or a missing
-				// key raises an exception, which is logged by the catch block and then thrown
-				// again.
-				selectedLine = (TextElement)(object)textElements["SelectedLine"];
+				// A missing key raises an exception, which is logged by the catch block and then
+				// thrown again.
+				if (textElements != null)
+					selectedLine = (TextElement)(object)textElements["SelectedLine"];
 
 				if (selectedLine != null)
 				{

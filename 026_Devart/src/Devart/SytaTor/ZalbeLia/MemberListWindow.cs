@@ -331,9 +331,9 @@ namespace Devart.SytaTor.ZalbeLia
 
 				lbNotification.ForeColor = boxForeColor;
 
-				// textElements is indexed without a null check. If it is null, the catch below
-				// traces the state and rethrows.
-				selectedLine = (TextElement) textElements["SelectedLine"];
+				if( textElements != null ) {
+					selectedLine = (TextElement) textElements["SelectedLine"];
+				}
 				if( selectedLine != null ) {
 					this.lbSuggestionBox.SelectionSolidColor = selectedLine.BackColor;
 					this.lbSuggestionBox.SelectionBorderColor = selectedLine.BackColor;
