@@ -69,6 +69,7 @@ namespace Devart.SytaTor.ZalbeLia {
                 g.DrawPath(pen, path);
             } finally {
                 g.SmoothingMode = oldMode;
+                path.Dispose();
             }
         }
 
@@ -81,6 +82,7 @@ namespace Devart.SytaTor.ZalbeLia {
                 g.FillPath(brush, path);
             } finally {
                 g.SmoothingMode = oldMode;
+                path.Dispose();
             }
         }
 
