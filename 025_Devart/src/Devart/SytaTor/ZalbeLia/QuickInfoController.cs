@@ -230,8 +230,8 @@ namespace Devart.SytaTor.ZalbeLia
 
 		/// <summary>
 		/// True when the text point lies inside the current syntax element. On one line the end
-		/// column is inclusive; across lines the bounding rectangle is used, so columns beyond
-		/// end.X on middle lines count as outside. Throws if currentContext is null.
+		/// column is inclusive; across lines the first line counts from the start column, the
+		/// last up to the end column. Throws if currentContext is null.
 		/// </summary>
 		private bool CheckPoint(Point point)
 		{
@@ -244,8 +244,9 @@ namespace Devart.SytaTor.ZalbeLia
 				{
 					return (point.Y == start.Y) && (point.X >= start.X) && (point.X <= end.X);
 				}
-				var r = new Rectangle(start, new Size(end.X - start.X, end.Y - start.Y));
-				return r.Contains(point);
+				return (point.Y >= start.Y) && (point.Y <= end.Y)
+					&& (point.Y > start.Y || point.X >= start.X)
+					&& (point.Y < end.Y || point.X <= end.X);
 			}
 			return false;
 		}

@@ -251,16 +251,18 @@ namespace Devart.SytaTor.ZalbeLia
 				Point startPos = syntaxContext.Start;
 				Point endPos = syntaxContext.End;
 				// On a single line the end column counts as inside, so the caret just after the
-				// name keeps the tooltip. Over several lines the span is treated as a rectangle,
-				// e.g. start (4,2) to end (10,5) accepts (6,3) but rejects (2,3).
+				// name keeps the tooltip. Over several lines the first line counts from the start
+				// column and the last up to the end column, e.g. start (4,2) to end (10,5) accepts
+				// (2,3) and (8,5) but rejects (2,2) and (12,5).
 				if (startPos.Y == endPos.Y)
 				{
 					return pos.Y == startPos.Y && pos.X >= startPos.X && pos.X <= endPos.X;							
 				}
 				else
 				{
-					Rectangle displayRect = new Rectangle(startPos, new Size(endPos.X - startPos.X, endPos.Y - startPos.Y));
-					return displayRect.Contains(pos);
+					return pos.Y >= startPos.Y && pos.Y <= endPos.Y
+						&& (pos.Y > startPos.Y || pos.X >= startPos.X)
+						&& (pos.Y < endPos.Y || pos.X <= endPos.X);
 				}
 			}
 			return false;
