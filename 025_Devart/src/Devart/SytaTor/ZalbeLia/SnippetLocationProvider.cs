@@ -40,9 +40,10 @@ namespace Devart.SytaTor.ZalbeLia
                 if (subKey == null)
                 {
                     CreateUserLocation();
-                    // Retries after creating the key; if creation keeps failing and the key never
-                    // appears, this recursion does not end.
-                    SetUserLocation(location);
+                    // Retries once after creating the key; if the key still cannot be opened, the
+                    // path is not stored.
+                    using (RegistryKey retryKey = OpenRegistrySubKey(writable: true))
+                        retryKey?.SetValue("DirectoryPath", location);
                 }
                 else
                 {

@@ -43,12 +43,13 @@ namespace Devart.SytaTor.ZalbeLia
         {
             using (var providerKey = ProviderRegistryKey(true))
             {
-                // When the key is missing it is created first and the write is retried. If InitKey
-                // fails, the key is still missing and the retry repeats.
+                // When the key is missing it is created first and the write is retried once. If
+                // InitKey fails, the key is still missing and the path is not stored.
                 if (providerKey == null)
                 {
                     InitKey();
-                    SavePath(value);
+                    using (var retryKey = ProviderRegistryKey(true))
+                        retryKey?.SetValue("DirectoryPath", value);
                     return;
                 }
                 providerKey.SetValue("DirectoryPath", value);
