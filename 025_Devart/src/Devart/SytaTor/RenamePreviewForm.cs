@@ -344,9 +344,13 @@ namespace Devart.SytaTor
 				{
 					ITextMarker alreadyAddedTextMarker = null;
 					// Consecutive items with the same span share one occurrence. Only the first is
-					// replaced and marked, otherwise the same text would be replaced twice.
+					// replaced and marked, the others take its marker, otherwise the same text would
+					// be replaced twice.
 					if (prevResult != null && prevResult.Address.TextSpan == result.Address.TextSpan) // for rename ops
+					{
 						alreadyAddedTextMarker = prevResult.TextMarker;
+						result.TextMarker = alreadyAddedTextMarker;
+					}
 					prevResult = result;
 					if (alreadyAddedTextMarker == null)
 						UpdateMarkerAndTextForResult(result, false, true);
