@@ -366,12 +366,15 @@ namespace Devart.SytaTor.ZalbeLia
       if (internalRowIndex >= 0 && internalRowIndex < rows.Count && predicate != null)
       {
         TreeTableRow parent = rows[internalRowIndex];
+        int level = GetParentTable(parent).Level;
 
         for (int i = internalRowIndex + 1; i < rows.Count; i++)
         {
-          // Scanning stops at the first row that is not a direct child, or when the predicate
-          // returns false. Expanded grandchildren end it early.
-          if (rows[i].ParentRow != parent || !predicate(i))
+          // Scanning stops at the first row past the parent's block, or when the predicate
+          // returns false. Rows of expanded grandchildren are skipped.
+          if (GetParentTable(rows[i]).Level <= level)
+            break;
+          if (rows[i].ParentRow == parent && !predicate(i))
             break;
         }
       }
@@ -541,7 +544,7 @@ namespace Devart.SytaTor.ZalbeLia
           }
         }
 
-        this.Invalidate();
+        UpdateExpandedTableMetrics(internalRowIndex);
       }
     }
 
@@ -1836,7 +1839,7 @@ namespace Devart.SytaTor.ZalbeLia
             for (int j = 0; j < table.Columns.Count; j++)
             {
               TreeTableColumn col = table.Columns[j];
-              col.ActualPosition += columnDX * strechWidth;
+              col.ActualPosition = CalculateColumnPosition(table, j);
 
               if (col.SizeType == ColumnSizeType.Sparse)
               {
@@ -1979,7 +1982,7 @@ namespace Devart.SytaTor.ZalbeLia
           else if (row.ParentRow != null)
           {
             // go to parent
-            int parentRowIndex = this.selectedIndex - row.Index;
+            int parentRowIndex = this.selectedIndex - 1;
 
             for (; parentRowIndex >= 0; parentRowIndex--)
             {
