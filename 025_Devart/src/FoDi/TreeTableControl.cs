@@ -687,10 +687,11 @@ namespace FoDi
 				return;
 			}
 			TreeTableRow parent = visibleRows[index];
+			int level = GetTable(parent).poMw;
 			for (int i = index + 1; i < visibleRows.Count; i++)
 			{
 				TreeTableRow child = visibleRows[i];
-				if (child.ParentRow != parent || !predicate(i))
+				if (GetTable(child).poMw <= level || (child.ParentRow == parent && !predicate(i)))
 				{
 					break;
 				}
@@ -855,7 +856,7 @@ namespace FoDi
 						SetCurrentRow(currentRow - removedCount, RowChangeMode.Move, false);
 					}
 				}
-				Invalidate();
+				RefreshAfterExpand(index);
 			}
 		}
 
@@ -1983,7 +1984,7 @@ namespace FoDi
 				for (int j = 0; j < table.Columns.Count; j++)
 				{
 					TreeTableColumn column = table.Columns[j];
-					column.koXr(column.yoXt() + stretchedCount * extraWidth);
+					column.koXr(CalculateColumnLeft(table, j));
 					if (column.SizeType == ColumnSizeType.Sparse)
 					{
 						column.NoXp(column.roXQ() + extraWidth);
@@ -2122,10 +2123,9 @@ namespace FoDi
 					}
 					else if (row.ParentRow != null)
 					{
-						// Row.Index is the row's position among its siblings, so scanning up
-						// starts no lower than the first sibling's position. It then walks back
-						// until it reaches the parent.
-						int parentIndex = currentRow - row.Index;
+						// The parent lies somewhere before the row, so scanning walks back from
+						// the previous row until it reaches the parent.
+						int parentIndex = currentRow - 1;
 						while (parentIndex >= 0 && visibleRows[parentIndex] != row.ParentRow)
 						{
 							parentIndex--;
