@@ -118,9 +118,8 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
                 return false;
             }
 
-            // Searches backward for the parent row, starting at the row's index within its parent.
-            // It can end at -1, which CoerceRowIndex clamps.
-            int i = selectedIndex - row.Index;
+            // Searches backward for the parent row, starting at the row before this one.
+            int i = selectedIndex - 1;
             for (; i >= 0 && dataController.GetRow(i) != row.ParentRow; i--)
             {
             }
