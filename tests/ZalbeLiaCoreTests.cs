@@ -116,5 +116,94 @@ namespace Tests
       Assert.Empty(group.ExcludeNames);
       Assert.Equal(new[] { "tbl" }, group.ExcludeNamePrefixes.ToArray());
     }
+
+    // The snippet folder the code snippet service sets (SetRootPath) on the SQL Server provider: with the shell's
+    // registry key missing the path can't be stored and the setter gives up (it called itself without end); once the
+    // key is there, the provider's key is made and the path read back.
+    [Fact]
+    public void ASnippetFolderIsStoredOnceTheShellsKeyIsThere()
+    {
+      string root = @"Software\StudioTests-" + Guid.NewGuid().ToString("N");
+      var shell = new Mock<IShell> { DefaultValue = DefaultValue.Mock };
+      shell.Setup(s => s.GetRegistryRoot(It.IsAny<Microsoft.Win32.RegistryHive>())).Returns(root);
+      shell.Setup(s => s.ProductInfo.GetString(It.IsAny<ProductInfoString>())).Returns("Studio");
+      Guid[] ids = { typeof(IShell).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
+      try
+      {
+        ServiceManager.AddService(ids[0], shell.Object);
+        var provider = (ISnippetLocationProvider)Activator.CreateInstance(typeof(ISnippetLocationProvider).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.SqlSnippetLocationProvider", true), true);
+        provider.Path = "/tmp/snippets";
+        Assert.Null(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(root));
+
+        Microsoft.Win32.Registry.CurrentUser.CreateSubKey(root).Dispose();
+        provider.Path = "/tmp/snippets";
+        Assert.Equal("/tmp/snippets", provider.Path);
+      }
+      finally
+      {
+        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(root, false);
+        ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
+    // The brace pair marked as the caret moves (022's highlight controller): once brace matching is turned off in the
+    // text options, the next caret move takes the pair's marks away (it was skipped while highlighting was off, and
+    // the marks stayed).
+    [Fact]
+    public void TurningBraceMatchingOffClearsThePairsMarksAtTheNextCaretMove()
+    {
+      bool bracketMatching = true;
+      var text = new Mock<IOptionGroup>();
+      text.Setup(g => g.GetValue<bool>("BracketMatching")).Returns(() => bracketMatching);
+      text.Setup(g => g.GetValue("FontColorsOptions")).Returns(new SortedList<string, Devart.Shell.Common.ColoredElement>
+      {
+        { "BraceMatching", new Devart.Shell.Common.ColoredElement(Color.Black, Color.LightBlue, "BraceMatching") },
+        { "HighlightReferences", new Devart.Shell.Common.ColoredElement(Color.Black, Color.LightGray, "HighlightReferences") },
+      });
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new ZalbeLiaOptionGroup(new Mock<IIocContainer>().Object));
+      options.Setup(o => o.GetOptionGroup("Text")).Returns(text.Object);
+      Guid[] ids = { typeof(IOptionService).GUID, typeof(IFeaturesService).GUID, typeof(IVisualStyleService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(ids);
+      try
+      {
+        ServiceManager.AddService(ids[0], options.Object);
+        ServiceManager.AddService(ids[1], new Mock<IFeaturesService>().Object);
+        ServiceManager.AddService(ids[2], new Mock<IVisualStyleService>().Object);
+        var container = new Mock<IIocContainer>();
+        container.Setup(c => c.Resolve<ISyntaxSchema>(It.IsAny<object[]>())).Returns(new Mock<ISyntaxSchema>().Object);
+        var host = new Mock<IZalbeLiaWindowHost>();
+        var highlighter = new Highlighter(host.Object);
+        host.Setup(h => h.TextHighlighter).Returns(highlighter);
+        host.Setup(h => h.CaretPosition).Returns(new Point(14, 0));
+        var hostManager = new Mock<IHostManager>();
+        var controller = new Devart.SytaTor.ZalbeLia.Highlight.HighlightController(container.Object, host.Object, hostManager.Object);
+        // SELECT (1 + 2) with the caret after ): the pair's marks
+        foreach (int column in new[] { 7, 13 })
+          highlighter.AddMarker((IHighlightTextMarker)Activator.CreateInstance(typeof(IHostManager).Assembly.GetType("Devart.SytaTor.ZalbeLia.Highlight.SpanHighlightMarker", true),
+            "HighlightSyntaxMarker", new TextSpan(new Point(column, 0), new Point(column + 1, 0)), Color.LightBlue));
+
+        bracketMatching = false;
+        options.Raise(o => o.OptionsChanged += null, new OptionsChangedEventArgs("Text", text.Object));
+        host.Setup(h => h.CaretPosition).Returns(new Point(6, 0));
+        controller.ProcessEvent(new CaretPosChangedZalbeLiaArgs("CaretPositionChanged", new Point(6, 0), false));
+
+        Assert.Empty(highlighter.GetMarkers("HighlightSyntaxMarker"));
+        controller.Dispose();
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, previous);
+      }
+    }
+
+    private class Highlighter : TextHighlighterBase
+    {
+      public Highlighter(IZalbeLiaWindowHost host) : base(host) { }
+      protected override void UpdateUI() { }
+      protected override bool TextToWindow(Point textPoint, out Point clientPoint) { clientPoint = textPoint; return true; }
+      protected override bool IsMarkerVisible(IHighlightTextMarker marker, Rectangle textRect) { return true; }
+    }
   }
 }
