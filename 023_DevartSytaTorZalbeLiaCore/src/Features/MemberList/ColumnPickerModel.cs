@@ -163,7 +163,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 		private LocalOwners GetLocalOwners()
 		{
 			LocalOwners result = null;
-			if ((localOwners != null) || (addedOwners.Count > 0))
+			if (localOwners != null)
 			{
 				result = localOwners.Clone() as LocalOwners;
 				for (int i = 0; (i < addedOwners.Count); i++)
@@ -225,7 +225,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 			ColumnDeclarationInfo result = null;
 			// Tables already in the statement are not added again, and each new table is generated
 			// only once however many of its columns are picked.
-			if ((parent != null) && (!localOwners.Contains(parent)))
+			if ((parent != null) && (localOwners == null || !localOwners.Contains(parent)))
 			{
 				result = addedOwners.Find(info => info.Parent == parent);
 				if (result == null)
