@@ -53,6 +53,9 @@ namespace Devart.SytaTor.ZalbeLia
 			{
 				if (innerEnumerator != null)
 					innerEnumerator.Dispose();
+				if (rootKey != null)
+					rootKey.Close();
+				rootKey = null;
 			}
 
 			object System.Collections.IEnumerator.Current
@@ -76,17 +79,15 @@ namespace Devart.SytaTor.ZalbeLia
 				if (subKeys.IsNullOrEmpty())
 				{
 					// When writing is needed and the user hive has no entries, the machine branch
-					// is copied to the user hive and the lookup repeats. If the copy fails, the
-					// sequence stays empty instead of falling back to the read-only machine keys.
+					// is copied to the user hive and the user keys are read once more. If the copy
+					// fails, the sequence stays empty instead of falling back to the read-only
+					// machine keys.
 					if (isSubKeyWritable)
 					{
 						try
 						{
 							CreateUserBranch();
-							// After a successful copy, the retry finds user sub keys, so it does
-							// not recurse again.
-							Reset();
-							return;
+							subKeys = GetSubKeys(Registry.CurrentUser, RegistryHive.CurrentUser);
 						}
 						catch (ArgumentException ex)
 						{
@@ -111,6 +112,8 @@ namespace Devart.SytaTor.ZalbeLia
 			private string[] GetSubKeys(RegistryKey key, RegistryHive hive)
 			{
 				// Also sets rootKey, which Current later uses to open each sub key.
+				if (rootKey != null)
+					rootKey.Close();
 				rootKey = key.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(hive) + @"\" + CodeSnippetsKey, false);
 				if (rootKey != null)
 					return rootKey.GetSubKeyNames();
@@ -121,11 +124,18 @@ namespace Devart.SytaTor.ZalbeLia
 			{
 				RegistryKey keyUser = Registry.CurrentUser.CreateSubKey(GetKeyName(RegistryHive.CurrentUser)); ;
 				RegistryKey keyMachine = Registry.LocalMachine.OpenSubKey(GetKeyName(RegistryHive.LocalMachine));
-				// A missing machine branch leaves keyMachine null, and this call then fails with
-				// an exception outside the ArgumentException and SecurityException handlers.
-				Shell.Common.Utils.RegUtils.CloneBranch(keyMachine, keyUser);
-				keyMachine.Close();
-				keyUser.Close();
+				// A missing machine branch leaves the user branch empty.
+				try
+				{
+					if (keyMachine != null)
+						Shell.Common.Utils.RegUtils.CloneBranch(keyMachine, keyUser);
+				}
+				finally
+				{
+					if (keyMachine != null)
+						keyMachine.Close();
+					keyUser.Close();
+				}
 			}
 		}
 
@@ -186,8 +196,9 @@ namespace Devart.SytaTor.ZalbeLia
 						{
 							// An invalid ProviderId string makes the Guid constructor throw. The
 							// finally block still closes the key, but the exception leaves the
-							// loading loop.
-							Guid providerId = new Guid(registryKey.GetValue(ProviderIdKey, string.Empty).ToString());
+							// loading loop. A missing one is an empty id, skipped below.
+							string providerIdText = registryKey.GetValue(ProviderIdKey, string.Empty).ToString();
+							Guid providerId = providerIdText.Length == 0 ? Guid.Empty : new Guid(providerIdText);
 							string path = registryKey.GetValue(DirectoryPathKey, string.Empty).ToString();
 
 							if (string.IsNullOrEmpty(path) || providerId == Guid.Empty)
@@ -284,8 +295,8 @@ namespace Devart.SytaTor.ZalbeLia
 						{
 							// Every registry entry with a matching id gets the path, including
 							// duplicates.
-							Guid providerId = new Guid(registryKey.GetValue(ProviderIdKey, string.Empty).ToString());
-							if (providerId != theProvderId)
+							string providerIdText = registryKey.GetValue(ProviderIdKey, string.Empty).ToString();
+							if (providerIdText.Length == 0 || new Guid(providerIdText) != theProvderId)
 								continue;
 
 							registryKey.SetValue(DirectoryPathKey, path);
