@@ -320,7 +320,7 @@ namespace Devart.SytaTor.ZalbeLia
 			// NotSupportedException before the helper was created.
 			if (previewEditor.Source == null)
 				this.UpdatePreviewLanguage();
-			if (adapterHelper.Adapter != null)
+			if (adapterHelper != null && adapterHelper.Adapter != null)
 				adapterHelper.Adapter.InsertSnippet(snippet);
 		}
 
@@ -404,10 +404,8 @@ namespace Devart.SytaTor.ZalbeLia
 				return;
 			}
 
-			// Refresh and New Folder are only ever enabled here, never disabled, once a root
-			// collection exists.
-			if (CurrentHierarchy.RootSnippetCollection.Exists)
-				btRefresh.Enabled = btNewFolder.Enabled = true;
+			// Refresh and New Folder are enabled only while a root collection exists.
+			btRefresh.Enabled = btNewFolder.Enabled = CurrentHierarchy.RootSnippetCollection.Exists;
 			btDelete.Enabled = hierarchyControl.SelectedNodes.Count > 0;
 			btPreview.Down = !splitContainer.Collapsed;
 		}
