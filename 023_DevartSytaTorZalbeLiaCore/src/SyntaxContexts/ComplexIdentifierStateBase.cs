@@ -186,7 +186,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
                 // Two dots in a row, or a dot with no preceding word, add an empty placeholder so
                 // the chain keeps one slot per name part, e.g. "a..b" yields a, empty, b.
                 if (lastMemberAccess != MemberModifier.None || CheckPreviousToken(currentToken))
-                    tokens.Add(new Tuple<IToken, MemberModifier>(new RelativeNullToken(currentToken.Start), lastMemberAccess));
+                    tokens.Add(new Tuple<IToken, MemberModifier>(new RelativeNullToken(currentToken.Start), currentMemberAccess));
             } 
             else 
             {
