@@ -528,7 +528,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		private List<ResolveMatchNode> ExtractEnds(ResolveMatchNode rootNode, bool validEndsOnly)
 		{
 			List<ResolveMatchNode> ends = new List<ResolveMatchNode>();
-			if (rootNode.Children != null)
+			if (rootNode?.Children != null)
 			{
 				foreach (ResolveMatchNode node in rootNode.Children)
 				{
