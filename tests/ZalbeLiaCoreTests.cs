@@ -80,6 +80,17 @@ namespace Tests
     }
 
     [Fact]
+    public void ALeadingDotStandsForAnEmptyPartThatTheDotFollows()
+    {
+      // .t| : the part left out before the dot is empty, and the dot that follows it marks it as an owner
+      var state = Read((DotType, ".", 0, RelativePosition.BeforeToken),
+        (IdentifierType, "t", 1, RelativePosition.OnTokenEnd));
+      Assert.Equal(2, state.Tokens.Count);
+      Assert.Equal(MemberModifier.Expression, state.Tokens[0].Item2);
+      Assert.Equal("t", state.LastToken.Text);
+    }
+
+    [Fact]
     public void FunctionPlaceHidesOneWordFunctionKeywordsOnly()
     {
       var container = new Mock<IIocContainer>();
