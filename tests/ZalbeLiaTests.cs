@@ -147,6 +147,39 @@ namespace Tests
       Assert.IsType<int>(group.GetValue("CodeSnippetsSplitterDistanceRatio"));
     }
 
+    // The snippet service (025) reads the snippet folders registered under CodeSnippets: a key without a ProviderId
+    // is passed over (its empty id stopped the service's start), and Snippet Manager's new root folder is written to
+    // the user's keys where the machine has no CodeSnippets key to copy them from (a null key was closed).
+    [Fact]
+    public void SnippetKeysWithoutAProviderOrAMachineBranchAreNoError()
+    {
+      const string root = @"Software\Devart\Snippet service test";
+      Guid[] replaced = { typeof(IShell).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(replaced);
+      var shell = new Mock<IShell>();
+      shell.Setup(s => s.GetRegistryRoot(It.IsAny<Microsoft.Win32.RegistryHive>()))
+        .Returns<Microsoft.Win32.RegistryHive>(hive => hive == Microsoft.Win32.RegistryHive.CurrentUser ? root : root + @"\none");
+      ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
+      Type service = typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.CodeSnippetService", true);
+      try
+      {
+        using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(root + @"\CodeSnippets\folder"))
+          key.SetValue("DirectoryPath", "snippets");
+        object snippets = Activator.CreateInstance(service, true);
+        Assert.Empty((System.Collections.ICollection)service.GetProperty("Hierarchies").GetValue(snippets));
+
+        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(root + @"\CodeSnippets");
+        service.GetMethod("SetRootPath").Invoke(snippets, new object[] { Guid.NewGuid(), "snippets" });
+        using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(root + @"\CodeSnippets"))
+          Assert.Empty(key.GetSubKeyNames());
+      }
+      finally
+      {
+        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(root, false);
+        ServiceRegistrations.Restore(replaced, saved);
+      }
+    }
+
     // Insert Snippet: 022's snippet controller takes the buffer version when its session begins, inserts, and
     // then reads its field offsets (of the text after its insert) at that version; a read at a version the
     // text has not reached is refused ("The source has changed" came after every insert).
