@@ -81,9 +81,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
           return item;
         }
 
-        // k is incremented here and stays incremented, so a later sibling in the same list is
-        // compared against the next name, not the original one.
-        result = GetDefinition(item, currentNames, ++k);
+        // Each matching sibling is searched one level down; later matches overwrite the result.
+        result = GetDefinition(item, currentNames, k + 1);
         if (result != null)
         {
           continue;
@@ -92,9 +91,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
         var reference = item as IDeclarationReference;
         if (reference != null && reference.State == ReferenceState.Resolved)
         {
-          // When members give no match, a resolved reference is followed into its target with the
-          // same index.
-          result = GetDefinition(reference.ReferencedDeclaration, currentNames, k);
+          // When members give no match, a resolved reference is followed into its target at the
+          // same next level.
+          result = GetDefinition(reference.ReferencedDeclaration, currentNames, k + 1);
         }
       }
       return result;
