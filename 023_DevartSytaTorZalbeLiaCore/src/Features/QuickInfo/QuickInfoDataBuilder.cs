@@ -92,11 +92,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
         private QuickInfoViewModel BuildData(IDeclaration declaration, Point c)
         {
             // A mapped object is shown as the declaration it refers to, so the tooltip describes
-            // the target rather than the mapping. The loop ends only when it reaches a declaration
-            // whose type is not a mapped object.
+            // the target rather than the mapping. The loop ends when it reaches a declaration whose
+            // type is not a mapped object, or a mapping whose target did not resolve (no tooltip).
             if ((declaration.Type & DeclarationType.MappedObjects) != 0)
             {
                 var reference = (IDeclarationReference)declaration;
+                if (reference.ReferencedDeclaration == null)
+                {
+                    return null;
+                }
                 return BuildData(reference.ReferencedDeclaration, c);
             }
             // Every declaration that reaches here must also be a completion item, or this cast
