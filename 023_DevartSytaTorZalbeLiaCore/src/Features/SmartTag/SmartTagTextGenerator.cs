@@ -293,7 +293,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 					foreach (var item in primaryKey.Columns)
 					{
 						// Key columns are matched by exact name; key columns not among the
-						// declarations are skipped. If none match, WHERE is left empty.
+						// declarations are skipped. If none match, the placeholder is kept.
 						var d = declarations.FirstOrDefault(candidate => candidate.Name == item);
 						if (d != null)
 						{
@@ -309,7 +309,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 							builder1.AppendFormat("{0} = {1}", name, value);
 						}
 					}
-					dependent = builder1.ToString();
+					if (builder1.Length > 0)
+						dependent = builder1.ToString();
 				}
 			}
 
