@@ -126,6 +126,7 @@ namespace Devart.SytaTor.ZalbeLia {
 			}
 
 			ObjectPainter.DrawObject(ei.Cache, SkinElementPainter.Default, ei);
+			ei.Cache.Dispose();
 		}
 
 		public override bool KeyDown(Keys keyData, TreeCellArgs cellArgs) {

@@ -132,6 +132,7 @@ namespace Devart.SytaTor.ZalbeLia
             // the reverse of the strip order.
             info.ImageIndex = expanded ? 1 : 0;
             ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+            info.Cache.Dispose();
         }
 
         public override void Draw(DrawCellArgs args)
