@@ -20,11 +20,14 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features
 
 		private DefaultNameMap(DefaultNameMap oldNameMap)
 		{
-			// The SortedList copy shares the List<string> values, so Add on a clone changes the
-			// same default-owner lists as the source.
+			// Each default-owner list is copied too, so Add on a clone leaves the source unchanged.
 			_currentOwners = new SortedList<BitSet, string>(oldNameMap._currentOwners);
 			if (oldNameMap._defaultOwners != null)
+			{
 				_defaultOwners = new SortedList<BitSet, List<string>>(oldNameMap._defaultOwners);
+				foreach (var pair in oldNameMap._defaultOwners)
+					_defaultOwners[pair.Key] = new List<string>(pair.Value);
+			}
 
 			if (oldNameMap._nameConverter != null)
 				this._nameConverter = oldNameMap._nameConverter;
