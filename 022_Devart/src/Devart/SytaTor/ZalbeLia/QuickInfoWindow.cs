@@ -378,11 +378,12 @@ namespace Devart.SytaTor.ZalbeLia
                 foreColor = regularText.ForeColor;
             }
 
-            // A transparent editor background falls back to the skin's control color. The
-            // brightness variants below would be meaningless against a transparent color.
+            // A transparent editor background falls back to the skin's control color, or to the
+            // window's own without a style service. The brightness variants below would be
+            // meaningless against a transparent color.
             if (backColor == Color.Transparent)
             {
-                backColor = visualStyle.GetColor(SkinColors.Control);
+                backColor = visualStyle != null ? visualStyle.GetColor(SkinColors.Control) : this.BackColor;
             }
 
             var descriptionColor = backColor.ChangeBrightness(0.05f);
