@@ -60,11 +60,11 @@ namespace Devart.SytaTor.ZalbeLia
 		[Browsable(false)]
 		public bool IsRenamed { get { return renamed; } }
 		[Browsable(true)]
-		public string Description { get { return snippet.Description; } }
+		public string Description { get { return snippet?.Description; } }
 		[Browsable(true)]
-		public string Shortcut { get { return snippet.Shortcut; } }
+		public string Shortcut { get { return snippet?.Shortcut; } }
 		[Browsable(true)]
-		public string Title { get { return snippet.Title; } }
+		public string Title { get { return snippet?.Title; } }
 
 		[Browsable(false)]
 		public override String EditText 
