@@ -11,6 +11,8 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor.DeclarationRepository;
 using Moq;
 using Xunit;
 
@@ -215,6 +217,25 @@ namespace Tests
       protected override void UpdateUI() { }
       protected override bool TextToWindow(Point textPoint, out Point clientPoint) { clientPoint = textPoint; return true; }
       protected override bool IsMarkerVisible(IHighlightTextMarker marker, Rectangle textRect) { return true; }
+    }
+
+    [Fact]
+    public void TheOriginalOfATableIsFoundUnderTheSecondOfTwoSameNamedSchemas()
+    {
+      // Two schemas "dbo" in one scope; only the second holds the table "orders".
+      var first = new CompositeDeclaration("dbo", DeclarationType.Schema);
+      first.Members.Add(new CompositeDeclaration("customers", DeclarationType.Table) { Parent = first });
+      var second = new CompositeDeclaration("dbo", DeclarationType.Schema);
+      var orders = new CompositeDeclaration("orders", DeclarationType.Table) { Parent = second };
+      second.Members.Add(orders);
+      var scope = new Mock<IScope>();
+      scope.Setup(s => s.GetAllDeclarations()).Returns(new List<IDeclaration> { first, second });
+
+      // The known declaration is dbo.orders of another copy of the tree.
+      var known = new CompositeDeclaration("orders", DeclarationType.Table) { Parent = new CompositeDeclaration("dbo", DeclarationType.Schema) };
+      var found = new OriginalDeclarationSearchStrategy(known, new SearchStrategyParameters()).Search(new[] { scope.Object }, new IncompletesStorage(1));
+
+      Assert.Same(orders, found);
     }
   }
 }
