@@ -141,8 +141,8 @@ namespace UH
         }
 
         /// <summary>
-        /// Only the first of consecutive manual appends, or one on an empty chunk, records an
-        /// empty-name placeholder; later ones only keep the star flag set.
+        /// A manual append on an empty chunk, or one right after another manual append, records an
+        /// empty-name placeholder; one right after a name only sets the star flag.
         /// </summary>
         private void OnManualAppendName(object[] args)
         {
