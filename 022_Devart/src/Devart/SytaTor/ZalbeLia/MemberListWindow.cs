@@ -429,7 +429,7 @@ namespace Devart.SytaTor.ZalbeLia
 				}
 				if (color2 == Color.Transparent)
 				{
-					color2 = visualStyleService.GetColor(SkinColors.ToolTip);
+					color2 = visualStyleService != null ? visualStyleService.GetColor(SkinColors.ToolTip) : BackColor;
 				}
 				BackColor = (lbSuggestionBox.BackColor = (lbNotification.BackColor = color2.ChangeBrightness(0.05f)));
 				color = color2.ChangeBrightness(0.2f);

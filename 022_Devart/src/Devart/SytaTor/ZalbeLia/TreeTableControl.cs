@@ -964,7 +964,9 @@ namespace Devart.SytaTor.ZalbeLia
             _currentFilter = filter;
 
             // Filtering is skipped when the text has not changed, when no filter is set, or while
-            // updates are batched.
+            // updates are batched; a batch then rebuilds the rows at its end.
+            if (IsBatchMode() && _filter != null && originalFilter != _currentFilter)
+                _filtrationNeeded = true;
             if ((string.IsNullOrEmpty(originalFilter) && string.IsNullOrEmpty(_currentFilter)) || //empty filter or
                 originalFilter == _currentFilter || _filter == null || IsBatchMode()) return;
 
@@ -1514,10 +1516,11 @@ namespace Devart.SytaTor.ZalbeLia
                 _indent = _view.GetTablesIndent();
 
                 ColumnBorder lineBorders = ColumnBorder.Top | ColumnBorder.Bottom | ColumnBorder.Line;
+                _drawGrid = false;
                 for (int i = 0; i < _layoutInfo.Columns.Count; i++)
                 {
                     // Grid spacing is switched on if any main-table column has a horizontal
-                    // border. This flag is never reset to false here.
+                    // border.
                     if ((_layoutInfo.Columns[i].Border & lineBorders) != 0)
                     {
                         _drawGrid = true;

@@ -202,10 +202,9 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 
 		private void CreateRootNodes(IEnumerable<CodeRefactorItem> items)
 		{
-			// First() throws if there are no refactor items, so the search must have found at
-			// least the declaration.
+			// The declarations node takes its declaration type from the first item, if there is one.
 			declarationsNode = new DeclarationNode(string.Empty, null, RefactorNodeType.Declaration,
-				items.First().DeclarationType);
+				items.FirstOrDefault()?.DeclarationType);
 
 			if (options.LookInStrings)
 				stringsNode = new DeclarationNode(GlossaryRes.Strings, null, RefactorNodeType.Category);
