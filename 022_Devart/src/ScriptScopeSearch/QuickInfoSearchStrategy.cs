@@ -88,7 +88,7 @@ namespace ScriptScopeSearch
 						res.Add(cd as IDeclaration);
 					}
 				}
-				else
+				else if (pt != QuickInfoPromptType.AllColumns)
 				{
 					IDeclaration d = this.FindDeclForShowingInfo(gs.GetAllDeclarations(), incompletes);
 					if (d != null)
@@ -275,7 +275,7 @@ namespace ScriptScopeSearch
 				{
 					resultDeclChain.Insert(0, declaration);
 				}
-				else if (currStackDeclChain.Length > (resultDeclChain.Count - 1))
+				else if (resultDeclChain.Count > 0 && currStackDeclChain.Length > (resultDeclChain.Count - 1))
 				{
 					resultDeclChain.Insert(0, currStackDeclChain[resultDeclChain.Count - 1]);
 				}
