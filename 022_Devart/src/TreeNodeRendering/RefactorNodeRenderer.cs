@@ -51,7 +51,7 @@ namespace TreeNodeRendering
 
             string text = TruncateFirstLine(refactoringResultItem.MatchTextLine);
             int tabs = 0;
-            while (text[tabs] == ' ' || text[tabs] == '\t')
+            while (tabs < text.Length && (text[tabs] == ' ' || text[tabs] == '\t'))
                 tabs++;
             text = text.Trim();
             int index = refactoringResultItem.Address.TextSpan.Left - tabs;
@@ -70,6 +70,8 @@ namespace TreeNodeRendering
                 Region[] regions = e.MeasureCharacterRanges(text, d.NodeFont, g, textFormat);
                 RectangleF bounds = regions[0].GetBounds(e);
                 e.FillRectangle(highlightBrush, bounds);
+                foreach (Region region in regions)
+                    region.Dispose();
             }
             Brush brush = new SolidBrush(foreColor);
             try
