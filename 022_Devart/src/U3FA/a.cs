@@ -575,18 +575,18 @@ namespace U3FA
             if (item != null && groups.TryGetValue(item.GroupId, out hightlightItems))
             {
               // An item sitting at a sub-node start belongs to a child of the construct, so pairs
-              // are looked up from the parent node. The reassignment carries over to later items
-              // in the loop.
+              // are looked up from the parent node.
+              ICodeNode pairNode = node;
               if (item.Location == ItemLocation.SubNodeStart)
-                node = node.ParentNode;
+                pairNode = node.ParentNode;
               foreach (HighlightItem pairedItem in hightlightItems)
               {
                 bool flag = false;
                 if (pairedItem.Location == ItemLocation.NodeStart || pairedItem.Location == ItemLocation.NodeEnd)
-                  flag = TryAddTokenSpans(node, pairedItem, results);
-                else if (pairedItem.Location == ItemLocation.SubNodeStart && node.Children != null)
+                  flag = TryAddTokenSpans(pairNode, pairedItem, results);
+                else if (pairedItem.Location == ItemLocation.SubNodeStart && pairNode.Children != null)
                 {
-                  ICodeNode candidate = node.Children.FirstOrDefault(child => MatchesTokens(child, pairedItem));
+                  ICodeNode candidate = pairNode.Children.FirstOrDefault(child => MatchesTokens(child, pairedItem));
                   flag = TryAddTokenSpans(candidate, pairedItem, results);
                 }
                 if (!flag)
