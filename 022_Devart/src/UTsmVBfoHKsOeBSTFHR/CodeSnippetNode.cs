@@ -244,6 +244,7 @@ namespace UTsmVBfoHKsOeBSTFHR
                 snippet = null;
                 Path = null;
             }
+            NodeObject = snippet;
         }
         [global::System.Runtime.CompilerServices.MethodImpl ( global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
         public INode Clone ( INode parentNode, IHierarchy parentHierarchy )
