@@ -90,7 +90,7 @@ namespace ZalbeLiaSql2005.wpf
 
         /// <summary>
         /// Attach and detach must list the same handlers, or a removed host keeps the provider
-        /// alive and sending messages. SizeChanged is wired on both element and window.
+        /// alive and sending messages. SizeChanged is wired on both element and window, when there is a window.
         /// </summary>
         void ConnectHandlers(WpfWindowInfo info, bool connect)
         {
@@ -103,8 +103,11 @@ namespace ZalbeLiaSql2005.wpf
                 info.Element.PreviewMouseDown += PreviewMouseDown;
                 info.Element.PreviewMouseWheel += PreviewMouseWheel;
                 info.Element.SizeChanged += SizeChanged;
-                info.Window.LocationChanged += WindowLocationChanged;
-                info.Window.SizeChanged += SizeChanged;
+                if (info.Window != null)
+                {
+                    info.Window.LocationChanged += WindowLocationChanged;
+                    info.Window.SizeChanged += SizeChanged;
+                }
             }
             else
             {
@@ -115,8 +118,11 @@ namespace ZalbeLiaSql2005.wpf
                 info.Element.PreviewMouseDown -= PreviewMouseDown;
                 info.Element.PreviewMouseWheel -= PreviewMouseWheel;
                 info.Element.SizeChanged -= SizeChanged;
-                info.Window.LocationChanged -= WindowLocationChanged;
-                info.Window.SizeChanged -= SizeChanged;
+                if (info.Window != null)
+                {
+                    info.Window.LocationChanged -= WindowLocationChanged;
+                    info.Window.SizeChanged -= SizeChanged;
+                }
             }
         }
 
@@ -192,7 +198,7 @@ namespace ZalbeLiaSql2005.wpf
             IntPtr handle = ((System.Windows.Forms.IWin32Window)host.Host).Handle;
             var windowInfo = new WpfWindowInfo(handle, host, element, wnd);
             Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}",
-                    handle, wnd.Name, wnd.Title, element.Name, host.Host.GetHashCode(), element.GetHashCode());
+                    handle, wnd?.Name, wnd?.Title, element.Name, host.Host.GetHashCode(), element.GetHashCode());
 
             try
             {
@@ -208,7 +214,7 @@ namespace ZalbeLiaSql2005.wpf
                 // Rethrown with host details, as the dictionary error alone does not say which
                 // host was duplicated.
                 throw new ArgumentException(string.Format("Host already registered:\r\n  Host Handle - {0}\r\n  Window Name - {1}\r\n  Window Title - {2}\r\n  Element Name - {3}",
-                    handle, wnd.Name, wnd.Title, element.Name), innerException: ex);
+                    handle, wnd?.Name, wnd?.Title, element.Name), innerException: ex);
             }
         }
 
