@@ -66,6 +66,7 @@ namespace gp
 				skinElementInfo.ImageIndex += 8;
 			}
 			ObjectPainter.DrawObject(skinElementInfo.Cache, SkinElementPainter.Default, skinElementInfo);
+			skinElementInfo.Cache.Dispose();
 		}
 
 		public override TreeCellAction GetKeyAction(Keys keyData, CellArgs args)
