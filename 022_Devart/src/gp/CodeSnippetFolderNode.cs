@@ -120,9 +120,8 @@ namespace gp
 				foreach (var entryPath in Directory.EnumerateFileSystemEntries(this.Path, "*", SearchOption.TopDirectoryOnly))
 				{
 					var extension = System.IO.Path.GetExtension(entryPath);
-					// Any entry without an extension is treated as a directory; other extensions
-					// except .snippet are skipped.
-					if (string.IsNullOrEmpty(extension))
+					// Directories become folder nodes; files other than .snippet are skipped.
+					if (Directory.Exists(entryPath))
 					{
 						// for dir
 						var dir = new CodeSnippetFolderNode(entryPath, false) { ParentNode = this };
@@ -225,7 +224,7 @@ namespace gp
 			// Needs a CodeSnippetHierarchy above it; a detached node would fail here.
 			if (((CodeSnippetHierarchy)this.ParentHierarchy).SortDescending)
 			{
-				list = new List<INode>(InnerList.OfType<INode>().OrderByDescending<INode, INode>(n => n, new NodeComparer()));
+				list = new List<INode>(InnerList.OfType<INode>().OrderBy(n => n is CodeSnippetFolderNode ? 0 : 1).ThenByDescending<INode, INode>(n => n, new NodeComparer()));
 			}
 			else
 			{
