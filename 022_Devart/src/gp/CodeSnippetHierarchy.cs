@@ -416,7 +416,7 @@ namespace gp
 		private int MoveObject(INode targetNode, IFileSystemObject o, ref DragDropEffects effect)
 		{
 			INode sourceNode = (INode)o;
-			if (sourceNode is CodeSnippetFolderNode && sourceNode == sourceNode.ParentNode)
+			if (sourceNode is CodeSnippetFolderNode && sourceNode == this.dropTargetNode)
 			{
 				return 0;
 			}
