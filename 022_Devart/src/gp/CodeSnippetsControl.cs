@@ -93,6 +93,13 @@ namespace gp
 
 		private void AddLanguageSelector()
 		{
+			RepositoryItemComboBox existing = this.edChooseLanguage.Edit as RepositoryItemComboBox;
+			if (existing != null)
+			{
+				existing.Items.Clear();
+				existing.Items.AddRange(this.hierarchies);
+				return;
+			}
 			RepositoryItemComboBox repositoryItemComboBox = new RepositoryItemComboBox
 			{
 				TextEditStyle = TextEditStyles.DisableTextEditor
@@ -137,6 +144,7 @@ namespace gp
 			else
 			{
 				this.popupProvider.BDq(this);
+				this.edChooseLanguage.EditValueChanged -= this.edChooseLanguage_EditValueChanged;
 				if (this.hierarchies.Count > 1)
 				{
 					// TryGetService is used because the window service may already be gone while
@@ -397,10 +405,9 @@ namespace gp
 				this.btRefresh.Enabled = flag;
 				return;
 			}
-			if (this.CurrentHierarchy.vpz().Exists)
 			{
 				bool flag;
-				this.btRefresh.Enabled = (flag = (this.btNewFolder.Enabled = true));
+				this.btRefresh.Enabled = (flag = (this.btNewFolder.Enabled = this.CurrentHierarchy.vpz().Exists));
 				this.btRefresh.Enabled = flag;
 			}
 			this.btDelete.Enabled = (this.hierarchyControl.SelectedNodes.Count > 0);
@@ -447,6 +454,7 @@ namespace gp
 			{
 				this.AddLanguageSelector();
 				this.edChooseLanguage.EditValue = this.GetActiveHierarchy();
+				this.hierarchyControl.AddHierarchy(this.CurrentHierarchy);
 			}
 			else if (this.hierarchies.Count > 0)
 			{
