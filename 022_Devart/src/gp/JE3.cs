@@ -203,9 +203,15 @@ namespace gp
 
 		public void vEY(ModelItem node, int index)
 		{
-			// Collapsing removes exactly as many rows after the node as its child list holds;
-			// nested rows under expanded children are not counted here.
-			visibleNodes.RemoveRange(index + 1, node.xwZ().Count);
+			// Collapsing removes every row after the node that lies deeper than the node,
+			// including nested rows under expanded children.
+			int level = GetLevel(node);
+			int count = 0;
+			while (index + 1 + count < visibleNodes.Count && GetLevel(visibleNodes[index + 1 + count]) > level)
+			{
+				count++;
+			}
+			visibleNodes.RemoveRange(index + 1, count);
 		}
 
 		public bool REM(ModelItem node, int index)
@@ -526,12 +532,8 @@ namespace gp
 
 		private int Filter(IList<ModelItem> nodes)
 		{
-			if (nodes == rootNodes)
-			{
-				// The hidden counter is reset only on a full pass from the roots; a narrowing pass
-				// over the visible rows keeps adding to it.
-				hiddenCount = 0;
-			}
+			// The hidden counter is reset on every pass, since each pass recounts the hidden rows.
+			hiddenCount = 0;
 			visibleNodes = BuildVisibleNodes(nodes, out var indexToSelect);
 			return indexToSelect;
 		}
@@ -553,6 +555,10 @@ namespace gp
 
 		private IEnumerable<ICompletionItem> ToCompletionItems(DeclarationModelListResult listResult)
 		{
+			if (listResult == null)
+			{
+				yield break;
+			}
 			// An incomplete member list yields only the hint and none of the columns.
 			if (listResult.IncompleteInfo.IsIncomplete)
 			{
