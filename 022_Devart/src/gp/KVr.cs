@@ -814,6 +814,7 @@ namespace gp
                 // takes them off again when the last row is visible.
                 this.SetRowHeight(this.View.GetRowHeight() + 2);
                 this.tablesIndent = this.View.GetTablesIndent();
+                this.View.Invalidated -= new EventHandler(this.OnViewInvalidated);
                 this.View.Invalidated += new EventHandler(this.OnViewInvalidated);
             }
         }
@@ -885,7 +886,7 @@ namespace gp
                         {
                             break;
                         }
-                        right += context.IWW().rnQ();
+                        right += columns[k].rnQ();
                     }
                     // Selection is drawn once per row, from the first column that allows it to the
                     // table's right edge.
@@ -1020,7 +1021,7 @@ namespace gp
                     // A column widens only when the new width is larger, except that row 0 may
                     // also shrink it. The last non-empty column stretches to the table's right
                     // edge.
-                    if (j + 1 <= widths.Length || widths[j + 1] != 0)
+                    if (j + 1 >= widths.Length || widths[j + 1] != 0)
                     {
                         if (width > column.rnQ() || index == 0)
                         {
@@ -1470,6 +1471,7 @@ namespace gp
         {
             base.OnMouseLeave(e);
             this.hoveredCell = null;
+            this.hoveredResize = null;
             this.activeResize = null;
             base.Invalidate();
         }
