@@ -52,22 +52,25 @@ namespace gp
 			}
 
 			waitable.BeginWait();
+			var source = new CancellationTokenSource();
 			try
 			{
-				this.tokenSource = new CancellationTokenSource();
+				this.tokenSource = source;
 				// The using block and the finally both dispose the same source; disposing twice
 				// has no further effect.
-				using (var cancellationTokenSource = this.tokenSource)
+				using (var cancellationTokenSource = source)
 				{
-					await LoadAsync(this.tokenSource.Token);
+					await LoadAsync(source.Token);
 				}
 			}
 			finally
 			{
 				waitable.EndWait();
-				// The field is cleared so that a later Start is not blocked by a finished run.
-				this.tokenSource.Dispose();
-				this.tokenSource = null;
+				// The field is cleared, unless a later Start has replaced it, so that a later Start
+				// is not blocked by a finished run.
+				source.Dispose();
+				if (this.tokenSource == source)
+					this.tokenSource = null;
 			}
 		}
 
