@@ -291,13 +291,14 @@ internal class MemberListWindow : dUM
 		base.SetupVisualStyle(style);
 		// Takes the colours from the editor's "Code" font and colour entry. When that entry is
 		// absent, the window's own colours are kept.
-		ColoredElement value = ((SortedList<string, ColoredElement>)ServiceManager.Options.GetValue("Text", "FontColorsOptions"))?["Code"];
+		ColoredElement value = null;
+		((SortedList<string, ColoredElement>)ServiceManager.Options.GetValue("Text", "FontColorsOptions"))?.TryGetValue("Code", out value);
 		Color color = ((value == null) ? base.BackColor : value.BackColor);
 		// A transparent editor background cannot be brightened usefully, so the skin colour is
 		// used instead.
 		if (color == Color.Transparent)
 		{
-			color = style.GetColor(SkinColors.WindowText);
+			color = style.GetColor(SkinColors.Window);
 		}
 		// The list, notice and form share one background, 5% brighter than the editor's. The
 		// border is 20% brighter.
