@@ -152,7 +152,7 @@ namespace gp
 			Point? newStart = parameterInfo?.BracesRange.Start;
 			// Moving to another call, meaning a different brace start, restarts at the first
 			// overload.
-			if (previousStart != newStart)
+			if (previousStart != newStart || this.functionIndex >= (parameterInfo?.Functions?.Count ?? 0))
 			{
 				this.functionIndex = 0;
 			}
