@@ -56,6 +56,7 @@ namespace gp
 			// Image 1 is the collapsed look, image 0 the expanded one.
 			skinElementInfo.ImageIndex = (collapsed ? 1 : 0);
 			ObjectPainter.DrawObject(skinElementInfo.Cache, SkinElementPainter.Default, skinElementInfo);
+			skinElementInfo.Cache.Dispose();
 		}
 		#endregion
 	}
