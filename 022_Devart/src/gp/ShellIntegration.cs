@@ -288,6 +288,7 @@ namespace gp
 			if (hooksInstalled) {
 				keyboardHookHandle.Dispose();
 				transparencyTimer.Tick -= OnTransparencyTimerTick;
+				transparencyTimer.Dispose();
 			}
 		}
 		protected bool RaiseEvent(HostHookBase.HostEventEmitter a, Devart.SytaTor.ZalbeLiaEventArgs c)
