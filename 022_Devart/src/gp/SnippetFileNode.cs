@@ -302,7 +302,8 @@ namespace gp
         {
             return new SnippetFileNode(this)
             {
-                ParentNode = parent
+                ParentNode = parent,
+                ParentHierarchy = hierarchy
             };
         }
     }
