@@ -146,9 +146,8 @@ internal sealed class ErrorQuickInfoController : ControllerBase
 		{
 			foreach (IError item in errors)
 			{
-				// The line break is added for every error after the first, even skipped ones, so
-				// blank lines can appear.
-				if (stringBuilder.Length > 0)
+				// The line break is added before every shown error after the first.
+				if (stringBuilder.Length > 0 && !string.IsNullOrEmpty(zalbeLiaErrorsHost.GetErrorMarkerText(item)))
 				{
 					stringBuilder.AppendLine();
 				}
