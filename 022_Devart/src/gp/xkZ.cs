@@ -324,6 +324,7 @@ namespace gp
 				if (hierarchies.Count > 1)
 				{
 					CreateLanguageSelector();
+					cbLanguageSelector.EditValueChanged -= cbLanguageSelector_EditValueChanged;
 					cbLanguageSelector.EditValueChanged += cbLanguageSelector_EditValueChanged;
 					// Opens on the provider the caller asked for, or on the first provider when no
 					// hierarchy matches that id.
@@ -868,7 +869,7 @@ namespace gp
 			snippetNode.SDa(showShortcut);
 			mDN result = snippetNode;
 			folder.ApH(result);
-			cbLanguageSelector.Visibility = BarItemVisibility.Never;
+			cbLanguageSelector.Visibility = BarItemVisibility.Always;
 			return result;
 		}
 
@@ -897,7 +898,7 @@ namespace gp
 				for (int i = 1; i < parts.Length; i++)
 				{
 					path = Path.Combine(path, parts[i]);
-					if (!Directory.Exists(parts[i]) && !FileUtils.CreateFolder(path, true))
+					if (!Directory.Exists(path) && !FileUtils.CreateFolder(path, true))
 					{
 						break;
 					}
