@@ -116,12 +116,15 @@ namespace o0F0Ofm9QYq2bkkNJZA
 					RightPadding = 2,
 					Width = new global::Devart.SytaTor.ZalbeLia.TreeTableColumnWidth(20, global::Devart.SytaTor.ZalbeLia.WidthValueType.Percent)
 				});
-				treeTable.AddColumn(new global::Devart.SytaTor.ZalbeLia.TreeTableColumn("SqlTypeColumn", global::Devart.SytaTor.ZalbeLia.ColumnSizeType.Sparse)
+				if (showDataTypes)
 				{
-					LeftPadding = 5,
-					RightPadding = 5,
-					IsResizable = false
-				});
+					treeTable.AddColumn(new global::Devart.SytaTor.ZalbeLia.TreeTableColumn("SqlTypeColumn", global::Devart.SytaTor.ZalbeLia.ColumnSizeType.Sparse)
+					{
+						LeftPadding = 5,
+						RightPadding = 5,
+						IsResizable = false
+					});
+				}
 			}
 			return treeTable;
 		}
