@@ -92,9 +92,12 @@ namespace yj
                             try
                             {
                                 // A missing or malformed ProviderId throws from the Guid
-                                // constructor here; only the finally runs, so the exception leaves
-                                // the constructor and later keys are skipped.
-                                Guid providerId = new Guid(collectionKey.GetValue("ProviderId", string.Empty).ToString());
+                                // constructor here; it is traced, the id stays empty and the key
+                                // is skipped.
+                                Guid providerId = Guid.Empty;
+                                try { providerId = new Guid(collectionKey.GetValue("ProviderId", string.Empty).ToString()); }
+                                catch (FormatException ex) { Tracer.WriteException(ex); }
+                                catch (OverflowException ex) { Tracer.WriteException(ex); }
                                 string directoryPath = collectionKey.GetValue("DirectoryPath", string.Empty).ToString();
                                 if (!string.IsNullOrEmpty(directoryPath) && providerId != Guid.Empty)
                                 {
