@@ -70,6 +70,9 @@ namespace yj
 				{
 					UnsafeNativeMethods.UnhookWindowsHookEx(keyboardHookHandle);
 					transparencyTimer.Tick -= OnTransparencyTimerTick;
+					transparencyTimer.Stop();
+					transparencyTimer.Dispose();
+					hooked = false;
 				}
 			}
 		}
