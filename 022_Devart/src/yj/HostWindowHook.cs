@@ -140,9 +140,9 @@ namespace yj
 				{
 					NativeMethods.WINDOWPOS position = (NativeMethods.WINDOWPOS)Marshal.PtrToStructure(message.lParam, typeof(NativeMethods.WINDOWPOS));
 
-					// The event fires only when both the move and the size flags are clear, so a
-					// pure move or pure resize does not raise it.
-					if ((position.flags & (NativeMethods.SWP_NOMOVE | NativeMethods.SWP_NOSIZE)) == 0)
+					// The event fires unless both the move and the size flags are set, so a
+					// pure move or pure resize also raises it.
+					if ((position.flags & (NativeMethods.SWP_NOMOVE | NativeMethods.SWP_NOSIZE)) != (NativeMethods.SWP_NOMOVE | NativeMethods.SWP_NOSIZE))
 						RaiseNamedEvent(currentHost, "PositionChanging");
 				}
 			}
@@ -290,7 +290,10 @@ namespace yj
 			// A host that already has focus when it registers becomes current at once, because its
 			// WM_SETFOCUS has already passed.
 			if (UnsafeNativeMethods.GetFocus() == handle)
+			{
+				CollectParents(host);
 				currentHost = host;
+			}
 		}
 
 		public override void Qdg(Devart.SytaTor.ZalbeLia.IHostManager hostManager)
