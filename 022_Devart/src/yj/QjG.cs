@@ -160,6 +160,10 @@ namespace yj
 				// current when it runs.
 				GB9(delegate
 				{
+					if (CurrentHost() == null)
+					{
+						return;
+					}
 					WindowsMouseEventArgs args = ToFormsMouseEventArgs(e);
 					gBl(base.cBV, args, "MouseMove");
 				});
