@@ -200,7 +200,7 @@ namespace yj
 			{
 				if (!declaration.IsUnreal())
 					result.Insert(0, declaration);
-				else if (stackAsArray.Length > result.Count - 1)
+				else if (result.Count > 0 && stackAsArray.Length > result.Count - 1)
 					result.Insert(0, stackAsArray[result.Count - 1]);
 			}
 			return result;
