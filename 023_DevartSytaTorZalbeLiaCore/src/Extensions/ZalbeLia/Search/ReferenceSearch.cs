@@ -184,7 +184,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
             // Aliases are only visible in the scope enclosing their definition, so for them the
             // search starts from the scope at the alias position; other declarations use each
             // whole scope.
-            Point loc = (declaration.Location.Type == LocationType.Script || declaration.Location.Type == LocationType.BuiltIn) 
+            Point loc = declaration.Location != null
+                && (declaration.Location.Type == LocationType.Script || declaration.Location.Type == LocationType.BuiltIn) 
                 && DeclarationType.Aliases.Contains(declaration.Type) 
                     ? ((IScriptLocation) declaration.Location).Span.Start
                     : PointExtensions.InvalidPoint;
