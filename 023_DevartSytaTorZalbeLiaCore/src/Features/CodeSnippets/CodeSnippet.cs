@@ -27,8 +27,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets
 
 		
 		/// <summary>
-		/// Loads at once; if the XML is malformed, fields read before the error stay set and the
-		/// rest stay null.
+		/// Loads at once; if the XML is malformed, Code is cleared so the snippet is invalid, other
+		/// fields read before the error stay set and the rest stay null.
 		/// </summary>
 		public CodeSnippet(string path)
 		{
@@ -280,6 +280,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets
 			}
 			catch (XmlException)
 			{
+				this.Code = null;
 			}
 		}
 

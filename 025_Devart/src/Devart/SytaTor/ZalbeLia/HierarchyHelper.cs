@@ -31,14 +31,14 @@ namespace Devart.SytaTor.ZalbeLia
 
         public static void ProcessHierarchySnippets(this CodeSnippetHierarchy hierarchy, System.Action<CodeSnippet> action)
         {
-            // Only nodes that hold a snippet reach the action; collections and empty nodes are
-            // skipped.
+            // Only nodes that hold a valid snippet reach the action; collections, empty nodes and
+            // snippets whose file failed to load are skipped.
             if (action == null)
                 return;
             hierarchy.ProcessHierarchyNodes(node =>
             {
                 CodeSnippetNode csnNode = node as CodeSnippetNode;
-                if ((csnNode != null) && (csnNode.Snippet != null))
+                if ((csnNode != null) && (csnNode.Snippet != null) && csnNode.Snippet.IsValid)
                     action(csnNode.Snippet);
             });
         }
