@@ -273,7 +273,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
 		{
 			// The hash uses the normalised identifier so names that the converter compares as
 			// equal land in the same bucket.
-			return databaseNameConverter == null ? obj.GetHashCode() : databaseNameConverter.Validate(obj, ValidateOptions.IdentifiersAndShorthands).GetHashCode();
+			return databaseNameConverter == null ? StringComparer.OrdinalIgnoreCase.GetHashCode(obj) : databaseNameConverter.Validate(obj, ValidateOptions.IdentifiersAndShorthands).GetHashCode();
 		}
 	}
 }
