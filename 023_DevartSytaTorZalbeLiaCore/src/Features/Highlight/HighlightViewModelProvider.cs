@@ -42,7 +42,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight {
                 viewModelList.Add(HighlightViewModel.FromSpans(_highlightOccurrencesDataProvider.GetSpans(context), HighlightType.Occurrences));
             // Pairs go through the same handler as brackets, which picks the bracket or pair
             // highlighter per token type.
-            if (context.Type.HasFlag(HighlightType.SyntaxPairs))
+            if (context.Type.HasFlag(HighlightType.SyntaxPairs) && !context.Type.HasFlag(HighlightType.Brackets))
                 HandleBrackets(viewModelList, context.Tokens, context.Position);
 
             return viewModelList.Count == 1 ? viewModelList[0] : new HighlightViewModel(viewModelList);
