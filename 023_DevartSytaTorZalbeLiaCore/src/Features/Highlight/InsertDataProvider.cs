@@ -366,7 +366,7 @@ public class InsertDataProvider : IDisposable
                 continue;
             }
 
-            if (this.Schema.IsComma(token) && isInLineRange && inParenthesis)
+            if (this.Schema.IsComma(token) && isInLineRange && inParenthesis && bracketLevel == 0)
                 paramIndex++;
 
             if (token == this.Schema.ValuesToken)
