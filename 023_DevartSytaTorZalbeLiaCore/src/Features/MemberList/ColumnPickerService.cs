@@ -40,7 +40,7 @@ public class ColumnPickerService : IColumnPickerService
 
         // The caret goes to the end of the generated SELECT text.
         var text = model.GenerateText().Text;
-        return new ColumnPickerResult(text, text.Length, model.IsOwnersAppended());
+        return new ColumnPickerResult(text, text.Length, model.IsOwnersAppended);
     }
 
     public async Task<ColumnPickerResult> GenerateInsert(IEnumerable<DeclarationPath> checkedItems, LocalOwnersModel localOwners, Point position, BitSet availableTypes, IZalbeLiaEnvironmentDescriptor descriptor)
@@ -52,7 +52,7 @@ public class ColumnPickerService : IColumnPickerService
         var text = model.GenerateText().Text;
         // For INSERT without scope owners the caret stops one character before the end, inside the
         // last generated character; with scope owners it goes to the end.
-        return new ColumnPickerResult(text, localOwners.ScopeOwners == null ? text.Length - 1 : text.Length, model.IsOwnersAppended());
+        return new ColumnPickerResult(text, localOwners.ScopeOwners == null ? text.Length - 1 : text.Length, model.IsOwnersAppended);
     }
 
     /// <summary>
