@@ -168,9 +168,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 			int result = CompareTypes(x, y);
 			if (result == 0)
 			{
-				// Higher priority sorts first. The difference is truncated to sbyte, so priorities
-				// far apart can wrap, for example 200 - 0 becomes -56.
-				sbyte priorityDiff = (sbyte)(y.Priority - x.Priority);
+				// Higher priority sorts first.
+				int priorityDiff = y.Priority.CompareTo(x.Priority);
 				if (priorityDiff == 0)
 				{
 					// Columns are not sorted by name, so they keep their grouping and are only
