@@ -92,7 +92,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 
 		public virtual string GetParameterDescription(FunctionViewModel function, int parameterIndex)
 		{
-			if (function.Parameters.Count == 0)
+			if (function.Parameters == null || function.Parameters.Count == 0)
 				return string.Empty;
 
 			// An index outside the list falls back to the first parameter rather than showing
