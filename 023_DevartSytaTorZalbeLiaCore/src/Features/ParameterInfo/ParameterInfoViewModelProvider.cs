@@ -65,7 +65,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 				Functions = (compositeDescriptionViewModel == null) ? (new List<FunctionViewModel>()) : (new List<FunctionViewModel>() { compositeDescriptionViewModel }),
 				ParameterIndex = context.CurrentParameterIndex,
 				IsParameterDefined = context.HasParameterDefinition,
-				UpdateInfo = new ParameterInfoUpdateViewModel { IncompleteInfo = searchResult.IncompleteInfo, Provider = this }
+				UpdateInfo = new ParameterInfoUpdateViewModel { IncompleteInfo = searchResult?.IncompleteInfo, Provider = this }
 			};
 		}
 
@@ -82,7 +82,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 				BracesRange = new TextSpan(context.Start, context.End),
 				CommaLocations = context.CommaLocations,
 				InnerCallStackItemRanges = context.InnerCallStackItemRanges,
-				Functions = result.Cast<ICompositeDeclaration>().Select(CreateDeclarationViewModel).OrderBy(vm => vm.Parameters.Count).ToList(),
+				Functions = (result ?? Enumerable.Empty<IDeclaration>()).Cast<ICompositeDeclaration>().Select(CreateDeclarationViewModel).OrderBy(vm => vm.Parameters.Count).ToList(),
 				ParameterIndex = context.CurrentParameterIndex,
 				IsParameterDefined = context.HasParameterDefinition,
 				UpdateInfo = new ParameterInfoUpdateViewModel { IncompleteInfo = searchResult.IncompleteInfo, Provider = this }
