@@ -72,7 +72,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
 			}
 			// With a possible function call, functions sort ahead of all other types; otherwise
 			// every pair compares equal and the comparer imposes no order.
-			Algorithms.SortInPlace(searchResult.Result, new QuickInfoDeclarationComparer(quickInfoContext));
+			if (searchResult.Result != null)
+			{
+				Algorithms.SortInPlace(searchResult.Result, new QuickInfoDeclarationComparer(quickInfoContext));
+			}
 			return searchResult;
 		}
 
