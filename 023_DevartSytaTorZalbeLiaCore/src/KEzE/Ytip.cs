@@ -608,6 +608,7 @@ namespace KEzE
 			this.limitPosition = startPosition;
 			this.ansiQuotes = false;
 			this.singleList = true;
+			this.standardCompleteFinished = false;
 			SqlParser scriptParser = GetParser(scriptState);
 
 			scriptParser.ScriptState.AnsiQuotes = scriptState.AnsiQuotes;
@@ -1303,9 +1304,9 @@ namespace KEzE
 	                        // happened first.
 	                        ytpp.InsertRange(i + 1, possibilities.OrderBy(f => (string) f.Text));
 	                        // removeOriginal stays true only while every phrase shares the same
-	                        // second token. The original is removed only when the second tokens
-	                        // differ, so the keyword alone is then not offered.
-	                        if (!item.KeepsOriginal() && !removeOriginal)
+	                        // second token. The original is removed only when every phrase shares
+	                        // it, so the keyword alone is then not offered.
+	                        if (!item.KeepsOriginal() && removeOriginal)
 	                        {
 	                            ytpp.RemoveAt(i);
 	                            i--;
