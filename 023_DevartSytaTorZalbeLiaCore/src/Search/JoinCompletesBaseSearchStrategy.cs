@@ -195,7 +195,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search {
 					? SytaTorUtils.GetOptionValue<bool>(options, "QualifyColumnName", false) &&
 					  (SytaTorUtils.GetOptionValue<QualificationType>(options, "QualificationType",
 						   QualificationType.AppendTable) == QualificationType.AppendTable)
-					: root.Type == DeclarationType.Database
+					: root != null && root.Type == DeclarationType.Database
 					  && NameConverter.Compare(defaultOwners.GetCurrentOwner(DeclarationType.Database), root.Name) == 0;
 			}
 			if (includeDefaultSchemaOption) {
