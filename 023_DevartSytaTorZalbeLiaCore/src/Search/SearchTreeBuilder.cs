@@ -277,7 +277,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				if (!searchNameParts.Exists(x => x.IsDefaultOwner))
 					parts.Add(this.CreateExpandedNameParts(declarationNameParts, searchNameParts, 0, OwnerAccessKind.Members));
 			}
-			else if (parts.Count == 0)
+			else if (parts.Count == 0 && declarationNameParts.Count > 0)
 				parts.Add(this.CreateExpandedNameParts(declarationNameParts, searchNameParts, 0, OwnerAccessKind.Both));
 
 			return parts;
@@ -326,7 +326,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 						foreach (var dataTypeNode in context.TypesTree.DataTypes)
 						{
 							var childResultTypes = namePart.NeedMembers ? dataTypeNode.ChildrenMask & context.AllowedResultTypes : DbObjectType.Unknown;
-							var childSearchNode = this.CreateSearchNode(isNameExists ? namePart.Text : namePart.Text, typesChild.Type, namePart.IsFunction, true, namePart.PerformAction, namePart.IsLocalOwner, childResultTypes);
+							var childSearchNode = this.CreateSearchNode(isNameExists ? existsOwnerName : namePart.Text, typesChild.Type, namePart.IsFunction, true, namePart.PerformAction, namePart.IsLocalOwner, childResultTypes);
 							childSearchNode.ScopeTypeFilter = namePart.MemberModifier.HasFlag(MemberModifier.Static) ? ScriptScopeType.Static : ScriptScopeType.Instance;
 							result |= this.BuildSearchSubTree(context, searchNode, childSearchNode, dataTypeNode, nameIndex + 1);
 						}
