@@ -166,7 +166,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			// Null means nothing is left after the split; AddWithoutMerging skips nulls.
 			if (typeFilter == DbObjectType.Unknown)
 				return null;
-			return src.CreateNode(src.Name, typeFilter, src.IsFunction, src.IsTypeMembers, src.PerformAction, src.IsLocalOwner, membersFilter, src.IsAnyObjectOfType);
+			var result = src.CreateNode(src.Name, typeFilter, src.IsFunction, src.IsTypeMembers, src.PerformAction, src.IsLocalOwner, membersFilter, src.IsAnyObjectOfType);
+			result.ScopeTypeFilter = src.ScopeTypeFilter;
+			return result;
 		}
 
 		private static Tuple<SearchTreeNode, SearchTreeNode, SearchTreeNode> SplitNodes(
