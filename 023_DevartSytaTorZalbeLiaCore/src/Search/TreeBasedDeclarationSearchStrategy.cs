@@ -148,7 +148,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       // Outside a correlated subquery, outer scopes may offer only variables, parameters, cursors,
       // user types, constants, CTEs and DML aliases. Outer table columns stay out of reach.
       if (!IsCorrelatedScope(scriptScope))
-        this.Parameters.AllowedResultTypes = DeclarationType.Parameters | DeclarationType.UserVariable | DeclarationType.Cursor | DeclarationType.UserDataTypes
+        this.Parameters.AllowedResultTypes &= DeclarationType.Parameters | DeclarationType.UserVariable | DeclarationType.Cursor | DeclarationType.UserDataTypes
                                              | DeclarationType.CursorVariable | DeclarationType.CollectionType | DeclarationType.Record | DeclarationType.Exception
                                              | DeclarationType.Constant | DeclarationType.CteTable | DeclarationType.DmlAlias;
 
@@ -327,10 +327,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
         if (!loadedCorrelated)
           loadedCorrelated = isCorrelated;
 
-        // Past the first level the CTE bit is toggled, not cleared. With three or more levels it
-        // flips back on at level 2, off at 3, and so on.
+        // Past the first level the CTE bit is cleared and stays cleared for all outer levels.
         if (scopeLevel > 0)
-          localOwnersMask = localOwnersMask ^ DeclarationType.CteTable;
+          localOwnersMask = localOwnersMask & ~DeclarationType.CteTable;
 
         var sourceList = GetScopeSources(scope, defaultOwners, localOwnersMask, loader);
         if (sourceList != null && sourceList.Count > 0)
@@ -497,8 +496,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
     private string GetNameHint(IDeclarationReference item)
     {
       // With parsed name parts, the hint is the converted full name in lower case. Otherwise it is
-      // the raw reference text, which keeps its case; the hint comparer handles that.
-      return item.ReferenceNames != null ? this.NameConverter.Build(item.ReferenceNames).ToLowerInvariant() : item.ReferenceText;
+      // the raw reference text, also in lower case.
+      return item.ReferenceNames != null ? this.NameConverter.Build(item.ReferenceNames).ToLowerInvariant() : item.ReferenceText?.ToLowerInvariant();
     }
 
     /// <summary>
@@ -1259,8 +1258,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       TextSpan Span => this.textSpan;
 
       /// <summary>
-      /// The hash mixes version, span and mask. Keys for different scopes usually land in different
-      /// buckets, but within a bucket only version and mask decide equality.
+      /// The hash mixes version, span and mask. Equality compares the same three values.
       /// </summary>
       public override int GetHashCode()
       {
@@ -1269,9 +1267,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
       public bool Equals(LocalOwnersKey other)
       {
-        // Equality compares version and mask but not the text span, although the span feeds the
-        // hash code. Two keys with equal hashes and different spans therefore match.
-        return this.Version == other.Version && this.Mask == other.Mask;
+        // Equality compares version, mask and the text span, matching the hash code inputs.
+        return this.Version == other.Version && this.Mask == other.Mask && object.Equals(this.Span, other.Span);
       }
 
       public override bool Equals(object obj)
