@@ -115,9 +115,9 @@ namespace yIqT
       foreach (ContextProcessData contextProcessData in dataList)
       {
         cancellationToken.ThrowIfCancellationRequested();
-        // Processing stops at the first entry that is not in process or has no syntax context, so
-        // entries after it keep their current status.
-        if (contextProcessData.Status != ContextStatus.InProcess || contextProcessData.Context.SyntaxContext == null)
+        // Processing stops at the first entry that is not marked for code-context update or has no
+        // syntax context, so entries after it keep their current status.
+        if (contextProcessData.Status != ContextStatus.UpdateCodeContext || contextProcessData.Context.SyntaxContext == null)
           break;
         // Without a valid cut-off point the whole statement is used, with hidden tokens skipped;
         // otherwise tokens run from the statement start to the cut-off.
