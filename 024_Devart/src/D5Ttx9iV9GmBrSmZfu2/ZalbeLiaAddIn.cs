@@ -117,10 +117,10 @@ namespace D5Ttx9iV9GmBrSmZfu2
 
 				if (ServiceManager.Features.IsAvailable(StringTable.i3yQAh4PHy(15130)))
 				{
-					// The function node's sub-item uses a different command name from the CRUD
-					// command registered under the table context menu. Its handler is
+					// The table node's explorer sub-item uses a different command name from the CRUD
+					// command registered under the text editor context menu. Its handler is
 					// ExecuteExplorerGenerateCrud.
-					menuHandler.AddSubMenuItem(menuHandler.AddMenuItem(zalbeLiaCommand, NodeType.Function), ServiceManager.Commands.FindCommand(StringTable.i3yQAh4PHy(15142), StringTable.i3yQAh4PHy(13688)));
+					menuHandler.AddSubMenuItem(menuHandler.AddMenuItem(zalbeLiaCommand, NodeType.Table), ServiceManager.Commands.FindCommand(StringTable.i3yQAh4PHy(15142), StringTable.i3yQAh4PHy(13688)));
 					hasMenuItems = true;
 				}
 
@@ -771,39 +771,46 @@ namespace D5Ttx9iV9GmBrSmZfu2
 
 		private async void GenerateCrudScript(object sender, EventArgs e)
 		{
-			IObjectExplorerHelper explorer = (IObjectExplorerHelper)ServiceManager.Container.Resolve<IExplorerService>();
-			IDbExplorerNode node = explorer.GetSelectedNode();
-			// The name path is database, schema and table. FindObject walks it in this order, so
-			// the order of these parts matters.
-			List<NamePart> fullName = new List<NamePart>
+			try
 			{
-				new NamePart { Name = node.DatabaseName, Type = (BitSet)DbObjectType.Database },
-				new NamePart { Name = node.SchemaName, Type = (BitSet)DbObjectType.Schema },
-				new NamePart { Name = node.ObjectName, Type = (BitSet)DbObjectType.Table }
-			};
+				IObjectExplorerHelper explorer = (IObjectExplorerHelper)ServiceManager.Container.Resolve<IExplorerService>();
+				IDbExplorerNode node = explorer.GetSelectedNode();
+				// The name path is database, schema and table. FindObject walks it in this order, so
+				// the order of these parts matters.
+				List<NamePart> fullName = new List<NamePart>
+				{
+					new NamePart { Name = node.DatabaseName, Type = (BitSet)DbObjectType.Database },
+					new NamePart { Name = node.SchemaName, Type = (BitSet)DbObjectType.Schema },
+					new NamePart { Name = node.ObjectName, Type = (BitSet)DbObjectType.Table }
+				};
 
-			IDataConnection dataConnection = ServiceManager.GetService<IDataConnectionService>().CreateConnection(Constants.SqlProviderId, ((IDbExplorerNodeConnectionProperties)node).ConnectionString, string.Empty, true, false);
+				IDataConnection dataConnection = ServiceManager.GetService<IDataConnectionService>().CreateConnection(Constants.SqlProviderId, ((IDbExplorerNodeConnectionProperties)node).ConnectionString, string.Empty, true, false);
 
-			IIocContainer container = ServiceManager.GetContainer(dataConnection.Provider);
-			IDataConnectionSupport connectionSupport = dataConnection.ConnectionSupport;
-			// The database name comes from the path, falling back to the connection's own database
-			// when the node has none.
-			IDbObjectSourceConnection connection = container.Resolve<IDbObjectSourceConnection>(StringTable.i3yQAh4PHy(20362), new object[] { connectionSupport, fullName.FirstOrDefault(i => (DbObjectType)i.Type == DbObjectType.Database)?.Name ?? connectionSupport.Database });
+				IIocContainer container = ServiceManager.GetContainer(dataConnection.Provider);
+				IDataConnectionSupport connectionSupport = dataConnection.ConnectionSupport;
+				// The database name comes from the path, falling back to the connection's own database
+				// when the node has none.
+				IDbObjectSourceConnection connection = container.Resolve<IDbObjectSourceConnection>(StringTable.i3yQAh4PHy(20362), new object[] { connectionSupport, fullName.FirstOrDefault(i => (DbObjectType)i.Type == DbObjectType.Database)?.Name ?? connectionSupport.Database });
 
-			IObjectRepository repository = await LoadRepositoryAsync(fullName, connection, container);
-			IDbObjectModel dbObject = FindObject(repository, fullName, container);
-			if (dbObject == null)
-			{
-				ServiceManager.Messages.ShowError(null, ZalbeLiaSR.CannotFindTableToGenerateCrud);
-				return;
+				IObjectRepository repository = await LoadRepositoryAsync(fullName, connection, container);
+				IDbObjectModel dbObject = FindObject(repository, fullName, container);
+				if (dbObject == null)
+				{
+					ServiceManager.Messages.ShowError(null, ZalbeLiaSR.CannotFindTableToGenerateCrud);
+					return;
+				}
+
+				CrudDirector crudDirector = new CrudDirector(container);
+				// No cancellation token is used, so the build cannot be cancelled once started.
+				StringBuilder code = await crudDirector.BuildAsync(new IDbObjectModel[] { dbObject }, CancellationToken.None);
+
+				// The generated script opens against the node's connection string and database.
+				await container.Resolve<IOpenDocumentProvider>().OpenSqlDocumentAsync(code.ToString(), ((IDbExplorerNodeConnectionProperties)node).ConnectionString, dataConnection.Provider, node.DatabaseName);
 			}
-
-			CrudDirector crudDirector = new CrudDirector(container);
-			// No cancellation token is used, so the build cannot be cancelled once started.
-			StringBuilder code = await crudDirector.BuildAsync(new IDbObjectModel[] { dbObject }, CancellationToken.None);
-
-			// The generated script opens against the node's connection string and database.
-			await container.Resolve<IOpenDocumentProvider>().OpenSqlDocumentAsync(code.ToString(), ((IDbExplorerNodeConnectionProperties)node).ConnectionString, dataConnection.Provider, node.DatabaseName);
+			catch (Exception ex)
+			{
+				ServiceManager.Messages.ShowError(null, ex.Message);
+			}
 		}
 
 		private async Task<IObjectRepository> LoadRepositoryAsync(IEnumerable<NamePart> fullName, IDbObjectSourceConnection connection, IIocContainer container)
