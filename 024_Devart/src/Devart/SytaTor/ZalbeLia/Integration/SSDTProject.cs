@@ -150,6 +150,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
     {
       // Server info is rebuilt so it reflects the project's new name before Renamed handlers run.
       Information = new SSDTProjectServerInfo(this.native, DefaultSchema);
+      projectScopeProvider.ProjectMoniker = Moniker;
       this.Renamed?.Invoke(this, new EventArgs<string>(oldName));
     }
 
