@@ -35,12 +35,16 @@ namespace Devart.SytaTor.ZalbeLia.Integration {
       public Queue<Project> Queue { get; private set; }
 
       protected override void DoWork() {
-        // The queue stays locked for the whole drain, so projects enqueued meanwhile are parsed in
+        // The queue is locked for each take only, so projects enqueued meanwhile are parsed in
         // this same run.
-        lock (this.Queue) {
-          while (this.Queue.Count > 0) {
-            this.support.Parse(this.Queue.Dequeue());
+        while (true) {
+          Project next;
+          lock (this.Queue) {
+            if (this.Queue.Count == 0)
+              break;
+            next = this.Queue.Dequeue();
           }
+          this.support.Parse(next);
         }
       }
     }
@@ -85,12 +89,14 @@ namespace Devart.SytaTor.ZalbeLia.Integration {
       get {
         if (new Guid(native.Kind) != SSDTProjectKind)
           return null;
-        SSDTProject result;
-        if (this.projects.TryGetValue(native.FullName, out result))
+        lock (this.projects) {
+          SSDTProject result;
+          if (this.projects.TryGetValue(native.FullName, out result))
+            return result;
+          result = new SSDTProject(this.container, this, native);
+          this.projects.Add(native.FullName, result);
           return result;
-        result = new SSDTProject(this.container, this, native);
-        this.projects.Add(native.FullName, result);
-        return result;
+        }
       }
     }
 
@@ -144,16 +150,22 @@ namespace Devart.SytaTor.ZalbeLia.Integration {
       if (new Guid(project.Kind) != SSDTProjectKind)
         return;
 
-      this.Parser.Queue.Enqueue(project);
+      lock (this.Parser.Queue) {
+        this.Parser.Queue.Enqueue(project);
+      }
       this.Update();
     }
 
     private void DoIfFileObserved(string moniker, Action<SSDTProject, ProjectItem> action) {
       ProjectItem item;
-      SSDTProject project;
+      SSDTProject project = null;
+      bool found;
       // Acts only when the file is observed and its containing project is still tracked; files of
       // removed projects are ignored.
-      if (this.observedFiles.TryGetValue(moniker.ToLower(), out item) && this.projects.TryGetValue(item.ContainingProject.FullName, out project)) {
+      lock (this.projects) {
+        found = this.observedFiles.TryGetValue(moniker.ToLower(), out item) && this.projects.TryGetValue(item.ContainingProject.FullName, out project);
+      }
+      if (found) {
         action(project, item);
       }
     }
@@ -163,7 +175,9 @@ namespace Devart.SytaTor.ZalbeLia.Integration {
     }
 
     void solutionEvents_ProjectRemoved(Project project) {
-      this.projects.Remove(project.FullName);
+      lock (this.projects) {
+        this.projects.Remove(project.FullName);
+      }
     }
 
     /// <summary>
