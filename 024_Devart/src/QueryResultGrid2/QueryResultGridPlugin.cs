@@ -125,7 +125,7 @@ namespace QueryResultGrid2
 
         private void OnCopyHtmlToNewCommandHandler(ICommand sender, ref CommandStatus status, object context)
         {
-            CopyToNewFile(FileFormats.XLS);
+            CopyToNewFile(FileFormats.HTML);
         }
 
         private void OnCopyXmlToNewCommandHandler(ICommand sender, ref CommandStatus status, object context)
@@ -145,7 +145,7 @@ namespace QueryResultGrid2
 
         private void OnCopyHtmlToClipboardCommandHandler(ICommand sender, ref CommandStatus status, object context)
         {
-            CopyToClipboard(FileFormats.XLS);
+            CopyToClipboard(FileFormats.HTML);
         }
 
         private void OnCopyXmlToClipboardCommandHandler(ICommand sender, ref CommandStatus status, object context)

@@ -5,6 +5,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration.Commands
         CSV,
         JSON,
         XLS,
-        XML
+        XML,
+        HTML
     }
 }
