@@ -263,10 +263,9 @@ namespace Devart.SytaTor {
     }
 
     private void RefactorRenameForm_Shown(object sender, EventArgs e) {
-      // Moves focus from the form itself to the first control in tab order, which is the name
-      // editor.
+      // Moves focus from the form itself to the name editor.
       if (Focused) {
-        GetNextControl(this, true).Select();
+        edRename.Select();
       }
     }
 
