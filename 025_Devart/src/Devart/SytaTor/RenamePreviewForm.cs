@@ -602,9 +602,9 @@ namespace Devart.SytaTor
 		{
 			if (e.KeyCode == Keys.Tab)
 			{
-				// The form handles Tab itself so focus moves to the next control and the key is
-				// not passed on.
-				ProcessTabKey(true);
+				// The form handles Tab itself so focus moves to the next control, or the previous
+				// one with Shift, and the key is not passed on.
+				ProcessTabKey(!e.Shift);
 				e.Handled = true;
 			}
 		}
