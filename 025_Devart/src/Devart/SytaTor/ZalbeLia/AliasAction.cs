@@ -196,8 +196,7 @@ namespace Devart.SytaTor.ZalbeLia
         /// <param name="val">Value to replace symbols</param>
         private string ReplaceDisgusting(string val)
         {
-            // Only [, ], \ and * are rewritten. Other regex metacharacters such as . or ( pass
-            // through and keep their regex meaning.
+            // Every character is escaped except *, which becomes a lazy wildcard.
             return String.Concat(val.Select(f =>
                 {
                     switch (f)
@@ -211,7 +210,7 @@ namespace Devart.SytaTor.ZalbeLia
                         case '*':
                             return "(.*?)";
                         default:
-                            return f.ToString();
+                            return Regex.Escape(f.ToString());
                     }
                 }));
         }
