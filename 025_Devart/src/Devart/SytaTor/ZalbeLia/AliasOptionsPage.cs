@@ -464,7 +464,10 @@ namespace Devart.SytaTor.ZalbeLia
                     // As in AllowMoveRow, the last row is treated as the new-row slot and is never
                     // deleted by the key.
                     if (row != gvAliases.RowCount - 1)
+                    {
+                        errorsCells.Clear();
                         gvAliases.DeleteRow(row);
+                    }
                 }
             }
         }
@@ -505,6 +508,7 @@ namespace Devart.SytaTor.ZalbeLia
             aliasMap[oldIndex] = aliasMap[newIndex];
             aliasMap[newIndex] = hold;
 
+            errorsCells.Clear();
             gvAliases.RefreshData();
             gvAliases.FocusedRowHandle = newIndex;
         }
@@ -514,6 +518,7 @@ namespace Devart.SytaTor.ZalbeLia
             // The focused handle is used directly as the list index. This holds because the grid
             // is never sorted or filtered.
             aliasMap.RemoveAt(gvAliases.FocusedRowHandle);
+            errorsCells.Clear();
             gvAliases.RefreshData();
 
             // After removal the focused handle may not change, so the buttons are refreshed by
