@@ -73,7 +73,7 @@ namespace Devart.SytaTor.ZalbeLia
 					else
 					{
 						int added = 0;
-						bool leaveSingleKeyword = true;
+						bool leaveSingleKeyword = false;
 						int alternatives = 0;
 						var entries = curPhrases.Select(p =>
 							{
@@ -83,12 +83,12 @@ namespace Devart.SytaTor.ZalbeLia
 								added++;
 								// Compares the second token of each phrase, so phrases must have
 								// at least two tokens. If every phrase agrees on that second
-								// token, leaveSingleKeyword stays true and the bare keyword is
-								// kept.
+								// token, leaveSingleKeyword stays false and the bare keyword is
+								// dropped.
 								if (alternatives == 0)
 									alternatives = p.Tokens[1];
 								else
-									leaveSingleKeyword &= alternatives != p.Tokens[1];
+									leaveSingleKeyword |= alternatives != p.Tokens[1];
 								return CreateKeywordItem(keywordCase, p.Tokens);
 							});
 						// Phrases go right after their first keyword, sorted by display text, so
