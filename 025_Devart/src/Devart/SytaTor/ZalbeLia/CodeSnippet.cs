@@ -353,6 +353,8 @@ namespace Devart.SytaTor.ZalbeLia
       }
       catch (XmlException)
       {
+        // A file that fails to parse is reported as invalid through IsValid.
+        code = null;
       }
     }
 
