@@ -299,11 +299,11 @@ namespace Devart.SytaTor.ZalbeLia
 				}
 				else
 				{
-					// Clones appended here raise an event only for the node itself, not for its
+					// Clones appended here raise an event for the node itself and for each of its
 					// children.
 					INode cloneNode = CloneNode(sourceNode, this, hier);
 					InnerList.Add(cloneNode);
-					hier.OnNodeAdded(cloneNode);
+					OnNodeAddedRecursive(hier, cloneNode);
 				}
 			}
 
