@@ -226,10 +226,11 @@ namespace Devart.SytaTor.ZalbeLia
 			if (idx != 0)
 				previous = (INode)parent[idx - 1];
 			NodeAddedEventArgs nodeAddedEvenArgs = new NodeAddedEventArgs(this, newCollection.ParentNode, previous, newCollection);
+			bool wasDirty = dirty;
 			this.OnNodeAdded(nodeAddedEvenArgs);
-			// Adding a folder here does not leave the tree marked as changed, although OnNodeAdded
-			// set the flag.
-			dirty = false;
+			// Adding a folder here does not by itself leave the tree marked as changed, although
+			// OnNodeAdded set the flag; earlier changes stay marked.
+			dirty = wasDirty;
 			return (INode)nodeObject;
 		}
 
