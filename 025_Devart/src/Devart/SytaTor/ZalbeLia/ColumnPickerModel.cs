@@ -56,9 +56,8 @@ namespace Devart.SytaTor.ZalbeLia {
 
       private LocalOwners GetAllOwners() {
          LocalOwners allOwners = null;
-         if ((localOwners != null) || (addedOwners.Count > 0)) {
-            // Relies on localOwners being non-null. If it is null while owners were added, this
-            // line throws.
+         if (localOwners != null) {
+            // Built only when localOwners is non-null, since it is cloned here.
             allOwners = localOwners.Clone() as LocalOwners;
             for (int i = 0; i < addedOwners.Count; i++) {
                allOwners.Add(addedOwners[i].Associated, 0);
@@ -108,7 +107,7 @@ namespace Devart.SytaTor.ZalbeLia {
          ItemInfo parentInfo = null;
          // A table already local to the query is not added again, and its columns keep no owner
          // link.
-         if ((parent != null) && !localOwners.Contains(parent)) {
+         if ((parent != null) && ((localOwners == null) || !localOwners.Contains(parent))) {
             parentInfo = addedOwners.Find(info => info.Original == parent);
             if (parentInfo == null) {
                // INSERT targets get no alias, since an INSERT target table takes none.
