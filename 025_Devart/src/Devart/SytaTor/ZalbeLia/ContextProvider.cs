@@ -188,7 +188,7 @@ namespace Devart.SytaTor.ZalbeLia
 			bool ansiQuotes = context?.State?.AnsiQuotes == true;
 			ITokenStreamEx tokens = src.IsErrorLimitExceeded
 				? null
-				: new TokenStream(src.GetTokenSource(context, cutTextToLocation).ConvertQuotedTokens(ansiQuotes), false); 
+				: new TokenStream(src.GetTokenSource(context, cutTextToLocation).ConvertQuotedTokens(ansiQuotes), skipHidden); 
 			return Tuple.Create(span, tokens);
 		}
 
