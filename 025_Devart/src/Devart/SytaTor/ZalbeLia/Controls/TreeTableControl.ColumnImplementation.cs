@@ -99,6 +99,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls
                 checkEi.ImageIndex += 8;
             }
             ObjectPainter.DrawObject(checkEi.Cache, SkinElementPainter.Default, checkEi);
+            checkEi.Cache.Dispose();
         }
 
         public override bool RowKeyDown(Keys key, TreeViewRow row)
@@ -253,6 +254,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls
             // reverse of the order in the bitmap strip above.
             colExpandEI.ImageIndex = isExpanded ? 1 : 0;
             ObjectPainter.DrawObject(colExpandEI.Cache, SkinElementPainter.Default, colExpandEI);
+            colExpandEI.Cache.Dispose();
         }
 
         public override void DrawItem(TreePaintEventArgs args)
