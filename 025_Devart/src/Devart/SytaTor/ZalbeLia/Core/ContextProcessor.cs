@@ -73,6 +73,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
 				}
 				else
 				{
+					contextProcessData.Context = null;
 					flag = true;
 				}
 			}
@@ -195,10 +196,11 @@ namespace Devart.SytaTor.ZalbeLia.Core
 				return;
 			}
 			ISqlScriptState scriptState = this.environment.GetScriptState(position);
+			dataList = dataList.FindAll((ContextProcessData data) => data.Context == null);
 			foreach (ContextProcessData contextProcessData in dataList)
 			{
-				// Fresh contexts replace any custom context, so the syntax detector always works
-				// from the parsed statement.
+				// Entries without a custom context get fresh contexts, so the syntax detector
+				// works from the parsed statement.
 				contextProcessData.Context = new EntireContext();
 				contextProcessData.Context.Position = position;
 				contextProcessData.Context.StatementSpan = statementSpan;
@@ -253,7 +255,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
 
 		/// <summary>
 		/// The stored syntax span is widened by one column on insert and narrowed by one on delete.
-		/// The syntax is re-detected only when the cursor falls outside it, and the result is kept
+		/// The syntax is re-detected only when the cursor falls inside it, and the result is kept
 		/// only if it starts at the same place. Otherwise the syntax context is cleared.
 		/// </summary>
 		private void RefreshSyntaxContext(ContextProcessData data, bool extendEnd)
@@ -267,7 +269,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
 			Point end = syntaxContext.End;
 			end.X += (extendEnd ? 1 : (-1));
 			TextSpan textSpan = new TextSpan(syntaxContext.Start, end);
-			if (textSpan.Contains(absolutePosition) == HitTestResult.NotFound)
+			if (textSpan.Contains(absolutePosition) != HitTestResult.NotFound)
 			{
 				ITokenStreamEx tokens = this.GetTokens(syntaxContext.Start, end, true);
 				data.RelativePosition = absolutePosition;
