@@ -98,7 +98,8 @@ namespace Devart.SytaTor.ZalbeLia {
             // Reversed so that a higher Priority sorts first.
             int importanceDifference = (int)y.Priority - (int)x.Priority;
             if ((importanceDifference == 0) && ((x.Type & NotSortedDeclarations) == BitSet.Empty)) {
-               if (canCheckLocalOwners && ((x.Type & LocalOwnersFilter) != BitSet.Empty)) {
+               if (canCheckLocalOwners && ((GetDeclarationType(x) & LocalOwnersFilter) != BitSet.Empty)
+                  && ((GetDeclarationType(y) & LocalOwnersFilter) != BitSet.Empty)) {
                   result = CompareOwnerLevels(x, y);
                }
                if (result == 0) {
