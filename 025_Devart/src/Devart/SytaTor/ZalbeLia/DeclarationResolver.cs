@@ -294,7 +294,7 @@ namespace Devart.SytaTor.ZalbeLia
               // Members of a given type are copied only when the target has none of that type.
               // Columns the target already declares are mapped onto the source columns by position
               // instead of being duplicated.
-              if (targetComposite.Members.IsEmpty || !targetComposite.Members.TryGetMembersOfType(item.Key, out targetMembers))
+              if (item.Key == DeclarationType.Column || targetComposite.Members.IsEmpty || !targetComposite.Members.TryGetMembersOfType(item.Key, out targetMembers))
               {
                 if (item.Key == DeclarationType.Column && ContainsColumns(targetComposite, out targetMembers))
                   MapColumns(targetMembers, item.Value);
