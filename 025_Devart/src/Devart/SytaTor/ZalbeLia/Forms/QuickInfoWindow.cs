@@ -247,8 +247,8 @@ namespace Devart.SytaTor.ZalbeLia.Forms
 				if (((Control)this.lbRowCount).Visible)
 				{
 					// With the description hidden, the line above the row count is measured from
-					// the table, whether or not the table is visible.
-					int num6 = ((Control)this.lbDescription).Visible ? ((Control)this.lbDescription).Bottom : ((Control)this.tableControl).Bottom;
+					// the nearest visible part above it.
+					int num6 = ((Control)this.lbDescription).Visible ? ((Control)this.lbDescription).Bottom : (((Control)this.lbHtmlDescription).Visible ? ((Control)this.lbHtmlDescription).Bottom : (((Control)this.tableControl).Visible ? ((Control)this.tableControl).Bottom : ((Control)this.lbCaption).Bottom));
 					int num7 = ((Control)this.lbRowCount).Top - (((Control)this.lbRowCount).Top - num6)/2;
 					graphics.DrawLine(pen, base.ClientRectangle.Left, num7, base.ClientRectangle.Right, num7);
 				}
@@ -374,9 +374,11 @@ namespace Devart.SytaTor.ZalbeLia.Forms
 			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
 			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
 			this.tableLayoutPanel.RowCount = 5;
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
 
 			this.tableLayoutPanel.Controls.Add(this.lbCaption, 0, 0);
 			this.tableLayoutPanel.Controls.Add(this.lbEngine, 1, 0);
