@@ -244,9 +244,10 @@ namespace Devart.SytaTor.ZalbeLia
 			// For example, 500 becomes 500.
 			optionGroup.ListMembersTriggerTime = (int)seTriggerSuggestion.Value;
 			optionGroup.EnableAutoParameterInfo = cbEnableAutoParamInfo.Checked;
-			// Highlighting is saved only when this feature is registered. Loading it depends on
-			// the auto-refresh feature instead.
-			if (ServiceManager.Container.IsRegistered<IFeature>("HighlightOccurances"))
+			// Highlighting is saved only when this feature and the auto-refresh feature, which
+			// its loading depends on, are both registered.
+			if (ServiceManager.Container.IsRegistered<IFeature>("HighlightOccurances")
+				&& ServiceManager.Container.IsRegistered<IFeature>("AutoRefreshSuggestionsCache"))
 			{
 				optionGroup.EnableHighlightOccurences = cbEnableHighlight.Checked;
 			}
