@@ -204,7 +204,7 @@ namespace Devart.SytaTor.ZalbeLia
 
           case "CaretPositionChanged":
             // A caret move only clears or reschedules markers and never consumes the event.
-            return !HighlightAllowed ? false : OnCaretPositionChanged(eventArgs);
+            return OnCaretPositionChanged(eventArgs);
 
           case "ContextUpdated":
             return OnContextUpdated((ContextUpdatedArgs)eventArgs);
