@@ -230,9 +230,8 @@ namespace Devart.SytaTor.ZalbeLia
                 {
                     return this.nameConverter.Validate(obj, ValidateOptions.ShortName).GetHashCode();
                 }
-                // Without a converter, Equals ignores case but this hash does not, so names
-                // differing only in case can stay apart in the set.
-                return obj.GetHashCode();
+                // Without a converter, Equals ignores case and so does this hash.
+                return StringComparer.CurrentCultureIgnoreCase.GetHashCode(obj);
             }
         }
     }
