@@ -35,6 +35,7 @@ namespace Devart.SytaTor.ZalbeLia
           // Panel resizes to the image, which also repaints the parent area through OnSizeChanged.
           Size = image.Size;
         }
+        Invalidate();
       }
     }
 
