@@ -141,10 +141,10 @@ namespace Devart.SytaTor.ZalbeLia
 					SelectItemCollection selectList = _insert.SubQuery.SelectList;
 					// Falls back to finding the select item under the caret and pairing it with
 					// the column at the same index.
-					for (i = 0; i < selectList.Count && selectList[i]?.TextSpan?.Contains(cPosition) != 0; i++)
+					for (i = 0; selectList != null && i < selectList.Count && selectList[i]?.TextSpan?.Contains(cPosition) != 0; i++)
 					{
 					}
-					if (i < selectList.Count && i < _insert.ValuesList.Count && _insert.ValuesList[i].Column.TextSpan != null)
+					if (selectList != null && i < selectList.Count && i < _insert.ValuesList.Count && _insert.ValuesList[i].Column?.TextSpan != null)
 					{
 						insertColumnsResult.Spans.Add(_insert.ValuesList[i].Column.TextSpan);
 						insertColumnsResult.CurrentSpan = selectList[i].TextSpan;
@@ -447,7 +447,7 @@ namespace Devart.SytaTor.ZalbeLia
 					}
 					// Commas before the caret in the current top-level list give the zero-based
 					// value position, e.g. "(1, 2, |" gives 2.
-					if (schema.IsComma(tokenType) && isBeforeCaret && isInsideParenthesis)
+					if (schema.IsComma(tokenType) && isBeforeCaret && isInsideParenthesis && nestedLevel == 0)
 					{
 						paramIndex++;
 					}
