@@ -322,7 +322,7 @@ namespace Devart.SytaTor.ZalbeLia
 				if(host.CaretPosition.X < currentLine.Length && Char.IsLetter(currentLine[host.CaretPosition.X]))
 				{
 					int prevPos = host.CaretPosition.X - 1;
-					needProcessCharacter = prevPos > 0 && !Char.IsWhiteSpace(currentLine[prevPos]) &&
+					needProcessCharacter = prevPos >= 0 && !Char.IsWhiteSpace(currentLine[prevPos]) &&
 										   IsAutoFormatAccepted(typedChar);
 					return needProcessCharacter;
 				}
@@ -1313,7 +1313,7 @@ namespace Devart.SytaTor.ZalbeLia
 			// updated ones.
 			foreach(var evt in checkEventsToProcess)
 			{
-				if(e.UpdatedDeclarations.FirstOrDefault(s => s.Declaration == evt.Key) != null)
+				if(e.UpdatedDeclarations != null && e.UpdatedDeclarations.FirstOrDefault(s => s.Declaration == evt.Key) != null)
 					ImmediateProcessCheckedItem(evt.Value);
 			}
 		}
