@@ -246,13 +246,13 @@ namespace Devart.SytaTor.ZalbeLia
                 // can appear.
                 if (codeContext.TypeFilter != null && codeContext.TypeFilter != DeclarationType.None)
                 {
-					// A null result here, from a missing repository or strategy, would fail on the
-					// next line.
+					// A null result here, from a missing repository or strategy, adds no
+					// declarations.
 					IRepositorySearchResult<IList<IDeclaration>> searchResult = SearchDeclarations(out localOwners);
                     // Marks the list as partial while the repository is still filling in, so
                     // IsCacheActual forces another request.
-                    this.isLoading = searchResult.IncompleteInfo.IsIncomplete;
-                    IList<IDeclaration> foundDeclarations = searchResult.Result;
+                    this.isLoading = searchResult != null && searchResult.IncompleteInfo.IsIncomplete;
+                    IList<IDeclaration> foundDeclarations = searchResult != null ? searchResult.Result : null;
 					if(foundDeclarations != null)
 					{
 						for(int i = 0; i < foundDeclarations.Count; i++)
@@ -275,7 +275,7 @@ namespace Devart.SytaTor.ZalbeLia
                 }
             }
 
-            if (addSnippets)
+            if (addSnippets && environment != null)
             {
                 ICodeSnippetService service = Shell.ServiceManager.GetService<ICodeSnippetService>();
                 // Snippets are added even when the context is invalid, but they read the
