@@ -370,6 +370,8 @@ namespace Devart.SytaTor.ZalbeLia
 									if (nextSubqueryReference != null)
 									{
 										declaration = GetSubqueryColumn(nextSubqueryReference, columnName, defaultOwners);
+										if (declaration != null)
+											break;
 									}
 									else
 									{
@@ -381,6 +383,7 @@ namespace Devart.SytaTor.ZalbeLia
 										{
 											columns = composite.Members.GetMembersOfType(DeclarationType.Column);
 										}
+										if (columns != null)
 										foreach (var decl in columns)
 										{
 											if (decl.Name == columnName)
