@@ -32,9 +32,11 @@ namespace Devart.SytaTor.ZalbeLia {
 				Height = bounds.Height};
 			ei.BackAppearance = AppearanceObject.ControlAppearance;
 			ei.Bounds = rect;
-			ei.Cache = new GraphicsCache(g);
-			ei.ImageIndex = isExpanded ? 1 : 0;
-			ObjectPainter.DrawObject(ei.Cache, SkinElementPainter.Default, ei);
+			using (GraphicsCache cache = new GraphicsCache(g)) {
+				ei.Cache = cache;
+				ei.ImageIndex = isExpanded ? 1 : 0;
+				ObjectPainter.DrawObject(ei.Cache, SkinElementPainter.Default, ei);
+			}
         }
 		public override void Draw(DrawCellArgs args) {
 			SkinElementInfo ei = new SkinElementInfo(
