@@ -88,9 +88,9 @@ namespace Devart.SytaTor.ZalbeLia
                     if (index == objectsHierarchy.Count - 1)
                         return decl;
 
-                    // Index is incremented in place, so the reference fallback below searches the
+                    // The child level is searched, and the reference fallback below searches the
                     // same child level, not the next one.
-                    result = FindObject(decl, objectsHierarchy, ++index);
+                    result = FindObject(decl, objectsHierarchy, index + 1);
 
                     if (result == null)
                     {
@@ -100,14 +100,17 @@ namespace Devart.SytaTor.ZalbeLia
                         if (reference != null && reference.State == ReferenceState.Linked)
                         {
                             result = FindObject(reference.ReferencedDeclaration,
-                                objectsHierarchy, index);
+                                objectsHierarchy, index + 1);
                         }
                     }
+
+                    if (result != null)
+                        return result;
                 }
             }
 
-            // If several siblings match, the result of the last one is returned, even when it is
-            // null.
+            // If several siblings match, the first one that yields a result wins; null is returned
+            // when none does.
             return result;
         }
 
