@@ -172,7 +172,7 @@ namespace Devart.SytaTor.ZalbeLia
                 return;
             }
 
-            if (result.ContextChanged)
+            if (result.ContextChanged || result.ParameterIndexChanged)
             {
                 // An index change alone reuses the cached declarations; any other change queries
                 // the provider again.
