@@ -285,8 +285,10 @@ namespace Devart.SytaTor.ZalbeLia
 		private void UpdateData(QuickInfoData data)
 		{
 			// Hidden first so the window is shown again at the new element's position.
+			var syntaxContext = this.lastSyntaxContext;
 			if (this.window.Visible)
 				this.HideWindow();
+			this.lastSyntaxContext = syntaxContext;
 			this.window.DataSource = data;
 			this.ShowWindow(this.GetDisplayRect(), PositionType.TextRelative);	
 		}
