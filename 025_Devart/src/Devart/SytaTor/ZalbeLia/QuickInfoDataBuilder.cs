@@ -63,12 +63,13 @@ namespace Devart.SytaTor.ZalbeLia
 
 		private QuickInfoData BuildDeclarationData(Declaration declaration)
 		{
-			// Mapped objects have no tooltip of their own. The referenced declaration is rendered
-			// in their place, recursively, so a chain of mappings is followed to its end.
+			// Mapped objects with a resolved target have no tooltip of their own. The referenced
+			// declaration is rendered in their place, recursively, so a chain of mappings is followed to its end.
 			if ((declaration.Type & DeclarationType.MappedObjects) != 0)
 			{
 				IDeclarationReference mappedDeclaration = (IDeclarationReference)declaration;
-				return BuildDeclarationData((Declaration)mappedDeclaration.ReferencedDeclaration);
+				if (mappedDeclaration.ReferencedDeclaration != null)
+					return BuildDeclarationData((Declaration)mappedDeclaration.ReferencedDeclaration);
 			}
 
 			QuickInfoData data = new QuickInfoData
