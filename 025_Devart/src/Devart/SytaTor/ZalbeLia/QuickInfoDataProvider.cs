@@ -41,8 +41,9 @@ namespace Devart.SytaTor.ZalbeLia
 					}
 				}
 
-			// This sorts the results, so the base list must not be null here.
-			Algorithms.SortInPlace(result.Declarations, new QuickInfoDeclarationComparer(qiContext));
+			// This sorts the results when the search returned a list.
+			if (result.Declarations != null)
+				Algorithms.SortInPlace(result.Declarations, new QuickInfoDeclarationComparer(qiContext));
 
 			return result;
 		}
