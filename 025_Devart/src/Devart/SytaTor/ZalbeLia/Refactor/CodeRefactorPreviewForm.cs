@@ -44,7 +44,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		protected override void Dispose(bool disposing)
 		{
 			base.Dispose(disposing);
-			this.builder.Completed -= new System.EventHandler<Devart.Shell.AsyncOperationEventArgs>(this.builder_Done);
+			this.builder.Done -= new System.EventHandler<Devart.Shell.AsyncOperationEventArgs>(this.builder_Done);
 			this.builder.Cancel();
 		}
 
@@ -503,8 +503,8 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 				base.Target.Invoke(new System.Action(delegate
 				{
 					node2 = this.form.CreateTreeViewNode(name, moniker, this.GetFileIconIndex(moniker));
+					rootNode.Nodes.Add(node2);
 				}), new object[0]);
-				rootNode.Nodes.Add(node2);
 				return node2;
 			}
 
