@@ -121,8 +121,8 @@ namespace Devart.SytaTor.ZalbeLia
                 {
                     string defaultName;
                     // A real object counts as a default owner only when its name equals the mapped
-                    // default name exactly, including case.
-                    bool isDefaultOwner = nameMap != null && nameMap.TryGetValue(obj.Type, out defaultName) && string.Equals(defaultName, obj.Name);
+                    // default name, ignoring case.
+                    bool isDefaultOwner = nameMap != null && nameMap.TryGetValue(obj.Type, out defaultName) && string.Equals(defaultName, obj.Name, StringComparison.OrdinalIgnoreCase);
                     loNameParts.Insert(0, new NamePart { Text = obj.Name, AllowedTypes = (DbObjectType)obj.Type, IsDefaultOwner = isDefaultOwner });
                 }
             }
