@@ -134,7 +134,7 @@ namespace Devart.SytaTor.ZalbeLia
       DbObjectType membersTypeFilter = baseNode.MembersTypeFilter & membersMask;
       if (typeFilter == DbObjectType.Unknown && membersTypeFilter != DbObjectType.Unknown)
         typeFilter = baseNode.TypeFilter;
-      return typeFilter != DbObjectType.Unknown ? new SearchTreeNode(baseNode.Name, typeFilter, baseNode.IsFunction, baseNode.IsTypeMembers, baseNode.PerformAction, baseNode.IsLocalOwner, membersTypeFilter, baseNode.IsAnyObjectOfType) : null;
+      return typeFilter != DbObjectType.Unknown ? new SearchTreeNode(baseNode.Name, typeFilter, baseNode.IsFunction, baseNode.IsTypeMembers, baseNode.PerformAction, baseNode.IsLocalOwner, membersTypeFilter, baseNode.IsAnyObjectOfType) { ScopeTypeFilter = baseNode.ScopeTypeFilter } : null;
     }
 
     /// <summary>
