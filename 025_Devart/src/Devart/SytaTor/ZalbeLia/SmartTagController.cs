@@ -169,8 +169,8 @@ namespace Devart.SytaTor.ZalbeLia
 
     private bool OnCharTyped(ZalbeLiaEventArgs<char> args)
     {
-      // Any typed character hides the hint unless we are still waiting to swallow the whitespace
-      // that committed an inserted item.
+      // Any typed character hides the hint unless it is the character that committed an
+      // inserted item; a whitespace one is swallowed. The flag covers that one character only.
       if (!skipWhitespace && Window.Visible)
         HideWindow();
       if (skipWhitespace && Char.IsWhiteSpace(args.Data))
@@ -180,6 +180,7 @@ namespace Devart.SytaTor.ZalbeLia
           suppressContextPoint = host.CaretPosition;
         return true;
       }
+      skipWhitespace = false;
       return false;
     }
 
