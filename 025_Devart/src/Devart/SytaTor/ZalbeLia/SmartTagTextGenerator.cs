@@ -328,8 +328,8 @@ namespace Devart.SytaTor.ZalbeLia
           var rewhere = new StringBuilder();
           foreach (var columnName in primaryKey.Columns)
           {
-            // Key columns not in the selection are left out. If none are selected, WHERE ends up
-            // empty.
+            // Key columns not in the selection are left out. If none are selected, the placeholder
+            // text stays.
             var keyColumn = columnList.FirstOrDefault(candidate => candidate.Name == columnName);
             if (keyColumn != null)
             {
@@ -345,7 +345,8 @@ namespace Devart.SytaTor.ZalbeLia
             }
           }
 
-          whereStatement = rewhere.ToString();
+          if (rewhere.Length > 0)
+            whereStatement = rewhere.ToString();
         }
       }
 
