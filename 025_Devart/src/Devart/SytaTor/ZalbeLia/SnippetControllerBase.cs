@@ -406,9 +406,9 @@ namespace Devart.SytaTor.ZalbeLia
 			try
 			{
 				caretPos = navigableMarker.Span.End;
-				// Shifts the caret by the length change of each replaced span on the caret's line,
+				// Shifts the caret by the length change of each replaced span left of the caret on its line,
 				// e.g. two spans widened from 3 to 5 characters move it 4 columns right.
-				caretPos.X += data.Where(f => f.Key.Top == caretPos.Y).Sum(f => f.Value.Length - f.Key.Size.Width);
+				caretPos.X += data.Where(f => f.Key.Top == caretPos.Y && f.Key.Right <= caretPos.X).Sum(f => f.Value.Length - f.Key.Size.Width);
 				MultiReplace(data);
 				host.CaretPosition = caretPos;
 			}
