@@ -223,8 +223,11 @@ namespace Devart.SytaTor.ZalbeLia
             hierarchyControl.ClearHierarchies();
             if (hierarchies.Count > 1)
             {
-                this.ShowLanguageSelector();
-                cbLanguageSelector.EditValueChanged += new EventHandler(barEditItem_EditValueChanged);
+                if (cbLanguageSelector.Edit == null)
+                {
+                    this.ShowLanguageSelector();
+                    cbLanguageSelector.EditValueChanged += new EventHandler(barEditItem_EditValueChanged);
+                }
                 CodeSnippetHierarchy selectedHierarchy = hierarchies.Find(p => p.ProviderId == currentHierarchyId);
                 cbLanguageSelector.EditValue = selectedHierarchy ?? hierarchies[0];
             }
@@ -772,7 +775,7 @@ namespace Devart.SytaTor.ZalbeLia
 			parentCollection.AddNode(newNode);
           
 			hierarchyControl.SelectNode(newNode, true);
-			cbLanguageSelector.Visibility = BarItemVisibility.Never;
+			cbLanguageSelector.Visibility = hierarchies.Count > 1 ? BarItemVisibility.Always : BarItemVisibility.Never;
 		}
 
 		private bool EnsureDirExists(string dir)
@@ -789,7 +792,7 @@ namespace Devart.SytaTor.ZalbeLia
 				for (int i = 1; i < parts.Length; i++)
 				{
 					dir = Path.Combine(dir, parts[i]);
-					if (!Directory.Exists(parts[i]))
+					if (!Directory.Exists(dir))
 					{
 						if (!Devart.Shell.Utils.FileUtils.CreateFolder(dir, true))
 							break;
@@ -1018,13 +1021,15 @@ namespace Devart.SytaTor.ZalbeLia
 		private void btAddLiteral_Click(object sender, EventArgs e)
 		{
 			// The callback rejects ids already in the grid, including those of predefined macros.
-			LiteralEditorForm editor = new LiteralEditorForm(delegate(string name) { return FindLiteral(name) == null; });
-			if (editor.ShowDialog(this) == DialogResult.OK)
+			using (LiteralEditorForm editor = new LiteralEditorForm(delegate(string name) { return FindLiteral(name) == null; }))
 			{
-				SnippetLiteral snippet = new SnippetLiteral(editor.LiteralId, editor.LiteralTooltip, editor.LiteralValue);
-				substitutions.Rows.Add(ZalbeLiaSR.SubstitutionTypeUser, snippet.Id, snippet);
-				snippetModified = true;
-				this.UpdateCommands();
+				if (editor.ShowDialog(this) == DialogResult.OK)
+				{
+					SnippetLiteral snippet = new SnippetLiteral(editor.LiteralId, editor.LiteralTooltip, editor.LiteralValue);
+					substitutions.Rows.Add(ZalbeLiaSR.SubstitutionTypeUser, snippet.Id, snippet);
+					snippetModified = true;
+					this.UpdateCommands();
+				}
 			}
 		}
 
@@ -1034,15 +1039,17 @@ namespace Devart.SytaTor.ZalbeLia
 			if (row == null)
 				return;
             string originalName = (string)row[SubstitutionId];
-			LiteralEditorForm editor = new LiteralEditorForm((SnippetLiteral)row[SubstutionObj], 
-                delegate(string name) { return name == originalName || FindLiteral(name) == null; });
-			if (editor.ShowDialog(this) == DialogResult.OK)
+			using (LiteralEditorForm editor = new LiteralEditorForm((SnippetLiteral)row[SubstutionObj], 
+                delegate(string name) { return name == originalName || FindLiteral(name) == null; }))
 			{
-				row[SubstitutionId] = editor.LiteralId;
-				row[SubstutionObj] = new SnippetLiteral(editor.LiteralId, editor.LiteralTooltip, editor.LiteralValue);
-				gvSubstitutions.RefreshData();
-				snippetModified = true;
-				this.UpdateCommands();
+				if (editor.ShowDialog(this) == DialogResult.OK)
+				{
+					row[SubstitutionId] = editor.LiteralId;
+					row[SubstutionObj] = new SnippetLiteral(editor.LiteralId, editor.LiteralTooltip, editor.LiteralValue);
+					gvSubstitutions.RefreshData();
+					snippetModified = true;
+					this.UpdateCommands();
+				}
 			}
 		}
 
@@ -1248,9 +1255,9 @@ namespace Devart.SytaTor.ZalbeLia
 			if (DialogResult.OK == absolutePath.ShowDialog())
 			{
 				CurrentHierarchy.SetRootFolder(absolutePath.SelectedPath);
-				// The new root is stored from the path of the selection at that moment, and the
+				// The new root is stored from the chosen folder, and the
 				// tree is then rebuilt without cloning the hierarchies again.
-				snippetService.SetRootPath(CurrentHierarchy.ProviderId, CurrentPath);
+				snippetService.SetRootPath(CurrentHierarchy.ProviderId, absolutePath.SelectedPath);
 				InitializeHierarchy(null, false);
 			}
 		}
