@@ -176,9 +176,7 @@ namespace Devart.SytaTor.ZalbeLia
 					options.IgnoreDatabases.Databases = teIgnoreDatabases.Text;
 				}
 				options.UseConnectionPool = cbUseConnectionPool.Checked;
-				// FinishEditGroup is also called by ApplyChanges right after this method returns,
-				// so one apply commits the group twice.
-				ServiceManager.Options.FinishEditGroup(optionGroupId, true);
+				// FinishEditGroup is called by ApplyChanges right after this method returns.
 		}
 
 		public override void UpdateFromGroup(IOptionGroup group)
@@ -455,6 +453,7 @@ namespace Devart.SytaTor.ZalbeLia
 			cbUseConnectionPool.Properties.Caption = "&Keep connection open";
 			cbUseConnectionPool.Size = new System.Drawing.Size(128, 19);
 			cbUseConnectionPool.TabIndex = 6;
+			cbUseConnectionPool.CheckedChanged += new System.EventHandler(cbUseConnectionPool_CheckedChanged);
 			// 
 			// lbKeepConnectionWarning
 			// 
