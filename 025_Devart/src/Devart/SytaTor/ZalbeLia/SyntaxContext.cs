@@ -155,8 +155,8 @@ namespace Devart.SytaTor.ZalbeLia
         protected virtual void CopyTo(SyntaxContext syntaxContext)
         {
             // Copies the list so the clone and the source can add criteria independently; a null
-            // list throws here.
-            syntaxContext.searchCriteria = new List<CriteriaInfo>(searchCriteria);
+            // list stays null.
+            syntaxContext.searchCriteria = searchCriteria == null ? null : new List<CriteriaInfo>(searchCriteria);
             syntaxContext.displayStart = this.displayStart;
             syntaxContext.start = this.start;
             syntaxContext.end = this.end;
