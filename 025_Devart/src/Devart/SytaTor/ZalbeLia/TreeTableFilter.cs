@@ -109,7 +109,7 @@ namespace Devart.SytaTor.ZalbeLia
         return FilterAction.SkipItem;
 
       // A stronger match than anything kept so far discards the earlier entries, and its type
-      // becomes the new best regardless of priority.
+      // becomes the new best regardless of priority, or no best is kept if it may not be one.
       if (!this.isFullEntry && fullEntry || !this.isFullEntry && !fullEntry && matchedLettersCount > this.partialLettersCount)
       {
         this.isFullEntry = fullEntry;
@@ -119,6 +119,10 @@ namespace Devart.SytaTor.ZalbeLia
         {
           this.bestMatchType = matchType;
           isBestMatch = true;
+        }
+        else
+        {
+          this.bestMatchType = MatchType.None;
         }
 
         return FilterAction.ClearAndAdd;
