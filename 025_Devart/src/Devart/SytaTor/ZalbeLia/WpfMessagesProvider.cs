@@ -104,10 +104,13 @@ namespace Devart.SytaTor.ZalbeLia
 				hostInfo.Element.PreviewMouseDown += new MouseButtonEventHandler(PreviewMouseDownHandler);
 				hostInfo.Element.PreviewMouseWheel += new MouseWheelEventHandler(PreviewMouseWheelHandler);
 				hostInfo.Element.SizeChanged += new SizeChangedEventHandler(SizeChangedHandler);
-				hostInfo.Window.LocationChanged += new EventHandler(WindowLocationChangedHandler);
-				// Element and window resize share one handler, because both shift the host on
-				// screen.
-				hostInfo.Window.SizeChanged += new SizeChangedEventHandler(SizeChangedHandler);
+				if (hostInfo.Window != null)
+				{
+					hostInfo.Window.LocationChanged += new EventHandler(WindowLocationChangedHandler);
+					// Element and window resize share one handler, because both shift the host on
+					// screen.
+					hostInfo.Window.SizeChanged += new SizeChangedEventHandler(SizeChangedHandler);
+				}
 			}
 			else
 			{
@@ -118,8 +121,11 @@ namespace Devart.SytaTor.ZalbeLia
 				hostInfo.Element.PreviewMouseDown -= new MouseButtonEventHandler(PreviewMouseDownHandler);
 				hostInfo.Element.PreviewMouseWheel -= new MouseWheelEventHandler(PreviewMouseWheelHandler);
 				hostInfo.Element.SizeChanged -= new SizeChangedEventHandler(SizeChangedHandler);
-				hostInfo.Window.LocationChanged -= new EventHandler(WindowLocationChangedHandler);
-				hostInfo.Window.SizeChanged -= new SizeChangedEventHandler(SizeChangedHandler);
+				if (hostInfo.Window != null)
+				{
+					hostInfo.Window.LocationChanged -= new EventHandler(WindowLocationChangedHandler);
+					hostInfo.Window.SizeChanged -= new SizeChangedEventHandler(SizeChangedHandler);
+				}
 			}
 		}
 
@@ -226,7 +232,7 @@ namespace Devart.SytaTor.ZalbeLia
 			IntPtr hostHandle = ((SWF.IWin32Window)hostManager.Host).Handle;
 			WpfHostInfo hostInfo = new WpfHostInfo(hostHandle, hostManager, element, parentWindow);
 			Shell.Common.Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}",
-				hostHandle, parentWindow.Name, parentWindow.Title, element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
+				hostHandle, parentWindow != null ? parentWindow.Name : "NULL", parentWindow != null ? parentWindow.Title : "NULL", element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
 			// The entry is added before subscribing, so a duplicate fails before any handler is
 			// attached twice.
 			try
@@ -238,8 +244,8 @@ namespace Devart.SytaTor.ZalbeLia
 			{
 				throw new ArgumentException(string.Format("Host already registered:\r\n  Host Handle - {0}\r\n  Window Name - {1}\r\n  Window Title - {2}\r\n  Element Name - {3}",
 					hostHandle,
-					parentWindow.Name,
-					parentWindow.Title,
+					parentWindow != null ? parentWindow.Name : "NULL",
+					parentWindow != null ? parentWindow.Title : "NULL",
 					element.Name),
 					e);
 			}
