@@ -51,6 +51,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// </summary>
     public virtual void Detach()
     {
+      ServiceManager.Options.OptionsChanged -= new EventHandler<OptionsChangedEventArgs>(Options_OptionsChanged);
       if (refreshManager != null)
       {
         refreshManager.Dispose();
@@ -71,14 +72,15 @@ namespace Devart.SytaTor.ZalbeLia
     #region IOptionProvider Members
 
     /// <summary>
-    /// Only the id matching OptionGroupId yields a group. Each successful call subscribes another
-    /// OptionsChanged handler, so repeated calls for that id add duplicate handlers.
+    /// Only the id matching OptionGroupId yields a group. Each successful call subscribes the
+    /// OptionsChanged handler once, replacing any earlier subscription.
     /// </summary>
     public IOptionGroup CreateOptionGroup(string id)
     {
       ZalbeLiaOptionGroup group = (id == OptionGroupId) ? CreateOptionGroup() : null;
       if (group != null)
       {
+        ServiceManager.Options.OptionsChanged -= new EventHandler<OptionsChangedEventArgs>(Options_OptionsChanged);
         ServiceManager.Options.OptionsChanged += new EventHandler<OptionsChangedEventArgs>(Options_OptionsChanged);
       }
       return group;
