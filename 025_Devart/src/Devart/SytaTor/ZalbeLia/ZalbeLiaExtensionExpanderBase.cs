@@ -260,6 +260,7 @@ namespace Devart.SytaTor.ZalbeLia {
 				if (storage.UnloadedScopes != null)
 					unloadedScopes = new List<string>(storage.UnloadedScopes);
 
+				SubscribeRepositoryEvents(false);
 				SubscribeRepositoryEvents(true);
 
 				this.Repository.LoadUp(storage, null);
