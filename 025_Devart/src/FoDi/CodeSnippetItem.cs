@@ -90,8 +90,8 @@ namespace FoDi
         [Browsable(true)]
         public string Description
         {
-            // Description, Shortcut and Title assume that a snippet is loaded.
-            get { return this.snippet.Description; }
+            // Description, Shortcut and Title return an empty string when no snippet is loaded.
+            get { return this.snippet == null ? string.Empty : this.snippet.Description; }
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace FoDi
         [Browsable(true)]
         public string Shortcut
         {
-            get { return this.snippet.Shortcut; }
+            get { return this.snippet == null ? string.Empty : this.snippet.Shortcut; }
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace FoDi
         [Browsable(true)]
         public string Title
         {
-            get { return this.snippet.Title; }
+            get { return this.snippet == null ? string.Empty : this.snippet.Title; }
         }
 
         /// <summary>
