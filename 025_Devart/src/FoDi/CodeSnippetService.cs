@@ -90,7 +90,7 @@ namespace FoDi
                     {
                         // If storage exists but has no hierarchy for this id, GetHierarchy returns
                         // null.
-                        this.storage.Value.GetHierarchy(providerId).SetRootPath(path);
+                        this.storage.Value.GetHierarchy(providerId)?.SetRootPath(path);
                     }
                 }
             }
@@ -222,7 +222,7 @@ namespace FoDi
                         RebuildSnippets(hierarchy.GetProviderId(), existing);
                         return existing;
                     }
-                    hierarchy.SetRootPath(hierarchy.GetRootFolder().Path);
+                    hierarchy.SetRootPath(existing.GetRootFolder().Path);
                     hierarchy.CopyFrom(existing);
                 }
                 return null;
