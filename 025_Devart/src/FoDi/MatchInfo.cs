@@ -47,7 +47,7 @@ namespace FoDi
 		}
 
 		/// <summary>
-		/// Clear(true) does not reset Index, so a stale index can remain after a full clear.
+		/// Clear(true) also resets Index, so no stale index remains after a full clear.
 		/// </summary>
 		public void Clear(bool clearAll)
 		{
@@ -58,6 +58,7 @@ namespace FoDi
 			{
 				m_matchType = MatchType.None;
 				m_matchLength = 0;
+				m_index = -1;
 			}
 		}
 	}
