@@ -129,7 +129,7 @@ namespace FoDi
                         result.Add(declaration);
                     }
                 }
-                else
+                else if (quickInfoPromptType != QuickInfoPromptType.TableColumns)
                 {
                     // A declaration written in the script itself takes precedence, and the base
                     // tree search is skipped when one is found.
