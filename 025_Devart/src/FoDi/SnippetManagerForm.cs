@@ -926,6 +926,7 @@ namespace FoDi
                     // _modified stops the mirroring.
                     try
                     {
+                        _refreshing = true;
                         edShortcut.Text = edTitle.Text;
                     }
                     finally
@@ -2154,8 +2155,9 @@ namespace FoDi
             {
                 AddLanguageSelector();
                 
-                // This subscribes again on every call that finds several providers. Setting
+                // The handler is subscribed once, however often this runs. Setting
                 // EditValue right after that fills the tree through the handler.
+                this.cbLanguageSelector.EditValueChanged -= new EventHandler(cbLanguageSelector_EditValueChanged);
                 this.cbLanguageSelector.EditValueChanged += new EventHandler(cbLanguageSelector_EditValueChanged);
                 DbMsmsCodeSnippetProvider hierarchy = _hierarchies.Find(_SelectedHierarchyFilter);
                 cbLanguageSelector.EditValue = hierarchy ?? _hierarchies[0];
@@ -2196,9 +2198,12 @@ namespace FoDi
             RepositoryItemComboBox provider = new RepositoryItemComboBox{ TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.HideTextEditor };
             provider.Items.AddRange(_hierarchies);
 
-            this.barManager.Items.Add(this.cbLanguageSelector);
+            bool firstTime = this.cbLanguageSelector.Edit == null;
+            if (firstTime)
+                this.barManager.Items.Add(this.cbLanguageSelector);
             this.barManager.RepositoryItems.Add(provider);
-            this.mainBar.LinksPersistInfo.Add(new LinkPersistInfo(this.cbLanguageSelector));
+            if (firstTime)
+                this.mainBar.LinksPersistInfo.Add(new LinkPersistInfo(this.cbLanguageSelector));
             this.cbLanguageSelector.Edit = provider;
         }
 
