@@ -134,9 +134,9 @@ namespace FoDi
 					// For 0x47 (WM_WINDOWPOSCHANGED), lParam points to a WINDOWPOS.
 					NativeMethods.WINDOWPOS windowPos = (NativeMethods.WINDOWPOS)Marshal.PtrToStructure(msg.lParam, typeof(NativeMethods.WINDOWPOS));
 
-					// Skips pure z-order or activation changes; the event is raised only when
-					// neither SWP_NOSIZE (0x1) nor SWP_NOMOVE (0x2) is set.
-					if ((windowPos.flags & (0x1 | 0x2)) == 0)
+					// Skips pure z-order or activation changes; the event is raised unless
+					// both SWP_NOSIZE (0x1) and SWP_NOMOVE (0x2) are set.
+					if ((windowPos.flags & (0x1 | 0x2)) != (0x1 | 0x2))
 					{
 						this.W9bA(this.n9ba, "PositionChanging");
 					}
@@ -274,11 +274,11 @@ namespace FoDi
 						this.GetActiveHost().SetMouseTracking(true);
 					}
 
+					// Every move is stored, so the tick reports the latest position.
+					this.lastMouseHookData = hookData;
+
 					if (!this.mouseMoveTimer.Enabled)
 					{
-						// Only the first move after the timer starts is stored; later moves before
-						// the tick are ignored.
-						this.lastMouseHookData = hookData;
 						this.mouseMoveTimer.Start();
 					}
 				}
