@@ -61,7 +61,7 @@ Host Handle:  {4}
 					this.GetMoniker(),
 					this.GetElement().Name,
 					this.GetElement().GetHashCode(),
-					this.GetWindow().Title,
+					this.GetWindow()?.Title,
 					this.a9b7()
 					);
 			}
@@ -150,8 +150,11 @@ Host Handle:  {4}
 				host.GetElement().PreviewMouseMove += new System.Windows.Input.MouseEventHandler(this.OnPreviewMouseMove);
 				host.GetElement().PreviewMouseDown += new System.Windows.Input.MouseButtonEventHandler(this.OnPreviewMouseDown);
 				host.GetElement().PreviewMouseWheel += new System.Windows.Input.MouseWheelEventHandler(this.OnPreviewMouseWheel);
-				host.GetWindow().LocationChanged += new EventHandler(this.OnWindowLocationChanged);
-				host.GetWindow().SizeChanged += new SizeChangedEventHandler(this.OnWindowSizeChanged);
+				if (host.GetWindow() != null)
+				{
+					host.GetWindow().LocationChanged += new EventHandler(this.OnWindowLocationChanged);
+					host.GetWindow().SizeChanged += new SizeChangedEventHandler(this.OnWindowSizeChanged);
+				}
 			}
 			else
 			{
@@ -161,8 +164,11 @@ Host Handle:  {4}
 				host.GetElement().MouseLeave -= new System.Windows.Input.MouseEventHandler(this.OnMouseLeave);
 				host.GetElement().PreviewMouseDown -= new System.Windows.Input.MouseButtonEventHandler(this.OnPreviewMouseDown);
 				host.GetElement().PreviewMouseWheel -= new System.Windows.Input.MouseWheelEventHandler(this.OnPreviewMouseWheel);
-				host.GetWindow().LocationChanged -= new EventHandler(this.OnWindowLocationChanged);
-				host.GetWindow().SizeChanged -= new SizeChangedEventHandler(this.OnWindowSizeChanged);
+				if (host.GetWindow() != null)
+				{
+					host.GetWindow().LocationChanged -= new EventHandler(this.OnWindowLocationChanged);
+					host.GetWindow().SizeChanged -= new SizeChangedEventHandler(this.OnWindowSizeChanged);
+				}
 			}
 		}
 
