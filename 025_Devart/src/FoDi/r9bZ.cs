@@ -89,6 +89,7 @@ namespace FoDi
 				// The hook flag is checked here but never cleared, so a second disposal disposes
 				// the handle again.
 				this.transparencyTimer.Tick -= new EventHandler(this.OnTransparencyTimerTick);
+				this.transparencyTimer.Dispose();
 			}
 		}
 
