@@ -76,7 +76,7 @@ namespace InputHooks
 				messageHook = UnsafeNativeMethods.SetWindowsHookEx(NativeMethods.WH_GETMESSAGE, messageProc, IntPtr.Zero, UnsafeNativeMethods.GetCurrentThreadId());
 				mouseMoveTimer.Tick += mouseMoveTimer_Tick;
 				// At 25 ms, moves are reported at most about forty times a second; the stored move
-				// is the first one seen after the timer last stopped.
+				// is the latest one seen before the timer fires.
 				mouseMoveTimer.Interval = 25;
 			}
 			else
@@ -141,9 +141,8 @@ namespace InputHooks
 				else if (message.message == (uint)WindowsMessage.WINDOWPOSCHANGED)
 				{
 					NativeMethods.WINDOWPOS wp = (NativeMethods.WINDOWPOS)System.Runtime.InteropServices.Marshal.PtrToStructure(message.lParam, typeof(NativeMethods.WINDOWPOS));
-					// Only a change that both moves and resizes raises the event; pure moves or
-					// pure resizes are ignored.
-					if ((wp.flags & NativeMethods.SWP_NOSIZE) == 0 && (wp.flags & NativeMethods.SWP_NOMOVE) == 0)
+					// A change that moves or resizes the window raises the event.
+					if ((wp.flags & NativeMethods.SWP_NOSIZE) == 0 || (wp.flags & NativeMethods.SWP_NOMOVE) == 0)
 					{
 						EventSinkInvoke(ActiveControl, "PositionChanging");
 					}
@@ -269,9 +268,9 @@ namespace InputHooks
 						ActiveHostControl.IsTrackingMouse = true;
 					}
 
+					mouseMoveParameter = mouse;
 					if (!mouseMoveTimer.Enabled)
 					{
-						mouseMoveParameter = mouse;
 						mouseMoveTimer.Start();
 					}
 				}
