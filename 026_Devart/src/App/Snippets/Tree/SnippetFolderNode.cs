@@ -355,7 +355,7 @@ namespace App.Snippets.Tree
         {
           INode newNode = CloneNode(refNode1, this, hierarchy);
           InnerList.Add(newNode);
-          hierarchy.NotifyNodeAdded(newNode);
+          AddToHierarchy(hierarchy, newNode);
         }
       }
 
