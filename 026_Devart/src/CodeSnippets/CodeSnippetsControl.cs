@@ -300,8 +300,8 @@ namespace CodeSnippets
 
         /// <summary>
         /// This builds a fresh source in the selected provider's language for the preview editor.
-        /// The window host helper and its adapter are created only once and are kept across later
-        /// sources.
+        /// The window host helper and its adapter are created once per selected language and are
+        /// kept across later sources of that language.
         /// </summary>
         private void InvokeRefreshDropdown()
         {
@@ -332,7 +332,7 @@ namespace CodeSnippets
 			if (codeEdit.Source == null)
 				InvokeRefreshDropdown();
 
-            if (adapterHelper.Adapter != null)
+            if (adapterHelper != null && adapterHelper.Adapter != null)
                 adapterHelper.Adapter.InsertSnippet(snippet);
         }
 
@@ -622,6 +622,12 @@ namespace CodeSnippets
             // The tree shows only one hierarchy at a time, so the old one is removed before the
             // newly chosen one is added.
             hierarchyControl.ClearHierarchies();
+            if (adapterHelper != null)
+            {
+                adapterHelper.Dispose();
+                adapterHelper = null;
+            }
+            codeEdit.Source = null;
             hierarchyControl.AddHierarchy((SnippetHierarchy)edChooseLanguage.EditValue);
             RefreshCommandExecute();
         }
@@ -789,7 +795,7 @@ namespace CodeSnippets
             this.btNewFolder,
             this.btPreview,
             this.btSnippetManager});
-			this.barManager1.MaxItemId = 2;
+			this.barManager1.MaxItemId = 6;
 			this.barManager1.MenuAnimationType = DevExpress.XtraBars.AnimationType.None;
 			// 
 			// toolBar
