@@ -63,14 +63,18 @@ namespace CodeSnippets2
 
 		public void SetRootPath(string path)
 		{
-			// Trailing separators are trimmed first so that Path.GetFileName returns the last
-			// folder name rather than an empty string, and the full path keeps folder comparisons
-			// consistent.
-			rootPath = Path.GetFullPath(path.TrimEnd(new char[2]
+			// Trailing separators are trimmed, except from a drive root, so that Path.GetFileName
+			// returns the last folder name rather than an empty string, and the full path keeps
+			// folder comparisons consistent.
+			rootPath = Path.GetFullPath(path);
+			if (rootPath.Length > Path.GetPathRoot(rootPath).Length)
 			{
-				'\\',
-				'/'
-			}));
+				rootPath = rootPath.TrimEnd(new char[2]
+				{
+					'\\',
+					'/'
+				});
+			}
 			rootFolder.Path = rootPath;
 			rootFolder.Name = Path.GetFileName(rootPath);
 			ScanSnippets();
@@ -258,10 +262,11 @@ namespace CodeSnippets2
 				previousSibling = (INode)collection[position - 1];
 			}
 			NodeAddedEventArgs args = new NodeAddedEventArgs(this, folder.ParentNode, previousSibling, folder);
+			bool wasModified = isModified;
 			OnNodeAdded(args);
-			// Adding a folder through this method leaves the hierarchy unmodified, even though
-			// OnNodeAdded has just set the flag.
-			isModified = false;
+			// Adding a folder through this method leaves the modified flag as it was before, even
+			// though OnNodeAdded has just set it.
+			isModified = wasModified;
 			return (INode)obj;
 		}
 
