@@ -81,6 +81,11 @@ namespace Devart.SytaTor.ZalbeLia
 				{
 					displayedWindows[index].Bounds = rect;
 				}
+				index = GetIndexByWindow(closedWindows, window);
+				if (index > -1)
+				{
+					closedWindows[index].Bounds = rect;
+				}
 				isLayoutChanged = true;
 			}
 
@@ -104,6 +109,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		public void HideWindow(ILayoutWindow window)
 		{
+			closedWindows.RemoveAll(info => info.Window == window);
 			var index = GetDisplayIndex(window);
 			if (index >= 0)
 			{
