@@ -74,6 +74,11 @@ namespace Devart.SytaTor.ZalbeLia
                 // Drops the compiled patterns so the next Match rebuilds them from the new
                 // condition.
                 regexConditions = null;
+                if (value == null)
+                {
+                    this.condition = String.Empty;
+                    return;
+                }
                 if (value != null)
                 {
                     // A value made only of angle brackets and whitespace, such as "< >", counts as
