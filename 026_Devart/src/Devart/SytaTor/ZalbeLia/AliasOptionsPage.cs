@@ -324,6 +324,7 @@ namespace Devart.SytaTor.ZalbeLia
       aliasActions[listIndex] = aliasActions[targetListIndex];
       aliasActions[targetListIndex] = tempAction;
 
+      errorProvider.ClearCells();
       gvAliases.RefreshData();
       // Focus follows the moved rule; this relies on row handles matching list indexes, which
       // holds because sorting and filtering are turned off on both columns.
@@ -453,7 +454,10 @@ namespace Devart.SytaTor.ZalbeLia
       {
         int rowHandle = gvAliases.GetSelectedRows()[0];
         if (rowHandle != gvAliases.RowCount - 1)
+        {
+          errorProvider.ClearCells();
           gvAliases.DeleteRow(rowHandle);
+        }
       }
     }
 
@@ -472,6 +476,7 @@ namespace Devart.SytaTor.ZalbeLia
       // Removes by row handle, treating it as the list index; this matches only while the grid is
       // unsorted and unfiltered.
       aliasActions.RemoveAt(gvAliases.FocusedRowHandle);
+      errorProvider.ClearCells();
       gvAliases.RefreshData();
       // Buttons and menu items are refreshed by hand because the focused handle may not change
       // after a removal, so FocusedRowChanged would not fire by itself.
@@ -633,12 +638,13 @@ namespace Devart.SytaTor.ZalbeLia
       this.btMoveUp = new DevExpress.XtraEditors.SimpleButton();
       this.spButtons = new System.Windows.Forms.FlowLayoutPanel();
       this.btRemove = new DevExpress.XtraEditors.SimpleButton();
-      this.popupMenu = new DevExpress.XtraBars.PopupMenu();
+      this.components = new System.ComponentModel.Container();
+      this.popupMenu = new DevExpress.XtraBars.PopupMenu(this.components);
       this.miRemove = new DevExpress.XtraBars.BarButtonItem();
       this.miEdit = new DevExpress.XtraBars.BarButtonItem();
       this.miMoveDown = new DevExpress.XtraBars.BarButtonItem();
       this.miMoveUp = new DevExpress.XtraBars.BarButtonItem();
-      this.barManager = new DevExpress.XtraBars.BarManager();
+      this.barManager = new DevExpress.XtraBars.BarManager(this.components);
       this.tableLayoutPanel.SuspendLayout();
       this.SuspendLayout();
       // 
@@ -748,7 +754,7 @@ namespace Devart.SytaTor.ZalbeLia
       this.gcAliases.Dock = System.Windows.Forms.DockStyle.Fill;
       this.gcAliases.DataSource = this.bindingSource;
       this.gcAliases.MainView = this.gvAliases;
-      this.gcAliases.ToolTipController = new DevExpress.Utils.ToolTipController();
+      this.gcAliases.ToolTipController = new DevExpress.Utils.ToolTipController(this.components);
       this.gcAliases.ToolTipController.GetActiveObjectInfo += new DevExpress.Utils.ToolTipControllerGetActiveObjectInfoEventHandler(this.gvAliases_GetActiveObjectInfo);
       this.gcAliases.ProcessGridKey += new System.Windows.Forms.KeyEventHandler(this.gcAliases_ProcessGridKey);
       // 
