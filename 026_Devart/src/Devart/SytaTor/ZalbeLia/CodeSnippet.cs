@@ -240,6 +240,7 @@ namespace Devart.SytaTor.ZalbeLia
             }
             catch (XmlException)
             {
+                code = null;
             }
         }
 
