@@ -342,7 +342,7 @@ namespace Devart.SytaTor.ZalbeLia
                 {
                     INode newItem = this.CloneItem(sourceItem, this, hierarchy);
                     this.InnerList.Add(newItem);
-                    hierarchy.OnNodeAdded(newItem);
+                    this.InsertNode(hierarchy, newItem);
                 }
             }
 
