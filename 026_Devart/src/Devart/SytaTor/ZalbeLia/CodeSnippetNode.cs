@@ -301,6 +301,8 @@ namespace Devart.SytaTor.ZalbeLia
                 codeSnippet = null;
                 Path = null;
             }
+
+            NodeObject = codeSnippet;
         }
 
         #region ICloneableNode Members
