@@ -467,7 +467,8 @@ namespace Devart.SytaTor.ZalbeLia
 			try
 			{
 				// The preview editor gets a fresh source for the selected provider's language each
-				// time this runs; the host helper is created only once and then reused.
+				// time this runs; the host helper is created once per selected provider and then
+				// reused.
 				IIocContainer container = ServiceManager.GetContainer(GetSelectedHierarchy().ProviderId);
 
 				previewEditor.Source = container.ResolveDbLanguage().CreateSource();
@@ -492,7 +493,8 @@ namespace Devart.SytaTor.ZalbeLia
 			if (selected == null)
 				return;
 
-			// A null source means the adapter has not been set up yet, or the last attempt failed.
+			// A null source means the adapter has not been set up for the selected provider yet,
+			// or the last attempt failed.
 			if (previewEditor.Source == null)
 				UpdateAdapterManager();
 
@@ -803,6 +805,12 @@ namespace Devart.SytaTor.ZalbeLia
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void edChooseLanguage_EditValueChanged(object sender, EventArgs e)
 		{
+			if (m_adapterManager != null)
+			{
+				m_adapterManager.Dispose();
+				m_adapterManager = null;
+			}
+			previewEditor.Source = null;
 			// The tree always shows exactly one hierarchy, the one chosen in the selector.
 			hierarchyControl.ClearHierarchies();
 			hierarchyControl.AddHierarchy((CodeSnippetHierarchy)edChooseLanguage.EditValue);
