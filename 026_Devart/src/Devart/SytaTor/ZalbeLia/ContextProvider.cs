@@ -132,6 +132,7 @@ namespace Devart.SytaTor.ZalbeLia {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task GetContextsForLocationAsync(List<ContextProcessData> dataList, NeedDataUpdate contextPosition) {
             System.Drawing.Point relPosition = contextPosition.Location;
+            List<EntireContext> previousContexts = dataList.ConvertAll(d => d.Context);
             // The method stops early when no helper needs a syntax update, or when every helper
             // supplied a custom context.
             if (!DetectContinuationContexts(dataList, relPosition) || !DetectCustomContexts(dataList, relPosition)) {
@@ -144,9 +145,15 @@ namespace Devart.SytaTor.ZalbeLia {
                 return;
             }
             ISqlScriptState scriptState = environment.GetScriptState(relPosition);
-            // Each entry gets a fresh EntireContext, which replaces any custom context set above,
-            // before syntax detection reads Context.StatementSpan and Position.
-            foreach (var data in dataList) {
+            // Each entry without a custom context set above gets a fresh EntireContext, before
+            // syntax detection reads Context.StatementSpan and Position.
+            var detectList = new List<ContextProcessData>(dataList.Count);
+            for (int i = 0; i < dataList.Count; i++) {
+                var data = dataList[i];
+                if (data.Context != previousContexts[i]) {
+                    continue;
+                }
+                detectList.Add(data);
                 data.Context = new EntireContext();
                 data.Context.Position = relPosition;
                 data.Context.StatementSpan = span;
@@ -154,8 +161,8 @@ namespace Devart.SytaTor.ZalbeLia {
                 data.Context.Environment = environment;
                 data.RelativePosition = relPosition;
             }
-            DetectSyntaxContexts(dataList, stream, scriptState, contextPosition.NeedCutTextToPosition);
-            foreach (var context in dataList) {
+            DetectSyntaxContexts(detectList, stream, scriptState, contextPosition.NeedCutTextToPosition);
+            foreach (var context in detectList) {
                 // The statement info is fetched again for every entry, so each code-context
                 // detection starts from a new, unconsumed token stream rather than the one syntax
                 // detection already read.
