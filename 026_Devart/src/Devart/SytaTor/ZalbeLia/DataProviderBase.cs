@@ -158,6 +158,7 @@ namespace Devart.SytaTor.ZalbeLia {
 
                 // The provider subscribes before LoadUp so that a scope finishing during the load
                 // still reaches the handlers.
+                SubscribeToRepositoryEvents(false);
                 SubscribeToRepositoryEvents(true);
                 Repository.LoadUp(storage, null);
 
