@@ -69,7 +69,7 @@ namespace Devart.SytaTor.ZalbeLia
 					&& (codeContext.GetFlag("AllowCheckColumns") || codeContext.GetFlag("GroupColumnsByTables"));
 			}
 
-			this.checkLevelMask = localOwners != null 
+			this.checkLevelMask = localOwners != null && syntaxContext != null && codeContext != null
                 && localOwners.IsEmpty == false
 				&& syntaxContext.SearchCriteria.Count == 0
 				&& codeContext.LocalOwnersMask != DeclarationType.None;
@@ -193,11 +193,12 @@ namespace Devart.SytaTor.ZalbeLia
 				// Reversed subtraction puts higher priority first. For example, priorities 5 and 3
 				// give -2, so the item with priority 5 sorts first.
 				int priorityResult = (int)y.Priority - (int)x.Priority;
-				// Only x's type is checked, which assumes both sides already share a type rank
-				// from the step above.
-				if (priorityResult == 0 && (x.Type & columnDeclaration) == BitSet.Zero)
+				// The effective types of both sides are checked together, so the result does not
+				// depend on argument order.
+				BitSet pairType = GetEffectiveType(x) | GetEffectiveType(y);
+				if (priorityResult == 0 && (pairType & columnDeclaration) == BitSet.Zero)
 				{
-					if (checkLevelMask && (x.Type & locationDeclarations) != BitSet.Zero)
+					if (checkLevelMask && (pairType & locationDeclarations) != BitSet.Zero)
 					{
 						result = CheckLevelCompare(x, y);
 					}
