@@ -1276,7 +1276,7 @@ namespace Devart.SytaTor.ZalbeLia
         private List<ResolveMatchNode> ExtractEnds(ResolveMatchNode rootNode, bool validEndsOnly)
         {
             List<ResolveMatchNode> ends = new List<ResolveMatchNode>();
-            if (rootNode.Children != null)
+            if (rootNode != null && rootNode.Children != null)
             {
                 foreach (ResolveMatchNode childNode in rootNode.Children)
                 {
