@@ -341,9 +341,9 @@ namespace Devart.SytaTor.ZalbeLia
 						IRepositorySearchResult<IDeclaration> declSearchResult =
 							declRepository.GetDeclarations(declStrategy, this.environment.LegalScopes);
 						string replaceString = null;
-						if (IsValidSearchResult(declSearchResult.IncompleteInfo) && searchResult.Result != null && originalDeclaration.Properties.IsPropertySupported("SourceText"))
+						if (IsValidSearchResult(declSearchResult.IncompleteInfo) && declSearchResult.Result != null && declSearchResult.Result.Properties.IsPropertySupported("SourceText"))
 						{
-							if (!string.IsNullOrEmpty(replaceString = CreateBodyText(originalDeclaration, routineDesc)))
+							if (!string.IsNullOrEmpty(replaceString = CreateBodyText(declSearchResult.Result, routineDesc)))
 							{
 								isRoutineExpanded = true;
 								// The lock is lifted before replacing the text, because the host
