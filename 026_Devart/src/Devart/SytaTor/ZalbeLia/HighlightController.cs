@@ -235,6 +235,7 @@ namespace Devart.SytaTor.ZalbeLia
                         {
                             return HighlightBlock(eventArgs);
                         }
+                        ClearHighlight();
                         return false;
                     case "ContextUpdated":
                         // The context update triggers the actual search and marker placement.
