@@ -171,14 +171,16 @@ namespace Devart.SytaTor.ZalbeLia
 				{
 					// Only items whose token types, in order, equal the caret node's start or stop
 					// tokens are candidates.
-					foreach(var candidateItem in candidatesList.Where(item =>CheckNodeByItem(node, item)))
+					var caretNode = node;
+					foreach(var candidateItem in candidatesList.Where(item =>CheckNodeByItem(caretNode, item)))
 					{
 						IList<HighlightItem> items = null;
 						if(candidateItem != null && itemsByGroups.TryGetValue(candidateItem.GroupId, out items))
 						{
+							node = caretNode;
 							if(candidateItem.Location == ItemLocation.SubNodeStart)
 							{
-								node = node.ParentNode;
+								node = caretNode.ParentNode;
 							}
 							foreach(var item in items)
 							{
@@ -288,7 +290,7 @@ namespace Devart.SytaTor.ZalbeLia
 				{
 					var selectList = this.exp.SubQuery.SelectList;
 					pos = 0;
-					for(; pos < selectList.Count; pos++)
+					for(; selectList != null && pos < selectList.Count; pos++)
 					{
 						SelectListItem ex = selectList[pos];
 						if(ex != null && ex.TextSpan?.Contains(caret) == 0)
@@ -296,7 +298,7 @@ namespace Devart.SytaTor.ZalbeLia
 							break;
 						}
 					}
-					if(pos < selectList.Count && pos < this.exp.ValuesList.Count && this.exp.ValuesList[pos].Column.TextSpan != null)
+					if(selectList != null && pos < selectList.Count && pos < this.exp.ValuesList.Count && this.exp.ValuesList[pos].Column != null && this.exp.ValuesList[pos].Column.TextSpan != null)
 					{
 						result.Spans.Add(this.exp.ValuesList[pos].Column.TextSpan);
 						result.CurrentSpan = selectList[pos].TextSpan;
