@@ -306,8 +306,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         /// <summary>
         /// Equality and hashing both go through the converter, so names it treats as equal also get
-        /// equal hashes. Without a converter, comparison ignores case but hashing does not, so
-        /// names differing only in case can land in different buckets.
+        /// equal hashes. Without a converter, both comparison and hashing ignore case.
         /// </summary>
         private class StringCompararer : StringComparer
         {
@@ -340,7 +339,7 @@ namespace Devart.SytaTor.ZalbeLia
                 // alike.
                 if (this.converter != null)
                     return this.converter.Validate(obj, ValidateOptions.ObjectName).GetHashCode();
-                return obj.GetHashCode();
+                return StringComparer.CurrentCultureIgnoreCase.GetHashCode(obj);
             }
         }
     }
