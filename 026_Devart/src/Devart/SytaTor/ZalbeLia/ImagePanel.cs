@@ -50,6 +50,7 @@ namespace Devart.SytaTor.ZalbeLia
                 {
                     Size = _image.Size;
                 }
+                Invalidate();
             }
         }
 
