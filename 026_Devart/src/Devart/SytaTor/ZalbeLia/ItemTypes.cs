@@ -319,7 +319,7 @@ namespace Devart.SytaTor.ZalbeLia
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void DrawRoundedRectangle(Graphics g, Pen pen, float x, float y, float width, float height, float radius)
     {
-      // The path is not disposed here.
+      // The path is disposed in finally once drawing is done.
       GraphicsPath path = PaintUtils.GetRoundedRectangle(x, y, x + width, y + height, radius);
       // The caller's smoothing mode is put back in finally, even if drawing throws.
       SmoothingMode smoothingMode = g.SmoothingMode;
@@ -331,6 +331,7 @@ namespace Devart.SytaTor.ZalbeLia
       finally
       {
         g.SmoothingMode = smoothingMode;
+        path.Dispose();
       }
     }
 
@@ -347,6 +348,7 @@ namespace Devart.SytaTor.ZalbeLia
       finally
       {
         g.SmoothingMode = smoothingMode;
+        path.Dispose();
       }
     }
 
