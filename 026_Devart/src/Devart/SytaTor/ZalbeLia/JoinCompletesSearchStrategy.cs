@@ -79,7 +79,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 					var referencedJoinTable = kvPair.Key.ReferencedDeclaration;
 
-					foreach (ForeignKeyDeclaration constaint in constraints)
+					foreach (ForeignKeyDeclaration constaint in constraints.OfType<ForeignKeyDeclaration>())
 					{
 						List<string> constraintTablename = getFulltableName(constaint);
 
