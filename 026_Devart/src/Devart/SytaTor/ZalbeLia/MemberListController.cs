@@ -184,8 +184,8 @@ namespace Devart.SytaTor.ZalbeLia
                 
                 if ((declaration.Type & DeclarationType.TableSource) != (BitSet)0ul || (declaration.Type & DeclarationType.Routine) != (BitSet)0ul)
                 {
-                    // UpdateDeclarationMembers returns true when the members are already
-                    // available, so the hint needs no refresh. A false result means loading is
+                    // UpdateDeclarationMembers returns false when the members are already
+                    // available, so the hint can be shown at once. A true result means loading is
                     // still pending, and the caller must wait for DataProvider_Changed.
                     needUpdateHint = !dataProvider.UpdateDeclarationMembers(declaration, environment, currentContext.SyntaxContext.Start);
                 }
@@ -355,7 +355,7 @@ namespace Devart.SytaTor.ZalbeLia
                 // When the caret sits just before a letter with non-whitespace in front of it, the
                 // user is editing inside a word, so the list is not opened and only
                 // auto-formatting can apply.
-                formattingEnabled = prevCharIndex > 0 && !char.IsWhiteSpace(fragment[prevCharIndex])
+                formattingEnabled = prevCharIndex >= 0 && !char.IsWhiteSpace(fragment[prevCharIndex])
                     ? DoAutoFormatting(charTyped) : false;
             }
             else
@@ -1535,7 +1535,10 @@ namespace Devart.SytaTor.ZalbeLia
             // a user edit.
             SytaTorUtils.DoOnce(ref isShowDeclarationGenerated, delegate
             {
-                var decl = e.Item as Declaration;
+                var declarationReference = e.Item as IDeclarationReference;
+                var decl = (declarationReference != null && declarationReference.ReferencedDeclaration != null)
+                    ? declarationReference.ReferencedDeclaration as Declaration
+                    : e.Item as Declaration;
                 EnsureExpectedDeclarationExists();
                 var window = MemberListWindow;
                 if (window.GetViewKind() == ListViewKind.CheckHierarchicalView || window.GetViewKind() == ListViewKind.ExpandedView || window.GetViewKind() == ListViewKind.CheckExpandedView)
@@ -1686,7 +1689,7 @@ namespace Devart.SytaTor.ZalbeLia
                 }
                 // Members of a table source can be written out at once. A table source itself is
                 // written only when ResolveDeclaration reports that its members are already
-                // loaded, which it does by returning false.
+                // loaded, which it does by returning true.
                 if ((dd.Type & DeclarationType.TableSourceMembers) != DeclarationType.None || ResolveDeclaration(dd))
                 {
                     ExtendCheckedTokens(e);
