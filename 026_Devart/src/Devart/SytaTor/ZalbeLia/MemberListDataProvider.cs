@@ -85,16 +85,17 @@ namespace Devart.SytaTor.ZalbeLia
             SetInternalState(entireContext.Environment, context, codeContext);
 
             // With no environment, a syntax context that is not an IMemberListContext, or an empty
-            // code context, neither members nor keywords are added; snippets may still follow.
+            // code context, neither members nor keywords are added; snippets may still follow when
+            // an environment is set.
             if (entireContext.Environment != null && context != null && codeContext != null && !codeContext.IsEmpty)
             {
                 if (codeContext.TypeFilter != null && codeContext.TypeFilter != DeclarationType.None)
                 {					
                     IRepositorySearchResult<IList<IDeclaration>> searchResult = GetDeclarations(out localOwners);					
                     // GetDeclarations can return null when the repository or strategy is missing,
-                    // so this dereference assumes both are present.
-                    _incompleteSearch = searchResult.IncompleteInfo.IsIncomplete;
-                    IList<IDeclaration> declarations = searchResult.Result;
+                    // in which case no members are added.
+                    _incompleteSearch = searchResult != null && searchResult.IncompleteInfo.IsIncomplete;
+                    IList<IDeclaration> declarations = searchResult != null ? searchResult.Result : null;
                     
                     // add members
                     if (declarations != null)
@@ -113,7 +114,7 @@ namespace Devart.SytaTor.ZalbeLia
                 }
             }
 
-            if (addSnippets)
+            if (addSnippets && _environment != null)
             {
                 // add snippets
                 IList<ICodeFragment> snippets = ServiceManager.GetService<ICodeSnippetService>().GetSnippets(_environment.FactoryId);
