@@ -167,7 +167,7 @@ namespace Devart.SytaTor.ZalbeLia
 							{
 								searchCapitalLetters = false;
 								searchByCapitalLetters.Reset(true);
-								resultType &= ~ResultType.MatchByFirstLetters;
+								resultType &= ~ResultType.MatchByCapital;
 							}
 							else
 								searchByFirstSymbols.Priority++;
