@@ -435,7 +435,11 @@ namespace Devart.SytaTor.ZalbeLia
 								{
 									var subquery = owner as SubqueryReferenceDeclaration;
 									if (subquery != null)
+									{
 										result = FindColumnInSubquerySubreferences(subquery, colName, defaultNamePosition);
+										if (result != null)
+											break;
+									}
 									else
 									{
 										var subReference = owner as IDeclarationReference;
@@ -447,7 +451,8 @@ namespace Devart.SytaTor.ZalbeLia
 											columns = compositeDeclaration.Members.GetMembersOfType(DeclarationType.Column);
 
 										// If the owner is not composite, this loop walks the list
-										// left by ExtractColumns, which may still be null.
+										// left by ExtractColumns, when there is one.
+										if (columns != null)
 										foreach (IDeclaration column in columns)
 										{
 											if (column.Name == colName)
