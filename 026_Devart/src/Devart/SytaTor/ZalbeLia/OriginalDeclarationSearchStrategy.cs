@@ -151,9 +151,9 @@ namespace Devart.SytaTor.ZalbeLia
                     return scopeDeclaration;
                 }
 
-                // Pre-increment changes index for the rest of this loop, so later candidates at
-                // this level are compared against the next level's element.
-                result = this.GetDeclarationByObjectsHierarchy(scopeDeclaration, objectsHierarchy, ++index);
+                // The next level's element is searched among this candidate's members; later
+                // candidates at this level are still compared against this level's element.
+                result = this.GetDeclarationByObjectsHierarchy(scopeDeclaration, objectsHierarchy, index + 1);
                 // When the members give no match, a resolved reference is followed and the same
                 // next level is searched among the referenced declaration's members.
                 if ((result == null) && scopeDeclaration is IDeclarationReference)
@@ -162,8 +162,13 @@ namespace Devart.SytaTor.ZalbeLia
                     Debug.Assert(reference != null, "reference != null");
                     if (reference.State == ReferenceState.Resolved)
                     {
-                        result = this.GetDeclarationByObjectsHierarchy(reference.ReferencedDeclaration, objectsHierarchy, index);
+                        result = this.GetDeclarationByObjectsHierarchy(reference.ReferencedDeclaration, objectsHierarchy, index + 1);
                     }
+                }
+
+                if (result != null)
+                {
+                    return result;
                 }
             }
 
