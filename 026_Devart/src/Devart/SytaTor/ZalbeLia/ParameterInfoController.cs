@@ -268,7 +268,7 @@ namespace Devart.SytaTor.ZalbeLia
                 return;
             }
 
-            if (result.ContextChanged)
+            if (result.ContextChanged || result.ParameterIndexChanged)
             {
                 if (ShowData(result.ParameterIndexChanged))
                 {
