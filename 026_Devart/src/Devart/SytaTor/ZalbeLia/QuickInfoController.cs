@@ -414,6 +414,7 @@ namespace Devart.SytaTor.ZalbeLia
 			this.view.Dispose();
 			
 			this.dataProvider.Changed -= dataProvider_Changed;
+			this.debuggerService.TryDispose();
 			IDebuggerService debugger = ServiceManager.TryGetService<IDebuggerService>();
 			if (debugger != null)
 			{
