@@ -71,7 +71,10 @@ namespace Devart.SytaTor.ZalbeLia
             if ((declaration.Type & DeclarationType.MappedObjects) != BitSet.Empty)
             {
                 IDeclarationReference reference = (IDeclarationReference)declaration;
-                return this.BuildDataFromDeclaration((Declaration)reference.ReferencedDeclaration);
+                if (reference.ReferencedDeclaration != null)
+                {
+                    return this.BuildDataFromDeclaration((Declaration)reference.ReferencedDeclaration);
+                }
             }
             QuickInfoData res = new QuickInfoData
             {
