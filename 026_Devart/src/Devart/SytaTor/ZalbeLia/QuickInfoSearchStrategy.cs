@@ -95,7 +95,7 @@ namespace Devart.SytaTor.ZalbeLia
 						result.Add(starDeclaration);
 					}
 				}
-				else
+				else if (quickInfoContext.Type != QuickInfoPromptType.Asterisks)
 				{
 					// Any other prompt first tries a declaration in this script whose text span
 					// holds the caret; the first hit ends the scope search.
