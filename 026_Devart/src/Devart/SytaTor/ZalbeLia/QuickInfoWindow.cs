@@ -240,7 +240,7 @@ namespace Devart.SytaTor.ZalbeLia
 			ColoredElement coloredElement = null;
 			if (sortedList != null)
 			{
-				coloredElement = sortedList["Code"];
+				sortedList.TryGetValue("Code", out coloredElement);
 			}
 			Color color = this.BackColor;
 			Color color2 = this.ForeColor;
