@@ -175,7 +175,7 @@ namespace Devart.SytaTor.ZalbeLia
 			if (resTypeFilter == DbObjectType.Unknown)
 				return null;
 			return new SearchTreeNode(node.Name, resTypeFilter, node.IsFunction, node.IsTypeMembers,
-								node.PerformAction, node.IsLocalOwner, resMembersFilter, node.IsAnyObjectOfType);
+								node.PerformAction, node.IsLocalOwner, resMembersFilter, node.IsAnyObjectOfType) { ScopeTypeFilter = node.ScopeTypeFilter };
 		}
 
 		/// <summary>
