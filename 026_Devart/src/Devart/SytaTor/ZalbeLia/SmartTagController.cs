@@ -309,6 +309,7 @@ namespace Devart.SytaTor.ZalbeLia {
         private void updateTagInfo(IDeclaration item) {
 
             if (!this.checkExpandAsterix()) {
+                this.tagInfo = null;
                 return;
             }
 
@@ -339,7 +340,7 @@ namespace Devart.SytaTor.ZalbeLia {
                     // becomes null, and getTagInfo then returns null.
                     this.tagInfo = getTagInfo(item ?? repositorySearchResult.Result[0] as IDeclarationReference, syntaxContext, type);
                     return;
-                } else if (!updating) {
+                } else if (!updating && repositorySearchResult != null) {
                     this.tagInfo = new SmartTagInfo(type, repositorySearchResult.Result) {
                         IsIncomplete = repositorySearchResult.IncompleteInfo != null && repositorySearchResult.IncompleteInfo.IsIncomplete
                     };
@@ -478,7 +479,7 @@ namespace Devart.SytaTor.ZalbeLia {
             // validator rejects the result, isValid becomes false even when the data was not
             // deferred. The editor is made read-only only when the data is still loading, and
             // dataProvider_Changed clears that flag again.
-            if (additionalValidation == null || (isValid = !additionalValidation(result)) == false) {
+            if (additionalValidation == null || (isValid = isValid && !additionalValidation(result)) == false) {
                 if (isDeferred) {
                     this.host.ReadOnly = true;
                 }
