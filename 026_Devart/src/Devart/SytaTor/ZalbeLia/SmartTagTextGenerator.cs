@@ -360,8 +360,10 @@ namespace Devart.SytaTor.ZalbeLia
 								builder.Append(" AND ");
 							}
 							string value = GenerateValue((ITypedDeclaration)column, true);
-							// Key column names go in unquoted here, unlike the SET list.
-							builder.AppendFormat("{0} = {1}", column.Name, value);
+							string quotedKeyName = nameConverter.Validate(column.Name, ValidateOptions.AllDelimiters | ValidateOptions.TokensOnSeparateLine);
+							quotedKeyName = NameGenerator.QuoteIdentifierIfNeeded(quotedKeyName);
+							// Key column names are quoted here, as in the SET list.
+							builder.AppendFormat("{0} = {1}", quotedKeyName, value);
 						}
 					}
 					builder2 = builder.ToString();
