@@ -463,11 +463,11 @@ namespace Devart.SytaTor.ZalbeLia
       try
       {
         Point caretPos = marker.Span.End;
-        // Only spans on the caret's line move its column: each replacement there shifts X by new
+        // Only spans on the caret's line left of it move its column: each replacement there shifts X by new
         // length minus old width. Example: two fields on this line, each 3 wide, getting "abcde",
         // move the caret right by 2 + 2 = 4. Lines above the caret are not counted, so this
         // assumes each replacement stays on one line.
-        caretPos.X += changedSpans.Where(f => f.Key.Top == caretPos.Y).Sum(f => f.Value.Length - f.Key.Size.Width);
+        caretPos.X += changedSpans.Where(f => f.Key.Top == caretPos.Y && f.Key.Right <= caretPos.X).Sum(f => f.Value.Length - f.Key.Size.Width);
 
         MultiReplace(changedSpans);
 
