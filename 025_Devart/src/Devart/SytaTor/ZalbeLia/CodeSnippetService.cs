@@ -194,11 +194,10 @@ namespace Devart.SytaTor.ZalbeLia
 					{
 						try
 						{
-							// An invalid ProviderId string makes the Guid constructor throw. The
-							// finally block still closes the key, but the exception leaves the
-							// loading loop. A missing one is an empty id, skipped below.
-							string providerIdText = registryKey.GetValue(ProviderIdKey, string.Empty).ToString();
-							Guid providerId = providerIdText.Length == 0 ? Guid.Empty : new Guid(providerIdText);
+							// A missing or invalid ProviderId is an empty id, skipped below. The
+							// finally block closes the key.
+							Guid providerId;
+							Guid.TryParse(registryKey.GetValue(ProviderIdKey, string.Empty).ToString(), out providerId);
 							string path = registryKey.GetValue(DirectoryPathKey, string.Empty).ToString();
 
 							if (string.IsNullOrEmpty(path) || providerId == Guid.Empty)
@@ -295,8 +294,8 @@ namespace Devart.SytaTor.ZalbeLia
 						{
 							// Every registry entry with a matching id gets the path, including
 							// duplicates.
-							string providerIdText = registryKey.GetValue(ProviderIdKey, string.Empty).ToString();
-							if (providerIdText.Length == 0 || new Guid(providerIdText) != theProvderId)
+							Guid providerId;
+							if (!Guid.TryParse(registryKey.GetValue(ProviderIdKey, string.Empty).ToString(), out providerId) || providerId != theProvderId)
 								continue;
 
 							registryKey.SetValue(DirectoryPathKey, path);
