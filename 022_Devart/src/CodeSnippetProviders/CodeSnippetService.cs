@@ -74,10 +74,10 @@ namespace CodeSnippetProviders
                     {
                         try
                         {
-                            // A missing ProviderId becomes an empty Guid, so the entry is skipped
-                            // below.
-                            string providerIdText = key.GetValue(@"ProviderId", string.Empty).ToString();
-                            System.Guid providerId = providerIdText.Length == 0 ? System.Guid.Empty : new System.Guid(providerIdText);
+                            // A missing or invalid ProviderId becomes an empty Guid, so the entry is
+                            // skipped below.
+                            System.Guid providerId;
+                            System.Guid.TryParse(key.GetValue(@"ProviderId", string.Empty).ToString(), out providerId);
                             string directoryPath = key.GetValue(@"DirectoryPath", string.Empty).ToString();
                             // Entries with no folder or an empty id are skipped.
                             if (string.IsNullOrEmpty(directoryPath) || providerId == System.Guid.Empty)
@@ -212,13 +212,8 @@ namespace CodeSnippetProviders
                         {
                             // Every key with a matching ProviderId is updated, so duplicate
                             // entries all get the new path.
-                            string keyProviderIdText = key.GetValue ( @"ProviderId", string.Empty ).ToString ( );
-                            if (keyProviderIdText.Length == 0)
-                            {
-                                continue;
-                            }
-                            System.Guid keyProviderId = new System.Guid ( keyProviderIdText );
-                            if (keyProviderId != providerId)
+                            System.Guid keyProviderId;
+                            if (!System.Guid.TryParse ( key.GetValue ( @"ProviderId", string.Empty ).ToString ( ), out keyProviderId ) || keyProviderId != providerId)
                             {
                                 continue;
                             }

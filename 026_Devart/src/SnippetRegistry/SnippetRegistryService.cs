@@ -102,11 +102,10 @@ namespace SnippetRegistry
 
                     try
                     {
-                        // An entry whose ProviderId is missing or not a GUID makes the Guid
-                        // constructor throw; the key is still closed by the finally block.
-                        var providerId = new Guid(setting.GetValue("ProviderId",
-                                                                    String.Empty).ToString());
-                        if (providerId != key)
+                        // An entry whose ProviderId is missing or not a GUID is passed over; the
+                        // key is still closed by the finally block.
+                        Guid providerId;
+                        if (!Guid.TryParse(setting.GetValue("ProviderId", String.Empty).ToString(), out providerId) || providerId != key)
                             continue;
                         setting.SetValue("DirectoryPath", path);
                     }
@@ -150,7 +149,8 @@ namespace SnippetRegistry
                         continue;
                     try
                     {
-                        var providerId = new Guid(setting.GetValue("ProviderId", String.Empty).ToString());
+                        Guid providerId;
+                        Guid.TryParse(setting.GetValue("ProviderId", String.Empty).ToString(), out providerId);
                         var path = setting.GetValue("DirectoryPath", String.Empty).ToString();
                         // Entries with no directory or an empty provider ID are skipped.
                         if (String.IsNullOrEmpty(path) || providerId == Guid.Empty)
