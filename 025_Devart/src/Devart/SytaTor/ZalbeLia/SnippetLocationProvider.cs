@@ -66,13 +66,13 @@ namespace Devart.SytaTor.ZalbeLia
             try
             {
                 // Disposal runs in reverse order, so the provider subkey closes before its
-                // parents.
+                // parents. Without the product key nothing is stored and the default is returned.
                 using (RegistryKey productKey = Registry.CurrentUser.OpenSubKey(Shell.ServiceManager.Shell.GetRegistryRoot(), writable: true))
-                using (RegistryKey snippetsKey = productKey.CreateSubKey("CodeSnippets"))
-                using (RegistryKey subKey = snippetsKey.CreateSubKey(ProviderName))
+                using (RegistryKey snippetsKey = productKey?.CreateSubKey("CodeSnippets"))
+                using (RegistryKey subKey = snippetsKey?.CreateSubKey(ProviderName))
                 {
                     string location = GetDefaultLocation();
-                    subKey.SetValue("DirectoryPath", location);
+                    subKey?.SetValue("DirectoryPath", location);
                     return location;
                 }
             }

@@ -73,16 +73,16 @@ namespace Devart.SytaTor.ZalbeLia
         {
             try
             {
-                // root is null if the shell root key does not exist. The resulting
-                // NullReferenceException is not among the exceptions caught below.
+                // root is null if the shell root key does not exist; then nothing is stored and
+                // the default path is returned.
                 using (RegistryKey root = Registry.CurrentUser.OpenSubKey(Shell.ServiceManager.Shell.GetRegistryRoot(RegistryHive.CurrentUser), true))
                 {
-                    using (RegistryKey keySnippets = root.CreateSubKey("CodeSnippets"))
+                    using (RegistryKey keySnippets = root?.CreateSubKey("CodeSnippets"))
                     {
-                        using (RegistryKey providerSnippets = keySnippets.CreateSubKey(ProviderName))
+                        using (RegistryKey providerSnippets = keySnippets?.CreateSubKey(ProviderName))
                         {
                             string defaultPath = GetDefaultPath();
-                            providerSnippets.SetValue("DirectoryPath", defaultPath);
+                            providerSnippets?.SetValue("DirectoryPath", defaultPath);
                             return defaultPath;
                         }
                     }
