@@ -360,6 +360,8 @@ namespace gp
 
 		private void CreateLanguageSelector()
 		{
+			if (cbLanguageSelector.Edit != null)
+				return;
 			DevExpress.XtraEditors.Repository.RepositoryItemComboBox repositoryItemComboBox = new DevExpress.XtraEditors.Repository.RepositoryItemComboBox();
 			repositoryItemComboBox.TextEditStyle = TextEditStyles.DisableTextEditor;
 			repositoryItemComboBox.Items.AddRange(hierarchies);
@@ -1163,7 +1165,7 @@ namespace gp
 		private void btAddLiteral_Click(object sender, System.EventArgs e)
 		{
 			// A new literal name must not match any row, predefined macros included.
-			LiteralEditorForm literalEditorForm = new LiteralEditorForm(name => FindLiteral(name) == null);
+			using (LiteralEditorForm literalEditorForm = new LiteralEditorForm(name => FindLiteral(name) == null))
 			if (literalEditorForm.ShowDialog(this) == DialogResult.OK)
 			{
 				literals.Add(new Literal(false, new SnippetLiteral(literalEditorForm.LiteralId, literalEditorForm.LiteralTooltip, literalEditorForm.LiteralValue)));
@@ -1181,7 +1183,7 @@ namespace gp
 			}
 			string itemName = literal.Name;
 			// The literal may keep its own name, but it may not take another row's name.
-			LiteralEditorForm literalEditorForm = new LiteralEditorForm((SnippetLiteral)literal.Value, name => name == itemName || FindLiteral(name) == null);
+			using (LiteralEditorForm literalEditorForm = new LiteralEditorForm((SnippetLiteral)literal.Value, name => name == itemName || FindLiteral(name) == null))
 			if (literalEditorForm.ShowDialog(this) == DialogResult.OK)
 			{
 				literal.Value = new SnippetLiteral(literalEditorForm.LiteralId, literalEditorForm.LiteralTooltip, literalEditorForm.LiteralValue);

@@ -787,9 +787,8 @@ namespace FoDi
 
             folder.AddChildNode(snippetNode);
             treeControl.SelectNode(snippetNode, true);
-            // Once a snippet has been saved, the provider selector is hidden for the rest of the
-            // session.
-            this.cbLanguageSelector.Visibility = BarItemVisibility.Never;
+            // Once a snippet has been saved, the provider selector stays shown.
+            this.cbLanguageSelector.Visibility = BarItemVisibility.Always;
         }
 
         /// <summary>
@@ -1078,10 +1077,10 @@ namespace FoDi
 
         private void btnAddLiteral_Click(object sender, EventArgs e)
         {
-            LiteralEditorForm dialog = new LiteralEditorForm(delegate(string name)
+            using (LiteralEditorForm dialog = new LiteralEditorForm(delegate(string name)
             {
                 return FindLiteralRow(name) == null;
-            });
+            }))
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
                 SnippetLiteral literal = new SnippetLiteral(dialog.LiteralId, dialog.LiteralTooltip,dialog.LiteralValue);
@@ -1100,12 +1099,12 @@ namespace FoDi
             }
 
             string id = (string)dataRow["SubstitutionId"];
-            LiteralEditorForm dialog = new LiteralEditorForm((SnippetLiteral)dataRow["SubstutionObj"], delegate(string name)
+            using (LiteralEditorForm dialog = new LiteralEditorForm((SnippetLiteral)dataRow["SubstutionObj"], delegate(string name)
             {
                 // When editing, the literal may keep its own id; any other id must not already be
                 // in the table.
                 return name == id || this.FindLiteralRow(name) == null;
-            });
+            }))
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
                 dataRow["SubstitutionId"] = dialog.LiteralId;
@@ -1199,10 +1198,10 @@ namespace FoDi
                 
             if (fb.ShowDialog(this) == DialogResult.OK)
             {
-                // The root is changed on the provider first, and then the service stores the path
-                // of the node now selected.
+                // The root is changed on the provider first, and then the service stores the
+                // chosen folder.
                 SelectedFragmentProvider.SetRootFolder(fb.DirectoryPath);
-                _snippetManager.SetRootPath(SelectedFragmentProvider.ProviderDbDocumentId, SelectedPath);
+                _snippetManager.SetRootPath(SelectedFragmentProvider.ProviderDbDocumentId, fb.DirectoryPath);
                 SelectSnippet(null, false);               
             }
         }

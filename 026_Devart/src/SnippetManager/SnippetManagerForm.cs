@@ -144,8 +144,11 @@ namespace SnippetManager
 			hierarchyControl.ClearHierarchies();
 			if (hierarchies.Count > 1)
 			{
-				CreateProviderSelector();
-				edChooseLanguage.EditValueChanged += OnProviderChanged;
+				if (edChooseLanguage.Edit == null)
+				{
+					CreateProviderSelector();
+					edChooseLanguage.EditValueChanged += OnProviderChanged;
+				}
 				SnippetHierarchy current = hierarchies.Find(IsCurrentProvider);
 				// Falls back to the first hierarchy when no hierarchy matches the provider the
 				// form was opened for. Setting EditValue raises OnProviderChanged, which fills the
@@ -767,15 +770,14 @@ namespace SnippetManager
 		}
 
 		/// <summary>
-		/// The new node is added to the folder and selected. The language selector is then hidden
-		/// for the rest of the session.
+		/// The new node is added to the folder and selected. The language selector stays shown.
 		/// </summary>
 		private void AddSnippetNode(SnippetFolderNode folder, string filePath)
 		{
 			SnippetNode node = new SnippetNode(filePath);
 			folder.msPbpHLcen(node);
 			hierarchyControl.SelectNode(node, true);
-			edChooseLanguage.Visibility = BarItemVisibility.Never;
+			edChooseLanguage.Visibility = BarItemVisibility.Always;
 		}
 
 		/// <summary>
@@ -792,7 +794,7 @@ namespace SnippetManager
 				for (int i = 1; i < parts.Length; i++)
 				{
 					path = Path.Combine(path, parts[i]);
-					if (!Directory.Exists(parts[i]) && !FileUtils.CreateFolder(path, true))
+					if (!Directory.Exists(path) && !FileUtils.CreateFolder(path, true))
 					{
 						break;
 					}
@@ -1054,7 +1056,7 @@ namespace SnippetManager
 
 		private void OnAddLiteralClick(object sender, EventArgs e)
 		{
-			LiteralEditorForm editor = new LiteralEditorForm(IsLiteralNameAvailable);
+			using (LiteralEditorForm editor = new LiteralEditorForm(IsLiteralNameAvailable))
 			if (editor.ShowDialog(this) == DialogResult.OK)
 			{
 				var literal = new SnippetLiteral(editor.LiteralId, editor.LiteralTooltip, editor.LiteralValue);
@@ -1074,7 +1076,7 @@ namespace SnippetManager
 			string originalName = (string)row["SubstitutionId"];
 			// The literal's current name stays valid while it is edited. Any other name must not
 			// clash with an existing row.
-			LiteralEditorForm editor = new LiteralEditorForm((SnippetLiteral)row["SubstutionObj"], name => name == originalName || FindSubstitutionRow(name) == null);
+			using (LiteralEditorForm editor = new LiteralEditorForm((SnippetLiteral)row["SubstutionObj"], name => name == originalName || FindSubstitutionRow(name) == null))
 			if (editor.ShowDialog(this) == DialogResult.OK)
 			{
 				row["SubstitutionId"] = editor.LiteralId;
@@ -1304,7 +1306,7 @@ namespace SnippetManager
             if (DialogResult.OK == dialog.ShowDialog())
             {
                 CurrentHierarchy.SetRootPath(dialog.SelectedPath);
-                snippetRegistry.SetRootPath(CurrentHierarchy.ProviderId, SelectedPath);
+                snippetRegistry.SetRootPath(CurrentHierarchy.ProviderId, dialog.SelectedPath);
                 InitializeHierarchies(null, false);
             }
         }
