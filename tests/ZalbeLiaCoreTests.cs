@@ -160,6 +160,25 @@ namespace Tests
       }
     }
 
+    // A snippet file cut off after its title and code (an edit left unfinished): its placeholders were never read, so
+    // the snippet is not valid and the service's lookups pass it over (it was offered, and inserted with its $x$).
+    [Fact]
+    public void ASnippetFileCutOffAfterItsCodeIsNotValid()
+    {
+      string path = System.IO.Path.GetTempFileName();
+      try
+      {
+        System.IO.File.WriteAllText(path, "<CodeSnippets><CodeSnippet><Header><Title>t</Title><Shortcut>s</Shortcut></Header><Snippet><Code Language=\"SQL\">SELECT $x$</Code>");
+        var snippet = new Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets.CodeSnippet(path);
+        Assert.Equal("t", snippet.Title);
+        Assert.False(snippet.IsValid);
+      }
+      finally
+      {
+        System.IO.File.Delete(path);
+      }
+    }
+
     // The brace pair marked as the caret moves (022's highlight controller): once brace matching is turned off in the
     // text options, the next caret move takes the pair's marks away (it was skipped while highlighting was off, and
     // the marks stayed).
