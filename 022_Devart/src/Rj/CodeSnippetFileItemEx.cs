@@ -229,6 +229,7 @@ namespace Rj
                 this.snippet = null;
                 this.Path = null;
             }
+            this.NodeObject = snippet;
         }
 
         public INode Clone(INode parentItem, IHierarchy parentHierarchy)

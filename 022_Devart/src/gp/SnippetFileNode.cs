@@ -296,6 +296,7 @@ namespace gp
                 Snippet = null;
                 Path = null;
             }
+            NodeObject = Snippet;
         }
 
         public INode Clone(INode parent, IHierarchy hierarchy)

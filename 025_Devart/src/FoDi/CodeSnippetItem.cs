@@ -305,6 +305,7 @@ namespace FoDi
                 this.snippet = null;
                 this.Path = null;
             }
+            this.NodeObject = this.snippet;
         }
 
         public Devart.Shell.INode Clone(Devart.Shell.INode parent, Devart.Shell.IHierarchy parentHierarchy)

@@ -189,6 +189,7 @@ namespace Devart.SytaTor.ZalbeLia
 				snippet = null;
 				Path = null;
 			}
+			NodeObject = snippet;
 		}
 
 		#region ICloneableNode Members
