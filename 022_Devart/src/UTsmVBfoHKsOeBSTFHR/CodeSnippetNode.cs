@@ -78,9 +78,7 @@ namespace UTsmVBfoHKsOeBSTFHR
             [global::System.Runtime.CompilerServices.MethodImpl ( global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             get
             {
-                // Unlike EditText and ToolTip, these getters do not check for null and throw when
-                // the file was missing.
-                return snippet.Description;
+                return (snippet == null) ? string.Empty : snippet.Description;
             }
         }
         
@@ -90,7 +88,7 @@ namespace UTsmVBfoHKsOeBSTFHR
             [global::System.Runtime.CompilerServices.MethodImpl ( global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             get
             {
-                return snippet.Shortcut;
+                return (snippet == null) ? string.Empty : snippet.Shortcut;
             }
         }
         
@@ -100,7 +98,7 @@ namespace UTsmVBfoHKsOeBSTFHR
             [global::System.Runtime.CompilerServices.MethodImpl ( global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
             get
             {
-                return snippet.Title;
+                return (snippet == null) ? string.Empty : snippet.Title;
             }
         }
         

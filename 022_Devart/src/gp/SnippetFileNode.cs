@@ -12,7 +12,7 @@ namespace gp
     /// <summary>
     /// Tree node for one snippet file. The node text is the snippet's title, or its shortcut when
     /// shortcut display is on. Snippet stays null when the file was missing at construction, and
-    /// Description, Shortcut and Title then throw.
+    /// Description, Shortcut and Title then return empty.
     /// </summary>
     internal class SnippetFileNode : FileItem, lpQ
     {
@@ -85,13 +85,13 @@ namespace gp
         }
 
         [Browsable(true)]
-        public string Description => Snippet.Description;
+        public string Description => Snippet?.Description ?? string.Empty;
 
         [Browsable(true)]
-        public string Shortcut => Snippet.Shortcut;
+        public string Shortcut => Snippet?.Shortcut ?? string.Empty;
 
         [Browsable(true)]
-        public string Title => Snippet.Title;
+        public string Title => Snippet?.Title ?? string.Empty;
 
         [Browsable(false)]
         public override string EditText

@@ -33,8 +33,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             InitNodeText();
 
-            // A source node with no snippet gives a copy with a null snippet, so accessors such as
-            // Title will throw while Text and ToolTip return empty.
+            // A source node with no snippet gives a copy with a null snippet.
             if (snippetNode.Snippet != null)
                 codeSnippet = (CodeSnippet)snippetNode.Snippet.Clone();
 
@@ -103,8 +102,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             get
             {
-                // Throws when no snippet is loaded, unlike Text and ToolTip, which return empty.
-                return codeSnippet.Description;
+                return (codeSnippet == null) ? string.Empty : codeSnippet.Description;
             }
         }
 
@@ -116,7 +114,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             get
             {
-                return codeSnippet.Shortcut;
+                return (codeSnippet == null) ? string.Empty : codeSnippet.Shortcut;
             }
         }
 
@@ -128,7 +126,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             get
             {
-                return codeSnippet.Title;
+                return (codeSnippet == null) ? string.Empty : codeSnippet.Title;
             }
         }
 
