@@ -277,8 +277,8 @@ namespace gp
 				IIocContainer container = ServiceManager.GetContainer(this.CurrentHierarchy.Ape());
 				ServiceManager.GetService<ILanguageService>().CreateEditorSource(this.previewEditor);
 				((IIdentifiedByMoniker)this.previewEditor.EditorSource).Moniker = "{585697F3-7443-4b62-B302-798264C41CEE}";
-				// The host helper and its adapter are created only once per control and are
-				// disposed in Dispose.
+				// The host helper and its adapter are created once per selected provider and are
+				// disposed when the provider changes and in Dispose.
 				if (this.windowHostHelper == null)
 				{
 					VNl args = new VNl(this.previewEditor, this.CurrentHierarchy.Ape());
@@ -713,6 +713,12 @@ namespace gp
 
 		private void edChooseLanguage_EditValueChanged(object sender, EventArgs e)
 		{
+			if (this.windowHostHelper != null)
+			{
+				((IDisposable)this.windowHostHelper).Dispose();
+				this.windowHostHelper = null;
+			}
+			this.previewEditor.EditorSource = null;
 			this.hierarchyControl.ClearHierarchies();
 			this.hierarchyControl.AddHierarchy((IHierarchy)this.edChooseLanguage.EditValue);
 			this.UpdateButtons();

@@ -349,7 +349,7 @@ namespace Devart.SytaTor.ZalbeLia
     private void UpdateSnippetManager() {
       try {
         // Binds a fresh language source for the active hierarchy to the preview editor. The host
-        // helper and its adapter are created only once, for the first hierarchy used.
+        // helper and its adapter are created once for each hierarchy chosen.
         IIocContainer container = ServiceManager.GetContainer(ActiveHierarchy.ProviderId);
         editorPreview.Source = Devart.Shell.IocContainerExtentions.Resolve<IDbLanguageService>(container).CreateSource();
         editorPreview.Source.Moniker = "{585697F3-7443-4b62-B302-798264C41CEE}";
@@ -671,6 +671,11 @@ namespace Devart.SytaTor.ZalbeLia
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void HierarchyChanged(object sender, EventArgs e) {
+      if (adapterHelperProvider != null) {
+        adapterHelperProvider.Dispose();
+        adapterHelperProvider = null;
+      }
+      editorPreview.Source = null;
       // The tree shows one hierarchy at a time, so the old one is removed before the newly
       // selected one is added.
       hierarchyControl.ClearHierarchies();

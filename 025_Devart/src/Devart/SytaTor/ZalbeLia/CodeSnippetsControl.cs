@@ -287,8 +287,8 @@ namespace Devart.SytaTor.ZalbeLia
 
 		/// <summary>
 		/// Rebuilds the preview source for the current language. The moniker is a fixed identifier
-		/// for this preview source. The adapter helper is created once and reused, so later
-		/// language changes replace only the source.
+		/// for this preview source. The adapter helper is created when missing; a language change
+		/// releases it, so it is made again for the new language.
 		/// </summary>
 		private void UpdatePreviewLanguage()
 		{
@@ -626,9 +626,16 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		private void barEditItem_EditValueChanged(object sender, EventArgs e)
 		{
+			if (adapterHelper != null)
+			{
+				adapterHelper.Dispose();
+				adapterHelper = null;
+			}
+			previewEditor.Source = null;
 			hierarchyControl.ClearHierarchies();
 			hierarchyControl.AddHierarchy((IHierarchy)cbLanguageSelector.EditValue);
 			this.InitButtonState();
+			this.UpdatePreview();
 		}
 
 		private void HierarchyChangedHandler(object sender, Object e)

@@ -335,8 +335,8 @@ namespace Devart.SytaTor.Sql.ZalbeLia
 
       /// <summary>
       /// This prepares the language source for the preview editor. The window host helper is
-      /// created only once. If NotSupportedException is thrown, EditorSource is left null, so the
-      /// next InsertSnippet call tries again.
+      /// created once for each language chosen. If NotSupportedException is thrown, EditorSource
+      /// is left null, so the next InsertSnippet call tries again.
       /// </summary>
       private void InitDocument()
       {
@@ -723,6 +723,12 @@ namespace Devart.SytaTor.Sql.ZalbeLia
 
       private void OnEditValueChanged(object sender, EventArgs e)
       {
+         if (zalbeLiaWindowHostHelper != null)
+         {
+            ((IDisposable)zalbeLiaWindowHostHelper).Dispose();
+            zalbeLiaWindowHostHelper = null;
+         }
+         codeEditor.EditorSource = null;
          hierarchyControl.ClearHierarchies();
          // Only one hierarchy is shown at a time. It is replaced whenever the language combo
          // changes.
