@@ -414,10 +414,8 @@ namespace CodeSnippets
                 btNewFolder.Enabled = btDelete.Enabled = btRefresh.Enabled = false;
                 return;
             }
-            // Refresh and New Folder are only enabled here, never disabled, while a hierarchy is
-            // selected.
-            if (GetSelectedHierarchy().GetRootFolder().Exists)
-                btNewFolder.Enabled = btRefresh.Enabled = true;
+            // Refresh and New Folder are enabled only while the root folder exists.
+            btNewFolder.Enabled = btRefresh.Enabled = GetSelectedHierarchy().GetRootFolder().Exists;
             btDelete.Enabled = hierarchyControl.SelectedNodes.Count > 0;
 			btPreview.Down = !splitContainer.Collapsed;
         }

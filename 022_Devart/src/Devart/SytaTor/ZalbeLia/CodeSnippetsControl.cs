@@ -451,9 +451,7 @@ namespace Devart.SytaTor.ZalbeLia
         btDelete.Enabled = btNewFolder.Enabled = btRefresh.Enabled = false;
         return;
       }
-      if (ActiveHierarchy.GetRoot().Exists) {
-        btNewFolder.Enabled = btRefresh.Enabled = true;
-      }
+      btNewFolder.Enabled = btRefresh.Enabled = ActiveHierarchy.GetRoot().Exists;
       btDelete.Enabled = hierarchyControl.SelectedNodes.Count > 0;
       btPreview.Down = splitContainer.Panel2Collapsed == false;
     }

@@ -584,10 +584,8 @@ namespace Devart.SytaTor.ZalbeLia
 				btNewFolder.Enabled = btDelete.Enabled = btRefresh.Enabled = false;
 			else
 			{
-				// Refresh and new folder are only ever enabled here, never disabled, while a
-				// hierarchy is selected.
-				if (GetSelectedHierarchy().RootSnippetCollection.Exists)
-					btNewFolder.Enabled = btRefresh.Enabled = true;
+				// Refresh and new folder are enabled only while the root collection exists.
+				btNewFolder.Enabled = btRefresh.Enabled = GetSelectedHierarchy().RootSnippetCollection.Exists;
 				btDelete.Enabled = hierarchyControl.SelectedNodes.Count > 0;
 				btPreview.Down = !splitContainer.Collapsed;
 			}
