@@ -94,9 +94,11 @@ namespace gp
 		{
 			try
 			{
-				// Trailing separators are trimmed first, otherwise Path.GetFileName would return
-				// an empty name for the root.
-				this.rootPath = Path.GetFullPath(folderPath.TrimEnd('\\', '/'));
+				// Trailing separators are trimmed, except from a drive's root, otherwise
+				// Path.GetFileName would return an empty name for the root.
+				this.rootPath = Path.GetFullPath(folderPath);
+				if (this.rootPath.Length > Path.GetPathRoot(this.rootPath).Length)
+					this.rootPath = this.rootPath.TrimEnd('\\', '/');
 				this.RootFolder.Path = this.rootPath;
 				this.RootFolder.Name = Path.GetFileName(this.rootPath);
 				this.ScanForSnippets();

@@ -57,9 +57,11 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public void SetRootFolder(string folder)
 		{
-			// Trailing separators are trimmed first so that GetFileName returns the folder name
-			// rather than an empty string.
-			rootFolder = Path.GetFullPath(folder.TrimEnd(new char[] { '\\', '/' }));
+			// Trailing separators are trimmed, except from a drive's root, so that GetFileName
+			// returns the folder name rather than an empty string.
+			rootFolder = Path.GetFullPath(folder);
+			if (rootFolder.Length > Path.GetPathRoot(rootFolder).Length)
+				rootFolder = rootFolder.TrimEnd(new char[] { '\\', '/' });
 			rootSnippetCollection.Path = rootFolder;
 			rootSnippetCollection.Name = Path.GetFileName(rootFolder);
 			ScanForSnippets();

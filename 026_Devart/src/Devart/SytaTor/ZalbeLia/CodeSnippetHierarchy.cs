@@ -62,9 +62,11 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public void SetRootFolder(String folder)
 		{
-			// Trailing separators are trimmed first so that GetFileName returns the folder name
-			// instead of an empty string.
-			this.rootDirectory = Path.GetFullPath(folder.TrimEnd('\\', '/'));
+			// Trailing separators are trimmed, except from a drive's root, so that GetFileName
+			// returns the folder name instead of an empty string.
+			this.rootDirectory = Path.GetFullPath(folder);
+			if (this.rootDirectory.Length > Path.GetPathRoot(this.rootDirectory).Length)
+				this.rootDirectory = this.rootDirectory.TrimEnd('\\', '/');
 			this.rootCollection.Path = this.rootDirectory;
 			this.rootCollection.Name = Path.GetFileName(this.rootDirectory);
 			this.ScanForCodeSnippets();
