@@ -262,10 +262,11 @@ namespace gp
 			}
 			NodeAddedEventArgs e = new NodeAddedEventArgs(this, newNode.ParentNode, prev, newNode);
 
+			bool wasModified = this.isModified;
 			this.OnNodeAdded(e);
-			// Unlike the other node events, adding through here leaves the hierarchy unmodified,
-			// because this reset runs after OnNodeAdded.
-			this.isModified = false;
+			// Unlike the other node events, adding through here leaves the modified flag as it
+			// was, because this reset runs after OnNodeAdded.
+			this.isModified = wasModified;
 
 			return (INode)item;
 		}

@@ -249,12 +249,13 @@ namespace Devart.SytaTor.ZalbeLia
 				prevSibling,
 				collection);
 
+			bool wasModified = this.isModified;
 			OnNodeAdded(args);
 
-			// The flag is cleared after raising the event, because the OnNodeAdded override sets
-			// it to true; adding a whole folder through this method therefore leaves the hierarchy
-			// unmodified.
-			this.isModified = false;
+			// The flag is restored after raising the event, because the OnNodeAdded override sets
+			// it to true; adding a whole folder through this method therefore leaves earlier
+			// changes marked and marks none of its own.
+			this.isModified = wasModified;
 
 			return (INode)nodeObject;
 		}
