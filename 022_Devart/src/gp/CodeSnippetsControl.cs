@@ -908,7 +908,7 @@ namespace gp
 				this.btPreview,
 				this.btSnippetManager
 			});
-			this.barManager.MaxItemId = 2;
+			this.barManager.MaxItemId = 6;
 			this.toolBar.BarName = "toolBar";
 			this.toolBar.CanDockStyle = BarCanDockStyle.Top;
 			this.toolBar.DockCol = 0;

@@ -854,7 +854,7 @@ namespace Devart.SytaTor.ZalbeLia
             this.btNewFolder,
             this.btPreview,
             this.btSnippetManager});
-      this.barManager.MaxItemId = 2;
+      this.barManager.MaxItemId = 6;
       this.barManager.MenuAnimationType = DevExpress.XtraBars.AnimationType.System;
       // 
       // barTools

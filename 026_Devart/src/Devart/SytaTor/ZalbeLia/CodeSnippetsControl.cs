@@ -207,7 +207,7 @@ namespace Devart.SytaTor.ZalbeLia
 			this.barManager.DockControls.Add(this.barDockControl4);
 			this.barManager.Form = this;
 			this.barManager.Items.AddRange(new BarItem[] { this.btRefresh, this.btDelete, this.btNewFolder, this.btPreview, this.btSnippetManager });
-			this.barManager.MaxItemId = 2;
+			this.barManager.MaxItemId = 6;
 			this.barManager.MenuAnimationType = AnimationType.None;
 
 			this.toolBar.BarName = "toolBar";

@@ -106,7 +106,7 @@ namespace Devart.SytaTor.Sql.ZalbeLia
                                                         this.btNewFolder,
                                                         this.btPreview,
                                                         this.btSnippetManager});
-            this.barManager.MaxItemId = 2;
+            this.barManager.MaxItemId = 6;
             // 
             // toolBar
             // 
