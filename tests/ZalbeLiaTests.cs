@@ -180,6 +180,26 @@ namespace Tests
       }
     }
 
+    // Snippets window: a merge from the snippet service gives a tree node (025) a copy of the other tree's snippet;
+    // the node's object, which the node comparer and Snippet Manager read, is that copy, not the snippet it held.
+    [Fact]
+    public void AMergedSnippetNodeHoldsItsNewSnippetAsItsObject()
+    {
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".snippet");
+      System.IO.File.WriteAllText(file, "<CodeSnippet><Header><Title>t</Title></Header><Snippet><Code>SELECT 1</Code></Snippet></CodeSnippet>");
+      try
+      {
+        Type type = typeof(ZalbeLiaModule).Assembly.GetType("Devart.SytaTor.ZalbeLia.CodeSnippetNode", true);
+        object node = Activator.CreateInstance(type, file);
+        type.GetMethod("Merge").Invoke(node, new[] { Activator.CreateInstance(type, file) });
+        Assert.Same(type.GetProperty("Snippet").GetValue(node), ((INode)node).NodeObject);
+      }
+      finally
+      {
+        System.IO.File.Delete(file);
+      }
+    }
+
     // Insert Snippet: 022's snippet controller takes the buffer version when its session begins, inserts, and
     // then reads its field offsets (of the text after its insert) at that version; a read at a version the
     // text has not reached is refused ("The source has changed" came after every insert).
