@@ -84,7 +84,7 @@ namespace G6
 					}
 					return list;
 				}
-				else
+				else if (type != QuickInfoPromptType.Asterisk)
 				{
 					IDeclaration found = this.FindDeclarationAtPosition(scriptScope.GetAllDeclarations(), incompletes);
 					if (found != null)

@@ -143,7 +143,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
             declarations.Add(innerColumnsWrapper);
           }
         }
-        else
+        else if (type != QuickInfoPromptType.Columns)
         {
           IDeclaration rev = this.GetScriptDeclarationForReview(sScope.GetAllDeclarations(), loader);
           if (rev != null)

@@ -80,7 +80,7 @@ namespace QuickInfoSearch
 			if (a is ScriptScope)
 			{
 				// For a SELECT prompt the first script scope yields the expanded "*" columns;
-				// later scopes fall to the else branch and look up a script-local declaration.
+				// later scopes add nothing.
 				if (!asteriskProcessed && currentQuickInfoType == QuickInfoPromptType.Select)
 				{
 					asteriskProcessed = true;
@@ -93,7 +93,7 @@ namespace QuickInfoSearch
 						d.Add(composite);
 					}
 				}
-				else
+				else if (currentQuickInfoType != QuickInfoPromptType.Select)
 				{
 					var declaration = FindDeclarationAtPosition(((ScriptScope)a).GetAllDeclarations(), c);
 					if (declaration != null)
