@@ -130,8 +130,8 @@ namespace Devart.SytaTor.ZalbeLia
 		public void UpdateParameterInfo(ParameterInfoViewModel viewModel)
 		{
 			// A different opening brace position means a different call, so the overload choice
-			// starts again from the first overload.
-			if (this.viewModel?.BracesRange.Start != viewModel?.BracesRange.Start)
+			// starts again from the first overload; so does a model with fewer overloads.
+			if (this.viewModel?.BracesRange.Start != viewModel?.BracesRange.Start || functionIndex >= (viewModel?.Functions?.Count ?? 0))
 				functionIndex = 0;
 
 			this.viewModel = viewModel;
