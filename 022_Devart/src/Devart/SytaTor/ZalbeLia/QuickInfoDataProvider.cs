@@ -57,7 +57,8 @@ namespace Devart.SytaTor.ZalbeLia
 
 			// An in-place sort of the result list. The comparer ranks only function against
 			// non-function, so a stable order among the rest is not guaranteed.
-			Algorithms.SortInPlace( list.Declarations, new Comparer( context ) );
+			if ( list.Declarations != null )
+				Algorithms.SortInPlace( list.Declarations, new Comparer( context ) );
 			return list;
 		}
 

@@ -54,9 +54,10 @@ namespace Devart.SytaTor.ZalbeLia
 				}
 			}
 
-			// Runs on every result, including the one from the retry, so function declarations
+			// Runs on every result list, including the one from the retry, so function declarations
 			// come first when a call is likely.
-			Algorithms.SortInPlace(result.Declarations, new PossibleFunctionComparer(context));
+			if (result.Declarations != null)
+				Algorithms.SortInPlace(result.Declarations, new PossibleFunctionComparer(context));
 
 			return result;
 		}
