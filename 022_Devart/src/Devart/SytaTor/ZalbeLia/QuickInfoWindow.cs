@@ -335,7 +335,7 @@ namespace Devart.SytaTor.ZalbeLia
 
                 if (_lbRowCount.Visible)
                 {
-                    int top = _lbDescription.Visible ? _lbDescription.Bottom : _tableControl.Bottom;
+                    int top = _lbDescription.Visible ? _lbDescription.Bottom : (_lbHtmlDescription.Visible ? _lbHtmlDescription.Bottom : (_tableControl.Visible ? _tableControl.Bottom : _lbCaption.Bottom));
                     int y = _lbRowCount.Top - (_lbRowCount.Top - top) / 2;
                     g.DrawLine(pen, ClientRectangle.Left, y, ClientRectangle.Right, y);
                 }
@@ -506,9 +506,11 @@ namespace Devart.SytaTor.ZalbeLia
             _layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             _layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             _layout.RowCount = 5;
-            _layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-            _layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-            _layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+            _layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            _layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            _layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            _layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            _layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             _layout.Controls.Add(_lbCaption, 0, 0);
             _layout.Controls.Add(_lbEngine, 1, 0);
             _layout.Controls.Add(_tableControl, 0, 1);

@@ -214,8 +214,8 @@ namespace Devart.SytaTor.ZalbeLia
 				if (this.lbRowCount.Visible)
 				{
 					// When the description is hidden, the line above the row count is measured
-					// from the table's bottom, even if the table is hidden too.
-					int num4 = this.lbDescription.Visible ? this.lbDescription.Bottom : this.tableControl.Bottom;
+					// from the table's bottom, or the caption's when the table is hidden too.
+					int num4 = this.lbDescription.Visible ? this.lbDescription.Bottom : (this.tableControl.Visible ? this.tableControl.Bottom : this.lbCaption.Bottom);
 					int num5 = this.lbRowCount.Top - (this.lbRowCount.Top - num4) / 2;
 					graphics.DrawLine(pen, base.ClientRectangle.Left, num5, base.ClientRectangle.Right, num5);
 				}
@@ -336,9 +336,10 @@ namespace Devart.SytaTor.ZalbeLia
 			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
 			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
 			this.tableLayoutPanel.RowCount = 4;
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-			this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+			this.tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
 			this.tableLayoutPanel.Controls.Add(this.lbCaption, 0, 0);
 			this.tableLayoutPanel.Controls.Add(this.lbEngine, 1, 0);
 			this.tableLayoutPanel.Controls.Add(this.tableControl, 0, 1);
