@@ -303,12 +303,14 @@ namespace Devart.SytaTor.ZalbeLia
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetView(QuickInfoData contents)
 		{
+			ISyntaxContext syntaxContext = lastSyntaxContext;
 			if (view.Visible)
 			{
 				// Hidden before showing again so the window is repositioned at the new display
 				// rectangle.
 				HideWindow();
 			}
+			lastSyntaxContext = syntaxContext;
 			view.SetQuickInfo(contents);
 			ShowWindow(GetDisplayRect(), PositionType.TextRelative);
 		}
