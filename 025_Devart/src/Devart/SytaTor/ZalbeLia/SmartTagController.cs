@@ -307,7 +307,7 @@ namespace Devart.SytaTor.ZalbeLia
           {
             // Multi-object results (asterisk) are shown only when loading finished; during loading
             // tagInfo stays null and provider_Changed retries later.
-            if (!isUpdating)
+            if (!isUpdating && foundDeclarations != null)
               this.tagInfo = new SmartTagInfo(type, foundDeclarations.Result)
               {
                 IsIncomplete = foundDeclarations.IncompleteInfo != null && foundDeclarations.IncompleteInfo.IsIncomplete
@@ -440,9 +440,9 @@ namespace Devart.SytaTor.ZalbeLia
       bool locked;
       IDeclaration parsedDeclaration = provider.UpdateDeclaration(environment, declaration, out locked);
       isValid = !locked;
-      // The assignment inside the condition overwrites the lock result: when the extra check is
-      // given, isValid reflects only that check and the read-only lock is never set.
-      if (additionalValidation != null && (isValid = !additionalValidation(parsedDeclaration)))
+      // When the extra check is given, isValid holds only if the data is not locked and passes it;
+      // locked data still sets the read-only lock.
+      if (additionalValidation != null && (isValid = isValid && !additionalValidation(parsedDeclaration)))
         return parsedDeclaration;
       if (locked)
         host.ReadOnly = true;

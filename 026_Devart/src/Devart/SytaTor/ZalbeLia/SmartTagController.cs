@@ -193,7 +193,7 @@ namespace Devart.SytaTor.ZalbeLia {
         private bool HandleTyping(ZalbeLiaEventArgs<char> args) {
 
             // A char that arrives right after an item insertion belongs to that insertion, so the
-            // hint stays open. The first whitespace after it is consumed and clears the flag.
+            // hint stays open. That char clears the flag, and is consumed when it is whitespace.
             if (!this.justInserted && this.window.Visible) {
                 this.HideWindow();
             }
@@ -202,6 +202,7 @@ namespace Devart.SytaTor.ZalbeLia {
                 justInserted = false;
                 return true;
             }
+            justInserted = false;
             return false;
 
         }
