@@ -350,8 +350,8 @@ namespace Devart.SytaTor.ZalbeLia
 					StringBuilder builder = new StringBuilder();
 					foreach (string columnName in index.Columns)
 					{
-						// Key columns missing from the list are skipped; if none match, the WHERE
-						// clause ends up empty.
+						// Key columns missing from the list are skipped; if none match, the
+						// placeholder stays.
 						var column = columnList.FirstOrDefault(candidate => candidate.Name == columnName);
 						if (column != null)
 						{
@@ -366,7 +366,8 @@ namespace Devart.SytaTor.ZalbeLia
 							builder.AppendFormat("{0} = {1}", quotedKeyName, value);
 						}
 					}
-					builder2 = builder.ToString();
+					if (builder.Length > 0)
+						builder2 = builder.ToString();
 				}
 			}
 
