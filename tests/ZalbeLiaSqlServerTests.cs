@@ -225,6 +225,53 @@ namespace Tests
       }
     }
 
+    // Parameter info: after f(a, | chose the second of two overloads, a new model for the same call with one
+    // overload (the list of another load) shows that one instead of reading past the list.
+    [Fact]
+    public void AModelWithFewerOverloadsForTheSameCallShowsItsFirst()
+    {
+      Guid styleId = typeof(IVisualStyleService).GUID;
+      object previous = ServiceManager.GetService(styleId);
+      var style = new Mock<IVisualStyleService>();
+      style.Setup(v => v.GetColor(It.IsAny<SkinColors>())).Returns(System.Drawing.Color.White);
+      ServiceManager.AddService(styleId, style.Object);
+      try
+      {
+        Type window = typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.ParameterInfoWindow");
+        using (var control = (IDisposable)Activator.CreateInstance(window, new IocContainer(), new Mock<IZalbeLiaWindowHost>().Object))
+        {
+          var braces = new TextSpan(new Point(2, 0), new Point(9, 0));
+          Func<string[][], Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel> model = overloads => new Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoViewModel
+          {
+            BracesRange = braces,
+            CommaLocations = new List<Point> { new Point(4, 0) },
+            IsParameterDefined = true,
+            ParameterIndex = 1,
+            UpdateInfo = new Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterInfoUpdateViewModel(),
+            Functions = overloads.Select(names => new Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.FunctionViewModel
+            {
+              Name = "f",
+              Parameters = names.Select(name => new Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.ParameterViewModel { Name = name }).ToList(),
+            }).ToList(),
+          };
+          var update = window.GetMethod("UpdateParameterInfo");
+          var index = window.GetField("functionIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+          update.Invoke(control, new object[] { model(new[] { new[] { "@a" }, new[] { "@a", "@b" } }) });
+          Assert.Equal(1, index.GetValue(control));
+
+          update.Invoke(control, new object[] { model(new[] { new[] { "@a" } }) });
+          Assert.Equal(0, index.GetValue(control));
+        }
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(styleId, previous);
+        else
+          ServiceManager.RegisterService(styleId, id => null);
+      }
+    }
+
     // Quick info on a mouse rest reads the text position under the mouse through the editor's ScreenToText: it
     // gave another column than the one painted there (TextToScreen) on Mono's text widths, so a rest over f of
     // dbo.f( showed dbo's quick info, and one over @tv showed none.
