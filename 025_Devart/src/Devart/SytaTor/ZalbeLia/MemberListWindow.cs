@@ -347,10 +347,10 @@ namespace Devart.SytaTor.ZalbeLia
 					defForeColor = baseProvider.ForeColor;
 				}
 
-				// A transparent editor background cannot be filled, so the control text colour of
-				// the skin is used in its place.
+				// A transparent editor background cannot be filled, so the window colour of the
+				// skin is used in its place.
 				if (defBackColor == Color.Transparent)
-					defBackColor = visualStyle.GetColor(SkinColors.ControlText);
+					defBackColor = visualStyle.GetColor(SkinColors.Window);
 
 				// The window, the list and the notice all share one background, made a little
 				// brighter than the editor's code background. The border is made brighter still.
