@@ -66,7 +66,10 @@ namespace ZalbeLiaContexts
         if (customContext != null)
           data.Context = customContext;
         else
+        {
+          data.Context = null;
           flag = true;
+        }
       }
       return flag;
     }
@@ -171,8 +174,8 @@ namespace ZalbeLiaContexts
     {
       Point position = contextKey.Position;
       // Both checks must pass to continue: at least one entry must need a syntax update, and at
-      // least one must lack a custom context. Entries whose helper supplied a custom context are
-      // still rebuilt below, because every entry's context is replaced.
+      // least one must lack a custom context. Entries whose helper supplied a custom context keep
+      // it.
       if (!this.PreUpdateCheck(dataList, position) || !this.CreateCustomContexts(dataList, position))
         return;
       Tuple<TextSpan, ITokenStreamEx> statement = await this.GetStatementTokensAsync(position, contextKey.NeedCutText, contextKey.IncludeBounds, false);
@@ -181,7 +184,8 @@ namespace ZalbeLiaContexts
       if (tokens == null)
         return;
       ISqlScriptState scriptState = this.environment.GetScriptState(position);
-      // Every entry gets a fresh context here, which replaces any custom context set above.
+      dataList = dataList.FindAll(data => data.Context == null);
+      // Every entry without a custom context gets a fresh context here.
       foreach (ContextProcessData data in dataList)
       {
         data.Context = new EntireContext();

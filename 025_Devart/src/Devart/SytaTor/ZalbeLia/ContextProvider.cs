@@ -123,6 +123,7 @@ namespace Devart.SytaTor.ZalbeLia
 					contextData.Context = context;
 				else
 				{
+					contextData.Context = null;
 					result = true;
 				}
 			}
@@ -245,10 +246,11 @@ namespace Devart.SytaTor.ZalbeLia
 				return;
 			TextSpan span = result.Item1;
 			ISqlScriptState scriptState = this.environment.GetScriptState(position);
+			dataList = dataList.FindAll(data => data.Context == null);
 
 			foreach (ContextProcessData contextData in dataList)
 			{
-				// Replaces any custom context built above with a fresh one for the full parse.
+				// Entries without a custom context get a fresh one for the full parse.
 				contextData.Context = new EntireContext();
 				contextData.Context.Position = position;
 				contextData.Context.StatementSpan = span;
