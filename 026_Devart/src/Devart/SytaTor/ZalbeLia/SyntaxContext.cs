@@ -139,7 +139,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             // A new list is made so that criteria added to a clone do not change the source
             // context.
-            syntaxContext.searchCriteria = new List<CriteriaInfo>(searchCriteria);
+            syntaxContext.searchCriteria = new List<CriteriaInfo>(SearchCriteria);
             syntaxContext.displayStart = displayStart;
             syntaxContext.start = start;
             syntaxContext.end = end;
