@@ -47,8 +47,8 @@ namespace Devart.SytaTor.ZalbeLia
 
         public void ShowWindow(ILayoutWindow window, Rectangle rect, PositionType type)
         {
-            // A hidden window is queued once only. A second call before UpdateUI does not replace
-            // the queued rectangle, because the else branch searches only visibleWindows.
+            // A hidden window is queued once only. A second call before UpdateUI gives the queued
+            // or visible entry the new rectangle.
             if (!window.Visible && IndexOf(windowsToShow, window) < 0)
                windowsToShow.Add(new LayoutWindowInfo(window, rect, type));
             else
@@ -56,6 +56,9 @@ namespace Devart.SytaTor.ZalbeLia
                int index = IndexOf(visibleWindows, window);
                if (index > -1)
                   visibleWindows[index].Rect = rect;
+               index = IndexOf(windowsToShow, window);
+               if (index > -1)
+                  windowsToShow[index].Rect = rect;
                // Set even when the window is not yet listed, so the next UpdateUI recomputes
                // positions instead of returning early.
                updatePositions = true;
@@ -76,6 +79,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         public void HideWindow(ILayoutWindow window)
         {
+            windowsToShow.RemoveAll(info => info.Window == window);
             int index = GetDisplayIndex(window);
             if (index >= 0)
             {
