@@ -195,7 +195,7 @@ namespace Devart.SytaTor.ZalbeLia
                                 // a delimiter inside the name: such a name is not matched by its capital letters
                                 needCapitalLetterSearch = false;
                                 capitalState.Clear(true);
-                                resultType &= ~ResultType.MatchByFirstLetters;
+                                resultType &= ~ResultType.MatchByCapital;
                             }
                             else
                             {
