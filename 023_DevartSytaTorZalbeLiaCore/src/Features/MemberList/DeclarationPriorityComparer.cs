@@ -176,7 +176,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 					// ordered by their table's level below.
 					if ((x.Type & columnsBitSet) == BitSet.Empty)
 					{
-						if (isLocalOwnerStructure && (x.Type & tablesBitset) != BitSet.Empty)
+						if (isLocalOwnerStructure && ((GetDeclarationType(x) | GetDeclarationType(y)) & tablesBitset) != BitSet.Empty)
 						{
 							result = CompareByOwnerLevel(x, y);
 						}
