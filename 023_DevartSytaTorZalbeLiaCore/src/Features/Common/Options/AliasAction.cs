@@ -143,11 +143,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
 							case '\\':
 								return @"\\";
 							case '*':
-								// An asterisk matches any run of characters; other regex
-								// characters such as "." are passed through unescaped.
+								// An asterisk matches any run of characters; every other
+								// character matches itself.
 								return @"(.*?)";
 							default:
-								return c.ToString();
+								return Regex.Escape(c.ToString());
 						}
 					}
 				));

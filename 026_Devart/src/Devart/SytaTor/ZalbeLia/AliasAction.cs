@@ -219,8 +219,7 @@ namespace Devart.SytaTor.ZalbeLia
         /// <returns>Regular expression</returns>
         private string ConvertPatternToRegex(string pattern)
         {
-            // Only brackets, backslash and '*' are rewritten. Every other character passes through
-            // as regex syntax, so a '.' in a pattern matches any character.
+            // '*' matches any run of characters; every other character matches itself.
             return String.Concat(pattern.Select(
                 chr =>
                 {
@@ -235,7 +234,7 @@ namespace Devart.SytaTor.ZalbeLia
                         case '*':
                             return @"(.*?)";
                         default:
-                            return chr.ToString();
+                            return Regex.Escape(chr.ToString());
                     }
                 }));
         }
