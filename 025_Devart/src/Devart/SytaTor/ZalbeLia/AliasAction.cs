@@ -59,9 +59,9 @@ namespace Devart.SytaTor.ZalbeLia
                 // Clears the cached regexes so the next Match rebuilds them from the new
                 // condition.
                 regexTable = null;
-                // A value made only of angle brackets and whitespace, such as "<>" or " ", is
-                // stored as empty, which makes Empty true.
-                if (value != null && value.Count(c => c != '<' && c != '>' && !char.IsWhiteSpace(c)) == 0)
+                // Null, or a value made only of angle brackets and whitespace, such as "<>" or
+                // " ", is stored as empty, which makes Empty true.
+                if (value == null || value.Count(c => c != '<' && c != '>' && !char.IsWhiteSpace(c)) == 0)
                 {
                     condition = string.Empty;
                     return;
