@@ -702,12 +702,13 @@ namespace Devart.SytaTor.ZalbeLia
             btMoveUp = new SimpleButton();
             spButtons = new FlowLayoutPanel();
             btRemove = new SimpleButton();
-            popupMenu = new PopupMenu();
+            components = new Container();
+            popupMenu = new PopupMenu(components);
             miRemove = new BarButtonItem();
             miEdit = new BarButtonItem();
             miMoveDown = new BarButtonItem();
             miMoveUp = new BarButtonItem();
-            barManager = new BarManager();
+            barManager = new BarManager(components);
             tableLayoutPanel.SuspendLayout();
             SuspendLayout();
             // 
@@ -817,7 +818,7 @@ namespace Devart.SytaTor.ZalbeLia
             gcAliases.Dock = DockStyle.Fill;
             gcAliases.DataSource = bsAliases;
             gcAliases.MainView = gvAliases;
-            gcAliases.ToolTipController = new ToolTipController();
+            gcAliases.ToolTipController = new ToolTipController(components);
             gcAliases.ToolTipController.GetActiveObjectInfo += new ToolTipControllerGetActiveObjectInfoEventHandler(ToolTipController_GetActiveObjectInfo);
             gcAliases.ProcessGridKey += new KeyEventHandler(gcAliases_ProcessGridKey);
             // 
