@@ -243,7 +243,7 @@ public class InsertDataProvider : IDisposable
         for (var i = 0; i < statement.ValuesList.Count; i++)
         {
             var column = statement.ValuesList[i].Column?.TextSpan;
-            var value = i < statement.SubQuery.SelectList.Count ? statement.SubQuery.SelectList[i]?.TextSpan : null;
+            var value = i < (statement.SubQuery.SelectList?.Count ?? 0) ? statement.SubQuery.SelectList[i]?.TextSpan : null;
 
             if (column != null && value != null)
                 columns.Add(new InsertColumns(column, new List<TextSpan>() { value }));
