@@ -274,7 +274,6 @@ namespace Devart.SytaTor.ZalbeLia
 			}
 			
 			optionCopy.UseConnectionPool = cbUseConnectionPool.Checked;
-			ServiceManager.Options.FinishEditGroup(optionGroupId, true);
 		}
 
 		private void lcAutorefresh_SelectedIndexChanged(object sender, EventArgs e)
