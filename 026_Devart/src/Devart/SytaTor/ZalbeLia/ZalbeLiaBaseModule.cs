@@ -58,6 +58,7 @@ namespace Devart.SytaTor.ZalbeLia
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Detach()
     {
+      ServiceManager.Options.OptionsChanged -= Options_OptionsChanged;
       refreshManager.Dispose();
     }
 
@@ -73,8 +74,8 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     /// <summary>
-    /// Subscribes to OptionsChanged each time the module's own group is created. Creating that
-    /// group more than once adds the handler more than once.
+    /// Subscribes to OptionsChanged when the module's own group is created, once however often
+    /// that group is created.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IOptionGroup CreateOptionGroup(string id)
@@ -82,6 +83,7 @@ namespace Devart.SytaTor.ZalbeLia
       var group = id == OptionGroupId ? CreateOptionGroup() : null;
       if (group != null)
       {
+        ServiceManager.Options.OptionsChanged -= Options_OptionsChanged;
         ServiceManager.Options.OptionsChanged += Options_OptionsChanged;
       }
       return group;
