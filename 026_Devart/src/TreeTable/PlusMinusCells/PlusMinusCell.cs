@@ -35,6 +35,7 @@ namespace TreeTable.PlusMinusCells
 			info.ImageIndex = isExpanded ? 1 : 0;
 
 			ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+			info.Cache.Dispose();
 		}
 
 		public override void Paint(PaintArgs helper)
