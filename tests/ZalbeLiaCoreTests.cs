@@ -130,6 +130,32 @@ namespace Tests
       Assert.Equal(new[] { "tbl" }, group.ExcludeNamePrefixes.ToArray());
     }
 
+    // An excluded prefix holding a character that regular expressions give a meaning to (v$ of Oracle's views): the
+    // rule made of it matches the names that start with it and the alias drops it.
+    [Fact]
+    public void AnExcludedPrefixMatchesItsCharactersLiterally()
+    {
+      var group = new ZalbeLiaOptionGroup(new Mock<IIocContainer>().Object);
+      group.ExcludeNamePrefixes = new List<string> { "v$" };
+      AliasAction rule = group.AliasMap.Actions.Single();
+      var view = new Mock<IDeclaration>();
+      view.Setup(d => d.Name).Returns("V$SESSION");
+      Assert.True(rule.Match(view.Object));
+      Assert.Equal("SESSION", rule.GetSignificantPart("V$SESSION", 1));
+    }
+
+    // The ignored databases of the suggestions page, where no name converter is given: a name is one whatever its
+    // letter case, so it is kept once and found in any case.
+    [Fact]
+    public void IgnoredDatabasesAreOneWhateverTheirLetterCase()
+    {
+      IgnoreDatabasesGroup ignored = new ZalbeLiaOptionGroup(new Mock<IIocContainer>().Object).IgnoreDatabases;
+      ignored.Enabled = true;
+      ignored.Databases = "Sales;SALES;master";
+      Assert.Equal("Sales;master", ignored.Databases);
+      Assert.True(ignored.Contains("MASTER"));
+    }
+
     // The snippet folder the code snippet service sets (SetRootPath) on the SQL Server provider: with the shell's
     // registry key missing the path can't be stored and the setter gives up (it called itself without end); once the
     // key is there, the provider's key is made and the path read back.
