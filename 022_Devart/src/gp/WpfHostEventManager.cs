@@ -86,7 +86,8 @@ namespace gp
                 host.Element.PreviewMouseWheel += new MouseWheelEventHandler(this.Element_PreviewMouseWheel);
                 // The window is watched as well as the element, because moving the window moves
                 // the popup anchor without any element event.
-                host.HostWindow.LocationChanged += new EventHandler(this.Window_LocationChanged);
+                if (host.HostWindow != null)
+                    host.HostWindow.LocationChanged += new EventHandler(this.Window_LocationChanged);
                 return;
             }
             host.Element.GotKeyboardFocus -= new KeyboardFocusChangedEventHandler(this.Element_GotKeyboardFocus);
@@ -95,7 +96,8 @@ namespace gp
             host.Element.MouseLeave -= new System.Windows.Input.MouseEventHandler(this.Element_MouseLeave);
             host.Element.PreviewMouseDown -= new MouseButtonEventHandler(this.Element_PreviewMouseDown);
             host.Element.PreviewMouseWheel -= new MouseWheelEventHandler(this.Element_PreviewMouseWheel);
-            host.HostWindow.LocationChanged -= new EventHandler(this.Window_LocationChanged);
+            if (host.HostWindow != null)
+                host.HostWindow.LocationChanged -= new EventHandler(this.Window_LocationChanged);
         }
 
         private void Element_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -254,7 +256,7 @@ namespace gp
                     this.moniker,
                     this.Element.Name,
                     this.Element.GetHashCode(),
-                    this.HostWindow.Title,
+                    this.HostWindow?.Title,
                     this.SHt()
                 });
             }

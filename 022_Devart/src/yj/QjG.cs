@@ -118,8 +118,11 @@ namespace yj
 				host.GetElement().PreviewMouseDown += OnPreviewMouseDown;
 				host.GetElement().PreviewMouseWheel += OnPreviewMouseWheel;
 				host.GetElement().SizeChanged += OnSizeChanged;
-				host.GetWindow().LocationChanged += OnLocationChanged;
-				host.GetWindow().SizeChanged += OnSizeChanged;
+				if (host.GetWindow() != null)
+				{
+					host.GetWindow().LocationChanged += OnLocationChanged;
+					host.GetWindow().SizeChanged += OnSizeChanged;
+				}
 				return;
 			}
 			// Must remove exactly the handlers added above, or a removed host keeps this provider
@@ -131,8 +134,11 @@ namespace yj
 			host.GetElement().PreviewMouseDown -= OnPreviewMouseDown;
 			host.GetElement().PreviewMouseWheel -= OnPreviewMouseWheel;
 			host.GetElement().SizeChanged -= OnSizeChanged;
-			host.GetWindow().LocationChanged -= OnLocationChanged;
-			host.GetWindow().SizeChanged -= OnSizeChanged;
+			if (host.GetWindow() != null)
+			{
+				host.GetWindow().LocationChanged -= OnLocationChanged;
+				host.GetWindow().SizeChanged -= OnSizeChanged;
+			}
 		}
 
 		private void OnGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -212,7 +218,7 @@ namespace yj
 			Window window = FindHostWindow(element);
 			IntPtr handle = ((System.Windows.Forms.IWin32Window)manager.Host).Handle;
 			WpfHost host = new WpfHost(handle, manager, element, window);
-			Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}", handle, window.Name, window.Title, element.Name, manager.Host.GetHashCode(), element.GetHashCode());
+			Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}", handle, window?.Name, window?.Title, element.Name, manager.Host.GetHashCode(), element.GetHashCode());
 			try
 			{
 				// Added before subscribing, so a duplicate throws before any handler is attached
@@ -224,7 +230,7 @@ namespace yj
 			{
 				// Rethrown with host details to tell which host was registered twice; the original
 				// error is kept as inner.
-				throw new ArgumentException($"Host already registered:\r\n  Host Handle - {handle}\r\n  Window Name - {window.Name}\r\n  Window Title - {window.Title}\r\n  Element Name - {element.Name}", ex);
+				throw new ArgumentException($"Host already registered:\r\n  Host Handle - {handle}\r\n  Window Name - {window?.Name}\r\n  Window Title - {window?.Title}\r\n  Element Name - {element.Name}", ex);
 			}
 		}
 

@@ -118,8 +118,11 @@ namespace WpfHostIntegration
 
                 // Window move and resize are followed too, since the completion popup position
                 // depends on the window as well as the element.
-                entry.OwnerWindow.LocationChanged += OnLocationChanged;
-                entry.OwnerWindow.SizeChanged += OnSizeChanged;
+                if (entry.OwnerWindow != null)
+                {
+                    entry.OwnerWindow.LocationChanged += OnLocationChanged;
+                    entry.OwnerWindow.SizeChanged += OnSizeChanged;
+                }
             }
             else
             {
@@ -131,8 +134,11 @@ namespace WpfHostIntegration
                 entry.HostElement.PreviewMouseWheel -= OnPreviewMouseWheel;
                 entry.HostElement.SizeChanged -= OnSizeChanged;
 
-                entry.OwnerWindow.LocationChanged -= OnLocationChanged;
-                entry.OwnerWindow.SizeChanged -= OnSizeChanged;
+                if (entry.OwnerWindow != null)
+                {
+                    entry.OwnerWindow.LocationChanged -= OnLocationChanged;
+                    entry.OwnerWindow.SizeChanged -= OnSizeChanged;
+                }
             }
         }
 
@@ -211,7 +217,7 @@ namespace WpfHostIntegration
             HostEntry entry = new HostEntry(handle, hostManager, element, window);
 
             Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}",
-                                handle, window.Name, window.Title, element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
+                                handle, window?.Name, window?.Title, element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
             try
             {
                 // Add throws ArgumentException on a duplicate element before events are
@@ -223,7 +229,7 @@ namespace WpfHostIntegration
             {
                 throw new ArgumentException(
                     String.Format("Host already registered:\r\n  Host Handle - {0}\r\n  Window Name - {1}\r\n  Window Title - {2}\r\n  Element Name - {3}",
-                                    handle, window.Name, window.Title, element.Name), 
+                                    handle, window?.Name, window?.Title, element.Name), 
                     exception);
             }
         }

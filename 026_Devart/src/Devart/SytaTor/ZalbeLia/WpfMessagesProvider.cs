@@ -104,8 +104,11 @@ namespace Devart.SytaTor.ZalbeLia
         hostInfo.HostElement.PreviewMouseWheel += OnMouseWheel;
         // Element and window resizes share one handler and both report PositionChanging.
         hostInfo.HostElement.SizeChanged += OnHostWindowSizeChanged;
-        hostInfo.HostWindow.LocationChanged += OnHostWindowMove;
-        hostInfo.HostWindow.SizeChanged += OnHostWindowSizeChanged;
+        if (hostInfo.HostWindow != null)
+        {
+          hostInfo.HostWindow.LocationChanged += OnHostWindowMove;
+          hostInfo.HostWindow.SizeChanged += OnHostWindowSizeChanged;
+        }
       }
       else
       {
@@ -117,8 +120,11 @@ namespace Devart.SytaTor.ZalbeLia
         hostInfo.HostElement.PreviewMouseDown -= OnMouseDown;
         hostInfo.HostElement.PreviewMouseWheel -= OnMouseWheel;
         hostInfo.HostElement.SizeChanged -= OnHostWindowSizeChanged;
-        hostInfo.HostWindow.LocationChanged -= OnHostWindowMove;
-        hostInfo.HostWindow.SizeChanged -= OnHostWindowSizeChanged;
+        if (hostInfo.HostWindow != null)
+        {
+          hostInfo.HostWindow.LocationChanged -= OnHostWindowMove;
+          hostInfo.HostWindow.SizeChanged -= OnHostWindowSizeChanged;
+        }
       }
     }
     #endregion Functions
@@ -230,7 +236,7 @@ namespace Devart.SytaTor.ZalbeLia
       var info = new Host(handle, hostManager, element, window);
 
       Tracer.WriteInfoLine("WpfMessagesProvider.AddHost: handle - {0}, wnd name - {1}, title - {2}, element name - {3}, host hash - {4}, control hash - {5}",
-        handle, window.Name, window.Title, element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
+        handle, window?.Name, window?.Title, element.Name, hostManager.Host.GetHashCode(), element.GetHashCode());
 
       try
       {
@@ -248,7 +254,7 @@ namespace Devart.SytaTor.ZalbeLia
       {
         // Rethrown with the host details so the log shows which host was registered twice.
         throw new ArgumentException(string.Format("Host already registered:\r\n  Host Handle - {0}\r\n  Window Name - {1}\r\n  Window Title - {2}\r\n  Element Name - {3}",
-          handle, window.Name, window.Title, element.Name), ex);
+          handle, window?.Name, window?.Title, element.Name), ex);
       }
     }
 
