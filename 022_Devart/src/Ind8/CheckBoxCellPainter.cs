@@ -48,6 +48,7 @@ else if(args.GetCheckState()==CheckState.Indeterminate)
 elementInfo.ImageIndex+=8;
 
 ObjectPainter.DrawObject(elementInfo.Cache,SkinElementPainter.Default,elementInfo);
+elementInfo.Cache.Dispose();
 }
 
 public override Qnsv SoxA(Keys key,gnsy args){

@@ -122,6 +122,7 @@ namespace TreeTable.CheckBoxCells
 			}
 
 			ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+			info.Cache.Dispose();
 		}
 
 		#endregion

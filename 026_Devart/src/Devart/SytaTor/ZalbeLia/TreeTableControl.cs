@@ -142,6 +142,7 @@ namespace Devart.SytaTor.ZalbeLia
                 info.ImageIndex += 8;
             }
             ObjectPainter.DrawObject(info.Cache, SkinElementPainter.Default, info);
+            info.Cache.Dispose();
         }
 
         public override bool KeyDown(Keys keyData, TreeCellArgs cellArgs)
