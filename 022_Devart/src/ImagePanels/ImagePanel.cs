@@ -52,6 +52,7 @@ namespace ImagePanels
                 // size as it is.
                 Size = _image.Size;
             }
+            Invalidate();
         }
 
         public Image GetPressedImage()

@@ -306,6 +306,7 @@ namespace ImagePanels
 					// null image leaves the size unchanged.
 					base.Size = normalImage.Size;
 				}
+				base.Invalidate();
 			}
 		}
 

@@ -64,6 +64,7 @@ namespace App.ImagePanels
 				// size; the pressed image never changes the size.
 				base.Size = this.image.Size;
 			}
+			base.Invalidate();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
