@@ -233,9 +233,9 @@ namespace yj
 						CurrentWindowHost().SetMouseTracked(true);
 					}
 
+					lastMouseMove = hookStruct;
 					if (!mouseMoveTimer.Enabled)
 					{
-						lastMouseMove = hookStruct;
 						mouseMoveTimer.Start();
 					}
 				}
