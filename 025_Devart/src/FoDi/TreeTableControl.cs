@@ -1188,9 +1188,9 @@ namespace FoDi
 				}
 				else if (action != FilterAction.SkipItem)
 				{
-					contextRowCount++;
 					if (insert)
 					{
+						contextRowCount++;
 						insertedCount = InsertRow(target, row, position) + childCount;
 					}
 					if (childSelection != -1)
@@ -1202,7 +1202,11 @@ namespace FoDi
 			else
 			{
 				int position = target.Count - childCount;
-				insertedCount = InsertRow(target, row, position);
+				if (insert)
+				{
+					insertedCount = InsertRow(target, row, position) + childCount;
+				}
+				action = FilterAction.AddItem;
 			}
 			return action;
 		}

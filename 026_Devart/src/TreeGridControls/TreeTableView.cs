@@ -903,9 +903,9 @@ namespace TreeGridControls
                 }
                 else if (result != FilterAction.SkipItem)
                 {
-                    parentOnlyRowCount++;
                     if (insert)
                     {
+                        parentOnlyRowCount++;
                         insertedCount = InsertRow(list, row, position) + childInsertedCount;
                     }
                     if (childSelectedIndex != -1)
@@ -919,7 +919,11 @@ namespace TreeGridControls
                 // With no filter every row passes. Child rows are already in the list, so the
                 // parent goes in front of them.
                 int position = list.Count - childInsertedCount;
-                insertedCount = InsertRow(list, row, position);
+                if (insert)
+                {
+                    insertedCount = InsertRow(list, row, position) + childInsertedCount;
+                }
+                result = FilterAction.AddItem;
             }
             return result;
         }

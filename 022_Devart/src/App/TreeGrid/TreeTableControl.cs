@@ -985,9 +985,9 @@ namespace App.TreeGrid
 				}
 				else if (result != FilterAction.SkipItem)
 				{
-					hiddenRowCount++;
 					if (parentIsExpanded)
 					{
+						hiddenRowCount++;
 						resultFilteredRowCount = InsertRowWithChildren(list, row, num5) + num;
 					}
 					if (num2 != -1)
@@ -999,7 +999,11 @@ namespace App.TreeGrid
 			else
 			{
 				int rowIndex = list.Count - num;
-				resultFilteredRowCount = InsertRowWithChildren(list, row, rowIndex);
+				if (parentIsExpanded)
+				{
+					resultFilteredRowCount = InsertRowWithChildren(list, row, rowIndex) + num;
+				}
+				result = FilterAction.AddItem;
 			}
 			return result;
 		}

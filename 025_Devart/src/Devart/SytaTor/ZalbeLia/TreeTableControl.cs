@@ -888,10 +888,11 @@ namespace Devart.SytaTor.ZalbeLia
         }
         else if (result != FilterAction.SkipItem)
         {
-          unmatchedOwnersCount++;
-
           if (addToList)
+          {
+            unmatchedOwnersCount++;
             addedRowsCount = InsertRows(list, row, index) + childrenCount;
+          }
 
           if (childIndexInParentAll != NoIndex)
             indexToSelect = expandChildren ? childIndexInParentAll + 1 : index;
@@ -900,7 +901,11 @@ namespace Devart.SytaTor.ZalbeLia
       else
       {
         int index = list.Count - childrenCount;
-        addedRowsCount = InsertRows(list, row, index);
+
+        if (addToList)
+          addedRowsCount = InsertRows(list, row, index) + childrenCount;
+
+        result = FilterAction.AddItem;
       }
 
       return result;
