@@ -887,9 +887,9 @@ namespace Devart.SytaTor.ZalbeLia
                 }
                 else if (action != FilterAction.SkipItem)
                 {
-                    _filteredItemsCount++;
                     if (treeVisible)
                     {
+                        _filteredItemsCount++;
                         filteredCount = AddFiltered(results, row, resultLength) + tempCounter;
                     }
 
@@ -899,7 +899,11 @@ namespace Devart.SytaTor.ZalbeLia
             else //not filter (all rows)
             {
                 int resultIndex = results.Count - tempCounter;
-                filteredCount = AddFiltered(results, row, resultIndex);
+                if (treeVisible)
+                {
+                    filteredCount = AddFiltered(results, row, resultIndex) + tempCounter;
+                }
+                action = FilterAction.AddItem;
             }
             return action;
         }
