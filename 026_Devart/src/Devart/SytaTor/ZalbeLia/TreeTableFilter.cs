@@ -174,6 +174,10 @@ namespace Devart.SytaTor.ZalbeLia
 					this.bestMatchType = matchType;
 					changeBestMatch = true;
 				}
+				else
+				{
+					this.bestMatchType = MatchType.None;
+				}
 
 				return FilterAction.ClearAndAdd;
 			}
