@@ -242,7 +242,10 @@ namespace Ind8
             }
             else if (actionToPerform != FilterAction.SkipItem)
             {
-                this._rootPosition++;
+                if (addChildren)
+                {
+                    this._rootPosition++;
+                }
             }
             else
             {

@@ -388,7 +388,10 @@ namespace gp
 			}
 			else if (action != 0)
 			{
-				hiddenCount++;
+				if (insert)
+				{
+					hiddenCount++;
+				}
 			}
 			else
 			{

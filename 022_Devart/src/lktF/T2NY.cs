@@ -375,7 +375,10 @@ namespace lktF
         {
           if (action != FilterAction.SkipItem)
           {
-            skippedCount++;
+            if (insert)
+            {
+              skippedCount++;
+            }
           }
           else
           {
