@@ -529,5 +529,36 @@ namespace Tests
         Assert.Equal("SET @a = @a", editor.Text);
       }
     }
+
+    // The member list's filter on "abcd": an item that may not be the best match (a clause) matches in full and drops
+    // the partial "abzz" kept before it, so the best match starts anew, and "AxBxCxDx" (its capitals) after it is
+    // selected, with the selection active.
+    [Fact]
+    public void AfterAClauseDropsThePartialMatchesTheNextFullMatchIsSelected()
+    {
+      var options = new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null);
+      options.FilterOptions = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.FilterOptions.All; // the option's default
+      var filter = new TreeTableFilter(options);
+      filter.BeforeFiltration("abcd");
+      bool selected;
+      filter.GetFilterAction(new FilterItem("abzz", true), out selected);
+      Assert.Equal(FilterAction.ClearAndAdd, filter.GetFilterAction(new FilterItem("abcd", false), out selected));
+      Assert.Equal(FilterAction.AddItem, filter.GetFilterAction(new FilterItem("AxBxCxDx", true), out selected));
+      Assert.True(selected);
+      Assert.True(filter.AfterFiltration());
+    }
+
+    private class FilterItem : IFilterableItem
+    {
+      public FilterItem(string text, bool best)
+      {
+        FilterParts = new[] { text };
+        CanSelectAsBestMatch = best;
+      }
+
+      public string[] FilterParts { get; }
+
+      public bool CanSelectAsBestMatch { get; }
+    }
   }
 }
