@@ -48,9 +48,16 @@ namespace Ind8
 
         public void CollapseNode(On3d node, int position)
         {
-            // Removes only the direct children recorded in the inserted list. The caller must
-            // collapse any expanded descendants first, or their rows will stay behind.
-            this._treeNodes.RemoveRange(position + 1, node.Un3l().Count);
+            // Removes every row after the node that lies deeper than the node, nested rows under
+            // expanded children included.
+            int level = this.GetLevel(node);
+            int count = 0;
+            while (position + 1 + count < this._treeNodes.Count && this.GetLevel(this._treeNodes[position + 1 + count]) > level)
+            {
+                count++;
+            }
+
+            this._treeNodes.RemoveRange(position + 1, count);
         }
 
         public bool ExpandNode(On3d node, int position)

@@ -171,9 +171,15 @@ namespace lktF
 
     public void x2Nd(A2SM node, int index)
     {
-      // Only the node's direct child count is removed. This matches the visible rows only when no
-      // child is itself expanded.
-      visibleItems.RemoveRange(index + 1, node.x2SP().Count);
+      // Every row after the node that lies deeper than the node is removed, nested rows under
+      // expanded children included.
+      int level = GetLevel(node);
+      int count = 0;
+      while (index + 1 + count < visibleItems.Count && GetLevel(visibleItems[index + 1 + count]) > level)
+      {
+        count++;
+      }
+      visibleItems.RemoveRange(index + 1, count);
     }
 
     public bool N2Nn(A2SM node, int index)
@@ -245,8 +251,7 @@ namespace lktF
       }
 
       // When CanContinueFiltering allows it, the already narrowed visible list is filtered again
-      // instead of the full root list. skippedCount is reset only when the filter restarts from
-      // rootItems, because RebuildVisibleItems clears it only in that case.
+      // instead of the full root list.
       var itemsForFiltering = filter.CanContinueFiltering(currentFilter) ? visibleItems : rootItems;
       filter.Text = currentFilter;
       if (itemsForFiltering.Count > 0)
@@ -537,10 +542,7 @@ namespace lktF
 
     private int RebuildVisibleItems(IList<A2SM> items)
     {
-      if (items == rootItems)
-      {
-        skippedCount = 0;
-      }
+      skippedCount = 0;
       visibleItems = FilterItems(items, out int matchIndex);
       return matchIndex;
     }
