@@ -490,16 +490,16 @@ namespace gp
                 return;
             }
             row.Mvl(false);
-            // The child count is read after the model collapses the row, so the shift assumes the
-            // row's child list keeps its size.
             if (row.xwZ()?.Count > 0)
             {
+                int removed = this.model.QTW();
                 this.model.vEY(row, index);
-                // After collapsing, a selection below the removed children shifts up by the child
-                // count. A selection inside them moves to the collapsed row itself.
-                if (this.selectedIndex > index + row.xwZ().Count)
+                removed -= this.model.QTW();
+                // After collapsing, a selection below the removed rows shifts up by their count. A
+                // selection inside them moves to the collapsed row itself.
+                if (this.selectedIndex > index + removed)
                 {
-                    this.SelectRow(this.selectedIndex - row.xwZ().Count, false, true, Keys.None);
+                    this.SelectRow(this.selectedIndex - removed, false, true, Keys.None);
                 }
                 else if (this.selectedIndex > index)
                 {
