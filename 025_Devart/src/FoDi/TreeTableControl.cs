@@ -2448,6 +2448,7 @@ namespace FoDi
 		{
 			base.OnMouseLeave(e);
 			hoverCell = null;
+			hoverResizeTarget = null;
 			resizeTarget = null;
 			Invalidate();
 		}

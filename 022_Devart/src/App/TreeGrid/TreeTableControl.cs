@@ -2379,6 +2379,7 @@ namespace App.TreeGrid
 		{
 			base.OnMouseLeave(e);
 			hotCell = null;
+			resizeHoverInfo = null;
 			resizeInfo = null;
 			Invalidate();
 		}

@@ -2337,6 +2337,7 @@ namespace Devart.SytaTor.ZalbeLia
             base.OnMouseLeave(e);
 
             _currentCellHitInfo = null;
+            _deviderResizeInfo = null;
             _currentResizeInfo = null;
 
             Invalidate();

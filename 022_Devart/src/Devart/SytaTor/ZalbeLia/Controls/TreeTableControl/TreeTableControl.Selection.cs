@@ -248,6 +248,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
         {
             base.OnMouseLeave(e);
             hotHitInfo = null;
+            hoverResizeInfo = null;
             activeResizeInfo = null;
             Invalidate();
         }
