@@ -675,6 +675,7 @@ namespace gp
 			// An editor that already has focus when it is registered becomes current at once,
 			// because the focus message it would otherwise wait for has already passed.
 			if (UnsafeNativeMethods.GetFocus() == @intPtr) {
+				UpdateParentLevels(f);
 				currentEmitter = f;
 			}
 			base.nqw(a, c);

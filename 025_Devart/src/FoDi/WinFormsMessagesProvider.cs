@@ -367,6 +367,7 @@ namespace FoDi
 
 			if (UnsafeNativeMethods.GetFocus() == handle)
 			{
+				UpdateParentWindows(host);
 				this.n9ba = host;
 			}
 		}

@@ -352,7 +352,10 @@ namespace InputHooks
 			// An editor that already has focus when attached becomes active right away, because
 			// its SETFOCUS has already passed.
 			if (UnsafeNativeMethods.GetFocus() == handle)
+			{
+				UpdateParentDictionary(child);
 				ActiveControl = child;
+			}
 		}
 
 		public override void DetachHost(IHostManager host)
