@@ -478,7 +478,7 @@ namespace gp
 				getMessageHook = new Devart.Common.UnsafeNativeMethods.Hook(GetMessageHookProc);
 				getMessageHookHandle = UnsafeNativeMethods.SetWindowsHookEx(3, getMessageHook, IntPtr.Zero, UnsafeNativeMethods.GetCurrentThreadId());
 				mouseMoveTimer.Tick += OnMouseMoveTimerTick;
-				// Mouse moves are batched: the first move within each 25 ms window is stored, and
+				// Mouse moves are batched: the latest move within each 25 ms window is stored, and
 				// one "MouseMove" is raised when the timer fires.
 				mouseMoveTimer.Interval = 25;
 			}
@@ -614,10 +614,8 @@ namespace gp
 						TrackMouseLeave(currentEmitter);
 						CurrentEditor.IsMouseTracked = true;
 					}
-					// Only the first move after the timer starts is kept, so the reported position
-					// can lag the pointer by up to one interval.
+					lastMouseData = c;
 					if (!mouseMoveTimer.Enabled) {
-						lastMouseData = c;
 						mouseMoveTimer.Start();
 					}
 				}

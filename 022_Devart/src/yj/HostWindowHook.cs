@@ -80,7 +80,7 @@ namespace yj
 
 				mouseMoveTimer.Tick += new EventHandler(OnMouseMoveTimerTick);
 				// Mouse moves are throttled: at most one MouseMove event per 25 ms tick, carrying
-				// the first move seen after the timer last stopped.
+				// the latest move seen before the timer fires.
 				mouseMoveTimer.Interval = 25;
 			}
 			else
