@@ -343,10 +343,8 @@ namespace Ind8
             {
                 foreach (var error in errors)
                 {
-                    // A line break goes in before each later error whenever the text so far is not
-                    // empty. This happens even if that error then adds nothing, so the caption can
-                    // end with a line break.
-                    if (stringBuilder.Length > 0)
+                    // A line break goes in before each later error that is shown.
+                    if (stringBuilder.Length > 0 && !string.IsNullOrEmpty(zalbeLiaErrorsHost.GetErrorMarkerText(error)))
                         stringBuilder.AppendLine();
                     // Only errors that have marker text add their description.
                     if (!string.IsNullOrEmpty(zalbeLiaErrorsHost.GetErrorMarkerText(error)))

@@ -135,9 +135,8 @@ namespace FoDi
             {
                 foreach (Devart.Shell.IError error in errors)
                 {
-                    // A separator goes before every error after the first, even one whose text is
-                    // skipped, so blank lines can appear.
-                    if (output.Length > 0)
+                    // A separator goes before every shown error after the first.
+                    if (output.Length > 0 && !string.IsNullOrEmpty(host2.GetErrorMarkerText(error)))
                     {
                         output.AppendLine();
                     }

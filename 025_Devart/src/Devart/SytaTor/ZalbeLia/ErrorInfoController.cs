@@ -156,10 +156,9 @@ namespace Devart.SytaTor.ZalbeLia
 				{
 					// Entries are separated by a line break, written before each item after the
 					// first.
-					if (sb.Length > 0)
+					if (sb.Length > 0 && !string.IsNullOrEmpty(errorsHost.GetErrorMarkerText(item)))
 						sb.AppendLine();
-					// An error whose marker text is empty adds no description, though its
-					// separator is still written.
+					// An error whose marker text is empty adds no description and no separator.
 					if (!string.IsNullOrEmpty(errorsHost.GetErrorMarkerText(item)))
 						sb.Append(item.Description);
 				}

@@ -153,7 +153,7 @@ namespace Devart.SytaTor.ZalbeLia
             if (errors != null)
                 foreach (var error in errors)
                 {
-                    if (sb.Length > 0)
+                    if (sb.Length > 0 && !string.IsNullOrEmpty(errorsHost.GetErrorMarkerText(error)))
                         sb.AppendLine();
                     if (!string.IsNullOrEmpty(errorsHost.GetErrorMarkerText(error)))
                         sb.Append(error.Description);

@@ -133,7 +133,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
       {
         foreach (IError error in errors)
         {
-          if (stringBuilder.Length > 0)
+          if (stringBuilder.Length > 0 && !string.IsNullOrEmpty(errorsHost.GetErrorMarkerText(error)))
             stringBuilder.AppendLine();
           // Only errors that have marker text add their description; entries are separated by line
           // breaks.
