@@ -139,8 +139,8 @@ namespace Devart.SytaTor.ZalbeLia {
 						var substitution = repository.GetDeclarations(substituteSearch, environment.LegalScopes);
 						string substitutionText = null;
 
-						if (IsValidSearchResult(substitution.IncompleteInfo) && res.Result != null && routine.Properties.IsPropertySupported("SourceText")) {
-							substitutionText = GetRoutineSubstitutionText(routine, routineDesc);
+						if (IsValidSearchResult(substitution.IncompleteInfo) && substitution.Result != null && substitution.Result.Properties.IsPropertySupported("SourceText")) {
+							substitutionText = GetRoutineSubstitutionText(substitution.Result, routineDesc);
 							if (!String.IsNullOrEmpty(substitutionText)) {
 								operationSucceed = true;
 								// The editor has to be writable again before ReplaceText, because
