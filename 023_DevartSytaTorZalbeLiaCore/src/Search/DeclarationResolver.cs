@@ -249,8 +249,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				referencedDeclaration = fitDeclarations.Count == 1 ? fitDeclarations[0] : this.GetFitDeclaration((IDeclarationReference) reference, fitDeclarations);
 				// A missing target while the loader is still incomplete leaves the state open to a
 				// later retry; a missing target with nothing left to load is final.
-				if (referencedDeclaration == null && (loader == null || !loader.IsIncomplete))
-				  referenceState = ReferenceState.NotResolved;
+				if (referencedDeclaration == null && loader != null && loader.IsIncomplete)
+				  referenceState = ReferenceState.Incomplete;
 			}
 			if (referencedDeclaration is ICompositeDeclaration compositeDeclaration && reference.Kind == ReferenceKind.AliasReference)
 			{
