@@ -781,7 +781,7 @@ namespace Devart.SytaTor
 			// Count leading spaces and tabs, because the highlight start is shifted by that count
 			// after trimming. For example, "\t  SELECT x" gives removedLength 3, and Left 10
 			// becomes startIndex 7.
-			while(text[removedLength] == ' ' || text[removedLength] == '\t')
+			while(removedLength < text.Length && (text[removedLength] == ' ' || text[removedLength] == '\t'))
 				removedLength++;
 
 			text = text.Trim();
@@ -807,8 +807,10 @@ namespace Devart.SytaTor
 			{
 				stringFormat.SetMeasurableCharacterRanges(new CharacterRange[] { new CharacterRange(startIndex, length) });
 
-				var region = g.MeasureCharacterRanges(text, n.NodeFont, rect, stringFormat)[0].GetBounds(g);
-				g.FillRectangle(filler, region);
+				Region[] regions = g.MeasureCharacterRanges(text, n.NodeFont, rect, stringFormat);
+				g.FillRectangle(filler, regions[0].GetBounds(g));
+				foreach (Region region in regions)
+					region.Dispose();
 			}
 
 			using (var brush = new SolidBrush(defaultForeColor))
