@@ -668,8 +668,8 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
             if (e.KeyCode == Keys.Tab)
             {
                 // Tab is handled at the form level so it moves focus between controls instead of
-                // being typed into the preview editor.
-                ProcessTabKey(true);
+                // being typed into the preview editor; Shift+Tab moves it backward.
+                ProcessTabKey(!e.Shift);
                 e.Handled = true;
             }
         }
