@@ -218,9 +218,9 @@ namespace Devart.SytaTor.ZalbeLia
 					}
 				} else {
 					string defaultName;
-					// A real part is a default owner only when its name equals, case-sensitively,
-					// the default name for its type.
-					bool isDefaultOwner = defaultOwners != null && defaultOwners.TryGetValue(decl.Type, out defaultName) && string.Equals(defaultName, decl.Name);
+					// A real part is a default owner only when its name equals, ignoring case, the
+					// default name for its type.
+					bool isDefaultOwner = defaultOwners != null && defaultOwners.TryGetValue(decl.Type, out defaultName) && string.Equals(defaultName, decl.Name, StringComparison.OrdinalIgnoreCase);
 					result.Insert(0, new NamePart {
 						Text = decl.Name,
 						AllowedTypes = (DbObjectType)(decl.Type),
