@@ -314,7 +314,7 @@ namespace Devart.SytaTor.ZalbeLia
                     result.Add(MergeNameParts(localOwnerName, inputName, 0, OwnerAccessKind.Members));
             }
             else
-                if (result.Count == 0)
+                if (result.Count == 0 && localOwnerName.Count > 0)
                     result.Add(MergeNameParts(localOwnerName, inputName, 0, OwnerAccessKind.Both));
             
             return result;

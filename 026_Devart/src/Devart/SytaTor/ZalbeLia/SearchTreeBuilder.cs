@@ -439,7 +439,7 @@ namespace Devart.SytaTor.ZalbeLia
 			} else {
 				// With empty input and no variant found, the owner is still offered with both
 				// object and members.
-				if (localFullNameList.Count == 0) {
+				if (localFullNameList.Count == 0 && localOwnerName.Count > 0) {
 					localFullNameList.Add(PopulateLocalFullName(localOwnerName, inputName, 0, OwnerAccessKind.Both));
 				}
 			}
