@@ -439,10 +439,10 @@ namespace Devart.SytaTor.ZalbeLia
                     {
                         foreach (var keyValuePair3 in compositeDeclaration.Members)
                         {
-                            // Copies only member types the target lacks. Types the target already
-                            // has are left alone, so existing target members are never overwritten
-                            // or duplicated.
-                            if (compositeDeclaration2.Members.IsEmpty || !compositeDeclaration2.Members.TryGetMembersOfType(keyValuePair3.Key, out members2))
+                            // Copies only member types the target lacks; columns the target already
+                            // holds are mapped below. Other types the target has are left alone, so
+                            // existing target members are never overwritten or duplicated.
+                            if (keyValuePair3.Key == DeclarationType.Column || compositeDeclaration2.Members.IsEmpty || !compositeDeclaration2.Members.TryGetMembersOfType(keyValuePair3.Key, out members2))
                             {
                                 // When the target already holds columns, such as aliases from a
                                 // column list, those columns are bound to the source columns by
