@@ -52,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia
 
                     IDeclaration firstTable = referenceFirstItem.Key.ReferencedDeclaration;                    
 
-                    foreach (ForeignKeyDeclaration declaration in foreignKeys)
+                    foreach (ForeignKeyDeclaration declaration in foreignKeys.OfType<ForeignKeyDeclaration>())
                     {
                         List<string> foreignKeyName = GetObjectDatabaseAttachment(declaration);
                         if (!CompareDatabaseAttachments(referenceFirstItem.Value, foreignKeyName))
