@@ -59,7 +59,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
     /// <summary>
     /// Walks the owner chain in currentNames from index k down one level per call; returns the
-    /// first item matching the last name, or else the last non-null result from a deeper match.
+    /// first item matching the last name, or else the first non-null result from a deeper match.
     /// </summary>
     private IDeclaration GetDefinition(IList<IDeclaration> list, List<IDeclaration> currentNames, int k)
     {
@@ -81,11 +81,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
           return item;
         }
 
-        // Each matching sibling is searched one level down; later matches overwrite the result.
+        // Each matching sibling is searched one level down until one gives a result.
         result = GetDefinition(item, currentNames, k + 1);
         if (result != null)
         {
-          continue;
+          return result;
         }
 
         var reference = item as IDeclarationReference;
@@ -94,6 +94,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
           // When members give no match, a resolved reference is followed into its target at the
           // same next level.
           result = GetDefinition(reference.ReferencedDeclaration, currentNames, k + 1);
+          if (result != null)
+          {
+            return result;
+          }
         }
       }
       return result;

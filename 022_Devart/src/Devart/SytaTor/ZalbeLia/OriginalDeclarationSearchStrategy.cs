@@ -83,8 +83,7 @@ namespace Devart.SytaTor.ZalbeLia
 					if ( index == path.Count - 1 )
 						return member;
 
-					// Later matching siblings overwrite the result, so the last successful match
-					// is returned, not the first.
+					// The first matching sibling that yields a result wins.
 					result = GetDeclaration( member, path, index + 1 );
 					if ( result is null )
 					{
@@ -96,6 +95,9 @@ namespace Devart.SytaTor.ZalbeLia
 							result = GetDeclaration( mdbRef.ReferencedDeclaration, path, index + 1 );
 						}
 					}
+
+					if ( result is object )
+						return result;
 				}
 			}
 
