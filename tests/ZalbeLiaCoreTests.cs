@@ -282,5 +282,23 @@ namespace Tests
 
       Assert.Same(orders, found);
     }
+
+    [Fact]
+    public void TheOriginalOfATableFoundUnderTheFirstOfTwoSameNamedSchemasIsKept()
+    {
+      // Two schemas "dbo" in one scope; only the first holds the table "orders".
+      var first = new CompositeDeclaration("dbo", DeclarationType.Schema);
+      var orders = new CompositeDeclaration("orders", DeclarationType.Table) { Parent = first };
+      first.Members.Add(orders);
+      var second = new CompositeDeclaration("dbo", DeclarationType.Schema);
+      second.Members.Add(new CompositeDeclaration("customers", DeclarationType.Table) { Parent = second });
+      var scope = new Mock<IScope>();
+      scope.Setup(s => s.GetAllDeclarations()).Returns(new List<IDeclaration> { first, second });
+
+      var known = new CompositeDeclaration("orders", DeclarationType.Table) { Parent = new CompositeDeclaration("dbo", DeclarationType.Schema) };
+      var found = new OriginalDeclarationSearchStrategy(known, new SearchStrategyParameters()).Search(new[] { scope.Object }, new IncompletesStorage(1));
+
+      Assert.Same(orders, found);
+    }
   }
 }
