@@ -41,7 +41,7 @@ namespace DeclarationReferences
 			// For an alias declared in a file, the search starts from the scope that holds the
 			// alias's position, because an alias is visible only inside its own query; other
 			// declarations search each given scope as a whole.
-			Point startPoint = (declaration.Location.Type == LocationType.File && DeclarationType.Aliases.Contains(declaration.Type) ? (declaration.Location as IScriptLocation).Span.Start : PointExtensions.InvalidPoint);
+			Point startPoint = (declaration.Location != null && declaration.Location.Type == LocationType.File && DeclarationType.Aliases.Contains(declaration.Type) ? (declaration.Location as IScriptLocation).Span.Start : PointExtensions.InvalidPoint);
 			for (int scopeIndex = 0; scopeIndex < scopes.Count; scopeIndex++)
 			{
 				// Scopes that are not script scopes give null and are skipped.

@@ -39,7 +39,7 @@ namespace DeclarationSearch
         {
             // Only script declarations have a start point; any other declaration gives the invalid
             // point, so every scope is searched as a whole.
-            var start = _decl.Location.Type == LocationType.Script ? ((IScriptLocation)_decl.Location).Span.Start : PointExtensions.InvalidPoint;
+            var start = _decl.Location != null && _decl.Location.Type == LocationType.Script ? ((IScriptLocation)_decl.Location).Span.Start : PointExtensions.InvalidPoint;
 
             var result = new List<IReference>();
             for (int i = 0; i < scopes.Count; i++)

@@ -75,7 +75,7 @@ namespace FoDi
         {
             // Only aliases are searched from the scope at their own start point; any other
             // declaration is searched across whole input scopes.
-            Point start = (declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)) ? ((IScriptLocation)declaration.Location).Span.Start : PointExtensions.InvalidPoint;
+            Point start = (declaration.Location != null && declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)) ? ((IScriptLocation)declaration.Location).Span.Start : PointExtensions.InvalidPoint;
             for (int index = 0; index < scopes.Count; index++)
             {
                 IScriptScope scope = GetOutermostQueryScope(PointExtensions.IsInvalidPoint(start) ? scopes[index] : ScriptScopeSearchStrategy.FindScope(scopes[index], start)) as IScriptScope;

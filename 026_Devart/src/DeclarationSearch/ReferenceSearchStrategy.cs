@@ -46,7 +46,7 @@ namespace DeclarationSearch
             // Script aliases are only visible inside their own statement. For them, each scope is
             // narrowed to the one holding the alias start. Other declarations get InvalidPoint,
             // and whole scopes are searched.
-            Point start = declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)
+            Point start = declaration.Location != null && declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)
 					? ((IScriptLocation)declaration.Location).Span.Start
 					: PointExtensions.InvalidPoint;
             

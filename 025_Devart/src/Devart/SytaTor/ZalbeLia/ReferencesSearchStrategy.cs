@@ -34,7 +34,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             // Only alias declarations located in the script limit the search to the scope at their
             // start. Other declarations search each whole scope.
-            var position = declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)
+            var position = declaration.Location != null && declaration.Location.Type == LocationType.Script && DeclarationType.Aliases.Contains(declaration.Type)
                 ? ((IScriptLocation)declaration.Location).Span.Start
                 : PointExtensions.InvalidPoint;
 

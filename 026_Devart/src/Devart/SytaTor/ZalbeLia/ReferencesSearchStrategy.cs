@@ -34,7 +34,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             // Only aliases in a file are limited to the scope around their definition, because an
             // alias is visible only locally; other declarations are looked for in every scope.
-            var point = baseDecl.Location.Type == LocationType.File && DeclarationType.Aliases.Contains(baseDecl.Type)
+            var point = baseDecl.Location != null && baseDecl.Location.Type == LocationType.File && DeclarationType.Aliases.Contains(baseDecl.Type)
                             ? ((IScriptLocation)baseDecl.Location).Span.Start
                             : PointExtensions.InvalidPoint;
 
