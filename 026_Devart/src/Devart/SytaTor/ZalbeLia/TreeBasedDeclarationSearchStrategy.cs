@@ -289,7 +289,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         // A clone is used so that overwriting TypeFilter does not change the shared tree node.
         IDeclarationSearchCriteria searchCriteria = (IDeclarationSearchCriteria)match.Node.Clone();
-        searchCriteria.TypeFilter = Parameters.AllowedOwnersTypes;
+        searchCriteria.TypeFilter = allDeclarationFilter;
 
         // searchStack holds the chain of owners being descended through, so subclasses can inspect
         // it while members are read; it is popped before ProcessMatch runs.
