@@ -79,14 +79,14 @@ namespace Devart.SytaTor.ZalbeLia
 		private bool ShouldSelectBestMatch(MatchType value)
 		{
 			// A partial match never moves the selection. A lower-first middle match moves it only
-			// when other flags are set as well.
+			// when flags other than ContainsIgnoredSymbols are set as well.
 			if ((value & MatchType.PartialMatch) != 0)
 				return false;
 
 			if ((value & MatchType.MiddleEntryLowerFirst) == 0)
 				return true;
 
-			value = value & (~MatchType.MiddleEntryLowerFirst);
+			value = value & (~MatchType.ContainsIgnoredSymbols);
 			return (value != MatchType.MiddleEntryLowerFirst);
 		}
 		
