@@ -94,8 +94,9 @@ namespace Devart.SytaTor.ZalbeLia
 			// node itself is not attached.
 			TypesTreeNode result = children.SingleOrDefault(candidate => candidate.Type == node.Type);
 			if (result == null) {
-				// The given instance is attached as is, so its Parent is not set to this node.
+				// The given instance is attached and its Parent is set to this node.
 				result = node;
+				result.Parent = this;
 				children.Add(result);
 				ChildrenMask |= node.Type;
 			} else {
