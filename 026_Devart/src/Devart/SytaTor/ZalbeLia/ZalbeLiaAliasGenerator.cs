@@ -207,8 +207,9 @@ namespace Devart.SytaTor.ZalbeLia
                     if (null != completionSearchResult && completionSearchResult.IncompleteInfo.IsIncomplete)
                         repository.LoadUp(completionSearchResult.IncompleteInfo, null);
                     
-                    // completionSearchResult is dereferenced here even when it is null.
-                    localOwnersIncompleteLoadUpInfo = completionSearchResult.Result;
+                    // The result is taken only when the search returned one.
+                    if (null != completionSearchResult)
+                        localOwnersIncompleteLoadUpInfo = completionSearchResult.Result;
                 }
                 
                 if (null == localOwnersIncompleteLoadUpInfo)
