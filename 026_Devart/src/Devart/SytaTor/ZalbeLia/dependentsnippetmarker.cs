@@ -45,9 +45,9 @@ namespace Devart.SytaTor.ZalbeLia
             this.Type = HighlightMarkerType.Highlight;
             this.DrawBackground = false;
             
-            // A colour that is not fully opaque is used as given; a fully opaque colour is ignored
-            // and replaced by the theme default below.
-            if (borderColor.A != 255)
+            // A colour that is not fully transparent is used as given; an empty or fully transparent
+            // colour is replaced by the theme default below.
+            if (borderColor.A != 0)
             {
                 this.BorderColor = borderColor;
             }
