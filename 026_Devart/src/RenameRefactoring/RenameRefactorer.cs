@@ -63,7 +63,7 @@ namespace RenameRefactoring {
 			if (!nameConverter.IsQuoted(name) && !IsQuotedAlias(name, declarationTypes)) {
 				ValidateOptions validateOptions = ((ZalbeLiaOptionGroup)(container.Resolve<IZalbeLiaFactory>().Options)).QuoteIdentifiers == QuoteCondition.Allways
 				                    ? ValidateOptions.UseSquareBracketsAlways
-				                    : ValidateOptions.UseSquareBracketsIfRequired | ValidateOptions.UseSquareBracketsNever;
+				                    : ValidateOptions.UseSquareBracketsIfRequired;
 				validName = nameConverter.Validate(name, validateOptions);
 			}
 			return validName;
