@@ -157,7 +157,18 @@ namespace WpfHostIntegration
 
         void OnLostKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
-            siwxthdfT1(ProcessLostFocus);
+            HostEntry lostEntry = GetCurrentEntry();
+            siwxthdfT1(() =>
+            {
+                // The entry that lost focus is told so, unless focus stayed inside its element; the
+                // active entry is cleared only if no other entry got focus meanwhile.
+                if (lostEntry == null || lostEntry.HostElement.IsKeyboardFocusWithin)
+                    return;
+                if ((object)H65rXB6pio == (object)lostEntry)
+                    ProcessLostFocus();
+                else
+                    ihox7VDE1r(lostEntry, "LostFocus");
+            });
         }
 
         void OnPreviewMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
@@ -166,6 +177,8 @@ namespace WpfHostIntegration
                 return;
             siwxthdfT1(() =>
             {
+                if (GetCurrentEntry() == null)
+                    return;
                 System.Windows.Forms.MouseEventArgs args = ConvertMouseArgs(e);
                 // The mouse event arguments are built inside the deferred call, so the active
                 // entry must still be set when it runs.
@@ -189,6 +202,8 @@ namespace WpfHostIntegration
                 return;
             siwxthdfT1(() =>
             {
+                if (GetCurrentEntry() == null)
+                    return;
                 System.Windows.Forms.MouseEventArgs args = ConvertMouseArgs(e);
                 // Setting Handled stops WPF from scrolling the editor when the completion session
                 // consumes the wheel.
