@@ -163,7 +163,7 @@ ORDER BY stbl.name, o.name, result_objects.colid";
                 dbObject.IdentitySeed = ServerReaderBase.ReadValue<long?>(reader, "identity_seed", null);
                 dbObject.CurrentIdentitySeed = ServerReaderBase.ReadValue<decimal?>(reader, "current_identity_seed", null);
             }
-            string ruleName = reader.GetString(reader.GetOrdinal("rule_name"));
+            string ruleName = ServerReaderBase.ReadValue<string>(reader, "rule_name", String.Empty);
             if (!String.IsNullOrEmpty(ruleName))
             {
                 string ruleSchema = reader.GetString(reader.GetOrdinal("rule_schema_name"));
@@ -171,7 +171,7 @@ ORDER BY stbl.name, o.name, result_objects.colid";
             }
             if (SupportSysCIs())
             {
-                string defaultName = reader.GetString(reader.GetOrdinal("default_name"));
+                string defaultName = ServerReaderBase.ReadValue<string>(reader, "default_name", String.Empty);
                 if (!String.IsNullOrEmpty(defaultName))
                 {
                     if (reader.GetBoolean(reader.GetOrdinal("is_bound_default")))
