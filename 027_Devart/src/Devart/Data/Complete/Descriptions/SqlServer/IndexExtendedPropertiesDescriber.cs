@@ -41,7 +41,7 @@ namespace Devart.Data.Complete.Descriptions.SqlServer
 FROM sys.extended_properties AS p WITH(NOLOCK)
 JOIN sys.objects AS o WITH(NOLOCK) ON p.major_id = o.object_id
 JOIN sys.indexes AS i WITH(NOLOCK) ON p.major_id = i.object_id AND p.minor_id = i.index_id
-WHERE p.class = 7 AND p.minor_id > 0 AND o.name = N{0} AND SCHEMA_NAME(o.schema_id) = N{1}
+WHERE p.class = 7 AND p.minor_id > 0 AND o.name = N{1} AND SCHEMA_NAME(o.schema_id) = N{0}
 ORDER BY
   schema_name,
   object_name,
