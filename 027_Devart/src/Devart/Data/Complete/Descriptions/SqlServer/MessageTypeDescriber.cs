@@ -48,7 +48,7 @@ ORDER BY
 		public override void Read(IDataReader reader)
 		{
 			var model = new SqlMessageTypeModel(new ObjectModelName(Context.NameConverter), GetDescription());
-			var xmlSchemaCollection = reader.GetString(reader.GetOrdinal("xml_schema_collection"));
+			var xmlSchemaCollection = reader.IsDBNull(reader.GetOrdinal("xml_schema_collection")) ? null : reader.GetString(reader.GetOrdinal("xml_schema_collection"));
 			// The collection name is read first because validation "X" maps to XML only when a
 			// schema collection is present.
 			model.ValidationType = GetValidation(reader.GetString(reader.GetOrdinal("validation")), xmlSchemaCollection);
