@@ -53,7 +53,7 @@ ORDER BY
   schema_name,
   object_name,
   p.name",
-					objectTypeStr, TrimName(SchemaName), TrimName(ObjectName));
+					objectTypeStr, TrimName(ObjectName), TrimName(SchemaName));
 			}
 
 			throw new NotSupportedException();
