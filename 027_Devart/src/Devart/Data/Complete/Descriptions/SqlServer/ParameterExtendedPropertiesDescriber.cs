@@ -40,7 +40,7 @@ namespace Devart.Data.Complete.Descriptions.SqlServer
 FROM sys.extended_properties AS p WITH(NOLOCK)
 JOIN sys.objects AS o WITH(NOLOCK) ON p.major_id = o.object_id
 JOIN sys.parameters AS pm WITH(NOLOCK) ON p.major_id = pm.object_id AND p.minor_id = pm.parameter_id
-WHERE p.class = 2 AND p.minor_id > 0 AND o.name = N{0} AND SCHEMA_NAME(o.schema_id) = N{1}
+WHERE p.class = 2 AND p.minor_id > 0 AND o.name = N{1} AND SCHEMA_NAME(o.schema_id) = N{0}
 ORDER BY
   schema_name,
   object_name,
