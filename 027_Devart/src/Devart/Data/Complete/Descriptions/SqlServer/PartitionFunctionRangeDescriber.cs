@@ -36,7 +36,7 @@ namespace Devart.Data.Complete.Descriptions.SqlServer
 		{
 			if (IsSqlServer2005OrLater())
 			{
-				// Ordering by parameter_id keeps the boundaries in ascending order, so Values
+				// Ordering by boundary_id keeps the boundaries in ascending order, so Values
 				// stays in boundary order.
 				return string.Format(
 @"SELECT
@@ -45,7 +45,7 @@ namespace Devart.Data.Complete.Descriptions.SqlServer
 FROM sys.partition_range_values pr WITH (NOLOCK)
 INNER JOIN sys.partition_functions pf WITH (NOLOCK) ON pf.function_id = pr.function_id
 WHERE pf.name = N{0}
-ORDER BY pf.name, pr.parameter_id",
+ORDER BY pf.name, pr.parameter_id, pr.boundary_id",
 				TrimName(_name)
 			);
 			}
