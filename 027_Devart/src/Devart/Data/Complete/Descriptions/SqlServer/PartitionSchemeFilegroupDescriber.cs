@@ -45,7 +45,7 @@ LEFT JOIN sys.destination_data_spaces data_spaces WITH (NOLOCK) ON data_spaces.p
 LEFT JOIN sys.data_spaces dataSpaces WITH (NOLOCK) ON dataSpaces.data_space_id=data_spaces.data_space_id
 LEFT JOIN sys.partition_schemes AS ps WITH (NOLOCK) ON schemas.data_space_id = ps.data_space_id
 WHERE schemas.name = N{0}
-ORDER BY schemas.name",
+ORDER BY schemas.name, data_spaces.destination_id",
 	TrimName(_schemeName));
 			}
 
