@@ -89,7 +89,8 @@ ORDER BY
           model.MaxSize = new UnitByte(size * (long)8, BinaryPrefixes.Kilobyte);
         // Log files have no filegroup because the join is a LEFT JOIN, so no filegroup reference
         // is added when the name is missing.
-        var fileGroup = reader.GetString(reader.GetOrdinal("filegroup_name"));
+        var fileGroupOrdinal = reader.GetOrdinal("filegroup_name");
+        var fileGroup = reader.IsDBNull(fileGroupOrdinal) ? null : reader.GetString(fileGroupOrdinal);
         if (fileGroup != null)
           model.AddReference(CreateReference(fileGroup, DbObjectType.FileGroup, "Filegroup"));
         // File id 1 is treated as the initial file of the database.
