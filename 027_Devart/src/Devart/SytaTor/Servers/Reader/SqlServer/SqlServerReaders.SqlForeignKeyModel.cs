@@ -49,7 +49,7 @@ FROM sys.foreign_keys fk WITH (NOLOCK)
 #endif#
 WHERE o.name = N{0} AND s.name = N{1}
 ORDER BY s.name, parent_name, fk.name", new KeyValuePair<string, object>("is_azure", IsAzureServerType), new KeyValuePair<string, object>("is_2012", SqlServerMetadataProvider2012)), 
-          EscapeLiteral(SchemaName), EscapeLiteral(ObjectName));
+          EscapeLiteral(ObjectName), EscapeLiteral(SchemaName));
       }
 
       public override void Read(IDataReader reader)
