@@ -71,7 +71,7 @@ ORDER BY schemas.name, defaults.name", new KeyValuePair<string, object>("is_azur
 				string schema = reader.GetString(reader.GetOrdinal("default_schema"));
 				model.Name = reader.GetString(reader.GetOrdinal("default_name"));
 				SetExpression(model, reader.GetString(reader.GetOrdinal("bound_object_expression")));
-				if (SqlServerMetadataProvider2012)
+				if (SqlServerMetadataProvider2012 && !IsAzureServerType)
 					model.IsSystem = reader.GetNullable<bool>("is_system", false);
 
 				AddModel(model, schema, null);
