@@ -153,7 +153,7 @@ ORDER BY schema_name, routine_name;", new KeyValuePair<string, object>[] { GetIs
       function.ReturnsNullOnNullInput = dr.GetField("null_on_null_input", false);
       function.ExecuteAs = dr.GetField("execute_as", string.Empty);
 
-      string routineDefiniton = dr.GetString(dr.GetOrdinal("routine_definition"));
+      string routineDefiniton = dr.GetField("routine_definition", (string)null);
       function.SetCachedString(SqlDefinitionCachedString, routineDefiniton, GetContextParams());
       AddMember(function, schemaName, null);
 
