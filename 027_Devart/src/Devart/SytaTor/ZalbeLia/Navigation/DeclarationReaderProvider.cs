@@ -329,6 +329,7 @@ namespace Devart.SytaTor.ZalbeLia.Navigation
             {
                 SqlServerBrokerPrioritiesReader brokerPriority = new SqlServerBrokerPrioritiesReader();
                 brokerPriority.SetParent(database.Name);
+                context.AddReader(brokerPriority);
             }
 
             // Message type and contract readers are added whatever the version number is, as long
