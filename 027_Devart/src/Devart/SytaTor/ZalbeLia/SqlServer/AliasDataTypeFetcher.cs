@@ -35,10 +35,10 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       ((DataTypeModel) aliasDataTypeModel).BaseType = ParseDataType(reader, (string) null, reader.GetString(reader.GetOrdinal("type_name")), false);
       aliasDataTypeModel.Nullable = reader.GetBoolean(reader.GetOrdinal("is_nullable"));
       // Rule and default references are added only when their names are present.
-      string ruleName = reader.GetString(reader.GetOrdinal("rule_name"));
-      string ruleSchema = reader.GetString(reader.GetOrdinal("rule_schema"));
-      string defaultName = reader.GetString(reader.GetOrdinal("default_name"));
-      string defaultSchema = reader.GetString(reader.GetOrdinal("default_schema"));
+      string ruleName = reader.IsDBNull(reader.GetOrdinal("rule_name")) ? null : reader.GetString(reader.GetOrdinal("rule_name"));
+      string ruleSchema = reader.IsDBNull(reader.GetOrdinal("rule_schema")) ? null : reader.GetString(reader.GetOrdinal("rule_schema"));
+      string defaultName = reader.IsDBNull(reader.GetOrdinal("default_name")) ? null : reader.GetString(reader.GetOrdinal("default_name"));
+      string defaultSchema = reader.IsDBNull(reader.GetOrdinal("default_schema")) ? null : reader.GetString(reader.GetOrdinal("default_schema"));
       if (!string.IsNullOrEmpty(ruleName))
         ((DbObjectModel) aliasDataTypeModel).AddReference(CreateReference(ruleSchema, ruleName, DbObjectType.Rule, "Rule"));
       if (!string.IsNullOrEmpty(defaultName))
