@@ -40,7 +40,7 @@ FROM sys.check_constraints AS c WITH(NOLOCK)
 #if(is_2012&&!is_azure)#
   LEFT JOIN sys.filetable_system_defined_objects fsd WITH (NOLOCK) ON fsd.parent_object_id = c.parent_object_id AND fsd.object_id = c.object_id
 #endif#
-WHERE o.name = N{0}
+WHERE o.name = N{0} AND schemas.name = N{1}
 ORDER BY
   schema_name, parent_name", new KeyValuePair<string, object>[] { Sql2012Define(), AzureDefine() }), Unicoder(GetTableName()), Unicoder(GetSchemaName()));
       }
