@@ -52,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer.DbInfo.Readers
 FROM sys.extended_properties AS p WITH(NOLOCK)
 JOIN sys.table_types AS o WITH(NOLOCK) ON p.major_id = o.user_type_id
 JOIN sys.columns AS c WITH(NOLOCK) ON o.type_table_object_id = c.object_id AND p.minor_id = c.column_id
-WHERE p.class = 8 AND p.minor_id > 0  AND o.name = N{0}
+WHERE p.class = 8 AND p.minor_id > 0  AND o.name = N{0} AND SCHEMA_NAME(o.schema_id) = N{1}
 ORDER BY
   schema_name,
   o.name,
