@@ -167,6 +167,13 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         else
           stringBuilder.Insert(0, token.Text).Insert(0, " ");
       }
+      if (skipping)
+      {
+        // The first definition had no preceding comma, so the comma that followed it is dropped.
+        string result = stringBuilder.ToString().TrimStart();
+        if (result.StartsWith(","))
+          return result.Substring(1);
+      }
       return stringBuilder.ToString();
     }
 
