@@ -37,7 +37,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                         IDefaultNameMap defaultOwners = environment.GetDefaultOwners(host.CaretPosition);
                         // An undefined reference is still followed; otherwise navigation stays on
                         // the trigger path alone.
-                        if (resolver.Resolve(reference, defaultOwners) || reference.State == ReferenceState.Undefined)
+                        if ((resolver.Resolve(reference, defaultOwners) || reference.State == ReferenceState.Undefined)
+                            && reference.ReferencedDeclaration != null)
                         {
                             IDeclaration associatedTable = reference.ReferencedDeclaration;
                             NavigationPath tableLocation = GetPathToObject(associatedTable);
