@@ -138,8 +138,7 @@ ORDER BY
       /// <returns></returns>
       public override string GetQuery(string name)
       {
-        // Only {0} is used in this query, so the schema argument is ignored and collections with
-        // the same name in different schemas all match. Rows with schema_id 4 are excluded.
+        // The query filters by both the name ({0}) and the schema ({1}). Rows with schema_id 4 are excluded.
         return string.Format(
          @"SELECT
   c.name AS name,
@@ -150,7 +149,8 @@ INNER JOIN sys.schemas s WITH(NOLOCK)
   ON c.schema_id = s.schema_id
 WHERE
   s.schema_id <> 4 AND
-  c.name = N{0}
+  c.name = N{0} AND
+  s.name = N{1}
 ORDER BY
   schema_name, name",
           NameStr(Referee), SchemaStr(Referee));
