@@ -9,8 +9,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     internal class SelectVariableAssignContext : u9m8
     {
         /// <summary>
-        /// Set for every declaration that is filtered; stays true only after the last declaration
-        /// referred to a table-valued function.
+        /// Set once a filtered declaration referred to a table-valued function; stays true afterwards.
         /// </summary>
         private bool parameterTableContained;
 
@@ -28,9 +27,6 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
             ISyntaxContext syntaxContext,
             Point position)
         {
-            // The flag is reset on each call, so a table-valued function that was matched earlier
-            // does not affect later declarations.
-            this.parameterTableContained = false;
             // Declarations that refer to table-valued functions are hidden themselves, and only
             // raise the flag.
             if (this.IdentTableFunction(declaration))
@@ -47,8 +43,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
             bool isVariable = declaration.Type == DeclarationType.Parameter
                               || declaration.Type == DeclarationType.Variable
                               || declaration.Type == DeclarationType.SystemVariable;
-            // The flag is false on this path, so this always returns !isVariable: variables are
-            // removed here. The base filter has already run.
+            // Once a table-valued function was matched, only variables are kept; otherwise
+            // variables are removed here. The base filter has already run.
             return this.parameterTableContained ? isVariable : !isVariable;
         }
 
@@ -62,9 +58,18 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 ReferenceDeclaration reference = (ReferenceDeclaration)declaration;
                 if (reference.ReferencedDeclaration != null)
                 {
-                    referencedType = reference.ReferencedDeclaration.Type == DeclarationType.Synonym
-                                         ? ((ReferenceDeclaration)reference.ReferencedDeclaration).ReferencedDeclaration.Type
-                                         : reference.ReferencedDeclaration.Type;
+                    if (reference.ReferencedDeclaration.Type == DeclarationType.Synonym)
+                    {
+                        var target = ((ReferenceDeclaration)reference.ReferencedDeclaration).ReferencedDeclaration;
+                        if (target != null)
+                        {
+                            referencedType = target.Type;
+                        }
+                    }
+                    else
+                    {
+                        referencedType = reference.ReferencedDeclaration.Type;
+                    }
                 }
             }
             else if (declaration.Type == DeclarationType.Synonym)
