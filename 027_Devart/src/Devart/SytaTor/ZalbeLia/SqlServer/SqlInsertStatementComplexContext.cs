@@ -17,13 +17,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		}
 
 		/// <summary>
-		/// isFunctionContext is reset at the start of each call and is true only on the early
-		/// return, so later in the same call it is always false: variables and parameters are
-		/// rejected here.
+		/// isFunctionContext is set when a table-valued function declaration is seen and is kept
+		/// for later calls: variables and parameters are accepted only in that context and
+		/// rejected otherwise.
 		/// </summary>
 		public override bool DeclarationFilterPredicate(IDeclaration declaration, ISyntaxContext syntaxContext, Point position)
 		{
-			isFunctionContext = false;
 			if (IsTableValuedFunction(declaration))
 			{
 				isFunctionContext = true;
@@ -53,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 				{
 					if (reference.ReferencedDeclaration.Type == DeclarationType.Synonym)
 					{
-						innerDeclarationType = ((ReferenceDeclaration)reference.ReferencedDeclaration).ReferencedDeclaration.Type;
+						innerDeclarationType = ((ReferenceDeclaration)reference.ReferencedDeclaration).ReferencedDeclaration?.Type ?? innerDeclarationType;
 					}
 					else
 					{
