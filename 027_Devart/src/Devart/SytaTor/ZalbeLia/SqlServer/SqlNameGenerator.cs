@@ -101,7 +101,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
           if (context.SearchCriteria.Count == 2)
           {
-            parent = parent.Parent ?? parent.TryGetServer();
+            parent = parent?.Parent ?? parent?.TryGetServer();
             result &= (parent != null && 
               (parent.Type == DeclarationType.LinkedServer || parent.Type == DeclarationType.Server)) && 
               string.Equals(context.SearchCriteria[0].Text, parent.Name, CaseInsensitive.OrdinalIgnoreCase);
