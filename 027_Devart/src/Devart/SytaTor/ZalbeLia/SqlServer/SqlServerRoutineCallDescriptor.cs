@@ -52,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         for (int index = lastIndex; index >= 0; --index)
         {
           int position = parameters.IndexOf(restParameters[index]);
-          if (position < 0 || position != parameters.Count - (lastIndex - index))
+          if (position < 0 || position != parameters.Count - 1 - (lastIndex - index))
             return false;
         }
       }
