@@ -73,6 +73,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         }
       }
 
+      if (declarationStartIndex < 0 || declarationEndIndex < 0)
+        return null;
+
       // Width of the old name, from the start of its first token to the end of its last.
       var removeCount = declarationEndIndex - declarationStartIndex;
 
