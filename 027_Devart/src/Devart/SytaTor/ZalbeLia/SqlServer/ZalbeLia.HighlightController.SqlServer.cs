@@ -21,9 +21,10 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer {
       result.Add(new HighlightItem(1, ItemLocation.Left, new int[] { (int)TokenID.WHEN }));
       result.Add(new HighlightItem(1, ItemLocation.Right, new int[] { (int)TokenID.THEN }));
 
-      // CASE is paired with ELSE in group 2, whereas WHEN...THEN has its own group 1.
+      // CASE is paired with ELSE and END in group 2, whereas WHEN...THEN has its own group 1.
       result.Add(new HighlightItem(2, ItemLocation.Left, new int[] { (int)TokenID.CASE }));
       result.Add(new HighlightItem(2, ItemLocation.Mid, new int[] { (int)TokenID.ELSE }));
+      result.Add(new HighlightItem(2, ItemLocation.Right, new int[] { (int)TokenID.END }));
       // Groups 3 and 4 add ELSEIF and IF to the left and right token lists, so those tokens also
       // take part in WHEN/THEN matching.
       result.Add(new HighlightItem(3, ItemLocation.Left, new int[] { (int)TokenID.WHEN, (int)TokenID.ELSEIF }));
