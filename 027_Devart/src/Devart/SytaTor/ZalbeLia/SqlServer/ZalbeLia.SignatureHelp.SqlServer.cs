@@ -47,9 +47,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         for (int index = restIndex; index >= 0; index--)
         {
           int declIndex = allParams.IndexOf(restParams[index]);
-          // When index equals restIndex the expected position is allParams.Count, one past the
-          // end, so a non-empty tail always returns false here.
-          if (declIndex < 0 || declIndex != allParams.Count - (restIndex - index))
+          // When index equals restIndex the expected position is allParams.Count - 1, the last
+          // declared parameter.
+          if (declIndex < 0 || declIndex != allParams.Count - 1 - (restIndex - index))
             return false;
         }
       }
