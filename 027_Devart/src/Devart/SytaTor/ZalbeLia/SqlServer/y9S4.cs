@@ -104,7 +104,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 				if (!(flag = FillReference(reference, defaultNameMap, repository, cancellationToken)))
 				{
 					string text = null;
-					if (name2 != currentOwner2)
+					if (!string.IsNullOrEmpty(name2) && name2 != currentOwner2)
 					{
 						text = "dbo";
 					}
