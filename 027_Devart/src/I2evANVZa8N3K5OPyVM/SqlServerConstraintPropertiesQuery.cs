@@ -41,7 +41,7 @@ namespace I2evANVZa8N3K5OPyVM
   p.class,
   p.value AS property_value,
   SQL_VARIANT_PROPERTY(p.value, 'BaseType') AS basetype,
-  SQL_VARIANT_PROPERTY(p.value, 'Precision') AS precision,
+  SQL_VARIANT_PROPERTY(p.value, 'Precision') AS [precision],
   SQL_VARIANT_PROPERTY(p.value, 'Scale') AS scale,
   SQL_VARIANT_PROPERTY(p.value, 'Collation') AS collation,
   SQL_VARIANT_PROPERTY(p.value, 'MaxLength') AS maxlength
