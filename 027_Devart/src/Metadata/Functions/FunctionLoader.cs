@@ -149,7 +149,7 @@ ORDER BY schema_name, routine_name;", new KeyValuePair<string, object>[] { Get20
             model.AnsiNulls = ReadValue<bool>(reader, "uses_ansi_nulls", model.AnsiNulls);
             model.ReturnsNullOnNullInput = ReadValue<bool>(reader, "null_on_null_input", false);
             model.ExecuteAs = ReadValue(reader, "execute_as", string.Empty);
-            string definition = reader.GetString(reader.GetOrdinal("routine_definition"));
+            string definition = ReadValue<string>(reader, "routine_definition", null);
             model.SetCachedString(2, definition, GetPropertiesCache());
             AddSchemaObject(model, schemaName, null);
 
