@@ -59,11 +59,12 @@ ORDER BY schemas.name, sq.name",
             // Numeric bounds are read as decimal to cover every integer type a sequence may use. A
             // NULL cache_size becomes null, which lets an unset cache size be told apart from
             // zero.
-            SqlSequenceModel model = new SqlSequenceModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), GetLocation()) { Name = reader.GetString(reader.GetOrdinal("name")), MinValue = reader.GetDecimal(reader.GetOrdinal("minimum_value")), MaxValue = reader.GetDecimal(reader.GetOrdinal("maximum_value")), StartWith = reader.GetDecimal(reader.GetOrdinal("start_value")), IncrementBy = reader.GetDecimal(reader.GetOrdinal("increment")), IsCycle = reader.GetBoolean(reader.GetOrdinal("is_cycling")), IsCached = reader.GetBoolean(reader.GetOrdinal("is_cached")), Cache = ReadValue<int?>(reader, "cache_size", default(int?)) };
+            SqlSequenceModel model = new SqlSequenceModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), GetLocation()) { Name = reader.GetString(reader.GetOrdinal("name")), MinValue = System.Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("minimum_value"))), MaxValue = System.Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("maximum_value"))), StartWith = System.Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("start_value"))), IncrementBy = System.Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("increment"))), IsCycle = reader.GetBoolean(reader.GetOrdinal("is_cycling")), IsCached = reader.GetBoolean(reader.GetOrdinal("is_cached")), Cache = ReadValue<int?>(reader, "cache_size", default(int?)) };
             SqlSequenceModel sequence = model;
             // The owner may be a user, a database role or an application role, so the reference
             // accepts all three types.
-            sequence.Owner = CreateLocalReference(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
+            if (!reader.IsDBNull(reader.GetOrdinal("owner")))
+                sequence.Owner = CreateLocalReference(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
             sequence.DataType = ReadDataType(reader, "type_name", false);
             AddSchemaObject(sequence, reader.GetString(reader.GetOrdinal("schema_name")), null);
         }
