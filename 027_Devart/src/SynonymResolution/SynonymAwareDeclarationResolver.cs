@@ -136,7 +136,7 @@ namespace SynonymResolution
                     // If the target is in another database, retry in "dbo" there; otherwise, if
                     // only the schema differs, retry in the session's default schema. When both
                     // match, no second try is made.
-                    if (db != defaultDb)
+                    if (!string.IsNullOrEmpty(db) && db != defaultDb)
                     {
                         newSchema = "dbo";
                     }
