@@ -57,7 +57,7 @@ ORDER BY
   schema_name,
   procedure_name,
   procedure_number,
-  pm.id;";
+  pm.colid;";
       if (IsTrueSqlServer())
       {
         {
