@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
@@ -11,6 +12,7 @@ namespace ZalbeLiaSqlServer.Metadata.DiagramReaders
   /// </summary>
   internal class SqlProceduresBodyReader : SqlSubObjectReader
   {
+    private string legacyBody;
     public SqlProceduresBodyReader(string schema, string instance)
       : base(Devart.SytaTor.DbObjectType.Procedure, "ProceduresBody", schema, instance)
     {
@@ -53,7 +55,8 @@ ORDER BY
   sp.name AS procedure_name,
   com.text AS definition,
   OBJECTPROPERTY(sp.id, 'IsEncrypted') encrypted,
-  com.number AS procedure_number
+  com.number AS procedure_number,
+  com.colid AS colid
 FROM
   dbo.sysobjects AS sp WITH(NOLOCK)
 INNER JOIN
@@ -109,9 +112,18 @@ ORDER BY
 
       if (model != null)
       {
-        var source = reader.GetString(reader.GetOrdinal("definition"));
-        // Each row replaces the cached body, so with the legacy multi-row text only the last row
-        // read stays.
+        var definitionOrdinal = reader.GetOrdinal("definition");
+        if (reader.IsDBNull(definitionOrdinal))
+          return;
+        var source = reader.GetString(definitionOrdinal);
+        if (!IsTrueSqlServer() && !IsAzureDatabase())
+        {
+          if (Convert.ToInt32(reader.GetValue(reader.GetOrdinal("colid"))) > 1 && legacyBody != null)
+            source = legacyBody + source;
+          legacyBody = source;
+        }
+        // Each row replaces the cached body; with the legacy multi-row text the rows read so far
+        // are joined first.
         model.SetCachedString(DbParserKind.Body, source,
           GetModelSourceFormatter());
       }
