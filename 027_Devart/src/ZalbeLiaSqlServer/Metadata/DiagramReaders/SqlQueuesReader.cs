@@ -67,10 +67,14 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { GetIs2008R2Parameter
         model.PoisonMessageHandling =
             reader.GetBoolean(reader.GetOrdinal("is_poison_message_handling_enabled"));
       }
-      model.ExecuteAs = reader.GetString(reader.GetOrdinal("execution_user_name"));
+      model.ExecuteAs = reader.IsDBNull(reader.GetOrdinal("execution_user_name"))
+          ? null
+          : reader.GetString(reader.GetOrdinal("execution_user_name"));
       model.Name = reader.GetString(reader.GetOrdinal("name"));
 
-      var proc = reader.GetString(reader.GetOrdinal("activation_procedure"));
+      var proc = reader.IsDBNull(reader.GetOrdinal("activation_procedure"))
+          ? null
+          : reader.GetString(reader.GetOrdinal("activation_procedure"));
 
       if (!string.IsNullOrEmpty(proc))
       {
