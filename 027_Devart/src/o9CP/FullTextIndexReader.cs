@@ -106,7 +106,7 @@ ORDER BY schema_name, o.name",
 		}
 		void ReadPopulationType(IDataReader r, SqlFullTextIndexModel i)
 		{
-			var type = r.GetString(r.GetOrdinal("population_type"));
+			var type = Convert.ToString(r.GetValue(r.GetOrdinal("population_type")));
 			switch (type)
 			{
 				case "F":
@@ -125,16 +125,19 @@ ORDER BY schema_name, o.name",
 		}
 		void ReadChangeTrackingState(IDataReader r, SqlFullTextIndexModel i)
 		{
-			var state = r.GetString(r.GetOrdinal("change_tracking_state")).Trim();
+			var state = Convert.ToString(r.GetValue(r.GetOrdinal("change_tracking_state"))).Trim();
 			switch (state)
 			{
 				case "M":
+				case "1":
 					i.ChangeTrackingState = ChangeTracking.Manual;
 					break;
 				case "A":
+				case "2":
 					i.ChangeTrackingState = ChangeTracking.Automatic;
 					break;
 				case "O":
+				case "0":
 					i.ChangeTrackingState = ChangeTracking.Off;
 					break;
 			}
