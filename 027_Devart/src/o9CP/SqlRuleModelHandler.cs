@@ -28,9 +28,11 @@ namespace o9CP
             SqlRuleModel model = new SqlRuleModel(new ObjectModelName(Context.NameConverter), w9Ss());
             string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
             ((DbObjectModel)model).Name = reader.GetString(reader.GetOrdinal("rule_name"));
-            // The rule's expression text comes from a LEFT JOIN. It is read as a string without a
-            // null check.
-            O9Nc(model, reader.GetString(reader.GetOrdinal("bound_object_expression")));
+            // The rule's expression text comes from a LEFT JOIN. It is read as a string only when
+            // it is not null.
+            int expressionOrdinal = reader.GetOrdinal("bound_object_expression");
+            if (!reader.IsDBNull(expressionOrdinal))
+                O9Nc(model, reader.GetString(expressionOrdinal));
             // The schema is attached last, once the name is set. If the schema is not found in the
             // cached collection, the model is left unattached.
             SetSchema(model, schemaName);
