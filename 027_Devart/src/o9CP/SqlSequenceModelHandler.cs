@@ -48,7 +48,8 @@ namespace o9CP
             SqlSequenceModel model = sequence;
             // The owner may resolve to a user, a database role or an application role, so all
             // three types are passed as flags.
-            model.Owner = G9SX(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
+            if (!reader.IsDBNull(reader.GetOrdinal("owner")))
+                model.Owner = G9SX(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
             model.DataType = f9N8(reader, "type_name", false);
             // The schema is attached last so the model is registered with its full set of values.
             SetSchema(model, reader.GetString(reader.GetOrdinal("schema_name")));
