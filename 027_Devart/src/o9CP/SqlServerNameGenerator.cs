@@ -95,9 +95,9 @@ namespace o9CP
 					if (syntaxContext.SearchCriteria.Count == 2)
 					{
 						// With two qualifiers, the first must name the server or linked server
-						// above the database. The parent checked before is assumed non-null when
+						// above the database. The parent checked before may be null when
 						// reaching here.
-						parent = (parent.Parent ?? parent.TryGetServer());
+						parent = (parent == null ? null : (parent.Parent ?? parent.TryGetServer()));
 						flag = (flag && parent != null && (parent.Type == DeclarationType.LinkedServer || parent.Type == DeclarationType.Server) && string.Equals(syntaxContext.SearchCriteria[0].Text, parent.Name, StringComparison.OrdinalIgnoreCase));
 					}
 				}
