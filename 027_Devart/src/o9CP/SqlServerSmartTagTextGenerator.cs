@@ -137,7 +137,7 @@ namespace o9CP
                 CompletionResult completionResult = this.GenerateAlterText(array[i], target, property);
                 if (completionResult != null)
                 {
-                    if (i == 0)
+                    if (stringBuilder.Length == 0)
                     {
                         // The caret goes to the first batch, whose text starts the output, so its
                         // offset needs no adjustment.
