@@ -57,9 +57,10 @@ ORDER BY cp.service_contract_id", Context.NameConverter.ValidateString(this.brok
 			// name adds no reference.
 			string contractName = reader.IsDBNull(contractOrdinal) ? null : reader.GetString(contractOrdinal);
 			string serviceName = reader.IsDBNull(serviceOrdinal) ? null : reader.GetString(serviceOrdinal);
-			// The remote service name is read without a DBNull check, so a NULL value there
-			// throws.
-			model.RemoteService = reader.GetString(reader.GetOrdinal("remote_service_name"));
+			// The remote service name is NULL when no specific remote service is set; it is
+			// then read as null.
+			int remoteServiceOrdinal = reader.GetOrdinal("remote_service_name");
+			model.RemoteService = reader.IsDBNull(remoteServiceOrdinal) ? null : reader.GetString(remoteServiceOrdinal);
 			model.PriorityLevel = reader.GetInt32(reader.GetOrdinal("priority"));
 			if (!string.IsNullOrEmpty(contractName))
 			{
