@@ -526,7 +526,7 @@ FROM sys.objects AS o WITH(NOLOCK)
   LEFT JOIN sys.sql_modules AS sm WITH(NOLOCK) ON o.object_id = sm.object_id
   LEFT JOIN sys.database_principals p1 WITH(NOLOCK) ON p1.principal_id = o.principal_id
   LEFT JOIN sys.database_principals p3 WITH(NOLOCK) ON p3.principal_id=sm.execute_as_principal_id
-WHERE o.type IN ('FN','IF','TF','AF','FS','FT') AND o.name = N{0} AND schemas.name = N{0}
+WHERE o.type IN ('FN','IF','TF','AF','FS','FT') AND o.name = N{0} AND schemas.name = N{1}
 ORDER BY schema_name, routine_name";
 
 		public const string FunctionsParameters2000 = @"SELECT
@@ -815,7 +815,7 @@ FROM sys.indexes i WITH (NOLOCK)
 #if(is_2008||is_azure)#
   LEFT JOIN sys.stats st WITH (NOLOCK) ON st.stats_id = i.index_id AND st.object_id = i.object_id
 #else#
-  LEFT JOIN (SELECT * FROM sys.stats WITH(NOLOCK) WHERE no_recompute = 1) st ON st.name = i.name
+  LEFT JOIN (SELECT * FROM sys.stats WITH(NOLOCK) WHERE no_recompute = 1) st ON st.name = i.name AND st.object_id = i.object_id
 #endif#
 #if(!is_azure)#
   LEFT JOIN sys.xml_indexes xi WITH (NOLOCK) ON xi.object_id = i.object_id AND xi.index_id = i.index_id
@@ -1138,7 +1138,7 @@ ORDER BY
   schema_name,
   procedure_name,
   procedure_number,
-  pm.id;";
+  pm.colid;";
 
 		public const string ProcedureParameters2005 = @"SELECT
   SCHEMA_NAME(p.schema_id) AS schema_name,
@@ -2160,7 +2160,7 @@ ORDER BY st.name, t.name, c.colid";
     , am.assembly_class
     , am.assembly_method
     , a.name AS assembly_name
-    , IFNULL(am.execute_as_principal_id, sm.execute_as_principal_id) AS execute_as_principal_id
+    , ISNULL(am.execute_as_principal_id, sm.execute_as_principal_id) AS execute_as_principal_id
     , sm.uses_quoted_identifier
     , sm.uses_ansi_nulls
     , t.is_disabled
@@ -2255,7 +2255,7 @@ ORDER BY schema_name, trigger_name";
 
 		public const string TriggerOrder2000 = @"SELECT
   users.name AS schema_name,
-  owners.name AS trigger_name,
+  objects.name AS trigger_name,
   OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,
   OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,
   OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,
@@ -2424,7 +2424,7 @@ LEFT JOIN
 WHERE o.name = N{0} AND SCHEMA_NAME(o.schema_id) = N{1}
 ORDER BY
   schema_name,
-  table_name";
+  view_name";
 
 		public const string ViewsIndexes2000 = @"SELECT
   stbl.name AS schema_name,
@@ -3338,7 +3338,7 @@ WHERE dp.type IN ('U', 'S', 'G', 'C', 'K') AND dp.name = N{0}";
   CAST(CASE WHEN (status2 & 0x800) <> 0 THEN 1 ELSE 0 END AS bit) AS is_numeric_roundabort_on,
   CAST(CASE WHEN (status2 & 0x800000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_quoted_identifier_on,
   CAST(CASE WHEN (status & 0x1) <> 0 THEN 1 ELSE 0 END AS bit) AS is_auto_close_on,
-  CAST(CASE WHEN (status & 0x100000000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_offline,
+  CAST(CASE WHEN (status & 0x200) <> 0 THEN 1 ELSE 0 END AS bit) AS is_offline,
   CAST(CASE WHEN (status & 0x1000000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_recovering,
   CAST(0 AS bit) AS is_restoring,
   CAST(0 AS bit) AS is_in_standby,
