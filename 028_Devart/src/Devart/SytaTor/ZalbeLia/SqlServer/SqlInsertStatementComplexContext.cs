@@ -57,8 +57,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                     if (prefix.ReferencedDeclaration.Type == DeclarationType.Synonym)
                     {
                         // Assumes the synonym is a ReferenceDeclaration; a null target there
-                        // throws.
-                        type = ((ReferenceDeclaration)prefix.ReferencedDeclaration).ReferencedDeclaration.Type;
+                        // keeps the prefix's own type.
+                        type = ((ReferenceDeclaration)prefix.ReferencedDeclaration).ReferencedDeclaration?.Type ?? type;
                     }
                     else
                     {
