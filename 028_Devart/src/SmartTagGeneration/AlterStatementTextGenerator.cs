@@ -68,7 +68,7 @@ namespace SmartTagGeneration
 					continue;
 				}
 				// The object-kind keyword (PROCEDURE, VIEW and so on) starts the name scan.
-				// Identifier and string tokens after it extend the name, semicolons are skipped,
+				// Identifier and string tokens after it extend the name, semicolons and dots are skipped,
 				// and the first other token ends it.
 				if (IsM(declaration.Type, tt))
 				{
@@ -85,7 +85,7 @@ namespace SmartTagGeneration
 						wait_finishOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.End);
 					}
 					else
-						if (tt == SemicolonTokenType)
+						if (tt == SemicolonTokenType || to[tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start)] == '.')
 						{
 							continue;
 						}
