@@ -56,7 +56,7 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { CreateSql2008R2Condi
 			SqlQueueModel queue = new SqlQueueModel(new ObjectModelName(Context.NameConverter), GetProviderFactory());
 			queue.QueueStatus = reader.GetBoolean(reader.GetOrdinal("is_enqueue_enabled"));
 			queue.Retention = reader.GetBoolean(reader.GetOrdinal("is_retention_enabled"));
-			queue.MaxQueueReaders = reader.GetInt32(reader.GetOrdinal("max_readers"));
+			queue.MaxQueueReaders = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("max_readers")));
 			queue.ActivationStatus = reader.GetBoolean(reader.GetOrdinal("is_activation_enabled"));
 			if (IsSql2008R2OrLater())
 			{
@@ -69,7 +69,7 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { CreateSql2008R2Condi
 			if (!string.IsNullOrEmpty(activationProc))
 			{
 				string[] procParts = Context.NameConverter.Split(activationProc, true);
-				queue.AddReference(SearchForObject(procParts[0], procParts[1], DbObjectType.Procedure, "TargetProcedure"));
+				queue.AddReference(SearchForObject(procParts[procParts.Length - 2], procParts[procParts.Length - 1], DbObjectType.Procedure, "TargetProcedure"));
 			}
 
 			queue.AddReference(GetOrCreateReferencedModel(reader.GetString(reader.GetOrdinal("filegroup_name")), DbObjectType.FileGroup, "Storage"));
