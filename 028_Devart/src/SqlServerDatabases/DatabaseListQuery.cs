@@ -305,7 +305,7 @@ ORDER BY db.name", name);
   CAST(CASE WHEN (status2 & 0x800) <> 0 THEN 1 ELSE 0 END AS bit) AS is_numeric_roundabort_on,
   CAST(CASE WHEN (status2 & 0x800000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_quoted_identifier_on,
   CAST(CASE WHEN (status & 0x1) <> 0 THEN 1 ELSE 0 END AS bit) AS is_auto_close_on,
-  CAST(CASE WHEN (status & 0x100000000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_offline,
+  CAST(CASE WHEN DATABASEPROPERTYEX(name, 'Status') = 'OFFLINE' THEN 1 ELSE 0 END AS bit) AS is_offline,
   CAST(CASE WHEN (status & 0x1000000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_recovering,
   CAST(0 AS bit) AS is_restoring,
   CAST(0 AS bit) AS is_in_standby,
@@ -409,16 +409,16 @@ ORDER BY name", name);
         if (!IsAzure())
         {
           database.NonTransactedAccess = ParseUtils.ParseNonTransactedAccess(reader.GetString(reader.GetOrdinal("non_transacted_access_desc")));
-          database.DirectoryName = reader.GetString(reader.GetOrdinal("directory_name"));
+          database.DirectoryName = ModelHelpers.GetValueOrDefault<string>(reader, "directory_name", null);
         }
 
-        string s = reader.GetString(reader.GetOrdinal("default_fulltext_language_name"));
+        string s = ModelHelpers.GetValueOrDefault<string>(reader, "default_fulltext_language_name", null);
         if (!string.IsNullOrEmpty(s))
         {
           database.DefaultFulltextLanguage = s;
         }
 
-        s = reader.GetString(reader.GetOrdinal("default_language_name"));
+        s = ModelHelpers.GetValueOrDefault<string>(reader, "default_language_name", null);
         if (!string.IsNullOrEmpty(s))
         {
           database.DefaultLanguage = s;
