@@ -21,7 +21,11 @@ namespace ZalbeLia.OwnerHiding {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public override object Clone() {
-      return new AliasAwareLocalOwners(this);
+      var c = new AliasAwareLocalOwners(this);
+      if (scopeOwnersToHide != null) {
+        c.scopeOwnersToHide = new List<IDeclaration>(scopeOwnersToHide);
+      }
+      return c;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
