@@ -154,9 +154,10 @@ namespace Devart.SytaTor.Integration
 
 		private void borderSource_Drop(object sender, DragEventArgs e)
 		{
-			// Drop does not repeat the DragEnter checks. The payload goes to the view model as it
-			// is.
-			viewModel.SourceNode = (IDbExplorerNode)e.Data.GetData(typeof(IDbExplorerNode));
+			// Drop repeats the DragEnter checks before the payload goes to the view model.
+			IDbExplorerNode node = e.Data.GetData(typeof(IDbExplorerNode)) as IDbExplorerNode;
+			if (node != null && node.IsDatabaseNode && !viewModel.IsSourceBusy)
+				viewModel.SourceNode = node;
             UpdateDragAndDropControls(borderSource, tbSourceDragText, imSourceDrag, false);
 			e.Handled = true;
 		}
@@ -188,7 +189,9 @@ namespace Devart.SytaTor.Integration
 
         private void borderTarget_Drop(object sender, DragEventArgs e)
         {
-            viewModel.TargetNode = (IDbExplorerNode)e.Data.GetData(typeof(IDbExplorerNode));
+            IDbExplorerNode node = e.Data.GetData(typeof(IDbExplorerNode)) as IDbExplorerNode;
+            if (node != null && node.IsDatabaseNode && !viewModel.IsTargetBusy)
+                viewModel.TargetNode = node;
             UpdateDragAndDropControls(borderTarget, tbTargetDragText, imTargetDrag, false);
             e.Handled = true;
         
