@@ -68,7 +68,7 @@ namespace Tests
       ShellBase shell = LoadModule("Devart.SytaTor.SqlDataCompare.Integration.SqlDataCompareModule",
         new HostServices(@"Software\Microsoft\Microsoft SQL Server\110\Tools\Shell"));
       Assert.Equal("Devart.SytaTor.SqlDataCompare.Integration.SqlDataCompareShell", shell.GetType().FullName);
-      Assert.EndsWith("sytator/sql/datacompare//docs/index.html", shell.ProductInfo.GetString(ProductInfoString.Documentation));
+      Assert.EndsWith("sytator/sql/datacompare/docs/index.html", shell.ProductInfo.GetString(ProductInfoString.Documentation));
       // The compare window's links read the product's addresses under their *Url names.
       foreach (ProductInfoString link in new[] { ProductInfoString.DevartUrl, ProductInfoString.OnlineHelpUrl, ProductInfoString.SupportUrl,
         ProductInfoString.ForumUrl, ProductInfoString.BlogUrl, ProductInfoString.OrderUrl })

@@ -33,7 +33,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
       SetSiteTargetIde(null);
       SetTopProductLink("www.vendor.example/sytator/sql/studio/");
       SetLockedFeaturesRestrictionMessage(string.Format(SR.RestrictedFunctionalityMessage, ProductInfo.Studio));
-      SetDocumentationLink(string.Format("{0}{1}/docs/{2}", ProductInfo.HttpDevart, url, "index.html"));
+      SetDocumentationLink(string.Format("{0}{1}docs/{2}", ProductInfo.HttpDevart, url, "index.html"));
     }
     #endregion
   }
