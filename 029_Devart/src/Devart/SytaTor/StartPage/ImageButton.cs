@@ -42,7 +42,7 @@ namespace Devart.SytaTor.StartPage
 		/// How the images are stretched inside the button.
 		/// </summary>
 		public static readonly DependencyProperty ImageStretchProperty = DependencyProperty.Register(
-			"ImageStretch", typeof(Stretch), typeof(ImageButton), new UIPropertyMetadata(null));
+			"ImageStretch", typeof(Stretch), typeof(ImageButton), new UIPropertyMetadata(default(Stretch)));
 
 		public Stretch ImageStretch
 		{
