@@ -33,9 +33,12 @@ namespace Devart.SytaTor.Integration
                 cmd.CommandText = @"SELECT state FROM sys.databases WHERE name = @database";
                 cmd.Parameters.Add(new SqlParameter("@database", database));
 
-                // For an unknown database ExecuteScalar returns null and Convert.ToInt32 turns
-                // that into 0, which matches a database whose state is 0.
-                Int32 state = Convert.ToInt32(cmd.ExecuteScalar());
+                // For an unknown database ExecuteScalar returns null, which is reported as an
+                // error instead of being turned into state 0.
+                object result = cmd.ExecuteScalar();
+                if (result == null || result == DBNull.Value)
+                    throw new InvalidOperationException("Database does not exist.");
+                Int32 state = Convert.ToInt32(result);
 
                 return (DatabaseState)state;
             }
