@@ -258,7 +258,7 @@ namespace Devart.SytaTor
 						case "Enterprise":
 							return "Enterprise";
 						default:
-							return "Russian";
+							return String.Empty;
 					}
 				case ProductInfoString.TopProductLink:
 					return topProductLink;
