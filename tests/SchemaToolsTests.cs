@@ -58,7 +58,7 @@ namespace Tests
       Assert.Equal("Devart.SytaTor.SqlSchemaCompare.Integration.SqlSchemaCompareShell", shell.GetType().FullName);
       IProductInfo product = shell.ProductInfo;
       Assert.Equal("Devart.SytaTor.SqlSchemaCompare.Integration.SqlSchemaCompareProductInfo", product.GetType().FullName);
-      Assert.EndsWith("sytator/sql/schemacompare//docs/index.html", product.GetString(ProductInfoString.Documentation));
+      Assert.EndsWith("sytator/sql/schemacompare/docs/index.html", product.GetString(ProductInfoString.Documentation));
       Assert.DoesNotContain(" ", product.GetString(ProductInfoString.Feedback));
     }
 

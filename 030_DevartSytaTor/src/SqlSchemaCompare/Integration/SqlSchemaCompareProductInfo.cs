@@ -25,8 +25,8 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
             this.SetLockedFeaturesRestrictionMessage(String.Format(SR.RestrictedFunctionalityMessage,
                     Studio));
             
-            // Resolves to HttpDevart followed by "sytator/sql/schemacompare//docs/index.html".
-            this.SetDocumentationLink(String.Format("{0}{1}/docs/index.html", HttpDevart, SchemaCompareLink));
+            // Resolves to HttpDevart followed by "sytator/sql/schemacompare/docs/index.html".
+            this.SetDocumentationLink(String.Format("{0}{1}docs/index.html", HttpDevart, SchemaCompareLink));
         }
 
         private void SetLinks()
