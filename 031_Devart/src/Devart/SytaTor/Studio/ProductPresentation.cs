@@ -22,13 +22,17 @@ namespace Devart.SytaTor.Studio
 
       // The background is copied and set to 96 DPI so drawing uses pixel units regardless of the
       // source file's resolution.
-      about = new Bitmap(aboutBackground);
-      ((Bitmap)about).SetResolution(96, 96);
+      Image result = new Bitmap(aboutBackground);
+      ((Bitmap)result).SetResolution(96, 96);
 
-      Graphics draw = Graphics.FromImage(about);
+      Graphics draw = Graphics.FromImage(result);
       // The logo is drawn at 64 by 74 pixels, offset 5 right and 24 down.
-      draw.DrawImage(XamlImage.Load(logoXaml, 64, 74, false), 5, 24);
+      using (Image logo = XamlImage.Load(logoXaml, 64, 74, false))
+      {
+        draw.DrawImage(logo, 5, 24);
+      }
       draw.Dispose();
+      about = result;
 
       return about;
     }
