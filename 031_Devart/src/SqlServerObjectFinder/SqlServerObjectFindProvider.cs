@@ -593,7 +593,7 @@ FROM sys.symmetric_keys WITH(NOLOCK)");
 		 if (findTypes.Contains("PartitionScheme"))
        AppendSelection(sbUniversal, "UNION ALL", 
           @"SELECT
-  function_id AS [object_id],
+  data_space_id AS [object_id],
   name AS [object_name],
   NULL AS [schema_name],
   'PS' AS object_type,
@@ -845,12 +845,12 @@ WHERE [schema_id] != 4");
           while (reader.Read())
           {
              string name = reader.GetString(reader.GetOrdinal("object_name"));
-             string owner = reader.GetString(reader.GetOrdinal("schema_name"));
+             string owner = reader.GetValue(reader.GetOrdinal("schema_name")) as string;
 
              // An object is kept if either its name or its schema matches the name pattern. An
              // empty pattern keeps everything.
              if (skipByObjectName && !IsMatch(name, objectSearchPattern, !FindOptions.MatchCase) &&
-                !IsMatch(owner, objectSearchPattern, !FindOptions.MatchCase))
+                (owner == null || !IsMatch(owner, objectSearchPattern, !FindOptions.MatchCase)))
                 continue;
 
              // When ObjectNames is given, only exact full names pass: "db.schema.name", or
