@@ -142,9 +142,8 @@ namespace Devart.SytaTor
             if (ConnectionSupport.Database != string.Empty)
             {
               fullStatus = ConnectionSupport.Database;
-              	// The value added here is the empty string and not ConnectionSupport.Database,
-              	// while the text that is shown uses the connection's database name.
-              	databases.Add(value);
+              	// The connection's database name is both selected and shown.
+              	databases.Add(ConnectionSupport.Database);
             }
             else 
                 {
@@ -396,9 +395,8 @@ namespace Devart.SytaTor
       {
         lbOwner.Text = SytaTor.CommonServicesRes.FindObjectControl_lbOwner_Text;
       }
-      // Appends to the existing title on every call, so repeated connection changes add further
-      // suffixes.
-      this.Text += " - [" + ConnectionSupport.DataConnection.Name + "]";
+      // Rebuilds the title from the base caption, so only the current connection is shown.
+      this.Text = SytaTor.CommonServicesRes.FindObjectControl_this_Text + " - [" + ConnectionSupport.DataConnection.Name + "]";
 
       ObjectType_CheckChanged();
 
@@ -417,6 +415,9 @@ namespace Devart.SytaTor
     {
       if (disposing)
       {
+        IDataConnectionService dataConnectionService = ServiceManager.GetService<IDataConnectionService>();
+        if (dataConnectionService != null)
+          dataConnectionService.NodeDeleted -= new EventHandler<NodeEventArgs>(DataConnectionService_NodeDeleted);
         if (components != null)
         {
           components.Dispose();
