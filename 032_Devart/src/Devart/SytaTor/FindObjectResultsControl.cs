@@ -127,6 +127,10 @@ namespace Devart.SytaTor
 				if (findOperation != null)
 					findOperation.Cancel();
 
+				ServiceManager.AsyncOperations.OperationRegistered -= new EventHandler<AsyncOperationEventArgs>(AsyncOperationService_OperationRegistered);
+				ServiceManager.AsyncOperations.OperationUnregistered -= new EventHandler<AsyncOperationEventArgs>(AsyncOperationService_OperationUnregistered);
+				((IHierarchy)ServiceManager.GetService<IDataConnectionService>()).NodeDeleted -= new EventHandler<NodeEventArgs>(Connections_NodeDeleted);
+
 				if (this.barManager != null)
 				{
 					this.barManager.Dispose();
@@ -319,7 +323,7 @@ namespace Devart.SytaTor
                 }
                 else if (this.DisplayMode == DisplayMode.Line)
                 {
-                    string line = String.Format("{0} {1}: {3}",
+                    string line = String.Format("{0} {1} ({2}): {3}",
                                             findResult.ObjectType,
                                             result,
                                             findResult.Location.ToString(),
