@@ -14,6 +14,9 @@ namespace Devart.SytaTor
 	class FindObjectResultsPopupProvider : PopupProvider
 	{
 		FindObjectResultsControl resultsControl;
+		bool navigateDefaultsSaved;
+		string navigateDefaultText;
+		string navigateDefaultToolTip;
 
 		public FindObjectResultsPopupProvider(FindObjectResultsControl resultsControl)
 			: base(typeof(FindObjectResultsControl), string.Empty, string.Empty)
@@ -75,11 +78,24 @@ namespace Devart.SytaTor
 			// Default text and tooltip are kept in source mode; in data mode the command reads as
 			// navigate to data.
 			if (command.Enabled)
+			{
+				if (!navigateDefaultsSaved)
+				{
+					navigateDefaultText = command.Text;
+					navigateDefaultToolTip = command.ToolTip;
+					navigateDefaultsSaved = true;
+				}
 				if (resultsControl.SearchMode == ObjectSearchMode.Data)
 				{
 					command.Text = CommonServicesSR.NavigateToDataCmdText;
 					command.ToolTip = CommonServicesSR.NavigateToDataCmdToolTip;
 				}
+				else
+				{
+					command.Text = navigateDefaultText;
+					command.ToolTip = navigateDefaultToolTip;
+				}
+			}
 		}
 
 		private void SubObjectEdit_Update(ICommand command, ref CommandStatus status, object instance)
