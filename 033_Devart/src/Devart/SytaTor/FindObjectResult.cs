@@ -414,7 +414,7 @@ namespace Devart.SytaTor
       for (int index = 0; index < resultControl.ResultCount; ++index)
       {
         IFindObjectResult findObjectResult = resultControl[index];
-        if (findObjectResult != null && findObjectResult.Owner == this.Owner && findObjectResult.OwnerObject == this.OwnerObject)
+        if (findObjectResult != null && findObjectResult.Owner == this.Owner && ((FindObjectResult) findObjectResult).Schema == this.Schema && findObjectResult.OwnerObject == this.OwnerObject)
         {
           string name = findObjectResult.Name;
           // The dictionary is created on the first match, so OR is only added before the second
