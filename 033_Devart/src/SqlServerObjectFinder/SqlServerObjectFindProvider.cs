@@ -950,9 +950,9 @@ namespace SqlServerObjectFinder
 				while (reader.Read())
 				{
 					string name = reader.GetString(reader.GetOrdinal("object_name"));
-					string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
+					string schemaName = reader.GetValue(reader.GetOrdinal("schema_name")) as string;
 
-					if (this.IsMatch(name, this.objectSearchPattern, !this.FindOptions.MatchCase) || this.IsMatch(schemaName, this.objectSearchPattern, !this.FindOptions.MatchCase))
+					if (this.IsMatch(name, this.objectSearchPattern, !this.FindOptions.MatchCase) || (schemaName != null && this.IsMatch(schemaName, this.objectSearchPattern, !this.FindOptions.MatchCase)))
 					{
 						string type = SqlDbObjectUtils.GetType(reader.GetString(reader.GetOrdinal("object_type")));
 						if (type == "Unknown")
