@@ -1017,9 +1017,9 @@ WHERE [schema_id] != 4";
 				while (reader.Read())
 				{
 					var objectName = reader.GetString(reader.GetOrdinal("object_name"));
-					var schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
+					var schemaName = reader.GetValue(reader.GetOrdinal("schema_name")) as string;
 
-					if (!isObjectSearchPatternExist || base.IsMatch(objectName, this.objectSearchPattern, !this.FindOptions.MatchCase) || base.IsMatch(schemaName, this.objectSearchPattern, !this.FindOptions.MatchCase))
+					if (!isObjectSearchPatternExist || base.IsMatch(objectName, this.objectSearchPattern, !this.FindOptions.MatchCase) || (schemaName != null && base.IsMatch(schemaName, this.objectSearchPattern, !this.FindOptions.MatchCase)))
 					{
 						var dbType = reader.GetString(reader.GetOrdinal("object_type"));
 						var type = SqlDbObjectUtils.GetType(dbType);
