@@ -51,7 +51,6 @@ namespace ConnectionEditor
 				int num = @object.Size.Width - groupBox.Size.Width;
 				int num2 = @object.Size.Height - groupBox.Size.Height;
 				base.ClientSize = new System.Drawing.Size(base.ClientSize.Width + ((num >= 0) ? num : 0), base.ClientSize.Height + ((num2 >= 0) ? num2 : 0));
-				base.Size = new System.Drawing.Size(base.Size.Width + ((num >= 0) ? num : 0), base.Size.Height + ((num2 >= 0) ? num2 : 0));
 				// Both layout flags are assigned in turn; the second assignment is what the
 				// property holds afterwards.
 				base.LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.CenterScreen;
