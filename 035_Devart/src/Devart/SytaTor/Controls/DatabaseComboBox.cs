@@ -300,6 +300,7 @@ namespace Devart.SytaTor.Controls
                     e.Cancel = !Properties.InitializeObjects(GetDatabaseNames);
                 else
                 {
+                    DoCancelConnectionOpenOperation();
                     connectionOpenOperation = new ConnectionOpenOperation();
                     connectionOpenOperation.Connections = new IDataConnectionSupport[] { connectionSupport };
                     connectionOpenOperation.Target = this; // its events come on this control's thread
