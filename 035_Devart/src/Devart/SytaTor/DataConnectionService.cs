@@ -326,7 +326,7 @@ namespace Devart.SytaTor
                     if (!connection.ConfirmDeleteNode())
                         return;
 
-                    ((DataConnection)connection).AssignConnectionSupport(connection.ConnectionSupport);
+                    ((DataConnection)connection).AssignConnectionSupport(newConnection.ConnectionSupport);
                 }
 
                 // Beyond a login change, a change of schema type, encoding or password also needs
@@ -447,17 +447,19 @@ namespace Devart.SytaTor
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal IDataConnection ShowConnectionManager(Guid providerId, IDataConnection currentConnection, bool selectFromList, IWin32Window owner)
         {
-            ConnectionManagerForm cmForm = new ConnectionManagerForm(providerId, currentConnection, selectFromList);
-            DialogResult result = cmForm.ShowDialog(owner ?? ServiceManager.Windows.DialogOwner);
-            if (result == DialogResult.Cancel)
+            using (ConnectionManagerForm cmForm = new ConnectionManagerForm(providerId, currentConnection, selectFromList))
             {
-                return null;
-            }
-            else
-            {
-                IDataConnection selectedConnection = cmForm.SelectedConnection;
+                DialogResult result = cmForm.ShowDialog(owner ?? ServiceManager.Windows.DialogOwner);
+                if (result == DialogResult.Cancel)
+                {
+                    return null;
+                }
+                else
+                {
+                    IDataConnection selectedConnection = cmForm.SelectedConnection;
 
-                return selectedConnection;
+                    return selectedConnection;
+                }
             }
         }
 
@@ -712,7 +714,9 @@ namespace Devart.SytaTor
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ApproveConnection(IDataConnectionSupport connectionSupport, string connectionString, bool exactleMatchConnectionString)
         {
-            return connectionSupport.LoginEquivalentTo(connectionString);
+            return exactleMatchConnectionString
+                ? string.Equals(connectionSupport.ConnectionString, connectionString, StringComparison.Ordinal)
+                : connectionSupport.LoginEquivalentTo(connectionString);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1062,11 +1066,14 @@ namespace Devart.SytaTor
             {
                 // Clear this provider's category folder before writing, so categories that were
                 // deleted do not stay stored.
-                using (RegistryKey catParent = Registry.CurrentUser.CreateSubKey(DataConnectionService.CategoriesKeyPath()).CreateSubKey(this.providerToRegistryFolder[providerId]))
+                using (RegistryKey catRoot = Registry.CurrentUser.CreateSubKey(DataConnectionService.CategoriesKeyPath()))
                 {
-                    DeleteRegistryKeyTree(catParent);
+                    using (RegistryKey catParent = catRoot.CreateSubKey(this.providerToRegistryFolder[providerId]))
+                    {
+                        DeleteRegistryKeyTree(catParent);
+                    }
+                    cp.Save(new RegistryStorage(catRoot), true);
                 }
-                cp.Save(new RegistryStorage(Registry.CurrentUser.CreateSubKey(DataConnectionService.CategoriesKeyPath())), true);
             }
         }
 
@@ -1079,7 +1086,8 @@ namespace Devart.SytaTor
             IStorableObject cp = ServiceManager.GetContainer(providerId).Resolve<ICategoryProvider>() as IStorableObject;
             if (cp != null)
             {
-                cp.Load(new RegistryStorage(Registry.CurrentUser.CreateSubKey(DataConnectionService.CategoriesKeyPath())));
+                using (RegistryKey catRoot = Registry.CurrentUser.CreateSubKey(DataConnectionService.CategoriesKeyPath()))
+                    cp.Load(new RegistryStorage(catRoot));
             }
         }
 
@@ -1344,11 +1352,21 @@ namespace Devart.SytaTor
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void StartRefresh(INode node)
         {
-            // A null node means reloading the whole list from storage. Clearing first removes and
-            // saves each connection as it goes.
+            // A null node means reloading the whole list from storage. The current list is saved
+            // first, and the clearing itself does not write to storage.
             if (node == null)
             {
-                Clear();
+                SaveConnections();
+                bool storage = useConnectionStorage;
+                useConnectionStorage = false;
+                try
+                {
+                    Clear();
+                }
+                finally
+                {
+                    useConnectionStorage = storage;
+                }
                 InitializeConnectionStorage();
                 return;
             }
