@@ -136,6 +136,7 @@ namespace Devart.SytaTor
             factory = module.GetService(guid) as IDatabaseProviderObjectFactory;
             if (factory == null)
               factory = module as IDatabaseProviderObjectFactory;
+            loadFailedException = null;
           }
           catch (Exception exception)
           {
