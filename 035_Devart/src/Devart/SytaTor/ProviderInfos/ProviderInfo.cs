@@ -35,13 +35,17 @@ namespace Devart.SytaTor.ProviderInfos
         }
 
         /// <summary>
-        /// Guid.Empty means the value was never read from cache. A container-built instance always
-        /// throws here, since only the stream constructor sets the field.
+        /// Guid.Empty means the value was never read from cache. A container-built instance asks
+        /// its provider instead, since only the stream constructor sets the field.
         /// </summary>
         public Guid Guid
         {
             get
             {
+                if (id == Guid.Empty && container != null)
+                {
+                    return GetProvider().Guid;
+                }
                 if (id == Guid.Empty)
                 {
                     throw new InvalidOperationException("Database provider ID wasn't loaded from cache properly.");
@@ -54,6 +58,10 @@ namespace Devart.SytaTor.ProviderInfos
         {
             get
             {
+                if (string.IsNullOrEmpty(displayName) && container != null)
+                {
+                    return GetProvider().DisplayName;
+                }
                 if (string.IsNullOrEmpty(displayName))
                 {
                     throw new InvalidOperationException("Database provider display name wasn't loaded from cache properly.");
