@@ -472,7 +472,7 @@ namespace Devart.SytaTor.SqlServer
                     statementInfo.HasError = true;
                     // Only incorrect-syntax errors (156) are swallowed, so the key-info attempt
                     // can be retried; every other error propagates.
-                    if (e.Number != 156/*Incorrect syntax*/)
+                    if (e.Number != 156/*Incorrect syntax*/ || !withKeyInfo)
                         throw;
                 }
             }
@@ -559,13 +559,14 @@ namespace Devart.SytaTor.SqlServer
             {
                 // wait while previous messages will be printed
                 // if infoMessageCounter is >= 10 then app makes 10 pauses for 10 second at max
-                if (infoMessageCounter >= 10)
+                if (Interlocked.CompareExchange(ref infoMessageCounter, 0, 0) >= 10)
                 {
                     infoMessagesWhaiter.Reset();
-                    infoMessagesWhaiter.WaitOne(10000);
+                    if (Interlocked.CompareExchange(ref infoMessageCounter, 0, 0) > 0)
+                        infoMessagesWhaiter.WaitOne(10000);
                 }
+                Interlocked.Increment(ref infoMessageCounter);
                 Target.BeginInvoke(new Action<IList, bool>(HandleOnInfoMessageFinish), errors, hideMessages);
-                infoMessageCounter++;
             }
         }
 
@@ -577,10 +578,9 @@ namespace Devart.SytaTor.SqlServer
                 firstError = OutputErrorMessages(errors);
 
             ShowErrorList(firstError, hideMessages);
-            // This pairs with the increment made after BeginInvoke; direct calls on the UI thread
+            // This pairs with the increment made before BeginInvoke; direct calls on the UI thread
             // also decrement.
-            infoMessageCounter--;
-            if (infoMessageCounter == 0)
+            if (Interlocked.Decrement(ref infoMessageCounter) == 0)
                 infoMessagesWhaiter.Set();
         }
 
@@ -781,10 +781,10 @@ namespace Devart.SytaTor.SqlServer
                     if (b < 0)
                         break;
                     bool detected = true;
-                    if (b > 1 && char.IsLetterOrDigit(sql[b - 1]))
+                    if (b > 0 && char.IsLetterOrDigit(sql[b - 1]))
                         detected = false;
                     int endPart = b + errorSym.Length - 1;
-                    if (detected && endPart < sql.Length - 2 && char.IsLetterOrDigit(sql[endPart + 1]))
+                    if (detected && endPart < sql.Length - 1 && char.IsLetterOrDigit(sql[endPart + 1]))
                         detected = false;
 
                     if (detected)
