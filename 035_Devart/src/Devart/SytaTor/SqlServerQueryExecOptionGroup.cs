@@ -101,7 +101,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private int textSize;
+		private int textSize = 2147483647;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_NoCountText")]
 		[DefaultValue(false)]
@@ -170,7 +170,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool concatNyn;
+		private bool concatNyn = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_ArithAbortText")]
 		[DefaultValue(true)]
@@ -187,7 +187,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool arithAbort;
+		private bool arithAbort = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_ShowplanTextText")]
 		[DefaultValue(false)]
@@ -277,7 +277,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private DeadlockPriority deadlockPriority;
+		private DeadlockPriority deadlockPriority = DeadlockPriority.Normal;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_LockTimeoutText")]
 		[DefaultValue(-1)]
@@ -295,7 +295,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private int lockTimeOut;
+		private int lockTimeOut = -1;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_QueryGovernorCostLimitText")]
 		[DefaultValue(0)]
@@ -329,7 +329,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool quotedIdentifier;
+		private bool quotedIdentifier = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_AnsiNullDfltOnText")]
 		[DefaultValue(true)]
@@ -346,7 +346,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool ansiNullDfltOn;
+		private bool ansiNullDfltOn = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_ImplicitTransactionsText")]
 		[DefaultValue(false)]
@@ -397,7 +397,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool ansiPadding;
+		private bool ansiPadding = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_AnsiWarningsText")]
 		[DefaultValue(true)]
@@ -414,7 +414,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool ansiWarnings;
+		private bool ansiWarnings = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_AnsiNullsText")]
 		[DefaultValue(true)]
@@ -431,7 +431,7 @@ namespace Devart.SytaTor
 			}
 		}
 
-		private bool ansiNulls;
+		private bool ansiNulls = true;
 
 		/// <summary>
 		/// Each value is copied through its property setter, so the clone rebuilds its own caches
