@@ -160,11 +160,14 @@ namespace SchemaSelector
 			try
 			{
                 base.OnPropertyChanged(e);
-                // Only a connection change reloads the schema list here; the base handler is
+                // A connection or database change reloads the schema list here; the base handler is
                 // called first so Database and ConnectionSupport are current when the list is
                 // rebuilt.
-                if (e.PropertyId == DestinationProperty.ConnectionSupport)
+                if (e.PropertyId == DestinationProperty.ConnectionSupport
+                    || e.PropertyId == DestinationProperty.Database)
                 {
+                    if (e.PropertyId == DestinationProperty.ConnectionSupport)
+                        metadataProviders.Clear();
                     OnDatabaseChanged();
                 }
 			}
@@ -202,8 +205,8 @@ namespace SchemaSelector
                                                                   .Resolve<IComparisonService>();
 
                 IDatabaseMetadataProvider metadataProvider;
-                // Providers are cached per database name, so revisiting a database reuses its
-                // provider and keeps the ConnectionSupport it was created with.
+                // Providers are cached per database name for the current connection, so revisiting
+                // a database reuses its provider until the connection changes.
                 if (!metadataProviders.ContainsKey(database))
                 {
                     metadataProvider = comparisonService.Container.Resolve<IDatabaseMetadataProvider>();
