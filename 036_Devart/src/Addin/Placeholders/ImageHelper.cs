@@ -18,7 +18,7 @@ namespace Addin.Placeholders {
         	
 			using (Graphics gCanvas = Graphics.FromImage(imageBack)) {
 				// Magenta shows through wherever the drawn image stays transparent.
-				gCanvas.FillRectangle(new SolidBrush(Color.FromArgb(255, 0, 255)), 0, 0, 16, 16);
+				using (SolidBrush brush = new SolidBrush(Color.FromArgb(255, 0, 255))) gCanvas.FillRectangle(brush, 0, 0, 16, 16);
 				ColorMatrix colorM = new ColorMatrix();
 				// Alpha is multiplied by 100 and clamped, so alpha 0.02 becomes 1. Only pixels
 				// with alpha 0 remain transparent.
@@ -27,6 +27,7 @@ namespace Addin.Placeholders {
 				ia.SetColorMatrix(colorM, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 				Image im = ServiceManager.Images.GetImage(realId);
 				gCanvas.DrawImage(im, new Rectangle(0, 0, 16, 16), 0, 0, 16, 16, GraphicsUnit.Pixel, ia);
+				ia.Dispose();
 			}
 
 			return imageBack;
