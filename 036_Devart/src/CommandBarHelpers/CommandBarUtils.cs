@@ -380,14 +380,19 @@ namespace CommandBarHelpers
 				// On ties the scope seen first wins, because a later scope replaces it only on a
 				// strictly higher count.
 				if (!maxBinding.HasValue || bindingCount.Value > maxBinding.Value.Value)
+				{
+					if (groupCopy && maxBinding.HasValue)
+						secondMaxBinding = maxBinding;
 					maxBinding = bindingCount;
+					continue;
+				}
 				if (groupCopy)
 				{
 					if (secondMaxBinding.HasValue && bindingCount.Value <= secondMaxBinding.Value.Value)
 						continue;
 					// The second scope is only taken when its count differs from the current
-					// maximum, and it depends on the order of the dictionary. Example: with counts
-					// A=5 and then B=3, A becomes the maximum and B is never taken as second.
+					// maximum; a replaced maximum is moved to second. Example: with counts
+					// B=3 and then A=5, A becomes the maximum and B is taken as second.
 					if (maxBinding.HasValue && maxBinding.Value.Value != bindingCount.Value)
 						secondMaxBinding = bindingCount;
 				}
