@@ -32,6 +32,7 @@ namespace Commands {
 
     int _ImageId = -1;
     System.Drawing.Image _Image = null;
+    bool _ImageFromService = false;
 
     CommandBehaviour _Behaviour;
 
@@ -215,6 +216,7 @@ namespace Commands {
         if (_Image == null && _ImageId >= 0)
         {
           _Image = ServiceManager.Images.GetImage(_ImageId);
+          _ImageFromService = true;
         }
         return _Image;
       }
@@ -234,7 +236,7 @@ namespace Commands {
     {
       // Only images held while the id is negative are disposed. Images obtained through an id are
       // left undisposed.
-      if (_Image != null && _ImageId < 0)
+      if (_Image != null && _ImageId < 0 && !_ImageFromService)
       {
         _Image.Dispose();
         _Image = null;
