@@ -99,7 +99,9 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell {
 					disconnectMode == ext_DisconnectMode.ext_dm_HostShutdown) {
 					// Only these two modes dispose the shell; any other mode only clears the
 					// connected flag.
-					shell.Dispose();
+					if (shell != null) {
+						shell.Dispose();
+					}
 				}
 				_connected = false;
 			}
