@@ -13,7 +13,10 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell {
 		public static void SetToButton(System.Drawing.Image img, Microsoft.VisualStudio.CommandBars.CommandBarButton button)
 		{
 			SetAxHostProperty("Picture", button, PictureConverter.ToPictureDispatch(img));
-			SetAxHostProperty("Mask", button, PictureConverter.ToPictureDispatch(MakeBitmap(img)));
+			using (Image mask = MakeBitmap(img))
+			{
+				SetAxHostProperty("Mask", button, PictureConverter.ToPictureDispatch(mask));
+			}
 		}
 		/// <summary>
 		/// Builds a mask the size of img. Pixels with alpha 0 become white and all others black, so
@@ -43,6 +46,7 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell {
 				}
 			}
 
+			transparentImg.Dispose();
 			return newImage;
 		}
 
