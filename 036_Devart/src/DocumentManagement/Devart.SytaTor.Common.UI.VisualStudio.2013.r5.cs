@@ -728,7 +728,7 @@ namespace DocumentManagement
 			// Keeps the list in ascending priority order. A new entry goes after existing entries
 			// with the same priority, so among equal priorities the earlier registration wins. For
 			// example, priorities [10, 20, 20, 50] with a new 20 insert at index 3.
-			for (i = 0; i < list.Count && priority > list[i].GetPriority(); i++)
+			for (i = 0; i < list.Count && priority >= list[i].GetPriority(); i++)
 			{
 			}
 			list.Insert(i, new FactoryRank(factoryId, priority));
