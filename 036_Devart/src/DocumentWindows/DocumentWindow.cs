@@ -35,8 +35,8 @@ namespace DocumentWindows
         {
             get
             {
-                // Always the first view, not the InitialView used when the window was built.
-                return document.Views[0];
+                // The InitialView, which is the view hosted when the window was built.
+                return document.Views[document.InitialView];
             }
             set
             {
