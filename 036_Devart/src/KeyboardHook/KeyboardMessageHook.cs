@@ -33,7 +33,7 @@ namespace KeyboardHook
 			if (code == HC_ACTION)
 			{
 				// Bit 31 of lParam is the transition state; 0 means the key is being pressed.
-				Boolean keyDown = (lParam.ToInt32() & 0x80000000) == 0;
+				Boolean keyDown = (lParam.ToInt64() & 0x80000000) == 0;
 				IntPtr activeWindow = UnsafeNativeMethods.GetActiveWindow();
 				Int32 messageId = keyDown ? WM_KEYDOWN : WM_KEYUP;
 				Message message = Message.Create(activeWindow, messageId, wParam, lParam);
