@@ -32,6 +32,14 @@ namespace OutputService
 			this.isShuttingDown = true;
 		}
 
+		private OutputWindowPane FindPane(string name)
+		{
+			foreach(OutputWindowPane p in this.outputWindow.HdgVzH1DFE().OutputWindowPanes)
+				if(p.Name == name)
+					return p;
+			return null;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void WriteString(string name, string str, bool bShow)
 		{
@@ -40,11 +48,11 @@ namespace OutputService
 			if(this.isShuttingDown || string.IsNullOrEmpty(name))
 				return;
 			OutputWindowPane outwindowpane = this.outputWindow.HdgVzH1DFE().ActivePane;
-			// If the active pane is not the target pane, a pane with that name is added and used
-			// for this write.
+			// If the active pane is not the target pane, an existing pane with that name is used,
+			// or one is added, for this write.
 			if(outwindowpane == null || outwindowpane.Name != name)
 			{
-				outwindowpane = this.outputWindow.HdgVzH1DFE().OutputWindowPanes.Add(name);
+				outwindowpane = this.FindPane(name) ?? this.outputWindow.HdgVzH1DFE().OutputWindowPanes.Add(name);
 			}
 			if(bShow)
 				outwindowpane.Activate();
