@@ -101,7 +101,24 @@ namespace PopupMenus
 		private void OnCloseUp(object sender, EventArgs e)
 		{
 			popupMenu.HidePopup();
+			if (items != null)
+			{
+				foreach (CommandBarItem item in items)
+				{
+					item.Clicked -= new DevExpress.XtraBars.ItemClickEventHandler(OnItemClicked);
+				}
+			}
+			List<DevExpress.XtraBars.BarItem> barItems = new List<DevExpress.XtraBars.BarItem>();
+			foreach (DevExpress.XtraBars.BarItemLink link in popupMenu.ItemLinks)
+			{
+				barItems.Add(link.Item);
+			}
 			popupMenu.Dispose();
+			foreach (DevExpress.XtraBars.BarItem barItem in barItems)
+			{
+				barManager.Items.Remove(barItem);
+				barItem.Dispose();
+			}
 		}
 	}
 }
