@@ -143,12 +143,14 @@ namespace TextEditorOptions
 			// Visual Studio and Management Studio store their SQL editor settings under different
 			// subkeys of the IDE registry root.
 			String editorKeyPath = (this.addInIde == Devart.SytaTor.SqlServer.Addin.Shell.AddInIde.VisualStudio) ? "\\Text Editor\\SQL" : "\\Text Editor\\T-SQL90";
-			RegistryKey editorKey = Registry.CurrentUser.OpenSubKey(this.dte.RegistryRoot + editorKeyPath, false);
-			// A missing key or value throws here: a null key, or a cast of null to Int32. Each
-			// value must be stored as a DWORD for the cast to succeed.
-			this.TabSize = (Int32)editorKey.GetValue("Tab Size");
-			this.KeepTabs = !((Int32)editorKey.GetValue("Insert Tabs") == 0);
-			this.IndentSize = (Int32)editorKey.GetValue("Indent Size");
+			using (RegistryKey editorKey = Registry.CurrentUser.OpenSubKey(this.dte.RegistryRoot + editorKeyPath, false))
+			{
+				// A missing key or value throws here: a null key, or a cast of null to Int32. Each
+				// value must be stored as a DWORD for the cast to succeed.
+				this.TabSize = (Int32)editorKey.GetValue("Tab Size");
+				this.KeepTabs = !((Int32)editorKey.GetValue("Insert Tabs") == 0);
+				this.IndentSize = (Int32)editorKey.GetValue("Indent Size");
+			}
 		}
 		public override object GetValue(String name)
 		{
