@@ -431,6 +431,7 @@ namespace DatabaseTransferJobs
 				// Each pass inserts a delete step for the target file at i, then inserts a move or
 				// copy step in front of it. The result is the moves in file order followed by the
 				// deletes in reverse order.
+				int num = 0;
 				for (int i = 0; i < files.Count; i++)
 				{
 					global::Devart.SytaTor.SqlServer.DatabaseManagement.DatabaseFileInfo databaseFileInfo = files[i];
@@ -446,7 +447,7 @@ namespace DatabaseTransferJobs
 
 					sb.Append(' ').Append('\"').Append(databaseFileInfo2.Location).Append('\"');
 					List<AgentJobStep> list2 = list;
-					int index = i;
+					int index = i + num;
 					AgentJobStep deleteStep = new AgentJobStep(JobStepTypes.CmdExec)
 					{
 						Name = string.Format("{0} {1}", "DELETE DB file", (files2.Count - (i + 1)))
@@ -465,7 +466,7 @@ namespace DatabaseTransferJobs
 						// copy from the shared folder.
 						sb.Append("XCOPY").Append(' ').Append('\"').Append(Path.Combine(transferInfo.SharedFolder, databaseFileInfo.Name)).Append('\"').Append(' ').Append('\"').Append(databaseFileInfo2.Location).Append('\"').Append(" /E /I");
 						List<AgentJobStep> list3 = list;
-						int index2 = i;
+						int index2 = i + num;
 						AgentJobStep copyStep = new AgentJobStep(JobStepTypes.CmdExec)
 						{
 							Name = string.Format("{0} {1} ({2})", "MOVE DB file", i, "COPY DB file")
@@ -475,15 +476,15 @@ namespace DatabaseTransferJobs
 						copyStep.Command = sb.ToString();
 						copyStep.OnSuccessAction = JobStepAction.GoToNextStep;
 						copyStep.OnFailAction = JobStepAction.GoToStep;
-						// list[i] is the delete step just inserted for this file. A failure
+						// list[index] is the delete step just inserted for this file. A failure
 						// removes this file's partial target and then falls through to the deletes
 						// of the earlier files.
-						copyStep.OnFailStep = list[i];
+						copyStep.OnFailStep = list[index];
 						list3.Insert(index2, copyStep);
 						sb.Length = 0;
 						sb.Append("RD /s /q").Append(' ').Append('\"').Append(Path.Combine(transferInfo.SharedFolder, databaseFileInfo.Name)).Append('\"');
 						List<AgentJobStep> list4 = list;
-						int index3 = i + 1;
+						int index3 = i + num + 1;
 						AgentJobStep deleteSharedStep = new AgentJobStep(JobStepTypes.CmdExec)
 						{
 							Name = string.Format("{0} {1} ({2})", "MOVE DB file", i, "DELETE DB file")
@@ -494,13 +495,14 @@ namespace DatabaseTransferJobs
 						deleteSharedStep.OnFailAction = JobStepAction.GoToNextStep;
 						deleteSharedStep.ProxyName = macro;
 						list4.Insert(index3, deleteSharedStep);
+						num++;
 						sb.Length = 0;
 					}
 					else
 					{
 						sb.Append("MOVE").Append(' ').Append('\"').Append(Path.Combine(transferInfo.SharedFolder, databaseFileInfo.Name)).Append('\"').Append(' ').Append('\"').Append(databaseFileInfo2.Location).Append('\"');
 						List<AgentJobStep> list5 = list;
-						int index4 = i;
+						int index4 = i + num;
 						AgentJobStep moveStep = new AgentJobStep(JobStepTypes.CmdExec)
 						{
 							Name = string.Format("{0} {1}", "MOVE DB file", i)
@@ -510,7 +512,7 @@ namespace DatabaseTransferJobs
 						moveStep.Command = sb.ToString();
 						moveStep.OnSuccessAction = JobStepAction.GoToNextStep;
 						moveStep.OnFailAction = JobStepAction.GoToStep;
-						moveStep.OnFailStep = list[i];
+						moveStep.OnFailStep = list[index4];
 						list5.Insert(index4, moveStep);
 						sb.Length = 0;
 					}
