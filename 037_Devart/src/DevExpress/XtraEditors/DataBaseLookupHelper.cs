@@ -25,6 +25,8 @@ namespace DevExpress.XtraEditors
     {
         /// <summary> Wraps a data source with the included empty node and provides sorting. </summary>
         private DataBaseLookupDataSourceWrapper dataSourceWrapper = null;
+        /// <summary> The caller-owned collection whose changes refresh the tree. </summary>
+        private ObservableCollection<ServersInfoNodeValue> observedDataSource = null;
         /// <summary> The associated data sink lookup. </summary>
         private CustomTreeListLookUpEdit serversLookUp;
         /// <summary>
@@ -205,6 +207,7 @@ namespace DevExpress.XtraEditors
             ServersLookUp.Properties.DataSource = dataSourceWrapper;
 
             // add events
+            this.observedDataSource = dataSource;
             dataSource.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(DataSource_CollectionChanged);
         }
 
@@ -823,8 +826,13 @@ namespace DevExpress.XtraEditors
         /// </summary>
         public void Dispose()
         {
-            // The RefreshDataSource, EditValueChanging, FocusedNodeChanged and collection handlers
-            // are not detached here; they stay attached after Dispose.
+            // Every control and collection handler attached by this helper is detached here.
+            if (this.observedDataSource != null)
+            {
+                this.observedDataSource.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(DataSource_CollectionChanged);
+            }
+            this.ServersLookUp.RefreshDataSource -= new EventHandler(this.ServersLookUp_RefreshDataSource);
+            this.ServersLookUp.EditValueChanging -= new ChangingEventHandler(this.ServersLookUp_EditValueChanging);
             this.ServersLookUp.ProcessNewValue -= new ProcessNewValueEventHandler(this.ServersLookUp_ProcessNewValue);
             this.ServersLookUp.QueryCloseUp -= new System.ComponentModel.CancelEventHandler(this.ServersLookUp_QueryCloseUp);
             this.ServersLookUp.Properties.QueryPopUp -= new System.ComponentModel.CancelEventHandler(this.ServersLookUpProperties_QueryPopUp);
@@ -836,6 +844,7 @@ namespace DevExpress.XtraEditors
             this.ServersTreeList.KeyDown -= new KeyEventHandler(this.ServersTreeList_KeyDown);
             this.ServersTreeList.CustomDrawNodeCell -= new CustomDrawNodeCellEventHandler(this.ServersTreeList_CustomDrawNodeCell);
             this.ServersTreeList.MouseLeave -= new EventHandler(this.ServersTreeList_MouseLeave);
+            this.ServersTreeList.FocusedNodeChanged -= ServersTreeList_FocusedNodeChanged;
         }
 
         #endregion IDisposable members
