@@ -234,9 +234,9 @@ namespace Devart.SytaTor.Diagramming {
 
         public virtual object GetValue(string optionName) {
             if (optionName == "DiagramDescribe") {
-                // DiagramDescribe is the only supported name; it always reports true, whatever the
-                // field holds, and any other name throws.
-                return true;
+                // DiagramDescribe is the only supported name; it reports the field's value, and
+                // any other name throws.
+                return this.DiagramDescribe;
             }
             throw new NotSupportedException();
         }
@@ -261,6 +261,7 @@ namespace Devart.SytaTor.Diagramming {
             // The target gets clones, so later edits on either group do not affect the other.
             DIOptionsGroup.PageOptions = (PageOptions)this.PageOptions.Clone();
             DIOptionsGroup.PrintOptions = (PrintOptions)this.PrintOptions.Clone();
+            DIOptionsGroup.DiagramDescribe = this.DiagramDescribe;
         }
 
         public object Clone() {
