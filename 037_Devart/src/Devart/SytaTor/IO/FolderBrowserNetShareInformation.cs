@@ -152,6 +152,8 @@ namespace Devart.SytaTor.IO
 				return false;
 			if(null == path || 0 == path.Length)
 				return true;
+			if(null == this.Path)
+				return false;
 			// Case-insensitive prefix match on the share's Path.
 			return path.ToLower().StartsWith(this.Path.ToLower());
 		}
