@@ -50,6 +50,7 @@ namespace Devart.SytaTor.SqlServer.Attach
         private DataColumn colInfo;
         private WizardEngine attachWizard;
         private SelectDatabasesController controller;
+        private List<AttachStorage> clearedDatabases = new List<AttachStorage>();
 
         public SelectDatabasesPage(IWizard wizard) : base(wizard)
         {
@@ -282,6 +283,8 @@ namespace Devart.SytaTor.SqlServer.Attach
             // for a database (such as AttachAs or the saved header flag) survive a save instead of
             // being rebuilt from defaults.
             var attachStorage = new List<AttachStorage>(attachWizard.GetOptions().Databases);
+            attachStorage.AddRange(clearedDatabases);
+            clearedDatabases.Clear();
 
             attachWizard.GetOptions().Databases.Clear();
 
@@ -427,9 +430,10 @@ namespace Devart.SytaTor.SqlServer.Attach
         /// </summary>
         private void EnsureVisibleRow()
         {
-            gridView.FocusedRowHandle = this.fromDatabase;
-            gridView.SelectRow(this.fromDatabase);
-            gridView.TopRowIndex = this.fromDatabase;
+            int rowHandle = this.fromDatabase < 0 ? this.fromDatabase : gridView.GetRowHandle(this.fromDatabase);
+            gridView.FocusedRowHandle = rowHandle;
+            gridView.SelectRow(rowHandle);
+            gridView.TopRowIndex = rowHandle;
             fromDatabase = -1;
         }
 
@@ -519,7 +523,9 @@ namespace Devart.SytaTor.SqlServer.Attach
             }
 
             // Any check change empties the saved database list, so the options no longer match the
-            // grid until the next SaveState rebuilds them from the rows.
+            // grid until the next SaveState rebuilds them from the rows. The removed entries are
+            // kept so that SaveState can reuse their stored settings.
+            clearedDatabases.AddRange(attachWizard.GetOptions().Databases);
             attachWizard.GetOptions().Databases.Clear();
         }
 
