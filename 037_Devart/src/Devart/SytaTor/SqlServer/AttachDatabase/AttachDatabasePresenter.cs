@@ -23,6 +23,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
     private MultiActionExecutor actionExecutor;
     private BackgroundWorker databaseInfoBackgroundWorker = null;
     private BackgroundWorker fileLocationBackgroundWorker = null;
+    private List<DatabaseFileInfo> pendingFileLocationCheck = null;
 
     public AttachDatabasePresenter() : base()
     {
@@ -92,6 +93,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
         fileInfo.Location = browser.SelectedFile;
         // A file picked in the server-side browser is taken to exist without re-checking it.
         fileInfo.Status = FileStatus.Exists;
+        InitializeStatusMessage(fileInfo);
         OnModified(true);
       }
     }
@@ -109,9 +111,17 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
     {
       // The wait indicator is ended in fileLocationBackgroundWorker_RunWorkerCompleted, so it is
       // shown on every path, including cancellation.
+      // RunWorkerAsync throws if the worker is already busy, so a request made while a check runs
+      // waits and is started when that check completes.
+      if (this.fileLocationBackgroundWorker.IsBusy)
+      {
+        if (this.pendingFileLocationCheck == null)
+          this.pendingFileLocationCheck = new List<DatabaseFileInfo>();
+        if (fileInfo != null)
+          this.pendingFileLocationCheck.AddRange(fileInfo);
+        return;
+      }
       WaitControlExtension.BeginWaiting(this.view);
-      // RunWorkerAsync throws if the worker is already busy, and nothing here checks IsBusy before
-      // starting it.
       this.fileLocationBackgroundWorker.RunWorkerAsync(fileInfo);
       OnModified(true);
     }
@@ -303,7 +313,17 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
       IList<DatabaseFilesInfo> databaseFilesInfos = new List<DatabaseFilesInfo>(databaseFiles.Length);
       foreach (String databaseFile in databaseFiles)
       {
+        if (this.databaseInfoBackgroundWorker.CancellationPending)
+        {
+          e.Cancel = true;
+          return;
+        }
         databaseFilesInfos.Add(DatabaseInfoProvider.GetDatabaseInfoByFile(databaseFile, this.ConnectionSupport));
+      }
+      if (this.databaseInfoBackgroundWorker.CancellationPending)
+      {
+        e.Cancel = true;
+        return;
       }
       e.Result = databaseFilesInfos;
     }
@@ -398,6 +418,10 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
         Shell.ServiceManager.Messages.ShowError(this.view.ParentForm, e.Error);
 
       OnModified(true);
+      List<DatabaseFileInfo> pending = this.pendingFileLocationCheck;
+      this.pendingFileLocationCheck = null;
+      if (pending != null)
+        CheckFileLocation(pending);
     }
   }
 }
