@@ -52,6 +52,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
 				.AppendLine("GO")
 				.Append("CREATE DATABASE ").Append(nameConverter.Validate(databaseName, ValidateOptions.IgnoreOnEmptyOrLongIdentifier)).Append(' ')
 				.Append("ON");
+			bool fileStreamGroupAdded = false;
 			foreach (DatabaseFileInfo file in DatabaseInfo.Files)
 			{
 				// A file without a location aborts generation with no message.
@@ -59,9 +60,10 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
 					throw new InvalidOperationException();
 
 				builder.AppendLine();
-				if (file.Type == DatabaseFileTypes.Mod)
+				if (file.Type == DatabaseFileTypes.Mod && !fileStreamGroupAdded)
 				{
-					// A Mod file gets a filestream group header before its own FILENAME entry.
+					// The first Mod file gets a filestream group header before its own FILENAME entry.
+					fileStreamGroupAdded = true;
 					builder.Append("FILEGROUP [FileStreamGroup] CONTAINS FILESTREAM DEFAULT");
 					builder.AppendLine();
 				}
