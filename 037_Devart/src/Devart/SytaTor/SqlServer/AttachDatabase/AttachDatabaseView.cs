@@ -460,9 +460,12 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase {
                 }
             } else if (hitInfo.HitTest ==  GridHitTest.DetailButton) {
                 // A hit on the detail area is resolved by re-running hit testing on detail view 0
-                // with the same mouse position; that view must exist for the row, since the cast
-                // result is used without a null check.
-                GridView detailView = (GridView)this.gridView.GetDetailView(hitInfo.RowHandle, 0);
+                // with the same mouse position; no tooltip is shown while the row has no detail
+                // view.
+                GridView detailView = this.gridView.GetDetailView(hitInfo.RowHandle, 0) as GridView;
+                if (detailView == null) {
+                    return;
+                }
                 hitInfo = detailView.CalcHitInfo(e.ControlMousePosition);
                 if (hitInfo.Column != null && string.Equals(hitInfo.Column.FieldName, ColumnStatus, StringComparison.Ordinal)) {
                     DatabaseFileInfo info = detailView.GetRow(hitInfo.RowHandle) as DatabaseFileInfo;
