@@ -51,9 +51,8 @@ namespace Devart.SytaTor.SqlServer
 				commands.AddCommand("NewProcedure", commandGroup, "Database", Devart.SytaTor.DbStringsRes.NewProcedure, Devart.SytaTor.DbStringsRes.NewProcedure, 0x400, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
 				commands.AddCommand("NewTableValuedFunction", commandGroup, "Database", MsSqlSR.NewTableValuedFunction, MsSqlSR.NewTableValuedFunction, 0xf46, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
 				commands.AddCommand("NewScalarFunction", commandGroup, "Database", MsSqlSR.NewScalarFunction, MsSqlSR.NewScalarFunction, 0xf45, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
-				// Shares the scalar function icon and reuses the table-valued function text as its
-				// tooltip.
-				commands.AddCommand("NewAggregateFunction", commandGroup, "Database", MsSqlSR.NewAggregateFunction, MsSqlSR.NewTableValuedFunction, 0xf45, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
+				// Shares the scalar function icon.
+				commands.AddCommand("NewAggregateFunction", commandGroup, "Database", MsSqlSR.NewAggregateFunction, MsSqlSR.NewAggregateFunction, 0xf45, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
 				commands.AddCommand("NewSequence", commandGroup, "Database", Devart.SytaTor.DbStringsRes.NewSequence, Devart.SytaTor.DbStringsRes.NewSequence, 1032, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
 				commands.AddCommand("NewDdlTrigger", commandGroup, "Database", MsSqlSR.NewDdlTrigger, MsSqlSR.NewDdlTrigger, 0x411, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
 				commands.AddCommand("NewDmlTrigger", commandGroup, "Database", MsSqlSR.NewDmlTrigger, MsSqlSR.NewDmlTrigger, 0x405, CommandBehaviour.PopupMenu | CommandBehaviour.StandardMenu);
