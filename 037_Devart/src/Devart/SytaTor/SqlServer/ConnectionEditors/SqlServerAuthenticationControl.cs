@@ -94,9 +94,9 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
 
         public bool IsControlAvailable(Control c) {
 
-            // Server login shows every control; other methods hide only the user and password pair
-            // and their labels.
-            if( cbAuthentication.SelectedItem == authSqlServer)
+            // Server login and directory password show every control; other methods hide only the
+            // user and password pair and their labels.
+            if( cbAuthentication.SelectedItem == authSqlServer || cbAuthentication.SelectedItem == authActiveDirectoryPassword)
                 return true;
 
             if (c != lbUser && c != lbPassword && c != cbUser && c != edPassword) {
@@ -130,6 +130,7 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
         private void cbAuthentication_SelectedIndexChanged(object sender, EventArgs e) {
             LabelControl lbLogin1 = this.lbUser;
             LabelControl lbPassword = this.lbPassword;
+            bool userWasEditable = this.cbUser.Enabled;
             // User and password are editable only for server login and directory password; Windows
             // and integrated sign-in take the identity from the current Windows session.
             this.cbUser.Enabled = edPassword.Enabled = (this.cbAuthentication.SelectedItem != authWindows && this.cbAuthentication.SelectedItem != authActiveDirectoryIntegrated);
@@ -138,7 +139,8 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
                 this.UserCaption = MsSqlSR.SqlDataConnectionEditor_lbUser_WinAuthText;
                 // Remember what the user typed so switching back to a login method restores it;
                 // the field is then overwritten with the Windows account name.
-                savedUser = this.cbUser.Text;
+                if (userWasEditable)
+                    savedUser = this.cbUser.Text;
                 this.cbUser.Text = LoggedUserName;
                 // Integrated methods send no password, so any typed one is discarded rather than
                 // kept hidden.
