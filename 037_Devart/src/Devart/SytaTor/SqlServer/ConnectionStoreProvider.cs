@@ -73,6 +73,8 @@ namespace Devart.SytaTor.SqlServer
 		protected override void DoWork()
 		{
 			isLoading = true;
+			try
+			{
 			ClearServerGroup("Network");
 			ClearServerGroup("Imported");
 
@@ -84,8 +86,12 @@ namespace Devart.SytaTor.SqlServer
 			}
 
 			RetrieveServers();
-			OnServersCollectionLoaded();
-			isLoading = false ;
+			}
+			finally
+			{
+				OnServersCollectionLoaded();
+				isLoading = false ;
+			}
 		}
 
 		/// <summary>
