@@ -580,6 +580,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private void cbAuthentication_SelectedIndexChanged(object sender, System.EventArgs e)
         {
+            bool credentialsWereEnabled = this.edUser.Enabled;
             bool credentialsEnabled = this.cbAuthentication.SelectedItem == this.sqlServerAuthenticationItem || this.cbAuthentication.SelectedItem == this.activeDirectoryPasswordItem;
             this.chkSavePassword.Enabled = credentialsEnabled;
             this.edPassword.Enabled = credentialsEnabled;
@@ -596,7 +597,11 @@ namespace Devart.SytaTor.SqlServer.Connections
                 this.lbUser.Text = Devart.SytaTor.SqlServer.MsSqlSR.SqlDataConnectionEditor_lbUser_WinAuthText;
                 // The typed login is kept so switching back to a password-based method restores
                 // it.
-                this.savedUserName = this.edUser.Text;
+                if (credentialsWereEnabled)
+                {
+                    this.savedUserName = this.edUser.Text;
+                }
+
                 this.edUser.Text = this.WindowsUserName;
                 this.edPassword.Text = string.Empty;
             }
