@@ -536,7 +536,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             this.ScanServers();
         }
         /// <summary>
-        /// Only the changed-event handler is detached; the loaded handler stays attached.
+        /// Both the changed-event and the loaded-event handlers are detached.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -547,7 +547,13 @@ namespace Devart.SytaTor.SqlServer.Connections
                     this.components.Dispose();
                 }
                 this.helpKeywords.Clear();
-                ((this.serverListProvider as Devart.SytaTor.IServersListChanging)).ServersCollectionChanged -= new Devart.SytaTor.ServersListChanged(this.OnServersCollectionChanged);
+                Devart.SytaTor.IServersListChanging serverListChanging =
+                    this.serverListProvider as Devart.SytaTor.IServersListChanging;
+                if (serverListChanging != null)
+                {
+                    serverListChanging.ServersCollectionChanged -= new Devart.SytaTor.ServersListChanged(this.OnServersCollectionChanged);
+                    serverListChanging.ServersCollectionLoaded -= new System.EventHandler(this.OnServersCollectionLoaded);
+                }
             }
             base.Dispose(disposing);
         }
@@ -594,8 +600,8 @@ namespace Devart.SytaTor.SqlServer.Connections
             this.luServerName.Properties.ClearTextCache();
             this.luServerName.EditValue = null;
             this.luServerName.EditValue = this.serverLookupHelper.EmptyNodeValue.ID;
-            // Recent users are added to existing items without clearing, so each reload can add
-            // entries again.
+            // Recent users replace the existing items on each reload.
+            this.edUser.Properties.Items.Clear();
             this.edUser.Properties.Items.AddRange(this.GetRecentUsers());
             bool credentialsEnabled = !this.connectionStringBuilder.IntegratedSecurity;
             this.chkSavePassword.Enabled = credentialsEnabled;
