@@ -51,7 +51,7 @@ namespace Devart.SytaTor.SqlServer.Controls
 			RegisterDbType(SqlType.DateTime, RepositoryEditorType.DateTimeDropDownCalendar, DateTime.Now, true);
 			RegisterDbType(SqlType.DateTime2, RepositoryEditorType.DateTimeDropDownCalendar, DateTime.Now, true);
 			RegisterDbType(SqlType.SmallDateTime, RepositoryEditorType.DateTimeDropDownCalendar, DateTime.Now, true);
-			RegisterDbType(SqlType.Timestamp, RepositoryEditorType.DateTimeDropDownCalendar, DateTime.Now, true);
+			RegisterDbType(SqlType.Timestamp, RepositoryEditorType.ButtonEdit, DBNull.Value, true);
 			RegisterDbType(SqlType.Time, "TimeRepository", "00:00:00", true);
 			// The default is the current local time as a string, fixed once when the control is
 			// constructed.
