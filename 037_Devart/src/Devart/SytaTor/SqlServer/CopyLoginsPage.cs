@@ -313,7 +313,7 @@ namespace Devart.SytaTor.SqlServer
 			row["columnCheck"] = nInc;
 			// The hidden column holds the user's last real choice, so it survives mode switches
 			// that null out the visible check.
-			row["columnCheckHidden"] = false;
+			row["columnCheckHidden"] = nInc.Included.HasValue ? nInc.Included.Value : IsLoginSelected(li.LoginName);
 			row["columnLogin"] = li.LoginName;
 			row["columnDestName"] = li.DestLoginName;
 			row["columnDestStatus"] = li.StatusMessage;
