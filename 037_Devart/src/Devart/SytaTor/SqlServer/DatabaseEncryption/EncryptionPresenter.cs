@@ -44,6 +44,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseEncryption
             this.ConnectionSupport = this.database.ConnectionSupport;
 
             this.loadInfoBackgroundWorker = new BackgroundWorker();
+            this.loadInfoBackgroundWorker.WorkerSupportsCancellation = true;
             this.loadInfoBackgroundWorker.DoWork += this.OnLoadCertificatesAndAsymmetricKeys;
             this.loadInfoBackgroundWorker.RunWorkerCompleted += this.OnCompletedLoadCertificatesAndAsymmetricKeys;
             this.actionExecutor = new MultiActionExecutor(ServiceManager.Container[Constants.SqlProviderId]);
@@ -309,7 +310,7 @@ WHERE (DB_ID() = dek.database_id)";
                         else
                             viewModel.SelectedEncryptionAlgorithm = new AlgorithmViewModel(encryptionAalgorithm);
 
-                        string name = reader.GetString(3);
+                        string name = reader.IsDBNull(3) ? null : reader.GetString(3);
                         viewModel.UseCertificate = reader.GetInt32(4) == 0;
 
                         if (viewModel.UseCertificate)
