@@ -94,8 +94,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 			scriptOperation.Done += operation_Done;
 			scriptOperation.Failed += operation_Failed;
 			scriptOperation.StartOperation += operation_StartOperation;
-			// A fresh result per generator; script_Error may replace it with one that carries no
-			// generator.
+			// A fresh result per generator; script_Error records its exception on it.
 			result = new MultiActionResult(scriptGenerator);
 			scriptOperation.Start(false);
 		}
@@ -158,9 +157,9 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 
 		private void script_Error(object sender, ScriptErrorEventArgs e)
 		{
-			// Replaces the result with one whose generator is null, so Executed then reports the
-			// exception without its generator.
-			result = new MultiActionResult(null, e.Exception);
+			// Records the exception on the current result, so Executed reports it with its
+			// generator.
+			result.Exception = e.Exception;
 		}
 
 		private void operation_StartOperation(object sender, CancelEventArgs e)
