@@ -299,9 +299,10 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 					DatabaseFileTypes type = ((dataReader.GetInt32(ordinal) & 0x40) != 0) ? DatabaseFileTypes.Log : DatabaseFileTypes.Data;
 					string text = dataReader.GetString(ordinal2).TrimEnd(' ');
 					string text2 = dataReader.GetString(ordinal3).TrimEnd(' ');
-					// Stored paths are rebased onto the folder of the chosen primary file, since
-					// attached files are usually moved together.
-					string location = Path.Combine(directoryName, Path.GetFileName(text2));
+					// Stored paths are kept as recorded, except the primary file's (listed first),
+					// which is the file chosen; a file missing there is retried in the folder of
+					// the chosen primary file when existence is checked.
+					string location = files.Count == 0 ? filePath : text2;
 					files.Add(new DatabaseFileInfo(text, location, type, -1.0));
 				}
 			}
