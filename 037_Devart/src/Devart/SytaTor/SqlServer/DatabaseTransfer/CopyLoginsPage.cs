@@ -359,9 +359,8 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
             //Control column
             row[ColumnCheck] = info;
-            // The hidden copy starts as false, not from the initial check. A mode switch therefore
-            // shows false for this row until the user changes its check.
-            row[ColumnCheckHidden] = false;
+            // The hidden copy starts from the initial check, or false when the row has no check.
+            row[ColumnCheckHidden] = info.Included ?? false;
 
             row[ColumnLogin] = loginInfo.Name;
             row[ColumnDestName] = loginInfo.DestinationName;
