@@ -608,9 +608,10 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         /// </summary>
         void SetFocusedRow()
         {
-            gridView.FocusedRowHandle = focusedRow;
-            gridView.SelectRow(focusedRow);
-            gridView.TopRowIndex = focusedRow;
+            int rowHandle = focusedRow < 0 ? focusedRow : gridView.GetRowHandle(focusedRow);
+            gridView.FocusedRowHandle = rowHandle;
+            gridView.SelectRow(rowHandle);
+            gridView.TopRowIndex = rowHandle;
 
             this.focusedRow = -1;
         }
