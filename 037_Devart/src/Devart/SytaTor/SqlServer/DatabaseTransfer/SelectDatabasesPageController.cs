@@ -42,6 +42,11 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         private void getDatabaseBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             _page.EndWaiting();
+            if (e.Error != null)
+            {
+                Devart.Shell.ServiceManager.Messages.ShowError(_page, e.Error);
+                return;
+            }
             // This runs on the thread that started the worker, which is why the page is filled
             // here and not in DoWork.
             _page.FillGrid((List<SelectDatabaseInfo>)e.Result);
