@@ -100,6 +100,12 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
             task.ExecutionProgress -= transferDatabaseTask_ExecutionProgress;
             task.ErrorOccured -= task_ErrorOccured;
+
+            // The command has already returned, so a failure of the run is reported on the console.
+            if (e.Error != null)
+            {
+                WriteMessage(e.Error.Message);
+            }
         }
 
         #region ICommandLineProvider members
