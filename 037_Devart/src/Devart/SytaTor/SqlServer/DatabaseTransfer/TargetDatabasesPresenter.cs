@@ -302,10 +302,11 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         private void CheckDatabase(object sender, DoWorkEventArgs e)
         {
             AttachDatabaseInfo databaseInfo = (AttachDatabaseInfo)e.Argument;
-            // Matching is by reference, not by name, so the argument must be the same object
-            // stored as a TargetDatabaseInfo. First throws otherwise, and the error is reported on
+            // Matching is by the target database name, because the view holds its own copies of
+            // the target details. First throws if no name matches, and the error is reported on
             // checkedDatabaseInfo.
-            DatabaseOperationInfo operationInfo = TransferInfo.Databases.Where(o => databaseInfo == o.TargetDatabaseInfo).First();
+            DatabaseOperationInfo operationInfo = TransferInfo.Databases.Where(o => o.TargetDatabaseInfo != null &&
+                databaseInfo.Name == o.TargetDatabaseInfo.Name).First();
             operationInfo.TargetDatabaseExists = DatabaseInfoProvider.AlreadyExists(databaseInfo.AttachAs, 
                 TransferInfo.TargetConnection);
             e.Result = operationInfo;
@@ -313,15 +314,17 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
         private void CheckDatabaseCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            view.EndWaiting();
+            if (backgroundWorker == null)
+                return; // Dispose already called
             backgroundWorker.DoWork -= CheckDatabase;
             backgroundWorker.RunWorkerCompleted -= CheckDatabaseCompleted;
-            view.EndWaiting();
             if (e.Error == null)
             {
                 DatabaseOperationInfo operationInfo = (DatabaseOperationInfo)e.Result;
-                // The view model entry is looked up by reference to the target details of the
+                // The view model entry is looked up by the name of the target details of the
                 // returned operation.
-                AttachDatabaseInfo databaseInfo = view.ViewModel.Where(o => o == operationInfo.TargetDatabaseInfo).First();
+                AttachDatabaseInfo databaseInfo = view.ViewModel.Where(o => o.Name == operationInfo.TargetDatabaseInfo.Name).First();
                 CheckDatabase(databaseInfo, operationInfo);
             }
             else if (checkedDatabaseInfo != null)
@@ -387,9 +390,10 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
         private void CheckFileLocationCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            backgroundWorker.DoWork -= CheckFileLocation;
-            backgroundWorker.RunWorkerCompleted -= CheckFileLocationCompleted;
             view.EndWaiting();
+            if (backgroundWorker == null)
+                return; // Dispose already called
+            // The file location worker keeps its handlers, attached once in the constructor.
             // On failure the worker returns no result, so the list saved when the check started is
             // marked failed instead.
             List<DatabaseFileInfo> fileInfoList = e.Error == null ? (List<DatabaseFileInfo>)e.Result : checkedFilesInfo;
