@@ -184,6 +184,7 @@ GO";
             }
             catch (DbException ex)
             {
+                connectionSupport.UnlockIDbConnection(connection);
                 RunStatus = JobRunStatus.StartFailed;
                 ExecutionStatus = JobExecutionStatus.Idle;
                 OnExecutionProgress(new JobExecutionProgressEventArgs(JobRunStatus.StartFailed, stepName == null ? null : Steps.First(s => s.Name.Equals(stepName, StringComparison.Ordinal)), ex));
@@ -353,7 +354,7 @@ GO";
                     {
                         int date = reader.GetInt32(runDateIdx);
                         int time = reader.GetInt32(runTimeIdx);
-                        if (date < last_run_date || time < last_run_time)
+                        if (date < last_run_date || (date == last_run_date && time < last_run_time))
                             continue;
 
                         var stepId = reader.GetInt32(idIdx);
@@ -393,7 +394,7 @@ GO";
 WHERE job_id = (SELECT job_id
 FROM msdb.dbo.sysjobs_view
 WHERE name = '{0}')
-AND run_date >= {1} AND run_time >= {2}", nameConverter.Value.DoubleStringQuote(Name), last_run_date, last_run_time));
+AND (run_date > {1} OR (run_date = {1} AND run_time >= {2}))", nameConverter.Value.DoubleStringQuote(Name), last_run_date, last_run_time));
                 historyCommand.Connection = connection;
                 reader = null;
                 try
