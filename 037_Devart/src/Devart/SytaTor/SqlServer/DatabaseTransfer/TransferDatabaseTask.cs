@@ -80,6 +80,8 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			}
 
 			Status = TransferDatabaseTaskStatus.NotStarted;
+			ErrorCount = 0;
+			SuccessCount = 0;
 
 			try
 			{
