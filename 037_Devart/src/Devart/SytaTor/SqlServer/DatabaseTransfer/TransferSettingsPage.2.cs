@@ -458,8 +458,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
             if (provider.NetworkFolderValid(path))
                 path = path.Replace(serverPath, string.Empty);
 
-            var form = new FolderBrowserForm(provider, path);
-
+            using (var form = new FolderBrowserForm(provider, path))
             if (form.ShowDialog() == DialogResult.OK)
             {
 				_edSharedFolder.Text = form.SelectedPath;
