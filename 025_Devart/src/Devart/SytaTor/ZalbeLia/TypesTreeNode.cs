@@ -76,6 +76,7 @@ namespace Devart.SytaTor.ZalbeLia
       if (result == null)
       {
         result = node;
+        result.Parent = this;
         children.Add(result);
         ChildrenMask = ChildrenMask | node.Type;
         
@@ -89,7 +90,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     /// <summary>
-    /// The copy's children are created by Add, so their Parent is left unset.
+    /// The copy's children are created by Add, which sets their Parent to the copy.
     /// </summary>
     public TypesTreeNode GetDeepCopy()
     {
