@@ -18,9 +18,9 @@ namespace FoDi
             Type = HighlightMarkerType.CustomElement;
             DrawBackground = false;
 
-            // Only a color with alpha below 255 is used as given; a fully opaque color falls back
-            // to a theme-dependent border.
-            if(color.A != 255)
+            // A color that is not fully transparent is used as given; an empty or fully transparent
+            // color falls back to a theme-dependent border.
+            if(color.A != 0)
             {
                 BorderColor = color;
             }

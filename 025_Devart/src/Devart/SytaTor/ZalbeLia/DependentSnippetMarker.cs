@@ -20,9 +20,9 @@ namespace Devart.SytaTor.ZalbeLia
             this.macros = macros;
             this.Type = HighlightMarkerType.Additional;
             this.DrawBackground = false;
-            // A fully opaque color is replaced by a theme default: silver on a dark visual style,
-            // black otherwise. Any alpha below 255 keeps the given color.
-            if (borderColor.A != 255)
+            // An empty or fully transparent color is replaced by a theme default: silver on a dark
+            // visual style, black otherwise. Any other color is kept as given.
+            if (borderColor.A != 0)
                 this.BorderColor = borderColor;
             else
                 this.BorderColor = ServiceManager.VisualStyle != null && ServiceManager.VisualStyle.IsDark
