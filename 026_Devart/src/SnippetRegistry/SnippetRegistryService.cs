@@ -182,7 +182,7 @@ namespace SnippetRegistry
         /// <summary>
         /// Enumerates provider subkeys under CodeSnippets, opening each one as it is read; the
         /// caller must close each key. Enumeration reads the current user's hive; if that is empty,
-        /// writable mode copies the machine branch into the user's hive and starts again, while
+        /// writable mode copies the machine branch into the user's hive and reads it once more, while
         /// read-only mode reads the machine branch directly.
         /// </summary>
         internal class RegistryKeyEnumerator : IEnumerable<RegistryKey>, IEnumerator<RegistryKey>
@@ -209,10 +209,9 @@ namespace SnippetRegistry
                         try
                         {
                             LoadSnippetFilesFromDefaultLocation();
-                            // Re-enumerates after the copy. If the machine branch is empty too,
-                            // this can repeat without end.
-                            Reset();
-                            return;
+                            // Re-reads the user branch once after the copy; if the machine branch
+                            // was empty too, nothing is enumerated.
+                            subKeys = ParentReset(hiveKey, hive);
                         }
                         catch (ArgumentException ex)
                         {
@@ -242,6 +241,8 @@ namespace SnippetRegistry
 
             private String[] ParentReset(RegistryKey hiveKey, RegistryHive hive)
             {
+                if (parentsubkey != null)
+                    parentsubkey.Close();
                 parentsubkey = hiveKey.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(hive) + "\\CodeSnippets", false);
                 if (parentsubkey != null)
                     return parentsubkey.GetSubKeyNames();
@@ -282,6 +283,11 @@ namespace SnippetRegistry
             {
                 if (enumerator != null)
                     enumerator.Dispose();
+                if (parentsubkey != null)
+                {
+                    parentsubkey.Close();
+                    parentsubkey = null;
+                }
             }
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
