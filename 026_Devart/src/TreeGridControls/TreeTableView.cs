@@ -400,7 +400,7 @@ namespace TreeGridControls
                     var column = rootTable.Columns[i];
                     if (column.Name == name)
                     {
-                        result = column.GetDisplayIndex();
+                        result = i;
                         break;
                     }
                 }
@@ -586,6 +586,8 @@ namespace TreeGridControls
                         ChangeCurrentRow(currentRowIndex - removedCount, RowSelectMode.Select, false, false);
                     }
                 }
+                UpdateScrollSize();
+                UpdateVisibleRange(VerticalScroll.Value);
                 Invalidate();
             }
         }
@@ -1778,9 +1780,9 @@ namespace TreeGridControls
                         for (int j = 0; j < table.Columns.Count; j++)
                         {
                             var column = table.Columns[j];
-                            // Each column moves right by the shares already given to stretch
-                            // columns to its left.
-                            column.SetDisplayIndex(column.GetDisplayIndex() + stretchedCount * share);
+                            // Each column's left edge is recomputed from the column before it, so
+                            // it moves right by the shares given to stretch columns to its left.
+                            column.SetDisplayIndex(GetColumnLeft(table, j));
                             if (column.SizeType == ColumnSizeType.Sparse)
                             {
                                 column.SetSortIndex(column.GetRenderIndex() + share);
@@ -1916,9 +1918,9 @@ namespace TreeGridControls
                     }
                     else if (row.ParentRow != null)
                     {
-                        // row.Index is the child's position among its parent's children, so the
-                        // parent is at most that far above. The loop searches upward from there.
-                        int parentIndex = currentRowIndex - row.Index;
+                        // The parent is always above the child row. The loop searches upward from
+                        // the row just above it.
+                        int parentIndex = currentRowIndex - 1;
                         for (; parentIndex >= 0; parentIndex--)
                         {
                             if (rows[parentIndex] == row.ParentRow)
@@ -2150,6 +2152,10 @@ namespace TreeGridControls
                 // A press on a splitter fills activeResize. Mouse moves then resize the column
                 // until the button is released or the pointer leaves.
                 var hit = GetHitInfo(e.Location, out activeResize);
+                if (!resizeEnabled)
+                {
+                    activeResize = null;
+                }
                 if (hit != null)
                 {
                     var row = hit.Row();
