@@ -903,7 +903,7 @@ FROM sys.indexes i WITH (NOLOCK)
 #if(is_2008||is_azure)#
   LEFT JOIN sys.stats st WITH (NOLOCK) ON st.stats_id = i.index_id AND st.object_id = i.object_id
 #else#
-  LEFT JOIN (SELECT * FROM sys.stats WITH(NOLOCK) WHERE no_recompute = 1) st ON st.name = i.name
+  LEFT JOIN (SELECT * FROM sys.stats WITH(NOLOCK) WHERE no_recompute = 1) st ON st.name = i.name AND st.object_id = i.object_id
 #endif#
 #if(!is_azure)#
   LEFT JOIN sys.xml_indexes xi WITH (NOLOCK) ON xi.object_id = i.object_id AND xi.index_id = i.index_id
@@ -2485,7 +2485,7 @@ ORDER BY schema_name, trigger_name";
 		public const string TriggerOrder2000 =
 @"SELECT
   users.name AS schema_name,
-  owners.name AS trigger_name,
+  objects.name AS trigger_name,
   OBJECTPROPERTY(objects.id, 'ExecIsInsertTrigger')      as is_insert,
   OBJECTPROPERTY(objects.id, 'ExecIsUpdateTrigger')      as is_update,
   OBJECTPROPERTY(objects.id, 'ExecIsDeleteTrigger')      as is_delete,
@@ -2787,7 +2787,8 @@ INNER JOIN sys.schemas s WITH(NOLOCK)
   ON c.schema_id = s.schema_id
 WHERE
   s.schema_id <> 4 AND
-  c.name = N{0}
+  c.name = N{0} AND
+  s.name = N{1}
 ORDER BY
   schema_name, name";
 

@@ -2538,7 +2538,8 @@ INNER JOIN sys.schemas s WITH(NOLOCK)
   ON c.schema_id = s.schema_id
 WHERE
   s.schema_id <> 4 AND
-  c.name = N{0}
+  c.name = N{0} AND
+  s.name = N{1}
 ORDER BY
   schema_name, name";
 
