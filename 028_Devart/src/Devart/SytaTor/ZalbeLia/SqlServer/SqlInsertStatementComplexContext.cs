@@ -17,14 +17,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         private bool allowTableValued;
 
         /// <summary>
-        /// Table-valued functions and synonyms or prefixes resolving to them are always hidden. The
-        /// flag is reset on every call, so the last line returns !isVariable: variables are hidden
+        /// Table-valued functions and synonyms or prefixes resolving to them are always hidden. Once
+        /// one was seen, the flag stays set and only variables pass; before that, variables are hidden
         /// and other declarations pass the base filter.
         /// </summary>
         public override bool DeclarationFilterPredicate(IDeclaration declaration, ISyntaxContext syntaxContext, Point position)
         {
-            allowTableValued = false;
-
             if (TableValuedGroup(declaration))
             {
                 allowTableValued = true;
