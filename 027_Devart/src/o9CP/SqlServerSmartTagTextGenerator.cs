@@ -73,6 +73,10 @@ namespace o9CP
                     }
                 }
             }
+            if (n2 < 0 || num2 < 0)
+            {
+                return null;
+            }
             // Length of the name text being replaced, e.g. "dbo.Foo" at 7..14 gives 7.
             int num3 = num2 - n2;
             string text2 = string.Empty;

@@ -92,6 +92,8 @@ namespace SmartTagGeneration
 						else break;
 				}
 			}
+			if (wait_startOffset < 0 || wait_finishOffset < 0)
+				return null;
 	
 			// Example: for "CREATE PROC dbo.p AS", the name runs from offset 12 to 17, so len is
 			// 5.
@@ -150,10 +152,9 @@ namespace SmartTagGeneration
 				var rs = GeneratorCustomText(code[i], declaration);
 				if (rs != null)
 				{
-					if (i == 0)
+					if (sb.Length == 0)
 					{
-						// The caret is taken only if the first part converts. Otherwise it stays
-						// at 0.
+						// The caret is taken from the first part that converts.
 						rv = rs.CaretOffset;
 					}
 					else 

@@ -150,9 +150,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         var res = GenerateAlterText(definitions[i], declaration);
         if (res != null)
         {
-          // The caret comes only from the first definition, which starts at offset 0. If that
-          // definition yields nothing, the caret stays at 0.
-          if (i == 0)
+          // The caret comes only from the first definition that converts, which starts at
+          // offset 0.
+          if (strb.Length == 0)
             caretPosition = res.CaretOffset ;
           else
             strb.Append(SkipLine);
