@@ -32,12 +32,16 @@ namespace o9CP
         }
 
         /// <summary>
-        /// The copy constructor shares the types tree but leaves hiddenOwners null, so a clone
-        /// starts with nothing hidden.
+        /// The copy constructor shares the types tree and copies hiddenOwners, so a clone hides
+        /// what its source hides.
         /// </summary>
         private SqlServerLocalOwners(SqlServerLocalOwners source) : base(source)
         {
             this.serverTypesTree = source.serverTypesTree;
+            if (source.hiddenOwners != null)
+            {
+                this.hiddenOwners = new List<IDeclaration>(source.hiddenOwners);
+            }
         }
 
         public override object Clone()

@@ -24,7 +24,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
 		public override object Clone()
 		{
-			return new SqlServerLocalOwners(this);
+			var clone = new SqlServerLocalOwners(this);
+			if (hiddenOwners != null)
+			{
+				clone.hiddenOwners = new List<IDeclaration>(hiddenOwners);
+			}
+			return clone;
 		}
 
 		public override bool IsHidden(IDeclaration owner)
