@@ -115,7 +115,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
 					// A synonym in another database falls back to the dbo schema; one in the
 					// default database but another schema falls back to the default schema.
-					if (db != defaultDb)
+					if (!string.IsNullOrEmpty(db) && db != defaultDb)
 						newSchema = "dbo";
 					else if (schema != defaultSchema)
 						newSchema = defaultSchema;
