@@ -102,8 +102,8 @@ ORDER BY users.name, objects.name",
       public override void Read(System.Data.IDataReader reader)
       {
         // Both queries alias their columns to schema_name and trigger_name so this code serves
-        // either result. In the older query, trigger_name comes from the joined parent object,
-        // owners.name.
+        // either result. In the older query, trigger_name comes from the trigger's own row,
+        // objects.name.
         string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
         string triggerName = reader.GetString(reader.GetOrdinal("trigger_name"));
 
