@@ -120,6 +120,40 @@ namespace Tests
       }
     }
 
+    // A source whose first batch is no CREATE of the object (a SET line before it) keeps only the
+    // batch that converts, with the caret at the end of its name.
+    [Fact]
+    public void ASourceBatchThatIsNoCreateIsLeftOutOfTheAlter()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      object previous = ServiceManager.GetService(typeof(IOptionService).GUID);
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      object features = ServiceManager.GetService(typeof(IFeaturesService).GUID);
+      ServiceManager.AddService(typeof(IFeaturesService).GUID, new Mock<IFeaturesService>().Object);
+      try
+      {
+        var container = new IocContainer(Guid.NewGuid(), new IocContainer());
+        container.Register<Devart.SytaTor.SqlServer.SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        var generator = container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.SmartTag.SmartTagTextGenerator>(new Mock<IStringListEx>().Object, new Mock<IZalbeLiaEnvironmentDescriptor>().Object);
+        var procedure = new Declaration("p", DeclarationType.Procedure, null, null) { Parent = new Declaration("dbo", DeclarationType.Schema, null, null) };
+        procedure.SetProperty("SourceText", new[] { "SET ANSI_NULLS ON", "CREATE PROCEDURE p AS SELECT 1" });
+
+        var result = generator.GenerateText(4, new[] { procedure }, null);
+
+        Assert.Equal("ALTER PROCEDURE dbo.p AS SELECT 1\r\n\r\nGO", result.Text);
+        Assert.Equal("ALTER PROCEDURE dbo.p".Length, result.CaretOffset);
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(IOptionService).GUID, previous);
+        if (features != null)
+          ServiceManager.AddService(typeof(IFeaturesService).GUID, features);
+      }
+    }
+
     [Fact]
     public void FactoryExtendsTheColumnContextWithVariablesAndFallsBackToTheCore()
     {
