@@ -10,8 +10,7 @@ namespace Devart.SytaTor.Integration
   {
     /// <summary>
     /// Reads the state column from sys.databases. With no matching row ExecuteScalar returns null,
-    /// which Convert.ToInt32 turns into 0, so an unknown name yields (DatabaseState)0 instead of an
-    /// exception.
+    /// which is reported as an error instead of being turned into state 0 (Online).
     /// </summary>
     public static DatabaseState GetDatabaseState(string connectionString, string database)
     {
@@ -36,7 +35,14 @@ namespace Devart.SytaTor.Integration
         command.CommandText = "SELECT state FROM sys.databases WHERE name = @database";
         command.Parameters.Add(new SqlParameter("@database", database));
 
-        return (DatabaseState)Convert.ToInt32(command.ExecuteScalar());
+        object state = command.ExecuteScalar();
+
+        if (state == null || state == DBNull.Value)
+        {
+          throw new InvalidOperationException("Database does not exist.");
+        }
+
+        return (DatabaseState)Convert.ToInt32(state);
       }
       catch (SqlException)
       {
