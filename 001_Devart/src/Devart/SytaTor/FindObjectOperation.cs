@@ -551,7 +551,7 @@ namespace Devart.SytaTor
     }
 
     /// <summary>
-    /// ORs together one condition per distinct column found in the same database and owner table.
+    /// ORs together one condition per distinct column found in the same database, schema and owner table.
     /// Returns an empty string when nothing matches, so no WHERE is appended.
     /// </summary>
     private string GenerateWhereClauseFromFound(IFindObjectResultsControl resultControl, string matchValue)
@@ -566,7 +566,7 @@ namespace Devart.SytaTor
       for (int i = 0; i < resultControl.ResultCount; i++)
       {
         IFindObjectResult found = resultControl[i];
-        if (found != null && found.Owner == Owner && found.OwnerObject == OwnerObject)
+        if (found != null && found.Owner == Owner && found.Schema == Schema && found.OwnerObject == OwnerObject)
         {
           tmpName = found.Name;
           // Only the first condition is written without a leading OR; any column already added is
