@@ -650,7 +650,7 @@ namespace SqlServerObjectFinder
 			if (this.FindTypes.Contains("PartitionScheme"))
 				this.AppendUnion(tablesBuilder, "UNION ALL",
 					string.Format("SELECT{0}"
-					+ "  function_id AS [object_id],{0}"
+					+ "  data_space_id AS [object_id],{0}"
 					+ "  name AS [object_name],{0}"
 					+ "  NULL AS [schema_name],{0}"
 					+ "  'PS' AS object_type,{0}"

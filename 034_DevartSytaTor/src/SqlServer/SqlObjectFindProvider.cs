@@ -667,7 +667,7 @@ FROM sys.symmetric_keys WITH(NOLOCK)";
 			if (findTypes.Contains("PartitionScheme"))
 			{
 				var sql = @"SELECT
-  function_id AS [object_id],
+  data_space_id AS [object_id],
   name AS [object_name],
   NULL AS [schema_name],
   'PS' AS object_type,
