@@ -11,6 +11,9 @@ class FindResultsPopupProvider : PopupProvider
     private const int cStandard1_MenuItems_BaseID = 2500;
 
     FindObjectResultsControl findControl;
+    bool navigateDefaultsSaved;
+    string navigateDefaultText;
+    string navigateDefaultToolTip;
 
     /// <summary>
     /// The default ctor.
@@ -95,12 +98,23 @@ class FindResultsPopupProvider : PopupProvider
     private void UpdateNavigateCommand(ICommand command, ref CommandStatus status, object args)
     {
         command.Enabled = command.Visible = findControl.CanNavigateToSource();
-        // In data search mode the text is switched to the navigate-to-data wording. Nothing here
-        // restores the source wording when the mode changes back.
+        // In data search mode the text is switched to the navigate-to-data wording; in the other
+        // modes the command's own wording, kept at its first update, is put back.
+        if (command.Enabled && !navigateDefaultsSaved)
+        {
+            navigateDefaultText = command.Text;
+            navigateDefaultToolTip = command.ToolTip;
+            navigateDefaultsSaved = true;
+        }
         if (command.Enabled && findControl.SearchMode == ObjectSearchMode.Data)
         {
             command.Text = CommonServicesSR.NavigateToDataCmdText;
             command.ToolTip = CommonServicesSR.NavigateToDataCmdToolTip;
+        }
+        else if (command.Enabled)
+        {
+            command.Text = navigateDefaultText;
+            command.ToolTip = navigateDefaultToolTip;
         }
     }
 
