@@ -219,6 +219,18 @@ namespace Tests
       Assert.Equal(new[] { "Table", "Procedure" }, found.Take(2).Select(r => ((FindObjectResult)r).ObjectType));
     }
 
+    // Users, schemas, keys and the like have no schema: their rows give NULL there, and the search goes on past them.
+    [Fact]
+    public void ANameSearchReportsTheObjectsThatHaveNoSchema()
+    {
+      var queries = new List<string>();
+      var found = Search(ObjectSearchMode.Name, "*Customer*", "*Customer*", new[] { "Sales" }, queries,
+        new[] { "CustomerData", null, "SCH" }, new[] { "Customers", "dbo", "U" });
+
+      Assert.Equal(new[] { "CustomerData", "Customers" }, found.Select(r => r.Name));
+      Assert.Null(found[0].Schema);
+    }
+
     // A source search scripts the objects the catalog gives and reports each line that holds the text.
     [Fact]
     public void ASourceSearchReportsTheLinesOfTheObjectsScriptsThatHoldTheText()
