@@ -1634,7 +1634,7 @@ namespace Devart.SytaTor
                 nestedExecutor.StatementExecuting -= nestedExecutorStatementExecuting;
                 nestedExecutor.Canceled -= nestedExecutorCanceled;
                 nestedExecutor.Done -= nestedExecutorDone;
-                nestedExecutorShowData -= nestedExecutorShowData;
+                nestedExecutor.ShowData -= nestedExecutorShowData;
                 nestedExecutorStatementExecuting = null;
                 nestedExecutorCanceled = null;
                 nestedExecutorDone = null;
