@@ -586,13 +586,13 @@ namespace Devart.SytaTor.SqlServer
             break;
           bool match = true;
           // An occurrence counts as a match only when it is not part of a longer identifier.
-          if (i > 1 && Char.IsLetterOrDigit(statementText[i - 1]))
+          if (i > 0 && Char.IsLetterOrDigit(statementText[i - 1]))
           {
             match = false;
           }
           int after = i + str.Length - 1;
           if (match &&
-            after < statementText.Length - 2 && Char.IsLetterOrDigit(statementText[after + 1]))
+            after < statementText.Length - 1 && Char.IsLetterOrDigit(statementText[after + 1]))
             match = false;
 
           if (match)
@@ -748,13 +748,14 @@ namespace Devart.SytaTor.SqlServer
         // This is back-pressure. With 10 or more posts still pending, block until OutputErrors
         // drains the count to zero. The wait ends after 10000 ms at most, so a stalled UI thread
         // cannot hang the reader forever.
-        if (infoMessagesMarshalled >= 10)
+        if (Interlocked.CompareExchange(ref infoMessagesMarshalled, 0, 0) >= 10)
         {
           idleWaiter.Reset();
-          idleWaiter.WaitOne(10000);
+          if (Interlocked.CompareExchange(ref infoMessagesMarshalled, 0, 0) > 0)
+            idleWaiter.WaitOne(10000);
         }
+        Interlocked.Increment(ref infoMessagesMarshalled);
         Target.BeginInvoke(new Action<IList, bool>(this.OutputErrors), new object[] { errors, canContinue });
-        infoMessagesMarshalled++;
       }
     }
 
@@ -769,8 +770,7 @@ namespace Devart.SytaTor.SqlServer
 
       // This must stay last. The counter only drops once the messages are really shown, and the
       // event thread is released only when nothing is pending.
-      infoMessagesMarshalled--;
-      if (infoMessagesMarshalled == 0)
+      if (Interlocked.Decrement(ref infoMessagesMarshalled) == 0)
         idleWaiter.Set();
     }
   }
