@@ -62,8 +62,8 @@ namespace Devart.SytaTor {
 
 		/// <summary>
 		/// The caches must exist before any property is assigned, because every setter writes into
-		/// them. A freshly built group has empty caches, since the backing fields start at 0 or
-		/// false whatever DefaultValue says, and no setter has run yet.
+		/// them. A freshly built group has empty caches, since the backing fields start at their
+		/// DefaultValue without a setter, and no setter has run yet.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public SqlServerQueryExecOptionGroup() {
@@ -108,7 +108,7 @@ namespace Devart.SytaTor {
 				UpdateCache("TEXTSIZE", textSize.ToString());
 			}
 		}
-		private int textSize;
+		private int textSize = Int32.MaxValue;
 
 		[Persistent]
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_NoCountText")]
@@ -188,7 +188,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("CONCAT_NULL_YIELDS_NULL", concatNyn);
 			}
 		}
-		private bool concatNyn;
+		private bool concatNyn = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_ArithAbortText")]
 		[Persistent]
@@ -204,7 +204,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("ARITHABORT", arithAbort);
 			}
 		}
-		private bool arithAbort;
+		private bool arithAbort = true;
 
 		[Category("CategoryAdvanced")]
 		[DisplayName("SHOWPLAN_TEXT")]
@@ -293,7 +293,7 @@ namespace Devart.SytaTor {
 				UpdateCache("DEADLOCK_PRIORITY", deadlockPriority.ToString().ToUpper());
 			}
 		}
-		private DeadlockPriority deadlockPriority;
+		private DeadlockPriority deadlockPriority = DeadlockPriority.Normal;
 		
 		/// <summary>
 		/// Cached as a signed number, so the default -1 is stored as "-1".
@@ -314,7 +314,7 @@ namespace Devart.SytaTor {
 		}
 
 		
-		private int lockTimeOut;
+		private int lockTimeOut = -1;
 		
 		[DefaultValue(0)]
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_QueryGovernorCostLimitText")]
@@ -349,7 +349,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("QUOTED_IDENTIFIER", quotedIdentifier);
 			}
 		}
-		private bool quotedIdentifier;
+		private bool quotedIdentifier = true;
 
 		[Persistent]
 		[DisplayName("ANSI_NULL_DFLT_ON")]
@@ -365,7 +365,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("ANSI_NULL_DFLT_ON", ansiNullDfltOn);
 			}
 		}
-		private bool ansiNullDfltOn;
+		private bool ansiNullDfltOn = true;
 
 		[DefaultValue(false)]
 		[Category("CategoryAnsi")]
@@ -413,7 +413,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("ANSI_PADDING", ansiPadding);
 			}
 		}
-		private bool ansiPadding;
+		private bool ansiPadding = true;
 
 		[Persistent]
 		[DefaultValue(true)]
@@ -429,7 +429,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("ANSI_WARNINGS", ansiWarnings);
 			}
 		}
-		private bool ansiWarnings;
+		private bool ansiWarnings = true;
 
 		[FullDescription(typeof(MsSqlSR), "QueryExecOptionDescription_AnsiNullsText")]
 		[DisplayName("ANSI_NULLS")]
@@ -445,7 +445,7 @@ namespace Devart.SytaTor {
 				UpdateBoolCache("ANSI_NULLS", ansiNulls);
 			}
 		}
-		private bool ansiNulls;
+		private bool ansiNulls = true;
 
 		/// <summary>
 		/// Every property goes through its setter, so the copy rebuilds its own caches instead of

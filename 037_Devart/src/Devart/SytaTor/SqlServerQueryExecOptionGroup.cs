@@ -15,29 +15,29 @@ namespace Devart.SytaTor
     public class SqlServerQueryExecOptionGroup : OptionGroup
     {
         private int rowCount;
-        private int textSize;
-        private int lockTimeOut;
+        private int textSize = 2147483647;
+        private int lockTimeOut = -1;
         private int queryGovernorCostLimit;
 
         private bool noCount;
         private bool noExec;
         private bool parseOnly;
         private bool fmtOnly;
-        private bool concatNyn;
-        private bool arithAbort;
+        private bool concatNyn = true;
+        private bool arithAbort = true;
         private bool showplanText;
         private bool statisticsTime;
         private bool statisticsIo;
-        private bool quotedIdentifier;
-        private bool ansiNullDfltOn;
+        private bool quotedIdentifier = true;
+        private bool ansiNullDfltOn = true;
         private bool implicitTransactions;
         private bool closeCursor;
-        private bool ansiPadding;
-        private bool ansiWarnings;
-        private bool ansiNulls;
+        private bool ansiPadding = true;
+        private bool ansiWarnings = true;
+        private bool ansiNulls = true;
 
         private TransactionIsolationLevel transactionIsolatonLevel;
-        private DeadlockPriority deadlockPriority;
+        private DeadlockPriority deadlockPriority = DeadlockPriority.Normal;
 
         /// <summary>
         /// These fields are public as well as their properties, so outside code can swap a cache
@@ -49,9 +49,8 @@ namespace Devart.SytaTor
 
         /// <summary>
         /// The caches must exist before any property is assigned, because each setter writes into
-        /// one of them. A new instance has every field at its CLR default (zero, false, the first
-        /// enum member) and empty caches, whatever the DefaultValue attributes say, until the
-        /// setters run.
+        /// one of them. A new instance has every field at its DefaultValue and empty caches until
+        /// the setters run.
         /// </summary>
         public SqlServerQueryExecOptionGroup()
         {
