@@ -145,6 +145,20 @@ namespace Tests
       Assert.Equal("s3cret", Assert.Single(Start().GetConnections()).SecurityInfo["Password"]);
     }
 
+    // Refresh of the whole list (the explorer's root, a null node) reads the stored connections again: they stay in the
+    // list and in storage.
+    [Fact]
+    public void RefreshOfTheWholeList_KeepsTheStoredConnections()
+    {
+      DataConnectionService service = Start();
+      service.CreateConnection(ProviderId, "Data Source=a.invalid;User ID=sa", "Sales", false);
+      service.CreateConnection(ProviderId, "Data Source=b.invalid;User ID=dev", "Stock", false);
+      service.SaveConnections();
+      service.StartRefresh(null);
+      Assert.Equal(new[] { "Sales", "Stock" }, service.GetConnections().Select(c => c.Name));
+      Assert.Equal(new[] { "Sales", "Stock" }, Start().GetConnections().Select(c => c.Name));
+    }
+
     // The package's settings export of the connection list (054 ConnectionPersistence on XmlStorageGeneral): written into
     // a setting element and read back as the settings import hands it (on the element's first child); a stored connection
     // that the list already has is skipped, another one is added.
