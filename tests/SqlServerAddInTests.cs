@@ -57,6 +57,21 @@ namespace Tests
     }
 
     [Fact]
+    public void OfFactoriesWithEqualPriorityTheEarlierRegisteredComesFirst()
+    {
+      MemoryStream cache = new MemoryStream();
+      StreamHelper.WriteInt(cache, 2);
+      WriteFactory(cache, TextFactory, "Text", "sql", 10);
+      WriteFactory(cache, SqlFactory, "Sql", "sql", 10);
+      cache.Position = 0;
+      Type type = typeof(IDocumentService).Assembly.GetType("DocumentManagement.DocumentCollection", true);
+      object service = Activator.CreateInstance(type, true);
+      ((ICacheable)service).LoadFromCache(cache);
+      Assert.Equal(new[] { TextFactory, SqlFactory }, (Guid[])type
+        .GetMethod("GetFactoryList", new[] { typeof(string), typeof(bool) }).Invoke(service, new object[] { "query.sql", true }));
+    }
+
+    [Fact]
     public void AFactoryIdRegisteredTwiceIsRefused()
     {
       MemoryStream cache = new MemoryStream();
