@@ -37,10 +37,10 @@ namespace o9CP
             // The limits, start and increment are read as decimal because sys.sequences stores
             // them as sql_variant of the sequence's numeric type. The decimal type covers every
             // integer base type.
-            sequence.MinValue = reader.GetDecimal(reader.GetOrdinal("minimum_value"));
-            sequence.MaxValue = reader.GetDecimal(reader.GetOrdinal("maximum_value"));
-            sequence.StartWith = reader.GetDecimal(reader.GetOrdinal("start_value"));
-            sequence.IncrementBy = reader.GetDecimal(reader.GetOrdinal("increment"));
+            sequence.MinValue = Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("minimum_value")));
+            sequence.MaxValue = Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("maximum_value")));
+            sequence.StartWith = Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("start_value")));
+            sequence.IncrementBy = Convert.ToDecimal(reader.GetValue(reader.GetOrdinal("increment")));
             sequence.IsCycle = reader.GetBoolean(reader.GetOrdinal("is_cycling"));
             sequence.IsCached = reader.GetBoolean(reader.GetOrdinal("is_cached"));
             // The cache size is NULL when no size was set, and it is kept as null instead of zero.
