@@ -78,9 +78,9 @@ namespace SqlServerRoutines {
       function.AnsiNulls = DataReaderHelper.GetValue<bool>(dataReader, "uses_ansi_nulls", function.AnsiNulls);
       function.ReturnsNullOnNullInput = DataReaderHelper.GetValue<bool>(dataReader, "null_on_null_input", false);
       function.ExecuteAs = DataReaderHelper.GetValue<string>(dataReader, "execute_as", string.Empty);
-      // GetString throws on DBNull, and routine_definition is NULL for CLR functions and in the
-      // oldest query.
-      string definition = dataReader.GetString(dataReader.GetOrdinal("routine_definition"));
+      // routine_definition is NULL for CLR functions and in the oldest query; it is then read as
+      // null.
+      string definition = DataReaderHelper.GetValue<string>(dataReader, "routine_definition", null);
       ((IDbObjectModel) function).SetCachedString(OwnerCreateScriptContent, definition, IsNewVersion());
       // Permissions are set before the TABLE child is attached, which gets its own permission
       // call.
