@@ -85,7 +85,7 @@ ORDER BY schema_name, function_name, p.parameter_id;",
 			var s = r.GetString(r.GetOrdinal("schema_name"));
 			var f = r.GetString(r.GetOrdinal("function_name"));
 			p.Name = r.GetString(r.GetOrdinal("parameter_name"));
-			bool isOutput = r.GetBoolean(r.GetOrdinal("is_output"));
+			bool isOutput = Convert.ToBoolean(r.GetValue(r.GetOrdinal("is_output")));
 			p.Direction = isOutput ? ParameterDirection.Output : ParameterDirection.Input;
 			if (String.IsNullOrEmpty(p.Name))
 			{
@@ -93,7 +93,7 @@ ORDER BY schema_name, function_name, p.parameter_id;",
 				p.Direction = ParameterDirection.Output;
 			}
 			p.Default = r.GetValueOrNull<string>("default_value", null);
-			p.IsReadOnly = r.GetBoolean(r.GetOrdinal("is_readonly"));
+			p.IsReadOnly = Convert.ToBoolean(r.GetValue(r.GetOrdinal("is_readonly")));
 			p.DataType = ReadDataType(r, "type_name", true);
 			AttachModel(p, s, f);
 		}
