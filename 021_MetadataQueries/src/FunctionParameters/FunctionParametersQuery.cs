@@ -83,7 +83,7 @@ ORDER BY schema_name, function_name, p.parameter_id;",
 			var schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 			var functionName = reader.GetString(reader.GetOrdinal("function_name"));
 			info.Name = reader.GetString(reader.GetOrdinal("parameter_name"));
-			var isOutput = reader.GetBoolean(reader.GetOrdinal("is_output"));
+			var isOutput = System.Convert.ToBoolean(reader.GetValue(reader.GetOrdinal("is_output")));
 			info.Direction = isOutput ? System.Data.ParameterDirection.Output : System.Data.ParameterDirection.Input;
 			if (string.IsNullOrEmpty(info.Name))
 			{
@@ -91,7 +91,7 @@ ORDER BY schema_name, function_name, p.parameter_id;",
 				info.Direction = System.Data.ParameterDirection.Output;
 			}
 			info.Default = DataReaderHelper.GetValueOrDefault<string>(reader, "default_value", null);
-			info.IsReadOnly = reader.GetBoolean(reader.GetOrdinal("is_readonly"));
+			info.IsReadOnly = System.Convert.ToBoolean(reader.GetValue(reader.GetOrdinal("is_readonly")));
 			info.DataType = this.CreateDataTypeReference(reader, "type_name", true);
 			this.FillDescribeModel(info, schemaName, functionName);
 		}

@@ -197,10 +197,10 @@ ORDER BY schema_name, procedure_name, param_id", new KeyValuePair<string, object
       var schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
       var procedureName = reader.GetString(reader.GetOrdinal("procedure_name"));
       param.Name = reader.GetString(reader.GetOrdinal("name"));
-      var isOutput = reader.GetBoolean(reader.GetOrdinal("is_output"));
+      var isOutput = System.Convert.ToBoolean(reader.GetValue(reader.GetOrdinal("is_output")));
       param.Direction = isOutput ? ParameterDirection.Output : ParameterDirection.Input;
       param.Default = reader.GetSafeType("default_value", (string) null);
-      param.IsReadOnly = reader.GetBoolean(reader.GetOrdinal("is_readonly"));
+      param.IsReadOnly = System.Convert.ToBoolean(reader.GetValue(reader.GetOrdinal("is_readonly")));
 
       param.AddReference(GetTypeReference(reader, "type_name", true));
 
