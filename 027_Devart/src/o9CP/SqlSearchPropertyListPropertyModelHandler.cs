@@ -53,8 +53,8 @@ namespace o9CP
             if (currentList == null || ((DbObjectModel)currentList).Name != name)
             {
                 FlushProperties();
-                // A list missing from the cache gives a null currentList. The next flush would
-                // then dereference that null.
+                // A list missing from the cache gives a null currentList. The next flush then
+                // assigns nothing.
                 currentList = (SqlSearchPropertyListModel)(object)y9SL.u9Sy(propertyLists, name, ref listIndex);
             }
             SqlSearchProperty property = new SqlSearchProperty();
@@ -71,7 +71,7 @@ namespace o9CP
         /// </summary>
         private void FlushProperties()
         {
-            if (properties != null)
+            if (properties != null && currentList != null)
             {
                 currentList.SearchProperties = (IList<SqlSearchProperty>)properties;
             }
