@@ -78,7 +78,7 @@ namespace SearchPropertyLists
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void FlushProperties()
     {
-      if (this.properties != null)
+      if (this.properties != null && this.currentList != null)
         this.currentList.SearchProperties = (IList<SqlSearchProperty>) this.properties;
       this.properties = new List<SqlSearchProperty>();
     }
