@@ -106,7 +106,7 @@ ORDER BY USER_NAME(tbl.uid), tbl.name",
 
 		private void FillPopulationType(IDataReader reader, SqlFullTextIndexModel indexInfo)
 		{
-			string populationType = reader.GetString(reader.GetOrdinal("population_type"));
+			string populationType = Convert.ToString(reader.GetValue(reader.GetOrdinal("population_type")));
 			switch (populationType)
 			{
 				case "F":
@@ -126,16 +126,19 @@ ORDER BY USER_NAME(tbl.uid), tbl.name",
 
 		private void FillCheckTrackingState(IDataReader reader, SqlFullTextIndexModel info)
 		{
-			string QueryName = reader.GetString(reader.GetOrdinal("change_tracking_state")).Trim();
+			string QueryName = Convert.ToString(reader.GetValue(reader.GetOrdinal("change_tracking_state"))).Trim();
 			switch (QueryName)
 			{
 				case "M":
+				case "1":
 					info.ChangeTrackingState = ChangeTracking.Manual;
 					break;
 				case "A":
+				case "2":
 					info.ChangeTrackingState = ChangeTracking.Auto;
 					break;
 				case "O":
+				case "0":
 					info.ChangeTrackingState = ChangeTracking.Off;
 					break;
 			}
