@@ -62,10 +62,10 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { CreateSql2008R2Condi
 			{
 				queue.PoisonMessageHandling = reader.GetBoolean(reader.GetOrdinal("is_poison_message_handling_enabled"));
 			}
-			queue.ExecuteAs = reader.GetString(reader.GetOrdinal("execution_user_name"));
+			queue.ExecuteAs = reader.IsDBNull(reader.GetOrdinal("execution_user_name")) ? null : reader.GetString(reader.GetOrdinal("execution_user_name"));
 			queue.Name = reader.GetString(reader.GetOrdinal("name"));
 
-			string activationProc = reader.GetString(reader.GetOrdinal("activation_procedure"));
+			string activationProc = reader.IsDBNull(reader.GetOrdinal("activation_procedure")) ? null : reader.GetString(reader.GetOrdinal("activation_procedure"));
 			if (!string.IsNullOrEmpty(activationProc))
 			{
 				string[] procParts = Context.NameConverter.Split(activationProc, true);
