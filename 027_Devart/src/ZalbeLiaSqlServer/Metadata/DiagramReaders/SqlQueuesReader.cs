@@ -60,7 +60,7 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { GetIs2008R2Parameter
 
       model.QueueStatus = reader.GetBoolean(reader.GetOrdinal("is_enqueue_enabled"));
       model.Retention = reader.GetBoolean(reader.GetOrdinal("is_retention_enabled"));
-      model.MaxQueueReaders = reader.GetInt32(reader.GetOrdinal("max_readers"));
+      model.MaxQueueReaders = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("max_readers")));
       model.ActivationStatus = reader.GetBoolean(reader.GetOrdinal("is_activation_enabled"));
       if (IsSql10Plus2())
       {
@@ -80,7 +80,7 @@ ORDER BY q.object_id", new KeyValuePair<string, object>[] { GetIs2008R2Parameter
       {
         var parts = Context.NameConverter.Split(proc, true);
 
-        model.AddReference(CreateReference(parts[0], parts[1], DbObjectType.Procedure,
+        model.AddReference(CreateReference(parts[parts.Length - 2], parts[parts.Length - 1], DbObjectType.Procedure,
                                            "TargetProcedure"));
       }
 
