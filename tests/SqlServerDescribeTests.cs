@@ -115,6 +115,41 @@ namespace Tests
       Assert.Contains("WHERE a.name = N'Geo'", files.GetQuery("shop"));
     }
 
+    // An ordinary bigint sequence (its bounds come as sql_variant holding bigint) that has no owner of its own.
+    [Fact]
+    public void ABigintSequenceWithoutAnOwnerIsLoaded()
+    {
+      ServerReaderContext context = CreateContext("shop");
+      var sequence = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("Metadata.Sequences.SequenceLoader"), "seq_ids", "sales");
+      context.AddReader(sequence);
+
+      Fetch(sequence, Rows("name,schema_name,owner,start_value,increment,minimum_value,maximum_value,is_cycling,is_cached,cache_size,type_schema_name,type_name,type_scale,is_user_defined,type_length,type_precision",
+        new object[] { "seq_ids", "sales", null, 1L, 1L, long.MinValue, long.MaxValue, false, true, 50, "sys", "bigint", (byte)0, false, (short)8, (byte)19 }));
+
+      var model = context.Models.OfType<SqlSequenceModel>().Single();
+      Assert.Null(model.Owner);
+      Assert.Equal(long.MaxValue, model.MaxValue);
+      Assert.Equal(1m, model.IncrementBy);
+    }
+
+    // The route that every database holds, AutoCreatedLocal, has no remote service, broker instance, lifetime or mirror.
+    [Fact]
+    public void TheLocalRouteIsReadAsASystemRoute()
+    {
+      ServerReaderContext context = CreateContext("shop");
+      var route = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("o9CP.SqlRouteModelHandler"), "AutoCreatedLocal");
+      context.AddReader(route);
+
+      Fetch(route, Rows("route_id,name,remote_service_name,broker_instance,lifetime,address,mirror_address,owner",
+        new object[] { 65536, "AutoCreatedLocal", null, null, null, "LOCAL", null, "dbo" }));
+
+      var model = context.Models.OfType<SqlRouteModel>().Single();
+      Assert.True(model.IsSystem);
+      Assert.Equal("LOCAL", model.Address);
+      Assert.Null(model.ServiceName);
+      Assert.Equal("dbo", model.References.Single(r => r.Description == "Owner").Name);
+    }
+
     // o9CP's readers (the go-to-definition provider's readers of one object): a schema with its owner, then a rule read
     // under it through the reader it depends on; on a SQL Server 2000 the rule is read from sysobjects.
     [Fact]
