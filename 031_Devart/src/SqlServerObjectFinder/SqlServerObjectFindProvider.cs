@@ -87,7 +87,7 @@ namespace SqlServerObjectFinder
 			// SUSPECT (4) and EMERGENCY (5) databases are listed.
 			QueryHelper.ExecuteReader(ConnectionSupport,
          ConnectionSupport.ServerInformation.ServerVersionNumber < 9 * 1000000
-			? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x100000000 = 0 ORDER BY name"
+			? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x200 = 0 ORDER BY name"
 			: "SELECT name FROM sys.databases WHERE state IN (0, 4, 5) ORDER BY name",
          reader =>
          {

@@ -64,7 +64,7 @@ namespace SqlServerObjectFinder
 			// ones from sys.databases. Both queries return names in alphabetical order.
 			QueryHelper.ExecuteReader(this.ConnectionSupport,
 				this.ConnectionSupport.ServerInformation.ServerVersionNumber < 9000000
-					? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x100000000 = 0 ORDER BY name"
+					? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x200 = 0 ORDER BY name"
 					: "SELECT name FROM sys.databases WHERE state IN (0, 4, 5) ORDER BY name",
 				reader =>
 					{
