@@ -167,7 +167,7 @@ namespace Devart.SytaTor.SqlServer
 			base.RegisterDbType(SqlType.DateTime, RepositoryEditorType.DateTime, DateTime.Now, true);
 			base.RegisterDbType(SqlType.DateTime2, RepositoryEditorType.DateTime, DateTime.Now, true);
 			base.RegisterDbType(SqlType.SmallDateTime, RepositoryEditorType.DateTime, DateTime.Now, true);
-			base.RegisterDbType(SqlType.Timestamp, RepositoryEditorType.DateTime, DateTime.Now, true);
+			base.RegisterDbType(SqlType.Timestamp, RepositoryEditorType.Blob, DBNull.Value, true);
 			base.RegisterDbType(SqlType.Time, "TimeRepository", "00:00:00", true);
 			// DateTimeOffset's default is the current local time as a string in the current
 			// culture, since its editor is plain text.
