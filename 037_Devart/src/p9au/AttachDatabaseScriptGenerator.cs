@@ -74,6 +74,7 @@ namespace p9au
                 .Append(' ')
                 .Append("ON");
 
+            bool fileStreamGroupAdded = false;
             foreach (var item in DatabaseInfo.Files)
             {
                 // A file without a location cannot be attached, so the whole generation fails
@@ -83,10 +84,11 @@ namespace p9au
 
                 script.AppendLine();
 
-                // A file of type Mod is placed in a FILESTREAM filegroup written just before its
-                // FILENAME entry.
-                if (item.Type == DatabaseFileTypes.Mod)
+                // The first file of type Mod is placed in a FILESTREAM filegroup written just
+                // before its FILENAME entry; later ones join the same filegroup.
+                if (item.Type == DatabaseFileTypes.Mod && !fileStreamGroupAdded)
                 {
+                    fileStreamGroupAdded = true;
                     script.Append("FILEGROUP [FileStreamGroup] CONTAINS FILESTREAM DEFAULT");
                     script.AppendLine();
                 }
