@@ -39,6 +39,7 @@ namespace p9au {
       ConnectionSupport = this.database.ConnectionSupport;
 
       loadWorker = new BackgroundWorker();
+      loadWorker.WorkerSupportsCancellation = true;
       loadWorker.DoWork += LoadEncryptionInfoDoWork;
       loadWorker.RunWorkerCompleted += LoadEncryptionInfoCompleted;
 
@@ -233,7 +234,7 @@ namespace p9au {
               model.SelectedEncryptionAlgorithm = new EncryptionAlgorithm(algorithm);
             }
 
-            string keyName = dataReader.GetString(3);
+            string keyName = dataReader.IsDBNull(3) ? null : dataReader.GetString(3);
             // Type is 0 when a certificate matched the thumbprint, otherwise the key is an
             // asymmetric key.
             model.UseCertificate = dataReader.GetInt32(4) == 0;
