@@ -712,9 +712,6 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			{
 				this.innerCheckSet = false;
 			}
-            // Any check change empties the saved operations list. SaveState rebuilds it from the
-            // grid, so the grid is the only source of truth after an edit.
-            this.transferWizard.TransferInfo.Databases.Clear();
 		}
 
 		private void SetCellCheckState(string columnName, int rowHandle, bool isCheck)
