@@ -125,6 +125,8 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
             }
 
             Status = DatabaseTransferStatuses.None;
+            ErrorCount = 0;
+            SuccessCount = 0;
             
             try
             {
