@@ -463,9 +463,9 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			if (provider.NetworkFolderValid(initialFolder))
 				initialFolder = initialFolder.Replace(server, string.Empty);
 
-			FolderBrowserForm dlg = new FolderBrowserForm(provider, initialFolder);
-			if (dlg.ShowDialog() == DialogResult.OK)
-				this.edSharedFolder.Text = dlg.SelectedPath;
+			using (FolderBrowserForm dlg = new FolderBrowserForm(provider, initialFolder))
+				if (dlg.ShowDialog() == DialogResult.OK)
+					this.edSharedFolder.Text = dlg.SelectedPath;
 		}
 
 		private void OnSharedFolderTextChanged(object sender, System.EventArgs e)
