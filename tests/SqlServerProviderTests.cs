@@ -8,6 +8,7 @@ using Devart.Shell;
 using Devart.SqlBackupReader;
 using Devart.SytaTor;
 using Devart.SytaTor.SqlServer.Backup;
+using Devart.SytaTor.SqlServer.DatabaseManagement;
 using Xunit;
 
 namespace Tests
@@ -91,6 +92,23 @@ namespace Tests
       settings.AppendToExisting = false;
       settings.AddBatchDelimeter = false;
       Assert.Equal(Lines("BACKUP DATABASE [Sho'p]", "FILEGROUP = N'PRIMARY'", @"TO DISK = N'C:\backup\shop.bak' WITH NOFORMAT, INIT, SKIP, NOREWIND, NOUNLOAD"), Script(settings));
+    }
+
+    // The attach script of a database with two filestream containers declares their filegroup once.
+    [Fact]
+    public void AttachScript_FilestreamContainersShareOneFilegroup()
+    {
+      Assembly studio = typeof(SqlBackupSettings).Assembly;
+      const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+      var info = (DatabaseFilesInfo)Activator.CreateInstance(typeof(DatabaseFilesInfo), any, null, new object[] { "Shop", "sa" }, null);
+      info.Files.Add(new DatabaseFileInfo("shop.mdf", @"C:\data\shop.mdf", DatabaseFileTypes.Data, 8));
+      info.Files.Add(new DatabaseFileInfo("fs1", @"C:\data\fs1", DatabaseFileTypes.Mod, 0));
+      info.Files.Add(new DatabaseFileInfo("fs2", @"C:\data\fs2", DatabaseFileTypes.Mod, 0));
+      Type type = studio.GetType("Devart.SytaTor.SqlServer.AttachDatabase.AttachDatabaseScriptGenerator", true);
+      var generator = (IScriptGenerator)Activator.CreateInstance(type, any, null, new object[] { info, null }, null);
+      Assert.Equal(Lines("USE [master]", "GO", "CREATE DATABASE [Shop] ON", @"( FILENAME = N'C:\data\shop.mdf' ),",
+        "FILEGROUP [FileStreamGroup] CONTAINS FILESTREAM DEFAULT", @"( FILENAME = N'C:\data\fs1' ),", @"( FILENAME = N'C:\data\fs2' )",
+        "FOR ATTACH", "GO"), generator.Generate(null));
     }
 
     static string Lines(params string[] lines) => string.Join(Environment.NewLine, lines);
