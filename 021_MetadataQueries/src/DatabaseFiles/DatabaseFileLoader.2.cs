@@ -87,7 +87,7 @@ ORDER BY
             if(maxSize != -1)
                 model.MaxSize = new UnitByte(maxSize * 8, BinaryPrefixes.KibiByte);
 
-            string filegroup = r.GetString(r.GetOrdinal("filegroup_name"));
+            string filegroup = r.IsDBNull(r.GetOrdinal("filegroup_name")) ? null : r.GetString(r.GetOrdinal("filegroup_name"));
             // A log file has no filegroup because of the LEFT JOIN, so no filegroup reference is
             // added for it.
             if (filegroup != null)

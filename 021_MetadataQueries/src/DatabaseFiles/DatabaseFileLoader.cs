@@ -46,7 +46,7 @@ namespace DatabaseFiles
       // A max_size of -1 means unlimited growth, and MaxSize is left unset.
       if (maxSize != -1L)
         model.MaxSize = new UnitByte?(new UnitByte(maxSize * 8L, BinaryPrefixes.Kibi));
-      string filegroupName = reader.GetString(reader.GetOrdinal("filegroup_name"));
+      string filegroupName = reader.IsDBNull(reader.GetOrdinal("filegroup_name")) ? (string) null : reader.GetString(reader.GetOrdinal("filegroup_name"));
       if (filegroupName != null)
         ((DbObjectModel) model).AddReference(this.CreateReferenceByName(filegroupName, DbObjectType.FileGroup, "Filegroup"));
       // Only the file whose id is 1 is marked initial.
