@@ -53,7 +53,7 @@ ORDER BY fc.[name]";
         {
             var model = new SqlFullTextCatalogModel(new ObjectModelName(Context.NameConverter), GetModelContext());
             Read(model, r);
-            model.InPath = r.GetString(r.GetOrdinal("path"));
+            model.InPath = r.IsDBNull(r.GetOrdinal("path")) ? null : r.GetString(r.GetOrdinal("path"));
 
             // This check has to match the query branch above; reading these columns from the
             // legacy result would fail because they do not exist there.

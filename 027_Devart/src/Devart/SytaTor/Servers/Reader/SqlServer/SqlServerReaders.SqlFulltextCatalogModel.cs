@@ -57,7 +57,7 @@ ORDER BY fc.[name]";
       {
         var model = new SqlFullTextCatalogModel(new ObjectModelName(Context.NameConverter), CreateObjectReference());
         Read(model, reader);
-        model.InPath = reader.GetString(reader.GetOrdinal("path"));
+        model.InPath = reader.IsDBNull(reader.GetOrdinal("path")) ? null : reader.GetString(reader.GetOrdinal("path"));
         if (SqlServerMetadataProvider2008)
         {
           model.AccentSensitivity =  reader.GetBoolean(reader.GetOrdinal("accent_sensitivity"));
