@@ -73,7 +73,7 @@ ORDER BY schemas.name, defaults.name";
             string schema = reader.GetString(reader.GetOrdinal("default_schema"));
             model.Name = reader.GetString(reader.GetOrdinal("default_name"));
             SetBoundValue(model, reader.GetString(reader.GetOrdinal("bound_object_expression")));
-            if (this.Is2012OrLater())
+            if (this.Is2012OrLater() && !this.IsAzure())
             {
                 model.IsSystem = DataReaderHelper.GetValueOrDefault<bool>(reader, "is_system", false);
             }
