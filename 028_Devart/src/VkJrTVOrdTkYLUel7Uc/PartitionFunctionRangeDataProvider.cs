@@ -38,7 +38,7 @@ namespace VkJrTVOrdTkYLUel7Uc
 FROM sys.partition_range_values pr WITH (NOLOCK)
 INNER JOIN sys.partition_functions pf WITH (NOLOCK) ON pf.function_id = pr.function_id
 WHERE pf.name = N{0}
-ORDER BY pf.name, pr.parameter_id", Context.NameConverter.ValidateString(partitionFunctionName));
+ORDER BY pf.name, pr.parameter_id, pr.boundary_id", Context.NameConverter.ValidateString(partitionFunctionName));
 			}
 			throw new NotSupportedException();
 		}
