@@ -179,6 +179,22 @@ namespace Tests
       context.ServerInfo = info.Object;
     }
 
+    // The log file has no filegroup (NULL from the left join); the data file's filegroup is its reference.
+    [Fact]
+    public void DatabaseFilesAreReadWithALogFileThatHasNoFilegroup()
+    {
+      ServerReaderContext context = CreateContext();
+      IServerReader files = Create("DatabaseFiles.DatabaseFileLoader");
+      context.AddReader(files);
+      Fetch(files, "is_primary,filegroup_name,file_id,name,physical_name,size,max_size,growth,is_percent_growth",
+        new object[] { true, "PRIMARY", 1, "shop", "shop.mdf", 1024, -1L, 128L, false },
+        new object[] { false, null, 2, "shop_log", "shop_log.ldf", 256, -1L, 10L, true });
+
+      var data = context.Models.OfType<SqlDbFileModel>().Single(f => f.Name == "shop");
+      var log = context.Models.OfType<SqlDbFileModel>().Single(f => f.Name == "shop_log");
+      Assert.Equal(new object[] { "PRIMARY", 0, true }, new object[] { data.References.Single(r => r.Type == DbObjectType.FileGroup).Name, log.References.Count(r => r.Type == DbObjectType.FileGroup), data.IsInitial });
+    }
+
     // A table that is no file table has NULL file table columns, and durability is a tinyint (1: schema only).
     [Fact]
     public void TablesAreListedOnAServerWithMemoryOptimizedTables()
