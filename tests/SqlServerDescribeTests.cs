@@ -87,6 +87,21 @@ namespace Tests
       Assert.Equal(new[] { 6 }, ((DataTypeReference)extended.DataType).Sizes);
     }
 
+    // The extended properties of an object, of its indexes and of its parameters are asked for under its name and its schema.
+    [Fact]
+    public void ExtendedPropertiesAreAskedForUnderTheObjectsNameAndSchema()
+    {
+      ServerReaderContext context = CreateContext("shop");
+      foreach (IServerReader reader in new[] { Create("ObjectExtendedPropertiesDescriber", DbObjectType.Table, "sales", "orders"),
+        Create("IndexExtendedPropertiesDescriber", DbObjectType.Table, "sales", "orders"), Create("ParameterExtendedPropertiesDescriber", "sales", "orders") })
+      {
+        context.AddReader(reader);
+        string query = reader.GetQuery("shop");
+        Assert.Contains("o.name = N'orders'", query);
+        Assert.Contains("SCHEMA_NAME(o.schema_id) = N'sales'", query);
+      }
+    }
+
     // A sequence loaded under its schema with its owner and type; the assembly files' query keeps its SQL Server 2008
     // part only where the server is 2008 or later (or not known).
     [Fact]
