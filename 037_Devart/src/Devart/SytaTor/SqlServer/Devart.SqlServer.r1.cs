@@ -231,9 +231,9 @@ namespace Devart.SytaTor.SqlServer
       else if (result.Name.CompareTo("variant") == 0)
         result.Name = (string)row["DataTypeName"];
 
-      short? numPrecision = (short?)row[SchemaTableColumn.NumericPrecision];
-      int? columnSize = (int?)row[SchemaTableColumn.ColumnSize];
-      short? numScale = (short?)row[SchemaTableColumn.NumericScale];
+      short? numPrecision = row[SchemaTableColumn.NumericPrecision] as short?;
+      int? columnSize = row[SchemaTableColumn.ColumnSize] as int?;
+      short? numScale = row[SchemaTableColumn.NumericScale] as short?;
 
       // -127 in the precision or scale column is treated as absent and stored as 0, the same as a
       // null.
@@ -431,7 +431,7 @@ namespace Devart.SytaTor.SqlServer
       }
       else if (sqlTypeName == "nvarchar" || sqlTypeName == "nchar")
       {
-        if (length < 1 || length > 8000)
+        if (length < 1 || length > 4000)
         {
           if (ServerInformation != null && ServerInformation.IsPropertySupported("SupportsMaxSpecifier"))
             sqlTypeName = "nvarchar(max)";
