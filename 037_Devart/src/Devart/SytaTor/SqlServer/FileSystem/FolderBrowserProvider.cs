@@ -232,7 +232,7 @@ CREATE TABLE #DirectoryTree (
       ,isfile bit);
 
 INSERT #DirectoryTree (subdirectory,depth,isfile)
-EXEC master.{2}.xp_dirtree '{0}',1,1;
+EXEC master.{2}.xp_dirtree N'{0}',1,1;
 
 SELECT * FROM #DirectoryTree
 WHERE isfile = 1 AND ('{1}' = '.*' OR RIGHT(subdirectory,4) = '{1}')
@@ -253,7 +253,9 @@ GO", EscapeLiteral(path), EscapeLiteral(extension), _connection.ServerInformatio
                     {
                         if (_cancelRequested)
                             return null;
-                        files.Add(reader.GetString(1));
+                        // Rows from xp_fixeddrives are drives rather than files, so they are not listed.
+                        if (!string.IsNullOrEmpty(path))
+                            files.Add(reader.GetString(1));
                     }
                 }
                 finally
