@@ -41,8 +41,8 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<MsSqlProfiler, SqlProfiler>();
             builder.Register<MsSqlProfilerControl, SqlProfilerControl>();
             builder.Register<ProfilerHistorySerializer, SqlProfilerHistorySerializer>();
-            ServiceManager.Container.IsRegistered<IFeature>("ObjectEditors");
-            builder.Register<SqlFolderBrowserProvider, IFileSystemBrowserProvider>();
+            if (ServiceManager.Container.IsRegistered<IFeature>("ObjectEditors"))
+                builder.Register<SqlFolderBrowserProvider, IFileSystemBrowserProvider>();
             builder.Register<SqlDmlObjectHelper, IDmlObjectHelper>();
             builder.RegisterSingletone<SqlDatabaseProvider, IDatabaseProvider>();
             builder.RegisterSingletone<SqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
