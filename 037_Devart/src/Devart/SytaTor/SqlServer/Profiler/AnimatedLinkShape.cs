@@ -138,7 +138,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			// Dash entries are multiples of the pen width, so each pair covers (dashWidth +
 			// dashSpace) * penWidth pixels. Pairs are added until that covers the line.
 			var patternLength = dashWidth * penWidth + dashSpace * penWidth;
-			while (patternLength <= lineLength)
+			while (patternLength <= lineLength || pattern.Count < 4)
 			{
 				pattern.Add(dashWidth);
 				pattern.Add(dashSpace);
