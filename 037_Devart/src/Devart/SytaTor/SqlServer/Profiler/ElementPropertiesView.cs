@@ -69,11 +69,12 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			base.ShowInfo(profilerResult, element, headerText);
 
 			// Turns off sorting so the property order is kept. The second column gets an
-			// auto-height memo editor so long values wrap, which assumes at least two columns.
+			// auto-height memo editor so long values wrap, when that column is present.
 			if (dgPropertiesView.Columns.Count > 0)
 			{
 				dgPropertiesView.Columns[0].SortOrder = ColumnSortOrder.None;
-				dgPropertiesView.Columns[1].ColumnEdit = memoEdit;
+				if (dgPropertiesView.Columns.Count > 1)
+					dgPropertiesView.Columns[1].ColumnEdit = memoEdit;
 			}
 
 			this.pageProfilingResults.Text = headerText;
