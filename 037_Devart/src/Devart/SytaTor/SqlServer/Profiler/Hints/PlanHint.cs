@@ -104,9 +104,11 @@ namespace Devart.SytaTor.SqlServer.Profiler.Hints
 				text = $"Documents.Profiler.ProfilerDiagram.Hints.Metadata.{type.Name}Hint.xml";
 				if (assembly.GetManifestResourceInfo(text) != null)
 				{
-					Stream manifestResourceStream = assembly.GetManifestResourceStream(text);
-					XmlSerializer xmlSerializer = new XmlSerializer(typeof(PlanHint));
-					return (PlanHint)xmlSerializer.Deserialize(manifestResourceStream);
+					using (Stream manifestResourceStream = assembly.GetManifestResourceStream(text))
+					{
+						XmlSerializer xmlSerializer = new XmlSerializer(typeof(PlanHint));
+						return (PlanHint)xmlSerializer.Deserialize(manifestResourceStream);
+					}
 				}
 				type = type.BaseType;
 			}
