@@ -202,7 +202,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			this.executionPlanView.Dispose();
 			this.planXmlView.Dispose();
 			this.diagramView.Dispose();
+			this.diagramCompareView.Dispose();
 			this.topOperationsView.Dispose();
+			this.tableIOView.Dispose();
 			base.Dispose(disposing);
 		}
 
