@@ -129,7 +129,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			switch (this.lineWidthState)
 			{
 				case LineWidthTypeState.LineWidthRows:
-					this.commentModel.Text = rowCount.ToString("N0");
+					this.commentModel.Text = rowCount.ToString("N0", CultureInfo.InvariantCulture);
 					break;
 				case LineWidthTypeState.LineWidthDataSize:
 					RelOperationViewModel relOperation = this.holderModel.BaseModel as RelOperationViewModel;
