@@ -73,7 +73,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		public void LayoutLinkComment()
 		{
-			if (this.OperationInModel == null)
+			if (this.OperationInModel == null || this.shape == null)
 			{
 				return;
 			}
@@ -202,8 +202,10 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			
 			ProfilerSkin skin = ((ServiceProviderBase)base.ControllerService.Diagram.ViewService).GetService<ProfilerSkin>();
 
-			// The pen is rebuilt only when its colour or width no longer matches the skin.
-			if (shape.Pen.Color != skin.LinkColor || shape.Pen.Width != penWidth)
+			bool dotted = !this.LinkModel.RealTime && (!IsParallel || (LiveCanceled && (ProgressValue == null || ProgressValue < 1)));
+
+			// The pen is rebuilt only when its colour, width or dash style no longer matches.
+			if (shape.Pen.Color != skin.LinkColor || shape.Pen.Width != penWidth || (shape.Pen.DashStyle == DashStyle.Dot) != dotted)
 			{
 				if (this.LinkModel.RealTime)
 				{
