@@ -266,7 +266,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 								count++;
 							}
 
-							if (ViewModelBuider.IsRegistered(value.GetType()))
+							if (value != null && ViewModelBuider.IsRegistered(value.GetType()))
 								count++;
 						}
 
