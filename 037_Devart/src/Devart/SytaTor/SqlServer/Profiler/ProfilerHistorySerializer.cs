@@ -115,7 +115,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
                 }
 			}
 
-			if (plan != currentPlan)
+			if (plan != null && plan != currentPlan)
 			{
                 writer.WriteAttributeString("Actual", plan.Actual.ToString());
                 writer.WriteAttributeString("SqlQuery", plan.SqlQuery);
