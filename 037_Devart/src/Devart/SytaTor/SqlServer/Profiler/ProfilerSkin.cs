@@ -69,8 +69,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		#region Private methods
 
 		/// <summary>
-		/// Pens are cached by width and never disposed or rebuilt, so a pen made before a LinkColor
-		/// change keeps the old colour.
+		/// Pens are cached by width and rebuilt after UpdateFromVisualService changes LinkColor.
 		/// </summary>
 		public Pen GetLinkPen(int width)
 		{
@@ -94,6 +93,11 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			ModelForeColor = visualService.GetColor(SkinColors.Window_Text);
 			// Alpha 180 of 255 makes links slightly see-through over the background.
 			LinkColor = Color.FromArgb(180, visualService.GetColor(SkinColors.Label));
+			foreach (Pen cached in penCache.Values)
+			{
+				cached.Dispose();
+			}
+			penCache.Clear();
 		}
 
 		#endregion
