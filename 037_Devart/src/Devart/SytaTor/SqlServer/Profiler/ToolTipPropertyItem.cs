@@ -35,6 +35,23 @@ namespace Devart.SytaTor.SqlServer.Profiler
         private FontCache fontCache;
         private Size textSize;
 
+        private static readonly System.Collections.Generic.Dictionary<string, Font> boldFonts = new System.Collections.Generic.Dictionary<string, Font>();
+
+        private static Font GetBoldFont(Font font)
+        {
+            string key = string.Format("{0}|{1}|{2}|{3}|{4}", font.Name, font.Size, font.Style, font.Unit, font.GdiCharSet);
+            lock (boldFonts)
+            {
+                Font bold;
+                if (!boldFonts.TryGetValue(key, out bold))
+                {
+                    bold = new Font(font, FontStyle.Bold);
+                    boldFonts.Add(key, bold);
+                }
+                return bold;
+            }
+        }
+
         protected override Size CalcTextSize()
         {
             // Computed only once, and the cached size is returned on later calls.
@@ -48,7 +65,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
             Font font = base.PaintAppearance.GetFont();
             if (FontForName == null)
             {
-                FontForName = new Font(font, FontStyle.Bold);
+                FontForName = GetBoldFont(font);
                 fontCache = new FontCache(gr, font);
             }
             Size calc = new Size(textWidth, 0);
