@@ -35,7 +35,7 @@ namespace Devart.SytaTor.SqlServer
             {
                 lock (SyncRoot)
                 {
-                    return backupSet != null || backupFiles != null && backupSetId != Guid.Empty ? backupSet.DatabaseName : string.Empty;
+                    return backupSet != null ? backupSet.DatabaseName : string.Empty;
                 }
             }
         }
@@ -235,6 +235,7 @@ namespace Devart.SytaTor.SqlServer
 
             this.backupFiles = backupFiles;
             this.backupSetId = backupSetId;
+            this.backupSet = null;
 
             _backupName = databaseName;
 
