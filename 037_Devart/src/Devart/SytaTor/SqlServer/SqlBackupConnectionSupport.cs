@@ -124,6 +124,9 @@ namespace Devart.SytaTor.SqlServer
 			if ((this.backupSet != null) && this.backupSet.IsEncrypted)
 				throw new MessageException(string.Format(MsSqlSR.BackupSetIsEncrypted, this.backupSet.Name));
 
+			if (this.backupSet == null)
+				throw new MessageException(MsSqlSR.BackupSetNotPresent);
+
 			if (this.backupSet.BackupType != BackupType.Full &&
 				this.backupSet.BackupType != BackupType.Diff)
 				throw new MessageException(string.Format(MsSqlSR.UnsupportedBackupSetType, this.backupSet.Name));
@@ -233,6 +236,7 @@ namespace Devart.SytaTor.SqlServer
 			this.backupFiles = backupFiles;
 			this.backupSetId = backupSetId;
 			this.backupName = backupName;
+			this.backupSet = null;
 			// This class never reads this value; it only marks the connection as configured.
 			this.ConnectionString = "dummyConnectionString";
 
