@@ -23,10 +23,12 @@ namespace Devart.SytaTor.SqlServer
 			if (ServiceManager.AsyncOperations.Target.InvokeRequired)
 			{
 				res = (DialogResult)ServiceManager.AsyncOperations.Target.Invoke(new changePrompt(passwordDialog.ShowDialog), null);
+				ServiceManager.AsyncOperations.Target.Invoke(new MethodInvoker(passwordDialog.Dispose), null);
 			}
 			else
 			{
 				res = passwordDialog.ShowDialog();
+				passwordDialog.Dispose();
 			}
 			// True only when the user confirmed with OK; cancelling or closing returns false.
 			return (res == DialogResult.OK);
