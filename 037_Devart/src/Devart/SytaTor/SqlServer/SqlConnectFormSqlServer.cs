@@ -125,6 +125,7 @@ namespace Devart.SytaTor.SqlServer
 			if (authenticationControl.Authentication == SqlAuthenticationMethod.NotSpecified)
 			{
 				stringBuilder.Remove("Authentication");
+				stringBuilder.Remove("Password");
 				stringBuilder.IntegratedSecurity = true;
 			}
 			else
@@ -515,7 +516,8 @@ namespace Devart.SytaTor.SqlServer
 				base.UserCaption = MsSqlSR.SqlDataConnectionEditor_lbUser_WinAuthText;
 				// The typed login is stashed before the box is overwritten with the Windows name.
 				// Switching back to a password method restores it at the else branch.
-				standardAuthUser = cbUser.Text;
+				if (cbUser.Text != WinAuthUser)
+					standardAuthUser = cbUser.Text;
 				cbUser.Text = WinAuthUser;
 				base.Password = string.Empty;
 			}
