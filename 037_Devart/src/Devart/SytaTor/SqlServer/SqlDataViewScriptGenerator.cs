@@ -42,7 +42,7 @@ namespace Devart.SytaTor.SqlServer
 			object databaseName = schemaColumns[0]["BaseCatalogName"];
 			if (!MiscUtils.IsNull(databaseName))
 			{
-				builder.Append(String.Format("USE {0}" + Environment.NewLine, databaseName));
+				builder.Append(String.Format("USE {0}" + Environment.NewLine, nameConverter.Validate(databaseName.ToString(), ValidateOptions.EnableSystemKeyword | ValidateOptions.EnableSpaces)));
 			}
 			// Fixes the date order to year-month-day so date literals read the same whatever the
 			// session language.
@@ -57,7 +57,7 @@ namespace Devart.SytaTor.SqlServer
 			object databaseName = schemaColumns[0]["BaseCatalogName"];
 			if (!MiscUtils.IsNull(databaseName))
 			{
-				builder.Append(String.Format("USE {0}" + Environment.NewLine, databaseName));
+				builder.Append(String.Format("USE {0}" + Environment.NewLine, nameConverter.Validate(databaseName.ToString(), ValidateOptions.EnableSystemKeyword | ValidateOptions.EnableSpaces)));
 			}
 			return builder.Append("SET DATEFORMAT ymd" + Environment.NewLine);
 		}
