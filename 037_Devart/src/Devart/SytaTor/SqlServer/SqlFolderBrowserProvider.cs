@@ -160,11 +160,11 @@ WHERE
         var reader = QueryHelper.ExecuteReader(command, command.CommandText, connection.ServerInformation);
         if (reader.IsClosed)
           return null;
-        // Only a null path throws on an empty drive list; an empty string returns an empty list.
-        if (nodePath == null && !((DbDataReader)reader).HasRows)
-          throw new DriveNotFoundException(string.Format(MsSqlSR.SqlFolderBrowserProvider_DriveNotFoundError, Directory));
         try
         {
+          // Only a null path throws on an empty drive list; an empty string returns an empty list.
+          if (nodePath == null && !((DbDataReader)reader).HasRows)
+            throw new DriveNotFoundException(string.Format(MsSqlSR.SqlFolderBrowserProvider_DriveNotFoundError, Directory));
           while (reader.Read())
           {
             if (cancel)
@@ -212,7 +212,7 @@ CREATE TABLE #DirectoryTree (
       ,isfile bit);
 
 INSERT #DirectoryTree (subdirectory,depth,isfile)
-EXEC master.{2}.xp_dirtree '{0}',1,1;
+EXEC master.{2}.xp_dirtree N'{0}',1,1;
 
 SELECT * FROM #DirectoryTree
 WHERE isfile = 1 AND ('{1}' = '.*' OR RIGHT(subdirectory,4) = '{1}')
