@@ -237,11 +237,13 @@ namespace Devart.SytaTor.SqlServer
                 // The connection is held only for this one query and is always unlocked in the
                 // finally block.
                 connection = connectionSupport.LockIDbConnection(null);
-                System.Data.IDbCommand command = (System.Data.IDbCommand)connectionSupport.CreateCommand(string.Empty);
-                command.Connection = connection;
-                command.CommandText = "SELECT SERVERPROPERTY('MachineName')";
+                using (System.Data.IDbCommand command = (System.Data.IDbCommand)connectionSupport.CreateCommand(string.Empty))
+                {
+                    command.Connection = connection;
+                    command.CommandText = "SELECT SERVERPROPERTY('MachineName')";
 
-                result = command.ExecuteScalar() as string;
+                    result = command.ExecuteScalar() as string;
+                }
             }
             finally
             {
