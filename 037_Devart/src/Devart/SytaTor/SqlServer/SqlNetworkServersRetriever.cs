@@ -45,6 +45,8 @@ namespace Devart.SytaTor.SqlServer
 		protected override void DoWork()
 		{
             isLoading = true;
+            try
+            {
 			// Removed groups are announced before the refresh, so listeners drop stale entries
 			// before new ones arrive.
 			RemoveServersGroup("Network");
@@ -62,9 +64,13 @@ namespace Devart.SytaTor.SqlServer
 			// imported group.
 			UpdateNetworkServers();
 			OnServersCollectionLoaded();
-            // The loading flag is cleared only when DoWork runs to the end; an exception leaves it
-            // set.
+            }
+            finally
+            {
+            // The loading flag is cleared when DoWork ends, whether or not an exception is
+            // thrown.
             isLoading = false;
+            }
 		}
 
         private void RemoveServersGroup(string groupName)
