@@ -62,11 +62,13 @@ namespace Devart.SytaTor.SqlServer
             // one second, so a flood of messages does not block the interface.
             if (infoMessagesMarshalled >= 10)
             {
-                var idleWaiter = new ManualResetEvent(false);
-                EventHandler idleHandler = (s, args) => idleWaiter.Set();
-                Application.Idle += idleHandler;
-                idleWaiter.WaitOne(1000);
-                Application.Idle -= idleHandler;
+                using (var idleWaiter = new ManualResetEvent(false))
+                {
+                    EventHandler idleHandler = (s, args) => idleWaiter.Set();
+                    Target.Invoke(new MethodInvoker(() => Application.Idle += idleHandler), new object[0]);
+                    idleWaiter.WaitOne(1000);
+                    Target.Invoke(new MethodInvoker(() => Application.Idle -= idleHandler), new object[0]);
+                }
 
                 infoMessagesMarshalled = 0;
             }
