@@ -120,6 +120,7 @@ namespace Devart.SytaTor.SqlServer
 			if (propertyName == "ServerVersion")
 			{
 				serverVersion = (string)value;
+				serverVersionNumber = 0;
 				return;
 			}
 			throw new NotImplementedException();
