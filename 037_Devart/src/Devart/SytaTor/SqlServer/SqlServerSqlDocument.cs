@@ -390,6 +390,7 @@ namespace Devart.SytaTor.SqlServer
             // A loaded plan is view-only and starts unmodified, so closing it does not ask to
             // save.
             ReadOnly = true;
+            CreateViewControl(Views["Profiler"]);
             MsSqlProfilerControl control = (MsSqlProfilerControl)Views["Profiler"].Control;
             control.ShowLiveHistoryItem(profiler.ProfilerResult);
             control.Modified = false;
