@@ -34,6 +34,7 @@ namespace Devart.SytaTor.SqlServer
 
         protected override IAsyncOperation CreateDataSourceProvider(IDatabase database, Dictionary<string, int> listContentTypes, bool forceLoadObjects, Predicate<IDbObject> dataSourceFilter)
         {
+            dbObjects = null;
             // Only a list of exactly Table and View switches to the combined provider; other mixes
             // use the base provider.
             if (listContentTypes.ContainsKey("Table") && listContentTypes.ContainsKey("View") && listContentTypes.Count == 2)
@@ -173,7 +174,10 @@ namespace Devart.SytaTor.SqlServer
             // This does nothing until the background load has delivered objects.
             if (dataSource == null || dbObjects == null)
                 return;
-            foreach (TablesAndViewsDestinationViewModel table in (dataSource as OrderedSet<TablesAndViewsDestinationViewModel>))
+            OrderedSet<TablesAndViewsDestinationViewModel> tablesList = dataSource as OrderedSet<TablesAndViewsDestinationViewModel>;
+            if (tablesList == null)
+                return;
+            foreach (TablesAndViewsDestinationViewModel table in tablesList)
             {
                 if (dbObjects.ContainsKey(table.Name))
                 {
