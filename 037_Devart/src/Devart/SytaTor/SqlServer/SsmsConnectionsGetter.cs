@@ -66,6 +66,7 @@ namespace Devart.SytaTor.SqlServer
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(binaryPath));
             // Dependencies of the loaded settings assembly must be resolvable from its install
             // folder before deserialization asks for them.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CheckLoaded);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CheckLoaded);
             // The binder maps settings types to the assembly at this exact path instead of
             // whatever copy the default loader would pick.
@@ -95,7 +96,8 @@ namespace Devart.SytaTor.SqlServer
             foreach (var asembl in AppDomain.CurrentDomain.GetAssemblies())
                 if (asembl.FullName.Equals(args.Name))
                     return asembl;
-            return Assembly.LoadFile(Path.Combine(targetDllPath, args.Name.Split(',')[0] + ".dll"));
+            string candidatePath = Path.Combine(targetDllPath, args.Name.Split(',')[0] + ".dll");
+            return File.Exists(candidatePath) ? Assembly.LoadFile(candidatePath) : null;
         }
 
 
