@@ -53,7 +53,7 @@ namespace Devart.SytaTor.SqlServer
                                                     WHERE p.index_id IN (0, 1)
                                                     GROUP BY p.[object_id]
                                                     ) t ON t.[object_id] = o.[object_id]
-                                                    WHERE o.[type] = 'V' OR o.[type] = 'U' AND 
+                                                    WHERE (o.[type] = 'V' OR o.[type] = 'U') AND 
                                                     (CAST(CASE WHEN o.is_ms_shipped = 1 THEN 1
                                                      WHEN (SELECT major_id FROM sys.extended_properties 
                                                      WHERE major_id = o.object_id AND minor_id = 0 AND class = 1 AND name = 'microsoft_database_tools_support') IS NOT NULL THEN 1
@@ -151,7 +151,8 @@ namespace Devart.SytaTor.SqlServer
                         scriptTemplate = String.Format(sqlScriptTemplate2005, database.SchemaType == Devart.SytaTor.SchemaType.MSSQL2005 ? "USE " + dbName : string.Empty);
                     }
 
-                    IDataReader reader = QueryHelper.ExecuteReader(command, scriptTemplate, database.ConnectionSupport.ServerInformation);
+                    using (IDataReader reader = QueryHelper.ExecuteReader(command, scriptTemplate, database.ConnectionSupport.ServerInformation))
+                    {
                     while (reader.Read())
                     {
                         object objectId = reader.GetValue(0);
@@ -170,9 +171,6 @@ namespace Devart.SytaTor.SqlServer
                         if (row != DBNull.Value)
                             rows = ((long)row);
 
-                        if (tableName.IndexOf("double") > 0)
-                            rows = rows + 1;
-
                         tableName = nameConverter.Validate(tableName, Devart.SytaTor.ValidateOptions.ValidateBrackets | Devart.SytaTor.ValidateOptions.EncloseFullyNamesOnly);
                         schemaName = nameConverter.Validate(schemaName, Devart.SytaTor.ValidateOptions.ValidateBrackets | Devart.SytaTor.ValidateOptions.EncloseFullyNamesOnly);
 
@@ -188,6 +186,7 @@ namespace Devart.SytaTor.SqlServer
                         dataSource.Add(new TablesAndViewsDestinationViewModel(name, key, rows, objectIconIndex, null));
                     }
                     reader.Close();
+                    }
                 }
                 finally
                 {
@@ -213,8 +212,9 @@ namespace Devart.SytaTor.SqlServer
         {
             base.DoCancel();
             // Only a command that is still executing is cancelled.
-            if (command != null && command.IsExecuting)
-                command.Cancel();
+            IDbCommandExtension current = command;
+            if (current != null && current.IsExecuting)
+                current.Cancel();
         }
 
         protected override void OnDone(Shell.AsyncOperationEventArgs e)
