@@ -293,6 +293,8 @@ namespace Devart.SytaTor.SqlServer.TransferControl
 			do
 			{
 				if (xmlReader.Name == rootTagName && (xmlReader.NodeType == XmlNodeType.EndElement || xmlReader.IsEmptyElement)) break;
+				else if (xmlReader.Name == "Files" && xmlReader.IsEmptyElement)
+					result = new DatabaseFilesInfo(Name, Owner);
 				else
 					if (xmlReader.NodeType != XmlNodeType.EndElement && !xmlReader.IsEmptyElement)
 					{
