@@ -283,6 +283,7 @@ namespace Devart.SytaTor.SqlServer.UI
                     path = Path.Combine(form.SelectedPath, path);
                 textEditor.EditValue = path;
             }
+            form.Dispose();
         }
 
         private void _edFilePath_ButtonClick(object sender, ButtonPressedEventArgs e)
@@ -304,6 +305,7 @@ namespace Devart.SytaTor.SqlServer.UI
             {
                 edFilePath.EditValue = form.SelectedPath;
             }
+            form.Dispose();
         }
         #endregion Events
 
