@@ -154,8 +154,6 @@ ELSE 0 END AS bit) = 0)";
                         long? rows = null;
                         if (rowsValue != DBNull.Value)
                             rows = (long)rowsValue;
-                        if (name.IndexOf("double") > 0)
-                            rows = rows + 1;
 
                         // Names are quoted before being combined, so key holds schema.name and
                         // fullName holds database.schema.name in converted form.
@@ -201,8 +199,9 @@ ELSE 0 END AS bit) = 0)";
         protected override void DoCancel()
         {
             base.DoCancel();
-            if (_command != null && _command.IsExecuting)
-                _command.Cancel();
+            IDbCommandExtension command = _command;
+            if (command != null && command.IsExecuting)
+                command.Cancel();
         }
 
         protected override void OnDone(AsyncOperationEventArgs e)
