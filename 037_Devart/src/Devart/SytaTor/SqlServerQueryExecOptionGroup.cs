@@ -444,6 +444,7 @@ namespace Devart.SytaTor
                 ConcatNullYeldsNull = ConcatNullYeldsNull,
                 CursorCloseOnCommit = CursorCloseOnCommit,
                 DeadlockPriority = DeadlockPriority,
+                FmtOnly = FmtOnly,
                 ImplicitTransactions = ImplicitTransactions,
                 LockTimeout = LockTimeout,
                 NoCount = NoCount,
