@@ -128,7 +128,7 @@ namespace Devart.SytaTor.Wizards
       this.edMediaSetDescription.Location = new System.Drawing.Point(245, 81);
       this.edMediaSetDescription.Name = "edComment";
       this.edMediaSetDescription.Size = new System.Drawing.Size(218, 21);
-      this.edMediaSetName.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+      this.edMediaSetDescription.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
                   | System.Windows.Forms.AnchorStyles.Right)));
       this.edMediaSetDescription.TabIndex = 6;
       this.edMediaSetDescription.Text = "";
