@@ -41,7 +41,7 @@ AND (c.expiry_date > GetDate())
 ORDER BY name, objectType";
 		readonly DateTime now = DateTime.Now, currentDay;
 		SqlBackupWizard owner;
-		Dictionary<string, string> encryptionKeysMap;
+		List<KeyValuePair<string, string>> encryptionKeysMap;
 
 		public SqlBackupOptionsPage(IWizard wizard)
 			: base(wizard)
@@ -119,9 +119,9 @@ ORDER BY name, objectType";
 			base.LoadStateInternal(reload);
 		}
 
-		private Dictionary<string, string> GetEncryptionKeys()
+		private List<KeyValuePair<string, string>> GetEncryptionKeys()
 		{
-			Dictionary<string, string> result = new Dictionary<string, string>();
+			List<KeyValuePair<string, string>> result = new List<KeyValuePair<string, string>>();
 			try
 			{
 				QueryHelper.ExecuteReader(owner.BackupSettings.ConnectionSupport, queryValidEncryptionKeys, delegate(IDataReader reader)
@@ -132,10 +132,9 @@ ORDER BY name, objectType";
 							String	name = reader.GetString(reader.GetOrdinal("name"));
 							String	objectType = reader.GetString(reader.GetOrdinal("objectType"));
 							
-							// Dictionary.Add throws on a duplicate name, so a certificate and an
-							// asymmetric key sharing one name would fail here instead of being
-							// listed twice.
-							result.Add(name, objectType);
+							// A certificate and an asymmetric key sharing one name are both
+							// listed.
+							result.Add(new KeyValuePair<string, string>(name, objectType));
 						}
 				});
 
