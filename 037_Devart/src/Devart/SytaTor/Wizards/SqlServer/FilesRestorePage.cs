@@ -351,6 +351,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
 				}
 				((ButtonEdit)sender).EditValue = file;
 			}
+			folderDialog.Dispose();
 		}
 
 		#endregion
@@ -375,6 +376,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
 
 			if (folderDialog.ShowDialog() == DialogResult.OK)
 				editor.EditValue = folderDialog.SelectedPath;
+			folderDialog.Dispose();
 		}
 
 		#region State management
