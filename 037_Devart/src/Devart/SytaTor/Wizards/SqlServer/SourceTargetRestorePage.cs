@@ -824,7 +824,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
         {
             // Each comma starts a new path, and whitespace around each path is trimmed, so paths
             // that contain commas cannot be entered here.
-            backupFiles = tbFiles.Text.Split(',').Select(i => i.Trim()).ToArray();
+            backupFiles = string.IsNullOrWhiteSpace(tbFiles.Text) ? null : tbFiles.Text.Split(',').Select(i => i.Trim()).ToArray();
                     
             GetBackupsFromFiles();
         }
@@ -867,15 +867,17 @@ namespace Devart.SytaTor.Wizards.SqlServer
             SqlFolderBrowserProvider provider = new SqlFolderBrowserProvider(connectionSupport);
 
             string initialDir = SqlFolderBrowserProvider.GetBackupDirectory(connectionSupport);
-            FolderBrowserForm form = new FolderBrowserForm(provider, initialDir);
-            form.MaximizeBox = true;
-            form.TrackSelectedPath = true;
-            form.ShowFiles = true;
-            form.Filter = MsSqlSR.SqlBackupDatabaseFolderBrowserFilter;
-            form.Text = string.Format(MsSqlSR.RestoreSourceTargetPage_BrowseFiles_Caption, connectionSupport.DataConnection.Text);
-            form.HeaderText = MsSqlSR.RestoreSourceTargetPage_BrowseFiles_Header;
-            if (form.ShowDialog() == DialogResult.OK)
-                SetBackupFiles(form.SelectedFiles);
+            using (FolderBrowserForm form = new FolderBrowserForm(provider, initialDir))
+            {
+                form.MaximizeBox = true;
+                form.TrackSelectedPath = true;
+                form.ShowFiles = true;
+                form.Filter = MsSqlSR.SqlBackupDatabaseFolderBrowserFilter;
+                form.Text = string.Format(MsSqlSR.RestoreSourceTargetPage_BrowseFiles_Caption, connectionSupport.DataConnection.Text);
+                form.HeaderText = MsSqlSR.RestoreSourceTargetPage_BrowseFiles_Header;
+                if (form.ShowDialog() == DialogResult.OK)
+                    SetBackupFiles(form.SelectedFiles);
+            }
         }
         #endregion TextEdit events
 
