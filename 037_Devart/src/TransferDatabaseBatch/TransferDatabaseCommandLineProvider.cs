@@ -109,6 +109,8 @@ namespace TransferDatabaseBatch
 
     private void OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+      if (e.Error != null)
+        Console.Error.WriteLine(e.Error.Message);
       worker.DoWork -= OnDoWork;
       worker.RunWorkerCompleted -= OnRunWorkerCompleted;
       worker.Dispose();
