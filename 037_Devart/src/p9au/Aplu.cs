@@ -135,6 +135,8 @@ namespace p9au
                     {
                         reader.Close();
                     }
+
+                    command.Dispose();
                 }
             }
             finally
