@@ -34,6 +34,7 @@ namespace p9au
         /// returns early while any of them is busy.
         /// </summary>
         private BackgroundWorker _fileLocationWorker;
+        private List<DatabaseFileInfo> _pendingFileLocationCheck;
 
         /// <summary>
         /// Initializes a new instance of the AttachDatabasePresenter class.
@@ -113,6 +114,7 @@ namespace p9au
                 // A file chosen in the server-side browser is marked as existing straight away,
                 // without the background check.
                 info.Status = FileStatus.Exists;
+                SetFileStatusMessage(info);
                 OnModified(true);
             }
         }
@@ -141,7 +143,17 @@ namespace p9au
         public void CheckFileLocation(List<DatabaseFileInfo> infoList)
         {
             // Starts the wait indicator, which OnCheckFileLocationCompleted ends. RunWorkerAsync
-            // throws if the worker is already busy, and no busy check is made here.
+            // throws if the worker is already busy, so a request made while a check runs waits and
+            // is started when that check completes.
+            if (_fileLocationWorker.IsBusy)
+            {
+                if (_pendingFileLocationCheck == null)
+                    _pendingFileLocationCheck = new List<DatabaseFileInfo>();
+                if (infoList != null)
+                    _pendingFileLocationCheck.AddRange(infoList);
+                return;
+            }
+
             WaitControlExtension.BeginWaiting(_view);
             _fileLocationWorker.RunWorkerAsync(infoList);
 
@@ -524,6 +536,10 @@ namespace p9au
             // Modified is raised even after an error, so the host re-evaluates whether execution
             // is possible.
             OnModified(true);
+            List<DatabaseFileInfo> pending = _pendingFileLocationCheck;
+            _pendingFileLocationCheck = null;
+            if (pending != null)
+                CheckFileLocation(pending);
         }
     }
 }
