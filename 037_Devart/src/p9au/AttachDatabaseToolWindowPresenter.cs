@@ -258,7 +258,7 @@ namespace p9au {
         databaseInfo.ErrorMessage = string.Format(MsSqlSR.DatabaseTransferError_InvalidTargetSystemDatabaseName, databaseInfo.AttachAs);
       } else if (nameExists && !itemInfo.Override) {
         databaseInfo.Status = OperationStatus.Error;
-        databaseInfo.ErrorMessage = string.Format(MsSqlSR.DatabaseTransferError_InvalidTargetDatabaseName, itemInfo.AttachAs);
+        databaseInfo.ErrorMessage = string.Format(MsSqlSR.DatabaseTransferError_InvalidTargetDatabaseName, databaseInfo.AttachAs);
       } else {
         databaseInfo.Status = OperationStatus.Success;
         databaseInfo.ErrorMessage = null;
@@ -267,20 +267,23 @@ namespace p9au {
 
     private void CheckDatabaseDoWork(object sender, DoWorkEventArgs e) {
       AttachDatabaseInfo databaseInfo = (AttachDatabaseInfo) e.Argument;
-      // Matched by reference, so the argument must be the same instance as an item's
+      // Matched by target database name, because the view items wrap each item's
       // TargetDatabaseInfo; First throws when none matches.
-      DatabaseTransferItem itemInfo = Context.Databases.Where(o => databaseInfo == o.TargetDatabaseInfo).First();
+      DatabaseTransferItem itemInfo = Context.Databases.Where(o => o.TargetDatabaseInfo != null && databaseInfo.Name == o.TargetDatabaseInfo.Name).First();
       itemInfo.TargetExists = DatabaseInfoProvider.AlreadyExists(databaseInfo.AttachAs, Context.TargetConnection);
       e.Result = itemInfo;
     }
     
     private void CheckDatabaseCompleted(object sender, RunWorkerCompletedEventArgs e) {
+      view.EndWaiting();
+      if (databaseWorker == null) {
+        return;
+      }
       databaseWorker.DoWork -= CheckDatabaseDoWork;
       databaseWorker.RunWorkerCompleted -= CheckDatabaseCompleted;
-      view.EndWaiting();
       if (e.Error == null) {
         DatabaseTransferItem itemInfo = (DatabaseTransferItem) e.Result;
-        AttachDatabaseInfo databaseInfo = view.Databases.Where(o => o == itemInfo.TargetDatabaseInfo).First();
+        AttachDatabaseInfo databaseInfo = view.Databases.Where(o => o.Name == itemInfo.TargetDatabaseInfo.Name).First();
         UpdateDatabaseStatus(databaseInfo, itemInfo);
       } else {
         checkedDatabase.Status = OperationStatus.Error;
@@ -330,9 +333,10 @@ namespace p9au {
     }
     
     private void CheckFilesCompleted(object sender, RunWorkerCompletedEventArgs e) {
-      databaseWorker.DoWork -= CheckFilesDoWork;
-      databaseWorker.RunWorkerCompleted -= CheckFilesCompleted;
       view.EndWaiting();
+      if (databaseWorker == null) {
+        return;
+      }
       foreach (DatabaseFileInfo file in checkedFiles) {
         if (e.Error == null) {
           UpdateFileStatus(file, null);
