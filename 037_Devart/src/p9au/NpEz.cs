@@ -158,6 +158,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseEncryption
             if (cheRegenerate.Visible)
             {
                 // The algorithm label and combo are enabled only while Regenerate is checked.
+                lblEncryptionAlgorithm.DataBindings.Clear();
                 lblEncryptionAlgorithm.DataBindings.Add("Enabled", cheRegenerate, "Checked");
                 cbeEncryptionAlgorithms.DataBindings.Add("Enabled", cheRegenerate, "Checked");
 
