@@ -8,6 +8,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.IO;
 using Devart.Shell;
@@ -810,6 +811,7 @@ namespace p9au
       {
         SetFiles(folderBrowserForm.SelectedFiles);
       }
+      folderBrowserForm.Dispose();
     }
 
     private void OnShownEditor(object sender, EventArgs e)
@@ -958,10 +960,10 @@ namespace p9au
     private void UpdateTargetFileName(EpiD srcFile, string oldName, string newName)
     {
       string fileName = Path.GetFileName(srcFile.wpie);
-      // Every occurrence of the source database name in the file name is replaced by the target
-      // name. For example, source "A" and target "B" turn "A_log.ldf" into "B_log.ldf", and
-      // "DATA_A.mdf" into "DBTB_B.mdf", because "A" is matched inside "DATA" as well.
-      string value = fileName.Replace(oldName, newName);
+      // The source database name is replaced by the target name where it does not continue a
+      // word. For example, source "A" and target "B" turn "A_log.ldf" into "B_log.ldf", and
+      // "DATA_A.mdf" into "DATA_B.mdf".
+      string value = Regex.Replace(fileName, @"(?<![\p{L}\p{N}])" + Regex.Escape(oldName), m => newName);
       string dirPath = xpx3(srcFile.IpiS);
       srcFile.Lpi4 = Path.Combine(dirPath, value);
     }
@@ -1465,7 +1467,7 @@ namespace p9au
       /// <summary>
       /// Walks rows from first to last: a row is cleared when it is the current set or
       /// RpiN.SpiX(current, row) holds, and it then becomes the new current set, so every later
-      /// link is unchecked. Every other row is added to Selected, whatever its Restore value was.
+      /// link is unchecked. Every other row that is checked is added to Selected.
       /// </summary>
       internal bool Deselect(DataRow row, ypiE currentBackupSet)
       {
@@ -1474,7 +1476,7 @@ namespace p9au
           row["Restore"] = false;
           BackupSet = currentBackupSet;
         }
-        else
+        else if ((bool)row["Restore"])
         {
           Selected.Add(currentBackupSet);
         }
