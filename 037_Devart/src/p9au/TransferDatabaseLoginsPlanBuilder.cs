@@ -119,18 +119,18 @@ namespace p9au
 			}
 			// Result is the argument object itself, carrying Index back so the owner can update
 			// the right row.
-			CheckLoginArgument argument = (CheckLoginArgument)e.Result;
-			this.owner.kpJA(argument.Index, argument.Result);
 			Devart.Shell.Controls.WaitControlExtension.EndWaiting(this.owner);
 			this.owner.GpJF(true);
+			CheckLoginArgument argument = (CheckLoginArgument)e.Result;
+			this.owner.kpJA(argument.Index, argument.Result);
 		}
 
 		private void OnCheckLoginDoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
 			CheckLoginArgument argument = e.Argument as CheckLoginArgument;
-			// Quotes are doubled before the name goes inside the N-less string literal; the lookup
+			// Quotes are doubled before the name goes inside the N-prefixed string literal; the lookup
 			// is by exact name on the target connection.
-			string text = string.Format("SELECT\r\nlog.name,\r\nlog.sid,\r\nCAST(CASE WHEN log.principal_id < 256 THEN 1\r\n     ELSE 0\r\n     END AS bit) AS isSystemObject\r\nFROM\r\n  sys.server_principals as log WITH (NOLOCK)\r\nWHERE\r\n  name = '{0}'", EscapeStringLiteral(argument.LoginName));
+			string text = string.Format("SELECT\r\nlog.name,\r\nlog.sid,\r\nCAST(CASE WHEN log.principal_id < 256 THEN 1\r\n     ELSE 0\r\n     END AS bit) AS isSystemObject\r\nFROM\r\n  sys.server_principals as log WITH (NOLOCK)\r\nWHERE\r\n  name = N'{0}'", EscapeStringLiteral(argument.LoginName));
 			QueryHelper.ExecuteReader(argument.Connection, text, new ReaderReadDelegate(reader =>
 			{
 				if (reader.Read())
