@@ -52,7 +52,7 @@ namespace p9au
                     return Upnf.DISK;
                 case 5:
                     return Upnf.TAPE;
-                case 6:
+                case 7:
                     return Upnf.VIRTUAL;
                 case 102:
                 case 105:
