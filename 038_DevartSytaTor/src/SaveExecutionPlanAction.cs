@@ -109,8 +109,9 @@ namespace Devart.SytaTor
 				//save document
 				fullDocument.Save(fileName);
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				Devart.Shell.ServiceManager.Messages.ShowError(_profilerControl, ex);
 				return false;
 			}
 
