@@ -58,9 +58,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
             else if (String.IsNullOrEmpty(objectType.Index))
             {
                 if (String.IsNullOrEmpty(objectType.Alias))
-                    result = new ObjectTypeCommentModel[] { new ObjectTypeCommentModel(holder, offset, null, objectType.Table, null) };
+                    result = new ObjectTypeCommentModel[] { new ObjectTypeCommentModel(holder, offset, String.IsNullOrEmpty(objectType.Schema) ? null : objectType.Schema, objectType.Table, null) };
                 else
-                    result = new ObjectTypeCommentModel[] { new ObjectTypeCommentModel(holder, offset, null, objectType.Table, objectType.Alias) };
+                    result = new ObjectTypeCommentModel[] { new ObjectTypeCommentModel(holder, offset, String.IsNullOrEmpty(objectType.Schema) ? null : objectType.Schema, objectType.Table, objectType.Alias) };
             }
             else
             {
