@@ -461,6 +461,7 @@ namespace Devart.SytaTor {
 				AnsiWarnings = this.AnsiWarnings, 
 				ArithAbort = this.ArithAbort, 
 				ConcatNullYeldsNull = this.ConcatNullYeldsNull, 
+				FmtOnly = this.FmtOnly, 
 				CursorCloseOnCommit = this.CursorCloseOnCommit, 
 				DeadlockPriority = this.DeadlockPriority, 
 				ImplicitTransactions = this.ImplicitTransactions, 
