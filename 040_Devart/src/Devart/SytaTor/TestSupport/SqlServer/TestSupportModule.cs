@@ -82,6 +82,11 @@ namespace Devart.SytaTor.TestSupport.SqlServer
 		public void Detach()
 		{
 			// Attach must run first, since testRepository is created there.
+			if (ServiceManager.Shell.IdeType == IdeType.SSMS)
+			{
+				ServiceManager.Shell.IdeClosing -= Shell_IdeClosing;
+			}
+
 			testRepository.Dispose();
 		}
 
@@ -451,9 +456,9 @@ namespace Devart.SytaTor.TestSupport.SqlServer
                 var node = instance as INode;
                 if (node != null)
                 {
-                    // This climbs to the root node. Tests run only if the root's object is an
-                    // IDatabase; otherwise the command silently does nothing.
-                    while (node.ParentNode != null)
+                    // This climbs to the nearest node whose object is an IDatabase. Tests run only
+                    // if one is found; otherwise the command silently does nothing.
+                    while (node.ParentNode != null && !(node.NodeObject is IDatabase))
                     {
                         node = node.ParentNode;
                     }
@@ -481,9 +486,13 @@ namespace Devart.SytaTor.TestSupport.SqlServer
         [SuppressMessage("Microsoft.Maintainability", "CA1502"), SuppressMessage("Microsoft.Maintainability", "CA1506")]
         private void RunTest_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
-            // The instance must be an IDbProcedure. Any other type throws InvalidCastException
-            // from this cast.
-            IDbProcedure procedure = (IDbProcedure)instance;
+            // The instance must be an IDbProcedure. Any other type is ignored.
+            IDbProcedure procedure = instance as IDbProcedure;
+            if (procedure == null)
+            {
+                return;
+            }
+
             ISchemaObjectNameConverter nameConverter = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<ISchemaObjectNameConverter>();
 
             // One location is shared by the procedure model and both parent references, so all
