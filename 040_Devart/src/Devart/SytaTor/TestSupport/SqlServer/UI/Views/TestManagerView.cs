@@ -191,9 +191,9 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Views
 
 		private void ReloadTree()
 		{
-            // This handler is attached on every reload, and only btRefresh_ItemClick detaches it;
-            // calling ReloadTree again without a refresh in between subscribes it once more, and
-            // each Add or Remove is then applied to the tree more than once.
+            // This handler is attached on every reload; it is detached first so that it is
+            // subscribed only once, and each Add or Remove is applied to the tree once.
+            DataSource.Databases.CollectionChanged -= Databases_CollectionChanged;
             DataSource.Databases.CollectionChanged += Databases_CollectionChanged;
             // Clearing before BeginUpdate lets the tree redraw empty once; the rebuild that
             // follows is batched.
