@@ -16,6 +16,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
 		private AddNewTestWizard m_addWizard;
 		private bool m_bNameSuppressing;
 		private bool m_bNameGenerating;
+		private int m_loadVersion;
 		
         public AddTestPage(IWizard wizard)
             : base(wizard)
@@ -105,19 +106,20 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
 		
 		/// <summary>
 		/// Runs without being awaited from LoadStateInternal and the Database setter, so two loads
-		/// can overlap. Each one clears and refills the list from its own results.
+		/// can overlap. Only the most recently started one clears and refills the list.
 		/// </summary>
 		private async void LoadUnitTestClasses()
 		{
 			if (ConnectionSupport == null || String.IsNullOrEmpty(this.Database))
 				return;
 
+			int version = ++m_loadVersion;
             await this.RepositoryService.LoadDatabases(ConnectionSupport, false);
 			IList<IDbObjectModel> userTypes = await this.RepositoryService.LoadSchemas(ConnectionSupport, this.Database);
 
             // The page may be closed while the loads are awaited. Touching cbClassName after that
             // would act on a disposed control.
-            if (this.IsDisposed)
+            if (this.IsDisposed || version != m_loadVersion)
 				return;
 			
 			this.cbClassName.Properties.Items.Clear();
