@@ -167,13 +167,13 @@ namespace InstallTestFramework.Wizards
 
                 RepositoryResult result = await GetTestSupportService().ExecuteScript(ConnectionSupport, Database, progressTracker);
 
-                // A DbException becomes the shown description: ErrorText first, then the exception
-                // message, else the default failure text. Any other exception is rethrown into the
-                // catch below, so it is traced and handled while the description keeps the default
-                // text.
+                // A DbException, or an error with no exception, becomes the shown description:
+                // ErrorText first, then the exception message, else the default failure text. Any
+                // other exception is rethrown into the catch below, so it is traced and handled
+                // while the description keeps the default text.
                 if ((isError = result.IsError))
                 {
-                    if (result.Exception is DbException)
+                    if (result.Exception is DbException || result.Exception == null)
                         description = !string.IsNullOrEmpty(result.ErrorText)
                             ? result.ErrorText
                             : result.Exception != null ? result.Exception.Message : description;
