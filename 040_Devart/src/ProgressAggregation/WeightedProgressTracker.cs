@@ -23,7 +23,7 @@ namespace ProgressAggregation
 		private void OnProgress()
 		{
 			if (ProgressChanged != null)
-				ProgressChanged (this, new ProgressEventArgs (CurrentValue, _stage.GetMessage()));
+				ProgressChanged (this, new ProgressEventArgs (CurrentValue, _stage != null ? _stage.GetMessage() : null));
 		}
 
 		private double _stageCompleted;
