@@ -86,10 +86,11 @@ namespace ProgressReporting
         {
             // No subscribers means the update is dropped; the null check avoids calling an empty
             // delegate.
-            if (this.progressChanged != null) {
+            EventHandler<ProgressEventArgs> handler = this.progressChanged;
+            if (handler != null) {
                 // The value sent is the raw CurrentValue; StartValue and MaxValue are not applied,
                 // so listeners must scale it themselves.
-                this.progressChanged((object) this, new ProgressEventArgs((long) this.CurrentValue, (object) this.message));
+                handler((object) this, new ProgressEventArgs((long) this.CurrentValue, (object) this.message));
             }
         }
 
