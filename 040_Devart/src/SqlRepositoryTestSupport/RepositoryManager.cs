@@ -52,6 +52,9 @@ namespace SqlRepositoryTestSupport
         {
             // Keyed by connection string, so connections that share one string also share one
             // cache entry and are dropped together.
+            IObjectRepository removed;
+            if (subRepositories.TryGetValue(e.ConnectionSupport.ConnectionString, out removed))
+                (removed as IDisposable)?.Dispose();
             subRepositories.Remove(e.ConnectionSupport.ConnectionString);
             SubRepositoryRemoved?.Invoke(e.ConnectionSupport);
         }
@@ -355,9 +358,16 @@ namespace SqlRepositoryTestSupport
         /// </summary>
         private async void ForceUpdateSnapshotAsync(IDataConnectionSupport connection)
         {
-            IObjectRepository repository = await SubRepositoryAsync(connection, false);
-            IUpdateResult result = await repository.UpdateAsync(repository.GetRootObjects(DbObjectType.Server)[0]);
-            Updated?.Invoke(result);
+            try
+            {
+                IObjectRepository repository = await SubRepositoryAsync(connection, false);
+                IUpdateResult result = await repository.UpdateAsync(repository.GetRootObjects(DbObjectType.Server)[0]);
+                Updated?.Invoke(result);
+            }
+            catch (Exception exc)
+            {
+                ServiceManager.TraceException(null, exc);
+            }
         }
 
 		/// <summary>
