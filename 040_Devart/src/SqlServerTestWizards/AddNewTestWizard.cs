@@ -154,6 +154,8 @@ namespace SqlServerTestWizards
         protected override async void DoExecuteInternal()
         {
             OnExecutionBegun(EventArgs.Empty);
+            try
+            {
             OnProgress(new WizardProgressEventArgs(1, TestSupportSR.CheckFrameworkMessage));
 
             TestDatabaseModel installedFramework = await _testRepository.LoadDatabase(ConnectionSupport, Database);
@@ -252,6 +254,15 @@ namespace SqlServerTestWizards
             }
             else if (await ValidateTestClassAndMethodNameAsync(addClassToModelProgress))
                 AddNewTestAsync(addMethodToModelProgress);
+            }
+            catch (Exception ex)
+            {
+                ServiceManager.TraceException(this, ex);
+                wizardResult.State = WizardResultState.WizardFinishedWithError;
+                wizardResult.Summary = TestSupportSR.CreateTestFailed;
+                wizardResult.Description = ex.Message;
+                OnExecutionDone(new WizardExecutionDoneEventArgs(ex, false));
+            }
         }
 
         protected override void RegisterPages()
