@@ -318,9 +318,9 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI
 			if (e.PropertyId != DestinationProperty.DataConnection)
 				return;
 
-			// The property value is cast without a check, so a null connection throws here.
-			var support = ((IDataConnection)destinationControl.GetProperty(e.PropertyId)).ConnectionSupport;
-			IsSupported = SupportFiles.SupportResources.IsSupportedServer(support);
+			// A null connection leaves nothing to validate, so the box is hidden.
+			var connection = (IDataConnection)destinationControl.GetProperty(e.PropertyId);
+			IsSupported = connection == null || SupportFiles.SupportResources.IsSupportedServer(connection.ConnectionSupport);
 		}
 
 		/// <summary>
