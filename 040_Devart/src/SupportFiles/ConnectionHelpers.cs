@@ -129,7 +129,10 @@ namespace SupportFiles
             if (catalog == null)
             {
                 catalog = new FrameworkVersionCatalog();
-                catalog.Load(GetSupportDataStream());
+                using (var stream = GetSupportDataStream())
+                {
+                    catalog.Load(stream);
+                }
             }
             return catalog;
         }
