@@ -120,7 +120,8 @@ namespace TestExplorer
 				AppendClassNode(classModel);
 			}
 
-			// Runs on every refresh, so each refresh of the same collection adds another handler.
+			// Runs on every refresh; detaching first keeps a single handler on the same collection.
+			Model.Classes.CollectionChanged -= OnClassesChanged;
 			Model.Classes.CollectionChanged += OnClassesChanged;
 		}
 
