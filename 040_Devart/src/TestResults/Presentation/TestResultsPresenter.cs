@@ -47,9 +47,13 @@ namespace TestResults.Presentation
 		private void OnTestFinished(object c, TestExecutedEvents.TestExecutedEventArgs e)
 		{
 			var model = GetModel();
-			// Progress is raised before the lookup and outside the UI call, so it counts every
+			// Progress is raised before the lookup, so it counts every
 			// finished test, including ones not found in the list.
-			model.Progress++;
+			var updateProgress = new Action(() => { model.Progress++; });
+			if(GetView().InvokeRequired)
+				GetView().Invoke(updateProgress);
+			else
+				updateProgress();
 
 			var test = model.FirstOrDefault(item => item.Model == e.Test);
 			if(test == null)
