@@ -66,7 +66,19 @@ namespace UninstallTestFramework2
 			ProgressTracker repory = new ProgressTracker();
 			repory.ProgressChanged += OnProgressChanged;
 			IRepositoryService service = ServiceManager.GetService<IRepositoryService>();
-			RepositoryResult rep = await service.UninstallTestFramework(connectionSupport, database, repory);
+			RepositoryResult rep;
+			try
+			{
+				rep = await service.UninstallTestFramework(connectionSupport, database, repory);
+			}
+			catch (Exception ex)
+			{
+				wizardResult.Description = ex.Message;
+				wizardResult.Summary = TestSupportSR.UninstallFailed;
+				wizardResult.State = WizardResultState.ExecutionFailded;
+				OnExecutionDone(new WizardExecutionDoneEventArgs());
+				return;
+			}
 			if (rep.IsError)
 			{
 				wizardResult.Description = rep.ErrorText;
