@@ -103,7 +103,8 @@ namespace Devart.Shell.TextCompare
 				if (!merged)
 				{
 					resultA.Add(blockA);
-					resultB.Add(blockB);
+					if (blockB != null)
+						resultB.Add(blockB);
 					prevA = blockA;
 					prevB = blockB;
 				}
