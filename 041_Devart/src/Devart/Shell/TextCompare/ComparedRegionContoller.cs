@@ -83,19 +83,22 @@ namespace Devart.Shell.TextCompare
 
 		/// <summary>
 		/// Cached sorted view of the regions, rebuilt when the editor returns another list or the
-		/// count changes. Changes to collapse state alone do not trigger a rebuild.
+		/// count changes. Changes to collapse state also trigger a rebuild.
 		/// </summary>
 		RList GetCollapsableRegions()
 		{
 			IList<ICollapsableRegion> regions = this.GetActiveCollapsableRegions();
 			int hash = regions == null ? 0 : regions.Count;
+			if (regions != null)
+				foreach (ICollapsableRegion r in regions)
+					hash = unchecked(hash * 31 + (r.IsCollapsed ? 1 : 0));
 			if (!object.ReferenceEquals(this.regions, regions) ||
 				this.regionsHash != hash)
 			{
 				this.regions = regions;
 				this.regionsHash = hash;
 				this.cachedSortedRegions = new RList();
-				if (hash > 0)
+				if (regions != null && regions.Count > 0)
 				{
 					var activeRegions = new List<ICollapsableRegion>(regions);
 					activeRegions.Sort(CompareRegions);
@@ -212,7 +215,7 @@ namespace Devart.Shell.TextCompare
 					this.lines.Insert(line, i);
 					line++;
 					int bottom = this[i].Span.Bottom;
-					while (line < bottom)
+					while (line <= bottom)
 					{
 						this.lines.Insert(line, i);
 						line++;
