@@ -93,6 +93,8 @@ namespace Devart.Shell.TextCompare
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(cmp);
 				cmp = null;
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(app);
+				File.Delete(file1);
+				File.Delete(file2);
 			}
 			else if (eng is DiffAraxisMergeEngine65)
 			{
