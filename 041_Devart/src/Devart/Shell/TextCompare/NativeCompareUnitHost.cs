@@ -58,8 +58,9 @@ namespace Devart.Shell.TextCompare
 			parent.Parent.Padding = new Padding(1);
 			ctl.Dock = DockStyle.Fill;
 			ctl.Parent = parent;
-			// Subscribed on each non-null SetParent call, so calling it repeatedly adds duplicate
-			// handlers.
+			// Subscribed on each non-null SetParent call; any earlier subscription is removed first
+			// so only one handler stays attached.
+			this.editor.TextPainted -= this.OnTextPainted;
 			this.editor.TextPainted += this.OnTextPainted;
 		}
 
