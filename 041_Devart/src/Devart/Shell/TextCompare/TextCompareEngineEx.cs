@@ -217,7 +217,7 @@ namespace Devart.Shell.TextCompare
         // scope edge. A block with lines must overlap the scope.
         if (item.LineCount == 0)
         {
-          if (itemStartLine > 0 && itemEndLine <= 0)
+          if (itemStartLine < 0)
             continue;
           if (itemStartLine > scopeSize)
             continue;
@@ -1090,6 +1090,8 @@ namespace Devart.Shell.TextCompare
        
       DocumentText sourceDiffText = DocumentText.SW3(sourceStartLine, sourceEndLine, sourceLines);
       DocumentText targetDiffText = DocumentText.SW3(targetStartLine, targetEndLine, targetLines);
+      try
+      {
        
       Rc<SymbolPosition, SymbolChange> sourceChanges = new Rc<SymbolPosition, SymbolChange>();
       Rc<SymbolPosition, SymbolChange> targetChanges = new Rc<SymbolPosition, SymbolChange>();
@@ -1251,9 +1253,13 @@ namespace Devart.Shell.TextCompare
         source_line = item.rWV.FWh;
         target_line = item.yWY.FWh;
       }
-      sourceDiffText.Dispose();
-      targetDiffText.Dispose();
       return results;
+      }
+      finally
+      {
+        sourceDiffText.Dispose();
+        targetDiffText.Dispose();
+      }
     }
 
     private void calculateInline(System.Collections.Generic.List<LexemsString> sourceLines, LexemStringOffset[] sourceOffsets, ref SymbolPosition startPos, ref SymbolPosition endPos, ref int lengthFromPreviousChange, ref int currentLineIndex)
