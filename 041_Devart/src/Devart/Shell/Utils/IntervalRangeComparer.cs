@@ -30,7 +30,8 @@ namespace Devart.Shell.Utils
 
 		/// <summary>
 		/// The new node is attached below the node where the search for its start stopped. Its
-		/// position there follows from the start alone, and only that node is checked for overlap.
+		/// position there follows from the start alone, and it is checked for overlap against that
+		/// node and the nearest range that begins after its start.
 		/// </summary>
 		public void Add(T start, T end, TV value)
 		{
@@ -43,7 +44,11 @@ namespace Devart.Shell.Utils
 				nodeCount++;
 				return;
 			}
-			GetNodePosition(start, out var nodeToSearch, out var _, out var ranged);
+			GetNodePosition(start, out var nodeToSearch, out var nodeToInsert, out var ranged);
+			if (nodeToInsert != null && end.CompareTo(nodeToInsert.Start) > 0)
+			{
+				throw new ArgumentException("Node intersection is not allowed.");
+			}
 			Node node = new Node();
 			node.Value = value;
 			node.Start = start;
