@@ -76,7 +76,9 @@ namespace Devart.SytaTor
 			// without being checked.
 			if (!File.Exists(cmdLine.ExecutablePath))
 				throw new FileNotFoundException(cmdLine.ExecutablePath);
-			Process.Start(cmdLine.ExecutablePath, cmdLine.ArgumentLine);
+			using (Process.Start(cmdLine.ExecutablePath, cmdLine.ArgumentLine))
+			{
+			}
 		}
 
 		/// <summary>
