@@ -151,9 +151,9 @@ namespace Devart.SytaTor.TextComparer
 								if (items[i].IsLineSeparator)
 									i++;
 
-							// A cut is made only while at least two items follow it. The tail
+							// A cut is made only while at least one item follows it. The tail
 							// waits for the next flush.
-							if (i + 1 < items.Count)
+							if (i < items.Count)
 							{
 								AddLexemsSafely(lexem_str, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(System.Linq.Enumerable.Skip(items, start), i - start)), options);
 								start = i;
@@ -162,7 +162,7 @@ namespace Devart.SytaTor.TextComparer
 						}
 
 						// Drops the prefix already added as lines, so it is not emitted twice.
-						if (start > 0 && start + 1 < items.Count)
+						if (start > 0 && start < items.Count)
 						{
 							items.RemoveRange(0, start);
 						}
