@@ -521,7 +521,7 @@ namespace Devart.SytaTor.TextComparer
                 // change from the other end, once only.
                 if (!IsCurrentScopeValue(index))
                 {
-                    index = GetFirstChangedScopeIndex(!isForward, isConflict);
+                    index = GetFirstChangedScopeIndex(isForward, isConflict);
                     haveWeTried = true;
                     if (!IsCurrentScopeValue(index))
                         return;
