@@ -2169,12 +2169,12 @@ namespace Devart.SytaTor.TextComparer
                     IComparedBlock comparedBlock = results.Results[results.Results.Count - 1];
 
                     // At least 1 to avoid dividing by zero. E.g. height 600, last block end 200,
-                    // line height 16: map line height 600/200 = 3 (integer division), pixel factor
+                    // line height 16: map line height 600/200 = 3, pixel factor
                     // 600/3200 = 0.1875.
                     int num4 = Math.Max(1, comparedBlock.Scope.EndLine);
                     return new CompareUnit.DiffMapParams(
                         new Rectangle(0, num, this._mapPanel.Width, num2),
-                        num2 / num4, num2 / (num4 * num3));
+                        (double)num2 / num4, num2 / (num4 * num3));
                 }
 
                 return CompareUnit.DiffMapParams.Invalid;
@@ -2289,7 +2289,7 @@ namespace Devart.SytaTor.TextComparer
             // Editor Y of line 0, so block Ys are measured from the text start and not from the
             // scrolled view.
             int top = this._editor.PosToClient(0, 0).Y;
-            double lineHeight = mapParams.LineHeight;
+            double lineHeight = this._editor.GetLineHeight();
 
             int num3 = -1;
             foreach (var block in blocks)
