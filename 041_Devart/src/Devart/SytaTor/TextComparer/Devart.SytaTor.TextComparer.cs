@@ -29,8 +29,8 @@ namespace Devart.SytaTor.TextComparer
     {
         /// <summary>
         /// Rebuilds both lists so each neighbouring pair of blocks that continues the previous pair
-        /// on both sides becomes one block. Source and target lists stay index-aligned: entry i of
-        /// each belongs to the same result.
+        /// on both sides becomes one block. Paired blocks keep the same order in both lists; a source
+        /// block with no target partner is kept only in the source list.
         /// </summary>
         public static void CombineResults(ref IComparedBlocks sourceBlocks, ref IComparedBlocks targetBlocks)
         {
@@ -153,7 +153,10 @@ namespace Devart.SytaTor.TextComparer
                     continue;
                 }
                 newSourceBlocks.Add(sourceBlock);
-                newTargetBlocks.Add(targetBlock);
+                if (targetBlock != null)
+                {
+                    newTargetBlocks.Add(targetBlock);
+                }
                 lastSourceBlock = sourceBlock;
                 lastTargetBlock = targetBlock;
                 prevTargetIndex = targetIndex;
