@@ -219,12 +219,28 @@ namespace Devart.SytaTor.TextComparer
 
 		private void ResetBorderPens()
 		{
+			if (_borderPen != null)
+			{
+				_borderPen.Dispose();
+			}
+			if (_breakedLinkPen != null)
+			{
+				_breakedLinkPen.Dispose();
+			}
 			_borderPen = null;
 			_breakedLinkPen = null;
 		}
 
 		private void ResetConflictBorderPens()
 		{
+			if (_conflictBorderPen != null)
+			{
+				_conflictBorderPen.Dispose();
+			}
+			if (_breakedConflictLinkPen != null)
+			{
+				_breakedConflictLinkPen.Dispose();
+			}
 			_conflictBorderPen = null;
 			_breakedConflictLinkPen = null;
 		}
@@ -243,6 +259,7 @@ namespace Devart.SytaTor.TextComparer
 			}
 			foreach (BlockInfo blockInfo2 in list)
 			{
+				_blockBrushes[blockInfo2].Dispose();
 				_blockBrushes.Remove(blockInfo2);
 			}
 		}
@@ -279,7 +296,7 @@ namespace Devart.SytaTor.TextComparer
 						break;
 
 					case DiffPaletteColors.MovedBlock:
-						// Dropped brushes and pens are only nulled, not disposed.
+						// The moved-block brush and selection pen are only nulled, not disposed.
 						_movedBlockBrush = null;
 						break;
 					case DiffPaletteColors.SelectionLine:
