@@ -75,11 +75,11 @@ namespace Devart.SytaTor.TextComparer
 			Tracer.WriteException(exception);
 
 			IErrorReportService errorReport = ServiceManager.GetService<IErrorReportService>();
-			// Message exceptions become a plain error-list entry whose text is the stack trace.
+			// Message exceptions become a plain error-list entry whose text is the prefixed message.
 			// All others go to the shared exception handler.
 			if (errorReport.IsMessageException(this, exception))
 			{
-				AddError(ErrorCategory.Error, exception.StackTrace, null, null);
+				AddError(ErrorCategory.Error, messagePrefix + exception.Message, null, null);
 			}
 			else
 			{
