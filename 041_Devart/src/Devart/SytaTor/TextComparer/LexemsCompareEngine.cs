@@ -104,8 +104,8 @@ namespace Devart.SytaTor.TextComparer
 
     /// <summary>
     /// With no engine, a missing text or structure comparison turned off, the simple path is used;
-    /// it runs a plain text comparison only when an engine is present and structure comparison is
-    /// on, otherwise it yields an empty result.
+    /// it runs a plain text comparison only when an engine is present and both texts are given,
+    /// otherwise it yields an empty result.
     /// </summary>
     protected virtual void CompareInternal(
       string sourceText,
@@ -120,7 +120,7 @@ namespace Devart.SytaTor.TextComparer
         leftBlocksInfo = (IComparedBlocks) new ComparedBlocks();
         rightBlocksInfo = (IComparedBlocks) new ComparedBlocks();
         ITextCompareResults rawResults;
-        if (this._textCompareEngine != null && this._compareStructure)
+        if (this._textCompareEngine != null && sourceText != null && targetText != null)
           rawResults = this._textCompareEngine.CompareTexts(sourceText, targetText);
         else
           rawResults = (ITextCompareResults) new TextCompareResults();
