@@ -96,6 +96,7 @@ namespace Devart.SytaTor.TextComparer
 			}
 			foreach (BlockInfo blockInfo2 in list)
 			{
+				brushes[blockInfo2].Dispose();
 				brushes.Remove(blockInfo2);
 			}
 		}
