@@ -97,7 +97,7 @@ namespace Devart.SytaTor.TextComparer.Processors
             // Replaces the whole destination, from the start to the end of its last line, with the
             // emitter's text; if the editor refuses the replacement, the block lists stay
             // untouched.
-            if( !destinationUnit.Editor.ReplaceText( new Point( 0, 0 ), new Point( destinationUnit.Editor.GetLineLength( destinationUnit.Editor.LinesCount - 1 ), destinationUnit.Editor.LinesCount ), emitterUnit.Editor.Text ) )
+            if( !destinationUnit.Editor.ReplaceText( new Point( 0, 0 ), new Point( destinationUnit.Editor.GetLineLength( destinationUnit.Editor.LinesCount - 1 ), destinationUnit.Editor.LinesCount - 1 ), emitterUnit.Editor.Text ) )
                 return;
 
             emitterResultsContainer.Clear();
@@ -107,7 +107,7 @@ namespace Devart.SytaTor.TextComparer.Processors
             // block spanning all the emitter's lines, and the same result object is shared by
             // both.
             var result = new ComparedBlockResult( ComparisonState.None );
-            var blockScope = new BlockScope( 0, emitterUnit.Editor.LinesCount - 1 );
+            var blockScope = new BlockScope( 0, emitterUnit.Editor.LinesCount );
 
             emitterResultsContainer.Results.Add( new ComparedBlock( blockScope, result ) );
             destinationResultsContainer.Results.Add( new ComparedBlock( blockScope, result ) );
