@@ -29,7 +29,7 @@ namespace Devart.SytaTor.TextComparer
             }
 
             TextSpan selection = editor.Selection;
-            int minLines = 2;
+            int minLines = 1;
             // When a selection ends at column 0, its last line does not count, so one more line is
             // required.
             if (selection.Right == 0)
