@@ -203,7 +203,7 @@ internal sealed class TextCompareControlOptionGroup : OptionGroup
 	{
 		colorScrollAddedLine = new ColorInfo("ColorScrollAddedLine", Color.FromArgb(112, 247, 78), Color.FromArgb(84, 152, 119));
 		colorAddedLine = new ColorInfo("ColorAddedLine", Color.FromArgb(235, 241, 221), Color.FromArgb(21, 53, 44));
-		colorScrollRemovedLine = new ColorInfo("ColorRemovedLine", Color.FromArgb(253, 101, 93), Color.FromArgb(216, 46, 51));
+		colorScrollRemovedLine = new ColorInfo("ColorScrollRemovedLine", Color.FromArgb(253, 101, 93), Color.FromArgb(216, 46, 51));
 		colorRemovedLine = new ColorInfo("ColorRemovedLine", Color.FromArgb(255, 204, 204), Color.FromArgb(45, 0, 0));
 		colorAddedBlockHighlight = new ColorInfo("ColorAddedBlockHighlight", Color.FromArgb(215, 227, 188), Color.FromArgb(38, 94, 77));
 		colorRemovedBlockHighlight = new ColorInfo("ColorRemovedBlockHighlight", Color.FromArgb(255, 153, 153), Color.FromArgb(60, 0, 0));
@@ -265,7 +265,7 @@ internal sealed class TextCompareControlOptionGroup : OptionGroup
 	public override void Load(IObjectStorage storage)
 	{
 		ColorDataConverter colorDataConverter = new ColorDataConverter();
-		ColorInfo[] array = new ColorInfo[5] { colorAddedLine, colorRemovedLine, colorAddedBlockHighlight, colorRemovedBlockHighlight, colorSelectedLine };
+		ColorInfo[] array = new ColorInfo[7] { colorAddedLine, colorRemovedLine, colorAddedBlockHighlight, colorRemovedBlockHighlight, colorSelectedLine, colorScrollAddedLine, colorScrollRemovedLine };
 		foreach (ColorInfo colorInfo in array)
 		{
 			if (storage.Contains(colorInfo.Key))
@@ -286,7 +286,7 @@ internal sealed class TextCompareControlOptionGroup : OptionGroup
 	public override void Save(IObjectStorage storage, bool forceSave)
 	{
 		ColorDataConverter colorDataConverter = new ColorDataConverter();
-		ColorInfo[] array = new ColorInfo[5] { colorAddedLine, colorRemovedLine, colorAddedBlockHighlight, colorRemovedBlockHighlight, colorSelectedLine };
+		ColorInfo[] array = new ColorInfo[7] { colorAddedLine, colorRemovedLine, colorAddedBlockHighlight, colorRemovedBlockHighlight, colorSelectedLine, colorScrollAddedLine, colorScrollRemovedLine };
 		foreach (ColorInfo colorInfo in array)
 		{
 			if (forceSave || colorInfo.Color != colorInfo.DefaultColor)
@@ -301,8 +301,8 @@ internal sealed class TextCompareControlOptionGroup : OptionGroup
 	}
 
 	/// <summary>
-	/// Copies references, not values, so the target then shares the same ColorInfo objects. A later
-	/// color change through either group is visible in both.
+	/// Copies the light and dark values into the target's own ColorInfo objects, so a later
+	/// color change through either group does not affect the other.
 	/// </summary>
 	public override void CopyTo(IOptionGroup optionGroup)
 	{
@@ -312,14 +312,20 @@ internal sealed class TextCompareControlOptionGroup : OptionGroup
 		if (optionGroup != this)
 		{
 			TextCompareControlOptionGroup textCompareControlOptionGroup = (TextCompareControlOptionGroup)optionGroup;
-			textCompareControlOptionGroup.colorAddedLine = colorAddedLine;
-			textCompareControlOptionGroup.colorScrollAddedLine = colorScrollAddedLine;
-			textCompareControlOptionGroup.colorRemovedLine = colorRemovedLine;
-			textCompareControlOptionGroup.colorScrollRemovedLine = colorScrollRemovedLine;
-			textCompareControlOptionGroup.colorAddedBlockHighlight = colorAddedBlockHighlight;
-			textCompareControlOptionGroup.colorRemovedBlockHighlight = colorRemovedBlockHighlight;
-			textCompareControlOptionGroup.colorSelectedLine = colorSelectedLine;
+			CopyColor(colorAddedLine, textCompareControlOptionGroup.colorAddedLine);
+			CopyColor(colorScrollAddedLine, textCompareControlOptionGroup.colorScrollAddedLine);
+			CopyColor(colorRemovedLine, textCompareControlOptionGroup.colorRemovedLine);
+			CopyColor(colorScrollRemovedLine, textCompareControlOptionGroup.colorScrollRemovedLine);
+			CopyColor(colorAddedBlockHighlight, textCompareControlOptionGroup.colorAddedBlockHighlight);
+			CopyColor(colorRemovedBlockHighlight, textCompareControlOptionGroup.colorRemovedBlockHighlight);
+			CopyColor(colorSelectedLine, textCompareControlOptionGroup.colorSelectedLine);
 		}
+	}
+
+	private static void CopyColor(ColorInfo source, ColorInfo target)
+	{
+		target.Color = source.Color;
+		target.DarkColor = source.DarkColor;
 	}
 }
 }
