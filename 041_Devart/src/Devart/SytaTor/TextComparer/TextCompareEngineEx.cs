@@ -250,7 +250,7 @@ namespace Devart.SytaTor.TextComparer
 				// or inside the scope bounds.
 				if (conflictBlock.LineCount == 0)
 				{
-					if (num2 > 0 && num3 <= 0)
+					if (num2 < 0)
 					{
 						continue;
 					}
@@ -1691,9 +1691,9 @@ namespace Devart.SytaTor.TextComparer
 		private int GetLexemCount(List<LexemsString> lines, int startLine, int endLine)
 		{
 			int num = 0;
-			// The end line is inclusive here, so the count may take in one line past the block.
+			// The end line is exclusive, so only the lines of the block are counted.
 			// Reads stop at the end of the list.
-			for (int i = startLine; i <= endLine; i++)
+			for (int i = startLine; i < endLine; i++)
 			{
 				if (i >= lines.Count)
 				{
