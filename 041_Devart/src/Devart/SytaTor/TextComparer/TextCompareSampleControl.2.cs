@@ -231,7 +231,11 @@ namespace Devart.SytaTor.TextComparer
 				return;
 			}
 			Graphics graphics = e.Graphics;
-			Size stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+			Size stringSize;
+			using (StringFormat stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces))
+			{
+				stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, stringFormat);
+			}
 			List<ois.KtA> list = sample.oVR();
 			List<ois.KtA> list2 = sample.bVH();
 			graphics.FillRectangle(differenceBackgroundBrush, new Rectangle(0, 0, pnDifference.Width, pnDifference.Height));
@@ -324,7 +328,11 @@ namespace Devart.SytaTor.TextComparer
 				return;
 			}
 			Point pt = new Point(0, bounds.Top);
-			Size stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+			Size stringSize;
+			using (StringFormat stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces))
+			{
+				stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, stringFormat);
+			}
 			for (int i = 0; i < lines.Count; i++)
 			{
 				// At most one difference is drawn per line; if several share a line index, only
@@ -368,12 +376,20 @@ namespace Devart.SytaTor.TextComparer
 			// Padding is used for both coordinates because the text rectangle starts at padding on
 			// both axes.
 			Point pt = new Point(left, left);
-			Size stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+			Size stringSize;
+			using (StringFormat stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces))
+			{
+				stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, stringFormat);
+			}
 			for (int i = 0; i < lines.Count; i++)
 			{
 				foreach (ois.Qtb item in lines[i])
 				{
-					Size stringSize2 = TextUtils.GetStringSize(e.Graphics, item.Text, Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+					Size stringSize2;
+					using (StringFormat stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces))
+					{
+						stringSize2 = TextUtils.GetStringSize(e.Graphics, item.Text, Font, stringFormat);
+					}
 					TextUtils.DrawString(e.Graphics, item.Text, Font, item.eFB(), pt);
 					// Tokens on a line are drawn one after another, each at the measured width of
 					// the one before it, so differently colored fragments join without gaps.
