@@ -396,7 +396,7 @@ namespace Devart.SytaTor.TextComparer
 				{
 					using var dialogBackgroundBrush = new HatchBrush(HatchStyle.LightDownwardDiagonal,
 						removedLineBrush.Color,
-						Color.FromArgb(addedLineBrush.Color.A, backGroundBrush.Color.R, backGroundBrush.Color.G,
+						Color.FromArgb(removedLineBrush.Color.A, backGroundBrush.Color.R, backGroundBrush.Color.G,
 							backGroundBrush.Color.B));
 
 					gr.FillRectangle(dialogBackgroundBrush, rect);
