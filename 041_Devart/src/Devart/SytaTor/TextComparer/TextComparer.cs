@@ -629,8 +629,9 @@ namespace Devart.SytaTor.TextComparer
 
                     case SmartCollapseBehavior.Auto:
                         // Auto collapses first and expands everything only when collapsing changed
-                        // nothing in some visible unit.
-                        updated = Execute(AutoCollapseBlocks);
+                        // nothing in any visible unit.
+                        foreach (var visibleUnit in m_compareControl.UnitsContainer.VisibleUnits)
+                            updated |= AutoCollapseBlocks(visibleUnit);
                         if (!updated)
                             updated = Execute(ExpandAll);
                         break;
