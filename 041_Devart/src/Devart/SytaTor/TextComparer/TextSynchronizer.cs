@@ -94,7 +94,7 @@ namespace Devart.SytaTor.TextComparer
         private void CopyWholeText(CompareUnit source, CompareUnit destination, ResultsContainer sourceContainer, ResultsContainer destinationContainer, bool goToCaret = true)
         {
             if (!destination.Editor.ReplaceText(new System.Drawing.Point(0, 0), 
-                    new System.Drawing.Point(destination.Editor.GetLineLength(destination.Editor.LinesCount - 1), destination.Editor.LinesCount), source.Editor.Text))
+                    new System.Drawing.Point(destination.Editor.GetLineLength(destination.Editor.LinesCount - 1), destination.Editor.LinesCount - 1), source.Editor.Text))
             {
                 return;
             }
@@ -102,8 +102,8 @@ namespace Devart.SytaTor.TextComparer
             sourceContainer.Clear();
             destinationContainer.Clear();
             ComparedBlockResult comparedBlockResult = new ComparedBlockResult(ComparisonState.Equal);
-            // The scope ends at the last line index. For example, 10 lines give scope 0..9.
-            BlockScope scope = new BlockScope(0, source.Editor.LinesCount - 1);
+            // The scope is end-exclusive and covers every line. For example, 10 lines give scope 0..10.
+            BlockScope scope = new BlockScope(0, source.Editor.LinesCount);
             sourceContainer.Results.Add(new ComparedBlock(scope, comparedBlockResult));
             destinationContainer.Results.Add(new ComparedBlock(scope, comparedBlockResult));
             source.Editor.ResetSelection();
