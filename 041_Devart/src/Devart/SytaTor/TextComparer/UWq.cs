@@ -14,6 +14,8 @@ namespace Devart.SytaTor.TextComparer
 
         private RegionList visibleRegions;
 
+        private readonly List<bool> collapsedStates = new List<bool>();
+
         public CollapsedRegionsHelper(CompareUnit unit)
         {
             this.unit = unit;
@@ -89,12 +91,20 @@ namespace Devart.SytaTor.TextComparer
         {
             IList<ICollapsableRegion> list = this.GetRegions();
             int count = ((list != null) ? list.Count : 0);
-            // The cache is rebuilt only when the region list object or its count changes. A change
-            // of collapse state alone does not rebuild it.
-            if (this.regions != list || this.regionsCount != count)
+            // The cache is rebuilt when the region list object, its count or the collapse state
+            // of a region changes.
+            if (this.regions != list || this.regionsCount != count || this.CollapseStatesChanged(list))
             {
                 this.regions = list;
                 this.regionsCount = count;
+                this.collapsedStates.Clear();
+                if (list != null)
+                {
+                    foreach (ICollapsableRegion item in list)
+                    {
+                        this.collapsedStates.Add(item.IsCollapsed);
+                    }
+                }
                 this.visibleRegions = new RegionList();
                 if (count > 0)
                 {
@@ -125,6 +135,24 @@ namespace Devart.SytaTor.TextComparer
             }
 
             return this.visibleRegions;
+        }
+
+        private bool CollapseStatesChanged(IList<ICollapsableRegion> list)
+        {
+            if (list == null)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (i >= this.collapsedStates.Count || this.collapsedStates[i] != list[i].IsCollapsed)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>
@@ -254,9 +282,9 @@ namespace Devart.SytaTor.TextComparer
                     
                     this.lineIndexes.Insert(currentLine, regionIndex);
                     currentLine++;
-                    // Bottom itself is not written here, so the next region or gap starts at the
-                    // line after the region's last interior line.
-                    while (currentLine < this[regionIndex].Span.Bottom)
+                    // Bottom itself is written here, so the next region or gap starts at the
+                    // line after the region's bottom line.
+                    while (currentLine <= this[regionIndex].Span.Bottom)
                     {
                         this.lineIndexes.Insert(currentLine, regionIndex);
                         currentLine++;
