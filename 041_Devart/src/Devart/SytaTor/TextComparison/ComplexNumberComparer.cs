@@ -149,7 +149,7 @@ namespace Devart.SytaTor.TextComparison
         
         BSPTreeNode<TValue, TItem> temp, left, right;
         // Descent follows startValue alone, and temp is the last node visited. The new interval is
-        // checked for overlap only against that node, not against every node on the path.
+        // checked for overlap against that node and against the nearest interval above startValue.
         BSP_GetValueNode(startValue, out right, out left, out temp);
         BSPTreeNode<TValue, TItem> newNode = new BSPTreeNode<TValue, TItem>();
         newNode.item = item;
@@ -164,7 +164,7 @@ namespace Devart.SytaTor.TextComparison
           // stopped on that side.
           temp.left = newNode;
         }
-        else if (startValue.CompareTo(temp.end) >= 0)
+        else if (startValue.CompareTo(temp.end) >= 0 && (left == null || endValue.CompareTo(left.start) <= 0))
         {
           temp.right = newNode;
         }
