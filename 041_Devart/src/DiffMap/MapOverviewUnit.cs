@@ -305,7 +305,11 @@ namespace DiffMap {
       // A new slice is cut only when the snapped position changes or the cached slice was
       // released. Moves within the same line reuse it.
       if (mapPos != this.lastTooltipMapPos || this.renderCache.GetHintImage() == null) {
+        Bitmap oldHintImage = this.renderCache.GetHintImage();
         this.renderCache.SetHintImage(this.CutBitmap(this.renderCache.GetEditorImage(), mapPos, tooltipWidth, tooltipHeight));
+        if (oldHintImage != null) {
+          oldHintImage.Dispose();
+        }
       }
 
       ToolTipControllerShowEventArgs info = new ToolTipControllerShowEventArgs();
