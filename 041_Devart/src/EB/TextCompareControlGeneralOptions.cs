@@ -560,6 +560,10 @@ namespace EB
 
         private void ColorEdit_CustomDisplayText(object sender, CustomDisplayTextEventArgs e)
         {
+            if (!(e.Value is Color))
+            {
+                return;
+            }
             Color color = (Color)e.Value;
 
             // Color equality compares the name state as well as ARGB. A named color and the same
