@@ -67,7 +67,7 @@ namespace Intervals
 			{
 				// Otherwise the range must begin at or after the parent's end; anything else would
 				// overlap. For example, [6,9) under [5,8) throws.
-				if (!(start.CompareTo(parent.IEP8jMNfLx) >= 0))
+				if (!(start.CompareTo(parent.IEP8jMNfLx) >= 0) || (upper != null && end.CompareTo(upper.gK48s6cHwb) > 0))
 				{
 					throw new ArgumentException("Node intersection is not allowed.");
 				}
