@@ -31,13 +31,14 @@ namespace TextCompare.Sample
     private NonErasingPanel pnTarget; //pnTarget
     private Control pnDifference; //pnDifference
     private System.ComponentModel.IContainer  components;
+    private Font sampleFont;
 
     public TextCompareSampleControl()
     {
       this.InitializeComponent();
       // The font is monospaced and sized by the display scale, and every column and row position
       // is measured from the width and height of one space in it.
-      this.Font = new Font(VisualStyleConstants.FontMonotype.FontFamily.Name, WinUtils.Scale(10));
+      this.Font = this.sampleFont = new Font(VisualStyleConstants.FontMonotype.FontFamily.Name, WinUtils.Scale(10));
       // The offsets are rescaled here so the gaps grow with DPI along with the font.
       this.offset = WinUtils.Scale(4);
       this.differenceOffset = WinUtils.Scale(6);
@@ -165,6 +166,8 @@ namespace TextCompare.Sample
         this.lineBackBrush = null;
         this.differenceBackBrush?.Dispose();
         this.differenceBackBrush = null;
+        this.sampleFont?.Dispose();
+        this.sampleFont = null;
       }
       base.Dispose(disposing);
     }
@@ -363,7 +366,7 @@ namespace TextCompare.Sample
         if (isSource)
         {
           using (var hatch = new HatchBrush(HatchStyle.LightDownwardDiagonal, this.newBrush.Color,
-                  Color.FromArgb(this.conflictBrush.Color.A, this.lineBackBrush.Color.R,
+                  Color.FromArgb(this.newBrush.Color.A, this.lineBackBrush.Color.R,
                           this.lineBackBrush.Color.G, this.lineBackBrush.Color.B)))
           {
             graphics.FillRectangle(hatch, rect);
@@ -470,8 +473,11 @@ namespace TextCompare.Sample
       {
         foreach (var activeSub in cur[i])
         {
-          Size subSizeString = TextUtils.GetStringSize(e.Graphics, activeSub.Text, this.Font,
-                  new StringFormat(formatFlags));
+          Size subSizeString;
+          using (var subFormat = new StringFormat(formatFlags))
+          {
+            subSizeString = TextUtils.GetStringSize(e.Graphics, activeSub.Text, this.Font, subFormat);
+          }
           TextUtils.DrawString(e.Graphics, activeSub.Text, this.Font, activeSub.gOPJDM9J1C(), pointText);
           // Each fragment is placed at the measured end of the one before, with trailing spaces
           // counted, so fragments in different colours join without gaps.
