@@ -113,7 +113,7 @@ namespace TextCompareSupport
 
 		private static bool ShouldLowerCase(ILexicalParserOptions parserOptions, bool allowLowerCase, LexemType lexemType)
 		{
-			return parserOptions.IgnoreCase || (lexemType != LexemType.String && lexemType != LexemType.Chars);
+			return (parserOptions != null && parserOptions.IgnoreCase) || (lexemType != LexemType.String && lexemType != LexemType.Chars);
 		}
 
 		public void Dispose()
