@@ -396,6 +396,10 @@ namespace TextCompareSupport
 		/// </summary>
 		private void ColorCustomDisplayText(object sender, CustomDisplayTextEventArgs e)
 		{
+			if (!(e.Value is Color))
+			{
+				return;
+			}
 			Color color = (Color) e.Value;
 			if ((sender == sourceColorEdit && color == defaultSourceColor) || (sender == targetColorEdit && color == defaultTargetColor) || (sender == diffColorEdit && color == defaultModifiedColor))
 			{
