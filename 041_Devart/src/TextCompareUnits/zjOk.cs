@@ -78,6 +78,7 @@ namespace TextCompareUnits
             parent.Parent.Padding = new System.Windows.Forms.Padding(1);
             control.Dock = System.Windows.Forms.DockStyle.Fill;
             control.Parent = parent;
+            ((ITextEditor)editor).TextPainted -= OnTextPainted;
             ((ITextEditor)editor).TextPainted += OnTextPainted;
         }
 
@@ -597,6 +598,7 @@ namespace TextCompareUnits
             // line reuse the cached preview.
             if (offset != lastPreviewOffset || previewState.Preview == null)
             {
+                previewState.Preview?.Dispose();
                 previewState.Preview = CropImage(previewState.Screenshot, offset, width, previewHeight);
             }
 
