@@ -144,7 +144,7 @@ internal class TextCompareSampleControl : ScalableControl
         // Falls back to fixed colours when no visual style service exists, for example in the
         // designer.
         borderPen = new Pen(ServiceManager.VisualStyle?.GetColor(Devart.Shell.SkinColors.ColumnSeparator) ?? Color.Gray);
-        backgroundBrush = new SolidBrush(ServiceManager.VisualStyle?.GetColor(Devart.Shell.SkinColors.WindowText) ?? Color.White);
+        backgroundBrush = new SolidBrush(ServiceManager.VisualStyle?.GetColor(Devart.Shell.SkinColors.Window) ?? Color.White);
         differenceBrush = new SolidBrush(ServiceManager.VisualStyle?.GetColor(Devart.Shell.SkinColors.Window) ?? Color.Gray);
     }
 
@@ -351,7 +351,7 @@ internal class TextCompareSampleControl : ScalableControl
             if (isSource)
             {
                 using HatchBrush brush2 = new(HatchStyle.LightDownwardDiagonal, removedLineBrush.Color,
-                    Color.FromArgb(addedLineBrush.Color.A, backgroundBrush.Color.R, backgroundBrush.Color.G, backgroundBrush.Color.B));
+                    Color.FromArgb(removedLineBrush.Color.A, backgroundBrush.Color.R, backgroundBrush.Color.G, backgroundBrush.Color.B));
                 graphics.FillRectangle(brush2, bounds);
             }
             else
@@ -456,11 +456,12 @@ internal class TextCompareSampleControl : ScalableControl
         Point point = new(left, left);
         Size stringSize = TextUtils.GetStringSize(e.Graphics, " ", Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
         DrawSelectedLine(e.Graphics, bounds, stringSize, isSource);
+        using StringFormat runFormat = new(StringFormatFlags.MeasureTrailingSpaces);
         for (int i = 0; i < lines.Count; i++)
         {
             foreach (x4D.lYO item in lines[i])
             {
-                Size stringSize2 = TextUtils.GetStringSize(e.Graphics, item.Text, Font, new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+                Size stringSize2 = TextUtils.GetStringSize(e.Graphics, item.Text, Font, runFormat);
                 TextUtils.DrawString(e.Graphics, item.Text, Font, item.lYq(), point);
                 // Advances by each run's measured width, so runs in different colours join without
                 // gaps.
