@@ -47,11 +47,11 @@ namespace ixfq
     public void ShowError(string message, Exception exception)
     {
       Tracer.WriteException(exception);
-      // Only exceptions the report service classes as messages go to the error list, and the stack
-      // trace is shown there rather than the exception message.
+      // Only exceptions the report service classes as messages go to the error list, with the supplied
+      // message before the exception message.
       if (ServiceManager.GetService<IErrorReportService>().IsMessageException(this, exception))
       {
-        AddError(ErrorCategory.Error, exception.StackTrace, null, null);
+        AddError(ErrorCategory.Error, message + exception.Message, null, null);
         return;
       }
       ServiceManager.HandleException(this, exception);
