@@ -21,6 +21,8 @@ namespace ksqU
     private IList<ICollapsableRegion> regions;
 
     private OutliningList outlinings;
+
+    private bool[] collapsedStates;
     #endregion fields
 
     #region constructor
@@ -104,18 +106,46 @@ namespace ksqU
             return (this.unit.Editor as ICollapsableEditor)?.GetCollapsableRegions();
         }
 
+        private bool StatesChanged(IList<ICollapsableRegion> regions)
+        {
+            if (regions == null)
+            {
+                return false;
+            }
+
+            if (this.collapsedStates == null || this.collapsedStates.Length != regions.Count)
+            {
+                return true;
+            }
+
+            for (int i = 0; i < regions.Count; ++i)
+            {
+                if (this.collapsedStates[i] != regions[i].IsCollapsed)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         /// <summary>
         /// The sorted list is rebuilt only when the editor returns a different collection or its
-        /// count changes. State changes inside the same collection do not trigger a rebuild.
+        /// count changes, or when the collapsed state of any region changes.
         /// </summary>
         private OutliningList GetOutlinings()
     {
       IList<ICollapsableRegion> regions = this.GetRegions();
       int count = regions == null ? 0 : regions.Count;
-      if (this.regionCount != count || !object.ReferenceEquals(this.regions, regions))
+      if (this.regionCount != count || !object.ReferenceEquals(this.regions, regions) || this.StatesChanged(regions))
       {
         this.regions = regions;
         this.regionCount = count;
+        this.collapsedStates = new bool[count];
+        for (int i = 0; i < count; ++i)
+        {
+          this.collapsedStates[i] = regions[i].IsCollapsed;
+        }
         this.outlinings = new OutliningList();
 
         if (count > 0)
