@@ -279,9 +279,9 @@ namespace ksqU
 		/// </summary>
 		private void CustomDisplayDefaultValue(Func<Color, bool> isDefault, DevExpress.XtraEditors.Controls.CustomDisplayTextEventArgs e)
 		{
-			// The cast assumes e.Value is a Color. The editors allow null input, so a null value
-			// would throw here.
-			if (isDefault((Color)e.Value))
+			// The editors allow null input, so a value that is not a Color keeps its own display
+			// text.
+			if (e.Value is Color && isDefault((Color)e.Value))
 				e.DisplayText = TextCompareRes.TextCompareControlGeneralOptions_Default;
 		}
 
