@@ -431,11 +431,16 @@ namespace ksqU
 			SafeInvoker.WaitHandle(textCompareControl);
 			// The result is stored and the event arguments are built before the current pair is
 			// cleared, because both read it.
-			StoreResult();
-			CompareCompletedEventArgs args = new CompareCompletedEventArgs(currentPair.FirstUnit, currentPair.SecondUnit);
-			isCompletionPending = true;
 			lock (currentPairLock)
 			{
+				if (currentPair == UnitsPair.Empty)
+				{
+					SafeInvoker.BeginInvoke(textCompareControl, new MethodInvoker(OnCompareCanceled));
+					return;
+				}
+				StoreResult();
+				CompareCompletedEventArgs args = new CompareCompletedEventArgs(currentPair.FirstUnit, currentPair.SecondUnit);
+				isCompletionPending = true;
 				currentPair = UnitsPair.Empty;
 				// The pair is cleared and the completion is posted inside the same lock, so any
 				// later cancel or start is ordered after this completion.
