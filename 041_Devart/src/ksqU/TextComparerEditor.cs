@@ -90,8 +90,9 @@ namespace ksqU
                 editor.Dock = DockStyle.Fill;
                 editor.Parent = parentControl;
 
-                // The handler is added on every attach, so attaching more than once raises Render
-                // several times per paint.
+                // The handler is removed before it is added, so attaching more than once still raises
+                // Render once per paint.
+                m_editor.TextPainted -= OnTextPainted;
                 m_editor.TextPainted += OnTextPainted;
             }
         }
@@ -163,7 +164,7 @@ namespace ksqU
         {
             var options = (IEditorStylesOptionGroup)ServiceManager.Options.GetOptionGroup("Text");
 
-            if (m_editor.IsPropertySupported("Font"))
+            if (m_editor != null && m_editor.IsPropertySupported("Font"))
             {
                 // Called before the font is built from the font size option.
                 Devart.Shell.Common.Utils.WinUtils.FixFPU();
