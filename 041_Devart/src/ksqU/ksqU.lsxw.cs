@@ -51,10 +51,10 @@ namespace ksqU
         {
             Tracer.WriteException(exception);
 
-            // Message exceptions go to the error list with their stack trace as the description;
+            // Message exceptions go to the error list with their message as the description;
             // all others go to the general exception handler.
             if (ServiceManager.GetService<IErrorReportService>().IsMessageException(this, exception))
-                AddError(ErrorCategory.ExceptionMessage, exception.StackTrace, null, null);
+                AddError(ErrorCategory.ExceptionMessage, exception.Message, null, null);
             else
                 ServiceManager.HandleException(this, exception);
         }
