@@ -55,7 +55,8 @@ namespace CommandLineEngine
         public void RunCommandLine(string commandPattern, string leftTextPath, string rightTextPath, string leftTextTitle, 
             string rightTextTitle)
         {
-            // Each placeholder gets quotes around the space-free word holding it, so paths and
+            // Each placeholder gets quotes around the space-free word holding it, unless that word
+            // already has a quote, so paths and
             // titles with spaces arrive as single arguments. Example: diff.exe {0} {1} becomes
             // diff.exe "{0}" "{1}".
             commandPattern = UpgradeCommandArgument(commandPattern, "{0}");
@@ -76,7 +77,7 @@ namespace CommandLineEngine
             if (!File.Exists(parsedCommandLine.ExecutablePath))
                 throw new FileNotFoundException(parsedCommandLine.ExecutablePath);
 
-            Process.Start(parsedCommandLine.ExecutablePath, parsedCommandLine.ArgumentLine);
+            using (Process.Start(parsedCommandLine.ExecutablePath, parsedCommandLine.ArgumentLine)) { }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -95,6 +96,9 @@ namespace CommandLineEngine
                 if (commandLine[rightPos] == ' ')
                     break;
             }
+
+            int wordStart = commandLine.LastIndexOf(' ', paramPos) + 1;
+            if (commandLine.IndexOf('"', wordStart, rightPos - wordStart) >= 0) return commandLine;
 
             commandLine = commandLine.Insert(rightPos, "\"");
 
