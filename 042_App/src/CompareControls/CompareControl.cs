@@ -167,33 +167,33 @@ namespace CompareControls
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void                 Create(System.Windows.Forms.IWin32Window owner)
         {
+            Guid                fileId = Guid.Empty;
+            // Every engine works from files, so each text is written to a uniquely named temp
+            // file.
+            string              tempDirectory = ServiceManager.Shell.TemporaryDirectory;
+            string              leftFile;
+            string              rightFile;
+
+            // A new GUID for each file keeps the two names, and concurrent comparisons, from
+            // colliding. The same variable is reused for the right file after being
+            // regenerated.
+            Devart.Common.UnsafeNativeMethods.CoCreateGuid(ref fileId);
+            leftFile = System.IO.Path.Combine(tempDirectory, fileId.ToString("B") + ".~text");
+            // StreamWriter writes UTF-8 without a BOM. A null text produces an empty file.
+            using (System.IO.StreamWriter leftWriter = new System.IO.StreamWriter(leftFile))
+            {
+                leftWriter.Write(leftText);
+            }
+
+            Devart.Common.UnsafeNativeMethods.CoCreateGuid(ref fileId);
+            rightFile = System.IO.Path.Combine(tempDirectory, fileId.ToString("B") + ".~text");
+            using (System.IO.StreamWriter rightWriter = new System.IO.StreamWriter(rightFile))
+            {
+                rightWriter.Write(rightText);
+            }
+
             if (engine is Merge60Engines.Merge60Engine)
             {
-                Guid                fileId = Guid.Empty;
-                // The 6.0 path works from files, so each text is written to a uniquely named temp
-                // file.
-                string              tempDirectory = ServiceManager.Shell.TemporaryDirectory;
-                string              leftFile;
-                string              rightFile;
-
-                // A new GUID for each file keeps the two names, and concurrent comparisons, from
-                // colliding. The same variable is reused for the right file after being
-                // regenerated.
-                Devart.Common.UnsafeNativeMethods.CoCreateGuid(ref fileId);
-                leftFile = System.IO.Path.Combine(tempDirectory, fileId.ToString("B") + ".~text");
-                // StreamWriter writes UTF-8 without a BOM. A null text produces an empty file.
-                using (System.IO.StreamWriter leftWriter = new System.IO.StreamWriter(leftFile))
-                {
-                    leftWriter.Write(leftText);
-                }
-
-                Devart.Common.UnsafeNativeMethods.CoCreateGuid(ref fileId);
-                rightFile = System.IO.Path.Combine(tempDirectory, fileId.ToString("B") + ".~text");
-                using (System.IO.StreamWriter rightWriter = new System.IO.StreamWriter(rightFile))
-                {
-                    rightWriter.Write(rightText);
-                }
-
                 ComOptionsInterop.ICompareOptions application = new Araxis.Merge60.Application() as ComOptionsInterop.ICompareOptions;
                 ComEngineInterop.ICompareEngineCom session = application.GetSession();
                 // Runs first with the titles, then with the temp files. The session is closed
@@ -216,11 +216,11 @@ namespace CompareControls
                 App.Comparison.Dispatch.IComparisonDispatch application = new Araxis.Merge65.Application() as App.Comparison.Dispatch.IComparisonDispatch;
                 App.Comparison.Options.IComparisonOptions comparison = application.GetOptions();
 
-                comparison.CompareFiles(leftTitle, rightTitle, null);
-                comparison.SetPanelName(0, leftText);
-                comparison.SetPanelName(1, rightText);
-                comparison.SetPanelVisible(0, readOnly);
-                comparison.SetPanelVisible(1, readOnly);
+                comparison.CompareFiles(leftFile, rightFile, null);
+                comparison.SetPanelName(0, leftTitle);
+                comparison.SetPanelName(1, rightTitle);
+                comparison.SetPanelVisible(0, true);
+                comparison.SetPanelVisible(1, true);
                 comparison.ShowStatusBar = false;
                 comparison.Close();
                 application.IgnoreWhitespace = true;
@@ -236,11 +236,11 @@ namespace CompareControls
                 ComSessionInterop.ICompareSession application = new Araxis.Merge70.Application() as ComSessionInterop.ICompareSession;
                 App.Comparison.IComparisonSession comparison = application.GetOptions();
 
-                comparison.CompareFiles(leftTitle, rightTitle, null);
-                comparison.SetPanelName(0, leftText);
-                comparison.SetPanelName(1, rightText);
-                comparison.SetPanelVisible(0, readOnly);
-                comparison.SetPanelVisible(1, readOnly);
+                comparison.CompareFiles(leftFile, rightFile, null);
+                comparison.SetPanelName(0, leftTitle);
+                comparison.SetPanelName(1, rightTitle);
+                comparison.SetPanelVisible(0, true);
+                comparison.SetPanelVisible(1, true);
                 // SetDocumentType may fail on some installs of this version. The failure is
                 // swallowed so the comparison still opens. The Application2 branch below does not
                 // guard these calls.
@@ -268,11 +268,11 @@ namespace CompareControls
                 ComSessionInterop.ICompareSession application = new Araxis.Merge70.Application2() as ComSessionInterop.ICompareSession;
                 App.Comparison.IComparisonSession comparison = application.GetOptions();
 
-                comparison.CompareFiles(leftTitle, rightTitle, null);
-                comparison.SetPanelName(0, leftText);
-                comparison.SetPanelName(1, rightText);
-                comparison.SetPanelVisible(0, readOnly);
-                comparison.SetPanelVisible(1, readOnly);
+                comparison.CompareFiles(leftFile, rightFile, null);
+                comparison.SetPanelName(0, leftTitle);
+                comparison.SetPanelName(1, rightTitle);
+                comparison.SetPanelVisible(0, true);
+                comparison.SetPanelVisible(1, true);
                 comparison.SetDocumentType(0, 0);
                 comparison.SetDocumentType(1, 0);
                 comparison.SetShowStatusBar(false);
