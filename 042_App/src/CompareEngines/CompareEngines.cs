@@ -189,7 +189,7 @@ namespace CompareEngines
             string arguments = builder.ToString();
             // ExecutablePath must have been resolved by DetectInstallation first. An empty or null
             // path makes Process.Start throw.
-            Process.Start(ExecutablePath, arguments);
+            using (Process.Start(ExecutablePath, arguments)) { }
         }
     }
 
