@@ -100,11 +100,12 @@ namespace CompareHosts
             else
             {
                 // parent must itself have a parent, because its container gets a 1-pixel padding
-                // as a frame. Each non-null call adds another TextPainted subscription, so
-                // repeated attaches repeat the Render calls.
+                // as a frame. TextPainted is subscribed at most once, however often the editor
+                // is attached.
                 parent.Parent.Padding = new Padding(1);
                 editorControl.Dock = DockStyle.Fill;
                 editorControl.Parent = parent;
+                ((ITextEditor)editor).TextPainted -= OnTextPainted;
                 ((ITextEditor)editor).TextPainted += OnTextPainted;
             }
         }
