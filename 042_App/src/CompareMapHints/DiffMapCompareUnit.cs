@@ -495,9 +495,10 @@ namespace CompareMapHints
 
       int num3 = CalcHintOffset(new Point(y.X, y.Y), renderState.GetMapBitmap().Height, num2, num, (int) base.Editor.GetLineHeight());
       // Crop again only when the offset changed or the cached crop was cleared. The previous hint
-      // bitmap is replaced without being disposed here.
+      // bitmap is disposed before it is replaced.
       if (num3 != lastHintOffset || renderState.GetHintBitmap() == null)
       {
+        renderState.GetHintBitmap()?.Dispose();
         renderState.SetHintBitmap(CropBitmap(renderState.GetMapBitmap(), num3, num2, num));
       }
 
