@@ -38,7 +38,7 @@ namespace CompareServices
             // Fallback when no provider accepted the Id: the inline provider with its default
             // engine. This throws if that provider has no engine with the default Id.
             ProviderBase.CompareProviderBase key = this.providers[0];
-            return key.CreateControl(key.FindEngine(null).Id, null);
+            return key.CreateControl(key.FindEngine(null).Id, y == Guid.Empty ? null : ServiceManager.Languages.GetLanguageService(y));
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
