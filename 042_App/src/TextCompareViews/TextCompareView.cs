@@ -369,7 +369,7 @@ namespace TextCompareViews
       if (((IocContainer) this.ServiceProvider).CanResolve(typeof (ColorProvider)))
       {
         ColorProvider colorProvider = ((IocContainer) this.ServiceProvider).Resolve<ColorProvider>();
-        ((Control) lineStyles).Parent.Parent.BackColor = colorProvider.GetColor(ColorIndex.SidePanelColor);
+        ((Control) editor).Parent.Parent.BackColor = colorProvider.GetColor(ColorIndex.SidePanelColor);
       }
       // Setting the scroll-bar property to its own value prompts the editor to apply the new
       // colours to its scroll bars.
