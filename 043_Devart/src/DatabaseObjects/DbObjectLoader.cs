@@ -43,8 +43,9 @@ namespace DatabaseObjects {
             base.DoCancel();
             // Cancelling the running command stops a long query, since the check on
             // CancelRequested only runs between collection items.
-            if (this.command != null && this.command.IsExecuting) {
-                this.command.Cancel();
+            IDbCommandExtension runningCommand = this.command;
+            if (runningCommand != null && runningCommand.IsExecuting) {
+                runningCommand.Cancel();
             }
         }
 
