@@ -34,6 +34,7 @@ namespace Devart.SytaTor
 		private bool wasClosed;
 		private bool _firstActivation;
 		private Font _itemFont;
+		private Font _boldFont;
 		private bool inActive;
 		private bool noAssigningConnection;
 		protected bool canUpdateCommands = true;
@@ -65,7 +66,8 @@ namespace Devart.SytaTor
 
 			_itemFont = RepositoryItemComboBox.Appearance.Font;
 			WinUtils.FixFPU();
-			this.RepositoryItemComboBox.AppearanceDropDown.Font = new Font(this.RepositoryItemComboBox.Appearance.Font.FontFamily, this.RepositoryItemComboBox.Appearance.Font.Size, FontStyle.Bold);
+			_boldFont = new Font(this.RepositoryItemComboBox.Appearance.Font.FontFamily, this.RepositoryItemComboBox.Appearance.Font.Size, FontStyle.Bold);
+			this.RepositoryItemComboBox.AppearanceDropDown.Font = _boldFont;
 			this.RepositoryItemComboBox.DrawItem += new ListBoxDrawItemEventHandler(RepositoryItemComboBox_DrawItem);
 		}
 
@@ -97,6 +99,12 @@ namespace Devart.SytaTor
 				{
 					RepositoryItemComboBox.Dispose();
 					RepositoryItemComboBox = null;
+				}
+
+				if (_boldFont != null)
+				{
+					_boldFont.Dispose();
+					_boldFont = null;
 				}
 
 				if (barManager != null)
@@ -147,8 +155,8 @@ namespace Devart.SytaTor
 				return;
 
 			// Held true for the whole activation so list rebuilds triggered by nested calls are
-			// suppressed; the explicit ReloadConnectionList calls below run first only because...
-			// see 177.
+			// suppressed; the explicit ReloadConnectionList call below clears it briefly so the
+			// list is rebuilt.
 			updating = true;
 			try
 			{
@@ -181,7 +189,9 @@ namespace Devart.SytaTor
 
 					if (NeedRefresh)
 					{
+						updating = false;
 						ReloadConnectionList();
+						updating = true;
 					}
 				}
 
