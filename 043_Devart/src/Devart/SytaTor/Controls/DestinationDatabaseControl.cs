@@ -282,6 +282,14 @@ namespace Devart.SytaTor.Controls
 		/// </summary>
 		void ConnectionControl_BindablePropertyChanged(object sender, PropertyChangedEventArgs<DestinationProperty> e)
 		{
+			// These properties are already raised from the shared presenter's handler.
+			if (destinationPresenter != null &&
+				(e.PropertyId == DestinationProperty.ConnectionSupport ||
+				 e.PropertyId == DestinationProperty.UpdateConnection ||
+				 e.PropertyId == DestinationProperty.Database))
+			{
+				return;
+			}
 			RaiseBindablePropertyChanged(e.PropertyId);
 		}
 
