@@ -344,7 +344,7 @@ public sealed class DestinationTableControl : DestinationControl, ISupportInitia
     switch (propertyId)
     {
       case DestinationProperty.Schema:
-        return (object) this.cbSchema.SelectedText;
+        return (object) ((this.cbSchema.SelectedItem as IDestinationObjectViewModel)?.Value?.Name ?? string.Empty);
       case DestinationProperty.SelectedObjects:
         return this.GetSelectedObjects();
       default:
@@ -616,7 +616,10 @@ public sealed class DestinationTableControl : DestinationControl, ISupportInitia
   {
     DestinationTableControl tableControl = this;
     if (tableControl.isLoadObjectsRunning)
+    {
+      tableControl.checkingObject = owner;
       return;
+    }
     tableControl.isLoadObjectsRunning = true;
     if (owner.ObjectType == "Schema" && tableControl.DestinationProvider is IDestinationSchemaObjectProvider destinationProvider)
     {
@@ -651,12 +654,10 @@ public sealed class DestinationTableControl : DestinationControl, ISupportInitia
     }
     // Only the last schema chosen during a load is kept. A choice equal to the owner just loaded
     // is dropped rather than loaded twice.
-    if (tableControl.checkingObject != null && tableControl.checkingObject != owner)
-    {
-      IDbObject owner1 = tableControl.checkingObject;
-      tableControl.checkingObject = (IDbObject) null;
+    IDbObject owner1 = tableControl.checkingObject;
+    tableControl.checkingObject = (IDbObject) null;
+    if (owner1 != null && owner1 != owner)
       tableControl.LoadDbObjectsAsync(owner1);
-    }
   }
 
     private void FillDatabaseObjects(IDestinationSchemaObjectPresenter presenter)
@@ -667,6 +668,7 @@ public sealed class DestinationTableControl : DestinationControl, ISupportInitia
     this.cbSchema.Properties.Items.BeginUpdate();
     try
     {
+      this.cbSchema.Properties.Items.Clear();
       this.cbSchema.Properties.Items.AddRange((ICollection) presenter.SchemaList);
       this.cbSchema.SelectedItem = (object) presenter.CurrentSchema;
     }
