@@ -12,7 +12,7 @@ namespace Devart.SytaTor.Controls
     /// </summary>
     private static Size A4size = new Size(210, 297);
     private static Size A3size = new Size(297, 420);
-    private static Size A5size = new Size(184, 267);
+    private static Size A5size = new Size(148, 210);
     private static Size Legalsize = new Size(216, 356);
     private static Size Lettersize = new Size(216, 280);
 
@@ -54,10 +54,12 @@ namespace Devart.SytaTor.Controls
       get { return m_PageOrientation; }
       set
       {
+        bool changed = m_PageOrientation != value;
         m_PageOrientation = value;
-        // Every assignment rotates the four margins one position, even when the orientation does
-        // not change.
-        SwapMargins();
+        // Each change of orientation rotates the four margins one position; assigning the current
+        // orientation leaves them as they are.
+        if (changed)
+          SwapMargins();
         Invalidate();
       }
     }
