@@ -83,7 +83,7 @@ namespace Devart.SytaTor.Controls
 		public void MoveToNextTask()
 		{
 			// Guards the index before marshalling; the increment below can still move the number
-			// to Count, after which MakeTaskStarted indexes past the end.
+			// to Count, in which case no further task is started.
 			if (currentTaskNumber >= DataSource.Count)
 			{
 				throw new InvalidOperationException("The task number in use should always be less than the total number of tasks available.");
@@ -99,7 +99,10 @@ namespace Devart.SytaTor.Controls
                 currentTask.Status = TaskState.Completed;
 
                 currentTaskNumber++;
-                MakeTaskStarted();
+                if (currentTaskNumber < tasks.Count)
+                {
+                    MakeTaskStarted();
+                }
             }, true);
 		}
 
