@@ -107,6 +107,10 @@ namespace Devart.SytaTor.Controls
 				ControlPaint.DrawImageDisabled(graphics, this.image, 0, 0, c);
 				graphics.Dispose();
 				this.disabledColor = c;
+				if (this.disabledImage != null)
+				{
+					this.disabledImage.Dispose();
+				}
 				this.disabledImage = bitmap;
 			}
 			return this.disabledImage;
