@@ -32,7 +32,17 @@ namespace Devart.SytaTor.Controls
 
 				// Paints immediately into a default graphics over the whole client area so headers
 				// reflect the new page set.
-				OnPaint(new PaintEventArgs(GraphicsInfo.Default.AddGraphics(null), new Rectangle(0, 0, Width, Height)));
+				try
+				{
+					using (var paintArgs = new PaintEventArgs(GraphicsInfo.Default.AddGraphics(null), new Rectangle(0, 0, Width, Height)))
+					{
+						OnPaint(paintArgs);
+					}
+				}
+				finally
+				{
+					GraphicsInfo.Default.ReleaseGraphics();
+				}
 			}
 			finally
 			{
