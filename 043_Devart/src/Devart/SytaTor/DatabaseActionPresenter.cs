@@ -177,14 +177,16 @@ namespace Devart.SytaTor
     }
     private void OnConnectionModifying(object sender, ConnectionCancelEventArgs e)
     {
+      if ((ConnectionSupport == null) || (ConnectionSupport.DataConnection != e.Connection))
+        return;
       Control parent = View;
       // Walks up to the top-level control so the warning is owned by it and names it by its Text.
       for (; parent.Parent != null; parent = parent.Parent)
       {
       }
       ServiceManager.Messages.ShowWarning(parent, string.Format(UISR.CannotModifyConnectionUsedBy, parent.Text));
-      // Every connection modification is refused while this presenter lives, whichever connection
-      // it is; the handler is removed in Dispose.
+      // Modification of the connection this presenter uses is refused while it lives; the handler
+      // is removed in Dispose.
       e.Cancel = true; //cancel connection modification
     }
     #endregion support functions
