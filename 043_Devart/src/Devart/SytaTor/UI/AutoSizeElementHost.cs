@@ -25,8 +25,9 @@ namespace Devart.SytaTor.UI
 
         public override Size GetPreferredSize(Size proposedSize)
         {
-            // Throws when the host is not yet on a form, because FindForm then returns null.
-            return FindForm().ClientSize;
+            // Uses the base size when the host is not yet on a form, because FindForm then returns null.
+            Form form = FindForm();
+            return form != null ? form.ClientSize : base.GetPreferredSize(proposedSize);
         }
 
         protected override void OnResize(EventArgs e)
