@@ -16,7 +16,7 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor
 
 			// The parameters are joined with "|", so each one is expected to be a filter pair or a
 			// whole filter string in the "Description|*.ext" form.
-			FileDialog openFileDialog = GetOpenFileDialog(string.Join("|", parameters));
+			using FileDialog openFileDialog = GetOpenFileDialog(string.Join("|", parameters));
 
 			if (!string.IsNullOrEmpty(fileName))
 			{
@@ -41,7 +41,7 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor
 		{
 			value = null;
 
-			FolderBrowserDialogExtended folderBrowserDialog = GetFolderBrowserDialog();
+			using FolderBrowserDialogExtended folderBrowserDialog = GetFolderBrowserDialog();
 
 			folderBrowserDialog.DirectoryPath = selectedPath;
 
@@ -58,7 +58,7 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor
 		{
 			value = null;
 
-			FileDialog saveFileDialog = GetSaveFileDialog(string.Join("|", parameters));
+			using FileDialog saveFileDialog = GetSaveFileDialog(string.Join("|", parameters));
 
 			if (!string.IsNullOrEmpty(fileName))
 			{
