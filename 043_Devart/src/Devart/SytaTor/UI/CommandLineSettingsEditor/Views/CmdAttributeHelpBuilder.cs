@@ -39,8 +39,8 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor.Views
 				ViewModelConstructorParameter = Model
 			}.OfType<CmdAttributeViewModel>();
 
-			// Visible starts from IsHelpVisible, but the binding below then drives it from the
-			// view model's IsVisible.
+			// Visible starts from IsHelpVisible, and the binding below keeps it off unless both the
+			// view model's IsVisible and IsHelpVisible are set.
 			var pictureBox = new DPictureBox
 			{
 				Name = Model.AttributeName,
@@ -49,7 +49,7 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor.Views
 				Image = DXSvgImageResource.CreateInfo()
 			};
 
-			fluent.SetBinding(pictureBox, b => b.Visible, vm => vm.IsVisible);
+			fluent.SetBinding(pictureBox, b => b.Visible, vm => vm.IsVisible, isVisible => isVisible && Model.IsHelpVisible);
 
 			return Paddings.StickLeft(pictureBox);
 		}
