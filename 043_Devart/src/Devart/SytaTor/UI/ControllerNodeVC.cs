@@ -466,9 +466,9 @@ namespace Devart.SytaTor.UI
 
 						public System.Drawing.Size CalcTextSize(string text, System.Drawing.Font font, System.Drawing.StringFormat format)
 						{
-								// The font argument is ignored; the node's own font is always used
-								// for measuring.
-								return GetCache().CalcTextSize(text, Font, format, -1).ToSize();
+								// The font argument is used for measuring; without one the node's
+								// own font is used.
+								return GetCache().CalcTextSize(text, font ?? Font, format, -1).ToSize();
 						}
 
 						public void DrawCheckbox(ref System.Drawing.Rectangle rect)
