@@ -180,7 +180,6 @@ namespace Devart.SytaTor.UI.Editors
 			if (e.KeyCode == Keys.Escape)
 			{
 				SetOldValue();
-				ProcessDialogKey(Keys.Tab);
 			}
 			// Arrow keys close the tree's editor and pass the key back, so that they move between
 			// cells and do not change the checkbox.
