@@ -249,7 +249,7 @@ using DevExpress.Data.Mask;
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			if (msg.Msg == (int)Win32.MessageType.WM_KEYDOWN && keyData == Keys.Tab)
+			if (msg.Msg == (int)Win32.MessageType.WM_KEYDOWN && (keyData == Keys.Tab || keyData == (Keys.Tab | Keys.Shift)))
 			{
 				KeyEventArgs newArgs = new KeyEventArgs(keyData);
 				// Tab moves focus among the popup's own controls, and Shift+Tab moves backwards,
