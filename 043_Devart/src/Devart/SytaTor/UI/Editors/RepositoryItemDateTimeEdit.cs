@@ -545,7 +545,7 @@ namespace Devart.SytaTor.UI.Editors
 			if (!IsValueRepresentable(editValue))
 				return ControlsSR.UnrepresentableValue;
 			if (editValue is DateTimeOffset)
-				return base.GetDisplayText(format, ((DateTimeOffset)editValue).LocalDateTime) + " " + ((DateTimeOffset)editValue).ToString("%K");
+				return base.GetDisplayText(format, ((DateTimeOffset)editValue).DateTime) + " " + ((DateTimeOffset)editValue).ToString("%K");
 			else
 				return base.GetDisplayText(format, editValue);
 		}
