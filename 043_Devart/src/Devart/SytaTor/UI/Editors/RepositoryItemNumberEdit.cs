@@ -95,8 +95,9 @@ namespace Devart.SytaTor.UI.Editors
 
             TypeCode = item2.TypeCode;
             numberType = item2.numberType;
-            // Assign subscribes again, so assigning into an item that already has an option group
-            // and name adds a second handler.
+            // Assign detaches any earlier handler before subscribing again, so only one handler
+            // stays attached.
+            CheckIsValueRoundTrip(false);
             if (!string.IsNullOrEmpty(optionGroup) && !string.IsNullOrEmpty(optionName))
             {
                 CheckIsValueRoundTrip(true);
