@@ -30,6 +30,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog.Views {
 
             DTableLayoutPanel tlpMain = new DTableLayoutPanel() {
                 Name = "tlpMain",
+                Dock = DockStyle.Fill,
                 RowCount = 4,
                 ColumnCount = 2,
                 Padding = Paddings.DefaultPadding
