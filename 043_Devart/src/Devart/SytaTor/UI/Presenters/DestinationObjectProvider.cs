@@ -16,8 +16,8 @@ namespace Devart.SytaTor.UI.Presenters
 		private DbObjectType _objectTypes;
 
 		/// <summary>
-		/// One token source serves every load; once Cancel is called it stays cancelled, so later
-		/// loads on this instance get an already cancelled token.
+		/// One token source serves the current loads; a load started after Cancel replaces the
+		/// cancelled source with a fresh one.
 		/// </summary>
 		protected CancellationTokenSource cancellation =
 			new CancellationTokenSource();
@@ -51,6 +51,8 @@ namespace Devart.SytaTor.UI.Presenters
 		{
 			// Runs the object query on a thread pool task; callers must marshal the resulting
 			// presenter back to the UI thread themselves.
+			if (cancellation.IsCancellationRequested)
+				cancellation = new CancellationTokenSource();
 			return Task.Factory.StartNew(
 				() => GetWindowModel(owner));
 		}
