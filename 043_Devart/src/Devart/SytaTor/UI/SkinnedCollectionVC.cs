@@ -30,6 +30,7 @@ namespace Devart.SytaTor.UI
 						// expanded glyph.
 						info.ImageIndex = node.IsExpanded ? 1 : 0;
 						DevExpress.Utils.Drawing.ObjectPainter.DrawObject(info.Cache, DevExpress.Skins.SkinElementPainter.Default, info);
+						info.Cache.Dispose();
 				}
 		}
 }
