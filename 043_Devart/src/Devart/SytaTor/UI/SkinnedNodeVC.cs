@@ -42,6 +42,7 @@ namespace Devart.SytaTor.UI
 								info.ImageIndex += 8;
 						}
 						DevExpress.Utils.Drawing.ObjectPainter.DrawObject(info.Cache, DevExpress.Skins.SkinElementPainter.Default, info);
+						info.Cache.Dispose();
 				}
 		}
 }
