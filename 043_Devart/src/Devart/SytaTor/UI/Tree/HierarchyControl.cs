@@ -144,6 +144,9 @@ namespace Devart.SytaTor.UI.Tree
 				if (components != null) {
 					components.Dispose();
 				}
+				if (loadingTextBrush != null) {
+					loadingTextBrush.Dispose();
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -2727,7 +2730,7 @@ namespace Devart.SytaTor.UI.Tree
 							entry = navigationHistory[navigationIndex];
 						}
 					}
-					IgnoreEnsureDisplayedH = false;
+					IgnoreEnsureDisplayedH = true;
 					try {
 						EnsureDisplayed(treeNode);
 					}
@@ -2960,7 +2963,7 @@ namespace Devart.SytaTor.UI.Tree
 			}
 			// The old text is kept so RenameNodeFilters can rewrite filter keys when NodeChanged
 			// arrives.
-			editedNodeOldText = e.Node.Text;
+			editedNodeOldText = node.DisplayText;
 			editedNode = node;
 			e.Node.Text = e.Label;
 			try {
@@ -3351,6 +3354,8 @@ namespace Devart.SytaTor.UI.Tree
 		{
 			var service = (IVisualStyleService)sender;
 			// The brush used for the loading text follows the skin's text color.
+			if (this.loadingTextBrush != null)
+				this.loadingTextBrush.Dispose();
 			this.loadingTextBrush = new SolidBrush(service.GetColor(SkinColors.TextColor));
 			base.OnVisualServiceStyleChanged(sender, e);
 		}
