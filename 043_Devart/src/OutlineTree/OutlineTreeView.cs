@@ -232,7 +232,11 @@ namespace OutlineTree
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private TreeListNode AppendOutlineNode(IOutlineNode outlineNode, TreeListNode parentNode)
 		{
-			object[] array = new object[]
+			object[] array = (outlineNode is IOutlineMessage) ? new object[]
+			{
+				null,
+				outlineNode.Text
+			} : new object[]
 			{
 				outlineNode.Text
 			};
@@ -249,7 +253,7 @@ namespace OutlineTree
 			{
 				for (int i = 0; i < nodes.Count; i++)
 				{
-					OutlineTreeNode treeNode = (OutlineTreeNode)this.AppendOutlineNode(nodes[i], treeListNode);
+					OutlineTreeNode treeNode = (OutlineTreeNode)this.AppendOutlineNode(nodes[i], treeListNode ?? parentNode);
 					if (treeNode != null)
 					{
 						// New nodes come out unmatched, so later merges at deeper levels can still
