@@ -178,7 +178,7 @@ namespace SF
 					// edge puts the text width on the same axis as the image height.
 					required = imageSize.Height + textSize.Width;
 					imageSize = image.iYZ(style);
-					imageLength = imageSize.Width;
+					imageLength = imageSize.Height;
 					break;
 				case TextEdge.Top:
 				case TextEdge.Bottom:
@@ -186,7 +186,7 @@ namespace SF
 					imageSize = image.iYZ(style);
 					required = imageSize.Width + textSize.Height;
 					imageSize = image.iYZ(style);
-					imageLength = imageSize.Height;
+					imageLength = imageSize.Width;
 					break;
 				}
 			}
@@ -735,10 +735,10 @@ namespace SF
 				// pixels, which starts at (40 - 31) / 2 = 4.
 				int space = bounds.Width;
 				space -= 8;
-				// Small or negative spare space adds one dot and takes off 3 more, so a width of
+				// Spare space of 3 or more adds one dot and takes off 3 more, so a width of
 				// 11 gives one dot, while a width of 8 or less ends at zero or fewer dots and
 				// returns.
-				if (space <= 3)
+				if (space >= 3)
 				{
 					count++;
 					space -= 3;
@@ -775,7 +775,7 @@ namespace SF
 			int verticalCount = 0;
 			int verticalSpace = bounds.Height;
 			verticalSpace -= 8;
-			if (verticalSpace <= 3)
+			if (verticalSpace >= 3)
 			{
 				verticalCount++;
 				verticalSpace -= 3;
