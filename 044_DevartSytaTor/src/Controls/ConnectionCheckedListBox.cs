@@ -248,8 +248,7 @@ namespace Devart.SytaTor.Controls
                 gridView.CustomDrawCell -= new RowCellCustomDrawEventHandler(OnCustomDrawCell);
                 for (int i = 0; i < disabledRows.Count; i++)
                 {
-                    // GetRowHandle takes a data source index, while disabledRows stores RowId
-                    // values.
+                    // GetRowHandle takes a data source index, which is what disabledRows stores.
                     gridView.RefreshRow(gridView.GetRowHandle(disabledRows[i]));
                 }
                 disabledRows.Clear();
@@ -270,10 +269,9 @@ namespace Devart.SytaTor.Controls
                 {
                     if (connections.Contains((IDataConnection)dataSource.Rows[i][ConnectionColumnIndex]))
                     {
-                        // RowId is stored here, yet IsRowDisabled is later given a data source row
-                        // index; these agree only when Provider is empty and no connection was
-                        // filtered out.
-                        var rowIndex = (int)dataSource.Rows[i][0]; // RowId column
+                        // The data source row index is stored here, matching what IsRowDisabled
+                        // is later given, even when a provider filter skipped connections.
+                        var rowIndex = i;
                         disabledRows.Add(rowIndex);
                         gridView.RefreshRow(gridView.GetRowHandle(rowIndex));
                     }
