@@ -88,6 +88,11 @@ namespace Devart.SytaTor.Controls
 			barManager.AllowQuickCustomization = false;
 			barManager.Images = ServiceManager.Images?.ImageList;
 			barManager.Controller = new StyledBarAndDockingController();
+			Disposed += delegate
+			{
+				barManager.Controller.Dispose();
+				barManager.Dispose();
+			};
 		}
 
 		private void InitScriptChangesButton()
@@ -299,6 +304,8 @@ namespace Devart.SytaTor.Controls
 		/// </summary>
 		private void btnScriptChanges_Click(object sender, System.EventArgs e)
 		{
+			if (subCommandPopup == null)
+				return;
 			ToQuery_ItemClick(sender, new DevExpress.XtraBars.ItemClickEventArgs(
 				subCommandPopup.ItemLinks[0].Item, 
 				subCommandPopup.ItemLinks[0]));
