@@ -26,6 +26,7 @@ namespace Devart.SytaTor.Controls
 		private DatabaseActionControl databaseActionControl;
 		private IVisualStyleService visualService;
 		private int imageId = 0;
+		private Icon ownedIcon;
 		private IHelpContext helpContext;
 		#endregion Fields
 
@@ -68,6 +69,12 @@ namespace Devart.SytaTor.Controls
 			{
 				if (visualService != null)
 					visualService.StyleChanged -= VisualStyleChanged;
+
+				if (ownedIcon != null)
+				{
+					ownedIcon.Dispose();
+					ownedIcon = null;
+				}
 
 				if( this.Presenter != null)
 				{
@@ -223,7 +230,23 @@ namespace Devart.SytaTor.Controls
 		private void SetupVisualStyle()
 		{
 			// Rebuilds the icon from the current style's image each time the visual style changes.
-			this.Icon = Icon.FromHandle(new Bitmap(ServiceManager.Images.GetImage(imageId)).GetHicon());
+			Icon previousIcon = ownedIcon;
+			using (Bitmap bitmap = new Bitmap(ServiceManager.Images.GetImage(imageId)))
+			{
+				IntPtr hIcon = bitmap.GetHicon();
+				try
+				{
+					using (Icon temp = Icon.FromHandle(hIcon))
+						ownedIcon = (Icon)temp.Clone();
+				}
+				finally
+				{
+					Devart.Common.UnsafeNativeMethods.DestroyIcon(hIcon);
+				}
+			}
+			this.Icon = ownedIcon;
+			if (previousIcon != null)
+				previousIcon.Dispose();
 		}
 		
 		#region Component Designer generated code
