@@ -267,9 +267,8 @@ namespace Devart.SytaTor.Controls
       set
       {
         allowEditConnections = btNew.Enabled = value;
-        // With &=, this can only switch the combo off. Passing true later does not turn it back
-        // on.
-        cbConnection.Properties.IsActive &= value;
+        // The combo follows the setting, so passing true later turns it back on.
+        cbConnection.Properties.IsActive = value;
         // DestinationPresenter must already be set here, or this throws.
         btEdit.Enabled = DestinationPresenter.Connection != null & value;
       }
@@ -698,7 +697,7 @@ namespace Devart.SytaTor.Controls
           ConnectionChanged();
         }
       }
-      else if (DestinationPresenter.Connection == deletedConnection)
+      else if (DestinationPresenter != null && DestinationPresenter.Connection == deletedConnection)
         OnConnectionDeleted();
     }
 
