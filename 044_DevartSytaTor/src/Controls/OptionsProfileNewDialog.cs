@@ -251,24 +251,26 @@ namespace Devart.SytaTor.Controls
 
     void tbeFilePath_ButtonClick(object sender, ButtonPressedEventArgs e)
     {
-      SaveFileDialog saveFileDialog = new SaveFileDialog();
-      saveFileDialog.Title = ControlsSR.OptionsProfileNewDialog_saveFileDialog_Title;
-      saveFileDialog.Filter = GlossaryRes.XmlFileFilter;
-      saveFileDialog.RestoreDirectory = true; // restore current directory on the open file dialog is closed
-      saveFileDialog.OverwritePrompt = false;
-      // An existing path is passed as the initial directory even when it names a file.
-      saveFileDialog.InitialDirectory = string.IsNullOrEmpty(ProfilePath) ? defaultFolder : ProfilePath;
-
-      if (saveFileDialog.ShowDialog() == DialogResult.OK)
+      using (SaveFileDialog saveFileDialog = new SaveFileDialog())
       {
-        tbeFilePath.Text = saveFileDialog.FileName;
-        // Raised only after a path is picked by browsing, not for typed edits.
-        ProfilePathChanged?.Invoke(this, EventArgs.Empty);
-        // A name the user already typed is never overwritten by the picked file's name.
-        if (string.IsNullOrEmpty(ProfileName))
-          tbProfileName.Text = Path.GetFileNameWithoutExtension(saveFileDialog.FileName);
+        saveFileDialog.Title = ControlsSR.OptionsProfileNewDialog_saveFileDialog_Title;
+        saveFileDialog.Filter = GlossaryRes.XmlFileFilter;
+        saveFileDialog.RestoreDirectory = true; // restore current directory on the open file dialog is closed
+        saveFileDialog.OverwritePrompt = false;
+        // An existing path is passed as the initial directory even when it names a file.
+        saveFileDialog.InitialDirectory = string.IsNullOrEmpty(ProfilePath) ? defaultFolder : ProfilePath;
 
-        tbeFilePath.SelectionStart = tbeFilePath.Text.Length;
+        if (saveFileDialog.ShowDialog() == DialogResult.OK)
+        {
+          tbeFilePath.Text = saveFileDialog.FileName;
+          // Raised only after a path is picked by browsing, not for typed edits.
+          ProfilePathChanged?.Invoke(this, EventArgs.Empty);
+          // A name the user already typed is never overwritten by the picked file's name.
+          if (string.IsNullOrEmpty(ProfileName))
+            tbProfileName.Text = Path.GetFileNameWithoutExtension(saveFileDialog.FileName);
+
+          tbeFilePath.SelectionStart = tbeFilePath.Text.Length;
+        }
       }
     }
 
@@ -308,7 +310,9 @@ namespace Devart.SytaTor.Controls
 
     int GetTextWidth(ButtonEdit control, string text)
     {
-      int[] positions = TextUtils.GetMeasureString(Graphics.FromHwnd(control.Handle), text, control.Properties.Appearance.Font, control.Properties.Appearance.GetStringFormat());
+      int[] positions;
+      using (Graphics graphics = Graphics.FromHwnd(control.Handle))
+        positions = TextUtils.GetMeasureString(graphics, text, control.Properties.Appearance.Font, control.Properties.Appearance.GetStringFormat());
 
       int width = 0;
       for (int i = 0; i < positions.Length; i++)
