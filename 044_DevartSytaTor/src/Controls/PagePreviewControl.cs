@@ -78,8 +78,12 @@ namespace Devart.SytaTor.Controls
 			get { return this.pageOrientation; }
 			set
 			{
+				bool changed = this.pageOrientation != value;
 				this.pageOrientation = value;
-				UpdateMargins();
+				if (changed)
+				{
+					UpdateMargins();
+				}
 				this.Invalidate();
 			}
 		}
