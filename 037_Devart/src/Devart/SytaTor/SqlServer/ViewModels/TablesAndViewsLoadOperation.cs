@@ -142,7 +142,8 @@ ELSE 0 END AS bit) = 0)";
                         ? string.Format(LegacyTablesAndViewsSql, useStatement)
                         : string.Format(TablesAndViewsSql, useStatement);
 
-                    IDataReader reader = QueryHelper.ExecuteReader(_command, sql, _database.ConnectionSupport.ServerInformation);
+                    using (IDataReader reader = QueryHelper.ExecuteReader(_command, sql, _database.ConnectionSupport.ServerInformation))
+                    {
                     while (!CancelRequested && reader.Read())
                     {
                         string name = reader.GetString(1);
@@ -171,6 +172,7 @@ ELSE 0 END AS bit) = 0)";
                             _tablesAndViews.Add(new TablesAndViewsDestinationViewModel(key, fullName, rows, typeId, null));
                     }
                     reader.Close();
+                    }
                 }
                 finally
                 {
