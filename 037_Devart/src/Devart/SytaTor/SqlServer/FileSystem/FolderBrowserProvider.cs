@@ -183,12 +183,12 @@ WHERE
                 IDataReader reader = QueryHelper.ExecuteReader(_command, _command.CommandText, _connection.ServerInformation);
                 if (reader.IsClosed)
                     return null;
-                // A Windows server reporting no fixed drives is treated as an error, and the
-                // message names the default directory.
-                if (path == null && !((DbDataReader)reader).HasRows)
-                    throw new DriveNotFoundException(string.Format(MsSqlSR.SqlFolderBrowserProvider_DriveNotFoundError, Directory));
                 try
                 {
+                    // A Windows server reporting no fixed drives is treated as an error, and the
+                    // message names the default directory.
+                    if (path == null && !((DbDataReader)reader).HasRows)
+                        throw new DriveNotFoundException(string.Format(MsSqlSR.SqlFolderBrowserProvider_DriveNotFoundError, Directory));
                     while (reader.Read())
                     {
                         // After cancellation null is returned rather than a partial list.
