@@ -238,8 +238,9 @@ GO", nodePath.Replace("'", "''"), (extension ?? string.Empty).Replace("'", "''")
               reader.Close();
             return null;
           }
-          string file = reader.GetString(1);
-          files.Add(file);
+          // Rows of xp_fixeddrives are drives rather than files, so they are not listed.
+          if (!String.IsNullOrEmpty(nodePath))
+            files.Add(reader.GetString(1));
         }
       }
       finally
