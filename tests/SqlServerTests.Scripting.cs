@@ -1,3 +1,8 @@
+using System;
+using System.Data;
+using System.Data.OleDb;
+using Devart.Data.SqlServer;
+using Devart.SytaTor;
 using Devart.SytaTor.DbObjects.SqlServer;
 using Xunit;
 
@@ -51,6 +56,29 @@ namespace Tests
       Assert.Equal("ALTER DATABASE [Shop] MODIFY NAME = [Store]", new SqlDatabase(null, "Store", null, null).GetAlterText(db, null));
       Assert.True(SqlDatabase.IsSystemDatabase("TempDB"));
       Assert.False(db.IsSystem);
+    }
+
+    // The SQL Server map of column types: a reader's schema row of a string column (no precision or scale) and
+    // OLE DB Unicode strings, whose declared length ends at 4000 characters.
+    [Fact]
+    public void ColumnTypesAreMappedFromSchemaRowsAndOleDbTypes()
+    {
+      var map = (ProviderTypesMap)Activator.CreateInstance(typeof(SqlColumn).Assembly.GetType("Devart.SytaTor.SqlServer.SqlTypesMap", true), new object[] { null });
+      var schema = new DataTable();
+      foreach (string name in new[] { "ProviderType", "DataTypeName", "NumericPrecision", "ColumnSize", "NumericScale" })
+        schema.Columns.Add(name, typeof(object));
+      var column = (SqlColumnType)map.TypeToColumnType(schema.Rows.Add(SqlType.NVarChar, "nvarchar", DBNull.Value, 50, DBNull.Value));
+      Assert.Equal("nvarchar", column.Name);
+      Assert.Equal(50, column.Length);
+      Assert.Equal("nvarchar", map.TypeToColumnType(OleDbType.VarWChar, 4000, 0, 0).Name);
+      Assert.Equal("ntext", map.TypeToColumnType(OleDbType.VarWChar, 5000, 0, 0).Name);
+    }
+
+    [Fact]
+    public void ExecutionOptionsCopyKeepsFmtOnly()
+    {
+      var options = (SqlServerQueryExecOptionGroup)new SqlServerQueryExecOptionGroup { FmtOnly = true }.Clone();
+      Assert.True(options.FmtOnly);
     }
   }
 }
