@@ -70,6 +70,8 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			if (diagram == null)
 				return;
 			HideHint();
+			if (toolTipController != null)
+				toolTipController.Dispose();
 			diagram.RemoveAllServices();
 			this.diagram.UnregisterAddIn(this.autoHideableOverviewAddIn);
 			diagram.Dispose();
@@ -313,6 +315,8 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			{
 				RemoveQueryPlanFromDiagram();
 
+				if (imageRepository == null)
+					imageRepository = new ProfilerImageRepository();
 				var layout = new LayoutManager(this.imageRepository);
 				layout.HasLiveStatistics = planViewModel.Plan.HasLiveStatistics;
 				layout.LiveCanceled = planViewModel.Plan.LiveCanceled;
@@ -401,14 +405,14 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 			diagram.ViewService.GetService<ProfilerSkin>().UpdateFromVisualService(visualService);
 
+			if (imageRepository != null)
+				imageRepository.Dispose();
+			imageRepository = new ProfilerImageRepository();
+
 			// A plan already on screen is rebuilt so its nodes pick up the new skin.
 			if (planViewModel != null)
 				UpdateDiagram();
 			diagram.ControllerService.RootController.Refresh();
-
-			if (imageRepository != null)
-				imageRepository.Dispose();
-			imageRepository = new ProfilerImageRepository();
 		}
 
 		private Devart.Diagram.Action GetDiagramAction(Type type)
