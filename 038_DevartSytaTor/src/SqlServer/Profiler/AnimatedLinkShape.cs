@@ -160,7 +160,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
             dash.Add((float)secondDashLength);
             double bendPointsLength = GetBendPointsLength();
             float fullDashLength = (firstDashLength * lineWidth) + (secondDashLength * lineWidth);
-            while (fullDashLength <= bendPointsLength)
+            while (fullDashLength <= bendPointsLength || dash.Count < 4)
             {
                 dash.Add((float)firstDashLength);
                 dash.Add((float)secondDashLength);
