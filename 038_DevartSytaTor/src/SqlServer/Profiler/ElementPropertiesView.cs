@@ -50,11 +50,12 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		public override void ShowInfo(ProfilerHistoryElement profilerResult, ProfilerElement element, string headerText) {
 			base.ShowInfo(profilerResult, element, headerText);
 
-			// Column 0 is left unsorted so properties keep their table order, and column 1 gets
-			// the wrapping memo editor, which assumes at least two columns whenever any exist.
+			// Column 0 is left unsorted so properties keep their table order, and column 1, when
+			// present, gets the wrapping memo editor.
 			if (dgPropertiesView.Columns.Count > 0) {
 				dgPropertiesView.Columns[0].SortOrder = DevExpress.Data.ColumnSortOrder.None;
-				dgPropertiesView.Columns[1].ColumnEdit = descriptionEditor;
+				if (dgPropertiesView.Columns.Count > 1)
+					dgPropertiesView.Columns[1].ColumnEdit = descriptionEditor;
 			}
 
 			pageProfilingResults.Text = headerText;
