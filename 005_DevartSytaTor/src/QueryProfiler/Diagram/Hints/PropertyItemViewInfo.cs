@@ -62,6 +62,16 @@ namespace Devart.SytaTor.QueryProfiler.Diagram.Hints
       private set { valueLines = value; }
     }
 
+    private static readonly Dictionary<string, Font> fonts = new Dictionary<string, Font>();
+
+    private static Font GetFont(Font font, FontStyle style)
+    {
+      string key = string.Join("|", font.Name, font.Size, font.Style, font.Unit, font.GdiCharSet, style);
+      if (!fonts.TryGetValue(key, out var result))
+        fonts[key] = result = new Font(font, style);
+      return result;
+    }
+
     protected override Size CalcTextSize()
     {
       // Measured once; a non-null font cache marks that layout has already been done.
@@ -74,9 +84,9 @@ namespace Devart.SytaTor.QueryProfiler.Diagram.Hints
 
       var titleFont = PaintAppearance.GetFont();
       if (NameFont == null)
-        NameFont = new Font(titleFont, FontStyle.Regular);
+        NameFont = GetFont(titleFont, FontStyle.Regular);
       if (ValueFont == null)
-        ValueFont = new Font(titleFont, FontStyle.Bold);
+        ValueFont = GetFont(titleFont, FontStyle.Bold);
       fontCache = new FontCache(graphics, ValueFont);
 
       var proposedSize = new Size(availableWidth, 0);
