@@ -93,6 +93,26 @@ namespace Tests
       Assert.Contains("<RelOp NodeId='2'", (string)element.FindElement("Plan XML").Data);
     }
 
+    const string ScanPlan =
+      "<ShowPlanXML xmlns='" + Ns + "' Version='1.5' Build='13.0.4001.0'><BatchSequence><Batch><Statements>" +
+      "<StmtSimple StatementText='SELECT * FROM dbo.Log' StatementId='1' StatementType='SELECT' StatementSubTreeCost='0.0032831' StatementEstRows='1'><QueryPlan>" +
+      "<RelOp NodeId='0' PhysicalOp='Table Scan' LogicalOp='Table Scan' EstimateRows='1' EstimateIO='0.003125' EstimateCPU='0.0001581' AvgRowSize='11' EstimatedTotalSubtreeCost='0.0032831' Parallel='0' EstimateRebinds='0' EstimateRewinds='0'>" +
+      "<TableScan Ordered='0'><Object Database='[Shop]' Schema='[dbo]' Table='[Log]' IndexKind='Heap'/></TableScan></RelOp>" +
+      "</QueryPlan></StmtSimple></Statements></Batch></BatchSequence></ShowPlanXML>";
+
+    [Fact]
+    public void DiagramNode_OfATableWithoutIndex_IsCaptionedWithItsSchemaAndTable()
+    {
+      object scan = Children(Get(StatementElement(LoadPlan(ScanPlan), 1).FindElement("Diagram").Data, "RootModel"))[0];
+      object node = Activator.CreateInstance(Studio.GetType("Devart.SytaTor.SqlServer.Profiler.OperationModel", true),
+        BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { scan, false, false, false }, null);
+      var captions = new System.Collections.Generic.List<string>();
+      foreach (object comment in (IEnumerable)node.GetType().GetMethod("GetComments").Invoke(node, null))
+        if (comment.GetType().Name == "ObjectTypeCommentModel")
+          captions.Add((string)Get(comment, "Text"));
+      Assert.Equal(new[] { "[dbo].[Log]" }, captions);
+    }
+
     const string CondPlan =
       "<ShowPlanXML xmlns='" + Ns + "' Version='1.5' Build='13.0.4001.0'><BatchSequence><Batch><Statements>" +
       "<StmtCond StatementText='IF @a = 1' StatementId='1' StatementType='COND'><Condition/>" +
