@@ -25,7 +25,8 @@ namespace Tests
     // The shell's services are global: those the tests replace are put back after each test.
     static Type Internal(string name) => typeof(ServiceManager).Assembly.GetType(name, true);
     static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID,
-      Internal("MetadataServices.IRepositoryService").GUID, Internal("TestRunnerContracts.ITestRunner").GUID, typeof(IUIShell).GUID };
+      Internal("MetadataServices.IRepositoryService").GUID, Internal("TestRunnerContracts.ITestRunner").GUID, typeof(IUIShell).GUID,
+      typeof(IStatusBarService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.GetService(id)).ToArray();
 
     public void Dispose()
@@ -249,6 +250,34 @@ namespace Tests
       Assert.False(started);
       Assert.Empty(executed);
     }
+
+    // The explorer's Run All Tests and Run Test commands (TestSupportModule, as the shell invokes them on the selected
+    // node): Run All Tests on a node below a database runs that database's tests; Run Test on a node that is no
+    // procedure does nothing.
+    [Fact]
+    public void RunAllTests_OnANodeBelowADatabase_RunsThatDatabasesTests()
+    {
+      var connection = Fake.Of<IDataConnectionSupport>((m, a) => null);
+      var shop = Fake.Of<IDatabase>((m, a) => m == "get_Name" ? "Shop" : m == "get_ConnectionSupport" ? connection : null);
+      INode Node(object value, INode parent) => Fake.Of<INode>((m, a) => m == "get_NodeObject" ? value : m == "get_ParentNode" ? parent : null);
+      INode sales = Node("Sales", Node(shop, Node("Local1", null)));
+      IList<IDbObjectModel> tests = new[] { Fake.Of<IDbObjectModel>((m, a) => m == "get_Name" ? "test tax" : null) };
+      ServiceManager.AddService(typeof(IStatusBarService).GUID, Fake.Of<IStatusBarService>((m, a) => null));
+      ServiceManager.AddService(Internal("MetadataServices.IRepositoryService").GUID, Fake.Of(Internal("MetadataServices.IRepositoryService"),
+        (m, a) => m == "LoadChildObjects" && a[0] == connection && (string)a[1] == "Shop" ? Task.FromResult(tests) : null));
+      var run = new List<IDbObjectModel>();
+      ServiceManager.AddService(Internal("TestRunnerContracts.ITestRunner").GUID, Fake.Of(Internal("TestRunnerContracts.ITestRunner"),
+        (m, a) => { if (m == "RunTests") run.AddRange((IEnumerable<IDbObjectModel>)a[0]); return null; }));
+      var module = new TestSupportModule();
+      typeof(TestSupportModule).GetMethod("RegisterCommandHandlers", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(module, null);
+      ICommand Command(string name) => Fake.Of<ICommand>((m, a) => m == "get_Name" ? name : m == "get_Group" ? "SqlUnitTest" : null);
+
+      module.InvokeCommand(Command("RunAllTests"), sales);
+      module.InvokeCommand(Command("RunTest"), sales);
+
+      Assert.Equal(tests, run);
+    }
+
     // "Open test" (the test windows' OpenTest, AddNewTestWizard's finish): with the framework in the test's database the
     // procedure's object is made by the provider's transformer and the provider's document provider (both as their
     // [IocRegistration]s put them in the SQL Server container) opens its document on its Code view on the test's connection.
