@@ -294,8 +294,9 @@ namespace Devart.SytaTor.TextComparer
 			}
 
 			var gr = e.Graphics;
+			using var stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces);
 			var sz = TextUtils.GetStringSize(e.Graphics, " ", Font,
-				new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+				stringFormat);
 			var sourceBlocks = tcSampleModel.GetSourceBlocks();
 			var targetBlocks = tcSampleModel.GetTargetBlocks();
 			gr.FillRectangle(backGroundBrush2, new Rectangle(0, 0, pnDifference.Width, pnDifference.Height));
@@ -460,8 +461,9 @@ namespace Devart.SytaTor.TextComparer
 
 			// Only Y advances, one measured line height per row; X comes from pnRect.
 			var pnPoint = new Point(0, pnRect.Top);
+			using var stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces);
 			var sz = TextUtils.GetStringSize(e.Graphics, " ", Font,
-				new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+				stringFormat);
 
 			for (var i = 0; i < blockLines.Count; i++)
 			{
@@ -504,8 +506,9 @@ namespace Devart.SytaTor.TextComparer
 			// Both coordinates start at pnRect.Left, which works because the left inset and the
 			// top inset are both padding.
 			var pnPoint = new Point(pnRect.Left, pnRect.Left);
+			using var stringFormat = new StringFormat(StringFormatFlags.MeasureTrailingSpaces);
 			var sz = TextUtils.GetStringSize(e.Graphics, " ", Font,
-				new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+				stringFormat);
 			DrawSelectedBorder(e.Graphics, pnRect, sz, isSource);
 
 			for (var i = 0; i < blockLines.Count; i++)
@@ -513,7 +516,7 @@ namespace Devart.SytaTor.TextComparer
 				foreach (TextCompareSampleModel.LinePart txt in blockLines[i])
 				{
 					var strSz = TextUtils.GetStringSize(e.Graphics, txt.Text, Font,
-						new StringFormat(StringFormatFlags.MeasureTrailingSpaces));
+						stringFormat);
 					TextUtils.DrawString(e.Graphics, txt.Text, Font, txt.GetColor(), pnPoint);
 					// Each part is measured with trailing spaces included, so parts that end in
 					// spaces still advance the pen correctly.
