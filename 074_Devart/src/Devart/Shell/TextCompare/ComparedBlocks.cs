@@ -322,7 +322,7 @@ namespace Devart.Shell.TextCompare
 
 			foreach (ComparedBlock srcBlock in emitterBlocks)
 			{
-				// A source block with no counterpart gets a null destination entry and is never
+				// A source block with no counterpart is kept in the source list only and is never
 				// merged.
 				ComparedBlock dstBlock = (ComparedBlock)destinationBlocks.GetBlockByResult(srcBlock.Result);
 				int dstBlockIndex = dstBlock == null ? -1 : dstBindex[dstBlock];
@@ -398,7 +398,8 @@ namespace Devart.Shell.TextCompare
 				else
 				{
 					combinedBlocksSrc.Add(srcBlock);
-					combinedBlocksDst.Add(dstBlock);
+					if (dstBlock != null)
+						combinedBlocksDst.Add(dstBlock);
 					currentSrcBlock = srcBlock;
 					currentDstBlock = dstBlock;
 				}

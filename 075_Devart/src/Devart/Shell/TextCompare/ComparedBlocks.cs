@@ -248,7 +248,8 @@ namespace Devart.Shell.TextCompare {
 				}
 				else {
 					newBlocks1.Add(block);
-					newBlocks2.Add(conv2);
+					if(conv2 != null)
+						newBlocks2.Add(conv2);
 					last1 = block;
 					last2 = conv2;
 				}
