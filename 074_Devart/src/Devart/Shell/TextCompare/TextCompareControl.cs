@@ -3850,7 +3850,7 @@ namespace Devart.Shell.TextCompare {
 			{
 				// replace the text
 				if (!destinationUnit.Editor.ReplaceText(new Point(0, 0),
-					new Point(destinationUnit.Editor.GetLineLength(destinationUnit.Editor.LinesCount - 1), destinationUnit.Editor.LinesCount),
+					new Point(destinationUnit.Editor.GetLineLength(destinationUnit.Editor.LinesCount - 1), destinationUnit.Editor.LinesCount - 1),
 					emitterUnit.Editor.Text))
 				{
 					return;
@@ -3860,7 +3860,7 @@ namespace Devart.Shell.TextCompare {
 				secondDestinationResultsContainer.Clear();
 
 				ComparedBlockResult identicalResult = new ComparedBlockResult(ComparisonState.Identical);
-				BlockScope textEditScope = new BlockScope(0, emitterUnit.Editor.LinesCount - 1);
+				BlockScope textEditScope = new BlockScope(0, emitterUnit.Editor.LinesCount);
 				destinationResultsContainer.Results.Add(new ComparedBlock(textEditScope, identicalResult));
 				secondDestinationResultsContainer.Results.Add(new ComparedBlock(textEditScope, identicalResult));
 

@@ -3063,7 +3063,7 @@ namespace Devart.Shell.TextCompare {
 				// Replaces everything from the start to the end of the last destination line with
 				// the whole emitter text.
 				destinationUnit.Editor.ReplaceText(new Point(0, 0), new Point(destinationUnit.Editor.GetLineLength(destinationUnit.Editor.LinesCount - 1),
-					destinationUnit.Editor.LinesCount), emitterUnit.Editor.Text);
+					destinationUnit.Editor.LinesCount - 1), emitterUnit.Editor.Text);
 			}
 
 			private void SpecialSyncText(CompareUnit emitterUnit, CompareUnit destinationUnit, SyncMode syncMode, bool bActivateDestination) {
