@@ -166,6 +166,24 @@ namespace Tests
       }
       Assert.Contains("where x = 1", File.ReadAllText(right));
     }
+
+    // Replace All copies the whole left text over the right one; both sides are then one identical
+    // block that takes in every line, the last one too.
+    [Fact]
+    public void ReplaceAllCopiesTheWholeTextAndMarksEveryLineIdentical()
+    {
+      string left = Temp("left.sql", Left), right = Temp("right.sql", Right);
+      using (var form = new Form { Size = new System.Drawing.Size(800, 400) })
+      {
+        TextCompareControl view = OpenView(form, left, right, null);
+        CompareUnit first = view.UnitsContainer[UnitIndex.First], second = view.UnitsContainer[UnitIndex.Second];
+        view.ActionService.ExecuteAction<MergeReplaceAllToRightAction>();
+        Assert.Equal(Left, Lf(second.Editor.Text));
+        IComparedBlock block = first.RightResultsContainer.Results.Concat(first.LeftResultsContainer.Results).Single();
+        Assert.Equal(ComparisonState.Identical, block.Result.State);
+        Assert.Equal(5, block.Scope.EndLine);
+      }
+    }
   
     static int Changes(TextCompareControl view)
     {
