@@ -384,7 +384,7 @@ namespace Devart.Shell.TextCompare
 				int num3 = current.EndLine - scope.StartLine;
 				if (current.LineCount == 0)
 				{
-					if (num2 > 0 && num3 <= 0)
+					if (num2 < 0)
 					{
 						continue;
 					}
@@ -1773,13 +1773,13 @@ namespace Devart.Shell.TextCompare
 			}
 		}
 		/// <summary>
-		/// The bound is inclusive, so one line past endLine is counted when it exists; the count is
+		/// The end line is exclusive, so only the lines of the block are counted; the count is
 		/// used only against MaxSymbolsToCompare.
 		/// </summary>
 		private int CountLexems(List<LexemsString> lines, int startLine, int endLine)
 		{
 			int num = 0;
-			for (int i = startLine; i <= endLine; i++)
+			for (int i = startLine; i < endLine; i++)
 			{
 				if (i >= lines.Count)
 				{
