@@ -539,7 +539,8 @@ namespace Devart.Shell.TextCompare
 					case SmartCollapseBehavior.Auto:
 						// Auto collapses first; it expands only if no unit collapsed anything, so
 						// the command works as a toggle.
-						anyChanges = ProcessChanges(CollapseUnit);
+						foreach (CompareUnit visibleUnit in _compareControl.UnitsContainer.VisibleUnits)
+							anyChanges |= CollapseUnit(visibleUnit);
 						if(!anyChanges)
 							anyChanges = ProcessChanges(ExpandUnit);
 						break;

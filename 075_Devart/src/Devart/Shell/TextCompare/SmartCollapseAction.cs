@@ -265,7 +265,8 @@ namespace Devart.Shell.TextCompare
             result = ActionForEach(delegate(CompareUnit unit) { return ExpandInternal(unit); });
             break;
           case SmartCollapseBehavior.Auto:
-            result = ActionForEach(delegate(CompareUnit unit) { return SmartCollapseInternal(unit); });
+            foreach (CompareUnit visibleUnit in compareControl.UnitsContainer.VisibleUnits)
+              result |= SmartCollapseInternal(visibleUnit);
             // Auto toggles: when nothing could be collapsed it expands everything instead.
             if (!result)
               result = ActionForEach(delegate(CompareUnit unit) { return ExpandInternal(unit); });
