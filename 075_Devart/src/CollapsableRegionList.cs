@@ -24,8 +24,8 @@ internal class CollapsableRegionList : List<ICollapsableRegion>
 				mapLines.Insert(j, i);
 				j++;
 
-				// Lines up to Span.Bottom, not counting Bottom, belong to the region.
-				for (; j < base[i].Span.Bottom; j++)
+				// Lines up to and including Span.Bottom belong to the region.
+				for (; j <= base[i].Span.Bottom; j++)
 				{
 					mapLines.Insert(j, i);
 				}

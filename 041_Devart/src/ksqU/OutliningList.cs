@@ -31,7 +31,7 @@ namespace ksqU
                     this.lineIndexes.Insert(figure, i);
                     ++figure;
 
-                    for (; figure < this[i].Span.Bottom; ++figure)
+                    for (; figure <= this[i].Span.Bottom; ++figure)
                     {
                         this.lineIndexes.Insert(figure, i);
                     }

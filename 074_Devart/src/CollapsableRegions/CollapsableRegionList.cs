@@ -28,7 +28,7 @@ namespace CollapsableRegions
 
 					regionIndexByLine.Insert(count, i);
 					count++;
-					for (; count < this[i].Span.Bottom; count++)
+					for (; count <= this[i].Span.Bottom; count++)
 						regionIndexByLine.Insert(count, i);
 				}
 			}

@@ -32,7 +32,7 @@ namespace cX
 					}
 					regionIndexes.Insert(cnt, j);
 					cnt++;
-					for (; cnt < this[j].Span.Bottom; cnt++)
+					for (; cnt <= this[j].Span.Bottom; cnt++)
 						regionIndexes.Insert(cnt, j);
 				}
 			}
