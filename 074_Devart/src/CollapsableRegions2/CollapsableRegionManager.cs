@@ -12,6 +12,7 @@ namespace CollapsableRegions2
         int cachedRegionsCount;
         IList<ICollapsableRegion> cachedRegions;
         CollapsableRegionList minimalCoveringRegions;
+        readonly List<bool> cachedCollapsedStates = new List<bool>();
 
 		public CollapsableRegionManager(CompareUnit compareUnit)
 		{
@@ -79,17 +80,20 @@ namespace CollapsableRegions2
         }
 
         /// <summary>
-        /// Rebuilt only when the editor returns a different list or the count changes. A state
-        /// change that leaves both the same keeps the old result.
+        /// Rebuilt when the editor returns a different list, the count changes or a region is
+        /// collapsed or expanded.
         /// </summary>
         CollapsableRegionList getMinimalCoveringRegions()
         {
             IList<ICollapsableRegion> regions = extractRegions();
             int regionsCount = regions == null ? 0 : regions.Count;
-            if (!Object.ReferenceEquals(cachedRegions, regions) || cachedRegionsCount != regionsCount)
+            if (!Object.ReferenceEquals(cachedRegions, regions) || cachedRegionsCount != regionsCount || collapsedStatesChanged(regions))
             {
                 cachedRegions = regions;
                 cachedRegionsCount = regionsCount;
+                cachedCollapsedStates.Clear();
+                for (int i = 0; i < regionsCount; i++)
+                    cachedCollapsedStates.Add(regions[i].IsCollapsed);
                 minimalCoveringRegions = new CollapsableRegionList();
 
                 if (regionsCount > 0)
@@ -116,6 +120,16 @@ namespace CollapsableRegions2
                 }
             }
             return minimalCoveringRegions;
+        }
+
+        private bool collapsedStatesChanged(IList<ICollapsableRegion> regions)
+        {
+            for (int i = 0; regions != null && i < regions.Count; i++)
+            {
+                if (i >= cachedCollapsedStates.Count || cachedCollapsedStates[i] != regions[i].IsCollapsed)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
