@@ -194,6 +194,7 @@ namespace Devart.Shell.TextCompare
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void ClearBorderPens()
     {
+      Release(borderPen);
       borderPen = null;
     }
 
@@ -203,6 +204,7 @@ namespace Devart.Shell.TextCompare
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void ClearConflictBorderPens()
     {
+      Release(conflictBorderPen);
       conflictBorderPen = null;
     }
 
@@ -235,8 +237,16 @@ namespace Devart.Shell.TextCompare
       }
       foreach (BlockBrushKey key in keysToRemove)
       {
+        Release(brushes[key]);
         brushes.Remove(key);
       }
+    }
+
+    private static void Release(object value)
+    {
+      IDisposable disposable = value as IDisposable;
+      if (disposable != null)
+        disposable.Dispose();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

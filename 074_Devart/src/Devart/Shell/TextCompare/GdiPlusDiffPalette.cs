@@ -87,6 +87,8 @@ namespace Devart.Shell.TextCompare
       // The base call resets borderPen; this override also resets the dotted pen, so the next
       // access rebuilds it in the new colour.
       base.ClearBorderPens();
+      if (breakedLinkPen != null)
+        breakedLinkPen.Dispose();
       breakedLinkPen = null;
     }
 
@@ -94,6 +96,8 @@ namespace Devart.Shell.TextCompare
     protected override void ClearConflictBorderPens()
     {
       base.ClearConflictBorderPens();
+      if (breakedConflictLinkPen != null)
+        breakedConflictLinkPen.Dispose();
       breakedConflictLinkPen = null;
     }
 

@@ -112,6 +112,17 @@ namespace Devart.Shell.TextCompare
 
     #region Auxiliary Methods
 
+    private void ClearMapBrushes(ComparisonState state)
+    {
+      Brush brush;
+      if (modMapBrushes.TryGetValue(state, out brush) && brush != null)
+        brush.Dispose();
+      if (actMapBrushes.TryGetValue(state, out brush) && brush != null)
+        brush.Dispose();
+      modMapBrushes[state] = null;
+      actMapBrushes[state] = null;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void SetMapColor(DiffPaletteColors paletteColor)
     {
@@ -126,20 +137,16 @@ namespace Devart.Shell.TextCompare
           case DiffPaletteColors.ModifiedBlock:
             // Setting the entry to null rather than removing it is enough, because GetMapBrush
             // treats a null entry as missing.
-            modMapBrushes[ComparisonState.Modified] = null;
-            actMapBrushes[ComparisonState.Modified] = null;
+            ClearMapBrushes(ComparisonState.Modified);
             break;
           case DiffPaletteColors.NewBlock:
-            modMapBrushes[ComparisonState.AddedLeft] = null;
-            actMapBrushes[ComparisonState.AddedLeft] = null;
+            ClearMapBrushes(ComparisonState.AddedLeft);
             break;
           case DiffPaletteColors.MissingBlock:
-            modMapBrushes[ComparisonState.Missing] = null;
-            actMapBrushes[ComparisonState.Missing] = null;
+            ClearMapBrushes(ComparisonState.Missing);
             break;
           case DiffPaletteColors.MovedBlock:
-            modMapBrushes[ComparisonState.Mapped] = null;
-            actMapBrushes[ComparisonState.Mapped] = null;
+            ClearMapBrushes(ComparisonState.Mapped);
             break;
         }
       }
