@@ -37,7 +37,7 @@ namespace cX
 			var sel = editor.Selection;
 			// A selection that ends at column zero does not take in its last line, so it must span
 			// one more row to count as multi-line.
-			int minHeightDelta = 2;
+			int minHeightDelta = 1;
 			if (sel.Right == 0)
 				minHeightDelta++;
 			return !sel.IsEmpty && !(sel.Top + minHeightDelta > sel.Bottom);
