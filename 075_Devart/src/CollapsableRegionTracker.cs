@@ -12,6 +12,7 @@ internal class CollapsableRegionTracker
 	private int cacheVersion;
 	private IList<ICollapsableRegion> cacheSource;
 	private CollapsableRegionList conflictedBlocks;
+	private readonly List<bool> cacheCollapsed = new List<bool>();
 
 	/// <summary>
 	/// Initializes a new instance of <see cref="CollapsableRegionTracker"/> and assigns compare unit.
@@ -86,17 +87,19 @@ internal class CollapsableRegionTracker
 	}
 
 	/// <summary>
-	/// Rebuilds only when the source list reference or its count changes; edits that keep both
-	/// stale the cache.
+	/// Rebuilds when the source list reference, its count or a region's collapsed state changes.
 	/// </summary>
 	private CollapsableRegionList GetConflictedBlocks()
 	{
 		IList<ICollapsableRegion> source = FindRegions();
 		int count = source == null ? 0 : source.Count;
-		if (!ReferenceEquals(cacheSource, source) || cacheVersion != count)
+		if (!ReferenceEquals(cacheSource, source) || cacheVersion != count || CollapsedChanged(source))
 		{
 			this.cacheSource = source;
 			this.cacheVersion = count;
+			cacheCollapsed.Clear();
+			for (int i = 0; i < count; i++)
+				cacheCollapsed.Add(source[i].IsCollapsed);
 			conflictedBlocks = new CollapsableRegionList();
 			if (count > 0)
 			{
@@ -121,6 +124,14 @@ internal class CollapsableRegionTracker
 			}
 		}
 		return conflictedBlocks;
+	}
+
+	private bool CollapsedChanged(IList<ICollapsableRegion> source)
+	{
+		for (int i = 0; source != null && i < source.Count; i++)
+			if (i >= cacheCollapsed.Count || cacheCollapsed[i] != source[i].IsCollapsed)
+				return true;
+		return false;
 	}
 
 	/// <summary>
