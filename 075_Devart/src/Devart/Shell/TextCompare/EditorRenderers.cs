@@ -72,6 +72,17 @@ namespace Devart.Shell.TextCompare
       return new SolidBrush(color);
     }
 
+    private void ClearMapBrushes(ComparisonState state)
+    {
+      System.Drawing.Brush brush;
+      if (m_lightThemeActiveBrushes.TryGetValue(state, out brush) && brush != null)
+        brush.Dispose();
+      if (m_lightThemeChildBrushes.TryGetValue(state, out brush) && brush != null)
+        brush.Dispose();
+      m_lightThemeActiveBrushes[state] = null;
+      m_lightThemeChildBrushes[state] = null;
+    }
+
     /// <summary>
     /// Resets the cached brushes of the state drawn with this colour. The surrounding
     /// Begin/EndUpdate pair lets Changed fire once, at the outermost EndUpdate.
@@ -85,20 +96,16 @@ namespace Devart.Shell.TextCompare
         switch (paletteColor)
         {
           case DiffPaletteColors.ModifiedBlockColor:
-            m_lightThemeActiveBrushes[ComparisonState.Missing] = null;
-            m_lightThemeChildBrushes[ComparisonState.Missing] = null;
+            ClearMapBrushes(ComparisonState.Missing);
             break;
           case DiffPaletteColors.NewBlockColor:
-            m_lightThemeActiveBrushes[ComparisonState.New] = null;
-            m_lightThemeChildBrushes[ComparisonState.New] = null;
+            ClearMapBrushes(ComparisonState.New);
             break;
           case DiffPaletteColors.MissingBlockColor:
-            m_lightThemeActiveBrushes[ComparisonState.Conflict] = null;
-            m_lightThemeChildBrushes[ComparisonState.Conflict] = null;
+            ClearMapBrushes(ComparisonState.Conflict);
             break;
           case DiffPaletteColors.MovedBlockColor:
-            m_lightThemeActiveBrushes[ComparisonState.Moved] = null;
-            m_lightThemeChildBrushes[ComparisonState.Moved] = null;
+            ClearMapBrushes(ComparisonState.Moved);
             break;
         }
       }
@@ -230,12 +237,16 @@ namespace Devart.Shell.TextCompare
       base.ClearBorderPens();
       // The dotted pen shares the border colour, so it is cleared here too and rebuilds from the
       // new colour.
+      if (m_blockBorderBreakedPen != null)
+        m_blockBorderBreakedPen.Dispose();
       m_blockBorderBreakedPen = null;
     }
 
     protected override void ClearConflictBorderPens()
     {
       base.ClearConflictBorderPens();
+      if (m_blockConflictBorderBreakedPen != null)
+        m_blockConflictBorderBreakedPen.Dispose();
       m_blockConflictBorderBreakedPen = null;
     }
 
@@ -310,11 +321,13 @@ namespace Devart.Shell.TextCompare
 
     protected virtual void ClearBorderPens()
     {
+      Release(m_blockBorderPen);
       m_blockBorderPen = default(TPen);
     }
 
     protected virtual void ClearConflictBorderPens()
     {
+      Release(m_blockConflictBorderPen);
       m_blockConflictBorderPen = default(TPen);
     }
 
@@ -422,7 +435,17 @@ namespace Devart.Shell.TextCompare
           brushKeyList.Add(index);
       }
       foreach (BrushKey key in brushKeyList)
+      {
+        Release(m_blockBrushes[key]);
         m_blockBrushes.Remove(key);
+      }
+    }
+
+    private static void Release(object value)
+    {
+      IDisposable disposable = value as IDisposable;
+      if (disposable != null)
+        disposable.Dispose();
     }
 
     private void OnPaletteBlocksColorChanged(DiffPaletteColors paletteColor)
