@@ -48,7 +48,7 @@ namespace Intervals.Trees
             {
                 mid.Left = node;
             }
-            else if (lo.CompareTo(mid.High) >= 0)
+            else if (lo.CompareTo(mid.High) >= 0 && (right == null || hi.CompareTo(right.Low) <= 0))
             {
                 mid.Right = node;
             }

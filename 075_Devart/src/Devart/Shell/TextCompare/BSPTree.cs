@@ -38,7 +38,7 @@ namespace Devart.Shell.TextCompare {
 			// allowed; any overlap throws.
 			if(finish.CompareTo(parent.Start) <= 0)
 				parent.Left = item2Insert;
-			else if(start.CompareTo(parent.End) >= 0)
+			else if(start.CompareTo(parent.End) >= 0 && (startNode == null || finish.CompareTo(startNode.Start) <= 0))
 				parent.Right = item2Insert;
 			else throw new ArgumentException("Node intersection is not allowed.");
 			itemCount++;
