@@ -89,7 +89,9 @@ namespace Devart.SytaTor
 			if (!File.Exists(builder.GetApplication()))
 				throw new FileNotFoundException(builder.GetApplication());
 
-			Process.Start(builder.GetApplication(), builder.GetArguments());
+			using (Process.Start(builder.GetApplication(), builder.GetArguments()))
+			{
+			}
 		}
 
 		/// <summary>
