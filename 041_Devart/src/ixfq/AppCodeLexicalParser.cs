@@ -77,7 +77,7 @@ namespace ixfq
     /// </summary>
     private static bool ShouldLowerCase(ILexicalParserOptions parserOptions, bool ignoreCase, LexemType lexemType)
     {
-      if (parserOptions.IgnoreCase)
+      if (parserOptions != null && parserOptions.IgnoreCase)
       {
         return true;
       }
