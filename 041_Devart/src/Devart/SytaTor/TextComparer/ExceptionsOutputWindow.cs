@@ -46,9 +46,8 @@ namespace Devart.SytaTor.TextComparer
 
         public void ShowError(string error_text, Exception exception)
         {
-            // Only the stack trace becomes the error message. The error text argument is ignored,
-            // so the empty string passed above never shows.
-            AddError(ErrorCategory.Error, exception.StackTrace, null, null);
+            // The error text argument goes before the exception message.
+            AddError(ErrorCategory.Error, error_text + exception.Message, null, null);
             Tracer.WriteException(exception);
         }
     }
