@@ -12,8 +12,8 @@ namespace ksqU
 
         /// <summary>
         /// Builds the line-to-region table once, the first time it is called. Lines in no region
-        /// map to -1, lines past the table return -1, and each line from a region's top to one
-        /// before its bottom maps to that region.
+        /// map to -1, lines past the table return -1, and each line from a region's top to its
+        /// bottom maps to that region.
         /// </summary>
         public int GetRegionIndex(int line)
         {
