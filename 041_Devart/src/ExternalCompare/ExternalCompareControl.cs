@@ -265,6 +265,8 @@ namespace ExternalCompare
 				Marshal.ReleaseComObject(windowInstance);
 				windowInstance = null;
 				Marshal.ReleaseComObject(application);
+				global::System.IO.File.Delete(text);
+				global::System.IO.File.Delete(text2);
 			}
 			else if (engine is Merge65Engine)
 			{
