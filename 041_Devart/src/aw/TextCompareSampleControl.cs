@@ -33,6 +33,8 @@ internal class TextCompareSampleControl : ScalableControl
 
     private Pen borderPen;
 
+    private Font sampleFont;
+
     private x4D sample;
 
     private TableLayoutPanel tlpSample;
@@ -130,7 +132,7 @@ internal class TextCompareSampleControl : ScalableControl
         InitializeComponent();
         // A monospaced font is required: change bounds are computed as character index times the
         // width of one space.
-        base.Font = new Font(VisualStyleConstants.FontMonotype.FontFamily.Name, 10f);
+        base.Font = sampleFont = new Font(VisualStyleConstants.FontMonotype.FontFamily.Name, 10f);
         indent = Devart.Shell.Common.Utils.WinUtils.Scale(indent);
         markerWidth = Devart.Shell.Common.Utils.WinUtils.Scale(markerWidth);
         sample = new x4D(this);
@@ -170,6 +172,8 @@ internal class TextCompareSampleControl : ScalableControl
             backgroundBrush = null;
             differenceBrush?.Dispose();
             differenceBrush = null;
+            sampleFont?.Dispose();
+            sampleFont = null;
         }
 
         base.Dispose(disposing);
