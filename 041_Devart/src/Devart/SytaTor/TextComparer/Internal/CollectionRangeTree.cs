@@ -26,7 +26,7 @@ internal sealed class CollectionRangeTree<TKey, TValue> where TKey : IComparable
 			return;
 		}
 		// FindNode stops at the last node it visits, and the new node is attached under that node.
-		FindNode(start, out _, out _, out var parent);
+		FindNode(start, out _, out var next, out var parent);
 		CollectionRangeTreeNode<TKey, TValue> node = new CollectionRangeTreeNode<TKey, TValue>
 		{
 			Value = value,
@@ -41,7 +41,7 @@ internal sealed class CollectionRangeTree<TKey, TValue> where TKey : IComparable
 		}
 		else
 		{
-			if (start.CompareTo(parent.End) < 0)
+			if (start.CompareTo(parent.End) < 0 || (next != null && end.CompareTo(next.Start) > 0))
 			{
 				throw new ArgumentException("Node intersection is not allowed.");
 			}
