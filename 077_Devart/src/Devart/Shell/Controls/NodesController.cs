@@ -363,8 +363,8 @@ namespace Devart.Shell.Controls
 
 			public Size CalcTextSize(string text, Font font, StringFormat format)
 			{
-				// Measures with the node font, not the font argument.
-				return Cache.CalcTextSize(text, Font, format, -1).ToSize();
+				// Measures with the font argument, or the node font when none is given.
+				return Cache.CalcTextSize(text, font ?? Font, format, -1).ToSize();
 			}
 			public void DrawCheckbox(ref Rectangle bounds)
 			{
