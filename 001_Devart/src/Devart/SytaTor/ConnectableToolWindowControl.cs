@@ -61,7 +61,7 @@ namespace Devart.SytaTor
 			// bold one only for the current connection.
 			this.normalFont = this.cf.Appearance.Font;
 			WinUtils.FixFPU();
-			this.cf.AppearanceDropDown.Font = new System.Drawing.Font(this.cf.Appearance.Font.FontFamily, this.cf.Appearance.Font.Size, System.Drawing.FontStyle.Bold);
+			this.cf.AppearanceDropDown.Font = this.boldFont = new System.Drawing.Font(this.cf.Appearance.Font.FontFamily, this.cf.Appearance.Font.Size, System.Drawing.FontStyle.Bold);
 			this.cf.DrawItem += new ListBoxDrawItemEventHandler(cf_DrawItem);
 		}
 
@@ -99,6 +99,8 @@ namespace Devart.SytaTor
 					cf.Dispose();
 					cf = null;
 				}
+				if (boldFont != null)
+					boldFont.Dispose();
 
                 if (barManager != null)
 				{
@@ -666,6 +668,7 @@ namespace Devart.SytaTor
 		}
 
 		System.Drawing.Font normalFont;
+		System.Drawing.Font boldFont;
 
 		private System.Drawing.Font GetFont(object aItem, int index)
 		{

@@ -24,6 +24,7 @@ namespace Devart.SytaTor
         private bool connectOnActivate;
         private IDataConnectionSupport dataConnectionSupport;
         private Font comboBoxFont;
+        private Font boldFont;
         private ImageList imageList;
         private bool listUpdateIsNeeded;
         private bool updatingList;
@@ -64,7 +65,7 @@ namespace Devart.SytaTor
 
             WinUtils.FixFPU();
 
-            cbConnectionListEdit.AppearanceDropDown.Font = new System.Drawing.Font(cbConnectionListEdit.Appearance.Font.FontFamily, cbConnectionListEdit.Appearance.Font.Size, System.Drawing.FontStyle.Bold);
+            cbConnectionListEdit.AppearanceDropDown.Font = boldFont = new System.Drawing.Font(cbConnectionListEdit.Appearance.Font.FontFamily, cbConnectionListEdit.Appearance.Font.Size, System.Drawing.FontStyle.Bold);
             cbConnectionListEdit.DrawItem += cbConnectionList_DrawItem;
         }
 
@@ -97,6 +98,8 @@ namespace Devart.SytaTor
                     cbConnectionListEdit.Dispose();
                     cbConnectionListEdit = null;
                 }
+                if (boldFont != null)
+                    boldFont.Dispose();
 
                 if (barManager != null)
                 {
