@@ -323,6 +323,49 @@ namespace Tests
       }
     }
 
+    // A database action (attach, detach, encryption) refuses edits of the connection it works on while it is open;
+    // another connection of the list can still be edited.
+    [Fact]
+    public void ADatabaseActionRefusesEditsOfItsOwnConnectionOnly()
+    {
+      DataConnectionService service = Start();
+      IDataConnection used = service.CreateConnection(ProviderId, "Data Source=used.invalid;User ID=sa", "Sales", false);
+      IDataConnection other = service.CreateConnection(ProviderId, "Data Source=other.invalid;User ID=dev", "Stock", false);
+      var action = new DatabaseAction { ConnectionSupport = used.ConnectionSupport };
+      try
+      {
+        Assert.Throws<OperationCanceledException>(() => service.ModifyConnection(used, null));
+        Editor.Next = Tuple.Create("Archive", "Data Source=archive.invalid;User ID=dev");
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += delegate
+        {
+          Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "StudioConnectionEditorForm");
+          if (form != null)
+          {
+            timer.Stop();
+            ((IButtonControl)form.Controls.Find("btOK", true)[0]).PerformClick();
+          }
+        };
+        timer.Start();
+        service.ModifyConnection(other, null);
+        Assert.Equal("Archive", other.Name);
+      }
+      finally
+      {
+        action.Dispose();
+        action.ConnectionSupport = null;
+        service.Unload();
+      }
+    }
+
+    class DatabaseAction : DatabaseActionPresenter
+    {
+      readonly Control view = new Form { Text = "Detach Database" };
+      public override Control View => view;
+      public override string GetScript() => string.Empty;
+      public override void CancelAction() { }
+    }
+
     // An interface answered by a function of the member's name and arguments (a value type's default otherwise).
     class Fake : RealProxy, IRemotingTypeInfo
     {

@@ -354,5 +354,32 @@ namespace Tests
         System.Threading.Thread.CurrentThread.CurrentCulture = culture;
       }
     }
+
+    // A number editor made for an option and given another's settings (as a grid column's editor is) follows the
+    // option through one handler, so once disposed it no longer reads the option when the option changes.
+    [Fact]
+    public void ADisposedNumberEditorGivenAnothersSettingsNoLongerFollowsItsOption()
+    {
+      IOptionService before = ServiceManager.Options;
+      int reads = 0;
+      var options = new Moq.Mock<IOptionService>();
+      options.Setup(o => o.GetValue("DataEditor", "FloatFormat")).Returns(() => { reads++; return "G"; });
+      ServiceManager.RegisterService(typeof(IOptionService).GUID, id => options.Object);
+      try
+      {
+        var source = new Devart.SytaTor.UI.Editors.RepositoryItemNumberEdit("DataEditor", "FloatFormat", typeof(double), TypeCode.Double);
+        var column = new Devart.SytaTor.UI.Editors.RepositoryItemNumberEdit("DataEditor", "FloatFormat", typeof(double), TypeCode.Double);
+        column.Assign(source);
+        source.Dispose();
+        column.Dispose();
+        reads = 0;
+        options.Raise(o => o.OptionsChanged += null, new OptionsChangedEventArgs("DataEditor", null));
+        Assert.Equal(0, reads);
+      }
+      finally
+      {
+        ServiceManager.RegisterService(typeof(IOptionService).GUID, id => before);
+      }
+    }
 }
 }
