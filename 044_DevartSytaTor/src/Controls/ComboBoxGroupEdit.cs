@@ -105,8 +105,9 @@ namespace Devart.SytaTor.Controls
       {
         Rectangle bounds = e.Bounds;
         var color = EditorsSkins.GetSkin(UserLookAndFeel.Default).Colors[EditorsSkins.SkinHyperlinkTextColor];
-        var font = new Font(e.Appearance.Font, FontStyle.Bold);
-        e.Cache.DrawString(((ComboBoxGroupItem)e.Item).ItemCaption, font, new SolidBrush(color), bounds, e.Appearance.GetStringFormat());
+        using (var font = new Font(e.Appearance.Font, FontStyle.Bold))
+        using (var brush = new SolidBrush(color))
+          e.Cache.DrawString(((ComboBoxGroupItem)e.Item).ItemCaption, font, brush, bounds, e.Appearance.GetStringFormat());
         e.Handled = true;
       }
 
@@ -118,7 +119,8 @@ namespace Devart.SytaTor.Controls
         r.Offset(e.Appearance.Font.Height, 0);
         if ((e.State & DrawItemState.Selected) != 0)
           e.Cache.FillRectangle(e.Appearance.BackColor, r);
-        e.Cache.DrawString(e.Item.ToString(), e.Appearance.Font, new SolidBrush(e.Appearance.ForeColor), r, e.Appearance.GetStringFormat());
+        using (var brush = new SolidBrush(e.Appearance.ForeColor))
+          e.Cache.DrawString(e.Item.ToString(), e.Appearance.Font, brush, r, e.Appearance.GetStringFormat());
         e.Handled = true;
       }
 
