@@ -89,9 +89,10 @@ namespace Devart.SytaTor.Controls
 					.Colors[EditorsSkins.SkinHyperlinkTextColor];
 				// Headings use the item font in bold with the skin's hyperlink color, to stand
 				// apart from the indented items below them.
-				Font font = new Font(c.Appearance.Font, FontStyle.Bold);
-                c.Cache.DrawString(((ComboBoxGroupItem)(object)c.Item).ItemCaption, font,
-                    new SolidBrush(skinHyperlinkTextColor), c.Bounds, c.Appearance.GetStringFormat());
+				using (Font font = new Font(c.Appearance.Font, FontStyle.Bold))
+				using (SolidBrush brush = new SolidBrush(skinHyperlinkTextColor))
+                    c.Cache.DrawString(((ComboBoxGroupItem)(object)c.Item).ItemCaption, font,
+                        brush, c.Bounds, c.Appearance.GetStringFormat());
                 c.Handled = true;
 			}
 
@@ -105,7 +106,8 @@ namespace Devart.SytaTor.Controls
 				{
 					c.Cache.FillRectangle(c.Appearance.BackColor, bounds);
 				}
-                c.Cache.DrawString(c.Item.ToString(), c.Appearance.Font, new SolidBrush(c.Appearance.ForeColor), bounds, c.Appearance.GetStringFormat());
+				using (SolidBrush brush = new SolidBrush(c.Appearance.ForeColor))
+                    c.Cache.DrawString(c.Item.ToString(), c.Appearance.Font, brush, bounds, c.Appearance.GetStringFormat());
                 c.Handled = true;
 			}
 
