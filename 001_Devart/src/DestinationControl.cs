@@ -226,8 +226,8 @@ public class DestinationControl : ScalableControl, IDestination
   public void SetEnabledState(bool value)
   {
     this.enabledState = this.btNew.Enabled = value;
-    // Disabling turns the combo box off, but enabling never reactivates it by itself.
-    this.cbConnection.IsActive &= value;
+    // The combo box follows the state, so enabling turns it back on.
+    this.cbConnection.IsActive = value;
     this.btEdit.Enabled = this.connection == null ? false : value;
   }
 
