@@ -96,8 +96,8 @@ namespace Devart.SytaTor
 
 		/// <summary>
 		/// Wraps the space-delimited token holding the placeholder in double quotes. For "tool.exe
-		/// -t={2} x" with "{2}", the result is "tool.exe \"-t={2}\" x". A token already quoted
-		/// gains a second pair.
+		/// -t={2} x" with "{2}", the result is "tool.exe \"-t={2}\" x". A token that already
+		/// holds a quote is left as it is.
 		/// </summary>
 		private static string QuoteParameter(string commandLine, string parameter)
 		{
@@ -110,6 +110,11 @@ namespace Devart.SytaTor
 			while (position < commandLine.Length && commandLine[position] != ' ')
 			{
 				position++;
+			}
+			int tokenStart = commandLine.LastIndexOf(' ', start) + 1;
+			if (commandLine.IndexOf('"', tokenStart, position - tokenStart) >= 0)
+			{
+				return commandLine;
 			}
 			commandLine = commandLine.Insert(position, "\"");
 			// The loop starts on the quote just inserted and walks back to the preceding space or
