@@ -84,7 +84,9 @@ namespace ksqU
             // message, and no process is started.
             if (File.Exists(commandLine.ExecutablePath))
             {
-                Process.Start(commandLine.ExecutablePath, commandLine.ArgumentLine);
+                using (Process.Start(commandLine.ExecutablePath, commandLine.ArgumentLine))
+                {
+                }
             }
             else
             {
@@ -118,6 +120,12 @@ namespace ksqU
                     break;
                 }
                 startPlaceholderLocation++;
+            }
+            // A token that already holds a quote is left as it is.
+            int tokenStart = exeFileCommand.LastIndexOf(' ', placeholderLocation) + 1;
+            if (exeFileCommand.IndexOf('"', tokenStart, startPlaceholderLocation - tokenStart) >= 0)
+            {
+                return exeFileCommand;
             }
             // The closing quote is inserted first so the index of the placeholder, which lies
             // before it, stays valid for the backward scan.
