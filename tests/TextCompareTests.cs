@@ -208,9 +208,11 @@ namespace Tests
     }
   
     // The command-line compare: the service's command-line engine runs the user's compare program
-    // with both files (paths with spaces arrive as single arguments).
-    [Fact]
-    public void TheCommandLineCompareRunsTheUsersProgramOnBothFiles()
+    // with both files (paths with spaces arrive as single arguments, also where the user quoted them).
+    [Theory]
+    [InlineData(" {0} {1}")]
+    [InlineData(" \"{0}\" \"{1}\"")]
+    public void TheCommandLineCompareRunsTheUsersProgramOnBothFiles(string arguments)
     {
       string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "compare " + Guid.NewGuid().ToString("N"))).FullName;
       string left = Path.Combine(dir, "left file.sql"), right = Path.Combine(dir, "right file.sql"), script = Path.Combine(dir.Replace(" ", "-") + ".sh");
@@ -222,7 +224,7 @@ namespace Tests
 
       ITextCompareEngine engine = Service().GetEngine(TextCompareEngineType.CommandLine);
       Assert.Equal(TextEngineCaps.CommandLine, engine.Capabilities);
-      engine.RunCommandLine(script + " {0} {1}", left, right, "Left", "Right");
+      engine.RunCommandLine(script + arguments, left, right, "Left", "Right");
       for (int i = 0; i < 100 && (!File.Exists(left + ".diff") || new FileInfo(left + ".diff").Length == 0); i++)
         System.Threading.Thread.Sleep(100);
       Assert.Contains("> where x = 2", File.ReadAllText(left + ".diff"));
