@@ -124,6 +124,8 @@ namespace Devart.SytaTor.SqlServer
         {
             if (backupSet != null && backupSet.IsEncrypted)
                 throw new MessageException(string.Format(MsSqlSR.BackupSetIsEncrypted, backupSet.Name));
+            if (backupSet == null)
+                throw new MessageException(MsSqlSR.BackupSetNotPresent);
             if (backupSet.BackupType != Devart.SqlBackupReader.BackupType.FullDatabase && backupSet.BackupType != Devart.SqlBackupReader.BackupType.DatabaseDifferential)
                 throw new MessageException(String.Format(MsSqlSR.UnsupportedBackupSetType, backupSet.Name));
             base.OnBeforeConnectionOpen(a);

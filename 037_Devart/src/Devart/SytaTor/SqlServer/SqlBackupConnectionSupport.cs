@@ -33,9 +33,8 @@ namespace Devart.SytaTor.SqlServer
 			{
 				lock (this.SyncRoot)
 				{
-					// Returns an empty string until SetConnectionInfo has supplied a backup set or
-					// a file list with a set ID.
-					if ((this.backupSet != null) || ((this.backupFiles != null) && (this.backupSetId != Guid.Empty)))
+					// Returns an empty string until a backup set has been supplied or found.
+					if (this.backupSet != null)
 						return ((Devart.SqlBackupReader.SqlBackupSet)this.BackupSet).DatabaseName;
 					else
 						return string.Empty;
