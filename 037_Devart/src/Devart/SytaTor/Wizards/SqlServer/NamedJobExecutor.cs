@@ -102,6 +102,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
 				{
 					if (reader != null)
 						reader.Close();
+					command.Dispose();
 				}
 			}
 			finally
