@@ -229,7 +229,7 @@ namespace p9au {
               // AES names are built from the key length, for example "AES" and "256" give
               // "AES_256"; an unlisted combination throws in the constructor.
               model.SelectedEncryptionAlgorithm = new EncryptionAlgorithm(string.Format("{0}_{1}", algorithm,
-                dataReader.GetString(2)));
+                dataReader.GetValue(2)));
             } else {
               model.SelectedEncryptionAlgorithm = new EncryptionAlgorithm(algorithm);
             }
@@ -248,6 +248,7 @@ namespace p9au {
           if (dataReader != null && !dataReader.IsClosed) {
             dataReader.Close();
           }
+          command.Dispose();
         }
       } finally {
         if (dbConnection != null) {
