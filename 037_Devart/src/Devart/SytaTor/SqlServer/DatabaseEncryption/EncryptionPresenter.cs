@@ -323,6 +323,7 @@ WHERE (DB_ID() = dek.database_id)";
                 {
                     if (reader != null && !reader.IsClosed)
                         reader.Close();
+                    command.Dispose();
                 }
             }
             finally
