@@ -4,6 +4,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Data;
 using System.Windows.Forms;
 using System.IO;
@@ -973,8 +974,8 @@ namespace Devart.SytaTor.Wizards.SqlServer
 
         /// <summary>
         /// Walks the rows from first to last and clears the unchecked set and every later set that
-        /// depends on it. Each match moves the anchor forward. All other rows are returned, and
-        /// they become the remaining restore list.
+        /// depends on it. Each match moves the anchor forward. All other checked rows are returned,
+        /// and they become the remaining restore list.
         /// </summary>
         private List<BackupSetInfo> UncheckLinkedBackups(BackupSetInfo backupSet)
         {
@@ -992,7 +993,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
                         row[RestoreColumn] = false;
                         backupSet = currentBackupSet;
                     }
-                    else
+                    else if ((bool)row[RestoreColumn])
                     {
                         backupList.Add(currentBackupSet);
                     }
@@ -1071,10 +1072,10 @@ namespace Devart.SytaTor.Wizards.SqlServer
 
         private void ChangeRestoreAs(DatabaseFileInfo file, string sourceDatabase, string destDatabase)
         {
-            // Every occurrence of the source name in the file name is replaced by the target name,
+            // The source name is replaced by the target name where it does not continue a word,
             // and the match is case-sensitive. A file whose name lacks the source name keeps its
             // original name.
-            string fileName = Path.GetFileName(file.OriginalFileName).Replace(sourceDatabase, destDatabase);
+            string fileName = Regex.Replace(Path.GetFileName(file.OriginalFileName), @"(?<![\p{L}\p{N}])" + Regex.Escape(sourceDatabase), m => destDatabase);
             string folder = GetDefaultFolder(file.FileType);
             file.RestoreAs = Path.Combine(folder, fileName);
         }
