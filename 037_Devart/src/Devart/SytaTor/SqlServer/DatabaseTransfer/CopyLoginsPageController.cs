@@ -165,11 +165,11 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			if (disposed)
 				return;
 
-			CheckUniqueArgument arg = (CheckUniqueArgument)e.Result;			
-			page.SetNameCheckResult(arg.RowHandle, arg.LoginInfo);
-
 			page.EndWaiting();
 			this.page.SetCanContinue(true);
+
+			CheckUniqueArgument arg = (CheckUniqueArgument)e.Result;			
+			page.SetNameCheckResult(arg.RowHandle, arg.LoginInfo);
 		}
 
 		private void checkNameBgWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -184,9 +184,9 @@ CAST(CASE WHEN log.principal_id < 256 THEN 1
 FROM 
   sys.server_principals as log 
 WHERE 
-  name = '{0}'";
+  name = N'{0}'";
 
-			// Single quotes are doubled so the name can sit inside the quoted literal of the
+			// Single quotes are doubled so the name can sit inside the N-prefixed literal of the
 			// query.
 			string escapedName = arg.Name == null ? null : arg.Name.Replace("'", "''");
 			checkNameCmdText = string.Format(checkNameCmdText, escapedName);
