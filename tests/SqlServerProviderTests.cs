@@ -9,6 +9,8 @@ using Devart.SqlBackupReader;
 using Devart.SytaTor;
 using Devart.SytaTor.SqlServer.Backup;
 using Devart.SytaTor.SqlServer.DatabaseManagement;
+using BackupSetInfo = Devart.SytaTor.Wizards.SqlServer.BackupSetInfo;
+using BackupSetType = Devart.SytaTor.Wizards.SqlServer.BackupSetType;
 using Xunit;
 
 namespace Tests
@@ -110,6 +112,43 @@ namespace Tests
         "FILEGROUP [FileStreamGroup] CONTAINS FILESTREAM DEFAULT", @"( FILENAME = N'C:\data\fs1' ),", @"( FILENAME = N'C:\data\fs2' )",
         "FOR ATTACH", "GO"), generator.Generate(null));
     }
+
+    // The restore wizard's source page: with a restore time before every backup, sets are checked by hand, and
+    // unchecking one leaves the sets the user never checked out of the restore. A target file takes the target's
+    // name only where the source's name starts a word of the file name.
+    [Fact]
+    public void RestoreSourcePage_RestoresOnlyCheckedSets_AndRenamesFilesByWord()
+    {
+      using (new SqlServerExplorerTests()) // the SQL provider's container, which gives the page's editors their presenters
+      {
+        Assembly studio = typeof(SqlBackupSettings).Assembly;
+        const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        var wizard = (Devart.Shell.Wizards.Wizard)ServiceManager.GetContainer(new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"))
+          .Resolve<IWizardFactory>().CreateWizard("RestoreDatabaseWizard");
+        Type pageType = studio.GetType("Devart.SytaTor.Wizards.SqlServer.SourceTargetRestorePage", true);
+        using (var page = (System.Windows.Forms.Control)Activator.CreateInstance(pageType, any, null, new object[] { wizard }, null))
+        {
+          BackupSetInfo full1 = Set(BackupSetType.Database, 1), full2 = Set(BackupSetType.Database, 2), diff = Set(BackupSetType.DifferentialDatabase, 3);
+          pageType.GetMethod("SetSourceBackups", any).Invoke(page, new object[] { new[] { full1, full2, diff } });
+          pageType.GetMethod("UpdateDateTimeFilter", any, null, new[] { typeof(DateTime) }, null).Invoke(page, new object[] { DateTime.MinValue });
+          var view = (DevExpress.XtraGrid.Views.Grid.GridView)pageType.GetField("gvMainView", any).GetValue(page);
+          view.RefreshData(); // no chain filters the grid now: every set shows, none checked
+          view.SetRowCellValue(2, "Restore", true); // the differential with its full backup
+          view.SetRowCellValue(2, "Restore", false);
+          object settings = wizard.GetProperty("WizardPropertyRestoreSettings");
+          Assert.Equal(new[] { full2 }, (System.Collections.Generic.IEnumerable<BackupSetInfo>)settings.GetType().GetProperty("BackupList").GetValue(settings));
+
+          wizard.GetType().GetProperty("DefaultDataFolder").SetValue(wizard, "data");
+          object file = Activator.CreateInstance(studio.GetType("Devart.SytaTor.Wizards.SqlServer.DatabaseFileInfo", true));
+          file.GetType().GetProperty("OriginalFileName").SetValue(file, "DATA_A.mdf");
+          pageType.GetMethod("ChangeRestoreAs", any).Invoke(page, new[] { file, "A", "B" });
+          Assert.Equal(System.IO.Path.Combine("data", "DATA_B.mdf"), file.GetType().GetProperty("RestoreAs").GetValue(file));
+        }
+      }
+    }
+
+    static BackupSetInfo Set(BackupSetType type, int day) =>
+      new BackupSetInfo { Name = type + " " + day, Type = type, DatabaseName = "shop", StartDate = new DateTime(2026, 1, day), FinishDate = new DateTime(2026, 1, day) };
 
     static string Lines(params string[] lines) => string.Join(Environment.NewLine, lines);
 
