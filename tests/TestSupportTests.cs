@@ -176,8 +176,8 @@ namespace Tests
     // The test manager (TestManagerPresenter, as ViewBinder starts it on the window's model): choosing a connection
     // lists its databases, expanding one lists its test classes with their tests' counts, checking a class or a test
     // keeps the checked counts of class and database, and Run Checked hands exactly the checked tests to the runner.
-    // The window's events are raised on a view left unbuilt: the control is not built off the UI thread (h40's test of
-    // the results window, built through the module, hung under Mono).
+    // The window's events are raised on a view left unbuilt: the control is not built off the UI thread (a test of the
+    // results window, built through the module, hung under Mono).
     [Fact]
     public void TestManager_ListsDatabasesClassesAndTests_CountsChecked_RunsChecked()
     {
