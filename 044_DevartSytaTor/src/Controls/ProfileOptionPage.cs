@@ -274,7 +274,9 @@ namespace Devart.SytaTor.Controls
                 deletedProfiles.Clear();
 
             deleteFiles = false;
-            IsProfilesChanged = false;
+            hasCellValueChanges = false;
+            isProfilesChanged = false;
+            lbWarning.Visible = false;
         }
 
         #region BeforeDiscardChanges
@@ -330,8 +332,7 @@ namespace Devart.SytaTor.Controls
                 if (dialogResult == 2)
                     return false;
 
-                if (dialogResult == 0)
-                    deleteFiles = true;
+                deleteFiles = dialogResult == 0;
             }
             return true;
         }
@@ -391,7 +392,7 @@ namespace Devart.SytaTor.Controls
         /// </summary>
         private void gvProfiles_CustomRowFilter(Object sender, RowFilterEventArgs e)
         {
-            ProfileItem item = (ProfileItem)gvProfiles.GetRow(e.ListSourceRow);
+            ProfileItem item = profilesList[e.ListSourceRow];
             if (item != null)
                 e.Visible = item.Visible;
             e.Handled = true;
@@ -484,7 +485,7 @@ namespace Devart.SytaTor.Controls
                     // shortened path that fits. When the midpoint equals a bound, the search steps
                     // past it so the loop always ends. For example, with 40 characters: try 20
                     // (fits), then 30 (too wide), then 25, and so on. displayText keeps the last
-                    // candidate tried.
+                    // candidate that fit.
                     int iMin = 0, iMax = e.DisplayText.Length;
                     while (iMin < iMax)
                     {
@@ -495,9 +496,10 @@ namespace Devart.SytaTor.Controls
                         if (textBoundsWidth < shortTextMeasuredWidth)
                             iMax = iMax == i ? i - 1 : i;
                         else
+                        {
                             iMin = iMin == i ? i + 1 : i;
-
-                        displayText = shortText;
+                            displayText = shortText;
+                        }
                     }
                     e.DisplayText = displayText;
                 }
@@ -704,7 +706,7 @@ namespace Devart.SytaTor.Controls
 
         private void NewProfile(System.Object sender, EventArgs e)
         {
-            OptionsProfileNewDialog dlg = CreateNewProfileDialog();
+            using (OptionsProfileNewDialog dlg = CreateNewProfileDialog())
 
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {
@@ -761,6 +763,13 @@ namespace Devart.SytaTor.Controls
 
         protected virtual void RefreshControls()
         {
+            if (FocusedProfile == null)
+            {
+                miRename.Enabled = miDelete.Enabled = miEditOptions.Enabled = btEditOptions.Enabled = miActivate.Enabled =
+                    btActivate.Enabled = miResetToDefaults.Enabled = miShowInFolder.Enabled = btShowInFolder.Enabled = false;
+                return;
+            }
+
             miRename.Enabled = miDelete.Enabled = !FocusedProfile.IsSystem;
 
             // Edit and Activate need a Normal status. Reset is also allowed when IsInvisible has a
