@@ -65,13 +65,16 @@ namespace Devart.SytaTor.Controls
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && (this.components != null))
+			if (disposing)
 			{
-				this.activeTaskFont.Dispose();
+				// activeTaskFont is the shared FontUIBold instance and is not owned here.
 				this.activeSubTaskFont.Dispose();
 
-				this.components.Dispose();
-				this.components = null;
+				if (this.components != null)
+				{
+					this.components.Dispose();
+					this.components = null;
+				}
 
 				var visualService = Devart.Shell.ServiceManager.TryGetService<Devart.Shell.IVisualStyleService>();
 				if (visualService != null)
