@@ -85,7 +85,8 @@ namespace Devart.SytaTor.Controls {
             /// style it wraps.
             /// </summary>
             public override bool Equals(object obj) {
-                return paintStyle.Equals(obj);
+                GridPaintStyleDecorator other = obj as GridPaintStyleDecorator;
+                return paintStyle.Equals(other != null ? other.paintStyle : obj);
             }
 
             public override DevExpress.Utils.AppearanceDefaultInfo[] GetAppearanceDefaultInfo(DevExpress.XtraGrid.Views.Base.BaseView view) {
