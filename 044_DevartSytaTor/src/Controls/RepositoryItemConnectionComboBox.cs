@@ -190,8 +190,13 @@ namespace Devart.SytaTor.Controls
             {
                 base.Assign(item);
                 var source = (RepositoryItemConnectionComboBox)item;
-                // The image list and service are shared with the source, not copied.
-                this.imageList = source.imageList;
+                // The images are copied into this item's own list; the service is shared with the source.
+                this.imageList.Images.Clear();
+                for (int i = 0; i < source.imageList.Images.Count; i++)
+                {
+                    this.imageList.Images.Add(source.imageList.Images.Keys[i], source.imageList.Images[i]);
+                }
+                this.UpdateComboboxImageList();
                 this.dataConnectionService = source.dataConnectionService;
                 this.Provider = source.Provider;
             }
@@ -264,9 +269,9 @@ namespace Devart.SytaTor.Controls
                 var image = categoryService.GetCategoryImageProvider(connection.Provider).GetImage(connection.CategoryId);
                 if (image != null)
                 {
-                    // An item that already has an image has it replaced in place, which also
-                    // changes it for every other item using that index.
-                    if (item.ImageIndex >= 0 && this.imageList.Images.Count > 0)
+                    // An item that already uses its category's image has it replaced in place, which
+                    // also changes it for every other item of that category.
+                    if (item.ImageIndex >= 0 && this.imageList.Images.Count > 0 && item.ImageIndex == this.imageList.Images.IndexOfKey(key))
                     {
                         this.imageList.Images[item.ImageIndex] = image;
                     }
