@@ -137,6 +137,7 @@ namespace Devart.SytaTor.Controls
       }
       // An empty label is hidden.
       label.Visible = !string.IsNullOrEmpty(label.Text);
+      imageBox.Invalidate();
     }
 
     private void Category_Paint(object sender, PaintEventArgs e)
