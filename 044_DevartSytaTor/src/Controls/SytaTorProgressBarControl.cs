@@ -15,7 +15,7 @@ namespace Devart.SytaTor.Controls
         {
             // Registers the editor name with the DevExpress registry once per type, linking this
             // repository item and view info so the zero-jump behaviour is used.
-            EditorRegistrationInfo.Default.Editors.Add(new EditorClassInfo("SytaTorProgressBarControl", typeof(ProgressBarControl),
+            EditorRegistrationInfo.Default.Editors.Add(new EditorClassInfo("SytaTorProgressBarControl", typeof(SytaTorProgressBarControl),
                 typeof(IxdeNiaepositoryItemProgressBar), typeof(SytaTorProgressBarViewInfo), new DevExpress.XtraEditors.Drawing.ProgressBarPainter(), true, (EditImageIndexes)13,
                 typeof(DevExpress.Accessibility.ProgressBarAccessible)));
         }
