@@ -898,7 +898,10 @@ namespace Devart.SytaTor.Controls
         return indexes.ToArray();
       }
 
-      return gridView.GetSelectedRows();
+      int[] rows = gridView.GetSelectedRows();
+      for (int i = 0; i < rows.Length; i++)
+        rows[i] = gridView.GetDataSourceRowIndex(rows[i]);
+      return rows;
     }
 
     private async void InitDataSource(IDatabase database)
@@ -928,6 +931,7 @@ namespace Devart.SytaTor.Controls
         return;
       }
       databaseToUpdate = database;
+      operationCompleted = false;
       // Rapid database switches collapse into one more pass. If database B arrives while A loads,
       // A's result is set, updatingDatabase != databaseToUpdate, and the loop reloads for B.
       while (databaseToUpdate != null)
@@ -945,9 +949,9 @@ namespace Devart.SytaTor.Controls
 
       // FillTables runs once, after the last pass, so columns and any deferred TableName value are
       // applied to the final data source only.
-      this.FillTables();
-
       operationCompleted = true;
+
+      this.FillTables();
 
       // Fired even when no row is selected, so listeners re-read TableName against the new list.
       OnPropertyChanged(new PropertyChangedEventArgs<DestinationProperty>(DestinationProperty.TableName));
