@@ -47,7 +47,7 @@ namespace Devart.SytaTor.Controls
 			// destinationControl
 			// 
 			this.destinationControl.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.destinationControl.ShowConnections = hideConnection;
+            this.destinationControl.ShowConnections = !hideConnection;
             // 
             // destination
             // 
