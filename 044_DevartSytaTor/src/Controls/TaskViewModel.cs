@@ -51,12 +51,13 @@ namespace Devart.SytaTor.Controls
         public int Maximum
         {
             get { return this.max; }
-            // Unlike Status and Position, Maximum and Minimum raise no PropertyChanged when set.
+            // Like Status and Position, Maximum and Minimum raise PropertyChanged when set.
             set
             {
                 if (this.max == value)
                     return;
                 this.max = value;
+                OnPropertyChanged(MaxProperty);
             }
         }
 
@@ -72,6 +73,7 @@ namespace Devart.SytaTor.Controls
                 if (this.min == value)
                     return;
                 this.min = value;
+                OnPropertyChanged(MinProperty);
             }
         }
 
