@@ -71,6 +71,7 @@ namespace Devart.SytaTor.DocumentOutline
         this.filterControl.AddButton(this.btnCollapse);
         this.filterControl.ButtonClick += new System.EventHandler<ButtonPressedEventArgs>(this.filterControl_ButtonClick);
       }
+      this.SubscribeOutlineControl(this.defaultOutlineControl, false);
       this.CurrentOutlineControl = this.defaultOutlineControl;
     }
 	
@@ -79,6 +80,30 @@ namespace Devart.SytaTor.DocumentOutline
       // Settings are saved before base disposal, while the shell services used to find the
       // registry root are still reachable.
       this.SaveRefreshSettings();
+      if (disposing)
+      {
+        ServiceManager.Windows.WindowActivated -= new WindowEventHandler(this.Windows_WindowActivated);
+        ServiceManager.Windows.WindowDeactivated -= new WindowEventHandler(this.Windows_WindowDeactivated);
+        ServiceManager.Windows.WindowActiveViewChanged -= new DocumentWindowEventHandler(this.Windows_WindowActiveViewChanged);
+        ServiceManager.Windows.WindowClosed -= new WindowEventHandler(this.Windows_WindowClosed);
+        ServiceManager.Windows.WindowReady -= new WindowEventHandler(this.Windows_WindowReady);
+        if (ServiceManager.Debugger != null)
+          ServiceManager.Debugger.AfterTerminate -= new System.EventHandler(this.Debugger_AfterTerminate);
+        if (this.currentDocumentOutline != null)
+          this.currentDocumentOutline.OutlineChanged -= this.outlineChangedHandler;
+        if (this.treeControls != null)
+        {
+          foreach (TreeOutlineControl treeOutlineControl in this.treeControls.Values)
+          {
+            if (treeOutlineControl.Parent == null)
+              treeOutlineControl.Dispose();
+          }
+        }
+        if (this.defaultOutlineControl != null && this.defaultOutlineControl.Parent == null)
+          this.defaultOutlineControl.Dispose();
+        if (this.components != null)
+          this.components.Dispose();
+      }
       base.Dispose(disposing);
     }
 	
@@ -275,7 +300,10 @@ namespace Devart.SytaTor.DocumentOutline
     {
       // Recurses once with null; the null path does not re-enter this branch.
       if (window != null && !this.outlineWindow.Visible)
+      {
         this.UpdateOutline((IDocumentWindow) null);
+        return;
+      }
       this.SuspendLayout();
       try
       {
@@ -345,6 +373,8 @@ namespace Devart.SytaTor.DocumentOutline
       // Re-evaluates the active window before the closed window's tree is disposed, so the host
       // panel has already moved off that tree.
       this.OnActiveWindowChanged((IWindow) null);
+      if (window == (IWindow) this.currentWindow)
+        this.UpdateOutline((IDocumentWindow) null);
       this.RemoveOutlineControl(window);
     }
 	
