@@ -281,7 +281,7 @@ namespace Devart.SytaTor.DocumentOutline
         for (int i = 0; i < outlineNode.Nodes.Count; i++)
         {
           TreeListNode childParent = newTreeNode;
-          if (outlineNode.Visibility == VisibilityState.NotVisible)
+          if (newTreeNode == null)
             childParent = parentTreeNode;
 
           DocumentOutlineTreeNode childNode = (DocumentOutlineTreeNode)AppendNode(outlineNode.Nodes[i], childParent);
