@@ -45,7 +45,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
       value = (object) null;
       FileDialog fileDialog = CmdSettingsEditorUtils.CreateSaveFileDialog(string.Join<object>("|", parameters));
       if (!string.IsNullOrEmpty(fileName))
-        fileName = fileName.Replace(" ", string.Empty);
+        fileName = fileName.Trim();
       fileDialog.FileName = fileName;
       // The dialog opens in the suggested file's folder. An empty name leaves the choice to the
       // dialog.
