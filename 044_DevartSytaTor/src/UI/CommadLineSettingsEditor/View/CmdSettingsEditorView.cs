@@ -176,16 +176,30 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.View
 		/// </summary>
 		static BitmapSource ApplyImageEffects(System.Drawing.Image image)
 		{
-			System.Drawing.Bitmap src = new System.Drawing.Bitmap(image);
+			using (image)
+			using (System.Drawing.Bitmap src = new System.Drawing.Bitmap(image))
+			{
+				IntPtr hBitmap = src.GetHbitmap();
+				BitmapSource bs;
+				try
+				{
+					bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+						hBitmap,
+						IntPtr.Zero, Int32Rect.Empty,
+						BitmapSizeOptions.FromEmptyOptions());
+				}
+				finally
+				{
+					DeleteObject(hBitmap);
+				}
+				bs.Freeze();
 
-			var bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-				src.GetHbitmap(),
-				IntPtr.Zero, Int32Rect.Empty,
-				BitmapSizeOptions.FromEmptyOptions());
-			bs.Freeze();
 
-
-			return bs;
+				return bs;
+			}
 		}
+
+		[System.Runtime.InteropServices.DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
 	}
 }
