@@ -88,6 +88,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels
 				OnPropertyChanged("IsAttributeEnabled");
 				OnPropertyChanged("IsEnabled");
 				this.ChangeAttributeEnabledStatus();
+				this.UpdateChildrenEnabledStates();
 			}
 		}
 
