@@ -192,7 +192,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog
             this.miShowInFolder,
             this.miCopyFilePath,
             this.miDelete});
-      this.barManager1.MaxItemId = 8;
+      this.barManager1.MaxItemId = 9;
       this.barManager1.ShortcutItemClick += new DevExpress.XtraBars.ShortcutItemClickEventHandler(this.GlobalHotKey);
       // 
       // miOpen
