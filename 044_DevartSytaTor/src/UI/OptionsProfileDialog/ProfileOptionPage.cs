@@ -239,7 +239,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog
 
     private void gv_PopupMenuShowing(object sender, PopupMenuShowingEventArgs e)
     {
-      if (e.MenuType == GridMenuType.Column || e.MenuType == GridMenuType.User)
+      if (e.MenuType == GridMenuType.Row || e.MenuType == GridMenuType.User)
       {
         popupMenu.ShowPopup(barManager1, gcProfiles.PointToScreen(e.Point));
       }
