@@ -232,7 +232,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog.ViewModel
               string newDirectory = null;
               // Walks up to the nearest existing ancestor. newDirectory ends as the topmost
               // missing folder.
-              while (!System.IO.Directory.Exists(directory))
+              while (directory != null && !System.IO.Directory.Exists(directory))
               {
                 newDirectory = directory;
                 directory = System.IO.Path.GetDirectoryName(directory);
@@ -346,6 +346,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog.ViewModel
       // New profiles are dropped entirely; the others are restored to their original state.
       this.profiles.RemoveAll(val => val.IsNew);
       this.profiles.ForEach(val => val.RevertChanges());
+      this.ActiveProfile = this.profiles.Find(val => val.Original == this.optionGroup.ActiveProfile) ?? this.profiles[0];
       OnDataSetChanged();
       UpdateCommands();
       UpdateHasChanges();
