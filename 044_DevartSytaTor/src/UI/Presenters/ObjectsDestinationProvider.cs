@@ -56,8 +56,9 @@ namespace Devart.SytaTor.UI.Presenters
 		protected override void DoCancel()
 		{
 			base.DoCancel();
-			if (command != null && command.IsExecuting)
-				command.Cancel();
+			IDbCommandExtension current = command;
+			if (current != null && current.IsExecuting)
+				current.Cancel();
 		}
 
 		protected override void OnDone(Shell.AsyncOperationEventArgs e)
