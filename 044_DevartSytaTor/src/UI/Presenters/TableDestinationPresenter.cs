@@ -183,13 +183,20 @@ namespace Devart.SytaTor.UI.Presenters
 				}
 				catch (Exception exception)
 				{
-					// A failed start is reported but the loop below still waits, so it ends only
-					// if Done fires or Cancel runs.
+					// A failed start is reported and the provider is released, so the loop below
+					// ends without waiting for Done.
 					ServiceManager.HandleExceptionThreadSafe(this, exception);
+					var failedProvider = dataSourceProvider;
+					if (failedProvider != null)
+					{
+						Subscribe(failedProvider, false);
+						failedProvider.TryDispose();
+					}
+					dataSourceProvider = null;
 				}
-				// Polls every 500 ms until the Done handler or Cancel clears the provider, so the
-				// task ends only when loading finishes or is cancelled; a canceled load returns
-				// null because the field was reset first.
+				// Polls every 500 ms until the Done handler, a failed start or Cancel clears the
+				// provider, so the task ends when loading finishes, fails or is cancelled; a
+				// failed or canceled load returns null because the field was reset first.
 				while (dataSourceProvider != null)
 				{
 					Thread.Sleep(500);
