@@ -64,6 +64,7 @@ namespace Devart.SytaTor.Wizards
 		/// unsubscribe callback so a closed wizard no longer handles connection events.
 		/// </summary>
 		private IDisposable connectionServiceHandle;
+		private bool containerFixed;
 
 		/// <summary>
 		/// Constructor for creation different wizards with different shell context &amp; container but the same package.
@@ -71,6 +72,7 @@ namespace Devart.SytaTor.Wizards
 		protected SytaTorWizard(IIocContainer container) : this()
 		{
 			Container = container;
+			containerFixed = container != null;
 		}
 
 		protected SytaTorWizard() 
@@ -136,7 +138,7 @@ namespace Devart.SytaTor.Wizards
 					provider = value;
 					// A container given to the constructor wins; otherwise it follows the
 					// provider, and clearing the provider clears the container.
-					if (Container == null)
+					if (!containerFixed)
 						Container = value == Guid.Empty ? null : ServiceManager.GetContainer(value);
 				}
 			}
@@ -472,7 +474,7 @@ namespace Devart.SytaTor.Wizards
 			// Editing the connection is blocked only while execution is running on the progress
 			// page.
 			if (trackConnection == 0 && !e.Cancel && ExecutionStarted && CurrentPageId == "PageProgress"
-			     && ConnectionSupport.DataConnection == e.Connection)
+			     && ConnectionSupport != null && ConnectionSupport.DataConnection == e.Connection)
 			{
 				ServiceManager.Messages.ShowWarning(Window, DbErrorsRes.CannotModifyConnectionUsedByWizard);
 				e.Cancel = true;
