@@ -47,6 +47,12 @@ namespace Devart.SytaTor.Controls
             InitializeActions();
 
             ServiceManager.Shell.IdeClosing += Shell_IdeClosing;
+            this.Disposed += delegate
+                {
+                    ServiceManager.Shell.IdeClosing -= Shell_IdeClosing;
+                    if (settingsState != SettingsState.Synchronized)
+                        SaveAutoRefreshModeIfPossible();
+                };
         }
 
         public void SynchronizeDocumentOutline()
