@@ -50,6 +50,20 @@ namespace Devart.SytaTor.DocumentOutline
 		{
 			// Auto-refresh choices are written to the registry when the control is disposed.
 			this.SaveOutlineToolWindowSettings();
+			if (disposing)
+			{
+				ServiceManager.Windows.WindowActivated -= WindowsWindowActivated;
+				ServiceManager.Windows.WindowDeactivated -= WindowsWindowDeactivated;
+				ServiceManager.Windows.WindowActiveViewChanged -= WindowsWindowActiveViewChanged;
+				ServiceManager.Windows.WindowClosed -= WindowsWindowClosed;
+				ServiceManager.Windows.WindowReady -= WindowsWindowReady;
+				if (ServiceManager.Debugger != null)
+					ServiceManager.Debugger.AfterTerminate -= DebuggerAfterTerminate;
+				if (outline != null)
+					outline.OutlineChanged -= OutlineOutlineChanged;
+				if (components != null)
+					components.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
@@ -381,6 +395,8 @@ namespace Devart.SytaTor.DocumentOutline
 			OutlineTreeList treeList = null;
 			if (outlineControlHost != null && outlineControlHost.TryGetValue(window, out treeList))
 			{
+				if (ReferenceEquals(treeList, current_outlineControl))
+					CurrentDocumentWindow = null;
 				UnSubscribePanelEvents(treeList, false);
 				outlineControlHost.Remove(window);
 				pnOutlineHost.Controls.Remove(treeList);
