@@ -102,7 +102,7 @@ namespace Devart.SytaTor
 
                 RegisteredOption registeredOption;
                 if(!this.m_reader.TryGetValue(key, out registeredOption)) {
-                    throw new CommandLineUsageException(string.Format(Devart.Shell.ErrorsRes.CmdLineUnknownSwitch, option.Name));
+                    throw new CommandLineUsageException(string.Format(Devart.Shell.ErrorsRes.CmdLineUnknownSwitch, attribute.Name));
                 }
 
                 object value = null;
@@ -114,7 +114,7 @@ namespace Devart.SytaTor
                 {
                     // Any failure of the reader, whatever its kind, is reported as an invalid
                     // argument value with its own exit code.
-                    throw new CommandLineException(CommandLineExitCodes.InvalidArgumentValue ,string.Format(Devart.Shell.ErrorsRes.InvalidParameterValue, option.Value, option.Name));
+                    throw new CommandLineException(CommandLineExitCodes.InvalidArgumentValue ,string.Format(Devart.Shell.ErrorsRes.InvalidParameterValue, attribute.Value, attribute.Name));
                 }
 
                 this.m_options.SetValue(registeredOption.OptionName, value);
