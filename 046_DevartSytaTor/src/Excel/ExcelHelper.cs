@@ -49,7 +49,7 @@ namespace Devart.SytaTor.Excel
 					{
 						throw new ArgumentException("Invalid excel coordinate.");
 					}
-					letters.Append(c);
+					letters.Append(char.ToUpperInvariant(c));
 				}
 				else if (char.IsDigit(c))
 				{
@@ -69,7 +69,7 @@ namespace Devart.SytaTor.Excel
 			int columnIndex = 0;
 			for (int i = letterPart.Length - 1, rest = 1; i >= 0; i--, rest *= 26)
 			{
-				// Base 26 with A=1 and no zero digit; only uppercase letters map correctly.
+				// Base 26 with A=1 and no zero digit; letters were made uppercase above.
 				// Example: "AB" gives 1*26 + 2 = 28, so the column index is 27.
 				columnIndex += Convert.ToInt32(letterPart[i] - 64) * rest;
 			}
@@ -135,9 +135,8 @@ namespace Devart.SytaTor.Excel
 
 			Point topLeftPoint = ExcelCoordinateToPoint(coordinates[0], excel2007);
 			Point rightBottomPoint = ExcelCoordinateToPoint(coordinates[1], excel2007);
-			// The size is the bottom-right coordinate plus one, not the difference from the
-			// top-left, so it matches the span only when the range starts at A1.
-			return new Rectangle(topLeftPoint, new Size(rightBottomPoint.X + 1, rightBottomPoint.Y + 1));
+			// The size is the span from the top-left to the bottom-right coordinate, inclusive.
+			return new Rectangle(topLeftPoint, new Size(rightBottomPoint.X - topLeftPoint.X + 1, rightBottomPoint.Y - topLeftPoint.Y + 1));
 		}
 
 		/// <summary>
