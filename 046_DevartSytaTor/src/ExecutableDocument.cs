@@ -543,6 +543,7 @@ namespace Devart.SytaTor
             // both files in the same directory lets File.Move work as a rename.
             string dir = Path.GetDirectoryName(targetFilePath);
             string writeFilePath = dir + Path.DirectorySeparatorChar + FileUtils.GetUniqueFileName(Path.GetFileNameWithoutExtension(targetFilePath), ExecutableDocument.TempFileExtension);
+            bool written = false;
             try
             {
                 // The file is created, then marked hidden. Its name comes from
@@ -551,6 +552,7 @@ namespace Devart.SytaTor
                 File.SetAttributes(writeFilePath, System.IO.FileAttributes.Hidden);
 
                 writeText(streamWriter);
+                written = true;
             }
             finally
             {
@@ -561,14 +563,14 @@ namespace Devart.SytaTor
                     // restored. Attributes such as ReadOnly or Hidden therefore survive the save,
                     // and the temporary file's Hidden flag is not carried over. Without an
                     // existing target, the temporary file is simply moved into place.
-                    if (File.Exists(targetFilePath))
+                    if (written && File.Exists(targetFilePath))
                     {
                         FileAttributes targetFileFileAttributes = File.GetAttributes(targetFilePath);
                         File.Copy(writeFilePath, targetFilePath, true);
                         File.SetAttributes(targetFilePath, targetFileFileAttributes);
                         File.Delete(writeFilePath);
                     }
-                    else
+                    else if (written)
                         File.Move(writeFilePath, targetFilePath);
                 }
             }
