@@ -319,7 +319,7 @@ namespace Devart.SytaTor.Utils.Profiles
 								if (string.IsNullOrEmpty(profile.FilePath))
 								{
 									//always create new profile. 
-									profile.FilePath = $"{profile.ProfileName}.{".xml"}";
+									profile.FilePath = $"{profile.ProfileName}{".xml"}";
 								}
 
 								string fileName = profile.FilePath.ToLowerInvariant();
@@ -446,8 +446,10 @@ namespace Devart.SytaTor.Utils.Profiles
 						profile.FilePath = subKey.GetValue("FilePath", null) as string;
 						try
 						{
-							// This only checks that the path parses. An invalid path drops its
-							// subkey.
+							// This only checks that the path is present and parses. An invalid path
+							// drops its subkey.
+							if (profile.FilePath == null)
+								throw new ArgumentNullException("FilePath");
 							string path = Path.GetDirectoryName(profile.FilePath);
 						}
 						catch
@@ -514,6 +516,7 @@ namespace Devart.SytaTor.Utils.Profiles
 							subKey.DeleteValue("IsInvisible");
 						}
 						userProfiles[profile.FilePath.ToLowerInvariant()] = profile;
+						savedProfiles.Add(profile);
 						if (profile.ProfileName == activeProfileName)
 						{
 							activeProfile = profile;
