@@ -207,7 +207,7 @@ namespace Devart.SytaTor
         void OnCategoryChanged(object sender, EventArgs args)
         {
             // Cached images are dropped before listeners run so they redraw with current images.
-            ImageProvider.Reset();
+            ImageProvider?.Reset();
 
             if (_changed != null)
             {
