@@ -90,7 +90,7 @@ namespace Devart.SytaTor
                 Data data;
                 if (!readersDataMap.TryGetValue(attributeName, out data))
                 {
-                    throw new CommandLineUsageException(string.Format(Devart.Shell.ErrorsRes.CmdLineUnknownSwitch, option.Name));
+                    throw new CommandLineUsageException(string.Format(Devart.Shell.ErrorsRes.CmdLineUnknownSwitch, realOption.Name));
                 }
 
                 object value = null;
@@ -100,7 +100,7 @@ namespace Devart.SytaTor
                 }
                 catch
                 {
-                    throw new CommandLineException(15, string.Format(Devart.Shell.ErrorsRes.InvalidParameterValue, option.Value, option.Name));
+                    throw new CommandLineException(15, string.Format(Devart.Shell.ErrorsRes.InvalidParameterValue, realOption.Value, realOption.Name));
                 }
 
                 this.options.SetValue(data.Property, value);
