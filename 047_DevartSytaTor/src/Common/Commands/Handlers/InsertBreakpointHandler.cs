@@ -48,6 +48,10 @@ namespace Devart.SytaTor.Common.Commands.Handlers
 					? DebuggerSR.InsertBreakpointCmdText
 					: SR.DeleteBreakpointCmdText;
 			}
+			else
+			{
+				command.Enabled = false;
+			}
 			
 		}
 	}
