@@ -44,9 +44,9 @@ namespace Devart.SytaTor.Common.Writers
 							// or two runs can be written without an array.
 							if (whitespaceLen > 0)
 							{
-								// Room for Length/3 runs. This assumes each kept run is separated
-								// from the next by at least one dropped char.
-								charsToWrite = new int[buffer.Length/3, 2];
+								// Room for (count+1)/2 runs, the most there can be since each kept
+								// run is separated from the next by at least one dropped char.
+								charsToWrite = new int[(count + 1)/2, 2];
 								charsToWrite[seqCount, 0] = whitespaceStart;
 								charsToWrite[seqCount, 1] = whitespaceLen;
 								seqCount++;
