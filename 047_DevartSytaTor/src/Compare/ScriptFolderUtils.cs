@@ -93,13 +93,14 @@ namespace Devart.SytaTor.Compare
 					new KeyValuePair<string, string>(Path.GetDirectoryName(key.Key), Path.GetDirectoryName(key.Value));
 
 				// Walks upward only while the relative parent is non-empty and not ".", so the
-				// script folder root itself is never deleted. The dictionary check stops a parent
+				// script folder root itself is never deleted. The queue check stops a parent
 				// from being queued twice.
 				if (!string.IsNullOrEmpty(parentFolder.Value) && parentFolder.Value != "." &&
-					!pathsToCleanup.ContainsKey(parentFolder.Key) && IsEmptyFolder(parentFolder.Key))
+					!queue.Any(delegate(KeyValuePair<string, string> x) { return x.Key == parentFolder.Key; }) &&
+					IsEmptyFolder(parentFolder.Key))
 				{
 					queue.Enqueue(parentFolder);
-					pathsToCleanup.Add(parentFolder.Key, parentFolder.Value);
+					pathsToCleanup[parentFolder.Key] = parentFolder.Value;
 				}
 			}
 		}
