@@ -48,11 +48,11 @@ namespace Devart.SytaTor.Excel
             int index1 = str.Length - 1;
             int num = 1;
             // Column letters are read as bijective base 26 from the right: "AB" is 1*26 + 2 = 28,
-            // made zero-based below as 27. Only uppercase letters map correctly, since 'A' minus
+            // made zero-based below as 27. Each letter is read as uppercase, since 'A' minus
             // 64 is 1.
             while (index1 >= 0)
             {
-                x += ((int)str[index1] - 64) * num;
+                x += ((int)char.ToUpperInvariant(str[index1]) - 64) * num;
                 --index1;
                 num *= 26;
             }
