@@ -550,6 +550,7 @@ namespace Devart.SytaTor
                     {
                         Point startPos;
                         Size size;
+                        marker = null;
                         if (i == 0)
                         {
                             startPos = new Point(normSpan.Left, normSpan.Top);
@@ -588,8 +589,8 @@ namespace Devart.SytaTor
                             }
                         }
 
-                        // When a line cannot be read, marker still holds the previous segment, so
-                        // that segment can be added again on this pass.
+                        // When a line cannot be read, marker is null, so nothing is added on this
+                        // pass.
                         if (marker != null)
                             markersToShow.Add(marker);
                     }
@@ -937,7 +938,7 @@ namespace Devart.SytaTor
             }
             if (view.Control == null)
             {
-                Window.CreateView(view);
+                Window?.CreateView(view);
             }
 
             if (CanAutoOpenData && Window != null)
@@ -995,11 +996,13 @@ namespace Devart.SytaTor
             string tempFile = directoryPath + Path.DirectorySeparatorChar +
                 FileUtils.GetUniqueFileName(Path.GetFileNameWithoutExtension(targetFilePath), TempFileExtension);
 
+            bool written = false;
             try
             {
                 writer = new StreamWriter(tempFile, false, encoding);
                 File.SetAttributes(tempFile, FileAttributes.Hidden);
                 writeText(writer);
+                written = true;
             }
             finally
             {
@@ -1009,14 +1012,14 @@ namespace Devart.SytaTor
                     // Copying over an existing target and then restoring its attributes keeps the
                     // target's original attributes, such as read-only, instead of those of the
                     // hidden temporary file.
-                    if (File.Exists(targetFilePath))
+                    if (written && File.Exists(targetFilePath))
                     {
                         FileAttributes attributes = File.GetAttributes(targetFilePath);
                         File.Copy(tempFile, targetFilePath, true);
                         File.SetAttributes(targetFilePath, attributes);
                         File.Delete(tempFile);
                     }
-                    else
+                    else if (written)
                     {
                         File.Move(tempFile, targetFilePath);
                     }
@@ -1213,6 +1216,8 @@ namespace Devart.SytaTor
 
         private void ChangeTxtErrorListState(bool takesErrorsFromCompiler)
         {
+            lock (ServiceManager.ErrorList.SyncRoot)
+            {
             for (int i = 0; i < ServiceManager.ErrorList.Count; i++)
             {
                 IError error = ServiceManager.ErrorList[i];
@@ -1234,6 +1239,7 @@ namespace Devart.SytaTor
                         }
                     }
                 }
+            }
             }
         }
 
