@@ -84,8 +84,8 @@ namespace Devart.SytaTor
                 AllocateBuffer(count);
 
             int read = stream.Read(binary, 0, binary.Length);
-            // A short read is taken as the end of the stream.
-            streamComplete = read < binary.Length;
+            // Only a read of zero bytes is taken as the end of the stream.
+            streamComplete = read == 0;
 
             bufferPosition = 0;
 
