@@ -86,7 +86,9 @@ namespace Devart.SytaTor
             List<int> result = new List<int>();
             path.Sort(new SpanComparer());
 
-            // An empty array has no path[0] here, so at least one item is required.
+            // An empty array has no path[0] here, so it yields an empty result.
+            if (path.Count == 0)
+                return result;
             PathItem indexer = path[0];
             do
             {
