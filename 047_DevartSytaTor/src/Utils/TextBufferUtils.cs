@@ -41,6 +41,7 @@ namespace Devart.SytaTor.Utils
                 }
 
                 matches = openVersionRx.Matches(linetext);
+                int removedLength = 0;
                 foreach (Match match in matches)
                 {
                     odinakTag++;
@@ -57,7 +58,10 @@ namespace Devart.SytaTor.Utils
                             vsOpenPosition = odinakTag;
                         }
                         else
-                            linetext = linetext.Remove(match.Index, match.Length);
+                        {
+                            linetext = linetext.Remove(match.Index - removedLength, match.Length);
+                            removedLength += match.Length;
+                        }
                         isUnverseComment = true;
                     }
                 }
