@@ -50,9 +50,10 @@ namespace Devart.SytaTor.Utils
                 // origin.
                 g.TranslateTransform(ba.Width / 2, (ba.Height - paddingBottom) / 2);
                 g.RotateTransform(rotationAngle);
-                Brush brush = new SolidBrush(Color.FromArgb(80, color));
-                g.DrawString(text, font, brush, - (textSize.Width / 2), - (textSize.Height / 2));
+                using (Brush brush = new SolidBrush(Color.FromArgb(80, color)))
+                    g.DrawString(text, font, brush, - (textSize.Width / 2), - (textSize.Height / 2));
             }
+            font.Dispose();
             return bmp;
         }
 
