@@ -54,8 +54,9 @@ namespace Devart.SytaTor
 		/// <returns>The value of the encountered element.</returns>
 		public static string ReadValue(this XmlReader self, string ofNext)
 		{
-			// A different element name returns false, and that result is not checked here.
-			self.Read(ofNext, "Expected to find <" + ofNext + "> element.");
+			// A different element name returns false, and that result throws here.
+			if (!self.Read(ofNext, "Expected to find <" + ofNext + "> element."))
+				throw new ArgumentException("Expected to find <" + ofNext + "> element.");
 			// Moves onto the element's text node.
 			self.Read();
 			// Assumes simple content; an empty element makes this the value of whatever node
