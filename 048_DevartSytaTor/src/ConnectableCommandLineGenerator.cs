@@ -71,7 +71,7 @@ namespace Devart.SytaTor
             IIocContainer container = ServiceManager.GetContainer(parameters.Connection.Provider);
             ConnectableCommandLineHelper helper = container.Resolve<ConnectableCommandLineHelper>();
             string connectionString = helper.AdaptConnectionString(parameters.Connection.ConnectionString,
-                parameters.DatabaseName);
+                parameters.DatabaseName, parameters.IncludeTypePassword);
 
             AppendFormatedAttributeText(c, "connection", connectionString, true);
         }
