@@ -510,6 +510,7 @@ namespace Devart.SytaTor
             {
                 string text = textEditor.GetLine(userError.Line - 1);
                 int startPos = userError.Column > text.Length ? 0 : userError.Column - 1;
+                int scanOffset = startPos;
 
                 Lexer lexer = new Lexer(text.Substring(startPos), LexerBehavior.OmitBlank);
                 Token next = lexer.GetNextToken();
@@ -531,13 +532,13 @@ namespace Devart.SytaTor
 
                 // The loop always ends one token past the name, so the marker's end comes from the
                 // token before it. Its EndPosition is relative to the substring, which is why
-                // startPos is added back.
+                // the substring's offset is added back.
                 token = lexer.PeekPreviousToken();
 
                 createdMarker = textEditor.Markers.Add((userError.Category == ErrorCategory.Syntax)
                   ? TextMarkerType.SyntaxError
                   : TextMarkerType.RuntimeError,
-                  new TextSpan(startPos, userError.Line - 1, startPos + token.EndPosition, userError.Line - 1));
+                  new TextSpan(startPos, userError.Line - 1, scanOffset + token.EndPosition, userError.Line - 1));
                 if (createdMarker != null)
                     markersToAdd.Add(createdMarker);
             }
@@ -987,24 +988,28 @@ namespace Devart.SytaTor
             // target is only replaced once writeText has finished and the writer is closed.
             string tempFilePath = Path.GetDirectoryName(targetFilePath) + Path.DirectorySeparatorChar.ToString() +
                 FileUtils.GetUniqueFileName(Path.GetFileNameWithoutExtension(targetFilePath), TempFileExtension);
+            bool written = false;
             try
             {
                 writer = new StreamWriter(tempFilePath, false, encoding);
                 File.SetAttributes(tempFilePath, FileAttributes.Hidden);
                 writeText(writer);
+                written = true;
             }
             finally
             {
-                // The replace step runs in finally, so it also runs when writeText throws. In that
-                // case the target receives whatever was flushed to the temp file.
+                // The replace step runs in finally only after writeText has completed. If it
+                // throws, the temp file is deleted and the target is left untouched.
                 if (writer != null)
                 {
                     writer.Dispose();
+                    if (!written)
+                        File.Delete(tempFilePath);
                     // When the target exists, the temp file is copied over it and the target's
                     // original attributes are then restored, so read-only or hidden flags are
                     // kept, and the temp file is deleted. Otherwise the temp file is simply moved
                     // into place.
-                    if (File.Exists(targetFilePath))
+                    else if (File.Exists(targetFilePath))
                     {
                         FileAttributes attributes = File.GetAttributes(targetFilePath);
                         File.Copy(tempFilePath, targetFilePath, true);
