@@ -25,7 +25,7 @@ namespace Devart.SytaTor.Excel
 			}
 			// The pattern is unanchored, so extra text around the first letters-then-digits run is
 			// ignored; "xB7!" still parses as B7.
-			Match match = regex.Match(coordinate.ToUpper(CultureInfo.CurrentCulture));
+			Match match = regex.Match(coordinate.ToUpperInvariant());
 			if(!match.Success)
 			{
 				// An empty or null reference returns Point.Empty, the same value as "A1".
