@@ -206,11 +206,14 @@ namespace Devart.SytaTor.VersionControl.CommandLine
 					// The program name is whatever comes before the first space, so an executable
 					// path containing spaces cannot be used unquoted. The arguments keep their
 					// leading space.
-					string[] array2 = text.Split(new char[]
+					string[] array2 = text.StartsWith("\"") && text.IndexOf('"', 1) > 0 ? new string[]
+					{
+						text.Substring(0, text.IndexOf('"', 1) + 1)
+					} : text.Split(new char[]
 					{
 						' '
 					});
-					process.StartInfo.FileName = array2[0];
+					process.StartInfo.FileName = array2[0].Trim('"');
 					process.StartInfo.WorkingDirectory = this.GetRepositoryInfo().LocalFolder;
 					process.StartInfo.Arguments = text.Substring(array2[0].Length);
 					process.StartInfo.CreateNoWindow = true;
@@ -219,8 +222,14 @@ namespace Devart.SytaTor.VersionControl.CommandLine
 					process.StartInfo.RedirectStandardError = true;
 					process.StartInfo.UseShellExecute = false;
 					StringBuilder outBuilder = new StringBuilder();
+					TaskCompletionSource<int> outputTcs = new TaskCompletionSource<int>();
 					process.OutputDataReceived += delegate(object s, DataReceivedEventArgs e)
 					{
+						if (e.Data == null)
+						{
+							outputTcs.TrySetResult(0);
+							return;
+						}
 						// Output lines are appended without separators, so the text given to the
 						// verifier has no newlines between stdout lines. Stderr is appended after
 						// all of stdout.
@@ -249,6 +258,7 @@ namespace Devart.SytaTor.VersionControl.CommandLine
 							await Task.WhenAll(new Task[]
 							{
 								stderrReadTask,
+								outputTcs.Task,
 								tcs.Task
 							});
 						}
@@ -468,8 +478,20 @@ namespace Devart.SytaTor.VersionControl.CommandLine
 		{
 			public TempMessageFile(string c)
 			{
-				this.fileName = Path.GetTempFileName();
-				File.WriteAllText(this.fileName, c);
+				try
+				{
+					this.fileName = Path.GetTempFileName();
+					File.WriteAllText(this.fileName, c);
+				}
+				catch
+				{
+					GC.SuppressFinalize(this);
+					if (this.fileName != null)
+					{
+						File.Delete(this.fileName);
+					}
+					throw;
+				}
 			}
 
 
