@@ -71,9 +71,8 @@ namespace Devart.SytaTor.VersionControl
 			config.Name = this.Name;
 			config.Commands.Clear();
 			// A repeated command name overwrites the earlier entry, so the last one wins. An
-			// unknown name fails in ToEnum, and XML without a Commands element leaves Commands
-			// null here.
-			foreach (CommandLineCommandSerializationModel model in this.Commands)
+			// unknown name fails in ToEnum, and XML without a Commands element gives no commands.
+			foreach (CommandLineCommandSerializationModel model in this.Commands ?? new CommandLineCommandSerializationModel[0])
 			{
 				config.Commands[model.Name.ToEnum<CommandLineCommands>(false)] = new CommandLineCommand() { CommandLine = model.CommandLine, Verify = model.Verify};
 			}
