@@ -63,6 +63,8 @@ namespace Devart.SytaTor.VersionControl
 
 		string tempDirectory;
 
+		string cloneDirectory;
+
 		bool HasLocalRepository
 		{
 			get
@@ -180,14 +182,19 @@ namespace Devart.SytaTor.VersionControl
 					else
 					{
 						var revertCommand = new RevertCommand().WithSaveBackup(false);
+						bool hasChanges = false;
 						foreach (string file in filesToRevert)
 						{
 							// Only files with changes are named; if no file qualifies the revert
-							// command is still run with no names.
+							// command is not run.
 							if (!this.repository.Status(new StatusCommand().WithAdditionalArgument(file)).All(fs => fs.State == FileState.Clean))
+							{
 								revertCommand.WithName(file);
+								hasChanges = true;
+							}
 						}
-						this.repository.Revert(revertCommand);
+						if (hasChanges)
+							this.repository.Revert(revertCommand);
 					}
 				}
 				catch (Exception e)
@@ -294,7 +301,10 @@ namespace Devart.SytaTor.VersionControl
 						throw new VersionControlException("Concurrent changes were detected during synchronization. Try to refresh.");
 					}
 					else
+					{
 						HandleExceptions(pushException);
+						throw;
+					}
 				}
 			});
 		}
@@ -380,7 +390,8 @@ namespace Devart.SytaTor.VersionControl
 			{
 				// With no local folder the clone goes to a fresh temp directory, and
 				// WithUpdate(false) leaves no working copy, which is enough to read history.
-				this.repository = new Repository(this.LocalFolder ?? VersionControlUtils.GetTempDirectory());
+				this.cloneDirectory = this.LocalFolder == null ? VersionControlUtils.GetTempDirectory() : null;
+				this.repository = new Repository(this.LocalFolder ?? this.cloneDirectory);
 				this.repository.Clone(new CloneCommand().WithSource(this.MercurialRepositoryInfo.ServerUri).WithUpdate(false).WithTimeout(0));
 				return;
 			}
@@ -511,7 +522,10 @@ namespace Devart.SytaTor.VersionControl
 					var repositoy = this.repository ?? this.targetRepository;
 					if (repositoy != null)
 					{
-						repositoy.Pull();
+						if (repositoy == this.targetRepository)
+							repositoy.Pull(new PullCommand().WithSource(this.MercurialRepositoryInfo.ServerUri));
+						else
+							repositoy.Pull();
 
 						ArchiveCommand command = new ArchiveCommand().WithArchiveType(ArchiveType.dirs).WithDestination(destinationPath);
 						if (string.IsNullOrEmpty(revisionId))
@@ -550,6 +564,11 @@ namespace Devart.SytaTor.VersionControl
 				{
 					this.repository.Dispose();
 					this.repository = null;
+				}
+				if (this.cloneDirectory != null)
+				{
+					Directory.Delete(this.cloneDirectory, true);
+					this.cloneDirectory = null;
 				}
 				if (this.targetRepository != null)
 				{
