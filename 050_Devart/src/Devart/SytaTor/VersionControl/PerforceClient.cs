@@ -211,7 +211,18 @@ namespace Devart.SytaTor.VersionControl
           // login cannot interleave with the refcount update.
           lock (_tickets)
           {
-            connection.Logout(null);
+            try
+            {
+              // The server session is ended only by the last holder of the ticket.
+              if (String.IsNullOrEmpty(_ticket) || _tickets[_ticket] == 1)
+              {
+                connection.Logout(null);
+              }
+            }
+            catch (P4Exception ex)
+            {
+              Tracer.WriteException(ex);
+            }
             if (!String.IsNullOrEmpty(_ticket))
             {
               // Drop the entry when this was the last holder of the ticket, otherwise just
@@ -376,10 +387,10 @@ namespace Devart.SytaTor.VersionControl
           var syncedFiles = client.SyncFiles(opt, fileSpec);
 
           // A null result is handled by reverting every opened file and trying the sync once more.
-          // Nothing awaits the revert task before the retry.
+          // The revert completes before the retry.
           if (syncedFiles == null)
           {
-            RevertInternal(token);
+            RevertInternal(token).GetAwaiter().GetResult();
             syncedFiles = client.SyncFiles(opt, fileSpec);
           }
 
