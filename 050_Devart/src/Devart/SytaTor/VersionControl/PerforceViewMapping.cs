@@ -73,7 +73,7 @@ namespace Devart.SytaTor.VersionControl
         /// <returns>Returns a hash code for the current instance</returns>
         public override int GetHashCode()
         {
-            return this.ToString().GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.ToString());
         }
     }
 }
