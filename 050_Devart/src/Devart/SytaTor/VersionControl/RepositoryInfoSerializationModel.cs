@@ -143,6 +143,9 @@ namespace Devart.SytaTor.VersionControl {
 			typeof(MercurialRepositoryInfoSerializationModel),
 			typeof(CommandLineRepositoryInfoSerializationModel)};
 
+		private static readonly Lazy<XmlSerializer> CachedXmlSerializer =
+			new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(RepositoryInfoSerializer), AvailableModels));
+
 		public RepositoryInfoSerializer() {
 		}
 		public RepositoryInfoSerializer(IRepositoryInfo repositoryInfo) {
@@ -159,13 +162,13 @@ namespace Devart.SytaTor.VersionControl {
 			Argument.VerifyNotNull(writer, "writer");
 			RepositoryInfoSerializer serializer = new RepositoryInfoSerializer();
 			serializer.SerializationModel = VersionControlFactory.CreateSerializationModel(repositoryInfo);
-			XmlSerializer xmlSerializer = new XmlSerializer(serializer.GetType(), AvailableModels);
+			XmlSerializer xmlSerializer = CachedXmlSerializer.Value;
 			xmlSerializer.Serialize(writer, serializer);
 		}
 
 		public IRepositoryInfo Deserialize(XmlReader reader) {
 			Argument.VerifyNotNull(reader, "reader");
-			XmlSerializer xmlSerializer = new XmlSerializer(typeof(RepositoryInfoSerializer), AvailableModels);
+			XmlSerializer xmlSerializer = CachedXmlSerializer.Value;
 			RepositoryInfoBaseSerializationModel serializationModel = ((RepositoryInfoSerializer)xmlSerializer.Deserialize(reader)).SerializationModel;
 			IRepositoryInfo info = VersionControlFactory.CreateRepositoryInfo(serializationModel.VersionControl);
 			serializationModel.CopyToRepositoryInfo(info);
