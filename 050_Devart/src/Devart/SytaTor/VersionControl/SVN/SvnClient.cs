@@ -279,10 +279,10 @@ namespace Devart.SytaTor.VersionControl.SVN
 					foreach (var item in paths)
 					{
 						var itemPath = workingCopyPathHelper.TranslatePath(item.Path, RepositoryPathType.Remote);
-						// When a directory filter is set, only the change whose path matches the
-						// filter, translated to a repository-relative path, is kept. Paths below
-						// it do not match this equality check.
-						if (!string.IsNullOrEmpty(includeDirectory) && !Equals(itemPath, includeDirectory))
+						// When a directory filter is set, only changes whose path matches the
+						// filter, translated to a repository-relative path, or lies below it are kept.
+						if (!string.IsNullOrEmpty(includeDirectory) && !Equals(itemPath, includeDirectory)
+							&& (itemPath == null || !itemPath.StartsWith(includeDirectory.TrimEnd('/') + "/", StringComparison.Ordinal)))
 						{
 							continue;
 						}
@@ -360,7 +360,7 @@ namespace Devart.SytaTor.VersionControl.SVN
 							oldItemPath = workingCopyPathHelper.TranslatePath(item.CopyFromPath, RepositoryPathType.Remote);
 						}
 
-						items.Add(new RevisionItem(type, itemType, itemActionName, item.Path, oldItemPath));
+						items.Add(new RevisionItem(type, itemType, itemActionName, itemPath, oldItemPath));
 					}
 
 					resultCollection.Add(new Revision(revision.Revision.ToString(), items.ConvertAll(item => (IRevisionItem)item), revision.LogMessage, revision.Time.ToLocalTime(), revision.Author));
