@@ -627,8 +627,8 @@ namespace Devart.SytaTor.VersionControl
 		}
 
 		/// <summary>
-		/// Adds every unversioned status entry that is a prefix of some requested Add path,
-		/// ignoring case. This puts unversioned parent folders under version control along with the
+		/// Adds every unversioned status entry that is a requested Add path or one of its parent
+		/// folders, ignoring case. This puts unversioned parent folders under version control along with the
 		/// files inside them.
 		/// </summary>
 		private IEnumerable<string> AddUnversionedItems(IList<IRevisionItem> items)
@@ -640,7 +640,7 @@ namespace Devart.SytaTor.VersionControl
 			IEnumerable<string> itemsForCommitPath = items.Where((IRevisionItem item) => item.ChangeType == ChangeType.Add).Select(ToFileSystemPath);
 			foreach (SvnStatusEventArgs status in collection)
 			{
-				if (status.LocalContentStatus == global::SharpSvn . SvnStatus . NotVersioned && itemsForCommitPath.Any((string itemPath) => itemPath.StartsWith(status.FullPath, StringComparison.InvariantCultureIgnoreCase)))
+				if (status.LocalContentStatus == global::SharpSvn . SvnStatus . NotVersioned && itemsForCommitPath.Any((string itemPath) => itemPath.Equals(status.FullPath, StringComparison.InvariantCultureIgnoreCase) || itemPath.StartsWith(status.FullPath + global::System.IO.Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase) || itemPath.StartsWith(status.FullPath + global::System.IO.Path.AltDirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)))
 				{
 					svnClient.Add(status.FullPath);
 					list.Add(status.FullPath);
