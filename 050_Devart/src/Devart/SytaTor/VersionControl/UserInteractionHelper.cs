@@ -47,8 +47,9 @@ namespace Devart.SytaTor.VersionControl {
 		}
 
 		public static T GetValueOrAskUser<T>(string questionId, string question, T defaultValue) {
-			var value = defaultValue;
+			T value;
 			if (!TryGetSavedResponse(questionId, out value)) {
+				value = defaultValue;
 				if (UserInteractionHandler != null) {
 					var args = new InteractionHandlerArgs<T>(question);
 					UserInteractionHandler.Ask(args);
