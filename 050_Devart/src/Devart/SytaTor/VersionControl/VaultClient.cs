@@ -302,8 +302,11 @@ namespace Devart.SytaTor.VersionControl
 				setup.ApplicationBase = basePath;
 				setup.PrivateBinPath = Engine.supportedVersions[i].Subfolder;
 
-				var reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(VersionControl.VaultProxy.Engine).Namespace + ".bindingConfig.xml"));
-				var config = reader.ReadToEnd();
+				string config;
+				using (var reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(typeof(VersionControl.VaultProxy.Engine).Namespace + ".bindingConfig.xml")))
+				{
+					config = reader.ReadToEnd();
+				}
 				config = string.Format(config, Engine.supportedVersions[i].ExactVaultVersion.ToString());
 				setup.SetConfigurationBytes(System.Text.Encoding.Default.GetBytes(config));
 
