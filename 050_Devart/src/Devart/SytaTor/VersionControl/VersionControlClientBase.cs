@@ -124,7 +124,9 @@ namespace Devart.SytaTor.VersionControl
 
 			// Cancel() cancels this linked source, which covers both the caller's token and an
 			// explicit cancel.
+			var previousSource = CancellationTokenSource;
 			CancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellation);
+			previousSource?.Dispose();
 			State = ClientState.Working;
 
 			T result = default(T);
@@ -146,7 +148,8 @@ namespace Devart.SytaTor.VersionControl
 			catch (OperationCanceledException e)
 			{
 				// Cancellation is not treated as a lost connection.
-				State = ClientState.Connected;
+				if (State == ClientState.Working)
+					State = ClientState.Connected;
 				Tracer.WriteException(e);
 				throw;
 			}
@@ -418,7 +421,7 @@ namespace Devart.SytaTor.VersionControl
 			finally
 			{
 				if (!wasConnected && State == ClientState.Connected)
-					await DisconnectInternal(cancellationToken);
+					await DisconnectAsync();
 			}
 		}
 
