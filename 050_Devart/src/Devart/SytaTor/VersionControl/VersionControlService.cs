@@ -66,9 +66,11 @@ namespace Devart.SytaTor.VersionControl
                     loadedModel = (RepositoriesSerializationModel)serializer.Deserialize(stream);
                 }
             }
-            catch
+            catch (Exception e)
             {
-                return;
+                // Loading must not continue with an empty list, or a later save would overwrite the stored entries.
+                Tracer.WriteException(e);
+                throw;
             }
 
             foreach (var repoModel in loadedModel.Repositories)
@@ -144,10 +146,12 @@ namespace Devart.SytaTor.VersionControl
             if (index < 0)
                 return; // not found
 
+            int visibleIndex = Repositories.ToList().IndexOf(repository);
+
             m_repositories.RemoveAt(index);
             SaveRepositories();
             // The index is passed so that listeners can remove the entry by position.
-            NotifyChangedListeners(repository, NotifyCollectionChangedAction.Remove, index);
+            NotifyChangedListeners(repository, NotifyCollectionChangedAction.Remove, visibleIndex >= 0 ? visibleIndex : (int?)null);
         }
 
         public void SaveRepositories()
