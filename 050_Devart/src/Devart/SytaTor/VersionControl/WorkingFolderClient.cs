@@ -125,16 +125,17 @@ namespace Devart.SytaTor.VersionControl
 				// neither copied nor reported.
 				if (!File.Exists(destFile) || !FileUtils.AreFilesEqual(destFile, file))
 				{
+					bool destExisted = File.Exists(destFile);
 					if (copy)
 					{
 						File.Copy(file, destFile, true);
 					}
 
-					// File.Exists is checked after any copy. With copy true, a newly added file
-					// already exists here and is therefore reported as Merge, not Add.
+					// Existence is checked before any copy, so a newly added file is reported
+					// as Add and an existing one as Merge.
 					result.Add(new RevisionItem(
 						RevisionItemType.File,
-						File.Exists(destFile) ? ChangeType.Merge : ChangeType.Add,
+						destExisted ? ChangeType.Merge : ChangeType.Add,
 						null,
 						Path.Combine(relativePath, Path.GetFileName(file)),
 						null
@@ -446,7 +447,7 @@ namespace Devart.SytaTor.VersionControl
 		{
 			cancellation.ThrowIfCancellationRequested();
 			// The folder can exist at this point but be empty so we need to try to get something from it
-			await this.GetSubfoldersInternal(cancellation, string.Empty);
+			await this.GetSubfoldersInternal(cancellation, WorkingFolderRepositoryInfo.RemoteFolder);
 			return true;
 
 		}
