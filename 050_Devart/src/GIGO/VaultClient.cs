@@ -253,7 +253,11 @@ namespace GIGO
                 // Each version loads its own client libraries from its subfolder, so versions do
                 // not clash in one domain.
                 appDomainSetup.PrivateBinPath = Devart.SytaTor.VersionControl.VaultProxy.Engine.supportedVersions[version].Subfolder;
-                string str = new System.IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SytaTor.VersionControl.VaultProxy.bindingConfig.xml")).ReadToEnd();
+                string str;
+                using (System.IO.StreamReader reader = new System.IO.StreamReader(System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SytaTor.VersionControl.VaultProxy.bindingConfig.xml")))
+                {
+                    str = reader.ReadToEnd();
+                }
                 // The embedded binding config is a format string; {0} is replaced with the exact
                 // library version for this domain.
                 str = string.Format(str, Devart.SytaTor.VersionControl.VaultProxy.Engine.supportedVersions[version].ExactVaultVersion.ToString());
