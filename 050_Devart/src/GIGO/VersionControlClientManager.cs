@@ -96,7 +96,15 @@ namespace GIGO
                         entry = new VersionControlClientManager.ClientEntry { Client = Devart.SytaTor.VersionControl.VersionControlFactory.CreateClient(repositoryInfo) };
                         // Connecting happens inside the lock, so other callers block until it
                         // finishes; a failure leaves the pool unchanged.
-                        entry.Client.Connect();
+                        try
+                        {
+                            entry.Client.Connect();
+                        }
+                        catch
+                        {
+                            ((System.IDisposable) entry.Client).Dispose();
+                            throw;
+                        }
                         if (!clients.ContainsKey(repositoryInfo))
                         {
                             clients[repositoryInfo] = new System.Collections.Generic.List<VersionControlClientManager.ClientEntry>();
@@ -116,9 +124,27 @@ namespace GIGO
                 // is replaced with a fresh connection to the requested one.
                 if (!VersionControlClientManager.RepositoryInfoComparer.Instance.Equals(repositoryInfo, entry.Client.RepositoryInfo) || !IsClientAlive(entry.Client))
                 {
+                    Devart.SytaTor.VersionControl.IRepositoryInfo previousInfo = entry.Client.RepositoryInfo;
                     ((System.IDisposable) entry.Client).Dispose();
                     entry.Client = Devart.SytaTor.VersionControl.VersionControlFactory.CreateClient(repositoryInfo);
-                    entry.Client.Connect();
+                    lock (syncRoot)
+                    {
+                        clients[previousInfo].Remove(entry);
+                        if (!clients.ContainsKey(repositoryInfo))
+                        {
+                            clients[repositoryInfo] = new System.Collections.Generic.List<VersionControlClientManager.ClientEntry>();
+                        }
+                        clients[repositoryInfo].Add(entry);
+                    }
+                    try
+                    {
+                        entry.Client.Connect();
+                    }
+                    catch
+                    {
+                        ReleaseClient(entry.Client);
+                        throw;
+                    }
                 }
             }
             return entry.Client;
