@@ -56,7 +56,10 @@ namespace U0
                             Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
                             using (FileStream destination = new FileStream(targetPath, FileMode.Create))
                             {
-                                entry.Open().CopyTo(destination);
+                                using (Stream source = entry.Open())
+                                {
+                                    source.CopyTo(destination);
+                                }
                             }
                             // Keeps the commit's timestamp on each exported file instead of the
                             // extraction time.
@@ -210,8 +213,8 @@ namespace U0
                 {
                     // The error is reported as FileNotFound only when git's message names both
                     // this path and this revision; when revisionId is null the second check looks
-                    // for "in ''".
-                    throw new wHq(partialResult.ErrorDetails, (partialResult.ErrorDetails.Contains("fatal: Path '" + path + "'", StringComparison.InvariantCultureIgnoreCase) && partialResult.ErrorDetails.Contains("in '" + revisionId + "'", StringComparison.InvariantCultureIgnoreCase)) ? AHv.FileNotFound : AHv.None);
+                    // for "in 'HEAD'".
+                    throw new wHq(partialResult.ErrorDetails, (partialResult.ErrorDetails.Contains("fatal: Path '" + path + "'", StringComparison.InvariantCultureIgnoreCase) && partialResult.ErrorDetails.Contains("in '" + (revisionId ?? "HEAD") + "'", StringComparison.InvariantCultureIgnoreCase)) ? AHv.FileNotFound : AHv.None);
                 }
                 return result;
             }
@@ -299,7 +302,10 @@ namespace U0
             using (outputStream)
             {
                 // Skips the empty line produced by the leading %x0A.
-                await outputStream.ReadLineAsync();
+                if (await outputStream.ReadLineAsync() == null)
+                {
+                    EnsureSuccess(process.Result);
+                }
                 result = await ReadRevisionAsync(outputStream, true);
             }
             // Output is fully read before Result is used, so waiting on it cannot stall on a full
