@@ -51,6 +51,7 @@ namespace U0 {
 				lock (syncRoot) {
 					entry = this.FindIdleEntry(info);
 					if (entry != null && entry.GetClient().State != Devart.SytaTor.VersionControl.ClientState.Connected) {
+						entry.GetClient().Dispose();
 						this.clients[info].Remove(entry);
 						entry = null;
 					}
@@ -132,16 +133,31 @@ namespace U0 {
 					// it is rebuilt on the same entry so the lease stays counted.
 					bool flag8 = !VersionControlClientManager.RepositoryInfoComparer.GetInstance().Equals(info, entry.GetClient().RepositoryInfo) || !await this.CheckConnectionAsync(entry.GetClient(), cancellation);
 					if (flag8) {
+						var oldInfo = entry.GetClient().RepositoryInfo;
 						await entry.GetClient().DisconnectAsync();
 						entry.SetClient(Devart.SytaTor.VersionControl.VersionControlFactory.CreateClient(info));
+						lock (syncRoot) {
+							System.Collections.Generic.List<VersionControlClientManager.ClientEntry> oldEntries;
+							if (!VersionControlClientManager.RepositoryInfoComparer.GetInstance().Equals(info, oldInfo) && this.clients.TryGetValue(oldInfo, out oldEntries) && oldEntries.Remove(entry)) {
+								if (!this.clients.ContainsKey(info)) {
+									this.clients[info] = new System.Collections.Generic.List<VersionControlClientManager.ClientEntry>();
+								}
+
+								this.clients[info].Add(entry);
+							}
+						}
+
 						await entry.GetClient().ConnectAsync(cancellation);
 					}
 				}
 				catch (System.Exception) {
 					lock (syncRoot) {
-						this.clients[info].Remove(entry);
+						foreach (System.Collections.Generic.List<VersionControlClientManager.ClientEntry> list in this.clients.Values) {
+							list.Remove(entry);
+						}
 					}
 
+					entry.GetClient().Dispose();
 					throw;
 				}
 
