@@ -317,9 +317,16 @@ namespace Devart.SytaTor.VersionControl
             [MethodImpl(MethodImplOptions.NoInlining)]
             ~CommandLineMessageFile()
             {
-                // The finalizer runs only when Dispose was skipped, because Dispose suppresses
-                // finalization; the exception then points at the missing using.
-                throw new InvalidOperationException("The instance of this class should be used in a 'using' statement");
+                // The finalizer runs only when Dispose was skipped or failed, because Dispose suppresses
+                // finalization; it then removes the temp file without throwing.
+                try
+                {
+                    if (filepath != null)
+                        File.Delete(filepath);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             public string FilePath
@@ -379,6 +386,7 @@ namespace Devart.SytaTor.VersionControl
         {
             if (string.IsNullOrEmpty(value))
                 return value;
+            value = value.Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' ');
             // Each quote becomes \" and any backslashes before it are doubled, e.g. a\"b becomes
             // a\\\"b, following Windows command-line parsing rules.
             return Regex.Replace(value, @"(\\*)""", @"$1$1\""");
