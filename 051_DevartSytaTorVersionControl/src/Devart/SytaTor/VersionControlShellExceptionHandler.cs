@@ -37,7 +37,7 @@ namespace Devart.SytaTor
             string prefix = line + Environment.NewLine + " ";
             sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0}Version Control Repositories{1}", prefix, line).AppendLine();
             foreach (var x in vc.Repositories)
-                sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, ((IAboutInfo)x).GetAboutInfo()).AppendLine();
+                sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0}", ((IAboutInfo)x).GetAboutInfo()).AppendLine();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetCustomMessage(Exception e)
