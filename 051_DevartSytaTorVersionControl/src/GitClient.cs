@@ -278,10 +278,10 @@ namespace Devart.SytaTor.VersionControl
                 AnyObjectId newTree = _repository.Resolve("HEAD^{tree}");
                 var changedFiles = new List<string>();
 
-                // The new path is reported for each entry. For deleted files that path is
-                // /dev/null rather than a real file name.
+                // The new path is reported for each entry, and the old path for deleted files,
+                // whose new path is /dev/null rather than a real file name.
                 foreach (var diff in get_diff_between_trees(prevTree, newTree))
-                    changedFiles.Add(diff.GetNewPath());
+                    changedFiles.Add(diff.GetChangeType() == DiffEntry.ChangeType.DELETE ? diff.GetOldPath() : diff.GetNewPath());
 
                 return changedFiles.ToArray();
             }
@@ -394,9 +394,9 @@ namespace Devart.SytaTor.VersionControl
             }
             catch (Exception e)
             {
-                // Rollback: a hard reset to HEAD~1 drops the local commit when one was made. When
-                // only files were staged, a reset to HEAD unstages them and discards working
-                // changes. Both the commit and the add are undone when the push fails.
+                // Rollback: a mixed reset to HEAD~1 drops the local commit when one was made. When
+                // only files were staged, a reset to HEAD unstages them. The working copy keeps
+                // its changes. Both the commit and the add are undone when the push fails.
                 try
                 {
                     // If Add was never called and no commit exists, there is nothing to undo, so
@@ -405,7 +405,7 @@ namespace Devart.SytaTor.VersionControl
                     if (added_results != null || commited_result != null)
                         git.Reset()
                             .SetRef(commited_result == null ? "HEAD" : "HEAD~1")
-                            .SetMode(ResetCommand.ResetType.HARD)
+                            .SetMode(ResetCommand.ResetType.MIXED)
                             .Call();
                 }
                 catch (Exception e1)
@@ -533,8 +533,8 @@ namespace Devart.SytaTor.VersionControl
                     if (String.IsNullOrEmpty(revisionId))
                     {
                         var config = _repository.GetConfig();
-                        var rbranch = config.GetString("branch", _repository.GetBranch(), "remote");
-                        var lastBranchNode = config.GetString("branch", _repository.GetBranch(), "merge").Split('/').Last();
+                        var rbranch = config.GetString("branch", _repository.GetBranch(), "remote") ?? "origin";
+                        var lastBranchNode = (config.GetString("branch", _repository.GetBranch(), "merge") ?? _repository.GetBranch()).Split('/').Last();
                         revisionId = "remotes" + "/" + rbranch + "/" + lastBranchNode;
                     }
 
@@ -643,6 +643,8 @@ namespace Devart.SytaTor.VersionControl
             }
             catch (VersionControlException)
             {
+                if (String.IsNullOrEmpty(Info.ServerUri))
+                    throw;
                 // try to initiate temp repository, if necessary
                 if (_repository == null && !String.IsNullOrEmpty(Info.ServerUri))
                 {
@@ -688,7 +690,7 @@ namespace Devart.SytaTor.VersionControl
                 File.WriteAllText(Path.Combine(LocalFolder, "dummy.tmp"), "dummy");
                 git.Add().AddFilepattern("dummy.tmp").Call();
                 var commit = git.Commit();
-                if (!String.IsNullOrEmpty(Info.UserName) || !String.IsNullOrEmpty(Info.Mail))
+                if (!String.IsNullOrEmpty(Info.UserName) && !String.IsNullOrEmpty(Info.Mail))
                     commit.SetAuthor(Info.UserName, Info.Mail);
                 commit.SetAll(true)
                     .SetMessage("Initialization")
@@ -709,31 +711,39 @@ namespace Devart.SytaTor.VersionControl
             // let's print out all recursively
             var tw = new TreeWalk(_repository);
             var rw = new RevWalk(tw.ObjectReader);
-            var id = new MutableObjectId();
-            var reader = tw.ObjectReader;
-            // The revision is resolved to its tree, so a branch name, tag or commit id all work.
-            var fixUrlRevisionId = _repository.Resolve(revisionId + "^{tree}");
-            tw.Reset(rw.ParseTree(fixUrlRevisionId));
-            while (tw.Next())
+            try
             {
-                var currentFile = tw.PathString;
-                var currentFileMode = tw.GetFileMode(0);
-                // The walk descends into subtrees so every file is written. The folder for each
-                // subtree is created before its children are visited.
-                if (tw.IsSubtree)
-                    tw.EnterSubtree();
-                // Submodule entries have no content here and are created as empty folders.
-                if (currentFileMode == NGit.FileMode.GITLINK)
-                    currentFileMode = NGit.FileMode.TREE;
-                if (currentFileMode == NGit.FileMode.TREE)
+                var id = new MutableObjectId();
+                var reader = tw.ObjectReader;
+                // The revision is resolved to its tree, so a branch name, tag or commit id all work.
+                var fixUrlRevisionId = _repository.Resolve(revisionId + "^{tree}");
+                tw.Reset(rw.ParseTree(fixUrlRevisionId));
+                while (tw.Next())
                 {
-                    if (!Directory.Exists(Path.Combine(path, currentFile)))
-                        Directory.CreateDirectory(Path.Combine(path, currentFile));
-                    continue;
+                    var currentFile = tw.PathString;
+                    var currentFileMode = tw.GetFileMode(0);
+                    // The walk descends into subtrees so every file is written. The folder for each
+                    // subtree is created before its children are visited.
+                    if (tw.IsSubtree)
+                        tw.EnterSubtree();
+                    // Submodule entries have no content here and are created as empty folders.
+                    if (currentFileMode == NGit.FileMode.GITLINK)
+                        currentFileMode = NGit.FileMode.TREE;
+                    if (currentFileMode == NGit.FileMode.TREE)
+                    {
+                        if (!Directory.Exists(Path.Combine(path, currentFile)))
+                            Directory.CreateDirectory(Path.Combine(path, currentFile));
+                        continue;
+                    }
+                    tw.GetObjectId(id, 0);
+                    var loader = reader.Open(id);
+                    File.WriteAllBytes(Path.Combine(path, currentFile), loader.GetBytes());
                 }
-                tw.GetObjectId(id, 0);
-                var loader = reader.Open(id);
-                File.WriteAllBytes(Path.Combine(path, currentFile), loader.GetBytes());
+            }
+            finally
+            {
+                rw.Release();
+                tw.Release();
             }
         }
 
@@ -803,27 +813,34 @@ namespace Devart.SytaTor.VersionControl
         private IList<DiffEntry> get_diff_between_trees(AnyObjectId prevTree, AnyObjectId newTree)
         {
             var reader = _repository.NewObjectReader();
-            AbstractTreeIterator prevTreeIter;
-            if (prevTree != null)
+            try
             {
-                var parser = new CanonicalTreeParser();
-                parser.Reset(reader, prevTree);
-                prevTreeIter = parser;
+                AbstractTreeIterator prevTreeIter;
+                if (prevTree != null)
+                {
+                    var parser = new CanonicalTreeParser();
+                    parser.Reset(reader, prevTree);
+                    prevTreeIter = parser;
+                }
+                else
+                    prevTreeIter = new EmptyTreeIterator();
+                AbstractTreeIterator newTreeIter;
+                if (newTree != null)
+                {
+                    var parser = new CanonicalTreeParser();
+                    parser.Reset(reader, newTree);
+                    newTreeIter = parser;
+                }
+                else
+                    newTreeIter = new EmptyTreeIterator();
+                // A missing tree on either side is treated as empty, which makes every file appear
+                // added or deleted.
+                return new Git(_repository).Diff().SetNewTree(newTreeIter).SetOldTree(prevTreeIter).Call();
             }
-            else
-                prevTreeIter = new EmptyTreeIterator();
-            AbstractTreeIterator newTreeIter;
-            if (newTree != null)
+            finally
             {
-                var parser = new CanonicalTreeParser();
-                parser.Reset(reader, newTree);
-                newTreeIter = parser;
+                reader.Release();
             }
-            else
-                newTreeIter = new EmptyTreeIterator();
-            // A missing tree on either side is treated as empty, which makes every file appear
-            // added or deleted.
-            return new Git(_repository).Diff().SetNewTree(newTreeIter).SetOldTree(prevTreeIter).Call();
         }
 
         /// <summary>

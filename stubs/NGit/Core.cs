@@ -100,6 +100,7 @@ namespace NGit
     internal ObjectReader(Repository repository) { Repository = repository; }
     internal Repository Repository { get; private set; }
     public ObjectLoader Open(AnyObjectId id) { return Repository.Open(id); }
+    public void Release() { }
   }
 
   /// <summary>A repository: its work tree and the .git folder git finds from there.</summary>

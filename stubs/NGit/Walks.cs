@@ -68,6 +68,8 @@ namespace NGit.Revwalk
     }
 
     public void Dispose() { }
+
+    public void Release() { }
   }
 }
 
@@ -108,6 +110,8 @@ namespace NGit.Treewalk
     }
 
     public bool Next() { return ++index < entries.Count; }
+
+    public void Release() { }
 
     public string PathString { get { return entries[index][3]; } }
 
