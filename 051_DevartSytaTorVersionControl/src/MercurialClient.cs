@@ -311,6 +311,7 @@ namespace Devart.SytaTor.VersionControl
                 else
                 {
                     HandleMercurialException(ex);
+                    throw;
                 }
             }
         }
@@ -493,7 +494,8 @@ namespace Devart.SytaTor.VersionControl
 
                 if (repo != null)
                 {
-                    repo.Pull();
+                    if (repo == _initRepository) repo.Pull(new PullCommand().WithSource(RepoInfo.ServerUri));
+                    else repo.Pull();
                     var get = new ArchiveCommand().WithArchiveType(ArchiveType.Folder).WithDestination(destinationPath);
                     // An empty revision id means the newest changeset.
                     if (string.IsNullOrEmpty(revisionId)) revisionId = "tip";

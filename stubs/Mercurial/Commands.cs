@@ -65,6 +65,7 @@ namespace Mercurial
   {
     public PullCommand() : base("pull") { }
     public PullCommand WithForce(bool force) { return force ? With("-f") : this; }
+    public PullCommand WithSource(string source) { return With(source); }
   }
 
   public class UpdateCommand : MercurialCommandBase<UpdateCommand>
