@@ -154,8 +154,7 @@ namespace Devart.SytaTor.VersionControl
                     // are seen together by other clients that use the same ticket.
                     lock (connectionsCount)
                     {
-                        connection.Logout(null);
-
+                        bool lastUse = true;
                         if (!string.IsNullOrEmpty(ticket))
                         {
                             // Assumes this ticket was counted in ConnectRemote. An unknown key
@@ -163,7 +162,20 @@ namespace Devart.SytaTor.VersionControl
                             if (connectionsCount[ticket] == 1)
                                 connectionsCount.Remove(ticket);
                             else
+                            {
                                 connectionsCount[ticket]--;
+                                lastUse = false;
+                            }
+                        }
+
+                        try
+                        {
+                            if (lastUse)
+                                connection.Logout(null);
+                        }
+                        catch (Exception ex)
+                        {
+                            Tracer.WriteException(ex);
                         }
 
                         connection.Disconnect();
