@@ -24,7 +24,7 @@ namespace Devart.SytaTor.VersionControl
 		 [MethodImpl(MethodImplOptions.NoInlining)]
         public override int GetHashCode()
         {
-            return this.ToString().GetHashCode();
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.ToString());
         }
 
 		 [MethodImpl(MethodImplOptions.NoInlining)]
