@@ -19,7 +19,11 @@ namespace Devart.SytaTor.VersionControl
         public static PerforceViewMapping RestoreMapping(string savedMapping)
         {
             // Savaed mapping is a pair of clientNamePrefix, depotPath, separated by space
-            int index = savedMapping.IndexOf(' ');
+            int index = savedMapping.IndexOf(" //", StringComparison.Ordinal);
+            if (index < 0)
+            {
+                index = savedMapping.IndexOf(' ');
+            }
 
             // A space at index 0 or at the end would leave an empty half, so such input is
             // rejected rather than producing an empty mapping.
