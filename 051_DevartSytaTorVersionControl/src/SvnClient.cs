@@ -578,7 +578,9 @@ namespace Devart.SytaTor.VersionControl
             foreach (var status in result)
             {
                 if (status.LocalContentStatus == SvnStatus.NotVersioned
-                    && toAdd.Any(item => item.StartsWith(status.FullPath, StringComparison.InvariantCultureIgnoreCase)))
+                    && toAdd.Any(item => item.Equals(status.FullPath, StringComparison.InvariantCultureIgnoreCase)
+                        || item.StartsWith(status.FullPath + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)
+                        || item.StartsWith(status.FullPath + Path.AltDirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     client.Add(status.FullPath);
                     paths.Add(status.FullPath);
