@@ -81,6 +81,7 @@ namespace Devart.SytaTor.VersionControl
             // saved answer the default is returned.
             if (!TryGetSavedResponse(questionId, out result))
             {
+                result = defaultValue;
                 if (Handler != null)
                 {
                     var arg = new InteractionHandlerArgs<T>(question);
@@ -163,6 +164,7 @@ namespace Devart.SytaTor.VersionControl
         {
             private RemoteCertificateValidationCallback prevCallback;
             private bool? accepted;
+            private X509Certificate decidedCertificate;
 
             public CertificateAcceptHandler()
             {
@@ -183,9 +185,9 @@ namespace Devart.SytaTor.VersionControl
 
             private bool CheckCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
             {
-                // The first decision is reused for every later certificate during this handler's
-                // lifetime, so the user is asked at most once.
-                if (accepted.HasValue)
+                // A decision is reused for the same certificate during this handler's
+                // lifetime, so the user is asked at most once per certificate.
+                if (accepted.HasValue && certificate != null && certificate.Equals(decidedCertificate))
                 {
                     return accepted.Value;
                 }
@@ -204,6 +206,7 @@ namespace Devart.SytaTor.VersionControl
                 var message = string.Format(VersionControlSR.CertificateProblem, VersionControlUtils.GetCertificateString((X509Certificate2)certificate));
                 // Defaults to rejecting when no handler is available to ask.
                 accepted = UserInteractionHelper.GetValueOrAskUser(questionId, message, false);
+                decidedCertificate = certificate;
 
                 return accepted.Value;
             }
