@@ -209,11 +209,14 @@ namespace Devart.SytaTor.VersionControl
 				// matching library version loads there and not the one in the application base.
 				setupData.PrivateBinPath = VaultProxy.Engine.supportedVersions[version].Subfolder;
 
-				StreamReader reader = new StreamReader(
+				string configString;
+				using (StreamReader reader = new StreamReader(
 					Assembly.GetExecutingAssembly().GetManifestResourceStream(
 						"Devart.SytaTor.VersionControl.VaultProxy.bindingConfig.xml")
-					);
-				string configString = reader.ReadToEnd();
+					))
+				{
+					configString = reader.ReadToEnd();
+				}
 
 				VaultProxy.BindingInfo bind = VaultProxy.Engine.supportedVersions[version];
 				// The embedded binding config is a format string, and {0} receives
