@@ -70,6 +70,8 @@ namespace Devart.SytaTor.VersionControl
 			Tracer.WriteLine("Resolving TFS assembly: " + args.Name);
 
 			var refName = new AssemblyName(args.Name);
+			if (refName.Version == null)
+				return null;
 			TfsServerVersion? version = null;
 
 			// The major assembly version picks the TFS client; unknown majors are left unresolved.
