@@ -193,8 +193,7 @@ namespace Devart.SytaTor.VersionControl
 		{
 			ValidateStateConditions(InvalidBusyMessage, null, "Connection must be open");
 			State = ClientState.Busy;
-			// Unlike the other operations, CancelRequested is not reset here, so a pending Cancel
-			// still applies to this call.
+			CancelRequested = false;
 			try
 			{
 				string[] names = GetFileNamesInternal(path, revisionId);
