@@ -103,7 +103,15 @@ namespace Devart.SytaTor.VersionControl
                     clientEntry.Client = VersionControlFactory.CreateClient(info);
                     // Connect runs before the entry is added, so a failing Connect leaves nothing
                     // in the pool.
-                    clientEntry.Client.Connect();
+                    try
+                    {
+                        clientEntry.Client.Connect();
+                    }
+                    catch
+                    {
+                        clientEntry.Client.Dispose();
+                        throw;
+                    }
                     if (!this.clientDict.ContainsKey(info))
                     {
                         this.clientDict[info] = new List<ClientEntry>();
