@@ -109,15 +109,24 @@ namespace Devart.SytaTor.VersionControl
 			IRepositoryInfo repositoryInfo = (IRepositoryInfo)instance;
 			
 			IRepositoryEditorForm form = ServiceManager.Container.Resolve<IRepositoryEditorForm>();
-			// The form edits a clone, so cancelling the dialog leaves the original repository
-			// untouched.
-			IRepositoryInfo cloneRepositoryInfo = (IRepositoryInfo) ((ICloneable) instance).Clone();
-			form.RepositoryInfo = cloneRepositoryInfo;
-			if (form.ShowDialog() == DialogResult.OK)
+			try
 			{
-				((ICopyable)cloneRepositoryInfo).CopyTo(repositoryInfo);
-				ServiceManager.Container.Resolve<IVersionControlService>().SaveRepositories();
-            }
+				// The form edits a clone, so cancelling the dialog leaves the original repository
+				// untouched.
+				IRepositoryInfo cloneRepositoryInfo = (IRepositoryInfo) ((ICloneable) instance).Clone();
+				form.RepositoryInfo = cloneRepositoryInfo;
+				if (form.ShowDialog() == DialogResult.OK)
+				{
+					((ICopyable)cloneRepositoryInfo).CopyTo(repositoryInfo);
+					ServiceManager.Container.Resolve<IVersionControlService>().SaveRepositories();
+				}
+			}
+			finally
+			{
+				var disposable = form as IDisposable;
+				if (disposable != null)
+					disposable.Dispose();
+			}
 		}
 
 		private void DeleteRepository_Invoke(ICommand command, ref CommandStatus status, object instance)
