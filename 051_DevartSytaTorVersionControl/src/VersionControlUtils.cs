@@ -126,19 +126,21 @@ namespace Devart.SytaTor.VersionControl
 			IVersionControlClient client = VersionControlFactory.CreateClient(repositoryInfo);
 			// Cancelling the token calls client.Cancel, which is expected to make TestConnection
 			// throw OperationCanceledException.
-			cancellationToken.Register(client.Cancel);
+			CancellationTokenRegistration registration = cancellationToken.Register(client.Cancel);
 			try
 			{
 				((VersionControlClientBase)client).TestConnection();
 			}
 			catch (OperationCanceledException)
 			{
-				// A cancellation exception is rethrown as the token's own exception only when this
-				// token was cancelled; otherwise it is swallowed.
+				// A cancellation exception is rethrown as the token's own exception when this
+				// token was cancelled; otherwise the original exception is rethrown.
 				cancellationToken.ThrowIfCancellationRequested();
+				throw;
 			}
 			finally
 			{
+				registration.Dispose();
 				client.TryDispose();
 			}
 		}
