@@ -189,6 +189,8 @@ namespace Devart.SytaTor.VersionControl
 								oldItem => !Array.Exists(sourceDirs, newItem => String.Compare(oldItem.Name, newItem.Name, StringComparison.CurrentCultureIgnoreCase) == 0)));
 				foreach (DirectoryInfo directoryInfo in deletedDirs)
 				{
+					if (ignoreVcsFolders && VersionControlFolders.Exists(item => String.Compare(item, directoryInfo.Name, StringComparison.InvariantCultureIgnoreCase) == 0))
+						continue;
 					// The deleted folder's contents are listed before it is removed, because
 					// nothing can be enumerated after the recursive delete.
 					changelist.AddRange(GetChangeList(directoryInfo, ChangeType.Deleted, Path.Combine(relativeFolderPath, directoryInfo.Name)));
