@@ -205,13 +205,15 @@ namespace Devart.SytaTor.SourceControl.Forms
 			if (!Validate(ValidationType.Browse))
 				return;
 			
-			var browser = new DatabaseScriptsFolderForm(ServiceProvider, RepositoryInfo);
-            if (browser.ShowDialog(_owner) != DialogResult.OK)
-                return;
+			using (var browser = new DatabaseScriptsFolderForm(ServiceProvider, RepositoryInfo))
+			{
+	            if (browser.ShowDialog(_owner) != DialogResult.OK)
+	                return;
 
-			// Converts the browser's URL to a local-or-URL form before storing it as the remote
-			// folder.
-			Properties.Folder = _path.TranslatePath(browser.SelectedFolder, Devart.SytaTor.VersionControl.RepositoryPathType.LocalOrUrl);
+				// Converts the browser's URL to a local-or-URL form before storing it as the remote
+				// folder.
+				Properties.Folder = _path.TranslatePath(browser.SelectedFolder, Devart.SytaTor.VersionControl.RepositoryPathType.LocalOrUrl);
+			}
 		}
 	}
 }
