@@ -135,9 +135,10 @@ namespace Devart.SytaTor.SourceControl.Forms
 					_repositoryInfo.LocalFolder = selected.LocalFolder;
 					_repositoryInfo.Depot = selected.Depot;
 					_repositoryInfo.RemoteFolder = selected.RemoteFolder;
-				    // Picks the first mapping of the newly loaded list; the setter returns early
+				    // Picks the first mapping of the newly loaded list, if any; the setter returns early
 				    // if that index already matches.
-				    SelectedMapping = 0;
+				    if (AvailableMappings.Count > 0)
+				        SelectedMapping = 0;
 				}
 
 				WorkspaceSetErrorText = null;
