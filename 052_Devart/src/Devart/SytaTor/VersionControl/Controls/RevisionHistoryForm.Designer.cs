@@ -21,7 +21,7 @@ namespace Devart.SytaTor.VersionControl.Controls
       {
         components.Dispose();
       }
-      if (historyView != null)
+      if (disposing && historyView != null)
       {
         historyView.Dispose();
       }
