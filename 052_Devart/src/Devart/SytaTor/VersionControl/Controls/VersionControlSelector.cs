@@ -85,6 +85,7 @@ namespace Devart.SytaTor.VersionControl.Controls
       if (e.PropertyName == nameof(RepositoryManagerViewModel.RepositoryViewModel) && BindablePropertyChanged != null)
       {
         BindablePropertyChanged(this, new PropertyChangedEventArgs<DestinationProperty>(DestinationProperty.RepositoryInfo));
+        BindablePropertyChanged?.Invoke(this, new PropertyChangedEventArgs<DestinationProperty>(DestinationProperty.SupportsHistory));
       }
     }
 
