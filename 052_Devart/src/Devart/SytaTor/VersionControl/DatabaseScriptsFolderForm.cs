@@ -210,24 +210,26 @@ namespace Devart.SytaTor.VersionControl
 
         private void btCreateFolder_Click(object sender, EventArgs e)
         {
-            CreateFolderForm folderForm = new CreateFolderForm(_repositoryInfo, SelectedFolder, null, null);
-            if (folderForm.ShowDialog() != DialogResult.OK)
-                return;
-            // Taken from the still focused parent before the reload, so the new child is selected
-            // once it appears.
-            _highlightedPath = CombinePath(SelectedFolder, folderForm.FolderName);
-            if (FolderRemoveSupported)
+            using (CreateFolderForm folderForm = new CreateFolderForm(_repositoryInfo, SelectedFolder, null, null))
             {
-                AsyncInitializeTreeView(treeView.FocusedNode, _cancellationTokenSource.Token);
-            }
-            else
-            {
-                AddFolders(treeView.FocusedNode, new[] { folderForm.FolderName });
-            }
+                if (folderForm.ShowDialog() != DialogResult.OK)
+                    return;
+                // Taken from the still focused parent before the reload, so the new child is selected
+                // once it appears.
+                _highlightedPath = CombinePath(SelectedFolder, folderForm.FolderName);
+                if (FolderRemoveSupported)
+                {
+                    AsyncInitializeTreeView(treeView.FocusedNode, _cancellationTokenSource.Token);
+                }
+                else
+                {
+                    AddFolders(treeView.FocusedNode, new[] { folderForm.FolderName });
+                }
 
-            // Without folder creation on the client, the tree and OK stay locked after one local
-            // folder is added, so the picked folder cannot change.
-            treeView.Enabled = btOK.Enabled = edPath.Enabled = FolderRemoveSupported;
+                // Without folder creation on the client, the tree and path box stay locked after one
+                // local folder is added, so the picked folder cannot change.
+                treeView.Enabled = edPath.Enabled = FolderRemoveSupported;
+            }
         }
 
         private void OnBeforeExpand(object sender, BeforeExpandEventArgs e)
@@ -256,7 +258,8 @@ namespace Devart.SytaTor.VersionControl
         private void OnWaitOverlayTimerTick(object sender, EventArgs e)
         {
             // Runs on every tick until the load ends.
-            _waitOverlay = WaitOverlayControl.Show(treeView, 0);
+            if (_waitOverlay is null)
+                _waitOverlay = WaitOverlayControl.Show(treeView, 0);
         }
         private void lbWarning_ClientSizeChanged(object sender, EventArgs e)
         {
