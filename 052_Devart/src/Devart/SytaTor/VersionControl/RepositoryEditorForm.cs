@@ -198,7 +198,7 @@ namespace Devart.SytaTor.VersionControl
                 Text = VersionControlSR.SaveToFolder,
                 Name = "btDownloadToFolder"
             };
-            tlpButtons.Controls.Add(btDownloadToFolder, 3, 0);
+            tlpButtons.Controls.Add(btDownloadToFolder, 5, 0);
 
             btDownloadToFolder.Click += btDownloadToFolder_Click;
         }
