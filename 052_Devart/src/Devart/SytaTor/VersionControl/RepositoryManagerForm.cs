@@ -337,14 +337,14 @@ namespace Devart.SytaTor.VersionControl
             var tag = $"<color={color.R},{color.G},{color.B}>";
             info.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ForEach(x =>
             {
-                // Each non-empty segment needs an '='; a segment without one leaves pair[1] out of
-                // range and throws. Text after a second '=' is dropped.
-                var pair = x.Split(new char[] { '=' });
+                // Each segment splits at its first '='; a segment without one gets an empty value,
+                // and text after a second '=' stays in the value.
+                var pair = x.Split(new char[] { '=' }, 2);
                 sb.Append(tag)
                 .Append(pair[0])
                 .Append("</color>")
                 .Append("=")
-                .Append(pair[1])
+                .Append(pair.Length > 1 ? pair[1] : string.Empty)
                 .Append("; ");
             });
 
