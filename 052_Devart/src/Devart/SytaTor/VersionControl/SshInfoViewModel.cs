@@ -108,7 +108,8 @@ namespace Devart.SytaTor.VersionControl
 				// Remembered so switching back to key sign-in restores this path.
 				_oldKeyFile = value;
 
-				SshInfo.KeyFile = value;
+				if (_keyChecked)
+					SshInfo.KeyFile = value;
 				OnPropertyChanged("KeyFile");
 			}
 		}
@@ -207,6 +208,7 @@ namespace Devart.SytaTor.VersionControl
 			// A saved password selects password sign-in; with no password the key option is
 			// chosen.
 			_keyChecked = String.IsNullOrEmpty(SshInfo.Password);
+			_oldKeyFile = SshInfo.KeyFile;
 
 			// Every bound property is raised since all of them now read from a different SshInfo.
 			OnPropertyChanged("Password");
