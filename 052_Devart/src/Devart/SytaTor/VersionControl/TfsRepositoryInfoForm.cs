@@ -412,8 +412,10 @@ namespace Devart.SytaTor.VersionControl
 
             try
             {
-                var browseSourceControlInDatabase = new DatabaseScriptsFolderForm(container, RepositoryInfo);
-                FolderProperties.Folder = browseSourceControlInDatabase.ShowDialog() == DialogResult.OK ? browseSourceControlInDatabase.SelectedFolder : oldFolder;
+                using (var browseSourceControlInDatabase = new DatabaseScriptsFolderForm(container, RepositoryInfo))
+                {
+                    FolderProperties.Folder = browseSourceControlInDatabase.ShowDialog() == DialogResult.OK ? browseSourceControlInDatabase.SelectedFolder : oldFolder;
+                }
             }
             catch
             {
