@@ -127,9 +127,9 @@ namespace Devart.SytaTor.VersionControl.UI
 				_view.TargetImageIndex = ServiceManager.Images.GetImageIndex(StandardIconId.SvnRevision);
 				_view.EqualityImage = new ImageDescriptor(ImageId.CoesCompare);
 
-				// With no Target and a single selected revision there is no left side to name.
+				// With no Source and a single selected revision there is no left side to name.
 				// With several revisions, the caption falls back to the last selected one.
-				if (_translationData.Target == null)
+				if (_translationData.Source == null)
 				{
 					_view.SourceCaption = revisions.Count() == 1
 						? SourceControlSR.ChangesHistoryNoRevision
@@ -141,9 +141,9 @@ namespace Devart.SytaTor.VersionControl.UI
 				{
 					_view.SourceCaption = string.Format(System.Globalization.CultureInfo.CurrentCulture,
 														SourceControlSR.ChangesHistorySourceTargetCaption,
-														_translationData.Target.RevisionId);
+														_translationData.Source.RevisionId);
 				}
-				if (_translationData.Source == null)
+				if (_translationData.Target == null)
 				{
 					_view.TargetCaption = string.Format(System.Globalization.CultureInfo.CurrentCulture,
 														SourceControlSR.ChangesHistorySourceTargetCaption,
@@ -153,7 +153,7 @@ namespace Devart.SytaTor.VersionControl.UI
 				{
 					_view.TargetCaption = string.Format(System.Globalization.CultureInfo.CurrentCulture,
 														SourceControlSR.ChangesHistorySourceTargetCaption,
-														_translationData.Source.RevisionId);
+														_translationData.Target.RevisionId);
 				}
 
 				// Getting selected revision files.
@@ -178,16 +178,14 @@ namespace Devart.SytaTor.VersionControl.UI
 				{
 					IRevision[] revisions = await client.Value.GetHistoryAsync(cancellationToken, _targetPaths);
 
+					cancellationToken.ThrowIfCancellationRequested();
 					SetPath(revisions);
 				}
-
-				// SetPath has already filled the tables by this point. The check only routes a
-				// cancelled request through the error path.
-				cancellationToken.ThrowIfCancellationRequested();
 			}
 			catch (Exception ex)
 			{
-				HandleError(ex);
+				if (!cancellationToken.IsCancellationRequested)
+					HandleError(ex);
 				capturedException = ex;
 			}
 			finally
@@ -252,7 +250,8 @@ namespace Devart.SytaTor.VersionControl.UI
 			catch (Exception ex)
 			{
 				capturedException = ex;
-				HandleError(ex);
+				if (!cancellationToken.IsCancellationRequested)
+					HandleError(ex);
 			}
 			finally
 			{
@@ -323,7 +322,7 @@ namespace Devart.SytaTor.VersionControl.UI
 		/// </summary>
 		private async void GetFilesText()
 		{
-			// The left text is fetched from Target and the right text from Source, and only when
+			// The left text is fetched from Source and the right text from Target, and only when
 			// that revision is set. A missing side stays an empty string.
 			bool isFileAdded = _translationData.Target != null;
 			bool isFileDeleted = _translationData.Source != null;
@@ -349,8 +348,8 @@ namespace Devart.SytaTor.VersionControl.UI
 					}
 				};
 
-				Task<string> oldFileContentTask = isFileAdded ? getContent(_translationData.LeftPath, _translationData.Target?.RevisionId) : Task.FromResult(string.Empty);
-				Task<string> newFileContentTask = isFileDeleted ? getContent(_translationData.CurrentPath, _translationData.Source?.RevisionId) : Task.FromResult(string.Empty);
+				Task<string> oldFileContentTask = isFileDeleted ? getContent(_translationData.LeftPath, _translationData.Source?.RevisionId) : Task.FromResult(string.Empty);
+				Task<string> newFileContentTask = isFileAdded ? getContent(_translationData.CurrentPath, _translationData.Target?.RevisionId) : Task.FromResult(string.Empty);
 
 				await Task.WhenAll(oldFileContentTask, newFileContentTask);
 				cancellationToken.ThrowIfCancellationRequested();
