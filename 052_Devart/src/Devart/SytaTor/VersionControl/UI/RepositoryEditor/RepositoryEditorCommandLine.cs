@@ -76,7 +76,7 @@ namespace Devart.SytaTor.VersionControl.UI.RepositoryEditor
             ((IPropertyProvider)textEditor).SetProperty("Inplaced", true);
             Control control = (Control)textEditor;
             control.Margin = Paddings.DefaultMargin;
-            dTableLayoutPanel.Controls.Add(Paddings.Stick(control, AnchorStyles.Top), 0, 4);
+            dTableLayoutPanel.Controls.Add(Paddings.Stick(control, AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right), 0, 4);
             DLabelControl c3 = new DLabelControl
             {
                 Name = "lbRepositoryName",
