@@ -191,8 +191,8 @@ namespace Devart.SytaTor.VersionControl.UI
       tlpMain.Controls.Add(lbPassword, 1, 2);
       tlpMain.Controls.Add(Paddings.Stick(cbUserName, AnchorStyles.Top), 0, 3);
       tlpMain.Controls.Add(Paddings.Stick(edPassword, AnchorStyles.Top), 1, 3);
-      tlpMain.Controls.Add(tlpWorkspace, 1, 4);
-      tlpMain.Controls.Add(lbRepositoryName, 1, 6);
+      tlpMain.Controls.Add(tlpWorkspace, 0, 4);
+      tlpMain.Controls.Add(lbRepositoryName, 0, 6);
       tlpMain.Controls.Add(Paddings.Stick(edRepositoryName, AnchorStyles.Top), 0, 7);
       tlpMain.ResumeLayout();
       Controls.Add(tlpMain);
