@@ -252,9 +252,9 @@ namespace Devart.SytaTor.VersionControl
                 string.IsNullOrWhiteSpace(AuthenticationInfoProperties.User) ?
                 SourceControlSR.UserNameEmpty : null;
 
-            // Blank checks use IsNullOrWhiteSpace for the messages but IsNullOrEmpty for the
-            // result. So whitespace-only values show an error yet still pass this step.
-            result &= !string.IsNullOrEmpty(Repository) && !string.IsNullOrEmpty(AuthenticationInfoProperties.User);
+            // Blank checks use IsNullOrWhiteSpace for both the messages and the result. So
+            // whitespace-only values show an error and fail this step.
+            result &= !string.IsNullOrWhiteSpace(Repository) && !string.IsNullOrWhiteSpace(AuthenticationInfoProperties.User);
 
             _repositoryInfo.RemoteFolder = _contollerPath.TranslatePath(_repositoryInfo.RemoteFolder, RepositoryPathType.Client);
 
