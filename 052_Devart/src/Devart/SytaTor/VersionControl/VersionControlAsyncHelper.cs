@@ -25,6 +25,8 @@ namespace Devart.SytaTor.VersionControl
 
 		private IVersionControlClient _versionControlClient;
 
+		private readonly object _clientLock = new object();
+
 		private IVersionControlClientManager _versionControlClientManager;
 
 		private IRepositoryInfo _repositoryInfo;
@@ -72,9 +74,12 @@ namespace Devart.SytaTor.VersionControl
 		{
 			// Cancellation goes to the client, which exists only while a task body runs; before
 			// the client is prepared or after it is released, this does nothing.
-			if (_currentTask != null && _versionControlClient != null)
+			lock (_clientLock)
 			{
-				_versionControlClient.Cancel();
+				if (_currentTask != null && _versionControlClient != null)
+				{
+					_versionControlClient.Cancel();
+				}
 			}
 		}
 
@@ -133,12 +138,15 @@ namespace Devart.SytaTor.VersionControl
 
 		private void CloseVersionControlClient()
 		{
-			if (_versionControlClient == null)
+			lock (_clientLock)
 			{
-				return;
+				if (_versionControlClient == null)
+				{
+					return;
+				}
+				_versionControlClientManager.ReleaseClient(_versionControlClient);
+				_versionControlClient = null;
 			}
-			_versionControlClientManager.ReleaseClient(_versionControlClient);
-			_versionControlClient = null;
 		}
 
 		public void CreateFolderAsync(string path, string name, string comment = null)
