@@ -109,8 +109,11 @@ namespace Devart.SytaTor.VersionControl.ViewModels
 				if (PerforceRepositoryInfo.Workspace != value)
 				{
 					PerforceRepositoryInfo.Workspace = value;
-					// A new workspace makes the old mapping meaningless. Dropping the cached task
-					// makes the next GetMappingsProvider call load mappings for the new workspace.
+					// A new workspace makes the old mapping meaningless. Cancelling running loads and
+					// dropping the cached tasks makes the next calls load data for the new workspace.
+					cancellationTokenSource.Cancel();
+					cancellationTokenSource = new CancellationTokenSource();
+					gettingWorkspaces = null;
 					PerforceRepositoryInfo.Mapping = null;
 					gettingMappings = null;
 					if (needGenerateName && HasServerAndLocalFolderOrMappings())
@@ -155,11 +158,10 @@ namespace Devart.SytaTor.VersionControl.ViewModels
 		{
 			get
 			{
-				int index = SelectedMapping;
-				// SelectedMapping is read before taking the lock; the list can change in between,
-				// so the index may point at a different entry.
+				// SelectedMapping is read under the same lock, so the list cannot change in between.
 				lock (mappingList)
 				{
+					int index = SelectedMapping;
 					return index < 0 ? string.Empty : (object)mappingList[index];
 				}
 			}
@@ -204,12 +206,12 @@ namespace Devart.SytaTor.VersionControl.ViewModels
 						// The client connects synchronously here, on the calling thread, and only
 						// when Connect validation passes; if it fails, the folders keep their old
 						// values.
+						lock (mappingList)
+						{
+							PerforceRepositoryInfo.Mapping = mappingList[value].ToString();
+						}
 						if (Validate(ValidationType.Connect))
 						{
-							lock (mappingList)
-							{
-								PerforceRepositoryInfo.Mapping = mappingList[value].ToString();
-							}
 							// The connection uses a clone, so changes made by the client stay off
 							// the edited repository info.
 							PerforceRepositoryInfo clone = PerforceWorkspaceHelper.CloneForConnection(PerforceRepositoryInfo);
