@@ -141,7 +141,7 @@ namespace Devart.SytaTor.VersionControl.ViewModels
                 // on-premises addresses must use any other type. A mismatch in either direction is
                 // an error.
                 var isVSTS = uri.AbsoluteUri.Contains(".visualstudio.com/") || uri.AbsoluteUri.Contains("dev.azure.com/");
-                if (isVSTS != (AuthenticationViewModel.AuthenticationType == TfsAuthenticationType.Live ||
+                if (isVSTS == (AuthenticationViewModel.AuthenticationType == TfsAuthenticationType.Live ||
                                AuthenticationViewModel.AuthenticationType == TfsAuthenticationType.OAuth ||
                                AuthenticationViewModel.AuthenticationType == TfsAuthenticationType.Negotiation))
                     AuthenticationTypeErrorText = null;
