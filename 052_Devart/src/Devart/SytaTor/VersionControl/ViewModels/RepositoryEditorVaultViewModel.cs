@@ -158,7 +158,7 @@ namespace Devart.SytaTor.VersionControl.ViewModels
             var result = await base.TestConnectionAsync();
             if (result)
             {
-                Cache.AddRecentAuthentication(ServerUri, AuthenticationViewModel.User, VaultRepositoryInfo);
+                Cache.AddRecentAuthentication(Server, AuthenticationViewModel.User, VaultRepositoryInfo);
             }
 
             return result;
@@ -175,8 +175,8 @@ namespace Devart.SytaTor.VersionControl.ViewModels
 
             AuthenticationViewModel.UserErrorText = string.IsNullOrWhiteSpace(AuthenticationViewModel.User) ? SourceControlSR.UserNameEmpty : null;
 
-            // Whitespace-only values pass this check but still get an error text set above.
-            valid &= !string.IsNullOrEmpty(Repository) && !string.IsNullOrEmpty(AuthenticationViewModel.User);
+            // Whitespace-only values fail this check, matching the error text set above.
+            valid &= !string.IsNullOrWhiteSpace(Repository) && !string.IsNullOrWhiteSpace(AuthenticationViewModel.User);
 
             VaultRepositoryInfo.RemoteFolder = repositoryPath.TranslatePath(VaultRepositoryInfo.RemoteFolder, RepositoryPathType.WSPath);
             if (valid)
@@ -219,12 +219,13 @@ namespace Devart.SytaTor.VersionControl.ViewModels
             {
                 return;
             }
-            // Unlike the team-server editor, the remote folder is not reset before browsing, and
-            // the form is not disposed.
-            var form = new DatabaseScriptsFolderForm(Container, RepositoryInfo);
-            if (form.ShowDialog(owner) == DialogResult.OK)
+            // Unlike the team-server editor, the remote folder is not reset before browsing.
+            using (var form = new DatabaseScriptsFolderForm(Container, RepositoryInfo))
             {
-                DatabaseFolderViewModel.Folder = form.SelectedFolder;
+                if (form.ShowDialog(owner) == DialogResult.OK)
+                {
+                    DatabaseFolderViewModel.Folder = form.SelectedFolder;
+                }
             }
         }
 
