@@ -34,14 +34,15 @@ namespace Devart.SytaTor.VersionControl.ViewModels
 
         public void BrowseDatabaseFolder(Form owner)
         {
-            // The dialog is not disposed.
-            var dialog = new FolderBrowserDialogExtended { DirectoryPath = DatabaseFolderViewModel.Folder };
-            if (dialog.ShowDialog(owner) == DialogResult.OK)
+            using (var dialog = new FolderBrowserDialogExtended { DirectoryPath = DatabaseFolderViewModel.Folder })
             {
-                DatabaseFolderViewModel.Folder = dialog.DirectoryPath;
-                // Runs as Create, so the duplicate-name check applies even when an existing link
-                // is being edited.
-                Validate(ValidationType.Create);
+                if (dialog.ShowDialog(owner) == DialogResult.OK)
+                {
+                    DatabaseFolderViewModel.Folder = dialog.DirectoryPath;
+                    // Runs as Create, so the duplicate-name check applies even when an existing link
+                    // is being edited.
+                    Validate(ValidationType.Create);
+                }
             }
         }
 
