@@ -82,13 +82,15 @@ namespace P2c4
 
     internal void Browse()
     {
-      FolderBrowserDialogExtended dialog = new FolderBrowserDialogExtended();
-      dialog.DirectoryPath = FolderComponentViewModel.Folder;
-      if (dialog.ShowDialog(m_form) == DialogResult.OK)
+      using (FolderBrowserDialogExtended dialog = new FolderBrowserDialogExtended())
       {
-        FolderComponentViewModel.Folder = dialog.DirectoryPath;
-        // Validates straight away, so errors for the new folder show without waiting for submit.
-        Validate(ValidationType.Create);
+        dialog.DirectoryPath = FolderComponentViewModel.Folder;
+        if (dialog.ShowDialog(m_form) == DialogResult.OK)
+        {
+          FolderComponentViewModel.Folder = dialog.DirectoryPath;
+          // Validates straight away, so errors for the new folder show without waiting for submit.
+          Validate(ValidationType.Create);
+        }
       }
     }
 
