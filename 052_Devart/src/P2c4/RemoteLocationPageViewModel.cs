@@ -135,7 +135,8 @@ namespace P2c4
 
 
         // Both forms are removed, and their entries are merged back under a single group below.
-        m_cache.RemoveAll(item => string.Equals(svnHttpPath, item.Key, StringComparison.InvariantCultureIgnoreCase)
+        if (!string.IsNullOrEmpty(group))
+          m_cache.RemoveAll(item => string.Equals(svnHttpPath, item.Key, StringComparison.InvariantCultureIgnoreCase)
 
           || string.Equals(svnSshPath, item.Key, StringComparison.InvariantCultureIgnoreCase));
 
@@ -153,8 +154,7 @@ namespace P2c4
 
 
 
-        // With no group name the matching groups have already been removed from the cache but not
-        // saved, so the merged history is dropped.
+        // With no group name the matching groups are left in the cache and nothing is saved.
         if (!string.IsNullOrEmpty(group))
 
         {
