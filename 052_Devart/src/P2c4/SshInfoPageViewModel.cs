@@ -158,6 +158,7 @@ namespace P2c4
       // Password mode is chosen on load only when a password is already stored. The field is set
       // directly so the KeyFile side effects do not run.
       m_keyChecked = string.IsNullOrEmpty(SshInfo.Password);
+      m_keyFile = SshInfo.KeyFile;
       OnPropertyChanged(nameof(Password));
       OnPropertyChanged(nameof(SavePassword));
       OnPropertyChanged(nameof(KeyFile));
