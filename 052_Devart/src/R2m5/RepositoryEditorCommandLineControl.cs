@@ -26,7 +26,7 @@ namespace R2m5 {
 			var cbConfig = new DComboBoxEdit { Name = "cbConfig" }; cbConfig.Properties.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.HideTextEditor; cbConfig.Properties.Items.AddRange(RepositoryEditorCommandLineViewModel.x2hM); table.Controls.Add(cbConfig.Stick(AnchorStyles.Top), 0, 3);
 			var textEditor = (ITextEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.ObjectSqlTextEditor, null); textEditor.SetProperty("Inplaced", true);
 			var textEditorControl = (Control)textEditor; textEditorControl.Margin = Paddings.DefaultMargin;
-			table.Controls.Add(textEditorControl.Stick(AnchorStyles.Top), 0, 4);
+			table.Controls.Add(textEditorControl.Stick(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right), 0, 4);
 			var lbRepositoryName = new DLabelControl { Name = "lbRepositoryName", Text = VersionControlSR.RepositoryName }; table.Controls.Add(lbRepositoryName, 0, 5);
 			var edRepositoryName = new DTextEdit { Name = "edRepositoryName" }; table.Controls.Add(edRepositoryName.Stick(AnchorStyles.Top), 0, 6);
 			table.ResumeLayout(); Controls.Add(table);
