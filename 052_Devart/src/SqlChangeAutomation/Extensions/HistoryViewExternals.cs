@@ -213,7 +213,7 @@ namespace SqlChangeAutomation.Extensions
             IVersionControlClientManager clientManager = ServiceManager.Container.Resolve<IVersionControlClientManager>();
 
             historyHelper = new VersionControlAsyncHelper(repository);
-            remoteTargetFilesHelper = new VersionControlAsyncHelper(repository);
+            remoteTargetFilesHelper = new VersionControlAsyncHelper(info);
             BindHelperEvents(true);
 
             this.path = VersionControlFactory.CreatePath(repository, null);
