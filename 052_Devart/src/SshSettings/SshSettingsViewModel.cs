@@ -83,10 +83,11 @@ namespace SshSettings
             }
             set
             {
-                if(SshInfo.KeyFile == value)
+                if(KeyFile == value)
                     return;
                 keyFile = value;
-                SshInfo.KeyFile = value;
+                if(keyChecked)
+                    SshInfo.KeyFile = value;
                 OnPropertyChanged("KeyFile");
             }
         }
@@ -164,6 +165,7 @@ namespace SshSettings
             // otherwise key mode. The field is set directly to avoid changing the key file on the
             // new settings.
             keyChecked = string.IsNullOrEmpty(SshInfo.Password);
+            keyFile = SshInfo.KeyFile;
             OnPropertyChanged("Password");
             OnPropertyChanged("SavePassword");
             // Every bound property is raised because the whole settings object was replaced.
