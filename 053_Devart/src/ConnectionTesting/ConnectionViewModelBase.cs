@@ -64,8 +64,8 @@ namespace ConnectionTesting {
 			}
 			// If validation fails, each callback gets false right away and no task is created.
 			var result = this.Validate(ValidationType.TestConnection);
-			if(!result && callbacks != null) {
-				foreach(var callback in callbacks) {
+			if(!result) {
+				foreach(var callback in callbacks ?? new Action<bool>[0]) {
 					callback(result);
 				}
 				return;
