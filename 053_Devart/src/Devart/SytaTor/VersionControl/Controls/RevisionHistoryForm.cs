@@ -105,9 +105,9 @@ namespace Devart.SytaTor.VersionControl.Controls
         this.components.Dispose();
       }
 
-      // The history view is disposed even when disposing is false, and also after components,
+      // The history view is disposed only when disposing is true, after components,
       // before the base form releases its own controls.
-      if (this.historyView != null)
+      if (disposing && this.historyView != null)
       {
         this.historyView.Dispose();
       }
