@@ -228,23 +228,27 @@ namespace Devart.SytaTor.VersionControl
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void btCreateFolder_Click(object sender, EventArgs e)
     {
-      CreateFolderForm createFolder = new CreateFolderForm( _helper.RepositoryInfo, SelectedFolder, null, null );
-      if ( createFolder.ShowDialog() != DialogResult.OK )
-        return;
-
-      nodeToSelect = FolderRel( SelectedFolder, createFolder.FolderName );
-      // When the client can create folders, the parent is reloaded from the repository and the new
-      // folder is found through nodeToSelect. Otherwise the folder is only added to the tree
-      // locally.
-      if ( !_invalidVCRepository )
+      using ( CreateFolderForm createFolder = new CreateFolderForm( _helper.RepositoryInfo, SelectedFolder, null, null ) )
       {
-        LoadSubfolders(treeView.FocusedNode);
+        if ( createFolder.ShowDialog() != DialogResult.OK )
+          return;
+
+        nodeToSelect = FolderRel( SelectedFolder, createFolder.FolderName );
+        // When the client can create folders, the parent is reloaded from the repository and the new
+        // folder is found through nodeToSelect. Otherwise the folder is only added to the tree
+        // locally.
+        if ( !_invalidVCRepository )
+        {
+          LoadSubfolders(treeView.FocusedNode);
+        }
+        else
+        {
+          AppendNodes( treeView.FocusedNode, new string[] { createFolder.FolderName } );
+          // Without client folder creation, the tree, the path box and Create Folder stay disabled,
+          // which leaves the locally added folder as the choice.
+          treeView.Enabled = edPath.Enabled = btCreateFolder.Enabled = !_invalidVCRepository;
+        }
       }
-      else
-        AppendNodes( treeView.FocusedNode, new string[] { createFolder.FolderName } );
-      // Without client folder creation, the tree, the path box and Create Folder stay disabled,
-      // which leaves the locally added folder as the choice.
-      treeView.Enabled = edPath.Enabled = btCreateFolder.Enabled = !_invalidVCRepository;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
