@@ -302,6 +302,16 @@ namespace Devart.SytaTor.VersionControl
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                foreach (Control editor in this.createdRepositoryEditors.Values)
+                {
+                    if (editor != null && editor.Parent == null)
+                    {
+                        editor.Dispose();
+                    }
+                }
+            }
             base.Dispose(disposing);
         }
 
