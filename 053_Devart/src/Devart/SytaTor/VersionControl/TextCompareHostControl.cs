@@ -20,6 +20,7 @@ namespace Devart.SytaTor.VersionControl
 		private const ButtonPredefines MaximizeButtonKind = (ButtonPredefines)(-1);
 
 		private int userSplitterPosition;
+		private bool detachable;
 		private SplitContainerControl splitContainer;
 
 		private System.ComponentModel.IContainer components = null;
@@ -73,8 +74,12 @@ namespace Devart.SytaTor.VersionControl
 		/// </summary>
 		public bool Detachable
 		{
-			get { return this.btnDetach.Visible; }
-			set { this.btnDetach.Visible = value; }
+			get { return this.detachable; }
+			set
+			{
+				this.detachable = value;
+				this.btnDetach.Visible = value;
+			}
 		}
 
 		/// <summary>
