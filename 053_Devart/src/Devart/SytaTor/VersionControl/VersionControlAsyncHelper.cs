@@ -15,6 +15,7 @@ namespace Devart.SytaTor.VersionControl
 		private IVersionControlClient vvcClient;
 		private IVersionControlClientManager vvcManager;
 		private Task task;
+		private readonly object clientLock = new object();
 
 		public delegate void CreateFolderDoneEventHandler(object sender, Exception error);
 		public delegate void GetSubfoldersAsyncDoneEventHandler(object sender, Exception error, string[] subfolders);
@@ -77,9 +78,12 @@ namespace Devart.SytaTor.VersionControl
 		{
 			// Cancel is delegated to the client, and only while an operation holds one. Whether
 			// the operation stops early depends on the client.
-			if (task != null && vvcClient != null)
+			lock (clientLock)
 			{
-				vvcClient.Cancel();
+				if (task != null && vvcClient != null)
+				{
+					vvcClient.Cancel();
+				}
 			}
 		}
 
@@ -160,11 +164,14 @@ namespace Devart.SytaTor.VersionControl
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void ReleaseClient()
 		{
-			if (vvcClient == null)
-				return;
+			lock (clientLock)
+			{
+				if (vvcClient == null)
+					return;
 
-			vvcManager.ReleaseClient(vvcClient);
-			vvcClient = null;
+				vvcManager.ReleaseClient(vvcClient);
+				vvcClient = null;
+			}
 		}
 		#endregion
 		
