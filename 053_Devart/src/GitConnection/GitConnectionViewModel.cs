@@ -108,9 +108,9 @@ namespace GitConnection
                     if (string.IsNullOrEmpty(GetSettings().Name) || GetSettings().Name == LocalFolder)
                         GetSettings().Name = value;
                     ((RepositoryInfoBase)repositoryInfo).LocalFolder = value;
-                    // Path.Combine throws on a null value. The client is reset only when the
-                    // folder already holds a Git repository.
-                    if (Directory.Exists(Path.Combine(value, ".git")))
+                    // Path.Combine throws on a null value, so a null folder is skipped. The client
+                    // is reset only when the folder already holds a Git repository.
+                    if (value != null && Directory.Exists(Path.Combine(value, ".git")))
                         client.Reset();
                     OnPropertyChanged(() => LocalFolder);
                     UpdateClient();
