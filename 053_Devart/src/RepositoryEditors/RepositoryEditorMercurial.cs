@@ -68,13 +68,15 @@ namespace RepositoryEditors
     
     private void edLocal_ButtonClick(object sender, System.EventArgs args)
     {
-      FolderBrowserDialogExtended e = new FolderBrowserDialogExtended();
-      bool cond = e.ShowDialog(this) == DialogResult.OK;
-      if (cond)
+      using (FolderBrowserDialogExtended e = new FolderBrowserDialogExtended())
       {
-      	// Setting the text passes the folder to the view model's LocalFolder through the binding;
-      	// a cancelled dialog leaves the field unchanged.
-      	edLocal.Text = e.DirectoryPath;
+        bool cond = e.ShowDialog(this) == DialogResult.OK;
+        if (cond)
+        {
+        	// Setting the text passes the folder to the view model's LocalFolder through the binding;
+        	// a cancelled dialog leaves the field unchanged.
+        	edLocal.Text = e.DirectoryPath;
+        }
       }
     }
     
