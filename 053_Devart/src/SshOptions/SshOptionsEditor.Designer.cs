@@ -307,12 +307,13 @@ namespace SshOptionsEditors {
 		#endregion
 		
 		private void edKeyFile_ButtonClick(object sender, ButtonPressedEventArgs e) {
-			OpenFileDialog dialog = new OpenFileDialog();
-			dialog.CheckFileExists = true;
-			dialog.Title = "Select private key file";
-			dialog.Filter = GlossaryRes.AnyFileFilter;
-			if (dialog.ShowDialog() == DialogResult.OK) {
-				edKeyFile.Text = dialog.FileName;
+			using (OpenFileDialog dialog = new OpenFileDialog()) {
+				dialog.CheckFileExists = true;
+				dialog.Title = "Select private key file";
+				dialog.Filter = GlossaryRes.AnyFileFilter;
+				if (dialog.ShowDialog() == DialogResult.OK) {
+					edKeyFile.Text = dialog.FileName;
+				}
 			}
 		}
 
