@@ -345,10 +345,9 @@ namespace Vault.Connection
             bool result = string.IsNullOrEmpty(this.ServerUriErrorText);
             this.RepositoryErrorText = (string.IsNullOrWhiteSpace(this.Repository) ? SourceControlSR.ErrorNoVaultRepositoryEntered : null);
             this.GetCredentials().UserErrorText = (string.IsNullOrWhiteSpace(this.GetCredentials().User) ? SourceControlSR.UserNameEmpty : null);
-            // The error texts above use whitespace checks but this uses IsNullOrEmpty, so a
-            // whitespace-only repository or user shows an error yet does not clear result on its
-            // own.
-            result &= (!string.IsNullOrEmpty(this.Repository) && !string.IsNullOrEmpty(this.GetCredentials().User));
+            // The same whitespace checks as the error texts above decide the result, so a
+            // whitespace-only repository or user both shows an error and clears result.
+            result &= (!string.IsNullOrWhiteSpace(this.Repository) && !string.IsNullOrWhiteSpace(this.GetCredentials().User));
             // RemoteFolder is normalised to a remote path on every validation, even one that
             // fails; versionControlPath is set only by the RepositoryInfo setter, so that must run
             // first.
@@ -394,10 +393,12 @@ namespace Vault.Connection
             // opened with this RepositoryInfo.
             if (this.Validate(ValidationType.Browse))
             {
-                DatabaseScriptsFolderForm databaseScriptsFolderForm = new DatabaseScriptsFolderForm(this.GetContainer(), this.RepositoryInfo);
-                if (databaseScriptsFolderForm.ShowDialog() == DialogResult.OK)
+                using (DatabaseScriptsFolderForm databaseScriptsFolderForm = new DatabaseScriptsFolderForm(this.GetContainer(), this.RepositoryInfo))
                 {
-                    this.GetFolderSelection().Folder = databaseScriptsFolderForm.SelectedFolder;
+                    if (databaseScriptsFolderForm.ShowDialog() == DialogResult.OK)
+                    {
+                        this.GetFolderSelection().Folder = databaseScriptsFolderForm.SelectedFolder;
+                    }
                 }
             }
         }
