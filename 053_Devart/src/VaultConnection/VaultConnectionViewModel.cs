@@ -249,9 +249,9 @@ namespace VaultConnection {
 			isAllInputVaild = isAllInputVaild && string.IsNullOrEmpty(this.ServerUriErrorText);
 			this.RepositoryErrorText = string.IsNullOrWhiteSpace(this.Repository) ? SourceControlSR.ErrorNoVaultRepositoryEntered : null;
 			this.GetSettingsModel().UserErrorText = string.IsNullOrWhiteSpace(this.GetSettingsModel().User) ? SourceControlSR.UserNameEmpty : null;
-			// Whitespace-only repository or user text still gets an error message, but only a null
-			// or empty value fails this check.
-			isAllInputVaild = isAllInputVaild && !string.IsNullOrEmpty(this.Repository) && !string.IsNullOrEmpty(this.GetSettingsModel().User);
+			// Whitespace-only repository or user text gets an error message and also fails this
+			// check.
+			isAllInputVaild = isAllInputVaild && !string.IsNullOrWhiteSpace(this.Repository) && !string.IsNullOrWhiteSpace(this.GetSettingsModel().User);
 			// Runs on every validation, even one that fails, so the remote folder is always kept
 			// in its versioned form.
 			this.repositoryInfo.RemoteFolder = this._path.TranslatePath(this.repositoryInfo.RemoteFolder, RepositoryPathType.Versioned);
@@ -263,7 +263,7 @@ namespace VaultConnection {
 					ServerUriErrorText = SourceControlSR.ErrorNoValidUrlEntered;
 				} else {
 					this.repositoryInfo.ServerUri = uri;
-					this.ParseServerUriString(uri.ToString());
+					isAllInputVaild = this.ParseServerUriString(uri.ToString());
 				}
 			}
 
