@@ -240,11 +240,13 @@ namespace VersionControl.Tfs
       RepositoryInfo.RemoteFolder = string.Empty;
       try
       {
-        var form = new DatabaseScriptsFolderForm(GetIocContainer(), RepositoryInfo);
-        // Cancel restores the previous folder, which the clearing above would otherwise lose.
-        DatabaseFolderViewModel.Folder = form.ShowDialog() == DialogResult.OK
-                        ? form.SelectedFolder
-                        : oldFolder;
+        using (var form = new DatabaseScriptsFolderForm(GetIocContainer(), RepositoryInfo))
+        {
+          // Cancel restores the previous folder, which the clearing above would otherwise lose.
+          DatabaseFolderViewModel.Folder = form.ShowDialog() == DialogResult.OK
+                          ? form.SelectedFolder
+                          : oldFolder;
+        }
       }
       catch
       {
