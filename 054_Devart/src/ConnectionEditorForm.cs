@@ -477,9 +477,8 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 
 		foreach (IDatabaseProvider provider in service)
 		{
-			// Providers with an empty display name are left out of the list, so a list index
-			// matches a service index only while every provider before it has a name; the index
-			// lookups in the selection, OK and test handlers rely on that match.
+			// Providers with an empty display name are left out of the list, so the selection, OK
+			// and test handlers map a list index back to its provider with GetListedProvider.
 			if (provider.DisplayName == string.Empty)
 				continue;
 			lbxProvider.Items.Add(provider.DisplayName);
@@ -507,6 +506,10 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 			if (ce == null)
 				throw new MessageException(string.Format(CultureInfo.InvariantCulture,
 					"Failed to load database provider for {0}.", provider.DisplayName));
+			if (dataconnection != null)
+				dataconnection.Change -= new EventHandler(OnChawithge);
+			while (this.tpConnection.Controls.Count > 0)
+				this.tpConnection.Controls[0].Dispose();
 			this.tpConnection.Controls.Clear();
 			Control control = (Control)ce;
 			control.Location = new Point(0, 0);
@@ -565,7 +568,7 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 			// While the form is not yet shown and other providers can still be picked, the error
 			// is kept in showException and reported by OnVisibleChanged once the form is visible.
 			// Otherwise it is reported now.
-			if (!IsHandleCreated || !Visible && this.lbxProvider.Items.Count > 1)
+			if ((!IsHandleCreated || !Visible) && this.lbxProvider.Items.Count > 1)
 				showException = ex;
 			else
 				ServiceManager.HandleException(this, ex);
@@ -584,6 +587,19 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 	}
 
 	bool winUtilsLoaded = false;
+
+	private IDatabaseProvider GetListedProvider(int listIndex)
+	{
+		int index = -1;
+		foreach (IDatabaseProvider provider in ServiceManager.GetService<IDatabaseProviderService>())
+		{
+			if (provider.DisplayName == string.Empty)
+				continue;
+			if (++index == listIndex)
+				return provider;
+		}
+		throw new ArgumentOutOfRangeException("listIndex");
+	}
 
 	private void OnChawithge(object sender, System.EventArgs e)
 	{
@@ -606,7 +622,7 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 		try
 		{
 			IDatabaseProviderService service = ServiceManager.GetService<IDatabaseProviderService>();
-			SetCurrentProvider(service[lbxProvider.SelectedIndex]);
+			SetCurrentProvider(GetListedProvider(lbxProvider.SelectedIndex));
 			curProvider = lbxProvider.SelectedIndex;
 		}
 		catch (Exception ex)
@@ -624,7 +640,7 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 			this.ActiveControl = null;
 			if (dataconnection.ConnectionString.ToString() == String.Empty)
 				throw new MessageException(CommonServicesSR.ConnectionEditorForm_EmptyConnectionString);
-			IDatabaseProvider provider = ServiceManager.GetService<IDatabaseProviderService>()[curProvider];
+			IDatabaseProvider provider = GetListedProvider(curProvider);
 			// A new connection object is made when none exists or the provider changed, so an
 			// existing connection is never saved under a different provider.
 			if (this.connection == null || provider.Guid != this.connection.Provider)
@@ -666,11 +682,13 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 			string connectionString = dataconnection.ConnectionString.ToString();
 			if (connectionString == String.Empty)
 				throw new InvalidOperationException(CommonServicesSR.ConnectionEditorForm_EmptyConnectionString);
-			IDataConnectionSupport dataConnectionSupport = (IDataConnectionSupport)ServiceManager.GetService<IDatabaseProviderService>()[this.lbxProvider.SelectedIndex].
+			IDataConnectionSupport dataConnectionSupport = (IDataConnectionSupport)GetListedProvider(this.lbxProvider.SelectedIndex).
 				CreateObject("DataConnectionSupport");
-			IDbConnection connection = dataConnectionSupport.CreateIDbConnection();
-			connection.ConnectionString = connectionString;
-			connection.Open();
+			using (IDbConnection connection = dataConnectionSupport.CreateIDbConnection())
+			{
+				connection.ConnectionString = connectionString;
+				connection.Open();
+			}
 			ServiceManager.Messages.ShowMessage(this, CommonServicesSR.SuccessfullyConnected);
 		}
 		catch (Exception ex)
@@ -708,11 +726,13 @@ internal class ConnectionEditorForm : Devart.Shell.Controls.SizeableDialog, IDat
 		// Draw a text under it
 		r = new Rectangle(r.X, r.Y, r.Width, r.Height - 4);
 		brush = e.Appearance.GetForeBrush(e.Cache);
-		StringFormat sf = new StringFormat();
-		sf.Alignment = StringAlignment.Center;
-		sf.LineAlignment = StringAlignment.Far;
-		e.Cache.DrawString(text, e.Appearance.Font, 
-			brush, r, sf);
+		using (StringFormat sf = new StringFormat())
+		{
+			sf.Alignment = StringAlignment.Center;
+			sf.LineAlignment = StringAlignment.Far;
+			e.Cache.DrawString(text, e.Appearance.Font, 
+				brush, r, sf);
+		}
 		e.Handled = true;
 	}
 
