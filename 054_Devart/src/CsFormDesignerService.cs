@@ -55,14 +55,15 @@ internal abstract class FormDesignerServiceBase : IFormDesignerService
 	}
 
 	/// <summary>
-	/// Removes only the first match; the watcher's handlers stay attached to the host's change
-	/// service, since nothing here detaches them.
+	/// Removes only the first match; the watcher's handlers are detached from the host's change
+	/// service.
 	/// </summary>
 	public virtual void UnregisterFormDesigner(IDesignerHost designerHost)
 	{
 		for (int i = 0; i < RegisteredDesigners.Count; ++i)
 			if (((DesignerHostWatcher)RegisteredDesigners[i]).GetDesignerHost() == designerHost)
 			{
+				((DesignerHostWatcher)RegisteredDesigners[i]).Detach();
 				RegisteredDesigners.RemoveAt(i);
 				return;
 			}
@@ -115,6 +116,15 @@ internal class DesignerHostWatcher
 	public IDesignerHost GetDesignerHost()
 	{
 		return designerHost;
+	}
+
+	public void Detach()
+	{
+		IComponentChangeService service = (IComponentChangeService)designerHost.GetService(typeof(IComponentChangeService));
+		if (service == null)
+			return;
+		service.ComponentChanged -= new ComponentChangedEventHandler(OnComponentChanged);
+		service.ComponentRemoved -= new ComponentEventHandler(OnComponentDelete);
 	}
 
 	void OnComponentChanged(object sender, ComponentChangedEventArgs e)
