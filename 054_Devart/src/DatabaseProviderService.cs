@@ -199,13 +199,16 @@ class DatabaseProviderInfo : IDatabaseProvider, IFactory
   #region IDatabaseProvider Members
 
   /// <summary>
-  /// Entries built from a container never set the cached fields, so these three getters throw for
-  /// them.
+  /// Entries built from a container never set the cached fields; for them Guid resolves the
+  /// provider, while the other two getters throw.
   /// </summary>
   public Guid Guid
   {
     get
     {
+      if (guidToCache == Guid.Empty && container != null)
+        return GetProvider().Guid;
+
       if (guidToCache == Guid.Empty)
         throw new InvalidOperationException("Database provider Id wasn't loaded from cache properly.");
 
