@@ -85,7 +85,10 @@ namespace Devart.Common
 					else
 					{
 						if (Equals(pair.Key.Target, key))
-							return (TValue)pair.Value.Target;
+						{
+							object target = pair.Value.Target;
+							return target == null ? default(TValue) : (TValue)target;
+						}
 						i++;
 					}
 				}
