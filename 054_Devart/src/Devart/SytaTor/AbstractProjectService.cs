@@ -366,7 +366,7 @@ namespace Devart.SytaTor
       // remaining handlers from being called.
       if (projectClosing != null)
       {
-        foreach (ProjectClosingEventHandler t in projectClosing)
+        foreach (ProjectClosingEventHandler t in projectClosing.ToArray())
         {
           t(project, ref handled);
           if (handled)
@@ -480,10 +480,10 @@ namespace Devart.SytaTor
                   String factoryName = subKey.GetValue(null, null) as String;
                   String filters = MiscUtils.GetStringResource(subKey, "Filter", null);
                   ProjectFactoryInfo factoryInfo = new ProjectFactoryInfo(factoryName, factoryId, moduleId, filters);
-                  // These entries go straight into projectFactories and are not indexed by
-                  // extension. Only AddProjectFactory fills factoriesByExtension. Add throws on a
-                  // duplicate factory ID.
-                  projectFactories.Add(factoryId, factoryInfo);
+                  // Entries are indexed by extension through AddProjectFactory. An ID that is
+                  // already registered keeps its existing entry.
+                  if (projectFactories[factoryId] == null)
+                    AddProjectFactory(factoryInfo);
                 }
                 finally
                 {
