@@ -96,7 +96,7 @@ namespace Devart.SytaTor
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (e.KeyCode == Keys.Escape)
+            if (e.KeyCode == Keys.Escape && !lbxConnections.IsEditing)
                 DialogResult = DialogResult.Cancel;
         }
 
