@@ -190,7 +190,7 @@ namespace Devart.SytaTor
       }
       catch (KeyNotFoundException)
       {
-        object oPassword = GetValue<string>(storage, "Password", null);
+        object oPassword = storage["Password"];
 
         if (oPassword != null)
         {
@@ -379,7 +379,7 @@ namespace Devart.SytaTor
       {
         //if new name is null set it as String.Empty
         if (aName == null)
-          name = String.Empty;
+          aName = String.Empty;
 
         //validate new name
         if (!String.IsNullOrEmpty(aName) && updateName)
