@@ -621,8 +621,9 @@ namespace Devart.SytaTor
 		private void AddToProjectCommand_Invoke(ICommand command, ref CommandStatus status, object instance)
 		{
 			IDbProject P = null;
+			int commandNumber = Convert.ToInt32(command.Name.Substring(AddToProjectCommand.Length), CultureInfo.InvariantCulture);
 			foreach (IProject P1 in ServiceManager.Projects.Projects)
-				if (P1 is IDbProject && P1.Name == command.Text)
+				if (P1 is IDbProject && commandNumber < ServiceManager.Projects.Projects.Count && P1 == ServiceManager.Projects.Projects[commandNumber])
 				{
 					P = (IDbProject)P1;
 					break;
