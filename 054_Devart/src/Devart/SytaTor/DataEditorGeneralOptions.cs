@@ -116,14 +116,14 @@ namespace Devart.SytaTor
 		}
 
 		/// <summary>
-		/// Accepts only text that parses as an unsigned 32-bit number. For example, "100" passes,
+		/// Accepts only text that parses as a non-negative number within the signed 32-bit range. For example, "100" passes,
 		/// while "-5", "" and "abc" fail. Any parse error is replaced by a single exception
 		/// carrying the SR.InvalidPageSize message.
 		/// </summary>
 		public override bool ValidateControls()
 		{
 			try{
-				Convert.ToUInt32(edPageSize.Text);
+				Convert.ToInt32(Convert.ToUInt32(edPageSize.Text));
 			} catch{
 				throw new Exception(SR.InvalidPageSize);
 			}
