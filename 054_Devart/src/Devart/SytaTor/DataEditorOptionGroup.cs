@@ -82,7 +82,7 @@ namespace Devart.SytaTor
         public bool AutoWidth = true;
         [PersistentAttribute()]
 		[DefaultValue("G")]
-        public String DateEditFormat = "";
+        public String DateEditFormat = "G";
         /// <summary>
         /// DefaultPageLength is the value the settings page edits. PageLength is a separate
         /// persisted field that the page never touches.
