@@ -124,6 +124,7 @@ namespace Devart.SytaTor
 
 		private void Windows_WindowActiveViewChanged(IDocumentWindow window, IDocumentView oldView, IDocumentView newView)
 		{
+			activeDocument = null;
 			ChangeCurrentWindow(window.Document);
 		}
 
