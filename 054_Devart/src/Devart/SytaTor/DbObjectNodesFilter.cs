@@ -94,9 +94,9 @@ namespace Devart.SytaTor
 				if (!Criterias[i].Equals(filter.Criterias[i]))
 					return false;
 			}
-			// With zero or one criterion, All and Any give the same result, so the match type is
+			// With exactly one criterion, All and Any give the same result, so the match type is
 			// ignored.
-			if (Criterias.Count > 1)
+			if (Criterias.Count != 1)
 				return MatchType == filter.MatchType;
 			return true;
 		}
