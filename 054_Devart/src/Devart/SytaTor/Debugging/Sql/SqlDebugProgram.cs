@@ -161,6 +161,13 @@ namespace Devart.SytaTor.Debugging.Sql
                 // Load failure is reported as termination, so the host never sees a launched
                 // program.
                 this.debugEngine_EngineError(EngineErrorIndex.DebugProcessInit, exception);
+                executor.Done -= operationEventHandler;
+                executor.StatementExecuting -= statementExecutingHandler;
+                executor.Failed -= operationExceptionHandler;
+                if (connectableControl != null)
+                {
+                    connectableControl.ConnectionSupport.StateChange -= provider_StateChange;
+                }
                 debugEngine.OnProgramTerminated(this);
                 return;
             }
@@ -215,9 +222,9 @@ namespace Devart.SytaTor.Debugging.Sql
 				callStack[i].Executor.Moniker = String.Empty;
 			}
 			// The document frame loses its moniker only when its document is no longer open.
-			if (ServiceManager.Documents.FindDocument(callStack[0].DocumentContext.Document) == null)
+			if (ServiceManager.Documents.FindDocument(callStack[callStack.Count - 1].DocumentContext.Document) == null)
 			{
-				callStack[0].Executor.Moniker = String.Empty;
+				callStack[callStack.Count - 1].Executor.Moniker = String.Empty;
 			}
 
 			// Cancel is requested only once and only while the executor is still running.
@@ -377,6 +384,7 @@ namespace Devart.SytaTor.Debugging.Sql
 
             executor.Done -= operationEventHandler;
             executor.StatementExecuting -= statementExecutingHandler;
+            executor.Failed -= operationExceptionHandler;
             IConnectable connectable = debugDocument as IConnectable;
             if (connectable != null)
             {
