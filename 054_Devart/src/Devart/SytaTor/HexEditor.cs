@@ -73,6 +73,9 @@ namespace Devart.SytaTor
 			_hexFormatter.DataFormatDone += new EventHandler(_hexFormatter_DataFormatDone);
 			_hexFormatter.PageFormatDone += new EventHandler(_hexFormatter_PageFormatDone);
 			m_txtEditor.TextChanged += new TextChangedEventHandler(m_txtEditor_TextChanged);
+			m_txtEditor.KeyDown += new KeyEventHandler(editor_KeyDown);
+			m_txtEditor.MouseUp += new MouseEventHandler(Control_MouseUp);
+			Controls.Add(m_txtEditor);
 		}
 
 		private int SelectionLength
@@ -453,6 +456,7 @@ namespace Devart.SytaTor
 				_hexFormatter.DataFormatDone -= new EventHandler(_hexFormatter_DataFormatDone);
 				_hexFormatter.PageFormatDone -= new EventHandler(_hexFormatter_PageFormatDone);
 				_hexFormatter.Dispose();
+				draftFont.Dispose();
 			}
 			base.Dispose(disposing);        
 		}
@@ -590,7 +594,8 @@ namespace Devart.SytaTor
 						// text part, they step whole bytes.
 						if (m_stPosition.columnPart && !e.Control)
 						{
-							m_stPosition.hPos = !m_stPosition.hPos;
+							if (!m_stPosition.hPos || m_stPosition.newPos > 0)
+								m_stPosition.hPos = !m_stPosition.hPos;
 							InternalPositioning(m_stPosition.newPos - (m_stPosition.hPos ? 0 : 1));
 						}
 						else
@@ -603,7 +608,8 @@ namespace Devart.SytaTor
 					case Keys.Right:
 						if (m_stPosition.columnPart && !e.Control)
 						{
-							m_stPosition.hPos = !m_stPosition.hPos;
+							if (m_stPosition.hPos || m_stPosition.newPos + 1 < _streamLength)
+								m_stPosition.hPos = !m_stPosition.hPos;
 							InternalPositioning(m_stPosition.newPos + (m_stPosition.hPos ? 1 : 0));
 						}
 						else
@@ -702,6 +708,7 @@ namespace Devart.SytaTor
 				// Hex output always goes to the plain editor.
 				Controls.Clear();
 				Controls.Add(m_txtEditor);
+				m_isRtfTextBox = false;
 			}
 			SuspendLayout();
 			
