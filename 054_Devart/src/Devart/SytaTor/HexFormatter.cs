@@ -124,9 +124,9 @@ namespace Devart.SytaTor
 		
 		public byte HexPartWidth {
 			get {
-				// Each byte already carries SpacesBetweenBytes, so gaps are counted once per byte
-				// pair within a column. With defaults: 16*2 + 2 + 1*7*2 + 2 = 50.
-				return (byte)(RowBytesCount * 2 + SpacesBetweenHexCols + SpacesBetweenBytes * (ColumnBytesCount - 1) * ColumnsCount + SpacesBeforeText);
+				// Each byte already carries SpacesBetweenBytes, so column and text gaps add only
+				// what exceeds it. With defaults: 16*3 + 1*1 + 1 = 50.
+				return (byte)(RowBytesCount * (2 + SpacesBetweenBytes) + (ColumnsCount - 1) * Math.Max(SpacesBetweenHexCols - SpacesBetweenBytes, 0) + Math.Max(SpacesBeforeText - SpacesBetweenBytes, 0));
 			}
 		}
 		
@@ -234,8 +234,8 @@ namespace Devart.SytaTor
 			string addressFormat = string.Format("{{0,-{0}:X{1}}}", _addressWidth + SpacesAfterAddress, _addressWidth);
 			// Each byte already ends with SpacesBetweenBytes, so the indents add only the
 			// difference.
-			string columnIndent = string.Format("{{0,-{0}}}", SpacesBetweenHexCols - SpacesBetweenBytes);
-			string byteIndent = string.Format("{{0,-{0}}}", SpacesBeforeText - SpacesBetweenBytes);
+			string columnIndent = string.Format("{{0,-{0}}}", Math.Max(SpacesBetweenHexCols - SpacesBetweenBytes, 0));
+			string byteIndent = string.Format("{{0,-{0}}}", Math.Max(SpacesBeforeText - SpacesBetweenBytes, 0));
 			string byteFormat = string.Format("{{0,-{0}:X2}}", SpacesBetweenBytes + 2/*2 - byte len in hex*/);
 
 			StringBuilder formattedResult = new StringBuilder(textLen);
@@ -247,15 +247,15 @@ namespace Devart.SytaTor
 			byte columnPos = 0;
 			int pageLines = 0;
 			// Checking _stopFormatter on every byte lets StopFormatting end a long run early.
-			for (; ++i < dataLinesCount && !_stopFormatter; )
+			for (; ++i < dataLinesCount && !_stopFormatter && _formatterThread == Thread.CurrentThread; )
 			{
 				hexLine.AppendFormat(byteFormat, (int)_dataToFormat[i]);
-				char ch = Encoding.ASCII.GetChars(_dataToFormat, i, 1)[0];
+				char ch = (char)_dataToFormat[i];
 				chLine.Append(MakePrintableChar(ch));
 				columnPos++;
 				if (++linePos == RowBytesCount)
 				{
-					formattedResult.AppendFormat(addressFormat, i - 15);
+					formattedResult.AppendFormat(addressFormat, i - (RowBytesCount - 1));
 					hexLine.AppendFormat(byteIndent, "");
 					formattedResult.Append(hexLine.ToString());
 					hexLine.Remove(0, hexLine.Length);
@@ -287,13 +287,15 @@ namespace Devart.SytaTor
 				_formattedText = string.Empty;
 				return;
 			}
+			if (_formatterThread != Thread.CurrentThread)
+				return;
 			if (hexLine.Length > 0)
 			{
 				// This is the start address of the partial last row. For example, 20 bytes leave 4
-				// in chLine, so the row starts at 16. The hex part is padded to the builder's
-				// capacity, created as HexPartWidth, so the text column lines up.
+				// in chLine, so the row starts at 16. The hex part is padded to HexPartWidth,
+				// so the text column lines up.
 				formattedResult.AppendFormat(addressFormat, dataLinesCount - chLine.Length);
-				int selLen = hexLine.Capacity - hexLine.Length;
+				int selLen = HexPartWidth - hexLine.Length;
 				string spaces = string.Format("{{0,-{0}}}", selLen);
 				hexLine.AppendFormat(spaces, "");
 				formattedResult.Append(hexLine.ToString());
@@ -307,7 +309,7 @@ namespace Devart.SytaTor
 			}
 			catch(System.OutOfMemoryException ex)
 			{
-				throw new DbToolsException(ErrorsRes.OutOfMemoryMessage, ex);
+				ServiceManager.MarshalingControl.BeginInvoke((MethodInvoker)delegate { throw new DbToolsException(ErrorsRes.OutOfMemoryMessage, ex); });
 			}
 			}
 
@@ -354,7 +356,7 @@ namespace Devart.SytaTor
 		[SuppressMessage("Microsoft.Performance", "CA1822:MarkMembersAsStatic"), SuppressMessage("Microsoft.Design", "CA1065:DoNotRaiseExceptionsInUnexpectedLocations")]
 		private char MakePrintableChar(char ch)
 		{
-			byte ascii_code = Encoding.ASCII.GetBytes(new char[] { ch })[0];
+			int ascii_code = ch;
 			if (ascii_code < 32 || ascii_code >= 127)
 				return _substitutionChar;
 			return ch;
