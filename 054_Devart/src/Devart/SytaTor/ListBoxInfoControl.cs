@@ -232,7 +232,7 @@ namespace Devart.SytaTor
                 // Integer division already truncates; e.g. a 168 px list with 14 px items gives a
                 // page of 12 rows.
                 double pageSize = Convert.ToDouble(lbxItems.Height / lbxItems.ItemHeight);
-                SetSelectedIndex(lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(pageSize)));
+                SetSelectedIndex(lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(pageSize)) - 1);
             }
 
             prevIndex = lbxItems.TopIndex;
