@@ -258,6 +258,7 @@ namespace Devart.SytaTor
 				{
 					riSearch.Items.Add(item);
 				}
+				key.Close();
 			}
 		}
 		/// <summary>
@@ -274,6 +275,7 @@ namespace Devart.SytaTor
 				for (int i = (riSearch.Items.Count - 1); i >= 1; i--)
 					mruList.AddItem((string)riSearch.Items[i]);
 				mruList.SaveToRegistry(key, "Object View Search");
+				key.Close();
 			}
 		}
 		/// <summary>
@@ -379,7 +381,10 @@ namespace Devart.SytaTor
 					tvMainView.RemoveHierarchy(currentHierarchy);
 				}
 				if (searchHierarchy != null)
+				{
 					tvMainView.RemoveHierarchy(searchHierarchy);
+					searchHierarchy = null;
+				}
 
 				((IHierarchy)project).NodeDeleted += this.nodeDeleted;
 				((IHierarchy)project).NodeChanged += this.nodeChanged;
