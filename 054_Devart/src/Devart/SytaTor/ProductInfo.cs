@@ -285,7 +285,8 @@ namespace Devart.SytaTor
 					{
 						res = assembly.GetManifestResourceStream(name);
 						if (res != null)
-							Icon = System.Drawing.Image.FromStream(res);
+							using (System.Drawing.Image img = System.Drawing.Image.FromStream(res))
+								Icon = new System.Drawing.Bitmap(img);
 					}
 					finally
 					{
