@@ -40,7 +40,7 @@ namespace Devart.SytaTor
         /// <summary>
         /// %file1% and %file2% are placeholders in the argument template for the compare tool.
         /// </summary>
-        [DefaultValue("%file1 %file2%")]
+        [DefaultValue("%file1% %file2%")]
         [PersistentAttribute()]
         [Category("General")]
         [Description("SchemaComparerOption_CommandLineArgs")]
