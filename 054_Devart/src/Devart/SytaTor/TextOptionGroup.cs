@@ -139,7 +139,7 @@ namespace Devart.SytaTor
 		{
 			base.Load(key);
 
-			RegistryKey colorsKey = key.OpenSubKey("FontColorsOptions");
+			using (RegistryKey colorsKey = key.OpenSubKey("FontColorsOptions"))
 			if(colorsKey != null)
 			{
 				// Only keys already in the list are read, so registry values for unknown elements
@@ -173,11 +173,14 @@ namespace Devart.SytaTor
 
 				if (memberName != null && value != null)
 				{
-					// A name not already in the list yields null here and throws on the next line,
+					// A name not already in the list yields null here and is skipped,
 					// so SetDefaults must run first.
 					TextElement el = (TextElement)this.FontColorsOptions[memberName];
-					el.SerializationString = value;
-					this.FontColorsOptions[memberName] = el;
+					if (el != null)
+					{
+						el.SerializationString = value;
+						this.FontColorsOptions[memberName] = el;
+					}
 				}
 			}
 		}
