@@ -263,7 +263,7 @@ namespace Devart.SytaTor.Vs
                 string text;
                 (pBuffer as IVsTextLines).GetLineText(iLine + i, 0, iLine + i, idx, out text);
 
-                scan.SetSource(text, 0, iLine);
+                scan.SetSource(text, 0, iLine + i);
                 Microsoft.VisualStudio.Package.TokenInfo ti = new Microsoft.VisualStudio.Package.TokenInfo();
                 while (scan.ScanTokenAndProvideInfoAboutIt(ti, ref hstate))
                 {
