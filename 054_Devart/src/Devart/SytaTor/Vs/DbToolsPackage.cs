@@ -235,6 +235,13 @@ namespace Devart.SytaTor.Vs
                     cmdTarget.UnregisterPriorityCommandTarget(_priorityCommandTargetCookie);
                     _priorityCommandTargetCookie = 0;
                 }
+                if (_languageServiceCookie != 0)
+                {
+                    IProfferService profferService = (IProfferService)GetService(typeof(IProfferService));
+                    if (profferService != null)
+                        profferService.RevokeService(_languageServiceCookie);
+                    _languageServiceCookie = 0;
+                }
             }
             finally
             {
