@@ -76,7 +76,7 @@ namespace Devart.SytaTor.Vs
 					}
 					if (line != null)
 					{
-						int start = Math.Min(line.Start.Position + span.Start.X, textLength);
+						int start = Math.Max(Math.Min(line.Start.Position + span.Start.X, textLength), 0);
 						lineNumber = span.End.Y;
 						if (lineNumber != lastLine)
 						{
