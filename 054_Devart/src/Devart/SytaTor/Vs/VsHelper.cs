@@ -32,7 +32,10 @@ namespace Devart.SytaTor.Vs
             try
             {
                 uiShell.FindToolWindow(0, ref clsid, out pFrame);
-                pFrame.GetProperty((int)__VSFPROPID.VSFPROPID_DocView, out var);
+                if (pFrame != null)
+                {
+                    pFrame.GetProperty((int)__VSFPROPID.VSFPROPID_DocView, out var);
+                }
             }
             finally
             {
