@@ -104,6 +104,10 @@ namespace Devart.SytaTor.Vs
 			// Success is decided by whether the running document table now holds the moniker, not
 			// by what OpenEditor returned.
 			int result = rdt.FindAndLockDocument(0, filePath, out hierarchy, out itemsCount, out data, out itemId);
+			if (data != IntPtr.Zero)
+			{
+				Marshal.Release(data);
+			}
 			return (result == VSConstants.S_OK);
 		}
 
