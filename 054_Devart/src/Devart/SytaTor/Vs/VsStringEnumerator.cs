@@ -33,9 +33,9 @@ namespace Devart.SytaTor.Vs
         {
             pceltFetched = 0;
 
-            // Returns E_FAIL, not S_FALSE, once the list is exhausted.
+            // Returns S_FALSE with nothing fetched once the list is exhausted.
             if (_nCount >= _list.Count)
-                return VSConstants.E_FAIL;
+                return VSConstants.S_FALSE;
 
             int i = 0;
             while (i < celt && _nCount < _list.Count)
@@ -65,7 +65,7 @@ namespace Devart.SytaTor.Vs
             if (_nCount >= _list.Count)
                 return VSConstants.E_FAIL;
 
-            // Can move past the end; later calls then return E_FAIL until Reset.
+            // Can move past the end; later Skip calls then return E_FAIL until Reset.
             _nCount += (int)celt;
             if (_nCount >= _list.Count)
                 return VSConstants.S_FALSE;
