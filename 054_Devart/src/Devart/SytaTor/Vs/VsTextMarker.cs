@@ -242,11 +242,12 @@ namespace Devart.SytaTor.Vs
 		}
 
 		/// <summary>
-		/// Assumes the marker is still in a collection; after Delete, collection is null.
+		/// Notifies the owning collection, if any; after Delete, collection is null.
 		/// </summary>
 		public int OnAfterMarkerChange(IVsTextMarker pMarker)
 		{
-			collection.OnMarkerChange(this);
+			if (collection != null)
+				collection.OnMarkerChange(this);
 			return VSConstants.S_OK;
 		}
 
