@@ -107,7 +107,7 @@ namespace Devart.SytaTor.Vs
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public void RemoveAdapterHelpers()
 		{
-			SubscribeToEvents(null);
+			Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
