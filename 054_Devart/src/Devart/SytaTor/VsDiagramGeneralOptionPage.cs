@@ -22,8 +22,8 @@ namespace Devart.SytaTor
         /// </summary>
         private bool active = false; // Indicates, that dialog page is activated
         /// <summary>
-        /// Once set it is never cleared, so after an Apply on this page later closes never discard
-        /// changes.
+        /// Cleared on close, so each opening of the page discards its changes on close unless Apply
+        /// is pressed.
         /// </summary>
         private bool applied = false; // Indicates, whether the Apply has been performed
 
@@ -56,6 +56,7 @@ namespace Devart.SytaTor
             if (!applied && control != null)
                 control.DiscardChanges();
             active = false;
+            applied = false;
         }
 
         protected override void OnDeactivate(CancelEventArgs e)
