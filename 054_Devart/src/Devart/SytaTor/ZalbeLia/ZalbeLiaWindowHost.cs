@@ -939,7 +939,14 @@ namespace Devart.SytaTor.ZalbeLia
             // The colorizer reads the text through a native BSTR pointer, so the prefix is
             // marshalled here.
             IntPtr pszText = Marshal.StringToBSTR(line2);
-            lastColorState = this.NativeColorizer.GetStateAtEndOfLine(0, line2.Length, pszText, lastColorState);
+            try
+            {
+                lastColorState = this.NativeColorizer.GetStateAtEndOfLine(0, line2.Length, pszText, lastColorState);
+            }
+            finally
+            {
+                Marshal.FreeBSTR(pszText);
+            }
 
             var editorSettings = this.EditorSettings;
             // Without editor settings, the state cannot be classified and is treated as Regular.
@@ -1045,7 +1052,15 @@ namespace Devart.SytaTor.ZalbeLia
             Microsoft.VisualStudio.TextManager.Interop.TextSpan[] spanNew = null;
             // Replaces the range with text. Equal points insert without deleting. AddUpdate(true)
             // follows so subscribers see the caret move as an edit.
-            _textLines.ReplaceLines(startPos.Y, startPos.X, endPos.Y, endPos.X, Marshal.StringToHGlobalUni(text), text.Length, spanNew);
+            IntPtr pText = Marshal.StringToHGlobalUni(text);
+            try
+            {
+                _textLines.ReplaceLines(startPos.Y, startPos.X, endPos.Y, endPos.X, pText, text.Length, spanNew);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pText);
+            }
 
             AddUpdate(true);
         }
