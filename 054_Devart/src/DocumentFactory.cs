@@ -78,10 +78,12 @@ internal class DocumentFactory : IDocumentFactory
 		IDataConnectionSupport connectionSupport = null;
 		Guid factoryId = Guid.Empty;
 		// With exactly one installed provider no dialog is shown; that provider picks among
-		// several factories, and Guid.Empty is passed on unchanged when none of them matches it.
+		// several factories, and null is returned when none of them matches it.
 		if (count == 1)
 		{
             factoryId = (factories.Count == 1) ? factories[0] : GetEditorFactoryFromProvider(factories, ServiceManager.GetService<IDatabaseProviderService>()[0].Guid);
+			if (factoryId == Guid.Empty)
+				return null;
 			return CreateDocument(factoryId, connectionSupport, moniker, ref view, createNew, encoding, hierarchy,
 								  item);
 		}
@@ -207,6 +209,10 @@ internal class DocumentFactory : IDocumentFactory
 		{
 			return Guid.Empty;
 		}
+		catch (FormatException)
+		{
+			return Guid.Empty;
+		}
 
 		if (providerGuild != Guid.Empty)
 			return GetEditorFactoryFromProvider(factories, providerGuild);
@@ -274,6 +280,8 @@ internal class DocumentFactory : IDocumentFactory
 	private Guid GetEditorFactoryFromProvider(IList<Guid> factories, Guid providerGuid)
 	{
 		IDatabaseProvider provider = ServiceManager.GetService<IDatabaseProviderService>()[providerGuid];
+		if (provider == null)
+			return Guid.Empty;
 		foreach (Guid factoryGuid in factories)
 		{
 			if (ServiceManager.Documents.GetFactoryModuleId(factoryGuid) == provider.ModuleId ||
