@@ -55,6 +55,10 @@ internal class SummaryGridControl : ToolWindowControl, ISummaryPanel
       {
         this.components.Dispose();
       }
+      if (this.toolTip != null)
+      {
+        this.toolTip.Dispose();
+      }
     }
     base.Dispose(disposing);
   }
