@@ -106,6 +106,7 @@ internal class SummaryTextControl : ToolWindowControl, ISummaryPanel, ITextSearc
   /// <param name="objectNameToSelect">Name of the object to select.</param>
   public void DisplayContents(ISummaryInfo summaryInfo, string objectNameToSelect)
   {
+    this.summaryInfo = summaryInfo;
     this.sourceControl.Text = String.Empty;
     if (summaryInfo != null)
     {
