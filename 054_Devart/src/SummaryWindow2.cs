@@ -308,12 +308,15 @@ internal partial class SummaryWindow2 : ConnectableToolWindowControl, ITextSearc
     base.CreateHandle();
 
     IExplorerService explorerSvc = ServiceManager.GetService<IExplorerService>();
+    explorerSvc.HierarchyWindow.SelectionChanged -= HierarchySelectionChanged;
     explorerSvc.HierarchyWindow.SelectionChanged += HierarchySelectionChanged;
 
     IDataConnectionService conns = ServiceManager.GetService<IDataConnectionService>();
+    conns.NodeChanged -= HierarchyNodeChanged;
     conns.NodeChanged += HierarchyNodeChanged;
 
     IWindowService windowSvc = ServiceManager.GetService<IWindowService>();
+    windowSvc.WindowActivated -= WindowActivated;
     windowSvc.WindowActivated += WindowActivated;
   }
 
