@@ -491,7 +491,7 @@ internal class VsZalbeLiaWindowHost : ZalbeLiaWindowHost
 	/// </summary>
 	private void RegisterTargetProvider(IScriptScopeProvider sctSCPPrvdr)
 	{
-		if (editorPane.Source != null)
+		if (editorPane != null && editorPane.Source != null)
 		{
 			this.sctSCPPrvdr = sctSCPPrvdr;
 			(editorPane.Source as Devart.SytaTor.LanguageService.Source).RegisterTargetProvider(new Devart.SytaTor.LanguageService.ScriptTargetProvider(sctSCPPrvdr));
