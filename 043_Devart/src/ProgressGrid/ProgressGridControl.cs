@@ -101,7 +101,8 @@ namespace ProgressGrid
             /// </summary>
             public override bool Equals(object obj)
             {
-                return this.innerStyle.Equals(obj);
+                ProgressGridPaintStyle other = obj as ProgressGridPaintStyle;
+                return this.innerStyle.Equals(other != null ? other.innerStyle : obj);
             }
 
             public override DevExpress.Utils.AppearanceDefaultInfo[] GetAppearanceDefaultInfo(DevExpress.XtraGrid.Views.Base.BaseView view)

@@ -140,7 +140,8 @@ namespace UeMs
 				inner.Dispose ();
 			}
 			public override bool Equals (object obj) {
-				return inner.Equals (obj);
+				ProgressGridPaintStyle other = obj as ProgressGridPaintStyle;
+				return inner.Equals (other != null ? other.inner : obj);
 			}
 			public override DevExpress.Utils.AppearanceDefaultInfo [] GetAppearanceDefaultInfo (DevExpress.XtraGrid.Views.Base.BaseView view) {
 				return inner.GetAppearanceDefaultInfo (view);
