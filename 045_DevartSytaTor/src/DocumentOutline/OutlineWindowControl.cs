@@ -43,6 +43,7 @@ namespace Devart.SytaTor.DocumentOutline
 				filterControl.ButtonClick += FilterButtonClick;
 			}
 
+			UnSubscribePanelEvents(defaultOutlineControl, false);
 			CurrentOutlineControl = defaultOutlineControl;
 		}
 
@@ -61,6 +62,16 @@ namespace Devart.SytaTor.DocumentOutline
 					ServiceManager.Debugger.AfterTerminate -= DebuggerAfterTerminate;
 				if (outline != null)
 					outline.OutlineChanged -= OutlineOutlineChanged;
+				if (outlineControlHost != null)
+				{
+					foreach (OutlineTreeList treeList in outlineControlHost.Values)
+					{
+						if (treeList.Parent == null)
+							treeList.Dispose();
+					}
+				}
+				if (defaultOutlineControl != null && defaultOutlineControl.Parent == null)
+					defaultOutlineControl.Dispose();
 				if (components != null)
 					components.Dispose();
 			}
@@ -357,6 +368,7 @@ namespace Devart.SytaTor.DocumentOutline
 			if (window != null && !toolWindow.Visible)
 			{
 				UpdateView(null);
+				return;
 			}
 
 			SuspendLayout();
