@@ -275,6 +275,22 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void AnOutlineWithAHiddenRootListsItsStatementsUnderTheRoot()
+    {
+      var root = new ScriptNode(null, "script.sql") { Visibility = VisibilityState.NotVisible };
+      new ScriptNode(root, "SELECT");
+      Type treeType = typeof(Devart.SytaTor.DocumentOutline.OutlineWindowControl).Assembly.GetType("Devart.SytaTor.DocumentOutline.TreeOutlineControl");
+      using (var form = new Form())
+      {
+        var tree = (DevExpress.XtraTreeList.TreeList)Activator.CreateInstance(treeType, true);
+        form.Controls.Add(tree);
+        form.Show();
+        treeType.GetMethod("SetOutline").Invoke(tree, new object[] { new ScriptOutline { Root = root } });
+        Assert.Equal(new[] { "SELECT" }, tree.Nodes[0].Nodes.Select(n => (string)n.GetValue(0)).ToArray());
+      }
+    }
+
     // 044's grouped list box (035's server list): a heading for each group of the objects getter, empty groups left out;
     // scrolling steps over the headings.
     [Fact]
