@@ -106,7 +106,7 @@ namespace Devart.SytaTor.Excel
                 return Rectangle.Empty;
             Point pt1 = ExcelCoordinateToPoint(strArray[0], excel2007);
             Point pt2 = ExcelCoordinateToPoint(strArray[1], excel2007);
-            return new Rectangle(pt1, new Size(pt2.X + 1, pt2.Y + 1));
+            return new Rectangle(pt1, new Size(pt2.X - pt1.X + 1, pt2.Y - pt1.Y + 1));
         }
 
         /// <summary>

@@ -95,10 +95,8 @@ namespace Devart.SytaTor.Excel
 			}
 			Point point = ExcelCoordinateToPoint(array[0], excel2007);
 			Point point2 = ExcelCoordinateToPoint(array[1], excel2007);
-			// The size is built from the end point plus one rather than from the difference
-			// between the two points. Only when the start is A1 does this equal the cell count:
-			// "A1:C3" gives a width of 3, but "B2:C3" gives a width of 3, not 2.
-			return new Rectangle(point, new Size(point2.X + 1, point2.Y + 1));
+			// The size is the span from the start to the end point, inclusive: "B2:C3" gives 2.
+			return new Rectangle(point, new Size(point2.X - point.X + 1, point2.Y - point.Y + 1));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
