@@ -1913,6 +1913,7 @@ namespace Devart.SytaTor
 		private void UpdateErrorsUnderliningMode(bool enabled)
 		{
 			IError error = null;
+			lock (ServiceManager.ErrorList.SyncRoot)
 			for (int i = 0; i < ServiceManager.ErrorList.Count; i++)
 			{
 				error = ServiceManager.ErrorList[i];

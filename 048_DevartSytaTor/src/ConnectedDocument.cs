@@ -2035,6 +2035,7 @@ namespace Devart.SytaTor
         private void OnSemanticsErrorUnderliningChanged(bool newValue)
         {
             IError error;
+            lock (ServiceManager.ErrorList.SyncRoot)
             for (int i = 0; i < ServiceManager.ErrorList.Count; i++)
             {
                 error = ServiceManager.ErrorList[i];
