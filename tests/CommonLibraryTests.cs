@@ -82,6 +82,13 @@ namespace Tests
     }
 
     [Fact]
+    public void LowercaseReferencesAndRangesPastA1GiveTheirOwnCells()
+    {
+      Assert.Equal(new Point(27, 11), ExcelHelper.ExcelCoordinateToPoint("ab12", false));
+      Assert.Equal(new Rectangle(1, 1, 2, 2), ExcelHelper.ParseExcelRange("B2:C3", false));
+    }
+
+    [Fact]
     public void ExcelReferencesOutsideTheSheetOrMalformedAreRefused()
     {
       Assert.Equal(new Point(256, 0), ExcelHelper.ExcelCoordinateToPoint("IW1", true));
