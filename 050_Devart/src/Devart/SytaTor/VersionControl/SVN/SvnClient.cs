@@ -436,7 +436,9 @@ namespace Devart.SytaTor.VersionControl.SVN
 			foreach (var status in statuses)
 			{
 				if (status.LocalContentStatus == SvnStatus.NotVersioned
-					&& newItemPaths.Any(path => path.StartsWith(status.FullPath, StringComparison.InvariantCultureIgnoreCase)))
+					&& newItemPaths.Any(path => path.Equals(status.FullPath, StringComparison.InvariantCultureIgnoreCase)
+						|| path.StartsWith(status.FullPath + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)
+						|| path.StartsWith(status.FullPath + Path.AltDirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)))
 				{
 					this._client.Add(status.FullPath);
 					addedPaths.Add(status.FullPath);
