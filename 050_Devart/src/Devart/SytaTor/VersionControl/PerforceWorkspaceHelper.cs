@@ -40,10 +40,12 @@ namespace Devart.SytaTor.VersionControl
     /// <returns>The restored <see cref="PerforceViewMapping">mapping</see>.</returns>
     public static PerforceViewMapping RestoreMapping(string savedMapping)
     {
-      // The saved form is "<depotPath> <clientPath>", split at the first space. Paths with spaces
-      // are supported only in the client part. A space at the start or end, or no space at all,
-      // throws.
-      int i = savedMapping.IndexOf(' ');
+      // The saved form is "<depotPath> <clientPath>", split at the space before the client path's
+      // "//", or at the first space when there is none. A space at the start or end, or no space
+      // at all, throws.
+      int i = savedMapping.IndexOf(" //", StringComparison.Ordinal);
+      if (i < 0)
+        i = savedMapping.IndexOf(' ');
       if (i < 1 || i == (savedMapping.Length - 1))
         throw new VersionControlException("Cannot restore mapping: " + savedMapping);
 
