@@ -174,6 +174,8 @@ namespace Devart.SytaTor.VersionControl
 			{
 				foreach (string destSubDir in ExtractOldItems(subdirs, destSubDirs))
 				{
+					if (ignoreVcsFolders && VersionControlFolders.Exists(item => string.Compare(item, Path.GetFileName(destSubDir.TrimEnd(new char[] { '\\' })), StringComparison.InvariantCultureIgnoreCase) == 0))
+						continue;
 					// The items are gathered before the delete, because the enumeration needs the
 					// folder to still be on disk.
 					result.AddRange(
