@@ -83,10 +83,8 @@ namespace Devart.SytaTor.SourceControl
 
 			foreach (var link in sourceControlService.Links)
 			{
-				// GetAboutInfo() is used as the format string with no arguments, so any braces in
-				// link text will make AppendFormat throw FormatException.
-				text.AppendFormat(CultureInfo.InvariantCulture, ((IAboutInfo)link).GetAboutInfo(),
-					new object[] { }).AppendFormat(CultureInfo.InvariantCulture, ", Repository info:'{0}'",
+				text.AppendFormat(CultureInfo.InvariantCulture, "{0}",
+					new object[] { ((IAboutInfo)link).GetAboutInfo() }).AppendFormat(CultureInfo.InvariantCulture, ", Repository info:'{0}'",
 						new object[] { ((IAboutInfo)link.RepositoryInfo).GetAboutInfo()}).AppendLine();
 			}
 		}
