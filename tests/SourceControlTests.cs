@@ -176,6 +176,19 @@ namespace Tests
       Assert.Equal(head, Git(scripts, "rev-parse", "HEAD"));
     }
 
+    [Fact]
+    public void RejectedPushKeepsTheEditedScriptInTheScriptsFolder()
+    {
+      string other = Path.Combine(root, "other");
+      Git(root, "clone", "-q", remote, other);
+      Git(other, "-c", "user.name=Other", "-c", "user.email=o@example.org", "commit", "-q", "--allow-empty", "-m", "theirs");
+      Git(other, "push", "-q");
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id bigint);\n");
+      using (IVersionControlClient client = Connect())
+        Assert.ThrowsAny<VersionControlException>(() => client.CheckIn(new IRevisionItem[] { new RevisionItemStub(ChangeType.Modified, "tables.sql") }, "mine"));
+      Assert.Equal("CREATE TABLE t (id bigint);\n", File.ReadAllText(Path.Combine(scripts, "tables.sql")));
+    }
+
     // The studio's first start (ShellBase): the MEF service reads the exports of the assemblies that Studio.exe.config
     // lists, then the IoC container service lets each [IocRegistration] module register and caches the registrations.
     // 051's module gives the service that keeps the linked repositories, saved in vc.xml in the shell's config folder
