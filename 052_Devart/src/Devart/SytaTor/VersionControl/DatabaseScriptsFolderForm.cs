@@ -224,11 +224,10 @@ namespace Devart.SytaTor.VersionControl
                 else
                 {
                     AddFolders(treeView.FocusedNode, new[] { folderForm.FolderName });
+                    // Without folder creation on the client, the tree and path box stay locked after one
+                    // local folder is added, so the picked folder cannot change.
+                    treeView.Enabled = edPath.Enabled = FolderRemoveSupported;
                 }
-
-                // Without folder creation on the client, the tree and path box stay locked after one
-                // local folder is added, so the picked folder cannot change.
-                treeView.Enabled = edPath.Enabled = FolderRemoveSupported;
             }
         }
 
