@@ -33,12 +33,13 @@ namespace Devart.SytaTor.VersionControl.UI
         private void edKeyFile_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e) {
             // CheckFileExists stops the dialog from returning a path to a file that does not
             // exist. Cancelling leaves the current key path unchanged.
-            OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.CheckFileExists = true;
-            openFileDialog.Title = "Select private key file";
-            openFileDialog.Filter = Devart.Shell.GlossaryRes.AnyFileFilter;
-            if (openFileDialog.ShowDialog() == DialogResult.OK) {
-                this.edKeyFile.Text = openFileDialog.FileName;
+            using (OpenFileDialog openFileDialog = new OpenFileDialog()) {
+                openFileDialog.CheckFileExists = true;
+                openFileDialog.Title = "Select private key file";
+                openFileDialog.Filter = Devart.Shell.GlossaryRes.AnyFileFilter;
+                if (openFileDialog.ShowDialog() == DialogResult.OK) {
+                    this.edKeyFile.Text = openFileDialog.FileName;
+                }
             }
         }
         #endregion
