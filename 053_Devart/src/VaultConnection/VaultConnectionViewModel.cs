@@ -296,9 +296,10 @@ namespace VaultConnection {
             if (!this.Validate(ValidationType.Browse)) {
                 return;
 			}
-			var databaseScriptsFolderForm = new DatabaseScriptsFolderForm(this.GetIocContainer(), this.RepositoryInfo);
-			if (databaseScriptsFolderForm.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-				this.DatabaseFolderViewModel.Folder = databaseScriptsFolderForm.SelectedFolder;
+			using (var databaseScriptsFolderForm = new DatabaseScriptsFolderForm(this.GetIocContainer(), this.RepositoryInfo)) {
+				if (databaseScriptsFolderForm.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
+					this.DatabaseFolderViewModel.Folder = databaseScriptsFolderForm.SelectedFolder;
+				}
 			}
 		}
 
