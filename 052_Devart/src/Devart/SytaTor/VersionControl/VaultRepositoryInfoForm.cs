@@ -299,11 +299,12 @@ namespace Devart.SytaTor.VersionControl
         {
             if (Validate(ValidationType.Browse))
             {
-                var frmSourceControlBrowse = new DatabaseScriptsFolderForm(container, RepositoryInfo);
-
-                if (frmSourceControlBrowse.ShowDialog() == DialogResult.OK)
+                using (var frmSourceControlBrowse = new DatabaseScriptsFolderForm(container, RepositoryInfo))
                 {
-                    FolderProperties.Folder = frmSourceControlBrowse.SelectedFolder;
+                    if (frmSourceControlBrowse.ShowDialog() == DialogResult.OK)
+                    {
+                        FolderProperties.Folder = frmSourceControlBrowse.SelectedFolder;
+                    }
                 }
             }
         }
