@@ -428,7 +428,7 @@ namespace Devart.Shell
             // Returns true when some handler set cancel. The handlers after it are not called.
             bool cancel = false;
             if (projectClosing != null)
-                foreach (ProjectClosingEventHandler onClosing in projectClosing)
+                foreach (ProjectClosingEventHandler onClosing in projectClosing.ToArray())
                 {
                     onClosing(project, ref cancel);
                     if (cancel)
