@@ -314,10 +314,10 @@ namespace Devart.Shell
                             string name = factoryKey.GetValue(null, null) as string;
                             string filter = MiscUtils.GetStringResource(factoryKey, "Filter", null);
                             ProjectFactoryInfo info = new ProjectFactoryInfo(name, factoryId, moduleId, filter);
-                            // Hashtable.Add throws on a duplicate key, so this must run only when
-                            // no factory with this ID is stored yet. A throw here leaves the loop,
-                            // but the finally blocks still close both keys.
-                            projectFactories.Add(factoryId, info);
+                            // Entries are indexed by extension through AddProjectFactory. An ID
+                            // that is already stored keeps its existing entry.
+                            if (projectFactories[factoryId] == null)
+                                AddProjectFactory(info);
                         }
                         finally
                         {
@@ -525,8 +525,7 @@ namespace Devart.Shell
         public void SaveToCache(Stream stream)
         {
             // Saving rescans the registry before it writes, so the cache reflects registered
-            // factories plus any already loaded into the table. Entries read here get no extension
-            // map and are not added to factoriesByExtension.
+            // factories plus any already loaded into the table.
             EnsureProjectFactories();
 
             ICollection infos = projectFactories.Values;
