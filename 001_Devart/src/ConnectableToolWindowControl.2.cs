@@ -710,7 +710,10 @@ public partial class ConnectableToolWindowControl : ToolWindowControlBase,
         // Refills when a timer refill is pending or the list is marked stale, so the dropdown
         // never shows outdated entries.
         if (!(!refreshTimer.Enabled && !refreshNeeded))
+        {
+            refreshTimer.Stop();
             FillConnectionList();
+        }
 	}
 
 	/// <summary>

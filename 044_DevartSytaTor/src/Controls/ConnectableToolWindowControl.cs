@@ -668,7 +668,10 @@ namespace Devart.SytaTor.Controls
       // A pending timer or stale flag means the items are out of date, so rebuild before the
       // drop-down opens.
       if (updateTimer.Enabled || shouldRefreshConnectionList)
+      {
+        updateTimer.Stop();
         UpdateConnectionList();
+      }
     }
 
     #region Fonts

@@ -664,7 +664,10 @@ namespace Devart.SytaTor
 			// Refills before the drop-down opens if a refresh is pending, so the list is never
 			// shown out of date.
 			if (cancelTimer.Enabled || connectionChanged)
+			{
+				cancelTimer.Stop();
 				FillConnectionList();
+			}
 		}
 
 		System.Drawing.Font normalFont;

@@ -718,6 +718,7 @@ namespace Devart.SytaTor
 		{
 			if (_updateTimer.Enabled || NeedRefresh)
 			{
+				_updateTimer.Stop();
 				ReloadConnectionList();
 			}
 		}

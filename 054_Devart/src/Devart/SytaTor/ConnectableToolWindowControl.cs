@@ -363,7 +363,10 @@ namespace Devart.SytaTor
             // A rebuild still pending on the timer is done now, so the drop-down never opens with
             // a stale list.
             if (timerUpdateConnectionList.Enabled || listUpdateIsNeeded)
+            {
+                timerUpdateConnectionList.Stop();
                 UpdateConnectionList();
+            }
         }
 
         private void UpdateConnectionList()
