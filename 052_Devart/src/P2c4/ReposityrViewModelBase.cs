@@ -93,9 +93,9 @@ namespace P2c4
       // Validation runs first so a form that fails never starts a background test; callbacks then
       // get false right away.
       var testResult = Validate(ValidationType.TestConnection);
-      if (!testResult && callbacks != null)
+      if (!testResult)
       {
-        foreach (var callback in callbacks)
+        foreach (var callback in callbacks ?? new Action<bool>[0])
         {
           callback(testResult);
         }
