@@ -227,7 +227,7 @@ namespace Devart.Shell
 				// Integer division happens before the conversion, so 170 / 14 gives 12 visible
 				// rows and the last visible item is selected.
 				double d = Convert.ToDouble(this.lbxItems.Height / this.lbxItems.ItemHeight);
-				this.HighilghtListItems(this.lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(d)));
+				this.HighilghtListItems(this.lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(d)) - 1);
 			}
 			scroll = lbxItems.TopIndex;
 		}

@@ -262,7 +262,7 @@ namespace Devart.Shell {
 				// Integer division happens before the conversion, so this is the number of whole
 				// rows that fit.
 				double lastItemNumber = Convert.ToDouble(this.lbxItems.Height / this.lbxItems.ItemHeight);
-				SelectItems(this.lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(lastItemNumber)));
+				SelectItems(this.lbxItems.TopIndex + Convert.ToInt32(Math.Truncate(lastItemNumber)) - 1);
 			}
 			this.previousItemIndex = this.lbxItems.TopIndex;
 		}
