@@ -320,7 +320,8 @@ namespace YX
 				{
 					// Left in the hex part steps one digit: from the first digit it moves to the
 					// previous byte's second digit.
-					state.AtFirstDigit = !state.AtFirstDigit;
+					if (!state.AtFirstDigit || state.Offset > 0)
+						state.AtFirstDigit = !state.AtFirstDigit;
 					MoveToOffset((state.Offset - (state.AtFirstDigit ? 0 : 1)));
 				}
 				else
@@ -334,7 +335,8 @@ namespace YX
 				if (state.InHexPart && !e.Control)
 				{
 					// Right from the second digit moves to the next byte's first digit.
-					state.AtFirstDigit = !state.AtFirstDigit;
+					if (state.AtFirstDigit || state.Offset + 1 < this.dataLength)
+						state.AtFirstDigit = !state.AtFirstDigit;
 					MoveToOffset(state.Offset + (state.AtFirstDigit ? 1 : 0));
 				}
 				else

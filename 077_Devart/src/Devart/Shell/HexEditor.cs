@@ -349,7 +349,10 @@ namespace Devart.Shell
                     // from the first digit. Ctrl+Left moves a whole byte.
                     if (m_caretPosInfo.inHex && !e.Control)
                     {
-                        m_caretPosInfo.firstTetrad = !m_caretPosInfo.firstTetrad;
+                        if (!m_caretPosInfo.firstTetrad || m_caretPosInfo.byteOffset > 0)
+                        {
+                            m_caretPosInfo.firstTetrad = !m_caretPosInfo.firstTetrad;
+                        }
                         // After the toggle, firstTetrad false means the caret was on the first
                         // digit, so it moves to the second digit of the previous byte.
                         SetCaretPos(m_caretPosInfo.byteOffset - (m_caretPosInfo.firstTetrad ? 0 : 1));
@@ -366,7 +369,10 @@ namespace Devart.Shell
                 case Keys.Right:
                     if (m_caretPosInfo.inHex && !e.Control)
                     {
-                        m_caretPosInfo.firstTetrad = !m_caretPosInfo.firstTetrad;
+                        if (m_caretPosInfo.firstTetrad || m_caretPosInfo.byteOffset + 1 < m_dataLength)
+                        {
+                            m_caretPosInfo.firstTetrad = !m_caretPosInfo.firstTetrad;
+                        }
                         // After the toggle, firstTetrad true means the caret was on the second
                         // digit, so it moves to the first digit of the next byte.
                         SetCaretPos(m_caretPosInfo.byteOffset + (m_caretPosInfo.firstTetrad ? 1 : 0));

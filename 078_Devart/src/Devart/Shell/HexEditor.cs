@@ -343,7 +343,8 @@ namespace Devart.Shell {
 					// In hex, Left steps one digit. Turning onto the second digit moves to the
 					// previous byte's low digit. Ctrl moves by whole bytes.
 					if (this.caretPos.inHex && !e.Control) {
-						this.caretPos.firstTetrad = !this.caretPos.firstTetrad;
+						if (!this.caretPos.firstTetrad || this.caretPos.byteOffset > 0)
+							this.caretPos.firstTetrad = !this.caretPos.firstTetrad;
 
 						GotoOffset(this.caretPos.byteOffset - ((this.caretPos.firstTetrad) ? 0 : 1));
 					}
@@ -361,7 +362,8 @@ namespace Devart.Shell {
 					// In hex, Right steps one digit and advances the byte only when wrapping back
 					// to a first digit.
 					if (this.caretPos.inHex  && ! e.Control) {
-						this.caretPos.firstTetrad = !this.caretPos.firstTetrad;
+						if (this.caretPos.firstTetrad || this.caretPos.byteOffset + 1 < lastDataLength)
+							this.caretPos.firstTetrad = !this.caretPos.firstTetrad;
 
 						GotoOffset(this.caretPos.byteOffset + ((this.caretPos.firstTetrad) ? 1 : 0));
 					}

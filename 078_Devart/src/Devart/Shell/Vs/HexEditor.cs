@@ -223,7 +223,9 @@ internal sealed class HexEditor : SCE, IHexEditor {
       break;
     case System.Windows.Forms.Keys.Left:
       if (caret.InHexPart && !e.Control) {
-        caret.HighDigit = !caret.HighDigit;
+        if (!caret.HighDigit || caret.Offset > 0) {
+          caret.HighDigit = !caret.HighDigit;
+        }
         // Going left from the high digit moves to the previous byte's low digit. Otherwise the
         // caret stays on the same byte.
         MoveTo(caret.Offset - (caret.HighDigit?0:1));
@@ -236,7 +238,9 @@ internal sealed class HexEditor : SCE, IHexEditor {
       break;
     case System.Windows.Forms.Keys.Right:
       if (caret.InHexPart && !e.Control) {
-        caret.HighDigit = !caret.HighDigit;
+        if (caret.HighDigit || caret.Offset + 1 < this.dataLength) {
+          caret.HighDigit = !caret.HighDigit;
+        }
         MoveTo(caret.Offset + (caret.HighDigit?1:0));
       } else {
         if (caret.InHexPart) {
