@@ -121,7 +121,7 @@ namespace YX
 					//convert hex byte to two digited hex string
 					hexLine.AppendFormat(byteFormat, this.data[i]);
 					//Convert ascii byte to letter
-					char c = Encoding.ASCII.GetChars(this.data, i, 1)[0];
+					char c = (char)this.data[i];
 
 					//if symbol isn't printable replace it
 					asciiLine.Append(this.ToPrintable(c));
@@ -212,8 +212,8 @@ namespace YX
 		/// <returns></returns>
 		private char ToPrintable(char c)
 		{
-			byte code= Encoding.ASCII.GetBytes(new char[] { c })[0];
-			// Encoding.ASCII maps bytes above 127 to '?', so only control codes are replaced here.
+			int code = c;
+			// Control codes and bytes from 127 up are replaced.
 			if (code < 32 || code >= 127)
 				return this.unprintableChar;
 			return c;

@@ -138,7 +138,7 @@ namespace Devart.Shell {
 				while (++offset < n && !disposed) {
 					hex.AppendFormat(fHx, localData[offset]);
 					//
-					char ch = Encoding.ASCII.GetChars(localData, offset, 1)[0];
+					char ch = (char)localData[offset];
 					txt.Append(ConvertCharacter(ch));
 					columnOffset++;
 					//
@@ -212,7 +212,7 @@ namespace Devart.Shell {
 			}
 		}
 		private char ConvertCharacter(char c) {
-			byte b = Encoding.ASCII.GetBytes(new char[] { c })[0];
+			int b = c;
 			if (b < ' ' || b >= '\x7F') {
 				return PlaceHolder;
 			} else {

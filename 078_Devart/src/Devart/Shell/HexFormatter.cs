@@ -217,7 +217,7 @@ namespace Devart.Shell
 
 					// Add text representation of the byte value and
 					// check for substitution char.
-					char curChar = Encoding.ASCII.GetChars(data, i, 1)[0];
+					char curChar = (char)data[i];
 					sbrTxt.Append(this.CheckSubstitution(curChar));
 
 					// If appended text representation of i byte
@@ -350,7 +350,7 @@ namespace Devart.Shell
 
 		private char CheckSubstitution(char ch)
 		{
-			byte charValue = Encoding.ASCII.GetBytes(new char[] { ch })[0];
+			int charValue = ch;
 			// Characters below 0x20 are shown as substitutionChar.
 			if (charValue < 0x20 || charValue > 0x7f)
 				return this.substitutionChar;

@@ -164,7 +164,7 @@ internal sealed class HexFormatter: IDisposable {
       // The cancelling flag is checked before every byte, so Cancel stops the loop quickly.
       while ((index = index + 1) < length && !cancelling) {
         hexPart.AppendFormat(byteFormat, data[index]);
-        char ch = Encoding.ASCII.GetChars(data, index, 1)[0];
+        char ch = (char)data[index];
         charsPart.Append(ToPrintable(ch));
         groupBytes++;
         if ((lineBytes = (byte)(lineBytes + 1)) == bytesPerLine) {
@@ -255,9 +255,9 @@ internal sealed class HexFormatter: IDisposable {
   }
 
   private char ToPrintable(char c) {
-    byte code = Encoding.ASCII.GetBytes(new char[] {c}) [0];
-    // Control codes, DEL included, and anything outside 32 through 126 after ASCII conversion, are shown as the
-    // placeholder character.
+    int code = c;
+    // Control codes, DEL included, and anything outside 32 through 126 are shown as the placeholder
+    // character.
     if (code < 32 || code >= 127) {
       return unprintableChar;
     }
