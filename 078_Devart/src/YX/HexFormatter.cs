@@ -185,7 +185,7 @@ namespace YX
 			}
 			catch (OutOfMemoryException ex)
 			{
-				throw new MessageException(Devart.Shell.ErrorsRes.OutOfMemoryMessage, ex);
+				((ISynchronizeInvoke)ServiceManager.SyncInvoke).BeginInvoke((ThreadStart)delegate { throw new MessageException(Devart.Shell.ErrorsRes.OutOfMemoryMessage, ex); }, null);
 			}
 		}
 
