@@ -211,7 +211,7 @@ namespace Devart.Shell
 				byte byteCnt = 0;
 				byte colCnt = 0;
 				int pageLineCnt = 0;
-				while (++i < dataLength && !this.formatAborted)
+				while (++i < dataLength && !this.formatAborted && this.formatterThread == System.Threading.Thread.CurrentThread)
 				{
 					sbrHex.AppendFormat(byteFormat, data[i]);
 
@@ -269,6 +269,8 @@ namespace Devart.Shell
 					formattedText = string.Empty;
 					return;
 				}
+				if (this.formatterThread != System.Threading.Thread.CurrentThread)
+					return;
 
 				// Format residual bytes to string here.
 				if (sbrHex.Length > 0)

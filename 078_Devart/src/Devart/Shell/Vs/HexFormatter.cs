@@ -162,7 +162,7 @@ internal sealed class HexFormatter: IDisposable {
       byte groupBytes = 0;
       int lineCount = 0; // count of formatted lines
       // The cancelling flag is checked before every byte, so Cancel stops the loop quickly.
-      while ((index = index + 1) < length && !cancelling) {
+      while ((index = index + 1) < length && !cancelling && thread == Thread.CurrentThread) {
         hexPart.AppendFormat(byteFormat, data[index]);
         char ch = (char)data[index];
         charsPart.Append(ToPrintable(ch));
@@ -192,6 +192,9 @@ internal sealed class HexFormatter: IDisposable {
       // build end of data part
       if (cancelling) {
         text = string.Empty;
+        return;
+      }
+      if (thread != Thread.CurrentThread) {
         return;
       }
       if (hexPart.Length > 0) {
