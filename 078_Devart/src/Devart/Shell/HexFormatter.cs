@@ -300,7 +300,7 @@ namespace Devart.Shell
 			}
 			catch (OutOfMemoryException exc)
 			{
-				throw new MessageException(ErrorsRes.OutOfMemoryMessage, exc);
+				ServiceManager.SyncInvoke.BeginInvoke((ThreadStart)delegate { throw new MessageException(ErrorsRes.OutOfMemoryMessage, exc); }, null);
 			}
 		}
 

@@ -213,7 +213,7 @@ internal sealed class HexFormatter: IDisposable {
       text = result.ToString();
       OnFormatCompleted(EventArgs.Empty);
     } catch (OutOfMemoryException ex) {
-      throw new MessageException(ErrorsRes.OutOfMemoryMessage, ex);
+      ServiceManager.SyncInvoke.BeginInvoke((ThreadStart)delegate { throw new MessageException(ErrorsRes.OutOfMemoryMessage, ex); }, null);
     }
   }
 
