@@ -391,7 +391,8 @@ internal class ProductInfo : IProductInfo, ILaysenseInfo
         using (Stream stream = assembly.GetManifestResourceStream(GetImageResourceName()))
         {
           if (stream != null)
-            image = Image.FromStream(stream);
+            using (Image streamImage = Image.FromStream(stream))
+              image = new Bitmap(streamImage);
         }
       }
     }
