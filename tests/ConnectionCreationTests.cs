@@ -145,6 +145,17 @@ namespace Tests
       Assert.Equal("s3cret", Assert.Single(Start().GetConnections()).SecurityInfo["Password"]);
     }
 
+    // A connection stored before the SecurityInfo key: the encrypted password stands alone beside the other values.
+    [Fact]
+    public void SavedPasswordWithoutSecurityInfo_ReadBackAtRestart()
+    {
+      DataConnectionService service = Start();
+      service.CreateConnection(ProviderId, "Data Source=nosuchhost.invalid;User ID=sa;Password=s3cret", "Sales", false);
+      service.SaveConnections();
+      Registry.CurrentUser.DeleteSubKeyTree(ProviderKey + @"\0\SecurityInfo");
+      Assert.Equal("s3cret", Assert.Single(Start().GetConnections()).SecurityInfo["Password"]);
+    }
+
     // Refresh of the whole list (the explorer's root, a null node) reads the stored connections again: they stay in the
     // list and in storage.
     [Fact]
