@@ -248,7 +248,7 @@ namespace Devart.Shell.Vs
                 string text;
                 lines.GetLineText(i, 0, i, lineLength, out text);
 
-                scanner.SetSource(text, 0, iLine);
+                scanner.SetSource(text, 0, i);
                 TokenInfo tokenInfo = new TokenInfo();
                 while (scanner.ScanTokenAndProvideInfoAboutIt(tokenInfo, ref state))
                 {
