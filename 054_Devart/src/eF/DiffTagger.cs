@@ -68,7 +68,7 @@ namespace eF
                     {
                         // Start is clamped to Length-1. For example, with Length 10 a start at 15
                         // becomes 9.
-                        int position1 = Math.Min(textSnapshotLine.Start.Position + textSpan.Start.X, num2);
+                        int position1 = Math.Max(Math.Min(textSnapshotLine.Start.Position + textSpan.Start.X, num2), 0);
                         int y2 = textSpan.End.Y;
                         if (y2 != num1)
                         {

@@ -46,8 +46,8 @@ namespace Devart.SytaTor.Vs {
 				Microsoft.VisualStudio.Text.ITextSnapshotLine line = null;
 				int lastLineNumber = -1;
 				int lineCount = textSnapshot.LineCount;
-				// Highest valid start position; for an empty buffer this is -1, so start offsets
-				// are clamped below zero there.
+				// Highest valid start position; for an empty buffer this is -1, and the start is
+				// then kept at zero.
 				int textSnapshotLength = textSnapshot.Length - 1;
 				// Spans arrive in line/column form (Y = line, X = column) and are mapped to
 				// absolute buffer positions. Consecutive spans on the same line reuse the cached
@@ -67,7 +67,7 @@ namespace Devart.SytaTor.Vs {
 					}
 					// Clamped so a column beyond the text cannot place the start past the last
 					// character; an end past the last line skips the span entirely.
-					int spanStart = Math.Min(line.Start.Position + textSpan.Start.X, textSnapshotLength);
+					int spanStart = Math.Max(Math.Min(line.Start.Position + textSpan.Start.X, textSnapshotLength), 0);
 					lineNumber = textSpan.End.Y;
 					if (lineNumber != lastLineNumber) {
 						lastLineNumber = lineNumber;
