@@ -221,8 +221,11 @@ namespace Devart.Shell.Vs
       IntPtr docInit;
       uint cookie = 0;
       // Success means the file appears in the running document table. RDT_NoLock takes no lock, so
-      // nothing needs unlocking.
-      return rdt.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_NoLock, filePath, out hier, out itemid, out docInit, out cookie) == VSConstants.S_OK;
+      // nothing needs unlocking; the document data it hands back is counted and released here.
+      int hr = rdt.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_NoLock, filePath, out hier, out itemid, out docInit, out cookie);
+      if (docInit != IntPtr.Zero)
+        Marshal.Release(docInit);
+      return hr == VSConstants.S_OK;
     }
 
 
