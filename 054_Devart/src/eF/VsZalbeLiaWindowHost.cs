@@ -85,11 +85,11 @@ namespace eF
         }
 
         /// <summary>
-        /// Skipped when the pane has no source, so the scope provider field stays unset.
+        /// Skipped without a pane or when the pane has no source, so the scope provider field stays unset.
         /// </summary>
         private void RegisterScopeProvider(IScriptScopeProvider provider)
         {
-            if (this.editorPane.Source == null)
+            if (this.editorPane == null || this.editorPane.Source == null)
                 return;
             this.scopeProvider = provider;
             (this.editorPane.Source as Source).RegisterTargetProvider((ISyntaxTargetProvider)new ScriptTargetProvider(provider));
