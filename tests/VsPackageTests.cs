@@ -341,6 +341,17 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+
+    // The host has not made its Solution Explorer yet, so the lookup finds no frame: the package's hierarchy window is
+    // told there is none (it asks again later) instead of failing.
+    [Fact]
+    public void TheSolutionExplorerLookupAnswersNoneBeforeTheHostMakesIt()
+    {
+      var host = new Mock<IServiceProvider>();
+      host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell))).Returns(new Mock<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>().Object);
+      Assert.Null(Devart.SytaTor.Vs.VsHelper.GetSolutionExplorer(host.Object));
+    }
+
     delegate void ShowMenu(uint flags, ref Guid menu, int id, Microsoft.VisualStudio.Shell.Interop.POINTS[] at, Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget target);
 
     // The package's command bars (078's BroadcastingCommandBarManager, the command bar service VsShell makes): a
