@@ -76,7 +76,10 @@ namespace P2c4
         }
         // The key file is also kept locally so switching back to key mode can restore it.
         m_keyFile = value;
-        SshInfo.KeyFile = value;
+        if (m_keyChecked)
+        {
+          SshInfo.KeyFile = value;
+        }
         OnPropertyChanged(nameof(KeyFile));
       }
     }

@@ -85,7 +85,10 @@ namespace wI
 				if (SshInfo.KeyFile != value)
 				{
 					keyFile = value;
-					SshInfo.KeyFile = value;
+					if (keyChecked)
+					{
+						SshInfo.KeyFile = value;
+					}
 					OnPropertyChanged("KeyFile");
 				}
 			}
