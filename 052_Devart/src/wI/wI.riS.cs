@@ -180,6 +180,7 @@ namespace wI
 			// Key mode is chosen when no password is stored; a saved password selects password
 			// mode.
 			keyChecked = string.IsNullOrEmpty(SshInfo.Password);
+			keyFile = SshInfo.KeyFile;
 			OnPropertyChanged("Password");
 			OnPropertyChanged("SavePassword");
 			OnPropertyChanged("KeyFile");
