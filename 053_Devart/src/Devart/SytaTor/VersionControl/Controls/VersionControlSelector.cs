@@ -89,10 +89,11 @@ namespace Devart.SytaTor.VersionControl.Controls {
 		}
 
 		void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
-			// Only a change of the selected repository is passed on; IsHistorySupported gets no
-			// event of its own, though it follows the selection.
+			// Only a change of the selected repository is passed on, as RepositoryInfo and as
+			// IsHistorySupported, which follows the selection.
 			if(e.PropertyName == BindingHelper.Name<RepositoryViewModel>(() => this.presenter.ViewModel.RepositoryViewModel) && this.PropertyChanged != null) {
 				this.PropertyChanged(this, new PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>(Devart.SytaTor.DestinationProperty.RepositoryInfo));
+				this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>(Devart.SytaTor.DestinationProperty.IsHistorySupported));
 			}
 		}
 
