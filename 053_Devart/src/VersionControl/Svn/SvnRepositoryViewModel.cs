@@ -170,10 +170,12 @@ namespace VersionControl.Svn
       {
         return;
       }
-      var form = new DatabaseScriptsFolderForm(GetIocContainer(), RepositoryInfo);
-      if (form.ShowDialog(owner) == DialogResult.OK)
+      using (var form = new DatabaseScriptsFolderForm(GetIocContainer(), RepositoryInfo))
       {
-        DatabaseFolderViewModel.Folder = path.TranslatePath(form.SelectedFolder, RepositoryPathType.LocalOrRepository);
+        if (form.ShowDialog(owner) == DialogResult.OK)
+        {
+          DatabaseFolderViewModel.Folder = path.TranslatePath(form.SelectedFolder, RepositoryPathType.LocalOrRepository);
+        }
       }
     }
 
