@@ -45,9 +45,9 @@ namespace RepositoryEditors2
     /// <summary>Lets the user pick the folder; the name follows it while the repository has no name of its own.</summary>
     public void SelectDatabaseFolderAndSetName()
     {
-      var dialog = new FolderBrowserDialogExtended { DirectoryPath = DatabaseFolderViewModel.Folder };
-      if (dialog.ShowDialog(editor.FindForm()) == DialogResult.OK)
-        DatabaseFolderViewModel.Folder = dialog.DirectoryPath;
+      using (var dialog = new FolderBrowserDialogExtended { DirectoryPath = DatabaseFolderViewModel.Folder })
+        if (dialog.ShowDialog(editor.FindForm()) == DialogResult.OK)
+          DatabaseFolderViewModel.Folder = dialog.DirectoryPath;
     }
 
     public override bool Validate(ValidationType validationType)
