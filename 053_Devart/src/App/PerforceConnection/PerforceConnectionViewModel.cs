@@ -173,8 +173,11 @@ namespace App.PerforceConnection
 						Info.Depot = workspace.Depot;
 						Info.RemoteFolder = workspace.RemoteFolder;
 
-						// Selects the first mapping loaded from the server for the new workspace.
-						SelectedMapping = 0;
+						// Selects the first mapping loaded from the server for the new workspace, if any.
+						if (ViewMappings.Count > 0)
+						{
+							SelectedMapping = 0;
+						}
 					}
 
 					WorkspaceSetErrorText = null;
