@@ -54,7 +54,6 @@ namespace Devart.SytaTor.VersionControl
 			XmlSerializer serializer = new XmlSerializer(typeof(CommandLineConfigSerializationModel));
 			CommandLineConfigSerializationModel model = (CommandLineConfigSerializationModel)serializer.Deserialize(reader);
 			CommandLineConfig config = new CommandLineConfig();
-			// Commands must be present in the XML, because CopyToConfig iterates over it.
 			model.CopyToConfig(config);
 			return config;
 		}
@@ -74,7 +73,7 @@ namespace Devart.SytaTor.VersionControl
 			config.Name = Name;
 			// Clearing first means the config afterwards holds exactly the serialized commands.
 			config.Commands.Clear();
-			foreach (CommandLineCommandSerializationModel command in Commands)
+			foreach (CommandLineCommandSerializationModel command in Commands ?? new CommandLineCommandSerializationModel[0])
 			{
 				// Enum.Parse is case-sensitive, so an unknown name throws. A repeated name
 				// overwrites the earlier entry.
