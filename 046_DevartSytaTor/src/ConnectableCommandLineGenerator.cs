@@ -74,7 +74,7 @@ namespace Devart.SytaTor
                 IIocContainer container = ServiceManager.GetContainer(connCommandLineParams.Connection.Provider);
                 ConnectableCommandLineHelper helper = container.Resolve<ConnectableCommandLineHelper>();
                 string getConnectionString = helper.AdaptConnectionString(connCommandLineParams.Connection.ConnectionString,
-                    connCommandLineParams.DatabaseName, false);
+                    connCommandLineParams.DatabaseName, connCommandLineParams.IncludeTypePassword);
                 AppendFormatedAttributeText(sb, "connection", getConnectionString,true);
             }
         }
