@@ -242,8 +242,7 @@ namespace Devart.SytaTor.VersionControl
 		{
 			try
 			{
-				// A null or empty path yields an empty array rather than an exception, which
-				// PingInternal relies on.
+				// A null or empty path yields an empty array rather than an exception.
 				if (string.IsNullOrEmpty(path))
 					return new string[0];
 				return Directory.GetDirectories(path);
@@ -454,8 +453,7 @@ namespace Devart.SytaTor.VersionControl
 		/// <returns>Value indicating whether the pint succeeded.</returns>
 		protected override bool PingInternal()
 		{
-			// The empty path returns at once, so a ping always succeeds unless an override throws.
-			GetSubfoldersInternal(string.Empty);
+			GetSubfoldersInternal(WorkingFolderInfo.RemoteFolder);
 			return true;
 		}
 
