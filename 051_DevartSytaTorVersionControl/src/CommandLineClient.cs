@@ -234,8 +234,8 @@ namespace Devart.SytaTor.VersionControl
                     Process process = new Process();
                     // The executable is the text before the first space, so a path containing
                     // spaces cannot be given unquoted.
-                    string executableFile = trimmedCommand.Split(new[] { ' ' })[0];
-                    process.StartInfo.FileName = executableFile;
+                    string executableFile = trimmedCommand.StartsWith("\"") && trimmedCommand.IndexOf('"', 1) > 0 ? trimmedCommand.Substring(0, trimmedCommand.IndexOf('"', 1) + 1) : trimmedCommand.Split(new[] { ' ' })[0];
+                    process.StartInfo.FileName = executableFile.Trim('"');
                     process.StartInfo.WorkingDirectory = RepositoryInfo.LocalFolder;
                     // The arguments keep their leading space, e.g. "git pull origin" gives
                     // FileName "git" and Arguments " pull origin".
