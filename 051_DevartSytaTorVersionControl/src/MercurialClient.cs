@@ -204,6 +204,7 @@ namespace Devart.SytaTor.VersionControl
                 else
                 {
                     var revertCommand = new RevertCommand().WithSaveBackup(false);
+                    bool hasNames = false;
                     foreach (var fileToRevert in filesToRevert)
                     {
                         // "hg revert --all" reverts untracked files only in MODIFIED state, while added, renamed, removed etc. files are left unchanged, "hg revert" works the same.
@@ -216,8 +217,10 @@ namespace Devart.SytaTor.VersionControl
                             continue;
                         }
                         revertCommand.WithName(fileToRevert);
+                        hasNames = true;
                     }
-                    _cloneRepository.Revert(revertCommand);
+                    if (hasNames)
+                        _cloneRepository.Revert(revertCommand);
                 }
             }
             catch (Exception ex)
