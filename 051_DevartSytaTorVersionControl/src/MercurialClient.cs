@@ -60,6 +60,7 @@ namespace Devart.SytaTor.VersionControl
         private Repository _cloneRepository = null;
         private Repository _initRepository = null;
         private string _initTempFolder;
+        private string _cloneTempFolder;
         /// <summary>
         /// Lazily creates one empty repository in a temp folder, used only as a place to run
         /// commands against a remote URI; DisconnectInternal deletes that folder.
@@ -419,7 +420,8 @@ namespace Devart.SytaTor.VersionControl
             if (!string.IsNullOrEmpty(RepoInfo.ServerUri) && _cloneRepository == null)
             {
                 // With no local folder the clone goes to a fresh temp directory.
-                _cloneRepository = new Repository(LocalFolder ?? VersionControlUtils.GetTempDirectory());
+                _cloneTempFolder = LocalFolder == null ? VersionControlUtils.GetTempDirectory() : null;
+                _cloneRepository = new Repository(LocalFolder ?? _cloneTempFolder);
                 _cloneRepository.Clone(new CloneCommand().WithSource(RepoInfo.ServerUri).WithUpdate(false));
             }
             else if (WorkingOnline)
@@ -531,6 +533,11 @@ namespace Devart.SytaTor.VersionControl
                 {
                     _cloneRepository.Dispose();
                     _cloneRepository = null;
+                }
+                if (_cloneTempFolder != null)
+                {
+                    Directory.Delete(_cloneTempFolder, true);
+                    _cloneTempFolder = null;
                 }
                 if (_initRepository != null)
                 {
