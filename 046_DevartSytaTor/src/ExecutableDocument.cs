@@ -887,6 +887,7 @@ namespace Devart.SytaTor
 				// 12-character line gives startPos 0.
 				int startPos = error.Column > strLine.Length ? 0 : error.Column - 1;
 				string newStrLine = strLine.Substring(startPos);
+				int substringStart = startPos;
 
 				Lexer lexer = new Lexer(newStrLine, LexerBehavior.OmitBlank);
 				Token t = lexer.GetNextToken();
@@ -906,9 +907,9 @@ namespace Devart.SytaTor
 				}
 				currentToken = lexer.PeekPreviousToken();
 				markerType = error.Category == ErrorCategory.Error ? TextMarkerType.Error : TextMarkerType.Warning;
-				// The end is startPos plus the token's end. Token positions are relative to the
-				// substring that starts at startPos.
-				txtMarker = textEditor.Markers.Add(markerType, new TextSpan(startPos, error.Line - 1, startPos + currentToken.EndPosition, error.Line - 1));
+				// The end is the substring's start plus the token's end. Token positions are
+				// relative to the substring.
+				txtMarker = textEditor.Markers.Add(markerType, new TextSpan(startPos, error.Line - 1, substringStart + currentToken.EndPosition, error.Line - 1));
 				if (txtMarker != null)
 					newMarkers.Add(txtMarker);
 			}

@@ -483,6 +483,7 @@ namespace Devart.SytaTor
                 // A column past the end of the line is clamped to 0 so the whole line is lexed;
                 // otherwise the 1-based column becomes a 0-based offset.
                 int startPositionInner = userError.Column > line.Length ? 0 : userError.Column - 1;
+                int substringStart = startPositionInner;
                 Lexer lex = new Lexer(line.Substring(startPositionInner), LexerBehavior.OmitBlank);
                 Token token = lex.GetNextToken();
                 // When lexing starts at column 0, leading blanks are skipped by moving the start
@@ -512,11 +513,11 @@ namespace Devart.SytaTor
                         break;
                 }
 
-                // Token positions are relative to the substring, so adding startPositionInner maps
+                // Token positions are relative to the substring, so adding the substring's start maps
                 // the end back to the line. For example, column 5 gives a start of 4, and a token
                 // ending at 7 gives an underline from 4 to 11 on that line.
                 marker = textEditor.Markers.Add(markerType, new TextSpan(startPositionInner, userError.Line - 1,
-                    startPositionInner + token.EndPosition, userError.Line - 1));
+                    substringStart + token.EndPosition, userError.Line - 1));
                 if (marker != null)
                     markersToShow.Add(marker);
             }
