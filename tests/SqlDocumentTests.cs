@@ -129,5 +129,26 @@ namespace Tests
       }
       Assert.Equal(6, lines);
     }
+
+    // Saving a SQL document (ConnectedDocument.SaveText writes a temporary file, then puts it in place): when the text
+    // writer fails part way, the file keeps its old text.
+    [Fact]
+    public void ASaveThatFailsPartWayKeepsTheFileAsItWas()
+    {
+      string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      File.WriteAllText(file, "select 1");
+      try
+      {
+        object document = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SqlDocument));
+        Action<TextWriter> write = w => { w.Write("sel"); throw new IOException("disk full"); };
+        var error = Assert.Throws<TargetInvocationException>(() => typeof(ConnectedDocument).GetMethod("SaveText", All).Invoke(document, new object[] { file, write, System.Text.Encoding.UTF8 }));
+        Assert.IsType<IOException>(error.InnerException);
+        Assert.Equal("select 1", File.ReadAllText(file));
+      }
+      finally
+      {
+        File.Delete(file);
+      }
+    }
   }
 }
