@@ -77,7 +77,9 @@ namespace eF
                 this.CreateHost(editorPane);
         }
 
-        public void ClearShadowAdapters() => this.CreateHost((VsCoreEditorPane) null);
+        public void ClearShadowAdapters()
+        {
+        }
 
         public void CreateAdapterHelpers(IScriptScopeProvider provider)
         {
