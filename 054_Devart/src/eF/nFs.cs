@@ -65,6 +65,8 @@ namespace eF
 		public override bool AddReference( Assembly assemblyName )
 		{
 			IDesignerHost designerHost = GetDesignerHost();
+			if( designerHost == null )
+				return false;
 			ProjectItem projectItem = ( ProjectItem )designerHost.GetService( typeof( ProjectItem ) );
 			if( projectItem == null )
 				return false;
