@@ -132,9 +132,9 @@ namespace yH
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void BreakUpdate(ICommand command, ref CommandStatus status, object parameter)
 		{
-			// Break shows only when the status is Break and the current debugger reports CanBreak.
-			// GetDebuggerInfo is not called in any other state.
-			bool flag = Debugger.Status == DebugStatus.Break;
+			// Break shows only while a debug session is running (not paused or completed) and the
+			// current debugger reports CanBreak. GetDebuggerInfo is not called in any other state.
+			bool flag = Debugger.IsDebugging() && Debugger.Status != DebugStatus.Break && Debugger.Status != DebugStatus.Error && Debugger.Status != DebugStatus.StepBreakpoint && Debugger.Status != DebugStatus.Completed;
 			if (flag)
 			{
 				flag = Debugger.GetDebuggerInfo(Debugger.DebugContext.DebuggerId).CanBreak;
