@@ -201,8 +201,8 @@ namespace Devart.DbxIda.DriverLoader
             // In this text, each argument is named 'ARG' followed by its position plus one, e.g.
             // position 2 gives ARG3. The non-Firebird text below keeps only position-0 rows.
             if (IsFirebird != false)
-                Result += "WHERE (0<1 OR (:CATALOG_NAME IS NULL)) AND (0<1 OR (:SCHEMA_NAME IS NULL)) AND (CAST('ARG' || (F.RDB$ARGUMENT_POSITION + 1) " + 
-                    "AS CHAR(67)) = :PROCEDURE_NAME OR (:PROCEDURE_NAME IS NULL)) AND (F.RDB$FUNCTION_NAME = :PARAMETER_NAME OR (:PARAMETER_NAME IS NULL)) "; else
+                Result += "WHERE (0<1 OR (:CATALOG_NAME IS NULL)) AND (0<1 OR (:SCHEMA_NAME IS NULL)) AND (F.RDB$FUNCTION_NAME = :PROCEDURE_NAME OR (:PROCEDURE_NAME IS NULL)) AND (CAST('ARG' || (F.RDB$ARGUMENT_POSITION + 1) " + 
+                    "AS CHAR(67)) = :PARAMETER_NAME OR (:PARAMETER_NAME IS NULL)) "; else
                 Result += "WHERE (0<1 OR (:CATALOG_NAME IS NULL)) AND (0<1 OR (:SCHEMA_NAME IS NULL)) AND F.RDB$ARGUMENT_POSITION = 0 AND (F.RDB$FUNCTION_NAME = :PARAMETER_NAME OR (:PARAMETER_NAME IS NULL)) ";
             // This ORDER BY applies to the whole union, sorting by direction and then position.
             // Both WHERE fragments end with a space so it stays separate.
