@@ -66,7 +66,10 @@ internal sealed class AssemblyFilter : BaseAssemblyResolver
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal bool IsShared(AssemblyNameReference name)
     {
-        return sharedAssemblies.ContainsKey(name);
+        lock (sharedAssemblies)
+        {
+            return sharedAssemblies.ContainsKey(name);
+        }
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal bool IsLoaded(AssemblyNameReference name)
@@ -137,10 +140,18 @@ internal sealed class AssemblyFilter : BaseAssemblyResolver
             {
                 lock (sharedAssemblies)
                 {
-                    // Add throws if another thread stored the same name between the earlier lookup
-                    // and this lock.
-                    sharedAssemblies.Add(name, assembly);
-                    sharedPaths.Add(name, path);
+                    // Reuses the entry if another thread stored the same name between the earlier
+                    // lookup and this lock.
+                    AssemblyDefinition existing;
+                    if (sharedAssemblies.TryGetValue(name, out existing))
+                    {
+                        assembly = existing;
+                    }
+                    else
+                    {
+                        sharedAssemblies.Add(name, assembly);
+                    }
+                    sharedPaths[name] = path;
                 }
                 return assembly;
             }
@@ -193,8 +204,13 @@ internal sealed class AssemblyFilter : BaseAssemblyResolver
     internal static TargetRuntime GetTargetRuntime(AssemblyNameReference name)
     {
         AssemblyDefinition assembly;
-        // Reads the shared table without taking its lock.
-        if (sharedAssemblies.TryGetValue(name, out assembly))
+        // Reads the shared table under its lock.
+        bool found;
+        lock (sharedAssemblies)
+        {
+            found = sharedAssemblies.TryGetValue(name, out assembly);
+        }
+        if (found)
         {
             return assembly.MainModule.Runtime;
         }
