@@ -298,7 +298,14 @@ namespace AstRewriting
 						return null;
 				}
 				ArrayCreateExpression result = new ArrayCreateExpression();
-				result.Type = (AstType)arrayCreate.Type.AcceptVisitor(this);
+				AstType type = (AstType)arrayCreate.Type.AcceptVisitor(this);
+				if (type == null) {
+					if (arrayCreate.Type.IsNull)
+						type = AstType.Null;
+					else
+						return null;
+				}
+				result.Type = type;
 				result.Initializer = initializer;
 				if (!CopyNodes(arrayCreate.AdditionalArraySpecifiers, result.AdditionalArraySpecifiers))
 					return null;
