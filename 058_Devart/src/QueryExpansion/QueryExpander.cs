@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using ICSharpCode.NRefactory.CSharp;
 using CodeRendering;
 using Devart.LinqInsight;
@@ -198,8 +199,9 @@ namespace QueryExpansion
 						}
 						ProcessVariables(_collector.CommitEntries(), expandedExpressions);
 						// Only the last written assignment gets a typed declaration, and only when
-						// the variable does not become a parameter.
-						expandedExpressions.Add(assignment, FormatAssignment(expandedAssignment, type, isLast && !asParameter));
+						// the variable does not become a parameter and no other assignment declares it.
+						bool declaredElsewhere = assignments.Any(a => a is VariableInitializer && !Object.ReferenceEquals(a, assignment));
+						expandedExpressions.Add(assignment, FormatAssignment(expandedAssignment, type, isLast && !asParameter && !declaredElsewhere));
 					}
 					if (!asParameter)
 					{
@@ -226,7 +228,12 @@ namespace QueryExpansion
 			{
 				// With no literal, the value is the type's default, so the value is never null and
 				// GetType below does not fail.
-				parameter.Value = value ?? TypeReferenceHelper.GetDefaultValue(type);
+				object defaultValue = TypeReferenceHelper.GetDefaultValue(type);
+				parameter.Value = value ?? defaultValue;
+				if (value != null && value.GetType() != defaultValue.GetType() && !defaultValue.GetType().IsEnum && value is IConvertible && defaultValue is IConvertible)
+				{
+					parameter.Value = Convert.ChangeType(value, defaultValue.GetType(), CultureInfo.InvariantCulture);
+				}
 				parameter.Type = parameter.Value.GetType();
 				if (isNullable)
 				{
