@@ -71,7 +71,7 @@ namespace uGecuryAb0sZNFjNSx
 			{
 				Mono.Cecil.Cil.InstructionSymbol instruction = symbols.Instructions[index];
 				Mono.Cecil.Cil.SequencePoint sequencePoint = instruction.SequencePoint;
-				if (sequencePoint.StartLine <= line && sequencePoint.EndLine >= line && sequencePoint.StartColumn <= column && sequencePoint.EndColumn >= column)
+				if (sequencePoint.StartLine <= line && sequencePoint.EndLine >= line && (sequencePoint.StartLine != line || sequencePoint.StartColumn <= column) && (sequencePoint.EndLine != line || sequencePoint.EndColumn >= column))
 				{
 					found = true;
 					startOffset = instruction.Offset;
