@@ -420,10 +420,11 @@ namespace LinqQueryInlining
 					}
 					else if (item.Parameters.Length == 1)
 					{
-						// A later constructor with one parameter can reset this to false if its
-						// parameter is not a string.
-						hasStrCtor = item.Parameters[0].Type.SpecialType == SpecialType.System_String;
-						if (hasDefaultCtor)
+						// Once a string constructor is seen, later one-parameter constructors
+						// leave the flag set.
+						if (item.Parameters[0].Type.SpecialType == SpecialType.System_String)
+							hasStrCtor = true;
+						if (hasDefaultCtor && hasStrCtor)
 							break;
 					}
 				}
@@ -592,7 +593,8 @@ namespace LinqQueryInlining
 			{
 				case SpecialType.None:
 					// Nullable types are matched by their display text; only these nullable forms
-					// of the primitive, date, time span and Guid types are accepted as parameters.
+					// of the primitive, date, time span and Guid types, and the plain date offset,
+					// time span and Guid types, are accepted as parameters.
 					if (symbol.IsValueType && symbol.OriginalDefinition.ToString() == "System.Nullable<T>")
 					{
 						switch (symbol.ToString())
@@ -647,6 +649,21 @@ namespace LinqQueryInlining
 								return true;
 						}
 					}
+					else if (symbol.IsValueType)
+					{
+						switch (symbol.ToString())
+						{
+							case "System.DateTimeOffset":
+								type = typeof(DateTimeOffset);
+								return true;
+							case "System.TimeSpan":
+								type = typeof(TimeSpan);
+								return true;
+							case "System.Guid":
+								type = typeof(Guid);
+								return true;
+						}
+					}
 					break;
 				// These special types are never treated as simple values; any type that reaches
 				// the default branch is rejected as well.
@@ -698,6 +715,9 @@ namespace LinqQueryInlining
 					return true;
 				case SpecialType.System_String:
 					type = typeof(string);
+					return true;
+				case SpecialType.System_DateTime:
+					type = typeof(DateTime);
 					return true;
 				default:
 					return false;
