@@ -1,7 +1,9 @@
 using Devart.LinqInsight;
 using EnvDTE;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace DebuggerIntegration
@@ -91,12 +93,39 @@ namespace DebuggerIntegration
 				byte[] buffer = Convert.FromBase64String(serialized);
 				using (MemoryStream memoryStream = new MemoryStream(buffer))
 				{
-					value = new BinaryFormatter().Deserialize(memoryStream);
+					value = new BinaryFormatter { Binder = new ValueBinder() }.Deserialize(memoryStream);
 				}
 				result = true;
 			}
 			debugger.ExecuteStatement(text + " = null;", -1, false);
 			return result;
+		}
+
+		private sealed class ValueBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, false);
+				if (type == null || !IsAllowed(type))
+				{
+					throw new SerializationException(typeName);
+				}
+				return type;
+			}
+
+			private static bool IsAllowed(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsAllowed(type.GetElementType());
+				}
+				if (type.IsGenericType)
+				{
+					Type definition = type.GetGenericTypeDefinition();
+					return (definition == typeof(List<>) || definition == typeof(Nullable<>)) && IsAllowed(type.GetGenericArguments()[0]);
+				}
+				return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid);
+			}
 		}
 
 		private static string CreateVariableName()
