@@ -946,8 +946,8 @@ namespace Profiling.ViewModels
       ProcessTreeNode processNode;
       // processTreeNodes holds process, app-domain and frame nodes in one dictionary, told apart
       // only by key. A process key is the process id. An app-domain key is the process id XOR the
-      // domain id, for example 1200 ^ 3 = 1203. Each frame key XORs its parent's key with the
-      // hashes of the type and method names. RebuildTrees finds nodes again with the same
+      // domain id, for example 1200 ^ 3 = 1203. Each frame key multiplies its parent's key by 31
+      // and XORs in the hashes of the type and method names. RebuildTrees finds nodes again with the same
       // formulas.
       int key = profilee.ProcessId;
       if (!this.processTreeNodes.TryGetValue(key, out processNode))
@@ -975,7 +975,7 @@ namespace Profiling.ViewModels
         // Because the key chains from the parent, the same method reached through different
         // callers gets its own node. The namespace is not part of the key. TypeName and MethodName
         // must be non-null for every frame GetTreeFrames yields.
-        key = key ^ frame.TypeName.GetHashCode() ^ frame.MethodName.GetHashCode();
+        key = unchecked(key * 31) ^ frame.TypeName.GetHashCode() ^ frame.MethodName.GetHashCode();
         if (!this.processTreeNodes.TryGetValue(key, out treeItem))
         {
           treeItem = new ProcessTreeNode(profilee, null, frameImage, frame, false, false);
