@@ -57,6 +57,19 @@ namespace TextViewSupport
 
     public void Dispose()
     {
+      if (this.m_Lines != null)
+      {
+        IVsEditorAdaptersFactoryService editorAdapterfactory = ((IComponentModel)m_ServiceProvider.GetService(typeof(SComponentModel))).GetService<IVsEditorAdaptersFactoryService>();
+        editorAdapterfactory.GetDataBuffer(this.m_Lines).Changed -= Editor_Changed;
+      }
+      if (this.m_TextView != null)
+      {
+        this.m_TextView.RemoveCommandFilter(this);
+      }
+      if (this.m_TextViewHost != null)
+      {
+        this.m_TextViewHost.Close();
+      }
       this.m_Lines = null;
       this.m_TextView = null;
       this.m_TextViewHost = null;
@@ -369,10 +382,10 @@ namespace TextViewSupport
         {
           if (variantIn != IntPtr.Zero)
           {
-            // The input holds two VARIANTs side by side: the line number, then the margin 16 bytes
-            // further on, the size of one VARIANT.
+            // The input holds two VARIANTs side by side: the line number, then the margin one
+            // VARIANT further on (16 bytes, or 24 bytes in a 64-bit process).
             int line = (int)Marshal.GetObjectForNativeVariant(variantIn);
-            int margin = (int)Marshal.GetObjectForNativeVariant(new IntPtr(variantIn.ToInt32() + 16));
+            int margin = (int)Marshal.GetObjectForNativeVariant(new IntPtr(variantIn.ToInt64() + (IntPtr.Size == 8 ? 24 : 16)));
             // When nobody is subscribed the click goes on to the next filter instead of being
             // swallowed.
             if (this.MarginMouseClick != null)
