@@ -54,7 +54,7 @@ namespace ValueSerialization
                     // entry.
                     case ValueKind.String: count += ((string)value).Length * 2; break;
                     case ValueKind.DateTime: count += 8/*ticks*/; break;
-                    case ValueKind.ByteArray: count += ((byte[])value).Length * 2; break;
+                    case ValueKind.ByteArray: count += ((byte[])value).Length; break;
                     case ValueKind.Guid: count += 16; break;
                     default:
                         throw new NotSupportedException(string.Format(StringTable.StringResources.NgAuVJw4r2(2488), (int)code));
