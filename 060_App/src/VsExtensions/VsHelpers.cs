@@ -53,7 +53,7 @@ namespace VsExtensions
 
 		internal static bool IsSupportedProject(Project project)
 		{
-			return string.Compare(project.Kind, "{66A26720-8FB5-11D2-AA7E-00C04F688DDE}", StringComparison.OrdinalIgnoreCase) == 0;
+			return string.Compare(project.Kind, "{66A26720-8FB5-11D2-AA7E-00C04F688DDE}", StringComparison.OrdinalIgnoreCase) != 0;
 		}
 
 		internal static T GetVsService<T>(Guid serviceGuid, System.IServiceProvider serviceProvider)
