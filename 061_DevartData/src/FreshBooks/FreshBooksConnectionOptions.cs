@@ -98,11 +98,12 @@ namespace Devart.Data.FreshBooks
 
     public override string UsersConnectionString(bool hidePassword)
     {
-      // The Password key is removed from a copy, so this instance keeps its own value.
+      // The Password and Authentication Token keys are removed from a copy, so this instance keeps its own values.
       if (hidePassword && !HasPersistablePassword)
       {
         FreshBooksConnectionOptions options = new FreshBooksConnectionOptions(this);
-        return options.RemoveParameter("Password");
+        options.RemoveParameter("Password");
+        return options.RemoveParameter("Authentication Token");
       }
       return ToString();
     }
