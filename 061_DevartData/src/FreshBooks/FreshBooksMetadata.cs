@@ -89,6 +89,7 @@ namespace Devart.Data.FreshBooks
       AddLanguage();
       AddPayment();
       AddProject();
+      AddReceipt();
       AddRecurring();
       AddRecurringLine();
       AddStaff();
@@ -298,9 +299,9 @@ namespace Devart.Data.FreshBooks
       field = AddColumn(mdObject, "Language", "language", NativeType.String, false, false, false, false, 10);
       AddColumn(mdObject, "AmountOutstanding", "amount_outstanding", NativeType.Decimal, false, true, false);
       field = AddColumn(mdObject, "Status", "status", NativeType.String, false, false, true, false, 0);
-      // The status is restricted to these four values, each stored with an identical name and
+      // The status is restricted to these values, each stored with an identical name and
       // value.
-      AddEnumValues(field, new string[] { "draft", "sent", "viewed", "disputed" });
+      AddEnumValues(field, new string[] { "draft", "sent", "viewed", "disputed", "paid", "partial", "auto-paid", "failed" });
       AddColumn(mdObject, "Date", "date", NativeType.Date, false, false, true, false, 0);
       AddColumn(mdObject, "Folder", "folder", NativeType.String, false, true, true);
       AddColumn(mdObject, "PoNumber", "po_number", NativeType.String, false, false, false);
