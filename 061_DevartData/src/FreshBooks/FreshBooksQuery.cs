@@ -63,6 +63,8 @@ namespace Devart.Data.FreshBooks
         // the conversion below.
         if (value is string)
           value = DateTime.Parse((string)value);
+        if (((DateTime)value).Kind == DateTimeKind.Local)
+          value = ((DateTime)value).ToUniversalTime();
 
         // Updated stamps are always converted to Eastern time regardless of the time zone given to
         // the constructor; other date fields use that zone.
