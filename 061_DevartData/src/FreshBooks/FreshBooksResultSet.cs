@@ -220,6 +220,7 @@ namespace Devart.Data.FreshBooks
       // Nested elements are read through a stub result set so they get the same field conversions
       // as top-level rows.
       FreshBooksResultSet.FreshBooksStubResultSet booksStubResultSet = new FreshBooksResultSet.FreshBooksStubResultSet(mdObject, xVal);
+      ((FreshBooksResultSet) booksStubResultSet).freshbooksDateTimeConverter.TimeZone = this.freshbooksDateTimeConverter.TimeZone;
       try
       {
         while (booksStubResultSet.Read())
