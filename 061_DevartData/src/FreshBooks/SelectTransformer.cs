@@ -154,14 +154,14 @@ namespace Devart.Data.FreshBooks
             break;
           case BinaryOperation.Equals:
             // Only column-to-constant or column-to-parameter comparisons are kept.
-            if (right1.Type != SqlNodeType.Column && right2.Type != SqlNodeType.Constant && right2.Type != SqlNodeType.Parameter)
+            if (right1.Type != SqlNodeType.Column || right2.Type != SqlNodeType.Constant && right2.Type != SqlNodeType.Parameter)
               return (SqlNode) null;
             break;
           case BinaryOperation.LessThanOrEquals:
           case BinaryOperation.GreaterThanOrEquals:
             // Range comparisons are accepted only on the updated and date columns, compared in
             // lower case.
-            if (right1.Type != SqlNodeType.Column && right2.Type != SqlNodeType.Constant && right2.Type != SqlNodeType.Parameter || ((SqlColumn) expr.Left).Name.ToLower() != "updated" && ((SqlColumn) expr.Left).Name.ToLower() != "date")
+            if (right1.Type != SqlNodeType.Column || right2.Type != SqlNodeType.Constant && right2.Type != SqlNodeType.Parameter || ((SqlColumn) right1).Name.ToLower() != "updated" && ((SqlColumn) right1).Name.ToLower() != "date")
               return (SqlNode) null;
             break;
           default:
