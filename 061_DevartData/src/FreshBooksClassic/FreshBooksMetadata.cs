@@ -43,9 +43,9 @@ namespace Devart.Data.FreshBooksClassic
         throw new ArgumentNullException("objectName");
 
       FreshBooksMetadataObject virtualObject;
-      // ToUpper uses the current culture. Keys are stored the same way in CreateContact and
+      // ToUpperInvariant ignores the current culture. Keys are stored the same way in CreateContact and
       // CreateLine, so both sides must keep using the same casing call.
-      if (!virtualObjects.TryGetValue(objectName.ToUpper(), out virtualObject))
+      if (!virtualObjects.TryGetValue(objectName.ToUpperInvariant(), out virtualObject))
         throw new InvalidOperationException(String.Format("Virtual Object '{0}' does not exist.", objectName));
 
       return virtualObject;
@@ -60,7 +60,7 @@ namespace Devart.Data.FreshBooksClassic
       if (String.IsNullOrEmpty(objectName))
         throw new ArgumentNullException("objectName");
 
-      return virtualObjects.ContainsKey(objectName.ToUpper());
+      return virtualObjects.ContainsKey(objectName.ToUpperInvariant());
     }
 
     /// <summary>
@@ -695,7 +695,7 @@ namespace Devart.Data.FreshBooksClassic
       AddColumn(mdObject, "Phone2", "phone2", NativeType.String, false, false, false, 0);
       // Must run after Name is set, since the key is the upper-cased name ("CONTACT"). Adding a
       // second object with the same name throws ArgumentException from Dictionary.Add.
-      virtualObjects.Add(mdObject.Name.ToUpper(), mdObject);
+      virtualObjects.Add(mdObject.Name.ToUpperInvariant(), mdObject);
     }
 
     private void CreateLine()
@@ -717,7 +717,7 @@ namespace Devart.Data.FreshBooksClassic
       AddColumn(mdObject, "Tax1Percent", "tax1_percent", NativeType.String, false, false, false, 0);
       AddColumn(mdObject, "Tax2Percent", "tax2_percent", NativeType.String, false, false, false, 0);
       AddColumn(mdObject, "Type", "type", NativeType.String, false, false, false, 0);
-      virtualObjects.Add(mdObject.Name.ToUpper(), mdObject);
+      virtualObjects.Add(mdObject.Name.ToUpperInvariant(), mdObject);
     }
 
     /// <summary>
