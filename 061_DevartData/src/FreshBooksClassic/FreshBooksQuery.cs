@@ -52,7 +52,9 @@ namespace Devart.Data.FreshBooksClassic
       {
         if (value is string)
           value = DateTime.Parse((string)value);
-        // Input is taken as UTC. "Updated" is written in Eastern time, every other date in the
+        if (((DateTime)value).Kind == DateTimeKind.Local)
+          value = ((DateTime)value).ToUniversalTime();
+        // Input is taken as UTC; Local-kind values are first converted to UTC. "Updated" is written in Eastern time, every other date in the
         // connection zone.
         if (mdField.Name == "Updated")
           value = TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
