@@ -326,6 +326,7 @@ namespace Devart.Data.FreshBooksClassic
 
       using (var rs = new FreshBooksStubResultSet(mdObject, xVal))
       {
+        ((FreshBooksResultSet)rs).freshbooksDateTimeConverter.TimeZone = freshbooksDateTimeConverter.TimeZone;
         while (rs.Read())
         {
           var jObject = new Newtonsoft.Json.Linq.JObject();
