@@ -108,10 +108,8 @@ namespace Devart.Common
 		{
 			// A callback that finds a prune already running returns at once, so a slow pass is not
 			// overlapped by the next timer tick.
-			if (pruneCount == 0)
+			if (Interlocked.CompareExchange(ref pruneCount, 1, 0) == 0)
 			{
-				Interlocked.Increment(ref pruneCount);
-
 				try
 				{
 					DbConnectionPool[] activePoolList;
@@ -130,17 +128,18 @@ namespace Devart.Common
 						{
 							lock (activePools)
 							{
-								if (PoolOptions.UsePerformanceMonitor)
-								{
-									connectionFactory.PerformanceMonitor.NumberOfActiveConnectionPools.Decrement();
-									connectionFactory.PerformanceMonitor.NumberOfInactiveConnectionPools.Increment();
-								}
-
 								// A pool with no connections leaves the active list only if its
 								// shutdown succeeds; otherwise it is checked again on the next
 								// pass.
 								if (pool.Shutdown())
+								{
+									if (PoolOptions.UsePerformanceMonitor)
+									{
+										connectionFactory.PerformanceMonitor.NumberOfActiveConnectionPools.Decrement();
+										connectionFactory.PerformanceMonitor.NumberOfInactiveConnectionPools.Increment();
+									}
 									activePools.Remove(pool);
+								}
 							}
 						}
 					}
