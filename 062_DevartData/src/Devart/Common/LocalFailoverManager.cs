@@ -46,7 +46,7 @@ namespace Devart.Common
         this.retryMode = RetryMode.Raise;
 
       return (usersCount <= 1) ?
-        connection.DoLocalFailoverEvent(sender, cause, retryMode, e, ref reconnectAttempts, fireConnErrorEvent) :
+        connection.DoLocalFailoverEvent(sender, cause, this.retryMode, e, ref reconnectAttempts, fireConnErrorEvent) :
         RetryMode.Raise;
     }
 
