@@ -374,8 +374,8 @@ namespace Devart.Data.Magento
             stockitemquery.EndTag();
             stockitemquery.BeginTag("Array", "q2");
             stockitemquery.AppendAttributeValue("id", "id1");
-            // The array length comes from filters.Count, while exactly one Item is written below.
-            stockitemquery.AppendAttributeValue("q2:arrayType", String.Format("xsd:string[{0}]", filters.Count));
+            // The array length is one, matching the single Item written below.
+            stockitemquery.AppendAttributeValue("q2:arrayType", "xsd:string[1]");
             stockitemquery.AppendAttributeValue("xmlns:q2", "http://schemas.xmlsoap.org/soap/encoding/");
             stockitemquery.StartTagBody();
 
