@@ -204,10 +204,10 @@ namespace Devart.Data.Magento
         foreach (string attributeId in set.Value)
         {
           // An attribute in several sets is fetched only once; each later set adds its own set_id
-          // element to the cached copy and reports it again.
+          // element to a new copy of the cached info and reports it again.
           if (cachedAttributeInformation.ContainsKey(attributeId))
           {
-            XElement current = cachedAttributeInformation[attributeId];
+            XElement current = new XElement(cachedAttributeInformation[attributeId]);
             current.Add(new XElement("set_id", set.Key));
 
             result.Add(current);
@@ -229,7 +229,7 @@ namespace Devart.Data.Magento
           foreach (XElement current in document.Descendants(XName.Get("result")))
           {
             // A detached copy is cached before set_id is added, so the cache holds the plain
-            // attribute info; a later set adds its set_id to that same copy.
+            // attribute info; a later set adds its set_id to a new copy of it.
             cachedAttributeInformation.Add(attributeId, XElement.Parse(current.ToString()));
             current.Add(new XElement("set_id", set.Key));
 
