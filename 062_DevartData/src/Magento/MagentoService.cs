@@ -177,7 +177,8 @@ namespace Devart.Data.Magento
           {
             // Rewinds so WrapException can read the same body again afterwards; this only works if
             // the response stream supports seeking.
-            stream.Seek(0, SeekOrigin.Begin);
+            if (stream.CanSeek)
+              stream.Seek(0, SeekOrigin.Begin);
           }
         }
       }
