@@ -1475,7 +1475,8 @@ namespace Devart.Data.Magento2
 			field.EnumValues[0] = new MetadataEnumValue() { Name = "Male", Value = "1" };
 			field.EnumValues[1] = new MetadataEnumValue() { Name = "Female", Value = "2" };
 			field.EnumValues[2] = new MetadataEnumValue() { Name = "Not Specified", Value = "3", IsDefault = true };
-			field.DefaultValue = "Not Specified";
+			field.DefaultValue = "3";
+			field.HasDefault = true;
 			field.Nullable = false;
 
 			field = AddColumn(mdObject, "TaxVAT", "taxvat", MagentoNativeType.String);
