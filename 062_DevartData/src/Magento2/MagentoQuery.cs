@@ -204,7 +204,7 @@ namespace Devart.Data.Magento2
         {
             string result;
             // DBNull and empty strings format as an empty array.
-            if (value is DBNull || string.IsNullOrEmpty(value as string))
+            if (value == null || value is DBNull || (value is string && ((string)value).Length == 0))
             {
                 result = "[]";
             }
@@ -246,7 +246,7 @@ namespace Devart.Data.Magento2
                             // them is left out.
                             if (item[property.Name] != null)
                             {   
-                                object pVal = ConvertValue(((JValue)item[property.Name]).Value, (System.Data.DbType)property.DbType, property);
+                                object pVal = ConvertValue(item[property.Name] is JValue ? ((JValue)item[property.Name]).Value : item[property.Name].ToString(), (System.Data.DbType)property.DbType, property);
                                 pairs.Add(new KeyValuePair<MagentoMetadataField, object>(property, pVal));
                             }
                         }
