@@ -134,7 +134,7 @@ namespace Devart.Data.Magento2
       catch
       {
         // По идее, сюда дойти не должно
-        return base.PrepareCurrentRecord(currentRecord);
+        throw;
       }
     }
 
