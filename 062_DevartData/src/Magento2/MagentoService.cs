@@ -99,8 +99,10 @@ namespace Devart.Data.Magento2
     {
       InvokeApiCall<bool>(() =>
       {
-        restClient.SendRequestBase(baseApiUrl + query.Uri.Format(parameters), query.WebRequestMethod,
-          null, null, null, authorizer);
+        using (restClient.SendRequestBase(baseApiUrl + query.Uri.Format(parameters), query.WebRequestMethod,
+          null, null, null, authorizer))
+        {
+        }
         return true;
       });
     }
