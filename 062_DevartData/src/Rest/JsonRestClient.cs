@@ -155,7 +155,9 @@ namespace Devart.Data.Rest
                         throw new XmlRestServiceException(message, e, response.StatusCode, errorResponse);
                     }
 
-                    throw new JsonRestServiceException(message, e, response.StatusCode, null);
+                    HttpStatusCode statusCode = response.StatusCode;
+                    response.Close();
+                    throw new JsonRestServiceException(message, e, statusCode, null);
                 }
 
                 // With no response, such as a DNS or connection failure, only the message and
