@@ -79,7 +79,9 @@ namespace Devart.Data.Rest
                             throw new XmlRestServiceException(message, e, response.StatusCode, null);
                         }
 
-                        throw new XmlRestServiceException(message, e, response.StatusCode, null);
+                        HttpStatusCode statusCode = response.StatusCode;
+                        response.Close();
+                        throw new XmlRestServiceException(message, e, statusCode, null);
                     }
 
                     throw new XmlRestServiceException(message, e);
