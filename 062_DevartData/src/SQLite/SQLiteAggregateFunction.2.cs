@@ -31,9 +31,11 @@ namespace Devart.Data.SQLite
 
     protected sealed override object Complete(SQLiteConnection connection, object contextData)
     {
-      // When no step ran, contextData is null. Casting null to a value-type TResult throws
-      // NullReferenceException.
-      return (object) this.Complete(connection, (TResult) contextData);
+      // When no step ran, contextData is null; the accumulator then starts from its default.
+      TResult contextData1 = default (TResult);
+      if (contextData != null)
+        contextData1 = (TResult) contextData;
+      return (object) this.Complete(connection, contextData1);
     }
   }
 }
