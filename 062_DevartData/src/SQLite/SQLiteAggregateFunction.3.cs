@@ -33,8 +33,8 @@ namespace Devart.Data.SQLite
 
     protected sealed override object Complete(SQLiteConnection connection, object contextData)
     {
-      // Gets null when no step ran for the group, which is unsafe for value-type TResult.
-      return (object) this.Complete(connection, (TResult) contextData);
+      // Gets null when no step ran for the group; the accumulator then starts from its default.
+      return (object) this.Complete(connection, contextData == null ? default (TResult) : (TResult) contextData);
     }
   }
 }
