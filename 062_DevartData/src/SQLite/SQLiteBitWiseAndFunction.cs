@@ -29,10 +29,9 @@ namespace Devart.Data.SQLite
             return (object) (int) ((long) int32_1 & (long) int32_2);
           }
         }
-        // Both inputs still pass through ToInt32, so the long result only holds values that fit in
-        // 32 bits.
-        long int32_3 = (long) MathFuncConverter.ToInt32(arg1);
-        long int32_4 = (long) MathFuncConverter.ToInt32(arg2);
+        // Both inputs are converted to 64 bits, so the long result holds the full 64-bit value.
+        long int32_3 = Convert.ToInt64(arg1);
+        long int32_4 = Convert.ToInt64(arg2);
         return (object) (int32_3 & int32_4);
       }
       catch
