@@ -29,9 +29,9 @@ namespace Devart.Data.SQLite
             return (object) (int32_1 ^ int32_2);
           }
         }
-        // The long path also converts each input with ToInt32 before widening.
-        long int32_3 = (long) MathFuncConverter.ToInt32(arg1);
-        long int32_4 = (long) MathFuncConverter.ToInt32(arg2);
+        // The long path converts each input with ToInt64.
+        long int32_3 = Convert.ToInt64(arg1);
+        long int32_4 = Convert.ToInt64(arg2);
         return (object) (int32_3 ^ int32_4);
       }
       catch
