@@ -21,9 +21,9 @@ namespace Devart.Data.MailChimp
             MailChimpMetadataField mdField = ((MailChimpMetadataField)mdObject.GetField(fieldInfo.Name));
             
             // Only Tracking_TextClicks reads "type", because && stops early for every other field.
-            // For variate campaigns that field is always true, whatever the service returned.
+            // For variate campaigns that field is always null, whatever the service returned.
             bool nullData = ((mdField.Name == "Tracking_TextClicks") && string.Equals((string)currentRecord["type"], "variate"));
-            return nullData ? true : base.GetToken(i);
+            return nullData ? null : base.GetToken(i);
         }
     }
 
