@@ -21,6 +21,7 @@ namespace Devart.Data.MailChimp
       AddCommonSynonyms(parseSynonyms);
 
       parseSynonyms.Add("api key", "api key");
+      parseSynonyms.Add("APIKey", "api key");
       parseSynonyms.Add("API Version", "API Version");
       parseSynonyms.Add("APIVersion", "API Version");
       parseSynonyms.Add("MergeFieldsDetectionBehavior", "Merge Fields Detection Behavior");
