@@ -188,7 +188,7 @@ namespace Devart.Data.MailChimp
                 // The row has no ListId of its own, so the list is looked up by Id. An Id unknown
                 // to the map gets an "Error:" entry, so the lookup below never misses. Later rows
                 // with the same Id reuse that entry.
-                if (!(listIdIndex != -1 && currentRow.ContainsKey(mdFields[listIdIndex])))
+                if (!(listIdIndex != -1 && currentRow.ContainsKey(mdFields[listIdIndex]) && currentRow[mdFields[listIdIndex]] != null && currentRow[mdFields[listIdIndex]] != DBNull.Value))
                 {
                     if (keyColumnsMap == null)
                         ReadKeyColumnsMap();
@@ -284,7 +284,7 @@ namespace Devart.Data.MailChimp
                         object statusValue;
                         if (pair.Value.TryGetValue(metadataStatusField, out statusValue))
                         {
-                            if (string.Equals((string)statusValue, "subscribed", StringComparison.OrdinalIgnoreCase))
+                            if (string.Equals(statusValue as string, "subscribed", StringComparison.OrdinalIgnoreCase))
                             {
                                 if (!subscribeMembersByListId.ContainsKey(group.Key))
                                 {
@@ -292,7 +292,7 @@ namespace Devart.Data.MailChimp
                                 }
                                 subscribeMembersByListId[group.Key].Add((string)pair.Value[metadataIdField]);
                             }
-                            if (string.Equals((string)statusValue, "unsubscribed", StringComparison.OrdinalIgnoreCase))
+                            if (string.Equals(statusValue as string, "unsubscribed", StringComparison.OrdinalIgnoreCase))
                             {
                                 if (!unsubscribeMembersByListId.ContainsKey(group.Key))
                                 {
