@@ -469,6 +469,7 @@ namespace Devart.Data.MailChimp
 
       field = AddComplexColumn(mdObject, "Tracking_Opens", "opens", "tracking", MailChimpNativeType.Boolean, false);
       field = AddComplexColumn(mdObject, "Tracking_HtmlClicks", "html_clicks", "tracking", MailChimpNativeType.Boolean, false, 100, false);
+      field.HasDefault = true;
       field.DefaultValue = "true";
       field = AddComplexColumn(mdObject, "Tracking_TextClicks", "text_clicks", "tracking", MailChimpNativeType.Boolean, false, 100, false);
       field.HasDefault = true;
@@ -724,8 +725,8 @@ namespace Devart.Data.MailChimp
 
       MetadataRelation relationCampaignSendTo = mdObject.AddChildRelation("SentTo");
       relationCampaignSendTo.Field = idField;
-      relationCampaignSendTo.RelatedObject = "ListId";
-      relationCampaignSendTo.RelatedField = "CampaignId";
+      relationCampaignSendTo.RelatedObject = "SentTo";
+      relationCampaignSendTo.RelatedField = "Listd";
 
       MetadataRelation relationListMembers = mdObject.AddChildRelation("ListMembers");
       relationListMembers.Field = idField;
@@ -1746,7 +1747,7 @@ namespace Devart.Data.MailChimp
       relation.Field = field;
       relation.RelatedObject = "Templates";
       relation.RelatedField = "Id";
-      field = AddReadOnlyColumn(mdObject, "Position", "position", MailChimpNativeType.DateTime);
+      field = AddReadOnlyColumn(mdObject, "Position", "position", MailChimpNativeType.Long);
       field = AddReadOnlyColumn(mdObject, "CreatedDate", "create_time", MailChimpNativeType.DateTime);
       field = AddReadOnlyColumn(mdObject, "StartTime", "start_time", MailChimpNativeType.DateTime);
       field = AddReadOnlyColumn(mdObject, "SendTime", "send_time", MailChimpNativeType.DateTime);
