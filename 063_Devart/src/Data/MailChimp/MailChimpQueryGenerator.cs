@@ -225,9 +225,9 @@ namespace Devart.Data.MailChimp
           else
           {
             condition = field.Primary;  // depricated
-            // For other tables any filter makes the child join stop at the first row, even when
-            // this filter is not the primary key.
-            findJustFirstRow = true;
+            // For other tables only a primary-key filter makes the child join stop at the first
+            // row.
+            findJustFirstRow = condition;
           }
 
           if (condition)
