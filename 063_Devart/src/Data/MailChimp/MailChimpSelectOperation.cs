@@ -25,11 +25,12 @@ namespace Devart.Data.MailChimp
     {
       // The statement is cloned so clearing clauses does not change the caller's copy.
       var stmt = (SqlSelect)statement.Clone();
-      // First retry without ORDER BY; if the remaining query still transforms, sorting is left to
-      // the client side.
+      // First retry without ORDER BY and LIMIT; if the remaining query still transforms, sorting
+      // and limiting are left to the client side.
       if (stmt.OrderBy != null)
       {
         stmt.OrderBy = null;
+        stmt.Limit = null;
         var query = MailChimpSelectTransformer.Transform(Metadata, stmt);
         if (query != null)
         {
