@@ -20,7 +20,7 @@ namespace Devart.Data.MailChimpV2
     {
       JArray records = new JArray();
       // A single object reply is wrapped so both shapes can be iterated the same way.
-      JArray desktopInfo = queryResponse["desktop"] is JArray ? (JArray)queryResponse["desktop"] : new JArray() { queryResponse["desktop"] };
+      JArray desktopInfo = queryResponse["desktop"] is JArray ? (JArray)queryResponse["desktop"] : queryResponse["desktop"] != null ? new JArray() { queryResponse["desktop"] } : null;
       if (desktopInfo != null)
         foreach (JObject item in desktopInfo)
         {
@@ -29,7 +29,7 @@ namespace Devart.Data.MailChimpV2
           records.Add(item);          
         }
 
-      JArray mobileInfo = queryResponse["mobile"] is JArray ? (JArray)queryResponse["mobile"] : new JArray() { queryResponse["mobile"] };
+      JArray mobileInfo = queryResponse["mobile"] is JArray ? (JArray)queryResponse["mobile"] : queryResponse["mobile"] != null ? new JArray() { queryResponse["mobile"] } : null;
       if (mobileInfo != null)        
         foreach (JObject item in mobileInfo)
         {
