@@ -93,7 +93,7 @@ namespace Devart.Data.MailChimpV2
         // Update and Delete identify members by Id. Insert and Upsert cannot look a list up for a
         // new member, so they need ListId. For the other modes without ListId, the member-to-list
         // map is read now.
-        if (Mode != LoaderMode.Insert && idIndex == -1) {
+        if ((Mode == LoaderMode.Update || Mode == LoaderMode.Delete) && idIndex == -1) {
           throw new InvalidOperationException(String.Format("The Id field is required for update and delete operations."));
         } else if (listIdIndex == -1) {
           if (Mode == LoaderMode.Insert || Mode == LoaderMode.Upsert) {
@@ -153,7 +153,7 @@ namespace Devart.Data.MailChimpV2
         }
         // The list id comes from the Id-to-ListId map when the row does not supply it. The map is
         // read on first need.
-        if (listIdIndex == -1 || !currentRow.ContainsKey(mdFields[listIdIndex])) {
+        if (listIdIndex == -1 || !currentRow.ContainsKey(mdFields[listIdIndex]) || currentRow[mdFields[listIdIndex]] == null || currentRow[mdFields[listIdIndex]] == DBNull.Value) {
           if (this.keyColumnsMap == null) {
             this.ReadKeyColumnsMap();
           }
