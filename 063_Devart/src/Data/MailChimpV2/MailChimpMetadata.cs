@@ -261,10 +261,10 @@ namespace Devart.Data.MailChimpV2
       childRelation.RelatedObject = "Clicked";
       childRelation.RelatedField = "CampaignId";
 
-      // This relation is named ClickedMembers but points at the Clicked object's CampaignId.
+      // This relation links to the ClickedMembers object's CampaignId.
       childRelation = mdObject.AddChildRelation("ClickedMembers");
       childRelation.Field = field;
-      childRelation.RelatedObject = "Clicked";
+      childRelation.RelatedObject = "ClickedMembers";
       childRelation.RelatedField = "CampaignId";
 
       field = AddReadOnlyColumn(mdObject, "WebId", "web_id", MailChimpNativeType.Long);
@@ -704,10 +704,10 @@ namespace Devart.Data.MailChimpV2
               // if we need this field, because was at leat in every list 
               if (fieldInListMemberMetadataObject == null)
               {
-                // A field first seen in the last list exists in no earlier list, so under JoinAll
-                // it cannot be required for every member. For example, with lists A and B and a
-                // field only in B, it is added with Required = false.
-                if (connectionOptions.MergeFieldsDetectionBehavior == MergeFieldsDetectionBehavior.JoinAll && i == mergeFieldsForEveryList.Count - 1)
+                // A field first seen in any list after the first exists in no earlier list, so under
+                // JoinAll it cannot be required for every member. For example, with lists A and B and
+                // a field only in B, it is added with Required = false.
+                if (connectionOptions.MergeFieldsDetectionBehavior == MergeFieldsDetectionBehavior.JoinAll && i > 0)
                 {
                   field.Required = false;
                 }
