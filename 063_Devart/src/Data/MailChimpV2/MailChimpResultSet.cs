@@ -44,11 +44,11 @@ namespace Devart.Data.MailChimpV2
           offset = 0;
           if (parameters.Contains(":customoffset"))
             offset = (int)parameters[":customoffset"].Value;
-          // Page starts at 0. For example, a custom offset of 250 gives page 2. Under API v2 the
-          // offset then becomes 50.
-          page += offset / 100;
-          if (!query.IsAPIv3)
-            offset = offset % 100;
+          // Page starts at 0. For example, a custom offset of 250 with a limit of 100 gives page 2.
+          // Under API v2 the offset then becomes 50.
+          page += (limit > 0) ? offset / limit : 0;
+          if (!query.IsAPIv3 && limit > 0)
+            offset = offset % limit;
           // A custom limit always means a single request, with no further pages.
           withoutPaging = true;
         }
