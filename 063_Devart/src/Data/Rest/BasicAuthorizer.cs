@@ -26,10 +26,10 @@ namespace Devart.Data.Rest
 
         public void Authorize(WebRequest webRequest)
         {
-            // With no password, only the user name is encoded, with no trailing colon. Otherwise
+            // With no password, the user name is encoded with a trailing colon. Otherwise
             // the header is the standard "user:password" encoded in UTF-8 Base64.
             if (string.IsNullOrEmpty(password))
-                webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}", user))));
+                webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:", user))));
             else
                 webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", user, password))));
         }
