@@ -121,6 +121,8 @@ namespace Devart.Shell
 			Image categoryImage = imageIsMiniToBaseImage ? normalizeImage(GetImage(category)) : GetImage(category);
 			composedGraphic.DrawImage(categoryImage, new Rectangle(categoryImagePoint, categoryImageSize));
 			composedGraphic.Dispose();
+			if (imageIsMiniToBaseImage)
+				categoryImage.Dispose();
 
 			return composedImage;
 		}
@@ -176,6 +178,8 @@ namespace Devart.Shell
 			{
 				if (baseImage.Tag != null)
 					imageIndexKey += baseImage.Tag.ToString();
+				if (imageLocationType != ImageLocationType.Right)
+					imageIndexKey += ":" + imageLocationType.ToString();
 			}
 			int imageIndex = imageCollection.IndexOfKey(imageIndexKey);
 			if (imageIndex >= 0)
@@ -272,10 +276,11 @@ namespace Devart.Shell
 				for (int i = 0; i < types.Length; i++)
 					types[i] = 1;
 
-				var path = new System.Drawing.Drawing2D.GraphicsPath(pts, types);
-
-				graphics.FillPath(brush, path);
-				graphics.DrawPath(standartPen, path);
+				using (var path = new System.Drawing.Drawing2D.GraphicsPath(pts, types))
+				{
+					graphics.FillPath(brush, path);
+					graphics.DrawPath(standartPen, path);
+				}
 			}
 		}
 
@@ -289,6 +294,8 @@ namespace Devart.Shell
 			// change pending.
 			if (this.isDarkStyle != visualStyleService.IsDark)
 			{
+				if (this.standartPen != null)
+					this.standartPen.Dispose();
 				this.standartPen = new Pen(visualStyleService.GetColor(SkinColors.BarFormBackground));
 				this.Reset();
 				this.isDarkStyle = visualStyleService.IsDark;
