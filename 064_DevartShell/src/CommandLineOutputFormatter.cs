@@ -268,9 +268,8 @@ namespace Devart.Shell
 			if (newLineIdx != -1)
 			{
 				result = text.Substring(valueStart, newLineIdx - valueStart);
-				// A '\n' match is skipped by one character and an '\r' by two, which assumes a
-				// CRLF pair.
-				valueStart = newLineIdx + (text[newLineIdx] == '\n' ? 1 : 2);
+				// A lone '\n' or '\r' is skipped by one character and a CRLF pair by two.
+				valueStart = newLineIdx + (text[newLineIdx] == '\r' && newLineIdx + 1 < textLength && text[newLineIdx + 1] == '\n' ? 2 : 1);
 				return result;
 			}
 
