@@ -385,9 +385,9 @@ namespace Devart.Shell.Common.Utils
                 case "UInt32":
                 case "UInt64":
                     {
-                        // oldValue.Equals(0) compares with a boxed Int32, so it is only true for
-                        // Int32 fields; a Byte or Int64 that holds 0 still becomes 0.
-                        int num = ((oldValue != null) && !oldValue.Equals(0)) ? 0 : 1;
+                        // oldValue is compared as a decimal, so 0 is recognised for every integer
+                        // type.
+                        int num = ((oldValue != null) && (Convert.ToDecimal(oldValue) != 0m)) ? 0 : 1;
                         return Convert.ChangeType(num, type);
                     }
                 case "Char":
@@ -405,9 +405,9 @@ namespace Devart.Shell.Common.Utils
                 case "Object":
                     {
                         string str;
-                        // For an Object field this cast throws InvalidCastException when the
-                        // current value is not a string.
-                        if ((oldValue != null) && ((string)oldValue != "clone test"))
+                        // For an Object field a current value that is not a string is treated as
+                        // different from "clone test".
+                        if ((oldValue != null) && ((oldValue as string) != "clone test"))
                         {
                             str = "clone test";
                         }
@@ -420,8 +420,8 @@ namespace Devart.Shell.Common.Utils
                 case "Guid":
                     return Guid.NewGuid();
                 case "Boolean":
-                    // Throws when oldValue is null, which can happen for a null bool?.
-                    return !((bool)oldValue);
+                    // A null bool? becomes true.
+                    return (oldValue == null) || !((bool)oldValue);
             }
             return null;
         }
