@@ -77,10 +77,12 @@ namespace Devart.Common {
     /// <returns>Кодировку потока</returns>
     public static Encoding GetEncoding(Stream stream) {
       byte[] FileHeader = null;
+      if (!stream.CanSeek)
+        return Encoding.Default;
       long streamPos = stream.Position;
       try {
         if (stream.CanSeek) {
-          FileHeader = new byte[HeaderSize];
+          FileHeader = new byte[] { 0x7, 0x7, 0x7, 0x7 }; // ставим невозможные значения
           stream.Read(FileHeader, 0, HeaderSize);
         }
         else {
@@ -322,6 +324,7 @@ namespace Devart.Common {
           }
           else if (maxBytes > 0 && buffer.Length > 0) {// если длинна строки больше 0
             buffer = buffer.Substring(0, buffer.Length - 1);
+            fileEncoding = new UTF8Encoding(false);
           }
           else {
             buffer = null;
