@@ -125,16 +125,18 @@ namespace Devart.Common
             {
                 // includeDirs is true so subdirectories count as content. The "." and ".." entries
                 // that FindFirstFile can report are ignored below.
-                IEnumerator<FileData> i = new FileEnumerator(path, "*", SearchOption.TopDirectoryOnly, true);
-                while (i.MoveNext())
+                using (IEnumerator<FileData> i = new FileEnumerator(path, "*", SearchOption.TopDirectoryOnly, true))
                 {
-                    if (i.Current.Name != "." && i.Current.Name != "..")
+                    while (i.MoveNext())
                     {
-						return false;
+                        if (i.Current.Name != "." && i.Current.Name != "..")
+                        {
+						    return false;
+                        }
                     }
-                }
 
-                return true;
+                    return true;
+                }
             }
 			
             // A missing path is reported as not empty.
@@ -300,7 +302,11 @@ namespace Devart.Common
                         // this subtree.
                         _searchStack.Push(_current);
                         _currentPath = nextDir;
-                        _searchHandle = null;
+                        if (_searchHandle != null)
+                        {
+                            _searchHandle.Close();
+                            _searchHandle = null;
+                        }
                         _current = new DirectoryNode(_currentPath);
                         return MoveNext();
                     }
