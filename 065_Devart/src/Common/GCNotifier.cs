@@ -68,9 +68,10 @@ namespace Devart.Common
 
       // Re-arms for the next collection before the handlers run.
       new GCNotifier();
-      if (staticEventGarbageCollected != null)
+      EventHandler handler = staticEventGarbageCollected;
+      if (handler != null)
       {
-        staticEventGarbageCollected(null, EventArgs.Empty);
+        handler(null, EventArgs.Empty);
       }
     }
 
