@@ -59,7 +59,10 @@ namespace Devart.IoC
       {
         // A dependency vanished since the constructor was chosen: forget it and choose again among
         // constructors still resolvable.
-        constructor = null;
+        var failed = constructor;
+        constructor = FindResolvableConstructor(registration.ImplementorType, out parameters);
+        if (constructor == failed)
+          throw;
         return Resolve(container, registration);
       }
       
@@ -333,13 +336,18 @@ namespace Devart.IoC
     {
       if (registrations.ContainsKey(componentType) && !resolveCycleDetectionStack.Contains(componentType))
       {
-        // The type is popped only on success; if the resolver throws it stays on the stack and
-        // later lookups treat it as unregistered.
+        // The type is popped whether the resolver returns or throws.
         resolveCycleDetectionStack.Add(componentType);
-        var reg = registrations[componentType];
-        var res = reg.Resolver.Resolve(this, reg);
-        resolveCycleDetectionStack.Remove(componentType);
-        return res;
+        try
+        {
+          var reg = registrations[componentType];
+          var res = reg.Resolver.Resolve(this, reg);
+          return res;
+        }
+        finally
+        {
+          resolveCycleDetectionStack.Remove(componentType);
+        }
       }
 
       if (parent != null)
