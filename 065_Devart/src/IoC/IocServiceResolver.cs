@@ -22,11 +22,11 @@ namespace Devart.IoC
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public object Resolve(IocContainer container, IocRegistration registartion)
     {
-      // For these types the resolver returns itself, not the container.
+      // For these types the resolver returns the container itself.
       if (registartion.ComponentType == typeof(IServiceProvider)
         || registartion.ComponentType == typeof(IServiceContainer)
         || registartion.ComponentType == container.GetType())
-        return this;
+        return container;
 
       object result = registartion.Instance;
       
