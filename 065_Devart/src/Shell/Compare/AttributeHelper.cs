@@ -16,7 +16,10 @@ namespace Devart.Shell.Compare
 		{
 			// Looks up the field by the value's name; a value with no named field, such as a
 			// combination of flags, makes GetField return null.
-			object[] attrs = enumValue.GetType().GetField(enumValue.ToString()).GetCustomAttributes(true);
+			FieldInfo field = enumValue.GetType().GetField(enumValue.ToString());
+			if (field == null)
+				return null;
+			object[] attrs = field.GetCustomAttributes(true);
 			for (int i = 0; i < attrs.Length; ++i)
 			{
 				AttributeType attr = attrs[i] as AttributeType;
