@@ -375,10 +375,13 @@ namespace Devart.Shell.Compare
                     {
                         using (Graphics graphics = Graphics.FromHdcInternal(dc))
                         {
-                            graphics.FillRectangle(
-                                new SolidBrush(BackColor), 
-                                new Rectangle(1, 1, info.rcButton.left - 2, Height - 1)
-                            );
+                            using (SolidBrush backBrush = new SolidBrush(BackColor))
+                            {
+                                graphics.FillRectangle(
+                                    backBrush, 
+                                    new Rectangle(1, 1, info.rcButton.left - 2, Height - 1)
+                                );
+                            }
                         }
                     }
                 }
@@ -527,7 +530,8 @@ namespace Devart.Shell.Compare
                 // The processing flag stops re-entry: ForwardKey and SendMessage can make the hook
                 // run again for the same key, and that nested call must go straight to the next
                 // hook.
-                if (!processing && !isModifier && lParam != IntPtr.Zero)
+                // Only HC_ACTION (0) is handled; any other code goes straight to the next hook.
+                if (nCode == 0 && !processing && !isModifier && lParam != IntPtr.Zero)
                 {
                     processing = true;
                     // Bit 31 of lParam is the transition state: 0 means the key is going down and
@@ -979,7 +983,10 @@ namespace Devart.Shell.Compare
                 toolTip = null;
             }
             pictureBox.Image = null;
-            RemoveHook();
+            if (isActive)
+            {
+                RemoveHook();
+            }
         }
 
         private void InitializeComponent()
