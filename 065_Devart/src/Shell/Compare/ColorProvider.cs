@@ -44,12 +44,12 @@ namespace Devart.Shell.Compare
 		}
 		/// <summary>
 		/// alpha 0 gives about byte1 and alpha 255 gives about byte2. Example: alpha 255, 0 and 200
-		/// gives (0*1 + 200*511)/510 = 200. alpha*2 wraps in the byte for alpha 128 and above.
+		/// gives (0*1 + 200*511)/510 = 200. alpha*2 is held in an int, so it covers 0 to 510.
 		/// </summary>
 		static private byte Mix(byte alpha, byte byte1, byte byte2)
 		{
-			alpha *= 2;
-			return (byte)(byte1 * (511 - alpha) / 510 + byte2 * (alpha + 1) / 510);
+			int doubledAlpha = alpha * 2;
+			return (byte)(byte1 * (511 - doubledAlpha) / 510 + byte2 * (doubledAlpha + 1) / 510);
 		}
 		public Color GetColor(ColorIndex colorIndex)
 		{
