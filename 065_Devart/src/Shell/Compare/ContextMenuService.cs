@@ -80,6 +80,11 @@ namespace Devart.Shell.Compare
 					else
 						contextMenuStrip.Show(x, y);
 				}
+				else
+				{
+					contextMenuStrip.Dispose();
+					imageList.Dispose();
+				}
 			}
 			catch (Exception error)
 			{
@@ -267,6 +272,16 @@ namespace Devart.Shell.Compare
 		private void contextMenuStrip_Closed(object sender, ToolStripDropDownClosedEventArgs e)
 		{
 			--openedContextMenuCount;
+			// Disposal is posted so that item click handlers still run after the menu closes.
+			ContextMenuStrip strip = sender as ContextMenuStrip;
+			if (strip != null && strip.IsHandleCreated)
+				strip.BeginInvoke(new MethodInvoker(delegate
+				{
+					ImageList images = strip.ImageList;
+					strip.Dispose();
+					if (images != null)
+						images.Dispose();
+				}));
 		}
 		#endregion Private Methods
 
