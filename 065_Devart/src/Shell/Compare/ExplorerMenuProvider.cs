@@ -319,20 +319,20 @@ namespace Devart.Shell.Compare
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Color GetBackgroundColor(Bitmap image)
         {
-            // Counts black corners: at most two black corners picks black as the background, three
-            // or four picks white.
+            // Counts black corners: at most two black corners picks white as the background, three
+            // or four picks black.
             int blackCounter = 0;
-            if (image.GetPixel(0, 0) == Color.Black)
+            if (image.GetPixel(0, 0).ToArgb() == Color.Black.ToArgb())
                 blackCounter++;
-            if (image.GetPixel(image.Width - 1, 0) == Color.Black)
+            if (image.GetPixel(image.Width - 1, 0).ToArgb() == Color.Black.ToArgb())
                 blackCounter++;
-            if (image.GetPixel(0, image.Height - 1) == Color.Black)
+            if (image.GetPixel(0, image.Height - 1).ToArgb() == Color.Black.ToArgb())
                 blackCounter++;
-            if (image.GetPixel(image.Width - 1, image.Height - 1) == Color.Black)
+            if (image.GetPixel(image.Width - 1, image.Height - 1).ToArgb() == Color.Black.ToArgb())
                 blackCounter++;
             if (blackCounter <= 2)
-                return Color.Black;
-            return Color.White;
+                return Color.White;
+            return Color.Black;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Image GetItemImage(IntPtr mhMenu, int position, bool isChecked)
@@ -402,6 +402,7 @@ namespace Devart.Shell.Compare
                         gr.DrawImageUnscaled(checkBitmap, (image.Width - checkBitmap.Width) / 2,
                             (image.Height - checkBitmap.Height) / 2);
                     }
+                    checkBitmap.Dispose();
                     image.MakeTransparent(bgColor);
                     return image;
                 }
@@ -421,11 +422,17 @@ namespace Devart.Shell.Compare
             // lists parsed in the constructor.
             UnsafeNativeMethods.DestroyMenu(mhMenu);
             mhMenu = IntPtr.Zero;
-            Marshal.Release(mpCM);
-            Marshal.Release(mpCM2);
-            Marshal.ReleaseComObject(oContextMenu);
+            if (mpCM != IntPtr.Zero)
+                Marshal.Release(mpCM);
+            mpCM = IntPtr.Zero;
+            if (mpCM2 != IntPtr.Zero)
+                Marshal.Release(mpCM2);
+            mpCM2 = IntPtr.Zero;
+            if (oContextMenu != null)
+                Marshal.ReleaseComObject(oContextMenu);
             oContextMenu = null;
-            Marshal.ReleaseComObject(oContextMenu2);
+            if (oContextMenu2 != null)
+                Marshal.ReleaseComObject(oContextMenu2);
             oContextMenu2 = null;
             Marshal.ReleaseComObject(oDesktopFolder);
             oDesktopFolder = null;
