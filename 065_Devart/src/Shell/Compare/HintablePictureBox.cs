@@ -21,6 +21,16 @@ namespace Devart.Shell.Compare
 			hintProvider.ReshowDelay = 20;
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				hintProvider.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		public ToolTipIcon HintIcon
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
