@@ -99,9 +99,9 @@ namespace Devart.Shell.Compare
 							try
 							{
 								process.Kill();
-								// After a successful kill the collected output is returned as is,
-								// with no exception.
-								return;
+								// After a successful kill the readers finish before the cancellation
+								// propagates.
+								process.WaitForExit();
 							}
 							catch{
 							}
