@@ -46,9 +46,9 @@ namespace Devart.Shell.Compare
             foreach (var thread in threads)
             {
                 var awaitTime = absoluteTimeout - Environment.TickCount;
-                // Join is skipped once the deadline has passed, because a zero or negative wait
-                // would not block.
-                if (awaitTime > 0 && thread.Join(awaitTime))
+                // Once the deadline has passed the wait is zero, so Join only checks whether the
+                // thread has finished.
+                if (thread.Join(Math.Max(awaitTime, 0)))
                     continue;
 
                 executor = new WaitExecutor(title, message, threads);
