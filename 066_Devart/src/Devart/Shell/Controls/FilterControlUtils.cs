@@ -33,9 +33,9 @@ namespace Devart.Shell.Controls {
 			try {
 				view.ExpandAllGroups();
 				view.ClearSelection();
-				// Row handle of visible index 1 is chosen, so the focused row is the second
-				// visible one, for example after a group row.
-				view.FocusedRowHandle = view.GetVisibleRowHandle(1);
+				// Row handle of visible index 0 is chosen, so the focused row is the first
+				// visible one.
+				view.FocusedRowHandle = view.GetVisibleRowHandle(0);
 				view.SelectRow(view.FocusedRowHandle);
 				view.TopRowIndex = 0;
 			} finally {
