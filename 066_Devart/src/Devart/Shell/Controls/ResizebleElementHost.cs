@@ -25,12 +25,15 @@ namespace Devart.Shell.Controls
 			this.AutoSize = true;
 		}
 		/// <summary>
-		/// Always takes the full client size of the containing form, which must exist when AutoSize
-		/// asks.
+		/// Takes the full client size of the containing form, or the default preferred size
+		/// when no form contains the host yet.
 		/// </summary>
 		public override System.Drawing.Size GetPreferredSize(System.Drawing.Size proposedSize)
 		{
-			return this.FindForm().ClientSize;
+			System.Windows.Forms.Form form = this.FindForm();
+			if (form == null)
+				return base.GetPreferredSize(proposedSize);
+			return form.ClientSize;
 		}
 
 		protected override void OnResize(EventArgs e)
