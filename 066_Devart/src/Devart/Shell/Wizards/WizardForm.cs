@@ -271,7 +271,7 @@ namespace Devart.Shell.Wizards {
                 if ((allowSaveCommandLine == false)) {
                     this.btnSave.Text = this.btnSaveTemplate.Caption;
                     this.btnSave.DropDownControl = null;
-                    this.btnSave.DropDownArrowStyle = DevExpress.XtraEditors.DropDownArrowStyle.Show;
+                    this.btnSave.DropDownArrowStyle = DevExpress.XtraEditors.DropDownArrowStyle.Hide;
                     this.btnSave.Width = this.btnSave.CalcBestSize().Width;
                 }
             }
@@ -279,7 +279,7 @@ namespace Devart.Shell.Wizards {
                 if ((allowSaveTemplate == false)) {
                     this.btnSave.Text = this.btnSaveCommandLine.Caption;
                     this.btnSave.DropDownControl = null;
-                    this.btnSave.DropDownArrowStyle = DevExpress.XtraEditors.DropDownArrowStyle.Show;
+                    this.btnSave.DropDownArrowStyle = DevExpress.XtraEditors.DropDownArrowStyle.Hide;
                     this.btnSave.Width = this.btnSave.CalcBestSize().Width;
                 }
             }
@@ -599,7 +599,7 @@ namespace Devart.Shell.Wizards {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ApplyButtonHint(WizardForm.IWizardButton button, WizardButtons buttonKind) {
-            Control control = (button as Control);
+            Control control = this.GetButtonControl(buttonKind);
             if ((control == null)) {
                 return;
             }
@@ -607,6 +607,21 @@ namespace Devart.Shell.Wizards {
             if ((string.IsNullOrEmpty(hint) == false)) {
                 this.toolTip.SetToolTip(control, hint);
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private Control GetButtonControl(WizardButtons buttonKind) {
+            switch (buttonKind) {
+                case WizardButtons.Prev:
+                    return this.btBack;
+                case WizardButtons.Next:
+                    return this.btNext;
+                case WizardButtons.Cancel:
+                    return this.btCancel;
+                case WizardButtons.Finish:
+                    return this.btFinish;
+            }
+            return null;
         }
 
         /// <summary>
