@@ -150,10 +150,9 @@ internal class WizardPageListBox : ListBox {
 			}
 		}
 
-		// A non-selected item is always repainted with the plain background, which also covers a
-		// hover fill drawn just above; disabled colour only replaces the text colour of unselected
-		// items.
-		if (!selected) {
+		// A non-selected item without a hover fill is repainted with the plain background;
+		// disabled colour only replaces the text colour of such items.
+		if (!selected && !(highlightSelected && hoverHighlight && hoverIndex == e.Index)) {
 			using (SolidBrush backgroundBrush = new SolidBrush(this.BackColor)) {
 				e.Graphics.FillRectangle(backgroundBrush, e.Bounds);
 			}
@@ -263,9 +262,9 @@ internal class WizardPageListBox : ListBox {
 		if (index >= 0) {
 			using (Graphics g = this.CreateGraphics()) {
 				SizeF size = g.MeasureString(this.Items[index].ToString(), this.Font);
-				// Row bounds assume fixed item height and no scrolling offset; the measured size
-				// is not used.
-				Rectangle rect = new Rectangle(0, index * this.ItemHeight, this.Width, this.ItemHeight);
+				// Row bounds assume fixed item height and account for the scrolling offset; the
+				// measured size is not used.
+				Rectangle rect = new Rectangle(0, (index - this.TopIndex) * this.ItemHeight, this.Width, this.ItemHeight);
 				if (!rect.Contains(x, y))
 					return -1;
 			}
@@ -275,8 +274,8 @@ internal class WizardPageListBox : ListBox {
 
 	protected override void OnKeyPress(KeyPressEventArgs e) {
 		base.OnKeyPress(e);
-		// Enter reports the selected index even when it is -1 or not navigable.
-		if (e.KeyChar == '\r')
+		// Enter reports the selected index only when it is a navigable item.
+		if (e.KeyChar == '\r' && this.SelectedIndex >= 0 && this.SelectedIndex < this.Items.Count && IsNavigable(this.SelectedIndex))
 			OnPageClicked(this.SelectedIndex);
 	}
 	
@@ -329,6 +328,9 @@ internal class WizardPageListBox : ListBox {
 					savedCursor = Cursor;
 					Cursor = Cursors.Hand;
 				}
+			} else if (handCursorEnabled && !IsNavigable(index)) {
+				Cursor = savedCursor;
+				savedCursor = null;
 			}
 			if (hoverIndex != index) {
 				int oldIndex = hoverIndex;
