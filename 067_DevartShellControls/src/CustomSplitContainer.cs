@@ -19,6 +19,7 @@ namespace Devart.Shell.Controls
 			{
 				this.SplitRatio = 0f;
 			}
+			base.OnSplitterPositionChanged();
 		}
 		protected override void OnSizeChanged(EventArgs e)
 		{
