@@ -52,7 +52,7 @@ namespace Devart.Shell.Controls
 			{
 				view.ExpandAllGroups();
 				((BaseView)view).ClearSelection();
-				((BaseView)view).FocusedRowHandle = ((BaseView)view).GetVisibleRowHandle(1);
+				((BaseView)view).FocusedRowHandle = ((BaseView)view).GetVisibleRowHandle(0);
 				((BaseView)view).SelectRow(((BaseView)view).FocusedRowHandle);
 				view.TopRowIndex = 0;
 			}
@@ -107,7 +107,7 @@ namespace Devart.Shell.Controls
 			if (flag)
 			{
 				// Highlighting starts at the first match only.
-				e.Cache.Paint.DrawMultiColorString(e.Cache, bounds, text, filter, e.Appearance, e.Appearance.ForeColor, FilterControlUtils.MatchColor, false, matchCollection[0].Index);
+				e.Cache.Paint.DrawMultiColorString(e.Cache, bounds, text, matchCollection[0].Value, e.Appearance, e.Appearance.ForeColor, FilterControlUtils.MatchColor, false, matchCollection[0].Index);
 				return flag;
 			}
 			e.Appearance.DrawString(e.Cache, text, bounds, format);
