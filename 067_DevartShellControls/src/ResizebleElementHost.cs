@@ -25,8 +25,9 @@ namespace Devart.Shell.Controls
 
 		public override Size GetPreferredSize(Size proposedSize)
 		{
-			// Assumes the control is already on a form; before that FindForm returns null.
-			return this.FindForm().ClientSize;
+			// Before the control is on a form FindForm returns null, so the base size is used.
+			Form form = this.FindForm();
+			return form != null ? form.ClientSize : base.GetPreferredSize(proposedSize);
 		}
 
 		protected override void OnResize(EventArgs e)
