@@ -328,9 +328,9 @@ namespace Ba
 					}
 				}
 
-				if (!haveSelected && cbShortcuts.Properties.Items.Count > 0)
+				if (!haveSelected && cbCommands.Properties.Items.Count > 0)
 				{
-					cbCommands.SelectedItem = cbShortcuts.Properties.Items[0];
+					cbCommands.SelectedIndex = 0;
 				}
 
 				// If nothing was selected above, the first conflict is selected.
@@ -817,6 +817,7 @@ namespace Ba
 			// display all items
 			optionShortcutsEditor.AddItems(activeScheme.DisplayName, items);
 			optionShortcutsEditor.ShowDialog();
+			optionShortcutsEditor.Dispose();
 		}
 
 		private void btAssign_Click(object sender, EventArgs e)
