@@ -139,7 +139,8 @@ internal sealed class CommandBarButtonControl : CommandBarControlBase
     }
     item.ItemClick += new ItemClickEventHandler(ControlClick);
     item.BeforePopup += new EventHandler(ControlBeforePopup);
-    EnableDropDown();
+    if (_attachedBar != null)
+      item.DropDownEnabled = true;
     SetFlatStyle(_captionVisible);
     // Set last, so Changed listeners see a fully configured item.
     base.SetBarItem(item);
