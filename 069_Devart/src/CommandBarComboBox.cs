@@ -52,10 +52,7 @@ internal sealed partial class CommandBarComboBox : CommandBarItemBase, ICommandB
             repositoryItem.SelectedValueChanged += OnSelectedValueChanged;
             repositoryItem.EditValueChangedFiringMode = EditValueChangedFiringMode.Buffered;
         }
-        if (controlType != CommandBarControlType.Edit)
-        {
-            repositoryItem.SelectedIndexChanged += OnSelectedIndexChanged;
-        }
+        repositoryItem.SelectedIndexChanged += OnSelectedIndexChanged;
         repositoryItem.QueryPopUp += OnQueryPopUp;
         repositoryItem.DrawItem += OnDrawItem;
         hostBar.GetBarManager().RepositoryItems.Add(repositoryItem);
@@ -65,9 +62,9 @@ internal sealed partial class CommandBarComboBox : CommandBarItemBase, ICommandB
         editItem.Id = hostBar.GetBarManager().GetNewItemId();
         editItem.Tag = this;
         editItem.Name = itemCommand.Group + "." + itemCommand.Name;
+        SetBarItem(editItem);
         ((ICommandBarListBox)this).Width = listWidth;
         CaptionVisible = showCaption;
-        SetBarItem(editItem);
         itemFont = repositoryItem.Appearance.Font;
         CommandBarFontCache.Initialize();
         // The drop-down uses a bold font; OnDrawItem draws non-highlighted entries in the regular
@@ -416,7 +413,7 @@ internal sealed partial class CommandBarComboBox : CommandBarItemBase, ICommandB
         if (selectedValue == null || e.Item != selectedValue && !e.Item.Equals(selectedValue))
         {
             Brush background, foreground;
-            if (e.State == System.Windows.Forms.DrawItemState.Selected)
+            if ((e.State & System.Windows.Forms.DrawItemState.Selected) != 0)
             {
                 background = SystemBrushes.Highlight;
                 foreground = SystemBrushes.HighlightText;
