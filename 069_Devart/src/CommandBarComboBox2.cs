@@ -98,10 +98,7 @@ internal partial class CommandBarComboBox2 : CommandBarControlBase, ICommandBarC
 			this.get_Editor().SelectedValueChanged += new EventHandler(this.OnSelectedValueChanged);
 			this.get_Editor().EditValueChangedFiringMode = EditValueChangedFiringMode.Buffered;
 		}
-		if (controlType != CommandBarControlType.LabeledSupportItemsComboBox)
-		{
-			this.get_Editor().SelectedIndexChanged += new EventHandler(this.OnSelectedIndexChanged);
-		}
+		this.get_Editor().SelectedIndexChanged += new EventHandler(this.OnSelectedIndexChanged);
 		this.get_Editor().QueryPopUp += new CancelEventHandler(this.OnQueryPopUp);
 		this.get_Editor().DrawItem += new ListBoxDrawItemEventHandler(this.OnDrawItem);
 		this.get_Editor().MeasureItem += new MeasureItemEventHandler(this.OnMeasureItem);
