@@ -60,6 +60,7 @@ namespace CommandBarInterop
 
         public void Dispose()
         {
+            ServiceManager.Options.OptionsChanged -= new EventHandler<OptionsChangedEventArgs>(this.OnOptionsChanged);
             this.autoSaveTimer.Dispose();
             this.documentStore.Dispose();
             this.ReleaseInstanceMutex();
@@ -106,11 +107,11 @@ namespace CommandBarInterop
                     return;
                 }
 
-                // Folders are sorted by name in descending order, and the first one whose
+                // Folders are sorted by creation time, newest first, and the first one whose
                 // doccache*.xml passes the hash check is loaded.
                 var cacheDirectories
                     = Directory.GetDirectories(this.cacheRootDirectory, "doccache*")
-                    .OrderByDescending(dir => dir);
+                    .OrderByDescending(dir => Directory.GetCreationTimeUtc(dir));
                 string diskCacheDir
                     = cacheDirectories.FirstOrDefault(dir => this.HasValidCache(dir));
                 if (diskCacheDir != null)
@@ -121,8 +122,8 @@ namespace CommandBarInterop
                 {
                     // When no cache folder matches, the user data folder is checked for a loose
                     // doccache*.xml before loading from the cache root.
-                    this.HasValidCache(ServiceManager.Shell.GetDirectory(ShellDirectoryType.UserDataFolder));
-                    this.documentStore.yCqWfoDkLu(this.cacheRootDirectory);
+                    string userDataDir = ServiceManager.Shell.GetDirectory(ShellDirectoryType.UserDataFolder);
+                    this.documentStore.yCqWfoDkLu(this.HasValidCache(userDataDir) ? userDataDir : this.cacheRootDirectory);
                 }
 
                 this.isRestored = true;
@@ -134,8 +135,8 @@ namespace CommandBarInterop
         }
 
         /// <summary>
-        /// Returns false once this instance holds the mutex. WaitOne(0) never blocks. Any exception
-        /// while opening or waiting is treated as locked.
+        /// Returns false once this instance holds the mutex. WaitOne(0) never blocks. An abandoned
+        /// mutex is taken over; any other exception while opening or waiting is treated as locked.
         /// </summary>
         private bool IsLockedByOtherInstance()
         {
@@ -154,6 +155,11 @@ namespace CommandBarInterop
                     this.instanceMutex = mutex;
                     return false;
                 }
+            }
+            catch (AbandonedMutexException)
+            {
+                this.instanceMutex = mutex;
+                return false;
             }
             catch
             {
