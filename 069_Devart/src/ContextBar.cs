@@ -113,7 +113,7 @@ internal sealed class ContextBar : CommandBarBase
     /// <param name="packageGuid">GUID of the package, that created the command bar.</param>
     /// <param name="persistent">Indicates namely if the command bar should be persistent.</param>
     public ContextBar(BarManager barManager, string name, string caption, int leftRightMargin, Guid packageGuid, bool persistent)
-        : base(barManager, CommandBarType.PopupMenu, name, caption, packageGuid)
+        : base(barManager, CommandBarType.Toolbar, name, caption, packageGuid)
     {
         this.intLeftRightMargin = leftRightMargin;
         this.persistent = persistent;
