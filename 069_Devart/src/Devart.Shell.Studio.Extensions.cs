@@ -494,6 +494,7 @@ internal sealed class DockingToolWindow : DockableWindowBase, IWindowState
 
 				// Any exception from loading the module or creating the control is caught below
 				// and reported through HandleException; it does not reach the caller.
+				if(hostedControl == null) return;
 				hostedControl.TabStop = true;
 				((IToolWindowControl)hostedControl).Window = this;
 				((IToolWindowControl)hostedControl).Activated += activatedHandler;
