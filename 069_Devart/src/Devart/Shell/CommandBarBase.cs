@@ -322,7 +322,7 @@ namespace Devart.Shell
                         continue;
                     if (n.Position >= control.Position && n != prevControl)
                         break;
-                    insertIndex = i + 1;
+                    insertIndex++;
                 }
             }
             return insertIndex;
