@@ -212,13 +212,10 @@ namespace Devart.Shell
 					if(this.imageId != value)
 					{
 						this.imageId = value;
-						// A new non-negative id drops the cached image and index so they are
-						// fetched again on next access; a negative id keeps the old cache.
-						if(imageId >= 0)
-						{
-							this.image = null;
-							this.imageIndex = -1;
-						}
+						// A new id drops the cached image and index so they are fetched again
+						// on next access.
+						this.image = null;
+						this.imageIndex = -1;
 					}
 				}
 			}
@@ -297,9 +294,9 @@ namespace Devart.Shell
 		{
 			Enabled = (behaviour & CommandBehaviour.ActualEnable) == 0;
 			Visible = (behaviour & CommandBehaviour.ActualVisible) == 0;
-			// Text and tooltip are restored only when the tooltip may change, because otherwise
-			// the setters would reject the assignment.
-			if((behaviour & CommandBehaviour.ActualChangeToolTip) != 0)
+			// Text and tooltip are restored only when the text or tooltip may change, because
+			// otherwise the setters would reject the assignment.
+			if((behaviour & (CommandBehaviour.ActualChangeText | CommandBehaviour.ActualChangeToolTip)) != 0)
 			{
 				Text = DefaultText;
 				ToolTip = DefaultToolTip;
