@@ -74,6 +74,10 @@ namespace Devart.Shell.Controls
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && service != null)
+			{
+				service.SelectionChanged -= new EventHandler(OnPropertyBrowserSelectionChanged);
+			}
 			if (disposing && components != null)
 			{
 				components.Dispose();
@@ -122,7 +126,7 @@ namespace Devart.Shell.Controls
 			lbName.Properties.Items.BeginUpdate();
 			// Items are compared by reference and in order, so the same objects in a different
 			// order count as a new selection.
-			if (AreTheSame((IList)items, propertyGrid.SelectedObjects))
+			if (items != null && AreTheSame((IList)items, propertyGrid.SelectedObjects))
 			{
 				lbName.Properties.Items.EndUpdate();
 				return;
