@@ -80,6 +80,8 @@ namespace Devart.Shell.Defaults
 			// OK starts enabled only when the document already has changes.
 			btOK.Enabled = document.Modified;
 			pnViews.ActiveDocumentViewChanged += DocumentWindow_ActiveViewChanged;
+			if ( null == previewDoc )
+				pnViews.SetDocument(Document);
 
 		}
 	
