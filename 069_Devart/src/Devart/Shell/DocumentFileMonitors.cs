@@ -97,9 +97,9 @@ namespace Devart.Shell {
 				documentService = null;
             }
 
-			// This tests the global service, not the field; if ServiceManager.FileChange was null
-			// at construction, fileChangeService is null here too.
-			if (ServiceManager.FileChange != null) {
+			// This tests the field, which is null if ServiceManager.FileChange was null
+			// at construction or Dispose already ran.
+			if (fileChangeService != null) {
 				fileChangeService.FileChanged -= new FileSystemEventHandler(FileChangeService_FileChanged);
 				fileChangeService = null;
 			}
