@@ -186,7 +186,10 @@ namespace Devart.Shell
 						else if (projectItems.Key != saveInfo)
 						{
 							// If a project was not marked as modified but we save a solution (for example New Project dialog is opened the first time)!
+							int keyIndex = items.IndexOf(projectItems.Key);
 							items.Remove(projectItems.Key);	// Prevent from saving the same project twice!
+							if (keyIndex >= 0 && keyIndex < i)
+								i--;
 							projectItems = new KeyValuePair<SaveItemInfo, List<SaveItemInfo>>(saveInfo, projectItems.Value);
 							projectsToSave[project] = projectItems;
 						}
@@ -269,20 +272,22 @@ namespace Devart.Shell
 					// show SavePromptForm
 					if (savedItems.Count > 0)
 					{
-						SavePromptForm savePrompt = new SavePromptForm(saveItems);
-						savePrompt.AllowSelectItems = false;
-						savePrompt.ShowCancelButton = !defaultSaveOptions.HasFlag(SaveOptions.HideCancelButton);
-						DialogResult result = savePrompt.ShowDialog(ServiceManager.MainWindow);
-						if (result == DialogResult.Cancel)
-							return false;
-						// clear save options info
-						foreach (SaveItemInfo saveInfo in savedItems)
-							saveInfo.SaveOptions = SaveOptions.Suppress;
-						if (result == DialogResult.Yes)
+						using (SavePromptForm savePrompt = new SavePromptForm(saveItems))
 						{
-							foreach (SaveItem saveItem in savePrompt.GetSelectedItems())
-								if (saveItem.Item is SaveItemInfo)
-									((SaveItemInfo)saveItem.Item).SaveOptions = SaveOptions.ModifiedOnly;
+							savePrompt.AllowSelectItems = false;
+							savePrompt.ShowCancelButton = !defaultSaveOptions.HasFlag(SaveOptions.HideCancelButton);
+							DialogResult result = savePrompt.ShowDialog(ServiceManager.MainWindow);
+							if (result == DialogResult.Cancel)
+								return false;
+							// clear save options info
+							foreach (SaveItemInfo saveInfo in savedItems)
+								saveInfo.SaveOptions = SaveOptions.Suppress;
+							if (result == DialogResult.Yes)
+							{
+								foreach (SaveItem saveItem in savePrompt.GetSelectedItems())
+									if (saveItem.Item is SaveItemInfo)
+										((SaveItemInfo)saveItem.Item).SaveOptions = SaveOptions.ModifiedOnly;
+							}
 						}
 					}
 				}
@@ -735,7 +740,7 @@ namespace Devart.Shell
 				string oldMoniker = document.Moniker;
 				IPersistFileFormat persistFileFormat = document as IPersistFileFormat;
 
-				if (persistFileFormat != null && document.IsNew)
+				if (persistFileFormat != null && document.IsNew && String.IsNullOrEmpty(newMoniker))
 					newMoniker = Path.Combine(defaultDirectory, Path.GetFileName(document.Moniker));
 
 				if (saveOptions == SaveOptions.Suppress)
@@ -988,7 +993,9 @@ namespace Devart.Shell
 				IWindow window = document.Window;
 				if (window != null)
 					window.Close();
-				(document as IDocumentInteraction).OnClosing();
+				IDocumentInteraction interaction = document as IDocumentInteraction;
+				if (interaction != null)
+					interaction.OnClosing();
 				DocumentList.Remove(document);
 				((IDisposable)document).Dispose();
 				ReleaseMemory();
@@ -1042,7 +1049,7 @@ namespace Devart.Shell
 						yield break;
 				}
 			}
-			if (textSearchProvider == null && document.Window.ActiveView != null)
+			if (textSearchProvider == null && document.Window != null && document.Window.ActiveView != null)
 				textSearchProvider = document.Window.ActiveView.Control as ITextSearchProvider;
 			if (textSearchProvider != null)
 			{
