@@ -73,9 +73,8 @@ namespace Devart.Shell.ErrorReport {
 			int i = lbSeeReport.OriginalText.IndexOf(LinkOpenTag, StringComparison.InvariantCultureIgnoreCase);
 			if (i >= 0) {
 				lbSeeReport.Text = lbSeeReport.OriginalText.Remove(i, LinkOpenTag.Length);
-				// The close tag is looked up in the original text, so j is its position before the
-				// open tag is removed; that equals the link end once the open tag is gone, which
-				// makes j - i the link length.
+				// OriginalText is the text last assigned, so the close tag is looked up after the
+				// open tag is gone: j is the link end, which makes j - i the link length.
 				int j = lbSeeReport.OriginalText.IndexOf(LinkCloseTag, StringComparison.InvariantCultureIgnoreCase);
 				if (j >= 0) {
 					lbSeeReport.Text = lbSeeReport.OriginalText.Remove(j, LinkCloseTag.Length);
@@ -358,7 +357,7 @@ namespace Devart.Shell.ErrorReport {
 				return new {
 					Message = ex.Message,
 					Exception = ex.GetType().Name,
-					Trace = new StackTrace(ex).GetFrames().Select(f => GetStringStackFrame(f)).ToArray(),
+					Trace = new StackTrace(ex, true).GetFrames().Select(f => GetStringStackFrame(f)).ToArray(),
 					InnerException = PrepareExceptionToSerialize(ex.InnerException)
 				};
 			}
