@@ -86,9 +86,10 @@ namespace Devart.Shell.ErrorReport
 			if (mailAttachment != null)
 			{
 				__MapiFileDesc fileDesc = new __MapiFileDesc();
-				// All bits set in this field tells the client to choose where the attachment
-				// appears in the body.
-				fileDesc.ulReserved = 0xFFFFFFFFu;
+				// This reserved field must be zero; all bits set in the position tells the client
+				// to choose where the attachment appears in the body.
+				fileDesc.ulReserved = 0;
+				fileDesc.nPosition = 0xFFFFFFFFu;
 				fileDesc.lpszPathName = mailAttachment;
 				@lpFiles = Marshal.AllocHGlobal(Marshal.SizeOf(fileDesc));
 				Marshal.StructureToPtr(fileDesc, @lpFiles, false);
@@ -111,10 +112,13 @@ namespace Devart.Shell.ErrorReport
  
 			// Each block was allocated above with AllocHGlobal and must be freed here on every
 			// path, including after an exception.
+			Marshal.DestroyStructure(@lpOriginator, typeof(__MapiRecipDesc));
 			Marshal.FreeHGlobal(@lpOriginator); 
+			Marshal.DestroyStructure(@lpRecips, typeof(__MapiRecipDesc));
 			Marshal.FreeHGlobal(@lpRecips); 
 			if (mailAttachment != null)
 			{
+				Marshal.DestroyStructure(@lpFiles, typeof(__MapiFileDesc));
 				Marshal.FreeHGlobal(@lpFiles);
 			} 
 			return (result == 0); // SUCCESS_SUCCESS 
