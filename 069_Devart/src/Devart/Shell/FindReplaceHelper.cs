@@ -208,7 +208,7 @@ namespace Devart.Shell
 
       // After a miss, the next Find on this target starts over instead of continuing.
       if (searchTarget != null && !result)
-        searchTarget.FirstSearch = false;
+        searchTarget.FirstSearch = true;
 
       // An incremental search stays inside one target and never moves on to other files.
       LookInPlace lookIn = !incremental ? LookIn : LookInPlace.DoNotSearch;
@@ -364,7 +364,7 @@ namespace Devart.Shell
         inSearchProcess = false;
       }
 
-      return false;
+      return result;
     }
 
     /// <summary>
@@ -487,10 +487,16 @@ namespace Devart.Shell
           // Stops the marking pass from triggering result handling, such as messages or window
           // moves.
           disableProcessResult = true;
-          if(searchTarget != null)
-            count = searchTarget.MarkAll(FindReplaceControl.FindWhat, 
-              FindReplaceControl.CurrentOptions, FindReplaceControl.Regex, false);
-          disableProcessResult = false;
+          try
+          {
+            if(searchTarget != null)
+              count = searchTarget.MarkAll(FindReplaceControl.FindWhat, 
+                FindReplaceControl.CurrentOptions, FindReplaceControl.Regex, false);
+          }
+          finally
+          {
+            disableProcessResult = false;
+          }
 
         }
 
@@ -866,7 +872,8 @@ namespace Devart.Shell
       if (provider != null)
       {
         searchTarget = provider.SearchTarget as ISearchable;
-        searchTarget.FirstSearch = true;
+        if (searchTarget != null)
+          searchTarget.FirstSearch = true;
       }
     }
 
