@@ -175,10 +175,10 @@ namespace Devart.Shell
                   if (iconResourceAssembly == null)
                     iconResourceAssembly = itemKey.GetValue("ResourceAssembly") as string;
 
-                  // With a templates directory, one item is made per matching file; otherwise one
-                  // item is made from ItemPattern, and a key with neither adds nothing.
+                  // With a templates directory and an ItemPattern, one item is made per matching file;
+                  // otherwise one item is made from ItemPattern, and a key with neither adds nothing.
                   string templatesPath = itemKey.GetValue("TemplatesDirectory", null) as string;
-                  if (!string.IsNullOrEmpty(templatesPath))
+                  if (!string.IsNullOrEmpty(templatesPath) && pattern != null)
                   {
                     //search templates
                     ICodeTemplateManager manager = ServiceManager.GetService(typeof(ICodeTemplateManager)) as ICodeTemplateManager;
@@ -186,7 +186,7 @@ namespace Devart.Shell
                     if (string.IsNullOrEmpty(fileFilter)) fileFilter = "*.*";
                     string[] files = null;
                     try
-                    { files = System.IO.Directory.GetFileSystemEntries(templatesPath, fileFilter); }
+                    { files = System.IO.Directory.GetFiles(templatesPath, fileFilter); }
                     catch(Exception e)
                     { Tracer.WriteException(e); }
                     if (files != null)
