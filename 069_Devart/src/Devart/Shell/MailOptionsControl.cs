@@ -87,11 +87,11 @@ namespace Devart.Shell
                 edName.Text = smtpOptionGroup.SmtpAuthenticationName;
                 edPassword.Text = smtpOptionGroup.SmtpAuthenticationPassword;
 
-                // A stored port that differs from the standard one for the stored SSL state (443
+                // A stored port that differs from the standard one for the stored SSL state (465
                 // with SSL, 25 without) counts as a user choice, so toggling SSL will keep it. For
-                // example, SSL on with port 465 sets the flag to true.
+                // example, SSL on with port 443 sets the flag to true.
                 isDefaultPortSuggested = smtpOptionGroup.SmtpEnableSsl
-                    ? (smtpOptionGroup.SmtpPort != 443)
+                    ? (smtpOptionGroup.SmtpPort != 465)
                     : (smtpOptionGroup.SmtpPort != 25);
             }
             finally
@@ -392,7 +392,7 @@ namespace Devart.Shell
                 loading = true;
                 try
                 {
-                    edPort.Value = chkEnableSsl.Checked ? 443 : 25;
+                    edPort.Value = chkEnableSsl.Checked ? 465 : 25;
                 }
                 finally
                 {
