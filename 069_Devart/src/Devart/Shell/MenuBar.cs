@@ -193,6 +193,14 @@ namespace Devart.Shell
 				{
 
 					BarSubItem pSubItem = (BarSubItem)sender;
+					for (int j = pSubItem.ItemLinks.Count - 1; j >= 0; j--)
+					{
+						BarItem oldItem = pSubItem.ItemLinks[j].Item;
+						if (oldItem is BarButtonItem && oldItem.Name == command.Group + "." + command.Name)
+						{
+							oldItem.Dispose();
+						}
+					}
 					pSubItem.ClearLinks();
 
 					bool newGroup = false;
@@ -216,7 +224,7 @@ namespace Devart.Shell
 						// The selected entry is shown pressed.
 						if (i == listCmd.SelectedIndex)
 						{
-							item.ButtonStyle = BarButtonStyle.DropDown;
+							item.ButtonStyle = BarButtonStyle.Check;
 							item.Down = true;
 						}
 
