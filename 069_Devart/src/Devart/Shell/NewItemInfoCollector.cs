@@ -171,10 +171,12 @@ namespace Devart.Shell
 
                     if (assembly != null)
                     {
-                        Stream stream = assembly.GetManifestResourceStream(itemInfo.IconResourceName);
-                        if (stream != null)
+                        using (Stream stream = assembly.GetManifestResourceStream(itemInfo.IconResourceName))
                         {
-                            resourceIcon = new Icon(stream);
+                            if (stream != null)
+                            {
+                                resourceIcon = new Icon(stream);
+                            }
                         }
                     }
                 }
