@@ -189,7 +189,8 @@ namespace Devart.Shell
 							else
 							{
 								// If parent category is absent add related to unresolved
-								unresolved.Add(attribute.Id, new Tuple<Guid, OptionPageCategoryAttribute>(export.ContainerId, attribute));
+								if (!unresolved.ContainsKey(attribute.Id))
+									unresolved.Add(attribute.Id, new Tuple<Guid, OptionPageCategoryAttribute>(export.ContainerId, attribute));
 							}
 						}
 					}
