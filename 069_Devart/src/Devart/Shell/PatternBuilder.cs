@@ -207,7 +207,7 @@ namespace Devart.Shell
               {
                 if (specialEscapes.IndexOf(inputString[idx]) >= 0)
                 {
-                  result.Append(inputString[idx]);
+                  result.Append(realPatterns[found] + inputString[idx]);
                   i = idx;
                 }
                 else if (specialCharacters.IndexOf(inputString[idx]) >= 0)
