@@ -53,7 +53,7 @@ namespace Devart.Shell
 
 		/// <summary>
 		/// Stores a copy of the new selection and raises SelectionChanged. Unless allowEqual is
-		/// set, an identical collection instance or the same single object, whether bare or in a
+		/// set, a collection holding the same items or the same single object, whether bare or in a
 		/// one-item list, is ignored.
 		/// </summary>
 		private void DoSelectionChanged(object objectParam, bool allowEqual)
@@ -62,7 +62,7 @@ namespace Devart.Shell
 			bool isCollection = (newSelection != null);
 			if (!allowEqual)
 			{
-				if (isCollection && bufferCollection == objectParam)
+				if (isCollection && SameAsBuffer(newSelection))
 					return;
 				if (bufferCollection.Count == 1)
 				{
@@ -85,6 +85,19 @@ namespace Devart.Shell
 			{
 				SelectionChanged(this, EventArgs.Empty);
 			}
+		}
+
+		private bool SameAsBuffer(ICollection selection)
+		{
+			if (selection.Count != bufferCollection.Count)
+				return false;
+			int i = 0;
+			foreach (object item in selection)
+			{
+				if (item != bufferCollection[i++])
+					return false;
+			}
+			return true;
 		}
 
 		public bool Enabled
