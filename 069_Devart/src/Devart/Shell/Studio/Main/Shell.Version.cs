@@ -73,7 +73,7 @@ namespace Devart.Shell.Studio.Main
               unlinkedNodes.Remove(cat.Id);
             }
             else
-              unlinkedNodes.Add(cat.Id, new Tuple<Guid, OptionPageCategoryAttribute>(page.ContainerId, cat));
+              unlinkedNodes[cat.Id] = new Tuple<Guid, OptionPageCategoryAttribute>(page.ContainerId, cat);
           }
         }
       }
@@ -421,15 +421,16 @@ namespace Devart.Shell.Studio.Main
 
     public void DiscardLoadedData()
     {
-      // Only the children are cleared. FTreeIsLoaded stays true, so GetTree will not rebuild the
-      // tree afterwards.
+      // Only the children are cleared, so GetTree builds the tree afresh.
       if (FTree != null)
         FTree.Childs.Clear();
+      FTreeIsLoaded = false;
     }
 
     public void LoadFromCache(System.IO.Stream stream)
     {
       FTree = LoadNode(stream);
+      FTreeIsLoaded = true;
     }
 
     public void SaveToCache(System.IO.Stream stream)
