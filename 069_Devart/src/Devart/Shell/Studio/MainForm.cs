@@ -881,8 +881,9 @@ namespace Devart.Shell.Studio
 
 		private void OnUserInfoStyleChanged(object sender, EventArgs e)
 		{
-			// The popup is created in UsePopupForUserButton, so this handler expects that method
-			// to have run already.
+			// The popup is created in UsePopupForUserButton. Until that method has run, there is
+			// nothing to restyle.
+			if (popupUserInfo == null) { return; }
 			popupUserInfo.BackColor = ServiceManager.VisualStyle.GetColor(SkinColors.BarBackColorMain);
 			lbEmail.ForeColor = lbUser.ForeColor = ServiceManager.VisualStyle.GetColor(SkinColors.ShellText);
 		}
