@@ -645,10 +645,10 @@ namespace Devart.Shell.Studio
 						Activate(pane, false);
 					break;
 				case OutputCommand.Clear:
-					// A clear that arrives while a flush is pending is deferred by DoSync until
-					// after the buffered text is appended, so that text cannot reappear after the
-					// clear.
-					if (!containerTimer.Enabled)
+					// A clear of the active pane that arrives while a flush is pending is deferred
+					// by DoSync until after the buffered text is appended, so that text cannot
+					// reappear after the clear.
+					if (!containerTimer.Enabled || ActivePaneName != pane)
 						DoClear(pane);
 					else
 						m_clear = true;
@@ -664,7 +664,12 @@ namespace Devart.Shell.Studio
 		/// <param name="pane"></param>
 		private void DoClear(string pane)
 		{
-			BufferedOutputPane outputPane = (BufferedOutputPane)loadedPanes[pane];
+			BufferedOutputPane outputPane = (BufferedOutputPane)FindPane(pane);
+			if (outputPane == null)
+			{
+				OnUnregisteredPane(pane);
+				return;
+			}
 			outputPane.DoClear();
 			OnFlushed();
 
@@ -684,7 +689,9 @@ namespace Devart.Shell.Studio
 				Tracer.WriteErrorLine("Output: {0}", text);
 			int lines = OutputString(pane, text);
 
-			BufferedOutputPane Pane = (BufferedOutputPane)loadedPanes[pane];
+			BufferedOutputPane Pane = (BufferedOutputPane)FindPane(pane);
+			if (Pane == null)
+				return;
 			OutputError(error, lines, Pane);
 
 			if (errorListHandler == null)
@@ -738,6 +745,8 @@ namespace Devart.Shell.Studio
 		private void Activate(string name, bool force)
 		{
 			if (window == null || ActivePaneName == name)
+				return;
+			if (FindPane(name) == null)
 				return;
 
 			// The pending text belongs to the old pane, so it is flushed before selectedPane
