@@ -81,6 +81,7 @@ namespace Devart.Shell.Studio
 		{
 			if (fileDrag)
 			{
+				fileDrag = false;
 				DragDropUtils.DragDropFile(e);
 				return true;
 			}
