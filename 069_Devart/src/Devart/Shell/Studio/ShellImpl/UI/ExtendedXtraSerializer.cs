@@ -39,9 +39,9 @@ namespace Devart.Shell.Studio.ShellImpl.UI
       if (ScaledPropertyHelper.CheckPropertyFound(obj, descriptor.Name))
       {
         Size value = (Size)descriptor.GetValue(obj);
-        // Only the width is unscaled; e.g. width 300 at ScaleFactor 1.5 is saved as 200, while
-        // height is stored unchanged.
+        // Both dimensions are unscaled; e.g. width 300 at ScaleFactor 1.5 is saved as 200.
         value.Width = (int)(value.Width / WinUtils.ScaleFactor);
+        value.Height = (int)(value.Height / WinUtils.ScaleFactor);
 
         XtraPropertyInfo info = CreateXtraPropertyInfo(descriptor, value, false);
         list.Add(info);
