@@ -69,12 +69,14 @@ namespace Devart.Shell.Studio.ShellImpl.UI
     public bool Checked { get => _checked; private set => _checked = value; }
 
     /// <summary>
-    /// Call before the view asks CanExecute, which returns this cached result. Dereferences the
-    /// shell command, so it is only usable with the group/name constructor.
+    /// Call before the view asks CanExecute, which returns this cached result. Also refreshes the
+    /// shell command's state when the command is identified by group and name.
     /// </summary>
     public void UpdateCommandState(object obj = null)
     {
       _canExec = _canExecCmd != null ? _canExecCmd(obj) : true;
+      if (_cmdGroup == null && _cmdName == null)
+        return;
       image = GetCommand().Image;
       caption = GetCommand().Text;
       Enabled = GetCommand().Enabled;
