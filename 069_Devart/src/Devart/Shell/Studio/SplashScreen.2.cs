@@ -97,7 +97,7 @@ namespace Devart.Shell.Studio
 		{
 			// The manager builds SplashScreenWindow from its type, which is why the image travels
 			// through a static field and not a constructor argument.
-			_manager = new SplashScreenManager(mainForm, typeof(SplashScreenWindow), false, false);
+			_manager = new DevExpress.XtraSplashScreen.SplashScreenManager(mainForm, typeof(SplashScreenWindow), false, false);
 		}
 		
 		private sealed class SplashScreenWindow : DevExpress.XtraSplashScreen.SplashScreen
