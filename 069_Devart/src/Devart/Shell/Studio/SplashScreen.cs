@@ -223,6 +223,8 @@ namespace Devart.Shell.Studio
         	}
         	// Releases the Graphics; the bitmap itself goes to the caller, who owns it.
         	graphics.Dispose();
+        	buildTypeFont.Dispose();
+        	productTypeFont.Dispose();
 	        return splashImage;
 	    }
 	}
