@@ -849,15 +849,17 @@ namespace Devart.Shell.Studio
 
     private bool AskForFolder()
     {
-      FolderBrowserDialog browserDialog = new FolderBrowserDialog();
-      browserDialog.SelectedPath = edFilePath.Text;
-      browserDialog.Description = ShellSR.ProductUpdate_SelectLocation;
-      browserDialog.ShowNewFolderButton = true;
-      
-      if (browserDialog.ShowDialog() == DialogResult.OK)
+      using (FolderBrowserDialog browserDialog = new FolderBrowserDialog())
       {
-        edFilePath.Text = browserDialog.SelectedPath;
-        return true;
+        browserDialog.SelectedPath = edFilePath.Text;
+        browserDialog.Description = ShellSR.ProductUpdate_SelectLocation;
+        browserDialog.ShowNewFolderButton = true;
+
+        if (browserDialog.ShowDialog() == DialogResult.OK)
+        {
+          edFilePath.Text = browserDialog.SelectedPath;
+          return true;
+        }
       }
 
       return false;
@@ -908,6 +910,8 @@ namespace Devart.Shell.Studio
       HttpFileInfo? fileInfoNullable = e.Result;
       if (fileInfoNullable == null)
       {
+        lcUpdate.Visible = lcUpdate.Active = false;
+        btUpdate.Enabled = true;
         ServiceManager.Messages.ShowMessage(this, ShellSR.ProductUpdate_UnexpectedError);
         return;
       }
@@ -970,6 +974,7 @@ namespace Devart.Shell.Studio
       bool saveInstallation = chkSaveFile.Checked;
       string installationFilePath = string.Empty;
       string fileName = System.IO.Path.GetFileName(installationFileName);
+      bool saved = false;
       
       while (true)
       {
@@ -982,6 +987,7 @@ namespace Devart.Shell.Studio
           }
 
           File.WriteAllBytes(installationFilePath, e.Result);
+          saved = true;
           
           break;
         }
@@ -995,6 +1001,9 @@ namespace Devart.Shell.Studio
 
         installationFilePath = System.IO.Path.Combine(edFilePath.Text, fileName);
       }
+
+      if (!saved)
+        return;
 
       if (saveInstallation && chkJustDownload.Checked)
       {
