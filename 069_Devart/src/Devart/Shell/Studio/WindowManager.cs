@@ -87,6 +87,7 @@ namespace Devart.Shell.Studio
 		{
 			// A file drop wins over any control target.
 			if (_isFileDrop) {
+				_isFileDrop = false;
 				DragDropUtils.DragDropFile(e);
 				return true;
 			}
