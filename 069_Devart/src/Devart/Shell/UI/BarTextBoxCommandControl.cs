@@ -127,9 +127,9 @@ namespace Devart.Shell.UI
 			item.Name = Command.Group + "." + Command.Name;
 		    // Re-applies the width and caption style stored before the bar item existed; both
 		    // setters only touch the item once barItem is set.
+			this.BarItem = item;
 		    Width = maxWidth;
 		    PaintItemText = visible;
-			this.BarItem = item;
 
             // if after font loading floating point unit has exception mask, module fails.
             Devart.Shell.Common.Utils.WinUtils.FixFPU();
@@ -461,8 +461,8 @@ namespace Devart.Shell.UI
 			{
 				// Blocks the UI thread for up to 50 ms so that quick loads finish without any
 				// progress text flashing.
-				loadingTask.Wait(50);
-				if (loadingTask.IsCompleted)
+				System.Threading.Tasks.Task.WhenAny(loadingTask).Wait(50);
+				if (loadingTask.IsCompleted && !loadingTask.IsFaulted)
 					return;
 				this.MixWithNamePlateText(comboboxEdit);
 				// Animates the text every 500 ms: "Loading", then with 1, 2, 3 dots, then the
