@@ -252,7 +252,8 @@ namespace Devart.Shell
                 sb.Append(str[0]);
             }
 
-            sb.Append("_").Append(productInfo.GetString(ProductInfoString.Edition).ToLower());
+            string edition = productInfo.GetString(ProductInfoString.Edition);
+            sb.Append("_").Append((string.IsNullOrEmpty(edition) ? "EXP" : edition).ToLower());
             sb.Append("_").Append(version.Major).Append(version.Minor).Append(version.Build);
             sb.Append(".exe");
 
