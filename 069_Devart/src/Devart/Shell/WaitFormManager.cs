@@ -140,6 +140,8 @@ namespace Devart.Shell
         public void Dispose()
         {
             Hide();
+            runTaskTimer.Tick -= RunTaskTimer_Tick;
+            runTaskTimer.Dispose();
         }
 
         #endregion
