@@ -179,6 +179,8 @@ namespace Devart.Shell.Wizards
 			CheckState state = CheckState.Unchecked;
 			foreach (TreeListNode child in node.Nodes)
 			{
+				if (!child.Visible)
+					continue;
 				if (child.CheckState == CheckState.Checked)
 					hasCheckedChild = true;
 				else if (child.CheckState == CheckState.Unchecked)
