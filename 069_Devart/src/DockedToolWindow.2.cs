@@ -101,10 +101,12 @@ sealed internal class DockedToolWindow : TabPageWindow, IDockableWindow
 			_floatingFormIcon.Dispose();
 			_floatingFormIcon =  null;
 		}
-		// Reads _manager without a null check, so this path expects a window created with a
-		// docking manager.
-		_manager.ContentShown -= new DockingManager.ContentHandler(_manager_ContentShownOrClosed);
-		_manager.ContentClosed -= new DockingManager.ContentHandler(_manager_ContentShownOrClosed);
+		// Manager handlers exist only for a window created with a docking manager.
+		if (_manager != null)
+		{
+			_manager.ContentShown -= new DockingManager.ContentHandler(_manager_ContentShownOrClosed);
+			_manager.ContentClosed -= new DockingManager.ContentHandler(_manager_ContentShownOrClosed);
+		}
 		_manager                                                                          =  null;
 		_tabPage                                                                =  null;
 		_id                                                                     =  Guid.Empty;
