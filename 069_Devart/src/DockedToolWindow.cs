@@ -125,8 +125,11 @@ internal sealed class DockedToolWindow : WindowBase, IStudioToolWindow
 		}
 
 		// New delegates still unsubscribe, because delegate equality compares target and method.
-		_dockingManager.ContentShown -= new DockingManager.ContentHandler(OnContentShownOrClosed);
-		_dockingManager.ContentClosed -= new DockingManager.ContentHandler(OnContentShownOrClosed);
+		if (_dockingManager != null)
+		{
+			_dockingManager.ContentShown -= new DockingManager.ContentHandler(OnContentShownOrClosed);
+			_dockingManager.ContentClosed -= new DockingManager.ContentHandler(OnContentShownOrClosed);
+		}
 
 		_dockingManager = null;
 		_tabPage = null;
@@ -474,7 +477,7 @@ internal sealed class DockedToolWindow : WindowBase, IStudioToolWindow
 		if (!Visible)
 			return;
 
-		if (_toolWindowControl != null)
+		if (_tabPage != null)
 			_tabPage.Controls.Remove(_content.Control);
 
 		ClearHost();
@@ -539,6 +542,9 @@ internal sealed class DockedToolWindow : WindowBase, IStudioToolWindow
 				if (_toolWindowControl == null)
 					throw new MessageException(String.Format(System.Globalization.CultureInfo.CurrentCulture, "Failed to initialize tool window \"{0}\".", Caption));
 			}
+
+			if (_toolWindowControl == null)
+				return;
 
 			((Control)_toolWindowControl).TabStop = true;
 
