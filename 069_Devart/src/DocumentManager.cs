@@ -778,14 +778,14 @@ internal partial class DocumentManager : DocumentCollectionBase, ITextSearchProv
 						return tsp;
 					// Setting i to -1 makes the scan wrap to index 0 after the last document. The
 					// scan ends when it returns to _searchTarget. If the start document is
-					// missing, the loop never ends.
+					// missing, the scan stops after one pass.
 					if (i == this.Count - 1)
 						i = -1;
 				}
 				else
 				{
 					reached = doc == start;
-					if (i == this.Count - 1)
+					if (i == this.Count - 1 && reached)
 						i = -1;
 				}
 			}
@@ -820,7 +820,7 @@ internal partial class DocumentManager : DocumentCollectionBase, ITextSearchProv
 
 	private ITextSearchProvider GetSearchProvider(IDocument document) 
 	{
-		if (document == null)
+		if (document == null || document.Window == null)
 			return null;
 		ITextSearchProvider tsp = document.Window.ActiveView.Control as ITextSearchProvider;
 		if (tsp != null)
@@ -982,7 +982,7 @@ internal partial class DocumentManager : DocumentCollectionBase, ITextSearchProv
 		{
 			string oldName = document.Moniker;
 			IPersistFileFormat ppf = document as IPersistFileFormat;
-			if (ppf != null && document.IsNew)
+			if (ppf != null && document.IsNew && string.IsNullOrEmpty(saveFilePath))
 			{
 				saveFilePath = Path.Combine(dirPath, Path.GetFileName(document.Moniker));
 			}
