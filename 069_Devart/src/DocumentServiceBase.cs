@@ -179,8 +179,13 @@ internal abstract partial class DocumentServiceBase : CollectionBase, IDocumentS
 				// part.
 				int patternStart = descriptor.Filter.IndexOf('|') + 1;
 				if (patternStart != 0) {
-					if ((descriptor.Usages & usages) == usages)
-						sortedFilters.Add(descriptor.DisplayPriority, descriptor.Filter);
+					if ((descriptor.Usages & usages) == usages) {
+						string existing;
+						if (sortedFilters.TryGetValue(descriptor.DisplayPriority, out existing))
+							sortedFilters[descriptor.DisplayPriority] = existing + "|" + descriptor.Filter;
+						else
+							sortedFilters.Add(descriptor.DisplayPriority, descriptor.Filter);
+					}
 					if (includeGeneric && (descriptor.Usages & FilterUsages.c_GenericFileFilter) == FilterUsages.c_GenericFileFilter) {
 						if (genericFilter == null)
 							genericFilter = GlossaryRes.GenericFileFilter + "|";
