@@ -40,6 +40,7 @@ internal sealed class DocumentWindow : WindowBase, IDocumentWindow
     _documentView.SuspendUpdate(true);
     try
     {
+      IDocumentView firstView = null;
       for (int i = 0; i < document.Views.Count; ++i)
       {
         IDocumentView documentView = document.Views[i];
@@ -47,17 +48,19 @@ internal sealed class DocumentWindow : WindowBase, IDocumentWindow
         if (documentView.Visible && documentView.Control != null)
         {
           _documentView.AddView(documentView);
+          if (firstView == null)
+            firstView = documentView;
 
           // A view whose name matches InitialView becomes active; if none matches, the first view
-          // in the list is used. That view may be hidden or have no control.
+          // added to the host is used.
           if (document.InitialView == documentView.Name)
             _documentView.SetActiveView(documentView);
         }
       }
 
       // Set active view
-      if (_documentView.GetActiveView() == null)
-        _documentView.SetActiveView(document.Views[0]);
+      if (_documentView.GetActiveView() == null && firstView != null)
+        _documentView.SetActiveView(firstView);
     }
     finally
     {
@@ -220,7 +223,7 @@ internal sealed class DocumentWindow : WindowBase, IDocumentWindow
 
   public override void Close()
   {
-    ServiceManager.Documents.CloseDocuments(new IDocument[] { _document }, SaveOptions.NoSave);
+    ServiceManager.Documents.CloseDocuments(new IDocument[] { _document }, SaveOptions.PromptSave);
   }
 
   void IWindow.Close()
