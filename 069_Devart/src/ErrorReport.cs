@@ -114,6 +114,7 @@ internal sealed class ErrorReport
         if (additionalInfoDialog.Email.Length > 0)
           fromEmail = additionalInfoDialog.Email;
       }
+      additionalInfoDialog.Dispose();
 
       // Steps and comments go in front of the report and the file is rewritten, so the saved file
       // matches what is mailed.
@@ -130,6 +131,7 @@ internal sealed class ErrorReport
       if (systemInfoDialog.ShowDialog() != DialogResult.Yes)
         cancelled = true;
       fromEmail = systemInfoDialog.Email;
+      systemInfoDialog.Dispose();
     }
 
     if (cancelled)
@@ -187,7 +189,9 @@ internal sealed class ErrorReport
       if (systemInfoReport)
       {
         viewDialog.SystemInfoMode = true;
-        if (viewDialog.ShowDialog() == DialogResult.OK)
+        DialogResult viewResult = viewDialog.ShowDialog();
+        viewDialog.Dispose();
+        if (viewResult == DialogResult.OK)
         {
           // NeedEmail is cleared so SendLogToSupportAsync goes down the system-information branch
           // and asks for the email there.
@@ -199,6 +203,7 @@ internal sealed class ErrorReport
       else
       {
         ShowErrorReportDialog(viewDialog);
+        viewDialog.Dispose();
       }
     }
     finally
@@ -234,6 +239,7 @@ internal sealed class ErrorReport
       if (!designTime)
         UnsafeNativeMethods.TerminateProcess(UnsafeNativeMethods.GetCurrentProcess(), 0u);
     }
+    dialog.Dispose();
   }
 
   private static void RestartApplication()
