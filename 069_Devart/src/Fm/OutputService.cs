@@ -214,11 +214,12 @@ namespace Fm
 			// Insertion sort that keeps panes with equal positions in insertion order, because the
 			// loop moves past entries with an equal position. Panes with a negative position go to
 			// the end. For example, positions 2, 1, 2, -1 end up as 1, 2, 2, -1.
+			this.orderedPanes.Clear();
 			foreach (omP pane in (IEnumerable) this.panesByName.Values)
 			{
 				int index = 0;
 				if (pane.Position >= 0)
-					while (index < this.orderedPanes.Count && pane.Position >= this.orderedPanes[index].Position)
+					while (index < this.orderedPanes.Count && this.orderedPanes[index].Position >= 0 && pane.Position >= this.orderedPanes[index].Position)
 						++index;
 				else
 					index = this.orderedPanes.Count;
@@ -339,6 +340,7 @@ namespace Fm
 		{
 			// The pane list is rebuilt from exports before it is written, so the cache matches the
 			// current exports.
+			DiscardLoadedData();
 			CollectExportedPanes();
 			var panes = panesByName.Values;
 			StreamHelper.WriteInt(stream, panes.Count);
