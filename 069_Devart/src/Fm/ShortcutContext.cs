@@ -124,8 +124,9 @@ namespace Fm
 						long second = (int) shortcutTable[index].SecondKey;
 						if (!this.singleKeyCommands.Contains(first))
 							this.singleKeyCommands.Add(first, "Group");
-						// Add throws if the same chord appears twice across the inherited tables.
-						this.chordCommands.Add(first | second << 32, shortcutTable[index].Command);
+						// Only the first binding of a chord is kept, so the nearest table overrides inherited ones.
+						if (!this.chordCommands.Contains(first | second << 32))
+							this.chordCommands.Add(first | second << 32, shortcutTable[index].Command);
 					}
 				}
 			}
