@@ -41,7 +41,7 @@ internal sealed class ImageComboCommand : BaseListCommandRepositoryItem
         IImageListCommand cmdWithImages = Command as IImageListCommand;
         // SmallImages is replaced only when the command's image list differs, so an unchanged list
         // is not reassigned on every refresh.
-        if (cmdWithImages != null && cmdWithImages.ImageList != myComboBoxItem.SmallImages) //EA3.0.2: only set when it differs
+        if (cmdWithImages != null && cmdWithImages.ImageList?.Images != myComboBoxItem.SmallImages) //EA3.0.2: only set when it differs
             myComboBoxItem.SmallImages = cmdWithImages.ImageList?.Images;
 
         IListCommandImageItem selItem = ((IListCommand)Command).SelectedItem as IListCommandImageItem;
