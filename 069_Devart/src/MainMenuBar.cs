@@ -80,10 +80,10 @@ internal sealed class MainMenuBar : CommandBarBase
         // throws.
         switch (controlType)
         {
-            case CommandBarControlType.NewMenu:
+            case CommandBarControlType.Button:
                 control = new CommandBarButtonControl(this, controlType, command, id);
                 break;
-            case CommandBarControlType.NewToolbar:
+            case CommandBarControlType.Popup:
                 control = new PopupControl(this, controlType, command, id);
                 break;
             default:
