@@ -187,17 +187,20 @@ internal sealed class OutputManager : OutputService
   private void ClearPane(string paneName)
   {
     OutputChannel pane = (OutputChannel)_Panes[paneName];
+    if (pane == null)
+      return;
     pane.ClearOutput();
     OnContentChanged();
   }
 
   private void PostError(string paneName, string text, IError error)
   {
-    // AppendText returns -1 for an unregistered channel, so the error is then keyed at -1 and the
-    // loop below does not run.
+    // AppendText returns -1 for an unregistered channel, so the error is then keyed at -1 only if
+    // the channel has an entry, and the loop below does not run.
     int startPosition = AppendText(paneName, text);
     OutputChannel currPane = (OutputChannel)_Panes[paneName];
-    currPane.ErrorList.Add(startPosition, error);
+    if (currPane != null)
+      currPane.ErrorList.Add(startPosition, error);
     if (error.Category == ErrorCategory.Warning)
       Tracer.WriteWarningLine("Output: {0}", text);
     else
