@@ -376,7 +376,7 @@ internal partial class OutputService : IOutputService, ICacheable
       }
       else
       {
-        while (i < _sortedPanes.Count && pane.Position >= _sortedPanes[i].Position) ++i;
+        while (i < _sortedPanes.Count && _sortedPanes[i].Position >= 0 && pane.Position >= _sortedPanes[i].Position) ++i;
       }
 
       _sortedPanes.Insert(i, pane);
