@@ -159,6 +159,11 @@ internal sealed class OutputWindowPane : OutputServiceBase
             flushTimer = null;
             base.SavePaneState();
         }
+        if (this.errorsRemovedHandler != null && ServiceManager.ErrorList != null)
+        {
+            ServiceManager.ErrorList.ErrorsRemoved -= this.errorsRemovedHandler;
+            this.errorsRemovedHandler = null;
+        }
         base.Unload();
     }
 
@@ -171,7 +176,16 @@ internal sealed class OutputWindowPane : OutputServiceBase
     {
         // With no output tool window every command is dropped, including writes.
         if (toolWindow == null)
+        {
+            if (command == GroupCommand.Write)
+            {
+                lock (syncLock)
+                {
+                    pendingLength -= ((string)parameters[0]).Length;
+                }
+            }
             return;
+        }
         switch (command)
         {
             case GroupCommand.Error:
@@ -208,9 +222,11 @@ internal sealed class OutputWindowPane : OutputServiceBase
     private void WriteErrorText(string tabName, string text, IError error)
     {
         int internalLine = this.Write(tabName, text);
+        if (internalLine < 0)
+            return;
         PaneBuffer outputView = (PaneBuffer)panesByName[tabName];
-        // The error is keyed by the last line written; -1 when the pane is not registered.
-        outputView.Errors.Add(internalLine, error);
+        // The error is keyed by the last line written.
+        outputView.Errors[internalLine] = error;
         if (error.Category == ErrorCategory.Error)
         {
             ErrorLogger.TraceError("Output: {0}", text);
@@ -229,7 +245,7 @@ internal sealed class OutputWindowPane : OutputServiceBase
                 break;
             }
             internalLine--;
-            outputView.Errors.Add(internalLine, error);
+            outputView.Errors[internalLine] = error;
         }
         //Register error's removing
         if (this.errorsRemovedHandler == null)
