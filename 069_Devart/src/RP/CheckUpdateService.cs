@@ -193,6 +193,8 @@ namespace RP
                 using (HttpResponseMessage response = await httpClient.GetAsync(new CheckUpdateParameters(serviceUrl, applicationInfo).ToString()))
                 {
                     string json = await response.Content.ReadAsStringAsync();
+                    if (!response.IsSuccessStatusCode && !json.TrimStart().StartsWith("{"))
+                        response.EnsureSuccessStatusCode();
                     return CheckUpdateResult.FromJson(json);
                 }
             }
