@@ -8,7 +8,7 @@ using Devart.Shell;
 namespace RP {
     internal class DevArtPresentationListView : IPresentationItem {
         protected BarPresenter owner;
-        private ListView listView;
+        private IListCommand listView;
         private string caption;
         private bool beginGroup;
         private CommandBarControlType type;
@@ -23,7 +23,7 @@ namespace RP {
         /// <param name="type">Type of presentation item.</param>
         /// <param name="command">Underlying command.</param>
         public DevArtPresentationListView(IBarPresenter owner, CommandBarControlType type, IListCommand command) {
-            listView = (ListView)command;
+            listView = command;
             this.owner = (BarPresenter)owner;
             Type = type;
             ListControl = new ContentsList();
@@ -63,7 +63,7 @@ namespace RP {
         }
 
         public ICommand Command {
-            get { return listView; }
+            get { return (ICommand)listView; }
         }
 
         public bool Enabled {
