@@ -252,7 +252,11 @@ namespace RP
 			((IDocumentExtended)this.Document).Window = this;
 			this.lastDataDocumentMoniker = this.Document.Moniker;
 
-			if (oldDoc is IDocumentExtended extDocument) extDocument.Initialized -= OnDocumentInitialized;
+			if (oldDoc is IDocumentExtended extDocument) {
+				extDocument.Initialized -= OnDocumentInitialized;
+				extDocument.PropertyChanged -= OnDocumentExtendedPropertyChanged;
+				extDocument.Loaded -= OnDocumentLoaded;
+			}
 			if (doc is IDocumentExtended xDoc) xDoc.Initialized += OnDocumentInitialized;
 
 			OnDocumentStateChangedInternal();
