@@ -27,7 +27,7 @@ namespace RP {
             if (form != null && (int)key >= 48 && (int)key <= 90) {
                 byte[] keyState = new byte[256];
                 if (UnsafeNativeMethods.GetKeyboardState(keyState) != 0) {
-                    char[] chars = new char[1];
+                    char[] chars = new char[2];
                     uint layout = UnsafeNativeMethods.GetKeyboardLayout((uint)UnsafeNativeMethods.GetCurrentThreadId());
                     // Only a single translated character is passed on; dead keys and
                     // multi-character results fall through to the base handling.
