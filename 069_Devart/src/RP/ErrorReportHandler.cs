@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Devart.Common;
@@ -158,6 +159,14 @@ namespace RP
     /// Handles a sending data to developers server.
     /// </summary>
     public async void SendReport()
+    {
+      await SendReportAsync();
+    }
+
+    /// <summary>
+    /// Sends the report data to developers server and completes when sending is finished.
+    /// </summary>
+    private async Task SendReportAsync()
     {
       string user_comments = string.Empty;
       Dictionary<string, string> attachments = new Dictionary<string, string>();
@@ -373,14 +382,19 @@ namespace RP
       // The dialog is owned by the main window only when that window exists and has a handle;
       // otherwise it is shown without an owner.
       DialogResult val = ((!(ServiceManager.MainWindow != null) || !(ServiceManager.MainWindow.Handle != IntPtr.Zero)) ? ((Form)kPq).ShowDialog() : ((XtraForm)kPq).ShowDialog(ServiceManager.MainWindow));
+      Task sendTask = null;
       if (val == DialogResult.Yes)
       {
         // The report dialog decides whether SendReport asks for comments before mailing.
         AskAdditionalInfo = kPq.D1Q();
-        SendReport();
+        sendTask = SendReportAsync();
       }
       if (kPq.u1R())
       {
+        while (sendTask != null && !sendTask.IsCompleted)
+        {
+          Application.DoEvents();
+        }
         // The trace log is closed before the new instance starts, so it is not held open while the
         // new process runs.
         Tracer.Close();
@@ -404,6 +418,10 @@ namespace RP
       // is at 14, so the arguments start at 15 (" -q"); with no quotes, the first space ends the
       // executable.
       int num = ((commandLine.StartsWith("\"") ? commandLine.IndexOf('"', 1) : commandLine.IndexOf(' ')) + 1);
+      if (num == 0)
+      {
+        num = commandLine.Length;
+      }
       string arguments = commandLine.Substring(num);
       Process process = new Process();
       ProcessStartInfo processStartInfo = (process.StartInfo = new ProcessStartInfo(Application.ExecutablePath, arguments));
