@@ -92,7 +92,7 @@ namespace RP
     private void ReleaseWindow()
     {
       // Releases only if no other window took over the handler in the meantime.
-      if (fEscapeHandler.ActiveWindow == fWindow)
+      if (fEscapeHandler != null && fEscapeHandler.ActiveWindow == fWindow)
         fEscapeHandler.ActiveWindow = null;
     }
 
