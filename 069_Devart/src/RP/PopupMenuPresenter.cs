@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 using DevExpress.XtraBars;
@@ -15,6 +16,7 @@ namespace RP {
 		protected string ownerName;
 		protected ICommand command;
 		protected bool created;
+		private readonly List<BarItem> listButtons = new List<BarItem>();
 
 		#region Constructors - General
 
@@ -168,6 +170,9 @@ namespace RP {
 			// Old links are cleared before rebuilding, so repeated openings do not duplicate
 			// items.
 			subItem.ClearLinks();
+			foreach (BarItem oldButton in listButtons)
+				barManager.Items.Remove(oldButton);
+			listButtons.Clear();
 
 			bool beginGroup = false;
 			foreach (object listItem in list.Items) {
@@ -178,6 +183,7 @@ namespace RP {
 					beginGroup = true;
 				} else {
 					BarButtonItem button = new BarButtonItem(barManager, caption);
+					listButtons.Add(button);
 					button.Name = command.Group + "." + command.Name;
 					button.Id = BarManager.GetNewItemId();
 					// The lambda captures listItem, so each button invokes the command with its
