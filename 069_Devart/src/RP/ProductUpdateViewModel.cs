@@ -428,8 +428,11 @@ OnPropertyChanged("FinishText");
             {
                 process.Start();
             }
-            catch
+            catch (Exception ex)
             {
+                cancel = true;
+                ServiceManager.Shell.Closing -= OnShellClosing;
+                System.Windows.Forms.MessageBox.Show(ShellSR.ProductUpdate_UnexpectedError + "\r\n" + ex.Message, ShellSR.ProductUpdate_Error, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
         
