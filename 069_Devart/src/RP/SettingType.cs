@@ -34,7 +34,7 @@ return result;
 }
 public override int GetHashCode()
 {
-return Category.GetHashCode() ^ Type.GetHashCode();
+return Category == null ? 0 : Category.GetHashCode();
 }
 public bool ContainsType(string type)
 {
