@@ -275,7 +275,12 @@ namespace RP {
                         break;
                     }
                 }
-                documentWindow.ShowView(documentWindow.Views[index], false);
+                if (index < 0 && count > 0) {
+                    index = 0;
+                }
+                if (index >= 0) {
+                    documentWindow.ShowView(documentWindow.Views[index], false);
+                }
             }
         }
     }
