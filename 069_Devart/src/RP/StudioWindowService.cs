@@ -345,7 +345,7 @@ namespace RP
         IToolWindow tw = window as IToolWindow;
         if (tw != null && tw.ID == info.Id)
         {
-          masterToolWindow = toolWindow;
+          masterToolWindow = tw as ToolWindow;
           break;
         }
       }
@@ -453,10 +453,10 @@ namespace RP
         documentWindow = new DocumentWindow(this, document);
         AssignDockingStyleHandlers(documentWindow, true);
         tabbedViewController.Dock(documentWindow.GetDockPanel(), suitableGroup, 0);
+        toolWindows.Add(documentWindow);
+        OnWindowCreated(documentWindow);
       }
-      toolWindows.Add(documentWindow);
-      OnWindowCreated(documentWindow);
-      if (activate)
+      if (activate && documentWindow != null)
       {
         documentWindow.Show();
         AfterDocumentSetActive(documentWindow);
