@@ -173,7 +173,7 @@ namespace RP
 					return;
 				if (IsTabbed)
 					throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
-				if (DockPanel.Visibility == DockVisibility.AutoHide)
+				if (autoHides && DockPanel.Visibility == DockVisibility.AutoHide)
 					return;
 				DockPanel.Visibility = autoHides ? DockVisibility.AutoHide : DockVisibility.Visible;
 			}
