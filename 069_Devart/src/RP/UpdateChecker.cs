@@ -86,7 +86,7 @@ CheckUpdates(productInfo, true);
                 {
                     error = ex;
                 }
-                if (ServiceManager.IsUnloading || !(bool)ServiceManager.Options.GetValue("Shell", "CheckUpdatesOnStartup"))
+                if (ServiceManager.IsUnloading || (silent && !(bool)ServiceManager.Options.GetValue("Shell", "CheckUpdatesOnStartup")))
                 {
                     return;
                 }
