@@ -101,7 +101,7 @@ namespace RP
                 {
                     var request = new HttpRequestMessage(HttpMethod.Post, DownloadUrl) { Content = content };
                     var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
-                    if (response.Content.Headers.ContentLength != null)
+                    if (response.IsSuccessStatusCode && response.Content.Headers.ContentLength != null)
                     {
                         using (var contentStream = await response.Content.ReadAsStreamAsync())
                         {
