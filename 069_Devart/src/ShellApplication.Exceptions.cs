@@ -47,6 +47,7 @@ public partial class ShellApplication : IUserSettings, IDisposable
                     filename = filename.Replace(' ', '_');
                     filename = filename.Replace('.', '_');
                     filename = filename.Replace(':', '_');
+                    filename = filename.Replace('/', '_');
                     fileToCreate = Path.Combine(dir, filename + ".txt");
                     if (!File.Exists(fileToCreate))
                         break;
