@@ -5,12 +5,12 @@ using Devart.Shell;
 public partial class ShellApplication : IUserSettings, IDisposable
 {
     /// <summary>
-    /// Removes "/nosplash" after applying it. Removing inside the forward loop skips the element
-    /// after each removal.
+    /// Removes "/nosplash" after applying it. The loop runs backward so that removal skips no
+    /// element.
     /// </summary>
     private void ProcessArguments(CommandLineParser cmdLine)
     {
-        for (int i = 0; i < cmdLine.Expressions.Count; i++)
+        for (int i = cmdLine.Expressions.Count - 1; i >= 0; i--)
             if (IsValidParameter(cmdLine.Expressions[i].FieldName, cmdLine))
                 cmdLine.Expressions.RemoveAt(i);
     }
