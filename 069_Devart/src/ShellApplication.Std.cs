@@ -141,10 +141,14 @@ public partial class ShellApplication : IUserSettings, IDisposable
         Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(xmlKeyPath);
         if (key == null)
             return;
-        string[] skeys = key.GetSubKeyNames();
-        foreach (string skey in skeys)
+        using (key)
         {
-            moduleGuids[skey] = new Guid((string)key.OpenSubKey(skey).GetValue(""));
+            string[] skeys = key.GetSubKeyNames();
+            foreach (string skey in skeys)
+            {
+                using (Microsoft.Win32.RegistryKey subKey = key.OpenSubKey(skey))
+                    moduleGuids[skey] = new Guid((string)subKey.GetValue(""));
+            }
         }
     }
 
@@ -461,26 +465,33 @@ public partial class ShellApplication : IUserSettings, IDisposable
                         // The unmanaged buffer only has to live until SendMessage returns, since
                         // WM_COPYDATA is handled synchronously.
                         IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(size);
-                        System.Runtime.InteropServices.Marshal.Copy(arrBytes, 0, ptr, size);
-
-                        NativeMethods.COPYDATASTRUCT cpstruct = new NativeMethods.COPYDATASTRUCT();
-                        cpstruct.cbData = size;
-                        cpstruct.dwData = IntPtr.Zero;
-                        cpstruct.lpData = ptr;
-
-                        foreach (Process proc in processes)
+                        try
                         {
-                            // The receiver's own process id is sent as wParam. MessageFilter
-                            // ignores WM_COPYDATA whose wParam is not its own id.
-                            if (proc.Id != current.Id && (int)proc.MainWindowHandle != 0)
+                            System.Runtime.InteropServices.Marshal.Copy(arrBytes, 0, ptr, size);
+
+                            NativeMethods.COPYDATASTRUCT cpstruct = new NativeMethods.COPYDATASTRUCT();
+                            cpstruct.cbData = size;
+                            cpstruct.dwData = IntPtr.Zero;
+                            cpstruct.lpData = ptr;
+
+                            foreach (Process proc in processes)
                             {
-                                int returnValue = UnsafeNativeMethods.SendMessage(proc.MainWindowHandle,
-                                    WM_COPYDATA, proc.Id, ref cpstruct);
-                                // A nonzero result means that instance took the files; the first
-                                // instance to accept ends the search.
-                                if (returnValue != 0)
-                                    return true;
+                                // The receiver's own process id is sent as wParam. MessageFilter
+                                // ignores WM_COPYDATA whose wParam is not its own id.
+                                if (proc.Id != current.Id && (int)proc.MainWindowHandle != 0)
+                                {
+                                    int returnValue = UnsafeNativeMethods.SendMessage(proc.MainWindowHandle,
+                                        WM_COPYDATA, proc.Id, ref cpstruct);
+                                    // A nonzero result means that instance took the files; the first
+                                    // instance to accept ends the search.
+                                    if (returnValue != 0)
+                                        return true;
+                                }
                             }
+                        }
+                        finally
+                        {
+                            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(ptr);
                         }
                     }
                 }
@@ -617,7 +628,8 @@ public partial class ShellApplication : IUserSettings, IDisposable
             // Maximum width of the table in desktop mode; the Graphics object is used to measure
             // text in the command-bar font.
             const int maxLength = 400;
-            using (Graphics graph = Graphics.FromHwnd(new Control().Handle))
+            using (Control measureControl = new Control())
+            using (Graphics graph = Graphics.FromHwnd(measureControl.Handle))
                 sb.AppendLine(HelpFormatter.CreateTable(opt, options1, graph, CommandBarFontCache.DefaultFont, maxLength));
         }
         else if (this.GuiMode == GUIMode.Console)
