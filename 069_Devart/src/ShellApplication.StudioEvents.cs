@@ -129,6 +129,7 @@ public partial class ShellApplication : IUserSettings, IDisposable
         else if (m.Msg == WM_DROPFILES)
         {
             byte[] filepath = null;
+            bool passToView = false;
             try
             {
                 // Index -1 asks for the number of dropped files.
@@ -159,7 +160,10 @@ public partial class ShellApplication : IUserSettings, IDisposable
                                     Point cursorPos = Cursor.Position;
                                     cursorPos = ((Control)doc.Window.ActiveView.Control).PointToClient(cursorPos);
                                     if (((Control)doc.Window.ActiveView.Control).Bounds.Contains(cursorPos))
+                                    {
+                                        passToView = true;
                                         return false;
+                                    }
                                 }
                             }
                         }
@@ -200,9 +204,10 @@ public partial class ShellApplication : IUserSettings, IDisposable
             }
             finally
             {
-                // DragFinish always releases the drop handle, including on early return and
-                // exception.
-                UnsafeNativeMethods.DragFinish(m.WParam);
+                // DragFinish releases the drop handle, including on exception, unless the drop
+                // is passed on to a view that still needs the handle.
+                if (!passToView)
+                    UnsafeNativeMethods.DragFinish(m.WParam);
             }
         }
 
