@@ -465,10 +465,11 @@ public partial class ShellHost : IShell, IService, IModule, ICommandTarget, IFil
 	protected void SaveUiCache(bool reset)
 	{
 		ModuleManager modules = (ModuleManager)ServiceManager.Modules;
+		FileStream stream = null;
 		try
 		{
 			modules.b();
-			FileStream stream = CreateCacheFileForWrite();
+			stream = CreateCacheFileForWrite();
 			CacheHeader header = new CacheHeader(1178814805, 261);
 			ad.a(stream, (object)header);
 			ad.a(stream, ComputeCacheHash());
@@ -506,6 +507,8 @@ public partial class ShellHost : IShell, IService, IModule, ICommandTarget, IFil
 		}
 		finally
 		{
+			if (stream != null)
+				stream.Close();
 			if (reset)
 				ResetServices();
 		}
