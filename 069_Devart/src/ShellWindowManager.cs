@@ -128,11 +128,11 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 
 		if (tabControlPages != null && tabControlPages.Count == 0)
 		{
-			IntPtr handle = UnsafeNativeMethods.FindWindowW((string)null, "PopupBase");
+			IntPtr handle = UnsafeNativeMethods.FindWindowW("PopupBase", (string)null);
 			if (handle != IntPtr.Zero)
 			{
 				UnsafeNativeMethods.DestroyWindow(handle);
-				handle = UnsafeNativeMethods.FindWindowW((string)null, "NativePopupShadow");
+				handle = UnsafeNativeMethods.FindWindowW("NativePopupShadow", (string)null);
 				if (handle != IntPtr.Zero)
 					UnsafeNativeMethods.DestroyWindow(handle);
 			}
@@ -730,7 +730,7 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 	private void RecentWindow_Update(ICommand command, ref CommandStatus status, object commandArgument)
 	{
 		int index = (int)recentWindowCommand[command];
-		if (index >= Math.Min(tabControlPages.Count, recentWindowsCount))
+		if (tabControlPages == null || index >= Math.Min(tabControlPages.Count, recentWindowsCount))
 		{
 			command.Enabled = false;
 			command.Visible = false;
@@ -877,7 +877,7 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 
 	private void CloseAllWindows_Update(ICommand command, ref CommandStatus status, object commandArgument)
 	{
-		command.Enabled = command.Visible = tabControlPages.Count > 0;
+		command.Enabled = command.Visible = tabControlPages != null && tabControlPages.Count > 0;
 	}
 
 	private void Windows_Click(ICommand command, ref CommandStatus status, object commandArgument)
@@ -944,7 +944,7 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 
 	private void ProminentGroup_Update(ICommand command, ref CommandStatus status, object commandArgument)
 	{
-		command.Enabled = command.Visible = !tabbedGroups.LayoutLock;
+		command.Enabled = command.Visible = tabbedGroups != null && !tabbedGroups.LayoutLock;
 		command.Checked = command.Enabled && (tabbedGroups.ActiveLeaf != null) &&
 			(tabbedGroups.ProminentLeaf == tabbedGroups.ActiveLeaf);
 	}
@@ -959,7 +959,7 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 
 	private void EqualGroups_Update(ICommand command, ref CommandStatus status, object commandArgument)
 	{
-		command.Enabled = command.Visible = !tabbedGroups.LayoutLock;
+		command.Enabled = command.Visible = tabbedGroups != null && !tabbedGroups.LayoutLock;
 	}
 
 	private void EqualGroups_Click(ICommand command, ref CommandStatus status, object commandArgument)
@@ -1376,6 +1376,8 @@ public sealed class ShellWindowManager : WindowManager, IWorkspaceHost, IWindowS
 		{
 			this.dockingManager.ContentAutoHideClosed -= new DockingManager.ContentHandler(this.dockingManager_ContentAutoHideClosed);
 			this.dockingManager.ContentHidden -= new DockingManager.ContentHiddenHandler(this.dockingManager_ContentHiddenEvent);
+			this.dockingManager.ContentHiding -= this.dockingManager_ContentHidingEvent;
+			this.dockingManager.LayoutChanged -= new EventHandler(this.FocusFormCaption);
 			this.dockingManager.DoubleClickDock -= new DockingManager.DoubleClickDockHandler(this.dockingManager_DoubleClickDockEvent);
 			this.dockingManager.FloatingFormActivated -= new DockingManager.FloatingFormHandler(this.dockingManager_FloatingFormEvent);
 			this.dockingManager.WindowActivated -= new DockingManager.WindowHandler(this.dockingManager_WindowEvent);
