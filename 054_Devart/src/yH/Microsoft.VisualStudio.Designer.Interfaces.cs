@@ -30,7 +30,8 @@ namespace yH {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool AddReference(Assembly asm) {
-            ProjectItem service = (ProjectItem)GetDesignerHost().GetService(typeof(ProjectItem));
+            IDesignerHost host = GetDesignerHost();
+            ProjectItem service = host != null ? (ProjectItem)host.GetService(typeof(ProjectItem)) : null;
             if (service != null) {
                 dynamic projectObject = service.ContainingProject.Object;
                 if (projectObject != null) {
