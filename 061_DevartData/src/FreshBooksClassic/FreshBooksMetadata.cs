@@ -95,6 +95,7 @@ namespace Devart.Data.FreshBooksClassic
       AddLanguage();
       AddPayment();
       AddProject();
+      AddReceipt();
       AddRecurring();
       AddRecurringLine();
       AddStaff();
@@ -326,7 +327,7 @@ namespace Devart.Data.FreshBooksClassic
       field = AddColumn(mdObject, "Status", "status", NativeType.String, false, false, true, false, 0);
       // Each listed word becomes an enum entry whose name and value are the same string. The list
       // is split on commas with empty entries dropped.
-      AddEnumValues(field, "draft,sent,viewed,disputed");
+      AddEnumValues(field, "draft,sent,viewed,disputed,paid,partial,auto-paid,failed");
       AddColumn(mdObject, "Date", "date", NativeType.Date, false, false, true, false, 0);
       AddColumn(mdObject, "Folder", "folder", NativeType.String, false, true, true, 0);
       AddColumn(mdObject, "PoNumber", "po_number", NativeType.String, false, false, false, 0);
