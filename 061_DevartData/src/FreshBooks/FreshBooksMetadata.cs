@@ -43,7 +43,7 @@ namespace Devart.Data.FreshBooks
         throw new ArgumentNullException("objectName");
 
       FreshBooksMetadataObject obj;
-      if (!virtualObjects.TryGetValue(objectName.ToUpper(), out obj))
+      if (!virtualObjects.TryGetValue(objectName.ToUpperInvariant(), out obj))
         throw new InvalidOperationException(string.Format("Virtual Object '{0}' does not exist.", objectName));
 
       return obj;
@@ -58,7 +58,7 @@ namespace Devart.Data.FreshBooks
       if (string.IsNullOrEmpty(objectName))
         throw new ArgumentNullException("objectName");
 
-      return virtualObjects.ContainsKey(objectName.ToUpper());
+      return virtualObjects.ContainsKey(objectName.ToUpperInvariant());
     }
 
     protected override MetadataObject CreateObjectInternal()
@@ -655,7 +655,7 @@ namespace Devart.Data.FreshBooks
       AddColumn(mdObject, "Phone2", "phone2", NativeType.String, false, false, false);
       // Dictionary.Add throws on a duplicate key, so each virtual object name must be unique
       // regardless of case.
-      virtualObjects.Add(mdObject.Name.ToUpper(), mdObject);
+      virtualObjects.Add(mdObject.Name.ToUpperInvariant(), mdObject);
     }
 
     private void CreateLine()
@@ -675,7 +675,7 @@ namespace Devart.Data.FreshBooks
       AddColumn(mdObject, "Tax1Percent", "tax1_percent", NativeType.String, false, false, false);
       AddColumn(mdObject, "Tax2Percent", "tax2_percent", NativeType.String, false, false, false);
       AddColumn(mdObject, "Type", "type", NativeType.String, false, false, false);
-      virtualObjects.Add(mdObject.Name.ToUpper(), mdObject);
+      virtualObjects.Add(mdObject.Name.ToUpperInvariant(), mdObject);
     }
 
     /// <summary>
