@@ -55,10 +55,12 @@ namespace Devart.Data.FreshBooks
                         {
                             value = DateTime.Parse((string)value);
                         }
+                        if (((DateTime)value).Kind == DateTimeKind.Local)
+                            value = ((DateTime)value).ToUniversalTime();
 
                         // Uses the Windows time zone id, which is missing on systems without it
-                        // and then throws TimeZoneNotFoundException. ConvertTimeFromUtc rejects a
-                        // value whose Kind is Local.
+                        // and then throws TimeZoneNotFoundException. A value whose Kind is Local is
+                        // first taken to UTC.
                         value = TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
                         // Converted values before 1900 are clamped to 1900-01-01 00:00:00, e.g.
                         // 0001-01-01 becomes 1900-01-01.
