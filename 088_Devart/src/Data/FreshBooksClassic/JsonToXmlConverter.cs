@@ -66,10 +66,12 @@ namespace Devart.Data.FreshBooksClassic
                 return base.FormatValue(descriptor.DefaultValue, DbType.String, null);
             if (value != null && paramType == DbType.DateTime && descriptor != null)
             {
-                // String dates are parsed with the current culture before conversion; the value is
-                // then treated as UTC, so a DateTime of another kind must already hold UTC time.
+                // String dates are parsed with the current culture before conversion; a Local-kind
+                // value is taken to UTC, and any other kind is treated as UTC.
                 if (value is string)
                     value = DateTime.Parse((string)value);
+                if (((DateTime)value).Kind == DateTimeKind.Local)
+                    value = ((DateTime)value).ToUniversalTime();
                 // The column named "Updated" always goes to Eastern time, whatever zone was
                 // supplied; all other date columns use the supplied zone.
                 if (descriptor.Name == "Updated")
