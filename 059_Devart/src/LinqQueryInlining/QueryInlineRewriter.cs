@@ -315,6 +315,10 @@ namespace LinqQueryInlining
 					// A local's value is recorded only when its declaration initializer is a
 					// literal; parameters never carry a value.
 					object value = symbol.Kind == SymbolKind.Local ? ConstLocalValue((ILocalSymbol)symbol) : null;
+					// A literal of another type (2 for a long) takes the local's type.
+					Type valueType = Nullable.GetUnderlyingType(acceptedType) ?? acceptedType;
+					if (value is IConvertible && value.GetType() != valueType)
+						value = Convert.ChangeType(value, valueType, System.Globalization.CultureInfo.InvariantCulture);
 
 					_parameters.Add(symbol, new QueryParameter(name)
 					{
