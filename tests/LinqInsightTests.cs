@@ -97,6 +97,25 @@ class Program
     }
 
     [Fact]
+    public void DateLocalBecomesAParameterAsItsNullableFormDoes()
+    {
+      const string source = @"using System.Linq;
+class Program
+{
+    static void Main()
+    {
+        var dates = new[] { new System.DateTime(2020, 1, 1) };
+        System.DateTime since = System.DateTime.MinValue;
+        var query = dates.Where(d => d > since);
+    }
+}";
+      ExecutionBlock block = Executor(source, 8, 30, new Client()).Prepare(CancellationToken.None);
+      var since = Assert.Single(block.Parameters);
+      Assert.Equal("since", since.Name);
+      Assert.Equal(typeof(DateTime), since.Type);
+    }
+
+    [Fact]
     public void CaretOnNoQueryAsksTheClientWhichOne()
     {
       var client = new Client();
