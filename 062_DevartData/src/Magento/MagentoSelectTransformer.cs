@@ -347,7 +347,7 @@ namespace Devart.Data.Magento
 			{
 				// Only a value list with at least one item on a column argument is accepted;
 				// subqueries and empty lists are rejected.
-				if (!expr.IsSubquery && expr.Expressions != null && expr.Expressions.Count > 0 && expr.Argument != null)
+				if (!expr.IsSubquery && expr.Expressions != null && expr.Expressions.Count > 0 && expr.Argument != null && expr.Argument.Type == SqlNodeType.Column)
 				{
 					MagentoMetadataField field = (MagentoMetadataField)mdObject.GetField(((SqlColumn)expr.Argument).Name);
 					if (!whereColumns.Contains(field.Name))
