@@ -487,7 +487,7 @@ namespace Devart.Data.Magento2
 
         // Only a non-empty literal list on a column is accepted; subqueries and empty lists are
         // rejected.
-        if (expr.IsSubquery || expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null)
+        if (expr.IsSubquery || expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null || expr.Argument.Type != SqlNodeType.Column)
           return null;
 
         MagentoMetadataField mdField = (MagentoMetadataField)mdObject.GetField(((SqlColumn)expr.Argument).Name);
