@@ -412,11 +412,9 @@ namespace Devart.Data.Magento
                 if (expr.IsSubquery)
                     return null;
 
-                if (expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null)
+                if (expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null || expr.Argument.Type != SqlNodeType.Column)
                     return null;
 
-                // Cast without a type check. An IN argument that is not a column throws here
-                // instead of returning null.
                 EntityColumn metadata = (EntityColumn)_metadata.GetTable(((SqlColumn)expr.Argument).Name);
                 if (!_alreadyUsedColumns.Contains(metadata.Name)) _alreadyUsedColumns.Add(metadata.Name);
                 else return null;
