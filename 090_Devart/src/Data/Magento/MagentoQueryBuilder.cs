@@ -352,7 +352,7 @@ namespace Devart.Data.Magento
 						infoWriter.EndTag();
 						infoWriter.StartBlockElement("Array", "q2");
 						infoWriter.WriteAttribute("id", "id1", DbType.String, null);
-						infoWriter.WriteAttribute("q2:arrayType", string.Format("xsd:string[{0}]", conditions.Count), DbType.String, null);
+						infoWriter.WriteAttribute("q2:arrayType", "xsd:string[1]", DbType.String, null);
 						infoWriter.WriteAttribute("xmlns:q2", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
 						infoWriter.CloseTagHeader();
 						infoWriter.StartInlineElement("Item", "");
