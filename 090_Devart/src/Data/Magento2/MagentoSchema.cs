@@ -2216,8 +2216,9 @@ namespace Devart.Data.Magento2
 				new NamedValue { Name = "Female", Value = "2" },
 				new NamedValue { Name = "Not Specified", Value = "3", Flag = true }
 			};
-			// The default is the label "Not Specified", while the stored option value is "3".
-			column.DefaultValue = "Not Specified";
+			// The default is "3" (Not Specified), the stored option value.
+			column.DefaultValue = "3";
+			column.FillDdl = true;
 			column.Nullable = false;
 			column = RegisterColumn(tables, "TaxVAT", "taxvat", MagentoNativeType.String);
 			column = RegisterColumn(tables, "DisableAutoGroupChange", "disable_auto_group_change", MagentoNativeType.Boolean);
