@@ -95,6 +95,20 @@ namespace Tests
       }
     }
 
+    // A customer inserted without a gender is sent with the store's code for Not Specified.
+    [Fact]
+    public void InsertingACustomerWithoutAGenderSendsNotSpecified()
+    {
+      store.AddResource("customers", "customer");
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Customers (Email, FirstName, LastName) VALUES ('ann@example.com', 'Ann', 'Lee')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("3", Convert.ToString(store.Records("customers").Single()["gender"]));
+      }
+    }
+
     // 090's Integration Services connection manager, its helper joined onto 080's ComponentBase: the manager asks a
     // REST (Service Version 2) connection for its password, keeps the password out of its connection string, saves it
     // as a sensitive element and reads it back, and refuses its own connection without a licence; the helper gives it
@@ -167,6 +181,23 @@ namespace Tests
           Assert.Equal(1, command.ExecuteNonQuery());
         }
         Assert.Equal(new[] { "Bob Ray", "Cid Moe" }, soap.Records("customerCustomer").Select(r => r["firstname"] + " " + r["lastname"]));
+      }
+    }
+
+    // An IN on an expression is left to local execution over the SOAP API's list.
+    [Fact]
+    public void SoapApiSelectsWithAnInOnAnExpression()
+    {
+      using (var soap = new SoapService(port + 1000, "admin", "key1"))
+      using (var connection = (IDbConnection)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Data.Magento.MagentoConnection", true), "Domain=http://127.0.0.1:" + (port + 1000) + ";User=admin;API Key=key1"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        soap.AddEntity("customerCustomer", "customer_id");
+        soap.Records("customerCustomer").Add(new Dictionary<string, string> { { "customer_id", "1" }, { "email", "ann@example.com" }, { "firstname", "Ann" }, { "lastname", "Lee" }, { "group_id", "1" } });
+        soap.Records("customerCustomer").Add(new Dictionary<string, string> { { "customer_id", "2" }, { "email", "bob@example.com" }, { "firstname", "Bob" }, { "lastname", "Ray" }, { "group_id", "1" } });
+        connection.Open();
+        command.CommandText = "SELECT lastname FROM Customers WHERE UPPER(firstname) IN ('BOB')";
+        Assert.Equal("Ray", command.ExecuteScalar());
       }
     }
   }
