@@ -108,8 +108,8 @@ namespace Devart.Data.MailChimp
                     if (pair.Value == metadataListIdField)
                         listIdIndex = pair.Key;
                 }
-                // Every mode other than Insert needs the Id column.
-                if (Mode != LoaderMode.Insert && idIndex == -1)
+                // Update and Delete need the Id column.
+                if ((Mode == LoaderMode.Update || Mode == LoaderMode.Delete) && idIndex == -1)
                     throw new InvalidOperationException(String.Format("The Id field is required for update and delete operations."));
                 // Without a ListId column, Insert and Upsert cannot tell which list to use. Update
                 // and Delete instead resolve each row's list from its Id through the map read
