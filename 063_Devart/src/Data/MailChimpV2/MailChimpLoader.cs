@@ -218,13 +218,13 @@ namespace Devart.Data.MailChimpV2
           foreach (var member in group) {
             object status;
             if (member.Value.TryGetValue(statusColumn, out status)) {
-              if (string.Equals((string)status, "subscribed", StringComparison.OrdinalIgnoreCase)) {
+              if (string.Equals(status as string, "subscribed", StringComparison.OrdinalIgnoreCase)) {
                 if (!groupSubscribeIds.ContainsKey(group.Key)) {
                   groupSubscribeIds.Add(group.Key, new List<string>());
                 }
                 groupSubscribeIds[group.Key].Add((string)member.Value[memberIdColumn]);
               }
-              if (string.Equals((string)status, "unsubscribed", StringComparison.OrdinalIgnoreCase)) {
+              if (string.Equals(status as string, "unsubscribed", StringComparison.OrdinalIgnoreCase)) {
                 if (!groupUnsubscribeIds.ContainsKey(group.Key)) {
                   groupUnsubscribeIds.Add(group.Key, new List<string>());
                 }
