@@ -236,14 +236,14 @@ namespace Devart.Data.MailChimpV2
 							object status;
 							if (mergeFields.Value.TryGetValue(statusColumn, out status))
 							{
-								if (string.Equals((string)status, "subscribed", StringComparison.OrdinalIgnoreCase))
+								if (string.Equals(status as string, "subscribed", StringComparison.OrdinalIgnoreCase))
 								{
 									if (!subscribedPerListId.ContainsKey(keyValuePair.Key))
 										subscribedPerListId.Add(keyValuePair.Key, new List<string>());
 
 									subscribedPerListId[keyValuePair.Key].Add((string)mergeFields.Value[idColumn]);
 								}
-								if (string.Equals((string)status, "unsubscribed", StringComparison.OrdinalIgnoreCase))
+								if (string.Equals(status as string, "unsubscribed", StringComparison.OrdinalIgnoreCase))
 								{
 									if (!unsubscribedPerListId.ContainsKey(keyValuePair.Key))
 										unsubscribedPerListId.Add(keyValuePair.Key, new List<string>());
