@@ -38,11 +38,11 @@ namespace Devart.Data.MailChimpV2
           this.offset = 0;
           if (A_4.Contains(":customoffset"))
             this.offset = (int) A_4[":customoffset"].Value;
-          // Turns the offset into a page number at 100 rows per page; for example offset 250 gives
-          // page 2.
-          this.pageIndex += this.offset / 100;
-          if (!A_3.IsAPIv3)
-            this.offset %= 100;
+          // Turns the offset into a page number at pageSize rows per page; for example offset 250
+          // with a limit of 100 gives page 2.
+          this.pageIndex += this.pageSize > 0 ? this.offset / this.pageSize : 0;
+          if (!A_3.IsAPIv3 && this.pageSize > 0)
+            this.offset %= this.pageSize;
           // A custom limit means exactly one request, however many rows come back.
           this.singlePage = true;
         }
