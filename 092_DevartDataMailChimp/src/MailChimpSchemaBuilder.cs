@@ -532,7 +532,7 @@ namespace Devart.Data.MailChimp
 
       var field_Tracking_HtmlClicks = CreateField(obj, "Tracking_HtmlClicks", "html_clicks", "tracking",
           MailChimpNativeType.Boolean, false, 100, false);
-      // Only a default value is given here. HasDefault is not set, unlike TextClicks below.
+      field_Tracking_HtmlClicks.IsForeignKey = true;
       field_Tracking_HtmlClicks.DefaultValue = "true";
 
       var field_Tracking_TextClicks = CreateField(obj, "Tracking_TextClicks", "text_clicks", "tracking",
@@ -872,8 +872,8 @@ namespace Devart.Data.MailChimp
 
       var reference9 = obj.AddIndex("SentTo");
       reference9.ReferencedTable = field_Id;
-      reference9.ParentColumn = "ListId";
-      reference9.ReferencedColumn = "CampaignId";
+      reference9.ParentColumn = "SentTo";
+      reference9.ReferencedColumn = "Listd";
 
       var reference10 = obj.AddIndex("ListMembers");
       reference10.ReferencedTable = field_Id;
@@ -1429,9 +1429,9 @@ namespace Devart.Data.MailChimp
 
               if (sameNameField == null)
               {
-                // In JoinAll, a name first seen in the last list appears in no earlier list, so it
-                // cannot be required for every list's rows.
-                if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && (i == customListFields.Count - 1))
+                // In JoinAll, a name first seen in any list after the first appears in no earlier
+                // list, so it cannot be required for every list's rows.
+                if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && (i > 0))
                   field1.IsAutoIncrement = false;
 
                 addedFields.Add(field1);
