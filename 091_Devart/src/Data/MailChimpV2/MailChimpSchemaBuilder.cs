@@ -867,10 +867,9 @@ namespace Devart.Data.MailChimpV2
             var found = allFields.FirstOrDefault(f => string.Equals(f.Name, field.Name, StringComparison.OrdinalIgnoreCase));
             if (found == null)
             {
-              // A field first met in the last list has not been checked against any other list by
-              // the inner loop. It is made optional here. With a single list this also applies,
-              // because index 0 is the last one.
-              if (_mailChimpConnection.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && i == allListFields.Count - 1)
+              // A field first met in any list after the first is missing from the earlier lists, so
+              // it is made optional here.
+              if (_mailChimpConnection.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && i > 0)
                 field.IsAutoIncrement = false;
               allFields.Add(field);
             }
