@@ -209,8 +209,8 @@ namespace Devart.Data.MailChimpV2
 		}
 
 		/// <summary>
-		/// Produces the part of a query the service can still run. First retry with ORDER BY
-		/// removed, so filters and limit may still go remote; if that fails, strip everything but
+		/// Produces the part of a query the service can still run. First retry with ORDER BY and
+		/// LIMIT removed, so filters may still go remote; if that fails, strip everything but
 		/// the table and columns and leave the rest to local evaluation.
 		/// </summary>
 		protected override SqlSelect TransformPartial(SqlSelect statement)
@@ -221,6 +221,7 @@ namespace Devart.Data.MailChimpV2
 			if (result.OrderBy != null)
 			{
 				result.OrderBy = null;
+				result.Limit = null;
 				SqlSelect sql = MailChimpSelectTransformer.Transform(this.Metadata, result);
 				if (sql != null)
 				{
