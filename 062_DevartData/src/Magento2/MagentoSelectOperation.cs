@@ -18,9 +18,9 @@ namespace Devart.Data.Magento2
     }
 
     /// <summary>
-    /// Removes ORDER BY first and tries to translate again. If that still fails, every filter,
-    /// grouping, distinct and limit is stripped, so the whole object is fetched and the rest is
-    /// done on the client.
+    /// Removes ORDER BY and LIMIT first and tries to translate again. If that still fails,
+    /// every filter, grouping, distinct and limit is stripped, so the whole object is fetched and
+    /// the rest is done on the client.
     /// </summary>
     protected override SqlSelect TransformPartial(SqlSelect statement)
     {
@@ -28,6 +28,7 @@ namespace Devart.Data.Magento2
       if (transformed.OrderBy != null)
       {
         transformed.OrderBy = null;
+        transformed.Limit = null;
 
         var query = MagentoSelectTransformer.Transform(Metadata, transformed);
         if (query != null)
