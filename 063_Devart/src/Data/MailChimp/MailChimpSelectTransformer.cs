@@ -286,17 +286,13 @@ namespace Devart.Data.MailChimp
             right = this.Visit(expr.Right);
             break;
 
-          // The constant-first form (5 = col) is accepted, but unlike the column-first case it
-          // skips the filterable and operator checks.
+          // The constant-first form is checked as column-first with the operator mirrored, so
+          // 5 < col becomes col > 5.
           case SqlNodeType.Constant:
           case SqlNodeType.Parameter:
             if (rightNodeType != SqlNodeType.Column)
               return null;
-            right = this.Visit(expr.Right);
-            if (right == null)
-              return null;
-            left = this.Visit(expr.Left);
-            break;
+            return this.VisitBinary(new SqlBinary { Operation = MirrorOperation(expr.Operation), Left = expr.Right, Right = expr.Left });
 
           default:
             return null;
@@ -309,6 +305,18 @@ namespace Devart.Data.MailChimp
         };
       }
       
+      private static BinaryOperation MirrorOperation(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.GreaterThan: return BinaryOperation.LessThan;
+          case BinaryOperation.GreaterThanOrEquals: return BinaryOperation.LessThanOrEquals;
+          case BinaryOperation.LessThan: return BinaryOperation.GreaterThan;
+          case BinaryOperation.LessThanOrEquals: return BinaryOperation.GreaterThanOrEquals;
+          default: return operation;
+        }
+      }
+
       internal override SqlNode VisitUnary(SqlUnary expr)
       {
         return null;
