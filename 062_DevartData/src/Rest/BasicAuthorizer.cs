@@ -22,10 +22,10 @@ namespace Devart.Data.Rest
 
 		public void Authorize(WebRequest webRequest)
 		{
-			// Without a password the header encodes only the user name, with no trailing colon;
+			// Without a password the header encodes the user name with a trailing colon;
 			// otherwise it encodes "user:password" as UTF-8 then Base64.
 			if (String.IsNullOrEmpty(_password))
-				webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}", _user))));
+				webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:", _user))));
 			else
 				webRequest.Headers.Add(AuthorizationHeader, "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _user, _password))));
 		}
