@@ -180,6 +180,8 @@ namespace Devart.Shell
             Image catImage = crop ? CropImage(GetImage(category)) : GetImage(category);
             graphicsComplexImage.DrawImage(catImage, new Rectangle(imageCoordinates, size));
             graphicsComplexImage.Dispose();
+            if (crop)
+                catImage.Dispose();
             return complexImage;
         }
 
@@ -228,11 +230,14 @@ namespace Devart.Shell
             // Runs before the cache lookup so images drawn with the old border colour are
             // discarded first.
             CheckVisualStyleStyleChanged();
-            // The key joins the category id with the base image Tag; base images without a Tag
-            // share one entry per category whatever their pixels or location type.
+            // The key joins the category id with the base image Tag and, for a location other than
+            // Right, the location type; base images without a Tag share one entry per category and
+            // location whatever their pixels.
             string key = category.Id.ToString();
             if (baseImage != null && baseImage.Tag != null)
                 key += baseImage.Tag.ToString();
+            if (baseImage != null && imageLocationType != ImageLocationType.Right)
+                key += ":" + imageLocationType.ToString();
             int index = imageList.IndexOfKey(key);
             if (index >= 0)
                 return imageList[index];
@@ -317,9 +322,11 @@ namespace Devart.Shell
                 {
                     types[i] = (byte)PathPointType.Line;
                 }
-                GraphicsPath path = new GraphicsPath(points, types);
-                graphics.FillPath(brush, path);
-                graphics.DrawPath(penBorder, path);
+                using (GraphicsPath path = new GraphicsPath(points, types))
+                {
+                    graphics.FillPath(brush, path);
+                    graphics.DrawPath(penBorder, path);
+                }
             }
         }
 
@@ -334,6 +341,8 @@ namespace Devart.Shell
             {
                 // Images drawn afterwards use the new pen; Reset clears both caches so every icon
                 // is redrawn.
+                if (penBorder != null)
+                    penBorder.Dispose();
                 penBorder = new Pen(visualStyleService.GetColor(SkinColors.Unbalanced));
                 Reset();
                 isDark = visualStyleService.IsDark;
