@@ -194,6 +194,9 @@ namespace Devart.Shell {
 			graphic.DrawImage(catImage, new Rectangle(categoryImageLocation, imageCategorySize));
 
 			graphic.Dispose();
+			if (scaleCategoryImage) {
+				catImage.Dispose();
+			}
 			return image;
 		}
 
@@ -232,9 +235,13 @@ namespace Devart.Shell {
 		private System.Drawing.Image GetImage(ICategory category, ImageList imageList, System.Drawing.Image mainImage = null, ImageLocationType imageLocationType = ImageLocationType.CornerLeft) {
 			string key = category.Id.ToString();
 			if (mainImage != null) {
-				// The base image's Tag forms part of the cache key, so base images that share a
-				// Tag, or have none, reuse one cached composite per category.
+				// The base image's Tag and the location type form part of the cache key, so base
+				// images that share a Tag, or have none, reuse one cached composite per category
+				// and location.
 				key = key + mainImage.Tag;
+				if (imageLocationType != ImageLocationType.CornerLeft) {
+					key = key + ":" + imageLocationType;
+				}
 			}
 			int index = imageList.Images.IndexOfKey(key);
 			if (index < 0) {
@@ -303,6 +310,7 @@ namespace Devart.Shell {
 			GraphicsPath path = new GraphicsPath(points, types);
 			graphic.FillPath(fillingBrush, path);
 			graphic.DrawPath(this.pen, path);
+			path.Dispose();
 			fillingBrush.Dispose();
 
 		}
