@@ -510,9 +510,8 @@ namespace Devart.Shell.UnitTests
 				case "UInt16":
 				case "UInt32":
 				case "UInt64":
-					// Equals(0) compares with a boxed Int32, so a zero in another integer type
-					// does not count as zero here.
-					return Convert.ChangeType((currentValue == null || currentValue.Equals(0)) ? 1 : 0, type);
+					// The value is compared as a decimal, so 0 is recognised for every integer type.
+					return Convert.ChangeType((currentValue == null || Convert.ToDecimal(currentValue) == 0m) ? 1 : 0, type);
 
 				case "Char":
 					return currentValue == null || (char)currentValue == 'a' ? 'b' : 'a';
@@ -529,15 +528,16 @@ namespace Devart.Shell.UnitTests
 				case "String":
 				case "Object":
 					// The value alternates between two literals. An Object member holding a
-					// non-string value fails the cast.
-					return (currentValue != null && (string)currentValue != "clone test") ? "clone test" : "hello world";
+					// non-string value counts as different from "clone test".
+					return (currentValue != null && (currentValue as string) != "clone test") ? "clone test" : "hello world";
 
 				case "DateTime":
 					// Every call returns the same date.
 					return new DateTime(2009, 08, 27);
 
 				case "Boolean":
-					return !(bool)currentValue;
+					// A null bool? becomes true.
+					return currentValue == null || !(bool)currentValue;
 
 				case "Guid":
 					// Every call produces a new random Guid, so the value differs from the old one
