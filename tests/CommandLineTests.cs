@@ -64,5 +64,15 @@ namespace Tests
       Assert.Equal(@"C:\diff tools\diff.exe", Get(c, "ExecutablePath"));
       Assert.Equal("\"/t:{2} x\" \"a b\"", Get(c, "ArgumentLine"));
     }
+
+    // The help lists each option beside its description; a description may end its lines with a lone carriage return.
+    [Fact]
+    public void AHelpDescriptionEndingInACarriageReturnIsListed()
+    {
+      string help = new Devart.Shell.CommandLineOutputFormatter().FormatOptionsDescription(
+        new System.Collections.Generic.Dictionary<string, string> { { "/nosplash", "Starts without the splash screen.\r" } }, null);
+
+      Assert.Equal("/nosplash  Starts without the splash screen.", help);
+    }
   }
 }

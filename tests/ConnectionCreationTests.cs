@@ -264,6 +264,24 @@ namespace Tests
       }
     }
 
+    // A connection's category marker drawn beside its icon: the marker on the left of an icon is a
+    // composite of its own, not the one built earlier with the marker on the right.
+    [Fact]
+    public void ACategoryMarkerLeftOfAnIconIsDrawnOnTheLeft()
+    {
+      var category = new Category(Guid.NewGuid(), "Production", CategoryShape.Circle, System.Drawing.Color.Red);
+      if (!(ServiceManager.Images is Devart.Shell.Utils.ImageRepository)) // a mock left by another test has no image size
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      using (var provider = new CategoryImageProvider())
+      using (var icon = new System.Drawing.Bitmap(16, 16))
+      {
+        provider.GetComplexImage(category, icon, ImageLocationType.Right);
+        var left = (System.Drawing.Bitmap)provider.GetComplexImage(category, icon, ImageLocationType.Left);
+
+        Assert.Equal(255, left.GetPixel(8, 8).A);
+      }
+    }
+
     static object factory;
 
     static IDataConnectionSupport Support()
