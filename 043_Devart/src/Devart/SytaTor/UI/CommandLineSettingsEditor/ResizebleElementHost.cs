@@ -18,8 +18,9 @@ namespace Devart.SytaTor.UI.CommandLineSettingsEditor
 
 		public override Size GetPreferredSize(Size proposedSize)
 		{
-			// Throws if the host is not yet on a form, because FindForm returns null.
-			return FindForm().ClientSize;
+			// Before the host is on a form FindForm returns null, so the base size is used.
+			Form form = FindForm();
+			return form != null ? form.ClientSize : base.GetPreferredSize(proposedSize);
 		}
 
 		protected override void OnResize(EventArgs e)
