@@ -15,6 +15,7 @@ namespace Devart.Shell.Controls {
 		protected override void OnSplitterPositionChanged() {
 			if (!__layout)
 				SplitRatio = 0f;
+			base.OnSplitterPositionChanged();
 		}
 		
 		protected override void OnSizeChanged(EventArgs e) {
