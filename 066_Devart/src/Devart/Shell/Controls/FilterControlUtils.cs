@@ -76,8 +76,8 @@ namespace Devart.Shell.Controls {
 			MatchCollection matches = Regex.Matches(text, pattern, options);
 			bool drawed = matches.Count > 0;
 			if (drawed) {
-				// Only the first match position is highlighted, with the filter's length.
-				e.Cache.Paint.DrawMultiColorString(e.Cache, bounds, text, filter, e.Appearance,	
+				// Only the first match is highlighted, with the matched text's length.
+				e.Cache.Paint.DrawMultiColorString(e.Cache, bounds, text, matches[0].Value, e.Appearance,	
 					e.Appearance.ForeColor, MatchColor, false, matches[0].Index);
 			} else {
 				e.Appearance.DrawString(e.Cache, text, bounds, format);
