@@ -16,6 +16,26 @@ namespace Tests
     {
     }
 
+    public class StartingClock : IClock
+    {
+      static int started;
+
+      public StartingClock()
+      {
+        if (started++ == 0)
+          throw new InvalidOperationException("not ready");
+      }
+    }
+
+    [Fact]
+    public void AComponentWhoseConstructorFailedOnceResolvesOnTheNextCall()
+    {
+      var container = new IocContainer();
+      container.Add(typeof(IClock), typeof(StartingClock), IocLifestyle.Transient);
+      Assert.ThrowsAny<Exception>(() => container.Resolve<IClock>());
+      Assert.IsType<StartingClock>(container.Resolve<IClock>());
+    }
+
     [Fact]
     public void RegisteredTypesResolveWithTheirLifetimes()
     {
