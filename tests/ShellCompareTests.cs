@@ -59,6 +59,13 @@ namespace Tests
     }
 
     [Fact]
+    public void AnOpaqueForeColourCoversTheBackColourWhenBlended()
+    {
+      Color fore = Color.FromArgb(255, 200, 100, 50);
+      Assert.Equal(Color.FromArgb(200, 100, 50).ToArgb(), ColorProvider.AlphaBlend(Color.White, fore).ToArgb());
+    }
+
+    [Fact]
     public void ACompareInputIsSplitIntoLinesByItsMarkOrItsBytes()
     {
       // A byte-order mark chooses the encoding; CR, LF, CR LF and U+2028 each end one line, and a
