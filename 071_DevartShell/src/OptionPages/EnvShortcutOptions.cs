@@ -309,8 +309,8 @@ namespace Devart.Shell.OptionPages
                     }
                 }
 
-                if (!hasCommandInCurrentContext && cbShortcuts.Properties.Items.Count > 0)
-                    cbCommands.SelectedItem = cbShortcuts.Properties.Items[0];
+                if (!hasCommandInCurrentContext && cbCommands.Properties.Items.Count > 0)
+                    cbCommands.SelectedIndex = 0;
 
                 // If nothing in the current context matched, the first conflict is shown; on an
                 // empty list the index stays invalid and the box stays disabled.
@@ -738,6 +738,7 @@ namespace Devart.Shell.OptionPages
 
             form.Initialize(this.currentScheme.DisplayName, lstItems);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void btAssign_Click(object sender, EventArgs e)
