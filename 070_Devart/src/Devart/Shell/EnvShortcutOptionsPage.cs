@@ -377,9 +377,9 @@ namespace Devart.Shell
 
           if (!needUpdate)
           {
-            // Select shortcutinfo
-            if (cbShortcuts.Properties.Items.Count > 0)
-              cbCommands.SelectedItem = cbShortcuts.Properties.Items[0];
+            // Select the first conflict
+            if (cbCommands.Properties.Items.Count > 0)
+              cbCommands.SelectedIndex = 0;
           }
           if (cbCommands.SelectedIndex < 0)
             cbCommands.SelectedIndex = 0;
@@ -886,6 +886,7 @@ namespace Devart.Shell
         }
         form.Init(activeScheme.DisplayName, entries);
         form.ShowDialog();
+        form.Dispose();
       }
 
 			#endregion
