@@ -156,9 +156,10 @@ namespace Devart.Shell
       button.ItemClick += new ItemClickEventHandler(Button_Click);
       button.BeforePopup += new EventHandler(Button_BeforePopup);
 
-      // Has no effect here because barItem is still null; AttachCommandBar enables the drop-down
-      // if it runs after creation.
-      LinkAttachedCommandBar();
+      // A bar attached before creation enables the drop-down here; AttachCommandBar does it if
+      // it runs after creation.
+      if (attachedCommandBar != null)
+        button.DropDownEnabled = true;
       CaptionVisible = showCaption;
 
       BarItem = button;
