@@ -133,7 +133,8 @@ internal sealed class CommandBarButtonItem : CommandBarItemBase
 
     button.BeforePopup += new EventHandler(HandleBeforePopup);
 
-    EnableDropDown();
+    if (this.dropDownBar != null)
+      button.DropDownEnabled = true;
     CaptionVisible = captionVisible;
     SetBarItem(button);
   }
