@@ -124,15 +124,18 @@ internal sealed class CommandBarButton : CommandBarItemBase
         }
         button.ItemClick += OnItemClick;
         button.BeforePopup += OnBeforePopup;
-        EnableDropDown();
+        if (comboHost != null)
+        {
+            button.DropDownEnabled = true;
+        }
         CaptionVisible = showCaption;
         SetBarItem(button);
     }
 
     private void EnableDropDown()
     {
-        // Both the host and the bar item are needed, so AttachHost and CreateBarItem each call
-        // this and whichever runs last turns it on.
+        // Both the host and the bar item are needed; CreateBarItem turns it on itself when the
+        // host was attached first.
         if (comboHost == null || barItem == null)
         {
             return;
