@@ -204,7 +204,7 @@ namespace Devart.Shell
 					{
 						if (curControl.Position >= control.Position && curControl != prevControl)
 							break;
-						insertIndex = i + 1;
+						insertIndex++;
 					}
 				}
 			}
