@@ -310,7 +310,7 @@ namespace Devart.Shell
 						if (internalControl.Position >= control.Position && internalControl != prevControl)
 							break;
 				
-						insertIndex = i + 1;
+						insertIndex++;
 					}
 				}
 			}
