@@ -74,9 +74,9 @@ namespace Devart.Shell.OptionPages
         edPassword.Text = optionGroup.SmtpAuthenticationPassword;
 
         // Treat the port as user-chosen unless it equals the default for the loaded SSL setting:
-        // 443 with SSL, 25 without. For example, SSL off with port 587 keeps 587 when SSL is
+        // 465 with SSL, 25 without. For example, SSL off with port 587 keeps 587 when SSL is
         // toggled.
-        portChangedManually = optionGroup.SmtpEnableSsl ? optionGroup.SmtpPort != 443 : optionGroup.SmtpPort != 25 ;
+        portChangedManually = optionGroup.SmtpEnableSsl ? optionGroup.SmtpPort != 465 : optionGroup.SmtpPort != 25 ;
       }
       finally
       {
@@ -172,7 +172,7 @@ namespace Devart.Shell.OptionPages
         loading = true;
         try
         {
-          edPort.Value = chkEnableSsl.Checked ? 443 : 25;
+          edPort.Value = chkEnableSsl.Checked ? 465 : 25;
         }
         finally
         {
