@@ -100,11 +100,11 @@ namespace Devart.Shell
             item.Tag = this;
             item.Name = this.command.Group + "." + this.command.Name;
 
-            // Width and CaptionVisible go through their setters, which store the values while
-            // barItem is still null so the getters return them until BarItem is assigned.
+            // BarItem is assigned first, so the Width and CaptionVisible setters apply the stored
+            // values to the new item.
+            this.BarItem = item;
             this.Width = this.width;
             this.CaptionVisible = this.showCaption;
-            this.BarItem = item;
             WinUtils.FixFPU();
             // Bold font for the highlighted item, built from the combo's font family and size.
             this.boldFont = new Font(this.NativeComboBox.Appearance.Font.FontFamily, this.NativeComboBox.Appearance.Font.Size, FontStyle.Bold);
