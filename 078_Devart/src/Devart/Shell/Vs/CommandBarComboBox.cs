@@ -141,16 +141,16 @@ namespace Devart.Shell.Vs
             parentBar.BarManager.StartCustomization += new EventHandler(barManager_StartCustomization);
             parentBar.BarManager.EndCustomization += new EventHandler(barManager_EndCustomization);
             
-            // Width and CaptionVisible are applied before SetBarItem, while barItem is still null,
-            // so these setters only store the values in fields.
+            // SetBarItem runs before Width and CaptionVisible, so these setters apply the values
+            // to the new item.
             DevExpress.XtraBars.BarEditItem item = new DevExpress.XtraBars.BarEditItem(parentBar.BarManager, GetRepositoryItem());
             item.Id = parentBar.BarManager.GetNewItemId();
             item.Tag = this;
             item.Name = command.Group + "." + command.Name;
+            SetBarItem(item);
             Width = width;
             CaptionVisible = captionVisible;
 
-            SetBarItem(item);
             Devart.Shell.Utils.WinUtils.FixFPU();
         
             // Bold font with the same family and size as the editor's font, used to draw the
