@@ -129,6 +129,7 @@ namespace Devart.Shell
 						else if (pair.Key != saveInfo)
 						{
 							items.Remove(pair.Key);
+							i--;
 							pair = new KeyValuePair<ItemSaveInfo, List<ItemSaveInfo>>(saveInfo, pair.Value);
 						}
 					}
