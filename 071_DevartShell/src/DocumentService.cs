@@ -514,7 +514,7 @@ namespace Devart.Shell
 			{
 				string moniker = document.Moniker;
 				IPersistFileFormat persist = document as IPersistFileFormat;
-				if (persist != null && document.IsNew)
+				if (persist != null && document.IsNew && string.IsNullOrEmpty(fileName))
 					fileName = Path.Combine(directory, Path.GetFileName(document.Moniker));
 				if (options == SaveOptions.NoSave)
 					return true;
@@ -742,7 +742,9 @@ namespace Devart.Shell
 			try
 			{
 				IWindow window = document.Window;
-				(document as IDocumentInteraction).OnClosing();
+				IDocumentInteraction interaction = document as IDocumentInteraction;
+				if (interaction != null)
+					interaction.OnClosing();
 				DocumentList.Remove(document);
 				((IDisposable)document).Dispose();
 				if (window != null)
