@@ -136,6 +136,7 @@ namespace Devart.Shell.ServiceLoader
                      if (projectCounterPart.Key != openedItem)
                   {
                      openedItems.Remove(projectCounterPart.Key);
+                     i--;
                      projectCounterPart = new KeyValuePair<OpenedItem, List<OpenedItem>>(openedItem, projectCounterPart.Value);
                   }
                }
@@ -768,9 +769,9 @@ namespace Devart.Shell.ServiceLoader
          {
             string originalName = doc.Moniker;
             IPersistFileFormat ipff = doc as IPersistFileFormat;
-            // New file-backed documents are directed into the current save directory under their
-            // moniker's file name.
-            if ((ipff != null) && (doc.IsNew))
+            // New file-backed documents without a target path are directed into the current save
+            // directory under their moniker's file name.
+            if ((ipff != null) && (doc.IsNew) && string.IsNullOrEmpty(path))
                path = Path.Combine(saveDirectory, Path.GetFileName(doc.Moniker));
 
             if (saveOption == SaveOptions.LeaveAsIs)
