@@ -553,6 +553,12 @@ namespace fE2I
         if (listCmd.FillItems)
         {
           var sender1 = (BarSubItem)sender;
+          for (int j = sender1.ItemLinks.Count - 1; j >= 0; j--)
+          {
+            BarItem oldItem = sender1.ItemLinks[j].Item;
+            if (oldItem is BarButtonItem && oldItem.Name == menuCommand.Group + "." + menuCommand.Name)
+              oldItem.Dispose();
+          }
           ((BarLinkContainerItem)sender1).ClearLinks();
 
           bool addSep = false;
