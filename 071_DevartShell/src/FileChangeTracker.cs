@@ -50,9 +50,9 @@ namespace Devart.Shell
                 DocumentService = null;
             }
 
-            // This checks the global service rather than the property. If the constructor returned
-            // early, FileChangeService is null here.
-            if (ServiceManager.FileChange != null)
+            // This checks the property, which is null if the constructor returned early or Dispose
+            // already ran.
+            if (FileChangeService != null)
             {
                 FileChangeService.FileChanged -= OnFileChanged;
                 FileChangeService = null;
