@@ -56,6 +56,21 @@ namespace Tests
     }
 
     [Fact]
+    public void TurningSslOnInTheMailOptionsSuggestsTheSmtpSslPort()
+    {
+      // MailOptionsControl.chkEnableSsl_CheckedChanged: while the port is still a default, SSL on suggests 465, off 25.
+      var page = (System.Windows.Forms.Control)Create("Devart.Shell.OptionPages.MailOptionsControl");
+      Func<string, object> field = name => page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+      var ssl = (DevExpress.XtraEditors.CheckEdit)field("chkEnableSsl");
+      var port = (DevExpress.XtraEditors.SpinEdit)field("edPort");
+      ssl.Checked = true;
+      Assert.Equal(465m, port.Value);
+      ssl.Checked = false;
+      Assert.Equal(25m, port.Value);
+      page.Dispose();
+    }
+
+    [Fact]
     public void AServiceRegisteredAsTheShellDoesIsCreatedOnceAndFoundByItsInterface()
     {
       // ShellBase.RegisterCoreServices: ServiceManager.RegisterService<IFeaturesService, FeaturesService>().
