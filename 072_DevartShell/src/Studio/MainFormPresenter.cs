@@ -96,10 +96,11 @@ namespace Devart.Shell.Studio
         /// <returns>true if drag drop operation is executed on some drop target; otherwise, false.</returns>
 	    public bool OnDragDrop(DragEventArgs drgevent)
 		{
-		    // File drops win over a control target; isFileDrop stays set until DragLeave, even
-		    // after the drop.
+		    // File drops win over a control target; the flag is cleared by the drop, as no DragLeave
+		    // follows it.
 		    if (isFileDrop)
 		    {
+		        isFileDrop = false;
                 DragDropUtils.DragDropFile(drgevent);
                 return true;
 		    }
