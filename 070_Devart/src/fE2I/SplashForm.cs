@@ -158,6 +158,8 @@ namespace fE2I
             // The graphics object is released here, but not when drawing throws, and the returned
             // bitmap belongs to the caller.
             splashGraphicsProvider.Dispose();
+            evalFont.Dispose();
+            localizationFont.Dispose();
 
             return splash;
         }
