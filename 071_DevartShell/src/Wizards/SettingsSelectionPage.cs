@@ -241,6 +241,8 @@ namespace Devart.Shell.Wizards
 			CheckState state = CheckState.Unchecked;
 			foreach (TreeListNode childNode in node.Nodes)
 			{
+				if (!childNode.Visible)
+					continue;
 				//check node state
 				if (childNode.CheckState == CheckState.Checked)
 					hasChecked = true;
