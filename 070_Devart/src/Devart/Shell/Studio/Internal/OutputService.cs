@@ -294,7 +294,7 @@ namespace Devart.Shell.Studio.Internal
 				}
 				else
 				{
-					while (position < sortedPanes.Count && newPane.Position >= sortedPanes[position].Position)
+					while (position < sortedPanes.Count && sortedPanes[position].Position >= 0 && newPane.Position >= sortedPanes[position].Position)
 						position++;
 				}
 				sortedPanes.Insert(position, newPane);
@@ -431,6 +431,7 @@ namespace Devart.Shell.Studio.Internal
 		{
 			// Exports are read fresh from MEF before writing, so the cache reflects the current
 			// exports rather than the last load.
+			DiscardLoadedData();
 			LoadPanesExports();
 			ICollection col = panes.Values;
 			StreamHelper.WriteInt(stream, col.Count);
