@@ -199,9 +199,9 @@ namespace Devart.Shell.Studio
           this.SelectPane(paneName, false);
           break;
         case OutputAction.Clear:
-          // While a flush is pending the clear is deferred until after the buffer is written, so
-          // buffered text is not shown after the clear.
-          if (!outputDelayTimer.Enabled)
+          // While a flush is pending a clear of the active pane is deferred until after the buffer
+          // is written, so buffered text is not shown after the clear.
+          if (!outputDelayTimer.Enabled || this.ActivePane != paneName)
             this.InternalClear(paneName);
           else
             clearAfterBufferWrite = true;
@@ -214,7 +214,13 @@ namespace Devart.Shell.Studio
 
     private void InternalClear(string paneName)
     {
-      ((StudioOutputPane) panes[paneName]).Clear();
+      StudioOutputPane pane = (StudioOutputPane) this.GetPane(paneName);
+      if (pane == null)
+      {
+        this.OnInvalidPane(paneName);
+        return;
+      }
+      pane.Clear();
 
       this.OnUpdatePane();
     }
@@ -231,7 +237,9 @@ namespace Devart.Shell.Studio
       // The returned value is the last line index of the written text, or -1 when the pane does
       // not exist.
       int lineError = this.WriteToOutput(paneName, text);
-      StudioOutputPane studioPane = ((StudioOutputPane) panes[paneName]);
+      StudioOutputPane studioPane = (StudioOutputPane) this.GetPane(paneName);
+      if (studioPane == null)
+        return;
       AddErrorToPane(error, lineError, studioPane);
 
       // Subscribes to ErrorsRemoved once, on the first error written, so removed errors also leave
@@ -254,7 +262,7 @@ namespace Devart.Shell.Studio
     {
       // Maps the last output line to the error, then walks back one line per newline in the
       // description so every line of a multi-line error maps to it.
-      studioPane.Errors.Add(outline, error);
+      studioPane.Errors[outline] = error;
       
       // Example: a description with two newlines written ending at line 10 maps lines 10, 9 and 8;
       // lines below zero are skipped.
@@ -266,7 +274,7 @@ namespace Devart.Shell.Studio
         if (i < 0)
           break;
 
-        studioPane.Errors.Add(outline, error);
+        studioPane.Errors[outline] = error;
       }
     }
 
@@ -286,6 +294,8 @@ namespace Devart.Shell.Studio
     private void SelectPane(string paneName, bool force)
     {
       if (this.outputWindow == null || this.ActivePane == paneName)
+        return;
+      if (this.GetPane(paneName) == null)
         return;
 
       // Switching panes shows pending text at once instead of waiting for the timer.
