@@ -125,8 +125,9 @@ namespace Devart.Shell.Studio.Internal
 						long two = (long)table[i].SecondKey;
 						if (!parentHashCommand.Contains(one))
 							parentHashCommand.Add(one, "Group");
-						// Add throws when two tables bind the same chord.
-						childHashCommand.Add(one | (two << 32), table[i].Command);
+						// A chord is skipped when a more derived table already bound it.
+						if (!childHashCommand.Contains(one | (two << 32)))
+							childHashCommand.Add(one | (two << 32), table[i].Command);
 					}
 				}
 			}
