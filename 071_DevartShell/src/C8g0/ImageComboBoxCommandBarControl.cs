@@ -60,7 +60,7 @@ namespace C8g0
 				if (flag2)
 				{
 					// The image list is reassigned only when it differs from the current one.
-					bool flag3 = imageListCommand.ImageList != this.imageRepositoryItem.SmallImages;
+					bool flag3 = imageListCommand.ImageList?.Images != this.imageRepositoryItem.SmallImages;
 					if (flag3)
 					{
 						this.imageRepositoryItem.SmallImages = imageListCommand.ImageList?.Images;
