@@ -200,7 +200,7 @@ internal sealed class OutputManager : OutputService
     int startPosition = AppendText(paneName, text);
     OutputChannel currPane = (OutputChannel)_Panes[paneName];
     if (currPane != null)
-      currPane.ErrorList.Add(startPosition, error);
+      currPane.ErrorList[startPosition] = error;
     if (error.Category == ErrorCategory.Warning)
       Tracer.WriteWarningLine("Output: {0}", text);
     else
@@ -214,7 +214,7 @@ internal sealed class OutputManager : OutputService
         break;
 
       startPosition--;
-      currPane.ErrorList.Add(startPosition, error);
+      currPane.ErrorList[startPosition] = error;
     }
 
     // Subscribes to the error list only once, on the first posted error.
