@@ -709,15 +709,14 @@ namespace Devart.Shell.Studio
 		/// </summary>
 		private static void OutputError(IError error, int line, BufferedOutputPane pane)
 		{
-			// Dictionary.Add throws if the line already has an error attached.
-			pane.Errors.Add(line, error);
+			pane.Errors[line] = error;
 			line--;
 			for (int i = error.Description.Length, j = 0; j < i && line >= 0; line--, j++)
 			{
 				j = error.Description.IndexOf("\n", j);
 				if (j < 0)
 					return;
-				pane.Errors.Add(line, error);
+				pane.Errors[line] = error;
 			}
 		}
 
