@@ -302,12 +302,11 @@ namespace im
     /// <summary>
     /// Marks every pane line covered by a multi-line error description with the same error, walking
     /// upward from the line of its last row. Example: a description with two newlines written
-    /// ending at line 10 marks lines 10, 9 and 8. A line that is already marked makes
-    /// Dictionary.Add throw.
+    /// ending at line 10 marks lines 10, 9 and 8. A line that is already marked takes the new error.
     /// </summary>
     private static void AddErrorLines(IError error, int line, Qas pane)
     {
-      pane.Errors.Add(line, error);
+      pane.Errors[line] = error;
       line--;
       int length = error.Description.Length;
       // Stops at line 0 so that a description with more rows than the pane holds never produces
@@ -320,7 +319,7 @@ namespace im
           break;
         }
 
-        pane.Errors.Add(line, error);
+        pane.Errors[line] = error;
       }
     }
 
