@@ -34,9 +34,11 @@ namespace C8g0
 				client.Timeout = new TimeSpan(0, 5, 0);
 				using (var response = await client.GetAsync(new CheckUpdateUrl(serviceUrl, product).ToString()))
 				{
-					// The status code is not checked; an error body goes to FromJson like any
-					// other text.
+					// An error status with a JSON body goes to FromJson; any other error body is
+					// reported as the HTTP failure.
 					string responseText = await response.Content.ReadAsStringAsync();
+					if (!response.IsSuccessStatusCode && !responseText.TrimStart().StartsWith("{"))
+						response.EnsureSuccessStatusCode();
 					return CheckUpdateResult.FromJson(responseText);
 				}
 			}
