@@ -522,6 +522,8 @@ namespace Devart.Shell.Studio
 			if(oldDocumentInternals != null)
 			{
 				oldDocumentInternals.Initialized -= Document_Initialized;
+				oldDocumentInternals.PropertyChanged -= Document_PropertyChanged;
+				oldDocumentInternals.Loaded -= Document_Loaded;
 				oldDocumentInternals.Window = null;
 			}
 			this.document = document;
