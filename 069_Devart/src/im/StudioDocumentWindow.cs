@@ -319,6 +319,7 @@ namespace im
             if (obj != null)
             {
                 obj.Initialized -= OnDocumentInitialized;
+                obj.PropertyChanged -= OnDocumentPropertyChanged;
             }
 
             if (newDocument is Oj.lm obj2)
