@@ -244,9 +244,10 @@ public sealed class UnexpectedError
     string cmdLine = Environment.CommandLine;
 
 		// Skips the executable token of the command line, quoted or not, so only the arguments are
-		// passed to the new process; with no space and no quote, IndexOf returns -1 and the whole
-		// line is kept.
+		// passed to the new process; with no space and no quote, no arguments are passed.
 		int startIndex = (cmdLine.StartsWith("\"") ? cmdLine.IndexOf('"', 1) : cmdLine.IndexOf(' ')) + 1;
+    if (startIndex == 0)
+      startIndex = cmdLine.Length;
     string guidArguments = cmdLine.Substring(startIndex);
 
     Process.Start(new ProcessStartInfo(Application.ExecutablePath, guidArguments));
