@@ -157,5 +157,29 @@ namespace Tests
         .GetMethod("GenerateLoadedAssembliesInfo", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { text });
       Assert.Contains("MadeInMemory, Version=0.0.0.0", text.ToString());
     }
+
+    [Fact]
+    public void ADockPanelInADocumentContainerWithNoEscapeHandlerLetsTheFocusGo()
+    {
+      // A dock panel joined to its window (RP.pEy) in a document container that no escape handler holds: focus enters and leaves it.
+      using (var form = new System.Windows.Forms.Form())
+      {
+        var container = new DevExpress.XtraBars.Docking2010.DocumentContainer(new DevExpress.XtraBars.Docking2010.Views.Tabbed.Document());
+        var panel = new System.Windows.Forms.Panel();
+        var inside = new System.Windows.Forms.TextBox();
+        var outside = new System.Windows.Forms.TextBox { Dock = System.Windows.Forms.DockStyle.Top };
+        panel.Controls.Add(inside);
+        container.Controls.Add(panel);
+        form.Controls.Add(container);
+        form.Controls.Add(outside);
+        var joined = (IDisposable)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("RP.pEy", true),
+          BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { panel, null }, null);
+        form.Show();
+        form.ActiveControl = inside;
+        form.ActiveControl = outside;
+        Assert.Same(outside, form.ActiveControl);
+        joined.Dispose();
+      }
+    }
   }
 }
