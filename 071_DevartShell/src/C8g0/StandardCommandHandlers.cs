@@ -244,7 +244,8 @@ namespace C8g0 {
 						break;
 				}
 
-				documentWindow.ShowView(documentWindow.Views[num1], false);
+				if (count > 0)
+					documentWindow.ShowView(documentWindow.Views[System.Math.Max(num1, 0)], false);
 			}
 		}
 	}
