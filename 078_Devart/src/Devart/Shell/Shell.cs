@@ -383,7 +383,8 @@ namespace Devart.Shell
 				if (views[index].Visible)
 					break;
 			}
-			win.ActiveView = views[index];
+			if (len > 0)
+				win.ActiveView = views[Math.Max(index, 0)];
 		}
 
     #endregion
