@@ -2140,7 +2140,8 @@ public abstract class ShellHost : ApplicationBase, IUIShell
 			if (views[activeViewIndex].Visible)
 				break;
 		}
-		wnd.ActiveView = views[activeViewIndex];
+		if (count > 0)
+			wnd.ActiveView = views[Math.Max(activeViewIndex, 0)];
 	}
 
 	#endregion
