@@ -1763,6 +1763,7 @@ public partial class ShellHost : IShell, IService, IModule, ICommandTarget, IFil
 			if (views[current].Visible)
 				break;
 		}
-		window.ActiveView = views[current];
+		if (count > 0)
+			window.ActiveView = views[Math.Max(current, 0)];
 	}
 }
