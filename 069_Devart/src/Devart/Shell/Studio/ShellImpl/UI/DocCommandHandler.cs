@@ -319,8 +319,8 @@ namespace Devart.Shell.Studio.ShellImpl.UI
         if (docWnd.Views[activeIndex].Visible)
           break;
       }
-      // Also runs when count is 0, where indexing Views fails.
-      docWnd.ShowView(docWnd.Views[activeIndex], false);
+      if (count > 0)
+        docWnd.ShowView(docWnd.Views[System.Math.Max(activeIndex, 0)], false);
     }
 
     #endregion CommandHandler delegates
