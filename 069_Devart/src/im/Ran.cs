@@ -468,7 +468,7 @@ namespace im
 					return;
 				if (this.IsTabbed)
 					throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
-				if (this.DockPanel.Visibility == DockVisibility.AutoHide)
+				if (this.lastClickMode && this.DockPanel.Visibility == DockVisibility.AutoHide)
 					return;
 				this.DockPanel.Visibility = this.lastClickMode ? DockVisibility.AutoHide : DockVisibility.Visible;
 			}
