@@ -1190,9 +1190,7 @@ namespace Devart.Shell
         {
           throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
         }
-        // Turning auto-hide off does not change a panel that is already auto-hidden; the setter
-        // returns before setting Visible.
-        if (DockPanel.Visibility == DockVisibility.AutoHide)
+        if (_autoHide && DockPanel.Visibility == DockVisibility.AutoHide)
           return;
 
         if (_autoHide)
