@@ -470,7 +470,7 @@ namespace Devart.Shell.Studio {
 					return;
 				if (Tabbed)
 					throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
-				if (DockPanel.Visibility == DevExpress.XtraBars.Docking.DockVisibility.AutoHide)
+				if (windowAutoHide && DockPanel.Visibility == DevExpress.XtraBars.Docking.DockVisibility.AutoHide)
 					return;
 				if (windowAutoHide)
 					DockPanel.Visibility = DevExpress.XtraBars.Docking.DockVisibility.AutoHide;
