@@ -193,9 +193,7 @@ namespace Devart.Shell.UI
           return;
         if (this.IsTabbed)
           throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
-        // An already auto-hidden panel is left as it is, so turning auto-hide off here only
-        // updates the flag.
-        if (this.DockPanel.Visibility == DockVisibility.AutoHide)
+        if (this.autoHide && this.DockPanel.Visibility == DockVisibility.AutoHide)
           return;
         if (value)
           this.DockPanel.Visibility = DockVisibility.AutoHide;
