@@ -155,9 +155,9 @@ namespace Devart.Shell
         return;
       }
 
-      // Drops the result if the shell is unloading or the user turned off startup checks while the
-      // request was running.
-      if (ServiceManager.IsUnloading || !(bool)ServiceManager.Options.GetValue("Shell", "CheckUpdatesOnStartup"))
+      // Drops the result if the shell is unloading or, for a silent check, the user turned off
+      // startup checks while the request was running.
+      if (ServiceManager.IsUnloading || (silent && !(bool)ServiceManager.Options.GetValue("Shell", "CheckUpdatesOnStartup")))
       {
         checkUpdatesStarted = false;
         return;
