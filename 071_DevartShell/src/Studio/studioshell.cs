@@ -771,7 +771,6 @@ namespace Devart.Shell.Studio
 							messageContent.Seek(0, SeekOrigin.Begin);
 							messageContent.Read(dataBuffer, 0, nLength);
 
-							// This unmanaged buffer is not freed in the shown code.
 							IntPtr localAlocPtr = Marshal.AllocCoTaskMem(nLength);
 							Marshal.Copy(dataBuffer, 0, localAlocPtr, nLength);
 
@@ -791,10 +790,12 @@ namespace Devart.Shell.Studio
 									{
 										// The first instance that accepts wins; the others are not
 										// messaged.
+										Marshal.FreeCoTaskMem(localAlocPtr);
 										return true;
 									}
 								}
 							}
+							Marshal.FreeCoTaskMem(localAlocPtr);
 						}
 					}
 				}
