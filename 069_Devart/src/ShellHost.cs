@@ -747,13 +747,14 @@ public abstract class ShellHost : ApplicationBase, IUIShell
 	protected void SaveUICache(bool reload)
 	{
 		ModuleManager moduleManager = (ModuleManager)ServiceManager.Modules;
+		FileStream fs = null;
 		try
 		{
 			// Module state is saved before the file is opened, so modules are cached even if
 			// writing the service sections fails.
 			moduleManager.SaveToCache();
 
-			FileStream fs = GetRecreateFile();
+			fs = GetRecreateFile();
 
 			CacheHeader header = new CacheHeader(RecreateSignature, RecreateFileVersion);
 			CacheSerializer.Serialize(fs, header);
@@ -795,6 +796,8 @@ public abstract class ShellHost : ApplicationBase, IUIShell
 		}
 		finally
 		{
+			if (fs != null)
+				fs.Close();
 			// Runs even when saving throws, so a reload request always rebuilds the services.
 			if (reload)
 				ResetServices();
