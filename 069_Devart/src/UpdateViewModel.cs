@@ -328,7 +328,7 @@ internal class UpdateViewModel : ViewModelBase
 
     /// <summary>
     /// Passes the current process id so the installer can wait for this process; a failed start is
-    /// ignored.
+    /// reported and keeps the shell open.
     /// </summary>
     void OnShellClosing(ref bool cancel)
     {
@@ -340,8 +340,11 @@ internal class UpdateViewModel : ViewModelBase
         {
             pi.Start();
         }
-        catch
+        catch (Exception ex)
         {
+            cancel = true;
+            ServiceManager.Shell.Closing -= OnShellClosing;
+            ServiceManager.Messages.ShowError(ServiceManager.Windows.DialogOwner, ShellSR.ProductUpdate_UnexpectedError + "\r\n" + ex.Message);
         }
     }
 
