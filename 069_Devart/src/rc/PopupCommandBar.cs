@@ -4,6 +4,7 @@ namespace rc
     using DevExpress.XtraBars;
     using DevExpress.XtraBars.Controls;
     using System;
+    using System.Collections.Generic;
     using System.Globalization;
 
     /// <summary>
@@ -15,6 +16,7 @@ namespace rc
         protected string hostBarName;
         protected ICommand command;
         protected bool controlsCreated;
+        private readonly List<BarItem> listItems = new List<BarItem>();
 
         public PopupCommandBar(BarManager manager, nH hostBar, string name, string displayName, int position, ICommand command, Guid id) : base(manager, CommandBarType.Popup, name, displayName, id)
         {
@@ -111,6 +113,9 @@ namespace rc
             }
             listCommand.LoadItems(System.Threading.CancellationToken.None);
             subItem.ClearLinks();
+            foreach (BarItem oldItem in listItems)
+                bg6.Items.Remove(oldItem);
+            listItems.Clear();
             bool flag = false;
             foreach (object current in listCommand.Items)
             {
@@ -127,6 +132,7 @@ namespace rc
                         Name = this.command.Group + "." + this.command.Name,
                         Id = BarManager.GetNewItemId()
                     };
+                    listItems.Add(item);
                     // A click invokes the list command with that item as its argument.
                     item.ItemClick += (s, ea) => ((ICommandTarget) ServiceManager.Commands).InvokeCommand(this.command, listItem);
                     // Reference equality: only the exact selected object is shown checked.
