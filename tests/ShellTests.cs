@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using Devart.Shell;
 using Xunit;
@@ -179,6 +182,34 @@ namespace Tests
         form.ActiveControl = outside;
         Assert.Same(outside, form.ActiveControl);
         joined.Dispose();
+      }
+    }
+
+    // A server that refuses the download token answers with an error; its message is raised and no installer is written.
+    [Fact]
+    public void AnUpdateDownloadThatTheServerRefusesFailsWithItsMessageAndWritesNoFile()
+    {
+      int port = 18000 + new Random().Next(1000);
+      string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".exe");
+      using (var listener = new HttpListener())
+      {
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        listener.BeginGetContext(result =>
+        {
+          HttpListenerContext context = listener.EndGetContext(result);
+          byte[] body = Encoding.UTF8.GetBytes("{ 'errorMessage': 'The download token has expired.' }");
+          context.Response.StatusCode = 403;
+          context.Response.ContentLength64 = body.Length;
+          context.Response.OutputStream.Write(body, 0, body.Length);
+          context.Response.Close();
+        }, null);
+        Type type = typeof(IOptionGroup).Assembly.GetType("RP.UpdateDownloadTask", true);
+        object task = Activator.CreateInstance(type, "http://127.0.0.1:" + port + "/", file, "token");
+        var download = (Task)type.GetMethod("DownloadFile").Invoke(task, new object[] { CancellationToken.None });
+        Exception error = Assert.Throws<AggregateException>(() => download.Wait()).InnerException;
+        Assert.Equal("The download token has expired.", error.Message);
+        Assert.False(File.Exists(file));
       }
     }
   }
