@@ -192,7 +192,7 @@ internal sealed class ToolWindowImpl : WindowImpl, IStudioToolWindow {
         return;
       if (Tabbed)
         throw new NotImplementedException("Cannot switch directly from Tabbed to AutoHide");
-      if (_dockPanel.Visibility == DockVisibility.AutoHide)
+      if ((_dockPanel.Visibility == DockVisibility.AutoHide) == value)
         return;
       if (value)
         _dockPanel.Visibility = DockVisibility.AutoHide;
