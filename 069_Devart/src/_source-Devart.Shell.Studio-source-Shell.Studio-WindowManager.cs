@@ -260,9 +260,11 @@ public abstract partial class WindowManager : System.Collections.CollectionBase,
 		try
 		{
 			IWindow oldOwnerWin = GetActiveWindow();
-			DocumentDialog form = new DocumentDialog(document, oldOwnerWin);
-			ServiceManager.Documents.Add(document);
-			form.ShowDialog();
+			using (DocumentDialog form = new DocumentDialog(document, oldOwnerWin))
+			{
+				ServiceManager.Documents.Add(document);
+				form.ShowDialog();
+			}
 		}
 		finally
 		{
@@ -471,13 +473,12 @@ public abstract partial class WindowManager : System.Collections.CollectionBase,
 
 	internal void NotifyActiveViewChanged(IDocumentWindow documentWindow, IDocumentView oldDocView, IDocumentView newDocView)
 	{
-		// The new view's context is set inactive and the old one's active; the flag argument reads
-		// as the reverse of what the names suggest.
+		// The old view's context is set inactive first, then the new view's context is set active.
+		OnWindowActivateShowActiveUIContext(documentWindow, oldDocView, false);
 		if (newDocView != null)
 		{
-			OnWindowActivateShowActiveUIContext(documentWindow, newDocView, false);
+			OnWindowActivateShowActiveUIContext(documentWindow, newDocView, true);
 		}
-		OnWindowActivateShowActiveUIContext(documentWindow, oldDocView, true);
 
 		if (InternalOnWindowActiveViewChanging != null)
 			InternalOnWindowActiveViewChanging(documentWindow, oldDocView, newDocView);
