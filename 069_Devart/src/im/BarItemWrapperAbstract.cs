@@ -378,12 +378,12 @@ namespace im
             }
 
             // On a partial update an empty text or tooltip is skipped so the current caption is
-            // not blanked; mnemonics are not stripped here.
+            // not blanked; mnemonics are stripped as in a full update.
             if (((int)commandInfo.Behaviour & CaptionBehaviourFlag) != 0)
             {
                 if (!string.IsNullOrEmpty(Command.Text))
                 {
-                    Caption = Command.Text;
+                    Caption = stripMnemonics && Owner.Type == SystemMenuBarType ? Command.Text.Replace("&", "") : Command.Text;
                 }
 
                 if (!string.IsNullOrEmpty(Command.ToolTip))
