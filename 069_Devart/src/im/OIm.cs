@@ -274,15 +274,17 @@ namespace im
           break;
 
         case vm7.PaneClear:
-          // While a flush is pending, the clear is deferred so that it runs after the pending text
-          // has been flushed in UpdateActivePane, not before it.
-          if (!this.updateTimer.Enabled)
+          // While a flush of this pane is pending, the pending text is flushed in UpdateActivePane
+          // first and the clear runs right after it.
+          if (!this.updateTimer.Enabled || (this.ActivePane != paneName))
           {
             this.ClearPane(paneName);
             break;
           }
 
+          this.updateTimer.Stop();
           this.clearPending = true;
+          this.UpdateActivePane();
           break;
 
         default:
@@ -443,9 +445,14 @@ namespace im
         Tracer.WriteErrorLine("Output: {0}", new object[] { text });
       }
 
-      // WriteToPane returns -1 for an unknown pane, and the UHi lookup below then fails for that
-      // name.
+      // WriteToPane returns -1 for an unknown pane; nothing is written there, so no lines are
+      // marked.
       int line = this.WriteToPane(name, text);
+      if (line < 0)
+      {
+        return;
+      }
+
       Qas pane = (Qas)this.UHi()[name];
       OutputManager.AddErrorLines(error, line, pane);
       // Subscribes only once, on the first error written, so that error-list removals also clear
@@ -788,7 +795,14 @@ namespace im
       this.pnLinks.SuspendLayout();
 
       Devart.Shell.Controls.LinkLabel ctl = null;
+      System.Windows.Forms.Control[] oldLinks = new System.Windows.Forms.Control[this.pnLinks.Controls.Count];
+      this.pnLinks.Controls.CopyTo(oldLinks, 0);
       this.pnLinks.Controls.Clear();
+      foreach (System.Windows.Forms.Control oldLink in oldLinks)
+      {
+        oldLink.Dispose();
+      }
+
       foreach (System.ComponentModel.Design.DesignerVerb verb in verbs)
       {
         ctl = new Devart.Shell.Controls.LinkLabel();
