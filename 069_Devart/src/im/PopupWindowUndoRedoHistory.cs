@@ -238,7 +238,7 @@ namespace im
 
         /// <summary>
         /// Acts only on scroll changes caused by the wheel: scrolling up selects to the new top
-        /// row, scrolling down to the row just past the visible area.
+        /// row, scrolling down to the row just past the visible area, or the last row if none.
         /// </summary>
         private void lbxItems_VScroll_ValueChanged(object sender, System.EventArgs e)
         {
@@ -255,7 +255,7 @@ namespace im
             else
             {
                 double visibleCount = (System.Convert.ToDouble(lbxItems.Height) / lbxItems.ItemHeight);
-                SelectItems(lbxItems.TopIndex + System.Convert.ToInt32(System.Math.Truncate(visibleCount)));
+                SelectItems(System.Math.Min(lbxItems.ItemCount - 1, lbxItems.TopIndex + System.Convert.ToInt32(System.Math.Truncate(visibleCount))));
             }
 
             lastTopIndex = lbxItems.TopIndex;
