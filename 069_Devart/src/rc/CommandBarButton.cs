@@ -89,7 +89,7 @@ namespace rc
             {
                 return base.GetShowText();
             }
-            return (this.barItem.PaintStyle != BarItemPaintStyle.CaptionGlyph);
+            return (this.barItem.PaintStyle == BarItemPaintStyle.CaptionGlyph);
         }
 
         public override void SetShowText(bool value)
@@ -149,11 +149,11 @@ namespace rc
             }
             item.ItemClick += new ItemClickEventHandler(this.OnItemClick);
             item.BeforePopup += new EventHandler(this.OnBeforePopup);
-            // The item is not stored yet, so this GetItem call recurses into CreateItem; the
+            // The item is stored first so the drop-down and show-text settings apply to it; the
             // drop-down is enabled again in SetDropDownBar.
+            this.SetItem(item);
             this.EnableDropDown();
             this.SetShowText(base.showText);
-            this.SetItem(item);
         }
 
         internal void SetDropDownBar(nH dropDownBar)
