@@ -20,7 +20,7 @@ internal sealed class CommandBarButton : BarItemController
       if(mBarButtonItem == null)
         return base.CaptionStyle;
 
-      return mBarButtonItem.PaintStyle != BarItemPaintStyle.CaptionGlyph;
+      return mBarButtonItem.PaintStyle == BarItemPaintStyle.CaptionGlyph;
     }
     set
     {
