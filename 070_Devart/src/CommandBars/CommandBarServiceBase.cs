@@ -868,8 +868,8 @@ namespace CommandBars
 
 		/// <summary>
 		/// Control layout: type byte, flags byte, command name, group, position, optional popup
-		/// name (flag 1), optional short width (flag 2). Flag 4 means begin-group. Combo and
-		/// progress controls never store a width or group start, and buttons never store a width.
+		/// name (flag 1), optional short width (flag 2). Flag 4 means begin-group. Progress
+		/// controls never store a width or group start, and buttons never store a width.
 		/// </summary>
 		private void WriteControl(Stream stream, CommandBarControlInfo controlInfo)
 		{
@@ -888,6 +888,14 @@ namespace CommandBars
 				if (!string.IsNullOrEmpty(controlInfo.PopupName))
 				{
 					flags |= 1;
+				}
+				if (controlInfo.Type != CommandBarControlType.ProgressBar)
+				{
+					flags |= 2;
+					if (controlInfo.BeginGroup)
+					{
+						flags |= 4;
+					}
 				}
 				break;
 			default:
@@ -951,7 +959,7 @@ namespace CommandBars
 			string commandGroup = StreamHelper.ReadString(stream);
 			int position = StreamHelper.ReadInt(stream);
 			string popupName = ((flags & 1) != 0) ? StreamHelper.ReadString(stream) : null;
-			// Width is 0 when not stored, for buttons, combo boxes and progress bars.
+			// Width is 0 when not stored, for buttons and progress bars.
 			int width = ((flags & 2) != 0) ? StreamHelper.ReadShort(stream) : 0;
 			bool beginGroup = (flags & 4) > 0;
 			if (commandBar != null)
