@@ -61,7 +61,11 @@ namespace DevExpressShell
 
 					// Runs after the delay; if Unload has run in the meantime, alertControl is
 					// null at this point.
-					ServiceManager.SyncInvoke.Invoke(new MethodInvoker(() => DoShowHint(info)), null);
+					ServiceManager.SyncInvoke.Invoke(new MethodInvoker(() =>
+					{
+						if (alertControl != null)
+							DoShowHint(info);
+					}), null);
 				});
 			}
 			else
