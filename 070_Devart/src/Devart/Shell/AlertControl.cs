@@ -154,11 +154,13 @@ namespace Devart.Shell
             }
             public override void Draw(PaintEventArgs e)
             {
-                GraphicsCache graphics = new GraphicsCache(e);
+                using (GraphicsCache graphics = new GraphicsCache(e))
+                {
                 // Draws only the background and a one-pixel border, which the layout at (1,1)
                 // leaves visible.
                 e.Graphics.FillRectangle(graphics.GetSolidBrush(frm.BackColor), frm.ClientRectangle);
                 e.Graphics.DrawRectangle(graphics.GetPen(frm.BorderColor), new Rectangle(0, 0, frm.Width - 1, frm.Height - 1));
+                }
   
             }
         }
