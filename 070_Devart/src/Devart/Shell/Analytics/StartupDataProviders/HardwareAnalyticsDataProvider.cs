@@ -66,6 +66,7 @@ namespace Devart.Shell.Analytics.StartupDataProviders {
     private IEnumerable<WinMSD_ProcessorClass> WinMSD_GetProcessorDescription() {
       RegistryKey procSubKey = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DESCRIPTION\System\CentralProcessor");
       if (procSubKey != null) {
+        try {
         // Reads processor subkeys 0, 1, 2 and so on until one is missing. A missing value throws
         // on ToString.
         for (int i = 0; ; i++) {
@@ -73,13 +74,18 @@ namespace Devart.Shell.Analytics.StartupDataProviders {
           if (procSubKeyID == null) {
             break;
           }
+          try {
           yield return new WinMSD_ProcessorClass() {
             Name = procSubKeyID.GetValue("ProcessorNameString").ToString(),
             Identifier = procSubKeyID.GetValue("Identifier").ToString()
           };
+          } finally {
           procSubKeyID.Close();
+          }
         }
+        } finally {
         procSubKey.Close();
+        }
       }
     }
 
@@ -89,7 +95,9 @@ namespace Devart.Shell.Analytics.StartupDataProviders {
     private string GetWin64() {
       RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
       if (key != null) {
-        return key.GetValue("ProductName").ToString();
+        using (key) {
+          return key.GetValue("ProductName").ToString();
+        }
       }
       return null;
     }
