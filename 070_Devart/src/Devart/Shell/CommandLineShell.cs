@@ -17,6 +17,7 @@ namespace Devart.Shell
 		private bool _stopped;
 		private CommandLineLogger _outputLogger;
 		private EventLogger _logger = new EventLogger();
+		private StreamWriter _redirectWriter;
 		#endregion
 
 		#region Constructors
@@ -34,6 +35,7 @@ namespace Devart.Shell
 			if (!String.IsNullOrEmpty(commandLine.OutputRedirect))
 			{
 				StreamWriter fs = new StreamWriter(commandLine.OutputRedirect);
+				_redirectWriter = fs;
 				Console.SetOut(fs);
 
 				Console.SetError(fs);
@@ -80,6 +82,10 @@ namespace Devart.Shell
 			_outputLogger = null;
 
 			base.Dispose();
+
+			if (_redirectWriter != null)
+				_redirectWriter.Close();
+			_redirectWriter = null;
 		}
 
 		/// <summary>
