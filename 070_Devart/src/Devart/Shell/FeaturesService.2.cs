@@ -37,12 +37,18 @@ namespace Devart.Shell
 
 		void IFeaturesContainer.AddFeature(string feature)
 		{
-			features.Add(feature);
+			lock (syncObject)
+			{
+				features.Add(feature);
+			}
 		}
 
 		void IFeaturesContainer.Clear()
 		{
-			features.Clear();
+			lock (syncObject)
+			{
+				features.Clear();
+			}
 		}
 	}
 }
