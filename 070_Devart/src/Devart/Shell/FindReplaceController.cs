@@ -680,11 +680,11 @@ namespace Devart.Shell
 			Rectangle workingArea = Screen.FromHandle(parametersControl.Handle).WorkingArea;
 			int left = dialogRect.Left;
 			int top = dialogRect.Top;
-			if (workingArea.Width - selectionRect.Right - margin >= dialogRect.Width)
+			if (workingArea.Right - selectionRect.Right - margin >= dialogRect.Width)
 			{
 				left = selectionRect.Right + margin;
 			}
-			else if (workingArea.Width - (workingArea.Width - selectionRect.Left) - margin >= dialogRect.Width)
+			else if (selectionRect.Left - workingArea.Left - margin >= dialogRect.Width)
 			{
 				left = selectionRect.Left - dialogRect.Width - margin;
 			}
@@ -744,6 +744,7 @@ namespace Devart.Shell
 					}
 					dialogHandle = parentHandle;
 				}
+				dialogForm = null;
 			}
 
 			Rectangle dialogRect;
