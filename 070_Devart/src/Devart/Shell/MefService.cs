@@ -283,16 +283,23 @@ namespace Devart.Shell
 			Tracer.WriteInfoLine("MEF Explore: Domain");
 
 			AppDomain childDomain = AppDomain.CreateDomain(Guid.NewGuid().ToString(), null, appDomainSetup);
-			// Assemblies the child domain cannot bind are looked up in this assembly's folder
-			// first.
-			childDomain.AssemblyResolve += new ResolveEventHandler(Domain_AssemblyResolve);
-			AssemblyExplorer eplorerDomain = (AssemblyExplorer)childDomain.CreateInstanceAndUnwrap(typeof(AssemblyExplorer).Assembly.FullName, typeof(AssemblyExplorer).FullName, false, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, null, CultureInfo.CurrentCulture, new object[0]);
-			eplorerDomain.Configure(Tracer.GetState());
-			// The dictionary that comes back is serialized across the domain boundary, which is
-			// why ExportDefinition is [Serializable].
-			var domainExports = eplorerDomain.ExploreDomain(assemblies, Id);
-			// Unloaded only on success; if exploration throws, the domain is left loaded.
-			AppDomain.Unload(childDomain);
+			Dictionary<string, List<ExportDefinition>> domainExports;
+			try
+			{
+				// Assemblies the child domain cannot bind are looked up in this assembly's folder
+				// first.
+				childDomain.AssemblyResolve += new ResolveEventHandler(Domain_AssemblyResolve);
+				AssemblyExplorer eplorerDomain = (AssemblyExplorer)childDomain.CreateInstanceAndUnwrap(typeof(AssemblyExplorer).Assembly.FullName, typeof(AssemblyExplorer).FullName, false, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, null, CultureInfo.CurrentCulture, new object[0]);
+				eplorerDomain.Configure(Tracer.GetState());
+				// The dictionary that comes back is serialized across the domain boundary, which is
+				// why ExportDefinition is [Serializable].
+				domainExports = eplorerDomain.ExploreDomain(assemblies, Id);
+			}
+			finally
+			{
+				// Unloaded whether or not exploration succeeds.
+				AppDomain.Unload(childDomain);
+			}
 
 			// Domain results come first in each list and local ones are appended after them.
 			MergeDictionaries(domainExports, localExports);
