@@ -112,7 +112,7 @@ namespace Devart.Shell.NewItemForm
         skin = ServiceManager.VisualStyle.Style;
         ImagePair im = new ImagePair();
 
-        if (!string.IsNullOrEmpty(itemInfo.IconResourceAssembly) &&
+        if (!string.IsNullOrEmpty(itemInfo.IconSmallResourceName) &&
           !string.IsNullOrEmpty(itemInfo.IconResourceAssembly))
         {
           Assembly assembly = null;
