@@ -66,6 +66,7 @@ namespace Devart.Shell.NewItemForm
       string moniker = dialog.NewItemMoniker;
       IDocument doc = ServiceManager.Documents.CreateDocument(moniker, dialog.selectedNewItem.InitialViewName,
         dialog.selectedNewItem.FactoryId, true, null, parameters.Project, null);
+      dialog.Dispose();
       if (doc == null)
         return false;
 
