@@ -81,6 +81,7 @@ namespace Devart.Shell.NewItemForm
     /// </summary>
     public void SaveToCache(Stream stream)
     {
+      this.items.Clear();
       this.InitializeFromMef();
       StreamHelper.WriteInt(stream, this.items.Count);
       foreach (Node node in this.items)
@@ -181,9 +182,10 @@ namespace Devart.Shell.NewItemForm
               StringResourceAttribute.GetValue(itemAttribute.NamePatternResource, itemAttribute.NamePattern)
           };
           // Items are matched to categories by Id. The category must already exist, which holds
-          // only if some factory declared it earlier in this loop.
+          // only if some factory declared it earlier in this loop; otherwise the item is left out.
           Node categoryItem = this.items.FirstOrDefault(n => n.Id == itemAttribute.Category);
-          categoryItem.Items.Add(documentNode);
+          if (categoryItem != null)
+            categoryItem.Items.Add(documentNode);
         }
       }
     }
