@@ -59,6 +59,9 @@ namespace Devart.Shell
 
         private void ShowNotificationInternal(NotificationInfo ni)
         {
+            if (AlertControl == null)
+                return;
+
             // The default layout is written back into the caller's NotificationInfo.
             if (ni.Layout == null)
                 ni.Layout = new AlertLayout();
