@@ -239,7 +239,7 @@ namespace Devart.Shell.Options
                 pageCategories.Add(pageCategory.Id, optionCategory);
                 unassignedCategories.Remove(pageCategory.Id);
               }
-              else
+              else if (!unassignedCategories.ContainsKey(pageCategory.Id))
               {
                 unassignedCategories.Add(pageCategory.Id, new Tuple<Guid, OptionPageCategoryAttribute>(exportDef.ContainerId, pageCategory));
               }
