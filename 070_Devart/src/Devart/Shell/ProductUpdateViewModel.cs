@@ -148,14 +148,17 @@ namespace Devart.Shell
 
                 if (answer == 0)
                 {
-                    Process.Start("explorer", "/select,\"" + fileName + "\"");
+                    using (Process.Start("explorer", "/select,\"" + fileName + "\"")) { }
                 }
                 else if (answer == 1)
                 {
-                    Process installer = new Process();
-                    installer.StartInfo.FileName = fileName;
-                    installer.StartInfo.Arguments = string.Format("/update /ProcessId {0} /Orderly", Process.GetCurrentProcess().Id);
-                    installer.Start();
+                    using (Process installer = new Process())
+                    using (Process current = Process.GetCurrentProcess())
+                    {
+                        installer.StartInfo.FileName = fileName;
+                        installer.StartInfo.Arguments = string.Format("/update /ProcessId {0} /Orderly", current.Id);
+                        installer.Start();
+                    }
                 }
             }
             else
