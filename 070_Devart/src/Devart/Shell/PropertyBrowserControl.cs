@@ -165,6 +165,7 @@ namespace Devart.Shell
 						IComponent[] array = new IComponent[collectionEx.Count];
 						collectionEx.CopyTo(array);
 						lbName.Properties.Items.AddRange(array);
+						lbName.SetFullNames(cfNames);
 					}
 					// Without a site, or with an empty container, the selection itself fills the
 					// list with no type-name overrides.
@@ -177,8 +178,8 @@ namespace Devart.Shell
 					}
 					// A single selection is preselected; with several, the combo stays empty and
 					// the grid shows them all.
-					if (items.Length == 1)
-						lbName.SelectedItem = lbName.Properties.Items[0];
+					if (items.Length == 1 && lbName.Properties.Items.IndexOf(items[0]) >= 0)
+						lbName.SelectedItem = items[0];
 				}
 				if (items != null)
 				{
