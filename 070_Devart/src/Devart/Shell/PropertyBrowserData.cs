@@ -53,11 +53,15 @@ namespace Devart.Shell
 				return false;
 			// Handlers are detached before Clear so the removed labels no longer call back into
 			// this panel.
+			Control[] oldLinks = new Control[pnLinks.Controls.Count];
+			pnLinks.Controls.CopyTo(oldLinks, 0);
 			foreach(Devart.Shell.Controls.LinkLabel cnt in pnLinks.Controls)
 				cnt.LinkClicked -= OnVerbLinkClicked;
 			pnLinks.SuspendLayout();
 			Devart.Shell.Controls.LinkLabel ctrl = null;
 			pnLinks.Controls.Clear();
+			foreach (Control oldLink in oldLinks)
+				oldLink.Dispose();
 			foreach (DesignerVerb verb in verbs)
 			{
 				ctrl = new Devart.Shell.Controls.LinkLabel();
