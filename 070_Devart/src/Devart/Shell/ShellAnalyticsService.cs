@@ -63,6 +63,7 @@ namespace Devart.Shell {
 
       lock (LockObject) {
         isLoaded = true;
+        instance?.Dispose();
         InitAnalytics();
         LoadAnalyticsProviders();
       }
@@ -165,12 +166,11 @@ namespace Devart.Shell {
     }
 
     void OnOptionsServiceLoad(IOptionService s) {
-      // OnOptionsChanged is only subscribed when forceAnalytics is set, so without it option
-      // changes never rebuild the service.
+      // OnOptionsChanged is always subscribed, so option changes rebuild the service.
       if (string.Equals(ServiceManager.Shell.GetConfigurationSetting("forceAnalytics"), "TRUE", StringComparison.OrdinalIgnoreCase)) {
         s.GetOptionGroup("Shell").SetValue("AnalyticsEnabled", true);
-        s.OptionsChanged += OnOptionsChanged;
       }
+      s.OptionsChanged += OnOptionsChanged;
     }
 
     void OnOptionsServiceUnload(IOptionService s) {
