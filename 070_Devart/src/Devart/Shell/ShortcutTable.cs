@@ -148,8 +148,7 @@ namespace Devart.Shell
                             {
                                 break;
                             }
-                            index++;
-                            break;
+                            continue;
                         }
                     }
                     ce.Insert(index, te);
@@ -159,7 +158,10 @@ namespace Devart.Shell
             // the same list.
             if (inherited && inheritedTable != null)
             {
-                inheritedTable.IsConflict(ce, shortcutKey, alternateKey, inherited);
+                if (inheritedTable.IsConflict(ce, shortcutKey, alternateKey, inherited) && ce == null)
+                {
+                    return true;
+                }
             }
             return ce != null && ce.Count > 0;
         }
@@ -176,7 +178,7 @@ namespace Devart.Shell
                 {
                     // The index is not advanced after removal because the next entry has shifted
                     // into slot i.
-                    RemoveAt(i);
+                    Remove(this[i]);
                 }
                 else
                 {
