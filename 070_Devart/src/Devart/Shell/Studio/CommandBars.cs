@@ -377,7 +377,7 @@ namespace Devart.Shell.Studio
 			get 
 			{
 				if (fBarItem != null)
-					return fBarItem.PaintStyle != DevExpress.XtraBars.BarItemPaintStyle.CaptionGlyph; 
+					return fBarItem.PaintStyle == DevExpress.XtraBars.BarItemPaintStyle.CaptionGlyph; 
 				else
 					return base.CaptionVisible;
 			}
