@@ -29,7 +29,7 @@ namespace Devart.Shell.Studio.Controls
             if(obj != null)
             {
                 NodeItemType that = (NodeItemType)obj;
-                result = this.Category == that.Category ;
+                result = this.Category == that.Category && this.Type == that.Type;
             }
 
             return result;
@@ -37,7 +37,7 @@ namespace Devart.Shell.Studio.Controls
 
         public override int GetHashCode()
         {
-            return this.Category.GetHashCode() ^ this.Type.GetHashCode();
+            return (this.Category == null ? 0 : this.Category.GetHashCode()) ^ (this.Type == null ? 0 : this.Type.GetHashCode());
         }
 
         public bool HasInteractionType(string aInteractionType)
