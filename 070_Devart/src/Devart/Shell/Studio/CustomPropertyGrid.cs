@@ -125,6 +125,10 @@ namespace Devart.Shell.Studio
 						// With several objects selected, services come from the first one.
 						_propertyGrid.ServiceProvider = comp == null ? null : comp.Site;
 					}
+					else
+					{
+						_propertyGrid.ServiceProvider = null;
+					}
 					SetPropertyVerbsControl();
 				}
 			}
