@@ -516,7 +516,7 @@ namespace Devart.Shell.Studio {
     }
 
     private IDocumentView GetVisibleAdditionalView(bool mainViewAllowed) {
-      IDocumentView main = _layout.MainView;
+      IDocumentView main = MainView;
       foreach (IDocumentView additionView in _documents.Keys) {
         if (additionView.Visible && additionView.Control != null) {
           if (mainViewAllowed || !object.ReferenceEquals(additionView, main)) {
@@ -975,7 +975,7 @@ namespace Devart.Shell.Studio {
         if (_layout.CanHideAdditionalViews)
           _documentButtonPopup.AddItem(_showHideAdditionalViewsCommand);
       }
-      _barManager.SetPopupContextMenu(_barManager.DockControls[BarDockStyle.Bottom], _documentButtonPopup);
+      _barManager.SetPopupContextMenu(_barManager.DockControls[_viewButtonsBar.DockStyle], _documentButtonPopup);
     }
 
     private void drawHeaders() {
@@ -1404,7 +1404,7 @@ namespace Devart.Shell.Studio {
     /// means the additional view is showing.
     /// </summary>
     void LayoutAdditionalViews() {
-      if (!_layout.CanHideAdditionalViews)
+      if (_layout == null || !_layout.CanHideAdditionalViews)
         return;
       if (LayoutMode != LayoutMode.Split) {
         _showHideAdditionalViewsCommand.Enabled = false;
@@ -1874,8 +1874,10 @@ namespace Devart.Shell.Studio {
       }
       // Hiding is offered only when more than one view stays visible, and in split layout never
       // for the main view.
-      _documentButtonPopup.ItemLinks[_document.Views.Count].Item.Enabled = GetHiddenAdditionalViews(true).Count > 1 &&
-          (LayoutMode == LayoutMode.Classic || MainView != ActiveView);
+      if (_layout == null || _layout.CanChangeViewVisibility) {
+        _documentButtonPopup.ItemLinks[_document.Views.Count].Item.Enabled = GetHiddenAdditionalViews(true).Count > 1 &&
+            (LayoutMode == LayoutMode.Classic || MainView != ActiveView);
+      }
     }
 
     void AdditionalViewMenuItemClick(object sender, ItemClickEventArgs e) {
