@@ -275,6 +275,7 @@ namespace Devart.Shell.Studio.Internal
 				// throwing.
 				panes[id] = CreateOutputPane(id, caption, image, order, showTime, canContainErrors);
 			}
+			sortedPanes.Clear();
 			SortPanes();
 		}
 		
