@@ -56,7 +56,7 @@ namespace Devart.Shell.Studio {
 		public MainForm() {
 			InitializeComponent();
 
-			this.formDecorator = new XtraFormDecorator(this);
+			this.formDecorator = this.FormDecorator;
 			this.dragAndDropLogic = new DragAndDropLogic(this);
 
             this.Font = VisualStyleConstants.FontUI;
@@ -228,7 +228,7 @@ namespace Devart.Shell.Studio {
 				base.WndProc(ref m);
 				// WM_ACTIVATEAPP with WParam zero means the application is being deactivated, and
 				// the property grid window is refreshed at that point.
-				if (m.Msg == 0xA && m.WParam == IntPtr.Zero) {
+				if (m.Msg == 0x1C && m.WParam == IntPtr.Zero) {
 					((StudioDocumentManager)this.DocumentManager).RefreshPropertyGridWindow();
 				}
 				if (m.Msg == 0x0024) {
