@@ -37,7 +37,7 @@ namespace Devart.Shell.Studio {
         private NewItemProvider itemProvider;
         /// <summary>
         /// Returns true only when a document was created and its window activated. The dialog is
-        /// disposed only on the cancel path.
+        /// disposed on both the OK and the cancel path.
         /// </summary>
         internal static bool Execute(ref Devart.Shell.NewItemForm.NewItemFormInitParams a) {
             NewItemDialog b = new NewItemDialog(ref a);
@@ -48,6 +48,7 @@ namespace Devart.Shell.Studio {
                 // FileName is read once and reused, so the document and the project item get the
                 // same name, extension included.
                 IDocument e = ServiceManager.Documents.CreateDocument(c, b.selectedItem.DocumentType, b.selectedItem.EditorId, true, null, a.Project, null);
+                b.Dispose();
                 if ((e == null)) {
                     return false;
                 }
@@ -490,7 +491,7 @@ namespace Devart.Shell.Studio {
                 lastStyle = ServiceManager.VisualStyle.Style;
                 ImagePair e = new ImagePair();
                 if ((!string.IsNullOrEmpty(a.ResourceAssembly) 
-                            && !string.IsNullOrEmpty(a.ResourceAssembly))) {
+                            && !string.IsNullOrEmpty(a.SmallImageResource))) {
                     System.Reflection.Assembly f = null;
                     try {
                         f = System.Reflection.Assembly.Load(a.ResourceAssembly);
