@@ -80,7 +80,7 @@ namespace Devart.Shell.Studio
                 ((ShortcutScheme)scheme).Save();
         }
 
-        public void Load(XmlReader reader)
+        public IShortcutScheme Load(XmlReader reader)
         {
             string activeShortcutSchemeName = null;
             if (reader.IsStartElement("ActiveKeyMapping"))
@@ -91,7 +91,7 @@ namespace Devart.Shell.Studio
             bool isStartKeyMapping = false;
             // Import falls back to the first scheme when the file names no active scheme or an
             // unknown one. This requires at least one scheme.
-            activeScheme = schemes[0];
+            IShortcutScheme importedActiveScheme = schemes[0];
             
             foreach (ShortcutScheme scheme in schemes)
             {
@@ -99,14 +99,15 @@ namespace Devart.Shell.Studio
                 // has fewer mappings than there are schemes, the remaining schemes keep their
                 // current data.
                 if (isStartKeyMapping && !reader.IsStartElement("KeyMapping"))
-                    return; 
+                    break; 
                 
                 scheme.Read(reader);
                 if (!string.IsNullOrEmpty(activeShortcutSchemeName) && scheme.Name == activeShortcutSchemeName)
-                    activeScheme = scheme;
+                    importedActiveScheme = scheme;
                 
                 isStartKeyMapping = true;
             }
+            return importedActiveScheme;
         }
 
         public void LoadSchemes()
@@ -257,8 +258,9 @@ namespace Devart.Shell.Studio
                     // Guards against two contexts inheriting from each other. If the parent
                     // already inherits from this context, the link is dropped instead of forming a
                     // cycle. Self-inheritance is filtered out above.
-                    if (contexts[context.GetInheritScheme()].InheritedContext != context)
-                        context.InheritedContext = contexts[context.GetInheritScheme()];
+                    var parentContext = contexts[context.GetInheritScheme()];
+                    if (parentContext != null && parentContext.InheritedContext != context)
+                        context.InheritedContext = parentContext;
                     else
                         context.SetInheritedContextInternal(null);
                 }
@@ -349,8 +351,11 @@ namespace Devart.Shell.Studio
         {
             if (category == "Shortcuts")
             {
-                Load(reader);
+                IShortcutScheme importedActiveScheme = Load(reader);
                 Save();
+                // Set after saving: the setter unloads the old scheme and reloads the new one from
+                // its file.
+                ActiveScheme = importedActiveScheme;
             }
         }
 
