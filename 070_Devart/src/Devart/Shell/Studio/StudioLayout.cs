@@ -117,8 +117,7 @@ namespace Devart.Shell.Studio
 				&& (debugLayout.Length == 0))
 				throw new InvalidOperationException("debug layout lost");
 
-            // This may be null if no layout was ever loaded from file or resource; switching back
-            // to Default then fails.
+            // This is created empty on demand if no layout was ever loaded from file or resource.
             Stream defaultLayout = GetModifiedDefaultLayout();
 
             try
@@ -142,7 +141,8 @@ namespace Devart.Shell.Studio
                     defaultLayout.SetLength(0);
                     SaveDockingConfigToStream(manager, defaultLayout,
                         sLayoutConfigNamesAndKeys[WindowsLayout.Default].ToString());
-                    RestoreDockingConfigFromStream(manager, debugLayout, false);
+                    if (debugLayout.Length != 0)
+                        RestoreDockingConfigFromStream(manager, debugLayout, false);
 
                 }
             }
@@ -460,20 +460,22 @@ namespace Devart.Shell.Studio
                 // the stored layouts as they are.
                 if (configurationReader.Name != "Config" || configurationReader.NodeType != XmlNodeType.EndElement) // <Config> or <Config/>
                 {
+                    Stream defaultStream = GetDefaultElementStream(configurationReader, configStream);
                     if (sDefaultLayout != null)
                         sDefaultLayout.Close();
                     // The old stream is closed before replacement because UpdateLayout and saving
                     // reuse these streams.
-                    sDefaultLayout = GetDefaultElementStream(configurationReader, configStream);
+                    sDefaultLayout = defaultStream;
                     configurationReader.Read();
                 }
                 configCount++;
 
                 if (configurationReader.Name != "Config" || configurationReader.NodeType != XmlNodeType.EndElement) // <Config> or <Config/>
                 {
+                    Stream debugStream = GetDebugElementStream(configurationReader, configStream);
                     if (sDebugLayout != null)
                         sDebugLayout.Close();
-                    sDebugLayout = GetDebugElementStream(configurationReader, configStream);
+                    sDebugLayout = debugStream;
                 }
                 configCount++;
 
@@ -481,8 +483,7 @@ namespace Devart.Shell.Studio
                 {
                     if (sDebugLayout == null || sDebugLayout.Length == 0)
                     {
-                        if (sDebugLayout != null && sDebugLayout.Length > 0)
-                            Tracer.WriteErrorLine("debug layout lost" + Environment.StackTrace);
+                        Tracer.WriteErrorLine("debug layout lost" + Environment.StackTrace);
                     }
                 }
 
@@ -545,6 +546,9 @@ namespace Devart.Shell.Studio
 
         static Stream GetModifiedDefaultLayout()
         {
+            if (sDefaultLayout == null)
+                sDefaultLayout = new MemoryStream();
+
             return sDefaultLayout;
         }
 
