@@ -393,6 +393,7 @@ namespace Devart.Shell.Studio
       timer.Elapsed += delegate
       {
         ((ISynchronizeInvoke)ServiceManager.SyncInvoke).BeginInvoke(close, null);
+        timer.Dispose();
       };
       timer.Start();
     }
