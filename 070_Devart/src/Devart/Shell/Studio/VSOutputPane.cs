@@ -121,10 +121,11 @@ namespace Devart.Shell.Studio
                 if (text.Length > ClearUntilLength)
                     maxLen = text.Length;
 
-                // Busy-waits until the UI thread drains the backlog; this runs only when
-                // InvokeRequired is true, so the UI thread never spins here.
-                while (pendingTotalLen > maxLen)
+                // Waits until the UI thread drains the backlog; this runs only when
+                // InvokeRequired is true, so the UI thread never waits here.
+                while (System.Threading.Thread.VolatileRead(ref pendingTotalLen) > maxLen)
                 {
+                    System.Threading.Thread.Sleep(1);
                 }
 
                 ControlHelper.BeginInvoke(new UpdateTextDelegate(OnOutputAction), 
@@ -218,7 +219,7 @@ namespace Devart.Shell.Studio
 				case OutputActions.Clear :
 					// While a flush is pending, the clear is deferred so that buffered text is not
 					// appended after it.
-					if (!this.elapsedTimer.Enabled)
+					if (!this.elapsedTimer.Enabled || this[paneName] != this.activeItem)
 						OnClear(paneName);
 					else
 						this.pendingClear = true;
@@ -244,6 +245,8 @@ namespace Devart.Shell.Studio
 
             // Line index of the error text within the pane, or -1 when the pane is unknown.
             int indexAt = AddInternalString(paneName, text);
+            if (indexAt < 0)
+                return;
 
 			VSOutputPaneItem outputPane = (VSOutputPaneItem)panes[paneName];
             AddErrorNavigator(error, indexAt, outputPane);
