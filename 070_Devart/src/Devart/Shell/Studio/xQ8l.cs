@@ -517,13 +517,15 @@ namespace Devart.Shell.Studio
         }
 
 		/// <summary>
-		/// Handles text written to any pane. The editor shows one pane at a time, but this handler
-		/// neither ignores nor redirects output for a pane that is not active. The caret is
-		/// recorded on that pane afterwards either way.
+		/// Handles text written to any pane. The editor shows one pane at a time, so output for a
+		/// pane that is not active is ignored here. The caret is recorded on the active pane
+		/// afterwards.
 		/// </summary>
 		private void OnOutputAdded(object sender, OutputEventArgs e)
 		{
             if (this.IsDisposed)
+                return;
+            if (!string.Equals(e.Pane, ServiceManager.Output.ActivePane))
                 return;
             OutputPane pane = ((OutputWindow)ServiceManager.Output)[e.Pane] as OutputPane;
             // When the caret sits on the last line as output arrives, the pane is marked to keep
