@@ -123,6 +123,9 @@ namespace Devart.Shell
 			format.Alignment = StringAlignment.Center;
 			format.Trimming = StringTrimming.None;
 			e.Graphics.DrawString(text, _badgeFont, Brushes.White, layoutRectangle, format);
+			format.Dispose();
+			path.Dispose();
+			rectPath.Dispose();
 			brush2.Dispose();
 			brush.Dispose();
 		}
@@ -132,6 +135,10 @@ namespace Devart.Shell
 			if ((disposing && (components != null)))
 			{
 				components.Dispose();
+			}
+			if (disposing && _badgeFont != null)
+			{
+				_badgeFont.Dispose();
 			}
 			base.Dispose(disposing);
 		}
