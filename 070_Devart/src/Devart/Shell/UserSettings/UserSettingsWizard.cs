@@ -188,8 +188,9 @@ namespace Devart.Shell.UserSettings {
         subKey = Registry.CurrentUser.CreateSubKey(name);
         this.appSettingsFolder = subKey.GetValue("UserSettingsFolder") as string;
         if (string.IsNullOrEmpty(this.appSettingsFolder)) {
-          // This reassigns subKey without closing the first key, so only the last opened key
-          // reaches the finally block.
+          // The first key is closed before subKey is reassigned, so the finally block closes the
+          // second one.
+          subKey.Close();
           subKey = Registry.CurrentUser.CreateSubKey(UserSettingsWizard.FoldersKey);
           this.appSettingsFolder = subKey.GetValue("UserSettingsFolder") as string;
           if (!Directory.Exists(this.appSettingsFolder)) {
