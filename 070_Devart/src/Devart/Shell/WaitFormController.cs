@@ -15,6 +15,7 @@ namespace Devart.Shell
         private WaitFormInfo info;
         private IWin32Window owner;
         private System.Windows.Forms.Timer showTimer;
+        private System.Threading.SynchronizationContext syncContext;
 
         public WaitFormController()
         {
@@ -29,6 +30,7 @@ namespace Devart.Shell
                 throw new InvalidOperationException("Wait form already shown");
             this.owner = owner;
             this.info = info;
+            this.syncContext = System.Threading.SynchronizationContext.Current;
             // The info is subscribed until Cleanup, so caption, description and button changes
             // reach the form while it is open.
             this.info.PropertyChanged += new PropertyChangedEventHandler(this.OnInfoPropertyChanged);
@@ -44,21 +46,30 @@ namespace Devart.Shell
             Action<string> action = new Action<string>(this.UpdateProperty);
             // Info changes may be raised from another thread; they are marshalled to the form's
             // thread.
-            if (this.waitForm.InvokeRequired)
-                this.waitForm.Invoke((Delegate)action, (object)e.PropertyName);
+            WaitForm form = this.waitForm;
+            if (form == null)
+                return;
+            if (form.InvokeRequired)
+                form.Invoke((Delegate)action, (object)e.PropertyName);
+            else if (!form.IsHandleCreated && this.syncContext != null && System.Threading.SynchronizationContext.Current != this.syncContext)
+                this.syncContext.Send(state => action((string)state), e.PropertyName);
             else
                 action(e.PropertyName);
         }
 
         private void UpdateProperty(string propertyName)
         {
+            WaitForm form = this.waitForm;
+            WaitFormInfo currentInfo = this.info;
+            if (form == null || currentInfo == null)
+                return;
             if (propertyName == "Caption")
-                this.waitForm.Caption = this.info.Caption;
+                form.Caption = currentInfo.Caption;
             else if (propertyName == "Description")
-                this.waitForm.Description = this.info.Description;
+                form.Description = currentInfo.Description;
             if (propertyName != "Buttons")
                 return;
-            this.waitForm.SetButtons(this.info.Buttons);
+            form.SetButtons(currentInfo.Buttons);
         }
 
         private void OnShowTimerTick(object sender, EventArgs e)
@@ -116,6 +127,8 @@ namespace Devart.Shell
         public void Dispose()
         {
             this.Close();
+            this.showTimer.Tick -= new EventHandler(this.OnShowTimerTick);
+            this.showTimer.Dispose();
         }
     }
 }
