@@ -28,7 +28,7 @@ namespace fE2I
       else
         rightCulture = CultureInfo.InstalledUICulture;
 
-      var originalRegionInfo = new System.Globalization.RegionInfo(rightCulture.LCID);
+      var originalRegionInfo = new System.Globalization.RegionInfo(CultureInfo.CreateSpecificCulture(rightCulture.Name).Name);
       
       // Copying only these formats keeps other culture-sensitive behaviour invariant.
       threadCulture.DateTimeFormat = currentCulture.DateTimeFormat;
