@@ -145,6 +145,10 @@ namespace fE2I {
 					defaultErrorList.ErrorsAddedFirst -= DefaultErrorListErrorAdded;
 					defaultErrorList.ErrorsChangedFirst -= DefaultErrorListErrorsChanged;
 				}
+				if (updateTimer != null) {
+					updateTimer.Stop();
+					updateTimer.Dispose();
+				}
 				SaveState();
 				if (barManager != null) {
 					barManager.Dispose();
@@ -376,10 +380,11 @@ namespace fE2I {
 					return;
 				}
 			}
-            // selectedIndex equals rowHandle
-            this.gridView.FocusedRowHandle = selectedIndex;
+            // selectedIndex is a data source index, so it is converted to a row handle
+            int rowHandle = this.gridView.GetRowHandle(selectedIndex);
+            this.gridView.FocusedRowHandle = rowHandle;
 			this.gridView.ClearSelection();
-			this.gridView.SelectRow(selectedIndex);
+			this.gridView.SelectRow(rowHandle);
 		}
 
 		/// <summary>
@@ -390,6 +395,7 @@ namespace fE2I {
 		private void LoadState() {
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.GetRegistryRoot() + "Tool Windows\\Error List");
 			if (key != null) {
+				try {
 				var columnsWidth = (string)key.GetValue("Columns width");
 				if (columnsWidth != null && columnsWidth != "") {
 					string[] widthParts = columnsWidth.Split(new []{' '});
@@ -404,6 +410,9 @@ namespace fE2I {
 				}
 				btnWordWrap.Checked = Convert.ToBoolean(key.GetValue("Word Wrap"));
 				UpdateWordWrapMode();
+				} finally {
+					key.Close();
+				}
 			}
 		}
 
