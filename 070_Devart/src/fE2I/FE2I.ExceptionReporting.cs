@@ -254,7 +254,7 @@ namespace fE2I
 							{
 								// e.g. full 150, min 35 and overflow 40 give a shrink of 40 and a
 								// width of 110.
-								int shrink = System.Math.Min(shortenable.GetFullWidth() - shortenable.GetMinWidth(), -remainingWidth);
+								int shrink = System.Math.Max(0, System.Math.Min(shortenable.GetFullWidth() - shortenable.GetMinWidth(), -remainingWidth));
 								shortenable.SetShortenedWidth(shortenable.GetFullWidth() - shrink);
 
 								remainingWidth += shrink;
