@@ -183,6 +183,8 @@ namespace fE2I
 
 		private void SaveCache()
 		{
+			if (closed)
+				return;
 			cache.Save(layoutFileName, GetAppCode());
 		}
 
