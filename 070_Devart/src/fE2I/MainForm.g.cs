@@ -16,7 +16,7 @@ namespace fE2I
             var d = Devart.Shell.ServiceManager.GetService<Devart.Shell.IImageRepository>(); barManager.Images = d.ImageList; documentManager.Images = d.ImageList;
         }
         private eQPh View { get { return mainView; } set { mainView = value; } }
-        public void Dispose() { if (documentServiceSubscription != null) { documentServiceSubscription.Dispose(); } if (eventsServiceSubscription != null) { eventsServiceSubscription.Dispose(); } }
+        public void Dispose() { if (documentServiceSubscription != null) { documentServiceSubscription.Dispose(); } if (eventsServiceSubscription != null) { eventsServiceSubscription.Dispose(); } if (visualStyleServiceSubscription != null) { visualStyleServiceSubscription.Dispose(); } }
         public void OnDragEnter(System.Windows.Forms.DragEventArgs e) { dropTarget = null; e.Effect = System.Windows.Forms.DragDropEffects.None; FindDropTarget(true, e); }
         public void OnDragOver(System.Windows.Forms.DragEventArgs e) { dropTarget = null; e.Effect = System.Windows.Forms.DragDropEffects.None; FindDropTarget(false, e); }
         public bool OnDragDrop(System.Windows.Forms.DragEventArgs e)
@@ -39,7 +39,7 @@ namespace fE2I
         {
             documentServiceSubscription = Devart.Shell.ServiceManager.DoWhenServiceCreated<Devart.Shell.IDocumentService>(SubscribeDocumentService, UnsubscribeDocumentService);
             eventsServiceSubscription = Devart.Shell.ServiceManager.DoWhenServiceCreated<Devart.Shell.IEventsService>(SubscribeEventsService, UnsubscribeEventsService);
-            visualStyleServiceSubscription = Devart.Shell.ServiceManager.DoWhenServiceCreated<Devart.Shell.IVisualStyleService>(SubscribeVisualStyleService, null);
+            visualStyleServiceSubscription = Devart.Shell.ServiceManager.DoWhenServiceCreated<Devart.Shell.IVisualStyleService>(SubscribeVisualStyleService, UnsubscribeVisualStyleService);
             if (Devart.Shell.ServiceManager.StatusBar != null) { Devart.Shell.ServiceManager.StatusBar.SetText(Devart.Shell.GlossaryRes.Ready); }
             if (Devart.Shell.ServiceManager.Output != null)
             { Devart.Shell.ServiceManager.Output.OutputString("General", string.Format(System.Globalization.CultureInfo.CurrentCulture, Devart.Shell.ShellSR.ApplicationStarted, System.DateTime.Now), false); }
@@ -52,7 +52,7 @@ namespace fE2I
             {
                 System.Windows.Forms.IDropTarget target = c;
                 if (isEnter) { target.OnDragEnter(e); } else { target.OnDragOver(e); }
-                if (e.Effect != System.Windows.Forms.DragDropEffects.None) { dropTarget = c; return; }
+                if (e.Effect != System.Windows.Forms.DragDropEffects.None) { dropTarget = c; isFileDrag = false; return; }
                 c = c.Parent;
             }
             Devart.Shell.Common.Utils.DragDropUtils.CheckFileDrag(e);
@@ -62,7 +62,7 @@ namespace fE2I
         {
             var c2 = c.GetChildAtPoint(c.PointToClient(p));
             if (c2 != null && c2.HasChildren) { return GetDeepestChildAtPoint(c2, p); }
-            return c;
+            return c2 ?? c;
         }
         private void OnActiveDocumentChanged(object sender, System.EventArgs e) { View.UpdateCaption(); }
         private void OnDocumentReloaded(Devart.Shell.IDocument document) { View.UpdateCaption(); }
@@ -94,5 +94,6 @@ namespace fE2I
         private void SubscribeEventsService(Devart.Shell.IEventsService service) { service.GetEvent<Devart.Shell.LicenseInfoEvent>().Subscribe(View.wQPx, true); }
         private void UnsubscribeEventsService(Devart.Shell.IEventsService service) { service.GetEvent<Devart.Shell.LicenseInfoEvent>().Unsubscribe(View.wQPx); }
         private void SubscribeVisualStyleService(Devart.Shell.IVisualStyleService service) { service.StyleChanged += OnStyleChanged; }
+        private void UnsubscribeVisualStyleService(Devart.Shell.IVisualStyleService service) { service.StyleChanged -= OnStyleChanged; }
     }
 }
