@@ -37,7 +37,7 @@ namespace fE2I
 				// names like "F5" or "Return" fall through to the base handling.
 				if ((keyText.Length == 0) || (keyText.Length > 1))
 				{
-					return false;
+					return base.ProcessLinkAccelerator(key);
 				}
 
 				List<Control> controls = FindMnemonicControls(Form, keyText[0]);
