@@ -133,12 +133,15 @@ namespace fE2I
                 }
             }
 
-            // File and XML errors go to the handler with the empty header. The handler is called
-            // here without a null check.
+            // File and XML errors go to the handler with the empty header. With no handler the
+            // error is only traced.
             if (error != null)
             {
                 bool flag2 = true;
-                errorHandler(mQ98.lQ9q, null, error, ref flag2);
+                if (errorHandler != null)
+                    errorHandler(mQ98.lQ9q, null, error, ref flag2);
+                else
+                    ServiceManager.TraceException(null, error);
             }
 
             return result;
@@ -193,7 +196,14 @@ namespace fE2I
                                     // Moves to the element's first child before the controller
                                     // reads its own content. The loop then continues from wherever
                                     // the controller leaves the reader.
-                                    if (textReader.Read())
+                                    if (userSettings == null)
+                                    {
+                                        if (HandleError(errorHandler, userSettings, setting, null))
+                                            return false;
+
+                                        flag2 = true;
+                                    }
+                                    else if (textReader.Read())
                                     {
                                         userSettings.ImportSettings(setting.gQ9Z, textReader);
                                     }
