@@ -374,7 +374,7 @@ namespace fE2I
 			// biRegex_AnySingleCharacter
 			// 
 			this.biRegex_AnySingleCharacter.Caption = ".  Any single character";
-			this.biRegex_AnySingleCharacter.Id = 5;
+			this.biRegex_AnySingleCharacter.Id = 7;
 			this.biRegex_AnySingleCharacter.Name = "biRegex_AnySingleCharacter";
 			this.biRegex_AnySingleCharacter.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.patternItem_ItemClick);
 			// 
@@ -1014,8 +1014,8 @@ namespace fE2I
 			this.pnResultOptions.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			this.pnResultOptions.ColumnCount = 1;
 			this.pnResultOptions.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-			this.pnResultOptions.Controls.Add(this.chkFileNamesOnly, 1, 0);
-			this.pnResultOptions.Controls.Add(this.chkKeepOpen, 1, 1);
+			this.pnResultOptions.Controls.Add(this.chkFileNamesOnly, 0, 0);
+			this.pnResultOptions.Controls.Add(this.chkKeepOpen, 0, 1);
 			this.pnResultOptions.Location = new System.Drawing.Point(229, 283);
 			this.pnResultOptions.Name = "pnResultOptions";
 			this.pnResultOptions.Padding = new Padding(8, 4, 8, 8);
