@@ -144,6 +144,8 @@ namespace fE2I {
 		{
 			if (disposing)
 			{
+				ServiceManager.Windows.WindowDeactivated -= new WindowEventHandler(window_Deactivated);
+				IocContainerExtentions.Resolve<IFindReplaceController>(ServiceManager.Container).ContextChanged -= findReplaceController_ContextChanged;
 				if (findReplaceBarManager != null)
 				{
 					findReplaceBarManager.Dispose();
@@ -982,9 +984,9 @@ namespace fE2I {
 			ignoreParameterChanges = true;
 			try
 			{
-				// Text that matches no item is reported as CommonLocations here, while
-				// StoreParameters treats the same text as custom folders.
-				mEHY().CurrentLookIn = (lookIn != null) ? lookIn.LookIn : LookInPlace.CommonLocations;
+				// Text that matches no item is reported as custom folders here, as
+				// StoreParameters treats the same text.
+				mEHY().CurrentLookIn = (lookIn != null) ? lookIn.LookIn : LookInPlace.CustomFolders;
 			}
 			finally
 			{
