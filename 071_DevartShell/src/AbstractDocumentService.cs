@@ -345,6 +345,10 @@ namespace Devart.Shell
                         {
                             builder2.Append(flag ? ";" : "|");
                         }
+                        else if (flag)
+                        {
+                            builder2.Append(GlossaryRes.GenericFileFilter).Append("|");
+                        }
                         builder2.Append(str2);
                     }
                 }
