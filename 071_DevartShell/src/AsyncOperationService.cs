@@ -55,7 +55,13 @@ namespace Devart.Shell
 		#region IAsyncOperationService members
 		public IAsyncOperation this[string name]
 		{
-			get { return operations[name]; }
+			get
+			{
+				lock (this)
+				{
+					return operations[name];
+				}
+			}
 		}
 
 		public ISynchronizeInvokeEx Target
