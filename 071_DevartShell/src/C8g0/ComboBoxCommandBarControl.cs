@@ -583,9 +583,13 @@ namespace C8g0
 				if (flag)
 				{
 					this.cancellation.Cancel();
-					// Items may have been cleared, so the original item is added back before it is
+					// The items are cleared and the original item is added back before it is
 					// selected.
-					this.editor.Properties.Items.Add(this.originalItem);
+					this.editor.Properties.Items.Clear();
+					if (this.originalItem != null)
+					{
+						this.editor.Properties.Items.Add(this.originalItem);
+					}
 					this.editor.SelectedItem = this.originalItem;
 				}
 			}
