@@ -114,11 +114,13 @@ namespace C8g0 {
 				// Existing values are deleted first so names the group no longer writes do not
 				// linger; each delete failure is ignored.
 				RegistryKey key = Registry.CurrentUser.OpenSubKey(registryRoot, true);
+				Dictionary<string, Tuple<object, RegistryValueKind>> oldValues = new Dictionary<string, Tuple<object, RegistryValueKind>>();
 				if (key != null) {
 					string[] valueNames = key.GetValueNames();
 					if (valueNames != null) {
 						foreach (string valueName in valueNames) {
 							try {
+								oldValues[valueName] = new Tuple<object, RegistryValueKind>(key.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames), key.GetValueKind(valueName));
 								key.DeleteValue(valueName, false);
 							} catch {
 							}
@@ -134,8 +136,15 @@ namespace C8g0 {
 						group.OptionGroup.Save(key);
 					} catch (Exception ex) {
 						Devart.Shell.Common.Tracer.WriteException(ex);
+						foreach (KeyValuePair<string, Tuple<object, RegistryValueKind>> old in oldValues) {
+							if (old.Value.Item1 != null) {
+								key.SetValue(old.Key, old.Value.Item1, old.Value.Item2);
+							}
+						}
+						throw;
+					} finally {
+						key.Close();
 					}
-					key.Close();
 				}
 			} catch (Exception ex) {
 				Devart.Shell.ServiceManager.HandleException(this, ex);
