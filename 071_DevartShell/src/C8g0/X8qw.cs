@@ -283,8 +283,11 @@ namespace C8g0
                 Subscribe(window, true);
                 controller.Dock(window.R8tp(), group, 0);
             }
-            // The window is added even when it was reused, so the list can hold it more than once.
-            WindowList().Add(window);
+            if (window == null)
+                return null;
+            // A reused window is already listed, so it is added only once.
+            if (!WindowList().Contains(window))
+                WindowList().Add(window);
             if (show)
             {
                 window.Show();
@@ -397,6 +400,7 @@ namespace C8g0
                     ActiveWindow.Show();
                 MainForm.Invalidate(true);
                 savedActiveWindow = null;
+                restoreSavedWindow = false;
             }
         }
 
