@@ -555,11 +555,11 @@ namespace C8g0
             Rectangle workingArea = screen.WorkingArea;
             int x = pParent.Left;
             int y = pParent.Top;
-            if ((workingArea.Width - pAvoid.Right) - gap >= pParent.Width)
+            if ((workingArea.Right - pAvoid.Right) - gap >= pParent.Width)
             {
                 x = pAvoid.Right + gap;
             }
-            else if ((workingArea.Width - (workingArea.Width - pAvoid.Left)) - gap >= pParent.Width)
+            else if ((pAvoid.Left - workingArea.Left) - gap >= pParent.Width)
             {
                 x = (pAvoid.Left - pParent.Width) - gap;
             }
@@ -1362,7 +1362,14 @@ namespace C8g0
             private Devart.Shell.Common.SearchResults RunInBackground(bool pReplace)
             {
                 this.backgroundOperation = pReplace ? new a8N9.FindAllOperation(new a8N9.SearchAction(this.ReplaceAllIn), n8hc.ReplaceAll) : new a8N9.FindAllOperation(new a8N9.SearchAction(this.FindAllIn), n8hc.FindAll);
-                return this.backgroundOperation.Run(this.Parameters);
+                try
+                {
+                    return this.backgroundOperation.Run(this.Parameters);
+                }
+                finally
+                {
+                    this.backgroundOperation = null;
+                }
             }
 
             private void ReportNotFound()
