@@ -72,7 +72,7 @@ namespace Devart.Shell
 
 		public void OnRemove()
 		{
-			foreach (ICommandBarControl control in this.controls)
+			foreach (ICommandBarControl control in this.controls.ToArray())
 			{
 				// Each bar control is removed from its own bar; the bar may call back into
 				// RemoveControl while this list is being walked.
@@ -207,8 +207,9 @@ namespace Devart.Shell
 				if ((this.flags & CommandBehaviour.ImageCanBeChanged) != 0 && this.imageId != value)
 				{
 					this.imageId = value;
+					this.imageIndex = -1;
 					// A new non-negative id drops the cached image so the next Image read loads
-					// the new one; the cached ImageIndex is not reset.
+					// the new one; the cached ImageIndex is reset on any change.
 					if (this.imageId >= 0)
 					{
 						this.image = null;
