@@ -54,6 +54,7 @@ namespace Devart.Shell
       set
       {
         ((ComboBoxItem)imageComboBox.Items[index]).Value = value;
+        ((ImageComboBoxItem)imageComboBox.Items[index]).Description = value;
       }
     }
 
