@@ -190,7 +190,7 @@ namespace Devart.Shell
 
 		/// <summary>
 		/// The native index is counted among created controls only; it stops at the first created
-		/// control positioned at or after the new one, except prevControl.
+		/// control positioned after the new one, except prevControl.
 		/// </summary>
 		private int GetInsertIndex(IInternalBarControl control, IInternalBarControl prevControl)
 		{
@@ -202,7 +202,7 @@ namespace Devart.Shell
 					IInternalBarControl curControl = (IInternalBarControl)controls[i];
 					if (curControl.IsCreated)
 					{
-						if (curControl.Position >= control.Position && curControl != prevControl)
+						if (curControl.Position > control.Position && curControl != prevControl)
 							break;
 						insertIndex++;
 					}
