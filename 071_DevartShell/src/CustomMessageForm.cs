@@ -148,7 +148,7 @@ namespace Devart.Shell
       else if (icon == MessageBoxIcon.Question)
         UnsafeNativeMethods.MessageBeep(NativeMethods.MB_ICONQUESTION);
       
-      if (messageBox.Parent == null)
+      if (owner == null)
         messageBox.StartPosition = FormStartPosition.CenterScreen;
       
       messageBox.ShowDialog(owner);
@@ -156,7 +156,9 @@ namespace Devart.Shell
       // chkAdditionalQuestion exists only when checkBoxText is non-empty; the check short-circuits
       // before touching it.
       checkBoxChecked = !string.IsNullOrEmpty(checkBoxText) && messageBox.chkAdditionalQuestion.Checked;
-      return messageBox.pressedButtonNumber;
+      int result = messageBox.pressedButtonNumber;
+      messageBox.Dispose();
+      return result;
     }
 
     internal static Size GetStringSize(string text)
