@@ -78,6 +78,7 @@ namespace Devart.Shell
     private int uiSuspendCount;
     private IntPtr suspendedHandle;
     private bool suspendProcessing;
+    private BaseFloatDocumentForm subscribedParent;
 
     private BarManager barManager;
     private PopupMenu popupMenu;
@@ -516,9 +517,13 @@ namespace Devart.Shell
     
     protected override void OnParentChanged(EventArgs e)
     {
+      if (subscribedParent != null)
+        subscribedParent.MdiActivate -= new EventHandler(DocumentHostControl_ParentMdiActivate);
       var parent = this.Parent as BaseFloatDocumentForm;
+      subscribedParent = parent;
       if (parent != null)
         parent.MdiActivate += new EventHandler(DocumentHostControl_ParentMdiActivate);
+      base.OnParentChanged(e);
     }
 
     #region Private methods
@@ -543,7 +548,7 @@ namespace Devart.Shell
     private List<IDocumentView> GetVisibleViews(bool useMainView)
     {
       List<IDocumentView> list = new List<IDocumentView>();
-      IDocumentView mainView = supportSplittedLayout.MainView;
+      IDocumentView mainView = MainView;
       foreach (IDocumentView docView in openedViews.Keys)
         if (docView.Visible)
           if (useMainView || docView != mainView)
@@ -779,7 +784,7 @@ namespace Devart.Shell
     {
       var windowService = ServiceManager.Windows as WindowService;
       var studioWindowService = windowService as StudioWindowService;
-      if (windowService != null)
+      if (studioWindowService != null)
       {
         var documentManager = (studioWindowService.DocumentManager as DocumentManagerWithNotifications);
         documentManager.UiOpertationDelayed -= new EventHandler(manager_UiOpertationDelayed);
