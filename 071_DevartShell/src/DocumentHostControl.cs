@@ -711,6 +711,8 @@ namespace Devart.Shell
 		{
 			SuspendControlLayout();
 			SuppressChangingActiveView = true;
+			try
+			{
 
 			_btChangeLayoutToClassic.Checked = layout == ViewLayout.Classic;
 			_btChangeLayoutToSplitted.Checked = layout == ViewLayout.Splitted;
@@ -752,10 +754,13 @@ namespace Devart.Shell
 			ChangeMainViewVisibility(this.ActiveView);
 
 			UpdateViewsButtons();
+			}
+			finally
+			{
+				ResumeControlLayout();
 
-			ResumeControlLayout();
-
-			SuppressChangingActiveView = false;
+				SuppressChangingActiveView = false;
+			}
 		}
 
 		/// <summary>
@@ -853,6 +858,10 @@ namespace Devart.Shell
 				SuspendControlLayout();
 				GetMainViewContainer().Controls.Clear();
 				PopulateBar();
+				if (ActiveView == _splittedViewModel.MainView)
+				{
+					ActiveView = null;
+				}
 				ActivateDocumentView(_splittedViewModel.MainView, true);
 				if (_splittedViewModel.Layout == ViewLayout.Classic && ActiveView != null && ActiveView != _splittedViewModel.MainView)
 				{
@@ -932,13 +941,13 @@ namespace Devart.Shell
 
 		private void OnSplitterPositionChanged(object sender, EventArgs e)
 		{
-			if (_splitterPositionChanging || _splittedViewModel == null)
+			if (_splitterPositionChanging || _splittedViewModel == null || _splitContainer.Height == 0)
 			{
 				return;
 			}
 
 			// Stores the main pane share as a truncated percent. Example: position 161 of height
-			// 400 gives 40.25, stored as 40. A Height of 0 gives infinity or NaN before the cast.
+			// 400 gives 40.25, stored as 40. A Height of 0 stores nothing.
 			double viewSpace = ((double)_splitContainer.SplitterPosition / (double)_splitContainer.Height) * 100;
 			_splittedViewModel.MainViewSpace = (int)viewSpace;
 		}
