@@ -578,7 +578,8 @@ namespace Devart.Shell
 					// File-change notifications for the old file name are muted during the write
 					// so the IDE does not treat its own save as an outside change. They are
 					// unmuted under the same name even if the save fails.
-					GetFileWatcher().IgnoreFileChanges(persist.FileName, true);
+					string watchedFileName = persist.FileName;
+					GetFileWatcher().IgnoreFileChanges(watchedFileName, true);
 					try
 					{
 						if (supportEncoding != null)
@@ -592,7 +593,7 @@ namespace Devart.Shell
 					}
 					finally
 					{
-						GetFileWatcher().IgnoreFileChanges(persist.FileName, false);
+						GetFileWatcher().IgnoreFileChanges(watchedFileName, false);
 					}
 					// Moniker is read after saving, so later documents in this batch default to
 					// the folder of the saved file.
