@@ -82,7 +82,9 @@ namespace Devart.Shell
 			{
 				ServiceManager.Commands.InvokeCommand("F1Help", "Standard", null);
 				e.Handled = true;
-			}		
+			}
+			else
+				base.OnHelpRequested(e);
 		}
 
 		#region ISelectedObjectsContainer Members
