@@ -225,9 +225,9 @@ namespace Devart.Shell {
                 xmlOut.WriteAttributeString("file", document.Moniker);
                 if (document is ISupportEncoding)
                   xmlOut.WriteAttributeString("encCodePage", ((ISupportEncoding)document).Encoding.CodePage.ToString());
-                // Modified is saved only for new documents. An existing document restores from its
-                // cache with its modified flag cleared.
-                if (document.IsNew && document.Modified)
+                // Modified is saved for any edited document, so it restores from its cache with its
+                // modified flag kept.
+                if (document.Modified)
                   xmlOut.WriteAttributeString("modified", true.ToString());
                 if (document.IsNew)
                   xmlOut.WriteAttributeString("new", true.ToString());
