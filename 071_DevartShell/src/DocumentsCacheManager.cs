@@ -99,8 +99,10 @@ namespace Devart.Shell {
     public void Close() {
       //DO NOT! delete cash files here
       //they will be deleted when all new documents are saved
-      isDisposed = true;
-      Enabled = false;
+      lock (timer) {
+        isDisposed = true;
+        Enabled = false;
+      }
       documentsCache.Dispose();
     }
 
@@ -146,20 +148,24 @@ namespace Devart.Shell {
     }
 
     private void SaveCache() {
+      if (isDisposed)
+        return;
       documentsCache.Save(cahceFile, ApplicationCode);
     }
     #endregion
 
     #region On...
     private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e) {
-      if (isDisposed)
-        return;
-      timer.Stop();
-      // A save is posted only when the call comes from off the UI thread. The stop and start pair
-      // keeps saves from overlapping.
-      if (ServiceManager.SyncInvoke.InvokeRequired)
-        ServiceManager.SyncInvoke.BeginInvoke(saveDelegat, null);
-      timer.Start();
+      lock (timer) {
+        if (isDisposed)
+          return;
+        timer.Stop();
+        // A save is posted only when the call comes from off the UI thread. The stop and start pair
+        // keeps saves from overlapping.
+        if (ServiceManager.SyncInvoke.InvokeRequired)
+          ServiceManager.SyncInvoke.BeginInvoke(saveDelegat, null);
+        timer.Start();
+      }
     }
 
     private void Options_OptionsChanged(object sender, OptionsChangedEventArgs e) {
