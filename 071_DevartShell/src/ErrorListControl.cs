@@ -308,6 +308,7 @@ namespace Devart.Shell
       // posted by Clear All.
       if (gridControl.GridDisposing || gridControl.IsDisposed)
       {
+        timer.Stop();
         return;
       }
       gridView.BeginDataUpdate();
@@ -402,9 +403,14 @@ namespace Devart.Shell
       {
         return;
       }
-      gridView.FocusedRowHandle = indx;
+      int handle = gridView.GetRowHandle(indx);
+      if (handle == GridControl.InvalidRowHandle)
+      {
+        return;
+      }
+      gridView.FocusedRowHandle = handle;
       gridView.ClearSelection();
-      gridView.SelectRow(indx);
+      gridView.SelectRow(handle);
     }
 
     private void LoadFromRegistry()
@@ -433,6 +439,7 @@ namespace Devart.Shell
         // exists but has no wrap entry.
         miWordWrap.Checked = Convert.ToBoolean((string)key.GetValue(WrapKey));
         UpdateWordWrap();
+        key.Close();
       }
     }
 
@@ -485,7 +492,7 @@ namespace Devart.Shell
       ErrorCategory category = (ErrorCategory)row.ItemArray[(int)ColumnIndex.Category];
       // Focus is read before the row is removed, because removal moves the focused handle onto
       // another row.
-      bool focus = gridView.FocusedRowHandle == index;
+      bool focus = gridView.GetDataSourceRowIndex(gridView.FocusedRowHandle) == index;
       switch (category)
       {
         case ErrorCategory.CriticalError:
@@ -1094,10 +1101,34 @@ namespace Devart.Shell
         // Changed rows are found by index, so errorToIndexMap must be current. That holds because
         // removals in the same tick were applied before this action, in queue order.
         var index = errorToIndexMap[args.Errors[i]];
-        FillErrorDataRow(dtErrors.Rows[index], args.Errors[i]);
+        DataRow row = dtErrors.Rows[index];
+        AdjustCounts((ErrorCategory)row[(int)ColumnIndex.Category], row[(int)ColumnIndex.Moniker] as string, args.Errors[i], -1);
+        FillErrorDataRow(row, args.Errors[i]);
+        AdjustCounts(args.Errors[i].Category, args.Errors[i].Moniker, args.Errors[i], 1);
       }
       // Clears the row states so updated rows are not left marked Modified in the data set.
       dataSet.AcceptChanges();
+    }
+
+    private void AdjustCounts(ErrorCategory category, string moniker, IError error, int delta)
+    {
+      if (category == ErrorCategory.Error || category == ErrorCategory.SyntaxError || category == ErrorCategory.CriticalError)
+      {
+        errorCount += delta;
+      }
+      else if (category == ErrorCategory.Warning)
+      {
+        warningCount += delta;
+      }
+      else
+      {
+        messageCount += delta;
+      }
+      IDocument activeDocument = ServiceManager.Documents.ActiveDocument;
+      if (activeDocument != null && (moniker == activeDocument.Moniker || error.ErrorProvider == activeDocument))
+      {
+        activeDocumentCount += delta;
+      }
     }
 
     private void OnDocumentChanged(IDocument document)
