@@ -258,6 +258,7 @@ namespace Devart.Shell
                 {
                     hasOpenedEditor = true;
                     errorProvider = window.Document as IErrorProvider;
+                    if (errorProvider != null)
                     lock (SyncRoot)
                     {
                         for (int i = 0; i < errorList.Count; i++)
