@@ -185,6 +185,7 @@ namespace Devart.Shell
                 FileInfo fileInfo = GetFileInfoInstance(fileName);
                 // Only raising on the matching watcher is switched; the file stays in the table so
                 // watching can resume later.
+                lock (this.watchers.SyncRoot)
                 foreach (FileInfo info in this.watchers.Keys)
                     if (this.EqualsFileInfo(fileInfo, info))
                     {
@@ -303,7 +304,7 @@ namespace Devart.Shell
 					{
 						FileEvent fileEvent = (FileEvent)this.changes.GetByIndex(i);
 						if (fileEvent != null)
-							this.FireEvent(fileEvent.Method, this, fileEvent.FileEventArgs);
+							this.FireEvent(fileEvent.Method, fileEvent.Watcher, fileEvent.FileEventArgs);
 					}
 
 					this.changes.Clear();
@@ -441,13 +442,16 @@ namespace Devart.Shell
 		{
 			// Every watcher is stopped and disposed before the table is cleared; stored events
 			// stay as they are.
-			foreach (FileSystemWatcher watcher in this.watchers.Values)
+			lock (this.watchers.SyncRoot)
 			{
-				watcher.EnableRaisingEvents = false;
-				watcher.Dispose();
-			}
+				foreach (FileSystemWatcher watcher in this.watchers.Values)
+				{
+					watcher.EnableRaisingEvents = false;
+					watcher.Dispose();
+				}
 
-			this.watchers.Clear();
+				this.watchers.Clear();
+			}
 		}
 
 		#endregion
