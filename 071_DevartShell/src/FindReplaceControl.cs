@@ -1299,6 +1299,13 @@ namespace Devart.Shell
         {
             if (disposing)
             {
+                if (Parameters != null)
+                    Parameters.Changed -= Parameters_Changed;
+                // The window service is gone when it disposes its windows while unloading.
+                IWindowService windowService = ServiceManager.TryGetService<IWindowService>();
+                if (windowService != null)
+                    windowService.WindowDeactivated -= Windows_WindowDeactivated;
+
                 if (barManager != null)
                 {
                     barManager.Dispose();
@@ -1915,9 +1922,8 @@ namespace Devart.Shell
             suppressParametersChanges = true;
             try
             {
-                // Typed text is stored as CurrentProject here, while SaveParameters stores typed
-                // text as Folders.
-                Parameters.CurrentLookIn = (lookInItem != null) ? lookInItem.Place : LookInPlace.CurrentProject;
+                // Typed text is stored as Folders here, as SaveParameters does.
+                Parameters.CurrentLookIn = (lookInItem != null) ? lookInItem.Place : LookInPlace.Folders;
             }
             finally
             {
