@@ -501,11 +501,11 @@ namespace Devart.Shell
             Rectangle workingArea = Screen.FromHandle(this.findReplaceControl.Handle).WorkingArea;
             int x = bounds.Left;
             int y = bounds.Top;
-            if ((workingArea.Width - rect.Right) - num >= bounds.Width)
+            if ((workingArea.Right - rect.Right) - num >= bounds.Width)
             {
                 x = rect.Right + num;
             }
-            else if (((workingArea.Width - (workingArea.Width - rect.Left)) - num) >= bounds.Width)
+            else if (((rect.Left - workingArea.Left) - num) >= bounds.Width)
             {
                 x = (rect.Left - bounds.Width) - num;
             }
@@ -1193,6 +1193,7 @@ namespace Devart.Shell
                 else
                 {
                     results = new SearchResults(this.Parameters.Options);
+                    this.asyncOperation = null;
                     this.FindAll(results, withReplace);
                 }
                 return results;
@@ -1232,6 +1233,7 @@ namespace Devart.Shell
             public int MarkAll()
             {
                 int num = 0;
+                this.asyncOperation = null;
                 this.ForEach(new FindReplaceOperations[] { FindReplaceOperations.MarkAll }, delegate (ISearchable target) {
                     num += target.MarkAll(this.Parameters, false);
                 });
