@@ -191,14 +191,18 @@ namespace Devart.Shell
     public override void Load(RegistryKey key)
     {
       base.Load(key);
-      FindReplaceParameterSet.LoadRecentList(key.OpenSubKey(RecentPatternsRegistryKey), recentPatterns);
-      FindReplaceParameterSet.LoadRecentList(key.OpenSubKey(RecentReplacePatternsRegistryKey), recentReplacePatterns);
+      using (RegistryKey subKey = key.OpenSubKey(RecentPatternsRegistryKey))
+        FindReplaceParameterSet.LoadRecentList(subKey, recentPatterns);
+      using (RegistryKey subKey = key.OpenSubKey(RecentReplacePatternsRegistryKey))
+        FindReplaceParameterSet.LoadRecentList(subKey, recentReplacePatterns);
     }
     public override void Save(RegistryKey key)
     {
       base.Save(key);
-      FindReplaceParameterSet.SaveRecentList(key.CreateSubKey(RecentPatternsRegistryKey), recentPatterns);
-      FindReplaceParameterSet.SaveRecentList(key.CreateSubKey(RecentReplacePatternsRegistryKey), recentReplacePatterns);
+      using (RegistryKey subKey = key.CreateSubKey(RecentPatternsRegistryKey))
+        FindReplaceParameterSet.SaveRecentList(subKey, recentPatterns);
+      using (RegistryKey subKey = key.CreateSubKey(RecentReplacePatternsRegistryKey))
+        FindReplaceParameterSet.SaveRecentList(subKey, recentReplacePatterns);
     }
     public void UpdateRecentItems()
     {
