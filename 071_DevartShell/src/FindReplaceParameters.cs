@@ -61,9 +61,8 @@ namespace Devart.Shell
         }
       }
       result.Add(stringBuilder.ToString());
-      // After the loop index is Length - 2, so this adds the last element, the pattern of the
-      // final pair.
-      result.Add(strArray[index + 1]);
+      // Adds the last element, the pattern of the final pair.
+      result.Add(strArray[strArray.Length - 1]);
       return result;
     }
     public static string GetLookInPlaceText(LookInPlace place)
@@ -439,21 +438,25 @@ namespace Devart.Shell
       foreach (FindReplaceParameterSet parameterSet in parameters)
       {
         // Sets are stored under subkeys "0" and "1" in array order, matching SaveParameters.
-        RegistryKey parameterKey = key.OpenSubKey(length.ToString());
-        if (parameterKey != null)
-          parameterSet.Load(parameterKey);
+        using (RegistryKey parameterKey = key.OpenSubKey(length.ToString()))
+        {
+          if (parameterKey != null)
+            parameterSet.Load(parameterKey);
+        }
         ++length;
       }
     }
     private void LoadRecentFileMasks(RegistryKey key)
     {
-      FindReplaceParameterSet.LoadRecentList(key.OpenSubKey(FindReplaceParameters.RecentFileMasksRegistryKey), recentFileMasks);
+      using (RegistryKey recentKey = key.OpenSubKey(FindReplaceParameters.RecentFileMasksRegistryKey))
+        FindReplaceParameterSet.LoadRecentList(recentKey, recentFileMasks);
     }
     private void LoadRecentFolders(RegistryKey key)
     {
       RegistryKey folderKey = key.OpenSubKey(FindReplaceParameters.RecentFoldersRegistryKey);
       if (folderKey == null)
         return;
+      using (folderKey)
       foreach (string name in folderKey.GetValueNames())
       {
         if (recentFolders.Count >= FindReplaceParameterSet.MaxRecentItemsNumber)
