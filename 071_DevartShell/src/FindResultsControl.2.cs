@@ -72,7 +72,7 @@ namespace Devart.Shell {
 			// biCopy
 			// 
 			this.biCopy.Id = 0;
-			this.biCopy.Name = "biGotoCurrent";
+			this.biCopy.Name = "biCopy";
 			this.biCopy.ItemClick += new ItemClickEventHandler(this.biCopy_ItemClick);
 			this.biCopy.Caption = "&Copy";
 			// 
@@ -147,8 +147,8 @@ namespace Devart.Shell {
 		}
 
 		protected override void Dispose(bool disposing) {
-			// Results are cleared even when called from the finalizer.
-			if (results != null) {
+			// Results are cleared only on an explicit dispose, not from the finalizer.
+			if (disposing && results != null) {
 				results.Clear();
 			}
 			if (disposing && popupMenu != null) {
@@ -315,9 +315,9 @@ namespace Devart.Shell {
 				using (new MemoryFailPoint(Math.Max(1, textEditor.TextLength * 2 / (1024 * 1024)))) {
 					int linesCount = textEditor.LinesCount;
 					using (StreamReader fileStream = new StreamReader(result.TempFileName)) {
-						// The end point uses the length of the last line and a row index equal to
-						// the line count, so the replaced span covers the whole document.
-						textEditor.ReplaceText(Point.Empty, new Point(textEditor.GetLine(linesCount - 1).Length, linesCount), fileStream.ReadToEnd());
+						// The end point uses the length of the last line and the index of the last
+						// row, so the replaced span covers the whole document.
+						textEditor.ReplaceText(Point.Empty, new Point(textEditor.GetLine(linesCount - 1).Length, linesCount - 1), fileStream.ReadToEnd());
 					}
 				}
 				SearchResult searchResult = result as SearchResult;
