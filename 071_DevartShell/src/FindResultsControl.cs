@@ -395,7 +395,7 @@ namespace Devart.Shell
 					int linesCount = textEditor.LinesCount;
 
 					using (StreamReader sr = new StreamReader(result.TempFileName))
-						textEditor.ReplaceText(Point.Empty, new Point(textEditor.GetLine(linesCount - 1).Length, linesCount), sr.ReadToEnd());
+						textEditor.ReplaceText(Point.Empty, new Point(textEditor.GetLine(linesCount - 1).Length, linesCount - 1), sr.ReadToEnd());
 				}
 
 				// make sure the text editor caret-position is where the find-result is
