@@ -178,10 +178,12 @@ namespace Devart.Shell
 			}
 			try
 			{
-				ModuleLoadingErrorForm modError = new ModuleLoadingErrorForm(entry.Id, entry.LoadingFailedException);
-				modError.ShowDialog(ServiceManager.Windows.DialogOwner);
-				if (modError.DisableModuleLoading)
-					SkipModuleLoading(entry, true);
+				using (ModuleLoadingErrorForm modError = new ModuleLoadingErrorForm(entry.Id, entry.LoadingFailedException))
+				{
+					modError.ShowDialog(ServiceManager.Windows.DialogOwner);
+					if (modError.DisableModuleLoading)
+						SkipModuleLoading(entry, true);
+				}
 			}
 			catch (InvalidOperationException)
 			{
@@ -215,7 +217,10 @@ namespace Devart.Shell
 			{
 				Tracer.WriteException(exc);
 			}
-			key.Close();
+			finally
+			{
+				key.Close();
+			}
 			return false;
 		}
 
