@@ -188,7 +188,9 @@ namespace Devart.Shell {
 					Tracer.WriteLine(string.Format("Shared directories: {0}", string.Join(";", sharedDirectories)));
 					return false;
 				}
-				Version assemblyVersion = new Version(assemblyInfo.ProductVersion);
+				Version assemblyVersion;
+				if (!Version.TryParse(assemblyInfo.ProductVersion, out assemblyVersion))
+					return false;
 				return assemblyVersion.CompareTo(version) == 0;
 			}
 			return false;
@@ -209,6 +211,7 @@ namespace Devart.Shell {
 		/// is loaded.
 		/// </summary>
 		private Dictionary<Guid, List<Guid>> modulesDependency = new Dictionary<Guid, List<Guid>>();
+		private HashSet<Guid> dependencyLoadingModules = new HashSet<Guid>();
 
 		public Guid[] GetModuleList() {
 			Dictionary<Guid, ModuleEntry>.KeyCollection moduleIDs = modules.Keys;
@@ -274,12 +277,18 @@ namespace Devart.Shell {
 				}
 
 				// Dependencies are loaded even when this module was already loaded or failed to
-				// load. A cycle between different modules is not caught, because each id has left
-				// the loading list before this point.
-				if (modulesDependency.ContainsKey(moduleId)) {
-					modulesDependency[moduleId].ForEach(dependentModuleId => {
-						LoadModule(dependentModuleId);
-					});
+				// load. A cycle between modules is cut off, because an id whose dependencies are
+				// already being loaded is skipped.
+				if (modulesDependency.ContainsKey(moduleId) && !dependencyLoadingModules.Contains(moduleId)) {
+					dependencyLoadingModules.Add(moduleId);
+					try {
+						modulesDependency[moduleId].ForEach(dependentModuleId => {
+							LoadModule(dependentModuleId);
+						});
+					}
+					finally {
+						dependencyLoadingModules.Remove(moduleId);
+					}
 				}
 
 				return entry.Module;
@@ -341,9 +350,12 @@ namespace Devart.Shell {
 		}
 
 		public void SaveToCache(Stream stream) {
-			// The count written is the number of parent entries, but one guid pair is written for
-			// each child. LoadFromCache reads the count as a number of pairs.
-			StreamHelper.WriteInt(stream, modulesDependency.Count);
+			// The count written is the number of guid pairs, one pair for each child.
+			// LoadFromCache reads the count as a number of pairs.
+			int pairCount = 0;
+			foreach (var children in modulesDependency.Values)
+				pairCount += children.Count;
+			StreamHelper.WriteInt(stream, pairCount);
 			foreach (var pair in modulesDependency) {
 				pair.Value.ForEach(dependentGuid => {
 					StreamHelper.WriteGuid(stream, pair.Key);
