@@ -403,6 +403,8 @@ namespace Devart.Shell
 			/// </summary>
 			private static System.Drawing.Image GetImage(Assembly assembly, string typeString, int size)
 			{
+				if (string.IsNullOrEmpty(typeString))
+					return null;
 				string[] imageType = typeString.Split('.');
 				if (imageType.Length < 2)
 					throw new ArgumentException("Invalid item registation: " + typeString);
@@ -424,8 +426,8 @@ namespace Devart.Shell
 		}
 
 		/// <summary>
-		/// Returns true only when a document was created and its window activated. On cancel or
-		/// failed creation the dialog is disposed; on success it is not.
+		/// Returns true only when a document was created and its window activated. The dialog is
+		/// disposed in every case.
 		/// </summary>
 		internal static bool Show(ref NewItemFormInitParams parameters)
 		{
@@ -438,6 +440,7 @@ namespace Devart.Shell
 
 				IDocument document = ServiceManager.Documents.CreateDocument(moniker, dlg.selectedNewItem.InitialViewName,
 					dlg.selectedNewItem.FactoryId, true, null, parameters.Project, null);
+				dlg.Dispose();
 				if (document == null)
 					return false;
 
@@ -614,9 +617,9 @@ namespace Devart.Shell
 
 		private void UpdateControls()
 		{
-			// Add requires a selected template, since edName is enabled only then, and a non-empty
+			// Add requires a selected template, an enabled name box and a non-empty
 			// name.
-			this.btAdd.Enabled = this.edName.Enabled && this.edName.Text != "";
+			this.btAdd.Enabled = this.edName.Enabled && this.selectedNewItem != null && this.edName.Text != "";
 		}
 
 		private void InitializeComponent()
