@@ -595,7 +595,7 @@ namespace Devart.Shell.OptionPages
           e.Valid = false;
           e.ErrorText = ShellSR.CategoryEmptyNameError;
         }
-        else if (!IsNameUnique(name))
+        else if (!IsNameUnique(name, gvCategories.GetDataSourceRowIndex(gvCategories.FocusedRowHandle)))
         {
           e.Valid = false;
           e.ErrorText = ShellSR.CategoryUniqueNameError;
@@ -612,8 +612,8 @@ namespace Devart.Shell.OptionPages
       int rowIndex = 0;
       foreach (DataRow row in content.Rows)
       {
-        // The comparison is ordinal and case-sensitive, so names differing only in case both pass.
-        if ((row[colName].ToString() == name) && (exceptRowIndex != rowIndex))
+        // The comparison ignores case, as the unique constraint on the table does.
+        if ((string.Compare(row[colName].ToString(), name, content.Locale, CompareOptions.IgnoreCase | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth) == 0) && (exceptRowIndex != rowIndex))
         {
           return false;
         }
