@@ -99,7 +99,7 @@ namespace Devart.Shell.OptionPages
       this.edPort.Properties.Buttons.AddRange(new DevExpress.XtraEditors.Controls.EditorButton[] {
       new DevExpress.XtraEditors.Controls.EditorButton()});
       this.edPort.Properties.IsFloatValue = false;
-      this.edPort.Properties.Mask.MaskType = DevExpress.XtraEditors.Mask.MaskType.Numeric;
+      this.edPort.Properties.Mask.MaskType = DevExpress.XtraEditors.Mask.MaskType.RegEx;
       this.edPort.Properties.Mask.EditMask = "\\d{1,5}";
       this.edPort.Properties.MaxValue = new decimal(new int[] {
             65535,
