@@ -158,7 +158,7 @@ namespace Devart.Shell {
 		public bool IsOptionGroupSupported(string groupName) {
 			OptionGroupHolder holder;
 			return optionGroups.TryGetValue(groupName, out holder) &&
-				holder.OptionGroup != null && !holder.LoadingFailed;
+				GetOptionGroup(groupName) != null;
 		}
 
 		public void SetValue(string groupId, string optionName, object value) {
