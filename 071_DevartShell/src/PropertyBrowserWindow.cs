@@ -50,15 +50,18 @@ namespace Devart.Shell
 			if (IsDisposed)
 				return;
 
-			UpdatePropertyGridTargets(_targetTracker.Targets.ToArray());
 			UpdateDropdowndItems(_targetTracker.TargetItems, _targetTracker.Anchor);
+			UpdatePropertyGridTargets(_targetTracker.Targets.ToArray());
 		}
 
 		private void UpdatePropertyGridTargets(object[] targets)
 		{
 			// Multi-selection is set only for two or more targets; a single target is shown
 			// through the dropdown selection instead.
-			propertyGrid.SelectedObjects = targets != null && targets.Length > 1 ? targets : null;
+			if (targets != null && targets.Length > 1)
+				propertyGrid.SelectedObjects = targets;
+			else
+				lbName_SelectedValueChanged(lbName, EventArgs.Empty);
 		}
 
 		private void UpdateDropdowndItems(List<PropertyBrowserTarget> targets, PropertyBrowserTarget anchor)
