@@ -172,7 +172,7 @@ namespace Devart.Shell
     /// </summary>
     protected override System.Drawing.Size CalcHtmlTextSize(GraphicsCache cache, string text, int maxWidth)
     {
-      return this.CalculateStringInfo(cache.Graphics, new Rectangle(0, 0, maxWidth, 0)).Bounds.Size;
+      return StringPainter.Default.Calculate(cache.Graphics, Appearance, Appearance.GetTextOptions(), text, new Rectangle(0, 0, maxWidth, 0), null, GetHtmlContext()).Bounds.Size;
     }
   }
 
