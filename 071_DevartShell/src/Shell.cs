@@ -1015,11 +1015,10 @@ namespace Devart.Shell
         ITextEditor edit = ServiceManager.TextEditors.ActiveEditor;
         if (edit != null && edit.Document == null)
           manager = edit.UndoManager as Ole.UndoManager.IOleUndoManager;
-        // This is a direct cast, unlike the "as" cast in ManagerCanUndo, so a document whose
-        // UndoManager is not an OLE undo manager throws an exception here rather than falling back
-        // to doc.Undo.
+        // This is an "as" cast, like the one in ManagerCanUndo, so a document whose UndoManager is
+        // not an OLE undo manager falls back to doc.Undo.
         if (manager == null)
-          manager = (Ole.UndoManager.IOleUndoManager)doc.UndoManager;
+          manager = doc.UndoManager as Ole.UndoManager.IOleUndoManager;
         if (manager == null)
         {
           doc.Undo();
@@ -1056,7 +1055,7 @@ namespace Devart.Shell
         if (edit != null && edit.Document == null)
           manager = edit.UndoManager as Ole.UndoManager.IOleUndoManager;
         if (manager == null)
-          manager = (Ole.UndoManager.IOleUndoManager)doc.UndoManager;
+          manager = doc.UndoManager as Ole.UndoManager.IOleUndoManager;
         if (manager == null)
         {
           doc.Redo();
