@@ -72,9 +72,8 @@ namespace Devart.Shell
         throw new InvalidOperationException("Cannot delete global context.");
       }
       int index = List.IndexOf(shortcutContext);
-      // Index 0 is never removed: an item at position 0, like one not found (-1), is left in
-      // place.
-      if (index > 0)
+      // A context that is not found (-1) is left as is.
+      if (index >= 0)
       {
         RemoveAt(index);
       }
