@@ -468,7 +468,7 @@ namespace Devart.Shell
 			// two-way cycle (A inherits B, B inherits A) is broken by clearing the name on the
 			// second context visited.
 			foreach (ShortcutContext context in contexts) {
-				if (!string.IsNullOrEmpty(context.InheritedContextName) && !context.InheritedContextName.Equals(context.Name, StringComparison.CurrentCultureIgnoreCase)) {
+				if (!string.IsNullOrEmpty(context.InheritedContextName) && !context.InheritedContextName.Equals(context.Name, StringComparison.CurrentCultureIgnoreCase) && contexts[context.InheritedContextName] != null) {
 					if (contexts[context.InheritedContextName].InheritedContext != context) {
 						context.InheritedContext = contexts[context.InheritedContextName];
 					}
