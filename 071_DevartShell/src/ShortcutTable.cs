@@ -148,7 +148,7 @@ namespace Devart.Shell
 					else if(string.Compare(entries[j].ToString(), entry.ToString(), StringComparison.Ordinal) < 0)
 					{
 						j++;
-						break;
+						continue;
 					}
 					else
 						break;
@@ -159,7 +159,8 @@ namespace Devart.Shell
 			// entry.
 			if (includeInhetitance && this.inheritedTable != null )
 			{
-				this.inheritedTable.GetConflicts(entries, firstKey, secondKey, includeInhetitance);
+				if (this.inheritedTable.GetConflicts(entries, firstKey, secondKey, includeInhetitance) && entries == null)
+					return true;
 			}
 			
 			return (entries != null && entries.Count > 0);
@@ -178,9 +179,8 @@ namespace Devart.Shell
 						)
 					)
 				{
-					// RemoveAt here does not update the commands index, so FindEntry(command) may
-					// still return a removed entry.
-					this.RemoveAt(i);
+					// Remove also updates the commands index for the removed entry's command.
+					this.Remove(this[i]);
 				}
 				else 
 				{
