@@ -20,6 +20,7 @@ namespace Devart.Shell.Studio
 		private readonly IWindow window;
 		private IDockingContainer dockingContainer;
 		private bool isClosed;
+		private BaseView pendingView;
 
 		public AutoFill(Control control, IWindow window)
 		{
@@ -36,6 +37,11 @@ namespace Devart.Shell.Studio
 				control.Enter -= Control_Enter;
 				control.Leave -= Control_Leave;
 				control = null;
+			}
+			if (pendingView != null)
+			{
+				pendingView.DocumentActivated -= View_DocumentActivated;
+				pendingView = null;
 			}
 		}
 
@@ -87,7 +93,8 @@ namespace Devart.Shell.Studio
 			// sees the final focus.
 			if (manager?.View?.Documents?.Count > 0)
 			{
-				manager.View.DocumentActivated += View_DocumentActivated;
+				pendingView = manager.View;
+				pendingView.DocumentActivated += View_DocumentActivated;
 			}
 			else
 			{
@@ -101,6 +108,10 @@ namespace Devart.Shell.Studio
 			// One-shot handler: unsubscribed first so each Leave triggers at most one deferred
 			// update.
 			view.DocumentActivated -= View_DocumentActivated;
+			if (pendingView == view)
+			{
+				pendingView = null;
+			}
 
 			BeginUpdateActiveWindow(view.Manager.ContainerControl);
 		}
@@ -115,7 +126,7 @@ namespace Devart.Shell.Studio
 		{
 			// Only clears the active window if it is still this one, so a window activated
 			// meanwhile is left alone.
-			if (dockingContainer.ActiveWindow == window)
+			if (dockingContainer != null && dockingContainer.ActiveWindow == window)
 			{
 				dockingContainer.ActiveWindow = null;
 			}
