@@ -14,6 +14,7 @@ namespace Devart.Shell.Studio
         private readonly DocumentsCache cache;
         private readonly Timer timer;
         private readonly string cacheFileName;
+        private readonly System.Threading.Mutex cacheMutex;
         private readonly int[] appCodes;
         private bool restoreOpenDocuments;
 
@@ -23,6 +24,8 @@ namespace Devart.Shell.Studio
             // The process id in the name keeps concurrent instances from overwriting each other's
             // cache.
             string fileName = string.Format("doccache{0}.xml", Process.GetCurrentProcess().Id);
+            // Held while this instance runs so other instances leave its cache file alone.
+            cacheMutex = new System.Threading.Mutex(false, fileName);
 
             cacheFileName = global::System.IO.Path.Combine(ServiceManager.Shell.GetDirectory(ShellDirectoryType.User), fileName);
             cache.CacheDirectory = global::System.IO.Path.Combine(ServiceManager.Shell.GetDirectory(ShellDirectoryType.User), "RestoreDocuments");
@@ -115,6 +118,7 @@ namespace Devart.Shell.Studio
                 cache.Save(cacheFileName, appCodes[0]);
             }
             cache.Dispose();
+            cacheMutex.Close();
         }
 
         private void ApplyOptions(IOptionGroup options)
