@@ -309,11 +309,11 @@ namespace Devart.Shell.Studio
             int index = 1;
             string extension = System.IO.Path.GetExtension(name);
 
-            // Each pass builds from the previous name, so suffixes pile up: "a.sql" becomes
-            // "a1.sql", then "a12.sql".
+            // Each pass builds from the original name in its own directory: "a.sql" becomes
+            // "a1.sql", then "a2.sql".
             while (documentService.FindDocument(name) is object)
             {
-                name = $"{System.IO.Path.GetFileNameWithoutExtension(name)}{index++}{extension}";
+                name = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(fileName), $"{System.IO.Path.GetFileNameWithoutExtension(fileName)}{index++}{extension}");
             }
 
             return name;
@@ -495,17 +495,19 @@ namespace Devart.Shell.Studio
         }
         private int GetDocumentOrder(DevExpress.XtraBars.Docking2010.Views.Tabbed.TabbedView view, DevExpress.XtraBars.Docking2010.Views.Tabbed.Document document)
         {
+            int offset = 0;
             for (int group = 0; group < view.DocumentGroups.Count; group++)
             {
                 int index = view.DocumentGroups[group].Items.IndexOf(document);
 
                 if (index >= 0)
                 {
-                    // Ten slots per group, so a group holding ten or more tabs produces keys that
-                    // collide with the next group and makes SortedList.Add throw. Example: group
-                    // 1, index 2 gives 12.
-                    return group * 10 + index;
+                    // Each group's tabs are numbered after all tabs of the groups before it, so
+                    // keys stay distinct whatever the group sizes.
+                    return offset + index;
                 }
+
+                offset += view.DocumentGroups[group].Items.Count;
             }
 
             // Floating documents are ordered after all docked groups; a document found nowhere
