@@ -397,6 +397,7 @@ namespace Devart.Shell.Studio.Main
 					if (eventArgs.Effect != DragDropEffects.None)
 					{
 						dropTarget = control;
+						isFileDrag = false;
 						return;
 					}
 					control = control.Parent;
@@ -512,6 +513,10 @@ namespace Devart.Shell.Studio.Main
 
 		private void OnUserInfoSkinChanged(object sender, EventArgs args)
 		{
+			if (popupUserInfo == null)
+			{
+				return;
+			}
 			popupUserInfo.BackColor = ServiceManager.VisualStyle.GetColor(SkinColors.BackgroundDark);
 			lbEmail.ForeColor = (lbUser.ForeColor = ServiceManager.VisualStyle.GetColor(SkinColors.ControlText));
 		}
