@@ -144,10 +144,10 @@ namespace Devart.Shell.Studio
 			this.btActivate.Enabled = selectedItems == 1;
 			this.btCloseWindow.Enabled = selectedItems > 0;
 			// Save becomes enabled if any selected document is modified, or is a new file-backed
-			// document. The OR with the current state relies on the reset to false when nothing is
-			// selected.
+			// document. The state is reset to false before the selected items are checked.
 			if(selectedItems > 0)
 			{
+				this.btSave.Enabled = false;
 				foreach(SkinableListViewItem item in this.listView.SelectedItems)
 				{
 					if (item.Tag is IDocumentWindow)
@@ -381,7 +381,7 @@ namespace Devart.Shell.Studio
 					string p;
 					if (document is IPersistFileFormat)
 					{
-						p = Path.GetFullPath(document.Moniker);
+						p = document.Moniker.EndsWith(document.Name) ? document.Moniker.Substring(0, document.Moniker.Length - document.Name.Length) : document.Moniker;
 					}
 					else
 					{
@@ -391,6 +391,7 @@ namespace Devart.Shell.Studio
 					listView.SelectedItems[i].SubItems[1].Text = p;
 				}
 			}
+			this.UpdateButtons();
 		}
 
 		private void btActivate_Click(object sender, System.EventArgs e)
