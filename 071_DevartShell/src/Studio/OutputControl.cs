@@ -73,6 +73,9 @@ namespace Devart.Shell.Studio
           barManager.Dispose();
           barManager = null;
         }
+        if(imageList != null) {
+          imageList.Dispose();
+        }
         if(components != null) {
           components.Dispose();
         }
@@ -369,6 +372,9 @@ namespace Devart.Shell.Studio
 
     private void OutputControl_TextFlushed(object sender, OutputEventArgs e) {
       if(this.IsDisposed) {
+        return;
+      }
+      if(e.Pane != ServiceManager.Output.ActivePane) {
         return;
       }
       StudioOutputPane pane = ((OutputService)ServiceManager.Output).GetPane(e.Pane) as StudioOutputPane;
