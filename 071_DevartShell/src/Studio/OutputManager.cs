@@ -169,10 +169,10 @@ namespace Devart.Shell.Studio
 					}
 					break;
 				case OutputAction.Clear:
-					// While a flush is pending, clearing is deferred. RefreshActiveSection clears
+					// While a flush is pending, clearing the active pane is deferred. RefreshActiveSection clears
 					// the pane after writing the buffered text, so a pending flush cannot
 					// repopulate it.
-					if (!this.refreshTextTimer.Enabled)
+					if (!this.refreshTextTimer.Enabled || paneName != this.ActivePane)
 					{
 						this.ClearPaneTextInternal(paneName);
 					}
