@@ -23,6 +23,8 @@ namespace Devart.Shell.Studio.Package.Controls {
       if (owner?.InvokeRequired == true) {
         ServiceManager.Analytics.Track(new InvalidOperationException("Cross-thread access when disposing 'StudioToolbarFormPainter':\r\n" + Environment.StackTrace), new Pair<bool, Guid>(false, Guid.NewGuid()));
       }
+      this._icon?.Dispose();
+      this._icon = null;
       base.Dispose();
     }
     /// <summary>
