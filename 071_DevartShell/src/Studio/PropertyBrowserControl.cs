@@ -136,7 +136,8 @@ namespace Devart.Shell.Studio
 
 			HelpKeyword = CommonHelpKeywords.Properties;
 
-			toolTip = new ToolTip();
+			components = new Container();
+			toolTip = new ToolTip(components);
 			toolTip.Active = false;
 
 			if (ServiceManager.PropertyBrowser.AllowShowDescription)
@@ -275,6 +276,7 @@ namespace Devart.Shell.Studio
 						IComponent[] comps = new IComponent[components.Count];
 						components.CopyTo(comps);
 						cbComponents.Properties.Items.AddRange(comps);
+						cbComponents.ComponentList = componentList;
 					}
 					// Without a site, or with an empty container, the selected objects themselves
 					// become the list, with no type text.
@@ -287,11 +289,15 @@ namespace Devart.Shell.Studio
 						cbComponents.ComponentList = componentList;
 						cbComponents.Properties.Items.AddRange(newSel);
 					}
-					// Only a single selection preselects the first list entry; a multi-selection
+					// Only a single selection preselects its own list entry; a multi-selection
 					// leaves the box empty while the grid still shows all objects.
 					if (newSel.Length == 1)
 					{
-						cbComponents.SelectedItem = cbComponents.Properties.Items[0];
+						int selIndex = cbComponents.Properties.Items.IndexOf(newSel[0]);
+						if (selIndex >= 0)
+						{
+							cbComponents.SelectedItem = cbComponents.Properties.Items[selIndex];
+						}
 					}
 				}
 				if (newSel != null)
@@ -521,8 +527,11 @@ namespace Devart.Shell.Studio
 
 			// The tooltip is enabled only when the text, plus 20 px of margin, would overflow the
 			// box.
-			toolTip.SetToolTip(cbComponents, itemText + typeText);
-			toolTip.Active = itemSize.Width + typeSize.Width + 20 > cbComponents.Width;
+			if ((e.State & DrawItemState.Selected) != 0)
+			{
+				toolTip.SetToolTip(cbComponents, itemText + typeText);
+				toolTip.Active = itemSize.Width + typeSize.Width + 20 > cbComponents.Width;
+			}
 
 			e.Cache.DrawString(itemText, VisualStyleConstants.FontUIBold, brush, e.Bounds, e.Appearance.GetStringFormat());
 
@@ -536,7 +545,7 @@ namespace Devart.Shell.Studio
 
 		private void cbName_SelectedValueChanged(object sender, EventArgs e)
 		{
-			propertyGrid.SelectedObject = cbComponents.SelectedItem as IComponent;
+			propertyGrid.SelectedObject = cbComponents.SelectedItem;
 		}
 
 		private void PropertyBrowserControl_VisibleChanged(object sender, EventArgs e)
