@@ -71,7 +71,13 @@ namespace Devart.Shell.Studio
 			}
 			pnLinks.SuspendLayout();
 			Devart.Shell.Controls.LinkLabel llbl = null;
+			Control[] oldLinks = new Control[pnLinks.Controls.Count];
+			pnLinks.Controls.CopyTo(oldLinks, 0);
 			pnLinks.Controls.Clear();
+			foreach (Control oldLink in oldLinks)
+			{
+				oldLink.Dispose();
+			}
 			// Each label's single link spans the whole verb text and carries the verb itself as
 			// link data; the click handler casts that data back and invokes it.
 			foreach (DesignerVerb verb in verbs)
