@@ -32,8 +32,8 @@ namespace Devart.Shell.Studio
             ApplicationName = productInfo.GetString(ProductInfoString.AppFriendlyName);
             IdeType = IdeType.VisualStudio;
 		
-            string companyName = productInfo.GetString(ProductInfoString.AppMajorVersion);
-			string productName = productInfo.GetString(ProductInfoString.AppMinorVersion);
+            string companyName = productInfo.GetString(ProductInfoString.CompanyName);
+			string productName = productInfo.GetString(ProductInfoString.ProductName);
 
             RegistryRoot = string.Format(System.Globalization.CultureInfo.CurrentCulture, @"Software\{0}\{1}\", companyName, productName);
 	        ConfigFolderName = System.IO.Path.Combine(companyName, productName);
