@@ -417,8 +417,13 @@ namespace Devart.Shell.Studio
 				{
 					return false;
 				}
-				LoadLayoutFromStream((DockManager)windowService.DockingManager, null, stream, false, -1);
+				int loadedElements = LoadLayoutFromStream((DockManager)windowService.DockingManager, null, stream, false, -1);
 				stream.Close();
+				// Without a bar manager a full load reaches 6 stages.
+				if (loadedElements < 6)
+				{
+					return false;
+				}
 				// The loaded arrangement is the default one; in debug mode the switch is redone so
 				// the debug arrangement is shown.
 				if (currentLayout == WindowsLayout.Debug)
@@ -876,6 +881,8 @@ namespace Devart.Shell.Studio
 						{
 							throw new ArgumentException("Could not read in next expected node");
 						}
+						bar.BarItemHorzIndent = Convert.ToInt32(xmlIn.GetAttribute("HorzIndent"), CultureInfo.InvariantCulture);
+						bar.BarItemVertIndent = Convert.ToInt32(xmlIn.GetAttribute("VertIndent"), CultureInfo.InvariantCulture);
 						if (!xmlIn.Read())
 						{
 							throw new ArgumentException("Could not read in next expected node");
