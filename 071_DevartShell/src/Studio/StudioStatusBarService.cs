@@ -211,10 +211,10 @@ namespace Devart.Shell.Studio
 		{
 			if (this.synchronizingObject.InvokeRequired)
 			{
-				// The arguments here are flat (action, line, column, character), but the other
-				// actions wrap their payload in an inner array. OnStatusAction reads args[0..2] as
+				// As with the other actions, the payload (line, column, character) is wrapped in an
+				// inner array. OnStatusAction reads args[0..2] as
 				// line, column and character in both paths.
-				this.synchronizingObject.BeginInvoke(this.statusActionHandler, new object[] { StatusAction.SetLineColumnChar, line, column, character });
+				this.synchronizingObject.BeginInvoke(this.statusActionHandler, new object[] { StatusAction.SetLineColumnChar, new object[] { line, column, character } });
 			}
 			else
 			{
@@ -324,6 +324,10 @@ namespace Devart.Shell.Studio
 		{
 			if (null != newAnimation)
 			{
+				if (ImageAnimator.CanAnimate(this.animation))
+				{
+					ImageAnimator.StopAnimate(this.animation, frameChangedEventHandler);
+				}
 				this.animationPanel.Glyph = newAnimation;
 				if (ImageAnimator.CanAnimate(newAnimation))
 				{
