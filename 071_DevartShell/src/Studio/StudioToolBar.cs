@@ -162,8 +162,8 @@ namespace Devart.Shell.Studio
           // Set before UpdateControls and the Bar change so the VisibleChanged handler ignores the
           // change raised here; the finally clears it even if the Bar throws.
           innerVisibleChanging = true;
-          // Controls are refreshed only when hiding, before the bar disappears.
-          if (!value)
+          // Controls are refreshed only when showing, before the bar appears.
+          if (value)
             UpdateControls();
           try
           {
