@@ -518,6 +518,7 @@ namespace Devart.Shell.Studio
 				((Form)mainForm).Invalidate(true);
 
 				oldActiveWindow = null;
+				oldActiveWindowVisible = false;
 			}
 		}
 
@@ -874,7 +875,7 @@ namespace Devart.Shell.Studio
 
         private void Options_OptionsChanged(object sender, OptionsChangedEventArgs args)
         {
-            if (args.OptionGroupId == "Shell")
+            if (args.OptionGroupId == "Shell" && builtInWindowMenu != null)
             {
                 builtInWindowMenu.MaxDocuments = args.OptionGroup.GetValue<int>("WindowMenuItemsCount");
             }
