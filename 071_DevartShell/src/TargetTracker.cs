@@ -35,6 +35,7 @@ namespace Devart.Shell
 
 		public void Dispose()
 		{
+			ServiceManager.Windows.WindowActivated -= Windows_WindowActivated;
 			_timer.Stop();
 			_timer.Dispose();
 		}
@@ -118,7 +119,7 @@ namespace Devart.Shell
 			foreach (IComponent component in container.Site.Container.Components)
 			{
 				var target = new PropertyBrowserTarget(itemAdapter, component);
-				if (component == container)
+				if (component == container && target.Visible)
 					anchor = target;
 
 				AddTarget(target);
