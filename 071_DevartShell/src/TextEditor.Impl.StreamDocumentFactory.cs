@@ -15,7 +15,7 @@ namespace Devart.Shell
             // A new XML document starts unmodified, even though the view control will later fill
             // in an XML declaration.
             SetModified(false);
-            IsNew = true;
+            IsNew = !File.Exists(moniker);
         }
 
         /// <summary>
