@@ -54,10 +54,10 @@ namespace Devart.Shell {
 				if (toolWindow != null && toolWindow.IsControlCreated)
 					user = toolWindow.HostedControl as IStatusBarUser;
 			}
+			// Ready is set before the window's SetInfo, so any text that SetInfo sets replaces it.
+			ServiceManager.StatusBar.SetText(GlossaryRes.Ready);
 			if (user != null && user.UseStatusBar)
 				user.SetInfo();
-			// Ready is set after the window's SetInfo, so it overrides any text that SetInfo set.
-			ServiceManager.StatusBar.SetText(GlossaryRes.Ready);
 		}
 
 		protected override void OnOperationRegistered(IAsyncOperation operation) {
@@ -109,8 +109,8 @@ namespace Devart.Shell {
 		}
 
 		private void OperationStatusTextChanged(IAsyncUIOperation operation, string statusText) {
-			// A text change reaches the status bar only if no other status-showing operation comes
-			// before this one in the list.
+			// A text change reaches the status bar only if this operation is the one UpdateStatus
+			// would show: highest priority, newest among equal priorities.
 			if (operation != null && CanUpdateStatus(operation, false))
 				ServiceManager.StatusBar.SetText(statusText);
 		}
@@ -121,13 +121,18 @@ namespace Devart.Shell {
 			if (!uiOperation.ShowStatus)
 				return false;
 			lock (this) {
+				bool found = false;
 				for (int i = 0; i < operations.Count; i++)
-					if (operations[i] == uiOperation) {
-						// With checkIsOnly set the loop goes on, so the call returns true only
-						// when no other operation shows status.
-						if (!checkIsOnly) return true;
+					if (operations[i] == uiOperation)
+						found = true;
+					else if (UseStatus(operations[i])) {
+						// With checkIsOnly set the call returns true only when no other
+						// operation shows status.
+						int priority = ((IAsyncUIOperation)operations[i]).UIPriority;
+						if (checkIsOnly || priority > uiOperation.UIPriority ||
+							(found && priority == uiOperation.UIPriority))
+							return false;
 					}
-					else if (UseStatus(operations[i])) return false;
 			}
 			return true;
 		}
