@@ -40,6 +40,8 @@ namespace Devart.Shell
 		{
 			if (disposing && (this.components != null))
 				this.components.Dispose();
+			if (disposing && (this.versionFont != null))
+				this.versionFont.Dispose();
 			base.Dispose(disposing);
 		}
 		private void InitializeComponent()
@@ -342,6 +344,9 @@ namespace Devart.Shell
 			e.Graphics.DrawString(viewModel.NewVersion, this.versionFont, Brushes.White, rect, stringFormat);
 			backBrush.Dispose();
 			brush.Dispose();
+			stringFormat.Dispose();
+			path1.Dispose();
+			path.Dispose();
 		}
 	}
 
@@ -365,8 +370,7 @@ namespace Devart.Shell
 
 			string edition = productInfo.GetString(ProductInfoString.ProductEdition);
 			// An empty or null edition falls back to "EXP". GetEditionColor reads the raw string
-			// again and calls Equals on it, so a null edition there is not covered by this
-			// fallback.
+			// again and handles an empty or null edition itself.
 			if (string.IsNullOrEmpty(edition))
 				edition = "EXP";
 			this.Edition = edition.ToUpperInvariant();
@@ -540,6 +544,8 @@ namespace Devart.Shell
 		private static Color GetEditionColor(IProductInfo productInfo)
 		{
 			string edition = productInfo.GetString(ProductInfoString.ProductEdition);
+			if (string.IsNullOrEmpty(edition))
+				return ServiceManager.VisualStyle.GetColor(SkinColors.ExpEditionColor);
 			if (edition.Equals("Pro", StringComparison.InvariantCultureIgnoreCase))
 				return ServiceManager.VisualStyle.GetColor(SkinColors.ProEditionColor);
 			if (edition.Equals("Std", StringComparison.InvariantCultureIgnoreCase))
@@ -563,7 +569,7 @@ namespace Devart.Shell
 				if (word.Length > 0 && word != " ")
 					builder.Append(word[0]);
 			}
-			builder.Append("_").Append(productInfo.GetString(ProductInfoString.ProductEdition).ToLower());
+			builder.Append("_").Append((productInfo.GetString(ProductInfoString.ProductEdition) ?? "EXP").ToLower());
 			builder.Append("_").Append(version.Major).Append(version.Minor).Append(version.Build);
 			builder.Append(".exe");
 			return builder.ToString();
