@@ -127,8 +127,8 @@ namespace Devart.Shell.UserInterface {
    System.Windows.Forms.DialogResult result = ServiceManager.MainWindow != null && ServiceManager.MainWindow.Handle != System.IntPtr.Zero ? dialog.ShowDialog(ServiceManager.MainWindow) : dialog.ShowDialog();
    if (result == System.Windows.Forms.DialogResult.Yes) {
     RequestAdditionalInfo = dialog.IsAdditionalInfoRequested();
-    var emailData = new SendEmailData { Subject = string.Format(ShellSR.ErrorReport_MailSubject, m_productInfo.GetString(Devart.Shell.ProductInfoString.ProductName)) };
-    // When no extra info is requested the mail is sent with only the subject set.
+    var emailData = new SendEmailData { Subject = string.Format(ShellSR.ErrorReport_MailSubject, m_productInfo.GetString(Devart.Shell.ProductInfoString.ProductName)), Message = m_reportText };
+    // When no extra info is requested the mail is sent with the subject and the report text.
     if (!RequestAdditionalInfo || AskAdditionalInfo(RequestAdditionalInfo, out emailData)) { SendEmail(emailData);  }
    }
    if (dialog.IsRestartRequested()) {
