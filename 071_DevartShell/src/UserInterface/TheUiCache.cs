@@ -187,7 +187,7 @@ namespace Devart.Shell.UserInterface
 			{
 				// Only non-resource assemblies whose name contains "Devart" and that sit in this
 				// assembly's folder are recorded.
-				if (assembly.FullName.Contains("Devart"))
+				if (assembly.FullName.Contains("Devart") && !assembly.IsDynamic && !string.IsNullOrEmpty(assembly.Location))
 				{
 					FileInfo fileInfo = new FileInfo(assembly.Location);
 					string directoryName = fileInfo.DirectoryName;
