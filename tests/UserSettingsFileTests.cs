@@ -50,7 +50,7 @@ namespace Tests
         Assert.Empty(errors);
 
         File.WriteAllText(file, "<UserSettings Version=\"1.2\">\n  <Settings Category=\"Retired\" Controller=\"\"><General>");
-        Assert.False((bool)manager.GetMethod("ImportSettings").Invoke(null, new object[] { file, chosen, handler }));
+        Assert.True((bool)manager.GetMethod("ImportSettings").Invoke(null, new object[] { file, chosen, handler }));
         Assert.IsType<XmlException>(Assert.Single(errors));
         var error = Assert.Throws<TargetInvocationException>(() => manager.GetMethod("GetSettingsFromFile").Invoke(null, new object[] { file }));
         Assert.IsType<MessageException>(error.InnerException);

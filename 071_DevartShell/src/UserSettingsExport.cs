@@ -213,7 +213,7 @@ namespace Devart.Shell
           }
           else
           {
-            if (!ProcessError(errorHandler, controller, setting,
+            if (ProcessError(errorHandler, controller, setting,
               // Bad version of package
               null
               ))
@@ -323,8 +323,18 @@ namespace Devart.Shell
                 {
                   controller = GetSettingsController(current.ModuleId);
 
+                  if (controller == null)
+                  {
+                    // Bad version of package
+                    if (ProcessError(errorHandler, controller, current, null))
+                    {
+                      return false;
+                    }
+
+                    skip = true;
+                  }
                   // Import settings
-                  if (reader.Read())
+                  else if (reader.Read())
                   {
                     controller.ImportSettings(current.Category, reader);
                   }
@@ -356,11 +366,11 @@ namespace Devart.Shell
       }
       catch (XmlException ex)
       {
-        succeeded = ProcessError(errorHandler, controller, serialized, ex);
+        succeeded = !ProcessError(errorHandler, controller, serialized, ex);
       }
       catch (Exception ex)
       {
-        succeeded = ProcessError(errorHandler, controller, serialized,
+        succeeded = !ProcessError(errorHandler, controller, serialized,
           new Exception(
           ErrorsRes.SettingsFileCannotLoad, ex
         ));
@@ -414,13 +424,15 @@ namespace Devart.Shell
         IUserSettings controller = GetSettingsController(serialized.ModuleId);
         if (controller == null)
         {
-          if (!ProcessError(errorHandler, controller, serialized,
+          if (ProcessError(errorHandler, controller, serialized,
               // Bad version of package
               null
               ))
           {
             break;
           }
+
+          continue;
         }
 
         try
@@ -529,7 +541,10 @@ namespace Devart.Shell
       string[] keys = key.GetSubKeyNames();
       foreach (string sub in keys)
       {
-        RetrieveSettings(key.OpenSubKey(sub), result);
+        using (RegistryKey subKey = key.OpenSubKey(sub))
+        {
+          RetrieveSettings(subKey, result);
+        }
       }
     }
 
