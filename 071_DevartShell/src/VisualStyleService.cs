@@ -201,6 +201,7 @@ namespace Devart.Shell
     /// </summary>
     public virtual void Unload()
     {
+      UserLookAndFeel.Default.StyleChanged -= Default_StyleChanged;
       IOptionService optionService = ServiceManager.TryGetService<IOptionService>();
       if (optionService != null)
       {
