@@ -65,6 +65,7 @@ namespace Devart.Shell
       if (cursors.Count > 1)
       {
         Cursor current = (Cursor)cursors.Pop();
+        lastWaitCursor = current;
 
         if (Cursor.Current != current)
         {
