@@ -114,12 +114,12 @@ namespace Devart.Shell.Wizards
 			if (actionType == ActionType.Export || actionType == ActionType.Reset)
 			{
 				Wizard.SetButtonsState(WizardButtons.NextButton, false);
-				Wizard.SetButtonsState(WizardButtons.FinishButton, (enable && !PathEmpty));
+				Wizard.SetButtonsState(WizardButtons.FinishButton, (enable && (!PathEmpty || !rbSave.Checked)));
 			}
 			else if (actionType == ActionType.Import)
 			{
 				Wizard.SetButtonsState(WizardButtons.FinishButton, false);
-				Wizard.SetButtonsState(WizardButtons.NextButton, (enable && !PathEmpty));
+				Wizard.SetButtonsState(WizardButtons.NextButton, (enable && (!PathEmpty || !rbSave.Checked)));
 			}
 		}
 
