@@ -220,8 +220,10 @@ namespace Devart.Shell.Wizards
 
 				if (string.IsNullOrEmpty(currentSettingsPath))
 				{
-					// Reassigns key without closing the first one; only the last opened key is
+					// Closes the first key before reassigning; the last opened key is
 					// closed in finally.
+					key.Close();
+					key = null;
 					key = Registry.CurrentUser.CreateSubKey(DefaultSettingsPathKey);
 					currentSettingsPath = key.GetValue("UserSettingsFolder") as string;
 
