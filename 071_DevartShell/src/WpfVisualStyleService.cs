@@ -173,6 +173,7 @@ namespace Devart.Shell {
       if (index >= 0) {
         var elementInfo = elements[index];
         elementInfo.Element = elementInfo.Host.Child;
+        SetElementTheme(elementInfo.Element);
       }
     }
 
@@ -231,7 +232,7 @@ namespace Devart.Shell {
     /// Elements from assemblies outside this assembly's folder keep their own theme.
     /// </summary>
     private void SetElementTheme(UIElement element) {
-      if (NeedProcessUiElelment(element)) {
+      if (element != null && NeedProcessUiElelment(element)) {
         DevExpress.Xpf.Core.ThemeManager.SetTheme(element, GetCurrentTheme());
       }
     }
