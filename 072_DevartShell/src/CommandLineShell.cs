@@ -83,7 +83,7 @@ namespace Devart.Shell
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected override void OnStarted()
     {
-      if (System.Diagnostics.Process.GetCurrentProcess().StartInfo.CreateNoWindow ||
+      if (IsStartedWithoutWindow() ||
         commandLine.HasOption("quiet") ||
         commandLine.HasOption("q"))
       {
@@ -149,6 +149,19 @@ namespace Devart.Shell
       stringBuilder.AppendLine();
       stringBuilder.AppendLine(ProductInfo.GetString(ProductInfoString.Copyright));
       return stringBuilder.ToString();
+    }
+
+    private static bool IsStartedWithoutWindow()
+    {
+      try
+      {
+        return System.Diagnostics.Process.GetCurrentProcess().StartInfo.CreateNoWindow;
+      }
+      catch (InvalidOperationException)
+      {
+        // StartInfo is unavailable for a process not started through a Process object.
+        return false;
+      }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
