@@ -524,6 +524,8 @@ namespace Devart.Shell
 
             Tracer.WriteInfoLine("MEF Explore: Domain");
             var domain = AppDomain.CreateDomain(Guid.NewGuid().ToString(), null, setupInfo);
+            try
+            {
 
             domain.AssemblyResolve += new ResolveEventHandler(Domain_AssemblyResolve);
 
@@ -544,9 +546,13 @@ namespace Devart.Shell
             instance.ConfigureTracer(Tracer.GetState());
 
             dict2 = instance.ExploreAssemblies(assemblies, this.Id);
+            }
+            finally
+            {
             // Unloading the domain releases the assemblies loaded there. The results were already
             // copied back across the boundary.
             AppDomain.Unload(domain);
+            }
 
             MergeDictionaries(dict2, dict);
 
