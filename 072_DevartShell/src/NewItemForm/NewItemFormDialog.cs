@@ -24,7 +24,7 @@ namespace Devart.Shell.NewItemForm
 
     internal static bool Show(ref NewItemFormInitParams parameters)
     {
-      NewItemFormDialog dialog = new NewItemFormDialog(ref parameters);
+      using (NewItemFormDialog dialog = new NewItemFormDialog(ref parameters))
       // A null fInfo means Cancel was pressed, so no document is created.
       if (dialog.ShowDialog(ServiceManager.Windows.DialogOwner) == DialogResult.OK && dialog.fInfo != null)
       {
@@ -369,7 +369,7 @@ namespace Devart.Shell.NewItemForm
 
         ImagePair pair = new ImagePair();
         if (!String.IsNullOrEmpty(fileInfo.resourceAssembly)
-          && !String.IsNullOrEmpty(fileInfo.resourceAssembly))
+          && !String.IsNullOrEmpty(fileInfo.iconSmall))
         {
           Assembly asm = null;
           try
