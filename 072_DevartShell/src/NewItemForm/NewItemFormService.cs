@@ -67,6 +67,7 @@ namespace Devart.Shell.NewItemForm
 		{
 			// The tree is rebuilt from the exports before writing; categories are reused by name
 			// and description, so repeated calls do not duplicate roots.
+			m_rootNodes.Clear();
 			EnsureLoaded();
 			StreamHelper.WriteInt(stream, m_rootNodes.Count);
 			foreach(var node in m_rootNodes)
