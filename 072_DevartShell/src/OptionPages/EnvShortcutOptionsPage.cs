@@ -501,9 +501,9 @@ namespace Devart.Shell.OptionPages
 
       this.BuildShortcutsTable();
       this.BuildConflicts();
-      // Schemes[0] becomes the manager's active scheme at once, not only on apply. The combo's
-      // change handler then skips reloading because the reset flag is set.
-      this.cbScheme.SelectedItem = this.fShortcutManager.ActiveScheme = this.fShortcutManager.Schemes[0];
+      // Schemes[0] is selected on the page and becomes the manager's active scheme on apply. The
+      // combo's change handler then skips reloading because the reset flag is set.
+      this.cbScheme.SelectedItem = this.fShortcutManager.Schemes[0];
     }
 
     /// <summary>
@@ -527,6 +527,7 @@ namespace Devart.Shell.OptionPages
 
       tableForm.Initialize(this.fActiveScheme.DisplayName, items);
       tableForm.ShowDialog();
+      tableForm.Dispose();
     }
 
     /// <summary>
