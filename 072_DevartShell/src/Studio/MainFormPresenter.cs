@@ -53,8 +53,10 @@ namespace Devart.Shell.Studio
 	    /// </summary>
 	    public void Dispose()
 		{
-			// The visual style subscription is not released here, so its handler can still run
+			// The visual style subscription is released here, so its handler does not run
 			// after Dispose.
+			if (disposableVisualStyleService != null)
+				disposableVisualStyleService.Dispose();
 			if (disposableDocumentService != null)
 				disposableDocumentService.Dispose();
 			if (disposableImageRepository != null)
@@ -153,8 +155,10 @@ namespace Devart.Shell.Studio
                 documentManager.Images = service.ImageList;
 			});
 
-			disposableVisualStyleService = ServiceManager.DoWhenServiceCreated<IVisualStyleService>(service => {
+			disposableVisualStyleService = ServiceManager.DoWhenServiceCreated<IVisualStyleService>(action: service => {
 				service.StyleChanged += VisualStyleServiceStyleChanged;
+			}, inverseAction: service => {
+				service.StyleChanged -= VisualStyleServiceStyleChanged;
 			});
 
 			if (ServiceManager.StatusBar != null)
@@ -186,6 +190,7 @@ namespace Devart.Shell.Studio
                         // The accepting control is kept so that OnDragDrop hands the drop to the
                         // same control that set the effect.
                         dropTarget = dropControl;
+                        isFileDrop = false;
                         return;
                     }
                     dropControl = dropControl.Parent;
