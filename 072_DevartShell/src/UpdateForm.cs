@@ -125,9 +125,12 @@ namespace Devart.Shell
       format.Alignment = StringAlignment.Center;
       format.Trimming = StringTrimming.None;
       e.Graphics.DrawString(this._viewModel.NewVersion, this._lightFont, Brushes.White, (RectangleF) layoutRectangle, format);
-      // Only brushes are disposed; the paths and StringFormat created per paint are not.
+      // Brushes, paths and the StringFormat created per paint are disposed here.
       backgroundBrush.Dispose();
       badgeBrush.Dispose();
+      backgroundPath.Dispose();
+      badgePath.Dispose();
+      format.Dispose();
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -135,6 +138,8 @@ namespace Devart.Shell
     {
       if (disposing && this.components != null)
         this.components.Dispose();
+      if (disposing && this._lightFont != null)
+        this._lightFont.Dispose();
       base.Dispose(disposing);
     }
 
