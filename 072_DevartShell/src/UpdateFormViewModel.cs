@@ -216,6 +216,9 @@ namespace Devart.Shell
         {
             string edition = productInfo.GetString(ProductInfoString.ReleaseType);
 
+            if (string.IsNullOrEmpty(edition))
+                edition = "EXP";
+
             if (edition.Equals("Pro", StringComparison.InvariantCultureIgnoreCase))
                 return ServiceManager.VisualStyle.GetColor(SkinColors.ProEdition);
             if (edition.Equals("Std", StringComparison.InvariantCultureIgnoreCase))
