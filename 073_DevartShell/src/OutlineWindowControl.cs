@@ -137,20 +137,20 @@ namespace Devart.Shell {
     }
 
     private void DocumentClosed(IDocument doc) {
-      // Only the document currently shown is cleaned up.
+      // Only the document currently shown is reset; the outline controls of any closed document are removed.
       if (document == doc && doc.Window != null) {
         CurrentControl = null;
-        // The index advances only when nothing is removed, because RemoveAt shifts the later
-        // controls down.
-        int i = 0;
-        while (i < Controls.Count) {
-          if (Controls[i].Tag == document) {
-            Controls.RemoveAt(i);
-          } else {
-            i++;
-          }
-        }
         document = null;
+      }
+      // The index advances only when nothing is removed, because RemoveAt shifts the later
+      // controls down.
+      int i = 0;
+      while (i < Controls.Count) {
+        if (Controls[i].Tag == doc && Controls[i] != control) {
+          Controls.RemoveAt(i);
+        } else {
+          i++;
+        }
       }
     }
   }
