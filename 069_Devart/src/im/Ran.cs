@@ -268,7 +268,7 @@ namespace im
 			if (this.Visible)
 				this.Visibility = gI.QPw(this) ? WindowVisibility.Visible : WindowVisibility.Hidden;
 			else
-				this.Visibility = WindowVisibility.AutoHide;
+				this.Visibility = WindowVisibility.Hidden;
 		}
 
 		private void UpdateAutoHideMode()
