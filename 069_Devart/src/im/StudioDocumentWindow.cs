@@ -474,6 +474,7 @@ namespace im
                         else
                         {
                             TabDocument.Image = null;
+                            TabDocument.ImageIndex = ServiceManager.Images.GetImageIndex(imageId);
                         }
 
                         // Returns here so the plain image index below does not overwrite the
