@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Reflection;
 using System.ComponentModel.Design;
@@ -161,6 +162,7 @@ namespace Devart.Shell
                 string optionsRegKeyPath = ServiceManager.Shell.GetRegistryRoot(RegistryHive.CurrentUser) + "Options\\" + holder.Id;
 
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(optionsRegKeyPath, true);
+                Dictionary<string, Tuple<object, RegistryValueKind>> oldValues = new Dictionary<string, Tuple<object, RegistryValueKind>>();
                 if (key != null)
                 {
                     string[] valueNames = key.GetValueNames();
@@ -172,6 +174,7 @@ namespace Devart.Shell
                             {
                                 // A value that cannot be deleted is ignored, and the rest are
                                 // still cleared.
+                                oldValues[valueName] = new Tuple<object, RegistryValueKind>(key.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames), key.GetValueKind(valueName));
                                 key.DeleteValue(valueName, false);
                             }
                             catch { }
@@ -193,8 +196,18 @@ namespace Devart.Shell
                     catch (Exception ex)
                     {
                         Common.Tracer.WriteException(ex);
+                        // The deleted values are written back and the error is reported below.
+                        foreach (KeyValuePair<string, Tuple<object, RegistryValueKind>> old in oldValues)
+                        {
+                            if (old.Value.Item1 != null)
+                                key.SetValue(old.Key, old.Value.Item1, old.Value.Item2);
+                        }
+                        throw;
                     }
-                    key.Close();
+                    finally
+                    {
+                        key.Close();
+                    }
                 }
 			}
 			catch(Exception ex)
