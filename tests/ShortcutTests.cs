@@ -145,5 +145,24 @@ namespace Tests
         ServiceRegistrations.Restore(ids, saved);
       }
     }
+
+    // The main form's bar manager (070 StudioBarManager): while documents are open in the MDI form, only a
+    // one-letter key may go to a control's mnemonic; a function key still runs the toolbar item it is the shortcut of.
+    [Fact]
+    public void AFunctionKeyRunsItsToolbarItemWhileDocumentsAreOpen()
+    {
+      using (var form = new Form { IsMdiContainer = true })
+      using (var document = new Form { MdiParent = form })
+      using (var bars = (DevExpress.XtraBars.BarManager)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("fE2I.StudioBarManager", true)))
+      {
+        bars.Form = form;
+        int runs = 0;
+        var execute = new DevExpress.XtraBars.BarButtonItem(bars, "Execute") { ItemShortcut = new DevExpress.XtraBars.BarShortcut(Keys.F5) };
+        execute.ItemClick += (sender, e) => runs++;
+        MethodInfo accelerator = bars.GetType().GetMethod("ProcessLinkAccelerator", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.True((bool)accelerator.Invoke(bars, new object[] { Keys.F5 }));
+        Assert.Equal(1, runs);
+      }
+    }
   }
 }
