@@ -902,7 +902,7 @@ namespace Devart.Shell
         {
           if ((firstKey != System.Windows.Forms.Shortcut.None) || (secondKey != System.Windows.Forms.Shortcut.None))
           {
-            if (context.Name != null)
+            if ((context != null) && (context.Name != null))
             {
               activeScheme.AssignCommandShortcut(command.Name, command.Group, context.Name, firstKey, secondKey);
               SetFlags(activeScheme);
