@@ -94,7 +94,7 @@ namespace Devart.Shell.OptionPages
                 if (modifiedSchemes.Contains(scheme))
                     scheme.Save(false);
                 else
-                    if (_btResetClicked && !scheme.IsStoredOnDisk || !scheme.IsDefaultSchemeFile)//saving because of reset and
+                    if (_btResetClicked && (!scheme.IsStoredOnDisk || !scheme.IsDefaultSchemeFile))//saving because of reset and
                         scheme.Save(true);                                                //scheme wasn't modified
             // Cleared only after the save loop, because the loop reads this list to choose between
             // the two save modes.
@@ -363,7 +363,7 @@ namespace Devart.Shell.OptionPages
             {
                 // Only the first key of a chord is restricted; a bare or Shift-only letter would
                 // clash with ordinary typing.
-                if (firstKey == System.Windows.Forms.Shortcut.None)
+                if (firstKey == System.Windows.Forms.Shortcut.None || secondKey != System.Windows.Forms.Shortcut.None)
                     if (e.Modifiers == Keys.None || (e.Modifiers & (Keys.Shift | Keys.Control | Keys.Alt)) == Keys.Shift)
                         return false;
                 return true;
