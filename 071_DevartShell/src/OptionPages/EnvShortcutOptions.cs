@@ -713,10 +713,9 @@ namespace Devart.Shell.OptionPages
             UpdateShortcutList();
             UpdateSameCommandsList();
 
-            // After a reset, the first scheme becomes active both in the manager and in the combo
-            // box; the combo's change handler then refreshes the view.
-            this.cbScheme.SelectedItem =
-            shortcutManager.ActiveScheme = shortcutManager.Schemes[0];
+            // After a reset, the first scheme is selected in the combo box and becomes the
+            // manager's active scheme on apply; the combo's change handler then refreshes the view.
+            this.cbScheme.SelectedItem = shortcutManager.Schemes[0];
         }
 
         private void btShowTable_Click(object sender, EventArgs e)
