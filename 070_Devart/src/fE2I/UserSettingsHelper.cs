@@ -50,8 +50,8 @@ namespace fE2I
 
         /// <summary>
         /// Returns false without creating a file when the list is empty. A setting whose controller
-        /// cannot be created is reported to the handler, and the loop stops unless the handler sets
-        /// its flag.
+        /// cannot be created is reported to the handler, and the loop stops if the handler sets its
+        /// flag.
         /// </summary>
         public static bool ExportSettings(string filePath, List<mQ98> settings, mQpb errorHandler)
         {
@@ -95,7 +95,7 @@ namespace fE2I
                             writer.WriteEndElement();
                         }
                     }
-                    else if (!HandleError(errorHandler, controller, setting, null))
+                    else if (HandleError(errorHandler, controller, setting, null))
                     {
                         break;
                     }
@@ -231,11 +231,11 @@ namespace fE2I
             }
             catch (XmlException exception)
             {
-                flag = HandleError(errorHandler, userSettings, header, exception);
+                flag = !HandleError(errorHandler, userSettings, header, exception);
             }
             catch (Exception exception2)
             {
-                flag = HandleError(errorHandler, userSettings, header, new Exception(ErrorsRes.SettingsFileCannotLoad, exception2));
+                flag = !HandleError(errorHandler, userSettings, header, new Exception(ErrorsRes.SettingsFileCannotLoad, exception2));
             }
             finally
             {
@@ -280,7 +280,7 @@ namespace fE2I
                 IUserSettings userSettings = CreateController(setting.hQ9g);
                 if (userSettings == null)
                 {
-                    if (!HandleError(errorHandler, userSettings, setting, null))
+                    if (HandleError(errorHandler, userSettings, setting, null))
                         break;
 
                     continue;
