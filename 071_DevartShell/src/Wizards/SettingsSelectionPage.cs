@@ -89,7 +89,8 @@ namespace Devart.Shell.Wizards
 			{
 				tcSettings.Nodes.Clear();
 				string path = Wizard.GetProperty("UserSettings").ToString();
-				ArrangeNode(Registry.LocalMachine.OpenSubKey(path));
+				using (RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(path))
+					ArrangeNode(rootKey);
 				if (!HasVisibleNode())
 					return false;
 				tcSettings.ExpandAll();
@@ -123,7 +124,8 @@ namespace Devart.Shell.Wizards
 			if ((ActionType)Wizard.GetProperty("WizardPropertyActionType") == ActionType.Import)
 				changeNodeVisibility = SetNodeVisibility(node);
 			foreach (string keyName in key.GetSubKeyNames())
-				ArrangeNode(key.OpenSubKey(keyName), node.Id);
+				using (RegistryKey subKey = key.OpenSubKey(keyName))
+					ArrangeNode(subKey, node.Id);
 
 			// A node without a Category is a group. It stays visible only if at least one direct
 			// child is visible.
@@ -181,7 +183,7 @@ namespace Devart.Shell.Wizards
 				{
 					nodeState.ModuleId = new Guid(id);
 				}
-				catch (ArgumentException exception)
+				catch (FormatException exception)
 				{
 					ServiceManager.TraceException(nodeState, exception);
 					// A ModuleId that is not a valid Guid drops this key and its whole subtree.
