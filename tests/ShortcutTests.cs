@@ -82,6 +82,45 @@ namespace Tests
       Assert.Same(comment, Call(text, "ProcesSecondKey", Shortcut.CtrlK, Shortcut.CtrlC));
     }
 
+    // Binding a chord drops a single-key shortcut on its first key (ShortcutScheme.AssignCommandShortcut, as
+    // the keyboard options page assigns): the dropped key is no longer the command's entry, which the menus
+    // show beside the command.
+    [Fact]
+    public void AKeyDroppedForAChordIsNoLongerItsCommandsEntry()
+    {
+      Guid[] ids = { typeof(ICommandService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        var commands = (ICommandService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.CommandService", true), true);
+        commands.RegisterCommandGroup("Standard", Guid.Empty);
+        ICommand save = commands.AddCommand("Save", "Standard", "File", "Save", null, -1, CommandBehaviour.None);
+        ICommand comment = commands.AddCommand("Comment", "Standard", "Edit", "Comment", null, -1, CommandBehaviour.None);
+        ServiceManager.AddService(typeof(ICommandService).GUID, commands);
+        var manager = (IShortcutManager)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ShortcutManager", true), true);
+        manager.Contexts.Add("Global", "Global", null);
+        ((IList)manager.Schemes).Add(Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ShortcutScheme", true),
+          BindingFlags.Instance | BindingFlags.Public, null, new object[] { manager }, null));
+        using (XmlReader reader = XmlReader.Create(new StringReader("<KeyMapping Version='1.0'><ShortcutTable ContextName='Global'>"
+          + "<Shortcut Name='Save' Group='Standard' FirstKey='Control+K' /></ShortcutTable></KeyMapping>")))
+        {
+          reader.MoveToContent();
+          Call(manager, "LoadFromXml", reader);
+        }
+
+        IShortcutScheme scheme = manager.Schemes[0];
+        scheme.AssignCommandShortcut("Comment", "Standard", "Global", Shortcut.CtrlK, Shortcut.CtrlC);
+        IShortcutTable table = scheme.ShortcutTables["Global"];
+        Assert.Equal(1, table.Count);
+        Assert.Null(table.FindEntry(save));
+        Assert.Same(comment, table.FindEntry(comment).Command);
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
+
     // The stored form (KeyToString(key, false), what a scheme file holds) names the modifiers in the
     // order Control, Shift, Alt and reads back as the same key; the form shown to the user writes the
     // punctuation keys as their characters, a minus after a space.
