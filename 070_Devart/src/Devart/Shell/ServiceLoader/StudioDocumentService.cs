@@ -138,6 +138,7 @@ namespace Devart.Shell.ServiceLoader
                      openedItems.Remove(projectCounterPart.Key);
                      i--;
                      projectCounterPart = new KeyValuePair<OpenedItem, List<OpenedItem>>(openedItem, projectCounterPart.Value);
+                     projectMap[project] = projectCounterPart;
                   }
                }
                else
@@ -1151,7 +1152,7 @@ namespace Devart.Shell.ServiceLoader
       {
          ITextSearchProvider tsp = null;
          // A document without a window is searched through its initial view only. After this
-         // check, the rest of the method assumes the window exists.
+         // check, the rest of the method reads the window only when it exists.
          if ( document.Window == null )
          {
             IDocumentView dv = document.Views[document.InitialView];
@@ -1175,7 +1176,7 @@ namespace Devart.Shell.ServiceLoader
             }
          }
          ISupportSplittedLayout multiView = document as ISupportSplittedLayout;
-         if (multiView == null)
+         if (multiView == null || document.Window == null)
             yield break;
 
          // The other visible split views follow the active view. The active view is skipped
