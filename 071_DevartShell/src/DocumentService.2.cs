@@ -131,6 +131,7 @@ namespace Devart.Shell
 							items.Remove(pair.Key);
 							i--;
 							pair = new KeyValuePair<ItemSaveInfo, List<ItemSaveInfo>>(saveInfo, pair.Value);
+							projectToDocuments[project] = pair;
 						}
 					}
 					else
