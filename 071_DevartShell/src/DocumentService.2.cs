@@ -1298,7 +1298,7 @@ namespace Devart.Shell
 				}
 			}
 			ISupportSplittedLayout splittedLayout = document as ISupportSplittedLayout;
-			if (splittedLayout != null)
+			if (splittedLayout != null && document.Window != null)
 			{
 				for (int i = 0; i < splittedLayout.VisibleViews.Count; i++)
 				{
