@@ -177,6 +177,35 @@ namespace Tests
       }
     }
 
+    // A text file typed into and left unsaved when the studio is killed after the autosave of its
+    // open documents (a minute) comes back on the next start still modified: File > Exit asks
+    // about its changes, and Yes writes what was typed before the kill.
+    [Fact]
+    public void AnEditedFileRestoredAfterTheStudioWasKilledStillAsksAboutItsChanges()
+    {
+      string file = Path.Combine(home, "a.txt"); // txt is a restorable type by default
+      File.WriteAllText(file, "text\n");
+      using (Process studio = Start("a.txt /nosplash"))
+      {
+        Click(500, 400); // into the editor, below the text
+        Xdotool("key Return type hello");
+        for (int i = 0; i < 150 && Directory.GetFiles(home, "doccache*.xml", SearchOption.AllDirectories).Length == 0; i++)
+          Thread.Sleep(1000);
+        Thread.Sleep(3000); // the document's own cache file is written beside the list
+        studio.Kill();
+        studio.WaitForExit();
+      }
+      using (Process studio = Start("/nosplash"))
+      {
+        Click(215, 101); // File
+        Click(215, 372); // Exit: the prompt (Yes, No)
+        Assert.False(studio.WaitForExit(5000), "the restored document was not asked about");
+        Click(697, 563); // Yes
+        Assert.True(studio.WaitForExit(60000), "the studio did not end after Yes");
+      }
+      Assert.Equal(new[] { "text", "", "hello" }, File.ReadAllLines(file));
+    }
+
     // File > Open of a second file: a second tab; the first tab, clicked, takes what is typed, and
     // File > Save writes it to the first file.
     [Fact]
