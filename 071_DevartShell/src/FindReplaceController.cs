@@ -606,6 +606,7 @@ namespace Devart.Shell
                         }
                         hwnd = ancestor;
                     }
+                    form = null;
                 }
                 Rectangle bounds = new Rectangle();
                 if (form != null)
