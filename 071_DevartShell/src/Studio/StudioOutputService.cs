@@ -119,7 +119,8 @@ namespace Devart.Shell.Studio
         int maxOutputSize = MaxTotalOutputSize;
         if (text.Length > maxOutputSize)
           maxOutputSize = text.Length;
-        while (currentTotalOutputSize > maxOutputSize) ;
+        while (System.Threading.Thread.VolatileRead(ref currentTotalOutputSize) > maxOutputSize)
+          System.Threading.Thread.Sleep(1);
         this.SynchronizingObject.BeginInvoke(this.outputActionHandler, new object[] {OutputAction.OutputText, paneName,
           new object[] {text, activatePane}});
       }
