@@ -82,7 +82,7 @@ namespace Devart.Shell.Vs
 							for (int i = 0; i < count; i++)
                             {
 								var err = ServiceManager.ErrorList[i];
-								if (err.Moniker == error.Moniker)
+								if (provider != null && err.Moniker == error.Moniker)
 									err.ErrorProvider = provider;
 							}
 						}
