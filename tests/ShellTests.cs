@@ -162,6 +162,25 @@ namespace Tests
     }
 
     [Fact]
+    public void TheFindWindowsFileTypesOfferTheAnyFileMaskWhenItIsTheOnlyFilter()
+    {
+      // With no document kind for searching, the document service's filter is the any-file pair alone
+      // (AbstractDocumentService.GetOpenDialogFilter); the Find and Replace window fills its file types from it.
+      Guid[] ids = { typeof(IDocumentService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        ServiceManager.AddService(ids[0], Moq.Mock.Of<IDocumentService>(d => d.GetOpenDialogFilter(FilterUsages.Search) == "All Files (*.*)|*.*"));
+        var masks = (System.Collections.Generic.IList<string>)Get(Create("Devart.Shell.FindReplaceParameters"), "RecentFileMasks");
+        Assert.Contains("*.*", masks);
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
+
+    [Fact]
     public void ADockPanelInADocumentContainerWithNoEscapeHandlerLetsTheFocusGo()
     {
       // A dock panel joined to its window (RP.pEy) in a document container that no escape handler holds: focus enters and leaves it.
