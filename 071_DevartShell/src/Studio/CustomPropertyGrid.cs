@@ -110,9 +110,11 @@ namespace Devart.Shell.Studio
         if (this.propertyGrid.SelectedObjects != value)
         {
           this.propertyGrid.SelectedObjects = value;
-          // With an empty or null array the previous service provider stays in place.
+          // With an empty or null array the service provider is cleared.
           if (value != null && value.Length != 0)
             propertyGrid.ServiceProvider = value[0] as IComponent != null ? ((IComponent) value[0]).Site : null;
+          else
+            propertyGrid.ServiceProvider = null;
           this.UpdatePropertyWords();
         }
       }
