@@ -204,6 +204,33 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void AModuleWithTwoDependentModulesKeepsBothThroughTheCache()
+    {
+      // ModuleManagerBase.LoadFromCache reads a count of guid pairs, then a parent and a child guid for each pair.
+      Guid parent = Guid.NewGuid();
+      var cache = new MemoryStream();
+      Devart.Shell.Common.StreamHelper.WriteInt(cache, 2);
+      foreach (Guid child in new[] { Guid.NewGuid(), Guid.NewGuid() })
+      {
+        Devart.Shell.Common.StreamHelper.WriteGuid(cache, parent);
+        Devart.Shell.Common.StreamHelper.WriteGuid(cache, child);
+      }
+      var modules = (ICacheable)Create("Devart.Shell.ModuleManager");
+      try
+      {
+        cache.Position = 0;
+        modules.LoadFromCache(cache);
+        var saved = new MemoryStream();
+        modules.SaveToCache(saved);
+        Assert.Equal(cache.ToArray(), saved.ToArray());
+      }
+      finally
+      {
+        ((IService)modules).Unload();
+      }
+    }
+
     // A server that refuses the download token answers with an error; its message is raised and no installer is written.
     [Fact]
     public void AnUpdateDownloadThatTheServerRefusesFailsWithItsMessageAndWritesNoFile()
