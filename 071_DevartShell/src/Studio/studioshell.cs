@@ -128,6 +128,7 @@ namespace Devart.Shell.Studio
 			}
 			catch (Exception ex)
 			{
+				Environment.ExitCode = 1;
 				TreatException(ex);
 			}
 		}
