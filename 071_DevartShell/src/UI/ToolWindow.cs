@@ -56,7 +56,7 @@ namespace Devart.Shell.UI
       this.DockPanel.Margin = new Padding(0); 
       // The panel is created hidden; nothing appears until Show runs DoShow.
       this.DockPanel.Visibility = DockVisibility.Hidden;
-      // Closing and Closed are left subscribed on Dispose, so a disposed window can still raise
+      // Closing and Closed are unsubscribed on Dispose, so a disposed window no longer raises
       // its close events if the panel closes afterwards.
       this.DockPanel.ClosingPanel += new DockPanelCancelEventHandler(dockPanel_Closing);
       this.DockPanel.ClosedPanel += new DockPanelEventHandler(dockPanel_Closed);
@@ -91,6 +91,8 @@ namespace Devart.Shell.UI
           {
             this.PanelManager.ActivePanelChanged -= new ActivePanelChangedEventHandler(documentManager_ActivePanelChanged);
             this.DockPanel.VisibilityChanged -= new VisibilityChangedEventHandler(dockPanel_VisibilityChanged);
+            this.DockPanel.ClosingPanel -= new DockPanelCancelEventHandler(dockPanel_Closing);
+            this.DockPanel.ClosedPanel -= new DockPanelEventHandler(dockPanel_Closed);
           }
 
           // ID is reset to Guid.Empty so that a disposed window no longer matches its former panel
