@@ -65,7 +65,7 @@ namespace Devart.Shell.Studio
 		public MainForm()
 		{
 			InitializeComponent();
-			xtraFormDecorator = new XtraFormDecorator(this);
+			xtraFormDecorator = XtraFormDecorator;
 			formHelper = new MainFormHelper(this, components, barManager, () => barManager.MainMenu?.ItemLinks);
 			this.Font = VisualStyleConstants.FontUI;
 			this.AllowDrop = true;
