@@ -442,7 +442,7 @@ namespace Devart.Shell
             // biRegex_AnySingleCharacter
             // 
             biRegex_AnySingleCharacter.Caption = ".  Any single character";
-            biRegex_AnySingleCharacter.Id = 5;
+            biRegex_AnySingleCharacter.Id = 7;
             biRegex_AnySingleCharacter.Name = "biRegex_AnySingleCharacter";
             biRegex_AnySingleCharacter.ItemClick += new ItemClickEventHandler(biPatternListFindItem_Clicked);
             // 
@@ -1071,8 +1071,8 @@ namespace Devart.Shell
             pnResultOptions.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             pnResultOptions.ColumnCount = 1;
             pnResultOptions.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(SizeType.Percent, 100F));
-            pnResultOptions.Controls.Add(chkFileNamesOnly, 1, 0);
-            pnResultOptions.Controls.Add(chkKeepOpen, 1, 1);
+            pnResultOptions.Controls.Add(chkFileNamesOnly, 0, 0);
+            pnResultOptions.Controls.Add(chkKeepOpen, 0, 1);
             pnResultOptions.Location = new Point(229, 283);
             pnResultOptions.Name = "pnResultOptions";
             pnResultOptions.Padding = new Padding(8, 4, 8, 8);
