@@ -562,7 +562,7 @@ namespace Devart.Shell
     /// </summary>
     private IDocumentView GetVisibleView(bool useMainView)
     {
-      IDocumentView mainView = supportSplittedLayout.MainView;
+      IDocumentView mainView = MainView;
       foreach (IDocumentView docView in openedViews.Keys)
         if (docView.Visible && docView.Control != null)
           if (useMainView || docView != mainView)
@@ -1533,7 +1533,7 @@ namespace Devart.Shell
         if (supportSplittedLayout.CanHideAdditionalViews)
           popupMenu.AddItem(btnShowAdditionalViews);
       }
-      barManager.SetPopupContextMenu(barManager.DockControls[BarDockStyle.Bottom], popupMenu);
+      barManager.SetPopupContextMenu(barManager.DockControls[toolBar.DockStyle], popupMenu);
     }
 
     private void InitializeToolBar()
@@ -2027,7 +2027,7 @@ namespace Devart.Shell
     /// </summary>
     private void  UpdateShowAdditionalViewsButton()
     {
-      if (!supportSplittedLayout.CanHideAdditionalViews)
+      if (supportSplittedLayout == null || !supportSplittedLayout.CanHideAdditionalViews)
         return;
 
       if (ViewLayout != ViewLayout.Splitted)
@@ -2180,7 +2180,8 @@ namespace Devart.Shell
         IDocumentView view = (IDocumentView)popupMenu.ItemLinks[i].Item.Tag;
         ((BarButtonItem)popupMenu.ItemLinks[i].Item).Down = view == this.ActiveView;
       }
-      popupMenu.ItemLinks[this.document.Views.Count].Item.Enabled = GetVisibleViews(true).Count > 1 && ((ViewLayout == Devart.Shell.ViewLayout.Normal) || (ActiveView != MainView));
+      if (supportSplittedLayout == null || supportSplittedLayout.CanChangeViewVisibility)
+        popupMenu.ItemLinks[this.document.Views.Count].Item.Enabled = GetVisibleViews(true).Count > 1 && ((ViewLayout == Devart.Shell.ViewLayout.Normal) || (ActiveView != MainView));
     }
 
     private void ActivateView_Click(object sender, ItemClickEventArgs e)
