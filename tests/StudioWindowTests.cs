@@ -144,6 +144,23 @@ namespace Tests
       Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Error List"));
     }
 
+    // A toolbar's item indent kept in the layout file is read back on the next start, so the exit saves it again.
+    [Fact]
+    public void AToolbarsSavedItemIndentIsRestoredOnTheNextStart()
+    {
+      using (Process studio = Start())
+        Exit(studio);
+      string file = Settings("Layout.xml");
+      string layout = File.ReadAllText(file);
+      int indent = layout.IndexOf("HorzIndent=\"", layout.IndexOf("<Toolbar Name=\"CRMainMenu\"", StringComparison.Ordinal), StringComparison.Ordinal) + 12;
+      File.WriteAllText(file, layout.Substring(0, indent) + "9" + layout.Substring(layout.IndexOf('"', indent)));
+      using (Process studio = Start())
+        Exit(studio);
+      layout = File.ReadAllText(file);
+      int start = layout.IndexOf("<Toolbar Name=\"CRMainMenu\"", StringComparison.Ordinal);
+      Assert.Contains("HorzIndent=\"9\"", layout.Substring(start, layout.IndexOf("</Toolbar>", start, StringComparison.Ordinal) - start));
+    }
+
     [Fact]
     public void WithTheSplashTheStartupWorkOfTheFirstIdleTickRunsOnTheMainForm()
     {
