@@ -99,8 +99,6 @@ namespace Devart.Shell.Studio
 			{
 				// Order matters: the arrangement now on screen is saved into the layout being left
 				// before the target one is loaded, so each mode keeps its own last state.
-				// Currently assumes defaultLayout was already filled by a load or save;
-				// GetDefaultStream does not create it.
 				if (layout == WindowsLayout.Default)
 				{
 					debugStream.SetLength(0L);
@@ -111,7 +109,8 @@ namespace Devart.Shell.Studio
 				{
 					defaultStream.SetLength(0L);
 					SaveDockingConfigToStream(dockingManager, defaultStream, NodeNames[WindowsLayout.Default].ToString());
-					LoadDockingConfigFromStream(dockingManager, debugStream, false);
+					if (debugStream.Length != 0)
+						LoadDockingConfigFromStream(dockingManager, debugStream, false);
 				}
 			}
 			finally
@@ -533,6 +532,7 @@ namespace Devart.Shell.Studio
 				xmlIn.WhitespaceHandling = WhitespaceHandling.All;
 				if (!(xmlIn.Name == "Config" && xmlIn.NodeType == XmlNodeType.EndElement))
 				{
+					Stream newDefaultLayout = GetDefaultStream(xmlIn, stream);
 					if (defaultLayout != null)
 					{
 						defaultLayout.Close();
@@ -540,17 +540,18 @@ namespace Devart.Shell.Studio
 					// GetAnyStream uses ReadOuterXml, which leaves the reader on the node after
 					// the section, so the Read that follows steps from any whitespace onto the
 					// debug section or the closing Config tag.
-					defaultLayout = GetDefaultStream(xmlIn, stream);
+					defaultLayout = newDefaultLayout;
 					xmlIn.Read();
 				}
 				number++;
 				if (!(xmlIn.Name == "Config" && xmlIn.NodeType == XmlNodeType.EndElement))
 				{
+					Stream newDebugLayout = GetDebugStream(xmlIn, stream);
 					if (debugLayout != null)
 					{
 						debugLayout.Close();
 					}
-					debugLayout = GetDebugStream(xmlIn, stream);
+					debugLayout = newDebugLayout;
 				}
 				number++;
 				xmlIn.Close();
@@ -602,6 +603,10 @@ namespace Devart.Shell.Studio
 		}
 		private static Stream GetDefaultStream()
 		{
+			if (defaultLayout == null)
+			{
+				defaultLayout = new MemoryStream();
+			}
 			return defaultLayout;
 		}
 		private static Stream GetDebugStream()
