@@ -50,9 +50,14 @@ namespace Devart.Shell
 
             // Property changes may be raised from a worker thread, so they are marshalled to the
             // form's UI thread.
-            if (waitForm.InvokeRequired)
+            WaitForm form = waitForm;
+            if (form == null)
             {
-                waitForm.Invoke(action, e.PropertyName);
+                return;
+            }
+            if (form.InvokeRequired)
+            {
+                form.Invoke(action, e.PropertyName);
             }
             else
             {
@@ -62,6 +67,10 @@ namespace Devart.Shell
 
         private void UpdateWaitFormProperties(string propertyName)
         {
+            if (waitForm == null || waitFormInfo == null)
+            {
+                return;
+            }
             if (propertyName == "Caption")
             {
                 waitForm.Caption = waitFormInfo.Caption;
