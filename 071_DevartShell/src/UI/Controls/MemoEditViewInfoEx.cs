@@ -138,7 +138,8 @@ namespace Devart.Shell.UI.Controls
         {
             // A height of 0 leaves height unbounded, so the size reflects wrapping at
             // textMaxWidth.
-            return CalcStringInfo(graphics.Graphics, new Rectangle(0, 0, textMaxWidth, 0)).Bounds.Size;
+            return StringPainter.Default.Calculate(graphics.Graphics, Appearance, Appearance.GetTextOptions(), text,
+                new Rectangle(0, 0, textMaxWidth, 0), null, GetHtmlContext()).Bounds.Size;
         }
     }
 }
