@@ -231,6 +231,20 @@ namespace Tests
       }
     }
 
+    // Nested waits (WaitService): when an inner wait ends and another inner wait starts and ends, the outer wait's cursor is back.
+    [Fact]
+    public void AWaitStartedAfterAnInnerWaitEndedGivesBackTheOuterWaitsCursor()
+    {
+      var wait = (IWaitService)Create("Devart.Shell.WaitService");
+      wait.Start(System.Windows.Forms.Cursors.Hand);
+      wait.Start(System.Windows.Forms.Cursors.IBeam);
+      wait.Stop();
+      wait.Start(System.Windows.Forms.Cursors.Cross);
+      wait.Stop();
+      Assert.Equal(System.Windows.Forms.Cursors.Hand, System.Windows.Forms.Cursor.Current);
+      System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
+    }
+
     // A server that refuses the download token answers with an error; its message is raised and no installer is written.
     [Fact]
     public void AnUpdateDownloadThatTheServerRefusesFailsWithItsMessageAndWritesNoFile()
