@@ -187,9 +187,9 @@ namespace Devart.Shell
         }
         else if (!isReleaseVersionAvailable && isBetaAvailable)
         {
-          // A release build with only a newer beta opens the beta update form without asking.
-          // Other builds are asked first.
-          showBeta = (productInfo.BuildType == BuildType.Release) || ServiceManager.Messages.AskQuestion(
+          // A non-release build with only a newer beta opens the beta update form without asking.
+          // Release builds are asked first.
+          showBeta = (productInfo.BuildType != BuildType.Release) || ServiceManager.Messages.AskQuestion(
             ServiceManager.MainWindow,
             ShellSR.ProductUpdate_NewBetaIsAvailable,
             productInfo.GetString(ProductInfoString.ShortSignature));
