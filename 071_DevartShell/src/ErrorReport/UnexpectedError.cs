@@ -132,6 +132,7 @@ public sealed class UnexpectedError
           addInfoForm.Comments);
       }
     }
+    addInfoForm.Dispose();
     
     if ((additionalInfo != string.Empty))
     {
@@ -182,6 +183,7 @@ public sealed class UnexpectedError
       }
       else
         ShowErrorReportForm(contentsForm);
+      contentsForm.Dispose();
     }
     finally
     {
@@ -237,6 +239,7 @@ public sealed class UnexpectedError
       if (!terminating)
         UnsafeNativeMethods.TerminateProcess(UnsafeNativeMethods.GetCurrentProcess(), 0);
     }
+    reportForm.Dispose();
   }
 
   private static void AppRestart()
@@ -359,7 +362,7 @@ public sealed class UnexpectedError
         File.Delete(filePath);
       }
     }
-    catch (IOException ex)
+    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
     {
       Tracer.WriteException(ex);
     }
@@ -373,7 +376,7 @@ public sealed class UnexpectedError
         tw.Write(reportText);
       }
     }
-    catch (IOException ex)
+    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
     {
       Tracer.WriteException(ex);
     }
