@@ -390,14 +390,14 @@ internal class UpdateViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// GetTotalBytes is read with .Value, so a report with no total throws here.
+    /// A report with no total shows the received bytes with an empty total.
     /// </summary>
     private void DownloadProgress(object sender, CheckForUpdateProgressReportEventArgs args)
     {
         Progress = args.GetProgressPercentage();
         ProgressText = string.Format(CultureInfo.CurrentCulture, ShellSR.ProductUpdate_Status,
                                      GetBytesReadableValue(args.GetBytesReceived()),
-                                     GetBytesReadableValue(args.GetTotalBytes().Value));
+                                     args.GetTotalBytes().HasValue ? GetBytesReadableValue(args.GetTotalBytes().Value) : string.Empty);
 
         ReportProgress(Progress);
     }
