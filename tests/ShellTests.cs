@@ -151,6 +151,32 @@ namespace Tests
     }
 
     [Fact]
+    public void TheErrorReportIsMadeWhenAFolderStandsWhereItsFileGoes()
+    {
+      // Writing the report file over a folder is refused with an access error; the report is made all the same.
+      Guid[] ids = { typeof(IErrorReportService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      string folder = (string)typeof(Devart.Shell.ErrorReport.UnexpectedError).GetField("reportFilePath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+      try
+      {
+        File.Delete(folder);
+        Directory.CreateDirectory(folder);
+        var reports = new Devart.Shell.ErrorReport.UnhandledExceptionBaseHelper();
+        var shell = Moq.Mock.Of<IShell>(s => s.ProductInfo == Moq.Mock.Of<IProductInfo>());
+        reports.AddErrorHandler((IErrorHandler)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.ErrorReport.ShellErrorHandler", true),
+          BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { shell }, null));
+        ServiceManager.AddService(typeof(IErrorReportService).GUID, reports);
+        var report = new Devart.Shell.ErrorReport.UnexpectedError(new InvalidOperationException("The file is a folder."), reports, false, false, 2);
+        Assert.Contains("Message: The file is a folder.", report.GetReportText());
+      }
+      finally
+      {
+        Directory.Delete(folder);
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
+
+    [Fact]
     public void TheErrorReportListsAnAssemblyMadeInMemoryAmongTheLoadedOnes()
     {
       // An assembly made in memory has no code base; the report's list of loaded assemblies names it all the same.
