@@ -264,8 +264,8 @@ namespace Devart.Shell
     private string LoadText(string fileName)
     {
       int fileLength = FileUtils.GetFileLength(fileName);
-      // The MemoryFailPoint reserve is in megabytes. The file size times four is requested, for
-      // example a 10-byte file reserves 40 MB. Empty or unknown lengths use 1 MB.
+      // The MemoryFailPoint reserve is in megabytes. The file size in megabytes times four is requested, for
+      // example a 10 MB file reserves 40 MB. Empty or unknown lengths use 1 MB.
       if (fileLength > 0)
         fileLength = 4 * fileLength;
       else
