@@ -155,6 +155,8 @@ namespace Tests
         options.Mock.Setup(o => o.GetOptionGroup("SqlProfiler")).Returns(profilerOptions);
         options.Mock.Setup(o => o.GetValue("SqlProfiler", It.IsAny<string>())).Returns((string group, string name) => profilerOptions.GetValue(name));
       }
+      if (!(ServiceManager.Images is IMocked<IImageRepository>)) // a real repository that another class leaves behind holds none of the profiler's images
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Mock<IImageRepository>().Object);
       var images = ServiceManager.Images as IMocked<IImageRepository>; // blank images: the mock can't make one
       if (images != null)
       {
