@@ -27,7 +27,10 @@ namespace Devart.Shell.TextCompare
 			modifiedLineMapping = null;
 			TextCompareResults results = new TextCompareResults();
 			LexemIndexer sourceIndexer = new LexemIndexer(sourceText, IgnoreSpaces);
-			LexemIndexer targetIndexer = new LexemIndexer(targetText, IgnoreSpaces);
+			LexemIndexer targetIndexer = null;
+			try
+			{
+			targetIndexer = new LexemIndexer(targetText, IgnoreSpaces);
 			if (0 == sourceText.Count && 0 == targetText.Count)
 			{
 				// Two empty texts still give a single identical block spanning line 0 to 1.
@@ -168,9 +171,16 @@ namespace Devart.Shell.TextCompare
 					results[0] = new TextBlock(ComparisonState.Deleted, singleBlock.SourceStartLine, singleBlock.SourceEndLine, singleBlock.TargetStartLine, singleBlock.TargetEndLine);
 				}
 			}
-			sourceIndexer.Dispose();
-			targetIndexer.Dispose();
 			return results;
+			}
+			finally
+			{
+				sourceIndexer.Dispose();
+				if (targetIndexer != null)
+				{
+					targetIndexer.Dispose();
+				}
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
