@@ -22,6 +22,7 @@ namespace Devart.Shell.TextCompare
         private readonly bool _isShowCenterUnit;
         private readonly bool _isShowRightUnit;
         private readonly bool _isShowBottomUnit;
+        private TextCompareControl.LayoutInfo _newLayoutInfo;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ViewModeAction(TextCompareControl compareControl, bool isShowLeftUnit, bool isShowCenterUnit, bool isShowRightUnit, bool isShowBottomUnit)
@@ -62,15 +63,15 @@ namespace Devart.Shell.TextCompare
             // When the bottom pane is about to appear, the center's unit moves to the bottom slot
             // so the same unit is reused. In the other cases a hidden center inherits the bottom's
             // unit.
-            TextCompareControl.LayoutInfo layoutInfo1 = this.GetLayoutInfo(this.LayoutInfo.BottomUnitIndex == UnitIndex.None && this._isShowBottomUnit);
+            this._newLayoutInfo = this.GetLayoutInfo(this.LayoutInfo.BottomUnitIndex == UnitIndex.None && this._isShowBottomUnit);
             // Each slot keeps its unit if it stays shown, gets a free unit if newly shown, and
             // becomes None if hidden.
-            layoutInfo1.LeftUnitIndex = this.SetUnitIndex(this._isShowLeftUnit, layoutInfo1.LeftUnitIndex);
-            layoutInfo1.CenterUnitIndex = this.SetUnitIndex(this._isShowCenterUnit, layoutInfo1.CenterUnitIndex);
-            layoutInfo1.RightUnitIndex = this.SetUnitIndex(this._isShowRightUnit, layoutInfo1.RightUnitIndex);
-            layoutInfo1.BottomUnitIndex = this.SetUnitIndex(this._isShowBottomUnit, layoutInfo1.BottomUnitIndex);
+            this._newLayoutInfo.LeftUnitIndex = this.SetUnitIndex(this._isShowLeftUnit, this._newLayoutInfo.LeftUnitIndex);
+            this._newLayoutInfo.CenterUnitIndex = this.SetUnitIndex(this._isShowCenterUnit, this._newLayoutInfo.CenterUnitIndex);
+            this._newLayoutInfo.RightUnitIndex = this.SetUnitIndex(this._isShowRightUnit, this._newLayoutInfo.RightUnitIndex);
+            this._newLayoutInfo.BottomUnitIndex = this.SetUnitIndex(this._isShowBottomUnit, this._newLayoutInfo.BottomUnitIndex);
             // Assigned once at the end, so the manager receives the whole new layout together.
-            this._textCompareControl.LayoutManager.LayoutInfo = layoutInfo1;
+            this._textCompareControl.LayoutManager.LayoutInfo = this._newLayoutInfo;
             return true;
         }
 
@@ -112,7 +113,8 @@ namespace Devart.Shell.TextCompare
 
         /// <summary>
         /// Tries First, then Third, then Forth or Second depending on IsUseForthUnit. A unit counts
-        /// as free if it is missing or not visible. Returns None when all three are taken.
+        /// as free if it is missing or not visible and not already assigned in the new layout.
+        /// Returns None when all three are taken.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private UnitIndex FindFreeIndex()
@@ -124,6 +126,8 @@ namespace Devart.Shell.TextCompare
         this._textCompareControl.LayoutManager.IsUseForthUnit ? UnitIndex.Fourth : UnitIndex.Second
             })
             {
+                if (unitIndex == this._newLayoutInfo.LeftUnitIndex || unitIndex == this._newLayoutInfo.CenterUnitIndex || unitIndex == this._newLayoutInfo.RightUnitIndex || unitIndex == this._newLayoutInfo.BottomUnitIndex)
+                    continue;
                 CompareUnit unit = this._textCompareControl.UnitsContainer[unitIndex];
                 if (unit == null || !this._textCompareControl.UnitsContainer.IsVisibleUnit(unit))
                     return unitIndex;
