@@ -18,14 +18,20 @@ namespace Devart.Shell.TextCompare {
 			// Two empty texts give a single Equal block spanning one line.
 			if(sourceText.Count == 0 && targetText.Count == 0) {
 				blocks.Add(new DiffBlock(ComparisonState.Equal, 0, 1, 0, 1));
+				srcPrototype.Dispose();
+				dstPrototype.Dispose();
 				return blocks;
 			}
 			else if(sourceText.Count == 0) {
 				blocks.Add(new DiffBlock(ComparisonState.Added, 0, 0, 0, dstPrototype.entries.Count));
+				srcPrototype.Dispose();
+				dstPrototype.Dispose();
 				return blocks;
 			}
 			else if(targetText.Count == 0) {
 				blocks.Add(new DiffBlock(ComparisonState.Deleted, 0, srcPrototype.entries.Count, 0, 0));
+				srcPrototype.Dispose();
+				dstPrototype.Dispose();
 				return blocks;
 			}
 			BSPTree<int, DiffBlock> srcTree = new BSPTree<int, DiffBlock>();
