@@ -706,17 +706,20 @@ namespace Devart.Shell.TextCompare
         Stream manifestResourceStream = EditorRendererUtils.GetMergeBitmapsStream();
         // 24 cells hold 4 sync modes of 6 cells each, matching GetMergeBitmapIndex. All images
         // decode from the same stream, each from its own 14-by-11 source rectangle.
-        s_mergeBitmaps = new BitmapImage[24];
-        for (int index = 0; index < s_mergeBitmaps.Length; ++index)
+        BitmapImage[] mergeBitmaps = new BitmapImage[24];
+        for (int index = 0; index < mergeBitmaps.Length; ++index)
         {
           BitmapImage bitmapImage = new BitmapImage();
           bitmapImage.BeginInit();
+          bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+          manifestResourceStream.Position = 0;
           bitmapImage.StreamSource = manifestResourceStream;
           bitmapImage.SourceRect = new Int32Rect(index * 14, 0, 14, 11);
           bitmapImage.EndInit();
-          s_mergeBitmaps[index] = bitmapImage;
+          mergeBitmaps[index] = bitmapImage;
         }
         manifestResourceStream.Dispose();
+        s_mergeBitmaps = mergeBitmaps;
       }
       catch (Exception ex)
       {
@@ -759,6 +762,8 @@ namespace Devart.Shell.TextCompare
     public void DrawButton(SyncMode syncMode, MergeButtonState buttonState, bool isSource, int x, int y)
     {
       InitBitmaps();
+      if (s_mergeBitmaps == null)
+        return;
       BitmapImage bitmapImage = s_mergeBitmaps[EditorRendererUtils.GetMergeBitmapIndex(syncMode, buttonState, isSource)];
       m_drawingContext.DrawImage(bitmapImage, new Rect(x, y, (double) bitmapImage.Width, (double) bitmapImage.Height));
     }
