@@ -70,7 +70,7 @@ namespace Devart.Shell.TextCompare
 
     public string GetLine(int lineIndex)
     {
-      return null;
+      return lineIndex < LinesCount ? string.Empty : null;
     }
 
     public void StartCompoundAction(string name)
