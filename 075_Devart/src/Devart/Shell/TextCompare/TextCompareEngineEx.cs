@@ -1335,7 +1335,7 @@ namespace Devart.Shell.TextCompare
 		{
 			int result = 0;
 			// Counts lexems, not characters.
-			for (int i = startLine; i <= endLine && i < lexemsStrings.Count; i++)
+			for (int i = startLine; i < endLine && i < lexemsStrings.Count; i++)
 				result += lexemsStrings[i].Length;
 
 			return result;
