@@ -19,6 +19,7 @@ namespace Devart.Shell.TextCompare
     readonly bool isShowCenterUnit;
     readonly bool isShowRightUnit;
     readonly bool isShowBottomUnit;
+    TextCompareControl.LayoutInfo pendingLayout;
 
     /// <summary>
     /// Static, so one subscriber may cancel view changes for every instance; raised only for full
@@ -97,6 +98,11 @@ namespace Devart.Shell.TextCompare
     {
       foreach (UnitIndex unit in new[] { UnitIndex.First, UnitIndex.Third, compareControl.LayoutManager.CompareMode ? UnitIndex.BottomCompare : UnitIndex.Bottom })
       {
+        if (unit == pendingLayout.GetFirstUnit() || unit == pendingLayout.GetSecondUnit() || unit == pendingLayout.GetThirdUnit() || unit == pendingLayout.GetFourthUnit())
+        {
+          continue;
+        }
+
         var compareUnit = compareControl.UnitsContainer[unit];
         if (compareUnit == null || !compareControl.UnitsContainer.IsVisibleUnit(compareUnit))
         {
@@ -163,13 +169,13 @@ namespace Devart.Shell.TextCompare
 
       // Moves the centre unit to the bottom only when entering a bottom mode with no bottom unit
       // yet.
-      TextCompareControl.LayoutInfo info = GetInitialLayout(LayoutInfo.GetFourthUnit() == UnitIndex.None && isShowBottomUnit);
-      info.SetFirstUnit(GetNextOrUndefined(this.isShowLeftUnit, info.GetFirstUnit()));
-      info.SetSecondUnit(GetNextOrUndefined(this.isShowCenterUnit, info.GetSecondUnit()));
-      info.SetThirdUnit(GetNextOrUndefined(isShowRightUnit, info.GetThirdUnit()));
-      info.SetFourthUnit(GetNextOrUndefined(isShowBottomUnit, info.GetFourthUnit()));
+      pendingLayout = GetInitialLayout(LayoutInfo.GetFourthUnit() == UnitIndex.None && isShowBottomUnit);
+      pendingLayout.SetFirstUnit(GetNextOrUndefined(this.isShowLeftUnit, pendingLayout.GetFirstUnit()));
+      pendingLayout.SetSecondUnit(GetNextOrUndefined(this.isShowCenterUnit, pendingLayout.GetSecondUnit()));
+      pendingLayout.SetThirdUnit(GetNextOrUndefined(isShowRightUnit, pendingLayout.GetThirdUnit()));
+      pendingLayout.SetFourthUnit(GetNextOrUndefined(isShowBottomUnit, pendingLayout.GetFourthUnit()));
 
-      compareControl.LayoutManager.SetLayoutInfo(info);
+      compareControl.LayoutManager.SetLayoutInfo(pendingLayout);
 
       return true;
     }
