@@ -85,7 +85,15 @@ internal static class NativeRouter
 			path = System.IO.Path.Combine(path, "x64");
 		path = System.IO.Path.Combine(path, NativeLibraryName);
 		// The result of the load is not checked, so the flag is set even when loading fails.
-		UnsafeNativeMethods.LoadLibraryW(Marshal.StringToHGlobalUni(path));
+		IntPtr pathPtr = Marshal.StringToHGlobalUni(path);
+		try
+		{
+			UnsafeNativeMethods.LoadLibraryW(pathPtr);
+		}
+		finally
+		{
+			Marshal.FreeHGlobal(pathPtr);
+		}
 		loaded = true;
 	}
 }
