@@ -756,6 +756,10 @@ namespace Devart.Shell
 					this.disposableResource.Dispose();
 					this.disposableResource = null;
 				}
+				if (this.editorSource != null)
+				{
+					this.editorSource.Parsed -= this.OnEditorSourceParsed;
+				}
 				this.SubscribeMarkers(false);
 				IVisualStyleService iVisualStyleService = ServiceManager.TryGetService<IVisualStyleService>();
 				if (iVisualStyleService != null)
@@ -780,7 +784,7 @@ namespace Devart.Shell
 			{
 				// Bit 8 of KeyState is the Ctrl key during a drag.
 				bool flag = (e.KeyState & 8) == 8;
-				if ((this.ParentEditor.TextLength == 0 || this.ParentEditor.TextLength == -1) | flag && Array.IndexOf<string>(e.Data.GetFormats(), "CF_EXTENDED_QUERY") > 0)
+				if ((this.ParentEditor.TextLength == 0 || this.ParentEditor.TextLength == -1) | flag && Array.IndexOf<string>(e.Data.GetFormats(), "CF_EXTENDED_QUERY") >= 0)
 				{
 					string text = (string)e.Data.GetData("CF_EXTENDED_QUERY");
 					if (!string.IsNullOrEmpty(text))
@@ -1347,7 +1351,6 @@ namespace Devart.Shell
 			this.SetIndentStyle((int)optionGroup.GetValue("IndentStyle"));
 			// A single tab stop is set from TabSize, so every tab advances by the same width.
 			base.Lines.TabStops = new int[] { (int)optionGroup.GetValue("TabSize") };
-			this.SetVirtualWhitespace((bool)optionGroup.GetValue("VirtualWhitespace"));
 			this.ApplyBracketMatching((bool)optionGroup.GetValue("BracketMatching"));
 			// KeepTabs set means tabs are kept, so spaces are used only when it is off.
 			base.Lines.UseSpaces = !(bool)optionGroup.GetValue("KeepTabs");
