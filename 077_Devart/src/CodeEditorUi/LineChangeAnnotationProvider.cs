@@ -155,10 +155,9 @@ namespace CodeEditorUi
 
         internal bool ResetAnnotationColors(ScrollAnnotationData scrollAnnotationData)
         {
-            // Every owned annotation gets the conflict colour, whatever the state of its line
-            // change.
+            // Every owned annotation gets the colour that matches the state of its line change.
             return ProcessAnnotations(scrollAnnotationData, processCandidate => processCandidate.IsDescriptionOf(this),
-                processingAnnotation => processingAnnotation.Color = conflictChangeColor);
+                processingAnnotation => SetAnnotationColor(processingAnnotation));
         }
 
         private void SetAnnotationColor(ScrollAnnotation annotation)
