@@ -200,8 +200,11 @@ namespace CodeEditorUi
 
         public IEnumerator<ITextMarker> GetEnumerator()
         {
-            // Enumerates the live list without taking the lock.
-            return markers.GetEnumerator();
+            // Enumerates a copy of the list taken under the lock.
+            lock (markers)
+            {
+                return markers.Clone().GetEnumerator();
+            }
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
