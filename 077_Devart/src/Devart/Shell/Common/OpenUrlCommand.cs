@@ -34,14 +34,17 @@ namespace Devart.Shell.Common
 			// Mail links ignore the parameter and use the shell's default mail handler.
 			if (url.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
 			{
-				new Process
+				using (Process process = new Process
 				{
 					StartInfo = 
 					{
 						FileName = url,
 						UseShellExecute = true
 					}
-				}.Start();
+				})
+				{
+					process.Start();
+				}
 			}
 			else
 			{
