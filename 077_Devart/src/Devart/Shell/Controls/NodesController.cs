@@ -25,7 +25,7 @@ namespace Devart.Shell.Controls
 			
 			// A controller may size a node from its label, so the cached sizes of the node's
 			// parents are invalidated before everything is recalculated.
-			if (GetNodeController(ns) != null)
+			if (ns != null && GetNodeController(ns) != null)
 			{
 				foreach (Node i in node.ParentNodes)
 					i.Cache.InvalidateSize();
