@@ -52,8 +52,8 @@ namespace Devart.Shell
       this.source = source; this.data = data;
       if ((options & FindReplaceOptions.IsSearchUp) != 0)
       {
-        // An upward search starts at source.Length, one past the last byte.
-        MethodDirection = -1; initPosition = currentPosition = source.Length;
+        // An upward search starts at the last byte of the buffer.
+        MethodDirection = -1; initPosition = source.Length; currentPosition = source.Length - 1;
       }
       else
       {
@@ -104,8 +104,8 @@ namespace Devart.Shell
           // last byte and the comparison walks backward.
           k = currentPosition; i = (MethodDirection > 0) ? 0 : data.Length - 1;
           // The loop ends once i leaves the pattern, meaning every byte matched, or on the first
-          // mismatch.
-          while (!compareRange(i) && source[k] == data[i])
+          // mismatch or at the edge of the buffer.
+          while (!compareRange(i) && k >= 0 && k < source.Length && source[k] == data[i])
           { k += MethodDirection; i += MethodDirection; }
 
           if (compareRange(i))
@@ -132,7 +132,7 @@ namespace Devart.Shell
     {
       // A forward search stops after it has wrapped and come back to its start.
       return ((boundPassed && MethodDirection > 0 && (currentPosition >= initPosition)) ||
-            (MethodDirection < 0 && (currentPosition <= initPosition)));
+            (boundPassed && MethodDirection < 0 && (currentPosition <= initPosition)));
     }
     
     private void iterIterator()
