@@ -395,9 +395,9 @@ namespace Devart.Shell
                     SetCaretPos(m_caretPosInfo.byteOffset);
                     break;
                 case Keys.End:
-                    // Moves to the last byte of the row. In a short last row this points past the
-                    // data, and SetCaretPos leaves the caret as it was.
-                    m_caretPosInfo.byteOffset += m_hexFormatter.RowBytesCount - m_caretPosInfo.byteOffset % m_hexFormatter.RowBytesCount - 1;
+                    // Moves to the last byte of the row. In a short last row this is the last byte
+                    // of the data.
+                    m_caretPosInfo.byteOffset = Math.Max(0, Math.Min(m_caretPosInfo.byteOffset + m_hexFormatter.RowBytesCount - m_caretPosInfo.byteOffset % m_hexFormatter.RowBytesCount - 1, m_dataLength - 1));
                     SetCaretPos(m_caretPosInfo.byteOffset);
                     break;
                 case Keys.PageUp:
@@ -649,7 +649,7 @@ namespace Devart.Shell
                         CalculateTextPos();
 
                         hexSize = new Size(m_caretPosInfo.hexColumn - startHexLoc.X + 2, 0);
-                        txtSize = new Size(m_caretPosInfo.txtColumn - startTxtLoc.X, 0);
+                        txtSize = new Size(m_caretPosInfo.txtColumn - startTxtLoc.X + 1, 0);
                     }
                     SelectFoundSingleLine(new Rectangle(startHexLoc, hexSize), TextMarkerType.Sel);
                     SelectFoundSingleLine(new Rectangle(startTxtLoc, txtSize), TextMarkerType.Find);
