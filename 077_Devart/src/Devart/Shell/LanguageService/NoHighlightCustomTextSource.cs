@@ -95,7 +95,7 @@ namespace Devart.Shell.LanguageService
 
         public short GetTextDataItem(int index)
         {
-            return 1;
+            return 0;
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Devart.Shell.LanguageService
         /// </summary>
         public int GetLength()
         {
-            return array.Length;
+            return array == null ? 0 : array.Length;
         }
 
         /// <summary>
