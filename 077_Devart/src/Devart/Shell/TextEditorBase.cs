@@ -312,7 +312,7 @@ namespace Devart.Shell {
         SetInfo();
         if (helpContext != null && helpContext.SubContexts.Count > 0)
           helpContext.SubContexts[0].IsDirty = true;
-        OnCaretPositionChanged((e.State |
+        OnCaretPositionChanged((e.State &
                NotifyState.Edit) != 0);
       }
     }
@@ -1556,12 +1556,13 @@ namespace Devart.Shell {
     /// applied to the active view.
     /// </summary>
     private void OnGotoLineExecute(ICommand sender, ref CommandStatus status, object pin) {
-      GotoLineForm dialog = new GotoLineForm();
-      dialog.CurrentLine = CaretPosition.Y;
-      dialog.LinesNumber = syntaxEdit.Lines.Count;
+      using (GotoLineForm dialog = new GotoLineForm()) {
+        dialog.CurrentLine = CaretPosition.Y;
+        dialog.LinesNumber = syntaxEdit.Lines.Count;
 
-      if (dialog.ShowDialog(this) == DialogResult.OK) {
-        this.SyntaxEdit.MoveToLine(dialog.CurrentLine);
+        if (dialog.ShowDialog(this) == DialogResult.OK) {
+          this.SyntaxEdit.MoveToLine(dialog.CurrentLine);
+        }
       }
     }
     #endregion // Goto command handlers
