@@ -716,6 +716,8 @@ namespace Devart.Shell.UI
                         // Stepping left from a high digit reaches the low digit of the previous
                         // byte; from a low digit it reaches the high digit of the same byte.
                         int shift = (pos.IsHighNibble == true) ? 0 : 1;
+                        if (this.pos.ByteOffset - shift < 0 || this.pos.ByteOffset - shift >= m_cBytes)
+                            pos.IsHighNibble = !pos.IsHighNibble;
                         this.SelectByPositionAndInfocus(this.pos.ByteOffset - shift);
                     }
                     else
@@ -732,6 +734,8 @@ namespace Devart.Shell.UI
                     {
                         pos.IsHighNibble = !pos.IsHighNibble;
                         int shift = pos.IsHighNibble == true ? 1 : 0;
+                        if (this.pos.ByteOffset + shift < 0 || this.pos.ByteOffset + shift >= m_cBytes)
+                            pos.IsHighNibble = !pos.IsHighNibble;
                         this.SelectByPositionAndInfocus(this.pos.ByteOffset + shift);
                     }
                     else
@@ -752,8 +756,7 @@ namespace Devart.Shell.UI
                 case Keys.End:
                     // End is the last byte of the current line, which can be past the data on the
                     // final line; SelectByPositionAndInfocus then ignores it.
-                    pos.ByteOffset = pos.ByteOffset + m_formatter.BytesPerLine - (pos.ByteOffset % m_formatter.BytesPerLine) - 1;
-                    this.SelectByPositionAndInfocus(this.pos.ByteOffset);
+                    this.SelectByPositionAndInfocus(pos.ByteOffset + m_formatter.BytesPerLine - (pos.ByteOffset % m_formatter.BytesPerLine) - 1);
                     break;
                 case Keys.PageUp:
                 case Keys.PageDown:
