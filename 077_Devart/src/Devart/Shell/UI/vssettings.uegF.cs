@@ -139,8 +139,8 @@ namespace Devart.Shell.UI
         public override bool ValidateControls()
         {
             // Tab size and indent size must each be a whole number from 1 to 60; "abc" or 0
-            // focuses the field and throws. The spin editors stop at 32, so typed text is checked
-            // up to 60.
+            // focuses the field and throws. The spin editors stop at 60 as well, so typed text is
+            // checked up to 60.
             int value = 0;
 
             try
@@ -325,7 +325,7 @@ namespace Devart.Shell.UI
             edTabSize.Properties.IsFloatValue = false;
             edTabSize.Properties.Mask.EditMask = "#0;";
             edTabSize.Properties.Mask.ShowPlaceHolders = false;
-            edTabSize.Properties.MaxValue = new decimal(new int[] { 32, 0, 0, 0 });
+            edTabSize.Properties.MaxValue = new decimal(new int[] { 60, 0, 0, 0 });
             edTabSize.Size = new Size(40, 20);
             edTabSize.TabIndex = 5;
             // 
@@ -349,7 +349,7 @@ namespace Devart.Shell.UI
             edIndentSize.Properties.IsFloatValue = false;
             edIndentSize.Properties.Mask.EditMask = "#0;";
             edIndentSize.Properties.Mask.ShowPlaceHolders = false;
-            edIndentSize.Properties.MaxValue = new decimal(new int[] { 32, 0, 0, 0 });
+            edIndentSize.Properties.MaxValue = new decimal(new int[] { 60, 0, 0, 0 });
             edIndentSize.Size = new Size(40, 20);
             edIndentSize.TabIndex = 7;
             // 
