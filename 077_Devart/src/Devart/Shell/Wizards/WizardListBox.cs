@@ -193,9 +193,9 @@ namespace Devart.Shell.Wizards
 				}
 			}
 
-			// Background is repainted for every unselected row, including a hovered row under
-			// MoveSelection, which replaces the highlight just drawn.
-			if (!selected)
+			// Background is repainted for every unselected row, except a hovered row under
+			// MoveSelection, which keeps the highlight just drawn.
+			if (!selected && !(drawSelectedBackground && moveSelection && underlinedItem == e.Index))
 			{
 				using (SolidBrush br = new SolidBrush(this.BackColor))
 				{
@@ -225,6 +225,10 @@ namespace Devart.Shell.Wizards
 
 			cache.Dispose();
 			sf.Dispose();
+			if (font != e.Font)
+			{
+				font.Dispose();
+			}
 		}
 
 		#endregion Protected methods
@@ -435,7 +439,7 @@ namespace Devart.Shell.Wizards
 				using (Graphics g = this.CreateGraphics())
 				{
 					SizeF size = g.MeasureString(Items[ind].ToString(), this.Font);
-					Rectangle boundRect = new Rectangle(0, ind * ItemHeight, Width, ItemHeight);
+					Rectangle boundRect = new Rectangle(0, (ind - TopIndex) * ItemHeight, Width, ItemHeight);
 					if (!boundRect.Contains(x, y))
 						return -1;
 				}
