@@ -62,7 +62,7 @@ namespace IF
 
             hexView.Ghx(HandleViewLoaded);
             hexView.jhI(HandleViewChanged);
-            TextChanged += HandleTextChanged;
+            base.TextChanged += HandleTextChanged;
         }
 
         public bool IsEmpty
@@ -526,7 +526,7 @@ namespace IF
                         state.Offset = lineOffset + hexView.UHV() - 1;
                         CalculatePositions();
                         hexSize = new Size(state.HexColumn - hexStart.X + 2, 0);
-                        textSize = new Size(state.TextColumn - textStart.X, 0);
+                        textSize = new Size(state.TextColumn - textStart.X + 1, 0);
                     }
                     MarkRange(new Rectangle(hexStart, hexSize), TextMarkerType.HexTextAddress);
                     MarkRange(new Rectangle(textStart, textSize), TextMarkerType.TextAddress);
@@ -597,7 +597,7 @@ namespace IF
                 KeyDown -= HandleKeyDown;
                 SelectionChanged -= HandleSelectionChanged;
                 VisibleChanged -= HandleVisibleChanged;
-                TextChanged -= HandleTextChanged;
+                base.TextChanged -= HandleTextChanged;
                 // The view callbacks are detached before the view is disposed, so they can no
                 // longer update Text on a disposed control.
                 hexView.Bhc(HandleViewLoaded);
@@ -741,6 +741,10 @@ namespace IF
                     // it crosses a byte boundary. With Ctrl it steps a whole byte.
                     if (state.InHex && !e.Control)
                     {
+                        if (state.Offset == 0 && state.FirstNibble)
+                        {
+                            return;
+                        }
                         state.FirstNibble = !state.FirstNibble;
                         MoveTo(state.Offset - (state.FirstNibble ? 0 : 1));
                         return;
@@ -757,6 +761,10 @@ namespace IF
                 case System.Windows.Forms.Keys.Right:
                     if (state.InHex && !e.Control)
                     {
+                        if (state.Offset == dataLength - 1 && !state.FirstNibble)
+                        {
+                            return;
+                        }
                         state.FirstNibble = !state.FirstNibble;
                         MoveTo(state.Offset + (state.FirstNibble ? 1 : 0));
                         return;
@@ -781,8 +789,7 @@ namespace IF
                 case System.Windows.Forms.Keys.End:
                     // Moves to the last byte of the current line. On a short final line MoveTo
                     // rejects this, and the caret stays put.
-                    state.Offset += hexView.UHV() - state.Offset % hexView.UHV() - 1;
-                    MoveTo(state.Offset);
+                    MoveTo(state.Offset + hexView.UHV() - state.Offset % hexView.UHV() - 1);
                     return;
                 case System.Windows.Forms.Keys.Prior:
                 case System.Windows.Forms.Keys.Next:
