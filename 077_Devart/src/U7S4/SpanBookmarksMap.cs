@@ -325,8 +325,11 @@ namespace U7S4
 			source.BeginUpdate(UpdateReason.Navigate);
 			try
 			{
-				// A marker whose style has left the source is not re-added.
-				if (source.LineStyles.IndexOf((ILineStyle)_map[marker]) >= 0)
+				// A block separator is keyed by its line, so it is re-added at its new line; a
+				// marker whose style has left the source is not re-added.
+				object value = _map[marker];
+				ILineStyle lineStyle = value as ILineStyle;
+				if (value is int || (lineStyle != null && source.LineStyles.IndexOf(lineStyle) >= 0))
 				{
 					// Remove then Add rebuilds the line style at the marker's new span; a failed
 					// re-add leaves the marker unmapped.
