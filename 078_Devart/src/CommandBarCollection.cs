@@ -806,9 +806,9 @@ internal abstract class CommandBarCollection : CollectionBase, ICommandBarServic
     void DispatcherCachedCommandBar(Stream stream, CommandBarControlDefinition cachedCommandBar)
     {
         byte flags = 0;
-        // Edit and combo controls store only the attached bar, so they load with width 0 and flag
-        // 4 clear. Buttons store only flag 4 and also load with width 0. Every other type stores
-        // Order and flag 4. Flag 4 reaches CreateCommandControl as showCaption.
+        // Edit and combo controls store the attached bar, Order and flag 4. Buttons store only
+        // flag 4 and load with width 0. Every other type stores Order and flag 4. Flag 4 reaches
+        // CreateCommandControl as showCaption.
         switch (cachedCommandBar.ControlType)
         {
             case CommandBarControlType.Edit:
@@ -816,6 +816,9 @@ internal abstract class CommandBarCollection : CollectionBase, ICommandBarServic
             case CommandBarControlType.Combo:
                 if (!string.IsNullOrEmpty(cachedCommandBar.Text))
                     flags |= 1;
+                flags |= 2;
+                if (cachedCommandBar.Visible)
+                    flags |= 4;
                 break;
             case CommandBarControlType.Button:
                 if (cachedCommandBar.Visible)
