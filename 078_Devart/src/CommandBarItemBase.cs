@@ -214,7 +214,7 @@ internal abstract class CommandBarItemBase : CommandBarElementBase
     if (((int)command.Behaviour & 8) != 0)
     {
       if (!string.IsNullOrEmpty(command.Text))
-        Caption = command.Text;
+        Caption = ((this.captionVisible) && (this.parentBar.Type == CommandBarType.Menu)) ? command.Text.Replace("&", "") : command.Text;
       if (!string.IsNullOrEmpty(command.ToolTip))
         ToolTip = command.ToolTip;
     }
