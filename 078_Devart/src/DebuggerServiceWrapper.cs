@@ -166,13 +166,20 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
 
             int res = vsDebugger.LaunchDebugTargets(1, ptr);
             TraceLog.LogMessage("IVsDebugger.LaunchDebugTargets() = " + res.ToString("X"));
-            // A failing HRESULT becomes an exception, which the catch below logs and swallows, so
-            // callers get no failure report.
+            // A failing HRESULT becomes an exception, which the catch below logs, undoes the setup
+            // for and passes on to the caller.
             Marshal.ThrowExceptionForHR(res);
         }
         catch (Exception exc)
         {
             TraceLog.LogException(exc);
+
+            SubscribeDteEvents(false);
+            this.debugTarget = null;
+            vsDebugger = null;
+            dte = null;
+            dbgEvents = null;
+            throw;
         }
         finally
         {
