@@ -296,6 +296,7 @@ namespace Devart.Shell
 
 			VerifyDocumentHierarchy(moniker, ref hierarchy, ref item);
 
+			document = null;
 			foreach (Guid id in factoryList)
 			{
 				// GetFactory throws OperationAbortedException when a registered factory cannot be
@@ -849,9 +850,9 @@ namespace Devart.Shell
 		private void AddFactoryExtension(ArrayList list, Guid factoryId, int extPriority)
 		{
 			int index = 0;
-			// Inserts after every entry with lower or equal priority, keeping the list ascending.
-			// Equal priorities keep registration order; for example, inserting priority 5 into
-			// [3,5,7] puts it before 7.
+			// Inserts before the first entry with equal or higher priority, keeping the list
+			// ascending. A new entry goes before existing entries of equal priority; for example,
+			// inserting priority 5 into [3,5,7] puts it before the existing 5.
 			while (index < list.Count && extPriority > ((FactoryIdWithPriority)list[index]).Priority)
 				index++;
 			list.Insert(index, new FactoryIdWithPriority(factoryId, extPriority));
