@@ -340,7 +340,7 @@ namespace Devart.Shell
 				if (barItem == null)
 					return base.CaptionVisible;
 				else
-					return barItem.PaintStyle != BarItemPaintStyle.CaptionGlyph;
+					return barItem.PaintStyle == BarItemPaintStyle.CaptionGlyph;
 			}
 			set
 			{
@@ -429,13 +429,12 @@ namespace Devart.Shell
 			}
 			newBarItem.ItemClick += new ItemClickEventHandler(Button_Click);
 			newBarItem.BeforePopup += new EventHandler(Button_BeforePopup);
-			// barItem is still null here, so this call does nothing; the attached bar enables the
-			// drop-down when attached after creation.
-			this.LinkAttachedCommandBar();
-			this.CaptionVisible = showCaption;
-
 			// Assigning through the property sets the name again and raises BarItemCreated.
 			this.BarItem = newBarItem;
+
+			// barItem is set now, so an already attached bar enables the drop-down here.
+			this.LinkAttachedCommandBar();
+			this.CaptionVisible = showCaption;
 		}
 
 		private void LinkAttachedCommandBar()
