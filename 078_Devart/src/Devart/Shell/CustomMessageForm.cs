@@ -160,7 +160,9 @@ namespace Devart.Shell
       // showAgain is true unless the check box was shown and ticked.
       showAgain = displayShowAgainCheckBox ? !form.cbShowAgain.Checked : true;
 
-      return form.pressedButtonNumber;
+      int result = form.pressedButtonNumber;
+      form.Dispose();
+      return result;
     }
 
     internal static Size GetStringSize(string text)
@@ -494,16 +496,14 @@ namespace Devart.Shell
       if (button == null)
         return;
 
-      // Recorded before the help check, so after a help click the stored result is the help index
-      // until another button closes the form.
-      pressedButtonNumber = (int)button.Tag;
-
       // The help button opens help and leaves the dialog open.
       if (button == buttonHelp)
       {
         Devart.Shell.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
         return;
       }
+      // Recorded after the help check, so a help click never becomes the stored result.
+      pressedButtonNumber = (int)button.Tag;
       this.Close();
     }
   }
