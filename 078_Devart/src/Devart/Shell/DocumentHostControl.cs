@@ -164,7 +164,7 @@ namespace Devart.Shell
 								for (int i = 0; i < openViews.Length; i++)
 								{
 									TabPage tp = openViews[i];
-									if ((IDocumentView)tp.Tag == activeView)
+									if (tp != null && (IDocumentView)tp.Tag == activeView)
 									{
 										obtainedLeaf = GetNeededLeaf(activeView);
 										obtainedLeaf.TabControl.SelectedTab = tp;
@@ -351,7 +351,7 @@ namespace Devart.Shell
 						else if (openViews[i].Parent != null)
 						{
 							tabOpenedIdx++;
-							if (ViewLayout == ViewLayout.Normal || openViews[i].Tag == MainView)
+							if (GetNeededLeaf((IDocumentView)openViews[i].Tag) == viewLeaf)
 								leafViewIdx++;
 						}
 					}
