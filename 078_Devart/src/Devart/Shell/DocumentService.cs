@@ -232,7 +232,9 @@ namespace Devart.Shell
 							if (projectInfo.Key != itemSaveInfo)
 							{
 								items.Remove(projectInfo.Key);
+								i--;
 								projectInfo.Key = itemSaveInfo;
+								projects[project] = projectInfo;
 							}
 						}
 					}
@@ -646,7 +648,7 @@ namespace Devart.Shell
                     return null;
 
                 bool currentFound = false;
-                for (int i = 0; i < Count; i++)
+                for (int i = 0, steps = 0; i < Count && steps < 2 * Count; i++, steps++)
                 {
                     IDocument curDoc = (IDocument)this[i];
                     if (currentFound)
