@@ -86,6 +86,8 @@ namespace Devart.Shell
         ServiceManager.Commands.InvokeCommand("F1Help", "Standard", null);
         e.Handled = true;
       }
+      else
+        base.OnHelpRequested(e);
     }
 
     private void SetSelectedObjects(object selection, bool addAsCollection)
@@ -255,7 +257,7 @@ namespace Devart.Shell
     {
       get
       {
-        ICommandTarget target = ActiveView as ICommandTarget;
+        ICommandTarget target = ActiveView != null ? ActiveView.Control as ICommandTarget : null;
         if (target != null)
           return target.ShortcutContext;
         else
