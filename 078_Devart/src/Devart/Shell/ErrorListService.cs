@@ -267,8 +267,8 @@ namespace Devart.Shell
 		}
 
 		/// <summary>
-		/// Only the private list is reordered; subscribers are told by a removal of every error
-		/// followed by an addition of the sorted list.
+		/// The private list and the task list are reordered together; subscribers are told by a
+		/// removal of every error followed by an addition of the sorted list.
 		/// </summary>
 		public void SortErrors(Comparison<IError> comparer)
 		{
@@ -278,6 +278,9 @@ namespace Devart.Shell
 			lock (SyncRoot)
 			{
 				tasks.Sort(delegate(Error x, Error y) { return comparer(x.Error, y.Error); });
+				Tasks.Clear();
+				foreach (Error error in tasks)
+					Tasks.Add(error.Task);
 				sortedErrors = GetErrors();
 			}
 			SyncRaise<ErrorListEventArgs>(RaiseErrorsRemoved, new ErrorListEventArgs(sortedErrors));
