@@ -35,12 +35,12 @@ namespace Devart.Shell.ErrorReport
 		/// </summary>
 		public string Steps
 		{
-			get { return edSteps.Text.Replace("\n", Environment.NewLine); }
+			get { return edSteps.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
 		}
 
 		public string Comments
 		{
-			get { return edComments.Text.Replace("\n", Environment.NewLine); }
+			get { return edComments.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
 		}
 
 		#endregion Properties
