@@ -15,6 +15,9 @@ namespace Devart.Shell.ErrorReport {
 
     private const uint TokenQuery = 8;
 
+    [DllImport("kernel32.dll", SetLastError = true)]
+    private static extern bool CloseHandle(IntPtr handle);
+
     public ShellErrorHandler(IShell shell) : base(shell) {
     }
 
@@ -257,7 +260,7 @@ namespace Devart.Shell.ErrorReport {
       foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) {
         AssemblyName asmName = asm.GetName();
         // CodeBase has its file URI prefix stripped so a plain path is shown.
-        text.AppendFormat("{0} {1} {2} {3}", asmName.FullName, asmName.Version, asmName.CodeBase.Replace("file:///", String.Empty), Environment.NewLine);
+        text.AppendFormat("{0} {1} {2} {3}", asmName.FullName, asmName.Version, (asmName.CodeBase ?? String.Empty).Replace("file:///", String.Empty), Environment.NewLine);
       }
     }
 
@@ -318,7 +321,7 @@ namespace Devart.Shell.ErrorReport {
         text.AppendFormat("Cannot get process handle: '{0}'{1}", e.Message, Environment.NewLine);
         return;
       }
-      // The token handle obtained here is not closed anywhere in this method.
+      // The token handle obtained here is closed in the finally block below.
       if (!UnsafeNativeMethods.OpenProcessToken(ptr, TokenQuery, out ptrToken)) {
         text.AppendLine("Cannot get token");
         return;
@@ -348,6 +351,7 @@ namespace Devart.Shell.ErrorReport {
       }
       finally {
         Marshal.FreeHGlobal(tokInfLength);
+        CloseHandle(ptrToken);
       }
     }
 
