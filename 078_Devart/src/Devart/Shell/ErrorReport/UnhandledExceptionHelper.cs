@@ -177,10 +177,10 @@ namespace Devart.Shell.ErrorReport
 				previousThreadExceptionHandler = GetCurrentThreadExceptionHandler();
 	        	Application.ThreadException += new ThreadExceptionEventHandler(ThreadException);
 
-				ServiceManager.HandleExceptionDelegate = new ExceptionHandler(HandleException);
-				ServiceManager.TraceExceptionDelegate = new ExceptionHandler(TraceException);
 	        	handlersInstalled = true;
 	        }
+			ServiceManager.HandleExceptionDelegate = new ExceptionHandler(HandleException);
+			ServiceManager.TraceExceptionDelegate = new ExceptionHandler(TraceException);
         }
 
 		/// <summary>
@@ -494,7 +494,14 @@ namespace Devart.Shell.ErrorReport
 				object sender = Control.FromHandle(hWnd);
 				if (sender == null)
 					sender = new Win32Window(hWnd);
-				HandleException(sender, ex);
+				try
+				{
+					HandleException(sender, ex);
+				}
+				catch (Exception)
+				{
+					// A message exception passed back is not allowed into native code.
+				}
 				// The exception is swallowed so it does not unwind through native code; 0 is
 				// returned as the message result.
 				return 0;
@@ -513,7 +520,14 @@ namespace Devart.Shell.ErrorReport
 				object sender = Control.FromHandle(hWnd);
 				if (sender == null)
 					sender = new Win32Window(hWnd);
-				HandleException(sender, ex);
+				try
+				{
+					HandleException(sender, ex);
+				}
+				catch (Exception)
+				{
+					// A message exception passed back is not allowed into native code.
+				}
 				return 0;
 			}
 		}
