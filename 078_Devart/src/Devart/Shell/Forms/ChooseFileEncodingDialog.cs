@@ -85,7 +85,7 @@ namespace Devart.Shell.Forms
 
             // Encoding is only overwritten when the user confirms. Cancel keeps the value the
             // caller set.
-            if (DialogResult == DialogResult.OK)
+            if (DialogResult == DialogResult.OK && cbEncodings.SelectedItem != null)
             {
                 // Choosing the auto-detect entry gives a null Encoding, not an encoding object.
                 EncodingInfo ei = ((ChooseFileItem)cbEncodings.SelectedItem).EncodingInfo;
