@@ -151,6 +151,12 @@ namespace Devart.Shell
         /// </summary>
         public void Unload() 
         {
+            foreach (LangServiceHolder loaded in languages.Values)
+            {
+                IDisposable disposable = loaded.Service as IDisposable;
+                if (disposable != null)
+                    disposable.Dispose();
+            }
             languages.Clear();
         }
 
