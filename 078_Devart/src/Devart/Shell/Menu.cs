@@ -305,9 +305,9 @@ namespace Devart.Shell
 					IInternalBarControl internalControl = (IInternalBarControl)controls[i];
 					if (internalControl.IsCreated)
 					{
-						// Stops at the first created control at or after this Position, so the new
+						// Stops at the first created control after this Position, so the new
 						// link goes in front of it.
-						if (internalControl.Position >= control.Position && internalControl != prevControl)
+						if (internalControl.Position > control.Position && internalControl != prevControl)
 							break;
 				
 						insertIndex++;
