@@ -221,11 +221,13 @@ namespace Devart.Shell
             }
             try
             {
-                ModuleLoadingErrorForm form = new ModuleLoadingErrorForm(entry.Id, entry.LoadingFailedException);
-                form.ShowDialog(ServiceManager.Windows.DialogOwner);
-                // Persists the user's choice so the module is skipped on later runs.
-                if (form.DisableModuleLoading)
-                    SkipModuleLoading(entry, true);
+                using (ModuleLoadingErrorForm form = new ModuleLoadingErrorForm(entry.Id, entry.LoadingFailedException))
+                {
+                    form.ShowDialog(ServiceManager.Windows.DialogOwner);
+                    // Persists the user's choice so the module is skipped on later runs.
+                    if (form.DisableModuleLoading)
+                        SkipModuleLoading(entry, true);
+                }
             }
             catch (InvalidOperationException)
             {
@@ -263,7 +265,10 @@ namespace Devart.Shell
             {
                 Tracer.WriteException(error);
             }
-            key.Close();
+            finally
+            {
+                key.Close();
+            }
             return false;
         }
 
