@@ -238,7 +238,7 @@ namespace Devart.Shell
 			foreach (PropertyInfo pi in type.GetProperties())
 			{
 				MethodInfo mi = pi.GetGetMethod();
-				if (mi.IsPublic && mi.IsStatic && mi.ReturnType.Equals(type))
+				if (mi != null && mi.IsPublic && mi.IsStatic && mi.ReturnType.Equals(type))
 					return (IModule)mi.Invoke(null, Type.EmptyTypes);
 			}
 
