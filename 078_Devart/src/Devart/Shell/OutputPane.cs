@@ -556,7 +556,7 @@ namespace Devart.Shell
 				if (pane.Position < 0)
 					i = sortedPanes.Count;
 				else
-					while ((i < sortedPanes.Count) && (pane.Position >= sortedPanes[i].Position))
+					while ((i < sortedPanes.Count) && (sortedPanes[i].Position >= 0) && (pane.Position >= sortedPanes[i].Position))
 						i++;
 
 				sortedPanes.Insert(i, pane);
