@@ -324,6 +324,8 @@ namespace Devart.Shell
         }
       }
       if (!e.Result.HasValue) {
+        lcUpdate.Visible = lcUpdate.Active = false;
+        btUpdate.Enabled = true;
         ServiceManager.Messages.ShowMessage(this, ShellSR.ProductUpdate_UnexpectedError);
         return;
       }
@@ -401,7 +403,7 @@ namespace Devart.Shell
 
           if (!ServiceManager.Messages.AskQuestion(ServiceManager.MainWindow, ShellSR.ProductUpdate_SaveFileError) ||
               !AskDirectory()) {
-            break;
+            return;
           }
           installFilePath = Path.Combine(edFilePath.Text, fileName);
         }
