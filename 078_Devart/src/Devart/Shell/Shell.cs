@@ -349,7 +349,7 @@ namespace Devart.Shell
 
 		/// <summary>
 		/// Moves to the next or previous visible view of the active document, wrapping at both
-		/// ends. It tries at most Count - 1 other views.
+		/// ends. It tries at most Count - 1 other views, or every view when the active one is not found.
 		/// </summary>
 		static void DocView_Invoke(ICommand command, ref CommandStatus status, object instance)
 		{
@@ -373,13 +373,13 @@ namespace Devart.Shell
 			int delta = command.Name == "NextDocView" ? 1 : -1;
 			// When no other view is visible, the loop ends back on a view next to the start, and
 			// that view is activated even though it is hidden.
-			for (int i = 1; i < len; i++)
+			for (int i = index < 0 ? 0 : 1; i < len; i++)
 			{
 				index += delta;
 				if (index >= len)
 					index = 0;
 				else if (index < 0)
-					index += len;
+					index = len - 1;
 				if (views[index].Visible)
 					break;
 			}
