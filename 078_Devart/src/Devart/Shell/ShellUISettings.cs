@@ -165,6 +165,7 @@ namespace Devart.Shell
 			MenuHelp = false;
 			MenuFileNew = false;
 			MenuRecentFiles = false;
+			Opening = false;
 			Printing = false;
 			ToolbarsCustomization = false;
 			OpenedWindows = false;
