@@ -73,14 +73,14 @@ namespace Devart.Shell
         }
 
         /// <summary>
-        /// Throws a NullReferenceException if the active editor does not implement
-        /// ITextSearchProvider, because the result of the "as" cast is used without a check.
+        /// Returns null if there is no active editor or the active editor does not implement
+        /// ITextSearchProvider.
         /// </summary>
         public ITextSearchProvider SearchTarget
         {
             get
             {
-                if (this.activeEditor != null)
+                if (this.activeEditor is ITextSearchProvider)
                 {
                     return (this.activeEditor as ITextSearchProvider).SearchTarget;
                 }
