@@ -202,7 +202,7 @@ namespace Devart.Shell
       if (suspendUIContextChangesCounter <= 0)
       {
         suspendUIContextChangesCounter = 0;
-        barManager.BeginUpdate();
+        if (barManager != null) barManager.BeginUpdate();
         innerActivation = true;
         try
         {
@@ -217,7 +217,7 @@ namespace Devart.Shell
         finally
         {
           innerActivation = false;
-          barManager.EndUpdate();
+          if (barManager != null) barManager.EndUpdate();
         }
         suspendedContextChanges.Clear();
       }
