@@ -92,11 +92,21 @@ namespace Devart.Shell
                         return;
                     }
 
-                    string[] vStr = e.Result.Split(';');
-                    Version lastProdVersion = new Version(vStr[0]);
+                    string[] vStr;
+                    Version lastProdVersion;
                     Version lastBetaVersion = null;
-                    if (vStr.Length > 1)
-                        lastBetaVersion = new Version(vStr[1]);
+                    try
+                    {
+                        vStr = e.Result.Split(';');
+                        lastProdVersion = new Version(vStr[0]);
+                        if (vStr.Length > 1)
+                            lastBetaVersion = new Version(vStr[1]);
+                    }
+                    catch (Exception)
+                    {
+                        _checkUpdatesStarted = false;
+                        throw;
+                    }
 
                     bool needProdProductUpdate = lastProdVersion > productInfo.Version;
                     bool needBetaProductUpdate = lastBetaVersion != null && lastBetaVersion > productInfo.Version;
@@ -187,11 +197,13 @@ namespace Devart.Shell
                 }
                 if (res)
                 {
-                    Process process = new Process();
-                    process.StartInfo.FileName = tempProductFile;
-                    process.StartInfo.Arguments = String.Format(CultureInfo.CurrentCulture, "/update /ProcessId {0}",
-                                                                 Process.GetCurrentProcess().Id);
-                    process.Start();
+                    using (Process process = new Process())
+                    {
+                        process.StartInfo.FileName = tempProductFile;
+                        process.StartInfo.Arguments = String.Format(CultureInfo.CurrentCulture, "/update /ProcessId {0}",
+                                                                     Process.GetCurrentProcess().Id);
+                        process.Start();
+                    }
                     return true;
                 }
             }
