@@ -241,7 +241,7 @@ namespace Devart.Shell.Vs
             int lineCount;
             lines.GetLineCount(out lineCount);
 
-            for (int lastLine = Math.Min(lineCount - 1, iLine), i = 0; i <= lastLine; i++)
+            for (int lastLine = Math.Min(lineCount - 1, iLine), i = Math.Max(0, iLine - cLines); i <= lastLine; i++)
             {
                 int lineLength = 0;
                 pBuffer.GetLengthOfLine(i, out lineLength);
