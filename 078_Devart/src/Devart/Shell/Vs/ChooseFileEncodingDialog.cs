@@ -213,7 +213,7 @@ namespace Devart.Shell.Vs
 		protected override void OnClosed( EventArgs e ) {
 			base.OnClosed(e);
 			
-			if(DialogResult == DialogResult.OK) {
+			if(DialogResult == DialogResult.OK && cbEncodings.SelectedItem != null) {
 				EncodingInfo encInfo = ((EncodingItem)cbEncodings.SelectedItem).EncodingInfo;
 				if(encInfo == null) {
 					// Null means the file's encoding is auto-detected.
