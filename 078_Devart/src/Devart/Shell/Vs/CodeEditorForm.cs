@@ -64,7 +64,7 @@ internal class CodeEditorForm : SizeableDialog, ICodeEditorForm {
 
     lbCaption.Anchor = System.Windows.Forms.AnchorStyles.Top
       | System.Windows.Forms.AnchorStyles.Left;
-    lbCaption.AutoSize = true;
+    lbCaption.AutoSize = false;
     lbCaption.FlatStyle = System.Windows.Forms.FlatStyle.System;
     lbCaption.Location = new System.Drawing.Point(8, 8);
     lbCaption.Name = "lbCaption";
