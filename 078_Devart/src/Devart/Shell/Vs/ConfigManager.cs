@@ -59,8 +59,7 @@ namespace Devart.Shell.Vs
 		protected OptionGroupHolder GetGroupHolder(string groupId)
 		{
 			OptionGroupHolder holder = null;
-			// Returns null for an unknown id rather than throwing, unlike the indexer used in
-			// GetOptionGroup.
+			// Returns null for an unknown id rather than throwing.
 			if (!groups.TryGetValue(groupId, out holder))
 				return null;
 			return holder;
@@ -176,9 +175,8 @@ namespace Devart.Shell.Vs
 		/// <returns>Instance of option group if successfull, otherwise <c>null</c>.</returns>
 		public IOptionGroup GetOptionGroup(string groupId)
 		{
-			// The dictionary indexer throws KeyNotFoundException for an unregistered id, so the
-			// null check below only covers a holder stored as null.
-			OptionGroupHolder holder = groups[groupId];
+			// An unregistered id yields a null holder, so the lookup returns null.
+			OptionGroupHolder holder = GetGroupHolder(groupId);
 			if (holder == null)
 				return null;
 
@@ -241,7 +239,7 @@ namespace Devart.Shell.Vs
 		/// option group or if changes are to be discarded.</returns>
 		public bool FinishEditGroup(string groupId, bool applyChanges)
 		{
-			OptionGroupHolder holder = groups[groupId];
+			OptionGroupHolder holder = GetGroupHolder(groupId);
 			if (holder == null)
 				throw new ArgumentException("Invalid option group ID", "groupId");
 
