@@ -101,7 +101,7 @@ namespace Devart.Shell.Vs
 				if (factoryInfo.Factory == null)
 				{
 					// The factory is known from the registry or cache but no instance could be
-					// found. CreateDocument stops trying further factories when it catches this.
+					// found. CreateDocument moves on to the next factory when it catches this.
 					throw new OperationAbortedException();
 				}
 			}
@@ -245,9 +245,9 @@ namespace Devart.Shell.Vs
             }
             
             IProjectService projectService = ServiceManager.IsServiceRegistered<IProjectService>() ? ServiceManager.Projects : null;
-            // Project file patterns are added only to the combined generic pattern list. Without
-            // ForceGenericFilter the builder is empty here, so the project patterns become the
-            // first pair's description with no pattern after it.
+            // Project file patterns are added only to the combined generic pattern list. When
+            // the builder is empty here, the generic description is written first so the
+            // project patterns still form a description/pattern pair.
             if (projectService != null && (usages & FilterUsages.WithoutAnyFileFilter) != FilterUsages.WithoutAnyFileFilter)
 			{
 				string[] projExts = projectService.GetProjectExtensions(Guid.Empty);
@@ -255,7 +255,8 @@ namespace Devart.Shell.Vs
 				{
 					foreach (string projExt in projExts)
 					{
-						if (builder.Length > 0) builder.Append(";");
+						if (builder.Length == 0) builder.Append(GlossaryRes.GenericFileFilter).Append("|");
+						else builder.Append(";");
 						builder.Append("*.").Append(projExt);
 					}
 				}
@@ -941,7 +942,9 @@ namespace Devart.Shell.Vs
 
 		public bool IsDocumentViewSupported(Guid factoryId, string view, string logicalView)
 		{
-			IDocumentFactory factory = GetFactory(factoryId);
+			IDocumentFactory factory;
+			try { factory = GetFactory(factoryId); }
+			catch (OperationAbortedException) { return false; }
 			return factory != null && factory.IsDocumentViewSupported(view, logicalView);
 		}
 
@@ -1026,7 +1029,9 @@ namespace Devart.Shell.Vs
             VerifyDocumentHierarchy(path, ref hierarchy, ref item);
             foreach (Guid id in docs)
             {
-                IDocumentFactory factory = this.GetFactory(id);
+                IDocumentFactory factory = null;
+                try { factory = this.GetFactory(id); }
+                catch (OperationAbortedException) { continue; }
                 if (factory != null)
                 {
                     try
