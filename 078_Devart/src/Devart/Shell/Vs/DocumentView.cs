@@ -248,6 +248,17 @@ namespace Devart.Shell.Vs
 				_ViewsToOpen.Clear();
 			BeginInitialize();
 			_Document = document;
+			if (_SplittedHost != null)
+			{
+				_SplittedHost.ViewsCreated -= new EventHandler(HandleSplittedHostViewsCreated);
+				_SplittedHost.ViewChanged -= new EventHandler<EventArgs<IDocumentView>>(HandleSplittedHostViewChanged);
+			}
+			if (_barManager != null)
+			{
+				_barManager.Dispose();
+				_barManager = null;
+				_toolbar = null;
+			}
 			_SplittedHost = document as ISupportSplittedLayout;
 			// A toolbar is only needed for several views or a splitted host.
 			if (_Document.Views.Count > 1 || _SplittedHost != null)
@@ -489,10 +500,14 @@ namespace Devart.Shell.Vs
 		/// </remarks>
 		protected override void OnParentChanged(EventArgs e)
 		{
+			base.OnParentChanged(e);
 			// A floating form needs MdiActivate to put focus back on the active view.
 			var floatDocumentForm = Parent as BaseFloatDocumentForm;
 			if (floatDocumentForm != null)
+			{
+				floatDocumentForm.MdiActivate -= new EventHandler(HandleMdiActivate);
 				floatDocumentForm.MdiActivate += new EventHandler(HandleMdiActivate);
+			}
 		}
 		#endregion
 
@@ -582,7 +597,7 @@ namespace Devart.Shell.Vs
 						OpenViewsToOpenTabs();
 					// When the initial view differs from the named one, activation events from the
 					// manager are suppressed while it is applied.
-					if (!string.IsNullOrEmpty(_Document.InitialView) && _Document.InitialView != _InitialView.Name)
+					if (!string.IsNullOrEmpty(_Document.InitialView) && _InitialView != null && _Document.InitialView != _InitialView.Name)
 					{
 						_manager.SuppressActivation();
 						try
@@ -1103,9 +1118,11 @@ namespace Devart.Shell.Vs
 					if (ctrl.Parent == null ||
 						 ctrl.Parent.Handle == ServiceManager.MainWindow.Handle)
 					{
+						_StopRedrawHandle = ctrl.Handle;
 						break;
 					}
 				}
+				UnsafeNativeMethods.SendMessage(_StopRedrawHandle, WM_SETREDRAW, 0, 0);
 				_manager.UiOpertationDelayed += new EventHandler(HandleNativeManagerUiOpertationDelayed);
 				_manager.DelayedUiOpertationProcessed += new EventHandler(HandleDelayedUiOpertationProcessed);
 
@@ -1565,7 +1582,7 @@ namespace Devart.Shell.Vs
 					_viewCollectionButton = new BarButtonItem(_barManager, ShellSR.HideAdditionalViewsText, ServiceManager.Images.GetImageIndex(79));
 					_viewCollectionButton.Alignment = BarItemLinkAlignment.Right;
 					bool hasAdditionalViews = false;
-					foreach (IDocumentView view in _ViewsToOpen)
+					foreach (IDocumentView view in _ViewsToOpen ?? new List<IDocumentView>())
 					{
 						if (view != MainView && view.Visible)
 						{
@@ -2013,7 +2030,8 @@ namespace Devart.Shell.Vs
 			}
 			// Hiding needs more than one visible view and, in Classic layout, an active view other
 			// than the main view.
-			_Menu.ItemLinks[_Document.Views.Count].Item.Enabled = GetVisibleViews(true).Count > 1 && (Layout == LayoutMode.Single || ActiveView != MainView);
+			if (_SplittedHost == null || _SplittedHost.CanChangeViewVisibility)
+				_Menu.ItemLinks[_Document.Views.Count].Item.Enabled = GetVisibleViews(true).Count > 1 && (Layout == LayoutMode.Single || ActiveView != MainView);
 		}
 
 		private void OnMenuItemClick(object sender, ItemClickEventArgs e)
