@@ -432,7 +432,7 @@ namespace Devart.Shell.Vs
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                m_hierarchy = null;
+                m_hierarchy = value;
             }
         }
 
@@ -505,6 +505,8 @@ namespace Devart.Shell.Vs
                     pHier.SetProperty(itemID, (int)__VSHPROPID.VSHPROPID_Name, document.Moniker);
                     pHier.SetProperty(itemID, (int)__VSHPROPID.VSHPROPID_Caption, document.Name);
                 }
+                if (docData != IntPtr.Zero)
+                    Marshal.Release(docData);
             }
 
             string valStr = document.Name;
