@@ -315,6 +315,7 @@ namespace Devart.Shell.Vs {
           errors.Add(error.Error);
         }
         errorList.Clear();
+        Tasks.Clear();
       }
       if(errors.Count > 0)
         this.EnqueueCall(this.OnErrorsRemoved, new ErrorListEventArgs(errors));
@@ -393,6 +394,9 @@ namespace Devart.Shell.Vs {
       IList<IError> errors;
       lock (SyncRoot) {
         errorList.Sort((x, y) => comparison(x.Error, y.Error));
+        Tasks.Clear();
+        foreach (VsError vsError in errorList)
+          Tasks.Add(vsError.ErrorTask);
         errors = this.GetErrors();
       }
       this.EnqueueCall(this.OnErrorsRemoved, new ErrorListEventArgs(errors));
@@ -432,6 +436,7 @@ namespace Devart.Shell.Vs {
     /// errorList is null afterwards, so no other member may be called after Unload.
     /// </summary>
     public void Unload() {
+      ServiceManager.Documents.DocumentSaved -= OnDocumentSaved;
       lock (SyncRoot) {
         errorList.Clear();
         errorList = null;
