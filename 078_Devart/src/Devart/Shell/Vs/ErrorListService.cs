@@ -276,14 +276,14 @@ namespace Devart.Shell.Vs
 			IList<IError> list = new List<IError>();
 			lock(SyncRoot)
 			{
-				// Clear empties only the wrapper list; the tasks in the base list are left in
-				// place.
+				// Clear empties both the wrapper list and the tasks in the base list.
 				foreach(ErrorTaskItem temp in _errorTasks)
 				{
 					DetachError(temp.ProviderError);
 					list.Add(temp.ProviderError);
 				}
 				_errorTasks.Clear();
+				base.Tasks.Clear();
 			}
 			if(list.Count > 0)
 			{
@@ -364,8 +364,8 @@ namespace Devart.Shell.Vs
 
 		public void SortErrors(Comparison<IError> comparison)
 		{
-			// Only the wrapper list is reordered; subscribers are told of the new order as a
-			// removal followed by an addition of every error.
+			// The wrapper list is reordered and the base tasks follow it; subscribers are told of
+			// the new order as a removal followed by an addition of every error.
 			if(_errorTasks.Count != 0)
 			{
 				IList<IError> list;
@@ -374,6 +374,9 @@ namespace Devart.Shell.Vs
 					_errorTasks.Sort(delegate(ErrorTaskItem x, ErrorTaskItem y) {
 						return comparison(x.ProviderError, y.ProviderError);
 					});
+					base.Tasks.Clear();
+					foreach(ErrorTaskItem temp in _errorTasks)
+						base.Tasks.Add(temp.Task);
 					list = CopyErrors();
 				}
 				AsyncInvoke<ErrorListEventArgs>(OnErrorRemoved, new ErrorListEventArgs(list));
@@ -422,6 +425,7 @@ namespace Devart.Shell.Vs
 
 		public void Unload()
 		{
+			ServiceManager.Documents.DocumentSaved-= new DocumentSavedEventHandler(HandleDocumentSaved);
 			lock(SyncRoot)
 			{
 				_errorTasks.Clear();
