@@ -170,8 +170,14 @@ namespace Devart.Shell.Vs
 
 			void ICollection<IHelpContext>.Clear()
 			{
-				// All subcontexts are removed from the user context at once; the children keep
-				// their old cookies and parent references.
+				// All subcontexts are removed from the user context at once; the children's
+				// cookies and parent references are reset first.
+				foreach (IHelpContext item in this)
+				{
+					HelpContext helpContext = (HelpContext)item;
+					helpContext.SubCookie = 0;
+					helpContext.ParentUserContext = null;
+				}
 				Clear();
 				userContext.RemoveAllSubcontext();
 			}
@@ -213,6 +219,8 @@ namespace Devart.Shell.Vs
 		{
 			if (userContext != null)
 			{
+				if (updateCookie != 0)
+					userContext.UnadviseUpdate(updateCookie);
 				Marshal.ReleaseComObject(userContext);
 				updateCookie = 0;
 				userContext = null;
