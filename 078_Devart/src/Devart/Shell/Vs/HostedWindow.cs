@@ -239,17 +239,17 @@ namespace Devart.Shell.Vs
             throw new InvalidOperationException("Method 'IsNodeChecked' is not supported!");
         }
 
-        public void SelectNode(INode node, bool add)
+        public void SelectNode(INode node, bool clearCurrent)
         {
-            if (add)
+            if (clearCurrent)
                 ExpandItem(node, EXPANDFLAGS.EXPF_SelectItem);
             else
-                ExpandItem(node, EXPANDFLAGS.EXPF_SelectItem | EXPANDFLAGS.EXPF_UnSelectItem);
+                ExpandItem(node, EXPANDFLAGS.EXPF_AddSelectItem);
         }
 
         public void DeselectNode(INode node)
         {
-            ExpandItem(node, EXPANDFLAGS.EXPF_UnSelectAllItems);
+            ExpandItem(node, EXPANDFLAGS.EXPF_UnSelectItem);
         }
 
         public bool IsNodeSelected(INode node)
@@ -305,7 +305,7 @@ namespace Devart.Shell.Vs
             while (node != null)
             {
                 if (result != string.Empty)
-                    result += "\u0001";
+                    result = result.Insert(0, "\u0001");
                 result = result.Insert(0, node.EditText);
                 node = node.ParentNode;
             }
