@@ -122,13 +122,14 @@ namespace Devart.Shell.Vs {
             UnsafeNativeMethods.SetForegroundWindow(form.Handle);
             UnsafeNativeMethods.SetWindowPos(form.Handle, NativeMethods.HWND_TOP, 0, 0, 0, 0, NativeMethods.SWP_NOSIZE | NativeMethods.SWP_NOMOVE);
 
-            if (form.Parent == null)
+            if (owner == null)
                 form.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             form.ShowDialog(owner);
 
             // checkEdit exists only when checkButtonText is non-empty, so the text test must come
             // first to avoid a null access.
             checkButtonChecked = !string.IsNullOrEmpty(checkButtonText) && form.checkEdit.Checked;
+            form.Dispose();
             return form.resultIndex;
         }
         /// <summary>
@@ -409,14 +410,13 @@ namespace Devart.Shell.Vs {
             // - if F1 is pressed, this occurs, and context
             // is shown, at the same time form is closed and resultIndex is set
             // with bad value (custom button, that is left from last request).
-            resultIndex = (int)button.Tag;
-            // The Help button shows help and leaves the dialog open; resultIndex is still
-            // overwritten first, so an F1-triggered click does not leave a stale index from an
-            // earlier request.
+            // The Help button shows help and leaves the dialog open without changing resultIndex,
+            // so a later close still yields the index set in Form.
             if (button == helpButton) {
                 MiscUtils.ShowHelpFromF1Keyword(this.helpKeyword);
                 return;
             }
+            resultIndex = (int)button.Tag;
             this.Close();
         }
     }
