@@ -547,6 +547,7 @@ namespace Devart.Shell.Vs
 				if (pane.Position >= 0)
 				{
 					while (index < this.orderedPanes.Count &&
+						this.orderedPanes[index].Position >= 0 &&
 						pane.Position >= this.orderedPanes[index].Position)
 						index++;
 				}
