@@ -131,6 +131,10 @@ namespace Devart.Shell.Vs
 			if (uiSelection.GetCurrentSelection(out hierPtr, out itemId, out multiItems, out selContainerPtr)
 				!= VSConstants.S_OK)
 				return 0;	// failed to get selection information
+			if (hierPtr != IntPtr.Zero)
+				Marshal.Release(hierPtr);
+			if (selContainerPtr != IntPtr.Zero)
+				Marshal.Release(selContainerPtr);
 
 			int projectCount = 0;
 
@@ -181,7 +185,7 @@ namespace Devart.Shell.Vs
 		{
 			if (updateStarting != null)
 			{
-				foreach (EventHandler<ProjectUpdateStartingEventArgs> handler in updateStarting)
+				foreach (EventHandler<ProjectUpdateStartingEventArgs> handler in updateStarting.ToArray())
 				{
 					handler(this, e);
 					if (e.Cancel)
