@@ -169,6 +169,7 @@ namespace Devart.Shell.Vs
 									// Reads up to the first null char, so the copy relies on a
 									// terminating zero after the streamed text; any zero inside
 									// the buffer cuts the result short.
+									Marshal.WriteInt16(ip, nLen * 2, 0);
 									Res = Marshal.PtrToStringUni(ip);
 								}
 							}
