@@ -153,8 +153,8 @@ namespace Devart.Shell.Vs
 					{
 						if (textBuffer != IntPtr.Zero && textStream.GetStream(0, size, textBuffer) == VSConstants.S_OK)
 						{
-							// Reads up to the first NUL, so the stream is assumed to end with one
-							// at index size.
+							// Reads up to the first NUL; a terminator is written at index size.
+							Marshal.WriteInt16(textBuffer, size * 2, 0);
 							resultString = Marshal.PtrToStringUni( textBuffer);
 						}
 					}
