@@ -151,8 +151,10 @@ namespace Devart.Shell.Vs {
 			result = false;
 			posLine = reverse ? -1 : 1;
 			ptr = Marshal.AllocHGlobal(4);
-			if (textStream.LockBuffer() < 0)
+			if (textStream.LockBuffer() < 0) {
+				Marshal.FreeHGlobal(ptr);
 				return false;
+			}
 			
 			try {
 				Marshal.ThrowExceptionForHR(textStream.GetPositionOfLineIndex(line, col, out pos));
