@@ -76,14 +76,14 @@ namespace Devart.Shell.Vs
         IVsTextLines i = Source.GetTextLines();
 
         ITextEditor te = VsHelper.GetUserData(i, typeof(ITextEditor).GUID) as ITextEditor;
-        // This cast throws if no TextEditorType is stored for the buffer.
-        TextEditorType editorType = (TextEditorType)VsHelper.GetUserData(i, typeof(TextEditorType).GUID);
+        // Null when no TextEditorType is stored for the buffer.
+        TextEditorType? editorType = VsHelper.GetUserData(i, typeof(TextEditorType).GUID) as TextEditorType?;
         bool hasDocument = VsHelper.GetUserData(i, typeof(IDocument).GUID) is IDocument;
 
         if (nCmdId == 384)
         {
           // Check if this is an inplaced editor
-          if ((bool)((IPropertyProvider)te).GetProperty("Inplaced"))
+          if (te != null && (bool)((IPropertyProvider)te).GetProperty("Inplaced"))
             return 0;
           
           return OLECMDF_SUPPORTED | (hasDocument ? OLECMDF_ENABLED : OLECMDF_INVISIBLE);
@@ -92,7 +92,7 @@ namespace Devart.Shell.Vs
         {
           int result = OLECMDF_SUPPORTED;
           // Snippet commands stay hidden unless this is a writable code editor.
-          if (editorType != TextEditorType.Code || te.ReadOnly)
+          if (editorType != TextEditorType.Code || (te != null && te.ReadOnly))
             result |= OLECMDF_INVISIBLE;
           else
             result |= OLECMDF_ENABLED;
