@@ -218,7 +218,7 @@ namespace Devart.Shell.Vs
           if (hiddenSession.AddHiddenRegions((uint)CHANGE_HIDDEN_REGION_FLAGS.chrNonUndoable,
                               newRgnsQueued,
                               hiddenRegions,
-                              null) <= 0)
+                              null) < 0)
           {
             // failure
             break;
