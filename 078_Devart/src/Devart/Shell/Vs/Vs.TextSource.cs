@@ -161,6 +161,7 @@ namespace Devart.Shell.Vs
               if (ptr != IntPtr.Zero)
               {
                 // Only a successful copy is decoded; otherwise Text stays empty.
+                Marshal.WriteInt16(ptr, size * 2, 0);
                 res = stream.GetStream(0, size, ptr); //Unicode
                 if (res == 0)
                   text = Marshal.PtrToStringUni(ptr); //Unicode
