@@ -115,7 +115,8 @@ namespace Devart.Shell.Vs {
             if (docWindow != null && docWindow.Editor != null) {
                 // The editor object serves as both the view and the document data, so both out
                 // pointers carry the same IUnknown.
-                ppunkDocView = ppunkDocData = Marshal.GetIUnknownForObject(docWindow.Editor);
+                ppunkDocView = Marshal.GetIUnknownForObject(docWindow.Editor);
+                ppunkDocData = Marshal.GetIUnknownForObject(docWindow.Editor);
                 cmdUI = ((global::VsDocumentWindow)docWindow).GetCmdUiGuid();
                 return VSConstants.S_OK;
             } else {
