@@ -275,8 +275,8 @@ namespace Devart.Shell.Vs
           UnsafeNativeMethods64.SafeArrayAccessData(handleRes, pArray);
           for (int j = 0; j < i; j++)
           {
-            // Addresses are cast to int, which truncates pointers in a 64-bit process.
-            IntPtr ptr = new IntPtr((int)pArray[0] + (j * size));
+            // Element addresses are computed at the full pointer width.
+            IntPtr ptr = new IntPtr(pArray[0].ToInt64() + ((long)j * size));
             Marshal.WriteIntPtr(ptr, Marshal.StringToBSTR(command.Items[j].Text));
           }
           UnsafeNativeMethods64.SafeArrayUnaccessData(handleRes);
@@ -296,8 +296,10 @@ namespace Devart.Shell.Vs
             {
               int idx = Array.FindIndex(command.Items, item => (item.Text == value));
               if (idx > -1)
+              {
                 command.SelectedIndex = idx;
-              value = command.Items[command.SelectedIndex].Text;
+                value = command.Items[command.SelectedIndex].Text;
+              }
             }
           }
 
