@@ -466,7 +466,8 @@ namespace Devart.Shell.Vs
             if (cacheHandlers == null)
             {
                 cacheHandlers = new Dictionary<string, SettingHandler>();
-                LoadSettingsResFromRegistry(Registry.LocalMachine.OpenSubKey(vsRegSettingsPath));
+                using (RegistryKey settingsKey = Registry.LocalMachine.OpenSubKey(vsRegSettingsPath))
+                    LoadSettingsResFromRegistry(settingsKey);
             }
         }
 
@@ -499,7 +500,8 @@ namespace Devart.Shell.Vs
 
             foreach (string name in names)
             {
-                LoadSettingsResFromRegistry(baseofregkey.OpenSubKey(name));
+                using (RegistryKey subKey = baseofregkey.OpenSubKey(name))
+                    LoadSettingsResFromRegistry(subKey);
             }
         }
     }
