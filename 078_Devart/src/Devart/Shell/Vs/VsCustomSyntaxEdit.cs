@@ -118,9 +118,11 @@ namespace Devart.Shell.Vs
 			{
 				if (System.IO.File.Exists(fileName))
 					System.IO.File.Delete(fileName);
-				System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName);
-				sw.Write(this.Text);
-				sw.Close();
+				using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fileName))
+				{
+					sw.Write(this.Text);
+					sw.Close();
+				}
 			}
 			catch (System.IO.IOException)
 			{
