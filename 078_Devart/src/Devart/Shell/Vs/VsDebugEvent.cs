@@ -81,8 +81,7 @@ namespace Devart.Shell.Vs {
 		[Obfuscation(Exclude = true, ApplyToMembers = false)]
 		int IDebugActivateDocumentEvent2.GetDocument(out IDebugDocument2 ppDoc) {
 			TraceLog.TraceEnter();
-			// The document and its context are both read from slot 0, so at most one of them can
-			// be non-null for a given event.
+			// The document is read from slot 0; its context from slot 0 or, failing that, slot 1.
 			ppDoc = GetObject<IDebugDocument2>(0);
 			return VSConstants.S_OK;
 		}
@@ -90,7 +89,7 @@ namespace Devart.Shell.Vs {
 		[Obfuscation(Exclude = true, ApplyToMembers = false)]
 		int IDebugActivateDocumentEvent2.GetDocumentContext(out IDebugDocumentContext2 ppDocContext) {
 			TraceLog.TraceEnter();
-			ppDocContext = GetObject<IDebugDocumentContext2>(0);
+			ppDocContext = GetObject<IDebugDocumentContext2>(0) ?? GetObject<IDebugDocumentContext2>(1);
 			return VSConstants.S_OK;
 		}
 		#endregion
@@ -136,9 +135,9 @@ namespace Devart.Shell.Vs {
 		[Obfuscation(Exclude = true, ApplyToMembers = false)]
 		int IDebugBreakpointUnboundEvent2.GetReason(out uint pdwUnboundReason) {
 			TraceLog.TraceEnter();
-			// Slot 0 is also the breakpoint slot for this event, so a reason is returned only if
-			// the sender put a uint there; otherwise it is 0.
-			pdwUnboundReason = GetObject<uint>(0);
+			// The breakpoint sits in slot 0 and the reason in slot 1; a uint in slot 0 is still
+			// accepted as the reason.
+			pdwUnboundReason = GetObject<uint>(1, GetObject<uint>(0));
 			return VSConstants.S_OK;
 		}
 
