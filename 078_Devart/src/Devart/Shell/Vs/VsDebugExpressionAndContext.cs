@@ -126,10 +126,12 @@ namespace Devart.Shell.Vs {
 			catch (DebugException exc) {
 				pbstrError = exc.Message;
 				pichError = 1;
+				return VSConstants.S_FALSE;
 			}
 			catch (MessageException exc) {
 				pbstrError = exc.Message;
 				pichError = 1;
+				return VSConstants.S_FALSE;
 			}
 			return VSConstants.S_OK;
 		}
