@@ -112,7 +112,11 @@ namespace Devart.Shell.Vs
       if (frames != null)
       {
         for (int i = 0; i < frames.Count; i++)
-          ((System.IDisposable)frames[i]).Dispose();
+        {
+          System.IDisposable disposable = frames[i] as System.IDisposable;
+          if (disposable != null)
+            disposable.Dispose();
+        }
         frames.Clear();
         frames = null;
       }
