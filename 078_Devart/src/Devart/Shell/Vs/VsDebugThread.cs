@@ -74,9 +74,9 @@ namespace Devart.Shell.Vs
     {
       TraceLog.TraceEnter(new object[] { });
 
-      // Returns S_OK for any frame and code context, even though SetNextStatement below always
+      // Returns S_FALSE for any frame and code context, since SetNextStatement below always
       // returns E_NOTIMPL.
-      return 0;
+      return 1;
     }
 
     /// <summary>
@@ -182,8 +182,8 @@ namespace Devart.Shell.Vs
         }
         if ((retvFields & (uint)enum_THREADPROPERTY_FIELDS.TPF_SUSPENDCOUNT) != 0)
         {
-          // The suspend count is marked valid but never filled in, so it keeps whatever value the
-          // caller passed in ptp[0].
+          // Suspend is not implemented, so the suspend count is always zero.
+          curr.dwSuspendCount = 0;
           curr.dwFields |= (uint)enum_THREADPROPERTY_FIELDS.TPF_SUSPENDCOUNT;
         }
         if ((retvFields & (uint)enum_THREADPROPERTY_FIELDS.TPF_STATE) != 0)
