@@ -168,6 +168,7 @@ namespace Devart.Shell.Vs
       finally
       {
         // The block is freed even when the launch fails.
+        System.Runtime.InteropServices.Marshal.DestroyStructure(pInfo, typeof(VsDebugTargetInfo));
         System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pInfo);
       }
     }
@@ -306,9 +307,9 @@ namespace Devart.Shell.Vs
         this.AfterTerminate(this, e);
 
       bool waitingTerminate = this.isWaitingTerminate;
-      // A pending restart is carried to the next termination only while the wrapped service still
-      // reports Dead.
-      this.isWaitingTerminate = this.Instance.Status == DebugStatus.Dead;
+      // A pending restart is carried to the next termination only while the wrapped service does
+      // not yet report Dead.
+      this.isWaitingTerminate = this.Instance.Status != DebugStatus.Dead;
 
       // The restart is posted instead of called directly, so it runs after the current terminate
       // notification has finished.
