@@ -199,7 +199,6 @@ namespace Devart.Shell.Vs
       }
       startupType = StepKind.None;
       anyEngagedDocumentChanged = false;
-      initialDocumentMoniker = String.Empty;
 
       if (sessionTerminated != null) {
         DebugSessionEventArgs sessionArgs = new DebugSessionEventArgs(debugTarget);
@@ -207,6 +206,7 @@ namespace Devart.Shell.Vs
 
         sessionTerminated(this, sessionArgs);
       }
+      initialDocumentMoniker = String.Empty;
     }
 
 
@@ -306,7 +306,7 @@ namespace Devart.Shell.Vs
 
       IDebugProgram program = debugPrograms == null || debugPrograms.Count <= 0 ? null : (IDebugProgram)debugPrograms[0];
       if (program != null)
-        ((IStackFrame)program.CallStack[program.CallStack.Count - 1]).EvaluateExpression(expression);
+        result = Convert.ToString(((IStackFrame)program.CallStack[0]).EvaluateExpression(expression));
 
       return result;
     }
@@ -503,6 +503,9 @@ namespace Devart.Shell.Vs
       }
       finally {
         Marshal.FreeBSTR(bssliCmdLine);
+        Marshal.FreeBSTR(info.bstrExe);
+        Marshal.FreeHGlobal(info.pClsidList);
+        Marshal.FreeHGlobal(pInfo);
       }
     }
 
@@ -631,7 +634,7 @@ namespace Devart.Shell.Vs
     private void OnDocumentChanged(IDocument document) {
       string moniker = document.Moniker;
 
-      if (hasDebugSession && !anyEngagedDocumentChanged) {
+      if (hasDebugSession) {
         if (moniker == initialDocumentMoniker || (document is IDebugDocument && ((IDebugDocument)document).Debuggable)) {
           anyEngagedDocumentChanged = true;
           if (!unsavedDocuments.Contains(moniker))
