@@ -351,10 +351,10 @@ namespace Devart.Shell.Vs
 				string oldMoniker = document.Moniker;
 
 				VSSAVEFLAGS saveFlags = VSSAVEFLAGS.VSSAVE_Save;
-				// SaveIfDirty is passed on as a save-copy-as, so the document keeps its current
+				// SaveIfDirty is passed on as a plain save, so the document keeps its current
 				// moniker.
 				if (mask == SaveOptions.SaveIfDirty)
-					saveFlags = VSSAVEFLAGS.VSSAVE_SaveCopyAs;
+					saveFlags = VSSAVEFLAGS.VSSAVE_Save;
 				else if (mask == SaveOptions.SaveAs)
 					saveFlags = VSSAVEFLAGS.VSSAVE_SaveAs;
 
@@ -460,7 +460,7 @@ namespace Devart.Shell.Vs
 					// Trailing digits before the extension become the start index and are replaced
 					// by a placeholder, for example Query12.sql gives nameIndex 12 and
 					// Query<name>.sql.
-					int dotPos = moniker.LastIndexOf("." + ext);
+					int dotPos = moniker.LastIndexOf("." + ext, StringComparison.OrdinalIgnoreCase);
 					int digiStart = dotPos;
 					for (; digiStart > 0 && char.IsDigit(moniker[digiStart - 1]); digiStart--);
 					if (digiStart != dotPos)
@@ -546,9 +546,10 @@ namespace Devart.Shell.Vs
 										catch 
 										{
 											// If the file cannot be replaced, the loop tries
-											// again; with the per-extension counter that yields a
-											// new name, but with nameIndex it repeats the same
+											// again; both the per-extension counter and nameIndex
+											// move on, so each attempt yields a new
 											// moniker.
+											nameIndex++;
 											continue;
 										}
 										break;
