@@ -271,6 +271,8 @@ namespace Devart.Shell.Vs
 						num = Int32.Parse(moniker.Substring(num3, num2 - num3));
 						moniker = moniker.Remove(num3, num2 - num3).Insert(num3, "<name>");
 					}
+					else
+						moniker = moniker.Insert(num3, "<name>");
 					num1 = num3;
 				}
 				
@@ -338,6 +340,7 @@ namespace Devart.Shell.Vs
 										}
 										catch
 										{
+											num++;
 											continue;
 										}
 										break;
