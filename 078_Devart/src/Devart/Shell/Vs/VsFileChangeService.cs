@@ -75,6 +75,10 @@ namespace Devart.Shell.Vs {
     }
 
     public void Unload() {
+      foreach (TrackFile file in files.Values) {
+        fileChanges.UnadviseFileChange(file.Cookie);
+      }
+      files.Clear();
     }
     #endregion IFileChangeService implementation
 
@@ -83,15 +87,15 @@ namespace Devart.Shell.Vs {
         // Keys are the lower-cased names, so the host receives those rather than the casing first
         // passed to AddFile.
         foreach (string fileName in files.Keys) {
+          // Each file is synced before ignoring is lifted so changes made while events were off
+          // are not reported later.
+          fileChanges.SyncFile(fileName);
           IgnoreFile(fileName, false);
         }
       }
       else {
         foreach (string fileName in files.Keys) {
           IgnoreFile(fileName, true);
-          // While events are off, each file is also synced so changes made meanwhile are not
-          // reported later when ignoring is lifted.
-          fileChanges.SyncFile(fileName);
         }
       }
     }
