@@ -18,6 +18,7 @@ namespace Devart.Shell.Vs
         {
             this.settingsProvider = settings;
             settingsProvider.StartShow += new EventHandler(settingsProvider_StartShow);
+            this.Disposed += delegate { settingsProvider.StartShow -= new EventHandler(settingsProvider_StartShow); };
             
             InitializeComponent();
             LCHelp();
