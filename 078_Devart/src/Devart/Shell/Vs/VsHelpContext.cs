@@ -38,9 +38,10 @@ namespace Devart.Shell.Vs
     {
       if (userContext != null)
       {
+        // The IDE update advise is undone before the context is released.
+        if (updateEventCookie != 0)
+          userContext.UnadviseUpdate(updateEventCookie);
         Marshal.ReleaseComObject(userContext);
-        // Only the cookie is cleared here; no UnadviseUpdate call is made before the context is
-        // released.
         updateEventCookie = 0;
         userContext = null;
       }
@@ -347,9 +348,14 @@ namespace Devart.Shell.Vs
 
     void ICollection<IHelpContext>.Clear()
     {
+      foreach (IHelpContext item in this)
+      {
+        ((VsHelpContext)item).Cookie = 0;
+        ((VsHelpContext)item).ParentUserContext = null;
+      }
       Clear();
-      // Removes every subcontext of the parent at once, but the children keep their old cookie and
-      // parent reference.
+      // Removes every subcontext of the parent at once; the children's cookie and parent reference
+      // were cleared above.
       parentContext.RemoveAllSubcontext();
     }
 
