@@ -490,7 +490,7 @@ namespace Devart.Shell.Vs
         case VsHIProperty.ProjectIDGuid:
           return false;
         case VsHIProperty.Root:
-          pvar = new IntPtr(VSConstants.VSITEMID_ROOT);
+          pvar = new IntPtr(unchecked((int)VSConstants.VSITEMID_ROOT));
           break;
         case VsHIProperty.ChildrenEnumerated:
           pvar = false;
@@ -876,7 +876,7 @@ namespace Devart.Shell.Vs
     }
 
     /// <summary>
-    /// Always removes the current first child. If a removal returns a failure code, the loop stops
+    /// Always removes the current first child. If a removal does not return S_OK, the loop stops
     /// and returns that code.
     /// </summary>
     public int RemoveChildren(bool fDelete)
@@ -884,7 +884,7 @@ namespace Devart.Shell.Vs
       while (FirstChild != null)
       {
         int hr = RemoveItem(FirstChild, fDelete);
-        if (hr < VSConstants.S_OK)
+        if (hr != VSConstants.S_OK)
           return hr;
       }
       return VSConstants.S_OK;
