@@ -312,7 +312,7 @@ namespace Devart.Shell.Vs
 				    logicalViewGuid = VSConstants.LOGVIEWID_Primary;
 
                 if (viewBefore != null && viewBefore.UIContext != null && viewBefore.UIContext != viewAfter.UIContext)
-                    ServiceManager.UIContexts.SetUIContextActive(viewAfter.UIContext, false);
+                    ServiceManager.UIContexts.SetUIContextActive(viewBefore.UIContext, false);
 
                 if (viewAfter.UIContext != null)
                     ServiceManager.UIContexts.SetUIContextActive(viewAfter.UIContext, true);
@@ -1421,6 +1421,11 @@ namespace Devart.Shell.Vs
             if (fRemember == 0)
             {
                 return VSConstants.E_INVALIDARG;
+            }
+
+            if (pszFilename == null)
+            {
+                pszFilename = document.FileName;
             }
 
             if (pszFilename == string.Empty)
@@ -3740,10 +3745,13 @@ namespace Devart.Shell.Vs
 			TextSpan textSpan = new TextSpan();
 			// The selection rectangle's Top and Bottom are read as lines, and Left and Right as
 			// character indexes.
-			textSpan.iStartLine = searchable.TargetSelection.SelectionRectangle.Top;
-			textSpan.iStartIndex = searchable.TargetSelection.SelectionRectangle.Left;
-			textSpan.iEndLine = searchable.TargetSelection.SelectionRectangle.Bottom;
-			textSpan.iEndIndex = searchable.TargetSelection.SelectionRectangle.Right;
+			if (searchable.TargetSelection != null)
+			{
+				textSpan.iStartLine = searchable.TargetSelection.SelectionRectangle.Top;
+				textSpan.iStartIndex = searchable.TargetSelection.SelectionRectangle.Left;
+				textSpan.iEndLine = searchable.TargetSelection.SelectionRectangle.Bottom;
+				textSpan.iEndIndex = searchable.TargetSelection.SelectionRectangle.Right;
+			}
 			pCurrentSpan[0] = textSpan;
 			return VSConstants.S_OK;
 		}
