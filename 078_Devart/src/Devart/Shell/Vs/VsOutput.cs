@@ -86,8 +86,11 @@ namespace Devart.Shell.Vs
         {
             IVsOutputWindowPane windw = null;
             Dictionary<string, IVsOutputWindowPane> threadMap;
-            if (_threadRedirectes.TryGetValue(Thread.CurrentThread, out threadMap) && threadMap.TryGetValue(pane, out windw))
-                return windw;
+            lock (_threadRedirectes)
+            {
+                if (_threadRedirectes.TryGetValue(Thread.CurrentThread, out threadMap) && threadMap.TryGetValue(pane, out windw))
+                    return windw;
+            }
 
             windw = _outputWindows[pane] as IVsOutputWindowPane;
             if (windw == null)
@@ -261,22 +264,25 @@ namespace Devart.Shell.Vs
         {
             Thread ct = Thread.CurrentThread;
             Dictionary<string, IVsOutputWindowPane> threadMap;
-            if (!_threadRedirectes.TryGetValue(ct, out threadMap))
+            lock (_threadRedirectes)
             {
-                if (outputWindowPane == null)
-                    return;
+                if (!_threadRedirectes.TryGetValue(ct, out threadMap))
+                {
+                    if (outputWindowPane == null)
+                        return;
 
-                threadMap = new Dictionary<string, IVsOutputWindowPane>();
-                _threadRedirectes[ct] = threadMap;
+                    threadMap = new Dictionary<string, IVsOutputWindowPane>();
+                    _threadRedirectes[ct] = threadMap;
+                }
+                if (outputWindowPane == null)
+                {
+                    threadMap.Remove(panel);
+                    if (threadMap.Count == 0)
+                        _threadRedirectes.Remove(ct);
+                }
+                else
+                    threadMap[panel] = outputWindowPane;
             }
-            if (outputWindowPane == null)
-            {
-                threadMap.Remove(panel);
-                if (threadMap.Count == 0)
-                    _threadRedirectes.Remove(ct);
-            }
-            else
-                threadMap[panel] = outputWindowPane;
         }
 
     }
