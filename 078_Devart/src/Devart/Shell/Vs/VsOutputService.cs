@@ -23,6 +23,7 @@ namespace Devart.Shell.Vs
 		/// the shared panes.
 		/// </summary>
 		private Dictionary<Thread, Dictionary<string, IVsOutputWindowPane>> redirectMap;
+		private readonly object syncRoot = new object();
 
 		/// <summary>
 		/// Group nesting depth per pane name, case-insensitive; timestamps are left out while the
@@ -69,40 +70,43 @@ namespace Devart.Shell.Vs
 
 		private IVsOutputWindowPane GetVsPane(string paneName)
 		{
-			IVsOutputWindowPane pane = null;
-			Dictionary<string, IVsOutputWindowPane> dic;
-			// A redirect for the current thread takes precedence over the shared pane table.
-			if (redirectMap.TryGetValue(Thread.CurrentThread, out dic) && dic.TryGetValue(paneName, out pane))
-				return pane;
-			pane = panes[paneName] as IVsOutputWindowPane;
-			if (pane == null)
+			lock (syncRoot)
 			{
-				Guid guid = Guid.Empty;
-				string text = paneName;
-				// A caption set through AddPane is used once, when the pane is first created, and
-				// then dropped.
-				if (paneNames.ContainsKey(paneName))
-					text = (string)paneNames[paneName];
-				paneNames.Remove(paneName);
-				text = ShellSR.OutputPaneNamePrefix + text;
-				// General and Debug map to the shell's own panes; any other name gets a new pane
-				// with a fresh id on first use.
-				if (paneName == "General")
-					guid = VSConstants.GUID_OutWindowGeneralPane;
-				else if (paneName == "Debug")
-					guid = VSConstants.GUID_OutWindowDebugPane;
-				else
-					guid = Guid.NewGuid();
-				// The pane is created only if the shell has none with this id.
-				outWindow.GetPane(ref guid, out pane);
+				IVsOutputWindowPane pane = null;
+				Dictionary<string, IVsOutputWindowPane> dic;
+				// A redirect for the current thread takes precedence over the shared pane table.
+				if (redirectMap.TryGetValue(Thread.CurrentThread, out dic) && dic.TryGetValue(paneName, out pane))
+					return pane;
+				pane = panes[paneName] as IVsOutputWindowPane;
 				if (pane == null)
 				{
-					outWindow.CreatePane(ref guid, text, 1, 0);
+					Guid guid = Guid.Empty;
+					string text = paneName;
+					// A caption set through AddPane is used once, when the pane is first created, and
+					// then dropped.
+					if (paneNames.ContainsKey(paneName))
+						text = (string)paneNames[paneName];
+					paneNames.Remove(paneName);
+					text = ShellSR.OutputPaneNamePrefix + text;
+					// General and Debug map to the shell's own panes; any other name gets a new pane
+					// with a fresh id on first use.
+					if (paneName == "General")
+						guid = VSConstants.GUID_OutWindowGeneralPane;
+					else if (paneName == "Debug")
+						guid = VSConstants.GUID_OutWindowDebugPane;
+					else
+						guid = Guid.NewGuid();
+					// The pane is created only if the shell has none with this id.
 					outWindow.GetPane(ref guid, out pane);
+					if (pane == null)
+					{
+						outWindow.CreatePane(ref guid, text, 1, 0);
+						outWindow.GetPane(ref guid, out pane);
+					}
+					panes.Add(paneName, pane);
 				}
-				panes.Add(paneName, pane);
+				return pane;
 			}
-			return pane;
 		}
 
 		public string ActivePane
@@ -225,21 +229,24 @@ namespace Devart.Shell.Vs
 		{
 			Thread thrd = Thread.CurrentThread;
 			Dictionary<string, IVsOutputWindowPane> map;
-			if (!redirectMap.TryGetValue(thrd, out map))
+			lock (syncRoot)
 			{
+				if (!redirectMap.TryGetValue(thrd, out map))
+				{
+					if (pane == null)
+						return;
+					map = new Dictionary<string, IVsOutputWindowPane>();
+					redirectMap[thrd] = map;
+				}
 				if (pane == null)
-					return;
-				map = new Dictionary<string, IVsOutputWindowPane>();
-				redirectMap[thrd] = map;
+				{
+					map.Remove(paneName);
+					if (map.Count == 0)
+						redirectMap.Remove(thrd);
+				}
+				else
+					map[paneName] = pane;
 			}
-			if (pane == null)
-			{
-				map.Remove(paneName);
-				if (map.Count == 0)
-					redirectMap.Remove(thrd);
-			}
-			else
-				map[paneName] = pane;
 		}
 		#endregion
 	}
