@@ -147,10 +147,11 @@ namespace Devart.Shell.Vs
 			{
 				if(((string)platforms[i]).ToLower() == pszPlatformName)
 				{
+					string name = (string)platforms[i];
 					platforms.RemoveAt(i);
 					
 					foreach(DictionaryEntry e in this.events)
-						((IVsCfgProviderEvents)e.Value).OnPlatformNameDeleted(pszPlatformName);
+						((IVsCfgProviderEvents)e.Value).OnPlatformNameDeleted(name);
 
 					return VSConstants.S_OK;
 				}
