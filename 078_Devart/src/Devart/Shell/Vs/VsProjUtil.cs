@@ -46,6 +46,8 @@ namespace Devart.Shell.Vs
 			IVsSolution vsSolution = sp.GetService(typeof(SVsSolution)) as IVsSolution;
 
 			IntPtr pNode = Marshal.GetIUnknownForObject(node);
+			try
+			{
 			Guid guidProjKind = Guid.Empty;
 
 			IEnumHierarchies hierEnum = null;
@@ -77,8 +79,12 @@ namespace Devart.Shell.Vs
 				}
 			}
 
+			}
+			finally
+			{
 			// Releases the reference added by GetIUnknownForObject.
 			Marshal.Release(pNode);
+			}
 
 			// The result is true whenever itemId was changed, even when the last hierarchy was
 			// rejected, so callers should check that hierarchy is non-null.
