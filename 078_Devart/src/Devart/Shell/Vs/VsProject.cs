@@ -84,7 +84,12 @@ namespace Devart.Shell.Vs
       if (fLoad)
       {
         if (!Load(fileName, false))
+        {
+          (systemServiceProvider.GetService(typeof(SVsShellMonitorSelection)) as IVsMonitorSelection)
+            .UnadviseSelectionEvents(projectCookie);
+          projectCookie = 0;
           throw new Exception("Failed to load project!");
+        }
       }
       else
       {
@@ -690,9 +695,8 @@ namespace Devart.Shell.Vs
             pvar = Path.GetDirectoryName(Moniker);
           else
             pvar = string.Empty;
-          // Only this case breaks out instead of returning, so the base GetProperty is still
-          // called and overwrites pvar along with the result.
-          break;
+          // The project directory is derived from the project moniker.
+          return true;
 
         case VsHIProperty.ConfigurationProvider:
           pvar = cfgCore;
@@ -862,16 +866,13 @@ namespace Devart.Shell.Vs
       if (document == null)
         return false;
       SaveOptions so = 0;
-      // SaveAs forces the save and SaveCopyAs saves silently. A silent save is refused, and any
-      // other flag saves with no options.
+      // SaveAs forces the save and SilentSave saves silently. Any other flag saves with no
+      // options.
       if (saveFlags == VSSAVEFLAGS.VSSAVE_SaveAs)
         so = SaveOptions.Force;
       else
-        if (saveFlags == VSSAVEFLAGS.VSSAVE_SaveCopyAs)
+        if (saveFlags == VSSAVEFLAGS.VSSAVE_SilentSave)
           so = SaveOptions.Silent;
-        else
-          if (saveFlags == VSSAVEFLAGS.VSSAVE_SilentSave)
-            return false;
 
       return ServiceManager.Documents.SaveDocument(document, so, null);
     }
