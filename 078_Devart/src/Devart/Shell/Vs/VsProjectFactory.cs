@@ -75,7 +75,17 @@ namespace Devart.Shell.Vs
         return null;
       }
 
-      VsProject project = CreateVsProject(fullProjectPath, loadedProject);
+      VsProject project;
+      try
+      {
+        project = CreateVsProject(fullProjectPath, loadedProject);
+      }
+      catch
+      {
+        if (!loadedProject)
+          File.Delete(fullProjectPath);
+        throw;
+      }
 
       if (project == null)
       {
