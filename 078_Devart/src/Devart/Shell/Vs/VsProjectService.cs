@@ -130,6 +130,12 @@ namespace Devart.Shell.Vs
                 //return 0 if we cant get selection
                 return 0;
 
+            // GetCurrentSelection hands back AddRef'd pointers; only the value of hierarchyPtr is used below.
+            if (hierarchyPtr != IntPtr.Zero)
+                Marshal.Release(hierarchyPtr);
+            if (selectionContainerPtr != IntPtr.Zero)
+                Marshal.Release(selectionContainerPtr);
+
             int selectionCount = 0;
 
             if (multiItemSelect != null)
