@@ -354,10 +354,10 @@ namespace Devart.Shell.Vs
         {
           if (factory != openerDocumentFactoryId)
           {
-            // The owning hierarchy must be a VsProject, or this cast throws. The chosen factory is
+            // The target hierarchy must be a VsProject, or this cast throws. The chosen factory is
             // stored on the project item.
-            VsProject proj = (VsProject)uiHier;
-            proj.GetItem(itemid).EditorFactory = factory;
+            VsProject proj = (VsProject)targetHier;
+            proj.GetItem(targetItemId).EditorFactory = factory;
             retCode = shellOpenDocument.OpenDocumentViaProjectWithSpecific(moniker, 0, ref factory, physView, ref logicalView,
               out spp, out uiHier, out itemid, out windowFrame);
           }
@@ -526,13 +526,13 @@ namespace Devart.Shell.Vs
         {
           string[] filters = fileFilters.Split('|');
           // Filter entries alternate description and pattern, so patterns sit at odd indexes.
-          // Pattern index i maps to pair i / 2; for example i = 3 gives 1. Patterns are compared
+          // Pattern index i maps to one-based pair i / 2 + 1; for example i = 3 gives 2. Patterns are compared
           // case-insensitively. With no match the index stays 0.
           for (uint i = 1; i < filters.Length; i += 2)
           {
             if (string.Compare(filters[i], filterParts[1], true, CultureInfo.InvariantCulture) == 0)
             {
-              filterIndex = (uint)(i / 2);
+              filterIndex = (uint)(i / 2) + 1;
               break;
             }
           }
