@@ -287,7 +287,7 @@ namespace Devart.Shell.Vs
             while (node != null)
             {
                 if (Result != string.Empty)
-                    Result += '\x1';
+                    Result = Result.Insert(0, "\x1");
                 Result = Result.Insert(0, node.EditText);
                 node = node.ParentNode;
             }
