@@ -140,8 +140,8 @@ namespace Devart.Shell.Vs
 			{
 				ICommandTarget ct = null;
 				// The hosted control is only queried once it has been created, so these calls do
-				// not create it; toolWindow must not be null here.
-				if (toolWindow.IsControlCreated)
+				// not create it; a null toolWindow leaves no command target.
+				if (toolWindow != null && toolWindow.IsControlCreated)
 					ct = toolWindow.HostedControl as ICommandTarget;
 				if (ct != null)
 					hResult = vsCommandService.QueryStatus(ref pguidCmdGroup, cCmds, prgCmds, pCmdText, ct, null);
@@ -159,7 +159,7 @@ namespace Devart.Shell.Vs
 			if (vsCommandService != null)
 			{
 				ICommandTarget ct = null;
-				if (toolWindow.IsControlCreated)
+				if (toolWindow != null && toolWindow.IsControlCreated)
 					ct = toolWindow.HostedControl as ICommandTarget;
 				if (ct != null)
 					hResult = vsCommandService.Exec(ref pguidCmdGroup, nCmdID, nCmdexecopt, pvaIn, pvaOut, ct, null);
