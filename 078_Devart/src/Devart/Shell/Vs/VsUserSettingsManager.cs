@@ -75,7 +75,10 @@ namespace Devart.Shell.Vs
 			if (userSettings == null)
 			{
 				userSettings = new Dictionary<string, UserSettingInfo>();
-				InitUserSettings(Registry.LocalMachine.OpenSubKey(registrySettingsRoot));
+				using (RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(registrySettingsRoot))
+				{
+					InitUserSettings(rootKey);
+				}
 			}
 		}
 
@@ -107,7 +110,10 @@ namespace Devart.Shell.Vs
 
 			foreach (string subkeyName in subKeys)
 			{
-				InitUserSettings(key.OpenSubKey(subkeyName));
+				using (RegistryKey subKey = key.OpenSubKey(subkeyName))
+				{
+					InitUserSettings(subKey);
+				}
 			}
 		}
 	}
