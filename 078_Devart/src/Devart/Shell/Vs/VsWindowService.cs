@@ -148,6 +148,11 @@ namespace Devart.Shell.Vs
 					hierarchy = foundHierarchy;
 					itemId = foundItemId;
 				}
+				if (docData != IntPtr.Zero)
+				{
+					Marshal.Release(docData);
+					docData = IntPtr.Zero;
+				}
 				(ServiceManager.Documents as VsDocumentService).AddDocument(document, hierarchy, itemId);
 				// A failed window construction is only traced; window stays null and the document
 				// is unregistered below.
@@ -285,7 +290,7 @@ namespace Devart.Shell.Vs
 			if (ServiceManager.Documents == null) 
 				return VSConstants.S_OK;
 			if (elementid == (uint)VSConstants.SEID.SEID_WindowFrame || elementid == (uint)VSConstants.SEID.SEID_DocumentFrame)
-				if (varValueNew is IVsWindowFrame)
+				if (varValueNew == null || varValueNew is IVsWindowFrame)
 				{
 					IVsWindowFrame frame = (IVsWindowFrame)varValueNew;
 					// A floating or docked tool window does not count as the last MDI window once
