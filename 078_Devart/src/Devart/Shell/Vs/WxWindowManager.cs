@@ -461,9 +461,9 @@ namespace Devart.Shell.Vs
 				}
 			}
 			this.customContexts.Clear();
-			// After initialization the table is null, so RegisterUIContext and the AutoVisibility
-			// methods throw NullReferenceException when called after that point.
-			this.customContexts = null;
+			// After initialization the table is empty; entries registered after that point are
+			// recorded but not built into contexts.
+			this.customContexts = new System.Collections.Hashtable();
 		}
 		#endregion
 
