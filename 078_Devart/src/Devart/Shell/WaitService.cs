@@ -62,6 +62,7 @@ namespace Devart.Shell
 			if (cursors.Count > 1)
 			{
 				Cursor cursor = (Cursor)cursors.Pop();
+				lastWaitCursor = cursor;
 				if (Cursor.Current != cursor)
 					Cursor.Current = cursor;
 			}
