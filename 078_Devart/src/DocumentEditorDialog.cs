@@ -384,7 +384,7 @@ internal sealed class DocumentEditorDialog : SizeableDialog, IDocumentWindow, IC
 	public bool Close()
 	{
 		base.Close();
-		return true;
+		return Modal ? DialogResult != DialogResult.None : IsDisposed;
 	}
 
 	#endregion
