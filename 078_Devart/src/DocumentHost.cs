@@ -465,6 +465,7 @@ internal class DocumentHost : XtraUserControl {
     }
 
     protected override void OnParentChanged(EventArgs e) {
+        base.OnParentChanged(e);
         DevExpress.XtraBars.Docking2010.BaseFloatDocumentForm parent = Parent as DevExpress.XtraBars.Docking2010.BaseFloatDocumentForm;
         if(parent != null) {
             parent.MdiActivate += Parent_MdiActivate;
@@ -489,7 +490,7 @@ internal class DocumentHost : XtraUserControl {
 
     private List<IDocumentView> getVisibleViewsFromWindows(bool inclusive) {
         List<IDocumentView> list = new List<IDocumentView>();
-        IDocumentView mainView = layout.MainView;
+        IDocumentView mainView = MainView;
         foreach(IDocumentView theView in viewsToWindows.Keys) {
             if(theView.Visible) {
                 if(inclusive || theView != mainView) {
@@ -677,6 +678,8 @@ internal class DocumentHost : XtraUserControl {
             while(ctrl.Parent != null && ctrl.Parent.Handle != ServiceManager.MainWindow.Handle) {
                 ctrl = ctrl.Parent;
             }
+            hwnd = ctrl.Handle;
+            UnsafeNativeMethods.SendMessage(hwnd, WmSetRedraw, 0, 0);
             documentManager.UiOpertationDelayed += documentManager_UiOpertationDelayed;
             documentManager.DelayedUiOpertationProcessed += documentManager_DelayedUiOpertationProcessed;
             beginUpdateCounter += documentManager.PatchCount;
@@ -1696,7 +1699,7 @@ internal class DocumentHost : XtraUserControl {
     }
 
     private void UpdateShowAllViewsButtonState() {
-        if(!layout.CanHideAdditionalViews) {
+        if(layout == null || !layout.CanHideAdditionalViews) {
             return;
         }
 
@@ -1824,8 +1827,10 @@ internal class DocumentHost : XtraUserControl {
             IDocumentView theView = (IDocumentView)((BarItemLink)headerContextMenu.ItemLinks[i]).Item.Tag;
             ((BarButtonItem)((BarItemLink)headerContextMenu.ItemLinks[i]).Item).Down = theView == activeView;
         }
-        ((BarItemLink)headerContextMenu.ItemLinks[Document.Views.Count]).Item.Enabled = getVisibleViewsFromWindows(true).Count > 1 &&
-            (WorkingState == LayoutMode.Classic || activeView != MainView);
+        if(layout == null || layout.CanChangeViewVisibility) {
+            ((BarItemLink)headerContextMenu.ItemLinks[Document.Views.Count]).Item.Enabled = getVisibleViewsFromWindows(true).Count > 1 &&
+                (WorkingState == LayoutMode.Classic || activeView != MainView);
+        }
     }
 
     private void viewItem_ItemClick(object sender, ItemClickEventArgs e) {
