@@ -258,6 +258,10 @@ internal abstract class DocumentManager: CollectionBase, IDocumentService, ICach
 					{
 						genericFilterBuilder.Append(";");
 					}
+					else
+					{
+						genericFilterBuilder.Append(GlossaryRes.GenericFileFilter).Append("|");
+					}
 					genericFilterBuilder.Append("*.").Append(extension);
 				}
 			}
@@ -1058,6 +1062,7 @@ internal abstract class DocumentManager: CollectionBase, IDocumentService, ICach
 			return null;
 		}
 		VerifyDocumentHierarchy(moniker, ref hierarchy, ref item);
+		document = null;
 		foreach (Guid g in factories)
 		{
 			IDocumentFactory factory = GetFactory(g);
