@@ -197,9 +197,9 @@ internal sealed class EditorCommandFilter : IOleCommandTarget, IDisposable
                     {
                         commandTarget = this.debugDocument.Window.ActiveView.Control as ICommandTarget;
                     }
-                    // The targets here are passed in the reverse order from Exec, so the debug
-                    // document is queried before the view control. Any failure hides the command.
-                    if (((IVsCommandService)ServiceManager.Commands).QueryStatus(ref pguidCmdGroup, cCmds, prgCmds, pCmdText, secondaryTarget, commandTarget) != 0)
+                    // The targets here are passed in the same order as Exec, so the view control
+                    // is queried before the debug document. Any failure hides the command.
+                    if (((IVsCommandService)ServiceManager.Commands).QueryStatus(ref pguidCmdGroup, cCmds, prgCmds, pCmdText, commandTarget, secondaryTarget) != 0)
                     {
                         prgCmds[0].cmdf = 0x11;
                     }
