@@ -88,7 +88,7 @@ internal sealed class EncodingPickerDialog : SizeableDialog
   {
     base.OnClosed(e);
 
-    if(this.DialogResult == DialogResult.OK)
+    if(this.DialogResult == DialogResult.OK && this.cbEncodings.SelectedItem != null)
     {
       var selectedEncodingInfo = ((EncodingItem)this.cbEncodings.SelectedItem).info;
       // The auto-detect item has no EncodingInfo, so it maps back to a null SelectedEncoding.
