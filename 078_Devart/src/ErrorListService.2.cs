@@ -172,7 +172,7 @@ internal sealed partial class ErrorListService : ErrorListProvider, IErrorListSe
 	}
 
 	/// <summary>
-	/// After sorting, only _errors is reordered; subscribers get a removed event then an added
+	/// After sorting, Tasks is rebuilt in the order of _errors; subscribers get a removed event then an added
 	/// event with the full sorted list, so they can rebuild in the new order.
 	/// </summary>
 	public void SortErrors(Comparison<IError> comparison)
@@ -184,6 +184,9 @@ internal sealed partial class ErrorListService : ErrorListProvider, IErrorListSe
 		lock (this.SyncRoot)
 		{
 			this._errors.Sort((ErrorTaskWrapper obj1, ErrorTaskWrapper obj2) => comparison(obj1.Error(), obj2.Error()));
+			this.Tasks.Clear();
+			foreach (ErrorTaskWrapper task in this._errors)
+				this.Tasks.Add(task.ErrorTask());
 			errors = this.CollectErrors();
 		}
 		this.EnqueueCall<ErrorListEventArgs>(this.OnErrorsRemoved, new ErrorListEventArgs(errors));
