@@ -8,7 +8,7 @@ using Devart.Shell.Vs;
 /// Bridges the IDE's file change service to FileSystemWatcher-style events. Files are keyed by
 /// lower-cased path, so "A.cs" and "a.cs" count as one watched file.
 /// </summary>
-internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvents
+internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvents, IService
 {
 	IVsFileChangeEx _fileChange;
 
@@ -59,15 +59,18 @@ internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvent
 	}
 
 	/// <summary>
-	/// When turning events off, each file is ignored and then synced, so changes made while ignored
-	/// are not reported later.
+	/// When turning events off, each file is ignored and synced; when turning them on, each file is
+	/// synced before it stops being ignored, so changes made while ignored are not reported later.
 	/// </summary>
 	private void UpdateFilesAdvise(bool enable)
 	{
 		if (enable)
 		{
 			foreach (string key in this._filesList.Keys)
+			{
+				this._fileChange.SyncFile(key);
 				this.IgnoreFile(key, false);
+			}
 		}
 		else
 		{
@@ -111,6 +114,9 @@ internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvent
 
 	public void Unload()
 	{
+		foreach (WatchedFile info in this._filesList.Values)
+			this._fileChange.UnadviseFileChange(info.Cookie);
+		this._filesList.Clear();
 	}
 
 	public event FileSystemEventHandler FileChanged
