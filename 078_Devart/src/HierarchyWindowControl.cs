@@ -120,6 +120,8 @@ internal class HierarchyWindowControl : Control, IHierarchyWindow
 				solutionExplorer.GetCurrentSelection(out hierarchyPtr, out itemId, out multiSelect);
 				if (multiSelect != null)
 				{
+					if (hierarchyPtr != IntPtr.Zero)
+						Marshal.Release(hierarchyPtr);
 					uint count;
 					int singleHierarchy;
 					multiSelect.GetSelectionInfo(out count, out singleHierarchy);
