@@ -16,6 +16,7 @@ namespace Microsoft.VisualStudio.Package
                 return;
 			IntPtr pUnk = Marshal.GetIUnknownForObject(obj);
 			obj = null;
+			TraceRef(pUnk, msg);
 			Marshal.Release(pUnk);
 		}
 
