@@ -229,6 +229,7 @@ internal class VsOutputService : IOutputService, IVsOutputService
     Hashtable outputWindowPaneByGroup;
     Hashtable paneCaptions;
     List<String> paneScroll;
+    List<String> registeredPanes = new List<String>();
     Dictionary<Thread, Dictionary<string, IVsOutputWindowPane>> threadRedirectPanes;
     Dictionary<string, int> groupsWriteEnabled = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
@@ -278,7 +279,10 @@ internal class VsOutputService : IOutputService, IVsOutputService
         Dictionary<string, IVsOutputWindowPane> localDict;
         // A pane redirected for the calling thread takes priority over the shared pane with the
         // same caption, and is never added to the shared cache.
-        if (threadRedirectPanes.TryGetValue(Thread.CurrentThread, out localDict))
+        bool found;
+        lock (threadRedirectPanes)
+            found = threadRedirectPanes.TryGetValue(Thread.CurrentThread, out localDict);
+        if (found)
         {
             if (localDict.TryGetValue(paneCaption, out result))
                 return result;
@@ -380,8 +384,9 @@ internal class VsOutputService : IOutputService, IVsOutputService
     /// </summary>
     public void RegisterPaneTitle(String paneName, String paneCaption, int dwFlags, bool showScroll)
     {
-        if (paneCaptions[paneName] == null)
+        if (!registeredPanes.Contains(paneName))
         {
+            registeredPanes.Add(paneName);
             paneCaptions.Add(paneName, paneCaption);
             if (!showScroll)
                 paneScroll.Add(paneName.ToLowerInvariant());
@@ -448,6 +453,8 @@ internal class VsOutputService : IOutputService, IVsOutputService
     {
         Thread thread = Thread.CurrentThread;
         Dictionary<string, IVsOutputWindowPane> panes;
+        lock (threadRedirectPanes)
+        {
         if (!threadRedirectPanes.TryGetValue(thread, out panes))
         {
             if (pane == null)
@@ -467,6 +474,7 @@ internal class VsOutputService : IOutputService, IVsOutputService
         else
         {
             panes[paneName] = pane;
+        }
         }
     }
 }
