@@ -28,8 +28,8 @@ internal class UIContextsService : IUIContextsService
 		if (ServiceManager.Globals.GetVariableExists("BarManager"))
 			barManager = (BarManager)ServiceManager.Globals["BarManager"];
 
-		// ApplyTempData sets pendingRegistrations to null, so registering after initialization
-		// throws a NullReferenceException.
+		// ApplyTempData empties pendingRegistrations; registrations made after initialization
+		// are applied as they arrive.
 		if (pendingRegistrations != null && pendingRegistrations.Count > 0)
 			ApplyTempData();
 	}
@@ -147,6 +147,7 @@ internal class UIContextsService : IUIContextsService
 			((ContextRegistration)pendingRegistrations[contextName]).contextId = id;
 		else
 			pendingRegistrations[contextName] = new ContextRegistration(contextName, id);
+		ApplyIfInitialized();
 	}
 
 	public void SetCommandBarAutoVisibility(string commandBarName, string contextName)
@@ -157,6 +158,7 @@ internal class UIContextsService : IUIContextsService
 		if (contextData == null)
 			 pendingRegistrations[contextName] = contextData = new ContextRegistration(contextName, Guid.Empty);
 		contextData.AddCommandBarName(commandBarName);
+		ApplyIfInitialized();
 	}
 
 	public void SetToolWindowAutoVisibility(Guid toolWindowID, string contextName)
@@ -165,6 +167,13 @@ internal class UIContextsService : IUIContextsService
 		if (contextData == null)
 			pendingRegistrations[contextName] = contextData = new ContextRegistration(contextName, Guid.Empty);
 		contextData.AddToolWindowId(toolWindowID);
+		ApplyIfInitialized();
+	}
+
+	private void ApplyIfInitialized()
+	{
+		if (isInitialized && contexts != null)
+			ApplyTempData();
 	}
 
 	public void Unload()
@@ -192,7 +201,9 @@ internal class UIContextsService : IUIContextsService
 		// Bars or windows not found at this point are dropped without error.
 		foreach (ContextRegistration data in pendingRegistrations.Values)
 		{
-			IUIContext context = contexts.NewContext(data.contextName, data.contextId);
+			IUIContext context = contexts[data.contextName];
+			if (context == null)
+				context = contexts.NewContext(data.contextName, data.contextId);
 			foreach (string name in data.commandBarNames)
 			{
 				ICommandBar item = ServiceManager.CommandBars[name];
@@ -207,6 +218,5 @@ internal class UIContextsService : IUIContextsService
 			}
 		}
 		pendingRegistrations.Clear();
-		pendingRegistrations = null;
 	}
 }
