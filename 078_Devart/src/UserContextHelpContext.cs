@@ -33,6 +33,8 @@ internal class UserContextHelpContext : IHelpContext, IDisposable, IVsUserContex
 	{
 		if (this._localUserContext != null)
 		{
+			if (this._advSink != 0)
+				this._localUserContext.UnadviseUpdate(this._advSink);
 			System.Runtime.InteropServices.Marshal.ReleaseComObject(this._localUserContext);
 			this._advSink = 0;
 			this._localUserContext = null;
