@@ -397,6 +397,8 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 				vsHier.SetProperty(itemId, (int)__VSHPROPID.VSHPROPID_Name, document.Moniker);
 				vsHier.SetProperty(itemId, (int)__VSHPROPID.VSHPROPID_Caption, document.Name);
 			}
+			if (hier != IntPtr.Zero)
+				Marshal.Release(hier);
 		}
 
 		string docName = document.Name;
