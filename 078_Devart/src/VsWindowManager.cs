@@ -297,6 +297,12 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 				itemId = vsItemId;
 			}
 
+			if (docData != IntPtr.Zero)
+			{
+				Marshal.Release(docData);
+				docData = IntPtr.Zero;
+			}
+
 			VsDocumentService ds = (VsDocumentService)ServiceManager.Documents;
 			ds.RegisterDocument(document, hierarchy, itemId);
 
