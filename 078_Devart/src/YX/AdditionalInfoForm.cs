@@ -33,16 +33,16 @@ namespace YX
 
 		/// <summary>
 		/// A multiline TextBox can hold bare line feeds, for example from pasted text. Each is
-		/// widened to Environment.NewLine, so a CR LF pair already present becomes CR CR LF.
+		/// widened to Environment.NewLine, while a CR LF pair already present stays one line break.
 		/// </summary>
 		public string Steps
 		{
-			get { return edSteps.Text.Replace("\n", Environment.NewLine); }
+			get { return edSteps.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
 		}
 
 		public string Comments
 		{
-			get { return edComments.Text.Replace("\n", Environment.NewLine); }
+			get { return edComments.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
 		}
 
 		#region Windows Form Designer Implementation
