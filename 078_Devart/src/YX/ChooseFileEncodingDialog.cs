@@ -99,7 +99,7 @@ namespace YX
 		{
 			base.OnClosed(e);
 
-			if (DialogResult == DialogResult.OK)
+			if (DialogResult == DialogResult.OK && cbEncodings.SelectedItem != null)
 			{
 				// The item's Info, not the displayed text, decides the result; the auto-detect
 				// entry yields null.
