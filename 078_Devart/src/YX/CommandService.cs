@@ -26,9 +26,8 @@ namespace YX
     }
 
     /// <summary>
-    /// One static list is reused by every call to GetCommandTargets, so the list a caller gets back
-    /// is cleared and refilled by the next call, and QueryCommandStatus removes entries from it in
-    /// place.
+    /// One static list is reused by every call to GetCommandTargets to collect targets; the caller
+    /// gets back its own copy, from which QueryCommandStatus removes entries in place.
     /// </summary>
     private static List<CommandTargetEntry> activeTargets = new List<CommandTargetEntry>(5);
 
@@ -129,7 +128,7 @@ namespace YX
       ICommandTarget module = this.GetModuleCommandTarget(cmdGroup, loadModule);
       if (module != null)
         activeTargets.Add(new CommandTargetEntry(module, TargetKind.Module));
-      return activeTargets;
+      return new List<CommandTargetEntry>(activeTargets);
     }
 
     public string ShortcutContext
@@ -381,9 +380,9 @@ namespace YX
         for (int j = 0; j < numCmd; j++)
         {
           string cmdName = StreamHelper.ReadString(cacheStream);
-          string category = StreamHelper.ReadString(cacheStream);
-          string tooltip = StreamHelper.ReadString(cacheStream);
           string text = StreamHelper.ReadString(cacheStream);
+          string tooltip = StreamHelper.ReadString(cacheStream);
+          string category = StreamHelper.ReadString(cacheStream);
           int imageId = StreamHelper.ReadInt(cacheStream);
           CommandBehaviour cb = (CommandBehaviour)StreamHelper.ReadInt(cacheStream);
           jW command = (jW)this.AddCommand(cmdName, grName, text,
