@@ -866,6 +866,7 @@ namespace YX {
                 return null;
             }
             VerifyDocumentHierarchy(moniker, ref hierarchy, ref item);
+            document = null;
             foreach (Guid factoryId in candidates) {
                 IDocumentFactory factory = GetFactory(factoryId);
                 if ((factory != null)) {
