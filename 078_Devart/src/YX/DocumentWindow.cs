@@ -86,6 +86,8 @@ namespace YX
 				ServiceManager.Commands.InvokeCommand("F1Help", "Standard", null);
 				e.Handled = true;
 			}
+			else
+				base.OnHelpRequested(e);
 		}
 		#endregion
 
@@ -297,7 +299,7 @@ namespace YX
 		{
 			get
 			{
-				ICommandTarget target	= ActiveView as ICommandTarget;
+				ICommandTarget target	= (ActiveView != null) ? ActiveView.Control as ICommandTarget : null;
 				if (target == null)
 					return string.Empty;
 				else
