@@ -423,10 +423,10 @@ namespace YX
 				afterTerminateHandler(this, e);
 			}
 			// The old flag decides whether to relaunch now. The new flag is set when the wrapped
-			// service already reports Terminated at this point, so a start arriving afterwards is
+			// service does not yet report Terminated at this point, so a start arriving afterwards is
 			// deferred again.
 			bool flag = this.restartPending;
-			this.restartPending = (this.Tbp().Status == DebugStatus.Terminated);
+			this.restartPending = (this.Tbp().Status != DebugStatus.Terminated);
 			if (flag)
 			{
 				((System.ComponentModel.ISynchronizeInvoke)ServiceManager.SyncInvoke).BeginInvoke(new Action<DebugTarget>(this.StartDebug), new object[]{debugTarget});
@@ -512,9 +512,11 @@ namespace YX
 			// The COM buffer is freed in finally on every path. Launch failures are turned into
 			// exceptions by ThrowExceptionForHR and then only logged, so callers never see them.
 			IntPtr intPtr = System.Runtime.InteropServices.Marshal.AllocCoTaskMem((int)vsDebugTargetInfo.cbSize);
+			bool structureWritten = false;
 			try
 			{
 				System.Runtime.InteropServices.Marshal.StructureToPtr((object)vsDebugTargetInfo, intPtr, false);
+				structureWritten = true;
 				int num = this.vsDebugger.LaunchDebugTargets(1u, intPtr);
 				XXK.B3f("IVsDebugger.LaunchDebugTargets() = " + num.ToString("X"));
 				System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(num);
@@ -525,6 +527,10 @@ namespace YX
 			}
 			finally
 			{
+				if (structureWritten)
+				{
+					System.Runtime.InteropServices.Marshal.DestroyStructure(intPtr, typeof(VsShell.VsDebugTargetInfo));
+				}
 				System.Runtime.InteropServices.Marshal.FreeCoTaskMem(intPtr);
 			}
 		}
