@@ -118,6 +118,9 @@ namespace YX
         /// </summary>
         public void Unload()
         {
+            foreach (FileEntry entry in files.Values)
+                vsFileChange.UnadviseFileChange(entry.Cookie);
+            files.Clear();
         }
 
         #endregion
@@ -303,11 +306,14 @@ namespace YX
                         }
                         finally
                         {
-                          // Runs even if the handler throws, so the file is always advised again;
-                          // the fresh cookie replaces the released one.
-                          uint cookie;
-                          AdviseFile(fileName, out cookie);
-                          item.Cookie = cookie;
+                          // Runs even if the handler throws, so a file still tracked is advised
+                          // again; the fresh cookie replaces the released one.
+                          if (FindFile(fileName) == item)
+                          {
+                              uint cookie;
+                              AdviseFile(fileName, out cookie);
+                              item.Cookie = cookie;
+                          }
                         }
                     }
                 }
