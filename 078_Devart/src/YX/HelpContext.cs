@@ -175,6 +175,15 @@ namespace YX
 
         void System.Collections.Generic.ICollection<Devart.Shell.IHelpContext>.Clear()
         {
+            foreach (Devart.Shell.IHelpContext item in this)
+            {
+                HelpContext c = item as HelpContext;
+                if (c != null)
+                {
+                    c.SetCookie(0);
+                    c.SetParentContext(null);
+                }
+            }
             base.Clear();
             // All subcontexts are removed from the VS context in a single call rather than one by
             // one.
@@ -203,6 +212,7 @@ namespace YX
         private List<Devart.Shell.IHelpContext> subContexts;
         private Devart.Shell.HelpContextPriority priority;
         private uint cookie;
+        private bool prioritySet;
         private EventHandler updated;
         private uint updateCookie;
 
@@ -228,6 +238,8 @@ namespace YX
             // A second call does nothing, because userContext is already null.
             if (userContext != null)
             {
+                if (updateCookie != 0)
+                    userContext.UnadviseUpdate(updateCookie);
               System.Runtime.InteropServices.Marshal.ReleaseComObject(userContext);
                 updateCookie = 0;
                 userContext = null;
@@ -334,17 +346,21 @@ namespace YX
         {
             get
             {
-                int value;
-                userContext.GetPriority(out value);
-                // The getter refreshes the cached field from VS; the setter compares against that
-                // cached value.
-                priority = (Devart.Shell.HelpContextPriority)value;
+                // Until a value is set, the getter refreshes the cached field from VS; the setter
+                // compares against that cached value.
+                if (!prioritySet)
+                {
+                    int value;
+                    userContext.GetPriority(out value);
+                    priority = (Devart.Shell.HelpContextPriority)value;
+                }
                 return priority;
             }
             set
             {
                 // A subcontext's priority is given when it is added, so a child attached to a
                 // parent is removed and re-added with the new priority, which replaces its cookie.
+                prioritySet = true;
                 if (priority != value)
                 {
                     priority = value;
