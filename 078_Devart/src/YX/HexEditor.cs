@@ -32,7 +32,9 @@ namespace YX
 			formatter.FinishEvent += formatter_FinishEvent;
 			formatter.UpdateEvent += formatter_UpdateEvent;
 
-			this.TextChanged += new EventHandler<TextChangedEventArgs>(HexEditor_TextChanged);
+			base.TextChanged += new EventHandler<TextChangedEventArgs>(HexEditor_TextChanged);
+			this.KeyDown += new KeyEventHandler(HexEditor_KeyDown);
+			this.MouseDoubleClick += new MouseEventHandler(HexEditor_MouseDoubleClick);
         }
 
 		private HexEditor.DisplayState state;
@@ -316,6 +318,7 @@ namespace YX
 				MoveToOffset(state.Offset + formatter.BytesPerLine);
 				break;
 			case Keys.Left:
+			case Keys.Control | Keys.Left:
 				if (state.InHexPart && !e.Control)
 				{
 					// Left in the hex part steps one digit: from the first digit it moves to the
@@ -332,6 +335,7 @@ namespace YX
 				}
 				break;
 			case Keys.Right:
+			case Keys.Control | Keys.Right:
 				if (state.InHexPart && !e.Control)
 				{
 					// Right from the second digit moves to the next byte's first digit.
