@@ -119,9 +119,8 @@ namespace Devart.Shell.TextCompare
 
 			// The end line is read before the map is adjusted, so it reflects the extent prior to
 			// this edit.
-			int endLine = this[Count - 1].Scope.EndLine;
-
 			ensureSorted();
+			int endLine = this[Count - 1].Scope.EndLine;
 			int firstLine, index;
 			// AdjustArrayRange may change caretLine and lineCountOdds through ref, and the code
 			// below uses the adjusted values.
