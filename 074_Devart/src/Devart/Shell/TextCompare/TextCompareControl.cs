@@ -1050,8 +1050,8 @@ namespace Devart.Shell.TextCompare {
 				// exactly on line, that block is preferred. This lets an empty insertion block at
 				// a boundary win over the identical text that follows it.
 				index--;
-				// The block before this one is considered only when its index is above zero.
-				if (useLessLine && block.Result.State == ComparisonState.Identical && index > 0 && blocks[index].Scope.StartLine == line) {
+				// The block before this one is considered only when its index is not negative.
+				if (useLessLine && block.Result.State == ComparisonState.Identical && index >= 0 && blocks[index].Scope.StartLine == line) {
 					block = blocks[index];
 				}
 			}
