@@ -1591,7 +1591,9 @@ namespace Devart.Shell.TextCompare {
 						Rectangle delRect = difference > 0 ?
 							new Rectangle(splitter.Width - _rightMarginWidth - 1, sourceTop, _rightMarginWidth + 1, difference) :
 							new Rectangle(0, targetTop, _rightMarginWidth + 1, -difference);
-						e.Graphics.FillRectangle(new SolidBrush(BackColor), delRect);
+						using (SolidBrush backBrush = new SolidBrush(BackColor)) {
+							e.Graphics.FillRectangle(backBrush, delRect);
+						}
 					}
 				}
 			}
