@@ -734,7 +734,7 @@ namespace Devart.Shell.TextCompare
 				{
 					if (textBlock2.State == ComparisonState.Conflict)
 					{
-						if (num3 > 0 && textBlock == null)
+						if (num3 == 0 && textBlock == null)
 						{
 							textBlock = textBlock2;
 							for (int k = innerResults.Count - 1; k > i; k--)
