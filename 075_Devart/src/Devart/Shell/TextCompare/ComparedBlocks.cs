@@ -51,9 +51,9 @@ namespace Devart.Shell.TextCompare {
 		public void ModifyBlocks(int caretLine, int lineCountOdds) {
 			// With no blocks, or no change in line count, there is nothing to shift.
 			if(Count == 0 || lineCountOdds == 0) return;
+			DoInitializeMap();
 			// The end of the last block is the total line count covered by the map.
 			int startLine = this[Count - 1].Scope.EndLine;
-			DoInitializeMap();
 			int startLineIndex, caretIndex;
 			#region Modifying
 			bool itemsDeleted = ArrayShifter.Modify(startLine, true, ref FChangedBlockIndices, ref caretLine, ref lineCountOdds, out startLineIndex, out caretIndex);
