@@ -562,7 +562,7 @@ namespace Devart.Shell.TextCompare
             targetChunkLastChangedLine = block.TargetEndLine;
           }
         }
-        else if (block.State == ComparisonState.Modified && maxChunkSize > 0 && changedBlock == null)
+        else if (block.State == ComparisonState.Modified && maxChunkSize == 0 && changedBlock == null)
         {
           changedBlock = block;
           for (int j = results.Count - 1; j > i; j--)

@@ -528,7 +528,7 @@ namespace Devart.SytaTor.TextComparer
 						targetCount = mappedLine.TargetIndex;
 					}
 				}
-				else if (textBlock2.State == ComparisonState.NotEqual && num3 > 0 && textBlock == null)
+				else if (textBlock2.State == ComparisonState.NotEqual && num3 == 0 && textBlock == null)
 				{
 					textBlock = textBlock2;
 					for (int k = results.Count - 1; k > i; k--)

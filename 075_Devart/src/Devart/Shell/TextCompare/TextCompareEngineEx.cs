@@ -261,7 +261,7 @@ namespace Devart.Shell.TextCompare
 								targetCorrection = textBlock.TargetEndLine;
 							}
 						}
-						else if (textBlock.State == ComparisonState.Redaction && added > 0 && towardBlock == null)
+						else if (textBlock.State == ComparisonState.Redaction && added == 0 && towardBlock == null)
 						{
 							towardBlock = textBlock;
 
