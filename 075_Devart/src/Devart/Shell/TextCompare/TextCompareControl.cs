@@ -590,6 +590,7 @@ namespace Devart.Shell.TextCompare {
 				}
 			} else if (Engine != null && Engine.SymbolPrecision != (Options.SymbolComparison != SymbolComparisonType.ByWord)) {
 				Engine.SymbolPrecision = (Options.SymbolComparison != SymbolComparisonType.ByWord);
+				shouldRecompare = true;
 			}
 		}
 
@@ -714,8 +715,9 @@ namespace Devart.Shell.TextCompare {
 						} else {
 							scrollRect = new Rectangle(0, rightY, ScrollBarWidth + 1, -scrollMapHeight);
 						}
-						e.Graphics.FillRectangle(
-							new SolidBrush(BackColor), scrollRect);
+						using (SolidBrush backBrush = new SolidBrush(BackColor)) {
+							e.Graphics.FillRectangle(backBrush, scrollRect);
+						}
 					}
 				}
 			} catch (Exception ex) {
@@ -811,7 +813,7 @@ namespace Devart.Shell.TextCompare {
 		private void UpdateGraphicObjectsBeforeDrawing() {
 			drawManager.BeginDraw();
 			try {
-				bool hasEditors = true;
+				bool hasEditors = false;
 				foreach (CompareUnit unit in UnitsContainer.VisibleUnits) {
 					unit.DisplaySymbolResults();
 					if (!(unit.Editor is IStubTextEditor)) {
@@ -1486,7 +1488,7 @@ namespace Devart.Shell.TextCompare {
 				}
 				block = blocks[index];
 				index--;
-				if (preferPrevious && block.Result.State == ComparisonState.Equal && index > 0 && blocks[index].Scope.StartLine == line) {
+				if (preferPrevious && block.Result.State == ComparisonState.Equal && index >= 0 && blocks[index].Scope.StartLine == line) {
 					block = blocks[index];
 				}
 			}
