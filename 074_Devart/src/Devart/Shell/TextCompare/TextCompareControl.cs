@@ -1241,6 +1241,7 @@ namespace Devart.Shell.TextCompare {
 			else if (Engine != null) {
 				if (Engine.SymbolPrecision != (Options.SymbolComparison != SymbolComparisonType.None)) {
 					Engine.SymbolPrecision = Options.SymbolComparison != SymbolComparisonType.None;
+					shouldRecompare = true;
 				}
 			}
 		}
