@@ -167,6 +167,22 @@ namespace Tests
       Assert.Contains("where x = 1", File.ReadAllText(right));
     }
 
+    // A line added at the very top of the right text: with the caret on line 0, merging to the right
+    // takes the empty block there, not the identical lines that follow it, and removes the line.
+    [Fact]
+    public void MergingAtTheFirstLineTakesALineAddedAtTheTop()
+    {
+      string left = Temp("left.sql", "select a\nfrom t"), right = Temp("right.sql", "-- new\nselect a\nfrom t");
+      using (var form = new Form { Size = new System.Drawing.Size(800, 400) })
+      {
+        TextCompareControl view = OpenView(form, left, right, null);
+        CompareUnit second = view.UnitsContainer[UnitIndex.Second];
+        view.ActiveUnit.Editor.CaretPosition = new System.Drawing.Point(0, 0);
+        view.ActionService.ExecuteAction<MergeReplaceToRightAction>();
+        Assert.Equal("select a\nfrom t", Lf(second.Editor.Text));
+      }
+    }
+
     // Replace All copies the whole left text over the right one; both sides are then one identical
     // block that takes in every line, the last one too.
     [Fact]
