@@ -73,7 +73,10 @@ namespace Devart.Shell {
 			hexFormatter.DataFormatDone += new EventHandler(DataFormatted);
 			hexFormatter.PageFormatDone += new EventHandler(PageFormatted);
 
-			this.TextChanged += new EventHandler<TextChangedEventArgs>(HexEditor_TextChanged);
+			base.TextChanged += new EventHandler<TextChangedEventArgs>(HexEditor_TextChanged);
+			this.KeyDown += new KeyEventHandler(editor_KeyDown);
+			this.SelectionChanged += new EventHandler(HexEditor_SelectionChanged);
+			this.MouseUp += new MouseEventHandler(HexEditor_MouseUp);
 		}
 
 		#endregion
@@ -395,9 +398,8 @@ namespace Devart.Shell {
 				case Keys.End:
 				{
 					// Last byte of the row. With 16 bytes per row, offset 21 becomes 21 + (16 - 5
-					// - 1) = 31.
-					this.caretPos.byteOffset += (hexFormatter.RowBytesCount - this.caretPos.byteOffset % hexFormatter.RowBytesCount - 1);
-					GotoOffset(this.caretPos.byteOffset);
+					// - 1) = 31. On a short last row it is the last byte of the data.
+					GotoOffset(Math.Min(this.caretPos.byteOffset + (hexFormatter.RowBytesCount - this.caretPos.byteOffset % hexFormatter.RowBytesCount - 1), lastDataLength - 1));
 					break;
 				}
 
