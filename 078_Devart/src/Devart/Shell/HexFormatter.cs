@@ -353,8 +353,8 @@ namespace Devart.Shell
 		private char CheckSubstitution(char ch)
 		{
 			int charValue = ch;
-			// Characters below 0x20 are shown as substitutionChar.
-			if (charValue < 0x20 || charValue > 0x7f)
+			// Characters below 0x20, DEL and above are shown as substitutionChar.
+			if (charValue < 0x20 || charValue > 0x7e)
 				return this.substitutionChar;
 			return ch;
 		}
