@@ -26,7 +26,7 @@ internal sealed class HexEditor : SCE, IHexEditor {
     this.ReadOnly = true;
     formatter.AddFormatCompleted(new EventHandler(OnFormatCompleted));
     formatter.AddPartFormatted(new EventHandler(OnPartFormatted));
-    this.TextChanged += new EventHandler<TextChangedEventArgs>(OnEditorTextChanged);
+    base.TextChanged += new EventHandler<TextChangedEventArgs>(OnEditorTextChanged);
   }
 
   public bool IsEmpty {
