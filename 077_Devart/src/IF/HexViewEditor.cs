@@ -737,6 +737,7 @@ namespace IF
                     MoveTo(state.Offset + hexView.UHV());
                     return;
                 case System.Windows.Forms.Keys.Left:
+                case System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Left:
                     // In hex, a plain Left/Right steps one nibble and changes the byte only when
                     // it crosses a byte boundary. With Ctrl it steps a whole byte.
                     if (state.InHex && !e.Control)
@@ -759,6 +760,7 @@ namespace IF
                     }
                     return;
                 case System.Windows.Forms.Keys.Right:
+                case System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Right:
                     if (state.InHex && !e.Control)
                     {
                         if (state.Offset == dataLength - 1 && !state.FirstNibble)

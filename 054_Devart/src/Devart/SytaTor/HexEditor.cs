@@ -589,6 +589,7 @@ namespace Devart.SytaTor
 						InternalPositioning(m_stPosition.newPos + _hexFormatter.RowBytesCount);
 						break;
 					case Keys.Left:
+					case Keys.Control | Keys.Left:
 						// In the hex part, Left and Right step one digit by toggling hPos, and
 						// change byte only when crossing a byte boundary. With Ctrl, or in the
 						// text part, they step whole bytes.
@@ -606,6 +607,7 @@ namespace Devart.SytaTor
 						}
 						break;
 					case Keys.Right:
+					case Keys.Control | Keys.Right:
 						if (m_stPosition.columnPart && !e.Control)
 						{
 							if (m_stPosition.hPos || m_stPosition.newPos + 1 < _streamLength)

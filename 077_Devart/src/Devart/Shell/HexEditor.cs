@@ -345,6 +345,7 @@ namespace Devart.Shell
                     SetCaretPos(m_caretPosInfo.byteOffset + m_hexFormatter.RowBytesCount);
                     break;
                 case Keys.Left:
+                case Keys.Control | Keys.Left:
                     // In hex, Left first steps back one digit; it leaves the byte only when moving
                     // from the first digit. Ctrl+Left moves a whole byte.
                     if (m_caretPosInfo.inHex && !e.Control)
@@ -367,6 +368,7 @@ namespace Devart.Shell
                     }
                     break;
                 case Keys.Right:
+                case Keys.Control | Keys.Right:
                     if (m_caretPosInfo.inHex && !e.Control)
                     {
                         if (m_caretPosInfo.firstTetrad || m_caretPosInfo.byteOffset + 1 < m_dataLength)

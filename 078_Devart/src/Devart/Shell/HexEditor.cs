@@ -342,6 +342,7 @@ namespace Devart.Shell {
 				}
 				//// left
 				case Keys.Left:
+				case Keys.Control | Keys.Left:
 				{
 					// In hex, Left steps one digit. Turning onto the second digit moves to the
 					// previous byte's low digit. Ctrl moves by whole bytes.
@@ -361,6 +362,7 @@ namespace Devart.Shell {
 				}
 				//// right
 				case Keys.Right:
+				case Keys.Control | Keys.Right:
 				{
 					// In hex, Right steps one digit and advances the byte only when wrapping back
 					// to a first digit.

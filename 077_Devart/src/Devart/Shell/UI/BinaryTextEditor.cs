@@ -707,6 +707,7 @@ namespace Devart.Shell.UI
                     this.SelectByPositionAndInfocus(this.pos.ByteOffset + m_formatter.BytesPerLine);
                     break;
                 case Keys.Left:
+                case Keys.Control | Keys.Left:
                     if ((pos.IsInHexArea == true) && (!kea.Control))
                     {
                         // In the hex area Left and Right move one digit at a time; the byte offset
@@ -730,6 +731,7 @@ namespace Devart.Shell.UI
                     }
                     break;
                 case Keys.Right:
+                case Keys.Control | Keys.Right:
                     if ((pos.IsInHexArea == true) && (!kea.Control))
                     {
                         pos.IsHighNibble = !pos.IsHighNibble;

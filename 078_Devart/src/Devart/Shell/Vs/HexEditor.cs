@@ -222,6 +222,7 @@ internal sealed class HexEditor : SCE, IHexEditor {
       MoveTo(caret.Offset + formatter.GetBytesPerLine());
       break;
     case System.Windows.Forms.Keys.Left:
+    case System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Left:
       if (caret.InHexPart && !e.Control) {
         if (!caret.HighDigit || caret.Offset > 0) {
           caret.HighDigit = !caret.HighDigit;
@@ -237,6 +238,7 @@ internal sealed class HexEditor : SCE, IHexEditor {
       }
       break;
     case System.Windows.Forms.Keys.Right:
+    case System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Right:
       if (caret.InHexPart && !e.Control) {
         if (caret.HighDigit || caret.Offset + 1 < this.dataLength) {
           caret.HighDigit = !caret.HighDigit;
