@@ -36,14 +36,17 @@ namespace Devart.Shell.Common
 			{
 				if (text.StartsWith("mailto:", System.StringComparison.OrdinalIgnoreCase))
 				{
-					new Process
+					using (Process process = new Process
 					{
 						StartInfo = 
 						{
 							FileName = text,
 							UseShellExecute = true
 						}
-					}.Start();
+					})
+					{
+						process.Start();
+					}
 					return;
 				}
 				if (this.Tag == null)
