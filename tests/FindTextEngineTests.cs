@@ -88,6 +88,19 @@ namespace Tests
       Assert.True(up.Find().IsEmpty);
     }
 
+    // The hex views' byte search (FindTextHexEngine, started at the caret through StartPosition): Search
+    // Up from the first byte goes back over the buffer's end once, finds the matches from the last one
+    // down, and then reports no more.
+    [Fact]
+    public void HexSearchUpFromTheFirstByteWrapsOnceAndFindsTheMatchesBackwards()
+    {
+      var engine = new FindTextHexEngine(new byte[] { 2, 1, 2, 5, 1, 2 }, new byte[] { 1, 2 }, FindReplaceOptions.IsSearchUp);
+      engine.StartPosition = 0;
+      var found = new[] { engine.GetFirst(), engine.GetFirst() };
+      Assert.Equal("4-6 1-3", string.Join(" ", found.Select(a => a == null ? "none" : a.StartOffset + "-" + a.EndOffset)));
+      Assert.Null(engine.GetFirst());
+    }
+
     // Replace All (CustomSyntaxEdit.ReplaceAll: Find, then Replace of the span, until no match): a
     // regular expression's groups are expanded, and the search goes on after the inserted text, so a
     // replacement that holds the pattern is not replaced again.
