@@ -1160,6 +1160,7 @@ namespace Devart.Shell
 
             this.VerifyDocumentHierarchy(moniker, ref hierarchy, ref item);
 
+            document = null;
             foreach (Guid currFactoryId in factoryIds)
             {
                 IDocumentFactory factory = GetFactory(currFactoryId);
