@@ -160,9 +160,9 @@ namespace Devart.Shell
       // it runs after creation.
       if (attachedCommandBar != null)
         button.DropDownEnabled = true;
-      CaptionVisible = showCaption;
 
       BarItem = button;
+      CaptionVisible = showCaption;
     }
 
     private void LinkAttachedCommandBar()
