@@ -64,12 +64,11 @@ namespace Devart.Shell {
       item.Id = parentBar.BarManager.GetNewItemId();
       item.Tag = this;
       item.Name = Command.Group + "." + Command.Name;
-      // Applies the width stored before the bar item existed; barItem is still null here, so only
-      // the field is set and the item gets it later.
+      BarItem = item;
+      // Applies the width and caption stored before the bar item existed, now that barItem is set.
       Width = width;
 
       CaptionVisible = showCaption;
-      BarItem = item;
       // The regular font is kept for the ordinary items drawn in comboBox_DrawItem, because the
       // drop-down font is made bold next.
       normalFont = nativeComboBox.Appearance.Font;
