@@ -260,13 +260,13 @@ namespace Devart.Shell
       if (button == null)
         return;
       
-      // The Help button records its index but does not close the dialog.
-      pressedButtonNumber = (int)button.Tag;
+      // The Help button does not close the dialog and never becomes the result.
       if (button == buttonHelp)
       {
         Common.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
         return;
       }
+      pressedButtonNumber = (int)button.Tag;
       
       Close();
     }
