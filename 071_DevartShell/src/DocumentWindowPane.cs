@@ -271,7 +271,7 @@ namespace Devart.Shell
 		{
 			get 
 			{ 
-				ICommandTarget commandTarget = ActiveView as ICommandTarget;
+				ICommandTarget commandTarget = ActiveView != null ? ActiveView.Control as ICommandTarget : null;
 				return commandTarget == null ? string.Empty : commandTarget.ShortcutContext; 
 			}
 		}
