@@ -308,7 +308,9 @@ namespace Devart.Shell {
 			if (e.Button == MouseButtons.Left) {
 				// Clears the clicked item on mouse down; the MouseUp handler then reports the
 				// click.
-				this.lbxItems.SetSelected(this.lbxItems.IndexFromPoint(e.Location), false);
+				int index = this.lbxItems.IndexFromPoint(e.Location);
+				if (index >= 0)
+					this.lbxItems.SetSelected(index, false);
 			}
 		}
 
