@@ -267,7 +267,9 @@ namespace Devart.Shell
 			if (e.Button == MouseButtons.Left)
 			{
 				// Clearing the pressed item makes MultiSimple's toggle on click leave it selected.
-				this.lbxItems.SetSelected(this.lbxItems.IndexFromPoint(e.Location), false);
+				int index = this.lbxItems.IndexFromPoint(e.Location);
+				if (index >= 0)
+					this.lbxItems.SetSelected(index, false);
 			}
 		}
 
