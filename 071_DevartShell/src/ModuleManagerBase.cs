@@ -142,7 +142,7 @@ namespace Devart.Shell {
 				return (IModule) constructor.Invoke(new object[] { });
 			foreach (PropertyInfo property in type.GetProperties()) {
 				MethodInfo method = property.GetGetMethod();
-				if (method.IsPublic && method.IsStatic && method.ReturnType.Equals(type))
+				if (method != null && method.IsPublic && method.IsStatic && method.ReturnType.Equals(type))
 					return (IModule) method.Invoke(null, new object[] { });
 			}
 			return null;
