@@ -1455,7 +1455,7 @@ namespace Devart.Shell
       int cnt = views.Count;
 
       // If the active view is not in the collection, the index starts at -1. Stepping forward then
-      // starts at 0, while stepping backward first wraps -2 to cnt-2.
+      // starts at 0 and stepping backward at cnt-1, and every view may be tried.
       int curIndex = -1;
       for (int i = 0; i < cnt; i++)
         if (curWin.ActiveView == views[i])
@@ -1470,13 +1470,13 @@ namespace Devart.Shell
       // stopping at the first visible view. With three views, current index 2 and direction +1, it
       // checks index 0 and then 1. If no other view is visible, it ends on the last index it
       // reached.
-      for (int i = 1; i < cnt; i++)
+      for (int i = curIndex < 0 ? 0 : 1; i < cnt; i++)
       {
         curIndex += dir;
         if (curIndex >= cnt)
           curIndex = 0;
         else if (curIndex < 0)
-          curIndex += cnt;
+          curIndex = cnt - 1;
         if (views[curIndex].Visible)
           break;
       }
