@@ -287,7 +287,7 @@ namespace Devart.Shell
           // Empty text or tooltip is ignored here so a partial update never blanks an existing
           // caption.
           if (!String.IsNullOrEmpty(command.Text))
-            Caption = command.Text;
+            Caption = showCaption && parentBar.Type == CommandBarType.MenuBar ? command.Text.Replace("&", "") : command.Text;
           if (!String.IsNullOrEmpty(command.ToolTip))
             ToolTip = command.ToolTip;
         }
