@@ -298,5 +298,24 @@ namespace Tests
         Assert.False(File.Exists(file));
       }
     }
+
+    // The undo list shows two rows for a single step; a click on the blank second row is reported as a click and throws nothing.
+    [Fact]
+    public void AClickOnTheBlankRowUnderTheOnlyUndoStepIsReportedWithoutAnError()
+    {
+      using (var list = new ListBoxInfoControl { Undo = true, Width = 200 })
+      {
+        list.Items.Add("Typing");
+        list.Height = list.VisibleHeight;
+        list.CreateControl();
+        var box = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<DevExpress.XtraEditors.ListBoxControl>(list.Controls));
+        int clicks = 0;
+        list.ItemClick += (sender, e) => clicks++;
+        var below = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 5, box.ItemHeight * 3 / 2, 0);
+        foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+          typeof(System.Windows.Forms.Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { below });
+        Assert.Equal(1, clicks);
+      }
+    }
   }
 }
