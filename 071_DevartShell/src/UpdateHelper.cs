@@ -299,13 +299,13 @@ namespace Devart.Shell
       // Cleared before the modal dialog; from here on, UpdateFormViewModel.IsDownloading tracks
       // activity.
       checkUpdatesStarted = false;
-      var form = new UpdateForm(
+      using (var form = new UpdateForm(
         new UpdateFormViewModel(productInfo, options)
         {
           DownloadBeta = downloadBeta,
           NewVersion = latestVersion.ToString()
-        });
-      form.ShowDialog(ServiceManager.Windows.DialogOwner);
+        }))
+        form.ShowDialog(ServiceManager.Windows.DialogOwner);
     }
 
     /// <summary>
