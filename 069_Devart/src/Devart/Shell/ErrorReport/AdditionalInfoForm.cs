@@ -24,11 +24,11 @@ namespace Devart.Shell.ErrorReport {
     public string Steps {
       // Normalises the editor's bare LF breaks to the platform newline, so "a\nb" becomes "a\r\nb"
       // on Windows.
-      get { return edSteps.Text.Replace("\n", Environment.NewLine); }
+      get { return edSteps.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
     }
 
     public string Comments {
-      get { return edComments.Text.Replace("\n", Environment.NewLine); }
+      get { return edComments.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine); }
     }
 
     public string UserMail {
