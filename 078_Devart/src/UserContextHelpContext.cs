@@ -252,10 +252,16 @@ internal class SubContextList : List<IHelpContext>, IList<IHelpContext>
 	}
 
 	/// <summary>
-	/// Clears without resetting the removed items' cookies or parent links.
+	/// Resets the removed items' cookies and parent links, then removes them all at once.
 	/// </summary>
 	void ICollection<IHelpContext>.Clear()
 	{
+		foreach (IHelpContext item in this)
+		{
+			UserContextHelpContext helpContext = (UserContextHelpContext)item;
+			helpContext.SetSubcontextCookie(0);
+			helpContext.SetParentContext(null);
+		}
 		base.Clear();
 		_context.RemoveAllSubcontext();
 	}
