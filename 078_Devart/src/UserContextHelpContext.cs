@@ -14,6 +14,7 @@ internal class UserContextHelpContext : IHelpContext, IDisposable, IVsUserContex
 	private List<HelpKeyword> _keywords;
 	private List<IHelpContext> _subContexts;
 	private HelpContextPriority _priority;
+	private bool _prioritySet;
 	private uint _cookie;
 	private EventHandler _updated;
 	private uint _advSink;
@@ -109,20 +110,25 @@ internal class UserContextHelpContext : IHelpContext, IDisposable, IVsUserContex
 	}
 
 	/// <summary>
-	/// Reading refreshes the cached priority from the context. Changing it re-registers the
-	/// subcontext with the parent, because priority is fixed when a subcontext is added.
+	/// Until a value is set, reading refreshes the cached priority from the context. Changing it
+	/// re-registers the subcontext with the parent, because priority is fixed when a subcontext is
+	/// added.
 	/// </summary>
 	public HelpContextPriority Priority
 	{
 		get
 		{
-			int priority;
-			this._localUserContext.GetPriority(out priority);
-			this._priority = (HelpContextPriority)priority;
+			if (!this._prioritySet)
+			{
+				int priority;
+				this._localUserContext.GetPriority(out priority);
+				this._priority = (HelpContextPriority)priority;
+			}
 			return this._priority;
 		}
 		set
 		{
+			this._prioritySet = true;
 			if (this._priority != value)
 			{
 				this._priority = value;

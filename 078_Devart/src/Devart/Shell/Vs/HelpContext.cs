@@ -199,6 +199,7 @@ namespace Devart.Shell.Vs
 		private List<HelpKeyword> keywords;
 		private List<IHelpContext> subContexts;
 		private HelpContextPriority priority;
+		private bool prioritySet;
 		private uint cookie;
 
 		private EventHandler updated;
@@ -292,20 +293,24 @@ namespace Devart.Shell.Vs
 		}
 
 		/// <summary>
-		/// Reading refreshes the cached priority from the user context; the setter compares against
-		/// that cache.
+		/// Until a value is set, reading refreshes the cached priority from the user context; the
+		/// setter compares against that cache.
 		/// </summary>
 		public HelpContextPriority Priority
 		{
 			get
 			{
-				int priority;
-				userContext.GetPriority(out priority);
-				this.priority = (HelpContextPriority)priority;
+				if (!prioritySet)
+				{
+					int priority;
+					userContext.GetPriority(out priority);
+					this.priority = (HelpContextPriority)priority;
+				}
 				return this.priority;
 			}
 			set
 			{
+				prioritySet = true;
 				if (this.priority != value)
 				{
 					this.priority = value;

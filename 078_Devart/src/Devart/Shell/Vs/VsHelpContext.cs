@@ -20,6 +20,7 @@ namespace Devart.Shell.Vs
     List<IHelpContext> subcontexts;
 
     HelpContextPriority priority;
+    bool prioritySet;
     uint subContextCookie;
 
     EventHandler updatedEventHandler;
@@ -116,15 +117,19 @@ namespace Devart.Shell.Vs
     {
       get
       {
-        int priority;
-        userContext.GetPriority(out priority);
-        // The cache is refreshed from the IDE on every read, so the setter compares against the
-        // last value read or set.
-        this.priority = (HelpContextPriority)priority;
+        // Until a value is set, the cache is refreshed from the IDE on every read, so the setter
+        // compares against the last value read or set.
+        if (!prioritySet)
+        {
+          int priority;
+          userContext.GetPriority(out priority);
+          this.priority = (HelpContextPriority)priority;
+        }
         return this.priority;
       }
       set
       {
+        prioritySet = true;
         if (this.priority != value)
         {
           this.priority = value;
