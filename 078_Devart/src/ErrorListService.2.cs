@@ -232,6 +232,7 @@ internal sealed partial class ErrorListService : ErrorListProvider, IErrorListSe
 	/// </summary>
 	public void Unload()
 	{
+		ServiceManager.Documents.DocumentSaved -= new DocumentSavedEventHandler(this.DocumentSaved);
 		lock (this.SyncRoot)
 		{
 			this._errors.Clear();

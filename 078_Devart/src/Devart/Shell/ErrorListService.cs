@@ -328,6 +328,7 @@ namespace Devart.Shell
 		/// </summary>
 		public void Unload()
 		{
+			ServiceManager.Documents.DocumentSaved -= new DocumentSavedEventHandler(OnDocumentSaved);
 			lock (SyncRoot)
 			{
 				tasks.Clear();
