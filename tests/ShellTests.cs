@@ -187,6 +187,27 @@ namespace Tests
       Assert.Contains("MadeInMemory, Version=0.0.0.0", text.ToString());
     }
 
+    // An encoding with a code page that no system encoding has.
+    class UnlistedEncoding : UTF8Encoding
+    {
+      public override int CodePage { get { return 64999; } }
+    }
+
+    [Fact]
+    public void OkInTheEncodingDialogKeepsAnEncodingThatNoEntryMatches()
+    {
+      // The file dialog hands its encoding to the encoding dialog; when no entry matches, none is selected, and OK keeps it.
+      var encoding = new UnlistedEncoding();
+      using (var dialog = (System.Windows.Forms.Form)Create("Devart.Shell.Forms.ChooseFileEncodingDialog"))
+      {
+        Set(dialog, "Encoding", encoding);
+        typeof(System.Windows.Forms.Form).GetMethod("OnShown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { EventArgs.Empty });
+        dialog.DialogResult = System.Windows.Forms.DialogResult.OK;
+        dialog.GetType().GetMethod("OnClosed", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { EventArgs.Empty });
+        Assert.Same(encoding, Get(dialog, "Encoding"));
+      }
+    }
+
     [Fact]
     public void TheFindWindowsFileTypesOfferTheAnyFileMaskWhenItIsTheOnlyFilter()
     {
