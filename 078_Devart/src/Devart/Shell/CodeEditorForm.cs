@@ -73,7 +73,7 @@ namespace Devart.Shell
       // lbCaption
       // 
       this.lbCaption.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
-      this.lbCaption.AutoSize = true;
+      this.lbCaption.AutoSize = false;
       this.lbCaption.FlatStyle = System.Windows.Forms.FlatStyle.System;
       this.lbCaption.Location = new System.Drawing.Point(8, 8);
       this.lbCaption.Name = "lbCaption";
