@@ -320,10 +320,9 @@ namespace rC
             {
                 return this.hierarchy;
             }
-            // Any assigned value clears the hierarchy; it is only set to null by callers.
             set
             {
-                this.hierarchy = null;
+                this.hierarchy = value;
             }
         }
 
