@@ -187,7 +187,8 @@ namespace Devart.Shell.Vs
                                 {
                                     // Reads until a zero char rather than using size, so the
                                     // result ends at the first embedded zero char of the buffer
-                                    // text.
+                                    // text; a terminator is written at index size.
+                                    Marshal.WriteInt16(ptr, size * 2, 0);
                                     s = Marshal.PtrToStringUni(ptr);
                                 }
                             }
