@@ -69,7 +69,7 @@ namespace YX
 
 			// lbCaption
 			this.lbCaption.Anchor			= AnchorStyles.Top | AnchorStyles.Left;
-			this.lbCaption.AutoSize			= true;
+			this.lbCaption.AutoSize			= false;
 			this.lbCaption.FlatStyle		= FlatStyle.System;
 			this.lbCaption.Location			= new Point(8, 8);
 			this.lbCaption.Name				= "lbCaption";
