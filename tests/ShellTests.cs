@@ -228,6 +228,19 @@ namespace Tests
     }
 
     [Fact]
+    public void FindingInAnActiveEditorThatCannotBeSearchedFindsNothing()
+    {
+      // The Find window asks the text editor service for its search target and item count
+      // (TextEditorService.SearchTarget, ItemCount); an active editor need not be searchable.
+      using (var editors = new TextEditorService())
+      {
+        editors.ActiveEditor = Moq.Mock.Of<ITextEditor>();
+        Assert.Null(editors.SearchTarget);
+        Assert.Equal(0, editors.ItemCount);
+      }
+    }
+
+    [Fact]
     public void ADockPanelInADocumentContainerWithNoEscapeHandlerLetsTheFocusGo()
     {
       // A dock panel joined to its window (RP.pEy) in a document container that no escape handler holds: focus enters and leaves it.
