@@ -468,6 +468,8 @@ namespace Devart.Shell.Vs
 						nameIndex = int.Parse(moniker.Substring(digiStart, dotPos - digiStart));
 						moniker = moniker.Remove(digiStart, dotPos - digiStart).Insert(digiStart, "<name>");
 					}
+					else
+						moniker = moniker.Insert(digiStart, "<name>");
 					pos = digiStart;
 				}
 
