@@ -246,7 +246,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			{
 				// Counts back over digits right before the extension. For example, "Query3.sql"
 				// takes index 3 and becomes "Query<name>.sql".
-				int flag = moniker.LastIndexOf('.' + extention);
+				int flag = moniker.LastIndexOf('.' + extention, StringComparison.OrdinalIgnoreCase);
 
 				int i = flag;
 				while (i > 0 && char.IsDigit(moniker[i - 1]))

@@ -192,7 +192,7 @@ namespace YX
 				{
 					// Walks back over digits just before the extension, so "Query12.sql" gives
 					// counter 12 and the moniker "Query<name>.sql".
-					int filenameExtensionIndex = moniker.LastIndexOf("." + lower);
+					int filenameExtensionIndex = moniker.LastIndexOf("." + lower, StringComparison.OrdinalIgnoreCase);
 					int num2 = filenameExtensionIndex;
                     while (num2 > 0 && char.IsDigit(moniker[num2 - 1]))
                         num2--;

@@ -261,7 +261,7 @@ namespace Devart.Shell.Vs
 					// Trailing digits before the extension become the starting number and are
 					// replaced by the "<name>" placeholder: "Query12.sql" gives num 12 and
 					// "Query<name>.sql".
-					int num2 = moniker.LastIndexOf('.' + extension);
+					int num2 = moniker.LastIndexOf('.' + extension, StringComparison.OrdinalIgnoreCase);
 					int num3 = num2;
 					while (num3 > 0 && Char.IsDigit(moniker[num3 - 1]))
 						num3--;
