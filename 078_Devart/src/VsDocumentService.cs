@@ -199,7 +199,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			VSSAVEFLAGS saveFlags = 0;
 
 			if (saveOption == SaveOptions.AlwaysSave)
-				saveFlags = VSSAVEFLAGS.VSSAVE_SaveCopyAs;
+				saveFlags = VSSAVEFLAGS.VSSAVE_Save;
 			else if (saveOption == SaveOptions.SaveAs)
 				saveFlags = VSSAVEFLAGS.VSSAVE_SaveAs;
 
