@@ -96,6 +96,9 @@ namespace Devart.Shell
 
 		public void Unload()
 		{
+			foreach (FileInfo info in itemChanges.Values)
+				fileChangeEx.UnadviseFileChange(info.Cookie);
+			itemChanges.Clear();
 		}
 		#endregion
 
@@ -110,8 +113,9 @@ namespace Devart.Shell
 		}
 
 		/// <summary>
-		/// When events are switched off, each file is ignored and then synced, so changes made
-		/// while it is ignored are not reported later.
+		/// When events are switched off, each file is ignored; when they are switched on, each file
+		/// is synced before it stops being ignored, so changes made while it was ignored are not
+		/// reported later.
 		/// </summary>
 		private void OnChangeRaising(bool enable)
 		{
@@ -120,15 +124,15 @@ namespace Devart.Shell
 				// The lower-cased key is passed on as the file name; FindFile lower-cases it
 				// again, so the lookup still matches.
 				foreach (string fileName in itemChanges.Keys)
+				{
+					fileChangeEx.SyncFile(fileName);
 					IgnoreFile(fileName, false);
+				}
 			}
 			else
 			{
 				foreach (string fileName in itemChanges.Keys)
-				{
 					IgnoreFile(fileName, true);
-					fileChangeEx.SyncFile(fileName);
-				}
 			}
 		}
 
