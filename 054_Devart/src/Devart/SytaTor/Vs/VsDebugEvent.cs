@@ -246,8 +246,8 @@ namespace Devart.SytaTor.Vs
         int IDebugActivateDocumentEvent2.GetDocument(out IDebugDocument2 ppDoc)
         {
             Out("IDebugActivateDocumentEvent2.GetDocument");
-            // For ActivateDocument, slot 0 is read both as the document and as the document
-            // context. "as" yields null for whichever interface the argument does not implement.
+            // For ActivateDocument, slot 0 holds the document; the document context is read from
+            // slot 0 or, failing that, slot 1.
             ppDoc = ((_args != null) && (_args.Length > 0))
                         ? _args[0] as IDebugDocument2
                         : null;
@@ -269,7 +269,7 @@ namespace Devart.SytaTor.Vs
         {
             Out("IDebugActivateDocumentEvent2.GetDocumentContext");
             ppDocContext = ((_args != null) && (_args.Length > 0))
-                        ? _args[0] as IDebugDocumentContext2
+                        ? (_args[0] as IDebugDocumentContext2 ?? (_args.Length > 1 ? _args[1] as IDebugDocumentContext2 : null))
                         : null;
             return NativeMethods.S_OK;
         }
