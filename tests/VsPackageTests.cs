@@ -451,6 +451,27 @@ namespace Tests
       }
     }
 
+    // The package's document service (078's VsDocumentService) gives a new document a free numbered name in its
+    // folder, looking its extension up in the name whatever its case: "Query1.SQL" is tried as "Query1.SQL" and its file
+    // made when the host holds no document of that name.
+    [Fact]
+    public void ANewPackageDocumentWithAnUpperCaseExtensionGetsAFreeNumberedName()
+    {
+      string home = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vsdocs-" + Guid.NewGuid().ToString("N"))).FullName;
+      try
+      {
+        var host = new Mock<Devart.Shell.Vs.IVsServiceProvider>();
+        host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsRunningDocumentTable))).Returns(new Mock<Microsoft.VisualStudio.Shell.Interop.IVsRunningDocumentTable>().Object);
+        var documents = (IDocumentService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VsDocumentService", true), host.Object);
+        documents.CreateDocument(System.IO.Path.Combine(home, "Query1.SQL"), null, Guid.NewGuid(), true, null, null, null);
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(home, "Query1.SQL")));
+      }
+      finally
+      {
+        System.IO.Directory.Delete(home, true);
+      }
+    }
+
     // The hidden project of the package's document chain (078's VsInvisibleProject) adopts a document the host asks it
     // about, under the casing of the last debugged document's moniker when the two differ only in case
     // (DebuggerServiceWrapper.RestoreGlobalString), so the debugger's document and the open one are the same item.
