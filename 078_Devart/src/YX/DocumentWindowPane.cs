@@ -1371,6 +1371,8 @@ namespace YX
 			if (fReadOnly == 0)
 				return VSConstants.E_INVALIDARG;
 
+			if (pszFilename == null)
+				pszFilename = persistFile.FileName;
 			if (pszFilename == string.Empty)
 				return VSConstants.E_INVALIDARG;
 
@@ -2214,10 +2216,13 @@ namespace YX
 				return VSConstants.E_NOTIMPL;
 
 			var span = new TextSpan();
-			span.iStartLine = searchable.TargetSelection.ScreenRect.Top;
-			span.iStartIndex = searchable.TargetSelection.ScreenRect.Left;
-			span.iEndLine = searchable.TargetSelection.ScreenRect.Bottom;
-			span.iEndIndex = searchable.TargetSelection.ScreenRect.Right;
+			if (searchable.TargetSelection != null)
+			{
+				span.iStartLine = searchable.TargetSelection.ScreenRect.Top;
+				span.iStartIndex = searchable.TargetSelection.ScreenRect.Left;
+				span.iEndLine = searchable.TargetSelection.ScreenRect.Bottom;
+				span.iEndIndex = searchable.TargetSelection.ScreenRect.Right;
+			}
 			// The selection rectangle is mapped to a span. Top and Bottom are lines, and Left and
 			// Right are columns.
 			pSpan[0] = span;
