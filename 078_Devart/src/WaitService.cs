@@ -59,6 +59,7 @@ internal class WaitService : IWaitService
 		if (FStack.Count > 1)
 		{
 			Cursor cursor = (Cursor)FStack.Pop();
+			FCursor = cursor;
 			if (Cursor.Current != cursor)
 				Cursor.Current = cursor;
 		}
