@@ -352,6 +352,50 @@ namespace Tests
       Assert.Null(Devart.SytaTor.Vs.VsHelper.GetSolutionExplorer(host.Object));
     }
 
+    // A pane of the package whose GUID names no tool window of the studio: the host's command queries and commands on it
+    // find no target and answer "not supported", as for a pane whose window has no control yet.
+    [Fact]
+    public void APaneWithNoToolWindowAnswersTheHostsCommandsAsNotSupported()
+    {
+      var types = new[] { typeof(IWindowService), typeof(ICommandService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var windows = new Mock<IWindowService>();
+        windows.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+        var commands = new Mock<ICommandService>();
+        commands.As<Devart.Shell.Vs.IVsCommandService>();
+        ServiceManager.AddService(typeof(ICommandService).GUID, commands.Object);
+        var pane = new Devart.Shell.Vs.VsToolWindowPane();
+        ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(new HostServices());
+        var group = Guid.NewGuid();
+        var asked = new[] { new Microsoft.VisualStudio.OLE.Interop.OLECMD { cmdID = 12 } };
+        const int notSupported = unchecked((int)0x80040004);
+        Assert.Equal(notSupported, pane.QueryStatus(ref group, 1, asked, IntPtr.Zero));
+        Assert.Equal(notSupported, pane.Exec(ref group, 12, 0, IntPtr.Zero, IntPtr.Zero));
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
+
+    // A project's configuration provider (078's VsProjCfgProvider) tells its listeners of a deleted platform by the name
+    // they were told of when it was added, whatever the casing the host deletes it by.
+    [Fact]
+    public void ADeletedPlatformIsReportedUnderItsOwnName()
+    {
+      var provider = new Devart.Shell.Vs.VsProjCfgProvider(null);
+      provider.AddCfgsOfPlatformName("Win32", null);
+      var listener = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsCfgProviderEvents>();
+      uint cookie;
+      provider.AdviseCfgProviderEvents(listener.Object, out cookie);
+      Assert.Equal(0, provider.DeleteCfgsOfPlatformName("Win32"));
+      listener.Verify(l => l.OnPlatformNameDeleted("Win32"));
+    }
+
     delegate void ShowMenu(uint flags, ref Guid menu, int id, Microsoft.VisualStudio.Shell.Interop.POINTS[] at, Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget target);
 
     // The package's command bars (078's BroadcastingCommandBarManager, the command bar service VsShell makes): a
