@@ -404,7 +404,7 @@ namespace Devart.Shell
 		public new bool Close()
 		{
 			base.Close();
-			return true;
+			return Modal ? DialogResult != DialogResult.None : IsDisposed;
 		}
 
 		#endregion //IDocumentWindow Members

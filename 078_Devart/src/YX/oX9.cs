@@ -434,8 +434,7 @@ namespace YX
         public bool Close()
         {
             ((Form)this).Close();
-            // Always reports success, even when OnClosing cancels the close.
-            return true;
+            return Modal ? DialogResult != DialogResult.None : IsDisposed;
         }
 
         #endregion

@@ -395,14 +395,13 @@ namespace Devart.Shell.Controls
 		}
 
 		/// <summary>
-		/// This hides Form.Close so the IWindow contract gets a bool. It always returns true, even
-		/// when OnClosing cancels.
+		/// This hides Form.Close so the IWindow contract gets a bool: false when OnClosing cancels.
 		/// </summary>
 		public new bool Close()
 		{
 			base.Close();
 
-			return true;
+			return Modal ? DialogResult != DialogResult.None : IsDisposed;
 		}
 		#endregion
 
