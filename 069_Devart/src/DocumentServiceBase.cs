@@ -212,11 +212,12 @@ internal abstract partial class DocumentServiceBase : CollectionBase, IDocumentS
 			string[] extensions = projects.GetProjectExtensions(Guid.Empty);
 			if (extensions != null) {
 				// Project extensions extend the combined entry even when the generic bit was not
-				// requested. This creates the combined entry if none exists yet.
-				if (genericFilter == null)
-					genericFilter = "";
+				// requested. This creates the combined entry, with its generic label, if none
+				// exists yet.
 				foreach (string extension in extensions) {
-					if (genericFilter != String.Empty)
+					if (genericFilter == null)
+						genericFilter = GlossaryRes.GenericFileFilter + "|";
+					else
 						genericFilter += ";";
 					genericFilter = genericFilter + "*." + extension;
 				}

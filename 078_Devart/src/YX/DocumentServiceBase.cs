@@ -216,13 +216,15 @@ namespace YX {
             IProjectService projects = ServiceManager.IsServiceRegistered<IProjectService>() ? ServiceManager.Projects : null;
             // Project extensions from the project service are added to the combined entry under
             // the same DialogNoAnyFileFilter check as the catch-all filter. They can create the
-            // combined entry even when no factory filter asked for one.
+            // combined entry, with its generic label, even when no factory filter asked for one.
             if (((projects != null) && ((usage & FilterUsages.DialogNoAnyFileFilter) != FilterUsages.DialogNoAnyFileFilter))) {
                 string[] projectExtensions = projects.GetProjectExtensions(Guid.Empty);
                 if ((projectExtensions != null)) {
                     foreach (string projectExtension in projectExtensions) {
                         if ((projectFilter.Length > 0)) {
                             projectFilter.Append(";");
+                        } else {
+                            projectFilter.Append(GlossaryRes.GenericFileFilter).Append("|");
                         }
                         projectFilter.Append("*.").Append(projectExtension);
                     }
