@@ -193,8 +193,8 @@ internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvent
 					if ((this._fileChanged != null))
 					{
 						// The subscription is dropped while handlers run, so a handler writing the
-						// file does not trigger this event again; the finally block re-advises and
-						// stores the new cookie even if a handler throws.
+						// file does not trigger this event again; the finally block re-advises a file
+						// still tracked and stores the new cookie even if a handler throws.
 						WatchedFile info = this.GetFileChangeInfo(fileName);
 						this._fileChange.UnadviseFileChange(info.Cookie);
 						try
@@ -204,9 +204,12 @@ internal sealed class FileChangeWatcher : IFileChangeService, IVsFileChangeEvent
 						}
 						finally
 						{
-							uint newCookie;
-							this.Advise(fileName, out newCookie);
-							info.Cookie = newCookie;
+							if (this.GetFileChangeInfo(fileName) == info)
+							{
+								uint newCookie;
+								this.Advise(fileName, out newCookie);
+								info.Cookie = newCookie;
+							}
 						}
 					}
 				}
