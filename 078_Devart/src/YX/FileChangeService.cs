@@ -150,9 +150,12 @@ namespace YX
         {
             // The keys passed on here are the lower-cased names, which FindFile matches again.
             if (isWatching)
-            {//enable the file watchers
+            {//enable the file watchers, synchronize the files first
                 foreach (string fileName in files.Keys)
+                {
+                    vsFileChange.SyncFile(fileName);
                     IgnoreFile(fileName, false);
+                }
             }
             else
             {//disable the file watchers, synchronize the files

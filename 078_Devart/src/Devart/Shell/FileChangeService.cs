@@ -191,8 +191,8 @@ namespace Devart.Shell
 				else if (fileChangedHandler != null)
 				{
 					// Watching is stopped while handlers run, so that writes they make to the file
-					// raise no nested notification; it resumes under a fresh cookie even if a
-					// handler throws.
+					// raise no nested notification; a file still tracked resumes under a fresh
+					// cookie even if a handler throws.
 					FileInfo info = FindFile(fileName);
 					fileChangeEx.UnadviseFileChange(info.Cookie);
 					try
@@ -201,9 +201,12 @@ namespace Devart.Shell
 					}
 					finally
 					{
-						uint newCook;
-						AdviseFileChange(fileName, out newCook);
-						info.Cookie = newCook;
+						if (FindFile(fileName) == info)
+						{
+							uint newCook;
+							AdviseFileChange(fileName, out newCook);
+							info.Cookie = newCook;
+						}
 					}
 				}
 			} 
