@@ -168,6 +168,8 @@ namespace YX
 					// Otherwise only the single hierarchy pointer and item id are set.
 					if (ppMultiItemSel != null)
 					{
+						if (ppMIS != IntPtr.Zero)
+							Marshal.Release(ppMIS);
 						uint pcItems;
 						int pfSingleHierarchy;
 						ppMultiItemSel.GetSelectionInfo(out pcItems, out pfSingleHierarchy);

@@ -157,6 +157,8 @@ namespace Devart.Shell.Vs
                     explorer.GetCurrentSelection(out ppHier, out id, out multiSelect);
                     if (multiSelect != null)
                     {
+                        if (ppHier != IntPtr.Zero)
+                            System.Runtime.InteropServices.Marshal.Release(ppHier);
                         int selCount;
                         uint itemCount;
                         multiSelect.GetSelectionInfo(out itemCount, out selCount);
