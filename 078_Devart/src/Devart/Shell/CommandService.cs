@@ -71,8 +71,8 @@ namespace Devart.Shell
     }
 
     /// <summary>
-    /// This list is static and cleared on every call, so the returned chain stays valid only until
-    /// the next call and is shared by all instances.
+    /// This list is static and cleared on every call; each caller gets back its own copy of the
+    /// chain.
     /// </summary>
     static List<CommandTargetListEntry> commandTargetList = new List<CommandTargetListEntry>(5);
 
@@ -165,7 +165,7 @@ namespace Devart.Shell
           commandTargetList.Add(new CommandTargetListEntry(
             module, CommandTargetType.Module));
       }
-      return commandTargetList;
+      return new List<CommandTargetListEntry>(commandTargetList);
 
     }
 
