@@ -159,10 +159,12 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
         info.grfLaunch = 0;
         // The buffer is freed in finally whether or not the launch succeeds.
         IntPtr ptr = Marshal.AllocCoTaskMem((int)info.cbSize);
+        bool structureWritten = false;
 
         try
         {
             Marshal.StructureToPtr(info, ptr, false);
+            structureWritten = true;
 
             int res = vsDebugger.LaunchDebugTargets(1, ptr);
             TraceLog.LogMessage("IVsDebugger.LaunchDebugTargets() = " + res.ToString("X"));
@@ -183,6 +185,8 @@ internal partial class DebuggerServiceWrapper : IDebuggerService, IVsDebuggerEve
         }
         finally
         {
+            if (structureWritten)
+                Marshal.DestroyStructure(ptr, typeof(VsDebugTargetInfo));
             Marshal.FreeCoTaskMem(ptr);
         }
     }
