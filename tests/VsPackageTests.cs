@@ -1244,5 +1244,27 @@ namespace Tests
         System.IO.Directory.Delete(home, true);
       }
     }
+
+    // The package's file change watcher (078's FileChangeWatcher, the shell's IFileChangeService in the host): a file a
+    // change handler stops watching is not advised again after the handlers, and the files still watched are unadvised
+    // when the service manager unloads the watcher.
+    [Fact]
+    public void ThePackagesFileWatcherLetsGoOfAFileAHandlerRemovesAndOfTheRestOnUnload()
+    {
+      var changes = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEx>();
+      uint cookie = 7;
+      changes.Setup(c => c.AdviseFileChange(It.IsAny<string>(), It.IsAny<uint>(), It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEvents>(), out cookie)).Returns(0);
+      var provider = new Mock<Devart.Shell.Vs.IVsServiceProvider>();
+      provider.Setup(p => p.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsFileChangeEx))).Returns(changes.Object);
+      var watcher = (IFileChangeService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("FileChangeWatcher", true), provider.Object);
+      watcher.AddFile("/data/a.sql");
+      watcher.FileChanged += (s, e) => watcher.RemoveFile(e.FullPath);
+      ((Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEvents)watcher).FilesChanged(1, new[] { "/data/a.sql" }, new[] { (uint)Microsoft.VisualStudio.Shell.Interop._VSFILECHANGEFLAGS.VSFILECHG_Time });
+      changes.Verify(c => c.AdviseFileChange("/data/a.sql", It.IsAny<uint>(), It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsFileChangeEvents>(), out cookie), Times.Once());
+
+      watcher.AddFile("/data/b.sql");
+      ((IService)watcher).Unload();
+      changes.Verify(c => c.UnadviseFileChange(7), Times.Exactly(3));
+    }
   }
 }
