@@ -1,6 +1,6 @@
 using System;
 
-namespace aU1mT27SFcaHu6yJRX
+namespace OperandEditing
 {
 	/// <summary>
 	/// Raised when operand editing opens and when it closes.

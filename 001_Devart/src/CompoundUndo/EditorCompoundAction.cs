@@ -1,4 +1,4 @@
-namespace nhZ47M6Oa53ggidktn
+namespace CompoundUndo
 {
 	using System;
 	using Devart.SytaTor;

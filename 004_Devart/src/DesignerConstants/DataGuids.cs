@@ -1,6 +1,6 @@
 using System;
 
-namespace Ar
+namespace DesignerConstants
 {
     /// <summary>
     /// Keys for values carried with data exchanged through the host. Both sides must use the same

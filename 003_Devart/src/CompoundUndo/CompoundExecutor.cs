@@ -3,7 +3,7 @@ using Devart.SytaTor;
 using Devart.Ole.UndoManager;
 using Devart.Shell;
 
-namespace D5rlqqufNLNET2OXfx
+namespace CompoundUndo
 {
     /// <summary>
     /// Groups edits into one undo step from construction until Finish or Cancel; construction

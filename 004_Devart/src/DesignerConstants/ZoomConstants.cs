@@ -1,4 +1,4 @@
-namespace Ar
+namespace DesignerConstants
 {
     /// <summary>
     /// Zoom constants.

@@ -1,4 +1,4 @@
-namespace QoRLXD0oAQJxh84cVk {
+namespace Events {
     using Devart.SytaTor.Interfaces;
     using Devart.Diagram;
     using System;

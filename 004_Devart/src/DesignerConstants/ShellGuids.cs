@@ -1,6 +1,6 @@
 using System;
 
-namespace Ar
+namespace DesignerConstants
 {
 	/// <summary>
 	/// Fixed identifiers shared with the host environment, so each value must stay exactly as
