@@ -7,7 +7,7 @@ namespace B9
 	/// Wraps the DevExpress horizontal scroll bar so the diagram code can drive it through
 	/// IScrollBar; value setters pass straight to the base control.
 	/// </summary>
-	internal class S9g : DevExpress.XtraEditors.HScrollBar, IScrollBar
+	internal class DiagramHScrollBar : DevExpress.XtraEditors.HScrollBar, IScrollBar
 	{
 		public Control Control
 		{
