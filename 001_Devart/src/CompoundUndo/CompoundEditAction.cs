@@ -14,13 +14,13 @@ namespace CompoundUndo
 		public CompoundEditAction(ICodeEditor editor, string actionName)
 		{
 			this.editor = editor;
-			((ITextEditor)editor).StartCompoundAction(actionName);
+			editor.StartCompoundAction(actionName);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Finish()
 		{
-			((ITextEditor)this.editor).FinishCompoundAction();
+			this.editor.FinishCompoundAction();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -29,7 +29,7 @@ namespace CompoundUndo
 			// Closes the compound step first, so the undo below reverts the whole group rather
 			// than only part of it.
 			this.Finish();
-			IOleUndoManager oleUndoManager = ((ITextEditor)this.editor).UndoManager as IOleUndoManager;
+			IOleUndoManager oleUndoManager = this.editor.UndoManager as IOleUndoManager;
 			if (oleUndoManager != null)
 			{
 				// A null target makes the OLE undo manager roll back through its entire undo
@@ -37,9 +37,9 @@ namespace CompoundUndo
 				oleUndoManager.UndoTo(null);
 				return;
 			}
-			if (((ITextEditor)this.editor).Document != null)
+			if (this.editor.Document != null)
 			{
-				((ITextEditor)this.editor).Document.Undo();
+				this.editor.Document.Undo();
 				return;
 			}
 			// Thrown when the editor has neither an OLE undo manager nor a document.

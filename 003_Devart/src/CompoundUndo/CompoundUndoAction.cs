@@ -18,7 +18,7 @@ namespace CompoundUndo
         {
             this.editor = textEditor;
 
-            ((ITextEditor)this.editor).StartCompoundAction(actionName);
+            this.editor.StartCompoundAction(actionName);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace CompoundUndo
             if (this.finished)
                 return;
             this.finished = true;
-            ((ITextEditor)this.editor).FinishCompoundAction();
+            this.editor.FinishCompoundAction();
         }
 
         /// <summary>

@@ -15,12 +15,12 @@ namespace Devart.SytaTor.Provider
         public CodeEditorCompoundAction(ICodeEditor editor, string actionName)
         {
             codeEditor = editor;
-            ((ITextEditor)editor).StartCompoundAction(actionName);
+            editor.StartCompoundAction(actionName);
         }
 
         public void Finish()
         {
-            ((ITextEditor)codeEditor).FinishCompoundAction();
+            codeEditor.FinishCompoundAction();
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Devart.SytaTor.Provider
         public void Cancel()
         {
             Finish();
-            IOleUndoManager oleUndoManager = ((ITextEditor)codeEditor).UndoManager as IOleUndoManager;
+            IOleUndoManager oleUndoManager = codeEditor.UndoManager as IOleUndoManager;
             if (oleUndoManager != null)
             {
                 // A null target undoes the whole undo stack held by the manager.

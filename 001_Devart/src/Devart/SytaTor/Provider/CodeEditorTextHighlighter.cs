@@ -34,11 +34,11 @@ namespace Devart.SytaTor.Provider
 		{
 			if (attach)
 			{
-				((ITextEditor)codeEditor).TextPainted += new EventHandler<TextPaintEventArgs>(OnTextPainted);
+				codeEditor.TextPainted += new EventHandler<TextPaintEventArgs>(OnTextPainted);
 			}
 			else
 			{
-				((ITextEditor)codeEditor).TextPainted -= new EventHandler<TextPaintEventArgs>(OnTextPainted);
+				codeEditor.TextPainted -= new EventHandler<TextPaintEventArgs>(OnTextPainted);
 			}
 		}
 
@@ -52,9 +52,9 @@ namespace Devart.SytaTor.Provider
 
 		protected override bool TextToWindow(Point position, out Point clientPoint)
 		{
-			clientPoint = ((ITextEditor)codeEditor).PosToClient(position.Y, position.X);
+			clientPoint = codeEditor.PosToClient(position.Y, position.X);
 			// The point is valid only when the line index falls within the document.
-			return ((ITextEditor)codeEditor).LinesCount > position.Y;
+			return codeEditor.LinesCount > position.Y;
 		}
 
 		protected override bool IsMarkerVisible(IHighlightTextMarker marker, Rectangle bounds)
@@ -67,8 +67,8 @@ namespace Devart.SytaTor.Provider
 
 		private System.Drawing.Rectangle GetVisibleTextRange()
 		{
-			((ITextEditor)codeEditor).GetScrollInfo(true, out var min, out var max, out var firstLine, out var visibleLines);
-			((ITextEditor)codeEditor).GetScrollInfo(false, out max, out min, out var firstColumn, out var visibleColumns);
+			codeEditor.GetScrollInfo(true, out var min, out var max, out var firstLine, out var visibleLines);
+			codeEditor.GetScrollInfo(false, out max, out min, out var firstColumn, out var visibleColumns);
 			Point point = textEditorEx.DisplayPointToRealPoint(new Point(firstColumn, firstLine));
 			Point point2 = textEditorEx.DisplayPointToRealPoint(new Point(firstColumn + visibleColumns, firstLine + visibleLines));
 			return System.Drawing.Rectangle.FromLTRB(point.X, point.Y, point2.X, point2.Y);
@@ -88,7 +88,7 @@ namespace Devart.SytaTor.Provider
 					syntaxEdit.Painter.BeginPaint(graphics);
 					try
 					{
-						string spanText = ((ITextEditor)codeEditor).GetSpanText(marker.Span);
+						string spanText = codeEditor.GetSpanText(marker.Span);
 						syntaxEdit.Painter.TextColor = syntaxEdit.ForeColor;
 						syntaxEdit.Painter.BackColor = syntaxEdit.Braces.BackColor;
 						// Points 0 and 2 are taken as opposite corners; for example (10,20) and
