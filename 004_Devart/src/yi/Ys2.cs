@@ -21,13 +21,11 @@ namespace yi
 			}
 			else
 			{
-				bool flag2 = joinType == JoinType.Inner;
-				if (flag2)
+				if (joinType == JoinType.Inner)
 				{
 					// Inner is taken to cover Left and Right, but not the other way round:
 					// IsCompatible(Left, Inner) is false.
-					bool flag3 = other == JoinType.Left || other == JoinType.Right;
-					if (flag3)
+					if (other == JoinType.Left || other == JoinType.Right)
 					{
 						return true;
 					}
@@ -50,11 +48,9 @@ namespace yi
 				// A Left and a Right join are merged into Inner only when Inner is already among
 				// the existing join types. A null list counts as empty, so the result is then just
 				// next.
-				bool flag2 = (current == JoinType.Left || current == JoinType.Right) && (next == JoinType.Left || next == JoinType.Right) && current != next;
-				if (flag2)
+				if ((current == JoinType.Left || current == JoinType.Right) && (next == JoinType.Left || next == JoinType.Right) && current != next)
 				{
-					bool flag3 = existingJoinTypes != null && existingJoinTypes.Contains(JoinType.Inner);
-					if (flag3)
+					if (existingJoinTypes != null && existingJoinTypes.Contains(JoinType.Inner))
 					{
 						return JoinType.Inner;
 					}
@@ -77,15 +73,13 @@ namespace yi
 			{
 				// Only Inner can be reduced. Any other type that differs from other is returned
 				// unchanged.
-				bool flag2 = joinType != JoinType.Inner;
-				if (flag2)
+				if (joinType != JoinType.Inner)
 				{
 					result = joinType;
 				}
 				else
 				{
-					bool flag3 = other == JoinType.Left;
-					if (flag3)
+					if (other == JoinType.Left)
 					{
 						// Inner minus Left leaves Right, and Inner minus Right leaves Left. Inner
 						// minus any other type gives Undefined.
@@ -93,8 +87,7 @@ namespace yi
 					}
 					else
 					{
-						bool flag4 = other == JoinType.Right;
-						if (flag4)
+						if (other == JoinType.Right)
 						{
 							result = JoinType.Left;
 						}
@@ -505,8 +498,7 @@ namespace yi
 			{
 				// Reference comparison: assigning the current content is a no-op. Any other value
 				// replaces every child control on the page.
-				bool flag = (object)value != (object)this.Content;
-				if (flag)
+				if ((object)value != (object)this.Content)
 				{
 					base.Controls.Clear();
 					base.Controls.Add(value);
