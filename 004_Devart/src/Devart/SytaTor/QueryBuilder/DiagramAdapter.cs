@@ -42,7 +42,7 @@ namespace Devart.SytaTor.QueryBuilder
 		private int _lockSyncronisation;
 		private SimpleTableModel _dropTable = null;
 		private List<SimpleTableModel> _layoutedModel;
-		private yi.DiagramWatermarkLabel _dropTarget;
+		private QueryBuilderSupport.DiagramWatermarkLabel _dropTarget;
 		private Dictionary<DesignStatementType, FieldAdapter> _fieldAdapters;
 		private EventHandler _syncronized;
 		private List<string> _contextCommands;
@@ -201,7 +201,7 @@ namespace Devart.SytaTor.QueryBuilder
 			_layoutedModel = new List<SimpleTableModel>();
 
 			// add hints panel
-			_dropTarget = new yi.DiagramWatermarkLabel(diagram);
+			_dropTarget = new QueryBuilderSupport.DiagramWatermarkLabel(diagram);
 			_dropTarget.ShowOnEmptyDiagram = true;
 			_dropTarget.Text = selectStatementControl.QueryBuilder.IsModal ? QueryBuilderSR.DragFromModalExplorer : QueryBuilderSR.DragFromExplorer;
 			_dropTarget.Dock = DockStyle.Fill;

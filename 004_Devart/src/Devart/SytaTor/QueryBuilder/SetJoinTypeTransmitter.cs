@@ -30,7 +30,7 @@ namespace Devart.SytaTor.QueryBuilder
 			JoinType joinType = linkModel.JoinType;
 			// Set merges the chosen type with the current one, limited to the supported joins;
 			// otherwise the chosen type is removed from the current one.
-			joinType = !cmd.Set ? yi.JoinTypeHelper.Subtract(joinType, newJoinType) : yi.JoinTypeHelper.Merge(joinType, newJoinType, cmd.SupportedJoins);
+			joinType = !cmd.Set ? QueryBuilderSupport.JoinTypeHelper.Subtract(joinType, newJoinType) : QueryBuilderSupport.JoinTypeHelper.Merge(joinType, newJoinType, cmd.SupportedJoins);
 
 			return new Action<JoinType>(ActionType.SetJoinType, linkModel.Join, joinType, QueryBuilder);
 		}
