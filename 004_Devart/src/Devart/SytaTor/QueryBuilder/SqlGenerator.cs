@@ -97,11 +97,11 @@ namespace Devart.SytaTor.QueryBuilder
 		private void AppendSql(SelectStatement statement, StringBuilder sql)
 		{
 			// A statement that has a parent is a subquery, so it is wrapped in parentheses.
-			bool flag = statement.ParentExpression == null;
+			bool isTopLevel = statement.ParentExpression == null;
 			string text = this.GenerateSelectList(statement);
 			if (text.Length > 0)
 			{
-				if (!flag)
+				if (!isTopLevel)
 				{
 					sql.Append('(');
 				}
@@ -145,7 +145,7 @@ namespace Devart.SytaTor.QueryBuilder
 			{
 				sql.Append(" " + statement.PostOptions.Replace("\r\n", " "));
 			}
-			if (!flag)
+			if (!isTopLevel)
 			{
 				sql.Append(')');
 			}
@@ -154,7 +154,7 @@ namespace Devart.SytaTor.QueryBuilder
 		private string GenerateSelectList(SelectStatement statement)
 		{
 			// Without FROM items a bare "*" has nothing to refer to, so it is left out.
-			bool flag = statement.FromList.Count == 0;
+			bool noFromItems = statement.FromList.Count == 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			if (statement.SelectList.Count != 0)
 			{
@@ -165,7 +165,7 @@ namespace Devart.SytaTor.QueryBuilder
 					// later.
 					if (statement.SelectList.Count == 1)
 					{
-						if (!flag)
+						if (!noFromItems)
 						{
 							stringBuilder.Append("* ");
 						}
@@ -179,7 +179,7 @@ namespace Devart.SytaTor.QueryBuilder
 			}
 			else
 			{
-				if (!flag)
+				if (!noFromItems)
 				{
 					stringBuilder.Append("* ");
 				}
@@ -217,8 +217,8 @@ namespace Devart.SytaTor.QueryBuilder
 			int num = (selectItemCollection != null) ? SqlGenerator.GetGlobalIdentifierIndex(((Expression)expressions).Statement) : -1;
 			// A collection nested under a real operator, for example the list of an IN, is wrapped
 			// in parentheses. Under "None" it is not.
-			bool flag = this.operators.GetPriority(rootOperator) > 0;
-			if (flag)
+			bool wrapInParentheses = this.operators.GetPriority(rootOperator) > 0;
+			if (wrapInParentheses)
 			{
 				sql.Append("(");
 			}
@@ -255,7 +255,7 @@ namespace Devart.SytaTor.QueryBuilder
 			{
 				sql.AppendFormat(" {0} ", postfixExpression.Replace("\r\n", " "));
 			}
-			if (flag)
+			if (wrapInParentheses)
 			{
 				sql.Append(")");
 			}
@@ -266,20 +266,20 @@ namespace Devart.SytaTor.QueryBuilder
 			// With a single operator, the same operator joins every operand. Otherwise operator i
 			// sits between operand i and i+1, so operands beyond the operator list get no trailing
 			// operator.
-			bool flag = operation.Operators.Count == 1;
+			bool singleOperator = operation.Operators.Count == 1;
 			int priority = this.operators.GetPriority(operation.Operators[0]);
 			int priority2 = this.operators.GetPriority(rootOperator);
 			// Parenthesise when the enclosing operator binds tighter than this one. A root of
 			// "None" has the lowest priority, so a top-level operation gets no parentheses.
-			bool flag2 = operation.Operators[0] != "None" && priority2 > priority;
+			bool wrapInParentheses = operation.Operators[0] != "None" && priority2 > priority;
 			// At equal priority, the parentheses are dropped only when this operator is combined
 			// and the enclosing one is associative. Otherwise the grouping from the model could
 			// change meaning, for example a - (b - c).
-			if (!flag2 && priority2 == priority && (!this.operators.IsCombinedOperator(operation.Operators[0]) || !this.operators.IsAssociativeOperator(rootOperator)))
+			if (!wrapInParentheses && priority2 == priority && (!this.operators.IsCombinedOperator(operation.Operators[0]) || !this.operators.IsAssociativeOperator(rootOperator)))
 			{
-				flag2 = true;
+				wrapInParentheses = true;
 			}
-			if (flag2)
+			if (wrapInParentheses)
 			{
 				sql.Append("(");
 			}
@@ -289,7 +289,7 @@ namespace Devart.SytaTor.QueryBuilder
 				// This keeps the priority comparison defined for every operand.
 				string text = operation.Operators[(i >= operation.Operators.Count) ? (operation.Operators.Count - 1) : i];
 				this.AppendSubExpression(operation[i], sql, text);
-				if (flag)
+				if (singleOperator)
 				{
 					if (i < operation.Count - 1)
 					{
@@ -304,7 +304,7 @@ namespace Devart.SytaTor.QueryBuilder
 					}
 				}
 			}
-			if (flag2)
+			if (wrapInParentheses)
 			{
 				sql.Append(")");
 			}
@@ -329,14 +329,14 @@ namespace Devart.SytaTor.QueryBuilder
 			int priority2 = this.operators.GetPriority(operation.Operator);
 			// Also uses >= so that at equal priority a nested unary operation is wrapped in
 			// parentheses, for example NOT (NOT x).
-			bool flag = priority >= priority2;
-			if (flag)
+			bool wrapInParentheses = priority >= priority2;
+			if (wrapInParentheses)
 			{
 				sql.Append("(");
 			}
 			sql.AppendFormat("{0} ", this.operators.ConstToString(operation.Operator));
 			this.AppendSubExpression(operation.Operand, sql, operation.Operator);
-			if (flag)
+			if (wrapInParentheses)
 			{
 				sql.Append(")");
 			}
@@ -346,9 +346,9 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 			// Subquery functions take a SELECT that already brings its own parentheses, so no
 			// extra pair is added here.
-			bool flag = !this.functions.IsSubqueryFunction(function.Function);
+			bool wrapInParentheses = !this.functions.IsSubqueryFunction(function.Function);
 			sql.Append(function.Function);
-			if (flag)
+			if (wrapInParentheses)
 			{
 				sql.Append("(");
 			}
@@ -356,7 +356,7 @@ namespace Devart.SytaTor.QueryBuilder
 			{
 				this.AppendSql(function.Expression, sql);
 			}
-			if (flag)
+			if (wrapInParentheses)
 			{
 				sql.Append(")");
 			}
@@ -499,9 +499,9 @@ namespace Devart.SytaTor.QueryBuilder
 					// Only the first join in a group writes its left item, and each later join
 					// continues from the previous right item. The pre-options of the next join are
 					// written ahead of the current right item.
-					bool flag = j == joinGroups[i].Count - 1;
-					JoinItem nextJoinItem = flag ? null : joinGroups[i][j + 1];
-					this.AppendSql(joinGroups[i][j], nextJoinItem, j == 0, !flag, sql);
+					bool isLast = j == joinGroups[i].Count - 1;
+					JoinItem nextJoinItem = isLast ? null : joinGroups[i][j + 1];
+					this.AppendSql(joinGroups[i][j], nextJoinItem, j == 0, !isLast, sql);
 				}
 				if (i < joinGroups.Count - 1)
 				{
