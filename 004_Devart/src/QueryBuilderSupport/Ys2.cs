@@ -13,9 +13,9 @@ namespace QueryBuilderSupport
 	{
 		public static bool IsCompatible(JoinType joinType, JoinType other)
 		{
-			bool flag = joinType == other;
+			bool sameType = joinType == other;
 			bool result;
-			if (flag)
+			if (sameType)
 			{
 				result = true;
 			}
@@ -37,9 +37,9 @@ namespace QueryBuilderSupport
 		
 		public static JoinType Merge(JoinType current, JoinType next, IList<JoinType> existingJoinTypes)
 		{
-			bool flag = current == next;
+			bool sameType = current == next;
 			JoinType result;
-			if (flag)
+			if (sameType)
 			{
 				result = next;
 			}
@@ -61,9 +61,9 @@ namespace QueryBuilderSupport
 		}
 		public static JoinType Subtract(JoinType joinType, JoinType other)
 		{
-			bool flag = joinType == other;
+			bool sameType = joinType == other;
 			JoinType result;
-			if (flag)
+			if (sameType)
 			{
 				// Equal join types cancel out to JoinType.AND, not Undefined. Callers tell
 				// "nothing left" apart from "no valid remainder" by this.
@@ -482,9 +482,9 @@ namespace QueryBuilderSupport
 			get
 			{
 				// Returns null when the page is empty or its first control is not a StatementEditor.
-				bool flag = base.Controls.Count > 0;
+				bool hasControls = base.Controls.Count > 0;
 				Devart.SytaTor.QueryBuilder.StatementEditor result;
-				if (flag)
+				if (hasControls)
 				{
 					result = (base.Controls[0] as Devart.SytaTor.QueryBuilder.StatementEditor);
 				}

@@ -390,7 +390,7 @@ namespace Devart.SytaTor
         {
             // The output-parameter dialog is skipped after a cancel. Both that dialog and the
             // result message bring the document window forward.
-            bool flag = !e.AsyncOperation.CancelRequested && this.ShowOutputParameters();
+            bool bringWindowForward = !e.AsyncOperation.CancelRequested && this.ShowOutputParameters();
             // _showResultMessage is cleared once data or output parameters are shown, so the
             // message box appears only when nothing else was displayed.
             if (this._showResultMessage && !string.IsNullOrEmpty(this._resultMessage))
@@ -399,9 +399,9 @@ namespace Devart.SytaTor
                 {
                     this.Procedure.FullName
                 });
-                flag = true;
+                bringWindowForward = true;
             }
-            if (flag)
+            if (bringWindowForward)
             {
                 IWindow window = this._document.Window;
                 if (window != null)
@@ -507,7 +507,7 @@ namespace Devart.SytaTor
         }
         private bool ShowParametersDialog(string procedureName, IDataParameterCollection parameters, IParametersControl control)
         {
-            bool flag;
+            bool confirmed;
             using (ParametersForm parametersForm = new ParametersForm(parameters, control))
             {
                 parametersForm.ShowOutParamsVisible = true;
@@ -528,10 +528,10 @@ namespace Devart.SytaTor
                 parametersForm.ShowOutParams = this.ShowOutParams;
                 parametersForm.SetProcedureName(procedureName);
                 // Any result other than Cancel counts as confirmation.
-                flag = (parametersForm.ShowDialog(ServiceManager.MainWindow) != DialogResult.Cancel);
+                confirmed = (parametersForm.ShowDialog(ServiceManager.MainWindow) != DialogResult.Cancel);
                 this.ShowOutParams = parametersForm.ShowOutParams;
             }
-            return flag;
+            return confirmed;
         }
         private IDbConnection LockConnection()
         {

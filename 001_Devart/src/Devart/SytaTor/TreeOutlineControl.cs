@@ -57,7 +57,7 @@ namespace Devart.SytaTor
         {
             if (nodeAt != null)
             {
-                bool flag = true;
+                bool toggleNode = true;
                 if (this.outline != null)
                 {
                     IDocumentWindow window = ServiceManager.Windows.GetWindowFromControl(this.outline as Control) as IDocumentWindow;
@@ -67,9 +67,9 @@ namespace Devart.SytaTor
                     }
                     // When the outline declines to navigate, the node is toggled instead so the
                     // gesture still does something.
-                    flag = !this.outline.Navigate(((OutlineNodeInfo) nodeAt.Tag).OutlineNode);
+                    toggleNode = !this.outline.Navigate(((OutlineNodeInfo) nodeAt.Tag).OutlineNode);
                 }
-                if (flag)
+                if (toggleNode)
                 {
                     nodeAt.Toggle();
                 }
@@ -210,7 +210,7 @@ namespace Devart.SytaTor
                 {
                     if (node2.Visible)
                     {
-                        bool flag = false;
+                        bool found = false;
                         // Searches only from position onward, so order is kept; a match further on
                         // leaves the skipped nodes unmatched and they are later removed.
                         for (int i = position; i < parentNode.Nodes.Count; i++)
@@ -235,13 +235,13 @@ namespace Devart.SytaTor
                                 {
                                     this.RemoveUnmatchedNodes(node3);
                                 }
-                                flag = true;
+                                found = true;
                                 // The next sibling searches only after this match.
                                 position = i + 1;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!found)
                         {
                             this.AddNode(node2, parentNode, ref position);
                         }

@@ -377,15 +377,15 @@ namespace Devart.SytaTor
       [MethodImpl(MethodImplOptions.NoInlining)]
       private void OnRestoreCompleted(object sender, AsyncOperationEventArgs e)
       {
-         bool flag = ((Restore)sender).DefaultErrorAction == ErrorAction.Resume;
-         if (base.ProgressBegun && (!this.failed || flag))
+         bool resumeOnError = ((Restore)sender).DefaultErrorAction == ErrorAction.Resume;
+         if (base.ProgressBegun && (!this.failed || resumeOnError))
          {
             this.OnRestoreProgress(sender, new ProgressEventArgs(100L));
             Console.WriteLine();
          }
          if (this.failed)
          {
-            if (flag)
+            if (resumeOnError)
             {
                Console.WriteLine(string.Format(CultureInfo.CurrentCulture, SR.ExecuteScriptFinishPage_Succeeded, new object[]
                {

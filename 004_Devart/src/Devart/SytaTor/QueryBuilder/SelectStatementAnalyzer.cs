@@ -298,10 +298,10 @@ namespace Devart.SytaTor.QueryBuilder
                     // Both items have to be outside any join, or both inside the same existing
                     // join. If only one of them is in a join, the comparison is skipped, because
                     // moving it would attach a condition to the wrong join.
-                    bool flag = SelectStatement.InJoin(rightItem);
+                    bool rightInJoin = SelectStatement.InJoin(rightItem);
                     if (SelectStatement.InJoin(leftItem))
                     {
-                        if (!flag)
+                        if (!rightInJoin)
                         {
                             return;
                         }
@@ -318,7 +318,7 @@ namespace Devart.SytaTor.QueryBuilder
                             return;
                         }
                     }
-                    else if (flag)
+                    else if (rightInJoin)
                     {
                         return;
                     }
@@ -989,8 +989,8 @@ namespace Devart.SytaTor.QueryBuilder
             IExpressionCollection expressions = GetExpressionCollection(item);
             if ((expressions != null) && ((option & AnalyzeOptions.General) != AnalyzeOptions.None))
             {
-                bool flag = expressions.Count > 1;
-                if (flag)
+                bool severalExpressions = expressions.Count > 1;
+                if (severalExpressions)
                 {
                     item.Condition = new MultiOperation();
                 }
@@ -1010,7 +1010,7 @@ namespace Devart.SytaTor.QueryBuilder
                     operation.Add(expression);
                     operation.Add(expression2);
                     operation.Operators.Add("Equality");
-                    if (flag)
+                    if (severalExpressions)
                     {
                         MultiOperation operation2 = (MultiOperation)item.Condition;
                         operation2.Add(operation);
@@ -1247,8 +1247,8 @@ namespace Devart.SytaTor.QueryBuilder
                     }
                     if (itemForAssignment == null)
                     {
-                        bool flag = ((expression.Statement == null) && ((clause == SelectClauseType.WhereList) || (clause == SelectClauseType.HavingList)));
-                        throw new AnalyzerException(string.Format(CultureInfo.CurrentCulture, QueryBuilderSR.UnknownIdentifier, new object[] { text }), expression.TextSpan, flag);
+                        bool throwOffsetException = ((expression.Statement == null) && ((clause == SelectClauseType.WhereList) || (clause == SelectClauseType.HavingList)));
+                        throw new AnalyzerException(string.Format(CultureInfo.CurrentCulture, QueryBuilderSR.UnknownIdentifier, new object[] { text }), expression.TextSpan, throwOffsetException);
                     }
                 }
                 SetReference(itemForAssignment, expression, currentOption);
@@ -1592,17 +1592,17 @@ namespace Devart.SytaTor.QueryBuilder
         private static int GetTopStatementDepth(SelectStatement testStatement, SelectStatement cteStatement, SelectStatement topStatement)
         {
             int num = 0;
-            bool flag = false;
+            bool jumpedToCte = false;
             while (testStatement != topStatement)
             {
                 if (testStatement.ParentExpression == null)
                 {
-                    if (flag)
+                    if (jumpedToCte)
                     {
                         return -1;
                     }
                     testStatement = cteStatement;
-                    flag = true;
+                    jumpedToCte = true;
                 }
                 else
                 {

@@ -106,13 +106,13 @@ internal class PlinkProcess : IDisposable
         task = this._process.StandardError.ReadAsync(chArray, 0, chArray.Length);
         message = stringBuilder.ToString();
       }
-      bool flag = message.Contains("host key does not match");
-      if (message.Contains("host key is not cached") | flag)
+      bool hostKeyMismatch = message.Contains("host key does not match");
+      if (message.Contains("host key is not cached") | hostKeyMismatch)
       {
         stringBuilder.Clear();
         // Rewrites the client's console prompt into dialog wording with the localized button
         // names. A mismatched key adds a warning caption and icon.
-        string input = PlinkProcess.AskUser(message.Replace("WARNING - POTENTIAL SECURITY BREACH!", string.Empty).Replace(" (y/n, Return cancels connection, i for more info) ", string.Empty).Replace("enter", "click").Replace("press", "click").Replace("Pressing", "Clicking").Replace("\"y\"", "'" + GlossaryRes.YesButton.Replace("&", "") + "'").Replace("\"n\"", "'" + GlossaryRes.NoButton.Replace("&", "") + "'").Replace("Return", "'" + GlossaryRes.CancelButtonText + "'").Replace("\r\n", " ").Replace(": ", ":\r\n").Replace(" If", "\r\nIf").Replace("\r\nIf you were", "\r\n\r\nIf you were").Replace("\r\nIf you trust", "\r\n\r\nIf you trust").Replace(" Store key", "\r\n\r\nStore key").Replace(" Update cached", "\r\n\r\nUpdate cached").Trim(), flag ? "WARNING - POTENTIAL SECURITY BREACH!" : (string) null);
+        string input = PlinkProcess.AskUser(message.Replace("WARNING - POTENTIAL SECURITY BREACH!", string.Empty).Replace(" (y/n, Return cancels connection, i for more info) ", string.Empty).Replace("enter", "click").Replace("press", "click").Replace("Pressing", "Clicking").Replace("\"y\"", "'" + GlossaryRes.YesButton.Replace("&", "") + "'").Replace("\"n\"", "'" + GlossaryRes.NoButton.Replace("&", "") + "'").Replace("Return", "'" + GlossaryRes.CancelButtonText + "'").Replace("\r\n", " ").Replace(": ", ":\r\n").Replace(" If", "\r\nIf").Replace("\r\nIf you were", "\r\n\r\nIf you were").Replace("\r\nIf you trust", "\r\n\r\nIf you trust").Replace(" Store key", "\r\n\r\nStore key").Replace(" Update cached", "\r\n\r\nUpdate cached").Trim(), hostKeyMismatch ? "WARNING - POTENTIAL SECURITY BREACH!" : (string) null);
         // Cancel stops the client and returns without an error.
         if (input == null)
         {
