@@ -602,28 +602,28 @@ namespace Devart.SytaTor
         {
             ServiceManager.ErrorList.Window.Show();
             infoMessage = MiscUtils.RemoveEmptyLines(infoMessage);
-            string text;
+            string prefix;
             switch (infoMessageType)
             {
                 // Debug messages are labelled as errors. Categories other than Error, Debug and
                 // Warning get no prefix.
                 case ErrorCategory.Error:
                 case ErrorCategory.Debug:
-                    text = GlossaryRes.Error;
+                    prefix = GlossaryRes.Error;
                     break;
                 case ErrorCategory.Warning:
-                    text = GlossaryRes.Warning;
+                    prefix = GlossaryRes.Warning;
                     break;
                 default:
-                    text = string.Empty;
+                    prefix = string.Empty;
                     break;
             }
-            string text2 = text;
-            if (text2.Length > 0)
+            string message = prefix;
+            if (message.Length > 0)
             {
-                text2 += ": ";
+                message += ": ";
             }
-            text2 += infoMessage;
+            message += infoMessage;
             IError result = null;
             // With a document moniker, the message is added to the error list and echoed to the
             // output with the moniker prefix. Without one, or with outputOnly, it only goes to the
@@ -631,11 +631,11 @@ namespace Devart.SytaTor
             if (!outputOnly && !string.IsNullOrEmpty(this._document.Moniker))
             {
                 result = this.AddError(infoMessageType, infoMessage, this._document.Moniker);
-                ServiceManager.Output.OutputErrorString("General", this._document.Moniker + ": " + text2, result);
+                ServiceManager.Output.OutputErrorString("General", this._document.Moniker + ": " + message, result);
             }
             else
             {
-                ServiceManager.Output.OutputString("General", text2, false);
+                ServiceManager.Output.OutputString("General", message, false);
             }
             if (outputOnly)
             {

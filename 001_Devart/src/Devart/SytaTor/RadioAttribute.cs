@@ -30,25 +30,25 @@ namespace Devart.SytaTor
 
         private void AddValues(string[] values, string[] bindingValues)
         {
-            foreach (string str in values)
+            foreach (string choice in values)
             {
-                string str2 = null;
+                string boundValue = null;
                 if (bindingValues != null)
                 {
-                    foreach (string str3 in bindingValues)
+                    foreach (string binding in bindingValues)
                     {
-                        string[] strArray2 = str3.Split(new char[] { '\\' });
-                        if (str == strArray2[0])
+                        string[] bindingParts = binding.Split(new char[] { '\\' });
+                        if (choice == bindingParts[0])
                         {
                             // Takes the first binding whose choice matches; an entry without a
                             // separator throws IndexOutOfRangeException.
-                            str2 = strArray2[1];
+                            boundValue = bindingParts[1];
                             break;
                         }
                     }
                 }
                 // A choice listed twice makes Dictionary.Add throw ArgumentException.
-                this.valueBindings.Add(str, str2);
+                this.valueBindings.Add(choice, boundValue);
             }
         }
 

@@ -206,34 +206,34 @@ namespace Devart.SytaTor
                 {
                     index = selectedNode.Index;
                 }
-                foreach (IOutlineNode node2 in outlineNode.Nodes)
+                foreach (IOutlineNode childOutlineNode in outlineNode.Nodes)
                 {
-                    if (node2.Visible)
+                    if (childOutlineNode.Visible)
                     {
                         bool found = false;
                         // Searches only from position onward, so order is kept; a match further on
                         // leaves the skipped nodes unmatched and they are later removed.
                         for (int i = position; i < parentNode.Nodes.Count; i++)
                         {
-                            Node node3 = parentNode.Nodes[i];
-                            OutlineNodeInfo info = (OutlineNodeInfo) node3.Tag;
+                            Node treeNode = parentNode.Nodes[i];
+                            OutlineNodeInfo info = (OutlineNodeInfo) treeNode.Tag;
                             // Matched is overwritten for each node scanned, so nodes skipped by
                             // the search end up unmatched.
-                            info.Matched = node2.Equals(info.OutlineNode);
-                            node3.Tag = info;
+                            info.Matched = childOutlineNode.Equals(info.OutlineNode);
+                            treeNode.Tag = info;
                             if (info.Matched)
                             {
                                 // The node is swapped for the new instance because Equals matched
                                 // it while the reference may differ.
-                                info.OutlineNode = node2;
-                                node3.Tag = info;
-                                node3.ImageIndex = node3.SelectedImageIndex = info.OutlineNode.ImageIndex;
-                                node3.Text = info.OutlineNode.Text;
-                                int num3 = 0;
-                                this.UpdateChildren(node2, node3, ref num3, true);
-                                if (node3.Nodes != null)
+                                info.OutlineNode = childOutlineNode;
+                                treeNode.Tag = info;
+                                treeNode.ImageIndex = treeNode.SelectedImageIndex = info.OutlineNode.ImageIndex;
+                                treeNode.Text = info.OutlineNode.Text;
+                                int childPosition = 0;
+                                this.UpdateChildren(childOutlineNode, treeNode, ref childPosition, true);
+                                if (treeNode.Nodes != null)
                                 {
-                                    this.RemoveUnmatchedNodes(node3);
+                                    this.RemoveUnmatchedNodes(treeNode);
                                 }
                                 found = true;
                                 // The next sibling searches only after this match.
@@ -243,7 +243,7 @@ namespace Devart.SytaTor
                         }
                         if (!found)
                         {
-                            this.AddNode(node2, parentNode, ref position);
+                            this.AddNode(childOutlineNode, parentNode, ref position);
                         }
                     }
                 }
@@ -251,16 +251,16 @@ namespace Devart.SytaTor
                 {
                     if (selectedNode != base.SelectedNode)
                     {
-                        int num5 = parentNode.Nodes.Count;
+                        int nodeCount = parentNode.Nodes.Count;
                         // Falls back to the last remaining child when the old index is past the
                         // end, e.g. index 4 with 3 children selects index 2.
-                        if (index < num5)
+                        if (index < nodeCount)
                         {
                             base.SelectedNode = parentNode.Nodes[index];
                         }
-                        else if (num5 > 0)
+                        else if (nodeCount > 0)
                         {
-                            base.SelectedNode = parentNode.Nodes[num5 - 1];
+                            base.SelectedNode = parentNode.Nodes[nodeCount - 1];
                         }
                     }
                 }

@@ -670,12 +670,12 @@ namespace Devart.SytaTor.Wizards
 				}
 				if (dialog.ShowDialog(base.Window) == DialogResult.OK)
 				{
-					string str2 = dialog.FileName;
+					string fileName = dialog.FileName;
 					try
 					{
 						// Only valid or not-yet-existing paths go on. Any other result, or an
 						// ArgumentException, shows a warning and saves nothing.
-						switch (FileUtils.ValidatePath(ref str2, dialog.InitialDirectory, ValidatePathOptions.EnsurePathExists, null))
+						switch (FileUtils.ValidatePath(ref fileName, dialog.InitialDirectory, ValidatePathOptions.EnsurePathExists, null))
 						{
 							case ValidatePathResult.Valid:
 							case ValidatePathResult.FileNotExisting:
@@ -693,14 +693,14 @@ namespace Devart.SytaTor.Wizards
 						return;
 					}
 					BackupTemplate backupTemplate = this.GetBackupTemplate();
-					this.SaveBackupTemplate(backupTemplate, str2);
+					this.SaveBackupTemplate(backupTemplate, fileName);
 					// The MRU list records the name as the dialog returned it, while
 					// lastTemplateName keeps the validated path.
 					this.customTemplates.AddItem(dialog.FileName);
 					this.AddTemplateToCustomList();
 					this.InvokeTemplateSaved();
 					this.customExportFolder2 = Path.GetDirectoryName(dialog.FileName);
-					this.lastTemplateName = str2;
+					this.lastTemplateName = fileName;
 					this.saveTemplates = false;
 				}
 			}

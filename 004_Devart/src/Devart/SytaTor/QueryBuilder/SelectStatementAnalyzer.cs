@@ -1221,9 +1221,9 @@ namespace Devart.SytaTor.QueryBuilder
                     {
                         if (itemForAssignment != null)
                         {
-                            int num2 = GetTopStatementDepth(columnHost.Statement, cteStatement, itemForAssignment.Statement);
-                            int num3 = GetTopStatementDepth(columnHost.Statement, cteStatement, reference.Statement);
-                            if (num2 < num3)
+                            int assignmentDepth = GetTopStatementDepth(columnHost.Statement, cteStatement, itemForAssignment.Statement);
+                            int referenceDepth = GetTopStatementDepth(columnHost.Statement, cteStatement, reference.Statement);
+                            if (assignmentDepth < referenceDepth)
                             {
                                 _statItemPartDictionary[expression] = new _StatItemPart(null, itemForAssignment);
                             }
@@ -1231,7 +1231,7 @@ namespace Devart.SytaTor.QueryBuilder
                             {
                                 this.Analyze(reference, expression, clause, part.Options);
                                 part.Options = AnalyzeOptions.None;
-                                if (num2 != num3)
+                                if (assignmentDepth != referenceDepth)
                                 {
                                     return;
                                 }
@@ -1348,8 +1348,8 @@ namespace Devart.SytaTor.QueryBuilder
                         IDbColumn reference = item.Reference as IDbColumn;
                         if ((reference != null) && (item3.Reference == ((IDbObject)reference).OwnerObject))
                         {
-                            string str2 = _nameConverter.Build(SchemaObjectNameFormat.Full, new string[] { item3.Alias, reference.Name });
-                            if (_nameConverter.Compare(str2, text) == 0)
+                            string qualifiedName = _nameConverter.Build(SchemaObjectNameFormat.Full, new string[] { item3.Alias, reference.Name });
+                            if (_nameConverter.Compare(qualifiedName, text) == 0)
                             {
                                 return item;
                             }
@@ -1367,8 +1367,8 @@ namespace Devart.SytaTor.QueryBuilder
                         IDbColumn reference = item.Reference as IDbColumn;
                         if (reference != null)
                         {
-                            string str3 = _nameConverter.Validate(((IDbObject)reference).Name, ValidateOptions.IdentifierQuote | ValidateOptions.Keyword);
-                            if (_nameConverter.Compare(str3, strArray[2], false) == 0)
+                            string columnName = _nameConverter.Validate(((IDbObject)reference).Name, ValidateOptions.IdentifierQuote | ValidateOptions.Keyword);
+                            if (_nameConverter.Compare(columnName, strArray[2], false) == 0)
                             {
                                 return item;
                             }
