@@ -18,9 +18,9 @@ namespace AuthorizableQueries
 			base.Read(model, reader);
 			// When the check passes, the query must return an "owner" column. The owner may be a
 			// user, a database role or an application role.
-			if (heoxzXoGKh())
+			if (Is2005())
 			{
-				((Devart.SytaTor.DbObjectModels.SqlServer.ISqlAuthorizableModel)model).Owner = zxkxIEXRja(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
+				((Devart.SytaTor.DbObjectModels.SqlServer.ISqlAuthorizableModel)model).Owner = CreateLocalReference(reader.GetString(reader.GetOrdinal("owner")), Devart.SytaTor.DbObjectType.User | Devart.SytaTor.DbObjectType.DatabaseRole | Devart.SytaTor.DbObjectType.ApplicationRole, null);
 			}
 		}
 	}

@@ -60,7 +60,7 @@ ORDER BY
       if (!string.IsNullOrEmpty(qname))
       {
         string sname = reader.GetString(reader.GetOrdinal("schema_name"));
-        model.Parent.Parent = OH2x9Wk2yw(sname, qname, Devart.SytaTor.DbObjectType.Queue, null);
+        model.Parent.Parent = CreateSchemaReference(sname, qname, Devart.SytaTor.DbObjectType.Queue, null);
       }
     }
   }

@@ -38,7 +38,7 @@ namespace PermissionsQueries
 			// The #class_id#, #view_name# and #column_name# placeholders are filled from
 			// GetQueryParameters. For example, a Schema target gives "class = 3", "sys.schemas t"
 			// and "t.schema_id = p.major_id".
-			return aV2xV29XcR(
+			return FormatQuery(
 @"SELECT
   p.state,
   p.permission_name,
@@ -55,15 +55,15 @@ ORDER BY sp.name", GetQueryParameters());
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader reader)
 		{
-			SqlPermissionModel permission = new SqlPermissionModel(new ObjectModelName(Context.NameConverter), ylgxBwybku());
+			SqlPermissionModel permission = new SqlPermissionModel(new ObjectModelName(Context.NameConverter), GetLocation());
 			// Owner and grantee names are looked up only among principals of the root's level:
 			// server roles and logins when the root is the server, database roles, application
 			// roles and users otherwise.
 			DbObjectType principalTypes = ((rootType == DbObjectType.Server) ? (DbObjectType.ServerRole | DbObjectType.Login) : (DbObjectType.DatabaseRole | DbObjectType.ApplicationRole | DbObjectType.User));
 			permission.Permission = reader.GetString(reader.GetOrdinal("permission_name"));
 			permission.State = ParsePermissionState(reader.GetString(reader.GetOrdinal("state")));
-			permission.Owner = zxkxIEXRja(reader.GetString(reader.GetOrdinal("owner_name")), principalTypes, "ObjectOwner");
-			permission.Grantee = zxkxIEXRja(reader.GetString(reader.GetOrdinal("grantee")), principalTypes, "Grantee");
+			permission.Owner = CreateLocalReference(reader.GetString(reader.GetOrdinal("owner_name")), principalTypes, "ObjectOwner");
+			permission.Grantee = CreateLocalReference(reader.GetString(reader.GetOrdinal("grantee")), principalTypes, "Grantee");
 			// Every permission hangs under the root model (server or database), whatever its
 			// target is.
 			permission.Parent = new DbObjectReference
@@ -75,16 +75,16 @@ ORDER BY sp.name", GetQueryParameters());
 			ReadTarget(reader, permission);
 			// The permission is stored only after ReadTarget has run, so overrides can still
 			// adjust the target up to this point.
-			TgOxA9q9SP(permission, null);
+			AddModel(permission, null);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected virtual void ReadTarget(IDataReader reader, SqlPermissionModel permission)
 		{
 			string targetName = string.Empty;
-			// When jXJx1W7IbS() holds, a database-level target is named after
+			// When IsAzure() holds, a database-level target is named after
 			// Context.DefaultDatabase and not after the row, so every database permission points
 			// at that one database.
-			if (jXJx1W7IbS() && targetType == DbObjectType.Database)
+			if (IsAzure() && targetType == DbObjectType.Database)
 			{
 				targetName = Context.DefaultDatabase;
 			}
@@ -92,7 +92,7 @@ ORDER BY sp.name", GetQueryParameters());
 			{
 				targetName = reader.GetString(reader.GetOrdinal("target_name"));
 			}
-			permission.Target = zxkxIEXRja(targetName, targetType, null);
+			permission.Target = CreateLocalReference(targetName, targetType, null);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private KeyValuePair<string, object>[] GetQueryParameters()
@@ -360,7 +360,7 @@ ORDER BY sp.name";
 			IDbObjectReference dbObjectReference = permission.Target;
 			dbObjectReference.Parent = CreateSchemaReference(reader);
 			permission.TargetColumn = CreateColumnReference(dbObjectReference, reader);
-			DbObjectType dbObjectType = CollectionQueryBase.rEDxgSOl4v(reader.GetString(reader.GetOrdinal("target_type")), false);
+			DbObjectType dbObjectType = CollectionQueryBase.TypeFromCatalogCode(reader.GetString(reader.GetOrdinal("target_type")), false);
 			if (dbObjectType != DbObjectType.Unknown)
 			{
 				dbObjectReference.Type = dbObjectType;
@@ -431,7 +431,7 @@ ORDER BY sp.name";
 			base.ReadTarget(reader, permission);
 			// Types are scoped by schema, so the target gets its schema as its parent. Without it,
 			// types with the same name in different schemas could not be told apart.
-			permission.Target.Parent = zxkxIEXRja(reader.GetString(reader.GetOrdinal("schema_name")), DbObjectType.Schema, null);
+			permission.Target.Parent = CreateLocalReference(reader.GetString(reader.GetOrdinal("schema_name")), DbObjectType.Schema, null);
 		}
 	}
 }
@@ -501,18 +501,18 @@ ORDER BY
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader reader)
 		{
-			SqlExtendedPropertyModel property = addxHxXo5A(reader);
+			SqlExtendedPropertyModel property = CreateExtendedPropertyModel(reader);
 			string principalName = reader.GetString(reader.GetOrdinal("principal_name"));
 			// The type column is trimmed before it is compared with the single-letter codes.
 			string type = reader.GetString(reader.GetOrdinal("type")).Trim();
 			IDbObjectModel dbObjectModel = null;
 			if (IsUserType(type))
 			{
-				dbObjectModel = DataReaderHelper.JmYx7XyI6w(users, principalName, ref userIndex);
+				dbObjectModel = DataReaderHelper.FindModelByName(users, principalName, ref userIndex);
 			}
 			else if (IsRoleType(type))
 			{
-				dbObjectModel = DataReaderHelper.JmYx7XyI6w(databaseRoles, principalName, ref roleIndex);
+				dbObjectModel = DataReaderHelper.FindModelByName(databaseRoles, principalName, ref roleIndex);
 			}
 			// A property whose principal is not found in the loaded collections is skipped and not
 			// stored.
@@ -522,8 +522,8 @@ ORDER BY
 				// it to that user or role.
 				property.RootUID = dbObjectModel.RootUID;
 				property.ParentUID = dbObjectModel.UID;
-				property.Parent = zxkxIEXRja(principalName, dbObjectModel.Type, null);
-				TgOxA9q9SP(property, null);
+				property.Parent = CreateLocalReference(principalName, dbObjectModel.Type, null);
+				AddModel(property, null);
 			}
 		}
 	}
@@ -540,7 +540,7 @@ namespace ProcedureBodies
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string GetQuery(string name)
 		{
-			if (jXJx1W7IbS())
+			if (IsAzure())
 			{
 				return
 @"SELECT
@@ -587,7 +587,7 @@ ORDER BY
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Read(IDataReader reader)
 		{
-			SqlProcedureModel procedure = new SqlProcedureModel(new ObjectModelName(Context.NameConverter), ylgxBwybku());
+			SqlProcedureModel procedure = new SqlProcedureModel(new ObjectModelName(Context.NameConverter), GetLocation());
 			string procedureName = reader.GetString(reader.GetOrdinal("procedure_name"));
 			string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
 			procedure.Name = procedureName;
@@ -595,10 +595,10 @@ ORDER BY
 			procedure.Number = Convert.ToInt32(reader.GetValue(reader.GetOrdinal("procedure_number")));
 			// The parent is the procedure itself, found by schema and name, so each numbered body
 			// is attached to its base procedure.
-			procedure.Parent = OH2x9Wk2yw(schemaName, procedureName, DbObjectType.Procedure, null);
-			procedure.IsEncrypted = DataReaderHelper.lVXxoG2eE3(reader, "encrypted", false);
-			procedure.SetCachedString(2, reader.IsDBNull(reader.GetOrdinal("definition")) ? null : reader.GetString(reader.GetOrdinal("definition")), WVkxsrSX7h());
-			TgOxA9q9SP(procedure, DbObjectType.Procedure);
+			procedure.Parent = CreateSchemaReference(schemaName, procedureName, DbObjectType.Procedure, null);
+			procedure.IsEncrypted = DataReaderHelper.GetValueOrDefault(reader, "encrypted", false);
+			procedure.SetCachedString(2, reader.IsDBNull(reader.GetOrdinal("definition")) ? null : reader.GetString(reader.GetOrdinal("definition")), GetPropertiesCache());
+			AddModel(procedure, DbObjectType.Procedure);
 		}
 	}
 }

@@ -50,7 +50,7 @@ ORDER BY
       base.Read(reader, model);
       // The inner join on sys.schemas drops rows without a queue, so schema_name is never null
       // here.
-      model.Parent.Parent = zxkxIEXRja(reader.GetString(reader.GetOrdinal("schema_name")), Devart.SytaTor.DbObjectType.Schema, null);
+      model.Parent.Parent = CreateLocalReference(reader.GetString(reader.GetOrdinal("schema_name")), Devart.SytaTor.DbObjectType.Schema, null);
     }
   }
 }

@@ -46,7 +46,7 @@ ORDER BY
 		{
 			// servicePosition is passed by reference so the search carries on from the last match.
 			// This relies on the query's ordering.
-			DataReaderHelper.JmYx7XyI6w(serviceCollection, reader.GetString(reader.GetOrdinal("service_name")), ref servicePosition).AddReference(zxkxIEXRja(reader.GetString(reader.GetOrdinal("contract_name")), Devart.SytaTor.DbObjectType.Contract, "Contract"));
+			DataReaderHelper.FindModelByName(serviceCollection, reader.GetString(reader.GetOrdinal("service_name")), ref servicePosition).AddReference(CreateLocalReference(reader.GetString(reader.GetOrdinal("contract_name")), Devart.SytaTor.DbObjectType.Contract, "Contract"));
 		}
 	}
 }

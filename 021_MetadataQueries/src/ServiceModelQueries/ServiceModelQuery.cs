@@ -35,9 +35,9 @@ WHERE
 
 		public override void Read(System.Data.IDataReader reader)
 		{
-			Devart.SytaTor.DbObjectModels.SqlServer.SqlServiceModel model = new Devart.SytaTor.DbObjectModels.SqlServer.SqlServiceModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), ylgxBwybku());
+			Devart.SytaTor.DbObjectModels.SqlServer.SqlServiceModel model = new Devart.SytaTor.DbObjectModels.SqlServer.SqlServiceModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), GetLocation());
 			// The queue reference needs both schema and name, because queues are schema scoped.
-			model.AddReference(OH2x9Wk2yw(reader.GetString(reader.GetOrdinal("queue_schema")), reader.GetString(reader.GetOrdinal("queue_name")), Devart.SytaTor.DbObjectType.Queue, "Queue"));
+			model.AddReference(CreateSchemaReference(reader.GetString(reader.GetOrdinal("queue_schema")), reader.GetString(reader.GetOrdinal("queue_name")), Devart.SytaTor.DbObjectType.Queue, "Queue"));
 			Read(model, reader);
 		}
 	}

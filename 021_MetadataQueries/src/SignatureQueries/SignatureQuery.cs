@@ -41,7 +41,7 @@ ORDER BY schema_name, object_name";
 
 		public override void Read(System.Data.IDataReader reader)
 		{
-			Devart.SytaTor.DbObjectModels.SqlServer.SqlSignatureModel model = new Devart.SytaTor.DbObjectModels.SqlServer.SqlSignatureModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), ylgxBwybku());
+			Devart.SytaTor.DbObjectModels.SqlServer.SqlSignatureModel model = new Devart.SytaTor.DbObjectModels.SqlServer.SqlSignatureModel(new Devart.SytaTor.DbObjectModels.ObjectModelName(Context.NameConverter), GetLocation());
 			Devart.SytaTor.DbObjectType objectType = GetObjectType(reader.GetString(reader.GetOrdinal("type")));
 			string cryptType = reader.GetString(reader.GetOrdinal("crypt_type"));
 			Devart.SytaTor.DbObjectType cryptoType = GetCryptoType(cryptType);
@@ -54,17 +54,17 @@ ORDER BY schema_name, object_name";
 			// type needs its schema.
 			if (objectType == Devart.SytaTor.DbObjectType.Assembly)
 			{
-				parentReference = zxkxIEXRja(objectName, objectType, "Parent");
+				parentReference = CreateLocalReference(objectName, objectType, "Parent");
 			}
 			else
 			{
 				string schemaName = reader.GetString(reader.GetOrdinal("schema_name"));
-				parentReference = OH2x9Wk2yw(schemaName, objectName, objectType, "Parent");
+				parentReference = CreateSchemaReference(schemaName, objectName, objectType, "Parent");
 			}
 			model.AddReference(parentReference);
 			// The crypto name is taken from the certificate or the asymmetric key, depending on
 			// which join matched.
-			cryptoReference = zxkxIEXRja(reader.GetString(reader.GetOrdinal("crypto_name")), cryptoType, null);
+			cryptoReference = CreateLocalReference(reader.GetString(reader.GetOrdinal("crypto_name")), cryptoType, null);
 			model.AddReference(cryptoReference);
 			model.CryptoList.Add(new Devart.SytaTor.DbObjectModels.SqlServer.CryptoSpecItem()
 			{
@@ -74,7 +74,7 @@ ORDER BY schema_name, object_name";
 			// Crypt types starting with "C" (CPVC, CPVA) are countersignatures. Those starting
 			// with "S" are plain signatures.
 			model.IsCounter = cryptType.StartsWith("C");
-			TgOxA9q9SP(model, null);
+			AddModel(model, null);
 		}
 
 		/// <summary>

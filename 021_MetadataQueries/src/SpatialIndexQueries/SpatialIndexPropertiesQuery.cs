@@ -59,15 +59,15 @@ ORDER BY
 			string indexName = reader.GetString(reader.GetOrdinal("name"));
 			// The lookup carries indexPosition forward from one row to the next. This relies on
 			// the collection and the query sharing the same order.
-			Devart.SytaTor.DbObjectModels.SqlServer.SqlSpatialIndexModel model = DataReaderHelper.DysxRIBGK1(indexCollection, schemaName, parentName, indexName, ref indexPosition) as Devart.SytaTor.DbObjectModels.SqlServer.SqlSpatialIndexModel;
+			Devart.SytaTor.DbObjectModels.SqlServer.SqlSpatialIndexModel model = DataReaderHelper.FindModel(indexCollection, schemaName, parentName, indexName, ref indexPosition) as Devart.SytaTor.DbObjectModels.SqlServer.SqlSpatialIndexModel;
 			// A row whose index is not in the collection, or is not a spatial index, is skipped.
 			if (model != null)
 			{
 				model.TesselationScheme = reader.GetString(reader.GetOrdinal("tessellation_scheme"));
-				model.XMax = DataReaderHelper.lVXxoG2eE3<double>(reader, "boundingbox_xmax", 0.0);
-				model.XMin = DataReaderHelper.lVXxoG2eE3<double>(reader, "boundingbox_xmin", 0.0);
-				model.YMax = DataReaderHelper.lVXxoG2eE3<double>(reader, "boundingbox_ymax", 0.0);
-				model.YMin = DataReaderHelper.lVXxoG2eE3<double>(reader, "boundingbox_ymin", 0.0);
+				model.XMax = DataReaderHelper.GetValueOrDefault<double>(reader, "boundingbox_xmax", 0.0);
+				model.XMin = DataReaderHelper.GetValueOrDefault<double>(reader, "boundingbox_xmin", 0.0);
+				model.YMax = DataReaderHelper.GetValueOrDefault<double>(reader, "boundingbox_ymax", 0.0);
+				model.YMin = DataReaderHelper.GetValueOrDefault<double>(reader, "boundingbox_ymin", 0.0);
 				// The existing dictionary is reused, so the four level keys are overwritten rather
 				// than added twice.
 				if (model.TesselationGrid == null)

@@ -34,10 +34,10 @@ namespace MetadataQueries.Base
     /// </summary>
     protected void SetDatabaseParent(IDbObjectModel iDbObjectModel, DbObjectType objectType = null)
     {
-      iDbObjectModel.Parent = zxkxIEXRja(DatabaseModel.Name, DbObjectType.Database);
+      iDbObjectModel.Parent = CreateLocalReference(DatabaseModel.Name, DbObjectType.Database);
       // Root and parent are both the database, since database children sit directly under it.
       iDbObjectModel.RootUID = iDbObjectModel.ParentUID = DatabaseModel.UID;
-      TgOxA9q9SP(iDbObjectModel, objectType);
+      AddModel(iDbObjectModel, objectType);
     }
 
     protected virtual void Read(IDbObjectModel iDbObjectModel, IDataReader idr)

@@ -17,14 +17,14 @@ namespace MetadataQueries.FileGroups
 
     public override string GetQuery(string text)
     {
-      if (jXJx1W7IbS())
+      if (IsAzure())
       {
         throw new NotSupportedException();
       }
 
       // Older servers use sysfilegroups; only the default flag (status bit 0x10) is kept and type
       // is always reported as 'FG'.
-      if (!heoxzXoGKh())
+      if (!Is2005())
       {
         return @"SELECT
   groupname AS name,
@@ -42,7 +42,7 @@ FROM
 
     public override void Read(IDataReader idr)
     {
-      var iDbObjectModel = new SqlDbFileGroupModel(new ObjectModelName(Context.NameConverter), ylgxBwybku())
+      var iDbObjectModel = new SqlDbFileGroupModel(new ObjectModelName(Context.NameConverter), GetLocation())
       {
         IsDefault = idr.GetBoolean(idr.GetOrdinal("is_default")),
         FileGroupType = ParseFileGroupType(idr.GetString(idr.GetOrdinal("type"))),

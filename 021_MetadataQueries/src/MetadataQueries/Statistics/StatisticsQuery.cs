@@ -34,9 +34,9 @@ INNER JOIN
 WHERE RTRIM(o.type) = {0}
 ORDER BY USER_NAME(o.uid), o.name, s.name";
 
-      if (heoxzXoGKh())
+      if (Is2005())
       {
-        query = aV2xV29XcR(
+        query = FormatQuery(
 @"SELECT
     schema_name
   , o.name AS parent_name
@@ -59,40 +59,40 @@ FROM (
   WHERE is_ms_shipped = 0 AND RTRIM(type) = {0}
   ) o
 JOIN sys.stats s WITH(NOLOCK) ON s.object_id = o.object_id
-ORDER BY schema_name, o.name, s.name", K4RZyJn7KL(), B93ZaFTMjb());
+ORDER BY schema_name, o.name, s.name", GetIs2008Parameter(), GetIs2014Directive());
       }
       
-      return string.Format(query, ibAxSc99RK(l0Qq7fwiW));
+      return string.Format(query, GetTypeCodes(ParentType));
     }
     
     public override void Read(IDataReader idr)
     {
-      var iDbObjectModel = new SqlStatisticsModel(new ObjectModelName(Context.NameConverter), ylgxBwybku());
+      var iDbObjectModel = new SqlStatisticsModel(new ObjectModelName(Context.NameConverter), GetLocation());
       var schemaName = idr.GetString(idr.GetOrdinal("schema_name"));
       var parentName = idr.GetString(idr.GetOrdinal("parent_name"));
       iDbObjectModel.Name = idr.GetString(idr.GetOrdinal("statistic_name"));
       iDbObjectModel.IsNorecompute = idr.GetBoolean(idr.GetOrdinal("no_recompute"));
       iDbObjectModel.IsSystem = !idr.GetBoolean(idr.GetOrdinal("is_user_created"));
-      if (heoxzXoGKh())
+      if (Is2005())
       {
-        iDbObjectModel.LastUpdated = DataReaderHelper.lVXxoG2eE3<DateTime?>(idr, "last_updated", default(DateTime?));
+        iDbObjectModel.LastUpdated = DataReaderHelper.GetValueOrDefault<DateTime?>(idr, "last_updated", default(DateTime?));
       }
       else
       {
         iDbObjectModel.IsSystem = iDbObjectModel.IsSystem || idr.GetBoolean(idr.GetOrdinal("is_auto"));
       }
 
-      if (xgAZdcaITn())
+      if (IsSqlServer2008OrNewer())
       {
         iDbObjectModel.FilterPredicate = idr.IsDBNull(idr.GetOrdinal("filter_definition")) ? null : idr.GetString(idr.GetOrdinal("filter_definition"));
       }
       
-      if (XdqZf4RJYL())
+      if (Is2014OrLater())
       {
         iDbObjectModel.IsIncremental = idr.GetBoolean(idr.GetOrdinal("is_incremental"));
       }
 
-      zbxJK8GIG(iDbObjectModel, schemaName, parentName);
+      AddChildModel(iDbObjectModel, schemaName, parentName);
     }
   }
 } 

@@ -52,9 +52,9 @@ ORDER BY
   statistic_name,
   c.colid";
 
-      if (heoxzXoGKh())
+      if (Is2005())
       {
-        query = aV2xV29XcR(
+        query = FormatQuery(
           @"SELECT
     schema_name
   , o.name AS object_name
@@ -81,10 +81,10 @@ ORDER BY
   object_name,
   statistic_name,
   sc.stats_column_id",
-          qd5Z63NnK5());
+          GetIsBackupParameter());
       }
 
-      return string.Format(query, ibAxSc99RK(objectType));
+      return string.Format(query, GetTypeCodes(objectType));
     }
 
     public override void Read(IDataReader idr)
@@ -94,10 +94,10 @@ ORDER BY
       var statisticName = idr.GetString(idr.GetOrdinal("statistic_name"));
       var columnName = idr.GetString(idr.GetOrdinal("column_name"));
 
-      var statistic = DataReaderHelper.DysxRIBGK1(statistics, schemaName, objectName, statisticName, ref statisticIndex);
+      var statistic = DataReaderHelper.FindModel(statistics, schemaName, objectName, statisticName, ref statisticIndex);
       if (statistic != null)
       {
-        p7UxuvA55I(statistic, columnName, DbObjectType.Column, "TargetColumns");
+        AddReference(statistic, columnName, DbObjectType.Column, "TargetColumns");
       }
     }
   }

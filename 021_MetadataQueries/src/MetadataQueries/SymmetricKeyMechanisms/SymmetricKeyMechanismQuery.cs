@@ -22,7 +22,7 @@ namespace MetadataQueries.SymmetricKeyMechanisms
     public override string GetQuery(string text)
     {
       // Key encryptions exist only in the sys.* catalogs, so other servers are rejected.
-      if (heoxzXoGKh())
+      if (Is2005())
       {
         return
           @"SELECT
@@ -51,7 +51,7 @@ ORDER BY sk.name";
     {
       // Rows are ordered by sk.name so the helper can advance symmetricKeyIndex through the sorted
       // key collection instead of searching from the start.
-      var iDbObjectModel = DataReaderHelper.JmYx7XyI6w(symmetricKeys, idr.GetString(idr.GetOrdinal("name")), ref symmetricKeyIndex) as SqlSymmetricKeyModel;
+      var iDbObjectModel = DataReaderHelper.FindModelByName(symmetricKeys, idr.GetString(idr.GetOrdinal("name")), ref symmetricKeyIndex) as SqlSymmetricKeyModel;
       DbObjectType referenceType;
       string s;
 
@@ -87,7 +87,7 @@ ORDER BY sk.name";
       s = idr.IsDBNull(idr.GetOrdinal("crypt_name")) ? null : idr.GetString(idr.GetOrdinal("crypt_name"));
       if (s != null)
       {
-        iDbObjectModel.AddReference(zxkxIEXRja(s, referenceType));
+        iDbObjectModel.AddReference(CreateLocalReference(s, referenceType));
       }
     }
   }

@@ -20,7 +20,7 @@ namespace MetadataQueries.SymmetricKeys
     public override string GetQuery(string text)
     {
       // Only the sys.* catalogs expose symmetric keys, so other servers are rejected.
-      if (heoxzXoGKh())
+      if (Is2005())
       {
         return
           @"SELECT
@@ -38,7 +38,7 @@ ORDER BY sk.name";
     
     public override void Read(IDataReader idr)
     {
-      var iDbObjectModel = new SqlSymmetricKeyModel(new ObjectModelName(Context.NameConverter), ylgxBwybku());
+      var iDbObjectModel = new SqlSymmetricKeyModel(new ObjectModelName(Context.NameConverter), GetLocation());
       iDbObjectModel.Algorithm = ParseAlgorithm(idr.GetString(idr.GetOrdinal("key_algorithm")));
       Read(iDbObjectModel, idr);
     }

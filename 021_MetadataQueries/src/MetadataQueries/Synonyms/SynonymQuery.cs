@@ -33,7 +33,7 @@ ORDER BY schemas.name, syn.name";
 
     public override void Read(IDataReader idr)
     {
-      var synonymModel = new SqlSynonymModel(new ObjectModelName(Context.NameConverter), ylgxBwybku());
+      var synonymModel = new SqlSynonymModel(new ObjectModelName(Context.NameConverter), GetLocation());
       var iDbObjectModel = synonymModel;
       synonymModel.Name = idr.GetString(idr.GetOrdinal("name"));
       
@@ -50,7 +50,7 @@ ORDER BY schemas.name, syn.name";
       for (var i = lastIndex; i >= 0; i--)
       {
         var name = nameParts[i];
-        var reference = zxkxIEXRja(name, NamePartTypes[lastIndex - i]);
+        var reference = CreateLocalReference(name, NamePartTypes[lastIndex - i]);
         // The first reference built is the object itself; it becomes Target and alone takes the
         // resolved base type.
         if(parentReference == null)
@@ -66,7 +66,7 @@ ORDER BY schemas.name, syn.name";
         }
       }
 
-      CQ3dayWpGN(iDbObjectModel, idr.GetString(idr.GetOrdinal("schema_name")));
+      SetSchemaParent(iDbObjectModel, idr.GetString(idr.GetOrdinal("schema_name")));
     }
 
     /// <summary>
@@ -81,7 +81,7 @@ ORDER BY schemas.name, syn.name";
       }
 
       string typeName = idr.GetString(typeOrdinal);
-      DbObjectType objectType = rEDxgSOl4v(typeName);
+      DbObjectType objectType = TypeFromCatalogCode(typeName);
       if (objectType != DbObjectType.Unknown)
       {
         return objectType;

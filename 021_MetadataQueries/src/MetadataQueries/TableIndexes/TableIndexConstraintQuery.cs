@@ -14,12 +14,12 @@ namespace MetadataQueries.TableIndexes
 
     public override string GetQuery(string text)
     {
-      if (!heoxzXoGKh())
+      if (!Is2005())
       {
         throw new System.NotSupportedException();
       }
 
-      return aV2xV29XcR(
+      return FormatQuery(
 @"SELECT
     s.name AS schema_name
   , o.name AS parent_name
@@ -85,7 +85,7 @@ WHERE
 #else#
   AND o.type IN ('U', 'IT')
 #endif#
-ORDER BY s.name, parent_name, i.name", cSJZ49pMXI(), qd5Z63NnK5(), XCvZ8lgcTN(), K4RZyJn7KL(), wPJZiQ2SqJ(), B93ZaFTMjb());
+ORDER BY s.name, parent_name, i.name", GetAzureQueryParameter(), GetIsBackupParameter(), GetIs2012Parameter(), GetIs2008Parameter(), wPJZiQ2SqJ(), GetIs2014Directive());
     }
   }
 } 
