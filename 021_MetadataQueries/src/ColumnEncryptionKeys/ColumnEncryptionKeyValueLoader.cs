@@ -9,7 +9,7 @@ using Devart.Shell;
 using MetadataQueries.Base;
 using ReaderValueHelper = DataReaderHelper;
 
-namespace nsaOShcmHMcrp6HHlU
+namespace ColumnEncryptionKeys
 {
   /// <summary>
   /// Adds each encryption key value to an encryption key model that is already loaded. It creates

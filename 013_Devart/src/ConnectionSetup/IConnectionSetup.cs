@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Devart.SytaTor;
 
-namespace ApDsJ9UAGZYgK9TnbV
+namespace ConnectionSetup
 {
     /// <summary>
     /// Accepts the source and target connections of a data operation.
