@@ -34,8 +34,7 @@ namespace CommandLineEncodingConverters
 		public object GetValueFromModel(CmdEditorBuilderModel model)
 		{
 			ExecuteCommandLineParameters parameters = (ExecuteCommandLineParameters)model.Parameters;
-			Encoding encoding = parameters.Encoding;
-			return encoding;
+			return parameters.Encoding;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

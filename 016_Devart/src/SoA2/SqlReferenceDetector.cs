@@ -178,8 +178,7 @@ namespace SoA2 {
 			}
 			// Only accepts marks at or after the last one (by line, then column), which keeps the
 			// list sorted for FindContext.
-			bool result = ((obj == null || obj.Position.Y < f.Y || (obj.Position.Y == f.Y && obj.Position.X <= f.X)) ? true : false);
-			return result;
+			return obj == null || obj.Position.Y < f.Y || (obj.Position.Y == f.Y && obj.Position.X <= f.X);
 		}
 
 		void AddContext(CodeContexts f, Point n) {

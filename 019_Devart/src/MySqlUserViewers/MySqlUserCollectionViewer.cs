@@ -109,8 +109,7 @@ namespace MySqlUserViewers
             // The values after the first two must follow the order in which InitializeComponent
             // adds the columns: Host, grant option, then the connection, query and update limits.
             // Reordering either side puts values under the wrong headers or fails type conversion.
-            object[] objArray1 = new object[] { user.Name, user, user.Host, user.WithGrantOptions, user.MaxConnections, user.MaxQueries, user.MaxUpdates };
-            return objArray1;
+            return new object[] { user.Name, user, user.Host, user.WithGrantOptions, user.MaxConnections, user.MaxQueries, user.MaxUpdates };
         }
     }
 }

@@ -88,8 +88,7 @@ namespace Devart.SytaTor
             // Comparison options come from the comparison service's own container, not from the
             // application container, so each call yields whatever that container resolves.
             var service = container.Resolve<IComparisonService>();
-            var schemaCompareOptions = service.Container.Resolve<ISchemaComparisonOptions>();
-            return schemaCompareOptions;
+            return service.Container.Resolve<ISchemaComparisonOptions>();
         }
     }
 }
