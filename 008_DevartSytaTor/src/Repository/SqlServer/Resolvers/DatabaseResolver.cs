@@ -48,16 +48,16 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
     {
       SqlDatabaseModel sqlDatabaseModel = (SqlDatabaseModel) c.Model;
       SqlServerModel sqlServerModel1 = this.defaultServer as SqlServerModel;
-      SqlServerModel sqlServerModel2 = ((DbObjectModel) sqlDatabaseModel).Parent.Object as SqlServerModel;
+      SqlServerModel sqlServerModel2 = sqlDatabaseModel.Parent.Object as SqlServerModel;
       // With both servers present, gaps in the owning server are filled from the default server
       // before the database reads them.
       if (sqlServerModel2 != null && sqlServerModel1 != null)
       {
-        if (string.IsNullOrEmpty(((ServerModel) sqlServerModel2).CollationName))
-          ((ServerModel) sqlServerModel2).CollationName = ((ServerModel) sqlServerModel1).CollationName;
+        if (string.IsNullOrEmpty(sqlServerModel2.CollationName))
+          sqlServerModel2.CollationName = sqlServerModel1.CollationName;
         // A version of zero or less means unknown.
-        if (((ServerModel) sqlServerModel2).ServerVersion <= 0)
-          ((ServerModel) sqlServerModel2).ServerVersion = ((ServerModel) sqlServerModel1).ServerVersion;
+        if (sqlServerModel2.ServerVersion <= 0)
+          sqlServerModel2.ServerVersion = sqlServerModel1.ServerVersion;
         if (string.IsNullOrEmpty(sqlServerModel2.DefaultFulltextLanguage))
           sqlServerModel2.DefaultFulltextLanguage = sqlServerModel1.DefaultFulltextLanguage;
       }
@@ -66,10 +66,10 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       if (sqlServerModel2 == null)
         return;
       if (string.IsNullOrEmpty(sqlDatabaseModel.CollationName))
-        sqlDatabaseModel.CollationName = ((ServerModel) sqlServerModel2).CollationName;
+        sqlDatabaseModel.CollationName = sqlServerModel2.CollationName;
       // Zero compatibility level means unset; it is derived from the server version.
       if (sqlDatabaseModel.CompatibilityLevel == 0)
-        sqlDatabaseModel.CompatibilityLevel = this.GetCompatibilityLevel(((ServerModel) sqlServerModel2).ServerVersion);
+        sqlDatabaseModel.CompatibilityLevel = this.GetCompatibilityLevel(sqlServerModel2.ServerVersion);
       if (!string.IsNullOrEmpty(sqlDatabaseModel.DefaultFulltextLanguage))
         return;
       sqlDatabaseModel.DefaultFulltextLanguage = sqlServerModel2.DefaultFulltextLanguage;

@@ -26,12 +26,12 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       if (dbObjectModel1 != null && dbObjectModel1.Type == DbObjectType.Parameter && Devart.SytaTor.DbObjectType.TableSourceMembers.Contains(c.Model.Type))
       {
         SqlParameterModel parameter = dbObjectModel1 as SqlParameterModel;
-        IDbObjectModel dbObjectModel2 = ((ParameterModel) parameter).DataType.Object;
+        IDbObjectModel dbObjectModel2 = parameter.DataType.Object;
         // The type object inherits the parameter's RootUID when it has none.
         if (string.IsNullOrEmpty(dbObjectModel2.RootUID))
-          dbObjectModel2.RootUID = ((DbObjectModel) parameter).RootUID;
+          dbObjectModel2.RootUID = parameter.RootUID;
         // ParentModel stays the parameter while the returned parent is the type.
-        c.ParentModel = (IDbObjectModel) parameter;
+        c.ParentModel = parameter;
         return dbObjectModel2;
       }
       c.ParentModel = dbObjectModel1;
