@@ -73,52 +73,52 @@ namespace ML
 			{
 				return planHint;
 			}
-			HintCategory hintCategory2 = new HintCategory("Costs");
-			hintCategory2.Properties = new List<HintProperty>(CostProperties.Count);
+			HintCategory costsCategory = new HintCategory("Costs");
+			costsCategory.Properties = new List<HintProperty>(CostProperties.Count);
 			foreach (string item3 in CostProperties)
 			{
-				hintCategory2.Properties.Add(new HintProperty
+				costsCategory.Properties.Add(new HintProperty
 				{
 					Name = item3
 				});
 			}
-			planHint.Categories.Add(hintCategory2);
-			HintCategory hintCategory3 = new HintCategory("Timing");
-			hintCategory3.Properties = new List<HintProperty>(TimingProperties.Count);
+			planHint.Categories.Add(costsCategory);
+			HintCategory timingCategory = new HintCategory("Timing");
+			timingCategory.Properties = new List<HintProperty>(TimingProperties.Count);
 			foreach (string item4 in TimingProperties)
 			{
-				hintCategory3.Properties.Add(new HintProperty
+				timingCategory.Properties.Add(new HintProperty
 				{
 					Name = item4
 				});
 			}
-			planHint.Categories.Add(hintCategory3);
-			HintCategory hintCategory4 = new HintCategory("Buffers");
-			hintCategory4.Properties = new List<HintProperty>(BufferProperties.Count);
+			planHint.Categories.Add(timingCategory);
+			HintCategory buffersCategory = new HintCategory("Buffers");
+			buffersCategory.Properties = new List<HintProperty>(BufferProperties.Count);
 			foreach (string item5 in BufferProperties)
 			{
-				hintCategory4.Properties.Add(new HintProperty
+				buffersCategory.Properties.Add(new HintProperty
 				{
 					Name = item5
 				});
 			}
-			planHint.Categories.Add(hintCategory4);
+			planHint.Categories.Add(buffersCategory);
 			// ForeColor holds a colour name string that is passed on to the category title item.
-			HintCategory hintCategory5 = new HintCategory("Warnings")
+			HintCategory warningsCategory = new HintCategory("Warnings")
 			{
 				ForeColor = "SkinColors.Red"
 			};
 			// The capacity comes from BufferProperties, which is only an initial size; the list
 			// still grows to hold all warning entries.
-			hintCategory5.Properties = new List<HintProperty>(BufferProperties.Count);
+			warningsCategory.Properties = new List<HintProperty>(BufferProperties.Count);
 			foreach (string item6 in WarningProperties)
 			{
-				hintCategory5.Properties.Add(new HintProperty
+				warningsCategory.Properties.Add(new HintProperty
 				{
 					Name = item6
 				});
 			}
-			planHint.Categories.Add(hintCategory5);
+			planHint.Categories.Add(warningsCategory);
 			return planHint;
 		}
 	}

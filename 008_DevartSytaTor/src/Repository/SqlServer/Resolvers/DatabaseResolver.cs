@@ -47,32 +47,32 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
     private void InheritServerProperties(BinderModelInfo c)
     {
       SqlDatabaseModel sqlDatabaseModel = (SqlDatabaseModel) c.Model;
-      SqlServerModel sqlServerModel1 = this.defaultServer as SqlServerModel;
-      SqlServerModel sqlServerModel2 = sqlDatabaseModel.Parent.Object as SqlServerModel;
+      SqlServerModel defaultServerModel = this.defaultServer as SqlServerModel;
+      SqlServerModel serverModel = sqlDatabaseModel.Parent.Object as SqlServerModel;
       // With both servers present, gaps in the owning server are filled from the default server
       // before the database reads them.
-      if (sqlServerModel2 != null && sqlServerModel1 != null)
+      if (serverModel != null && defaultServerModel != null)
       {
-        if (string.IsNullOrEmpty(sqlServerModel2.CollationName))
-          sqlServerModel2.CollationName = sqlServerModel1.CollationName;
+        if (string.IsNullOrEmpty(serverModel.CollationName))
+          serverModel.CollationName = defaultServerModel.CollationName;
         // A version of zero or less means unknown.
-        if (sqlServerModel2.ServerVersion <= 0)
-          sqlServerModel2.ServerVersion = sqlServerModel1.ServerVersion;
-        if (string.IsNullOrEmpty(sqlServerModel2.DefaultFulltextLanguage))
-          sqlServerModel2.DefaultFulltextLanguage = sqlServerModel1.DefaultFulltextLanguage;
+        if (serverModel.ServerVersion <= 0)
+          serverModel.ServerVersion = defaultServerModel.ServerVersion;
+        if (string.IsNullOrEmpty(serverModel.DefaultFulltextLanguage))
+          serverModel.DefaultFulltextLanguage = defaultServerModel.DefaultFulltextLanguage;
       }
       else
-        sqlServerModel2 = sqlServerModel2 ?? sqlServerModel1;
-      if (sqlServerModel2 == null)
+        serverModel = serverModel ?? defaultServerModel;
+      if (serverModel == null)
         return;
       if (string.IsNullOrEmpty(sqlDatabaseModel.CollationName))
-        sqlDatabaseModel.CollationName = sqlServerModel2.CollationName;
+        sqlDatabaseModel.CollationName = serverModel.CollationName;
       // Zero compatibility level means unset; it is derived from the server version.
       if (sqlDatabaseModel.CompatibilityLevel == 0)
-        sqlDatabaseModel.CompatibilityLevel = this.GetCompatibilityLevel(sqlServerModel2.ServerVersion);
+        sqlDatabaseModel.CompatibilityLevel = this.GetCompatibilityLevel(serverModel.ServerVersion);
       if (!string.IsNullOrEmpty(sqlDatabaseModel.DefaultFulltextLanguage))
         return;
-      sqlDatabaseModel.DefaultFulltextLanguage = sqlServerModel2.DefaultFulltextLanguage;
+      sqlDatabaseModel.DefaultFulltextLanguage = serverModel.DefaultFulltextLanguage;
     }
 
     private int GetCompatibilityLevel(int c)

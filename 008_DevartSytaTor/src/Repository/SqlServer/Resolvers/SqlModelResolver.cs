@@ -20,22 +20,22 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
 
     protected override IDbObjectModel GetParent(BinderModelInfo c)
     {
-      IDbObjectModel dbObjectModel1 = base.GetParent(c);
+      IDbObjectModel parentModel = base.GetParent(c);
       // Members of a table-valued parameter are parented to the parameter's data type object, not
       // to the parameter.
-      if (dbObjectModel1 != null && dbObjectModel1.Type == DbObjectType.Parameter && Devart.SytaTor.DbObjectType.TableSourceMembers.Contains(c.Model.Type))
+      if (parentModel != null && parentModel.Type == DbObjectType.Parameter && Devart.SytaTor.DbObjectType.TableSourceMembers.Contains(c.Model.Type))
       {
-        SqlParameterModel parameter = dbObjectModel1 as SqlParameterModel;
-        IDbObjectModel dbObjectModel2 = parameter.DataType.Object;
+        SqlParameterModel parameter = parentModel as SqlParameterModel;
+        IDbObjectModel dataTypeModel = parameter.DataType.Object;
         // The type object inherits the parameter's RootUID when it has none.
-        if (string.IsNullOrEmpty(dbObjectModel2.RootUID))
-          dbObjectModel2.RootUID = parameter.RootUID;
+        if (string.IsNullOrEmpty(dataTypeModel.RootUID))
+          dataTypeModel.RootUID = parameter.RootUID;
         // ParentModel stays the parameter while the returned parent is the type.
         c.ParentModel = parameter;
-        return dbObjectModel2;
+        return dataTypeModel;
       }
-      c.ParentModel = dbObjectModel1;
-      return dbObjectModel1;
+      c.ParentModel = parentModel;
+      return parentModel;
     }
   }
 }
