@@ -31,22 +31,22 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       }
     }
 
-    protected override bool AfterResolve(BinderModelInfo c)
+    protected override bool AfterResolve(BinderModelInfo modelInfo)
     {
-      this.InheritServerProperties(c);
-      return base.AfterResolve(c);
+      this.InheritServerProperties(modelInfo);
+      return base.AfterResolve(modelInfo);
     }
 
-    protected override bool ResolveReference(BinderModelInfo c, IDbObjectReference d)
+    protected override bool ResolveReference(BinderModelInfo modelInfo, IDbObjectReference reference)
     {
-      if (!(d.Description == "SourceDatabase"))
-        return base.ResolveReference(c, d);
-      return this.ResolveSourceDatabase(c, d);
+      if (!(reference.Description == "SourceDatabase"))
+        return base.ResolveReference(modelInfo, reference);
+      return this.ResolveSourceDatabase(modelInfo, reference);
     }
 
-    private void InheritServerProperties(BinderModelInfo c)
+    private void InheritServerProperties(BinderModelInfo modelInfo)
     {
-      SqlDatabaseModel sqlDatabaseModel = (SqlDatabaseModel) c.Model;
+      SqlDatabaseModel sqlDatabaseModel = (SqlDatabaseModel) modelInfo.Model;
       SqlServerModel defaultServerModel = this.defaultServer as SqlServerModel;
       SqlServerModel serverModel = sqlDatabaseModel.Parent.Object as SqlServerModel;
       // With both servers present, gaps in the owning server are filled from the default server
@@ -75,11 +75,11 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       sqlDatabaseModel.DefaultFulltextLanguage = serverModel.DefaultFulltextLanguage;
     }
 
-    private int GetCompatibilityLevel(int c)
+    private int GetCompatibilityLevel(int serverVersion)
     {
       // Maps a server version number to a compatibility level, e.g. 10500000 gives 100. An
       // unlisted version is mapped from its major version number.
-      switch (c)
+      switch (serverVersion)
       {
         case 8000000:
           return 80;
@@ -97,21 +97,21 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
         case 13000000:
           return 130;
         default:
-          return c / 1000000 * 10;
+          return serverVersion / 1000000 * 10;
       }
     }
 
-    private bool ResolveSourceDatabase(BinderModelInfo c, IDbObjectReference d)
+    private bool ResolveSourceDatabase(BinderModelInfo modelInfo, IDbObjectReference reference)
     {
-      IDbObjectModel model = c.Model;
-      IDbObjectModel dbObjectModel = c.ParentModel;
-      IList<string> fullName = d.GetFullName();
+      IDbObjectModel model = modelInfo.Model;
+      IDbObjectModel dbObjectModel = modelInfo.ParentModel;
+      IList<string> fullName = reference.GetFullName();
       // A non-empty first name part selects a server root by name; otherwise the database's own
       // parent is searched.
       dbObjectModel = fullName.Count > 1 && !string.IsNullOrEmpty(fullName[0]) ? Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) this.Repository.GetRootObjects(DbObjectType.Server), root => this.IsNameEquals(root.Name, fullName[0])) : model.Parent.Object;
       // Without a server, only parentless root databases other than this one are matched by name.
-      d.Object = dbObjectModel == null ? Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) this.Repository.GetRootObjects(DbObjectType.Database), root => root != model && root.Parent.Object == null && this.IsNameEquals(root.Name, d.Name)) : Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) dbObjectModel.Members.GetMembersOfType(DbObjectType.Database), db => this.IsNameEquals(db.Name, d.Name));
-      return d.Object != null;
+      reference.Object = dbObjectModel == null ? Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) this.Repository.GetRootObjects(DbObjectType.Database), root => root != model && root.Parent.Object == null && this.IsNameEquals(root.Name, reference.Name)) : Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) dbObjectModel.Members.GetMembersOfType(DbObjectType.Database), db => this.IsNameEquals(db.Name, reference.Name));
+      return reference.Object != null;
     }
   }
 }

@@ -28,15 +28,15 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       }
     }
 
-    protected override bool AfterResolve(BinderModelInfo c)
+    protected override bool AfterResolve(BinderModelInfo modelInfo)
     {
-      this.ResolveFileName(c);
-      return base.AfterResolve(c);
+      this.ResolveFileName(modelInfo);
+      return base.AfterResolve(modelInfo);
     }
 
-    private void ResolveFileName(BinderModelInfo c)
+    private void ResolveFileName(BinderModelInfo modelInfo)
     {
-      SqlDbFileModel sqlDbFileModel = (SqlDbFileModel) c.Model;
+      SqlDbFileModel sqlDbFileModel = (SqlDbFileModel) modelInfo.Model;
       ServerModel serverModel = (ServerModel) this.defaultServer;
       // Leaves the name unchanged when there is no server, the path is already rooted, or the
       // server has no data location.

@@ -26,15 +26,15 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       }
     }
 
-    protected override bool AfterResolve(BinderModelInfo c)
+    protected override bool AfterResolve(BinderModelInfo modelInfo)
     {
-      this.ResolveDefaultFileGroup(c);
-      return base.AfterResolve(c);
+      this.ResolveDefaultFileGroup(modelInfo);
+      return base.AfterResolve(modelInfo);
     }
 
-    private void ResolveDefaultFileGroup(BinderModelInfo c)
+    private void ResolveDefaultFileGroup(BinderModelInfo modelInfo)
     {
-      SqlDbFileGroupModel fileGroup = (SqlDbFileGroupModel) c.Model;
+      SqlDbFileGroupModel fileGroup = (SqlDbFileGroupModel) modelInfo.Model;
       IDbObjectModel dbObjectModel = ((DbObjectModel) fileGroup).Parent.Object;
       // FILESTREAM filegroups are skipped and keep whatever default flag they carry.
       if (dbObjectModel == null || fileGroup.FileGroupType == SqlDbFileGroupType.FILESTREAM)

@@ -18,12 +18,12 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
     {
     }
 
-    protected override IDbObjectModel GetParent(BinderModelInfo c)
+    protected override IDbObjectModel GetParent(BinderModelInfo modelInfo)
     {
-      IDbObjectModel parentModel = base.GetParent(c);
+      IDbObjectModel parentModel = base.GetParent(modelInfo);
       // Members of a table-valued parameter are parented to the parameter's data type object, not
       // to the parameter.
-      if (parentModel != null && parentModel.Type == DbObjectType.Parameter && Devart.SytaTor.DbObjectType.TableSourceMembers.Contains(c.Model.Type))
+      if (parentModel != null && parentModel.Type == DbObjectType.Parameter && Devart.SytaTor.DbObjectType.TableSourceMembers.Contains(modelInfo.Model.Type))
       {
         SqlParameterModel parameter = parentModel as SqlParameterModel;
         IDbObjectModel dataTypeModel = parameter.DataType.Object;
@@ -31,10 +31,10 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
         if (string.IsNullOrEmpty(dataTypeModel.RootUID))
           dataTypeModel.RootUID = parameter.RootUID;
         // ParentModel stays the parameter while the returned parent is the type.
-        c.ParentModel = parameter;
+        modelInfo.ParentModel = parameter;
         return dataTypeModel;
       }
-      c.ParentModel = parentModel;
+      modelInfo.ParentModel = parentModel;
       return parentModel;
     }
   }

@@ -18,14 +18,14 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
     {
     }
 
-        protected override bool PrepareConnectionForItem(ExecutionItem c)
+        protected override bool PrepareConnectionForItem(ExecutionItem item)
         {
             // Only when the item targets another database and the server root has no name is the
             // connection string rebuilt; otherwise the base handles it.
-            if (c.Database != connection.Database && string.IsNullOrEmpty(c.Context.GetRootModel(DbObjectType.Server).Name))
+            if (item.Database != connection.Database && string.IsNullOrEmpty(item.Context.GetRootModel(DbObjectType.Server).Name))
             {
                 var connectionStringBuilder = new SqlConnectionStringBuilder(connection.ConnectionString);
-                connectionStringBuilder.InitialCatalog = c.Database;
+                connectionStringBuilder.InitialCatalog = item.Database;
                 // The password is copied from the live connection because the stored connection
                 // string may not carry it.
                 connectionStringBuilder.Password = ((SqlConnection)connection).Password;
@@ -44,7 +44,7 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
                 return true;
             }
 
-            return base.PrepareConnectionForItem(c);
+            return base.PrepareConnectionForItem(item);
         }
     }
 }

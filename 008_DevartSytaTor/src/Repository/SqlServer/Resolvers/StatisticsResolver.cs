@@ -27,30 +27,30 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       }
     }
 
-    protected override bool ResolveReference(BinderModelInfo c, IDbObjectReference d)
+    protected override bool ResolveReference(BinderModelInfo modelInfo, IDbObjectReference reference)
     {
-      if (d.Description == "TargetColumns")
-        return ResolveColumnReferences(c, d);
-      return base.ResolveReference(c, d);
+      if (reference.Description == "TargetColumns")
+        return ResolveColumnReferences(modelInfo, reference);
+      return base.ResolveReference(modelInfo, reference);
     }
 
-    protected override bool AfterResolve(BinderModelInfo c)
+    protected override bool AfterResolve(BinderModelInfo modelInfo)
     {
       // Non-short-circuit & so the base step always runs even when the column lookup fails.
-      return ResolveSystemStatisticsColumns(c) & base.AfterResolve(c);
+      return ResolveSystemStatisticsColumns(modelInfo) & base.AfterResolve(modelInfo);
     }
 
-    private bool ResolveSystemStatisticsColumns(BinderModelInfo c)
+    private bool ResolveSystemStatisticsColumns(BinderModelInfo modelInfo)
     {
       // Only system-named system statistics without their own TargetColumns need borrowing;
       // anything else counts as resolved.
-      if (!c.Model.IsSystem || !((IDbSystemNamedObject) c.Model).IsSystemNamed || c.Model.GetReference("TargetColumns") != null)
+      if (!modelInfo.Model.IsSystem || !((IDbSystemNamedObject) modelInfo.Model).IsSystemNamed || modelInfo.Model.GetReference("TargetColumns") != null)
         return true;
       SqlIndexModel sqlIndexModel = (SqlIndexModel) null;
-      SqlStatisticsModel sqlStatisticsModel = (SqlStatisticsModel) c.Model;
+      SqlStatisticsModel sqlStatisticsModel = (SqlStatisticsModel) modelInfo.Model;
       // Falls back to the binder's parent when the model's own parent reference is still
       // unresolved.
-      IDbObjectModel dbObjectModel = ((DbObjectModel) sqlStatisticsModel).Parent.Object ?? c.ParentModel;
+      IDbObjectModel dbObjectModel = ((DbObjectModel) sqlStatisticsModel).Parent.Object ?? modelInfo.ParentModel;
       if (dbObjectModel == null)
         return false;
       foreach (IDbObjectModel dbObjectModel1 in dbObjectModel.Members.GetMembersOfType(DbObjectType.Index))

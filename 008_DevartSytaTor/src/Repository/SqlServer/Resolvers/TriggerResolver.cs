@@ -25,28 +25,28 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       }
     }
 
-    protected override bool ResolveReference(BinderModelInfo c, IDbObjectReference d)
+    protected override bool ResolveReference(BinderModelInfo modelInfo, IDbObjectReference reference)
     {
       // Base resolution runs first so the target reference can already hold its object.
-      bool flag = base.ResolveReference(c, d);
-      if (d.Description == "TargetObject")
-        flag &= this.ResolveTargetObject(c, d);
+      bool flag = base.ResolveReference(modelInfo, reference);
+      if (reference.Description == "TargetObject")
+        flag &= this.ResolveTargetObject(modelInfo, reference);
       return flag;
     }
 
-    private bool ResolveTargetObject(BinderModelInfo c, IDbObjectReference d)
+    private bool ResolveTargetObject(BinderModelInfo modelInfo, IDbObjectReference reference)
     {
-      IDbObjectModel model = c.Model;
-      IDbObjectModel parentModel = c.ParentModel;
+      IDbObjectModel model = modelInfo.Model;
+      IDbObjectModel parentModel = modelInfo.ParentModel;
       bool flag;
       // DependenciesAreSet guards against adding the dependency twice when the reference is
       // resolved again.
-      if ((flag = d.Object != null) && c.Status.HasFlag((Enum) BindStatus.DependenciesAreSet))
+      if ((flag = reference.Object != null) && modelInfo.Status.HasFlag((Enum) BindStatus.DependenciesAreSet))
         return true;
       if (flag)
       {
-        c.Status |= BindStatus.DependenciesAreSet;
-        d.Object.AddDependency(model);
+        modelInfo.Status |= BindStatus.DependenciesAreSet;
+        reference.Object.AddDependency(model);
       }
       // False while the target object is still unknown.
       return flag;
