@@ -50,12 +50,12 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       SqlStatisticsModel sqlStatisticsModel = (SqlStatisticsModel) modelInfo.Model;
       // Falls back to the binder's parent when the model's own parent reference is still
       // unresolved.
-      IDbObjectModel dbObjectModel = ((DbObjectModel) sqlStatisticsModel).Parent.Object ?? modelInfo.ParentModel;
+      IDbObjectModel dbObjectModel = sqlStatisticsModel.Parent.Object ?? modelInfo.ParentModel;
       if (dbObjectModel == null)
         return false;
       foreach (IDbObjectModel dbObjectModel1 in dbObjectModel.Members.GetMembersOfType(DbObjectType.Index))
       {
-        if (this.IsNameEquals(dbObjectModel1.Name, ((DbObjectModel) sqlStatisticsModel).Name))
+        if (this.IsNameEquals(dbObjectModel1.Name, sqlStatisticsModel.Name))
         {
           sqlIndexModel = dbObjectModel1 as SqlIndexModel;
           break;
@@ -66,11 +66,11 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       bool flag = false;
       if (sqlIndexModel != null)
       {
-        foreach (IDbObjectReference dbObjectReference in ((DbObjectModel) sqlIndexModel).References)
+        foreach (IDbObjectReference dbObjectReference in sqlIndexModel.References)
         {
           if (dbObjectReference.Description == "TargetColumns")
           {
-            ((DbObjectModel) sqlStatisticsModel).AddReference(dbObjectReference);
+            sqlStatisticsModel.AddReference(dbObjectReference);
             flag = true;
           }
         }

@@ -41,7 +41,7 @@ namespace Devart.SytaTor.Repository.SqlServer.Resolvers
       bool flag;
       // DependenciesAreSet guards against adding the dependency twice when the reference is
       // resolved again.
-      if ((flag = reference.Object != null) && modelInfo.Status.HasFlag((Enum) BindStatus.DependenciesAreSet))
+      if ((flag = reference.Object != null) && modelInfo.Status.HasFlag(BindStatus.DependenciesAreSet))
         return true;
       if (flag)
       {
