@@ -7,7 +7,6 @@ using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using Devart.Shell;
 using MetadataQueries.Base;
-using ReaderValueHelper = DataReaderHelper;
 
 namespace ColumnEncryptionKeys
 {
@@ -53,8 +52,8 @@ namespace ColumnEncryptionKeys
       // Rows are sorted by encryption key name, not by master key name. The master key search
       // therefore starts over on every row, while the encryption key position carries forward.
       this.masterKeyIndex = 0;
-      SqlColumnMasterKeyModel masterKey = ReaderValueHelper.FindModelByName(this.columnMasterKeys, reader.GetString(reader.GetOrdinal("column_master_key_name")), ref this.masterKeyIndex) as SqlColumnMasterKeyModel;
-      SqlColumnEncryptionKeyModel encryptionKey = ReaderValueHelper.FindModelByName(this.columnEncryptionKeys, reader.GetString(reader.GetOrdinal("name")), ref this.encryptionKeyIndex) as SqlColumnEncryptionKeyModel;
+      SqlColumnMasterKeyModel masterKey = DataReaderHelper.FindModelByName(this.columnMasterKeys, reader.GetString(reader.GetOrdinal("column_master_key_name")), ref this.masterKeyIndex) as SqlColumnMasterKeyModel;
+      SqlColumnEncryptionKeyModel encryptionKey = DataReaderHelper.FindModelByName(this.columnEncryptionKeys, reader.GetString(reader.GetOrdinal("name")), ref this.encryptionKeyIndex) as SqlColumnEncryptionKeyModel;
       EncryptionKeyValue encryptionKeyValue = new EncryptionKeyValue();
       encryptionKeyValue.Algorithm = reader.GetString(reader.GetOrdinal("encryption_algorithm_name"));
       encryptionKeyValue.ColumnMasterKey = (IDbObjectReference) new DbObjectReference()

@@ -4,7 +4,6 @@ using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using MetadataQueries.Base;
-using ReaderValueHelper = DataReaderHelper;
 
 namespace DatabaseRoles
 {
@@ -40,13 +39,13 @@ namespace DatabaseRoles
       {
         SqlApplicationRoleModel model = new SqlApplicationRoleModel(objectName, this.CreateDatabaseObjectModelConnectionInfo());
         // A missing default schema becomes an empty string.
-        this.SetDefaultSchema(model, ReaderValueHelper.GetValueOrDefault<string>(reader, "default_schema_name", string.Empty));
+        this.SetDefaultSchema(model, DataReaderHelper.GetValueOrDefault<string>(reader, "default_schema_name", string.Empty));
         this.Read(model, reader);
       }
       else
       {
         SqlDatabaseRoleModel model = new SqlDatabaseRoleModel(objectName, this.CreateDatabaseObjectModelConnectionInfo());
-        this.SetOwner(model, ReaderValueHelper.GetValueOrDefault<string>(reader, "principal_name", null));
+        this.SetOwner(model, DataReaderHelper.GetValueOrDefault<string>(reader, "principal_name", null));
         this.Read(model, reader);
       }
     }

@@ -6,7 +6,6 @@ using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using MetadataQueries.Base;
-using ReaderValueHelper = DataReaderHelper;
 
 namespace SearchPropertyLists
 {
@@ -60,7 +59,7 @@ namespace SearchPropertyLists
       if (this.currentList == null || ((DbObjectModel) this.currentList).Name != name)
       {
         this.FlushProperties();
-        this.currentList = (SqlSearchPropertyListModel) ReaderValueHelper.FindModelByName(this.searchPropertyLists, name, ref this.listIndex);
+        this.currentList = (SqlSearchPropertyListModel) DataReaderHelper.FindModelByName(this.searchPropertyLists, name, ref this.listIndex);
       }
       SqlSearchProperty sqlSearchProperty = new SqlSearchProperty();
       sqlSearchProperty.Description = reader.IsDBNull(reader.GetOrdinal("property_description")) ? null : reader.GetString(reader.GetOrdinal("property_description"));
