@@ -1,4 +1,4 @@
-namespace korcLsWcFY9aJ0r8sZ
+namespace CommandSets
 {
     using System;
 

@@ -1,4 +1,4 @@
-namespace V8D4g0JU047nAWMpL1J
+namespace RenameSearch
 {
     using Devart.SytaTor;
     using Devart.Shell.Common;

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace pklNE3X1nTqrWouRFenriNix
+namespace TransparentPanels
 {
     internal class TransparentTableLayoutPanel : TableLayoutPanel
     {

@@ -8,7 +8,7 @@ using Devart.SytaTor.ZalbeLia;
 using CompletionEvents;
 using Devart.SytaTor;
 
-namespace p8xYXJiTJwRLXoMaGI2
+namespace HintTooltips
 {
     /// <summary>
     /// Debounces position reports: each registration restarts the wait, and one tick delivers all

@@ -1,4 +1,4 @@
-namespace Ahpnb1e0dZ4I8ws5Ry
+namespace FilterReuse
 {
     /// <summary>
     /// Lets a filter reuse its previous result while typing continues instead of refiltering from
