@@ -133,7 +133,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// group.
 		/// </summary>
 		[Persistent]
-		[TypeConverter(typeof(BHBNOyRHlYEnaABivRW.akehiPRUYZZkOoLGct3))]
+		[TypeConverter(typeof(FontConverters.akehiPRUYZZkOoLGct3))]
 		public static readonly Font Font = new Font("Tahoma", 8f);
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,12 +9,12 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Design;
 
-namespace BHBNOyRHlYEnaABivRW
+namespace FontConverters
 {
 	/// <summary>
 	/// Font converter that never returns null: any failure falls back to Tahoma 8.
 	/// </summary>
-	internal class DataTypeConverter : FontConverter
+	internal class SafeFontConverter : FontConverter
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
