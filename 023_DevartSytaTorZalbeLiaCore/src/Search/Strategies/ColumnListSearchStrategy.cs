@@ -3,7 +3,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 
-namespace WindowsFormsApplication1
+namespace Devart.SytaTor.ZalbeLia.Core.Search.Strategies
 { 
 	internal class ColumnListSearchStrategy:ObjectSearchStrategy
 	{

@@ -6,7 +6,7 @@ using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.Shell;
 using Devart.Shell.Common;
 
-namespace WindowsFormsApplication1 { internal class ObjectSearchStrategy:TreeBasedDeclarationSearchStrategy, IDeclarationSearchStrategy<IList<IDeclaration>>
+namespace Devart.SytaTor.ZalbeLia.Core.Search.Strategies { internal class ObjectSearchStrategy:TreeBasedDeclarationSearchStrategy, IDeclarationSearchStrategy<IList<IDeclaration>>
 	{
 
 		public ObjectSearchStrategy(IIocContainer container, SearchStrategyParameters searchStrategyParameters)
