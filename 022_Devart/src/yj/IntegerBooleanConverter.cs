@@ -9,7 +9,7 @@ namespace yj
 	/// Reads a bool from text: any integer except -1 gives true, e.g. "0" true, "-1" false;
 	/// otherwise bool.Parse, which throws on other text.
 	/// </summary>
-	internal class Xjh : TypeConverter
+	internal class IntegerBooleanConverter : TypeConverter
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

@@ -5,7 +5,7 @@ namespace yIqT
   /// <summary>
   /// Exposes the text colors of a member-list item.
   /// </summary>
-  internal interface FIvb
+  internal interface ITextColorsHolder
   {
     List<TextColor> TextColors { get; }
   }
