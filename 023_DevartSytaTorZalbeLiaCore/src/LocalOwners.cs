@@ -69,11 +69,6 @@ namespace Devart.SytaTor.ZalbeLia.Core
 			identificationFieldNames.AddRange(names.Where(name => !identificationFieldNames.Contains(name)).ToList());
 		}
 
-		/// <summary>The name another copy of the owners search calls JoinIdentificationFieldNames.</summary>
-		public void M6C(IEnumerable<string> names) => JoinIdentificationFieldNames(names);
-
-		/// <summary>The name another copy of the owners search calls GetIdentificationFieldNames.</summary>
-		public IList<string> J6W() => GetIdentificationFieldNames();
 		/// <summary>
 		/// Returns null rather than an empty list when there are none, and the view is read-only.
 		/// </summary>

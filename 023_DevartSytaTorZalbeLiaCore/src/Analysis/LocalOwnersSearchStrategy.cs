@@ -39,7 +39,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Analysis
 							localOwners.Add(declaration, localOwners2.GetOwnerLevel(declaration));
 						}
 					}
-					localOwners.M6C(localOwners2.J6W());
+					localOwners.JoinIdentificationFieldNames(localOwners2.GetIdentificationFieldNames());
 				}
 			}
 			return localOwners;

@@ -36,7 +36,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Analysis
 			{
 				this.FillCriteria(state, nameConverter, position);
 			}
-			this.allowsAutoCommit  = !state.yW9();
+			this.allowsAutoCommit  = !state.EndsWithSeparator();
 			if (nextToken != null)
 			{
 				this.NextWord  = nextToken.Text;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using PGkM;
+using CoverageMarkers;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.Interfaces;
 using Devart.SytaTor.LanguageService;
@@ -458,7 +458,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
   }
 }
 
-namespace PGkM
+namespace CoverageMarkers
 {
   [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Interface | AttributeTargets.Delegate | AttributeTargets.Constructor | AttributeTargets.Enum | AttributeTargets.Class | AttributeTargets.Struct)]
   [ExcludeFromCodeCoverage]
@@ -871,7 +871,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
 
     /// <summary>
     /// A call needs a preceding identifier that is not a number literal (type 48 skips that check)
-    /// and that OG8T accepts. Inside an insert it must come before VALUES and outside the column
+    /// and that IsIdentifierComplete accepts. Inside an insert it must come before VALUES and outside the column
     /// list.
     /// </summary>
     private bool CanStartCall()
@@ -885,7 +885,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
           if (categories.HasFlag(TokenCategory.Number) && !categories.HasFlag(TokenCategory.Constant))
             return false;
         }
-        if (lastState.OG8T())
+        if (lastState.IsIdentifierComplete())
           return !this.IsInsertStatement || !this.insertValuesReached && !this.isInsertColumnList;
       }
       return false;

@@ -247,7 +247,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			// CreateTextColors.
 			string[] source = NameConverter.Split(text, dotsOnly: false);
 			string name = source.Last();
-			AliasGenerator aliasGenerator = nameGenerator.gGwX();
+			AliasGenerator aliasGenerator = nameGenerator.GetAliasGenerator();
 			string text2 = aliasGenerator.Generate(cloneDeclarationItem, generationSettings).Text;
 			// An alias declaration is made only when the generator returns text. Its name drops
 			// quotes, while the displayed text2 keeps them.
@@ -255,7 +255,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			{
 				declaration2 = new ReferenceDeclaration(cloneDeclaration, NameConverter.ClearQuotes(text2), DeclarationType.Alias, null, cloneDeclaration.Location, addToParent: true);
 			}
-			List<TextColor> textColors = CreateTextColors(name, text, aliasGenerator.bGwp(), text2);
+			List<TextColor> textColors = CreateTextColors(name, text, aliasGenerator.GenerateAsClause, text2);
 			GenerateCondition(textColors, GetDeclaration(declaration, referencedDeclaration), GetDeclaration(declaration2, cloneDeclaration), fromColumns, toColumns);
 			// The suggestion filters on cloneDeclaration.Name but inserts the whole JOIN text.
 			return new ClauseCompleteItem(JoinText(textColors), new string[] { cloneDeclaration.Name }, textColors, DeclarationType.JoinClause, JoinImage);
@@ -265,30 +265,30 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// Segments in order: prefix, name, optional AS, alias, then " ON ", which
 		/// GenerateCondition follows.
 		/// </summary>
-		private List<TextColor> CreateTextColors(string decl, string subDecl, bool bAS, string alias)
+		private List<TextColor> CreateTextColors(string decl, string subDecl, bool withAs, string alias)
 		{
 			// The SortedList indexer throws KeyNotFoundException if any of these color entries is
 			// missing.
 			SortedList<string, ColoredElement> sortedList = (SortedList<string, ColoredElement>)ServiceManager.Options.GetValue("Text", "FontColorsOptions");
-			Color foreColor = ((TextElement)sortedList["Identifier"]).ForeColor;
-			Color foreColor2 = ((TextElement)sortedList["Keyword"]).ForeColor;
-			Color foreColor3 = ((TextElement)sortedList["Operator"]).ForeColor;
+			Color identifierColor = ((TextElement)sortedList["Identifier"]).ForeColor;
+			Color keywordColor = ((TextElement)sortedList["Keyword"]).ForeColor;
+			Color operatorColor = ((TextElement)sortedList["Operator"]).ForeColor;
 			List<TextColor> list = new List<TextColor>();
 			// subDecl "dbo.Orders" (10 characters) minus decl "Orders" (6) leaves "dbo.", drawn in
 			// the operator color. This assumes subDecl ends with decl.
 			string text = subDecl.Substring(0, subDecl.Length - decl.Length);
-			list.Add(new TextColor(text, foreColor3));
-			list.Add(new TextColor(decl, foreColor));
+			list.Add(new TextColor(text, operatorColor));
+			list.Add(new TextColor(decl, identifierColor));
 			if (!string.IsNullOrEmpty(alias))
 			{
-				// AS is written only when an alias exists and bAS is set.
-				if (bAS)
+				// AS is written only when an alias exists and withAs is set.
+				if (withAs)
 				{
-					list.Add(new TextColor(nameGenerator.GenerateKeyword(" AS"), foreColor2));
+					list.Add(new TextColor(nameGenerator.GenerateKeyword(" AS"), keywordColor));
 				}
-				list.Add(new TextColor(" " + alias, foreColor));
+				list.Add(new TextColor(" " + alias, identifierColor));
 			}
-			list.Add(new TextColor(nameGenerator.GenerateKeyword(" ON "), foreColor2));
+			list.Add(new TextColor(nameGenerator.GenerateKeyword(" ON "), keywordColor));
 			return list;
 		}
 

@@ -106,12 +106,6 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
         }
 
         /// <summary>The name that the member list contexts of another copy call EndsWithSeparator.</summary>
-        public bool yW9()
-        {
-            return EndsWithSeparator();
-        }
-
-        /// <summary>The name that the member list contexts of another copy call EndsWithSeparator.</summary>
         public bool IsFromClauseComplex()
         {
             return EndsWithSeparator();
@@ -124,7 +118,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
         }
 
         /// <summary>True when the identifier is complete (it waits for no next part), so a call may start on it.</summary>
-        public bool OG8T()
+        public bool IsIdentifierComplete()
         {
             return !WaitForIdentifier;
         }

@@ -30,9 +30,6 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             }
         }
 
-        /// <summary>The name the join completion calls GenerateAsClause by.</summary>
-        internal bool bGwp() => GenerateAsClause;
-
         private bool UnsuitableByType(IDeclaration declaration)
         {
             return options.AliasMap.Actions.Find(ex => ex.Type == AliasActionType.NoAlias && ex.Match(declaration)) != null;

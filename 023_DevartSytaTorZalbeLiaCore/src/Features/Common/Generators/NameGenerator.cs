@@ -504,9 +504,6 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 		/// <summary>The alias generator the names are made with.</summary>
 		public AliasGenerator GetAliasGenerator() => aliasGenerator;
 
-		/// <summary>The name the join completion calls GetAliasGenerator by.</summary>
-		public AliasGenerator gGwX() => GetAliasGenerator();
-
 		public string GenerateKeyword(string keyword)
 		{
 			return formatter.FormatWord(keyword, "TextCase_Keyword");
