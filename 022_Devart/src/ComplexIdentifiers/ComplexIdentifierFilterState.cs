@@ -116,7 +116,7 @@ namespace ComplexIdentifiers
         /// <inheritdoc/>
         protected override bool CanAddToken(IToken token, RelativePosition position)
         {
-            // Bug 1933. Identifier starts with numbers are not supported.
+            // Identifier starts with numbers are not supported.
             return !Devart.SytaTor.LanguageService.TokenInfo.IsNumber(token.Type) && base.CanAddToken(token, position);
         }
     }

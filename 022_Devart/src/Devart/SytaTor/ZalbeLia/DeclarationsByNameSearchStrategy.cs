@@ -30,7 +30,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		public IList<IDeclaration> FilterResults( IList<IDeclaration> list )
 		{
-			// Skip built-in variables [Bug #35566]
+			// Skip built-in variables
 			return DeclarationFilter.FilterBuiltInVariables( list );
 		}
 

@@ -158,7 +158,7 @@ namespace Devart.SytaTor.ZalbeLia
 						}
 					}
 
-					// [Feat #3029] RowCount is the sign of insufficient updated declarations
+					// RowCount is the sign of insufficient updated declarations
 					if ( ( (IDeclaration)compositeResult ).CheckPropertyStatus( "RowCount", PropertyStatus.NonEvaluated ) )
 					{
 						reloadMembers = true;

@@ -88,13 +88,13 @@ namespace Devart.SytaTor.ZalbeLia
 			if ( !searchResult.IncompleteInfo.IsIncomplete && searchResult.Result.Count == 1 )
 			{
 				if ( declarations[0].Type == DeclarationType.MappedStoredRoutine )
-				{// [Feat#68985] QuickInfo for MappedStoredRoutines is not taken from the package declaration but from the referenced manual one
+				{// QuickInfo for MappedStoredRoutines is not taken from the package declaration but from the referenced manual one
 					// The tooltip shows the referenced declaration rather than the package entry,
 					// so the returned list differs from the search result.
 					declarations = new List<IDeclaration> { ( (IDeclarationReference)declarations[0] ).ReferencedDeclaration };
 				}
 				else if ( declarations[0].Type == DeclarationType.Synonym )
-				{// [Feat#68889] Resolve synonyms
+				{// Resolve synonyms
 					var synonymDeclaration = declarations[0] as ReferenceDeclaration;
 					// A synonym is resolved only once. After its reference is set, later lookups
 					// reuse it.
@@ -138,7 +138,7 @@ namespace Devart.SytaTor.ZalbeLia
 				var num = 0;
 
 				if ( context.PossibleFunction )
-				{//[Bug #22007] 
+				{
 					if ( DeclarationType.Functions.Contains( x.Type ) )
 						num--;
 					if ( DeclarationType.Functions.Contains( y.Type ) )

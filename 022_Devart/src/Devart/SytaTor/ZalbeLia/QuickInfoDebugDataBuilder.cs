@@ -150,7 +150,7 @@ namespace Devart.SytaTor.ZalbeLia
 				return variableName;
 			}
 			return nameConverter.Validate( variableName, ValidateOptions.OnlyLegalPart 
-				|ValidateOptions.ReplaceIllegalSymbols // [Bug #74384]
+				|ValidateOptions.ReplaceIllegalSymbols
 				);
 		}
 

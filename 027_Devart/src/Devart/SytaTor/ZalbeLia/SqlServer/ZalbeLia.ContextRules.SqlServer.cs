@@ -150,7 +150,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     private bool ExcludeFunction(KeywordItem keyword)
     {
       // UPDATE looks like a function keyword but is kept in the list.
-      return keyword.IsFunction && keyword.Text != "UPDATE"; //#20965 $identity etc.
+      return keyword.IsFunction && keyword.Text != "UPDATE"; // $identity etc.
     }
 
 
@@ -190,7 +190,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     }
   }
 
-  internal class SqlTableTypeCreateColumnContext : CodeContext //#20989
+  internal class SqlTableTypeCreateColumnContext : CodeContext
   {
     /// <summary>
     /// Column definitions of a table type, where only columns, built-in functions and system
@@ -223,7 +223,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     /// </summary>
     public SqlUpdateFunctionContext(CodeContexts name)
       : base(name, DeclarationType.Column, DeclarationType.Table | DeclarationType.View | DeclarationType.Database | DeclarationType.Schema, DeclarationType.Table | DeclarationType.View)
-        // #23092, #23107 triggers support UPDATE calls for views, too
+        // triggers support UPDATE calls for views, too
     { }
   }
 
@@ -241,7 +241,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       // For a column that is, or belongs to, a reference declaration, the base filter is bypassed
       // and the column is shown only if that reference lies before the caret.
       if (declaration.Type == DeclarationType.Column && ((rd = declaration as ReferenceDeclaration) != null || (rd = declaration.Parent as ReferenceDeclaration) != null))
-          return rd.GetRelativePos(position) < 0; //#20987 show columns as suggestion if they were added on this step
+          return rd.GetRelativePos(position) < 0; // show columns as suggestion if they were added on this step
       return base.DeclarationFilterPredicate(declaration, syntaxContext, position);
     }
 

@@ -34,7 +34,6 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         && (parentSearchNode.TypeFilter & DbObjectType.Server) == DbObjectType.Server
         && (context.AllowedOwnersTypes & DbObjectType.Database) == DbObjectType.Database)
       {
-        //#21019 ... database.
         TypesTreeNode databaseTypeNode = typesNode.FirstOrDefault(candidate => candidate.Type == DbObjectType.Database);
         DbObjectType childrenTypes = databaseTypeNode.ChildrenMask & context.AllowedResultTypes;
         // No node is added when none of the database's children are allowed results.
@@ -49,7 +48,6 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         && (parentSearchNode.TypeFilter & DbObjectType.Database) == DbObjectType.Database
         && (context.AllowedOwnersTypes & DbObjectType.Schema) == DbObjectType.Schema)
       {
-        //#21020 ... schema.
         TypesTreeNode schemaTypeNode = typesNode.FirstOrDefault(candidate => candidate.Type == DbObjectType.Schema);
         DbObjectType childrenTypes = schemaTypeNode.ChildrenMask & context.AllowedResultTypes;
         if (childrenTypes != DbObjectType.Unknown)

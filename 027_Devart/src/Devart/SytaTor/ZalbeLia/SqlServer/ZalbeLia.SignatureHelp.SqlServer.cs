@@ -28,7 +28,6 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       }
     }
 
-    //#20199
     protected override bool MapRestParameters(IList<IDeclaration> allParams, IList<IDeclaration> restParams)
     {
       // Every remaining parameter must support the DefaultValue property, otherwise the call

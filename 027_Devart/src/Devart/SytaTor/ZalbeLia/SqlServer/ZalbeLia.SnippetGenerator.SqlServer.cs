@@ -25,7 +25,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     { return new SqlRoutineCallDescriptor(nameConverter, span); }
 
     protected override SearchStrategyParameters CreateRoutineSearchParams(RoutineCallDescriptor routineDesc)
-    { //#24430
+    {
       var result = base.CreateRoutineSearchParams(routineDesc);
       // Routine lookup uses its own expand context in place of the base one.
       result.CodeContext = new SqlExpandRoutineContext();
@@ -48,7 +48,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     }
 
     protected override string GetBodyText(Devart.Shell.Common.BitSet declarationType, string definition, int[] offsets)
-    { //#20778
+    {
       // The offsets are indexes into the definition. The pairs 12/13 for functions and 20/21 for
       // procedures mark the start and end of the text that is returned.
       int startIndex = -1, endIndex = -1;
