@@ -429,8 +429,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Contexts
 			if (declaration.Type == DeclarationType.ColumnAlias && declaration is ReferenceDeclaration reference &&
 				!(declaration is ColumnAliasDecorator))
 			{
-				IDeclaration aliasDecorator = new ColumnAliasDecorator(reference);
-				return aliasDecorator;
+				return new ColumnAliasDecorator(reference);
 			}
 
 			return declaration;

@@ -257,8 +257,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       if (scriptScope == null || this.Parameters.CodeContext.LocalOwnersMask == DeclarationType.None)
         return null;
 
-      var localOwners = this.GetAvailableLocalOwners(scriptScope, this.Parameters.DefaultOwners, loader);
-      return localOwners;
+      return this.GetAvailableLocalOwners(scriptScope, this.Parameters.DefaultOwners, loader);
     }
 
     /// <summary>

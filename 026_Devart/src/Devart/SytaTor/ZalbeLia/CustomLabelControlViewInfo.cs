@@ -29,14 +29,12 @@ namespace Devart.SytaTor.ZalbeLia
       if (this.AllowHtmlString)
       {
         SizeF renderingSize = this.CalcTextSize(this.OwnerControl.Text, true, this.OwnerControl.AutoSizeMode, this.OwnerControl.MaximumSize.Width);
-        Size targetSize = this.CalcContentSizeByTextSize(renderingSize);
-        return targetSize;
+        return this.CalcContentSizeByTextSize(renderingSize);
       }
 
       // Plain text is measured with GDI against MaximumSize, wrapping words only in vertical
       // auto-size mode. A zero MaximumSize is treated as no limit.
-      Size result = TextRenderer.MeasureText(this.OwnerControl.Text, this.OwnerControl.Font, this.OwnerControl.MaximumSize, this.OwnerControl.AutoSizeMode == LabelAutoSizeMode.Vertical ? TextFormatFlags.WordBreak : TextFormatFlags.Default);
-      return result;
+      return TextRenderer.MeasureText(this.OwnerControl.Text, this.OwnerControl.Font, this.OwnerControl.MaximumSize, this.OwnerControl.AutoSizeMode == LabelAutoSizeMode.Vertical ? TextFormatFlags.WordBreak : TextFormatFlags.Default);
     }
   }
 }
