@@ -120,9 +120,9 @@ namespace Devart.SytaTor.ZalbeLia {
             // Indeterminate group of the strip.
             ei.ImageIndex = SkinElementPainter.Default.CalcDefaultImageIndex(ei.Element.Image, ei.State);
 			if (checkState == CheckState.Checked) {
-				ei.ImageIndex += 4;
+				ei.ImageIndex += CheckedPos;
 			} else if (checkState == CheckState.Indeterminate) {
-				ei.ImageIndex += 8;
+				ei.ImageIndex += IndeterminatePos;
 			}
 
 			ObjectPainter.DrawObject(ei.Cache, SkinElementPainter.Default, ei);
