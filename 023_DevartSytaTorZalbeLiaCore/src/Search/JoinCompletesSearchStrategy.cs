@@ -227,7 +227,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				return null;
 			}
 			Devart.SytaTor.IDeclaration declaration = null;
-			Devart.SytaTor.IDeclaration declaration2 = null;
+			Devart.SytaTor.IDeclaration aliasDeclaration = null;
 			IList<Devart.SytaTor.IDeclaration> membersOfType = ((IDeclarationCollectionView)fromListItem.Members).GetMembersOfType(DeclarationType.Alias);
 			if (membersOfType != null)
 			{
@@ -248,15 +248,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			string[] source = NameConverter.Split(text, dotsOnly: false);
 			string name = source.Last();
 			AliasGenerator aliasGenerator = nameGenerator.GetAliasGenerator();
-			string text2 = aliasGenerator.Generate(cloneDeclarationItem, generationSettings).Text;
+			string aliasText = aliasGenerator.Generate(cloneDeclarationItem, generationSettings).Text;
 			// An alias declaration is made only when the generator returns text. Its name drops
-			// quotes, while the displayed text2 keeps them.
-			if (!string.IsNullOrEmpty(text2))
+			// quotes, while the displayed aliasText keeps them.
+			if (!string.IsNullOrEmpty(aliasText))
 			{
-				declaration2 = new ReferenceDeclaration(cloneDeclaration, NameConverter.ClearQuotes(text2), DeclarationType.Alias, null, cloneDeclaration.Location, addToParent: true);
+				aliasDeclaration = new ReferenceDeclaration(cloneDeclaration, NameConverter.ClearQuotes(aliasText), DeclarationType.Alias, null, cloneDeclaration.Location, addToParent: true);
 			}
-			List<TextColor> textColors = CreateTextColors(name, text, aliasGenerator.GenerateAsClause, text2);
-			GenerateCondition(textColors, GetDeclaration(declaration, referencedDeclaration), GetDeclaration(declaration2, cloneDeclaration), fromColumns, toColumns);
+			List<TextColor> textColors = CreateTextColors(name, text, aliasGenerator.GenerateAsClause, aliasText);
+			GenerateCondition(textColors, GetDeclaration(declaration, referencedDeclaration), GetDeclaration(aliasDeclaration, cloneDeclaration), fromColumns, toColumns);
 			// The suggestion filters on cloneDeclaration.Name but inserts the whole JOIN text.
 			return new ClauseCompleteItem(JoinText(textColors), new string[] { cloneDeclaration.Name }, textColors, DeclarationType.JoinClause, JoinImage);
 		}
