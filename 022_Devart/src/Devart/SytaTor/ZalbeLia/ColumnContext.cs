@@ -40,8 +40,7 @@ namespace Devart.SytaTor.ZalbeLia
 			else
 			{
 				// Without criteria, only columns and column keywords are restricted.
-				bool flag2 = declaration.Type != DeclarationType.Column && declaration.Type != DeclarationType.ColumnKeyword;
-				if (flag2)
+				if (declaration.Type != DeclarationType.Column && declaration.Type != DeclarationType.ColumnKeyword)
 				{
 					result = true;
 				}

@@ -37,8 +37,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 			{
 				foreach (DotNetAutocomplete.DotNetTreeNode dotNetTreeNode in parentNode.Children)
 				{
-					bool flag2 = dotNetTreeNode.Declaration == declaration;
-					if (flag2)
+					if (dotNetTreeNode.Declaration == declaration)
 					{
 						result = dotNetTreeNode;
 						return result;
@@ -51,8 +50,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 
 		private DotNetAutocomplete.DotNetTreeNode CreateNode(DotNetAutocomplete.DotNetTreeNode parentNode, IDeclaration declaration, bool performAction)
 		{
-			bool flag = parentNode.Children == null;
-			if (flag)
+			if (parentNode.Children == null)
 			{
 				parentNode.Children = new List<DotNetAutocomplete.DotNetTreeNode>();
 			}
@@ -69,8 +67,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 		private DotNetAutocomplete.DotNetTreeNode BuildTree()
 		{
 			DotNetAutocomplete.DotNetTreeNode result = this.root;
-			bool flag = this.searchStack.Count > 0;
-			if (flag)
+			if (this.searchStack.Count > 0)
 			{
 				IDeclaration[] array = this.searchStack.ToArray();
 				// The stack enumerates top-first, so reversing gives root-to-leaf order; without
@@ -80,8 +77,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 				{
 					IDeclaration declaration = array[i];
 					DotNetAutocomplete.DotNetTreeNode dotNetTreeNode = this.GetNodeByDeclaration(result, declaration);
-					bool flag2 = dotNetTreeNode == null;
-					if (flag2)
+					if (dotNetTreeNode == null)
 					{
 						dotNetTreeNode = this.CreateNode(result, declaration, false);
 					}
@@ -131,8 +127,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 			DotNetAutocomplete.DotNetTreeNode currentTreeNode = this.BuildTree();
 			// A declaration already present under this parent is not added twice, so repeated
 			// matches through the same path are ignored.
-			bool flag2 = this.GetNodeByDeclaration(currentTreeNode, nextDeclarationMatch.Declaration) != null;
-			if (!flag2)
+			if (this.GetNodeByDeclaration(currentTreeNode, nextDeclarationMatch.Declaration) == null)
 			{
 				SearchTreeNode node = nextDeclarationMatch.Node;
 				bool performAction = node.PerformAction;
@@ -143,8 +138,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search
 					// appended for the path down to the first acting descendant; only the last one
 					// is marked as acting. A null path adds nothing.
 					List<SearchTreeNode> list = this.CreateNodePath(node);
-					bool flag5 = list != null;
-					if (flag5)
+					if (list != null)
 					{
 						for (int i = 0; i < list.Count; i++)
 						{

@@ -21,14 +21,12 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		{
 			// Built-in functions are offered only when more than 20 function keywords are
 			// expected; 20 or fewer leaves them out.
-			bool flag = keywordList.ExpectedFunctionsNumber > 20;
-			if (flag)
+			if (keywordList.ExpectedFunctionsNumber > 20)
 			{
 				base.AddType(Devart.SytaTor.DeclarationRepository.DeclarationType.BuiltInFunction, new Predicate<KeywordItem>(KeywordFilter.ExcludeFunction));
 			}
 			// Data types follow the same rule with a threshold of 15 expected data type keywords.
-			bool flag2 = keywordList.ExpectedDataTypesNumber > 15;
-			if (flag2)
+			if (keywordList.ExpectedDataTypesNumber > 15)
 			{
 				base.AddType(Devart.SytaTor.DeclarationRepository.DeclarationType.SystemDataTypes, new Predicate<KeywordItem>(KeywordFilter.ExcludeDataType));
 			}

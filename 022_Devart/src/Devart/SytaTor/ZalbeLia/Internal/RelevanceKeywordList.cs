@@ -73,8 +73,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		}
 		public void Add(KeywordItem keyword)
 		{
-			bool flag = this.sortKeywordsByRelevance;
-			if (flag)
+			if (this.sortKeywordsByRelevance)
 			{
 				// In relevance mode new keywords go to the front, so the latest segment sits at
 				// the list head.
@@ -89,8 +88,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		}
 		public void BeginSegment()
 		{
-			bool flag = this.sortKeywordsByRelevance;
-			if (flag)
+			if (this.sortKeywordsByRelevance)
 			{
 				// Records the count at the segment start.
 				this.segmentBeginIndex = base.Count;
@@ -98,8 +96,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		}
 		public void End()
 		{
-			bool flag = this.sortKeywordsByRelevance && base.Count > this.segmentBeginIndex;
-			if (flag)
+			if (this.sortKeywordsByRelevance && base.Count > this.segmentBeginIndex)
 			{
 				// Sorts only the front items added since BeginSegment; for example a count of 12
 				// with a start of 8 sorts items 0 to 3.
@@ -108,11 +105,9 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		}
 		public void Sort()
 		{
-			bool flag = this.sortKeywordsByRelevance;
-			if (flag)
+			if (this.sortKeywordsByRelevance)
 			{
-				bool flag2 = this.prioritizer != null;
-				if (flag2)
+				if (this.prioritizer != null)
 				{
 					// Stable sort keeps the relevance order among keywords the prioritizer ranks
 					// equal; with no prioritizer the order is left as it is.
@@ -126,14 +121,12 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		}
 		public void Filter(Predicate<KeywordItem> excludingPredicate)
 		{
-			bool flag = excludingPredicate == null;
-			if (!flag)
+			if (excludingPredicate != null)
 			{
 				// Walks backwards so RemoveAt does not shift unvisited items.
 				for (int i = base.Count - 1; i >= 0; i--)
 				{
-					bool flag2 = excludingPredicate(this[i]);
-					if (flag2)
+					if (excludingPredicate(this[i]))
 					{
 						this.RemoveAt(i);
 					}
