@@ -8,7 +8,7 @@ using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 
-namespace ARIm5TOg3gIk7oKK71
+namespace RepositoryFolders
 {
     /// <summary>
     /// One view model serves any folder property: the reader and writer delegates pick which field
