@@ -1,4 +1,4 @@
-namespace hWWg8sIsCyI1JaoL0Yf {
+namespace VbExpressionContent {
 	using Microsoft.VisualStudio.Utilities;
 	using System.ComponentModel.Composition;
 
