@@ -4,7 +4,7 @@ using System.Diagnostics;
 using Devart.Shell;
 using System.Runtime.CompilerServices;
 
-namespace WQhpL0EfVDAsogy9Gww
+namespace ServiceHolders
 {
     /// <summary>
     /// Holder of service. Can hold information both for delayed setup and service.
