@@ -8,7 +8,7 @@ using Devart.Shell.Utils;
 using Devart.Shell.Vs;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
-using eF;
+using VsEditors;
 
 /// <summary>
 /// Forwards only the editor, VS standard 97 and VSStd2K command groups to the shell command
@@ -250,7 +250,7 @@ internal class InstalledExtensionReader
 	}
 }
 
-#if DE_VS_EDITOR_HOST // the completion host helper over Visual Studio's core editor: its host, eF's VsZalbeLiaWindowHost, is another completion host version (left out); only the left-out IocModuleRegistration registers the helper
+#if DE_VS_EDITOR_HOST // the completion host helper over Visual Studio's core editor: its host, VsEditors's VsZalbeLiaWindowHost, is another completion host version (left out); only the left-out IocModuleRegistration registers the helper
 internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMultiHostHelper
 {
     private IScriptScopeProvider scriptScopeProvider;
@@ -360,7 +360,7 @@ internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMul
 
 #endif
 
-#if DE_EDITOR_COPIES // copies of eF/SqlEditorSettings.cs and eF/VsZalbeLiaWindowHost.cs (eF's are the ones built; ZalbeLiaHostHelper takes eF's through its using)
+#if DE_EDITOR_COPIES // copies of VsEditors/SqlEditorSettings.cs and VsEditors/VsZalbeLiaWindowHost.cs (VsEditors's are the ones built; ZalbeLiaHostHelper takes VsEditors's through its using)
 /// <summary>
 /// Line-state numbers that NativeEditorSettings works with: 2 and 3 are the quoted-identifier
 /// states, and the values in the prohibited list are the states that list excludes.

@@ -1,6 +1,6 @@
 using Devart.Common;
 using Devart.Shell.Vs;
-using eF;
+using VsEditors;
 using System;
 using System.Windows.Forms;
 using Devart.Shell;

@@ -9,7 +9,7 @@ using Devart.Shell.Vs;
 using EnvDTE80;
 using Microsoft.VisualStudio.TextManager.Interop;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Completion host bound to one Visual Studio editor pane and its text view.

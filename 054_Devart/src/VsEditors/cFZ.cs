@@ -31,7 +31,7 @@ using Microsoft.CSharp.RuntimeBinder;
 
 using Microsoft.VisualStudio.Shell.Interop;
 
-namespace eF
+namespace VsEditors
 {
 	/// <summary>
 	/// Registers the add-in's menu commands and binds their handlers; every command bound in SwY

@@ -2,17 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Editor factory for .dbd diagram files.
+    /// Editor factory for .rdb report files.
     /// </summary>
-    [Guid("7925B3BF-7917-47a7-ABC1-1516B2A8A81C")]
-    internal class DatabaseDiagramEditorFactory : VsBaseEditorFactory
+    [Guid("0E658D65-04B9-4a8b-9A42-8F346C6A1116")]
+    internal class ReportEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".dbd"
+      ".rdb"
         };
     }
 }

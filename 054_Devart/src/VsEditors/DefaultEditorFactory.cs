@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Factory whose only extension entry is an empty string.

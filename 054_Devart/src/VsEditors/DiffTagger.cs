@@ -6,7 +6,7 @@ using Microsoft.VisualStudio.Text;
 using Microsoft.VisualStudio.Text.Editor;
 using Microsoft.VisualStudio.Text.Tagging;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Tagger that marks difference spans in a text buffer and registers itself with the diff tag

@@ -1,6 +1,6 @@
 using System;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Guids identifying the SQL editor type and its command set.

@@ -2,17 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Encoding-aware editor factory for .sql files.
+    /// Editor factory for .mdet master-detail files.
     /// </summary>
-    [Guid("0D492B0B-6167-4770-9E86-56D1B91F3143")]
-    internal class SqlEditorFactoryWithEncoding : VsBaseEditorFactoryWithEncoding
+    [Guid("CC2FED63-B947-4BB1-BD27-40B257A2728D")]
+    internal class MasterDetailEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".sql"
+      ".mdet"
         };
     }
 }

@@ -5,7 +5,7 @@ using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Provider table whose entries get their factory from the Visual Studio service provider on

@@ -35,7 +35,7 @@ using Size=System.Drawing.Size;
 using Devart.SytaTor.UI;
 using Devart.Shell.Vs.Designer.Editors;
 
-namespace eF
+namespace VsEditors
 {
 	/// <summary>
 	/// Finds the form designer in the active editor window, adds assembly references to the project

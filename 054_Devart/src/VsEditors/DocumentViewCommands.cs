@@ -1,6 +1,6 @@
 using Devart.Shell;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Commands that switch the active view of the active document window, keyed by command name.

@@ -9,7 +9,7 @@ using EnvDTE;
 using EnvDTE80;
 using Microsoft.VisualStudio.Text.Editor;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Tracks diff taggers per text view and writes the diff highlight color into the editor's

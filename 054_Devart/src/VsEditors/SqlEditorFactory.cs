@@ -1,18 +1,17 @@
-using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Editor factory for .rdb report files.
+    /// Editor factory for .sql files.
     /// </summary>
-    [Guid("0E658D65-04B9-4a8b-9A42-8F346C6A1116")]
-    internal class ReportEditorFactory : VsBaseEditorFactory
+    [Guid("0DE17B81-2A39-45a5-8D91-101C7D2C3419")]
+    internal class SqlEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".rdb"
+      ".sql"
         };
     }
 }

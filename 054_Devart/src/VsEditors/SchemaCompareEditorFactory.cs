@@ -2,17 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Editor factory for .dcomp data compare files.
+    /// Editor factory for .scomp schema compare files.
     /// </summary>
-    [Guid("0E6EEAD3-DCCE-40F9-A9A3-9C0EB47A0944")]
-    internal class DataCompareEditorFactory : VsBaseEditorFactory
+    [Guid("0E9A8A36-F705-4DD9-9054-CE272A70CB2B")]
+    internal class SchemaCompareEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".dcomp"
+      ".scomp"
         };
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Editor settings for SQL text: lists the line states that block completion and names the

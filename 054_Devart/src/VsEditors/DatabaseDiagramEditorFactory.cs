@@ -2,17 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Editor factory for .qry query files.
+    /// Editor factory for .dbd diagram files.
     /// </summary>
-    [Guid("0EE8C8B6-2F29-468e-8B62-CEF1AD1F428F")]
-    internal class QueryEditorFactory : VsBaseEditorFactory
+    [Guid("7925B3BF-7917-47a7-ABC1-1516B2A8A81C")]
+    internal class DatabaseDiagramEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".qry"
+      ".dbd"
         };
     }
 }

@@ -2,17 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
-    /// Editor factory for .mdet master-detail files.
+    /// Editor factory for .qry query files.
     /// </summary>
-    [Guid("CC2FED63-B947-4BB1-BD27-40B257A2728D")]
-    internal class MasterDetailEditorFactory : VsBaseEditorFactory
+    [Guid("0EE8C8B6-2F29-468e-8B62-CEF1AD1F428F")]
+    internal class QueryEditorFactory : VsBaseEditorFactory
     {
         public override string[] GetExtensions() => new string[1]
         {
-      ".mdet"
+      ".qry"
         };
     }
 }

@@ -6,7 +6,7 @@ using Devart.SytaTor.Vs;
 using Devart.Shell;
 using Devart.Shell.Vs;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Sets up a SQL completion host for a Visual Studio editor pane, deferring host creation until

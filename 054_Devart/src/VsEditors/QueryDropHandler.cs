@@ -3,7 +3,7 @@ using Microsoft.VisualStudio.Text.Editor.DragDrop;
 using Microsoft.VisualStudio.Text.Operations;
 using System;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Accepts dragged text in the "CF_EXTENDED_QUERY" format and wraps each drop in one undo

@@ -6,7 +6,7 @@ using Devart.Shell.Vs;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 
-namespace eF
+namespace VsEditors
 {
     /// <summary>
     /// Maps SQL editor shortcuts to command ids in the editor command set.
