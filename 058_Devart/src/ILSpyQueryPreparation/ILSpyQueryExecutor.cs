@@ -32,7 +32,7 @@ namespace ILSpyQueryPreparation
 			ICSharpCode.NRefactory.CSharp.AstNode queryNode;
 			// A false result means the user dismissed the query picker, so preparation stops
 			// quietly with null rather than an error.
-			if (!uGecuryAb0sZNFjNSx.QueryNodeSelector.TrySelectNode(sourceCode.Language, decompiler.GetMethodSymbols(), syntaxTree, sourceCode, this.Client, out queryNode) || cancellationToken.IsCancellationRequested)
+			if (!QueryNodeSelection.QueryNodeSelector.TrySelectNode(sourceCode.Language, decompiler.GetMethodSymbols(), syntaxTree, sourceCode, this.Client, out queryNode) || cancellationToken.IsCancellationRequested)
 			{
 				return null;
 			}
@@ -58,7 +58,7 @@ namespace ILSpyQueryPreparation
 			{
 				base.ConnectionString = block.Provider.PossibleConnectionString;
 			}
-			block.References = EicNbf6NdEwtWcachU.AssemblyRewriteHelper.GetDependencyPaths(decompiler.GetTargetAssembly(), usedTypes, usedMembers, workingDirectory);
+			block.References = AssemblyRewriting.AssemblyRewriteHelper.GetDependencyPaths(decompiler.GetTargetAssembly(), usedTypes, usedMembers, workingDirectory);
 			return block;
 		}
 

@@ -8,7 +8,7 @@ using Mono.Cecil.Cil;
 using Devart.LinqInsight;
 using Devart.LinqInsight.Implementation;
 
-namespace uGecuryAb0sZNFjNSx
+namespace QueryNodeSelection
 {
 	internal static class QueryNodeSelector
 	{

@@ -11,7 +11,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 
-namespace w0nfdBv31EvwfZk8jC
+namespace PerforceRepositoryEditors
 {
 	partial class RepositoryEditorPerforce
 	{

@@ -9,7 +9,7 @@ using Devart.Shell.Controls;
 using EditorContracts;
 using Presentation;
 
-namespace w0nfdBv31EvwfZk8jC
+namespace PerforceRepositoryEditors
 {
 	/// <summary>
 	/// Represents the user control that allows to specify repository parameters for Perforce.

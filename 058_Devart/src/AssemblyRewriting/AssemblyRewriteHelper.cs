@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Mono.Cecil;
 
-namespace EicNbf6NdEwtWcachU {
+namespace AssemblyRewriting {
   static class AssemblyRewriteHelper {
     /// <summary>
     /// Returns the paths to compile against: rewritten copies where one was written, otherwise the

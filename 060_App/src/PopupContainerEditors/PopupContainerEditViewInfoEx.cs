@@ -7,7 +7,7 @@ using DevExpress.XtraEditors.ViewInfo;
 using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 
-namespace fqOv7dFPkwndgEGeDPI
+namespace PopupContainerEditors
 {
     /// <summary>
     /// Draws a popup editor's text as an underlined link with a hand cursor.
