@@ -18,30 +18,30 @@ namespace Devart.Common
       [ MethodImpl( MethodImplOptions.NoInlining )]
       add
       {
-        EventHandler obj2;
+        EventHandler expected;
         EventHandler staticEventGarbageCollected = GCNotifier.staticEventGarbageCollected;
         // Lock-free add: retry until no other thread replaced the delegate between the read and
         // the exchange.
         do
         {
-          obj2 = staticEventGarbageCollected;
-          EventHandler handler3 = (EventHandler)Delegate.Combine(obj2, value);
-          staticEventGarbageCollected = System.Threading.Interlocked.CompareExchange<EventHandler>(ref GCNotifier.staticEventGarbageCollected, handler3, obj2);
+          expected = staticEventGarbageCollected;
+          EventHandler updated = (EventHandler)Delegate.Combine(expected, value);
+          staticEventGarbageCollected = System.Threading.Interlocked.CompareExchange<EventHandler>(ref GCNotifier.staticEventGarbageCollected, updated, expected);
         }
-        while (staticEventGarbageCollected != obj2);
+        while (staticEventGarbageCollected != expected);
       }
       [ MethodImpl( MethodImplOptions.NoInlining )]
       remove
       {
-        EventHandler obj2;
+        EventHandler expected;
         EventHandler staticEventGarbageCollected = GCNotifier.staticEventGarbageCollected;
         do
         {
-          obj2 = staticEventGarbageCollected;
-          EventHandler handler3 = (EventHandler)Delegate.Remove(obj2, value);
-          staticEventGarbageCollected = System.Threading.Interlocked.CompareExchange<EventHandler>(ref GCNotifier.staticEventGarbageCollected, handler3, obj2);
+          expected = staticEventGarbageCollected;
+          EventHandler updated = (EventHandler)Delegate.Remove(expected, value);
+          staticEventGarbageCollected = System.Threading.Interlocked.CompareExchange<EventHandler>(ref GCNotifier.staticEventGarbageCollected, updated, expected);
         }
-        while (staticEventGarbageCollected != obj2);
+        while (staticEventGarbageCollected != expected);
       }
     }
 
