@@ -12,9 +12,9 @@ using Devart.Windows.Forms.XtraEditors;
 
 namespace R2m5
 {
-	internal class Q2MS : r2r1
+	internal class RepositoryEditorSvnView : r2r1
 	{
-		public Q2MS(IIocContainer iec, IRepositoryInfo ir)
+		public RepositoryEditorSvnView(IIocContainer iec, IRepositoryInfo ir)
 		{
 			 base.Name = "RepositoryEditorSvn";
 			 base.Dock = DockStyle.Fill;
