@@ -34,16 +34,16 @@ using Microsoft.VisualStudio.Shell.Interop;
 namespace VsEditors
 {
 	/// <summary>
-	/// Registers the add-in's menu commands and binds their handlers; every command bound in SwY
-	/// must first be added in bwy under the same name and group.
+	/// Registers the add-in's menu commands and binds their handlers; every command bound in RegisterCommandHandlers
+	/// must first be added in AddCommands under the same name and group.
 	/// </summary>
-	internal sealed class cFZ
+	internal sealed class AddInCommands
 	{
 		/// <summary>
 		/// Adds the commands to the command service. Name and group here must match the pairs
-		/// passed to RegisterCommandHandlers in SwY, or the handlers never attach.
+		/// passed to RegisterCommandHandlers in RegisterCommandHandlers, or the handlers never attach.
 		/// </summary>
-		public static void bwy( )
+		public static void AddCommands( )
 		{
 			ICommandService commands = ServiceManager.Commands;
 			commands.AddCommand( "NewSql", "SytaTorVs", "File", Devart.SytaTor.SR.NewSqlEditorCmdText, Devart.SytaTor.SR.NewSqlEditorCmdToolTip, 1000, CommandBehaviour.Shortcut );
@@ -77,10 +77,10 @@ namespace VsEditors
 		}
 
 		/// <summary>
-		/// Binds execute and status handlers to the commands added in bwy. A null status handler
+		/// Binds execute and status handlers to the commands added in AddCommands. A null status handler
 		/// leaves the command's state as the service sets it.
 		/// </summary>
-		public static void SwY( ICommandTarget target )
+		public static void RegisterCommandHandlers( ICommandTarget target )
 		{
 			target.RegisterCommandHandlers( "NewSql", "SytaTorVs", OnNewSql, OnNewSqlStatus );
 			target.RegisterCommandHandlers( "NewQuery", "SytaTorVs", OnNewQuery, OnNewDocumentStatus );
