@@ -41,7 +41,7 @@ namespace VsEditors
 	/// Finds the form designer in the active editor window, adds assembly references to the project
 	/// behind it, and reports closing windows to designer listeners.
 	/// </summary>
-	internal class nFs : ar
+	internal class DesignerEnvironment : ar
 	{
 		_DTE dte;
 		WindowEvents windowEvents;
