@@ -1297,15 +1297,13 @@ namespace Devart.SytaTor
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CommandStatus UpdateCommand(ICommand command, object instance)
         {
-            CommandStatus result = this.commandTargetHelper.UpdateCommand(command, instance);
-            return result;
+            return this.commandTargetHelper.UpdateCommand(command, instance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CommandStatus InvokeCommand(ICommand command, object instance)
         {
-            CommandStatus result = this.commandTargetHelper.InvokeCommand(command, instance);
-            return result;
+            return this.commandTargetHelper.InvokeCommand(command, instance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

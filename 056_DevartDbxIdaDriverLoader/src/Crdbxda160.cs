@@ -31,13 +31,11 @@ namespace Devart.DbxIda.DriverLoader
             }
             public override object __n44d8890f883820620ec58307(TDBXContext DBXContext)
             {
-                object properties = new TDBXDevartInterBaseProperties(DBXContext);
-                return properties;
+                return new TDBXDevartInterBaseProperties(DBXContext);
             }
             public override object __n44d8890f883820620ec58307()
             {
-                object properties = new TDBXDevartInterBaseProperties();
-                return properties;
+                return new TDBXDevartInterBaseProperties();
             }
         }
     }
@@ -49,8 +47,7 @@ namespace Devart.DbxIda.DriverLoader
         protected internal override TDBXProperties.__n588e1e90054acabb9c742d7d GetDriverProperiesClass() {
             // Always hands back the Firebird metaclass singleton, so the shared driver layer
             // builds TDBXDevartFirebirdProperties for this driver rather than the InterBase ones.
-            TDBXProperties.__n588e1e90054acabb9c742d7d propertiesClass = TDBXDevartFirebirdProperties.FirebirdPropertiesClass.Instance;
-            return propertiesClass;
+            return TDBXDevartFirebirdProperties.FirebirdPropertiesClass.Instance;
         }
 
         public TDBXDevartFirebirdDriver(TDBXDriverDef DBXDriverDef) 
@@ -116,13 +113,11 @@ namespace Devart.DbxIda.DriverLoader
             /// </summary>
             public override object __n44d8890f883820620ec58307(TDBXContext DBXContext)
             {
-                object properties = new TDBXDevartFirebirdProperties(DBXContext);
-                return properties;
+                return new TDBXDevartFirebirdProperties(DBXContext);
             }
             public override object __n44d8890f883820620ec58307()
             {
-                object properties = new TDBXDevartFirebirdProperties();
-                return properties;
+                return new TDBXDevartFirebirdProperties();
             }
         }
         public TDBXDevartFirebirdProperties(TDBXContext DBXContext) 

@@ -142,14 +142,12 @@ namespace Devart.DbxIda.DriverLoader
 		/// </summary>
 		protected internal override bool IsIndexNamesGlobal()
 		{
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		protected internal override bool IsSerializedIsolationSupported()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 
 		/// <summary>
@@ -158,26 +156,22 @@ namespace Devart.DbxIda.DriverLoader
 		/// </summary>
 		protected internal override bool IsMixed_DDL_DML_Supported()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 
 		protected internal override int GetAlterTableSupport()
 		{
-			int result = 12812;
-			return result;
+			return 12812;
 		}
 
 		protected internal override string GetSqlKeyGeneratedIndexName()
 		{
-			string result = "";
-			return result;
+			return "";
 		}
 
 		protected internal override bool IsSchemasSupported()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 
 		/// <summary>
@@ -317,8 +311,7 @@ namespace Devart.DbxIda.DriverLoader
 		/// </summary>
 		internal bool UnicodeSpecificationRequired([In] TDBXTableRow ColumnRow)
 		{
-			bool result = ((TDBXValue)((TDBXWritableValueList)ColumnRow).get_Value(14)).GetBoolean();
-			return result;
+			return ((TDBXValue)((TDBXWritableValueList)ColumnRow).get_Value(14)).GetBoolean();
 		}
 
 		/// <summary>

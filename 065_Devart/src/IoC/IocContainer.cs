@@ -341,8 +341,7 @@ namespace Devart.IoC
         try
         {
           var reg = registrations[componentType];
-          var res = reg.Resolver.Resolve(this, reg);
-          return res;
+          return reg.Resolver.Resolve(this, reg);
         }
         finally
         {

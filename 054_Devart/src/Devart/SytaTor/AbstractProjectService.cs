@@ -594,8 +594,7 @@ namespace Devart.SytaTor
         if (createNew)
           projectPath = GenerateProjectPath(factoryId);
       }
-      IProject project = factory.CreateProject(projectPath, createNew);
-      return project;
+      return factory.CreateProject(projectPath, createNew);
     }
 
     /// <summary>
