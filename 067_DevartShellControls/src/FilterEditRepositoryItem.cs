@@ -107,7 +107,7 @@ namespace Devart.Shell.Controls
 		public void UpdateFilter()
 		{
 			ApplyFilterEventArgs args = new ApplyFilterEventArgs(Text);
-			_onApplyFilter?.Invoke((object) this, args);
+			_onApplyFilter?.Invoke(this, args);
 			// The count is shown only when ShowCount is on and the search text is not empty.
 			this.CountButton.Visible = this.ShowCount && !string.IsNullOrEmpty(Text);
             // With no handlers attached the caption shows the default counts in the args.

@@ -124,7 +124,7 @@ namespace Devart.SytaTor.DocumentOutline
           IOutline currentOutline = (value != null ? value.Document : (IDocument) null) as IOutlinedDocument != null ? ((IOutlinedDocument) value.Document).GetOutline() : (IOutline) null;
           this.currentWindow = currentOutline != null ? value : (IDocumentWindow) null;
           this.currentView = this.currentWindow != null ? this.currentWindow.ActiveView : (IDocumentView) null;
-          TreeOutlineControl treeOutlineControl = (TreeOutlineControl) null;
+          TreeOutlineControl treeOutlineControl = null;
           if (this.currentWindow != null)
           {
             if (this.treeControls == null)
@@ -224,7 +224,7 @@ namespace Devart.SytaTor.DocumentOutline
 	
     private void LoadRefreshSettings()
     {
-      RegistryKey registryKey = (RegistryKey) null;
+      RegistryKey registryKey = null;
       try
       {
         registryKey = Registry.CurrentUser.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(RegistryHive.CurrentUser) + "Tool Windows\\DocumentOutline");
@@ -260,7 +260,7 @@ namespace Devart.SytaTor.DocumentOutline
       // With nothing recorded the key is not created or touched at all.
       if (this.autoRefreshSettings == null || this.autoRefreshSettings.Count == 0)
         return;
-      RegistryKey registryKey = (RegistryKey) null;
+      RegistryKey registryKey = null;
       try
       {
         registryKey = Registry.CurrentUser.CreateSubKey(ServiceManager.Shell.GetRegistryRoot(RegistryHive.CurrentUser) + "Tool Windows\\DocumentOutline");
@@ -333,12 +333,12 @@ namespace Devart.SytaTor.DocumentOutline
 	
     private void RemoveOutlineControl(IWindow window)
     {
-      TreeOutlineControl treeOutlineControl = (TreeOutlineControl) null;
+      TreeOutlineControl treeOutlineControl = null;
       if (this.treeControls == null || !this.treeControls.TryGetValue(window, out treeOutlineControl))
         return;
       this.SubscribeOutlineControl(treeOutlineControl, false);
       this.treeControls.Remove(window);
-      this.pnOutlineHost.Controls.Remove((Control) treeOutlineControl);
+      this.pnOutlineHost.Controls.Remove(treeOutlineControl);
       treeOutlineControl.Dispose();
     }
 	

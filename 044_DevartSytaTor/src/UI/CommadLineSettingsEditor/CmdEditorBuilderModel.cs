@@ -144,7 +144,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
       if (this.AttributesToEnabledStatus["PowerShell"])
         stringList.Add("PowerShell");
       // The generated file runs only if it exists when the script reaches this line.
-      sb.AppendLine().AppendFormat("@if exist \"{0}\" ", (object) resultFile);
+      sb.AppendLine().AppendFormat("@if exist \"{0}\" ", resultFile);
       sb.Append(this.executeCommandLineGenerator.GetCommandLineText(stringList));
       if (!this.AttributesToEnabledStatus["errorcode"])
         return;
@@ -159,7 +159,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
 
     internal void OnModelDataChanged()
     {
-      this.ModelDataChanged?.Invoke((object) this, EventArgs.Empty);
+      this.ModelDataChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public event EventHandler ModelDataChanged;

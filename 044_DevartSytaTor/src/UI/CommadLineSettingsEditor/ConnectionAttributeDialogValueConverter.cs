@@ -22,7 +22,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
     /// </summary>
     public object GetValueFromModel(CmdEditorBuilderModel model)
     {
-      string connectionString = (string) null;
+      string connectionString = null;
       if (model.Container != null)
       {
         ConnectableCommandLineParameters lineParameters = (ConnectableCommandLineParameters) model.Parameters;

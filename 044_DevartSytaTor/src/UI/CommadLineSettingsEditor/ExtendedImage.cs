@@ -22,7 +22,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
       }
       set
       {
-        this.SetValue(ExtendedImage.IsMouseToolTipOpenedProperty, (object) value);
+        this.SetValue(ExtendedImage.IsMouseToolTipOpenedProperty, value);
       }
     }
 
