@@ -320,10 +320,10 @@ namespace Devart.SytaTor.DocumentOutline
         // The return inside try still runs ResumeLayout in finally.
         if (!this.btAutoRefresh.Enabled)
           return;
-        bool flag2;
+        bool autoRefresh;
         // The check state is looked up by outline name, so every document whose outline has the
         // same name shares one switch; names never stored show as unchecked.
-        this.btAutoRefresh.Checked = this.autoRefreshSettings != null && this.autoRefreshSettings.TryGetValue(this.CurrentOutline.Name, out flag2) && flag2;
+        this.btAutoRefresh.Checked = this.autoRefreshSettings != null && this.autoRefreshSettings.TryGetValue(this.CurrentOutline.Name, out autoRefresh) && autoRefresh;
       }
       finally
       {

@@ -393,10 +393,10 @@ namespace App.PerforceConnection
 
 		public override bool Validate(ValidationType validationType)
 		{
-			bool flag = true;
+			bool isValid = true;
 			if (!NameViewModel.Validate(validationType))
 			{
-				flag = false;
+				isValid = false;
 			}
 
 			Uri serverUri;
@@ -404,7 +404,7 @@ namespace App.PerforceConnection
 			// full absolute URIs.
 			ServerUriErrorText = string.IsNullOrWhiteSpace(ServerUri) || !Uri.TryCreate(ServerUri, UriKind.RelativeOrAbsolute, out serverUri) ?
 				SourceControlSR.ErrorNoValidUrlEntered : null;
-			flag &= string.IsNullOrEmpty(ServerUriErrorText);
+			isValid &= string.IsNullOrEmpty(ServerUriErrorText);
 
 			if (IsExtendsSet())
 			{
@@ -414,7 +414,7 @@ namespace App.PerforceConnection
 			if (string.IsNullOrWhiteSpace(GetUserModel().User))
 			{
 				GetUserModel().UserErrorText = SourceControlSR.UserNameEmpty;
-				flag = false;
+				isValid = false;
 			}
 			else
 			{
@@ -431,17 +431,17 @@ namespace App.PerforceConnection
 				if (string.IsNullOrWhiteSpace(Workspace))
 				{
 					WorkspaceSetErrorText = SourceControlSR.WorkspaceNotSet;
-					flag = false;
+					isValid = false;
 				}
 			}
 
 			// A successful Create or Edit also remembers the server and user pair.
-			if (flag && (validationType == ValidationType.Create || validationType == ValidationType.Edit))
+			if (isValid && (validationType == ValidationType.Create || validationType == ValidationType.Edit))
 			{
 				ServerSettingsViewModel.AddSettings(ServerUri, GetUserModel().User, Info);
 			}
 
-			return flag;
+			return isValid;
 		}
 
 		public bool ShowSelectWorkspaceDialog(IWin32Window owner)
