@@ -36,10 +36,8 @@ namespace Devart.SytaTor.Controls
       Font font1;
       // Both database and category labels on each side get the bold UI font.
       this.lbSourceCategory.Appearance.Font = font1 = this.lbTargetCategory.Appearance.Font = fontUiBold = VisualStyleConstants.FontUIBold;
-      Font font2 = font1;
-      appearanceObject.Font = font2;
-      Font font3 = font2;
-      appearance.Font = font3;
+      appearanceObject.Font = font1;
+      appearance.Font = font1;
       base.ScaleControls = false;
 	  categoryPainter = new SourceTargetPanelCategoryPainter();
     }
