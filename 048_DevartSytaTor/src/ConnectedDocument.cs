@@ -1861,12 +1861,12 @@ namespace Devart.SytaTor
                             return;
 
                         ((IConnectable)sqlDocument).ConnectionSupport = connectable.ConnectionSupport;
-                        ISqlDocument document2 = connectable as ISqlDocument;
+                        ISqlDocument sourceDocument = connectable as ISqlDocument;
                         // The new document starts on the database the source document is currently
                         // using. Its DatabaseName may differ from the connection's default
                         // database.
-                        if (document2 != null && ((ConnectedDocument)sqlDocument).SqlExecutor != null)
-                            ((ConnectedDocument)sqlDocument).SqlExecutor.Database = ((ConnectedDocument)document2).DatabaseName;
+                        if (sourceDocument != null && ((ConnectedDocument)sqlDocument).SqlExecutor != null)
+                            ((ConnectedDocument)sqlDocument).SqlExecutor.Database = ((ConnectedDocument)sourceDocument).DatabaseName;
 
                         sqlDocument.Sql = sql;
                         ServiceManager.Windows.CreateDocumentWindow((Devart.Shell.IDocument)sqlDocument);

@@ -121,28 +121,28 @@ namespace Devart.Shell.Controls
 			{
 				// Lock-free add: it retries the compare-exchange until no other thread changed the
 				// delegate in between.
-				var hanler = _onApplyFilter;
+				var current = _onApplyFilter;
 				EventHandler<ApplyFilterEventArgs> comparand;
 				do
 				{
-					comparand = hanler;
-					EventHandler<ApplyFilterEventArgs> value2 = (EventHandler<ApplyFilterEventArgs>)Delegate.Combine(comparand, value);
-					hanler = System.Threading.Interlocked.CompareExchange(ref _onApplyFilter, value2, comparand);
+					comparand = current;
+					EventHandler<ApplyFilterEventArgs> updated = (EventHandler<ApplyFilterEventArgs>)Delegate.Combine(comparand, value);
+					current = System.Threading.Interlocked.CompareExchange(ref _onApplyFilter, updated, comparand);
 				}
-				while (hanler != comparand);
+				while (current != comparand);
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
             {
-				var hanler = _onApplyFilter;
+				var current = _onApplyFilter;
 				EventHandler<ApplyFilterEventArgs> comparand;
 				do
 				{
-					comparand = hanler;
-					EventHandler<ApplyFilterEventArgs> value2 = (EventHandler<ApplyFilterEventArgs>)Delegate.Remove(comparand, value);
-					hanler = System.Threading.Interlocked.CompareExchange(ref _onApplyFilter, value2, comparand);
+					comparand = current;
+					EventHandler<ApplyFilterEventArgs> updated = (EventHandler<ApplyFilterEventArgs>)Delegate.Remove(comparand, value);
+					current = System.Threading.Interlocked.CompareExchange(ref _onApplyFilter, updated, comparand);
 				}
-				while (hanler != comparand);
+				while (current != comparand);
 			}
 		}
 

@@ -24,27 +24,27 @@ namespace Devart.Shell.Common
 			add
 			{
 				EventHandler eventHandler = this.canExecuteChanged;
-				EventHandler eventHandler2;
+				EventHandler expected;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, value2, eventHandler2);
+					expected = eventHandler;
+					EventHandler updated = (EventHandler)Delegate.Combine(expected, value);
+					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (eventHandler != expected);
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			remove
 			{
 				EventHandler eventHandler = this.canExecuteChanged;
-				EventHandler eventHandler2;
+				EventHandler expected;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, value2, eventHandler2);
+					expected = eventHandler;
+					EventHandler updated = (EventHandler)Delegate.Remove(expected, value);
+					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (eventHandler != expected);
 			}
 		}
 
