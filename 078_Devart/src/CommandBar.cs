@@ -3,7 +3,6 @@ using Devart.Shell.Vs;
 using DevExpress.XtraBars;
 using Devart.Shell;
 using PopupCommandBar = Devart.Shell.PopupMenuBar;
-using gz = Devart.Shell.MenuBar;
 
 // In Devart.Shell.Vs, where VsShell creates the manager: in the global namespace CommandBar hid the
 // host's Microsoft.VisualStudio.CommandBars.CommandBar from 036's command bar files.
@@ -187,7 +186,7 @@ internal class BroadcastingCommandBarManager : CommandBarManagerBase, Microsoft.
 		}
 		else if (type == CommandBarType.SubMenu && parentBar != null)
 		{
-			commandBar = new gz(this.ToolbarManager, parentBar, name, displayName, position, command, id);
+			commandBar = new MenuBar(this.ToolbarManager, parentBar, name, displayName, position, command, id);
 			commandBar.Visible = defaultVisible;
 		}
 

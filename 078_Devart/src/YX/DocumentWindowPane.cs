@@ -21,26 +21,14 @@ using IPersistFileFormat = Microsoft.VisualStudio.Shell.Interop.IPersistFileForm
 using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using OLECMDF = Microsoft.VisualStudio.OLE.Interop.OLECMDF;
 using OleConstants = Microsoft.VisualStudio.OLE.Interop.Constants;
-using VX5 = Devart.Shell.DocumentHostControl;
-using bL6 = VsDocumentWindow;
 using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
-using ULh = VsDocumentService;
-using fXy = Devart.Shell.AbstractDocumentService;
-using eLC = VsWindowManager;
-using RLP = UIContextServiceManager;
-using hLH = Devart.Shell.Vs.UIContextChangedHandler;
 using VsHelper = Devart.SytaTor.Vs.VsHelper;
-using RLo = GallerySettings;
-using YLQ = VsGalleryPanel;
-using Mp = System.OLE.Automation.VARIANT;
-using VY = System.OLE.Automation.SAFEARRAYBOUND;
-using k2 = System.OLE.Automation.SAFEARRAY;
-using YX6 = Devart.Shell.Forms.ChooseFileEncodingDialog;
+using System.OLE.Automation;
 
 namespace YX
 {
 	[System.Runtime.InteropServices.Guid("C528272C-A6FE-46f2-87A9-276B3F642C09")]
-	internal sealed class DocumentWindowPane : VX5, IVsWindowPane, IOleCommandTarget,
+	internal sealed class DocumentWindowPane : DocumentHostControl, IVsWindowPane, IOleCommandTarget,
 	                            IVsStatusbarUser, IVsMultiViewDocumentView, IVsDocOutlineProvider, IVsSupportCodeDefView,
 	                            IVsCommitGestureSink, IVsDocDataFileChangeControl, IVsPersistDocData, IVsPersistDocData2,
 	                            IVsTextReplaceEvents, IVsUserData, IPersistFileFormat, Microsoft.VisualStudio.OLE.Interop.IPersist, IVsFileBackup,
@@ -127,7 +115,7 @@ namespace YX
 		private ITextEditor codeEditor;
 		private IVsWindowFrame windowFrame;
 
-		private bL6 window;
+		private VsDocumentWindow window;
 		private ArrayList suspendedContexts;
 		private IEditorController editorController;
 		private Guid logicalView = VSConstants.LOGVIEWID_Primary;
@@ -149,7 +137,7 @@ namespace YX
 		/// dereference it without checks. The controller may be null, and then accelerators are
 		/// never translated and the editor type is Guid.Empty.
 		/// </summary>
-		public DocumentWindowPane(IEditorController controller, bL6 window)
+		public DocumentWindowPane(IEditorController controller, VsDocumentWindow window)
 		{
 			if (window == null)
 				throw new ArgumentNullException("window");
@@ -157,9 +145,9 @@ namespace YX
 			editorController = controller;
 			this.window = window;
 			
-			// The activation handler is added only when RLo.ShouldShowGalleryLink() holds. It is removed either in
+			// The activation handler is added only when GallerySettings.ShouldShowGalleryLink() holds. It is removed either in
 			// Dispose or when the gallery link bar hides itself.
-			if (RLo.ShouldShowGalleryLink())
+			if (GallerySettings.ShouldShowGalleryLink())
 				ServiceManager.Windows.WindowActivated += OnWindowActivated;
 
 			// The timer polls every 300 ms until the pane has a non-zero size, then hands focus to
@@ -361,31 +349,31 @@ namespace YX
 		/// </summary>
 		private void UpdateGalleryLinkBar()
 		{
-			if(!RLo.ShouldShowGalleryLink())
+			if(!GallerySettings.ShouldShowGalleryLink())
 				return;
 
-			var info = RLo.GetInstance();
+			var info = GallerySettings.GetInstance();
 			var command = ServiceManager.Commands.FindCommand("OpenVisualStudioGalleyLink", "Standard");
 			if (((ICommandTarget)ServiceManager.Commands).UpdateCommand(command, info) != CommandStatus.Supported)
 				return;
 
 			if (command.Visible)
 			{
-				if (!Controls.ContainsKey(typeof(YLQ).Name))
+				if (!Controls.ContainsKey(typeof(VsGalleryPanel).Name))
 				{
-					var galleryLinkBar =  new YLQ(info); 
+					var galleryLinkBar =  new VsGalleryPanel(info); 
 					
 					galleryLinkBar.VisibleChanged += OnGalleryLinkBarVisibleChanged;
 					galleryLinkBar.Dock = DockStyle.Bottom;
-					galleryLinkBar.Name = typeof(YLQ).Name;
+					galleryLinkBar.Name = typeof(VsGalleryPanel).Name;
 					
 					Controls.Add(galleryLinkBar);
 				}
 			}
 			else
 			{
-				if (Controls.ContainsKey(typeof(YLQ).Name))
-					Controls.RemoveByKey(typeof(YLQ).Name);
+				if (Controls.ContainsKey(typeof(VsGalleryPanel).Name))
+					Controls.RemoveByKey(typeof(VsGalleryPanel).Name);
 			}
 		}
 
@@ -402,7 +390,7 @@ namespace YX
 		/// </summary>
 		private void OnGalleryLinkBarVisibleChanged(object sender, EventArgs e)
 		{
-			var galleryLinkBar = (YLQ)sender;
+			var galleryLinkBar = (VsGalleryPanel)sender;
 			galleryLinkBar.VisibleChanged -= OnGalleryLinkBarVisibleChanged;
 			Controls.Remove(galleryLinkBar);
 			galleryLinkBar.Dispose();
@@ -739,7 +727,7 @@ namespace YX
 					if (view.UIContext != null)
 						ServiceManager.UIContexts.SetUIContextActive(view.UIContext, false);
 				}
-				((ULh)ServiceManager.Documents).ReleaseDocument(Document);
+				((VsDocumentService)ServiceManager.Documents).ReleaseDocument(Document);
 			}
 			catch (OperationAbortedException)
 			{
@@ -758,9 +746,9 @@ namespace YX
 			Hide();
 			Dispose(true);
 
-			((eLC)ServiceManager.Windows).ClearWindowFrame(windowFrame, window);
-			((eLC)ServiceManager.Windows).RemoveWindowChangedHandler(new hLH(OnWindowsUIContextChanged));
-			((RLP)ServiceManager.UIContexts).RemoveActivationHandler(new hLH(OnUIContextActivated));
+			((VsWindowManager)ServiceManager.Windows).ClearWindowFrame(windowFrame, window);
+			((VsWindowManager)ServiceManager.Windows).RemoveWindowChangedHandler(new UIContextChangedHandler(OnWindowsUIContextChanged));
+			((UIContextServiceManager)ServiceManager.UIContexts).RemoveActivationHandler(new UIContextChangedHandler(OnUIContextActivated));
 			// Contexts recorded while changes were suspended by Close are re-activated, and only
 			// then is the suspension lifted.
 			if (suspendedContexts != null)
@@ -822,7 +810,7 @@ namespace YX
 		{
 			if (output == IntPtr.Zero || units == null)
 				return;
-			var variant = (Mp) Marshal.PtrToStructure(output, typeof(Mp));
+			var variant = (VARIANT) Marshal.PtrToStructure(output, typeof(VARIANT));
 			if (variant.vt != 8192)
 				return;
 
@@ -839,28 +827,28 @@ namespace YX
 
 			var data = new IntPtr[1];
 			var count  = descriptions.Count;
-			var bounds = new VY {
+			var bounds = new SAFEARRAYBOUND {
 				lLbound = 0,
 				cElements = count
 			};
 
 			// The bounds descriptor is copied to unmanaged memory only for the array creation
 			// call, and is freed right after it.
-			var boundsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(VY)));
+			var boundsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SAFEARRAYBOUND)));
 			Marshal.StructureToPtr(bounds, boundsPtr, true);
 
-			var array = k2.SafeArrayCreate(8, 1, boundsPtr);
+			var array = SAFEARRAY.SafeArrayCreate(8, 1, boundsPtr);
 			Marshal.FreeHGlobal(boundsPtr);
 
-			var elementSize = k2.SafeArrayGetElemsize(array);
-			k2.SafeArrayAccessData(array, data);
+			var elementSize = SAFEARRAY.SafeArrayGetElemsize(array);
+			SAFEARRAY.SafeArrayAccessData(array, data);
 
 			// Element addresses are computed as 32-bit values: element i sits at the data pointer
 			// plus i times the element size.
 			for (var index = 0; index < count; ++index)
 				Marshal.WriteIntPtr((IntPtr)((int)data[0] + (index * elementSize)), Marshal.StringToBSTR(descriptions[index]));
 
-			k2.SafeArrayUnaccessData(array);
+			SAFEARRAY.SafeArrayUnaccessData(array);
 
 			variant.vt = 8200;
 			variant.variant = (int)array;
@@ -885,7 +873,7 @@ namespace YX
 
 			if (input != IntPtr.Zero)
 			{
-				var variant = (Mp) Marshal.PtrToStructure(input, typeof(Mp));
+				var variant = (VARIANT) Marshal.PtrToStructure(input, typeof(VARIANT));
 				if (variant.vt == 3 || variant.vt == 19)
 					position = variant.variant;
 			}
@@ -994,7 +982,7 @@ namespace YX
 						{
 							// Only OK or Cancel are expected from the encoding dialog. Any other
 							// result throws.
-							using (var encodingDialog = new YX6())
+							using (var encodingDialog = new Devart.Shell.Forms.ChooseFileEncodingDialog())
 							{
 								encodingDialog.Encoding = supportEncoding.Encoding;
 								encodingDialog.Path = Document.IsNew ? Document.Name : Document.Moniker;
@@ -1159,7 +1147,7 @@ namespace YX
 			if (grfSave == VSSAVEFLAGS.VSSAVE_SilentSave)
 				return VSConstants.E_NOTIMPL;
 
-			var saved = ((ULh)ServiceManager.Documents).SaveDocumentData(Document,
+			var saved = ((VsDocumentService)ServiceManager.Documents).SaveDocumentData(Document,
 			                                     grfSave == VSSAVEFLAGS.VSSAVE_SaveAs ? SaveOptions.Save | SaveOptions.Prompt : SaveOptions.None,
 			                                     null, false);
 			// A failed or declined save is reported as cancelled and not as an error. The moniker
@@ -1193,8 +1181,8 @@ namespace YX
 		public int Close()
 		{
 			ServiceManager.UIContexts.SetUIContextChangesSuspense(true);
-			((eLC)ServiceManager.Windows).AddWindowChangedHandler(new hLH(OnWindowsUIContextChanged));
-			((RLP)ServiceManager.UIContexts).AddActivationHandler(new hLH(OnUIContextActivated));
+			((VsWindowManager)ServiceManager.Windows).AddWindowChangedHandler(new UIContextChangedHandler(OnWindowsUIContextChanged));
+			((UIContextServiceManager)ServiceManager.UIContexts).AddActivationHandler(new UIContextChangedHandler(OnUIContextActivated));
 			// Disposal is posted so that it runs after the current IDE call returns, and not while
 			// the frame is still using the pane.
 			ServiceManager.SyncInvoke.BeginInvoke(new MethodInvoker(base.Dispose), null);
@@ -1389,7 +1377,7 @@ namespace YX
 
 			str3 = Path.Combine(str3, str1);
 
-			return !((ULh)ServiceManager.Documents).SaveDocumentWithFormat(Document, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
+			return !((VsDocumentService)ServiceManager.Documents).SaveDocumentWithFormat(Document, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
 		}
 
 		/// <summary>
@@ -1450,7 +1438,7 @@ namespace YX
 			// and the new name.
 			var str = documentMoniker;
 			UpdateDocumentMoniker();
-			((fXy)ServiceManager.Documents).OnDocumentSaved(Document, str);
+			((AbstractDocumentService)ServiceManager.Documents).OnDocumentSaved(Document, str);
 			window.OnDocumentStateChanged();
 			return VSConstants.S_OK;
 		}
@@ -1823,7 +1811,7 @@ namespace YX
 			var flag = false;
 			try
 			{
-				flag = ((ULh)ServiceManager.Documents).OnDocumentClosing(Document);
+				flag = ((VsDocumentService)ServiceManager.Documents).OnDocumentClosing(Document);
 				if (!flag && Document != null)
 				{
 					var options = SaveOptions.None;

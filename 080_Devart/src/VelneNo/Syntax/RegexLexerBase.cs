@@ -11,12 +11,6 @@ namespace VelneNo.Syntax
 	using System;
 	using System.Collections;
 	using VelneNo.Common;
-	using cr = VelneNo.Syntax.INodeTracker;
-	using bq = VelneNo.Syntax.IListMember;
-	using bs = VelneNo.Syntax.IListMembers;
-	using bu = VelneNo.Syntax.IRootListMembers;
-	using cj = VelneNo.Syntax.IListProvider;
-	using ca = VelneNo.Syntax.RequestKind;
 
 	#endregion
 
@@ -31,8 +25,8 @@ namespace VelneNo.Syntax
 		private CharRuleMap currentRuleMap;
 		private bool suspended;
 		private cd colorScheme;
-		private cr document;
-		private cj formatter;
+		private INodeTracker document;
+		private IListProvider formatter;
 
 		private char[] prefixChars;
 		private char[] suffixChars;
@@ -439,7 +433,7 @@ namespace VelneNo.Syntax
 		/// Empty text gives false and -1. The returned index is the item's position in items, not
 		/// in the sorted copy.
 		/// </summary>
-		protected virtual bool FindItemIndex(string text, bs items, out int index)
+		protected virtual bool FindItemIndex(string text, IListMembers items, out int index)
 		{
 			index = -1;
 			if(text == string.Empty)
@@ -515,17 +509,17 @@ namespace VelneNo.Syntax
 			return equal;
 		}
 
-		protected virtual bu CreateTextList()
+		protected virtual IRootListMembers CreateTextList()
 		{
 			return new RootListMembers();
 		}
 
-		protected virtual bs CreateTokenList()
+		protected virtual IListMembers CreateTokenList()
 		{
 			return new ListMembersCollection();
 		}
 
-		protected virtual void SortTokens(bs items)
+		protected virtual void SortTokens(IListMembers items)
 		{
 			((IItemCollection)items).Sort(this.textComparer);
 		}
@@ -573,7 +567,7 @@ namespace VelneNo.Syntax
 			return text;
 		}
 
-		public virtual cj CreateFormatter()
+		public virtual IListProvider CreateFormatter()
 		{
 			return new ListBuilder(this.IsCaseSensitive(), this.GetDocument());
 		}
@@ -614,8 +608,8 @@ namespace VelneNo.Syntax
 							run = this.GetItem(point);
 						if(run != null)
 						{
-							bs list = null;
-							ca flags = ca.a;
+							IListMembers list = null;
+							RequestKind flags = RequestKind.a;
 
 							Point endPoint = new Point(-1, -1);
 							string name = string.Empty;
@@ -646,9 +640,9 @@ namespace VelneNo.Syntax
 								bool isText = false;
 								if(info != null)
 								{
-									// Flag ca.g picks a text list; otherwise a token list is
+									// Flag RequestKind.g picks a text list; otherwise a token list is
 									// built.
-									isText = (flags & ca.g) != 0;
+									isText = (flags & RequestKind.g) != 0;
 									if(isText)
 									{
 										list = this.CreateTextList();
@@ -881,11 +875,11 @@ namespace VelneNo.Syntax
 			this.colorScheme = value;
 		}
 
-		public cr GetDocument()
+		public INodeTracker GetDocument()
 		{
 			return this.document;
 		}
-		public void SetDocument(cr value)
+		public void SetDocument(INodeTracker value)
 		{
 			this.document = value;
 		}
@@ -909,7 +903,7 @@ namespace VelneNo.Syntax
 			}
 		}
 
-		public virtual cj GetFormatter()
+		public virtual IListProvider GetFormatter()
 		{
 			// Created lazily on first use; setting null makes the next call create a new one.
 			if(this.formatter == null)
@@ -917,7 +911,7 @@ namespace VelneNo.Syntax
 
 			return this.formatter;
 		}
-		public virtual void SetFormatter(cj value)
+		public virtual void SetFormatter(IListProvider value)
 		{
 			this.formatter = value;
 		}
@@ -1126,8 +1120,8 @@ namespace VelneNo.Syntax
 
 			public int Compare(Object x, Object y)
 			{
-				bq first = (bq)x;
-				bq second = (bq)y;
+				IListMember first = (IListMember)x;
+				IListMember second = (IListMember)y;
 
 				// Culture-aware comparison, ignoring case unless the owner is case-sensitive.
 				return string.Compare(first.a7b(), second.a7b(), !this.owner.IsCaseSensitive());

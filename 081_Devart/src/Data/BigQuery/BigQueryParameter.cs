@@ -4,7 +4,6 @@ using System.Data.Common;
 
 using Devart.Common;
 using Devart.Data;
-using vw = Devart.Data.BigQuery;
 
 using Devart.Common.Devart.Data.SqlShim1294312;
 

@@ -4,7 +4,6 @@ using Devart.Data;
 using Devart.Common;
 using Devart.Common.Devart.Data.SqlShim1294312;
 
-using vw = Devart.Data.BigQuery;
 
 namespace Devart.Data.BigQuery
 {

@@ -3,7 +3,6 @@ using System.Data.Common;
 using System.Security.Permissions;
 
 using Devart.Common;
-using vw = Devart.Data.BigQuery;
 
 namespace Devart.Data.BigQuery
 {
