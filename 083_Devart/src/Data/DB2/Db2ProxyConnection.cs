@@ -38,7 +38,7 @@ namespace Devart.Data.DB2
 				// Edits go to the copy cs, so options and connectionString keep the caller's
 				// values. The connection is opened before the constructor returns.
 				Db2ConnectionSettings settings = (Db2ConnectionSettings)options;
-				this.bkh = settings;
+				this.connectionSettings = settings;
 				connectionString = options.ToString();
 				Db2ConnectionSettings cs = ClientSettings(settings);
 
@@ -70,7 +70,7 @@ namespace Devart.Data.DB2
 			CRConnection owned = (CRConnection)this.GetOwner();
 			if (owned == null)
 				return;
-			if (this.aj() != null)
+			if (this.GetEnlistedTransaction() != null)
 			{
 				// The owner closes inside a scope: the proxy stays with the scope and closes when it ends.
 				pendingClose = true;
@@ -79,7 +79,7 @@ namespace Devart.Data.DB2
 			else
 			{
 				DB2Connection cn = (DB2Connection)owned;
-				if (cn.CurrentTransaction() != null && this.ab() != null)
+				if (cn.CurrentTransaction() != null && this.GetLocalTransaction() != null)
 					cn.CurrentTransaction().Rollback();
 			}
 		}
@@ -182,12 +182,12 @@ namespace Devart.Data.DB2
 				}
 			}
 			else
-				this.d(transaction);
+				this.EnlistAmbientTransaction(transaction);
 		}
 
 		public void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
 		{
-			this.e(this.GetOwner());
+			this.CheckNoLocalTransaction(this.GetOwner());
 
 			try
 			{
@@ -213,10 +213,10 @@ namespace Devart.Data.DB2
 							throw new ArgumentException(string.Format("Transaction isolation level {0} not supported.", il.ToString()));
 					}
 
-				// A local DB2 transaction stands in for the scope, and bkc is cleared once it has
+				// A local DB2 transaction stands in for the scope, and distributedTransactionId is cleared once it has
 				// started.
 				Transaction = realConnection.BeginTransaction(level);
-				bkc = Guid.Empty;
+				distributedTransactionId = Guid.Empty;
 			}
 			catch (DB2Exception ex)
 			{
@@ -307,9 +307,9 @@ namespace Devart.Data.DB2
 
 		protected void DisposeConnection()
 		{
-			// The IBM connection is disposed here only when bkh.gu() is true. Errors from Dispose
+			// The IBM connection is disposed here only when connectionSettings.gu() is true. Errors from Dispose
 			// are ignored.
-			if (bkh.gu())	
+			if (connectionSettings.gu())	
 				try
 				{
 					realConnection.Dispose();
@@ -357,30 +357,30 @@ namespace Devart.Data.DB2
 		}
 
 		/// <summary>The System.Transactions scope this connection takes part in (null when none).</summary>
-		private System.Transactions.Transaction aj()
+		private System.Transactions.Transaction GetEnlistedTransaction()
 		{
 			return enlistedTransaction;
 		}
 
 		/// <summary>The local DB2 transaction that stands in for the scope.</summary>
-		private IBM.Data.DB2.DB2Transaction ab()
+		private IBM.Data.DB2.DB2Transaction GetLocalTransaction()
 		{
 			return Transaction;
 		}
 
 		/// <summary>Takes part in the ambient transaction (as MySql's InternalConnection.Enlist): a local DB2 transaction follows its outcome.</summary>
-		private void d(System.Transactions.Transaction transaction)
+		private void EnlistAmbientTransaction(System.Transactions.Transaction transaction)
 		{
 			if (transaction == null || enlistedTransaction != null)
 				return;
-			bkc = transaction.TransactionInformation.DistributedIdentifier;
-			EnlistTransactionScope(bkc, transaction.IsolationLevel);
+			distributedTransactionId = transaction.TransactionInformation.DistributedIdentifier;
+			EnlistTransactionScope(distributedTransactionId, transaction.IsolationLevel);
 			enlistedTransaction = transaction;
 			transaction.EnlistVolatile(this, System.Transactions.EnlistmentOptions.None);
 		}
 
 		/// <summary>A scope cannot start while the owner has a local transaction open.</summary>
-		private void e(object owner)
+		private void CheckNoLocalTransaction(object owner)
 		{
 			DB2Connection cn = owner as DB2Connection;
 			if (cn != null && cn.CurrentTransaction() != null)
@@ -578,8 +578,8 @@ namespace Devart.Data.DB2
 		private DB2Connection GetOwnerConnection()
 		{
 			DB2Connection cnn = (DB2Connection)this.GetOwner();
-			// Throws only when both z() and aj() return null. With aj() set it may return null.
-			if (cnn == null && this.aj() == null)
+			// Throws only when both z() and GetEnlistedTransaction() return null. With GetEnlistedTransaction() set it may return null.
+			if (cnn == null && this.GetEnlistedTransaction() == null)
 				throw new InvalidOperationException(ResourceMessages.GetString("InternalConnectionWithoutProxy"));
 			return cnn;
 		}
@@ -633,8 +633,8 @@ namespace Devart.Data.DB2
 		internal IBM.Data.DB2.DB2Transaction Transaction;
 		private System.Transactions.Transaction enlistedTransaction;
 		private bool pendingClose;
-		private Db2ConnectionSettings bkh;
-		private Guid bkc;
+		private Db2ConnectionSettings connectionSettings;
+		private Guid distributedTransactionId;
 		private IBM.Data.DB2.DB2Connection realConnection;
 		private string connectionString;
 		private string nativeVersion = "";
