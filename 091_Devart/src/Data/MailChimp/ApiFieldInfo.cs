@@ -110,39 +110,39 @@ namespace Devart.Data.MailChimp
 			CustomFieldLists = new List<string>();
 		}
 
-		public override void Write(BinaryWriter A_0)
+		public override void Write(BinaryWriter writer)
 		{
-			base.Write(A_0);
+			base.Write(writer);
 			// Null strings are written as empty, so after a round trip null names come back as
 			// empty strings.
-			A_0.Write((ApiName != null) ? ApiName : string.Empty);
-			A_0.Write((ReturningApiName != null) ? ReturningApiName : string.Empty);
-			A_0.Write((ParentFieldName != null) ? ParentFieldName : string.Empty);
+			writer.Write((ApiName != null) ? ApiName : string.Empty);
+			writer.Write((ReturningApiName != null) ? ReturningApiName : string.Empty);
+			writer.Write((ParentFieldName != null) ? ParentFieldName : string.Empty);
 			// The write order here must match Deserialize exactly.
-			A_0.Write((int)SupportedFilterOperation);
-			A_0.Write(RequiredForUpdate);
+			writer.Write((int)SupportedFilterOperation);
+			writer.Write(RequiredForUpdate);
 			if (CustomFieldLists == null)
 			{
 				// -1 marks a null list and 0 an empty one.
-				A_0.Write(-1);
+				writer.Write(-1);
 				return;
 			}
-			A_0.Write(CustomFieldLists.Count);
+			writer.Write(CustomFieldLists.Count);
 			foreach (string current in CustomFieldLists)
 			{
-				A_0.Write(current);
+				writer.Write(current);
 			}
 		}
 
-		public override void Read(BinaryReader A_0)
+		public override void Read(BinaryReader reader)
 		{
-			base.Read(A_0);
-			ApiName = A_0.ReadString();
-			ReturningApiName = A_0.ReadString();
-			ParentFieldName = A_0.ReadString();
-			SupportedFilterOperation = (FilterOperation)A_0.ReadInt32();
-			RequiredForUpdate = A_0.ReadBoolean();
-			int count = A_0.ReadInt32();
+			base.Read(reader);
+			ApiName = reader.ReadString();
+			ReturningApiName = reader.ReadString();
+			ParentFieldName = reader.ReadString();
+			SupportedFilterOperation = (FilterOperation)reader.ReadInt32();
+			RequiredForUpdate = reader.ReadBoolean();
+			int count = reader.ReadInt32();
 			// A count of -1 or 0 keeps the list created by the constructor, so a null list comes
 			// back empty rather than null.
 			if (count > 0)
@@ -150,7 +150,7 @@ namespace Devart.Data.MailChimp
 				CustomFieldLists = new List<string>();
 				for (int j = 0; j < count; j++)
 				{
-					CustomFieldLists.Add(A_0.ReadString());
+					CustomFieldLists.Add(reader.ReadString());
 				}
 			}
 		}

@@ -144,7 +144,7 @@ namespace Devart.Data.MailChimp
 			}
 		}
 
-		internal ApiRequestSettings(string A_0)
+		internal ApiRequestSettings(string method)
 		{
 			// Defaults are ":page" and ":limit" parameters and a "data" result member, with limit
 			// support on.
@@ -152,72 +152,72 @@ namespace Devart.Data.MailChimp
 			ApiLimitParam = ":limit";
 			Uri = new MailChimpDateFormat();
 			RetrieveResultName = "data";
-			WebRequestMethod = A_0;
+			WebRequestMethod = method;
 			SupportLimit = true;
 		}
 
-		protected override string ToJsonLiteral(object A_0, System.Data.DbType A_1, ColumnMetadata A_2)
+		protected override string ToJsonLiteral(object value, System.Data.DbType dbType, ColumnMetadata column)
 		{
-			if (A_2 != null && A_0 != null)
+			if (column != null && value != null)
 			{
-				switch (A_2.NativeType)
+				switch (column.NativeType)
 				{
 				// Types 8 and 2 must hold a JSON object and type 9 a JSON array; text is parsed
 				// and re-serialized, and a parse failure raises MailChimpException naming the
 				// property and table.
 				case 8:
 				case 2:
-					if (A_0 is JObject)
+					if (value is JObject)
 					{
-						return A_0.ToString();
+						return value.ToString();
 					}
 					try
 					{
-						return JObject.Parse(A_0.ToString()).ToString();
+						return JObject.Parse(value.ToString()).ToString();
 					}
 					catch (JsonReaderException)
 					{
-						throw new MailChimpException(string.Format("The value for property '{0}' of table '{1}' is not valid. The value must have a valid JSON object format.", A_2.Name, A_2.Parent.Name), null);
+						throw new MailChimpException(string.Format("The value for property '{0}' of table '{1}' is not valid. The value must have a valid JSON object format.", column.Name, column.Parent.Name), null);
 					}
 				case 9:
-					if (A_0 is JArray)
+					if (value is JArray)
 					{
-						return A_0.ToString();
+						return value.ToString();
 					}
 					try
 					{
-						return JArray.Parse(A_0.ToString()).ToString();
+						return JArray.Parse(value.ToString()).ToString();
 					}
 					catch (JsonReaderException)
 					{
-						throw new MailChimpException(string.Format("The value for property '{0}' of table '{1}' is not valid. The value must have a valid JSON array format.", A_2.Name, A_2.Parent.Name), null);
+						throw new MailChimpException(string.Format("The value for property '{0}' of table '{1}' is not valid. The value must have a valid JSON array format.", column.Name, column.Parent.Name), null);
 					}
 				}
 			}
-			return base.ToJsonLiteral(A_0, A_1, A_2);
+			return base.ToJsonLiteral(value, dbType, column);
 		}
 
 		/// <summary>
 		/// Default values: -1 for type 4, an empty array for type 9, an empty object for type 8.
 		/// </summary>
-		protected override object GetDefaultValue(ColumnMetadata A_0)
+		protected override object GetDefaultValue(ColumnMetadata column)
 		{
-			if (A_0 != null)
+			if (column != null)
 			{
-				if (A_0.NativeType == 4)
+				if (column.NativeType == 4)
 				{
 					return -1;
 				}
-				if (A_0.NativeType == 9)
+				if (column.NativeType == 9)
 				{
 					return new JArray();
 				}
-				if (A_0.NativeType == 8)
+				if (column.NativeType == 8)
 				{
 					return new JObject();
 				}
 			}
-			return base.GetDefaultValue(A_0);
+			return base.GetDefaultValue(column);
 		}
 	}
 }

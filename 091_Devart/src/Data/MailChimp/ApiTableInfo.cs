@@ -28,8 +28,8 @@ namespace Devart.Data.MailChimp
 
 		private string returnField;
 
-		public ApiTableInfo(SchemaObjectCache A_0)
-			: base(A_0)
+		public ApiTableInfo(SchemaObjectCache cache)
+			: base(cache)
 		{
 			// Writable tables must set IsReadOnly to false explicitly.
 			IsReadOnly = true;
@@ -135,10 +135,10 @@ namespace Devart.Data.MailChimp
 			}
 		}
 
-		internal ApiFieldInfo FindField(string A_0)
+		internal ApiFieldInfo FindField(string name)
 		{
 			// Goes through AddField, so an unknown name adds a field rather than returning null.
-			return (ApiFieldInfo)AddField(A_0);
+			return (ApiFieldInfo)AddField(name);
 		}
 
 		protected override ColumnDefinition CreateField()
@@ -176,31 +176,31 @@ namespace Devart.Data.MailChimp
 			return result;
 		}
 
-		public override void Write(BinaryWriter A_0)
+		public override void Write(BinaryWriter writer)
 		{
-			base.Write(A_0);
+			base.Write(writer);
 			// The write order must match Deserialize; null strings come back as empty.
-			A_0.Write((TableApiName != null) ? TableApiName : string.Empty);
-			A_0.Write((ParentApiName != null) ? ParentApiName : string.Empty);
-			A_0.Write(IsSelectable);
-			A_0.Write((ValueLabel != null) ? ValueLabel : string.Empty);
-			A_0.Write((DefaultValue != null) ? DefaultValue : string.Empty);
-			A_0.Write((ReturnField != null) ? ReturnField : string.Empty);
-			A_0.Write(IsReadOnly);
-			A_0.Write(IsVisible);
+			writer.Write((TableApiName != null) ? TableApiName : string.Empty);
+			writer.Write((ParentApiName != null) ? ParentApiName : string.Empty);
+			writer.Write(IsSelectable);
+			writer.Write((ValueLabel != null) ? ValueLabel : string.Empty);
+			writer.Write((DefaultValue != null) ? DefaultValue : string.Empty);
+			writer.Write((ReturnField != null) ? ReturnField : string.Empty);
+			writer.Write(IsReadOnly);
+			writer.Write(IsVisible);
 		}
 
-		public override void Read(BinaryReader A_0)
+		public override void Read(BinaryReader reader)
 		{
-			base.Read(A_0);
-			TableApiName = A_0.ReadString();
-			ParentApiName = A_0.ReadString();
-			IsSelectable = A_0.ReadBoolean();
-			ValueLabel = A_0.ReadString();
-			DefaultValue = A_0.ReadString();
-			ReturnField = A_0.ReadString();
-			IsReadOnly = A_0.ReadBoolean();
-			IsVisible = A_0.ReadBoolean();
+			base.Read(reader);
+			TableApiName = reader.ReadString();
+			ParentApiName = reader.ReadString();
+			IsSelectable = reader.ReadBoolean();
+			ValueLabel = reader.ReadString();
+			DefaultValue = reader.ReadString();
+			ReturnField = reader.ReadString();
+			IsReadOnly = reader.ReadBoolean();
+			IsVisible = reader.ReadBoolean();
 		}
 	}
 }

@@ -22,24 +22,24 @@ namespace Devart.Data.MailChimp
 		/// <summary>
 		/// Maps each statement kind to its command class; anything else goes to the base.
 		/// </summary>
-		public override IDataReaderCore Execute(SqlNode A_0, bool A_1 = false)
+		public override IDataReaderCore Execute(SqlNode node, bool flag = false)
 		{
-			switch (A_0.Type)
+			switch (node.Type)
 			{
 			case SqlNodeType.Union:
-				return new MailChimpSelectCommand((IApiConnection)this, (SqlUnion)A_0, A_1);
+				return new MailChimpSelectCommand((IApiConnection)this, (SqlUnion)node, flag);
 			case SqlNodeType.Select:
-				return new MailChimpSelectCommand((IApiConnection)this, (SqlSelect)A_0, A_1);
+				return new MailChimpSelectCommand((IApiConnection)this, (SqlSelect)node, flag);
 			case SqlNodeType.Delete:
-				return new DeleteCommand2(this, (SqlDelete)A_0);
+				return new DeleteCommand2(this, (SqlDelete)node);
 			case SqlNodeType.Insert:
-				return new InsertCommand2(this, (SqlInsert)A_0);
+				return new InsertCommand2(this, (SqlInsert)node);
 			case SqlNodeType.Update:
-				return new MailChimpUpdateBuilder(this, (SqlUpdate)A_0);
+				return new MailChimpUpdateBuilder(this, (SqlUpdate)node);
 			case SqlNodeType.StoredProcedure:
-				return new FakeDeletedProcedure(this, (SqlStoredProcedure)A_0);
+				return new FakeDeletedProcedure(this, (SqlStoredProcedure)node);
 			default:
-				return base.Execute(A_0, A_1);
+				return base.Execute(node, flag);
 			}
 		}
 
@@ -48,59 +48,59 @@ namespace Devart.Data.MailChimp
 			return Options.GetApiKey();
 		}
 
-		public JToken ExecuteRequest(ApiRequestSettings A_0, IParameterCollection A_1)
+		public JToken ExecuteRequest(ApiRequestSettings request, IParameterCollection parameters)
 		{
 			string body = null;
 			// Only POST, PUT and PATCH send a body; an empty body is sent as no stream.
-			if (A_0.WebRequestMethod == "POST" || A_0.WebRequestMethod == "PUT" || A_0.WebRequestMethod == "PATCH")
+			if (request.WebRequestMethod == "POST" || request.WebRequestMethod == "PUT" || request.WebRequestMethod == "PATCH")
 			{
-				body = (string)A_0.GetValue(A_1);
+				body = (string)request.GetValue(parameters);
 			}
 			if (!string.IsNullOrEmpty(body))
 			{
 				// The stream is disposed once the request completes.
 				using (Stream stream = ToMemoryStream(body))
 				{
-					return PerformRequest(string.Format(urlFormat, A_0.Uri.GetValue(A_1)), A_0.WebRequestMethod, stream);
+					return PerformRequest(string.Format(urlFormat, request.Uri.GetValue(parameters)), request.WebRequestMethod, stream);
 				}
 			}
-			return PerformRequest(string.Format(urlFormat, A_0.Uri.GetValue(A_1)), A_0.WebRequestMethod, null);
+			return PerformRequest(string.Format(urlFormat, request.Uri.GetValue(parameters)), request.WebRequestMethod, null);
 		}
 
-		public JToken SendRequest(ApiRequestSettings A_0, IParameterCollection A_1)
+		public JToken SendRequest(ApiRequestSettings request, IParameterCollection parameters)
 		{
-			return ExecuteRequest(A_0, A_1);
+			return ExecuteRequest(request, parameters);
 		}
 
-		public JToken SendQuery(ApiRequestSettings A_0, IParameterCollection A_1)
+		public JToken SendQuery(ApiRequestSettings request, IParameterCollection parameters)
 		{
-			return ExecuteRequest(A_0, A_1);
+			return ExecuteRequest(request, parameters);
 		}
 
-		public void Submit(ApiRequestSettings A_0, IParameterCollection A_1)
+		public void Submit(ApiRequestSettings request, IParameterCollection parameters)
 		{
-			ExecuteRequest(A_0, A_1);
+			ExecuteRequest(request, parameters);
 		}
 
-		private JToken PerformRequest(string A_0, string A_1, Stream A_2)
+		private JToken PerformRequest(string url, string method, Stream body)
 		{
 			return ExecuteWithRetry<JToken>(delegate
 			{
 				Dictionary<string, string> headers = new Dictionary<string, string>();
 				// PATCH is sent as POST with a method-override header.
-				if (A_1 == "PATCH")
+				if (method == "PATCH")
 				{
-					A_1 = "POST";
+					method = "POST";
 					headers.Add("X-HTTP-Method-Override", "PATCH");
 				}
-				HttpWebResponse response = client.SendRequest(A_0, A_1, A_2, null, headers, requestOptions, null, null, null, null);
+				HttpWebResponse response = client.SendRequest(url, method, body, null, headers, requestOptions, null, null, null, null);
 				// The response body is parsed as JSON.
 				return client.ParseResponseToken(response, true);
 			});
 		}
 
-		public MailChimpConnection(MailChimpConnection2 A_0)
-			: base(A_0, "mailchimp")
+		public MailChimpConnection(MailChimpConnection2 options)
+			: base(options, "mailchimp")
 		{
 		}
 
@@ -113,10 +113,10 @@ namespace Devart.Data.MailChimp
 			client = null;
 		}
 
-		protected override IColumnCollection CreateSession(INameMapper A_0)
+		protected override IColumnCollection CreateSession(INameMapper metadataClient)
 		{
 			// Lists and ListMergeFields are loaded up front.
-			MailChimpSchemaBuilder metadata = new MailChimpSchemaBuilder(this, A_0, Options);
+			MailChimpSchemaBuilder metadata = new MailChimpSchemaBuilder(this, metadataClient, Options);
 			EntityDefinition lists = (EntityDefinition)metadata.GetColumn("Lists");
 			lists.EnsureLoaded();
 			EntityDefinition mergeFields = (EntityDefinition)metadata.GetColumn("ListMergeFields");
@@ -124,15 +124,15 @@ namespace Devart.Data.MailChimp
 			return metadata;
 		}
 
-		protected override bool IsSessionLost(Exception A_0)
+		protected override bool IsSessionLost(Exception exception)
 		{
 			// Failed requests are never retried.
 			return false;
 		}
 
-		protected override int GetRetryLimit(ConnectionOptions A_0)
+		protected override int GetRetryLimit(ConnectionOptions connectionOptions)
 		{
-			MailChimpConnection2 options = (MailChimpConnection2)A_0;
+			MailChimpConnection2 options = (MailChimpConnection2)connectionOptions;
 			// Connections are grouped by a hash of the API key alone, so equal keys share a group.
 			return options.GetApiKey().GetHashCode();
 		}
@@ -143,21 +143,21 @@ namespace Devart.Data.MailChimp
 
 			private string apiKey;
 
-			public ApiKeyAuthenticator(string A_0)
+			public ApiKeyAuthenticator(string key)
 			{
 				// A null or empty key is rejected when the authenticator is created, not when a
 				// request is sent.
-				if (string.IsNullOrEmpty(A_0))
+				if (string.IsNullOrEmpty(key))
 				{
 					throw new ArgumentException("API key cannot be null or empty.");
 				}
-				apiKey = A_0;
+				apiKey = key;
 			}
 
-			public void Apply(WebRequest A_0)
+			public void Apply(WebRequest webRequest)
 			{
 				// The header value is "apikey " followed by the key.
-				A_0.Headers.Add(HeaderName, "apikey " + apiKey);
+				webRequest.Headers.Add(HeaderName, "apikey " + apiKey);
 			}
 		}
 	}

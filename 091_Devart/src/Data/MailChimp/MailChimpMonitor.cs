@@ -27,9 +27,9 @@ namespace Devart.Data.MailChimp
 			return (MailChimpMonitor)ConnectionHelper.GetWeakReferenceTarget(instanceReference);
 		}
 
-		internal static void SetInstance(MailChimpMonitor A_0)
+		internal static void SetInstance(MailChimpMonitor monitor)
 		{
-			ConnectionHelper.SetWeakReferenceTarget(ref instanceReference, A_0);
+			ConnectionHelper.SetWeakReferenceTarget(ref instanceReference, monitor);
 		}
 
 		public override bool IsEnabled()
@@ -41,14 +41,14 @@ namespace Devart.Data.MailChimp
 		/// Turning on makes this the one active monitor and replaces any other; turning off clears
 		/// the slot only if this one was active.
 		/// </summary>
-		public override void SetEnabled(bool A_0)
+		public override void SetEnabled(bool value)
 		{
 			MailChimpMonitor instance = GetInstance();
 			bool isActive = instance == this;
-			if (isActive != A_0)
+			if (isActive != value)
 			{
-				SetActive(A_0);
-				SetInstance(A_0 ? this : null);
+				SetActive(value);
+				SetInstance(value ? this : null);
 			}
 		}
 
@@ -62,41 +62,41 @@ namespace Devart.Data.MailChimp
 			return true;
 		}
 
-		protected override void GetParameterInfo(IDbDataParameter A_0, out string A_1, out string A_2, out string A_3, out string A_4)
+		protected override void GetParameterInfo(IDbDataParameter parameter, out string valueClassName, out string valueTypeName, out string valueScaleSizePrecision, out string strValue)
 		{
-			base.GetParameterInfo(A_0, out A_1, out A_2, out A_3, out A_4);
+			base.GetParameterInfo(parameter, out valueClassName, out valueTypeName, out valueScaleSizePrecision, out strValue);
 			// Reports the parameter's provider DbType in place of what the base reports.
-			A_2 = ((MailChimpParameter)A_0).DbType.ToString();
+			valueTypeName = ((MailChimpParameter)parameter).DbType.ToString();
 		}
 
-		internal static void TraceMessage(MonitorTracePoint A_0, object A_1)
+		internal static void TraceMessage(MonitorTracePoint point, object sender)
 		{
-			MonitorLogger.Trace(GetInstance(), A_0, A_1);
+			MonitorLogger.Trace(GetInstance(), point, sender);
 		}
 
-		internal static void TraceCommandTimed(MonitorTracePoint A_0, IDbCommand A_1, string A_2, int A_3)
+		internal static void TraceCommandTimed(MonitorTracePoint point, IDbCommand command, string text, int skipStackFrames)
 		{
-			MonitorLogger.Trace(GetInstance(), A_0, A_1, A_2, A_3);
+			MonitorLogger.Trace(GetInstance(), point, command, text, skipStackFrames);
 		}
 
-		internal static void TraceCommand(MonitorTracePoint A_0, IDbCommand A_1, string A_2)
+		internal static void TraceCommand(MonitorTracePoint point, IDbCommand command, string text)
 		{
-			MonitorLogger.Trace(GetInstance(), A_0, A_1, A_2);
+			MonitorLogger.Trace(GetInstance(), point, command, text);
 		}
 
-		internal static void TraceError(Exception A_0, WrappedConnection A_1)
+		internal static void TraceError(Exception exception, WrappedConnection client)
 		{
-			MonitorLogger.Trace(GetInstance(), A_0, A_1);
+			MonitorLogger.Trace(GetInstance(), exception, client);
 		}
 
-		internal static void TraceConnectionClosed(MonitorTracePoint A_0, MailChimpConnection3 A_1)
+		internal static void TraceConnectionClosed(MonitorTracePoint point, MailChimpConnection3 connection)
 		{
-			MonitorLogger.TraceConnection(GetInstance(), A_0, (IDbConnection)A_1);
+			MonitorLogger.TraceConnection(GetInstance(), point, (IDbConnection)connection);
 		}
 
-		internal static void TraceConnectionOpened(MonitorTracePoint A_0, MailChimpConnection3 A_1)
+		internal static void TraceConnectionOpened(MonitorTracePoint point, MailChimpConnection3 connection)
 		{
-			MonitorLogger.Trace(GetInstance(), A_0, A_1);
+			MonitorLogger.Trace(GetInstance(), point, connection);
 		}
 	}
 }

@@ -28,34 +28,34 @@ namespace Devart.Data.MailChimp
 
 		protected bool isSingleResult;
 
-		internal PagedDataReader(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestSettings A_3, IParameterCollection A_4) : base(A_2, 0)
+		internal PagedDataReader(IApiConnection apiConnection, ISchemaProvider schema, ColumnInfoCollection columns, ApiRequestSettings requestSettings, IParameterCollection parameters) : base(columns, 0)
 		{
-			connection = (MailChimpConnection)A_0;
-			context = A_1;
-			settings = A_3;
-			command = A_4;
+			connection = (MailChimpConnection)apiConnection;
+			context = schema;
+			settings = requestSettings;
+			command = parameters;
 			// Single-result requests and endpoints without a limit parameter are read in one
 			// request with no paging.
-			isUnpaged = A_3.SingleResult || !A_3.SupportLimit;
+			isUnpaged = requestSettings.SingleResult || !requestSettings.SupportLimit;
 			if (!isUnpaged)
 			{
 				// A caller-supplied limit turns paging off: exactly one request is sent with that
 				// limit and offset.
-				if (A_4.Contains(":customlimit"))
+				if (parameters.Contains(":customlimit"))
 				{
-					pageSize = (int)A_4[":customlimit"].Value;
+					pageSize = (int)parameters[":customlimit"].Value;
 					customOffset = 0;
-					if (A_4.Contains(":customoffset"))
+					if (parameters.Contains(":customoffset"))
 					{
-						customOffset = (int)A_4[":customoffset"].Value;
+						customOffset = (int)parameters[":customoffset"].Value;
 					}
 					// With offset 2500, pageIndex becomes 2, but the offset sent is still 2500
 					// because it is positive.
 					pageIndex += customOffset / 1000;
 					isUnpaged = true;
 					// A zero offset falls back to pageIndex * pageSize, which is 0 here.
-					A_4[A_3.ApiPageParam].Value = (customOffset > 0) ? customOffset : (pageIndex * pageSize);
-					A_4[A_3.ApiLimitParam].Value = pageSize;
+					parameters[requestSettings.ApiPageParam].Value = (customOffset > 0) ? customOffset : (pageIndex * pageSize);
+					parameters[requestSettings.ApiLimitParam].Value = pageSize;
 				}
 				else
 				{
@@ -71,13 +71,13 @@ namespace Devart.Data.MailChimp
 			LoadNextPage();
 		}
 
-		internal PagedDataReader(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, JArray A_3) : base(A_2, A_3.Count())
+		internal PagedDataReader(IApiConnection apiConnection, ISchemaProvider schema, ColumnInfoCollection columns, JArray rows) : base(columns, rows.Count())
 		{
-			connection = (MailChimpConnection)A_0;
-			context = A_1;
+			connection = (MailChimpConnection)apiConnection;
+			context = schema;
 			isUnpaged = true;
-			_rows = A_3;
-			rowCount = A_3.Count;
+			_rows = rows;
+			rowCount = rows.Count;
 			position = -1;
 			pageIndex = 0;
 			hasMorePages = false;
@@ -128,30 +128,30 @@ namespace Devart.Data.MailChimp
 		/// Accepts a bare array, an array under RetrieveResultName, or, for single results only,
 		/// one object wrapped in an array; otherwise null, which ends reading.
 		/// </summary>
-		protected virtual JArray ExtractResultObject(JToken A_0)
+		protected virtual JArray ExtractResultObject(JToken response)
 		{
-			if (A_0 is JArray)
+			if (response is JArray)
 			{
-				return (JArray)A_0;
+				return (JArray)response;
 			}
 			// Indexing by name assumes the token is an object; other token kinds throw here.
-			if (A_0[settings.RetrieveResultName] is JArray)
+			if (response[settings.RetrieveResultName] is JArray)
 			{
-				return (JArray)A_0[settings.RetrieveResultName];
+				return (JArray)response[settings.RetrieveResultName];
 			}
-			if (A_0 is JObject && settings.SingleResult)
+			if (response is JObject && settings.SingleResult)
 			{
 				JArray result = new JArray();
-				result.Add(A_0);
+				result.Add(response);
 				return result;
 			}
 			return null;
 		}
 
-		protected override void DisposeCore(bool A_0)
+		protected override void DisposeCore(bool disposing)
 		{
 			connection = null;
-			base.DisposeCore(A_0);
+			base.DisposeCore(disposing);
 		}
 
 		public override string GetString(int i)

@@ -20,28 +20,28 @@ namespace Devart.Data.MailChimpV2
     private int offset;
     private bool singlePage;
 
-    internal PagedMailChimpReader(IMailChimpConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestConfig A_3, IParameterCollection A_4)
-      : base(A_2, 0)
+    internal PagedMailChimpReader(IMailChimpConnection apiConnection, ISchemaProvider schema, ColumnInfoCollection columns, ApiRequestConfig requestConfig, IParameterCollection parameters)
+      : base(columns, 0)
     {
-      this.connection = (MailChimpConnection) A_0;
-      this.entity = A_1;
-      this.config = A_3;
-      this.context = A_4;
+      this.connection = (MailChimpConnection) apiConnection;
+      this.entity = schema;
+      this.config = requestConfig;
+      this.context = parameters;
       // Without limit support the whole result comes in one request, so paging is off from the
       // start.
-      this.singlePage = !A_3.SupportLimit;
+      this.singlePage = !requestConfig.SupportLimit;
       if (!this.singlePage)
       {
-        if (A_4.Contains(":customlimit"))
+        if (parameters.Contains(":customlimit"))
         {
-          this.pageSize = (int) A_4[":customlimit"].Value;
+          this.pageSize = (int) parameters[":customlimit"].Value;
           this.offset = 0;
-          if (A_4.Contains(":customoffset"))
-            this.offset = (int) A_4[":customoffset"].Value;
+          if (parameters.Contains(":customoffset"))
+            this.offset = (int) parameters[":customoffset"].Value;
           // Turns the offset into a page number at pageSize rows per page; for example offset 250
           // with a limit of 100 gives page 2.
           this.pageIndex += this.pageSize > 0 ? this.offset / this.pageSize : 0;
-          if (!A_3.IsAPIv3 && this.pageSize > 0)
+          if (!requestConfig.IsAPIv3 && this.pageSize > 0)
             this.offset %= this.pageSize;
           // A custom limit means exactly one request, however many rows come back.
           this.singlePage = true;
@@ -107,25 +107,25 @@ namespace Devart.Data.MailChimpV2
     /// Accepts a bare array, an array under the result property, or a single object wrapped as one
     /// row; anything else gives null, which means no rows.
     /// </summary>
-    protected virtual JArray ExtractResults(JToken A_0)
+    protected virtual JArray ExtractResults(JToken response)
     {
-      if (A_0 is JArray)
-        return (JArray) A_0;
-      if (A_0[this.config.RetrieveResultName] is JArray)
-        return (JArray) A_0[this.config.RetrieveResultName];
-      if (A_0 is JObject)
+      if (response is JArray)
+        return (JArray) response;
+      if (response[this.config.RetrieveResultName] is JArray)
+        return (JArray) response[this.config.RetrieveResultName];
+      if (response is JObject)
       {
         JArray jarray = new JArray();
-        jarray.Add(A_0);
+        jarray.Add(response);
         return jarray;
       }
       return (JArray) null;
     }
 
-    protected override void DisposeCore(bool A_0)
+    protected override void DisposeCore(bool disposing)
     {
       this.connection = (MailChimpConnection) null;
-      base.DisposeCore(A_0);
+      base.DisposeCore(disposing);
     }
 
     public override string GetString(int i)
