@@ -15,84 +15,84 @@ namespace Devart.Data
 		: TempTableReaderBase<T0, string>
 		where T0 : IDataCommand
 	{
-		internal InformationSchemaQuery(T0 A_0, SqlSelect A_1) : base(A_0, A_1, false, A_0.Connection)
+		internal InformationSchemaQuery(T0 command, SqlSelect statement) : base(command, statement, false, command.Connection)
 		{
 		}
-		internal InformationSchemaQuery(T0 A_0, SqlUnion A_1) : base(A_0, A_1, false, A_0.Connection)
+		internal InformationSchemaQuery(T0 command, SqlUnion union) : base(command, union, false, command.Connection)
 		{
 		}
-		protected override IDataReaderCore BuildSelectCommand(SqlSelect A_0)
+		protected override IDataReaderCore BuildSelectCommand(SqlSelect statement)
 		{
-			return new InformationSchemaRowBuilder(base.GetConnection(), A_0);
+			return new InformationSchemaRowBuilder(base.GetConnection(), statement);
 		}
 		/// <summary>
 		/// The rewriter returns null for any select it cannot push down, so the cast result may be
 		/// null.
 		/// </summary>
-		protected override SqlSelect RewriteSelect(SqlSelect A_0)
+		protected override SqlSelect RewriteSelect(SqlSelect statement)
 		{
-			T0 cw = base.GetConnection();
-			using ( FilterPushdownRewriter cx = new FilterPushdownRewriter(cw.Connection) )
+			T0 connection = base.GetConnection();
+			using ( FilterPushdownRewriter rewriter = new FilterPushdownRewriter(connection.Connection) )
 			{
-				return (SqlSelect)A_0.Accept(cx);
+				return (SqlSelect)statement.Accept(rewriter);
 			}
 		}
-		protected override SqlSelect RewriteTempSelect(SqlSelect A_0)
+		protected override SqlSelect RewriteTempSelect(SqlSelect statement)
 		{
 			// The copy keeps only the source and the column list. Ordering, grouping, distinct,
 			// limit and filter are all stripped from it.
-			SqlSelect cw = (SqlSelect)A_0.Clone();
-			cw.OrderBy = null;
-			cw.GroupBy = null;
-			cw.Having = null;
-			cw.IsDistinct = false;
-			cw.Limit = null;
-			cw.Where = null;
-			return cw;
+			SqlSelect copy = (SqlSelect)statement.Clone();
+			copy.OrderBy = null;
+			copy.GroupBy = null;
+			copy.Having = null;
+			copy.IsDistinct = false;
+			copy.Limit = null;
+			copy.Where = null;
+			return copy;
 		}
 
 		protected class InformationSchemaRowBuilder
 			: StatementExecutorBase<T0, string, SqlSelect>
 		{
 			private Dictionary<string, object> filterValues;
-			public InformationSchemaRowBuilder(T0 A_0, SqlSelect A_1)
-				: base(A_0, A_1)
+			public InformationSchemaRowBuilder(T0 command, SqlSelect statement)
+				: base(command, statement)
 			{
 			}
-			protected override ISchemaProvider ResolveTable(SqlSelect A_0)
+			protected override ISchemaProvider ResolveTable(SqlSelect statement)
 			{
-				SqlTable cw = (SqlTable)A_0.From;
-				return GetConnection().Connection.GetColumn(cw.Name);
+				SqlTable table = (SqlTable)statement.From;
+				return GetConnection().Connection.GetColumn(table.Name);
 			}
 
 			
-			protected override string CreateResult(SqlSelect A_0, IParameterCollection A_1)
+			protected override string CreateResult(SqlSelect statement, IParameterCollection parameters)
 			{
 				// Filter keys are matched case-insensitively. The dictionary is rebuilt on every
 				// call, so filters never carry over between executions.
 				filterValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-				if (A_0.Where != null)
-					CollectFilterConditions(A_0.Where);
+				if (statement.Where != null)
+					CollectFilterConditions(statement.Where);
 				return TargetTable.Name;
 			}
 
 			
-			protected override IDataRecordReader ReadResult(IParameterCollection A_0)
+			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
-				Dictionary<string, string> cw = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+				Dictionary<string, string> filters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 				// Parameter values are read from the collection passed at read time, not at
 				// prepare time. Every filter value, constant or parameter, is compared as its
 				// ToString() form.
-				foreach ( KeyValuePair<string, object> cy in filterValues )
-					if ( ((SqlNode)cy.Value).Type == SqlNodeType.Parameter )
-						cw.Add(cy.Key, A_0[((SqlParameter)cy.Value).Name].Value.ToString());
+				foreach ( KeyValuePair<string, object> filter in filterValues )
+					if ( ((SqlNode)filter.Value).Type == SqlNodeType.Parameter )
+						filters.Add(filter.Key, parameters[((SqlParameter)filter.Value).Name].Value.ToString());
 					else
-						cw.Add(cy.Key, ((SqlConstant)cy.Value).Value.ToString());
-				return BuildReader(cw);
+						filters.Add(filter.Key, ((SqlConstant)filter.Value).Value.ToString());
+				return BuildReader(filters);
 			}
 
 			
-			private IDataRecordReader BuildReader(Dictionary<string, string> A_0)
+			private IDataRecordReader BuildReader(Dictionary<string, string> filters)
 			{
 				string cy;
 				// Any object name other than the five SYS_* names falls through to the exception
@@ -106,7 +106,7 @@ namespace Devart.Data
 					case "SYS_TABLES":
 						// With a TABLE_NAME filter only that one table is listed, hidden or not.
 						// Without it, every non-hidden table is listed.
-						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
+						if ( filters.TryGetValue("TABLE_NAME", out cw) )
 							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
 							db = from dr in GetConnection().Parameters.GetNames()
@@ -115,7 +115,7 @@ namespace Devart.Data
 						return new JsonTokenArrayCursor(BuildTableRows(db.ToArray()), ResultMapping, 0);
 					case "SYS_COLUMNS":
 						IEnumerable<ColumnMetadata> df;
-						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
+						if ( filters.TryGetValue("TABLE_NAME", out cw) )
 						{
 							ISchemaProvider de = GetConnection().Parameters.GetColumn(cw);
 							df = de.Fields;
@@ -129,13 +129,13 @@ namespace Devart.Data
 								 select dh;
 						}
 						// COLUMN_NAME is matched case-sensitively here, unlike the filter keys.
-						if ( A_0.TryGetValue("COLUMN_NAME", out cw) )
+						if ( filters.TryGetValue("COLUMN_NAME", out cw) )
 							df = (from dg in df
 								  where dg.Name == cw
 								  select dg);
 						return new JsonTokenArrayCursor(BuildColumnRows(df.ToArray()), ResultMapping, 0);
 					case "SYS_TABLE_CONSTRAINTS":
-						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
+						if ( filters.TryGetValue("TABLE_NAME", out cw) )
 							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
 							db = from di in GetConnection().Parameters.GetNames()
@@ -144,12 +144,12 @@ namespace Devart.Data
 						// An empty string means "no filter", because the row builders test with
 						// IsNullOrEmpty.
 						string dl = "";
-						if ( A_0.TryGetValue("CONSTRAINT_NAME", out cw) )
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
 							dl = cw;
 						int dm = 0;
 						// Constraint type codes: 0 = any, 1 = primary, 2 = unique, 3 = foreign. An
 						// unrecognised type string leaves 0, so every type is returned.
-						if ( A_0.TryGetValue("CONSTRAINT_TYPE", out cw) )
+						if ( filters.TryGetValue("CONSTRAINT_TYPE", out cw) )
 							if ( cw == "PRIMARY KEY" )
 								dm = 1;
 							else if ( cw == "UNIQUE KEY" )
@@ -158,22 +158,22 @@ namespace Devart.Data
 								dm = 3;
 						return new JsonTokenArrayCursor(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping, 0);
 					case "SYS_REFERENTIAL_CONSTRAINTS":
-						if ( A_0.TryGetValue("OBJECT", out cw) )
+						if ( filters.TryGetValue("OBJECT", out cw) )
 							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
 							db = from dr in GetConnection().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
 						string dr1 = "", ds = "", dt = "";
-						if ( A_0.TryGetValue("CONSTRAINT_NAME", out cw) )
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
 							dr1 = cw;
-						if ( A_0.TryGetValue("UNIQUE_CONSTRAINT_NAME", out cw) )
+						if ( filters.TryGetValue("UNIQUE_CONSTRAINT_NAME", out cw) )
 							ds = cw;
-						if ( A_0.TryGetValue("RELATED_OBJECT", out cw) )
+						if ( filters.TryGetValue("RELATED_OBJECT", out cw) )
 							dt = cw;
 						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping, 0);
 					case "SYS_KEY_COLUMN_USAGE":
-						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
+						if ( filters.TryGetValue("TABLE_NAME", out cw) )
 						{
 							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						}
@@ -184,7 +184,7 @@ namespace Devart.Data
 								  select dr;
 						}
 						string dy = "";
-						if ( A_0.TryGetValue("CONSTRAINT_NAME", out cw) )
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
 							dy = cw;
 						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping, 0);
 					}
@@ -193,12 +193,12 @@ namespace Devart.Data
 			}
 
 			
-			private Newtonsoft.Json.Linq.n[] BuildTableRows(ISchemaProvider[] A_0)
+			private Newtonsoft.Json.Linq.n[] BuildTableRows(ISchemaProvider[] tables)
 			{
-				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[A_0.Length];
-				for ( int cx = 0; cx < A_0.Length; cx++ )
+				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[tables.Length];
+				for ( int cx = 0; cx < tables.Length; cx++ )
 				{
-					ISchemaProvider cy = A_0[cx];
+					ISchemaProvider cy = tables[cx];
 					Newtonsoft.Json.Linq.n cz = new Newtonsoft.Json.Linq.n();
 					cz.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
 					cz.Add("TABLE_TYPE", Newtonsoft.Json.Linq.f.b("TABLE"));
@@ -221,12 +221,12 @@ namespace Devart.Data
 			}
 
 			
-			private Newtonsoft.Json.Linq.n[] BuildColumnRows(ColumnMetadata[] A_0)
+			private Newtonsoft.Json.Linq.n[] BuildColumnRows(ColumnMetadata[] columns)
 			{
-				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[A_0.Length];
-				for ( int cx = 0; cx < A_0.Length; cx++ )
+				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[columns.Length];
+				for ( int cx = 0; cx < columns.Length; cx++ )
 				{
-					ColumnMetadata cy = A_0[cx];
+					ColumnMetadata cy = columns[cx];
 					Newtonsoft.Json.Linq.n cz = new Newtonsoft.Json.Linq.n();
 					cz.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(cy.Parent.Name));
 					cz.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
@@ -272,15 +272,15 @@ namespace Devart.Data
 				return cw;
 			}
 
-			private Newtonsoft.Json.Linq.n[] BuildTableConstraintRows(ISchemaProvider[] A_0, string A_1, int A_2)
+			private Newtonsoft.Json.Linq.n[] BuildTableConstraintRows(ISchemaProvider[] tables, string constraintName, int constraintType)
 			{
 				List<Newtonsoft.Json.Linq.n> cz = new List<Newtonsoft.Json.Linq.n>();
-				for ( int da = 0; da < A_0.Length; da++ )
+				for ( int da = 0; da < tables.Length; da++ )
 				{
-					ISchemaProvider db = A_0[da];
+					ISchemaProvider db = tables[da];
 					// Code 3 (foreign only) skips the primary and unique rows entirely. Codes 0, 1
 					// and 2 continue below.
-					switch ( A_2 )
+					switch ( constraintType )
 					{
 					case 0:
 					case 1:
@@ -290,14 +290,14 @@ namespace Devart.Data
 						continue;
 					}
 					IEnumerable<ColumnMetadata> dc;
-					if ( A_2 == 1 )
+					if ( constraintType == 1 )
 						dc = db.Fields.Where(i => i.Primary);
-					else if ( A_2 == 2 )
+					else if ( constraintType == 2 )
 						dc = from h in db.Fields where h.Unique select h;
 					else
 						dc = from g in db.Fields where g.Primary || g.Unique select g;
-					if ( !string.IsNullOrEmpty(A_1) )
-						dc = dc.Where(k => string.Equals(k.UniqueKeyName, A_1));
+					if ( !string.IsNullOrEmpty(constraintName) )
+						dc = dc.Where(k => string.Equals(k.UniqueKeyName, constraintName));
 					// Columns that share a UniqueKeyName form one constraint row.
 					foreach ( var de in dc.GroupBy(k => k.UniqueKeyName, k => k) )
 					{
@@ -314,11 +314,11 @@ namespace Devart.Data
 				}
 				// Foreign-key rows come from each table's ParentRelations and are added only for
 				// codes 0 and 3.
-				if ( A_2 == 0 || A_2 == 3 )
+				if ( constraintType == 0 || constraintType == 3 )
 				{
-					IEnumerable<IKey> dg = (from i in A_0 from j in i.ParentRelations select j);
-					if ( !string.IsNullOrEmpty(A_1) )
-						dg = dg.Where(k => string.Equals(k.ForeignKeyName, A_1));
+					IEnumerable<IKey> dg = (from i in tables from j in i.ParentRelations select j);
+					if ( !string.IsNullOrEmpty(constraintName) )
+						dg = dg.Where(k => string.Equals(k.ForeignKeyName, constraintName));
 
 					foreach ( var di in dg )
 					{
@@ -333,16 +333,16 @@ namespace Devart.Data
 				}
 				return cz.ToArray();
 			}
-			private Newtonsoft.Json.Linq.n[] BuildReferentialConstraintRows(ISchemaProvider[] A_0, string A_1, string A_2, string A_3)
+			private Newtonsoft.Json.Linq.n[] BuildReferentialConstraintRows(ISchemaProvider[] tables, string constraintName, string uniqueConstraintName, string relatedObject)
 			{
 				List<Newtonsoft.Json.Linq.n> cx = new List<Newtonsoft.Json.Linq.n>();
-				IEnumerable<IKey> cy = (from i in A_0 from j in i.ParentRelations select j);
-				if ( !string.IsNullOrEmpty(A_1) )
-					cy = cy.Where(k => string.Equals(k.ForeignKeyName, A_1));
-				if ( !string.IsNullOrEmpty(A_2) )
-					cy = cy.Where(k => k.Object.Metadata.Contains(k.RelatedObject) && k.Object.Metadata.GetColumn(k.RelatedObject).HasTable(k.RelatedField) && string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, A_2));
-				if ( !string.IsNullOrEmpty(A_3) )
-					cy = cy.Where(k => string.Equals(k.RelatedObject, A_3));
+				IEnumerable<IKey> cy = (from i in tables from j in i.ParentRelations select j);
+				if ( !string.IsNullOrEmpty(constraintName) )
+					cy = cy.Where(k => string.Equals(k.ForeignKeyName, constraintName));
+				if ( !string.IsNullOrEmpty(uniqueConstraintName) )
+					cy = cy.Where(k => k.Object.Metadata.Contains(k.RelatedObject) && k.Object.Metadata.GetColumn(k.RelatedObject).HasTable(k.RelatedField) && string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, uniqueConstraintName));
+				if ( !string.IsNullOrEmpty(relatedObject) )
+					cy = cy.Where(k => string.Equals(k.RelatedObject, relatedObject));
 				foreach ( var da in cy )
 				{
 					Newtonsoft.Json.Linq.n db = new Newtonsoft.Json.Linq.n();
@@ -366,17 +366,17 @@ namespace Devart.Data
 			}
 
 			
-			private Newtonsoft.Json.Linq.n[] BuildKeyColumnUsageRows(ISchemaProvider[] A_0, string A_1)
+			private Newtonsoft.Json.Linq.n[] BuildKeyColumnUsageRows(ISchemaProvider[] tables, string constraintName)
 			{
 				List<Newtonsoft.Json.Linq.n> cy = new List<Newtonsoft.Json.Linq.n>();
-				for ( int cz = 0; cz < A_0.Length; cz++ )
+				for ( int cz = 0; cz < tables.Length; cz++ )
 				{
-					ISchemaProvider da = A_0[cz];
+					ISchemaProvider da = tables[cz];
 					IEnumerable<ColumnMetadata> db = from g in da.Fields where g.Primary || g.Unique select g;
 					// When a constraint name is given, it is matched against every field's
 					// UniqueKeyName, not only primary or unique fields.
-					if ( !string.IsNullOrEmpty(A_1) )
-						db = da.Fields.Where(k => string.Equals(k.UniqueKeyName, A_1));
+					if ( !string.IsNullOrEmpty(constraintName) )
+						db = da.Fields.Where(k => string.Equals(k.UniqueKeyName, constraintName));
 					foreach ( var de in db.GroupBy(k => k.UniqueKeyName, k => k) )
 					{
 						// Ordinal positions restart at 1 for each key group, following field order
@@ -395,9 +395,9 @@ namespace Devart.Data
 					}
 				}
 				// Each foreign key is treated as a single column, so its position is always 1.
-				IEnumerable<IKey> di = (from h in A_0 from i in h.ParentRelations select i);
-				if ( !string.IsNullOrEmpty(A_1) )
-					di = di.Where(k => string.Equals(k.ForeignKeyName, A_1));
+				IEnumerable<IKey> di = (from h in tables from i in h.ParentRelations select i);
+				if ( !string.IsNullOrEmpty(constraintName) )
+					di = di.Where(k => string.Equals(k.ForeignKeyName, constraintName));
 				foreach ( var dj in di )
 				{
 					Newtonsoft.Json.Linq.n dk = new Newtonsoft.Json.Linq.n();
@@ -415,59 +415,59 @@ namespace Devart.Data
 			/// And and Or nodes are both descended into. Every leaf comparison is recorded as a
 			/// column-to-value filter.
 			/// </summary>
-			internal void CollectFilterConditions(SqlNode A_0)
+			internal void CollectFilterConditions(SqlNode node)
 			{
-				if ( IsLogicalOperation(A_0) )
+				if ( IsLogicalOperation(node) )
 				{
-					CollectFilterConditions(((SqlBinary)A_0).Left);
-					CollectFilterConditions(((SqlBinary)A_0).Right);
+					CollectFilterConditions(((SqlBinary)node).Left);
+					CollectFilterConditions(((SqlBinary)node).Right);
 					return;
 				}
-				if ( A_0.Type == SqlNodeType.Binary )
+				if ( node.Type == SqlNodeType.Binary )
 				{
-					SqlBinary cw = (SqlBinary)A_0;
+					SqlBinary binary = (SqlBinary)node;
 					// The rewriter always puts the column on the left, even when the query wrote
 					// the value first. That is why this cast holds.
-					string cx = ((SqlColumn)cw.Left).Name;
+					string columnName = ((SqlColumn)binary.Left).Name;
 					// If a column appears twice, the first condition wins and later ones are
 					// ignored.
-					if ( filterValues.ContainsKey(cx) )
+					if ( filterValues.ContainsKey(columnName) )
 					{
 						return;
 					}
-					filterValues.Add(cx, (object)cw.Right);
+					filterValues.Add(columnName, (object)binary.Right);
 					return;
 				}
 				// Any other node kind reaching here means the condition was not produced by the
 				// pushdown rewriter.
-				throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", ((object)A_0.Type).ToString()));
+				throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", ((object)node.Type).ToString()));
 			}
 
-			private static bool IsLogicalOperation(SqlNode A_0)
+			private static bool IsLogicalOperation(SqlNode node)
 			{
-				if ( A_0.Type == SqlNodeType.Binary )
-					if ( ((SqlBinary)A_0).Operation == BinaryOperation.And || ((SqlBinary)A_0).Operation == BinaryOperation.Or )
+				if ( node.Type == SqlNodeType.Binary )
+					if ( ((SqlBinary)node).Operation == BinaryOperation.And || ((SqlBinary)node).Operation == BinaryOperation.Or )
 						return true;
 				return false;
 			}
-			protected override ColumnInfoCollection BuildReturning(ISchemaProvider A_0, SqlSelect A_1)
+			protected override ColumnInfoCollection BuildReturning(ISchemaProvider table, SqlSelect statement)
 			{
-				ColumnInfoCollection cw = new ColumnInfoCollection();
-				for ( int cx = 0; cx < A_1.Columns.Count; cx++ )
-					if ( !A_1.Columns[cx].IsExpression )
+				ColumnInfoCollection columns = new ColumnInfoCollection();
+				for ( int i = 0; i < statement.Columns.Count; i++ )
+					if ( !statement.Columns[i].IsExpression )
 					{
-                        ColumnInfo cy;
+                        ColumnInfo column;
 						// Columns qualified with another table name are typed against that table's
 						// metadata.
-						if (A_1.Columns[cx].TableName == A_0.Name)
-							cy = TypeMapper.BuildResultColumn(A_0, A_1.Columns[cx]);
+						if (statement.Columns[i].TableName == table.Name)
+							column = TypeMapper.BuildResultColumn(table, statement.Columns[i]);
 						else
-							cy = TypeMapper.BuildResultColumn(A_0.Metadata.GetColumn(A_1.Columns[cx].TableName), A_1.Columns[cx]);
-						cw.Add(cy);
+							column = TypeMapper.BuildResultColumn(table.Metadata.GetColumn(statement.Columns[i].TableName), statement.Columns[i]);
+						columns.Add(column);
 					}
 				// The collection is sealed, so it cannot change after it is returned.
-				cw.Seal();
-				return cw;
+				columns.Seal();
+				return columns;
 			}
 		}
 		/// <summary>
@@ -480,9 +480,9 @@ namespace Devart.Data
 			private IColumnCollection columns;
 			private ISchemaProvider table;
 			private List<string> filteredColumns;
-			internal FilterPushdownRewriter(IColumnCollection A_0)
+			internal FilterPushdownRewriter(IColumnCollection metadata)
 			{
-				columns = A_0;
+				columns = metadata;
 				this.filteredColumns = new List<string>();
 			}
 

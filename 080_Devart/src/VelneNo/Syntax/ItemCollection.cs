@@ -39,52 +39,52 @@ namespace VelneNo.Syntax
 			return false;
 		}
 		
-		public virtual void RaiseItemChanged(object A_0, ValueChangedEventArgs A_1)
+		public virtual void RaiseItemChanged(object sender, ValueChangedEventArgs e)
 		{
-			if (itemChanged != null) itemChanged(A_0, A_1);
+			if (itemChanged != null) itemChanged(sender, e);
 		}
 		
-		public virtual void RaiseItemSelected(object A_0, b5 A_1)
+		public virtual void RaiseItemSelected(object sender, b5 e)
 		{
-			if (itemSelected != null) itemSelected(A_0, A_1);
+			if (itemSelected != null) itemSelected(sender, e);
 		}
 		
-		public virtual string GetItemName(int A_0)
+		public virtual string GetItemName(int index)
 		{
 			return string.Empty;
 		}
 		
-		public virtual string GetItemText(int A_0)
+		public virtual string GetItemText(int index)
 		{
 			return string.Empty;
 		}
 		
 		/// <summary>
-		/// A_1 true means the comparison is case-sensitive. Returns the first match, or -1.
+		/// caseSensitive true means the comparison is case-sensitive. Returns the first match, or -1.
 		/// </summary>
-		public virtual int IndexOfText(string A_0, bool A_1)
+		public virtual int IndexOfText(string text, bool caseSensitive)
 		{
 			for (int dj = 0; dj < Count; dj++)
-			if (string.Compare(A_0, GetItemText(dj), !A_1) == 0) return dj;
+			if (string.Compare(text, GetItemText(dj), !caseSensitive) == 0) return dj;
 			return -1;
 		}
 		
-		public virtual int GetItemImageIndex(int A_0)
+		public virtual int GetItemImageIndex(int index)
 		{
 			return -1;
 		}
 		
-		public virtual string GetItemKey(int A_0)
+		public virtual string GetItemKey(int index)
 		{
 			return string.Empty;
 		}
 		
-		public virtual string GetSubItemText(int A_0, int A_1)
+		public virtual string GetSubItemText(int index, int subIndex)
 		{
 			return string.Empty;
 		}
 		
-		public virtual bool HasSubItem(int A_0)
+		public virtual bool HasSubItem(int index)
 		{
 			return false;
 		}
@@ -98,11 +98,11 @@ namespace VelneNo.Syntax
 		/// The file is created or truncated. Any failure is logged and reported as false rather
 		/// than thrown.
 		/// </summary>
-		public bool SaveToFile(string A_0)
+		public bool SaveToFile(string fileName)
 		{
 			try
 			{
-				System.IO.Stream dj = new System.IO.FileStream(A_0, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+				System.IO.Stream dj = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 				try
 				{
 					System.IO.StreamWriter dk = new System.IO.StreamWriter(dj);
@@ -127,20 +127,20 @@ namespace VelneNo.Syntax
 			}
 		}
 		
-		public bool WriteXml(System.IO.TextWriter A_0)
+		public bool WriteXml(System.IO.TextWriter writer)
 		{
 			// Without an item type there is nothing to serialize, so it reports false.
 			if (GetItemType() == null) return false;
 			System.Xml.Serialization.XmlSerializer dj = new System.Xml.Serialization.XmlSerializer(GetItemType());
 			try
 			{
-				dj.Serialize(A_0, GetData());
+				dj.Serialize(writer, GetData());
 				return true;
 			}
 			catch (System.Exception dl)
 			{
 				// Flushes whatever partial output exists before logging the error.
-				A_0.Flush();
+				writer.Flush();
 				VelneNo.Common.ErrorLog.a(dl);
 				return false;
 			}
@@ -149,9 +149,9 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Closing the writer also closes the caller's stream.
 		/// </summary>
-		public bool SaveToStream(System.IO.Stream A_0)
+		public bool SaveToStream(System.IO.Stream stream)
 		{
-			System.IO.TextWriter dj = new System.IO.StreamWriter(A_0);
+			System.IO.TextWriter dj = new System.IO.StreamWriter(stream);
 			try
 			{
 				return WriteXml(dj);
@@ -162,11 +162,11 @@ namespace VelneNo.Syntax
 			}
 		}
 		
-		public bool LoadFromFile(string A_0)
+		public bool LoadFromFile(string fileName)
 		{
 			try
 			{
-				System.IO.Stream dj = new System.IO.FileStream(A_0, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+				System.IO.Stream dj = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 				try
 				{
 					System.IO.StreamReader dk = new System.IO.StreamReader(dj);
@@ -195,7 +195,7 @@ namespace VelneNo.Syntax
 		/// DTDs are prohibited and no resolver is set, so the input cannot pull in external
 		/// entities.
 		/// </summary>
-		public bool ReadXml(System.IO.TextReader A_0)
+		public bool ReadXml(System.IO.TextReader reader)
 		{
 			if (GetItemType() == null) return false;
 			System.Xml.Serialization.XmlSerializer dj = new System.Xml.Serialization.XmlSerializer(GetItemType());
@@ -204,7 +204,7 @@ namespace VelneNo.Syntax
 				System.Xml.XmlReaderSettings settings = new System.Xml.XmlReaderSettings();
 				settings.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
 				settings.XmlResolver = null;
-				SetData(dj.Deserialize(System.Xml.XmlReader.Create(A_0, settings)));
+				SetData(dj.Deserialize(System.Xml.XmlReader.Create(reader, settings)));
 				return true;
 			}
 			catch (System.Exception dl)
@@ -217,9 +217,9 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Closing the reader also closes the caller's stream.
 		/// </summary>
-		public bool LoadFromStream(System.IO.Stream A_0)
+		public bool LoadFromStream(System.IO.Stream stream)
 		{
-			System.IO.TextReader dj = new System.IO.StreamReader(A_0);
+			System.IO.TextReader dj = new System.IO.StreamReader(stream);
 			try
 			{
 				return ReadXml(dj);
@@ -261,9 +261,9 @@ namespace VelneNo.Syntax
 			return selectedIndex;
 		}
 		
-		public void SetSelectedIndex(int A_0)
+		public void SetSelectedIndex(int value)
 		{
-			selectedIndex = A_0;
+			selectedIndex = value;
 		}
 		
 		public virtual System.Windows.Forms.ImageList Images()
@@ -271,9 +271,9 @@ namespace VelneNo.Syntax
 			return images;
 		}
 		
-		public virtual void SetImages(System.Windows.Forms.ImageList A_0)
+		public virtual void SetImages(System.Windows.Forms.ImageList value)
 		{
-			images = A_0;
+			images = value;
 		}
 		
 		public bool IsEnabled()
@@ -281,9 +281,9 @@ namespace VelneNo.Syntax
 			return enabled;
 		}
 		
-		public void SetEnabled(bool A_0)
+		public void SetEnabled(bool value)
 		{
-			enabled = A_0;
+			enabled = value;
 		}
 		
 		public bool IsEditable()
@@ -291,9 +291,9 @@ namespace VelneNo.Syntax
 			return editable;
 		}
 		
-		public void SetEditable(bool A_0)
+		public void SetEditable(bool value)
 		{
-			editable = A_0;
+			editable = value;
 		}
 		
 		public bool IsVisible()
@@ -301,9 +301,9 @@ namespace VelneNo.Syntax
 			return visible;
 		}
 		
-		public void SetVisible(bool A_0)
+		public void SetVisible(bool value)
 		{
-			visible = A_0;
+			visible = value;
 		}
 		
 		public string Title()
@@ -311,9 +311,9 @@ namespace VelneNo.Syntax
 			return title;
 		}
 		
-		public void SetTitle(string A_0)
+		public void SetTitle(string value)
 		{
-			title = A_0;
+			title = value;
 		}
 		
 		public virtual string GetDescription()
@@ -326,7 +326,7 @@ namespace VelneNo.Syntax
 			return null;
 		}
 		
-		public virtual void SetData(object A_0)
+		public virtual void SetData(object data)
 		{
 		}
 		
@@ -335,27 +335,27 @@ namespace VelneNo.Syntax
 		/// handlers.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void AddItemChanged(by A_0)
+		public void AddItemChanged(by handler)
 		{
-			itemChanged = (by)System.Delegate.Combine(itemChanged, A_0);
+			itemChanged = (by)System.Delegate.Combine(itemChanged, handler);
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void RemoveItemChanged(by A_0)
+		public void RemoveItemChanged(by handler)
 		{
-			itemChanged = (by)System.Delegate.Remove(itemChanged, A_0);
+			itemChanged = (by)System.Delegate.Remove(itemChanged, handler);
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void AddItemSelected(bz A_0)
+		public void AddItemSelected(bz handler)
 		{
-			itemSelected = (bz)System.Delegate.Combine(itemSelected, A_0);
+			itemSelected = (bz)System.Delegate.Combine(itemSelected, handler);
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void RemoveItemSelected(bz A_0)
+		public void RemoveItemSelected(bz handler)
 		{
-			itemSelected = (bz)System.Delegate.Remove(itemSelected, A_0);
+			itemSelected = (bz)System.Delegate.Remove(itemSelected, handler);
 		}
 	}
 }

@@ -61,22 +61,22 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Out-of-range indices give null instead of throwing.
 		/// </summary>
-		public Group GetRule(int A_0)
+		public Group GetRule(int index)
 		{
-			if (A_0 < 0 || A_0 >= rules.Count) return null;
-			return (GroupItem)rules.a3m(A_0);
+			if (index < 0 || index >= rules.Count) return null;
+			return (GroupItem)rules.a3m(index);
 		}
 		
-		public IEntry GetToken(int A_0)
+		public IEntry GetToken(int index)
 		{
-			if (A_0 < 0 || A_0 >= tokens.Count) return null;
-			return (SyntaxStyle)tokens.a3i(A_0);
+			if (index < 0 || index >= tokens.Count) return null;
+			return (SyntaxStyle)tokens.a3i(index);
 		}
 		
-		public bool IsTokenEnabled(int A_0)
+		public bool IsTokenEnabled(int index)
 		{
 			// Reports the token's Bold value, and false when the index is out of range.
-			if (A_0 >= 0 && A_0 < tokens.Count) return GetToken(A_0).Bold();
+			if (index >= 0 && index < tokens.Count) return GetToken(index).Bold();
 			return false;
 		}
 		
@@ -94,9 +94,9 @@ namespace VelneNo.Syntax
 			return lineComment;
 		}
 		
-		public void SetLineComment(string A_0)
+		public void SetLineComment(string value)
 		{
-			lineComment = A_0;
+			lineComment = value;
 		}
 		
 		public string BlockCommentStart()
@@ -104,9 +104,9 @@ namespace VelneNo.Syntax
 			return blockCommentStart;
 		}
 		
-		public void SetBlockCommentStart(string A_0)
+		public void SetBlockCommentStart(string value)
 		{
-			blockCommentStart = A_0;
+			blockCommentStart = value;
 		}
 		
 		public string BlockCommentEnd()
@@ -114,9 +114,9 @@ namespace VelneNo.Syntax
 			return blockCommentEnd;
 		}
 		
-		public void SetBlockCommentEnd(string A_0)
+		public void SetBlockCommentEnd(string value)
 		{
-			blockCommentEnd = A_0;
+			blockCommentEnd = value;
 		}
 		
 		public string StringDelimiter()
@@ -124,9 +124,9 @@ namespace VelneNo.Syntax
 			return stringDelimiter;
 		}
 		
-		public void SetStringDelimiter(string A_0)
+		public void SetStringDelimiter(string value)
 		{
-			stringDelimiter = A_0;
+			stringDelimiter = value;
 		}
 		
 		public string Name()
@@ -134,9 +134,9 @@ namespace VelneNo.Syntax
 			return name;
 		}
 		
-		public void SetName(string A_0)
+		public void SetName(string value)
 		{
-			name = A_0;
+			name = value;
 		}
 		
 		public string FileExtension()
@@ -144,9 +144,9 @@ namespace VelneNo.Syntax
 			return fileExtension;
 		}
 		
-		public void SetFileExtension(string A_0)
+		public void SetFileExtension(string value)
 		{
-			fileExtension = A_0;
+			fileExtension = value;
 		}
 		
 		public string KeywordPrefix()
@@ -154,9 +154,9 @@ namespace VelneNo.Syntax
 			return keywordPrefix;
 		}
 		
-		public void SetKeywordPrefix(string A_0)
+		public void SetKeywordPrefix(string value)
 		{
-			keywordPrefix = A_0;
+			keywordPrefix = value;
 		}
 		
 		public IEntryCollection Tokens()
@@ -167,10 +167,10 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Entries are copied into the existing collection, then re-owned by this language.
 		/// </summary>
-		public void SetTokens(IEntryCollection A_0)
+		public void SetTokens(IEntryCollection value)
 		{
 			tokens.Clear();
-			var enumerator1 = A_0.GetEnumerator();
+			var enumerator1 = value.GetEnumerator();
 			while (enumerator1.MoveNext())
 			{
 				IEntry entry = (IEntry)enumerator1.Current;
@@ -187,10 +187,10 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Rules are copied into the existing collection, then re-owned by this language.
 		/// </summary>
-		public void SetRules(IGroupCollection A_0)
+		public void SetRules(IGroupCollection value)
 		{
 			rules.Clear();
-			var enumerator2 = A_0.GetEnumerator();
+			var enumerator2 = value.GetEnumerator();
 			while (enumerator2.MoveNext())
 			{
 				Group group = (Group)enumerator2.Current;
@@ -206,10 +206,10 @@ namespace VelneNo.Syntax
 			return ta;
 		}
 		
-		public void SetTokenArray(SyntaxStyle[] A_0)
+		public void SetTokenArray(SyntaxStyle[] value)
 		{
 			tokens.Clear();
-			var enumerator1 = A_0.GetEnumerator();
+			var enumerator1 = value.GetEnumerator();
 			while (enumerator1.MoveNext())
 			{
 				IEntry entry = (IEntry)enumerator1.Current;
@@ -225,10 +225,10 @@ namespace VelneNo.Syntax
 			return ta;
 		}
 		
-		public void SetRuleArray(GroupItem[] A_0)
+		public void SetRuleArray(GroupItem[] value)
 		{
 			rules.Clear();
-			var enumerator3 = A_0.GetEnumerator();
+			var enumerator3 = value.GetEnumerator();
 			while (enumerator3.MoveNext())
 			{
 				Group group = (Group)enumerator3.Current;
