@@ -29,23 +29,23 @@ namespace Devart.Data.BigQuery
 		/// <summary>
 		/// Settings come from the string alone; the second options argument is not used.
 		/// </summary>
-		protected override ShimConnectionOptions CreateConnectionCore(string A_0, ShimConnectionOptions A_1)
+		protected override ShimConnectionOptions CreateConnectionCore(string connectionString, ShimConnectionOptions options)
 		{
-			return new ConnectionSettings(A_0);
+			return new ConnectionSettings(connectionString);
 		}
 
-		internal override IDataCommand CreateRowAdapter(Devart.Data.ConnectionOptions A_0)
+		internal override IDataCommand CreateRowAdapter(Devart.Data.ConnectionOptions options)
 		{
 			// Throws InvalidCastException unless the options were made by CreateConnectionOptions
 			// above.
-			return new CommandExecutor((ConnectionSettings)A_0);
+			return new CommandExecutor((ConnectionSettings)options);
 		}
 
 		/// <summary>
 		/// Replaces the base ProviderSchemaReader with the BigQuery schema provider under the same
 		/// provider name.
 		/// </summary>
-		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOwner CreateProviderServices(Devart.Common.Devart.Data.SqlShim1294312.PooledConnection A_0)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOwner CreateProviderServices(Devart.Common.Devart.Data.SqlShim1294312.PooledConnection connection)
 		{
 			return new BigQuerySchemaProvider(this.GetProviderName());
 		}

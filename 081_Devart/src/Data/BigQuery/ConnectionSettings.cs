@@ -55,7 +55,7 @@ namespace Devart.Data.BigQuery
 			ConnectionSettings.keywords.Add("defaultcloudstoragebucket", "default cloud storage bucket");
 		}
 
-		public ConnectionSettings(string A_0) : base(A_0, ConnectionSettings.keywords)
+		public ConnectionSettings(string connectionString) : base(connectionString, ConnectionSettings.keywords)
 		{
 			// Unset values get defaults: empty credentials, project and dataset, legacy SQL off,
 			// key column "Id", bucket "default".
@@ -73,16 +73,16 @@ namespace Devart.Data.BigQuery
 		/// Used by Clone and GetConnectionString. Every field added here must also be copied, or
 		/// clones will lose it.
 		/// </summary>
-		public ConnectionSettings(ConnectionSettings A_0) : base(A_0)
+		public ConnectionSettings(ConnectionSettings source) : base(source)
 		{
-			this.refreshToken = A_0.refreshToken;
-			this.clientId = A_0.clientId;
-			this.clientSecret = A_0.clientSecret;
-			this.projectId = A_0.projectId;
-			this.dataSetId = A_0.dataSetId;
-			this.useLegacySql = A_0.useLegacySql;
-			this.primaryKeyColumn = A_0.primaryKeyColumn;
-			this.defaultBucket = A_0.defaultBucket;
+			this.refreshToken = source.refreshToken;
+			this.clientId = source.clientId;
+			this.clientSecret = source.clientSecret;
+			this.projectId = source.projectId;
+			this.dataSetId = source.dataSetId;
+			this.useLegacySql = source.useLegacySql;
+			this.primaryKeyColumn = source.primaryKeyColumn;
+			this.defaultBucket = source.defaultBucket;
 		}
 
 		public override object Clone()
@@ -130,13 +130,13 @@ namespace Devart.Data.BigQuery
 			return this.defaultBucket;
 		}
 
-		public override string ToSafeString(bool A_0)
+		public override string ToSafeString(bool hideSecrets)
 		{
 			string result;
 			// Secrets are stripped from a copy so this instance keeps its credentials. Password,
 			// refresh token, client id and client secret are removed, while project, dataset and
 			// the other settings stay.
-			if (A_0 && !this.ao())
+			if (hideSecrets && !this.ao())
 			{
 				ConnectionSettings copy = new ConnectionSettings(this);
 				copy.c(ProxyOptions.j);

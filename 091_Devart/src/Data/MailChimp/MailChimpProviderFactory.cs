@@ -26,21 +26,21 @@ namespace Devart.Data.MailChimp
 			return MailChimpMonitor.GetInstance();
 		}
 
-		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions CreateConnectionCore(string A_0, Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions A_1)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions CreateConnectionCore(string connectionString, Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions options)
 		{
-			return new MailChimpConnection2(A_0);
+			return new MailChimpConnection2(connectionString);
 		}
 
-		internal override IDataCommand CreateRowAdapter(ConnectionOptions A_0)
+		internal override IDataCommand CreateRowAdapter(ConnectionOptions connectionOptions)
 		{
-			MailChimpConnection2 options = (MailChimpConnection2)A_0;
+			MailChimpConnection2 options = (MailChimpConnection2)connectionOptions;
 			// API version value 0 gets the V2 connection class; any other value gets the current
 			// one.
 			if ((int)options.GetApiVersion() == 0)
 			{
-				return new Devart.Data.MailChimpV2.MailChimpConnection((MailChimpConnection2)A_0);
+				return new Devart.Data.MailChimpV2.MailChimpConnection((MailChimpConnection2)connectionOptions);
 			}
-			return new MailChimpConnection((MailChimpConnection2)A_0);
+			return new MailChimpConnection((MailChimpConnection2)connectionOptions);
 		}
 
 		/// <summary>
