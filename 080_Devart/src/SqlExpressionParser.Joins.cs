@@ -169,7 +169,7 @@ internal partial class SqlExpressionParser : SqlParserBase
 		return return_value;
 	}
 
-	public SqlNode ParseJoinTail(SqlNode A_0)
+	public SqlNode ParseJoinTail(SqlNode left)
 	{
 		SqlNode return_value = null;
 
@@ -253,7 +253,7 @@ internal partial class SqlExpressionParser : SqlParserBase
 				{
 					// The node is built only when cnv is 0, so while cnv is nonzero joined stays
 					// null and a later recursive call receives a null left side.
-					joined = this.a<SqlNode>(Devart.Data.Internal.Parser.f.Clause, new object[] { StmtClauseType.JoinClause, joinType, A_0, right, condition });
+					joined = this.a<SqlNode>(Devart.Data.Internal.Parser.f.Clause, new object[] { StmtClauseType.JoinClause, joinType, left, right, condition });
 				}
 
 				int tailAlt = 2;
@@ -261,7 +261,7 @@ internal partial class SqlExpressionParser : SqlParserBase
 				this.a(-1, cnl ? null : new int[] { 95, 156, 157, 160, 161, 162, 163 }, true);
 				// This set matches the one ParseJoinTail starts with, so the recursion chains any
 				// number of joins left-deep: each new clause takes the previous joined node as its
-				// left side A_0.
+				// left side (left).
 				if (tailLa == 95 || (tailLa >= 156 && tailLa <= 157 || tailLa >= 160 && tailLa <= 163)) tailAlt = 1;
 				else if (cnj == 0) this.a(-1, true);
 				if (tailAlt == 1)
@@ -290,7 +290,7 @@ internal partial class SqlExpressionParser : SqlParserBase
 				{
 					// A cross join has no condition, so the clause gets one argument fewer than
 					// the conditional join above.
-					joined = this.a<SqlNode>(Devart.Data.Internal.Parser.f.Clause, new object[] { StmtClauseType.JoinClause, "cross", A_0, right });
+					joined = this.a<SqlNode>(Devart.Data.Internal.Parser.f.Clause, new object[] { StmtClauseType.JoinClause, "cross", left, right });
 				}
 				break;
 			}

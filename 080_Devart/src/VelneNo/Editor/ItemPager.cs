@@ -118,11 +118,11 @@ namespace VelneNo.Editor
 		/// Wraps at both ends. For example, with 3 items, forward from 2 goes to 0 and back from 0
 		/// goes to 2.
 		/// </summary>
-		public void Step(bool A_0)
+		public void Step(bool forward)
 		{
 			if (items == null) return;
 			int i = index;
-			if (A_0)
+			if (forward)
 			{
 				i = i + 1;
 				if (i >= items.Count) i = 0;
@@ -145,11 +145,11 @@ namespace VelneNo.Editor
 			return items;
 		}
 		
-		public void SetItems(VelneNo.Syntax.IItemCollection A_0)
+		public void SetItems(VelneNo.Syntax.IItemCollection value)
 		{
-			if (items != A_0)
+			if (items != value)
 			{
-				items = A_0;
+				items = value;
 				ResetIndex();
 			}
 		}
@@ -159,11 +159,11 @@ namespace VelneNo.Editor
 			return index;
 		}
 		
-		public void SetIndex(int A_0)
+		public void SetIndex(int value)
 		{
-			if (index != A_0)
+			if (index != value)
 			{
-				index = A_0;
+				index = value;
 				ApplyIndex();
 			}
 		}
@@ -178,9 +178,9 @@ namespace VelneNo.Editor
 			return selectionChanged;
 		}
 		
-		public void SetSelectionChanged(System.EventHandler A_0)
+		public void SetSelectionChanged(System.EventHandler value)
 		{
-			selectionChanged = A_0;
+			selectionChanged = value;
 		}
 	}
 }

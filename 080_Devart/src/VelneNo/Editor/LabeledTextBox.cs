@@ -53,9 +53,9 @@ namespace VelneNo.Editor
 		/// Enter, Return and Escape (27) are swallowed so the single-line box does not beep or act
 		/// on them.
 		/// </summary>
-		protected void OnInputKeyPress(object A_0, KeyPressEventArgs A_1)
+		protected void OnInputKeyPress(object sender, KeyPressEventArgs e)
 		{
-			A_1.Handled = (A_1.KeyChar == '\n' || A_1.KeyChar == '\r') || A_1.KeyChar == 27;
+			e.Handled = (e.KeyChar == '\n' || e.KeyChar == '\r') || e.KeyChar == 27;
 		}
 		
 		protected internal void LayoutControls()

@@ -9,10 +9,10 @@ namespace VelneNo.Editor
 		
 		public int Index;
 		
-		public NamedIndex(string A_0, int A_1)
+		public NamedIndex(string name, int index)
 		{
-			this.Name = A_0;
-			this.Index = A_1;
+			this.Name = name;
+			this.Index = index;
 		}
 		
 		public override string ToString()

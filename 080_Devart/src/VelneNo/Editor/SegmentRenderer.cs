@@ -31,22 +31,22 @@ namespace VelneNo.Editor
 		
 		private string lastText = string.Empty;
 		
-		public SegmentRenderer(VelneNo.Common.Canvas A_0, Control A_1): base(A_0, A_1)
+		public SegmentRenderer(VelneNo.Common.Canvas canvas, Control control): base(canvas, control)
 		{
 			segments = new System.Collections.ArrayList();
 		}
 		
-		protected override void AppendSegment(string A_0, short[] A_1)
+		protected override void AppendSegment(string text, short[] styles)
 		{
 			// Only the very first segment shares its row with the indicator.
 			bool flag = segments.Count == 0;
-			if (A_0 == string.Empty)
+			if (text == string.Empty)
 			{
 				segments.Add(new Segment(string.Empty));
 				return;
 			}
 			int i = 0;
-			int length = A_0.Length;
+			int length = text.Length;
 			int num = Defaults.HalfScreenWidth;
 			if (flag)
 			{
@@ -55,17 +55,17 @@ namespace VelneNo.Editor
 			while (i < length)
 			{
 				int num3;
-				int num2 = LayoutText(A_0, A_1, i, length, num, out num3, true, false, true);
+				int num2 = LayoutText(text, styles, i, length, num, out num3, true, false, true);
 				// When the text must break, the break is moved back to just after the last break
 				// character that fits.
 				if (i + num3 < length)
 				{
 					for (int j = num3; j > 0; j = j - 1)
-					if (IsBreakChar(A_0, i + j - 1)) 
+					if (IsBreakChar(text, i + j - 1)) 
 					{
 						num3 = j;
 						int num4;
-						num2 = LayoutText(A_0, A_1, i, j, num, out num4, true, false, true);
+						num2 = LayoutText(text, styles, i, j, num, out num4, true, false, true);
 						break;
 					}
 				}
@@ -73,9 +73,9 @@ namespace VelneNo.Editor
 				// cannot loop forever.
 				if (num3 <= 0) num3 = 1;
 				num3 = System.Math.Min(num3, length - i);
-				Segment segment = new Segment(A_0.Substring(i, num3));
+				Segment segment = new Segment(text.Substring(i, num3));
 				segment.Width = num2;
-				if (A_1 != null) System.Array.Copy(A_1, i, segment.pw(), 0, num3);
+				if (styles != null) System.Array.Copy(styles, i, segment.pw(), 0, num3);
 				segments.Add(segment);
 				i = i + num3;
 				// Rows after the first get the full width.
@@ -175,11 +175,11 @@ namespace VelneNo.Editor
 			return str;
 		}
 		
-		protected override void GetLineText(int A_0, ref string A_1, ref short[] A_2)
+		protected override void GetLineText(int line, ref string text, ref short[] styles)
 		{
-			Segment segment = segments[A_0] as Segment;
-			A_1 = segment.pu();
-			A_2 = segment.pw();
+			Segment segment = segments[line] as Segment;
+			text = segment.pu();
+			styles = segment.pw();
 		}
 		
 		protected internal Size CalculateSize()
@@ -197,17 +197,17 @@ namespace VelneNo.Editor
 			return new Size(num + ArrowMiddle, (graphics.ak() + RowPadding) * System.Math.Max(segments.Count, 1) + 1);
 		}
 		
-		protected internal void SetSourceAndIndex(VelneNo.Syntax.IItemCollection A_0, int A_1)
+		protected internal void SetSourceAndIndex(VelneNo.Syntax.IItemCollection items, int itemIndex)
 		{
-			SetSource(A_0);
-			index = A_1;
+			SetSource(items);
+			index = itemIndex;
 		}
 		
 		/// <summary>
 		/// Records the current text. Returns true once for each change, and the arguments are not
 		/// used.
 		/// </summary>
-		protected internal bool TextChanged(VelneNo.Syntax.IItemCollection A_0, int A_1)
+		protected internal bool TextChanged(VelneNo.Syntax.IItemCollection items, int itemIndex)
 		{
 			string s = GetCurrentText();
 			if (lastText != s)
@@ -218,22 +218,22 @@ namespace VelneNo.Editor
 			return false;
 		}
 		
-		public override void DrawLineRuns(int A_0, string A_1, short[] A_2, Point A_3, Rectangle A_4)
+		public override void DrawLineRuns(int line, string text, short[] styles, Point point, Rectangle rect)
 		{
-			if (A_0 == 0 && HasMultipleItems()) DrawIndicator();
-			base.DrawLineRuns(A_0, A_1, A_2, A_3, A_4);
+			if (line == 0 && HasMultipleItems()) DrawIndicator();
+			base.DrawLineRuns(line, text, styles, point, rect);
 		}
 		
-		public override void DrawLines(VelneNo.Common.Canvas A_0, int A_1, int A_2, Point A_3, Rectangle A_4, bool A_5)
+		public override void DrawLines(VelneNo.Common.Canvas canvas, int first, int last, Point point, Rectangle rect, bool stopAtBottom)
 		{
-			A_0.z(Defaults.TooltipColor);
-			A_0.x(FontStyle.Regular);
+			canvas.z(Defaults.TooltipColor);
+			canvas.x(FontStyle.Regular);
 			// Fills the background first, because the control paints opaque.
-			A_0.os(0, 0, A_4.Width, A_4.Height);
+			canvas.os(0, 0, rect.Width, rect.Height);
 			if (Source() != null)
 			{
-				A_0.ad(hostControl.ForeColor);
-				A_0.ah(false);
+				canvas.ad(hostControl.ForeColor);
+				canvas.ah(false);
 				int x = 0;
 				int num = TopOffset;
 				for (int i = 0; i < segments.Count; i = i + 1)
@@ -245,8 +245,8 @@ namespace VelneNo.Editor
 						x = GetIndicatorWidth() + 2;
 					}
 					else x = 2;
-					DrawLine(i, new System.Drawing.Point(x, num), A_4);
-					num = num + (A_0.ak() + RowPadding);
+					DrawLine(i, new System.Drawing.Point(x, num), rect);
+					num = num + (canvas.ak() + RowPadding);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace VelneNo.Editor
 		{
 			public int Width;
 			
-			public Segment(string A_0): base(A_0)
+			public Segment(string text): base(text)
 			{
 			}
 		}

@@ -8,14 +8,14 @@ namespace VelneNo.Editor
 	[System.Reflection.DefaultMember("Item")]
 	internal class StyleList: ArrayList, IStyleList
 	{
-		public IStyle GetStyle(int A_0)
+		public IStyle GetStyle(int index)
 		{
-			return this[A_0] as IStyle;
+			return this[index] as IStyle;
 		}
 		
-		public void SetStyle(int A_0, IStyle A_1)
+		public void SetStyle(int index, IStyle style)
 		{
-			this[A_0] = A_1;
+			this[index] = style;
 		}
 	}
 }

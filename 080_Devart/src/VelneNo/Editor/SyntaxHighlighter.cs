@@ -20,53 +20,53 @@ namespace VelneNo.Editor
 		/// The result is the token index plus 1, so 0 stays free for uncolored text. An unseen
 		/// combination adds a new entry.
 		/// </summary>
-		protected int FindStyleIndex(Color A_0, Color A_1, FontStyle A_2)
+		protected int FindStyleIndex(Color foreColor, Color backColor, FontStyle fontStyle)
 		{
 			var enumerator1 = b7().Tokens().GetEnumerator();
 			while (enumerator1.MoveNext())
 			{
 				VelneNo.Syntax.IEntry css = (VelneNo.Syntax.IEntry)enumerator1.Current;
-				if (css.ForeColor() == A_0 && css.BackColor() == A_1 && css.TextStyle() == A_2) return css.Index() + 1;
+				if (css.ForeColor() == foreColor && css.BackColor() == backColor && css.TextStyle() == fontStyle) return css.Index() + 1;
 			}
 			VelneNo.Syntax.IEntry s2 = b7().Tokens().AddEntry();
-			s2.ForeColor(A_0);
-			s2.BackColor(A_1);
-			s2.TextStyle(A_2);
+			s2.ForeColor(foreColor);
+			s2.BackColor(backColor);
+			s2.TextStyle(fontStyle);
 			return s2.Index() + 1;
 		}
 		
-		protected void ApplyStyle(object A_0, StyleEventArgs A_1)
+		protected void ApplyStyle(object sender, StyleEventArgs e)
 		{
-			if (A_1.Tag is ColorBuffer) ((ColorBuffer)A_1.Tag).AppendColored(A_1.Text, (short)FindStyleIndex(A_1.ForeColor, A_1.BackColor, A_1.FontStyle));
+			if (e.Tag is ColorBuffer) ((ColorBuffer)e.Tag).AppendColored(e.Text, (short)FindStyleIndex(e.ForeColor, e.BackColor, e.FontStyle));
 		}
 		
-		public int Colorize(int A_0, FontStyle A_1, ref string A_2, ref short[] A_3)
+		public int Colorize(int state, FontStyle fontStyle, ref string text, ref short[] colors)
 		{
-			System.IO.StringReader stringReader = new System.IO.StringReader(A_2);
+			System.IO.StringReader stringReader = new System.IO.StringReader(text);
 			ColorBuffer o2 = new ColorBuffer(string.Empty);
-			reader.a(A_1);
+			reader.a(fontStyle);
 			reader.a(null, stringReader, o2);
-			A_2 = o2.pu();
-			A_3 = o2.pw();
+			text = o2.pu();
+			colors = o2.pw();
 			// The state passed in is returned unchanged.
-			return A_0;
+			return state;
 		}
 		private class ColorBuffer: Line
 		{
-			public ColorBuffer(string A_0): base(A_0)
+			public ColorBuffer(string text): base(text)
 			{
 			}
 			
 			/// <summary>
 			/// Appends text and gives every new character the same color.
 			/// </summary>
-			public void AppendColored(string A_0, short A_1)
+			public void AppendColored(string text, short color)
 			{
 				int num = pw().Length;
-				short[] array = new short[num + A_0.Length];
+				short[] array = new short[num + text.Length];
 				if (num > 0) pw().CopyTo(array, 0);
-				pv(pu() + A_0);
-				for (int i = 0; i < A_0.Length; i = i + 1) array[num + i] = A_1;
+				pv(pu() + text);
+				for (int i = 0; i < text.Length; i = i + 1) array[num + i] = color;
 				px(array);
 			}
 		}

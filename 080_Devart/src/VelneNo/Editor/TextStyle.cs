@@ -34,9 +34,9 @@ namespace VelneNo.Editor
 			return name;
 		}
 		
-		public void SetName(string A_0)
+		public void SetName(string value)
 		{
-			name = A_0;
+			name = value;
 		}
 		
 		public System.Drawing.FontStyle FontStyle()
@@ -44,9 +44,9 @@ namespace VelneNo.Editor
 			return fontStyle;
 		}
 		
-		public void SetFontStyle(System.Drawing.FontStyle A_0)
+		public void SetFontStyle(System.Drawing.FontStyle value)
 		{
-			fontStyle = A_0;
+			fontStyle = value;
 		}
 		
 		public System.Drawing.Color Color()
@@ -54,9 +54,9 @@ namespace VelneNo.Editor
 			return color;
 		}
 		
-		public void SetColor(System.Drawing.Color A_0)
+		public void SetColor(System.Drawing.Color value)
 		{
-			color = A_0;
+			color = value;
 		}
 		
 		public bool IsActive()
@@ -64,9 +64,9 @@ namespace VelneNo.Editor
 			return active;
 		}
 		
-		public void SetActive(bool A_0)
+		public void SetActive(bool value)
 		{
-			active = A_0;
+			active = value;
 		}
 	}
 }

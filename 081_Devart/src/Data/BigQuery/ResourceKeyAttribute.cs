@@ -39,7 +39,7 @@ namespace Devart.Data.BigQuery
 			}
 		}
 
-		public ResourceKeyAttribute(string A_0) : base(A_0)
+		public ResourceKeyAttribute(string key) : base(key)
 		{
 			// Checked once per process, on the first attribute built. With no embedded Strings
 			// resources, resourceManager stays null and every description shows its key.

@@ -13,15 +13,15 @@ namespace Devart.Data.MailChimp
 		/// Sets isSingleResult only after the base constructor returns, so the first page fetched
 		/// inside that constructor still sees it false.
 		/// </summary>
-		internal SingleResultPager(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestSettings A_3, IParameterCollection A_4) : base(A_0, A_1, A_2, A_3, A_4)
+		internal SingleResultPager(IApiConnection apiConnection, ISchemaProvider schema, ColumnInfoCollection columns, ApiRequestSettings requestSettings, IParameterCollection parameters) : base(apiConnection, schema, columns, requestSettings, parameters)
 		{
-			isSingleResult = A_3.SingleResult;
+			isSingleResult = requestSettings.SingleResult;
 		}
 
 		/// <summary>
 		/// Wraps an array already in memory; no request is sent.
 		/// </summary>
-		internal SingleResultPager(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, JArray A_3) : base(A_0, A_1, A_2, A_3)
+		internal SingleResultPager(IApiConnection apiConnection, ISchemaProvider schema, ColumnInfoCollection columns, JArray rows) : base(apiConnection, schema, columns, rows)
 		{
 		}
 	}

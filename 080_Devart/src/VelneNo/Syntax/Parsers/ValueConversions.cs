@@ -8,32 +8,32 @@ namespace VelneNo.Syntax.Parsers
 	/// </summary>
 	internal class ValueConversions
 	{
-		public static string FormatText(string A_0)
+		public static string FormatText(string text)
 		{
 			return string.Empty;
 		}
 
-		public static object ParseObject(string A_0)
+		public static object ParseObject(string text)
 		{
 			return null;
 		}
 
-		public static bool IsTruthy(object A_0)
+		public static bool IsTruthy(object value)
 		{
 			return false;
 		}
 
-		public static bool IsEmpty(object A_0)
+		public static bool IsEmpty(object value)
 		{
 			return false;
 		}
 
-		public static double ToDouble(object A_0)
+		public static double ToDouble(object value)
 		{
 			return 0.0;
 		}
 
-		public static float ToFloat(string A_0)
+		public static float ToFloat(string text)
 		{
 			return 0f;
 		}
@@ -41,17 +41,17 @@ namespace VelneNo.Syntax.Parsers
 		/// <summary>
 		/// The position argument is not read; the result is zero for any text and index.
 		/// </summary>
-		public static int ToIntAt(string A_0, int A_1)
+		public static int ToIntAt(string text, int index)
 		{
 			return 0;
 		}
 
-		public static string ToText(object A_0)
+		public static string ToText(object value)
 		{
 			return string.Empty;
 		}
 
-		public static string Normalize(string A_0)
+		public static string Normalize(string text)
 		{
 			return string.Empty;
 		}
