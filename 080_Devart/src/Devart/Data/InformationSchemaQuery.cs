@@ -94,99 +94,99 @@ namespace Devart.Data
 			
 			private IDataRecordReader BuildReader(Dictionary<string, string> filters)
 			{
-				string cy;
+				string tableName;
 				// Any object name other than the five SYS_* names falls through to the exception
 				// below.
-				if ( (cy = TargetTable.Name) != null )
+				if ( (tableName = TargetTable.Name) != null )
 				{
-					string cw;
-					IEnumerable<ISchemaProvider> db;
-					switch ( cy )
+					string value;
+					IEnumerable<ISchemaProvider> tables;
+					switch ( tableName )
 					{
 					case "SYS_TABLES":
 						// With a TABLE_NAME filter only that one table is listed, hidden or not.
 						// Without it, every non-hidden table is listed.
-						if ( filters.TryGetValue("TABLE_NAME", out cw) )
-							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
+						if ( filters.TryGetValue("TABLE_NAME", out value) )
+							tables = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(value) };
 						else
-							db = from dr in GetConnection().Parameters.GetNames()
+							tables = from dr in GetConnection().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
-						return new JsonTokenArrayCursor(BuildTableRows(db.ToArray()), ResultMapping, 0);
+						return new JsonTokenArrayCursor(BuildTableRows(tables.ToArray()), ResultMapping, 0);
 					case "SYS_COLUMNS":
-						IEnumerable<ColumnMetadata> df;
-						if ( filters.TryGetValue("TABLE_NAME", out cw) )
+						IEnumerable<ColumnMetadata> columns;
+						if ( filters.TryGetValue("TABLE_NAME", out value) )
 						{
-							ISchemaProvider de = GetConnection().Parameters.GetColumn(cw);
-							df = de.Fields;
+							ISchemaProvider table = GetConnection().Parameters.GetColumn(value);
+							columns = table.Fields;
 						}
 						else
 						{
-							df = from dg in GetConnection().Parameters.GetNames()
+							columns = from dg in GetConnection().Parameters.GetNames()
 								 where !dg.Hidden
 								 from dh in dg.Fields
 								 where !dh.Hidden
 								 select dh;
 						}
 						// COLUMN_NAME is matched case-sensitively here, unlike the filter keys.
-						if ( filters.TryGetValue("COLUMN_NAME", out cw) )
-							df = (from dg in df
-								  where dg.Name == cw
+						if ( filters.TryGetValue("COLUMN_NAME", out value) )
+							columns = (from dg in columns
+								  where dg.Name == value
 								  select dg);
-						return new JsonTokenArrayCursor(BuildColumnRows(df.ToArray()), ResultMapping, 0);
+						return new JsonTokenArrayCursor(BuildColumnRows(columns.ToArray()), ResultMapping, 0);
 					case "SYS_TABLE_CONSTRAINTS":
-						if ( filters.TryGetValue("TABLE_NAME", out cw) )
-							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
+						if ( filters.TryGetValue("TABLE_NAME", out value) )
+							tables = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(value) };
 						else
-							db = from di in GetConnection().Parameters.GetNames()
+							tables = from di in GetConnection().Parameters.GetNames()
 								 where !di.Hidden
 								 select di;
 						// An empty string means "no filter", because the row builders test with
 						// IsNullOrEmpty.
-						string dl = "";
-						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
-							dl = cw;
-						int dm = 0;
+						string constraintName = "";
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out value) )
+							constraintName = value;
+						int constraintType = 0;
 						// Constraint type codes: 0 = any, 1 = primary, 2 = unique, 3 = foreign. An
 						// unrecognised type string leaves 0, so every type is returned.
-						if ( filters.TryGetValue("CONSTRAINT_TYPE", out cw) )
-							if ( cw == "PRIMARY KEY" )
-								dm = 1;
-							else if ( cw == "UNIQUE KEY" )
-								dm = 2;
-							else if ( cw == "FOREIGN KEY" )
-								dm = 3;
-						return new JsonTokenArrayCursor(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping, 0);
+						if ( filters.TryGetValue("CONSTRAINT_TYPE", out value) )
+							if ( value == "PRIMARY KEY" )
+								constraintType = 1;
+							else if ( value == "UNIQUE KEY" )
+								constraintType = 2;
+							else if ( value == "FOREIGN KEY" )
+								constraintType = 3;
+						return new JsonTokenArrayCursor(BuildTableConstraintRows(tables.ToArray(), constraintName, constraintType), ResultMapping, 0);
 					case "SYS_REFERENTIAL_CONSTRAINTS":
-						if ( filters.TryGetValue("OBJECT", out cw) )
-							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
+						if ( filters.TryGetValue("OBJECT", out value) )
+							tables = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(value) };
 						else
-							db = from dr in GetConnection().Parameters.GetNames()
+							tables = from dr in GetConnection().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
-						string dr1 = "", ds = "", dt = "";
-						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
-							dr1 = cw;
-						if ( filters.TryGetValue("UNIQUE_CONSTRAINT_NAME", out cw) )
-							ds = cw;
-						if ( filters.TryGetValue("RELATED_OBJECT", out cw) )
-							dt = cw;
-						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping, 0);
+						string foreignKeyName = "", uniqueConstraintName = "", relatedObject = "";
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out value) )
+							foreignKeyName = value;
+						if ( filters.TryGetValue("UNIQUE_CONSTRAINT_NAME", out value) )
+							uniqueConstraintName = value;
+						if ( filters.TryGetValue("RELATED_OBJECT", out value) )
+							relatedObject = value;
+						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(tables.ToArray(), foreignKeyName, uniqueConstraintName, relatedObject), ResultMapping, 0);
 					case "SYS_KEY_COLUMN_USAGE":
-						if ( filters.TryGetValue("TABLE_NAME", out cw) )
+						if ( filters.TryGetValue("TABLE_NAME", out value) )
 						{
-							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
+							tables = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(value) };
 						}
 						else
 						{
-							 db = from dr in GetConnection().Parameters.GetNames()
+							 tables = from dr in GetConnection().Parameters.GetNames()
 								  where !dr.Hidden
 								  select dr;
 						}
-						string dy = "";
-						if ( filters.TryGetValue("CONSTRAINT_NAME", out cw) )
-							dy = cw;
-						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping, 0);
+						string keyConstraintName = "";
+						if ( filters.TryGetValue("CONSTRAINT_NAME", out value) )
+							keyConstraintName = value;
+						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(tables.ToArray(), keyConstraintName), ResultMapping, 0);
 					}
 				}
 				throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", TargetTable.Name));
@@ -195,89 +195,89 @@ namespace Devart.Data
 			
 			private Newtonsoft.Json.Linq.n[] BuildTableRows(ISchemaProvider[] tables)
 			{
-				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[tables.Length];
-				for ( int cx = 0; cx < tables.Length; cx++ )
+				Newtonsoft.Json.Linq.n[] rows = new Newtonsoft.Json.Linq.n[tables.Length];
+				for ( int index = 0; index < tables.Length; index++ )
 				{
-					ISchemaProvider cy = tables[cx];
-					Newtonsoft.Json.Linq.n cz = new Newtonsoft.Json.Linq.n();
-					cz.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
-					cz.Add("TABLE_TYPE", Newtonsoft.Json.Linq.f.b("TABLE"));
-					cz.Add("CUSTOM", Newtonsoft.Json.Linq.f.a(cy.Custom));
-					cz.Add("CAN_QUERY", Newtonsoft.Json.Linq.f.a(cy.Queryable));
+					ISchemaProvider table = tables[index];
+					Newtonsoft.Json.Linq.n row = new Newtonsoft.Json.Linq.n();
+					row.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(table.Name));
+					row.Add("TABLE_TYPE", Newtonsoft.Json.Linq.f.b("TABLE"));
+					row.Add("CUSTOM", Newtonsoft.Json.Linq.f.a(table.Custom));
+					row.Add("CAN_QUERY", Newtonsoft.Json.Linq.f.a(table.Queryable));
 					// Permission bit flags: create = 1, update = 2, delete = 4. For example, a
 					// table that is creatable and deletable reports 5.
-					int da = 0;
-					if ( cy.Createable )
-						da |= 1;
-					if ( cy.Updateable )
-						da |= 2;
-					if ( cy.Deletable )
-						da |= 4;
-					cz.Add("ALLOWED_OPERATIONS", Newtonsoft.Json.Linq.f.a(da));
-					cz.Add("API_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
-					cw[cx] = cz;
+					int operations = 0;
+					if ( table.Createable )
+						operations |= 1;
+					if ( table.Updateable )
+						operations |= 2;
+					if ( table.Deletable )
+						operations |= 4;
+					row.Add("ALLOWED_OPERATIONS", Newtonsoft.Json.Linq.f.a(operations));
+					row.Add("API_NAME", Newtonsoft.Json.Linq.f.b(table.Name));
+					rows[index] = row;
 				}
-				return cw;
+				return rows;
 			}
 
 			
 			private Newtonsoft.Json.Linq.n[] BuildColumnRows(ColumnMetadata[] columns)
 			{
-				Newtonsoft.Json.Linq.n[] cw = new Newtonsoft.Json.Linq.n[columns.Length];
-				for ( int cx = 0; cx < columns.Length; cx++ )
+				Newtonsoft.Json.Linq.n[] rows = new Newtonsoft.Json.Linq.n[columns.Length];
+				for ( int index = 0; index < columns.Length; index++ )
 				{
-					ColumnMetadata cy = columns[cx];
-					Newtonsoft.Json.Linq.n cz = new Newtonsoft.Json.Linq.n();
-					cz.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(cy.Parent.Name));
-					cz.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
+					ColumnMetadata column = columns[index];
+					Newtonsoft.Json.Linq.n row = new Newtonsoft.Json.Linq.n();
+					row.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(column.Parent.Name));
+					row.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(column.Name));
 					// ORDINAL_POSITION is 1-based and comes from the column's position by
 					// reference in its parent's Fields. For example, the third field gets 3.
-					int da = 1;
-					foreach ( ColumnMetadata dc in cy.Parent.Fields )
+					int position = 1;
+					foreach ( ColumnMetadata field in column.Parent.Fields )
 					{
-						if ( ReferenceEquals(dc, cy) )
+						if ( ReferenceEquals(field, column) )
 						{
-							cz.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(da));
+							row.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(position));
 							break;
 						}
-						da++;
+						position++;
 					}
-					cz.Add("IS_NULLABLE", Newtonsoft.Json.Linq.f.b(cy.Nullable ? "YES" : "NO"));
-					cz.Add("DATA_TYPE", Newtonsoft.Json.Linq.f.b(DbTypeMapper.c(cy.DbType)));
-					cz.Add("DB_TYPE", Newtonsoft.Json.Linq.f.a((int)cy.DbType));
-					cz.Add("NATIVE_TYPE", Newtonsoft.Json.Linq.f.a(cy.NativeType));
-					cz.Add("CHARACTER_MAXIMUM_LENGTH", Newtonsoft.Json.Linq.f.a(cy.Length));
-					cz.Add("NUMERIC_PRECISION", Newtonsoft.Json.Linq.f.a(cy.Precision));
-					cz.Add("NUMERIC_SCALE", Newtonsoft.Json.Linq.f.a(cy.Scale));
-					cz.Add("HAS_DEFAULT", Newtonsoft.Json.Linq.f.a(cy.HasDefault));
-					cz.Add("COLUMN_DEFAULT", Newtonsoft.Json.Linq.f.b(cy.DefaultValue));
-					cz.Add("IS_COMPUTED", Newtonsoft.Json.Linq.f.a(cy.Computed));
+					row.Add("IS_NULLABLE", Newtonsoft.Json.Linq.f.b(column.Nullable ? "YES" : "NO"));
+					row.Add("DATA_TYPE", Newtonsoft.Json.Linq.f.b(DbTypeMapper.c(column.DbType)));
+					row.Add("DB_TYPE", Newtonsoft.Json.Linq.f.a((int)column.DbType));
+					row.Add("NATIVE_TYPE", Newtonsoft.Json.Linq.f.a(column.NativeType));
+					row.Add("CHARACTER_MAXIMUM_LENGTH", Newtonsoft.Json.Linq.f.a(column.Length));
+					row.Add("NUMERIC_PRECISION", Newtonsoft.Json.Linq.f.a(column.Precision));
+					row.Add("NUMERIC_SCALE", Newtonsoft.Json.Linq.f.a(column.Scale));
+					row.Add("HAS_DEFAULT", Newtonsoft.Json.Linq.f.a(column.HasDefault));
+					row.Add("COLUMN_DEFAULT", Newtonsoft.Json.Linq.f.b(column.DefaultValue));
+					row.Add("IS_COMPUTED", Newtonsoft.Json.Linq.f.a(column.Computed));
 					// A column counts as unique if it is marked Unique. It also counts if it is
 					// the only primary column of its table, since a single-column primary key is
 					// unique by itself. Columns in a composite primary key do not qualify this
 					// way.
-					cz.Add("IS_UNIQUE", Newtonsoft.Json.Linq.f.a(cy.Unique ? true : ((cy.Primary && cy.Parent.Fields.Where(j => j.Primary).Count() == 1) ? true : false)));
+					row.Add("IS_UNIQUE", Newtonsoft.Json.Linq.f.a(column.Unique ? true : ((column.Primary && column.Parent.Fields.Where(j => j.Primary).Count() == 1) ? true : false)));
 					// Columns use only the create (1) and update (2) bits. There is no delete bit
 					// at column level.
-					int dd = 0;
-					if ( cy.Createable )
-						dd |= 1;
-					if ( cy.Updateable )
-						dd |= 2;
-					cz.Add("ALLOWED_OPERATIONS", Newtonsoft.Json.Linq.f.a(dd));
-					cz.Add("API_NAME", Newtonsoft.Json.Linq.f.b(cy.Name));
-					cz.Add("IS_REQUIRED", Newtonsoft.Json.Linq.f.b(cy.Required ? "YES" : "NO"));
-					cw[cx] = cz;
+					int operations = 0;
+					if ( column.Createable )
+						operations |= 1;
+					if ( column.Updateable )
+						operations |= 2;
+					row.Add("ALLOWED_OPERATIONS", Newtonsoft.Json.Linq.f.a(operations));
+					row.Add("API_NAME", Newtonsoft.Json.Linq.f.b(column.Name));
+					row.Add("IS_REQUIRED", Newtonsoft.Json.Linq.f.b(column.Required ? "YES" : "NO"));
+					rows[index] = row;
 				}
-				return cw;
+				return rows;
 			}
 
 			private Newtonsoft.Json.Linq.n[] BuildTableConstraintRows(ISchemaProvider[] tables, string constraintName, int constraintType)
 			{
-				List<Newtonsoft.Json.Linq.n> cz = new List<Newtonsoft.Json.Linq.n>();
-				for ( int da = 0; da < tables.Length; da++ )
+				List<Newtonsoft.Json.Linq.n> rows = new List<Newtonsoft.Json.Linq.n>();
+				for ( int index = 0; index < tables.Length; index++ )
 				{
-					ISchemaProvider db = tables[da];
+					ISchemaProvider table = tables[index];
 					// Code 3 (foreign only) skips the primary and unique rows entirely. Codes 0, 1
 					// and 2 continue below.
 					switch ( constraintType )
@@ -289,125 +289,125 @@ namespace Devart.Data
 					default:
 						continue;
 					}
-					IEnumerable<ColumnMetadata> dc;
+					IEnumerable<ColumnMetadata> keyColumns;
 					if ( constraintType == 1 )
-						dc = db.Fields.Where(i => i.Primary);
+						keyColumns = table.Fields.Where(i => i.Primary);
 					else if ( constraintType == 2 )
-						dc = from h in db.Fields where h.Unique select h;
+						keyColumns = from h in table.Fields where h.Unique select h;
 					else
-						dc = from g in db.Fields where g.Primary || g.Unique select g;
+						keyColumns = from g in table.Fields where g.Primary || g.Unique select g;
 					if ( !string.IsNullOrEmpty(constraintName) )
-						dc = dc.Where(k => string.Equals(k.UniqueKeyName, constraintName));
+						keyColumns = keyColumns.Where(k => string.Equals(k.UniqueKeyName, constraintName));
 					// Columns that share a UniqueKeyName form one constraint row.
-					foreach ( var de in dc.GroupBy(k => k.UniqueKeyName, k => k) )
+					foreach ( var keyGroup in keyColumns.GroupBy(k => k.UniqueKeyName, k => k) )
 					{
-						Newtonsoft.Json.Linq.n df = new Newtonsoft.Json.Linq.n();
-						df.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(de.Key));
-						df.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(db.Name));
+						Newtonsoft.Json.Linq.n row = new Newtonsoft.Json.Linq.n();
+						row.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(keyGroup.Key));
+						row.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(table.Name));
 						// A group is reported as PRIMARY KEY only if every member is primary.
 						// Otherwise it is UNIQUE KEY.
-						df.Add("CONSTRAINT_TYPE", Newtonsoft.Json.Linq.f.b((de.All(d => d.Primary)) ? "PRIMARY KEY" : "UNIQUE KEY"));
-						df.Add("IS_DEFERRABLE", Newtonsoft.Json.Linq.f.b("NO"));
-						df.Add("INITIALLY_DEFERRED", Newtonsoft.Json.Linq.f.b("NO"));
-						cz.Add(df);
+						row.Add("CONSTRAINT_TYPE", Newtonsoft.Json.Linq.f.b((keyGroup.All(d => d.Primary)) ? "PRIMARY KEY" : "UNIQUE KEY"));
+						row.Add("IS_DEFERRABLE", Newtonsoft.Json.Linq.f.b("NO"));
+						row.Add("INITIALLY_DEFERRED", Newtonsoft.Json.Linq.f.b("NO"));
+						rows.Add(row);
 					}
 				}
 				// Foreign-key rows come from each table's ParentRelations and are added only for
 				// codes 0 and 3.
 				if ( constraintType == 0 || constraintType == 3 )
 				{
-					IEnumerable<IKey> dg = (from i in tables from j in i.ParentRelations select j);
+					IEnumerable<IKey> foreignKeys = (from i in tables from j in i.ParentRelations select j);
 					if ( !string.IsNullOrEmpty(constraintName) )
-						dg = dg.Where(k => string.Equals(k.ForeignKeyName, constraintName));
+						foreignKeys = foreignKeys.Where(k => string.Equals(k.ForeignKeyName, constraintName));
 
-					foreach ( var di in dg )
+					foreach ( var foreignKey in foreignKeys )
 					{
-						Newtonsoft.Json.Linq.n dj = new Newtonsoft.Json.Linq.n();
-						dj.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(di.ForeignKeyName));
-						dj.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(di.Object.Name));
-						dj.Add("CONSTRAINT_TYPE", Newtonsoft.Json.Linq.f.b("FOREIGN KEY"));
-						dj.Add("IS_DEFERRABLE", Newtonsoft.Json.Linq.f.b("NO"));
-						dj.Add("INITIALLY_DEFERRED", Newtonsoft.Json.Linq.f.b("NO"));
-						cz.Add(dj);
+						Newtonsoft.Json.Linq.n foreignKeyRow = new Newtonsoft.Json.Linq.n();
+						foreignKeyRow.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.ForeignKeyName));
+						foreignKeyRow.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.Object.Name));
+						foreignKeyRow.Add("CONSTRAINT_TYPE", Newtonsoft.Json.Linq.f.b("FOREIGN KEY"));
+						foreignKeyRow.Add("IS_DEFERRABLE", Newtonsoft.Json.Linq.f.b("NO"));
+						foreignKeyRow.Add("INITIALLY_DEFERRED", Newtonsoft.Json.Linq.f.b("NO"));
+						rows.Add(foreignKeyRow);
 					}
 				}
-				return cz.ToArray();
+				return rows.ToArray();
 			}
 			private Newtonsoft.Json.Linq.n[] BuildReferentialConstraintRows(ISchemaProvider[] tables, string constraintName, string uniqueConstraintName, string relatedObject)
 			{
-				List<Newtonsoft.Json.Linq.n> cx = new List<Newtonsoft.Json.Linq.n>();
-				IEnumerable<IKey> cy = (from i in tables from j in i.ParentRelations select j);
+				List<Newtonsoft.Json.Linq.n> rows = new List<Newtonsoft.Json.Linq.n>();
+				IEnumerable<IKey> foreignKeys = (from i in tables from j in i.ParentRelations select j);
 				if ( !string.IsNullOrEmpty(constraintName) )
-					cy = cy.Where(k => string.Equals(k.ForeignKeyName, constraintName));
+					foreignKeys = foreignKeys.Where(k => string.Equals(k.ForeignKeyName, constraintName));
 				if ( !string.IsNullOrEmpty(uniqueConstraintName) )
-					cy = cy.Where(k => k.Object.Metadata.Contains(k.RelatedObject) && k.Object.Metadata.GetColumn(k.RelatedObject).HasTable(k.RelatedField) && string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, uniqueConstraintName));
+					foreignKeys = foreignKeys.Where(k => k.Object.Metadata.Contains(k.RelatedObject) && k.Object.Metadata.GetColumn(k.RelatedObject).HasTable(k.RelatedField) && string.Equals(k.Object.Metadata.GetColumn(k.RelatedObject).GetTable(k.RelatedField).UniqueKeyName, uniqueConstraintName));
 				if ( !string.IsNullOrEmpty(relatedObject) )
-					cy = cy.Where(k => string.Equals(k.RelatedObject, relatedObject));
-				foreach ( var da in cy )
+					foreignKeys = foreignKeys.Where(k => string.Equals(k.RelatedObject, relatedObject));
+				foreach ( var foreignKey in foreignKeys )
 				{
-					Newtonsoft.Json.Linq.n db = new Newtonsoft.Json.Linq.n();
-					db.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(da.ForeignKeyName));
+					Newtonsoft.Json.Linq.n row = new Newtonsoft.Json.Linq.n();
+					row.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.ForeignKeyName));
 					// A relation is emitted only when its related object and related field both
 					// exist in the metadata. Otherwise the row is skipped.
-					if ( da.Object.Metadata.Contains(da.RelatedObject) && da.Object.Metadata.GetColumn(da.RelatedObject).HasTable(da.RelatedField) )
+					if ( foreignKey.Object.Metadata.Contains(foreignKey.RelatedObject) && foreignKey.Object.Metadata.GetColumn(foreignKey.RelatedObject).HasTable(foreignKey.RelatedField) )
 					{
-						db.Add("UNIQUE_CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(da.Object.Metadata.GetColumn(da.RelatedObject).GetTable(da.RelatedField).UniqueKeyName));
-						db.Add("OBJECT", Newtonsoft.Json.Linq.f.b(da.Object.Name));
-						db.Add("FIELD", Newtonsoft.Json.Linq.f.b(da.Field.Name));
-						db.Add("RELATED_OBJECT", Newtonsoft.Json.Linq.f.b(da.RelatedObject));
-						db.Add("RELATED_FIELD", Newtonsoft.Json.Linq.f.b(da.RelatedField));
-						db.Add("MATCH_OPTION", Newtonsoft.Json.Linq.f.b("NONE"));
-						db.Add("UPDATE_RULE", Newtonsoft.Json.Linq.f.b("NO ACTION"));
-						db.Add("DELETE_RULE", Newtonsoft.Json.Linq.f.b((da.CascadeDelete) ? "CASCADE" : "NO ACTION"));
-						cx.Add(db);
+						row.Add("UNIQUE_CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.Object.Metadata.GetColumn(foreignKey.RelatedObject).GetTable(foreignKey.RelatedField).UniqueKeyName));
+						row.Add("OBJECT", Newtonsoft.Json.Linq.f.b(foreignKey.Object.Name));
+						row.Add("FIELD", Newtonsoft.Json.Linq.f.b(foreignKey.Field.Name));
+						row.Add("RELATED_OBJECT", Newtonsoft.Json.Linq.f.b(foreignKey.RelatedObject));
+						row.Add("RELATED_FIELD", Newtonsoft.Json.Linq.f.b(foreignKey.RelatedField));
+						row.Add("MATCH_OPTION", Newtonsoft.Json.Linq.f.b("NONE"));
+						row.Add("UPDATE_RULE", Newtonsoft.Json.Linq.f.b("NO ACTION"));
+						row.Add("DELETE_RULE", Newtonsoft.Json.Linq.f.b((foreignKey.CascadeDelete) ? "CASCADE" : "NO ACTION"));
+						rows.Add(row);
 					}
 				}
-				return cx.ToArray();
+				return rows.ToArray();
 			}
 
 			
 			private Newtonsoft.Json.Linq.n[] BuildKeyColumnUsageRows(ISchemaProvider[] tables, string constraintName)
 			{
-				List<Newtonsoft.Json.Linq.n> cy = new List<Newtonsoft.Json.Linq.n>();
-				for ( int cz = 0; cz < tables.Length; cz++ )
+				List<Newtonsoft.Json.Linq.n> rows = new List<Newtonsoft.Json.Linq.n>();
+				for ( int index = 0; index < tables.Length; index++ )
 				{
-					ISchemaProvider da = tables[cz];
-					IEnumerable<ColumnMetadata> db = from g in da.Fields where g.Primary || g.Unique select g;
+					ISchemaProvider table = tables[index];
+					IEnumerable<ColumnMetadata> keyColumns = from g in table.Fields where g.Primary || g.Unique select g;
 					// When a constraint name is given, it is matched against every field's
 					// UniqueKeyName, not only primary or unique fields.
 					if ( !string.IsNullOrEmpty(constraintName) )
-						db = da.Fields.Where(k => string.Equals(k.UniqueKeyName, constraintName));
-					foreach ( var de in db.GroupBy(k => k.UniqueKeyName, k => k) )
+						keyColumns = table.Fields.Where(k => string.Equals(k.UniqueKeyName, constraintName));
+					foreach ( var keyGroup in keyColumns.GroupBy(k => k.UniqueKeyName, k => k) )
 					{
 						// Ordinal positions restart at 1 for each key group, following field order
 						// within the group.
-						int df = 1;
-						foreach ( var dg in de )
+						int position = 1;
+						foreach ( var field in keyGroup )
 						{
-							Newtonsoft.Json.Linq.n dh = new Newtonsoft.Json.Linq.n();
-							dh.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(de.Key));
-							dh.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(da.Name));
-							dh.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(dg.Name));
-							dh.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(df));
-							cy.Add(dh);
-							df++;
+							Newtonsoft.Json.Linq.n row = new Newtonsoft.Json.Linq.n();
+							row.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(keyGroup.Key));
+							row.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(table.Name));
+							row.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(field.Name));
+							row.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(position));
+							rows.Add(row);
+							position++;
 						}
 					}
 				}
 				// Each foreign key is treated as a single column, so its position is always 1.
-				IEnumerable<IKey> di = (from h in tables from i in h.ParentRelations select i);
+				IEnumerable<IKey> foreignKeys = (from h in tables from i in h.ParentRelations select i);
 				if ( !string.IsNullOrEmpty(constraintName) )
-					di = di.Where(k => string.Equals(k.ForeignKeyName, constraintName));
-				foreach ( var dj in di )
+					foreignKeys = foreignKeys.Where(k => string.Equals(k.ForeignKeyName, constraintName));
+				foreach ( var foreignKey in foreignKeys )
 				{
-					Newtonsoft.Json.Linq.n dk = new Newtonsoft.Json.Linq.n();
-					dk.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(dj.ForeignKeyName));
-					dk.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(dj.Object.Name));
-					dk.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(dj.Field.Name));
-					dk.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(1));
-					cy.Add(dk);
+					Newtonsoft.Json.Linq.n foreignKeyRow = new Newtonsoft.Json.Linq.n();
+					foreignKeyRow.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.ForeignKeyName));
+					foreignKeyRow.Add("TABLE_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.Object.Name));
+					foreignKeyRow.Add("COLUMN_NAME", Newtonsoft.Json.Linq.f.b(foreignKey.Field.Name));
+					foreignKeyRow.Add("ORDINAL_POSITION", Newtonsoft.Json.Linq.f.a(1));
+					rows.Add(foreignKeyRow);
 				}
-				return cy.ToArray();
+				return rows.ToArray();
 
 			}
 
