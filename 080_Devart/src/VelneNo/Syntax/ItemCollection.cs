@@ -64,8 +64,8 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public virtual int IndexOfText(string text, bool caseSensitive)
 		{
-			for (int dj = 0; dj < Count; dj++)
-			if (string.Compare(text, GetItemText(dj), !caseSensitive) == 0) return dj;
+			for (int i = 0; i < Count; i++)
+			if (string.Compare(text, GetItemText(i), !caseSensitive) == 0) return i;
 			return -1;
 		}
 		
@@ -102,27 +102,27 @@ namespace VelneNo.Syntax
 		{
 			try
 			{
-				System.IO.Stream dj = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+				System.IO.Stream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 				try
 				{
-					System.IO.StreamWriter dk = new System.IO.StreamWriter(dj);
+					System.IO.StreamWriter writer = new System.IO.StreamWriter(fileStream);
 					try
 					{
-						return WriteXml(dk);
+						return WriteXml(writer);
 					}
 					finally
 					{
-						dk.Close();
+						writer.Close();
 					}
 				}
 				finally
 				{
-					dj.Close();
+					fileStream.Close();
 				}
 			}
-			catch (System.Exception dm)
+			catch (System.Exception ex)
 			{
-				VelneNo.Common.ErrorLog.a(dm);
+				VelneNo.Common.ErrorLog.a(ex);
 				return false;
 			}
 		}
@@ -131,17 +131,17 @@ namespace VelneNo.Syntax
 		{
 			// Without an item type there is nothing to serialize, so it reports false.
 			if (GetItemType() == null) return false;
-			System.Xml.Serialization.XmlSerializer dj = new System.Xml.Serialization.XmlSerializer(GetItemType());
+			System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(GetItemType());
 			try
 			{
-				dj.Serialize(writer, GetData());
+				serializer.Serialize(writer, GetData());
 				return true;
 			}
-			catch (System.Exception dl)
+			catch (System.Exception ex)
 			{
 				// Flushes whatever partial output exists before logging the error.
 				writer.Flush();
-				VelneNo.Common.ErrorLog.a(dl);
+				VelneNo.Common.ErrorLog.a(ex);
 				return false;
 			}
 		}
@@ -151,14 +151,14 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public bool SaveToStream(System.IO.Stream stream)
 		{
-			System.IO.TextWriter dj = new System.IO.StreamWriter(stream);
+			System.IO.TextWriter writer = new System.IO.StreamWriter(stream);
 			try
 			{
-				return WriteXml(dj);
+				return WriteXml(writer);
 			}
 			finally
 			{
-				dj.Close();
+				writer.Close();
 			}
 		}
 		
@@ -166,27 +166,27 @@ namespace VelneNo.Syntax
 		{
 			try
 			{
-				System.IO.Stream dj = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+				System.IO.Stream fileStream = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
 				try
 				{
-					System.IO.StreamReader dk = new System.IO.StreamReader(dj);
+					System.IO.StreamReader reader = new System.IO.StreamReader(fileStream);
 					try
 					{
-						return ReadXml(dk);
+						return ReadXml(reader);
 					}
 					finally
 					{
-						dk.Close();
+						reader.Close();
 					}
 				}
 				finally
 				{
-					dj.Close();
+					fileStream.Close();
 				}
 			}
-			catch (System.Exception dm)
+			catch (System.Exception ex)
 			{
-				VelneNo.Common.ErrorLog.a(dm);
+				VelneNo.Common.ErrorLog.a(ex);
 				return false;
 			}
 		}
@@ -198,18 +198,18 @@ namespace VelneNo.Syntax
 		public bool ReadXml(System.IO.TextReader reader)
 		{
 			if (GetItemType() == null) return false;
-			System.Xml.Serialization.XmlSerializer dj = new System.Xml.Serialization.XmlSerializer(GetItemType());
+			System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(GetItemType());
 			try
 			{
 				System.Xml.XmlReaderSettings settings = new System.Xml.XmlReaderSettings();
 				settings.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
 				settings.XmlResolver = null;
-				SetData(dj.Deserialize(System.Xml.XmlReader.Create(reader, settings)));
+				SetData(serializer.Deserialize(System.Xml.XmlReader.Create(reader, settings)));
 				return true;
 			}
-			catch (System.Exception dl)
+			catch (System.Exception ex)
 			{
-				VelneNo.Common.ErrorLog.a(dl);
+				VelneNo.Common.ErrorLog.a(ex);
 				return false;
 			}
 		}
@@ -219,36 +219,36 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public bool LoadFromStream(System.IO.Stream stream)
 		{
-			System.IO.TextReader dj = new System.IO.StreamReader(stream);
+			System.IO.TextReader reader = new System.IO.StreamReader(stream);
 			try
 			{
-				return ReadXml(dj);
+				return ReadXml(reader);
 			}
 			finally
 			{
-				dj.Close();
+				reader.Close();
 			}
 		}
 		
 		public string[] GetItemKeys()
 		{
-			string[] dj = new string[Count];
-			for (int dk = 0; dk < Count; dk++) dj[dk] = GetItemKey(dk);
-			return dj;
+			string[] keys = new string[Count];
+			for (int i = 0; i < Count; i++) keys[i] = GetItemKey(i);
+			return keys;
 		}
 		
 		public int[] GetItemImageIndices()
 		{
-			int[] dj = new int[Count];
-			for (int dk = 0; dk < Count; dk++) dj[dk] = GetItemImageIndex(dk);
-			return dj;
+			int[] indices = new int[Count];
+			for (int i = 0; i < Count; i++) indices[i] = GetItemImageIndex(i);
+			return indices;
 		}
 		
 		public string[] GetItemNames()
 		{
-			string[] dj = new string[Count];
-			for (int dk = 0; dk < Count; dk++) dj[dk] = GetItemName(dk);
-			return dj;
+			string[] names = new string[Count];
+			for (int i = 0; i < Count; i++) names[i] = GetItemName(i);
+			return names;
 		}
 		
 		public virtual int GetSubItemCount()
