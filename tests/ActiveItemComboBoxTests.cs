@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issue 12: the combo boxes with an active item ("Refresh...", "Manage connections...") that 035's database list and
+  // The combo boxes with an active item ("Refresh...", "Manage connections...") that 035's database list and
   // 044's connection list build on fill their list through the Initialize handlers or the objects getter; the new
   // documents and temporary files of the connected documents get names of their own.
   public class ActiveItemComboBoxTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issue 18's data compare on the local MariaDB: the source is studio_test and the target a database of the
+  // The data compare on the local MariaDB: the source is studio_test and the target a database of the
   // tests' own (studio1test, which studio_test's grant covers), each with tables and a view of the tests' own.
   public class DataCompareTests
   {
@@ -107,7 +107,7 @@ namespace Tests
       }
     }
 
-    // Issue 18's data compare from its command: 054's package command DataComparison (its handler, as the package's
+    // The data compare from its command: 054's package command DataComparison (its handler, as the package's
     // module registers it) resolves the wizard and the comparison from the provider's comparison container and hands
     // it the active document's connection and database; the target and all four kinds of rows are chosen on the first page, a
     // commit every 2 statements on the options page, and Next shows the finish page with each table's rows and the

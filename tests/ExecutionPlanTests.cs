@@ -136,7 +136,7 @@ namespace Tests
       Assert.True(double.IsNaN((double)Get(element.FindElement("Plan Tree").Data, "SubtreeCost")));
     }
 
-    // Issue 20's job through 037's own profiler control (the control the SQL document shows its profiling in): a saved
+    // The profiling job through 037's own profiler control (the control the SQL document shows its profiling in): a saved
     // plan's statement, as a profiling result, is shown as the control shows a
     // node chosen in its history: its diagram element draws the plan's operators on the diagram view.
     [Fact]

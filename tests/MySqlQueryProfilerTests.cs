@@ -18,7 +18,7 @@ using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryEleme
 
 namespace Tests
 {
-  // Issue 20 (006): a query of my own profiled on the local MariaDB through the MySQL profiler (status
+  // Part 006: a query of my own profiled on the local MariaDB through the MySQL profiler (status
   // before and after, SHOW PROFILES states, EXPLAIN and the ANALYZE JSON plan read into the plan model and its
   // diagram box),
   // kept in the profiler's history and two results compared. The studio holds no MySQL connection

@@ -11,7 +11,7 @@ using ProfilerElement = Devart.SytaTor.QueryProfiler.ProfilerElement;
 
 namespace Tests
 {
-  // Issue 20 (005): the query profiler's own plan diagram view (the one 006's MySQL profiler control shows) draws a
+  // Part 005: the query profiler's own plan diagram view (the one 006's MySQL profiler control shows) draws a
   // profiling result's plan: MariaDB's ANALYZE JSON plan of my own, read by the plan model, becomes one operation box
   // for each node, linked to the node it feeds.
   public class PlanDiagramViewTests

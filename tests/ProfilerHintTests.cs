@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Parts 037/038 (issue 20): the plan diagram's hint. The hint of an operator of a saved plan of our own is built as
+  // Parts 037/038: the plan diagram's hint. The hint of an operator of a saved plan of our own is built as
   // the diagram builds it (HintBuilder) and shown through the diagram's own tool tip controller, which lays its rows
   // out (stacked, all stretched to the widest) and places it at the cursor; its text wraps by measured widths.
   public class ProfilerHintTests

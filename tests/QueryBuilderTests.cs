@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issue 20: the query profiler keeps its results in a history with a capacity (the oldest go first), and compares
+  // The query profiler keeps its results in a history with a capacity (the oldest go first), and compares
   // two profiling results by merging their tables on a key column, one value column per result and the differences.
   public class QueryProfilerTests
   {
@@ -117,7 +117,7 @@ namespace Tests
   using Devart.SytaTor.LanguageService.StatementExpressions;
   using Devart.SytaTor.QueryBuilder;
 
-  // Issue 20: the query builder's SQL text, written by 004's SqlGenerator from a statement model of tables, joins,
+  // The query builder's SQL text, written by 004's SqlGenerator from a statement model of tables, joins,
   // columns, criteria, grouping and sorting.
   public class QueryBuilderTests : IDisposable
   {

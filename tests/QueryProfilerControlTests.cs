@@ -16,7 +16,7 @@ using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
 
 namespace Tests
 {
-  // Issue 20 (005): the query profiler's own control (the base of 006's MySQL profiler controls) keeps the runs added
+  // Part 005: the query profiler's own control (the base of 006's MySQL profiler controls) keeps the runs added
   // to it in its history tree and shows a run's status variables in its status view; with two results to compare, the
   // latest two runs' values stand side by side, each column named by its run.
   public class QueryProfilerControlTests

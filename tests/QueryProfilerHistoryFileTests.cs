@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issue 20 (006): the MySQL profiler's history is saved to a file and loaded again through its serializer
+  // Part 006: the MySQL profiler's history is saved to a file and loaded again through its serializer
   // (on the studio's SqlProfilerHistorySerializer): results oldest first, with their SQL, duration, status
   // properties and plan rows, the MySQL columns read back as bool and decimal.
   public class QueryProfilerHistoryFileTests

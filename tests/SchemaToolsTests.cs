@@ -20,7 +20,7 @@ using Xunit;
 namespace Tests
 {
   // Parts 029 and 030: the data and schema compare add-ins as their host (SSMS) loads them; part 013: the schema
-  // export option group; issue 18: the schema comparison of a provider.
+  // export option group; the schema comparison of a provider.
   public class SchemaToolsTests
   {
     class HostServices : IServiceProvider
@@ -164,7 +164,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: the execute script wizard goes on from its file page only with a script that exists and a connection
+    // The execute script wizard goes on from its file page only with a script that exists and a connection
     // (else a warning, and the page stays).
     [Fact]
     public void TheExecuteScriptWizardsFilePageNeedsAnExistingScriptAndAConnection()
@@ -206,7 +206,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: the schema comparison of the SQL Server provider's container, as the studio's registration fills it and
+    // The schema comparison of the SQL Server provider's container, as the studio's registration fills it and
     // 020's source control steps resolve it: models read from scripts and a database's objects paired by kind and name,
     // and the script that brings the target to the source from the objects' own DDL (drops first, then a table before
     // the view on it).
@@ -261,7 +261,7 @@ namespace Tests
         "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders", "GO", ""), script);
     }
 
-    // Issue 18: two scripts folders of my own as the sides of the SQL Server provider's comparison, each resolved and
+    // Two scripts folders of my own as the sides of the SQL Server provider's comparison, each resolved and
     // set as 020's source control sets a folder side (ComparisonUtils.CreateScriptFolderMetadataProvider), read into
     // 007's repository through 016's folder source and mapper and 017's builder (the scripts parsed by SQL Server's source
     // through ScriptSupportTests' language service), paired by kind and name; the compared objects give the synchronization
@@ -313,7 +313,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: a scripts folder side as the wizard sets it from the studio's start, with no SQL Server connected and so
+    // A scripts folder side as the wizard sets it from the studio's start, with no SQL Server connected and so
     // no server information: names written without a schema are read under SQL Server's default schema, dbo.
     [Fact]
     public void AScriptsFolderReadWithNoServerTakesTheDefaultSchemaDbo()
@@ -340,7 +340,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: the schema comparison wizard, as 054's package command resolves it from the provider's comparison
+    // The schema comparison wizard, as 054's package command resolves it from the provider's comparison
     // container and hands it the provider's comparison and the database (001's project command has it made by the
     // service's indexer): two scripts folders of my own typed in and compared from the window, which lists the pairs
     // and shows the synchronization script (the scripts parsed by SQL Server's source; a column's default constraint
@@ -389,7 +389,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: the comparison wizard from the start: the projects module runs 001's project node command
+    // The comparison wizard from the start: the projects module runs 001's project node command
     // SchemaComparisonNew (group DatabaseCompare) on the current project's node, as a shortcut runs it with no node
     // chosen: hidden with no project open, shown and enabled on the open project.
     [Fact]
@@ -417,7 +417,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: the export window that the SQL Server provider's NewSchemaSnapshot and CreateScriptsFolderOrSnapshot
+    // The export window that the SQL Server provider's NewSchemaSnapshot and CreateScriptsFolderOrSnapshot
     // commands resolve from its comparison container (002's CreateScriptsForm): opened with no connection, as the
     // started studio opens it with nothing chosen in the explorer, Create warns that a connection is needed.
     [Fact]
@@ -444,7 +444,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: ALTER TABLE ... ADD in a scripts folder, read as 017's alter object of the table: the column it adds and
+    // ALTER TABLE ... ADD in a scripts folder, read as 017's alter object of the table: the column it adds and
     // the default it adds FOR a column are the compared table's; the next statement of the batch is still read.
     [Fact]
     public void AnAlterTableOfAScriptsFolderAddsItsColumnAndDefaultToTheComparedTable()

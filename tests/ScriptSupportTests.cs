@@ -406,7 +406,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: a column's defaults (named, unnamed, WITH VALUES) and CREATE INDEX, read by SQL Server's source into
+    // A column's defaults (named, unnamed, WITH VALUES) and CREATE INDEX, read by SQL Server's source into
     // 017's default constraints and index of the table; the binder links each default to its column.
     [Fact]
     public void DefaultsAndIndexesOfAScriptsFolderAreReadInto017sModels()
@@ -562,7 +562,7 @@ namespace Tests
       }
     }
 
-    // Issue 18: a view's columns are read from its SELECT by SQL Server's language service (the query builder's
+    // A view's columns are read from its SELECT by SQL Server's language service (the query builder's
     // statement parser answers 017's select analyzer): a name matched to its table by the alias, an aliased calculation.
     [Fact]
     public void AViewsColumnsAreReadFromItsSelectBySqlServersLanguageService()

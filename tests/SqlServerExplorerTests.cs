@@ -149,7 +149,7 @@ namespace Tests
       Assert.Equal(new[] { "NoCommands" }, menu("text"));
     }
 
-    // The explorer window (issue 13) as the start joins it: the explorer module (000_Core ObjectExplorerModule, in
+    // The explorer window as the start joins it: the explorer module (000_Core ObjectExplorerModule, in
     // Studio/registry) registers the explorer service in the shell's container and makes the window's control, 043's
     // tree over the connection list (035), which shows the connection of the test's own; expanding its node reads
     // the connection's tree, and the tree reports the unreachable server to the shell.
@@ -296,7 +296,7 @@ namespace Tests
       Assert.Equal(new[] { "PageBackupGeneral", "PageBackupMedia", "PageBackupOptions", "PageProgress", "PageFinish" }, steps.Select(p => p.Id));
     }
 
-    // Generate Script As (issue 13): the SQL provider module's handlers of 002's Create, Alter, Drop And Create and
+    // Generate Script As: the SQL provider module's handlers of 002's Create, Alter, Drop And Create and
     // Drop commands script the explorer's selection from the objects' models into a new SQL document on their connection.
     [Fact]
     public void GenerateScriptAsWritesTheSelectedObjectsScriptsIntoANewSqlDocument()
@@ -348,7 +348,7 @@ namespace Tests
       documents.Verify(d => d.CreateDocument(It.IsAny<string>(), "Code", It.IsAny<Guid>(), true, null, null, null), Times.Exactly(4));
     }
 
-    // The object document (issue 13): Edit Object asks the shell for the object's moniker under the object factory's
+    // The object document: Edit Object asks the shell for the object's moniker under the object factory's
     // ObjectEditorFactoryId; the provider module hands out that document factory, which opens the object in 001's
     // DbObjectDocument. With no designer for SQL Server the document opens on its Code view, showing the model's DDL.
     [Fact]
@@ -472,7 +472,7 @@ namespace Tests
       Assert.Equal("PageSelectConnections", transfer.CurrentPageId);
     }
 
-    // Delete on a connection of the explorer (issue 12): the connection list's popup provider (035, on 000_Core's
+    // Delete on a connection of the explorer: the connection list's popup provider (035, on 000_Core's
     // HierarchyPopupProvider) lists Delete in the connection's menu; run and confirmed, the list takes the connection out.
     [Fact]
     public void DeleteInTheConnectionsMenuAsksAndTakesTheConnectionOutOfTheList()

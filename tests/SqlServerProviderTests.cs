@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issues 12/13 (037): the SQL Server backup wizard's script, built by 037's BackupScriptGenerator from the
+  // Part 037: the SQL Server backup wizard's script, built by 037's BackupScriptGenerator from the
   // settings its pages chose.
   public class SqlServerProviderTests : IDisposable
   {

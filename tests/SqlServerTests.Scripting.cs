@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-  // Issue 13: script a SQL Server object (CREATE, ALTER, DROP) from its model.
+  // Script a SQL Server object (CREATE, ALTER, DROP) from its model.
   public class SqlServerScriptingTests
   {
     static SqlColumn Column(string name, string type, bool nullable = true)

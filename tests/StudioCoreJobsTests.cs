@@ -10,7 +10,7 @@ using SaveOptions = Devart.Shell.SaveOptions;
 
 namespace Tests
 {
-  // Issue 12's core jobs through the classes that the studio's start joins (Studio/registry).
+  // The studio's core jobs through the classes that the studio's start joins (Studio/registry).
   public class StudioCoreJobsTests : IDisposable
   {
     static readonly string Bin = Path.GetDirectoryName(typeof(StudioCoreJobsTests).Assembly.Location);

@@ -8,7 +8,7 @@ namespace Tests
 {
   public partial class StudioWindowTests
   {
-    // The connection list's module (issue 12) adds the Connection toolbar, shown by default: it stands in the row
+    // The connection list's module adds the Connection toolbar, shown by default: it stands in the row
     // under the main menu with its captions drawn, and File > Exit still ends the studio.
     [Fact]
     public void TheConnectionToolbarStandsUnderTheMainMenu()
@@ -61,7 +61,7 @@ namespace Tests
       }
     }
 
-    // A SQL document's job up to the connection (issue 12): a stored connection chosen for the document in the
+    // A SQL document's job up to the connection: a stored connection chosen for the document in the
     // Connection toolbar's list enables SQL > Execute (greyed with no connection); the script then goes to the server,
     // which can't be reached here, with no error report; the Output window's General pane shows the studio's text.
     [Fact]

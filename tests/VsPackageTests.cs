@@ -1161,7 +1161,7 @@ namespace Tests
       }
     }
 
-    // Issue 18's data compare from the package's start: the shell started by the host lists the IDE's providers
+    // The data compare from the package's start: the shell started by the host lists the IDE's providers
     // (its UI cache) and the package's DataComparison command (054, SytaTorVs) reads the first one's id.
     public class DataCompareHost : PackageHost
     {
