@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// OracleProviderBase that makes OracleSession (the OCI mode's is not written, see OciCommand); written
   /// from the base's slots and the direct-mode classes that fill them (the statement, the large-object
   /// locator, the object value, the XML value, the REF). OracleConnection opens its session through it.
-  /// In Unicode the session speaks UTF-16 (charset 1000); else the system's charset (e9).
+  /// In Unicode the session speaks UTF-16 (charset 1000); else the system's charset (SystemCharsetResolver).
   /// The direct mode has no ANYDATA value, and nothing calls the slots that have no direct-mode class
   /// (PrepareCommand), nor asks the buffer size of a scalar.
   /// </summary>

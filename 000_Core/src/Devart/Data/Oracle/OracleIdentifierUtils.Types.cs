@@ -33,9 +33,9 @@ namespace Devart.Data.Oracle
         case OracleDbType.Blob: case OracleDbType.Clob: case OracleDbType.NClob: case OracleDbType.BFile:
           if (providerSpecific) return typeof(OracleLobValue);
           break;
-        case OracleDbType.Ref: return typeof(gu);
-        case OracleDbType.Xml: return providerSpecific ? typeof(h4) : typeof(string);
-        case OracleDbType.AnyData: return providerSpecific ? typeof(dg) : typeof(object);
+        case OracleDbType.Ref: return typeof(RefAttributeValue);
+        case OracleDbType.Xml: return providerSpecific ? typeof(XmlAttributeValue) : typeof(string);
+        case OracleDbType.AnyData: return providerSpecific ? typeof(AnyDataAttributeValue) : typeof(object);
         case OracleDbType.Number: if (providerSpecific) return typeof(OracleNumber); break;
         case OracleDbType.Date: if (providerSpecific) return typeof(OracleDateValue); break;
         case OracleDbType.TimeStamp: case OracleDbType.TimeStampTZ: case OracleDbType.TimeStampLTZ:

@@ -114,7 +114,7 @@ namespace Devart.Data.Oracle
 		}
 		public virtual int GetRowSize(ConnectionContext2 env)
 		{
-			return e9.a().b(env);
+			return SystemCharsetResolver.a().b(env);
 		}
 
 		/// <summary>

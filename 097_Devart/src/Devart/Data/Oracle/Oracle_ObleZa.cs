@@ -517,10 +517,10 @@ namespace Devart.Data.Oracle
                         return OracleBinaryValue.Parse(str);
 
                     case OracleDbType.Ref:
-                        return new gu(str);
+                        return new RefAttributeValue(str);
 
                     case OracleDbType.Xml:
-                        return new h4(str);
+                        return new XmlAttributeValue(str);
                 }
             }
             return base.ConvertFrom(context, culture, value);

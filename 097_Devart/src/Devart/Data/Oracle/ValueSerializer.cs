@@ -191,21 +191,21 @@ namespace Devart.Data.Oracle
                 }
                 case 110:
                 {
-                    var handle = (gu) value;
+                    var handle = (RefAttributeValue) value;
                     handle.b(context);
                     value = handle.g();
                     break;
                 }
                 case 58:
-                    if (value is h4)
+                    if (value is XmlAttributeValue)
                     {
-                        var xml = (h4) value;
+                        var xml = (XmlAttributeValue) value;
                         xml.a(context);
                         value = xml.c();
                     }
-                    else if (value is dg)
+                    else if (value is AnyDataAttributeValue)
                     {
-                        var anyData = (dg) value;
+                        var anyData = (AnyDataAttributeValue) value;
                         anyData.a(context);
                         value = anyData.d();
                     }
@@ -311,15 +311,15 @@ namespace Devart.Data.Oracle
                 case 114:
                     return new OracleLobValue(context, null, 0, (ConvertedValue) value, attribute.g);
                 case 110:
-                    return new gu((LobHandle) value, attribute.GetObjectType(), context);
+                    return new RefAttributeValue((LobHandle) value, attribute.GetObjectType(), context);
                 case 58:
                     if (value is OracleXmlValue)
                     {
-                        return new h4((OracleXmlValue) value, context);
+                        return new XmlAttributeValue((OracleXmlValue) value, context);
                     }
                     if (value is AnyDataValueBase)
                     {
-                        return new dg((AnyDataValueBase) value, context);
+                        return new AnyDataAttributeValue((AnyDataValueBase) value, context);
                     }
                     return value;
                 case 111:
@@ -394,7 +394,7 @@ namespace Devart.Data.Oracle
             }
             else
             {
-                record = ((f8) value).a(context);
+                record = ((ICustomObjectType) value).a(context);
             }
             return (LoaderStringValue) (object) record.AsRecord();
         }

@@ -8,11 +8,11 @@ namespace Devart.Data.Oracle
   /// the provider is not in Unicode): the charset of the system's default encoding, the reverse of
   /// ConnectionContext.EncodingOf; 0 for one it doesn't name, so the session takes the server's own.
   /// </summary>
-  internal sealed class e9
+  internal sealed class SystemCharsetResolver
   {
-    private static readonly e9 instance = new e9();
+    private static readonly SystemCharsetResolver instance = new SystemCharsetResolver();
 
-    public static e9 a()
+    public static SystemCharsetResolver a()
     {
       return instance;
     }

@@ -4,12 +4,12 @@ namespace Devart.Data.Oracle
   /// An ANYDATA value as an object's attribute holds it (written from its callers, the object image
   /// serializer): the session's value and its connection.
   /// </summary>
-  internal class dg
+  internal class AnyDataAttributeValue
   {
     private readonly AnyDataValueBase value;
     private OracleConnection connection;
 
-    public dg(AnyDataValueBase value, OracleConnection connection)
+    public AnyDataAttributeValue(AnyDataValueBase value, OracleConnection connection)
     {
       this.value = value;
       this.connection = connection;

@@ -8,21 +8,21 @@ namespace Devart.Data.Oracle
   /// image serializer and the type converter): the session's REF with its object type, or the reference's
   /// bytes given as hex text, which b makes into the connection's REF before the image is written.
   /// </summary>
-  internal class gu
+  internal class RefAttributeValue
   {
     private LobHandle handle;
     private readonly OracleTypeInfo typeInfo;
     private readonly byte[] bytes;
     private OracleConnection connection;
 
-    public gu(LobHandle handle, OracleTypeInfo typeInfo, OracleConnection connection)
+    public RefAttributeValue(LobHandle handle, OracleTypeInfo typeInfo, OracleConnection connection)
     {
       this.handle = handle;
       this.typeInfo = typeInfo;
       this.connection = connection;
     }
 
-    public gu(string text)
+    public RefAttributeValue(string text)
     {
       bytes = OracleBinaryValue.Parse(text).GetValue();
     }

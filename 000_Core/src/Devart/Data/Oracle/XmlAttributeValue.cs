@@ -7,19 +7,19 @@ namespace Devart.Data.Oracle
   /// serializer and the type converter): the session's XML value, or its text, which a makes into the
   /// connection's XML value (the provider's, made from the text on the server) before the image is written.
   /// </summary>
-  internal class h4
+  internal class XmlAttributeValue
   {
     private OracleXmlValue value;
     private readonly string text;
     private OracleConnection connection;
 
-    public h4(OracleXmlValue value, OracleConnection connection)
+    public XmlAttributeValue(OracleXmlValue value, OracleConnection connection)
     {
       this.value = value;
       this.connection = connection;
     }
 
-    public h4(string text)
+    public XmlAttributeValue(string text)
     {
       this.text = text;
     }
