@@ -196,7 +196,7 @@ namespace Devart.Common
     }
 
     /// <summary>Forwards a trace event of a transaction to the connection's Trace handlers.</summary>
-    protected void OnTrace(object sender, br e)
+    protected void OnTrace(object sender, TraceEventArgs e)
     {
       TraceEventHandler handler = (TraceEventHandler)Events[TraceEvent];
       if (handler != null)
@@ -240,7 +240,7 @@ namespace Devart.Common
     /// The closed handler a transaction of this connection gets (ConnectionEventHandler): the
     /// provider's connection keeps its own active transaction, so the base has nothing to clear.
     /// </summary>
-    protected virtual void OnTransactionClosed(object sender, bs e)
+    protected virtual void OnTransactionClosed(object sender, TransactionClosedEventArgs e)
     {
     }
 

@@ -45,14 +45,14 @@ namespace Devart.Common
     {
       lastTraceLevel = level;
       if (traceHandler != null)
-        traceHandler(this, new br(level, MonitorTracePoint.BeforeEvent, connection));
+        traceHandler(this, new TraceEventArgs(level, MonitorTracePoint.BeforeEvent, connection));
     }
 
     protected void TraceEnd(TraceLevel level, DbConnection connection)
     {
       lastTraceLevel = level;
       if (traceHandler != null)
-        traceHandler(this, new br(level, MonitorTracePoint.AfterEvent, connection));
+        traceHandler(this, new TraceEventArgs(level, MonitorTracePoint.AfterEvent, connection));
     }
   }
 }

@@ -6,7 +6,7 @@ namespace Devart.Common
   /// Arguments of an object event (ObjectEventHandler, declared beside the monitor's handlers).
   /// No file raises or reads one, so it carries nothing beyond EventArgs.
   /// </summary>
-  internal class bd : EventArgs
+  internal class ObjectEventArgs : EventArgs
   {
   }
 }

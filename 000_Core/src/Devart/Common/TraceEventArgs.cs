@@ -8,13 +8,13 @@ namespace Devart.Common
   /// the step's start or end, and the connection it ran on. DbTransactionBase raises it for its
   /// commit/rollback steps; the connection forwards it to its Trace handlers.
   /// </summary>
-  internal class br : EventArgs
+  internal class TraceEventArgs : EventArgs
   {
     private readonly TraceLevel level;
     private readonly MonitorTracePoint point;
     private readonly IDbConnection connection;
 
-    public br(TraceLevel level, MonitorTracePoint point, IDbConnection connection)
+    public TraceEventArgs(TraceLevel level, MonitorTracePoint point, IDbConnection connection)
     {
       this.level = level;
       this.point = point;

@@ -7,11 +7,11 @@ namespace Devart.Common
   /// Arguments of a connection event (ConnectionEventHandler): the transaction that ended on the
   /// connection (DbTransactionBase raises it when it is disposed).
   /// </summary>
-  internal class bs : EventArgs
+  internal class TransactionClosedEventArgs : EventArgs
   {
     private readonly IDbTransaction transaction;
 
-    public bs(IDbTransaction transaction)
+    public TransactionClosedEventArgs(IDbTransaction transaction)
     {
       this.transaction = transaction;
     }

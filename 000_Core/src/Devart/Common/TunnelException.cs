@@ -6,17 +6,17 @@ namespace Devart.Common
   /// An error of a connection's tunnel (SSH, HTTP or proxy) while it connects: its key (a(),
   /// "ConnectoToSSHServer" when the SSH server could not be reached) and its message.
   /// </summary>
-  internal class bj : Exception
+  internal class TunnelException : Exception
   {
     private readonly string key;
 
-    public bj(string key, string message)
+    public TunnelException(string key, string message)
       : base(message)
     {
       this.key = key;
     }
 
-    public bj(string key, string message, Exception innerException)
+    public TunnelException(string key, string message, Exception innerException)
       : base(message, innerException)
     {
       this.key = key;

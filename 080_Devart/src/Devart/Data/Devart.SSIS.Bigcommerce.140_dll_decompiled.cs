@@ -1361,11 +1361,11 @@ namespace Devart.Common
 
     internal delegate void ClientEventHandler(object sender, StatementErrorEventArgs e);
 
-    internal delegate void ObjectEventHandler(object sender, bd e);
+    internal delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
 
-    internal delegate void TraceEventHandler(object sender, br e);
+    internal delegate void TraceEventHandler(object sender, TraceEventArgs e);
 
-    internal delegate void ConnectionEventHandler(object sender, bs e);
+    internal delegate void ConnectionEventHandler(object sender, TransactionClosedEventArgs e);
 
     internal delegate void MessageEventHandler(string message, object state);
 

@@ -430,11 +430,11 @@ namespace Devart.Data.MySql
             catch (Exception ex)
             {
                 a(RowStatus.f);
-                if (A_8 != null && !(ex is global::Devart.Common.bj))
+                if (A_8 != null && !(ex is global::Devart.Common.TunnelException))
                 {
                     throw new MySqlError(2026, ErrorClassifier.a(2026, 2026) + ":\r\n" + ex.Message, ex);
                 }
-                else if ((A_7 != null) && ((!(ex is global::Devart.Common.bj)) || (ex is global::Devart.Common.bj) && ((global::Devart.Common.bj)ex).a() == "ConnectoToSSHServer"))
+                else if ((A_7 != null) && ((!(ex is global::Devart.Common.TunnelException)) || (ex is global::Devart.Common.TunnelException) && ((global::Devart.Common.TunnelException)ex).a() == "ConnectoToSSHServer"))
                 {
                     throw new MySqlError(0, string.Format("Can't connect to SSH server on '{0}'", A_7.a()) + ":\r\n" + ex.Message);
                 }
