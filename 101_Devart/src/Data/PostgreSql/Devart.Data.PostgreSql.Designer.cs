@@ -13,82 +13,82 @@ namespace Devart.Data.PostgreSql
     {
         public static void WriteTrace(string cat, string msg)
         {
-            Devart.Common.ai.c(cat, msg);
+            Devart.Common.ProviderLog.WriteTrace(cat, msg);
         }
 
         public static void WriteTrace(string cat, byte[] buffer)
         {
-            Devart.Common.ai.c(cat, buffer);
+            Devart.Common.ProviderLog.WriteTrace(cat, buffer);
         }
 
         public static void WriteDebug(string cat, string msg)
         {
-            Devart.Common.ai.b(cat, msg);
+            Devart.Common.ProviderLog.WriteDebug(cat, msg);
         }
 
         public static void WriteDebug(string cat, byte[] buffer)
         {
-            Devart.Common.ai.b(cat, buffer);
+            Devart.Common.ProviderLog.WriteDebug(cat, buffer);
         }
 
         public static void WriteInfo(string cat, string msg)
         {
-            Devart.Common.ai.a(cat, msg);
+            Devart.Common.ProviderLog.WriteInfo(cat, msg);
         }
 
         public static void WriteInfo(string cat, byte[] buffer)
         {
-            Devart.Common.ai.a(cat, buffer);
+            Devart.Common.ProviderLog.WriteInfo(cat, buffer);
         }
 
         public static void LogWarning(string msg)
         {
-            Devart.Common.ai.i(msg);
+            Devart.Common.ProviderLog.LogWarning(msg);
         }
 
         public static void LogNotice(string msg)
         {
-            Devart.Common.ai.h(msg);
+            Devart.Common.ProviderLog.LogNotice(msg);
         }
 
         public static void LogError(string msg)
         {
-            Devart.Common.ai.g(msg);
+            Devart.Common.ProviderLog.LogError(msg);
         }
 
         public static bool IsTraceEnabled(string msg)
         {
-            return Devart.Common.ai.f(msg);
+            return Devart.Common.ProviderLog.IsTraceEnabled(msg);
         }
 
         public static bool IsDebugEnabled(string msg)
         {
-            return Devart.Common.ai.e(msg);
+            return Devart.Common.ProviderLog.IsDebugEnabled(msg);
         }
 
         public static bool IsInfoEnabled(string msg)
         {
-            return Devart.Common.ai.d(msg);
+            return Devart.Common.ProviderLog.IsInfoEnabled(msg);
         }
 
         public static void ClearLog()
         {
-            Devart.Common.ai.d();
+            Devart.Common.ProviderLog.ClearLog();
         }
 
         public static void FlushLog()
         {
-            Devart.Common.ai.c();
+            Devart.Common.ProviderLog.FlushLog();
         }
 
         public static void CloseLog()
         {
-            Devart.Common.ai.b();
+            Devart.Common.ProviderLog.CloseLog();
         }
 
         public static void ResetLog()
         {
-            Devart.Common.ai.a();
+            Devart.Common.ProviderLog.ResetLog();
         }
     }
 
