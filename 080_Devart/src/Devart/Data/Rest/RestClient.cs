@@ -240,15 +240,15 @@ namespace Devart.Data.Rest
 		/// </summary>
 		private static Newtonsoft.Json.Linq.JToken ReadTokenFromResponse(string text)
 		{
-			using (Newtonsoft.Json.af reader = new Newtonsoft.Json.af(new StringReader(text)))
+			using (Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(new StringReader(text)))
 			{
-				if (reader.io())
+				if (reader.Read())
 				{
-					if (reader.j3() == Newtonsoft.Json.JsonToken.StartObject)
+					if (reader.TokenType == Newtonsoft.Json.JsonToken.StartObject)
 					{
 						return Newtonsoft.Json.Linq.n.a(reader);
 					}
-					if (reader.j3() == Newtonsoft.Json.JsonToken.StartArray)
+					if (reader.TokenType == Newtonsoft.Json.JsonToken.StartArray)
 					{
 						return Newtonsoft.Json.Linq.o.a(reader);
 					}
@@ -259,15 +259,15 @@ namespace Devart.Data.Rest
 
 		private static Newtonsoft.Json.Linq.JToken ReadToken(string text)
 		{
-			using (Newtonsoft.Json.af reader = new Newtonsoft.Json.af(new StringReader(text)))
+			using (Newtonsoft.Json.JsonTextReader reader = new Newtonsoft.Json.JsonTextReader(new StringReader(text)))
 			{
-				if (reader.io())
+				if (reader.Read())
 				{
-					if (reader.j3() == Newtonsoft.Json.JsonToken.StartObject)
+					if (reader.TokenType == Newtonsoft.Json.JsonToken.StartObject)
 					{
 						return Newtonsoft.Json.Linq.n.a(reader);
 					}
-					if (reader.j3() == Newtonsoft.Json.JsonToken.StartArray)
+					if (reader.TokenType == Newtonsoft.Json.JsonToken.StartArray)
 					{
 						return Newtonsoft.Json.Linq.o.a(reader);
 					}
