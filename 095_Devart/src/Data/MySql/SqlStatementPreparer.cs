@@ -676,7 +676,7 @@ namespace Devart.Data.MySql
 			int returnValueStart = 0;
 			int returnValueEnd = -1;
 			bool commentedQuery = false;
-			b1 outputType = b1.a;
+			StatementSwitchKind outputType = StatementSwitchKind.a;
 			string terminatador = this.currentTerminator;
 			bool waitForDeclarationStart = false;
 			char lastParamType = '\0';
@@ -1321,7 +1321,7 @@ namespace Devart.Data.MySql
 									waitChargesetStatement = true;
 									scriptIndex = scriptIndex + 3;
 									returnValueStart = scriptIndex;
-									outputType = b1.b;
+									outputType = StatementSwitchKind.b;
 								}
 
 								break;
@@ -1440,7 +1440,7 @@ namespace Devart.Data.MySql
 										waitChargesetStatement = true;
 										scriptIndex = nameIndex + 5;
 										returnValueStart = scriptIndex;
-										outputType = b1.c;
+										outputType = StatementSwitchKind.c;
 									}
 								}
 								break;
@@ -1673,7 +1673,7 @@ namespace Devart.Data.MySql
 		/// <summary>
 		/// Removes one layer of backtick, double or single quotes. Example: "`db`" gives "db".
 		/// </summary>
-		private string UnquoteName(string name, b1 newParamInfoType)
+		private string UnquoteName(string name, StatementSwitchKind newParamInfoType)
 		{
 			if (name == null || name.Length == 0)
 				return name;
@@ -1701,7 +1701,7 @@ namespace Devart.Data.MySql
 				quoted = false;
 			}
 
-			if (newParamInfoType == b1.c)
+			if (newParamInfoType == StatementSwitchKind.c)
 				name = name.Trim();
 
 			return name;

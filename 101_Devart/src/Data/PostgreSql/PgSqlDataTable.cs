@@ -885,7 +885,7 @@ namespace Devart.Data.PostgreSql
 			}
 		}
 
-		public Devart.Common.bz Options
+		public Devart.Common.PgSqlDataTableOptions Options
 		{
 			get
 			{

@@ -7,9 +7,9 @@ namespace Devart.Data.MySql
   internal class ResultOwner
   {
     private readonly string value;
-    private readonly b1 kind;
+    private readonly StatementSwitchKind kind;
 
-    public ResultOwner(string value, b1 kind)
+    public ResultOwner(string value, StatementSwitchKind kind)
     {
       this.value = value;
       this.kind = kind;
@@ -20,7 +20,7 @@ namespace Devart.Data.MySql
       return value;
     }
 
-    public b1 GetKind()
+    public StatementSwitchKind GetKind()
     {
       return kind;
     }

@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
   internal partial struct ColumnInfo2
   {
     public OracleTypeInfo ad;
-    public el ae;
+    public BindKind ae;
 
     /// <summary>A long value's callback: it hands the slot's piece holder (a LobChunk) on; -24200 goes on.</summary>
     public delegate int BindConverter(object context, IntPtr index, int row, out LobChunk chunk);

@@ -30,7 +30,7 @@ namespace Devart.Data.PostgreSql
     /// <summary>The schema table of the select (kept until the select or the adapter changes).</summary>
     protected DataTable cxk;
     private string schemaName;
-    private bz options;
+    private PgSqlDataTableOptions options;
 
     protected PgSqlDataTableBase()
     {
@@ -176,8 +176,8 @@ namespace Devart.Data.PostgreSql
     /// <summary>Fills from a data source (a reader).</summary>
     protected void b(object dataSource) { FillTableCore(dataSource); }
 
-    protected void b(bz value) { options = value; }
-    protected bz bt() { return options; }
+    protected void b(PgSqlDataTableOptions value) { options = value; }
+    protected PgSqlDataTableOptions bt() { return options; }
 
     /// <summary>Writes a value edited through a bound row's view back to its cell; answers the value.</summary>
     protected object b(DataRowView row, object component, PropertyDescriptor descriptor)

@@ -120,7 +120,7 @@ namespace Devart.Data.Oracle
 				}
 				this.parameters[i].j = b != 0;
 				// Newer peers add a field that is skipped, and from t() of 12 a value mapped to
-				// el; unknown values fall back to el.a.
+				// BindKind; unknown values fall back to BindKind.a.
 				if (this.dqm.t() >= 9)
 				{
 					this.PacketReader.c();
@@ -129,16 +129,16 @@ namespace Devart.Data.Oracle
 						switch (this.PacketReader.e())
 						{
 						case 16:
-							this.parameters[i].ae = el.b;
+							this.parameters[i].ae = BindKind.b;
 							break;
 						case 48:
-							this.parameters[i].ae = el.d;
+							this.parameters[i].ae = BindKind.d;
 							break;
 						case 80:
-							this.parameters[i].ae = el.c;
+							this.parameters[i].ae = BindKind.c;
 							break;
 						default:
-							this.parameters[i].ae = el.a;
+							this.parameters[i].ae = BindKind.a;
 							break;
 						}
 					}

@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
   /// The kind of a bind that the bind describe reads from protocol 12 on (BindRequest: 16 is b, 48 d,
   /// 80 c, any other a), which no file holds; nothing reads it further, so its values have no other names.
   /// </summary>
-  internal enum el
+  internal enum BindKind
   {
     a,
     b,

@@ -4,7 +4,7 @@ namespace Devart.Data.MySql
   /// What a batch's last statement switches, as the statement preparer reports it with the
   /// statement's value (ResultOwner): nothing, the database (USE), or the charset (SET NAMES).
   /// </summary>
-  internal enum b1
+  internal enum StatementSwitchKind
   {
     a,
     b,
