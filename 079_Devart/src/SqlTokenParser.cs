@@ -1,7 +1,7 @@
 using Antlr.Runtime;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlTokenParser : ae
+internal partial class SqlTokenParser : GeneratedParserBase
 {
     /// <summary>
     /// This class holds the token type constants, token names, prediction tables and follow sets

@@ -1,4 +1,4 @@
-internal partial class ParserTables : Devart.Data.Internal.Parser.ae
+internal partial class ParserTables : Devart.Data.Internal.Parser.GeneratedParserBase
 {
 	/// <summary>
 	/// ParserTables holds the token type numbers, token names and token sets shared by every parser

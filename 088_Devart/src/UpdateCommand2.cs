@@ -1,7 +1,7 @@
 using Antlr.Runtime;
 using Devart.Data.Internal.Parser;
 
-internal partial class UpdateCommand2 : ae
+internal partial class UpdateCommand2 : GeneratedParserBase
 {
 	/// <summary>
 	/// Token type numbers the parser and its tables agree on. The lookup tables and follow sets

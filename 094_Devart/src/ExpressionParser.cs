@@ -1,4 +1,4 @@
-internal partial class ExpressionParser : Devart.Data.Internal.Parser.ae
+internal partial class ExpressionParser : Devart.Data.Internal.Parser.GeneratedParserBase
 {
 	#region Token types
 	/// <summary>

@@ -1,6 +1,6 @@
 #pragma warning disable 219
 
-internal partial class SqlParser : Devart.Data.Internal.Parser.ae
+internal partial class SqlParser : Devart.Data.Internal.Parser.GeneratedParserBase
   {
     /// <summary>
     /// These are token type numbers. The parser compares them with the Type of each incoming token,

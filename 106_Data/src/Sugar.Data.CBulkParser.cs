@@ -3,7 +3,7 @@ using System.Data.Common;
 using Antlr.Runtime;
 using Devart.Data.Internal.Parser;
 
-internal partial class GrammarParser : ae {
+internal partial class GrammarParser : GeneratedParserBase {
     /// <summary>
     /// Const values are copied into every place that uses them when that code is compiled, so
     /// changing a number here needs a rebuild of all code that refers to it. The ANTLR parser

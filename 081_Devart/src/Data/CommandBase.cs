@@ -20,7 +20,7 @@ namespace Devart.Data
     private IConnection connection;
     private FormatContext parameterContext;
     private Devart.Data.Internal.Parser.e lexer;
-    private Devart.Data.Internal.Parser.ae parser;
+    private Devart.Data.Internal.Parser.GeneratedParserBase parser;
     internal abstract ReaderBase CreateReader(w resultSet, CommandBehavior behavior);
     protected abstract DbException TranslateException(Exception exception);
     internal CommandBase()

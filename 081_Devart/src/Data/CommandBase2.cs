@@ -21,7 +21,7 @@ namespace Devart.Data
     private IConnection _Connection;
     private FormatContext parameterContext;
     private Devart.Data.Internal.Parser.e m_pParser;
-    private Devart.Data.Internal.Parser.ae m_pSqlGenerator;
+    private Devart.Data.Internal.Parser.GeneratedParserBase m_pSqlGenerator;
 
     /// <summary>
     /// The *Changed flags record explicit user settings so a later connection assignment does not

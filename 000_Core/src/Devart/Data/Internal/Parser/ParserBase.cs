@@ -3,7 +3,7 @@ namespace Devart.Data.Internal.Parser
   /// <summary>
   /// The base of the generated 40-token parser's table classes under the name that 100's SqlParser,
   /// 102's SqlParserTables and 086's SqlTextParser give it (the other copies of the same tables name
-  /// it ae, which derives from this class): the tree's recognizer over a token stream.
+  /// it GeneratedParserBase, which derives from this class): the tree's recognizer over a token stream.
   /// </summary>
   internal abstract class ParserBase : Antlr.Runtime.TreeRewriteAdapter
   {

@@ -5,17 +5,17 @@ namespace Devart.Data.Internal.Parser
   /// ParserTables, UpdateCommand2, ExpressionParser, SqlParser, GrammarParser derive from it):
   /// the tree's SqlParserBase, which 080's SqlExpressionParser derives from by its plain name.
   /// </summary>
-  internal abstract class ae : SqlParserBase
+  internal abstract class GeneratedParserBase : SqlParserBase
   {
     /// <summary>
     /// The generated table classes declare no constructor; they start with no stream attached.
     /// </summary>
-    protected ae()
+    protected GeneratedParserBase()
       : base(null)
     {
     }
 
-    protected ae(Antlr.Runtime.ITokenStream input)
+    protected GeneratedParserBase(Antlr.Runtime.ITokenStream input)
       : base(input)
     {
     }
