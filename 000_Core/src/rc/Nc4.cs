@@ -24,6 +24,6 @@ namespace rc
     /// <summary>
     /// Attaches the list control that shows this command's items.
     /// </summary>
-    void GWg(dc0 control);
+    void GWg(ListPopupListControl control);
   }
 }

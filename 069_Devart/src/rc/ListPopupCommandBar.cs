@@ -35,7 +35,7 @@ namespace rc
             };
             // The list control is both hosted in the container and registered as this bar's only
             // control, which LNuh reads at index 0.
-            dc0 item = new dc0(this, ControlTypes.ListType, this.listCommand);
+            ListPopupListControl item = new ListPopupListControl(this, ControlTypes.ListType, this.listCommand);
             this.popupContainer.Controls.Add(item.Lq5());
             base.Controls.Add(item);
             if (this.listCommand != null)
@@ -72,7 +72,7 @@ namespace rc
                 if (!cancel && (command.LoadAction != null))
                 {
                     command.LoadItems(System.Threading.CancellationToken.None);
-                    ((dc0) base.Controls[0]).IqC();
+                    ((ListPopupListControl) base.Controls[0]).IqC();
                 }
             }
         }

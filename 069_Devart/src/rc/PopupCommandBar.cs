@@ -164,7 +164,7 @@ namespace rc
 
         /// <summary>
         /// Runs the control's command, then clears the popup-visible flag even if invoking throws;
-        /// a nested popup control (oc8) leaves it set because its menu is still open.
+        /// a nested popup control (PopupSubItem) leaves it set because its menu is still open.
         /// </summary>
         public override void kNu9(YU control)
         {
@@ -174,7 +174,7 @@ namespace rc
             }
             finally
             {
-                if (!(control is oc8))
+                if (!(control is PopupSubItem))
                 {
                     ((vcp) ServiceManager.CommandBars).PopupMenuVisible = false;
                 }
@@ -203,7 +203,7 @@ namespace rc
                 case CommandBarControlType.BarButton:
                     return new CommandBarButton(this, type, command, position);
                 case CommandBarControlType.Popup:
-                    return new oc8(this, type, command, position);
+                    return new PopupSubItem(this, type, command, position);
                 default:
                     throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Controls of type '{0}' are not supported.", new object[] { type.ToString() }));
             }

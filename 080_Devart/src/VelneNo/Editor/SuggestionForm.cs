@@ -42,7 +42,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 
 	public event VelneNo.Syntax.by Dismissing;
 
-	public event VelneNo.Syntax.bz Opening;
+	public event VelneNo.Syntax.ListOpeningEventHandler Opening;
 
 	public event db MessageReceived;
 
@@ -222,7 +222,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 
 	protected virtual bool IsFocusWithin()
 	{
-		return ff.c((ISuggestionSource)this);
+		return SuggestionPopupTracker.c((ISuggestionSource)this);
 	}
 
 	protected virtual void ForwardMessage(ref Message message)
@@ -393,7 +393,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 		}
 	}
 
-	protected virtual void OnOpening(VelneNo.Syntax.b5 args)
+	protected virtual void OnOpening(VelneNo.Syntax.ListOpeningEventArgs args)
 	{
 		if (Opening != null)
 		{
@@ -491,7 +491,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 		OnDismissing(args);
 		if (!args.isChanged)
 		{
-			ff.b((ISuggestionSource)this);
+			SuggestionPopupTracker.b((ISuggestionSource)this);
 			HideContent();
 			if (restoreFocus && focusTarget != null && focusTarget.CanFocus)
 			{
@@ -515,7 +515,7 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 		if (Source != null)
 		{
 			ItemCollection items = Source as ItemCollection;
-			VelneNo.Syntax.b5 args = new VelneNo.Syntax.b5(Source);
+			VelneNo.Syntax.ListOpeningEventArgs args = new VelneNo.Syntax.ListOpeningEventArgs(Source);
 			items.RaiseItemSelected(this, args);
 			OnOpening(args);
 			// Subscribers can cancel opening by leaving args.b false.
@@ -532,8 +532,8 @@ internal class SuggestionForm : Form, ISuggestionSource, PaintSurface
 			{
 				ClampToScreen(ref position);
 			}
-			ff.b((ISuggestionSource)this);
-			ff.a((ISuggestionSource)this);
+			SuggestionPopupTracker.b((ISuggestionSource)this);
+			SuggestionPopupTracker.a((ISuggestionSource)this);
 			ShowCore(position);
 		}
 		finally

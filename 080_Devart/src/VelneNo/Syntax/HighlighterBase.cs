@@ -117,7 +117,7 @@ namespace VelneNo.Syntax
 			return this.updateCount;
 		}
 
-		private b0 styleRequested;
+		private StyleRequestedHandler styleRequested;
 
 		/// <summary>
 		/// Group 0 is the whole match, so a section registered for it wins over any other group.
@@ -499,13 +499,13 @@ namespace VelneNo.Syntax
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void AddStyleRequested(b0 handler)
+		public void AddStyleRequested(StyleRequestedHandler handler)
 		{
 			this.styleRequested += handler;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void RemoveStyleRequested(b0 handler)
+		public void RemoveStyleRequested(StyleRequestedHandler handler)
 		{
 			this.styleRequested -= handler;
 		}

@@ -27,7 +27,7 @@ namespace VelneNo.Syntax
 		
 		private by itemChanged;
 		
-		private bz itemSelected;
+		private ListOpeningEventHandler itemSelected;
 		private string title = string.Empty;
 		protected virtual System.Type GetItemType()
 		{
@@ -44,7 +44,7 @@ namespace VelneNo.Syntax
 			if (itemChanged != null) itemChanged(sender, e);
 		}
 		
-		public virtual void RaiseItemSelected(object sender, b5 e)
+		public virtual void RaiseItemSelected(object sender, ListOpeningEventArgs e)
 		{
 			if (itemSelected != null) itemSelected(sender, e);
 		}
@@ -347,15 +347,15 @@ namespace VelneNo.Syntax
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void AddItemSelected(bz handler)
+		public void AddItemSelected(ListOpeningEventHandler handler)
 		{
-			itemSelected = (bz)System.Delegate.Combine(itemSelected, handler);
+			itemSelected = (ListOpeningEventHandler)System.Delegate.Combine(itemSelected, handler);
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		public void RemoveItemSelected(bz handler)
+		public void RemoveItemSelected(ListOpeningEventHandler handler)
 		{
-			itemSelected = (bz)System.Delegate.Remove(itemSelected, handler);
+			itemSelected = (ListOpeningEventHandler)System.Delegate.Remove(itemSelected, handler);
 		}
 	}
 }

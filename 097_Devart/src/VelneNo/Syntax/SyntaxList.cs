@@ -39,7 +39,7 @@ namespace VelneNo.Syntax {
             }
         }
 
-        public virtual void RaiseItemEdited(object sender, b5 e) {
+        public virtual void RaiseItemEdited(object sender, ListOpeningEventArgs e) {
             if (this.itemEdited != null) {
                 this.itemEdited(sender, e);
             }

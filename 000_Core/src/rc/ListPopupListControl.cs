@@ -9,12 +9,12 @@ namespace rc
   /// The list shown by a list popup bar: a list box filled with the list command's items; a
   /// click on an item runs the command with that item.
   /// </summary>
-  internal sealed class dc0 : CommandBarControl
+  internal sealed class ListPopupListControl : CommandBarControl
   {
     private readonly Nc4 listCommand;
     private ListBox listBox;
 
-    public dc0(nH parent, CommandBarControlType type, Nc4 listCommand)
+    public ListPopupListControl(nH parent, CommandBarControlType type, Nc4 listCommand)
       : base(parent, type, listCommand, 0)
     {
       this.listCommand = listCommand;

@@ -7,13 +7,13 @@ namespace VelneNo.Syntax
   /// a is the list about to be shown; b says whether it opens, true when the list has items,
   /// and a subscriber clears it to keep the list closed.
   /// </summary>
-  internal class b5 : EventArgs
+  internal class ListOpeningEventArgs : EventArgs
   {
     public IItemCollection a;
 
     public bool b;
 
-    public b5(IItemCollection source)
+    public ListOpeningEventArgs(IItemCollection source)
     {
       a = source;
       b = source != null && source.Count > 0;

@@ -8,7 +8,7 @@ namespace VelneNo.Editor
   /// registers a pop-up as shown, b takes it off the list, c asks whether the focus is within
   /// a shown pop-up (the one asked for or another one it opened, such as its hint window).
   /// </summary>
-  internal static class ff
+  internal static class SuggestionPopupTracker
   {
     private static readonly List<ISuggestionSource> shown = new List<ISuggestionSource>();
 

@@ -4,5 +4,5 @@ namespace VelneNo.Syntax
   /// The handler of HighlighterBase's style request (AddStyleRequested): it gets the scanned line's
   /// text and its per-character style array and may change the styles.
   /// </summary>
-  internal delegate void b0(object sender, TextEventArgs e);
+  internal delegate void StyleRequestedHandler(object sender, TextEventArgs e);
 }

@@ -3,5 +3,5 @@ namespace VelneNo.Syntax
   /// <summary>
   /// Handler of a list's opening (ItemCollection.AddItemSelected, SuggestionForm.Opening).
   /// </summary>
-  internal delegate void bz(object sender, b5 e);
+  internal delegate void ListOpeningEventHandler(object sender, ListOpeningEventArgs e);
 }

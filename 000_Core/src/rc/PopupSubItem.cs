@@ -6,9 +6,9 @@ namespace rc
   /// A popup control inside a popup bar: a sub item whose own submenu stays open when it is
   /// clicked.
   /// </summary>
-  internal sealed class oc8 : CommandBarSubItem
+  internal sealed class PopupSubItem : CommandBarSubItem
   {
-    public oc8(nH parent, CommandBarControlType type, ICommand command, int position)
+    public PopupSubItem(nH parent, CommandBarControlType type, ICommand command, int position)
       : base(parent, type, command, position)
     {
     }
