@@ -13,7 +13,7 @@ namespace VelneNo.Editor
   /// shared settings (aqa), find next and previous, incremental search, macro recording and
   /// bracket matching.
   /// </summary>
-  internal partial class EditorHost2 : bp
+  internal partial class EditorHost2 : ISearchTextSource
   {
     private b searchDialog = new PopupController();
     private string searchText = string.Empty;
@@ -44,13 +44,13 @@ namespace VelneNo.Editor
         aqa().Show(this, false, true);
     }
 
-    bool bp.arc(out string text)
+    bool ISearchTextSource.arc(out string text)
     {
       text = ao7().GetSelectedText();
       return text.Length > 0;
     }
 
-    string bp.aoo()
+    string ISearchTextSource.aoo()
     {
       IEditorSettings buffer = GetBuffer() as IEditorSettings;
       return buffer != null ? buffer.WordAtPoint(GetCaretPosition()) ?? string.Empty : string.Empty;
@@ -82,8 +82,8 @@ namespace VelneNo.Editor
     public bool aqu()
     {
       string text;
-      if (!((bp)this).arc(out text) || text.IndexOf('\n') >= 0 || text.IndexOf('\r') >= 0)
-        text = ((bp)this).aoo();
+      if (!((ISearchTextSource)this).arc(out text) || text.IndexOf('\n') >= 0 || text.IndexOf('\r') >= 0)
+        text = ((ISearchTextSource)this).aoo();
       if (text == null || text.Length == 0)
         return false;
       SetSearchText(text);

@@ -10,7 +10,7 @@ namespace VelneNo.Editor
   /// </summary>
   internal interface b
   {
-    DialogResult Show(bp editor, bool modal, bool option);
+    DialogResult Show(ISearchTextSource editor, bool modal, bool option);
 
     WordListDialog State { get; }
 

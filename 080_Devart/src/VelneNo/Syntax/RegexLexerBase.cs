@@ -24,7 +24,7 @@ namespace VelneNo.Syntax
 		private Hashtable ruleMaps;
 		private CharRuleMap currentRuleMap;
 		private bool suspended;
-		private cd colorScheme;
+		private LexerColorScheme colorScheme;
 		private INodeTracker document;
 		private IListProvider formatter;
 
@@ -826,7 +826,7 @@ namespace VelneNo.Syntax
 
 		public virtual void ResetColorScheme()
 		{
-			this.SetColorScheme(cd.a);
+			this.SetColorScheme(LexerColorScheme.a);
 		}
 
 		public virtual void ResetPrefixChars()
@@ -866,11 +866,11 @@ namespace VelneNo.Syntax
 			return this.wordChars.Length != 0;
 		}
 
-		public virtual cd GetColorScheme()
+		public virtual LexerColorScheme GetColorScheme()
 		{
 			return this.colorScheme;
 		}
-		public virtual void SetColorScheme(cd value)
+		public virtual void SetColorScheme(LexerColorScheme value)
 		{
 			this.colorScheme = value;
 		}

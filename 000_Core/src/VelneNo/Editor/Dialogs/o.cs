@@ -10,7 +10,7 @@ namespace VelneNo.Editor.Dialogs
   /// history; the option boxes stand for the search flags PopupController toggles: y h (match
   /// case), aa b (whole word), ae d (regular expression), x e (search up), ag j (wrap), z c,
   /// ay f (in the selection only; enabled when there is a selection). Find, Replace and Replace
-  /// All work on the editor it is given (a(bp)), through the editor's own search with these flags.
+  /// All work on the editor it is given (a(ISearchTextSource)), through the editor's own search with these flags.
   /// </summary>
   internal class o : Form
   {
@@ -29,7 +29,7 @@ namespace VelneNo.Editor.Dialogs
     private Button replaceButton;
     private Button replaceAllButton;
     private Button closeButton;
-    private bp editor;
+    private ISearchTextSource editor;
     private bool replaceMode;
 
     public o()
@@ -139,12 +139,12 @@ namespace VelneNo.Editor.Dialogs
     }
 
     /// <summary>The editor searched in.</summary>
-    public bp i()
+    public ISearchTextSource i()
     {
       return editor;
     }
 
-    public void a(bp editor)
+    public void a(ISearchTextSource editor)
     {
       this.editor = editor;
     }

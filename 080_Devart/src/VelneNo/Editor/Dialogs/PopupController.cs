@@ -60,7 +60,7 @@ internal partial class PopupController : b
 		dialog = null;
 	}
 
-	public DialogResult Show(bp editor, bool modal, bool option)
+	public DialogResult Show(ISearchTextSource editor, bool modal, bool option)
 	{
 		string text = string.Empty;
 		// A selection counts only if it has non-blank text; it is single-line when Line.a gives at
@@ -143,7 +143,7 @@ internal partial class PopupController : b
 		return DialogResult.None;
 	}
 
-	public void DetachSource(bp editor)
+	public void DetachSource(ISearchTextSource editor)
 	{
 		if (dialog != null && dialog.i() == editor)
 		{

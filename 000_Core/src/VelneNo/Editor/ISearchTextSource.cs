@@ -4,7 +4,7 @@ namespace VelneNo.Editor
   /// The editor as the search dialog (PopupController) reads it: the selected text and the word
   /// at the caret, which seed the text to search for.
   /// </summary>
-  internal interface bp
+  internal interface ISearchTextSource
   {
     /// <summary>The selected text; false when nothing is selected.</summary>
     bool arc(out string text);

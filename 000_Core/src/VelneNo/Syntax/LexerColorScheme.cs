@@ -4,7 +4,7 @@ namespace VelneNo.Syntax
   /// RegexLexerBase's colour scheme (GetColorScheme/SetColorScheme): a is the default one that
   /// ResetColorScheme restores.
   /// </summary>
-  internal enum cd
+  internal enum LexerColorScheme
   {
     a
   }
