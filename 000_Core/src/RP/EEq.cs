@@ -14,7 +14,7 @@ namespace RP
     /// <summary>
     /// The dock manager that holds tool window panels.
     /// </summary>
-    mEM iDe();
+    WindowDockManager iDe();
 
     /// <summary>
     /// The document manager that holds document windows.

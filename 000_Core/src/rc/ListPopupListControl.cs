@@ -11,10 +11,10 @@ namespace rc
   /// </summary>
   internal sealed class ListPopupListControl : CommandBarControl
   {
-    private readonly Nc4 listCommand;
+    private readonly IPopupListCommand listCommand;
     private ListBox listBox;
 
-    public ListPopupListControl(nH parent, CommandBarControlType type, Nc4 listCommand)
+    public ListPopupListControl(nH parent, CommandBarControlType type, IPopupListCommand listCommand)
       : base(parent, type, listCommand, 0)
     {
       this.listCommand = listCommand;

@@ -10,7 +10,7 @@ namespace RP
   /// <summary>
   /// Provides tooltips for the items of a BarManager.
   /// </summary>
-  class BarToolTipProvider: wbk
+  class BarToolTipProvider: IToolTipSupplier
   {
     private BarManager barManager;
     
@@ -36,7 +36,7 @@ namespace RP
       kbb commandItem = selectedItemLink.Item.Tag as kbb;
       if (commandItem != null && commandItem.Command != null)
       {
-        ((zb7)commandItem).MmxQ();
+        ((IRefreshableBarControl)commandItem).MmxQ();
         ((ICommandTarget)ServiceManager.Commands).UpdateCommand(commandItem.Command, null);
         toolTipShowEventArgs.Show = commandItem.Command.ToolTip != null;
         if (toolTipShowEventArgs.Show)

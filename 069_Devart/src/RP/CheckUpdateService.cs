@@ -160,7 +160,7 @@ namespace RP
         /// <summary>
         /// Событие о прогрессе загрузки файла
         /// </summary>
-        private EventHandler<vbg> downloadEvent = null;
+        private EventHandler<UpdateDownloadProgressEventArgs> downloadEvent = null;
 
         /// <summary>
         /// Конструктор
@@ -174,7 +174,7 @@ namespace RP
         /// <summary>
         /// Событие о загрузке файла
         /// </summary>
-        public event EventHandler<vbg> OnDownloadFileProgress
+        public event EventHandler<UpdateDownloadProgressEventArgs> OnDownloadFileProgress
         {
             add => downloadEvent += value;
             remove => downloadEvent -= value;
@@ -218,7 +218,7 @@ namespace RP
         /// Перенаправляет событие загрузки обновления из <c>OnDetachedDownload</c>
         /// в <c>OnDownloadFileProgress</c> обработчик на основном потоке
         /// </summary>
-        private void HandleDetachedDownload(object sender, vbg e)
+        private void HandleDetachedDownload(object sender, UpdateDownloadProgressEventArgs e)
         {
             ((ISynchronizeInvoke)ServiceManager.SyncInvoke).BeginInvoke(
                   downloadEvent, new object[] { this, e });

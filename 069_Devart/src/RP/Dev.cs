@@ -573,7 +573,7 @@ namespace RP
             {
                 foreach (Guid item2 in ToolWindows)
                 {
-                    RE9 rE = (RE9)((IWindowService)WindowService).FindToolWindow(item2);
+                    IDockableToolWindow rE = (IDockableToolWindow)((IWindowService)WindowService).FindToolWindow(item2);
                     if (rE.Visible)
                     {
                         // An open tool window not claimed by another active context is marked
@@ -621,7 +621,7 @@ namespace RP
             }
             foreach (Guid item2 in ToolWindows)
             {
-                RE9 rE = (RE9)((IWindowService)WindowService).FindToolWindow(item2);
+                IDockableToolWindow rE = (IDockableToolWindow)((IWindowService)WindowService).FindToolWindow(item2);
                 if (rE.Visible)
                 {
                     // A window marked Hidden by Activate, or still needed by another active
@@ -812,7 +812,7 @@ namespace RP
 
         protected override void SetToolWindowVisible(Devart.Shell.IToolWindow window, bool isVisible)
         {
-            RE9 rE = (RE9)window;
+            IDockableToolWindow rE = (IDockableToolWindow)window;
             // T2a is set around the change and cleared in finally, so it is never left set if the
             // assignment throws.
             rE.T2a(true);

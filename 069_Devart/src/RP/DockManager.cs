@@ -151,7 +151,7 @@ namespace RP {
         private Dictionary<DockPanel, Devart.Shell.IToolWindow> GetToolWindowPanels() {
             Dictionary<DockPanel, Devart.Shell.IToolWindow> result = new Dictionary<DockPanel, Devart.Shell.IToolWindow>(Panels.Count);
             foreach (Devart.Shell.IWindow window in Devart.Shell.ServiceManager.Windows) {
-                RE9 toolWindow = window as RE9;
+                IDockableToolWindow toolWindow = window as IDockableToolWindow;
                 if (toolWindow != null) {
                     // Add throws if two tool windows share one DockPanel.
                     result.Add(toolWindow.DockPanel, toolWindow);

@@ -5,11 +5,11 @@ namespace RP
 {
 	internal delegate void SimpleCallback();
 
-	internal delegate void UserSettingsErrorHandler(YPl info, IUserSettings controller, Exception ex, ref bool cancel);
+	internal delegate void UserSettingsErrorHandler(SettingsErrorEntry info, IUserSettings controller, Exception ex, ref bool cancel);
 
-	internal delegate void PaneActionHandler(DPH action, string paneName, object[] args);
+	internal delegate void PaneActionHandler(OutputPaneAction action, string paneName, object[] args);
 
-	internal delegate void PaneActionCallback(DPH action, string paneName, object[] args);
+	internal delegate void PaneActionCallback(OutputPaneAction action, string paneName, object[] args);
 
-	internal delegate void ActionHandler(gEx action, params object[] args);
+	internal delegate void ActionHandler(ShellActionKind action, params object[] args);
 }

@@ -471,7 +471,7 @@ OnPropertyChanged("FinishText");
             return stringBuilder.ToString();
         }
         
-        private void OnDownloadProgressChanged(object sender, vbg e)
+        private void OnDownloadProgressChanged(object sender, UpdateDownloadProgressEventArgs e)
         {
             this.Progress = e.W4x();
             this.ProgressText = string.Format(System.Globalization.CultureInfo.CurrentCulture, ShellSR.ProductUpdate_Status, FormatSize(e.z4E()), FormatSize(e.Ftz().Value));

@@ -17,7 +17,7 @@ namespace RP
         static bool isChecking;
         static bool isDownloading;
         private UpdateOptionGroup options;
-        public event EventHandler<vbg> DownloadProgressChanged;
+        public event EventHandler<UpdateDownloadProgressEventArgs> DownloadProgressChanged;
         public event EventHandler<fb> CheckCompleted;
 public UpdateChecker()
 {
@@ -147,7 +147,7 @@ CheckUpdates(productInfo, true);
             return new hbI(filePath, newVersion);
         }
         
-        private void OnDownloadProgress(object sender, vbg e)
+        private void OnDownloadProgress(object sender, UpdateDownloadProgressEventArgs e)
         {
             this.DownloadProgressChanged?.Invoke(this, e);
         }

@@ -17,7 +17,7 @@ namespace RP
         /// <summary>
         /// Событие о прогрессе загрузки файла
         /// </summary>
-        private EventHandler<vbg> detachedDownloadEvent = null;
+        private EventHandler<UpdateDownloadProgressEventArgs> detachedDownloadEvent = null;
 
         /// <summary>
         /// URL для загрузки файла
@@ -52,7 +52,7 @@ namespace RP
         /// <summary>
         /// Событие о прогрессе загрузки файла
         /// </summary>
-        public event EventHandler<vbg> OnDetachedDownload
+        public event EventHandler<UpdateDownloadProgressEventArgs> OnDetachedDownload
         {
             add => detachedDownloadEvent += value;
             remove => detachedDownloadEvent -= value;
@@ -183,7 +183,7 @@ namespace RP
             {
                 progressPercentage = Math.Round((double)totalBytesRead / (double)totalFileSize.Value * 100d, 2);
             }
-            detachedDownloadEvent?.Invoke(this, new vbg(totalFileSize, totalBytesRead, (int)progressPercentage));
+            detachedDownloadEvent?.Invoke(this, new UpdateDownloadProgressEventArgs(totalFileSize, totalBytesRead, (int)progressPercentage));
         }
     }
 }

@@ -28,7 +28,7 @@ namespace RP
 
 		protected bool IsDisposed { get; private set; }
 
-		protected mEM DockManager { get; private set; }
+		protected WindowDockManager DockManager { get; private set; }
 
 		protected DevExpress.XtraBars.Docking2010.DocumentManager DocumentManager { get; private set; }
 

@@ -73,7 +73,7 @@ namespace RP
     private void ClearWindowMenu()
     {
       // Controls are removed before their commands are unregistered and removed.
-      foreach (zb7 button in fMenuControls)
+      foreach (IRefreshableBarControl button in fMenuControls)
         fPopupMenu.tmx8(button);
       fMenuControls.Clear();
 

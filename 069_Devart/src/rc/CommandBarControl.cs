@@ -139,7 +139,7 @@ namespace rc
         {
             if ((this.Command != null) && this.IsLinked())
             {
-                ccN info = (ccN) this.Command;
+                ICommandDisplayInfo info = (ICommandDisplayInfo) this.Command;
                 this.Enabled = this.Command.Enabled;
                 this.Visible = this.Command.Visible;
                 if (full)
@@ -158,7 +158,7 @@ namespace rc
                 }
                 else
                 {
-                    if ((info.Behaviour & DeC.UqR) != 0)
+                    if ((info.Behaviour & CommandUpdateParts.UqR) != 0)
                     {
                         if (!string.IsNullOrEmpty(this.Command.Text))
                         {
@@ -169,9 +169,9 @@ namespace rc
                             this.ToolTip = this.Command.ToolTip;
                         }
                     }
-                    if (((info.Behaviour & DeC.xq7) != 0) && (this.GetItem() != null))
+                    if (((info.Behaviour & CommandUpdateParts.xq7) != 0) && (this.GetItem() != null))
                     {
-                        this.GetItem().ImageIndex = ((ccN) this.Command).ImageIndex;
+                        this.GetItem().ImageIndex = ((ICommandDisplayInfo) this.Command).ImageIndex;
                     }
                 }
             }

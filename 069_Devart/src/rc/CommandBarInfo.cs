@@ -45,9 +45,9 @@ namespace rc
             while (index < this.Items.Count)
             {
                 object existing = this.Items[index];
-                // Items must be CommandBarInfo or dcn; anything else fails the cast.
-                int position = item is CommandBarInfo ? ((CommandBarInfo) item).Position : ((dcn) item).Position;
-                int existingPosition = existing is CommandBarInfo ? ((CommandBarInfo) existing).Position : ((dcn) existing).Position;
+                // Items must be CommandBarInfo or CommandBarControlEntry; anything else fails the cast.
+                int position = item is CommandBarInfo ? ((CommandBarInfo) item).Position : ((CommandBarControlEntry) item).Position;
+                int existingPosition = existing is CommandBarInfo ? ((CommandBarInfo) existing).Position : ((CommandBarControlEntry) existing).Position;
                 if (position >= existingPosition)
                 {
                     break;

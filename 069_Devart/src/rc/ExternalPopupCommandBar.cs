@@ -8,9 +8,9 @@ namespace rc
     /// </summary>
     internal sealed class ExternalPopupCommandBar : PopupCommandBar
     {
-        private ucd handler;
+        private IExternalPopupHandler handler;
 
-        public ExternalPopupCommandBar(ucd handler, DevExpress.XtraBars.BarManager manager, nH hostBar, string name, string displayName, int position, ICommand command) : base(manager, hostBar, name, displayName, position, command, new Guid())
+        public ExternalPopupCommandBar(IExternalPopupHandler handler, DevExpress.XtraBars.BarManager manager, nH hostBar, string name, string displayName, int position, ICommand command) : base(manager, hostBar, name, displayName, position, command, new Guid())
         {
             this.handler = handler;
         }

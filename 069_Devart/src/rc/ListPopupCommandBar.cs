@@ -13,11 +13,11 @@ namespace rc
     internal class ListPopupCommandBar : Ich
     {
         private PopupControlContainer popupContainer;
-        private Nc4 listCommand;
+        private IPopupListCommand listCommand;
 
         public ListPopupCommandBar(BarManager manager, string name, Guid id, IListCommand listCommand) : base(manager, CommandBarType.SubMenu, name, name, id)
         {
-            this.listCommand = (Nc4) listCommand;
+            this.listCommand = (IPopupListCommand) listCommand;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace rc
         /// </summary>
         public override void LNuh(ref bool cancel)
         {
-            Nc4 command = this.listCommand;
+            IPopupListCommand command = this.listCommand;
             if ((this.listCommand != null) && (base.rNuu() != null))
             {
                 CommandStatus status = ((ICommandTarget) ServiceManager.Commands).UpdateCommand(this.listCommand, null);

@@ -66,14 +66,14 @@ namespace rc
                 this.controlsCreated = true;
                 base.VNuP();
             }
-            ((vcp) ServiceManager.CommandBars).PopupMenuVisible = true;
+            ((IPopupBarService) ServiceManager.CommandBars).PopupMenuVisible = true;
             this.UpdateControls();
             base.NPU();
             // List commands rebuild their entries on each opening, so the shown items follow the
             // command's current list.
-            if (this.command is Nc4)
+            if (this.command is IPopupListCommand)
             {
-                this.FillListItems((BarSubItem) sender, (Nc4) this.command);
+                this.FillListItems((BarSubItem) sender, (IPopupListCommand) this.command);
             }
         }
 
@@ -103,7 +103,7 @@ namespace rc
         /// Rebuilds the submenu from the list command's items; a "MenuItemSeparator" entry begins a
         /// group on the next real item rather than adding a link.
         /// </summary>
-        private void FillListItems(BarSubItem subItem, Nc4 listCommand)
+        private void FillListItems(BarSubItem subItem, IPopupListCommand listCommand)
         {
             // Items must be present synchronously before the menu opens, so async lists are
             // rejected.
@@ -176,7 +176,7 @@ namespace rc
             {
                 if (!(control is PopupSubItem))
                 {
-                    ((vcp) ServiceManager.CommandBars).PopupMenuVisible = false;
+                    ((IPopupBarService) ServiceManager.CommandBars).PopupMenuVisible = false;
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace rc
         {
             if (bg6.SelectionInfo.PressedLink == null)
             {
-                ((vcp) ServiceManager.CommandBars).PopupMenuVisible = false;
+                ((IPopupBarService) ServiceManager.CommandBars).PopupMenuVisible = false;
             }
         }
 
@@ -235,7 +235,7 @@ namespace rc
         {
             CommandBarSubItem item = (CommandBarSubItem) this.dgL;
             ((BarLinkContainerItem) item.GetItem()).ClearLinks();
-            nH nh = ((vcp) ServiceManager.CommandBars).FVL(this.hostBarName);
+            nH nh = ((IPopupBarService) ServiceManager.CommandBars).FVL(this.hostBarName);
             if (nh != null)
             {
                 nh.Yzv((CommandBarControl) item);

@@ -9,7 +9,7 @@ namespace rc
   /// A list command as popup bars use it: its items, loaded on demand, the selected one, and the
   /// list control that shows them.
   /// </summary>
-  internal interface Nc4 : IListCommand, ICommand
+  internal interface IPopupListCommand : IListCommand, ICommand
   {
     bool LoadAsync { get; }
 

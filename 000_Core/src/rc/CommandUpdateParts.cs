@@ -6,7 +6,7 @@ namespace rc
   /// Which parts of a command a bar control copies again on a partial state update.
   /// </summary>
   [Flags]
-  internal enum DeC
+  internal enum CommandUpdateParts
   {
     None = 0,
     /// <summary>Text and tooltip follow the command.</summary>

@@ -5,13 +5,13 @@ namespace RP
   /// <summary>
   /// Progress of an update download: bytes read of the total and the percentage done.
   /// </summary>
-  internal sealed class vbg : EventArgs
+  internal sealed class UpdateDownloadProgressEventArgs : EventArgs
   {
     private readonly long? totalBytes;
     private readonly long bytesRead;
     private readonly int progressPercentage;
 
-    public vbg(long? totalBytes, long bytesRead, int progressPercentage)
+    public UpdateDownloadProgressEventArgs(long? totalBytes, long bytesRead, int progressPercentage)
     {
       this.totalBytes = totalBytes;
       this.bytesRead = bytesRead;

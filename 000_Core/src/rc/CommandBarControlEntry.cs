@@ -4,11 +4,11 @@ namespace rc
   /// A control entry of a command bar description; entries are ordered by Position beside
   /// nested bar descriptions (CommandBarInfo).
   /// </summary>
-  internal sealed class dcn
+  internal sealed class CommandBarControlEntry
   {
     public int Position;
 
-    public dcn(int position)
+    public CommandBarControlEntry(int position)
     {
       this.Position = position;
     }

@@ -7,7 +7,7 @@ namespace RP
   /// A studio tool window as UI contexts and the dock manager handle it: its panel, its
   /// visibility, and a lock that keeps its stored visibility while the context changes it.
   /// </summary>
-  internal interface RE9 : IToolWindow
+  internal interface IDockableToolWindow : IToolWindow
   {
     DockPanel DockPanel { get; }
 

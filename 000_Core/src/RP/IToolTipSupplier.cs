@@ -6,7 +6,7 @@ namespace RP
   /// Supplies the tooltip of an object when a tooltip controller is about to show one; false
   /// leaves the default tooltip.
   /// </summary>
-  internal interface wbk
+  internal interface IToolTipSupplier
   {
     bool fmek(ToolTipControllerShowEventArgs toolTipShowEventArgs);
   }

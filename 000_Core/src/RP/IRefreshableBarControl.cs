@@ -3,7 +3,7 @@ namespace RP
   /// <summary>
   /// A command bar control that refreshes itself before its command state is queried.
   /// </summary>
-  internal interface zb7 : kbb
+  internal interface IRefreshableBarControl : kbb
   {
     /// <summary>
     /// Prepares the control for a command state update.

@@ -4,7 +4,7 @@ namespace rc
   /// The command bar service as seen by popup bars: whether a popup menu is open and lookup of
   /// registered bars by name.
   /// </summary>
-  internal interface vcp
+  internal interface IPopupBarService
   {
     bool PopupMenuVisible { get; set; }
 

@@ -4,10 +4,10 @@ namespace rc
   /// The display data of a command that bar controls copy: its image and which parts of its
   /// state follow later changes.
   /// </summary>
-  internal interface ccN
+  internal interface ICommandDisplayInfo
   {
     int ImageIndex { get; }
 
-    DeC Behaviour { get; }
+    CommandUpdateParts Behaviour { get; }
   }
 }

@@ -8,9 +8,9 @@ namespace RP
   /// The shell dock manager as windows use it: a panel created for a window, and whether the
   /// manager is attached to its form.
   /// </summary>
-  internal class mEM : ShellDockManager
+  internal class WindowDockManager : ShellDockManager
   {
-    public mEM(IContainer container)
+    public WindowDockManager(IContainer container)
       : base(container)
     {
     }

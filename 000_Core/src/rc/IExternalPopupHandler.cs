@@ -6,7 +6,7 @@ namespace rc
   /// Fills an external popup bar on its first opening and runs and updates its controls'
   /// commands in place of the bar.
   /// </summary>
-  internal interface ucd
+  internal interface IExternalPopupHandler
   {
     void wgt(nH bar, ICommand command);
 

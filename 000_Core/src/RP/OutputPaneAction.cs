@@ -3,7 +3,7 @@ namespace RP
   /// <summary>
   /// What an output pane action does.
   /// </summary>
-  internal enum DPH
+  internal enum OutputPaneAction
   {
     PaneOut,
     PaneErrorOut,

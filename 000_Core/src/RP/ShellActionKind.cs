@@ -3,7 +3,7 @@ namespace RP
   /// <summary>
   /// The kind of a deferred shell action handed to an ActionHandler.
   /// </summary>
-  internal enum gEx
+  internal enum ShellActionKind
   {
   }
 }
