@@ -169,7 +169,7 @@ namespace Devart.Data.SQLite
 
       // Builds the statement from scratch; each list is comma-joined and the trailing comma
       // removed, so an empty list would remove the preceding character instead.
-      foreach (Devart.Common.cq col in this.f())
+      foreach (Devart.Common.ISelectListItem col in this.f())
       {
         stb.Append(col.bi5(bkl()) + ",");
       }
@@ -187,7 +187,7 @@ namespace Devart.Data.SQLite
       if (this.j().Count > 0)
       {
         stb.Append(" GROUP BY ");
-        foreach (Devart.Common.cq col in this.j())
+        foreach (Devart.Common.ISelectListItem col in this.j())
         {
           stb.Append(col.bi5(null) + ",");
         }
@@ -198,7 +198,7 @@ namespace Devart.Data.SQLite
       if (this.i().Count > 0)
       {
         stb.Append(" ORDER BY ");
-        foreach (Devart.Common.cq col in this.i())
+        foreach (Devart.Common.ISelectListItem col in this.i())
         {
           stb.Append(col.bi5(null) + ",");
         }
