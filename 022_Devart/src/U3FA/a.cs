@@ -145,11 +145,11 @@ namespace U3FA
   internal class TypedCharInfo
   {
     private char character;
-    private L3zN kind;
+    private TypedCharKind kind;
     private Point position;
     private uint version;
 
-    public TypedCharInfo(char character, L3zN kind)
+    public TypedCharInfo(char character, TypedCharKind kind)
     {
       Character = character;
       Kind = kind;
@@ -167,7 +167,7 @@ namespace U3FA
       }
     }
 
-    public L3zN Kind
+    public TypedCharKind Kind
     {
       get
       {
@@ -443,7 +443,7 @@ namespace U3FA
 
 namespace U3FA
 {
-  internal class OccurrencesFinder : iebm
+  internal class OccurrencesFinder : OccurrencesFinderBase
   {
     private ISchemaObjectNameConverter nameConverter;
     private Regex wordBoundaryRegex = new Regex("\\b");

@@ -3,7 +3,7 @@ namespace U3FA
   /// <summary>
   /// The kind of a typed character (TypedCharInfo.Kind); its callers hold and hand it on and name no value.
   /// </summary>
-  internal enum L3zN
+  internal enum TypedCharKind
   {
   }
 }

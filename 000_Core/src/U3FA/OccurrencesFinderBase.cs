@@ -6,11 +6,11 @@ namespace U3FA
   /// Base of the occurrence finders: it keeps the editor window host that they search (RebH), given with the
   /// window's language service.
   /// </summary>
-  internal abstract class iebm
+  internal abstract class OccurrencesFinderBase
   {
     private readonly IZalbeLiaWindowHost host;
 
-    protected iebm(IZalbeLiaWindowHost host, IDbLanguageService languageService)
+    protected OccurrencesFinderBase(IZalbeLiaWindowHost host, IDbLanguageService languageService)
     {
       this.host = host;
     }
