@@ -6,7 +6,7 @@ namespace RP
 {
   /// <summary>
   /// Ties a dock panel to the shell window it hosts: while the panel or one of its controls has
-  /// focus, the window is the active one of the enclosing escape handler (nbo).
+  /// focus, the window is the active one of the enclosing escape handler (IEscapeHandler).
   /// </summary>
   internal sealed class pEy : IDisposable
   {

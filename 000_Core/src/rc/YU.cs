@@ -5,11 +5,11 @@ namespace rc
 {
   /// <summary>
   /// The bar-internal side of a command bar control: its native item, link and state refresh,
-  /// used by the owning bar (Ich). Implemented by CommandBarControl.
+  /// used by the owning bar (PopupCommandBarBase). Implemented by CommandBarControl.
   /// </summary>
   internal interface YU : a8
   {
-    Ich GetParent();
+    PopupCommandBarBase GetParent();
 
     BarItem GetItem();
 

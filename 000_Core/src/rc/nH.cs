@@ -4,7 +4,7 @@ namespace rc
 {
   /// <summary>
   /// A command bar that holds controls: hosts add and remove controls through it by command,
-  /// type and position. Implemented by Ich.
+  /// type and position. Implemented by PopupCommandBarBase.
   /// </summary>
   internal interface nH
   {

@@ -12,7 +12,7 @@ namespace RP
     }
 
     /// <summary>
-    /// Every assignment also refreshes the Windows menu when the window service is an EEq.
+    /// Every assignment also refreshes the Windows menu when the window service is an IShellWindowService.
     /// </summary>
     public void ActiveWindow_SetValue(IWindow value)
     {
@@ -22,7 +22,7 @@ namespace RP
 
     public void UpdateWindowsMenu()
     {
-      if (ServiceManager.Windows is EEq proxy)
+      if (ServiceManager.Windows is IShellWindowService proxy)
         proxy.vDM(ActiveWindow_GetValue());
     }
   }

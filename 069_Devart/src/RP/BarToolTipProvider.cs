@@ -33,7 +33,7 @@ namespace RP
       if (selectedItemLink == null || selectedItemLink.Item == null || barManager.SelectionInfo.OpenedPopups.Count > 0)
         return false;
 
-      kbb commandItem = selectedItemLink.Item.Tag as kbb;
+      IStudioBarControl commandItem = selectedItemLink.Item.Tag as IStudioBarControl;
       if (commandItem != null && commandItem.Command != null)
       {
         ((IRefreshableBarControl)commandItem).MmxQ();
@@ -41,7 +41,7 @@ namespace RP
         toolTipShowEventArgs.Show = commandItem.Command.ToolTip != null;
         if (toolTipShowEventArgs.Show)
         {
-          IShortcutTableEntry shortcutEntry = dbW.e5P(commandItem.Command);
+          IShortcutTableEntry shortcutEntry = ShellCommandBarService.e5P(commandItem.Command);
           // Only an assigned shortcut is appended, in bold and brackets, after the tooltip text;
           // with none the text is left unchanged.
           string s = shortcutEntry == null ? string.Empty : string.Format(CultureInfo.CurrentCulture, " <b>({0})</b>", new BarShortcut((Keys)shortcutEntry.FirstKey, (Keys)shortcutEntry.SecondKey));

@@ -11,7 +11,7 @@ namespace RP
     /// </summary>
     internal class BbV : ICommandBarService, IService, IPopupService
     {
-        public GbE this[string name]
+        public IStudioCommandBar this[string name]
         {
             get
             {
@@ -21,7 +21,7 @@ namespace RP
             }
         }
 
-        public GbE this[int index]
+        public IStudioCommandBar this[int index]
         {
             get
             {

@@ -526,7 +526,7 @@ namespace RP
             }
         }
 
-        private dbW CommandBarService => (dbW)ServiceManager.CommandBars;
+        private ShellCommandBarService CommandBarService => (ShellCommandBarService)ServiceManager.CommandBars;
 
         private z4.SI WindowService => (z4.SI)ServiceManager.Windows;
 
@@ -551,7 +551,7 @@ namespace RP
             ActivationType = activationType;
             foreach (string item in CommandBars)
             {
-                GbE commandBar = CommandBarService.p5l(item);
+                IStudioCommandBar commandBar = CommandBarService.p5l(item);
                 // A bar already shown is marked DisableIfNotInUIContext only when no other active
                 // context claims it, so Deactivate knows this context is what keeps it.
                 if (commandBar.Visible)
@@ -605,7 +605,7 @@ namespace RP
             ActivationType = UIContextActivationType.None;
             foreach (string item in CommandBars)
             {
-                GbE commandBar = CommandBarService.p5l(item);
+                IStudioCommandBar commandBar = CommandBarService.p5l(item);
                 if (commandBar.Visible)
                 {
                     // A visible bar stays visible only when it carries the DisableIfNotInUIContext
@@ -638,7 +638,7 @@ namespace RP
             }
         }
 
-        internal static bool IsCommandBarInActiveContext(GbE commandBar)
+        internal static bool IsCommandBarInActiveContext(IStudioCommandBar commandBar)
         {
             return ((UIContextsService)ServiceManager.UIContexts).rYv(commandBar);
         }

@@ -23,7 +23,7 @@ namespace RP {
         /// keyboard state and layout, so the character follows the user's layout.
         /// </summary>
         protected override bool ProcessLinkAccelerator(Keys key) {
-            bbB form = System.Windows.Forms.Form.ActiveForm as bbB;
+            IFloatingShellForm form = System.Windows.Forms.Form.ActiveForm as IFloatingShellForm;
             if (form != null && (int)key >= 48 && (int)key <= 90) {
                 byte[] keyState = new byte[256];
                 if (UnsafeNativeMethods.GetKeyboardState(keyState) != 0) {
@@ -271,7 +271,7 @@ namespace RP {
         }
     }
 
-    internal class ShellFloatForm : FloatForm, bbB, System.Windows.Forms.IContainerControl, System.Windows.Forms.IWin32Window, nbo {
+    internal class ShellFloatForm : FloatForm, IFloatingShellForm, System.Windows.Forms.IContainerControl, System.Windows.Forms.IWin32Window, IEscapeHandler {
         public Devart.Shell.IWindow ActiveWindow {
             get {
                 return activeWindowTracker.IXO();
@@ -285,7 +285,7 @@ namespace RP {
         /// Exposes the protected ProcessDialogChar so ShellBarManager can route mnemonics to this
         /// form.
         /// </summary>
-        bool bbB.ProcessDialogChar(char charCode) {
+        bool IFloatingShellForm.ProcessDialogChar(char charCode) {
             return base.ProcessDialogChar(charCode);
         }
 
@@ -293,13 +293,13 @@ namespace RP {
             base.OnActivated(e);
             activeWindowTracker.EXv();
         }
-        private HEX activeWindowTracker = new HEX();
-        bool bbB.IsHandleCreated { get { return IsHandleCreated; } }
-        bool bbB.IsDisposed { get { return IsDisposed; } }
-        bool bbB.Visible { get { return Visible; } }
-        System.Windows.Forms.FormWindowState bbB.WindowState { get { return this.WindowState; } }
+        private FloatingFormWindowTracker activeWindowTracker = new FloatingFormWindowTracker();
+        bool IFloatingShellForm.IsHandleCreated { get { return IsHandleCreated; } }
+        bool IFloatingShellForm.IsDisposed { get { return IsDisposed; } }
+        bool IFloatingShellForm.Visible { get { return Visible; } }
+        System.Windows.Forms.FormWindowState IFloatingShellForm.WindowState { get { return this.WindowState; } }
 
-        void bbB.Activate() {
+        void IFloatingShellForm.Activate() {
             Activate();
         }
     }

@@ -10,9 +10,9 @@ namespace RP
     private readonly DockManager fDockManager;
     public DockingManagerAdapter()
     {
-      // Requires the window service to be an EEq; otherwise service is null and the next line
+      // Requires the window service to be an IShellWindowService; otherwise service is null and the next line
       // throws.
-      EEq service = ServiceManager.Windows as EEq;
+      IShellWindowService service = ServiceManager.Windows as IShellWindowService;
       fDockManager = service.iDe();
     }
 

@@ -29,8 +29,8 @@ namespace RP {
     /// Floating document form with the same mnemonic routing and active window tracking as
     /// ShellFloatForm.
     /// </summary>
-    internal class ShellFloatDocumentForm : FloatDocumentForm, bbB, System.Windows.Forms.IContainerControl, System.Windows.Forms.IWin32Window, nbo {
-        private HEX activeWindowTracker = new HEX();
+    internal class ShellFloatDocumentForm : FloatDocumentForm, IFloatingShellForm, System.Windows.Forms.IContainerControl, System.Windows.Forms.IWin32Window, IEscapeHandler {
+        private FloatingFormWindowTracker activeWindowTracker = new FloatingFormWindowTracker();
 
         public ShellFloatDocumentForm(DevExpress.XtraBars.Docking2010.Views.BaseDocument document) : base(document) {
         }
@@ -44,7 +44,7 @@ namespace RP {
             }
         }
 
-        bool bbB.ProcessDialogChar(char charCode) {
+        bool IFloatingShellForm.ProcessDialogChar(char charCode) {
             return ProcessDialogChar(charCode);
         }
 
@@ -52,12 +52,12 @@ namespace RP {
             base.OnActivated(e);
             activeWindowTracker.EXv();
         }
-        bool bbB.IsHandleCreated { get { return IsHandleCreated; } }
-        bool bbB.IsDisposed { get { return IsDisposed; } }
-        bool bbB.Visible { get { return Visible; } }
-        System.Windows.Forms.FormWindowState bbB.WindowState { get { return this.WindowState; } }
+        bool IFloatingShellForm.IsHandleCreated { get { return IsHandleCreated; } }
+        bool IFloatingShellForm.IsDisposed { get { return IsDisposed; } }
+        bool IFloatingShellForm.Visible { get { return Visible; } }
+        System.Windows.Forms.FormWindowState IFloatingShellForm.WindowState { get { return this.WindowState; } }
 
-        void bbB.Activate() {
+        void IFloatingShellForm.Activate() {
             Activate();
         }
     }

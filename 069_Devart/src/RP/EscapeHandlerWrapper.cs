@@ -10,7 +10,7 @@ namespace RP
 {
 
   /// <summary>
-  /// Points the enclosing nbo at this window while the control has focus, and releases it after
+  /// Points the enclosing IEscapeHandler at this window while the control has focus, and releases it after
   /// focus leaves for somewhere else.
   /// </summary>
   internal class EscapeHandlerWrapper : IDisposable
@@ -18,7 +18,7 @@ namespace RP
     private readonly IWindow fWindow;
 
     private Control fControl;
-    private nbo fEscapeHandler;
+    private IEscapeHandler fEscapeHandler;
     private bool fParentDynamic;
 
     public EscapeHandlerWrapper(Control control, IWindow window)
@@ -53,7 +53,7 @@ namespace RP
       // below.
       fParentDynamic = true;
 
-      nbo escapeHandler2 = FindEscapeHandler(fControl.Parent);
+      IEscapeHandler escapeHandler2 = FindEscapeHandler(fControl.Parent);
       // Moved into a document container with no handler above it: release at once.
       if (escapeHandler2 == null && fControl.Parent is DocumentContainer)
         ReleaseWindow();
@@ -96,11 +96,11 @@ namespace RP
         fEscapeHandler.ActiveWindow = null;
     }
 
-    private static nbo FindEscapeHandler(Control control)
+    private static IEscapeHandler FindEscapeHandler(Control control)
     {
       while (control != null)
       {
-        if (control is nbo m)
+        if (control is IEscapeHandler m)
           return m;
 
         control = control.Parent;

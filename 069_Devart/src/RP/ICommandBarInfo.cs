@@ -46,7 +46,7 @@ namespace RP
         /// <param name="controlType">тип кнопки</param>
         /// <param name="priority">приоритет отображения в панели</param>
         /// <returns>ссылка на кнопку</returns>
-        kbb AddControl(ICommand cmd, CommandBarControlType controlType, int priority);
+        IStudioBarControl AddControl(ICommand cmd, CommandBarControlType controlType, int priority);
         /// <summary>
         /// Удаляет CommandBar из UI
         /// </summary>
@@ -54,7 +54,7 @@ namespace RP
         /// <summary>
         /// Удаляет кнопку из CommandBar
         /// </summary>
-        void RemoveControl(kbb item);
+        void RemoveControl(IStudioBarControl item);
         /// <summary>
         /// Показывает CommandBar
         /// </summary>

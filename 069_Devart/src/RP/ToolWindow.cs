@@ -23,7 +23,7 @@ namespace RP
 		private bool restoreVisibility;
 		private readonly bool pinned;
 
-		public ToolWindow(EEq windows, HEt descriptor) : base(windows)
+		public ToolWindow(IShellWindowService windows, HEt descriptor) : base(windows)
 		{
 			controlTypeName = descriptor.fFE();
 			ID = descriptor.Id;

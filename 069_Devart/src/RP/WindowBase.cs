@@ -13,7 +13,7 @@ namespace RP
 	{
 		private string caption;
 
-		public WindowBase(EEq windows)
+		public WindowBase(IShellWindowService windows)
 		{
 			Windows = windows;
 			DocumentManager = windows.BDI();
@@ -123,7 +123,7 @@ namespace RP
 
 		public abstract IEnumerable<string> Contexts { get; }
 
-		protected EEq Windows
+		protected IShellWindowService Windows
 		{
 			private set;
 			get;

@@ -12,16 +12,16 @@ namespace RP
   /// </summary>
   internal class WindowsMenu
   {
-    private GbE fPopupMenu;
+    private IStudioCommandBar fPopupMenu;
 
     private CommandTargetHelper fCommandTargetHelper;
-    private List<kbb> fMenuControls = new List<kbb>();
+    private List<IStudioBarControl> fMenuControls = new List<IStudioBarControl>();
     private Hashtable fShowDocumentViewCommands = new Hashtable();
 
     public WindowsMenu(CommandTargetHelper commandTargetHelper)
     {
       if (ServiceManager.CommandBars != null)
-        fPopupMenu = ((dbW)ServiceManager.CommandBars).p5l("CRViewMenu");
+        fPopupMenu = ((ShellCommandBarService)ServiceManager.CommandBars).p5l("CRViewMenu");
 
       // Without the popup menu nothing is subscribed and the class stays inactive.
       if (fPopupMenu != null)
@@ -60,7 +60,7 @@ namespace RP
 
             // i counts only added items, so the menu positions stay contiguous when views are
             // skipped.
-            kbb controlButton = fPopupMenu.tmx3(command, CommandBarControlType.MenuItem, i);
+            IStudioBarControl controlButton = fPopupMenu.tmx3(command, CommandBarControlType.MenuItem, i);
             fMenuControls.Add(controlButton);
 
             fCommandTargetHelper.RegisterCommandHandlers(command.Name, command.Group, CommandInvoke, CommandUpdate);

@@ -120,7 +120,7 @@ namespace rc
         private void OnBeforePopup(object sender, EventArgs e)
         {
             BarButtonItem item = (BarButtonItem) this.GetItem();
-            Ich ich = (Ich) this.dropDownBar;
+            PopupCommandBarBase ich = (PopupCommandBarBase) this.dropDownBar;
             bool cancel = false;
             ich.LNuh(ref cancel);
             if (cancel)
@@ -162,7 +162,7 @@ namespace rc
             // Only drop-down-menu buttons follow command changes in the drop-down bar.
             if (base.Type == CommandBarControlType.BarButtonDropDownMenu)
             {
-                ((Ich) this.dropDownBar).kg9(new EventHandler(this.OnDropDownCommandChanged));
+                ((PopupCommandBarBase) this.dropDownBar).kg9(new EventHandler(this.OnDropDownCommandChanged));
             }
             this.EnableDropDown();
         }

@@ -22,7 +22,7 @@ namespace rc
         protected bool showText;
         private ICommand command;
         private CommandBarControlType type;
-        private Ich parent;
+        private PopupCommandBarBase parent;
         private LinkPersistInfo linkInfo;
         private BarItemLink link;
 
@@ -30,7 +30,7 @@ namespace rc
 
         public CommandBarControl(nH parent, CommandBarControlType type, ICommand command, int position)
         {
-            this.SetParent((Ich) parent);
+            this.SetParent((PopupCommandBarBase) parent);
             this.Type = type;
             this.Command = command;
             this.position = position;
@@ -53,7 +53,7 @@ namespace rc
             return ((this.GetLinkInfo() != null) || (this.GetLink() != null));
         }
 
-        public virtual Ich GetParent()
+        public virtual PopupCommandBarBase GetParent()
         {
             return this.parent;
         }
@@ -122,7 +122,7 @@ namespace rc
             this.linkInfo = linkInfo;
         }
 
-        private void SetParent(Ich parent)
+        private void SetParent(PopupCommandBarBase parent)
         {
             this.parent = parent;
         }

@@ -8,7 +8,7 @@ namespace rc
     /// </summary>
     internal class CommandBarSubItem : CommandBarControl
     {
-        private Ich subMenuBar;
+        private PopupCommandBarBase subMenuBar;
 
         public CommandBarSubItem(nH parent, CommandBarControlType type, ICommand command, int position) : base(parent, type, command, position)
         {
@@ -66,7 +66,7 @@ namespace rc
 
         internal void SetSubMenuBar(nH subMenuBar)
         {
-            this.subMenuBar = (Ich) subMenuBar;
+            this.subMenuBar = (PopupCommandBarBase) subMenuBar;
         }
 
         /// <summary>

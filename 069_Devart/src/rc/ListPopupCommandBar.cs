@@ -10,7 +10,7 @@ namespace rc
     /// <summary>
     /// Submenu that shows a single list control inside a popup container instead of menu links.
     /// </summary>
-    internal class ListPopupCommandBar : Ich
+    internal class ListPopupCommandBar : PopupCommandBarBase
     {
         private PopupControlContainer popupContainer;
         private IPopupListCommand listCommand;

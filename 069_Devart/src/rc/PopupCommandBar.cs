@@ -11,7 +11,7 @@ namespace rc
     /// Popup menu bar hosted as a submenu item on another bar; its own controls are created lazily
     /// on the first BeforePopup.
     /// </summary>
-    internal class PopupCommandBar : Ich
+    internal class PopupCommandBar : PopupCommandBarBase
     {
         protected string hostBarName;
         protected ICommand command;

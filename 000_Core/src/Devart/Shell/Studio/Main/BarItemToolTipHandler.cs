@@ -42,7 +42,7 @@ namespace Devart.Shell.Studio.Main
         eventArgs.Show = control.Command.ToolTip != null;
         if (eventArgs.Show)
         {
-          IShortcutTableEntry shortcut = RP.dbW.e5P(control.Command);
+          IShortcutTableEntry shortcut = RP.ShellCommandBarService.e5P(control.Command);
           string suffix = shortcut == null ? string.Empty : string.Format(CultureInfo.CurrentCulture, " <b>({0})</b>", new BarShortcut((Keys)shortcut.FirstKey, (Keys)shortcut.SecondKey));
           eventArgs.ToolTip = control.Command.ToolTip + suffix;
           SetSingleItem(eventArgs);

@@ -7,7 +7,7 @@ namespace RP
   /// The studio window service as its windows see it: the docking and document managers they
   /// live in, the active window, and the brackets around showing a window without activating it.
   /// </summary>
-  internal interface EEq
+  internal interface IShellWindowService
   {
     IWindow ActiveWindow { get; }
 

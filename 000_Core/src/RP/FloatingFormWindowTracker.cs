@@ -6,7 +6,7 @@ namespace RP
   /// The active window tracker of floating forms; the accessors of ActiveWindowTracker under the
   /// names the forms call.
   /// </summary>
-  internal class HEX : ActiveWindowTracker
+  internal class FloatingFormWindowTracker : ActiveWindowTracker
   {
     public IWindow IXO()
     {

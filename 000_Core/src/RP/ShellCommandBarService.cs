@@ -6,12 +6,12 @@ namespace RP
   /// The studio command bar service: bars looked up by name, and the shortcut shown for a
   /// command.
   /// </summary>
-  internal abstract class dbW
+  internal abstract class ShellCommandBarService
   {
     /// <summary>
     /// The registered bar with the name, or null.
     /// </summary>
-    public abstract GbE p5l(string name);
+    public abstract IStudioCommandBar p5l(string name);
 
     /// <summary>
     /// The entry of the command in the active scheme: the active context's table and the tables

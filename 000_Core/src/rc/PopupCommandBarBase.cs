@@ -11,7 +11,7 @@ namespace rc
   /// their native links once the bar's native item exists, and routes clicks to the commands.
   /// Positions divided by 100 give the group, so a separator begins where the group changes.
   /// </summary>
-  internal abstract class Ich : nH
+  internal abstract class PopupCommandBarBase : nH
   {
     protected const int ItemsPerGroup = 100;
     protected BarManager bg6;
@@ -29,7 +29,7 @@ namespace rc
 
     public event EventHandler Popup;
 
-    protected Ich(BarManager manager, CommandBarType type, string name, string displayName, Guid id)
+    protected PopupCommandBarBase(BarManager manager, CommandBarType type, string name, string displayName, Guid id)
     {
       this.bg6 = manager;
       this.type = type;

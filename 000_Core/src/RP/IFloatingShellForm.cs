@@ -6,7 +6,7 @@ namespace RP
   /// A floating shell form as the bar manager and window service see it: its state and its
   /// dialog mnemonic handling, which the form exposes from its protected members.
   /// </summary>
-  internal interface bbB
+  internal interface IFloatingShellForm
   {
     bool ProcessDialogChar(char charCode);
 
