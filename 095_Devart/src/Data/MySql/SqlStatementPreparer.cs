@@ -649,7 +649,7 @@ namespace Devart.Data.MySql
 			{
 				if (command.GetConnection().bc() != null)
 				{
-					hasMultiSet = ((an)command.GetConnection().bc()).ac();
+					hasMultiSet = ((ServerDateTimeSupport)command.GetConnection().bc()).ac();
 				}
 			}
 

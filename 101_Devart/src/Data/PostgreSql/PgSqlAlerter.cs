@@ -23,7 +23,7 @@ namespace Devart.Data.PostgreSql
         private bool isAutoRegisterLoaded;
         private PoolOwner fNotification;
         private PoolScope fError;
-        private k fStopped;
+        private AlertStoppedEventHandler fStopped;
 
         private PgSqlAlerter(System.ComponentModel.IContainer Container) : this()
         {
@@ -263,7 +263,7 @@ namespace Devart.Data.PostgreSql
             }
         }
 
-        public event k Stopped
+        public event AlertStoppedEventHandler Stopped
         {
             add
             {

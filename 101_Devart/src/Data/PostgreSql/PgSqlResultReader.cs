@@ -228,7 +228,7 @@ namespace Devart.Data.PostgreSql
             byte[] data = null;
             cursorNames = new string[ this.ColumnCount (  ) * this.RowCount (  ) ]; for ( int row = 0; row < this.RowCount (  ); row++ ) { for ( int column = 0; column < this.ColumnCount (  ); column++ ) {
                         data = this.GetFieldBytes ( row , column , out start , out length ); if ( data != null )
-                            cursorNames[ row * this.ColumnCount (  ) + column ] = Devart.Common.l.a ( data , start , length , this.Protocol (  ) .ClientEncoding ); }
+                            cursorNames[ row * this.ColumnCount (  ) + column ] = Devart.Common.EncodedText.a ( data , start , length , this.Protocol (  ) .ClientEncoding ); }
                 }
             this.Reset (  );
             // Starting at -1 makes the first MoveNextResultSet fetch cursor 0.

@@ -16,7 +16,7 @@ namespace Devart.Data.MySql
     internal object bc()
     {
       MySqlConnectionImpl session = GetInnerConnection() as MySqlConnectionImpl;
-      return session == null ? null : new an(session.ServerVersionNumber);
+      return session == null ? null : new ServerDateTimeSupport(session.ServerVersionNumber);
     }
   }
 }

@@ -5,12 +5,12 @@ namespace Devart.Data.MySql
   /// server older than 5.6.4, which keeps no fractional seconds, so that the statement preparer
   /// writes date-time parameters in whole seconds.
   /// </summary>
-  internal class an
+  internal class ServerDateTimeSupport
   {
     private const int FractionalSecondsVersion = 50604;
     private readonly int serverVersion;
 
-    public an(int serverVersion)
+    public ServerDateTimeSupport(int serverVersion)
     {
       this.serverVersion = serverVersion;
     }

@@ -3,5 +3,5 @@ using System;
 namespace Devart.Data.PostgreSql
 {
   /// <summary>Handles the end of an alerter's listening (PgSqlAlerter.Stopped).</summary>
-  internal delegate void k(object sender, AlertStoppedEventArgs e);
+  internal delegate void AlertStoppedEventHandler(object sender, AlertStoppedEventArgs e);
 }
