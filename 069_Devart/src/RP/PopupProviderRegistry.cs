@@ -11,7 +11,7 @@ namespace RP
     /// Registry of popup providers keyed by popup type, plus entries restored from a stream that
     /// stay as type names until first requested.
     /// </summary>
-    internal class DbC
+    internal class PopupProviderRegistry
     {
         public void SaveData(Stream output)
         {
