@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using DiffAlgorithms;
 using System.Runtime.InteropServices;
-using NccnAoUs2U2EqcnV2l;
+using NativeRoutes;
 using Devart.Shell;
 using Devart.Shell.TextCompare;
 using Devart.Shell.Compare;

@@ -4,7 +4,7 @@ using Devart.Shell;
 using Devart.Shell.TextCompare;
 using System.Collections.Generic;
 using DiffAlgorithms;
-using NccnAoUs2U2EqcnV2l;
+using NativeRoutes;
 using Devart.Shell.Compare;
 
 namespace IntegerDiff

@@ -1,6 +1,6 @@
 using Devart.Shell;
 using Devart.Shell.TextCompare;
-using g4mivdlfyPTrhLGsiu;
+using SymbolStateTables;
 
 namespace ModifiedBlocks
 {

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using TextBlocks;
 using Devart.Shell;
-using g4mivdlfyPTrhLGsiu;
+using SymbolStateTables;
 
 namespace ModifiedTextBlocks
 {

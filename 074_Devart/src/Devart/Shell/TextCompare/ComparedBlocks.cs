@@ -6,7 +6,7 @@ using Devart.Shell;
 using Devart.Shell.TextCompare;
 using ArrayRanges;
 using ModifiedBlocks;
-using g4mivdlfyPTrhLGsiu;
+using SymbolStateTables;
 
 namespace Devart.Shell.TextCompare
 {

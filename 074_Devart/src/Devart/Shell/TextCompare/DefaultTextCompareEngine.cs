@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Devart.Shell;
-using g4mivdlfyPTrhLGsiu;
+using SymbolStateTables;
 using Intervals.Trees;
 using LexemIndexing;
 using SortComparers;

@@ -4,7 +4,7 @@ using Devart.Shell.TextCompare;
 using System.Runtime.CompilerServices;
 using TextBlocks;
 using ModifiedTextBlocks;
-using CompareLengthArray = g4mivdlfyPTrhLGsiu.SymbolStateTable;
+using CompareLengthArray = SymbolStateTables.SymbolStateTable;
 
 namespace Devart.Shell.TextCompare
 {

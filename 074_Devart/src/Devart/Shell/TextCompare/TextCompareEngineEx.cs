@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Complexes;
 using ComplexComparers;
 using Devart.Shell.Compare;
-using g4mivdlfyPTrhLGsiu;
+using SymbolStateTables;
 using Intervals.Trees;
 using LexemOccurrences;
 using LexemTables;

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using ArrayRanges;
 using Devart.Shell;
 
-namespace g4mivdlfyPTrhLGsiu
+namespace SymbolStateTables
 {
 	/// <summary>
 	/// Per-symbol states for lines counted from baseLine; each row is the state array of one line.

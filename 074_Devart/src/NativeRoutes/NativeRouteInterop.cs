@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Devart.Common;
 
-namespace NccnAoUs2U2EqcnV2l
+namespace NativeRoutes
 {
     /// <summary>
     /// The native library is loaded from an explicit path before the first call. The DllImport
