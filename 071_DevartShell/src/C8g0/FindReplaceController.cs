@@ -16,7 +16,7 @@ namespace C8g0
     using System.Drawing;
     using System.Windows.Forms;
 
-    internal class a8N9 : IFindReplaceController
+    internal class FindReplaceController : IFindReplaceController
     {
         private Searcher searcher;
         private IToolWindow findReplaceWindow;
@@ -33,27 +33,27 @@ namespace C8g0
 
         public static void V8Ns(ICommandHandlerRegistrator pCommandHandlersRegistrator)
         {
-            pCommandHandlersRegistrator.RegisterCommandHandlers("Find", "Standard", new CommandHandler(a8N9.OnFind), null);
-            pCommandHandlersRegistrator.RegisterCommandHandlers("FindNext", "Standard", new CommandHandler(a8N9.OnFindNext), new CommandHandler(a8N9.OnQueryEnabled));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("FindPrevious", "Standard", new CommandHandler(a8N9.OnFindPrevious), new CommandHandler(a8N9.OnQueryEnabled));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("FindNextSelected", "Standard", new CommandHandler(a8N9.OnFindNextSelected), new CommandHandler(a8N9.OnQueryEnabled));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("FindPreviousSelected", "Standard", new CommandHandler(a8N9.OnFindPreviousSelected), new CommandHandler(a8N9.OnQueryEnabled));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("Replace", "Standard", new CommandHandler(a8N9.OnReplace), null);
-            pCommandHandlersRegistrator.RegisterCommandHandlers("FindInFiles", "Standard", new CommandHandler(a8N9.OnFindInFiles), null);
-            pCommandHandlersRegistrator.RegisterCommandHandlers("ReplaceInFiles", "Standard", new CommandHandler(a8N9.OnReplaceInFiles), null);
-            pCommandHandlersRegistrator.RegisterCommandHandlers("ShowFindResults", "Standard", new CommandHandler(a8N9.OnShowFindResults), null);
-            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearch", "Standard", new CommandHandler(a8N9.OnIncrementalSearch), new CommandHandler(a8N9.OnQueryIncrementalSearch));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearchReverse", "Standard", new CommandHandler(a8N9.OnIncrementalSearchReverse), new CommandHandler(a8N9.OnQueryIncrementalSearch));
-            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearchFromBegin", "Standard", new CommandHandler(a8N9.OnIncrementalSearchFromBegin), new CommandHandler(a8N9.OnQueryIncrementalSearch));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("Find", "Standard", new CommandHandler(FindReplaceController.OnFind), null);
+            pCommandHandlersRegistrator.RegisterCommandHandlers("FindNext", "Standard", new CommandHandler(FindReplaceController.OnFindNext), new CommandHandler(FindReplaceController.OnQueryEnabled));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("FindPrevious", "Standard", new CommandHandler(FindReplaceController.OnFindPrevious), new CommandHandler(FindReplaceController.OnQueryEnabled));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("FindNextSelected", "Standard", new CommandHandler(FindReplaceController.OnFindNextSelected), new CommandHandler(FindReplaceController.OnQueryEnabled));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("FindPreviousSelected", "Standard", new CommandHandler(FindReplaceController.OnFindPreviousSelected), new CommandHandler(FindReplaceController.OnQueryEnabled));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("Replace", "Standard", new CommandHandler(FindReplaceController.OnReplace), null);
+            pCommandHandlersRegistrator.RegisterCommandHandlers("FindInFiles", "Standard", new CommandHandler(FindReplaceController.OnFindInFiles), null);
+            pCommandHandlersRegistrator.RegisterCommandHandlers("ReplaceInFiles", "Standard", new CommandHandler(FindReplaceController.OnReplaceInFiles), null);
+            pCommandHandlersRegistrator.RegisterCommandHandlers("ShowFindResults", "Standard", new CommandHandler(FindReplaceController.OnShowFindResults), null);
+            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearch", "Standard", new CommandHandler(FindReplaceController.OnIncrementalSearch), new CommandHandler(FindReplaceController.OnQueryIncrementalSearch));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearchReverse", "Standard", new CommandHandler(FindReplaceController.OnIncrementalSearchReverse), new CommandHandler(FindReplaceController.OnQueryIncrementalSearch));
+            pCommandHandlersRegistrator.RegisterCommandHandlers("IncSearchFromBegin", "Standard", new CommandHandler(FindReplaceController.OnIncrementalSearchFromBegin), new CommandHandler(FindReplaceController.OnQueryIncrementalSearch));
         }
 
-        private static a8N9 Controller
+        private static FindReplaceController Controller
         {
             get
             {
                 // Resolved from the container on each command, so the handlers use the same
                 // registered controller instance.
-                return (IocContainerExtentions.Resolve<IFindReplaceController>(ServiceManager.Container, new object[0]) as a8N9);
+                return (IocContainerExtentions.Resolve<IFindReplaceController>(ServiceManager.Container, new object[0]) as FindReplaceController);
             }
         }
 
@@ -196,7 +196,7 @@ namespace C8g0
         /// Parameters are loaded before the Searcher is made, because the Searcher subscribes to
         /// their changes and reads the current scope from them.
         /// </summary>
-        public a8N9()
+        public FindReplaceController()
         {
             this.findReplaceWindow = ServiceManager.Windows.FindToolWindow(ShellToolWindows.FindReplace);
             this.findResultsWindow = ServiceManager.Windows.FindToolWindow(ShellToolWindows.FindResults);
@@ -220,7 +220,7 @@ namespace C8g0
 
         public static ISearchable R82V(LookInPlace pLook)
         {
-            ITextSearchProvider provider = (IocContainerExtentions.Resolve<IFindReplaceController>(ServiceManager.Container, new object[0]) as a8N9).GetSearchProvider(pLook);
+            ITextSearchProvider provider = (IocContainerExtentions.Resolve<IFindReplaceController>(ServiceManager.Container, new object[0]) as FindReplaceController).GetSearchProvider(pLook);
             if (provider == null)
             {
                 return null;
@@ -967,12 +967,12 @@ namespace C8g0
         private class FindAllOperation : AsyncOperation
         {
             private O8iT parameters;
-            private a8N9.SearchAction action;
+            private FindReplaceController.SearchAction action;
             private n8hc operation;
             private Devart.Shell.Common.SearchResults results;
             private l8Kw progressForm;
 
-            public FindAllOperation(a8N9.SearchAction pAction, n8hc pOperation) : base(null, true)
+            public FindAllOperation(FindReplaceController.SearchAction pAction, n8hc pOperation) : base(null, true)
             {
                 this.action = pAction;
                 this.operation = pOperation;
@@ -1048,15 +1048,15 @@ namespace C8g0
 
         private class Searcher
         {
-            private a8N9 controller;
+            private FindReplaceController controller;
             private ITextSearchProvider provider;
             private ISearchable target;
-            private a8N9.FindAllOperation backgroundOperation;
+            private FindReplaceController.FindAllOperation backgroundOperation;
             private bool hasMatch;
             private int matchCount;
             private bool isFirstSearch = true;
 
-            public Searcher(a8N9 pFind)
+            public Searcher(FindReplaceController pFind)
             {
                 this.controller = pFind;
                 this.Parameters = pFind.Parameters as O8iT;
@@ -1361,7 +1361,7 @@ namespace C8g0
 
             private Devart.Shell.Common.SearchResults RunInBackground(bool pReplace)
             {
-                this.backgroundOperation = pReplace ? new a8N9.FindAllOperation(new a8N9.SearchAction(this.ReplaceAllIn), n8hc.ReplaceAll) : new a8N9.FindAllOperation(new a8N9.SearchAction(this.FindAllIn), n8hc.FindAll);
+                this.backgroundOperation = pReplace ? new FindReplaceController.FindAllOperation(new FindReplaceController.SearchAction(this.ReplaceAllIn), n8hc.ReplaceAll) : new FindReplaceController.FindAllOperation(new FindReplaceController.SearchAction(this.FindAllIn), n8hc.FindAll);
                 try
                 {
                     return this.backgroundOperation.Run(this.Parameters);

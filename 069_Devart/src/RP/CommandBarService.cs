@@ -9,7 +9,7 @@ namespace RP
     /// Placeholder command bar and popup service: every mutating call is accepted and ignored, so
     /// callers can run without a real menu system.
     /// </summary>
-    internal class BbV : ICommandBarService, IService, IPopupService
+    internal class CommandBarService : ICommandBarService, IService, IPopupService
     {
         public IStudioCommandBar this[string name]
         {

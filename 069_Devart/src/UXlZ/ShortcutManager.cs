@@ -20,7 +20,7 @@ using Shortcut = System.Windows.Forms.Shortcut;
 
 namespace UXlZ
 {
-	internal class CwK3 : IShortcutManager, IService, ICacheable, IDisposable, IUserSettings, IKeyboardProcessor
+	internal class ShortcutManager : IShortcutManager, IService, ICacheable, IDisposable, IUserSettings, IKeyboardProcessor
 	{
 		private readonly Fwpq schemes;
 
@@ -125,7 +125,7 @@ namespace UXlZ
 
 		public event KeyEventHandler KeyUp;
 
-		public CwK3()
+		public ShortcutManager()
 		{
 			schemes = new Fwpq(this);
 			contexts = new UwKl(this);

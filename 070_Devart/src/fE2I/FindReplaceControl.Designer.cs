@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace fE2I
 {
-	partial class vEV5 : ToolWindowControl
+	partial class FindReplaceControl : ToolWindowControl
 	{
 		private DevExpress.XtraBars.BarManager findReplaceBarManager;
 		private DevExpress.XtraBars.Bar bar2;

@@ -17,7 +17,7 @@ namespace fE2I {
 	///	Represents the control for FindReplace tool window.
 	/// </summary>
 	[ToolWindow(Id = "6B756468-B215-4468-8EEC-53A50F1E4FED", ImageId = 11, Name = "FindReplaceCaption", Resource = typeof(ShellSR), Feature = "FindReplace")]
-	internal partial class vEV5 : ToolWindowControl
+	internal partial class FindReplaceControl : ToolWindowControl
 	{
 		private const int WM_KEYDOWN = 0x0100;
 
@@ -37,9 +37,9 @@ namespace fE2I {
 		private event EventHandler<EventArgs<HEWd?>> ExecuteCommand;
 
 		/// <summary>
-		///	Initializes a new instance of the vEV5 class.
+		///	Initializes a new instance of the FindReplaceControl class.
 		/// </summary>
-		public vEV5()
+		public FindReplaceControl()
 		{
 			InitializeComponent();
 			ApplyLocalizedStrings();

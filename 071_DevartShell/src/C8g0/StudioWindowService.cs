@@ -17,7 +17,7 @@ using Devart.Shell.Studio.Services.Windows;
 
 namespace C8g0
 {
-    internal sealed class X8qw : WindowService, ICacheable, IDockingManager
+    internal sealed class StudioWindowService : WindowService, ICacheable, IDockingManager
     {
         private IWindow savedActiveWindow;
         private readonly O72q mainWindow;
@@ -29,7 +29,7 @@ namespace C8g0
         private bool unloading;
         private bool locked;
 
-        public X8qw()
+        public StudioWindowService()
         {
             windows = new ObservableCollection<IWindow>();
             mainWindow = ServiceManager.GetService<O72q>();

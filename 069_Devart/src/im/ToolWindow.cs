@@ -16,7 +16,7 @@ using BaseDocument = DevExpress.XtraBars.Docking2010.Views.BaseDocument;
 
 namespace im
 {
-	internal sealed class Ran : paf, IToolWindow, IWindow, System.IDisposable, ISelectedObjectsContainer
+	internal sealed class ToolWindow : paf, IToolWindow, IWindow, System.IDisposable, ISelectedObjectsContainer
 	{
 		#region Fields
 		private IToolWindowControl component  ;
@@ -34,13 +34,13 @@ namespace im
 		private bool suppressVisibilityChanged;
 		private DockManager component3;
 		private DocumentManager controllerClass;
-		private Ran previous;
-		private Ran next;
+		private ToolWindow previous;
+		private ToolWindow next;
 		private WindowVisibility windowVisibility;
 		#endregion
 
 		#region Constructors
-		public Ran(StudioWindowService service_param, Guid Guid_param, string classnameClass, string Caption_param, int imageIndex_param)
+		public ToolWindow(StudioWindowService service_param, Guid Guid_param, string classnameClass, string Caption_param, int imageIndex_param)
 		{
 			this.service = service_param;
 			SetDocumentManager(service_param.VkE());
@@ -384,22 +384,22 @@ namespace im
 			return this.DockPanel.ID.ToString();
 		}
 
-		public Ran Trv()
+		public ToolWindow Trv()
 		{
 			return this.previous;
 		}
 
-		public void QrP(Ran value)
+		public void QrP(ToolWindow value)
 		{
 			this.previous = value;
 		}
 
-		public Ran FrM()
+		public ToolWindow FrM()
 		{
 			return this.next;
 		}
 
-		public void hrx(Ran value)
+		public void hrx(ToolWindow value)
 		{
 			this.next = value;
 		}
