@@ -348,25 +348,25 @@ namespace Devart.Shell
         /// </summary>
         private LookInPlace GetPrefferedLookIn()
         {
-            LookInPlace none = LookInPlace.None;
+            LookInPlace bestLookIn = LookInPlace.None;
             LookInPlace currentLookIn = this.parameters.CurrentLookIn;
-            int num = -2147483648;
-            bool flag = false;
-            foreach (LookInPlace place2 in this.parameters.AvailableLookInPlaces)
+            int bestPreference = int.MinValue;
+            bool currentAvailable = false;
+            foreach (LookInPlace place in this.parameters.AvailableLookInPlaces)
             {
-                flag |= (currentLookIn == place2) && (currentLookIn != LookInPlace.None);
-                int lookInPreference = this.GetLookInPreference(place2);
-                if ((none == LookInPlace.None) || ((num < lookInPreference) || ((num == lookInPreference) && (place2 == currentLookIn))))
+                currentAvailable |= (currentLookIn == place) && (currentLookIn != LookInPlace.None);
+                int lookInPreference = this.GetLookInPreference(place);
+                if ((bestLookIn == LookInPlace.None) || ((bestPreference < lookInPreference) || ((bestPreference == lookInPreference) && (place == currentLookIn))))
                 {
-                    none = place2;
-                    num = lookInPreference;
+                    bestLookIn = place;
+                    bestPreference = lookInPreference;
                 }
             }
-            if (flag && ((currentLookIn == none) || (!this.IsContextualLookIn(currentLookIn) || !this.IsContextualLookIn(none))))
+            if (currentAvailable && ((currentLookIn == bestLookIn) || (!this.IsContextualLookIn(currentLookIn) || !this.IsContextualLookIn(bestLookIn))))
             {
                 return currentLookIn;
             }
-            return none;
+            return bestLookIn;
         }
 
         private bool IsContextualLookIn(LookInPlace lookIn)
@@ -462,12 +462,12 @@ namespace Devart.Shell
         /// </summary>
         private int GetLookInPreference(LookInPlace lookIn)
         {
-            bool flag = (this.parameters.CurrentMode == FindReplaceMode.FindInFiles) || (this.parameters.CurrentMode == FindReplaceMode.ReplaceInFiles);
+            bool inFilesMode = (this.parameters.CurrentMode == FindReplaceMode.FindInFiles) || (this.parameters.CurrentMode == FindReplaceMode.ReplaceInFiles);
             switch (lookIn)
             {
                 case LookInPlace.CurrentDocument:
                 case LookInPlace.AllDocuments:
-                    if (!flag)
+                    if (!inFilesMode)
                     {
                         return 1;
                     }
@@ -475,7 +475,7 @@ namespace Devart.Shell
 
                 case LookInPlace.CurrentProject:
                 case LookInPlace.FoldersSet:
-                    if (!flag || ((this.parameters.CurrentFolderSet == null) || string.IsNullOrEmpty(this.parameters.CurrentFolderSet.Folders)))
+                    if (!inFilesMode || ((this.parameters.CurrentFolderSet == null) || string.IsNullOrEmpty(this.parameters.CurrentFolderSet.Folders)))
                     {
                         return 0;
                     }
@@ -497,28 +497,28 @@ namespace Devart.Shell
         /// </summary>
         private Point GetNearPoint(Rectangle bounds, Rectangle rect)
         {
-            int num = 10;
+            int margin = 10;
             Rectangle workingArea = Screen.FromHandle(this.findReplaceControl.Handle).WorkingArea;
             int x = bounds.Left;
             int y = bounds.Top;
-            if ((workingArea.Right - rect.Right) - num >= bounds.Width)
+            if ((workingArea.Right - rect.Right) - margin >= bounds.Width)
             {
-                x = rect.Right + num;
+                x = rect.Right + margin;
             }
-            else if (((rect.Left - workingArea.Left) - num) >= bounds.Width)
+            else if (((rect.Left - workingArea.Left) - margin) >= bounds.Width)
             {
-                x = (rect.Left - bounds.Width) - num;
+                x = (rect.Left - bounds.Width) - margin;
             }
-            else if (((rect.Top - bounds.Height) - num) >= workingArea.Top)
+            else if (((rect.Top - bounds.Height) - margin) >= workingArea.Top)
             {
-                y = (rect.Top - bounds.Height) - num;
+                y = (rect.Top - bounds.Height) - margin;
             }
             else
             {
-                y = rect.Bottom + num;
-                if ((y + SystemInformation.ToolWindowCaptionHeight) + num > workingArea.Bottom)
+                y = rect.Bottom + margin;
+                if ((y + SystemInformation.ToolWindowCaptionHeight) + margin > workingArea.Bottom)
                 {
-                    y = (workingArea.Bottom - SystemInformation.ToolWindowCaptionHeight) - num;
+                    y = (workingArea.Bottom - SystemInformation.ToolWindowCaptionHeight) - margin;
                 }
             }
             return new Point(x, y);
@@ -526,21 +526,21 @@ namespace Devart.Shell
 
         private ITextSearchProvider GetProvider(LookInPlace place)
         {
-            object obj2 = null;
+            object provider = null;
             switch (place)
             {
                 case LookInPlace.CurrentDocument:
                 case LookInPlace.AllDocuments:
-                    obj2 = this.GetDocumentsProvider(place);
+                    provider = this.GetDocumentsProvider(place);
                     break;
 
                 case LookInPlace.CurrentProject:
-                    obj2 = ServiceManager.IsServiceLoaded<IProjectService>() ? ServiceManager.Projects.CurrentProject : null;
+                    provider = ServiceManager.IsServiceLoaded<IProjectService>() ? ServiceManager.Projects.CurrentProject : null;
                     break;
 
                 case LookInPlace.CurrentWindow:
                     IToolWindow toolWindow = this.lastActiveWnd as IToolWindow;
-                    obj2 = ((toolWindow != null) && toolWindow.Visible) ? toolWindow.HostedControl : null;
+                    provider = ((toolWindow != null) && toolWindow.Visible) ? toolWindow.HostedControl : null;
                     break;
 
                 case LookInPlace.FoldersSet:
@@ -548,7 +548,7 @@ namespace Devart.Shell
                     {
                         this.fileSearchProvider = new FileSearchProvider(this.parameters);
                     }
-                    obj2 = this.fileSearchProvider;
+                    provider = this.fileSearchProvider;
                     break;
 
                 case LookInPlace.Selection:
@@ -556,20 +556,20 @@ namespace Devart.Shell
                     // tool window, or failing that the current document.
                     return (this.GetProvider(LookInPlace.CurrentWindow) ?? this.GetProvider(LookInPlace.CurrentDocument));
             }
-            return (obj2 as ITextSearchProvider);
+            return (provider as ITextSearchProvider);
         }
 
         private void MarkAll()
         {
-            int num = 0;
+            int markedCount = 0;
             try
             {
-                num = this.state.MarkAll();
+                markedCount = this.state.MarkAll();
             }
             catch (OperationCanceledException)
             {
             }
-            if (num == 0)
+            if (markedCount == 0)
             {
                 ServiceManager.Messages.ShowMessage(null, StringsRes.ResultNotFound);
             }
@@ -1112,7 +1112,7 @@ namespace Devart.Shell
                     return false;
                 }
                 this.firstSearch = false;
-                bool flag = false;
+                bool continued = false;
                 if (matched)
                 {
                     this.occurences++;
@@ -1123,24 +1123,24 @@ namespace Devart.Shell
                     // Assigning through the Target setter releases the file held by a previous
                     // FileItem target before it is replaced.
                     this.Target = this.provider.NextTarget as ISearchable;
-                    flag = this.target != null;
+                    continued = this.target != null;
                     this.firstSearch = true;
                     if (this.target != null)
                     {
                         // A target that does not support every requested operation is skipped by
                         // recursing with matched false, which advances again. This recursion ends
                         // when the provider's NextTarget yields null.
-                        foreach (FindReplaceOperations operations2 in operations)
+                        foreach (FindReplaceOperations operation in operations)
                         {
-                            if (!this.target.SupportedOperations.HasFlag(operations2))
+                            if (!this.target.SupportedOperations.HasFlag(operation))
                             {
-                                flag = this.Continue(false, operations);
+                                continued = this.Continue(false, operations);
                                 break;
                             }
                         }
                     }
                 }
-                return flag;
+                return continued;
             }
 
             /// <summary>
@@ -1233,12 +1233,12 @@ namespace Devart.Shell
 
             public int MarkAll()
             {
-                int num = 0;
+                int markedCount = 0;
                 this.asyncOperation = null;
                 this.ForEach(new FindReplaceOperations[] { FindReplaceOperations.MarkAll }, delegate (ISearchable target) {
-                    num += target.MarkAll(this.Parameters, false);
+                    markedCount += target.MarkAll(this.Parameters, false);
                 });
-                return num;
+                return markedCount;
             }
 
             /// <summary>
