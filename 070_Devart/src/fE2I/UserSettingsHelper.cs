@@ -137,9 +137,9 @@ namespace fE2I
             // error is only traced.
             if (error != null)
             {
-                bool flag2 = true;
+                bool cancel = true;
                 if (errorHandler != null)
-                    errorHandler(mQ98.lQ9q, null, error, ref flag2);
+                    errorHandler(mQ98.lQ9q, null, error, ref cancel);
                 else
                     ServiceManager.TraceException(null, error);
             }
@@ -153,7 +153,7 @@ namespace fE2I
         /// </summary>
         public static bool ImportSettings(string filePath, List<mQ98> settings, mQpb errorHandler)
         {
-            bool flag = true;
+            bool result = true;
             if (settings.Count == 0)
             {
                 return false;
@@ -172,14 +172,14 @@ namespace fE2I
 
                 while (!textReader.EOF)
                 {
-                    bool flag2 = false;
+                    bool skipElement = false;
                     if (textReader.NodeType == XmlNodeType.Element)
                     {
                         if (textReader.Name == "Settings")
                         {
                             if (textReader.IsEmptyElement)
                             {
-                                flag2 = true;
+                                skipElement = true;
                             }
                             else
                             {
@@ -188,7 +188,7 @@ namespace fE2I
 
                                 if (mQ98.QQ91(setting))
                                 {
-                                    flag2 = true;
+                                    skipElement = true;
                                 }
                                 else
                                 {
@@ -201,7 +201,7 @@ namespace fE2I
                                         if (HandleError(errorHandler, userSettings, setting, null))
                                             return false;
 
-                                        flag2 = true;
+                                        skipElement = true;
                                     }
                                     else if (textReader.Read())
                                     {
@@ -217,7 +217,7 @@ namespace fE2I
                         }
                     }
 
-                    if (flag2)
+                    if (skipElement)
                     {
                         textReader.Skip();
                     }
@@ -227,15 +227,15 @@ namespace fE2I
                     }
                 }
 
-                flag = true;
+                result = true;
             }
             catch (XmlException exception)
             {
-                flag = !HandleError(errorHandler, userSettings, header, exception);
+                result = !HandleError(errorHandler, userSettings, header, exception);
             }
             catch (Exception exception2)
             {
-                flag = !HandleError(errorHandler, userSettings, header, new Exception(ErrorsRes.SettingsFileCannotLoad, exception2));
+                result = !HandleError(errorHandler, userSettings, header, new Exception(ErrorsRes.SettingsFileCannotLoad, exception2));
             }
             finally
             {
@@ -245,7 +245,7 @@ namespace fE2I
                 }
             }
 
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -328,14 +328,14 @@ namespace fE2I
         /// </summary>
         private static bool HandleError(mQpb handler, IUserSettings controller, mQ98 setting, Exception e)
         {
-            bool flag = false;
+            bool cancel = false;
 
             if (handler != null)
-                handler(setting, controller, e, ref flag);
+                handler(setting, controller, e, ref cancel);
             else
                 ServiceManager.TraceException(null, e);
 
-            return flag;
+            return cancel;
         }
     }
 }
