@@ -89,9 +89,9 @@ namespace Devart.Shell.Studio
     /// Reads an entry from the older format, whose icon numbers must be translated to the current
     /// numbering.
     /// </summary>
-    public static DocumentListState Restore1(XmlTextReader O)
+    public static DocumentListState Restore1(XmlTextReader reader)
     {
-      DocumentListState snapshotItem = Restore2(O);
+      DocumentListState snapshotItem = Restore2(reader);
       snapshotItem.ImageId =  Convert1(snapshotItem.ImageId);
       return snapshotItem;
     }
@@ -100,23 +100,23 @@ namespace Devart.Shell.Studio
     /// Boolean attributes are true when present with any non-empty value. editorFactory and imageId
     /// are required: a missing or malformed value throws from the Guid constructor or int.Parse.
     /// </summary>
-    public static DocumentListState Restore2(XmlTextReader O)
+    public static DocumentListState Restore2(XmlTextReader reader)
     {
       DocumentListState snapshotItem = new DocumentListState();
-      snapshotItem.Name = O.GetAttribute("name");
-      snapshotItem.File = O.GetAttribute("file");
+      snapshotItem.Name = reader.GetAttribute("name");
+      snapshotItem.File = reader.GetAttribute("file");
       snapshotItem.Encoding = null;
-      snapshotItem.Modified = !string.IsNullOrEmpty(O.GetAttribute("modified"));
-      snapshotItem.IsNew = !string.IsNullOrEmpty(O.GetAttribute("new"));
-      snapshotItem.CacheFile = O.GetAttribute("cachefile");
-      snapshotItem.LogicalView = new Guid(O.GetAttribute("editorFactory"));      
+      snapshotItem.Modified = !string.IsNullOrEmpty(reader.GetAttribute("modified"));
+      snapshotItem.IsNew = !string.IsNullOrEmpty(reader.GetAttribute("new"));
+      snapshotItem.CacheFile = reader.GetAttribute("cachefile");
+      snapshotItem.LogicalView = new Guid(reader.GetAttribute("editorFactory"));      
       snapshotItem.Category = Guid.Empty;
-      snapshotItem.ImageId = int.Parse(O.GetAttribute("imageId"));
-      snapshotItem.Active = !string.IsNullOrEmpty(O.GetAttribute("active"));
-      snapshotItem.ToolTip = O.GetAttribute("tooltip");
+      snapshotItem.ImageId = int.Parse(reader.GetAttribute("imageId"));
+      snapshotItem.Active = !string.IsNullOrEmpty(reader.GetAttribute("active"));
+      snapshotItem.ToolTip = reader.GetAttribute("tooltip");
 
-      string encodingAttr = O.GetAttribute("encCodePage");
-      string categoryAttr = O.GetAttribute("categoryId");
+      string encodingAttr = reader.GetAttribute("encCodePage");
+      string categoryAttr = reader.GetAttribute("categoryId");
       // Encoding and category are optional; without them Encoding stays null and Category stays
       // Guid.Empty.
       if (!string.IsNullOrEmpty(encodingAttr))
