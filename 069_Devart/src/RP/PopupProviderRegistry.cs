@@ -23,7 +23,7 @@ namespace RP
                 // The cast throws if a registered provider is not a PopupProvider, which aborts
                 // the save.
                 PopupProvider popupProvider = (PopupProvider)pair.Value;
-                SavePopupProvider(output, pair.Key.AssemblyQualifiedName, ((Object)popupProvider).GetType().AssemblyQualifiedName, popupProvider.CommandGroup, popupProvider.CommandPrefix);
+                SavePopupProvider(output, pair.Key.AssemblyQualifiedName, popupProvider.GetType().AssemblyQualifiedName, popupProvider.CommandGroup, popupProvider.CommandPrefix);
             }
             foreach (KeyValuePair<string, UnregisteredPopupProvider> pair in _unregisteredPopupProviders)
             {
@@ -45,7 +45,7 @@ namespace RP
             // May create a pending provider as a side effect. Replacing it with an instance of the
             // same class is allowed; a different class throws.
             IPopupProvider unregisteredPopupProvider = GetPopupProvider(popupType);
-            if (unregisteredPopupProvider != null && ((Object)unregisteredPopupProvider).GetType() != ((Object)popupProvider).GetType())
+            if (unregisteredPopupProvider != null && unregisteredPopupProvider.GetType() != popupProvider.GetType())
             {
                 throw new MessageException(string.Format("Popup provider for \"{0}\" already registered.", popupType));
             }

@@ -55,7 +55,7 @@ namespace Devart.Shell.TextCompare
             if (((this._isShowLeftUnit && this._isShowRightUnit && this._isShowCenterUnit ? 1 : 0) | (this._isShowBottomUnit ? 1 : 0)) != 0 && ViewModeAction.ViewModeChanger != null)
             {
                 CancelEventArgs e = new CancelEventArgs();
-                ViewModeAction.ViewModeChanger((object)this, e);
+                ViewModeAction.ViewModeChanger(this, e);
                 // A cancelled change returns false and leaves the layout unchanged.
                 if (e.Cancel)
                     return false;
