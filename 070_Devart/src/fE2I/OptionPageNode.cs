@@ -151,21 +151,21 @@ namespace fE2I
 
 		public static OptionPageNode Load(Stream stream)
 		{
-			string str1 = StreamHelper.ReadString(stream);
-			string str2 = StreamHelper.ReadString(stream);
-			string str3 = StreamHelper.ReadString(stream);
-			int num1 = StreamHelper.ReadInt(stream);
+			string pageId = StreamHelper.ReadString(stream);
+			string displayName = StreamHelper.ReadString(stream);
+			string className = StreamHelper.ReadString(stream);
+			int position = StreamHelper.ReadInt(stream);
 			// The constructor takes the class name before the display name, which is the reverse
 			// of the order they were read.
-			OptionPageNode page = new OptionPageNode(new Guid(StreamHelper.ReadString(stream)), str1, str3, str2, num1);
-			int num2 = StreamHelper.ReadInt(stream);
-			for (int index = 0; index < num2; ++index)
+			OptionPageNode page = new OptionPageNode(new Guid(StreamHelper.ReadString(stream)), pageId, className, displayName, position);
+			int childCount = StreamHelper.ReadInt(stream);
+			for (int index = 0; index < childCount; ++index)
 			{
-				OptionPageNode page1 = OptionPageNode.Load(stream);
-				page1.Parent = page;
+				OptionPageNode child = OptionPageNode.Load(stream);
+				child.Parent = page;
 				// Children are appended as stored rather than through AddChild, so the saved order
 				// is kept without re-sorting.
-				page.Children.Add(page1);
+				page.Children.Add(child);
 			}
 			return page;
 		}
