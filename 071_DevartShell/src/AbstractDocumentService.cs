@@ -273,10 +273,10 @@ namespace Devart.Shell
         {
             StringBuilder stringBuilder = new StringBuilder();
             // Counts the filters added, so that separators go only between entries.
-            int num = 0;
-            StringBuilder builder2 = new StringBuilder();
-            bool flag = (usageMask & FilterUsages.ProjectFilter) == FilterUsages.ProjectFilter;
-            if (flag)
+            int filterCount = 0;
+            StringBuilder projectFilterBuilder = new StringBuilder();
+            bool withProjectFilter = (usageMask & FilterUsages.ProjectFilter) == FilterUsages.ProjectFilter;
+            if (withProjectFilter)
             {
                 // ProjectFilter is removed from the mask before matching, so regular filters must
                 // carry every other requested usage bit.
@@ -298,32 +298,32 @@ namespace Devart.Shell
                         {
                             list.Add(filter.DisplayPosition, filter.Filter);
                         }
-                        if (flag && ((filter.Usage & FilterUsages.ProjectFilter) == FilterUsages.ProjectFilter))
+                        if (withProjectFilter && ((filter.Usage & FilterUsages.ProjectFilter) == FilterUsages.ProjectFilter))
                         {
-                            if (builder2.Length == 0)
+                            if (projectFilterBuilder.Length == 0)
                             {
-                                builder2.Append(GlossaryRes.GenericFileFilter).Append("|");
+                                projectFilterBuilder.Append(GlossaryRes.GenericFileFilter).Append("|");
                             }
                             else
                             {
-                                builder2.Append(";");
+                                projectFilterBuilder.Append(";");
                             }
                             // For "Text|*.txt" this appends "*.txt" to the combined entry.
-                            builder2.Append(filter.Filter.Substring(length));
+                            projectFilterBuilder.Append(filter.Filter.Substring(length));
                         }
                     }
                 }
             }
-            foreach (string str in list.Values)
+            foreach (string filterText in list.Values)
             {
-                if (num != 0)
+                if (filterCount != 0)
                 {
                     stringBuilder.Append("|");
                 }
-                stringBuilder.Append(str);
-                num++;
+                stringBuilder.Append(filterText);
+                filterCount++;
             }
-            if (num != 0)
+            if (filterCount != 0)
             {
                 stringBuilder.Append("|");
             }
@@ -339,24 +339,24 @@ namespace Devart.Shell
                 IList<string> projectExtensions = projects.GetProjectExtensions(Guid.Empty);
                 if (projectExtensions != null)
                 {
-                    foreach (string str2 in projectExtensions)
+                    foreach (string extension in projectExtensions)
                     {
-                        if (builder2.Length > 0)
+                        if (projectFilterBuilder.Length > 0)
                         {
-                            builder2.Append(flag ? ";" : "|");
+                            projectFilterBuilder.Append(withProjectFilter ? ";" : "|");
                         }
-                        else if (flag)
+                        else if (withProjectFilter)
                         {
-                            builder2.Append(GlossaryRes.GenericFileFilter).Append("|");
+                            projectFilterBuilder.Append(GlossaryRes.GenericFileFilter).Append("|");
                         }
-                        builder2.Append(str2);
+                        projectFilterBuilder.Append(extension);
                     }
                 }
             }
-            if (builder2.Length > 0)
+            if (projectFilterBuilder.Length > 0)
             {
                 // The combined project entry comes first, followed by the regular filters.
-                return builder2.Append("|").Append(stringBuilder).ToString();
+                return projectFilterBuilder.Append("|").Append(stringBuilder).ToString();
             }
             return stringBuilder.ToString();
         }
