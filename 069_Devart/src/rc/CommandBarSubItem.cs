@@ -32,7 +32,7 @@ namespace rc
                 if (base.Command == null)
                 {
                     this.Enabled = this.subMenuBar.Controls.Count > 0;
-                    bool flag = false;
+                    bool anyVisible = false;
                     foreach (CommandBarControl current in this.subMenuBar.Controls)
                     {
                         // Each child command is refreshed before its Visible flag is read; the
@@ -42,19 +42,19 @@ namespace rc
                             ((ICommandTarget) ServiceManager.Commands).UpdateCommand(current.Command, null);
                             if (current.Command.Visible)
                             {
-                                flag = true;
+                                anyVisible = true;
                             }
                         }
                         else
                         {
-                            flag = true;
+                            anyVisible = true;
                         }
-                        if (flag)
+                        if (anyVisible)
                         {
                             break;
                         }
                     }
-                    this.Visible = flag;
+                    this.Visible = anyVisible;
                 }
                 // An empty caption falls back to the submenu's display name.
                 if (string.IsNullOrEmpty(base.Caption))
@@ -98,13 +98,12 @@ namespace rc
             BarSubItem item = new BarSubItem(base.GetParent().BarManager, string.Empty);
             item.Id = base.GetParent().BarManager.GetNewItemId();
             item.Tag = this;
-            BarSubItem item2 = item;
-            item2.CanOpenMenuEvent += new CanOpenMenuEventHandler(this.OnCanOpenMenu);
-            item2.ItemClick += new ItemClickEventHandler(this.OnItemClick);
+            item.CanOpenMenuEvent += new CanOpenMenuEventHandler(this.OnCanOpenMenu);
+            item.ItemClick += new ItemClickEventHandler(this.OnItemClick);
             // The item is registered with the manager before ItemCreated is raised, so handlers
             // can link it.
-            base.GetParent().BarManager.Items.Add(item2);
-            this.SetItem(item2);
+            base.GetParent().BarManager.Items.Add(item);
+            this.SetItem(item);
         }
     }
 }

@@ -116,7 +116,7 @@ namespace rc
             foreach (BarItem oldItem in listItems)
                 bg6.Items.Remove(oldItem);
             listItems.Clear();
-            bool flag = false;
+            bool separatorPending = false;
             foreach (object current in listCommand.Items)
             {
                 // Copied to a local so each click lambda captures its own item.
@@ -124,7 +124,7 @@ namespace rc
                 string caption = listItem.ToString();
                 if (caption.Equals("MenuItemSeparator"))
                 {
-                    flag = true;
+                    separatorPending = true;
                 }
                 else
                 {
@@ -143,10 +143,10 @@ namespace rc
                     }
                     // Consecutive separators collapse into one group break; a trailing separator
                     // adds nothing.
-                    if (flag)
+                    if (separatorPending)
                     {
                         subItem.AddItem(item).BeginGroup = true;
-                        flag = false;
+                        separatorPending = false;
                     }
                     else
                     {
