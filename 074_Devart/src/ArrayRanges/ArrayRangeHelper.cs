@@ -14,22 +14,22 @@ namespace ArrayRanges
 			removed = default(T);
 			if (count != 0 && amount != 0) 
 			{
-				// num1 is the other end of the range. Clamping it to 0 shifts at by the same
+				// otherEnd is the other end of the range. Clamping it to 0 shifts at by the same
 				// amount so the width is preserved where possible.
-				int num1 = at - amount;
-				if (num1 < 0) 
+				int otherEnd = at - amount;
+				if (otherEnd < 0) 
 				{
-					at -= num1;
-					num1 = 0;
+					at -= otherEnd;
+					otherEnd = 0;
 				} 
 				if (at >= count + amount) at = count + amount - 1;
 				if (at < 0) at = 0;
-				if (num1 >= count) num1 = count - 1;
-				if (num1 < 0) num1 = 0;
+				if (otherEnd >= count) otherEnd = count - 1;
+				if (otherEnd < 0) otherEnd = 0;
 				// amount is recomputed from the clamped ends, so a caller must read it back rather
 				// than trust the value it passed in.
-				amount = at - num1;
-				atapos = Math.Min(at, num1);
+				amount = at - otherEnd;
+				atapos = Math.Min(at, otherEnd);
 				if (items != null && amount != 0) 
 				{
 					removed = items[atapos];
@@ -37,17 +37,17 @@ namespace ArrayRanges
 					if (copyRemoved && atapos >= 0 && atapos < items.Length) item = items[atapos];
 					if (amount < 0) 
 					{ 
-						Array.Copy(items, num1, items, at, items.Length - num1);
+						Array.Copy(items, otherEnd, items, at, items.Length - otherEnd);
 						Array.Resize(ref items, items.Length + amount);
 					} 
 					else 
 					{
 						int size = items.Length;
 						Array.Resize(ref items, size + amount);
-						Array.Copy(items, num1, items, at, size - num1);
+						Array.Copy(items, otherEnd, items, at, size - otherEnd);
 						// A grown gap is filled with a copy of the element at atapos only when
 						// copyRemoved is true. Otherwise it is filled with default(T).
-						for (int i = num1 + 1; i < at; i++) 
+						for (int i = otherEnd + 1; i < at; i++) 
 						{
 							items[i] = item;
 						}
