@@ -372,14 +372,14 @@ namespace Devart.Shell
 		}
 		public global::System.Drawing.Bitmap RenderToBitmap()
 		{
-			int num = base.ClientRect.Width;
-			int num2 = base.ClientRect.Height;
+			int width = base.ClientRect.Width;
+			int height = base.ClientRect.Height;
 			if (base.Scrolling.VScrollBar.Visible)
 			{
-				num2 = base.DisplayLines.DisplayCount * base.Painter.LineHeight;
+				height = base.DisplayLines.DisplayCount * base.Painter.LineHeight;
 			}
-			Rectangle rect = new Rectangle(0, 0, num, num2);
-			global::System.Drawing.Bitmap bitmap = new global::System.Drawing.Bitmap(num, num2);
+			Rectangle rect = new Rectangle(0, 0, width, height);
+			global::System.Drawing.Bitmap bitmap = new global::System.Drawing.Bitmap(width, height);
 			global::System.Drawing.Graphics graphics = global::System.Drawing.Graphics.FromImage(bitmap);
 			base.Painter.BeginPaint(graphics);
 			try
@@ -1501,14 +1501,14 @@ namespace Devart.Shell
 			{
 				ServiceManager.GetService<IBreakpointManager>();
 				// A gutter click below the last line is ignored.
-				int num = base.ScreenToText(base.PointToClient(Control.MousePosition)).Y;
-				if (num < 0 || num >= this.Lines.Count)
+				int line = base.ScreenToText(base.PointToClient(Control.MousePosition)).Y;
+				if (line < 0 || line >= this.Lines.Count)
 				{
 					return;
 				}
 				if (codeEditor != null)
 				{
-					global::Devart.Shell.Common.CodeEditorExtentions.AddRemoveBreakpoint(codeEditor, this.GetEditorSource().Container, new Point(0, num), true);
+					global::Devart.Shell.Common.CodeEditorExtentions.AddRemoveBreakpoint(codeEditor, this.GetEditorSource().Container, new Point(0, line), true);
 				}
 			}
 		}
@@ -1527,14 +1527,14 @@ namespace Devart.Shell
 			// The visible range is measured in text lines. Hidden outlined lines are stepped over
 			// without adding height, so a collapsed block does not shorten the range.
 			this.firstVisibleLine = base.DisplayLines.DisplayPointToPoint(0, base.Scrolling.WindowOriginY).Y;
-			int num = 0;
+			int visibleHeight = 0;
 			this.lastVisibleLine = this.firstVisibleLine;
 			while (this.lastVisibleLine < this.Lines.Count)
 			{
 				if (base.Outlining.IsVisible(this.lastVisibleLine))
 				{
-					num += base.Painter.LineHeight;
-					if (num >= clientRect.Bottom)
+					visibleHeight += base.Painter.LineHeight;
+					if (visibleHeight >= clientRect.Bottom)
 					{
 						break;
 					}
@@ -1549,10 +1549,10 @@ namespace Devart.Shell
 		private void DrawContour(IPainter painter, TextSpan range, Color color)
 		{
 			int top = range.Start.Y;
-			int num = range.End.Y;
+			int bottom = range.End.Y;
 			// The contour is skipped only when both ends are off-screen and the whole span lies
 			// above or below the view. A span crossing the whole view is still drawn.
-			if (!this.IsLineVisible(top) && !this.IsLineVisible(num) && (top > this.lastVisibleLine || num < this.firstVisibleLine))
+			if (!this.IsLineVisible(top) && !this.IsLineVisible(bottom) && (top > this.lastVisibleLine || bottom < this.firstVisibleLine))
 			{
 				return;
 			}
@@ -1621,18 +1621,18 @@ namespace Devart.Shell
 			{
 				return;
 			}
-			int num;
+			int line;
 			if (!this.WordWrap)
 			{
 				Point point = base.DisplayLines.DisplayPointToPoint(e.DrawInfo.Char, e.DrawInfo.Line);
-				num = point.Y;
+				line = point.Y;
 			}
 			else
 			{
 				Point point = base.DisplayLines.DisplayPointToPoint(e.DrawInfo.Char, e.DrawInfo.Line);
-				num = point.Y;
+				line = point.Y;
 			}
-			IList<ITextMarker> markers = markerCollection.GetMarkers(num);
+			IList<ITextMarker> markers = markerCollection.GetMarkers(line);
 			if (markers == null || markers.Count == 0)
 			{
 				return;
@@ -1725,12 +1725,12 @@ namespace Devart.Shell
 			{
 				return;
 			}
-			int num = base.LineStyles.IndexOfName(tokenMarker.MarkerType.ToString());
-			if (num < 0)
+			int styleIndex = base.LineStyles.IndexOfName(tokenMarker.MarkerType.ToString());
+			if (styleIndex < 0)
 			{
 				return;
 			}
-			IEditLineStyle editLineStyle = base.LineStyles[num];
+			IEditLineStyle editLineStyle = base.LineStyles[styleIndex];
 			if ((editLineStyle.Options & LineStyleOptions.LineOnEmptyMarker) == LineStyleOptions.None)
 			{
 				return;
@@ -1750,9 +1750,9 @@ namespace Devart.Shell
 			// measured width of the text before it.
 			if (@char < displayRange.Left && @char + length > displayRange.Left)
 			{
-				int num2 = e.Painter.StringWidth(e.DrawInfo.Text, 0, displayRange.Left - @char);
-				int num3 = e.Rect.X + num2;
-				e.Painter.DrawLine(num3, e.Rect.Top, num3, e.Rect.Bottom, editLineStyle.BackColor, 1, System.Drawing.Drawing2D.DashStyle.Solid);
+				int textWidth = e.Painter.StringWidth(e.DrawInfo.Text, 0, displayRange.Left - @char);
+				int x = e.Rect.X + textWidth;
+				e.Painter.DrawLine(x, e.Rect.Top, x, e.Rect.Bottom, editLineStyle.BackColor, 1, System.Drawing.Drawing2D.DashStyle.Solid);
 			}
 		}
 		private void DrawWrapSymbol(CustomDrawEventArgs e)
@@ -1939,7 +1939,7 @@ namespace Devart.Shell
 			// The arc is split into num4 + 1 equal angle steps, for example π/3 when num4 is 2.
 			// The end points are left out because the points before and after the loop already
 			// supply them.
-			double num6 = 3.141592653589793 / (double)((float)(num4 + 1));
+			double num6 = Math.PI / (double)((float)(num4 + 1));
 			double num7 = (double)num;
 			for (int i = 1; i <= num4; i++)
 			{
