@@ -1001,12 +1001,12 @@ namespace Devart.Shell.Studio
 		{
 			// Versions are compared as strings, so any difference from "3.2", older or newer,
 			// rejects the layout.
-			int num = string.Compare(version, formatVersion);
-			if (num < 0)
+			int comparison = string.Compare(version, formatVersion);
+			if (comparison < 0)
 			{
 				throw new Exception("Layout was saved in the old format. Default configuration was loaded now.");
 			}
-			if (num > 0)
+			if (comparison > 0)
 			{
 				throw new Exception("Layout was saved in the new format. Default configuration was loaded now.");
 			}

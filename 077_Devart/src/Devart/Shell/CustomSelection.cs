@@ -317,26 +317,26 @@ namespace Devart.Shell
       {
         try
         {
-          string str = null;
+          string clipboardText = null;
 
           if (Clipboard.ContainsText(TextDataFormat.UnicodeText))
-            str = (string)Clipboard.GetData(DataFormats.UnicodeText);
+            clipboardText = (string)Clipboard.GetData(DataFormats.UnicodeText);
           else if (Clipboard.ContainsText(TextDataFormat.Text))
-            str = (string)Clipboard.GetData(DataFormats.Text);
+            clipboardText = (string)Clipboard.GetData(DataFormats.Text);
 
-          if (str == null)
+          if (clipboardText == null)
             return;
 
           // The text may be inserted once per selected line, so the request scales with the line
           // count. It is at least one when nothing is selected.
-          EnsureMemoryAvailable(str.Length * Math.Max(SelectedCount(), 1));
+          EnsureMemoryAvailable(clipboardText.Length * Math.Max(SelectedCount(), 1));
 
           if (SelectionType == SelectionType.Block)
           {
             // When the clipboard line count equals the block's line count, each clipboard line
             // goes to its own row. Otherwise the whole text goes to every row. Example: "a\nb"
             // into a two-line block uses BlockPaste.
-            if (str.Count(x => x.Equals('\n')) + 1 == SelectedCount())
+            if (clipboardText.Count(x => x.Equals('\n')) + 1 == SelectedCount())
               BlockPaste();
             else
               PasteText();
