@@ -1,5 +1,5 @@
 using System;
-namespace rHCM5iKaYEPKvjH6Vk {
+namespace Components.Identifiers {
     /// <summary>
     /// Fixed identifiers are compared by value, so changing any of these strings breaks every
     /// lookup or stored reference that uses the old value.

@@ -1,6 +1,6 @@
 using System;
 
-namespace oIHP6ZT5xtVAMD7x6C
+namespace Components.Identifiers
 {
 	internal static class WindowGuids
 	{
