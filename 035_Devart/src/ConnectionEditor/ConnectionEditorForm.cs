@@ -48,9 +48,9 @@ namespace ConnectionEditor
 				// Grow the form only by the amount the editor exceeds groupBox; a smaller editor
 				// never shrinks the form. E.g. editor 350 wide, groupBox 298 wide: the form widens
 				// by 52.
-				int num = @object.Size.Width - groupBox.Size.Width;
-				int num2 = @object.Size.Height - groupBox.Size.Height;
-				base.ClientSize = new System.Drawing.Size(base.ClientSize.Width + ((num >= 0) ? num : 0), base.ClientSize.Height + ((num2 >= 0) ? num2 : 0));
+				int widthExcess = @object.Size.Width - groupBox.Size.Width;
+				int heightExcess = @object.Size.Height - groupBox.Size.Height;
+				base.ClientSize = new System.Drawing.Size(base.ClientSize.Width + ((widthExcess >= 0) ? widthExcess : 0), base.ClientSize.Height + ((heightExcess >= 0) ? heightExcess : 0));
 				// Both layout flags are assigned in turn; the second assignment is what the
 				// property holds afterwards.
 				base.LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.CenterScreen;
@@ -77,9 +77,9 @@ namespace ConnectionEditor
 			@object.Location = new System.Drawing.Point(2, 2);
 			// Office2003 style needs a 5 pixel inset for the editor, other styles or no style need
 			// 4.
-			bool flag = Devart.Shell.ServiceManager.VisualStyle == null || Devart.Shell.ServiceManager.VisualStyle.Style != Devart.Shell.VisualStyle.Office2003;
-			int num = flag ? 4 : 5;
-			@object.Size = new System.Drawing.Size(groupBox.ClientSize.Width - num, groupBox.ClientSize.Height - num);
+			bool notOffice2003 = Devart.Shell.ServiceManager.VisualStyle == null || Devart.Shell.ServiceManager.VisualStyle.Style != Devart.Shell.VisualStyle.Office2003;
+			int inset = notOffice2003 ? 4 : 5;
+			@object.Size = new System.Drawing.Size(groupBox.ClientSize.Width - inset, groupBox.ClientSize.Height - inset);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -113,14 +113,14 @@ namespace ConnectionEditor
 			((System.Windows.Forms.Control)this).MinimumSize = base.Size;
 			// Height is capped at the initial height, or 1.26 times it with large fonts (e.g. 532
 			// becomes 670); width is bounded only by the system maximum.
-			int num2;
+			int maximumHeight;
 			System.Drawing.Size minimumSize = ((System.Windows.Forms.Control)this).MinimumSize;
-			num2 = minimumSize.Height;
+			maximumHeight = minimumSize.Height;
 			if (Devart.Shell.Utils.WinUtils.SystemHasLargeFonts)
 			{
-				num2 = (int)(num2 * 1.26);
+				maximumHeight = (int)(maximumHeight * 1.26);
 			}
-			((System.Windows.Forms.Control)this).MaximumSize = new System.Drawing.Size(System.Windows.Forms.SystemInformation.MaxWindowTrackSize.Width, num2);
+			((System.Windows.Forms.Control)this).MaximumSize = new System.Drawing.Size(System.Windows.Forms.SystemInformation.MaxWindowTrackSize.Width, maximumHeight);
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public Devart.SytaTor.IDataConnection CreateConnection(System.Guid guidDatabaseProvider, System.Windows.Forms.IWin32Window owner)

@@ -493,9 +493,9 @@ namespace DocumentManagement
 			{
 				editorNames = editorsKey.GetSubKeyNames();
 			}
-			catch (Exception exception2)
+			catch (Exception exception)
 			{
-				Tracer.WriteException(exception2);
+				Tracer.WriteException(exception);
 			}
 			try
 			{
@@ -509,9 +509,9 @@ namespace DocumentManagement
 							// Subkeys whose name is not a GUID are traced and skipped.
 							factoryId = new Guid(editorName);
 						}
-						catch (Exception exception3)
+						catch (Exception exception)
 						{
-							Tracer.WriteException(exception3);
+							Tracer.WriteException(exception);
 						}
 						if (!(factoryId == Guid.Empty))
 						{
@@ -520,9 +520,9 @@ namespace DocumentManagement
 							{
 								editorKey = editorsKey.OpenSubKey(editorName, false);
 							}
-							catch (Exception exception4)
+							catch (Exception exception)
 							{
-								Tracer.WriteException(exception4);
+								Tracer.WriteException(exception);
 							}
 							if (editorKey != null)
 							{
@@ -533,9 +533,9 @@ namespace DocumentManagement
 									{
 										moduleId = new Guid(editorKey.GetValue("Module", string.Empty) as string);
 									}
-									catch (Exception exception5)
+									catch (Exception exception)
 									{
-										Tracer.WriteException(exception5);
+										Tracer.WriteException(exception);
 									}
 									// Editors whose module is not registered are ignored, like in
 									// RegisterFactory.
@@ -550,9 +550,9 @@ namespace DocumentManagement
 												mainModuleId = new Guid(mainModuleText);
 											}
 										}
-										catch (Exception exception6)
+										catch (Exception exception)
 										{
-											Tracer.WriteException(exception6);
+											Tracer.WriteException(exception);
 										}
 										string name = editorKey.GetValue(null, null) as string;
 										string displayName = MiscUtils.GetStringResource(editorKey, "Name", name);
@@ -566,9 +566,9 @@ namespace DocumentManagement
 										{
 											extensionsKey = editorKey.OpenSubKey("Extensions", false);
 										}
-										catch (Exception exception7)
+										catch (Exception exception)
 										{
-											Tracer.WriteException(exception7);
+											Tracer.WriteException(exception);
 										}
 										if (extensionsKey != null)
 										{
@@ -579,9 +579,9 @@ namespace DocumentManagement
 												{
 													valueNames = extensionsKey.GetValueNames();
 												}
-												catch (Exception exception8)
+												catch (Exception exception)
 												{
-													Tracer.WriteException(exception8);
+													Tracer.WriteException(exception);
 												}
 												if (valueNames != null)
 												{
@@ -611,9 +611,9 @@ namespace DocumentManagement
 										{
 											filtersKey = editorKey.OpenSubKey("Filters", false);
 										}
-										catch (Exception exception9)
+										catch (Exception exception)
 										{
-											Tracer.WriteException(exception9);
+											Tracer.WriteException(exception);
 										}
 										if (filtersKey != null)
 										{
@@ -624,9 +624,9 @@ namespace DocumentManagement
 												{
 													filterNames = filtersKey.GetSubKeyNames();
 												}
-												catch (Exception exception10)
+												catch (Exception exception)
 												{
-													Tracer.WriteException(exception10);
+													Tracer.WriteException(exception);
 												}
 												if (filterNames != null)
 												{
@@ -637,9 +637,9 @@ namespace DocumentManagement
 														{
 															filterKey = filtersKey.OpenSubKey(subKeyName, false);
 														}
-														catch (Exception exception11)
+														catch (Exception exception)
 														{
-															Tracer.WriteException(exception11);
+															Tracer.WriteException(exception);
 														}
 														if (filterKey != null)
 														{

@@ -97,29 +97,29 @@ namespace ProgressReporting
         public event EventHandler<ProgressEventArgs> ProgressChanged {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add {
-                EventHandler<ProgressEventArgs> handler2;
+                EventHandler<ProgressEventArgs> oldHandlers;
                 EventHandler<ProgressEventArgs> progress = this.progressChanged;
                 do {
-                    handler2 = progress;
-                    EventHandler<ProgressEventArgs> value2 = (EventHandler<ProgressEventArgs>) Delegate.Combine(handler2, value);
+                    oldHandlers = progress;
+                    EventHandler<ProgressEventArgs> newHandlers = (EventHandler<ProgressEventArgs>) Delegate.Combine(oldHandlers, value);
                     // Lock-free add: retry until no other thread has swapped the delegate between
                     // the read and the exchange, so concurrent subscribers are never lost.
-                    progress = Interlocked.CompareExchange<EventHandler<ProgressEventArgs>>(ref this.progressChanged, value2, handler2);
+                    progress = Interlocked.CompareExchange<EventHandler<ProgressEventArgs>>(ref this.progressChanged, newHandlers, oldHandlers);
                 }
-                while (progress != handler2);
+                while (progress != oldHandlers);
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove {
-                EventHandler<ProgressEventArgs> handler2;
+                EventHandler<ProgressEventArgs> oldHandlers;
                 EventHandler<ProgressEventArgs> progress = this.progressChanged;
                 do {
-                    handler2 = progress;
-                    EventHandler<ProgressEventArgs> value2 = (EventHandler<ProgressEventArgs>) Delegate.Remove(handler2, value);
+                    oldHandlers = progress;
+                    EventHandler<ProgressEventArgs> newHandlers = (EventHandler<ProgressEventArgs>) Delegate.Remove(oldHandlers, value);
                     // Same compare-and-swap loop as add; Delegate.Remove leaves the list unchanged
                     // if the handler was never subscribed.
-                    progress = Interlocked.CompareExchange<EventHandler<ProgressEventArgs>>(ref this.progressChanged, value2, handler2);
+                    progress = Interlocked.CompareExchange<EventHandler<ProgressEventArgs>>(ref this.progressChanged, newHandlers, oldHandlers);
                 }
-                while (progress != handler2);
+                while (progress != oldHandlers);
             }
         }
 

@@ -163,8 +163,8 @@ namespace Devart.SytaTor.Controls
 							// Each channel is raised by 76, minus 19 per 64-step band after
 							// rounding, so the sum never exceeds 255. For example, 0 becomes 76,
 							// 128 becomes 166 and 255 becomes 255.
-							Color color2 = Color.FromArgb(color.R + 76 - (color.R + 32) / 64 * 19, color.G + 76 - (color.G + 32) / 64 * 19, color.B + 76 - (color.B + 32) / 64 * 19);
-							bitmap.SetPixel(i, j, color2);
+							Color lightenedColor = Color.FromArgb(color.R + 76 - (color.R + 32) / 64 * 19, color.G + 76 - (color.G + 32) / 64 * 19, color.B + 76 - (color.B + 32) / 64 * 19);
+							bitmap.SetPixel(i, j, lightenedColor);
 						}
 					}
 				}
