@@ -88,13 +88,12 @@ namespace Devart.SytaTor.Controls
 				Devart.Shell.ICategoryProvider categoryProvider = service.GetCategoryProvider(providerId);
 				Devart.Shell.ICategoryImageProvider categoryImageProvider = service.GetCategoryImageProvider(providerId);
 				System.Collections.Generic.List<Devart.Shell.ICategory> list = new System.Collections.Generic.List<Devart.Shell.ICategory>(categoryProvider.GetCategories());
-				System.Collections.Generic.List<Devart.Shell.ICategory> list2 = list;
 				// The comparison delegate is created once and reused by every instance.
 				if (categoryComparison == null)
 				{
 					categoryComparison = CompareByName;
 				}
-				list2.Sort(categoryComparison);
+				list.Sort(categoryComparison);
 				foreach (Devart.Shell.ICategory item in list)
 				{
 					imageList.Images.Add(categoryImageProvider.GetImage(item));
