@@ -362,10 +362,10 @@ namespace CommandBarHelpers
 				foreach (object binding in bindings)
 				{
 					var fullBinding = binding.ToString();
-					int index1 = fullBinding.IndexOf("::");
-					if (index1 < 0)
+					int separatorIndex = fullBinding.IndexOf("::");
+					if (separatorIndex < 0)
 						continue;
-					string key = fullBinding.Substring(0, index1);
+					string key = fullBinding.Substring(0, separatorIndex);
 					int count;
 					if (!bindingsCount.TryGetValue(key, out count))
 						count = 0;

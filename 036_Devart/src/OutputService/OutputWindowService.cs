@@ -61,9 +61,9 @@ namespace OutputService
 			// pane prints "3. text" followed by a new line.
 			if(!this.paneLineNumbers.TryGetValue(name, out i))
 				i = 1;
-			string str1 = string.Format("{0}. {1}{2}",
+			string numberedLine = string.Format("{0}. {1}{2}",
 				i, str, Environment.NewLine);
-			outwindowpane.OutputString(str1);
+			outwindowpane.OutputString(numberedLine);
 			// The counter is saved only after the string is written, so a write that throws does
 			// not use up a number.
 			this.paneLineNumbers[name] = i + 1;

@@ -426,24 +426,24 @@ namespace TextCompareViews
           // The toggle reads the left editor and writes the same value to both editors, which
           // keeps the two sides in step even if they had drifted. The new value is stored as the
           // saved option as well.
-          bool flag1 = !(bool) leftEditor.GetProperty("ShowLineNumbers");
-          leftEditor.SetProperty("ShowLineNumbers", (object) flag1);
-          rightEditor.SetProperty("ShowLineNumbers", (object) flag1);
-          ServiceManager.Options.SetValue("TextCompare", "ShowLineNumbers", (object) flag1);
+          bool showLineNumbers = !(bool) leftEditor.GetProperty("ShowLineNumbers");
+          leftEditor.SetProperty("ShowLineNumbers", (object) showLineNumbers);
+          rightEditor.SetProperty("ShowLineNumbers", (object) showLineNumbers);
+          ServiceManager.Options.SetValue("TextCompare", "ShowLineNumbers", (object) showLineNumbers);
           controlProperties = TextCompareControlProperties.LineNumbers | controlProperties;
           break;
         case "WordWrapLocal":
-          bool flag2 = !(bool) leftEditor.GetProperty("WordWrap");
-          leftEditor.SetProperty("WordWrap", (object) flag2);
-          rightEditor.SetProperty("WordWrap", (object) flag2);
-          ServiceManager.Options.SetValue("TextCompare", "WordWrap", (object) flag2);
+          bool wordWrap = !(bool) leftEditor.GetProperty("WordWrap");
+          leftEditor.SetProperty("WordWrap", (object) wordWrap);
+          rightEditor.SetProperty("WordWrap", (object) wordWrap);
+          ServiceManager.Options.SetValue("TextCompare", "WordWrap", (object) wordWrap);
           controlProperties = TextCompareControlProperties.WordWrap | controlProperties;
           break;
         case "ViewWhiteSpaceLocal":
-          bool flag3 = !(bool) leftEditor.GetProperty("ViewWhiteSpaces");
-          leftEditor.SetProperty("ViewWhiteSpaces", (object) flag3);
-          rightEditor.SetProperty("ViewWhiteSpaces", (object) flag3);
-          ServiceManager.Options.SetValue("TextCompare", "ViewWhiteSpaces", (object) flag3);
+          bool viewWhiteSpaces = !(bool) leftEditor.GetProperty("ViewWhiteSpaces");
+          leftEditor.SetProperty("ViewWhiteSpaces", (object) viewWhiteSpaces);
+          rightEditor.SetProperty("ViewWhiteSpaces", (object) viewWhiteSpaces);
+          ServiceManager.Options.SetValue("TextCompare", "ViewWhiteSpaces", (object) viewWhiteSpaces);
           controlProperties = TextCompareControlProperties.ViewWhiteSpaces | controlProperties;
           break;
         // The ignore options take the value passed in rather than toggling, and they repaint the

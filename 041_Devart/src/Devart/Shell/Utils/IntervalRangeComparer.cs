@@ -98,31 +98,31 @@ namespace Devart.Shell.Utils
 		private void GetNodePosition(T index, out Node before, out Node after, out Node parent)
 		{
 			before = (after = null);
-			Node node2 = root;
+			Node node = root;
 			while (true)
 			{
-				parent = node2;
-				if (index.CompareTo(node2.Start) >= 0 && index.CompareTo(node2.End) < 0)
+				parent = node;
+				if (index.CompareTo(node.Start) >= 0 && index.CompareTo(node.End) < 0)
 				{
 					after = (before = parent);
 					break;
 				}
-				if (index.CompareTo(node2.Start) < 0)
+				if (index.CompareTo(node.Start) < 0)
 				{
-					after = node2;
-					if (node2.Left == null)
+					after = node;
+					if (node.Left == null)
 					{
 						break;
 					}
-					node2 = node2.Left;
+					node = node.Left;
 					continue;
 				}
-				before = node2;
-				if (node2.Right == null)
+				before = node;
+				if (node.Right == null)
 				{
 					break;
 				}
-				node2 = node2.Right;
+				node = node.Right;
 			}
 		}
 	}

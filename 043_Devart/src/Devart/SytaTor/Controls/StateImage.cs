@@ -211,12 +211,12 @@ namespace Devart.SytaTor.Controls
 					Color pixel = bitmap.GetPixel(i, j);
 					// The luma-weighted grey is boosted by 1.5 and capped at 255. For example,
 					// white gives 382, which is capped to 255. Alpha is kept.
-					int num = (int)(((float)pixel.R * 0.3f + (float)pixel.G * 0.59f + (float)pixel.B * 0.11f) * 1.5f);
-					if (num > 255)
+					int grey = (int)(((float)pixel.R * 0.3f + (float)pixel.G * 0.59f + (float)pixel.B * 0.11f) * 1.5f);
+					if (grey > 255)
 					{
-						num = 255;
+						grey = 255;
 					}
-					bitmap.SetPixel(i, j, Color.FromArgb((int)pixel.A, num, num, num));
+					bitmap.SetPixel(i, j, Color.FromArgb((int)pixel.A, grey, grey, grey));
 				}
 			}
 			return bitmap;
