@@ -37,10 +37,10 @@ namespace Devart.SytaTor.UI.Dialogs.Options.ProfileDialogs
 			// stay together in the combo list. string.Compare here is culture-sensitive and
 			// case-sensitive.
 			Array.Sort(g, (EditableProfile val1, EditableProfile val2) => {
-				int num = val1.Kind.CompareTo(val2.Kind);
-				if (num == 0)
-					num = string.Compare(val1.ProfileName, val2.ProfileName);
-				return num;
+				int comparison = val1.Kind.CompareTo(val2.Kind);
+				if (comparison == 0)
+					comparison = string.Compare(val1.ProfileName, val2.ProfileName);
+				return comparison;
 			});
 			cbBaseProfile.Properties.Items.AddRange(g);
 			f.BindCommand(edFilePath.Properties.Buttons[0], (NewProfileViewModel viewModel) => viewModel.SelectFilePath(null), (NewProfileViewModel viewModel) => this);
@@ -66,8 +66,7 @@ namespace Devart.SytaTor.UI.Dialogs.Options.ProfileDialogs
 
 		protected override void Dispose(bool disposing)
 		{
-			bool flag = disposing && components != null;
-			if (flag)
+			if (disposing && components != null)
 				components.Dispose();
 			base.Dispose(disposing);
 		}
