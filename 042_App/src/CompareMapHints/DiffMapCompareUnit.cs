@@ -443,23 +443,23 @@ namespace CompareMapHints
         {
           // The highlight starts one preview line above the cursor and spans lineCount preview
           // lines, clamped to the map and then to its top point.
-          int num = base.MapPanel.PointToClient(Cursor.Position).Y - renderState.GetHintLineHeight();
-          int num2 = renderState.GetHintLineHeight() * renderState.GetLineCount();
-          if (num < 0)
+          int highlightTop = base.MapPanel.PointToClient(Cursor.Position).Y - renderState.GetHintLineHeight();
+          int highlightHeight = renderState.GetHintLineHeight() * renderState.GetLineCount();
+          if (highlightTop < 0)
           {
-            num = 0;
+            highlightTop = 0;
           }
-          else if (num + num2 > base.MapParams.MapHeight)
+          else if (highlightTop + highlightHeight > base.MapParams.MapHeight)
           {
-            num = base.MapParams.MapHeight - num2;
-          }
-
-          if (num < base.MapParams.TopPoint)
-          {
-            num = base.MapParams.TopPoint;
+            highlightTop = base.MapParams.MapHeight - highlightHeight;
           }
 
-          Rectangle rect = new Rectangle(0, num, base.MapPanel.Width - 1, num2 - 1);
+          if (highlightTop < base.MapParams.TopPoint)
+          {
+            highlightTop = base.MapParams.TopPoint;
+          }
+
+          Rectangle rect = new Rectangle(0, highlightTop, base.MapPanel.Width - 1, highlightHeight - 1);
           y.Graphics.FillRectangle(brush, rect);
           y.Graphics.DrawRectangle(pen, rect);
         }
@@ -474,16 +474,16 @@ namespace CompareMapHints
 
     private void MapPanelMouseMove(object s, MouseEventArgs y)
     {
-      bool flag = base.RightResultsContainer.Results.Count == 0 && base.LeftResultsContainer.Results.Count == 0;
+      bool noResults = base.RightResultsContainer.Results.Count == 0 && base.LeftResultsContainer.Results.Count == 0;
       base.Editor.GetScrollInfo(vertical: true, out var _, out var current, out var _, out var max);
-      bool flag2 = current < max;
-      int num = (int) base.Editor.GetLineHeight() * renderState.GetLineCount();
+      bool canScroll = current < max;
+      int previewHeight = (int) base.Editor.GetLineHeight() * renderState.GetLineCount();
       // The preview is three quarters of the host panel width, rounded up.
-      int num2 = (int) Math.Ceiling(HostPanel.Width * 0.75);
+      int previewWidth = (int) Math.Ceiling(HostPanel.Width * 0.75);
       // No preview while the editor can still scroll, since the map then does not cover the whole
       // document. Also none when neither side has results, when the map is invalid, or when a
       // preview of lineCount lines would be taller than the host panel.
-      if (!base.MapParams.IsValid || flag2 || flag || num > HostPanel.Height)
+      if (!base.MapParams.IsValid || canScroll || noResults || previewHeight > HostPanel.Height)
       {
         return;
       }
@@ -493,13 +493,13 @@ namespace CompareMapHints
         RenderMap();
       }
 
-      int num3 = CalcHintOffset(new Point(y.X, y.Y), renderState.GetMapBitmap().Height, num2, num, (int) base.Editor.GetLineHeight());
+      int hintOffset = CalcHintOffset(new Point(y.X, y.Y), renderState.GetMapBitmap().Height, previewWidth, previewHeight, (int) base.Editor.GetLineHeight());
       // Crop again only when the offset changed or the cached crop was cleared. The previous hint
       // bitmap is disposed before it is replaced.
-      if (num3 != lastHintOffset || renderState.GetHintBitmap() == null)
+      if (hintOffset != lastHintOffset || renderState.GetHintBitmap() == null)
       {
         renderState.GetHintBitmap()?.Dispose();
-        renderState.SetHintBitmap(CropBitmap(renderState.GetMapBitmap(), num3, num2, num));
+        renderState.SetHintBitmap(CropBitmap(renderState.GetMapBitmap(), hintOffset, previewWidth, previewHeight));
       }
 
       ToolTipControllerShowEventArgs showInfo = new ToolTipControllerShowEventArgs();
@@ -513,13 +513,13 @@ namespace CompareMapHints
       showInfo.SelectedObject = renderState.GetHintBitmap();
       Point position = Cursor.Position;
       int y2 = Cursor.Position.Y - base.MapParams.TopPoint - renderState.GetHintLineHeight();
-      int num4 = hintPadding * 2;
+      int paddedMargin = hintPadding * 2;
       Point point = HostPanel.PointToScreen(Point.Empty);
       if (renderState.GetScrollBarControl() != null)
       {
         // Place the preview beside the map and the scroll bar, on the side away from them. When no
         // scroll bar was found, it stays at the cursor.
-        position = ((!IsVerticalScrollBarInLeft) ? new Point(point.X + HostPanel.Width - (base.MapPanel.Width + renderState.GetScrollBarControl().Width + renderState.GetHintBitmap().Width + num4), y2) : new Point(point.X + base.MapPanel.Width + renderState.GetScrollBarControl().Width, y2));
+        position = ((!IsVerticalScrollBarInLeft) ? new Point(point.X + HostPanel.Width - (base.MapPanel.Width + renderState.GetScrollBarControl().Width + renderState.GetHintBitmap().Width + paddedMargin), y2) : new Point(point.X + base.MapPanel.Width + renderState.GetScrollBarControl().Width, y2));
       }
 
       // Clamp vertically so the padded preview stays within the host panel on screen.
@@ -527,13 +527,13 @@ namespace CompareMapHints
       {
         position.Y = point.Y;
       }
-      else if (position.Y + renderState.GetHintBitmap().Height + num4 > point.Y + HostPanel.Height)
+      else if (position.Y + renderState.GetHintBitmap().Height + paddedMargin > point.Y + HostPanel.Height)
       {
-        position.Y = point.Y + HostPanel.Height - renderState.GetHintBitmap().Height - num4;
+        position.Y = point.Y + HostPanel.Height - renderState.GetHintBitmap().Height - paddedMargin;
       }
 
       // Remember the offset only after the preview is shown, so the next move can reuse the crop.
-      lastHintOffset = num3;
+      lastHintOffset = hintOffset;
       toolTipController.ShowHint(showInfo, position);
       base.MapPanel.Invalidate();
     }
