@@ -38,9 +38,7 @@ namespace Devart.SytaTor.Integration
                 object result = cmd.ExecuteScalar();
                 if (result == null || result == DBNull.Value)
                     throw new InvalidOperationException("Database does not exist.");
-                Int32 state = Convert.ToInt32(result);
-
-                return (DatabaseState)state;
+                return (DatabaseState)Convert.ToInt32(result);
             }
             catch (SqlException)
             {

@@ -20,8 +20,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
             SqlSchemaCompareProductInfo productInfo = new SqlSchemaCompareProductInfo();
             AddInInitParameters initParams = new AddInInitParameters(productInfo, applicationObject, serviceProvider.GetService<AddIn>());
 
-            SqlSchemaCompareShell mainShell = new SqlSchemaCompareShell(initParams);
-            return mainShell;
+            return new SqlSchemaCompareShell(initParams);
         }
 
         /// <summary>
