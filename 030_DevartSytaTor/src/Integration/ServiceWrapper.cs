@@ -17,7 +17,6 @@ namespace Devart.SytaTor.Integration
         public static DatabaseState GetDatabaseState(string connectionString, string database)
         {
             SqlConnection conn;
-            DatabaseState dbState;
 
             conn = new SqlConnection(connectionString);
             if (String.IsNullOrEmpty(database))

@@ -117,7 +117,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
 		{
 			if (!dragDropInitialized)
 			{
-				var objectExplorerDragDropHandler = ServiceManager.GetService<IObjectExplorerDragDropHandler>();
+				ServiceManager.GetService<IObjectExplorerDragDropHandler>();
 				dragDropInitialized = true;
 			}
 		}
