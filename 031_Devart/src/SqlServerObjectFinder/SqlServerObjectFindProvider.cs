@@ -873,7 +873,7 @@ WHERE [schema_id] != 4");
 				 string parentType = reader.GetValue(reader.GetOrdinal("parent_type")) as string;
 				 ISchemaObjectNameConverter schemaObjectNameConverter = ServiceManager.GetContainer(ConnectionSupport.Provider).Resolve<ISchemaObjectNameConverter>();
 				 objectList.Add(new DbObjectInfo(dataBase, owner, name, type, parName,
-                  String.IsNullOrEmpty(parentType) ? null : (string)SqlDbObjectUtils.GetType(parentType), schemaObjectNameConverter));
+                  String.IsNullOrEmpty(parentType) ? null : SqlDbObjectUtils.GetType(parentType), schemaObjectNameConverter));
 
              // On cancel the loop stops and the objects gathered so far are still returned.
              if (operation.CancelRequested) break;
