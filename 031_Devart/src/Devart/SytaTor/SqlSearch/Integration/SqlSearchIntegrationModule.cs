@@ -33,16 +33,16 @@ namespace Devart.SytaTor.SqlSearch.Integration
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void FillCommandMap(CommandMap commandMap)
         {
-            // Maps command id 4177 to the search command in the SqlSearchAddin group; the name and
-            // group must match those used in SqlSearchShell.SetupUI and RegisterCommandHandlers.
-            commandMap.Add(CommandIds.PackageGuid, 4177, "SqlSearch", SqlSearchShell.SqlSearchAddin);
-            // Help, feedback, update and about commands live in the shared Shell group under ids
-            // 353 and 355 to 358.
-            commandMap.Add(CommandIds.PackageGuid, 353, "Feedback", "Shell");
-            commandMap.Add(CommandIds.PackageGuid, 355, "GetMoreTools", "Shell");
-            commandMap.Add(CommandIds.PackageGuid, 356, "Help", "Shell");
-            commandMap.Add(CommandIds.PackageGuid, 357, "CheckUpdates", "Shell");
-            commandMap.Add(CommandIds.PackageGuid, 358, "About", "Shell");
+            // Maps the object search command id to the search command in the SqlSearchAddin group;
+            // the name and group must match those used in SqlSearchShell.SetupUI and
+            // RegisterCommandHandlers.
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.ObjectSearch, "SqlSearch", SqlSearchShell.SqlSearchAddin);
+            // Help, feedback, update and about commands live in the shared Shell group.
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.LeaveFeedback, "Feedback", "Shell");
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.MoreTools, "GetMoreTools", "Shell");
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.Help, "Help", "Shell");
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.CheckUpdates, "CheckUpdates", "Shell");
+            commandMap.Add(CommandIds.PackageGuid, SqlSearchCmdId.About, "About", "Shell");
         }
 
         #endregion
