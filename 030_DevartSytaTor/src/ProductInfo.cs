@@ -22,52 +22,52 @@ namespace Devart.SytaTor
 			IconResourceName = "App.ico";
 			AboutImageName = "About.jpg";
 
-			Assembly FrameworkAssembly = Assembly.GetExecutingAssembly();
+			Assembly assembly = Assembly.GetExecutingAssembly();
 			// The executing assembly must carry a ProductInfoAttribute. Without it the cast yields
 			// null and the next line throws.
-			ProductInfoAttribute productInfo = Attribute.GetCustomAttribute(FrameworkAssembly, typeof(ProductInfoAttribute)) as ProductInfoAttribute;
-			ProductShortName = productInfo.ProductName;
+			ProductInfoAttribute attribute = Attribute.GetCustomAttribute(assembly, typeof(ProductInfoAttribute)) as ProductInfoAttribute;
+			ProductShortName = attribute.ProductName;
 
 			// Empty edition or prefix adds no stray space. For example, name "X", edition "Pro"
 			// and an empty prefix give "X Pro".
 			StringBuilder sb = new StringBuilder(ProductShortName);
-			if (!String.IsNullOrEmpty(productInfo.ProductEdition))
-				sb.Append(" ").Append(productInfo.ProductEdition);
-			if (!String.IsNullOrEmpty(productInfo.ProductPrefix))
-				sb.Append(" ").Append(productInfo.ProductPrefix);
+			if (!String.IsNullOrEmpty(attribute.ProductEdition))
+				sb.Append(" ").Append(attribute.ProductEdition);
+			if (!String.IsNullOrEmpty(attribute.ProductPrefix))
+				sb.Append(" ").Append(attribute.ProductPrefix);
 			ProductName = sb.ToString();
 
 			// The builder is reused, so clearing Length starts each name fresh.
 			sb.Length = 0;
 			sb.Append(ProductShortName);
-			if (!String.IsNullOrEmpty(productInfo.BuildType))
-				sb.Append(" ").Append(productInfo.BuildType);
-			if (!String.IsNullOrEmpty(productInfo.ProductPrefix))
-				sb.Append(" ").Append(productInfo.ProductPrefix);
+			if (!String.IsNullOrEmpty(attribute.BuildType))
+				sb.Append(" ").Append(attribute.BuildType);
+			if (!String.IsNullOrEmpty(attribute.ProductPrefix))
+				sb.Append(" ").Append(attribute.ProductPrefix);
 			ProductBuildName = sb.ToString();
 
 			// The full name is the build name with the company name and a space in front.
 			sb.Length = 0;
-			sb.Append(productInfo.CompanyName);
+			sb.Append(attribute.CompanyName);
 			sb.Append(" ");
 			sb.Append(ProductShortName);
-			if (!String.IsNullOrEmpty(productInfo.BuildType))
-				sb.Append(" ").Append(productInfo.BuildType);
-			if (!String.IsNullOrEmpty(productInfo.ProductPrefix))
-				sb.Append(" ").Append(productInfo.ProductPrefix);
+			if (!String.IsNullOrEmpty(attribute.BuildType))
+				sb.Append(" ").Append(attribute.BuildType);
+			if (!String.IsNullOrEmpty(attribute.ProductPrefix))
+				sb.Append(" ").Append(attribute.ProductPrefix);
 			ProductFullName = sb.ToString();
 
 			// Returned as ProductGlobalMutexString: company name, a space, then the config folder
 			// name.
 			sb.Length = 0;
-			sb.Append(productInfo.CompanyName);
-			sb.Append(" " + productInfo.ConfigFolderName);
+			sb.Append(attribute.CompanyName);
+			sb.Append(" " + attribute.ConfigFolderName);
 			productMutex = sb.ToString();
 
-			configFolderName = productInfo.ConfigFolderName;
+			configFolderName = attribute.ConfigFolderName;
 
 			// Defaults to the assembly version. SetVersion replaces it.
-			version = FrameworkAssembly.GetName().Version;
+			version = assembly.GetName().Version;
 			productUsageRestriction = string.Empty;
 			productEdition = String.Empty;
 			productEditionSite = String.Empty;

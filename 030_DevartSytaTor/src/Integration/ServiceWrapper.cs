@@ -61,10 +61,10 @@ namespace Devart.SytaTor.Integration
         /// </summary>
         public SytaTorServiceWrapper(Guid serviceGuid)
         {
-            Type t = Type.GetTypeFromCLSID(serviceGuid, true);
-            if (t == null)
+            Type serviceType = Type.GetTypeFromCLSID(serviceGuid, true);
+            if (serviceType == null)
                 throw new InvalidComObjectException("sytaTor WCF service is not registered.");
-            this.comObject = Activator.CreateInstance(t);
+            this.comObject = Activator.CreateInstance(serviceType);
             Service = (ISytaTorService)comObject;
         }
 

@@ -40,7 +40,7 @@ namespace SqlServerObjectFinder
 
 			string sql = SqlMetadataSql.SpecifyDatabase(owner, GetSearchTypeList(dataBaseList));
 
-			List<string> oList = new List<string>();
+			List<string> allObjects = new List<string>();
 
 			QueryHelper.ExecuteReader(ConnectionSupport, sql,
 				reader =>
@@ -56,11 +56,11 @@ namespace SqlServerObjectFinder
 							string schema = reader.GetString(reader.GetOrdinal("schema_name"));
 							// Objects with an empty schema are listed by bare name, the others as
 							// "schema.name".
-							oList.Add(string.IsNullOrEmpty(schema) ? value : string.Format("{0}.{1}", schema, value));
+							allObjects.Add(string.IsNullOrEmpty(schema) ? value : string.Format("{0}.{1}", schema, value));
 						}
 					});
 
-			return oList;
+			return allObjects;
 		}
 
 		public override List<string> GetSearchObjectTypes(ObjectSearchMode mode)
@@ -772,7 +772,7 @@ WHERE [schema_id] != 4");
 				return String.Empty;
 
 			StringBuilder list = new StringBuilder();
-			StringBuilder ul = new StringBuilder();
+			StringBuilder defaultCondition = new StringBuilder();
 			bool isServer2005orHigher = ConnectionSupport.ServerInformation.ServerVersionNumber >= 9 * 1000000;
 
 			if (findTypes.Contains("Constraint"))
@@ -807,16 +807,16 @@ WHERE [schema_id] != 4");
 					// From 2005 the catalogue uses type and parent_object_id. Older servers use
 					// xtype and parent_obj, so the same split is written twice.
 					if (findTypes.Contains("Constraint"))
-						ul.Append("(sysobj.type = 'D' AND sysobj.parent_object_id != 0)");
+						defaultCondition.Append("(sysobj.type = 'D' AND sysobj.parent_object_id != 0)");
 					else if (findTypes.Contains("Default"))
-						ul.Append("(sysobj.type = 'D' AND sysobj.parent_object_id = 0)");
+						defaultCondition.Append("(sysobj.type = 'D' AND sysobj.parent_object_id = 0)");
 				}
 				else
 				{
 					if (findTypes.Contains("Constraint"))
-						ul.Append("(sysobj.xtype = 'D' AND sysobj.parent_obj != 0)");
+						defaultCondition.Append("(sysobj.xtype = 'D' AND sysobj.parent_obj != 0)");
 					else if (findTypes.Contains("Default"))
-						ul.Append("(sysobj.xtype = 'D' AND sysobj.parent_obj = 0)");
+						defaultCondition.Append("(sysobj.xtype = 'D' AND sysobj.parent_obj = 0)");
 				}
 
 			// The IN list and the 'D' parent condition are joined by OR, giving for example
@@ -827,8 +827,8 @@ WHERE [schema_id] != 4");
 				list.Append(")");
 			}
 
-			if (ul.Length > 0)
-				AppendWithSeparator(list, " OR ", ul.ToString());
+			if (defaultCondition.Length > 0)
+				AppendWithSeparator(list, " OR ", defaultCondition.ToString());
 
 			return string.Format("({0})", list.ToString());
 		}
