@@ -65,17 +65,17 @@ namespace SqlServerObjectFinder
 
 		public override List<string> GetSearchObjectTypes(ObjectSearchMode mode)
 		{
-			List<string> softTypeList = new List<string>();
+			List<string> objectTypes = new List<string>();
 
-			softTypeList.AddRange(lstSearchType);
+			objectTypes.AddRange(lstSearchType);
 			// Definition search adds every universal kind. Full-text search adds only the
 			// code-bearing kinds, and Table and View are always offered.
-			if (mode == ObjectSearchMode.Definitions) softTypeList.AddRange(lstSearchTypeUniversal);
-			if (mode == ObjectSearchMode.FullTextSearch) softTypeList.AddRange(lstSearchTypeObject);
+			if (mode == ObjectSearchMode.Definitions) objectTypes.AddRange(lstSearchTypeUniversal);
+			if (mode == ObjectSearchMode.FullTextSearch) objectTypes.AddRange(lstSearchTypeObject);
 
-			CheckTypesSupportability(softTypeList);
+			CheckTypesSupportability(objectTypes);
 
-			return softTypeList;
+			return objectTypes;
 		}
 
 		public override string[] GetAvailableDatabases()

@@ -148,15 +148,15 @@ namespace Devart.SytaTor.Integration
             // Keeps a quoted section that contains spaces inside one argument, so -k="x y" stays
             // whole. The extension is skipped when the search runs to the end without a closing
             // quote.
-            int temp = FindEndQuote(commandLine, firstParameterIndex);
-            if (temp < lastParameterIndex)
+            int quoteEnd = FindEndQuote(commandLine, firstParameterIndex);
+            if (quoteEnd < lastParameterIndex)
             {
-              temp = FindEndQuote(commandLine, temp);
-              if (temp > lastParameterIndex)
+              quoteEnd = FindEndQuote(commandLine, quoteEnd);
+              if (quoteEnd > lastParameterIndex)
               {
-                if (temp != commandLine.Length || commandLine[temp - 1] == '"')
+                if (quoteEnd != commandLine.Length || commandLine[quoteEnd - 1] == '"')
                 {
-                  lastParameterIndex = temp;
+                  lastParameterIndex = quoteEnd;
                 }
               }
             }
