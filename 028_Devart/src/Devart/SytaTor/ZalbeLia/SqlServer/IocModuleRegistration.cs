@@ -26,7 +26,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 			IocContainerExtentions.Register<SmartTagGeneration.AlterStatementTextGenerator, SmartTagTextGenerator>(builder);
 			// EXEC expansion depends on this mapping to StatementExpander.
 			IocContainerExtentions.Register<ExecStatements.ExecStatementExpander, StatementExpander>(builder);
-			IocContainerExtentions.Register<YKAedupEJK8t16xnAXb.Jroq6opURIRVESS4XC8, SnippetGenerator>(builder);
+			IocContainerExtentions.Register<SnippetGeneration.Jroq6opURIRVESS4XC8, SnippetGenerator>(builder);
 		}
 	}
 }

@@ -8,7 +8,7 @@ using NameClass = Devart.SytaTor.ZalbeLiaSR;
 
 using Devart.SytaTor.ZalbeLia.SqlServer;
 
-namespace YKAedupEJK8t16xnAXb
+namespace SnippetGeneration
 {
 	internal class ZalbeLiaSnippetGenerator : SnippetGenerator
 	{

@@ -6,7 +6,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 
-namespace atJBgyaz0QbQ1PFn5nN
+namespace ExecRoutineExpansion
 {
     internal class StatementExpander: Devart.SytaTor.ZalbeLia.StatementExpander
     {

@@ -6,7 +6,7 @@ using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 
-namespace VkJrTVOrdTkYLUel7Uc
+namespace SqlServer.PartitionFunctionRanges
 {
 	/// <summary>
 	/// Adds the range boundary values of one named partition function to a model that was already

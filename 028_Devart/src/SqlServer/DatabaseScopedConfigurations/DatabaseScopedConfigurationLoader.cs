@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 
-namespace Pg359EIYY8jr8SRJbRP
+namespace SqlServer.DatabaseScopedConfigurations
 {
 	internal class DatabaseScopedConfigurationLoader : SqlLoaderBase
 	{
