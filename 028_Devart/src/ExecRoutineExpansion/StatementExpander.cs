@@ -36,7 +36,7 @@ namespace ExecRoutineExpansion
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override RoutineCallDescriptor CreateRoutineCallDescriptor(ISchemaObjectNameConverter converter, TextSpan span)
         {
-            return new wxAAk2aktUGBZsYKv8Q.ExecRoutineCallDescriptor(converter, span);
+            return new ExecRoutines.ExecRoutineCallDescriptor(converter, span);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

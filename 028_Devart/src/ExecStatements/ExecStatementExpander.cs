@@ -39,7 +39,7 @@ namespace ExecStatements
 		{
 			SearchStrategyParameters searchStrategyParameters = base.CreateRoutineSearchParams(descriptor);
 			// Routines are looked up in an expansion-specific context in place of the base one.
-			searchStrategyParameters.CodeContext = new icAhN7NDXGSowxchuR.RoutineExpansionContext();
+			searchStrategyParameters.CodeContext = new RoutineExpansion.RoutineExpansionContext();
 			return searchStrategyParameters;
 		}
 

@@ -100,7 +100,7 @@ namespace TableSourceCompletion
         }
 	}
 }
-namespace HJdstbaHvQnlr62favq
+namespace RoutineTableSourceCompletion
 {
     internal class DbObjectInRoutineContext: TableSourceCompletionContext
     {

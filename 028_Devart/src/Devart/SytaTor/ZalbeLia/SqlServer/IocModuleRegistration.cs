@@ -20,13 +20,13 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 			IocContainerExtentions.Register<SqlDeclarationResolver, IDeclarationResolver>(builder);
 			IocContainerExtentions.Register<SqlSearchTreeBuilder, SearchTreeBuilder>(builder);
 			// Replaces the default LocalOwners with the alias-deduplicating implementation.
-			IocContainerExtentions.Register<LocalOwnerScopes.AliasDeduplicatingOwners, LocalOwners>(builder);
+			IocContainerExtentions.Register<LocalOwnerResolution.AliasDeduplicatingOwners, LocalOwners>(builder);
 			IocContainerExtentions.Register<SqlServerDeclarationMembersSearchStrategy, DeclarationMembersSearchStrategy>(builder);
 			IocContainerExtentions.Register<SqlNameGenerator, NameGenerator>(builder);
 			IocContainerExtentions.Register<SmartTagGeneration.AlterStatementTextGenerator, SmartTagTextGenerator>(builder);
 			// EXEC expansion depends on this mapping to StatementExpander.
 			IocContainerExtentions.Register<ExecStatements.ExecStatementExpander, StatementExpander>(builder);
-			IocContainerExtentions.Register<SnippetGeneration.Jroq6opURIRVESS4XC8, SnippetGenerator>(builder);
+			IocContainerExtentions.Register<SnippetGeneration.ZalbeLiaSnippetGenerator, SnippetGenerator>(builder);
 		}
 	}
 }
