@@ -13,15 +13,15 @@ namespace KeywordComparers
 	{
 		public override int Compare(Devart.SytaTor.ICompletionItem x, Devart.SytaTor.ICompletionItem y)
 		{
-			KeywordItem ki1 = x as KeywordItem;
-			KeywordItem ki2 = y as KeywordItem;
-			if (ki1.IsCommand)
+			KeywordItem xKeyword = x as KeywordItem;
+			KeywordItem yKeyword = y as KeywordItem;
+			if (xKeyword.IsCommand)
 			{
-				if (!ki2.IsCommand)
+				if (!yKeyword.IsCommand)
 					return 1;
 				return StringComparer.InvariantCulture.Compare(x.Text, y.Text);
 			}
-			if (!ki2.IsCommand)
+			if (!yKeyword.IsCommand)
 				return StringComparer.InvariantCulture.Compare(x.Text, y.Text);
 			return -1;
 		}

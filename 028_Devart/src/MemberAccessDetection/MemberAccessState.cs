@@ -10,7 +10,7 @@ namespace MemberAccessDetection
 {
 	internal class MemberAccessState : ComplexIdentifierStateBase
 	{
-		private bool canUseMe;
+		private bool startBlocked;
 
 		public MemberAccessState(SqlSyntaxSchema syntaxSchema)
 			: base(syntaxSchema)
@@ -21,7 +21,7 @@ namespace MemberAccessDetection
 		{
 			get
 			{
-				return this.canUseMe;
+				return this.startBlocked;
 			}
 		}
 
@@ -32,8 +32,8 @@ namespace MemberAccessDetection
 		/// </summary>
 		protected override bool StartCheck(bool isNameToken, IToken token, RelativePosition tokenPosition)
 		{
-			this.canUseMe = !isNameToken && this.lastMemberAccess == MemberModifier.None && base.Tokens.Count > 0;
-			return !this.canUseMe;
+			this.startBlocked = !isNameToken && this.lastMemberAccess == MemberModifier.None && base.Tokens.Count > 0;
+			return !this.startBlocked;
 		}
 	}
 }
