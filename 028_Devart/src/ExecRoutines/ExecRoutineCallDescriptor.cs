@@ -41,22 +41,22 @@ namespace ExecRoutines
 			// order. With 5 parameters and 2 omitted, they must sit at indexes 3 and 4.
 			if (!AllParametersNamed())
 			{
-				int num = restParams.Count - 1;
-				for (int i = num; i >= 0; i--)
+				int lastRestIndex = restParams.Count - 1;
+				for (int i = lastRestIndex; i >= 0; i--)
 				{
-					int num2 = allParams.IndexOf(restParams[i]);
+					int paramIndex = allParams.IndexOf(restParams[i]);
 					// A parameter missing from allParams, at -1, also fails.
-					if (num2 < 0 || num2 != allParams.Count - 1 - (num - i))
+					if (paramIndex < 0 || paramIndex != allParams.Count - 1 - (lastRestIndex - i))
 					{
 						return false;
 					}
 				}
 			}
 			// Named calls skip the tail check because their order does not matter.
-			foreach (IDeclaration declaration2 in restParams)
+			foreach (IDeclaration omittedParam in restParams)
 			{
 				// Omitted parameters are appended with their default value as text.
-				base.AddParameter(declaration2.Name, declaration2.Properties.GetProperty<string>("DefaultValue"), base.ExtractParameterType(declaration2));
+				base.AddParameter(omittedParam.Name, omittedParam.Properties.GetProperty<string>("DefaultValue"), base.ExtractParameterType(omittedParam));
 			}
 			return true;
 		}

@@ -60,27 +60,27 @@ namespace ExecStatements
 		protected override string GetBodyText(BitSet bitSet, string text, int[] positions)
 		{
 			// -1 marks an unsupported type, and such types yield null.
-			int num = -1;
-			int num2 = -1;
+			int start = -1;
+			int end = -1;
 			// The position indexes differ between functions and procedures. The body is the text
 			// between the two stored offsets.
 			if (bitSet == DeclarationType.Function)
 			{
-				num = 12;
-				num2 = 13;
+				start = 12;
+				end = 13;
 			}
 			else if (bitSet == DeclarationType.Procedure)
 			{
-				num = 20;
-				num2 = 21;
+				start = 20;
+				end = 21;
 			}
 			string result = null;
-			if (num > -1 && num2 > -1)
+			if (start > -1 && end > -1)
 			{
-				int num3 = positions[num];
-				int num4 = positions[num2];
+				int startOffset = positions[start];
+				int endOffset = positions[end];
 				// The end offset must not precede the start, or Substring throws.
-				result = text.Substring(num3, num4 - num3);
+				result = text.Substring(startOffset, endOffset - startOffset);
 			}
 			return result;
 		}

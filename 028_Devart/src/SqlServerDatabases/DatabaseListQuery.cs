@@ -412,16 +412,16 @@ ORDER BY name", name);
           database.DirectoryName = ModelHelpers.GetValueOrDefault<string>(reader, "directory_name", null);
         }
 
-        string s = ModelHelpers.GetValueOrDefault<string>(reader, "default_fulltext_language_name", null);
-        if (!string.IsNullOrEmpty(s))
+        string languageName = ModelHelpers.GetValueOrDefault<string>(reader, "default_fulltext_language_name", null);
+        if (!string.IsNullOrEmpty(languageName))
         {
-          database.DefaultFulltextLanguage = s;
+          database.DefaultFulltextLanguage = languageName;
         }
 
-        s = ModelHelpers.GetValueOrDefault<string>(reader, "default_language_name", null);
-        if (!string.IsNullOrEmpty(s))
+        languageName = ModelHelpers.GetValueOrDefault<string>(reader, "default_language_name", null);
+        if (!string.IsNullOrEmpty(languageName))
         {
-          database.DefaultLanguage = s;
+          database.DefaultLanguage = languageName;
         }
 
         database.NestedTriggers = ModelHelpers.GetValueOrDefault(reader, "is_nested_triggers_on", true);

@@ -11,8 +11,8 @@ namespace ZalbeLiaQuickInfo
     /// <summary>
     /// All dependencies pass straight to the base; this subclass only swaps the context helper.
     /// </summary>
-    public DatabaseQuickInfoController(IIocContainer d, IZalbeLiaWindowHost e, IZalbeLiaEnvironmentDescriptor f, IHostManager i, LayoutManager m)
-      : base(d, e, f, i, m)
+    public DatabaseQuickInfoController(IIocContainer container, IZalbeLiaWindowHost host, IZalbeLiaEnvironmentDescriptor environment, IHostManager hostManager, LayoutManager layoutManager)
+      : base(container, host, environment, hostManager, layoutManager)
     {
     }
 

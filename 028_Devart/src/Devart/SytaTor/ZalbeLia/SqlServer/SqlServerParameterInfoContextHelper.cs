@@ -32,8 +32,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 				if (parameterState.FoundTokens.Count > 0)
 				{
 					Point anchorPoint = rootState.ParameterState.AnchorPoint;
-					int num = rootState.ParameterState.CommaCount;
-					ctx = new ParameterInfoContext(parameterState.FoundTokens, anchorPoint, relativePoint, relativePoint, num, this.nameConverter);
+					int commaCount = rootState.ParameterState.CommaCount;
+					ctx = new ParameterInfoContext(parameterState.FoundTokens, anchorPoint, relativePoint, relativePoint, commaCount, this.nameConverter);
 					// The cut offset comes from the context's display start, not from the caret.
 					cutOffset = ctx.DisplayStart;
 				}
