@@ -84,11 +84,9 @@ namespace ParameterInfoDetection
 
 		public bool Update(IToken token, RelativePosition tokenPosition, SqlSyntaxSchema syntaxSchema)
 		{
-			bool result;
 			if (this.IsTerminalToken(token, tokenPosition))
 			{
-				result = false;
-				return result;
+				return false;
 			}
 			// A dot right after the whitespace that marked the name means the name goes on. The
 			// earlier match is dropped so the longer qualified name is collected again.
@@ -111,8 +109,7 @@ namespace ParameterInfoDetection
 				this.parameterNumber++;
 			}
 			this.isWhiteSpaceToken = false;
-			result = true;
-			return result;
+			return true;
 		}
 
 		public void UpdateOnWhitespace(IToken token, RelativePosition tokenPosition)

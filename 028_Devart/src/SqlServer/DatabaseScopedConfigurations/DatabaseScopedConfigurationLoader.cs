@@ -22,7 +22,7 @@ namespace SqlServer.DatabaseScopedConfigurations
 			// caller gets NotSupportedException instead.
 			if (!PodmuCGQc() && KohdIrdsX())
 			{
-				string query = @"
+				return @"
 SELECT
   MAX(CASE WHEN name = 'MAXDOP' THEN value END) AS maxpod,
   MAX(CASE WHEN name = 'MAXDOP' THEN value_for_secondary END) AS maxpod_secondary,
@@ -33,7 +33,6 @@ SELECT
   MAX(CASE WHEN name = 'QUERY_OPTIMIZER_HOTFIXES' THEN value END) AS query_optimizer_hotfixes,
   MAX(CASE WHEN name = 'QUERY_OPTIMIZER_HOTFIXES' THEN value_for_secondary END) AS query_optimizer_hotfixes_secondary
 FROM sys.database_scoped_configurations";
-				return query;
 			}
 			else
 			{

@@ -33,22 +33,19 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 			if (declaration.Type == DeclarationType.Column)
 			{
 				typedDeclaration = (declaration as TypedDeclaration);
-				bool result;
 				// A column with a known data type is accepted only when that type is xml, compared
 				// case-insensitively. Any other typed column is rejected, and the reference check
 				// below is skipped.
 				if (typedDeclaration != null && typedDeclaration.DataTypeInfo != null)
 				{
-					result = string.Equals(typedDeclaration.DataTypeInfo.Name, "xml", StringComparison.InvariantCultureIgnoreCase);
-					return result;
+					return string.Equals(typedDeclaration.DataTypeInfo.Name, "xml", StringComparison.InvariantCultureIgnoreCase);
 				}
 				referenceDeclaration = (declaration as ReferenceDeclaration);
 				// An untyped reference column passes only when its relative position to the caret
 				// is negative.
 				if (referenceDeclaration != null)
 				{
-					result = (referenceDeclaration.GetRelativePos(position) < 0);
-					return result;
+					return (referenceDeclaration.GetRelativePos(position) < 0);
 				}
 			}
 			// Columns that are neither typed nor references also reach the base filter.
