@@ -53,7 +53,7 @@ namespace ExecRoutineExpansion
             IDeclarationReference declarationReference = result.Result[0] as IDeclarationReference;
             // A synonym is resolved to the routine it refers to; any other first result goes to
             // the base handling. This assumes the result list has at least one entry.
-            if (declarationReference == null || ((IDeclaration)declarationReference).Type != DeclarationType.Synonym)
+            if (declarationReference == null || declarationReference.Type != DeclarationType.Synonym)
             {
                 return base.GetRoutineDeclaration(result);
             }

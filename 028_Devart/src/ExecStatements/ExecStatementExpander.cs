@@ -49,7 +49,7 @@ namespace ExecStatements
 			// Only the first search result is examined. A synonym resolves to the object it
 			// references.
 			IDeclarationReference declarationReference = searchResult.Result[0] as IDeclarationReference;
-			if (declarationReference == null || !(((IDeclaration)declarationReference).Type == DeclarationType.Synonym))
+			if (declarationReference == null || !(declarationReference.Type == DeclarationType.Synonym))
 			{
 				return base.GetRoutineDeclaration(searchResult);
 			}

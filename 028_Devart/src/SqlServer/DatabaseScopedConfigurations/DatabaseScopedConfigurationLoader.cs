@@ -45,7 +45,7 @@ FROM sys.database_scoped_configurations";
 		{
 			base.BeforeFetch();
 			// Read writes into this model, so it has to be resolved here, before any row is read.
-			database = (SqlDatabaseModel)(object)base.Context.GetRootModel(DbObjectType.Database);
+			database = (SqlDatabaseModel)base.Context.GetRootModel(DbObjectType.Database);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
