@@ -47,30 +47,30 @@ namespace SmartTagGeneration
 		/// </summary>
 		private CompletionResult GeneratorCustomText(string text, IDeclaration declaration)
 		{
-			string to = text.Trim();
-			if (string.IsNullOrEmpty(to))
+			string trimmedText = text.Trim();
+			if (string.IsNullOrEmpty(trimmedText))
 				return null;
 
-			var tokenSource = Container.Resolve<ITokenSourceProvider>().GetTokens(to, true);
-			int p_wait = -1;
+			var tokenSource = Container.Resolve<ITokenSourceProvider>().GetTokens(trimmedText, true);
+			int createOffset = -1;
 			int wait_startOffset = -1;
 			int wait_finishOffset = -1;
 			bool second_stage = false;
 
 			while (tokenSource.NextToken())
 			{
-				int tt = ((ICodeToken)(tokenSource.CurrentToken)).Type;
-				if (tt == CreateTokenType)
+				int tokenType = ((ICodeToken)(tokenSource.CurrentToken)).Type;
+				if (tokenType == CreateTokenType)
 				{
 					// Keeps the offset of the last CREATE keyword. It is later replaced by ALTER,
 					// and six is the length of the keyword.
-					p_wait = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start);
+					createOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start);
 					continue;
 				}
 				// The object-kind keyword (PROCEDURE, VIEW and so on) starts the name scan.
 				// Identifier and string tokens after it extend the name, semicolons and dots are skipped,
 				// and the first other token ends it.
-				if (IsM(declaration.Type, tt))
+				if (IsObjectKindKeyword(declaration.Type, tokenType))
 				{
 					second_stage = true;
 					continue;
@@ -80,12 +80,12 @@ namespace SmartTagGeneration
 					if (wait_startOffset < 0)
 						wait_startOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start);
 
-					if (SqlServerSyntaxSchema.Instance.IsIdentifier(tt, true) || TokenInfo.IsString(tt))
+					if (SqlServerSyntaxSchema.Instance.IsIdentifier(tokenType, true) || TokenInfo.IsString(tokenType))
 					{
 						wait_finishOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.End);
 					}
 					else
-						if (tt == SemicolonTokenType || to[tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start)] == '.')
+						if (tokenType == SemicolonTokenType || trimmedText[tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start)] == '.')
 						{
 							continue;
 						}
@@ -98,36 +98,36 @@ namespace SmartTagGeneration
 			// Example: for "CREATE PROC dbo.p AS", the name runs from offset 12 to 17, so len is
 			// 5.
 			int len = wait_finishOffset - wait_startOffset;
-			string n_name = string.Empty;
+			string qualifiedName = string.Empty;
 			if (declaration.Parent != null && declaration.Parent.Type == DeclarationType.Schema)
-				n_name = nameConverter.Build(SchemaObjectNameFormat.Normal, declaration.Parent.Name, declaration.Name);		
+				qualifiedName = nameConverter.Build(SchemaObjectNameFormat.Normal, declaration.Parent.Name, declaration.Name);		
 			else
-				n_name = nameConverter.Validate(declaration.Name, NameValidateOptions);
+				qualifiedName = nameConverter.Validate(declaration.Name, NameValidateOptions);
 
-			// The name is replaced first because it comes after CREATE, so p_wait is still valid.
+			// The name is replaced first because it comes after CREATE, so createOffset is still valid.
 			// The caret moves back by the change in name length and by one more for CREATE (6)
 			// becoming ALTER (5).
-			return new CompletionResult(to.Remove(wait_startOffset, len).Insert(wait_startOffset, n_name)						.Remove(p_wait, 6).Insert(p_wait, "ALTER"), wait_finishOffset - (len - n_name.Length) - (6 - "ALTER".Length));
+			return new CompletionResult(trimmedText.Remove(wait_startOffset, len).Insert(wait_startOffset, qualifiedName)						.Remove(createOffset, 6).Insert(createOffset, "ALTER"), wait_finishOffset - (len - qualifiedName.Length) - (6 - "ALTER".Length));
 		}
 
 		/// <summary>
 		/// True when the token is the keyword that introduces this declaration type. For procedures
 		/// both the short and long forms count.
 		/// </summary>
-		private bool IsM(BitSet type, int tt)
+		private bool IsObjectKindKeyword(BitSet type, int tokenType)
 		{
 			if (type == DeclarationType.Function || type == DeclarationType.TableValuedFunction)
 			{
-				return tt == FunctionTokenType;
+				return tokenType == FunctionTokenType;
 			}
 			else if (type == DeclarationType.Procedure)
 			{
-				return tt == ProcTokenType || tt == ProcedureTokenType;
+				return tokenType == ProcTokenType || tokenType == ProcedureTokenType;
 			}
 			else if (type == DeclarationType.Trigger)
-				return tt == TriggerTokenType;
+				return tokenType == TriggerTokenType;
 			else if (type == DeclarationType.View)
-				return tt == ViewTokenType;
+				return tokenType == ViewTokenType;
 			return false;
 		}
 
@@ -146,28 +146,28 @@ namespace SmartTagGeneration
 			if ((code = declaration.Properties.GetProperty<string[]>(SourceTextProperty)) == null)
 				return null;
 			StringBuilder sb = new StringBuilder();
-			int rv = 0;
+			int caretOffset = 0;
 			for (int i = 0; i < code.Length; ++i)
 			{
-				var rs = GeneratorCustomText(code[i], declaration);
-				if (rs != null)
+				var partResult = GeneratorCustomText(code[i], declaration);
+				if (partResult != null)
 				{
 					if (sb.Length == 0)
 					{
 						// The caret is taken from the first part that converts.
-						rv = rs.CaretOffset;
+						caretOffset = partResult.CaretOffset;
 					}
 					else 
 						sb.Append("\r\n\r\n");
-					sb.Append(rs.Text);
+					sb.Append(partResult.Text);
 					sb.Append("\r\n\r\n");					
 					sb.Append("GO");
 				}
 			}
-			var to = sb.ToString();
-			if (string.IsNullOrEmpty(to))
+			var sourceText = sb.ToString();
+			if (string.IsNullOrEmpty(sourceText))
 				return null;
-			return new CompletionResult(to.ToString(), rv);
+			return new CompletionResult(sourceText.ToString(), caretOffset);
 		}
 
 		protected override QualificationType GetColumnQualificationType(int insertType)
