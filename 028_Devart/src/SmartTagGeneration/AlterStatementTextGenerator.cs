@@ -167,7 +167,7 @@ namespace SmartTagGeneration
 			var sourceText = sb.ToString();
 			if (string.IsNullOrEmpty(sourceText))
 				return null;
-			return new CompletionResult(sourceText.ToString(), caretOffset);
+			return new CompletionResult(sourceText, caretOffset);
 		}
 
 		protected override QualificationType GetColumnQualificationType(int insertType)
