@@ -78,11 +78,11 @@ namespace ExecRoutineExpansion
             string result = null;
             if (start > -1 && end > -1) 
             {
-                int start1 = mapFromSqlToCodeEditor[start];
-                int end1 = mapFromSqlToCodeEditor[end];
+                int startOffset = mapFromSqlToCodeEditor[start];
+                int endOffset = mapFromSqlToCodeEditor[end];
                 // The body is the text between the two mapped positions: a start of 40 and an end
                 // of 120 give 80 characters.
-                result = createSql.Substring(start1, end1 - start1);
+                result = createSql.Substring(startOffset, endOffset - startOffset);
             }
             return result;
         }

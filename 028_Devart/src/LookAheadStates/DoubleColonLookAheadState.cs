@@ -13,13 +13,13 @@ namespace LookAheadStates
 		{
 		}
 
-		protected override MemberModifier MemberAccess(Devart.SytaTor.LanguageService.Lexer.IToken t)
+		protected override MemberModifier MemberAccess(Devart.SytaTor.LanguageService.Lexer.IToken token)
 		{
 			// A double colon marks static member access; any other token is left to the base
 			// state.
-			if (syntaxSchema.IsDoubleColon(((ICodeToken)t).Type))
+			if (syntaxSchema.IsDoubleColon(((ICodeToken)token).Type))
 				return MemberModifier.Static;
-			return base.MemberAccess(t);
+			return base.MemberAccess(token);
 		}
 	}
 }

@@ -80,10 +80,10 @@ namespace SemicolonInsertion
 
         bool NodeSuitable(SqlSyntaxNode node)
         {
-            ISyntaxNode node2 = node.Parent;
+            ISyntaxNode parent = node.Parent;
             // Both the node and its parent must match the listed node type codes; a root node
             // without a parent never qualifies.
-            return node2 != null && SqlNodeType.Equals(node.NodeType, 3, 2) && SqlNodeType.Equals(node2.NodeType, 3, 1, 2);
+            return parent != null && SqlNodeType.Equals(node.NodeType, 3, 2) && SqlNodeType.Equals(parent.NodeType, 3, 1, 2);
         }
 
         private void InsertingIntoNode(ICodeNode node)

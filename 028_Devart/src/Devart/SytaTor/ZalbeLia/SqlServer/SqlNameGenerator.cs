@@ -47,18 +47,18 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    ISyntaxContext GetSyntaxContext(GenerationSettings ci)
+    ISyntaxContext GetSyntaxContext(GenerationSettings settings)
     {
-      return ci.GetValueOrDefault<ISyntaxContext>("SyntaxContext");
+      return settings.GetValueOrDefault<ISyntaxContext>("SyntaxContext");
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    bool IsQualifiedBySearchCriteria(IDeclaration declaration, GenerationSettings ci)
+    bool IsQualifiedBySearchCriteria(IDeclaration declaration, GenerationSettings settings)
     {
       bool ret = false;
       if (declaration.Parent != null && declaration.Parent.Type == DeclarationType.Schema)
       {
-        var context = GetSyntaxContext(ci);
+        var context = GetSyntaxContext(settings);
         if (context != null && context.SearchCriteria != null && context.SearchCriteria.Count > 0)
         {
           var root = declaration.GetRoot();
@@ -80,12 +80,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    string GenerateSchemaQualifiedName(IDeclaration declaration, GenerationSettings ci)
+    string GenerateSchemaQualifiedName(IDeclaration declaration, GenerationSettings settings)
     {
       // If options is not a SqlServerCompleteOptionGroup, this is null and reading
       // IncludeDefaultSchema throws.
       var options = this.options as SqlServerCompleteOptionGroup;
-      var defaultOwner = GetDefaultSchema(ci);
+      var defaultOwner = GetDefaultSchema(settings);
       string owner = declaration.Parent.Name;
       if (string.IsNullOrEmpty(owner))
       {
@@ -94,24 +94,24 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       if (declaration.Type == DeclarationType.MappedStoredRoutine)
       {
         // Mapped stored routines are always qualified with sys, whatever their own parent schema.
-        return Generate(ci, ValidateOptions.Ansi, new NamePart { Name = "sys", Type = DeclarationType.Schema }, new NamePart(declaration));
+        return Generate(settings, ValidateOptions.Ansi, new NamePart { Name = "sys", Type = DeclarationType.Schema }, new NamePart(declaration));
       }
-      else if (options.IncludeDefaultSchema || defaultOwner != owner || IsQualifiedBySearchCriteria(declaration, ci) ||
+      else if (options.IncludeDefaultSchema || defaultOwner != owner || IsQualifiedBySearchCriteria(declaration, settings) ||
         declaration.Type == DeclarationType.Function || declaration.Type == DeclarationType.TableValuedFunction)
       {
         // Temporary tables whose names start with # are never schema-qualified.
         if (declaration.Type == DeclarationType.Table && declaration.Name.StartsWith("#"))
         {
-          return Generate(ci, ValidateOptions.Ansi, new NamePart(declaration));
+          return Generate(settings, ValidateOptions.Ansi, new NamePart(declaration));
         }
         else
         {
-          return Generate(ci, ValidateOptions.Ansi, new NamePart(declaration.Parent), new NamePart(declaration));
+          return Generate(settings, ValidateOptions.Ansi, new NamePart(declaration.Parent), new NamePart(declaration));
         }
       }
       else
       {
-        return Generate(ci, ValidateOptions.Ansi, new NamePart(declaration));
+        return Generate(settings, ValidateOptions.Ansi, new NamePart(declaration));
       }
     }
 
