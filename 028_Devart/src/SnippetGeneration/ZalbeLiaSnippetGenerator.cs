@@ -4,7 +4,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor;
 using Devart.Shell;
 using Devart.Data.SqlServer;
-using NameClass = Devart.SytaTor.ZalbeLiaSR;
+using ZalbeLiaSR = Devart.SytaTor.ZalbeLiaSR;
 
 using Devart.SytaTor.ZalbeLia.SqlServer;
 
@@ -19,13 +19,13 @@ namespace SnippetGeneration
 		public ZalbeLiaSnippetGenerator(IIocContainer container)
 			: base(container)
 		{
-			macros.Add(new SnippetSubstitution("CARET", NameClass.CursorTooltip));
-			macros.Add(new SnippetSubstitution("DATE", NameClass.DateTooltip));
-			macros.Add(new SnippetSubstitution("TIME", NameClass.TimeTooltip));
-			macros.Add(new SnippetSubstitution("LOGIN", NameClass.LoginTooltip));
-			macros.Add(new SnippetSubstitution("USER", NameClass.UserTooltip));
-			macros.Add(new SnippetSubstitution("DB", NameClass.DatabaseTooltip));
-			macros.Add(new SnippetSubstitution("SERVER", NameClass.ServerTooltip));
+			macros.Add(new SnippetSubstitution("CARET", ZalbeLiaSR.CursorTooltip));
+			macros.Add(new SnippetSubstitution("DATE", ZalbeLiaSR.DateTooltip));
+			macros.Add(new SnippetSubstitution("TIME", ZalbeLiaSR.TimeTooltip));
+			macros.Add(new SnippetSubstitution("LOGIN", ZalbeLiaSR.LoginTooltip));
+			macros.Add(new SnippetSubstitution("USER", ZalbeLiaSR.UserTooltip));
+			macros.Add(new SnippetSubstitution("DB", ZalbeLiaSR.DatabaseTooltip));
+			macros.Add(new SnippetSubstitution("SERVER", ZalbeLiaSR.ServerTooltip));
 		}
 
 		private string BuildConnectionString(IZalbeLiaEnvironmentDescriptor environment)
