@@ -28,7 +28,7 @@ namespace SnippetGeneration
 			macros.Add(new SnippetSubstitution("SERVER", ZalbeLiaSR.ServerTooltip));
 		}
 
-		private string BuildConnectionString(IZalbeLiaEnvironmentDescriptor environment)
+		private string GetDataSource(IZalbeLiaEnvironmentDescriptor environment)
 		{
 			IDataConnectionSupport connection = GetConnectionSupport(environment);
 			if (connection == null)
@@ -51,7 +51,7 @@ namespace SnippetGeneration
 				case "LOGIN": return GetConnectionProperty(environment, "CurrentLogin");
 				case "USER": return GetConnectionProperty(environment, "CurrentUser");
 				case "DB": return GetDatabase(environment);
-				case "SERVER": return BuildConnectionString(environment);
+				case "SERVER": return GetDataSource(environment);
 			}
 			// Any id not listed above is unsupported.
 			throw new NotSupportedException();
