@@ -147,11 +147,9 @@ namespace Devart.SytaTor.SqlServer
 		/// </summary>
 		protected override string GetSubCondition(int typeId)
 		{
-			int num = (int)typeId;
-
-			if (Enum.IsDefined(typeof(SqlType), num))
+			if (Enum.IsDefined(typeof(SqlType), typeId))
 			{
-				SqlType sqlType = (SqlType)num;
+				SqlType sqlType = (SqlType)typeId;
 				if (sqlType == SqlType.Variant || sqlType == SqlType.Xml || sqlType == SqlType.Udt)
 				{
 					bool isSystemViewsSupported = ((IPropertyProvider)this.ConnectionSupport.ServerInformation).IsPropertySupported("SupportsSystemView");
@@ -183,7 +181,7 @@ namespace Devart.SytaTor.SqlServer
 			// Types the connected server does not support are removed first. If nothing is left,
 			// there is nothing to query.
 			this.DeleteUnsupportedTypes(this.FindTypes);
-			if (!Enumerable.Any<string>((IEnumerable<string>)this.FindTypes))
+			if (!Enumerable.Any<string>(this.FindTypes))
 				return;
 			StringBuilder strBuilder = new StringBuilder("{0} LIKE ");
 			if (string.IsNullOrEmpty(this.operation.StatusText))
@@ -195,13 +193,13 @@ namespace Devart.SytaTor.SqlServer
 			// The query text is built once and then retargeted to each database in turn.
 			string sqlText = this.GetSearchQuery();
 			List<Devart.SytaTor.DbObjectInfo> dbObjectInfoList = new List<Devart.SytaTor.DbObjectInfo>();
-			foreach (string database in (IEnumerable<string>)this.OwnerObjects)
+			foreach (string database in this.OwnerObjects)
 			{
 				// Cancellation is checked once per database and also inside each per-object loop.
 				if (this.operation.CancelRequested)
 					return;
 				string str = SqlMetadataSql.SpecifyDatabase(database, sqlText);
-				dbObjectInfoList.AddRange((IEnumerable<Devart.SytaTor.DbObjectInfo>)this.FilterByName(str, database));
+				dbObjectInfoList.AddRange(this.FilterByName(str, database));
 				// Only the current database's matches are in the list at this point. They are
 				// processed according to the search mode.
 				if (this.operation.SearchMode == ObjectSearchMode.Name)
@@ -215,7 +213,7 @@ namespace Devart.SytaTor.SqlServer
 					}
 				}
 				else if (this.operation.SearchMode == ObjectSearchMode.Source)
-					this.FullTextSearch((IEnumerable<Devart.SytaTor.DbObjectInfo>)dbObjectInfoList);
+					this.FullTextSearch(dbObjectInfoList);
 				else if (this.operation.SearchMode == ObjectSearchMode.Data)
 				{
 					foreach (Devart.SytaTor.DbObjectInfo dbObject in dbObjectInfoList)

@@ -463,13 +463,13 @@ namespace Devart.SytaTor
         if (key != null)
         {
           Devart.Shell.Common.MruList list = new Devart.Shell.Common.MruList();
-          list.MaxCount = (int)cbObjectName.Properties.MaxItemCount;
+          list.MaxCount = cbObjectName.Properties.MaxItemCount;
           list.LoadFromRegistry(key, "ObjectName");
           foreach (string s in list.ItemList)
             cbObjectName.Properties.Items.Add(s);
 
           list.ItemList.Clear();
-          list.MaxCount = (int)cbFindWhat.Properties.MaxItemCount;
+          list.MaxCount = cbFindWhat.Properties.MaxItemCount;
           list.LoadFromRegistry(key, "ObjectFindWhat");
           foreach (string s in list.ItemList)
             cbFindWhat.Properties.Items.Add(s);
@@ -524,14 +524,14 @@ namespace Devart.SytaTor
         if (key != null)
         {
           Devart.Shell.Common.MruList list = new Devart.Shell.Common.MruList();
-          list.MaxCount = (int)cbObjectName.Properties.MaxItemCount;
+          list.MaxCount = cbObjectName.Properties.MaxItemCount;
           foreach (string s in cbObjectName.Properties.Items)
             list.AddItem(s);
           list.ItemName = "ObjectName";
           list.SaveToRegistry(key, "ObjectName");
 
           list.ItemList.Clear();
-          list.MaxCount = (int)cbFindWhat.Properties.MaxItemCount;
+          list.MaxCount = cbFindWhat.Properties.MaxItemCount;
           foreach (string s in cbFindWhat.Properties.Items)
             list.AddItem(s);
           list.ItemName = "ObjectFindWhat";

@@ -1388,7 +1388,7 @@ namespace Devart.SytaTor
 
             if (hitInfo.InRow)
             {
-                findResultItem = (DataRow)gridView.GetDataRow(hitInfo.RowHandle);
+                findResultItem = gridView.GetDataRow(hitInfo.RowHandle);
             }
 
             string toolTipString = string.Empty;

@@ -48,7 +48,7 @@ namespace Devart.SytaTor.SqlSearch.SqlServer
 
 				// Logo stays visible only when the first layout cell, toolbar, logo and a 24-pixel
 				// margin fit; e.g. 100+300+120+24=544 needs width above 544.
-				logoBox.Visible = (left + right + logoBox.Width + 24) < (int)this.Width;
+				logoBox.Visible = (left + right + logoBox.Width + 24) < this.Width;
 			}
 		}
 	}
