@@ -565,7 +565,7 @@ namespace Devart.SytaTor
     {
       if (cbFindWhat.IsPopupOpen || cbObjectName.IsPopupOpen || cbOwner.IsPopupOpen)
         return false;
-      if ((m.Msg == 0x100))
+      if ((m.Msg == NativeMethods.WM_KEYDOWN))
       {
         if (((int)m.WParam == (int)Keys.Escape) && this.Window.IsFloating)
         {
