@@ -255,19 +255,19 @@ namespace Devart.SytaTor
     {
       if (lbxDatabases.Tag == null)
       {
-        ArrayList tmp = new ArrayList();
-        tmp.AddRange(findProvider.GetAvailableDatabases());
+        ArrayList databaseNames = new ArrayList();
+        databaseNames.AddRange(findProvider.GetAvailableDatabases());
 
         for (int i = 0; i < databases.Count; i++)
         {
-          if (tmp.IndexOf(databases[i]) < 0)
-            tmp.Add(databases[i]);
+          if (databaseNames.IndexOf(databases[i]) < 0)
+            databaseNames.Add(databases[i]);
         }
 
         lbxDatabases.Items.Clear();
-        for (int i = 0; i < tmp.Count; i++)
+        for (int i = 0; i < databaseNames.Count; i++)
         {
-          lbxDatabases.Items.Add(new CheckedListBoxItem(tmp[i].ToString()));
+          lbxDatabases.Items.Add(new CheckedListBoxItem(databaseNames[i].ToString()));
         }
         // Any non-null Tag stops the list from being rebuilt; InitialDatabase sets Tag back to
         // null to force a reload from the provider.
@@ -660,8 +660,8 @@ namespace Devart.SytaTor
       }
       else
       {
-        foreach (TreeListNode node0 in tvObjectTypeView.Nodes)
-          foreach (TreeListNode node in node0.Nodes)
+        foreach (TreeListNode groupNode in tvObjectTypeView.Nodes)
+          foreach (TreeListNode node in groupNode.Nodes)
           {
             if (!checkedOnly || node.Checked)
               result.Add((string)node.Tag);
@@ -1387,9 +1387,9 @@ namespace Devart.SytaTor
       isInternalCheck = true;
       try
       {
-        bool val = chkSelectAll.CheckState == CheckState.Checked;
+        bool isChecked = chkSelectAll.CheckState == CheckState.Checked;
         foreach(string objectItem in this.GetObjectTypes(false))
-        SetupObjectType(objectItem, val);
+        SetupObjectType(objectItem, isChecked);
       }
       finally
       {

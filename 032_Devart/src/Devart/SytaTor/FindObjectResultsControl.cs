@@ -337,10 +337,10 @@ namespace Devart.SytaTor
                 // This counts distinct matching objects for the summary line. In Data mode the key
                 // is the owner, which is the object holding the matched data, so several matches
                 // in one table count once.
-                string str = (ObjectSearchMode.Data == SearchMode) ? owner : result;
-                if (!matchingEntries.Contains(str))
+                string entryKey = (ObjectSearchMode.Data == SearchMode) ? owner : result;
+                if (!matchingEntries.Contains(entryKey))
                 {
-                    matchingEntries.Add(str);
+                    matchingEntries.Add(entryKey);
                 }
                 
                 dataTable.Rows.Add(dataRow);
@@ -371,21 +371,21 @@ namespace Devart.SytaTor
 
             // A drop is only offered in Table mode, outside Data search, with a connection set.
             // Any object that has an OwnerObject, such as a child object, blocks the whole drop.
-            bool res = dbObjects != null && dbObjects.Count > 0 && ConnectionSupport != null && SearchMode != ObjectSearchMode.Data && displayMode == DisplayMode.Table;
+            bool canDelete = dbObjects != null && dbObjects.Count > 0 && ConnectionSupport != null && SearchMode != ObjectSearchMode.Data && displayMode == DisplayMode.Table;
 
-            if (res)
+            if (canDelete)
             {
                 foreach (IDbObject dbObject in dbObjects)
                 {
                     if(dbObject.OwnerObject != null)
                     {
-                        res = false;
+                        canDelete = false;
                         break;
                     }
                 }
             }
 
-            return res;
+            return canDelete;
 		}
 
 		public void DeleteObjects(IList<IDbObject> dbObjects)
@@ -398,7 +398,7 @@ namespace Devart.SytaTor
                 IList<IFindObjectResult> findResultItems;
                 // (char)1 separates the fields of a row key. Two rows are treated as the same
                 // object when Owner, Name, Location and ObjectType all match.
-                const char colon=(char)1;
+                const char keySeparator=(char)1;
                     
                 if (ServiceManager.Messages.AskQuestion(null, DbStringsRes.ConfirmDeleteObjects))
 				{
@@ -413,7 +413,7 @@ namespace Devart.SytaTor
                     List<string> dbObjectStrings=new List<string>(findResultItems.Count);
 
                     foreach (IFindObjectResult findResultItem in findResultItems)
-                        dbObjectStrings.Add(String.Format("{1}{0}{2}{0}{3}{0}{4}", colon, findResultItem.Owner,findResultItem.Name, findResultItem.Location,findResultItem.ObjectType));
+                        dbObjectStrings.Add(String.Format("{1}{0}{2}{0}{3}{0}{4}", keySeparator, findResultItem.Owner,findResultItem.Name, findResultItem.Location,findResultItem.ObjectType));
 
 					this.gridView.ClearSelection();
 					this.gridView.BeginUpdate();
@@ -431,7 +431,7 @@ namespace Devart.SytaTor
 
 							IFindObjectResult findResultItem=this.gridView.GetDataRow(handle)[5] as IFindObjectResult;
 
-							if (dbObjectStrings.Contains(String.Format("{1}{0}{2}{0}{3}{0}{4}", colon, findResultItem.Owner, findResultItem.Name, findResultItem.Location, findResultItem.ObjectType)))
+							if (dbObjectStrings.Contains(String.Format("{1}{0}{2}{0}{3}{0}{4}", keySeparator, findResultItem.Owner, findResultItem.Name, findResultItem.Location, findResultItem.ObjectType)))
 								this.gridView.DeleteRow(handle);
 
 						}
@@ -866,10 +866,10 @@ namespace Devart.SytaTor
 
 				if (selectedItems.Length > 0)
 				{
-					IList<string> strings=null;
+					IList<string> fullNames=null;
 
 					if (excludeDuplicates)
-						strings=new List<string>();
+						fullNames=new List<string>();
 
 					IFindObjectResult findResultItem;
 
@@ -880,12 +880,12 @@ namespace Devart.SytaTor
 
                         findResultItem = (gridView.GetDataRow(i)[5]) as IFindObjectResult;
 
-						if (!excludeDuplicates || !strings.Contains(findResultItem.FullName))
+						if (!excludeDuplicates || !fullNames.Contains(findResultItem.FullName))
 						{
 							findResultItems.Add(findResultItem);
 
 							if (excludeDuplicates)
-								strings.Add(findResultItem.FullName);
+								fullNames.Add(findResultItem.FullName);
 						}
 					}
 				}
