@@ -198,8 +198,8 @@ namespace Devart.SytaTor.SqlServer
 				// Cancellation is checked once per database and also inside each per-object loop.
 				if (this.operation.CancelRequested)
 					return;
-				string str = SqlMetadataSql.SpecifyDatabase(database, sqlText);
-				dbObjectInfoList.AddRange(this.FilterByName(str, database));
+				string databaseSqlText = SqlMetadataSql.SpecifyDatabase(database, sqlText);
+				dbObjectInfoList.AddRange(this.FilterByName(databaseSqlText, database));
 				// Only the current database's matches are in the list at this point. They are
 				// processed according to the search mode.
 				if (this.operation.SearchMode == ObjectSearchMode.Name)
@@ -235,10 +235,10 @@ namespace Devart.SytaTor.SqlServer
 		/// </summary>
 		protected override string GetObjectType(IDbObject dbObject)
 		{
-			SqlFunction SqlFunction = dbObject as SqlFunction;
-			if (SqlFunction == null)
+			SqlFunction sqlFunction = dbObject as SqlFunction;
+			if (sqlFunction == null)
 				return base.GetObjectType(dbObject);
-			switch (SqlFunction.FunctionCategory)
+			switch (sqlFunction.FunctionCategory)
 			{
 				case FunctionCategory.Aggregate:
 					return SchemaObjectType.AggregateFunction;
@@ -259,8 +259,8 @@ namespace Devart.SytaTor.SqlServer
 		private List<string> GetAllObjects(string database, string type, IAsyncOperation asyncCallback)
 		{
 			var types = new List<string>() { type };
-			var tempQuery = GetSearchQuery(types);
-			var sqlText = SqlMetadataSql.SpecifyDatabase(database, tempQuery);
+			var typeQuery = GetSearchQuery(types);
+			var sqlText = SqlMetadataSql.SpecifyDatabase(database, typeQuery);
 			var resultList = new List<string>();
 
 			QueryHelper.ExecuteReader(this.ConnectionSupport, sqlText, (reader =>
