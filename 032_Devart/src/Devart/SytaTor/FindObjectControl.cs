@@ -251,7 +251,7 @@ namespace Devart.SytaTor
     /// filled, then syncs the check marks with the databases collection. Selected databases the
     /// provider does not report are appended so they are not silently dropped.
     /// </summary>
-    private void _Filter_GetQueryResultValue()
+    private void FillDatabaseList()
     {
       if (lbxDatabases.Tag == null)
       {
@@ -1410,7 +1410,7 @@ namespace Devart.SytaTor
       return;
     }
 
-      _Filter_GetQueryResultValue();
+      FillDatabaseList();
       cbOwner_QueryResultValue(null, null);
       fullStatus = GetStatusString();
       cbOwner.Text = fullStatus;
