@@ -82,18 +82,18 @@ namespace Devart.SytaTor
       if (isFound)
         ++this.m_matchCount;
       if (this.m_objectSearchMode == ObjectSearchMode.ObjectName)
-        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusName, (object) this.m_matchCount);
+        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusName, this.m_matchCount);
       else if (this.m_objectSearchMode == ObjectSearchMode.ObjectDefinition)
-        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusSource, (object) this.m_matchCount);
+        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusSource, this.m_matchCount);
       else if (this.m_objectSearchMode == ObjectSearchMode.TableData)
-        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusData, (object) this.m_matchCount) + ": " + schema + "." + name;
+        this.StatusText = string.Format(SR.FindObjectForm_SearchStatusData, this.m_matchCount) + ": " + schema + "." + name;
     }
 
     protected override void DoWork()
     {
       // The connection must be open and locked before the command can use it. The finally block
       // unlocks it and detaches it even when the delegate throws.
-      this.m_connectionSupport.OpenFromAsyncOperation((IAsyncOperation) this);
+      this.m_connectionSupport.OpenFromAsyncOperation(this);
       this.m_command.Connection = this.m_connectionSupport.LockIDbConnection((string) null);
       try
       {
@@ -102,7 +102,7 @@ namespace Devart.SytaTor
       finally
       {
         this.m_connectionSupport.UnlockIDbConnection(this.m_command.Connection, false);
-        this.m_command.Connection = (IDbConnection) null;
+        this.m_command.Connection = null;
       }
     }
 

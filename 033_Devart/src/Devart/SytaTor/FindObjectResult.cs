@@ -134,7 +134,7 @@ namespace Devart.SytaTor
       this.location = location;
       this.sqlPattern = sqlPattern;
       this.matchData = matchData;
-      this.ddlMatches = (IEnumerable<Tuple<int, string>>) new List<Tuple<int, string>>();
+      this.ddlMatches = new List<Tuple<int, string>>();
       // Both constructors dereference connectionSupport and info, so neither may be null.
       this.imageIndex = connectionSupport.DbObjectNodeFactory.GetNodeImageIndex(info.DbType);
     }
@@ -211,7 +211,7 @@ namespace Devart.SytaTor
       DbObject dbObject = this.GetDbObject();
       if (dbObject == null)
         return false;
-      return dbObject.ConnectionSupport.Hierarchy.DeleteObject((object) dbObject, true);
+      return dbObject.ConnectionSupport.Hierarchy.DeleteObject(dbObject, true);
     }
 
     public void Navigate()
@@ -223,12 +223,12 @@ namespace Devart.SytaTor
       {
         ServiceManager.Messages.ShowWarning((IWin32Window) null, string.Format((IFormatProvider) CultureInfo.CurrentCulture, DbErrorsRes.ObjectNotExists, new object[1]
         {
-          (object) this.FullName
+          this.FullName
         }));
       }
       else
       {
-        INode node = (INode) null;
+        INode node = null;
         ServiceManager.Wait.Start();
         try
         {
@@ -252,7 +252,7 @@ namespace Devart.SytaTor
             {
               ServiceManager.Messages.ShowWarning((IWin32Window) null, string.Format((IFormatProvider) CultureInfo.CurrentCulture, SR.FindObjectForm_CannotFindObject, new object[1]
               {
-                (object) this.FullName
+                this.FullName
               }));
               return;
             }
@@ -268,7 +268,7 @@ namespace Devart.SytaTor
               else
                 ServiceManager.Messages.ShowWarning((IWin32Window) null, string.Format((IFormatProvider) CultureInfo.CurrentCulture, DbErrorsRes.ObjectNotExists, new object[1]
                 {
-                  (object) this.FullName
+                  this.FullName
                 }));
             }
           }
@@ -294,7 +294,7 @@ namespace Devart.SytaTor
       {
         ServiceManager.Messages.ShowWarning((IWin32Window) null, string.Format(DbErrorsRes.ObjectNotExists, new object[1]
         {
-          (object) this.FullName
+          this.FullName
         }));
       }
       else
@@ -311,7 +311,7 @@ namespace Devart.SytaTor
           // 200.
           int pageIndex = this.location / Convert.ToInt32(ServiceManager.Options.GetValue("DataEditor", "PageLength"));
           int count = pageIndex * Convert.ToInt32(ServiceManager.Options.GetValue("DataEditor", "PageLength"));
-          string query = string.Format("SELECT * FROM {0}", (object) dbObject.OwnerObject.FullName) + " " + this.GenerateWhereClauseFromFound(hostedControl, this.matchData);
+          string query = string.Format("SELECT * FROM {0}", dbObject.OwnerObject.FullName) + " " + this.GenerateWhereClauseFromFound(hostedControl, this.matchData);
           ISqlDocument document = DocumentUtils.RetrieveData(dbObject.OwnerObject, (INode) null, validFileName, query, count, false, ref validFileName, false, true);
           if (document != null)
           {
@@ -379,7 +379,7 @@ namespace Devart.SytaTor
 
     public IDbObject CreateDbObject()
     {
-      return (IDbObject) this.GetDbObject();
+      return this.GetDbObject();
     }
 
     private DbObject GetDbObject()
@@ -395,7 +395,7 @@ namespace Devart.SytaTor
       }
       catch
       {
-        return (DbObject) null;
+        return null;
       }
     }
 
@@ -409,7 +409,7 @@ namespace Devart.SytaTor
       StringBuilder stringBuilder = new StringBuilder();
       stringBuilder.Append(Environment.NewLine);
       stringBuilder.Append("WHERE ");
-      System.Collections.Specialized.StringDictionary stringDictionary = (System.Collections.Specialized.StringDictionary) null;
+      System.Collections.Specialized.StringDictionary stringDictionary = null;
       ISchemaObjectNameConverter schemaObjectNameConverter = ServiceManager.GetContainer(this.connectionSupport.Provider).Resolve<ISchemaObjectNameConverter>();
       for (int index = 0; index < resultControl.ResultCount; ++index)
       {
@@ -434,7 +434,7 @@ namespace Devart.SytaTor
           stringDictionary.Add(name, name);
           // The result is cast to FindObjectResult, so the control must hold only this type.
           if (((FindObjectResult) findObjectResult).SqlPattern == string.Empty)
-            stringBuilder.Append(string.Format(resultControl.DataMaskConverted, (object) schemaObjectNameConverter.Validate(name, ValidateOptions.Brackets)));
+            stringBuilder.Append(string.Format(resultControl.DataMaskConverted, schemaObjectNameConverter.Validate(name, ValidateOptions.Brackets)));
           else
             stringBuilder.Append(((FindObjectResult) findObjectResult).SqlPattern);
         }
