@@ -233,8 +233,8 @@ namespace SqlServerObjectFinder
 					return;
 				}
 
-				string q = SqlMetadataSql.SpecifyDatabase(database, query);
-				objects.AddRange(GetServerObjects(q, database));
+				string databaseQuery = SqlMetadataSql.SpecifyDatabase(database, query);
+				objects.AddRange(GetServerObjects(databaseQuery, database));
 			}
 
 			// How the collected objects are used depends on the mode. ObjectName reports them
@@ -242,29 +242,29 @@ namespace SqlServerObjectFinder
 			// searches their rows.
 			if (this.operation.SearchMode == ObjectSearchMode.ObjectName)
 			{
-				foreach (DbObjectInfo obj in objects)
+				foreach (DbObjectInfo objectInfo in objects)
 				{
 					if (((AsyncOperation)this.operation).CancelRequested)
 					{
 						return;
 					}
 					this.operation.StatusBarText(string.Empty, string.Empty, true);
-					this.AddResult(obj, 0, string.Empty);
+					this.AddResult(objectInfo, 0, string.Empty);
 				}
 			}
 			else if (this.operation.SearchMode == ObjectSearchMode.DDL)
 			{
-				foreach (DbObjectInfo obj in objects)
+				foreach (DbObjectInfo objectInfo in objects)
 				{
-					this.ddlGenerator.AddObjectInfo(obj.Database, obj.DbType, obj.Name);
+					this.ddlGenerator.AddObjectInfo(objectInfo.Database, objectInfo.DbType, objectInfo.Name);
 				}
 				this.FullTextSearch();
 			}
 			else if (this.operation.SearchMode == ObjectSearchMode.InTable)
 			{
-				foreach (DbObjectInfo obj in objects)
+				foreach (DbObjectInfo objectInfo in objects)
 				{
-					this.LookForData(obj);
+					this.LookForData(objectInfo);
 				}
 			}
 		}

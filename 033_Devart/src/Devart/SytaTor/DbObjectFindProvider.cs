@@ -297,17 +297,17 @@ namespace Devart.SytaTor
 
             string ddl = e.Ddl;
             int line = 0;
-            char[] carret = new char[] { '\n' };
+            char[] lineSeparators = new char[] { '\n' };
             char[] trim = new char[] { '\n', '\r', '\0', ' ', ',' };
 
             Match m;
 
             string ddlString = String.Empty;
-            RegexOptions ro = RegexOptions.None;
+            RegexOptions regexOptions = RegexOptions.None;
 
             if (!FindOptions.MatchCase)
             {
-              ro |= RegexOptions.IgnoreCase;
+              regexOptions |= RegexOptions.IgnoreCase;
             }
 
             // Non-source objects are reformatted so matches are reported against readable lines
@@ -316,7 +316,7 @@ namespace Devart.SytaTor
 
             List<Tuple<int, string>> matches =
                 new List<Tuple<int, string>>();
-            foreach (string ddlStr in ddl.Split(carret))
+            foreach (string ddlStr in ddl.Split(lineSeparators))
             {
               // Only the first line goes through the correction hook, letting a subclass adjust
               // the header of a script.
@@ -326,7 +326,7 @@ namespace Devart.SytaTor
               // line is reported.
               line++;
 
-              for (m = Regex.Match(ddlString.Trim(trim), dataSearchPattern, ro); m.Success; m = m.NextMatch())
+              for (m = Regex.Match(ddlString.Trim(trim), dataSearchPattern, regexOptions); m.Success; m = m.NextMatch())
               {
                 if (operation.CancelRequested)
                 {
@@ -336,11 +336,11 @@ namespace Devart.SytaTor
                 // are collected and sent as a single grouped result per object.
                 if (ResultsControl != null)
                 {
-                  DbObjectInfo nfo = new DbObjectInfo(e.Owner, e.Schema, e.Name, e.ObjectType,
+                  DbObjectInfo objectInfo = new DbObjectInfo(e.Owner, e.Schema, e.Name, e.ObjectType,
                       null, null, nameConverter);
                   // A line with several matches is reported once per match, so the same line
                   // number can appear repeatedly.
-                  AddResult(nfo, line, ddlString.Trim(trim));
+                  AddResult(objectInfo, line, ddlString.Trim(trim));
                 }
                 else
                 {
@@ -352,8 +352,8 @@ namespace Devart.SytaTor
             {
               operation.StatusBarText(e.Owner, e.Name, true);
 
-              DbObjectInfo nfo = new DbObjectInfo(e.Owner, e.Schema, e.Name, e.ObjectType, null, null, nameConverter);
-              AddResult(nfo, matches);
+              DbObjectInfo objectInfo = new DbObjectInfo(e.Owner, e.Schema, e.Name, e.ObjectType, null, null, nameConverter);
+              AddResult(objectInfo, matches);
             }
           };
 
@@ -372,9 +372,9 @@ namespace Devart.SytaTor
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private string PopulateDdl(IDbObject obj, string ddl)
+    private string PopulateDdl(IDbObject dbObject, string ddl)
     {
-      if ((obj is DbSourceObject) == false)
+      if ((dbObject is DbSourceObject) == false)
       {
         int skipChars = 0;
 
@@ -468,12 +468,12 @@ namespace Devart.SytaTor
           bool isMatched = false;
           string columnName = String.Empty;
           string cond = String.Empty;
-          string datastr = String.Empty;
+          string dataText = String.Empty;
 
           for (int i = 0; i < reader.FieldCount; i++)
           {
             //For Saving Memory
-            datastr = String.Empty;
+            dataText = String.Empty;
 
             if (operation.CancelRequested)
             {
@@ -483,13 +483,13 @@ namespace Devart.SytaTor
             if (reader.GetValue(i) != null &&
                 CheckColumnType(Convert.ToInt32(schemaTable.Rows[i]["ProviderType"])))
             {
-              datastr = ConvertData(reader, i);
-              RegexOptions ro = RegexOptions.Multiline;
+              dataText = ConvertData(reader, i);
+              RegexOptions regexOptions = RegexOptions.Multiline;
               if (!FindOptions.MatchCase)
               {
-                ro |= RegexOptions.IgnoreCase;
+                regexOptions |= RegexOptions.IgnoreCase;
               }
-              Match m = Regex.Match(datastr, dataSearchPattern, ro);
+              Match m = Regex.Match(dataText, dataSearchPattern, regexOptions);
               if (m.Success)
               {
                 columnName = schemaTable.Rows[i]["ColumnName"].ToString();
@@ -502,8 +502,8 @@ namespace Devart.SytaTor
                 }
 
                 operation.StatusBarText(info.Database, info.Name, true);
-                DbObjectInfo nfo = new DbObjectInfo(info.Database, info.Schema, columnName, "Column", info.Name, info.DbType, info.NameConverter);
-                AddResult(nfo, lineNumber, cond, datastr);
+                DbObjectInfo objectInfo = new DbObjectInfo(info.Database, info.Schema, columnName, "Column", info.Name, info.DbType, info.NameConverter);
+                AddResult(objectInfo, lineNumber, cond, dataText);
                 isMatched = true;
               }
             }
@@ -554,7 +554,7 @@ namespace Devart.SytaTor
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     protected string GetSchemaSearchString(string owner, string[] dataBases, ISchemaObjectNameConverter nameConverter)
     {
-      bool firstFlag = false;
+      bool listOpened = false;
       StringBuilder searchString = new StringBuilder();
       String schemaSearchString = String.Empty;
 
@@ -562,12 +562,12 @@ namespace Devart.SytaTor
       // result is empty.
       if (dataBases != null && dataBases.Length > 0 && !FindOptions.CheckAllOwners)
       {
-        firstFlag = false;
-        foreach (String ow in dataBases)
+        listOpened = false;
+        foreach (String database in dataBases)
         {
           // Each name is quote-doubled and wrapped in single quotes, e.g. O'Brien becomes
           // 'O''Brien'.
-          searchString.Append(GetObjectSearchString(ref firstFlag, owner, string.Format(CultureInfo.InvariantCulture, "{0}{1}{0}", "'", nameConverter.DoubleStringQuote(ow))));
+          searchString.Append(GetObjectSearchString(ref listOpened, owner, string.Format(CultureInfo.InvariantCulture, "{0}{1}{0}", "'", nameConverter.DoubleStringQuote(database))));
         }
       }
 
@@ -583,15 +583,15 @@ namespace Devart.SytaTor
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    protected string GetObjectSearchString(ref bool flag, string field, string meaning)
+    protected string GetObjectSearchString(ref bool listOpened, string field, string meaning)
     {
       String condition = String.Empty;
 
       // The flag makes only the first call open the list; later calls return just ", value" for
       // the caller to append, e.g. "owner in ('a'" then ", 'b'".
-      if (flag == false)
+      if (listOpened == false)
       {
-        flag = true;
+        listOpened = true;
         condition = field + " in (" + meaning;
       }
       else
