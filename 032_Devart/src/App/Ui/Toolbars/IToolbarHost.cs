@@ -9,7 +9,7 @@ namespace App.Ui.Toolbars
     /// </summary>
     internal interface IToolbarHost
     {
-        void OnReady(ReadyInfo p0);
+        void OnReady(ReadyInfo readyInfo);
 
         BarItem[] GetToolBarItems();
 

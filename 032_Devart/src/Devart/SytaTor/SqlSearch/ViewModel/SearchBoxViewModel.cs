@@ -40,9 +40,9 @@ namespace Devart.SytaTor.SqlSearch.ViewModel
 			}
 		}
 
-		public SearchBoxViewModel(SearchControlCore.ICoreControl e)
+		public SearchBoxViewModel(SearchControlCore.ICoreControl coreControl)
 		{
-			_coreControlInterface = e;
+			_coreControlInterface = coreControl;
 			_suggestionModel = new SuggestionHistory.SuggestionModel();
 		}
 
