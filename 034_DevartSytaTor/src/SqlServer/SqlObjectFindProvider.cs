@@ -60,9 +60,9 @@ namespace Devart.SytaTor.SqlServer
 			// A version number below 9000000 is treated as pre-2005, which only has
 			// master.dbo.sysdatabases. Newer servers read sys.databases, and only databases whose
 			// state is 0, 4 or 5 are listed.
-			var systemdbsql = ConnectionSupport.ServerInformation.ServerVersionNumber < 9000000 ? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x200 = 0 ORDER BY name" :
+			var databasesSql = ConnectionSupport.ServerInformation.ServerVersionNumber < 9000000 ? "SELECT name FROM master.dbo.sysdatabases WHERE status & 0x200 = 0 ORDER BY name" :
 				"SELECT name FROM sys.databases WHERE state IN (0, 4, 5) ORDER BY name";
-			QueryHelper.ExecuteReader(ConnectionSupport, systemdbsql, reader =>
+			QueryHelper.ExecuteReader(ConnectionSupport, databasesSql, reader =>
 			{
 				while (reader.Read())
 				{
