@@ -100,11 +100,11 @@ namespace Devart.SytaTor
 
 			this.barManager.Images=ServiceManager.Images.ImageList;
 
-			this.btDrop.ImageIndex = ServiceManager.Images.GetImageIndex(9);
-			this.btGotoObject.ImageIndex = ServiceManager.Images.GetImageIndex(1100);
-			this.btEdit.ImageIndex = ServiceManager.Images.GetImageIndex(1015);
-			this.btClearAll.ImageIndex = ServiceManager.Images.GetImageIndex(63);
-            this.btSearchCancel.ImageIndex = ServiceManager.Images.GetImageIndex(16);
+			this.btDrop.ImageIndex = ServiceManager.Images.GetImageIndex(Devart.Shell.ImageConsts.Delete);
+			this.btGotoObject.ImageIndex = ServiceManager.Images.GetImageIndex(ImageConsts.Explorer);
+			this.btEdit.ImageIndex = ServiceManager.Images.GetImageIndex(ImageConsts.GotoSourceCode);
+			this.btClearAll.ImageIndex = ServiceManager.Images.GetImageIndex(Devart.Shell.ImageConsts.ClearAll);
+            this.btSearchCancel.ImageIndex = ServiceManager.Images.GetImageIndex(Devart.Shell.ImageConsts.StopFind);
 
 
 			ServiceManager.AsyncOperations.OperationRegistered += new EventHandler<AsyncOperationEventArgs>(AsyncOperationService_OperationRegistered);
