@@ -26,13 +26,11 @@ namespace Devart.SytaTor.SqlServer
 			base.LayoutInfo = LayoutInfo.IsMinSizeConstraint | LayoutInfo.IsMaxSizeConstraint | LayoutInfo.IsSizeConstraint;
 			this.serversOperation = new ServerEnumerationOperation(this);
 			this.networkServers = new List<string>();
-			string[] array = ServerBrowseDialog.GetLocalServers();
+			string[] localServers = ServerBrowseDialog.GetLocalServers();
 			// GetLocalServers never returns null; an empty array simply adds nothing.
-			if (array != null)
+			if (localServers != null)
 			{
-				DevExpress.XtraEditors.Controls.ListBoxItemCollection items = this.listLocalServers.Items;
-				object[] items2 = array;
-				items.AddRange(items2);
+				this.listLocalServers.Items.AddRange(localServers);
 			}
 			this.HelpKeyword = HelpKeywords.ServerBrowseDialog;
 		}
@@ -96,17 +94,15 @@ namespace Devart.SytaTor.SqlServer
 
 		protected override void LoadRegistryAdditionalInfo(RegistryKey rk)
 		{
-			string[] array = null;
+			string[] savedServers = null;
 			RegistryKey registryKey = rk.OpenSubKey("Network Servers\\");
 			if (registryKey != null)
 			{
 				if (registryKey.ValueCount > 0)
 				{
-					array = registryKey.GetValueNames();
-					this.networkServers.AddRange(array);
-					DevExpress.XtraEditors.Controls.ListBoxItemCollection items = this.listNetworkServers.Items;
-					object[] items2 = array;
-					items.AddRange(items2);
+					savedServers = registryKey.GetValueNames();
+					this.networkServers.AddRange(savedServers);
+					this.listNetworkServers.Items.AddRange(savedServers);
 				}
 				registryKey.Close();
 			}
@@ -147,60 +143,60 @@ namespace Devart.SytaTor.SqlServer
 
 		private static string[] GetLocalServers()
 		{
-			List<string> list = new List<string>(2);
+			List<string> servers = new List<string>(2);
 			// On 64-bit Windows, 32-bit and 64-bit instances are registered under separate
 			// registry views, so both views are read and their results appended.
 			if (WinUtils.IsUnderWin64())
 			{
-				string[] array = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Registry32);
-				if (array != null && array.Length > 0)
+				string[] instances = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Registry32);
+				if (instances != null && instances.Length > 0)
 				{
-					list.AddRange(array);
+					servers.AddRange(instances);
 				}
-				array = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Registry64);
-				if (array != null && array.Length > 0)
+				instances = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Registry64);
+				if (instances != null && instances.Length > 0)
 				{
-					list.AddRange(array);
+					servers.AddRange(instances);
 				}
 			}
 			else
 			{
-				string[] array2 = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Default);
-				if (array2 != null && array2.Length > 0)
+				string[] instances = ServerBrowseDialog.GetInstalledInstances("SOFTWARE\\Microsoft\\Microsoft SQL Server\\", RegistryView.Default);
+				if (instances != null && instances.Length > 0)
 				{
-					list.AddRange(array2);
+					servers.AddRange(instances);
 				}
 			}
-			return list.ToArray();
+			return servers.ToArray();
 		}
 
 		private static string[] GetInstalledInstances(string keyName, RegistryView view)
 		{
-			string[] array = null;
-			IntPtr intPtr = IntPtr.Zero;
+			string[] instances = null;
+			IntPtr keyHandle = IntPtr.Zero;
 			try
 			{
 				// The key is opened by raw handle, so the finally block must close it even if the
 				// query throws. Any failure is swallowed and returns whatever the array held at
 				// that point, possibly null.
-				intPtr = RegistryUtils.RegOpenKey(RegistryHive.LocalMachine, keyName, view);
-				if (intPtr != IntPtr.Zero)
+				keyHandle = RegistryUtils.RegOpenKey(RegistryHive.LocalMachine, keyName, view);
+				if (keyHandle != IntPtr.Zero)
 				{
-					array = (RegistryUtils.RegQueryValue(intPtr, "InstalledInstances", null) as string[]);
-					if (array != null && array.Length > 0)
+					instances = (RegistryUtils.RegQueryValue(keyHandle, "InstalledInstances", null) as string[]);
+					if (instances != null && instances.Length > 0)
 					{
 						string machineName = Environment.MachineName;
-						for (int i = 0; i < array.Length; i++)
+						for (int i = 0; i < instances.Length; i++)
 						{
 							// The default instance MSSQLSERVER is addressed by the bare machine
 							// name, and a named instance by "machine\instance". For example, on
 							// host PC1, "MSSQLSERVER" becomes "PC1" and "SQLEXPRESS" becomes
 							// "PC1\SQLEXPRESS".
-							array[i] = (array[i].Equals("MSSQLSERVER", StringComparison.OrdinalIgnoreCase) ? machineName : (machineName + "\\" + array[i]));
+							instances[i] = (instances[i].Equals("MSSQLSERVER", StringComparison.OrdinalIgnoreCase) ? machineName : (machineName + "\\" + instances[i]));
 						}
 						// Sorting happens per registry view, so on 64-bit the 32-bit names come
 						// first, followed by the 64-bit names.
-						Array.Sort<string>(array);
+						Array.Sort<string>(instances);
 					}
 				}
 			}
@@ -209,12 +205,12 @@ namespace Devart.SytaTor.SqlServer
 			}
 			finally
 			{
-				if (intPtr != IntPtr.Zero)
+				if (keyHandle != IntPtr.Zero)
 				{
-					RegistryUtils.CloseKey(intPtr);
+					RegistryUtils.CloseKey(keyHandle);
 				}
 			}
-			return array;
+			return instances;
 		}
 
 		#region InitializeComponent
