@@ -263,7 +263,7 @@ namespace Devart.SytaTor.SqlServer
       // errors are kept.
       for (int i = sqle.Errors.Count - 1; i >= 0; i--)
         if (sqle.Errors[i].Procedure != null && sqle.Errors[i].Procedure.ToLowerInvariant() == "sp_cursoropen"
-          && sqle.Errors[i].Number == 16945) { // NOTE: following prescription #18753 
+          && sqle.Errors[i].Number == 16945) {
           sqle.Errors.RemoveAt(i);
 
           return;
@@ -521,8 +521,8 @@ namespace Devart.SytaTor.SqlServer
       if (string.IsNullOrEmpty(statementText) || string.IsNullOrEmpty(errorMessage))
         return;
 
-      string str = string.Empty;
-      string quotes = "'\""; // #6179 - the error text may also contain a table name in double quotes for backup
+      string quotedName = string.Empty;
+      string quotes = "'\""; // the error text may also contain a table name in double quotes for backup
       int begin, end, matchCount, bracePos;
 
       for (int i = 0; i < quotes.Length; i++)
@@ -535,7 +535,7 @@ namespace Devart.SytaTor.SqlServer
           if (begin < end)
           {
             begin++;
-            str = errorMessage.Substring(begin, end - begin);
+            quotedName = errorMessage.Substring(begin, end - begin);
             break;
           }
         }
@@ -543,7 +543,7 @@ namespace Devart.SytaTor.SqlServer
 
       // Variable names are compared without the leading @ because the message may show them with
       // or without it.
-      str = str.TrimStart('@');
+      quotedName = quotedName.TrimStart('@');
 
       matchCount = 0;
       bracePos = -1;
@@ -553,7 +553,7 @@ namespace Devart.SytaTor.SqlServer
       {
         if (bracePos < 0)
           bracePos = lexer.Current.StartPosition;
-        if (String.Compare(lexer.Current.ToString(), str, StringComparison.InvariantCultureIgnoreCase) == 0 || (isSyntaxError && lexer.Current.ToString().Contains(str)))
+        if (String.Compare(lexer.Current.ToString(), quotedName, StringComparison.InvariantCultureIgnoreCase) == 0 || (isSyntaxError && lexer.Current.ToString().Contains(quotedName)))
         {
           linePosition = lexer.Current.StartPosition;
           matchCount++;
@@ -573,7 +573,7 @@ namespace Devart.SytaTor.SqlServer
       begin = lexer.GetNextToken().StartPosition;
       errorWidth = 0;
 
-      if (!string.IsNullOrEmpty(str))
+      if (!string.IsNullOrEmpty(quotedName))
       {
         int i = begin;
         int firstBegin = -1;
@@ -581,7 +581,7 @@ namespace Devart.SytaTor.SqlServer
 
         for (; i < statementText.Length - 1; i++)
         {
-          i = statementText.IndexOf(str, i, StringComparison.Ordinal);
+          i = statementText.IndexOf(quotedName, i, StringComparison.Ordinal);
           if (i < 0)
             break;
           bool match = true;
@@ -590,14 +590,14 @@ namespace Devart.SytaTor.SqlServer
           {
             match = false;
           }
-          int after = i + str.Length - 1;
+          int after = i + quotedName.Length - 1;
           if (match &&
             after < statementText.Length - 1 && Char.IsLetterOrDigit(statementText[after + 1]))
             match = false;
 
           if (match)
           {
-            if (matchCount == 0) // #6179 #7019
+            if (matchCount == 0)
               firstBegin = i;
             matchCount++;
           }
@@ -611,9 +611,8 @@ namespace Devart.SytaTor.SqlServer
 
         if (firstBegin >= 0)
           begin = firstBegin;
-        // #7019 end
 
-        if (begin >= 0) // #6179 exclude string for SqlServer
+        if (begin >= 0)
         {
           int lastLine = 0;
           int lastlineBegin = 0;
@@ -628,10 +627,9 @@ namespace Devart.SytaTor.SqlServer
             else
               lastlineBegin++;
           }
-          // according to #6176 correct coordinates
           if (lastLine >= line) // and only for optimist result
           {
-            string[] strs = statementText.Split(new char[] { '\n' });
+            string[] lines = statementText.Split(new char[] { '\n' });
             line = lastLine;
 
             if (matchCount != 1)
@@ -639,16 +637,16 @@ namespace Devart.SytaTor.SqlServer
               int k = 0;
               for (; k < lastlineBegin; k++)
               {
-                if (!Char.IsWhiteSpace(strs[line][k]))
+                if (!Char.IsWhiteSpace(lines[line][k]))
                   break;
               }
               lastlineBegin = k;
-              errorWidth = strs[line].Length - k;
+              errorWidth = lines[line].Length - k;
             }
 
             linePosition = lastlineBegin;
           }
-        } //#6179
+        }
       }
     }
 
@@ -724,7 +722,6 @@ namespace Devart.SytaTor.SqlServer
 
     private void SqlDataConnection_InfoMessageAsync(object sender, SqlInfoMessageEventArgs e)
     {
-      // #8428
       if (IsErrorProcessingSuppressed)
       {
         // this code checks if we have found any error. 
