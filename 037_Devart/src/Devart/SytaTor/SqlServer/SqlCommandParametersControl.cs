@@ -106,9 +106,9 @@ namespace Devart.SytaTor.SqlServer
 				// would only overwrite.
 				SqlType sqlType = (SqlType)base.GetValueFromRow(rowHandle, 1);
 				ParameterDirection parameterDirection = (ParameterDirection)base.GetValueFromRow(rowHandle, 2);
-				bool flag = parameterDirection == ParameterDirection.ReturnValue;
-				bool flag2 = parameterDirection == ParameterDirection.Output;
-				return sqlType != SqlType.Image && !flag && !flag2;
+				bool isReturnValue = parameterDirection == ParameterDirection.ReturnValue;
+				bool isOutput = parameterDirection == ParameterDirection.Output;
+				return sqlType != SqlType.Image && !isReturnValue && !isOutput;
 			}
 			return base.IsEditorEnabled(rowHandle, columnIndex);
 		}
