@@ -155,11 +155,10 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
         }
 
         public void LoadRecentUsers() {
-            List<string> strs1 = new List<string>();
+            List<string> users = new List<string>();
             // The current user goes first, so it heads the list; stored entries equal to it are
             // skipped to avoid duplicates.
-            strs1.Add(this.User);
-            List<string> strs = strs1;
+            users.Add(this.User);
             // OpenSubKey returns null when the key does not exist yet, leaving only the current
             // user in the list.
             RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Devart.Shell.ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\");
@@ -169,13 +168,13 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
                 this.recentUsers.LoadFromRegistry(registryKey, "Recent Users (SQL Server)");
                 registryKey.Close();
                 if (this.recentUsers.ItemList.Count > 0) {
-                    foreach (string str in this.recentUsers.ItemList) {
-                        if (!strs.Contains(str))
-                            strs.Add(str);
+                    foreach (string recentUser in this.recentUsers.ItemList) {
+                        if (!users.Contains(recentUser))
+                            users.Add(recentUser);
                     }
                 }
             }
-            this.cbUser.Properties.Items.AddRange((ICollection)strs);
+            this.cbUser.Properties.Items.AddRange((ICollection)users);
         }
 
         public void SaveRecentUsers() {
@@ -196,9 +195,9 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
         /// Forwards the database text change to subscribers, passing on the original sender and
         /// arguments.
         /// </summary>
-        private void edDatabase_EditValueChanged(object a, EventArgs b) {
+        private void edDatabase_EditValueChanged(object sender, EventArgs e) {
             if (db_EditValueChange != null)
-                db_EditValueChange(a, b);
+                db_EditValueChange(sender, e);
         }
     }
 }
