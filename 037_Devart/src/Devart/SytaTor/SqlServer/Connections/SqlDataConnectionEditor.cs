@@ -684,7 +684,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private System.Collections.Generic.IList<string> GetRecentHosts()
         {
-            System.Collections.Generic.IList<string> list =
+            System.Collections.Generic.IList<string> hosts =
                 new System.Collections.Generic.List<string>();
             Microsoft.Win32.RegistryKey registryKey =
                 Microsoft.Win32.Registry.CurrentUser.OpenSubKey(
@@ -700,9 +700,9 @@ namespace Devart.SytaTor.SqlServer.Connections
                 {
                     foreach (string current in this.RecentHosts.ItemList)
                     {
-                        if (!list.Contains(current))
+                        if (!hosts.Contains(current))
                         {
-                            list.Add(current);
+                            hosts.Add(current);
                         }
                     }
                 }
@@ -710,7 +710,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                 registryKey.Close();
             }
 
-            return list;
+            return hosts;
         }
         
         /// <summary>
@@ -720,7 +720,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private static string[] GetLocalInstances()
         {
-            System.Collections.Generic.List<string> list =
+            System.Collections.Generic.List<string> localInstances =
                 new System.Collections.Generic.List<string>(2);
             if (Devart.Shell.Common.Utils.WinUtils.IsUnderWin64())
             {
@@ -729,7 +729,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                         Microsoft.Win32.RegistryView.Registry64);
                 if (instances != null && instances.Length != 0)
                 {
-                    list.AddRange(instances);
+                    localInstances.AddRange(instances);
                 }
 
                 instances = SqlDataConnectionEditor.GetInstalledInstances(
@@ -737,7 +737,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                         Microsoft.Win32.RegistryView.Registry32);
                 if (instances != null && instances.Length != 0)
                 {
-                    list.AddRange(instances);
+                    localInstances.AddRange(instances);
                 }
             }
             else
@@ -747,11 +747,11 @@ namespace Devart.SytaTor.SqlServer.Connections
                     Microsoft.Win32.RegistryView.Default);
                 if (instances != null && instances.Length != 0)
                 {
-                    list.AddRange(instances);
+                    localInstances.AddRange(instances);
                 }
             }
 
-            return list.ToArray();
+            return localInstances.ToArray();
         }
 
         /// <summary>
@@ -762,7 +762,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             string keyPath,
             Microsoft.Win32.RegistryView view)
         {
-            string[] array = null;
+            string[] instances = null;
             System.IntPtr registryKey = System.IntPtr.Zero;
 
             try
@@ -771,20 +771,20 @@ namespace Devart.SytaTor.SqlServer.Connections
                     , keyPath, view);
                 if (registryKey != System.IntPtr.Zero)
                 {
-                    array = (Devart.SytaTor.RegistryUtils.RegQueryValue(registryKey, "InstalledInstances", null) as string[]);
-                    if (array != null && array.Length != 0)
+                    instances = (Devart.SytaTor.RegistryUtils.RegQueryValue(registryKey, "InstalledInstances", null) as string[]);
+                    if (instances != null && instances.Length != 0)
                     {
                         string machineName = System.Environment.MachineName;
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < instances.Length; i++)
                         {
                             // The default instance is addressed by the bare machine name, named
                             // ones as "machine\instance"; for example "SQLEXPRESS" on PC1 becomes
                             // "PC1\SQLEXPRESS".
-                            array[i] = string.Equals(array[i], "MSSQLSERVER", System.StringComparison.OrdinalIgnoreCase) ?
-                                machineName : (machineName + "\\" + array[i]);
+                            instances[i] = string.Equals(instances[i], "MSSQLSERVER", System.StringComparison.OrdinalIgnoreCase) ?
+                                machineName : (machineName + "\\" + instances[i]);
                         }
 
-                        System.Array.Sort(array);
+                        System.Array.Sort(instances);
                     }
                 }
             }
@@ -799,7 +799,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                 }
             }
 
-            return array;
+            return instances;
         }
 
         /// <summary>
@@ -808,10 +808,10 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private System.Collections.ICollection GetRecentUsers()
         {
-            System.Collections.Generic.IList<string> list = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.IList<string> users = new System.Collections.Generic.List<string>();
             if (!this.connectionStringBuilder.IntegratedSecurity)
             {
-                list.Add(this.connectionStringBuilder.UserID);
+                users.Add(this.connectionStringBuilder.UserID);
             }
 
             Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(
@@ -828,15 +828,15 @@ namespace Devart.SytaTor.SqlServer.Connections
                 {
                     foreach (string current in this.usersMruList.ItemList)
                     {
-                        if (!list.Contains(current))
+                        if (!users.Contains(current))
                         {
-                            list.Add(current);
+                            users.Add(current);
                         }
                     }
                 }
             }
 
-            return (System.Collections.ICollection)list;
+            return (System.Collections.ICollection)users;
         }
 
         /// <summary>
@@ -845,7 +845,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private System.Collections.ICollection GetDatabases(bool refresh)
         {
-            System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> databases = new System.Collections.Generic.List<string>();
             Devart.Shell.ServiceManager.Wait.Start();
             try
             {
@@ -855,8 +855,8 @@ namespace Devart.SytaTor.SqlServer.Connections
                         (this.connectionStringBuilder).ToString());
                 sqlConnectionStringBuilder.Remove(
                     "Initial Catalog");
-                string text = sqlConnectionStringBuilder.ToString();
-                if (text.Length == 0)
+                string connectionString = sqlConnectionStringBuilder.ToString();
+                if (connectionString.Length == 0)
                 {
                     throw new Devart.Shell.MessageException(Devart.SytaTor.SR.ConnectionEditorForm_EmptyConnectionString);
                 }
@@ -865,16 +865,16 @@ namespace Devart.SytaTor.SqlServer.Connections
                 try
                 {
                     sqlDataConnectionSupport = new Devart.SytaTor.SqlServer.SqlDataConnectionSupport();
-                    sqlDataConnectionSupport.ConnectionString = text;
+                    sqlDataConnectionSupport.ConnectionString = connectionString;
                     sqlDataConnectionSupport.Open();
-                    Devart.Data.SqlServer.SqlConnectionStringBuilder sqlConnectionStringBuilder2 =
+                    Devart.Data.SqlServer.SqlConnectionStringBuilder openedConnectionStringBuilder =
                         new Devart.Data.SqlServer.SqlConnectionStringBuilder(
                             sqlDataConnectionSupport.ConnectionString);
                     // Opening may supply a password interactively; the typed password is replaced
                     // with the one the connection actually used.
-                    if (sqlConnectionStringBuilder2.Password != this.edPassword.Text)
+                    if (openedConnectionStringBuilder.Password != this.edPassword.Text)
                     {
-                        this.edPassword.Text = sqlConnectionStringBuilder2.Password;
+                        this.edPassword.Text = openedConnectionStringBuilder.Password;
                     }
 
                     string sql =
@@ -889,7 +889,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                         {
                             while (reader.Read())
                             {
-                                list.Add(
+                                databases.Add(
                                     reader.GetString(
                                         0));
                             }
@@ -914,7 +914,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                 // Stop runs on every path so the wait indicator never stays on after a failure.
                 Devart.Shell.ServiceManager.Wait.Stop();
             }
-            return (System.Collections.ICollection)list;
+            return databases;
         }
         
         /// <summary>
