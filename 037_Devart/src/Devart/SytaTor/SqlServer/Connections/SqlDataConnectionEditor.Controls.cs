@@ -639,9 +639,9 @@ namespace Devart.SytaTor.SqlServer.Connections
                 return;
             }
 
-            string text = this.cbDatabase.Text;
+            string database = this.cbDatabase.Text;
             this.cbDatabase.Clear();
-            this.cbDatabase.SetValue(text);
+            this.cbDatabase.SetValue(database);
             this.RaiseChange();
         }
 

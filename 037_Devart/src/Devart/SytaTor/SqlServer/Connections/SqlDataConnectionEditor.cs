@@ -1190,15 +1190,15 @@ namespace Devart.SytaTor.SqlServer.Connections
 
             Devart.Data.SqlServer.SqlConnectionStringBuilder sqlConnectionStringBuilder =
                 new Devart.Data.SqlServer.SqlConnectionStringBuilder(connection.DisplayConnectionString);
-            string text = (this.connectionStringBuilder).ToString();
+            string connectionString = (this.connectionStringBuilder).ToString();
             // The display string is also rewritten when it differs from the builder's text without
             // a recorded change, such as when the stored string was normalized differently.
             if (this.connectionStringChanged || string.Compare(
                 (sqlConnectionStringBuilder).ToString(),
-                text,
+                connectionString,
                 System.StringComparison.CurrentCulture) != 0)
             {
-                connection.DisplayConnectionString = text;
+                connection.DisplayConnectionString = connectionString;
             }
 
             if (!string.IsNullOrEmpty(this.luServerName.Text))
