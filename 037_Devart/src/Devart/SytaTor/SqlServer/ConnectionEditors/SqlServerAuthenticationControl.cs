@@ -128,13 +128,11 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
 
 
         private void cbAuthentication_SelectedIndexChanged(object sender, EventArgs e) {
-            LabelControl lbLogin1 = this.lbUser;
-            LabelControl lbPassword = this.lbPassword;
             bool userWasEditable = this.cbUser.Enabled;
             // User and password are editable only for server login and directory password; Windows
             // and integrated sign-in take the identity from the current Windows session.
             this.cbUser.Enabled = edPassword.Enabled = (this.cbAuthentication.SelectedItem != authWindows && this.cbAuthentication.SelectedItem != authActiveDirectoryIntegrated);
-            lbPassword.Enabled = lbLogin1.Enabled = this.cbUser.Enabled;
+            this.lbPassword.Enabled = this.lbUser.Enabled = this.cbUser.Enabled;
             if (this.cbAuthentication.SelectedItem == authWindows || this.cbAuthentication.SelectedItem == authActiveDirectoryIntegrated) {
                 this.UserCaption = MsSqlSR.SqlDataConnectionEditor_lbUser_WinAuthText;
                 // Remember what the user typed so switching back to a login method restores it;
