@@ -350,11 +350,11 @@ namespace Devart.SytaTor.SqlServer
               // This runs the statement again without paging, only to make the server report its
               // real error. The reader is cancelled and closed at once, and the original exception
               // is rethrown.
-              IDataReader reader1 = ((IDbCommand)statementCommand).ExecuteReader();
+              IDataReader errorReader = ((IDbCommand)statementCommand).ExecuteReader();
 
               ((IDbCommand)statementCommand).Cancel();
 
-              reader1.Close();
+              errorReader.Close();
             }
 
             throw;

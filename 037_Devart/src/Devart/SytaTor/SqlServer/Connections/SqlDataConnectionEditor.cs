@@ -1220,14 +1220,14 @@ namespace Devart.SytaTor.SqlServer.Connections
             if (this.edUser.Enabled && !string.IsNullOrEmpty(this.edUser.Text))
             {
                 this.usersMruList.AddItem(this.edUser.Text);
-                Microsoft.Win32.RegistryKey registryKey2 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(
+                Microsoft.Win32.RegistryKey usersRegistryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(
                     Devart.Shell.ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\");
-                if (registryKey2 != null)
+                if (usersRegistryKey != null)
                 {
                     this.usersMruList.SaveToRegistry(
-                        registryKey2,
+                        usersRegistryKey,
                         "Recent Users (SQL Server)");
-                    registryKey2.Close();
+                    usersRegistryKey.Close();
                 }
             }
 
