@@ -488,7 +488,7 @@ namespace Devart.SytaTor.SqlServer
     protected override void TuneQueryExecution(IDbConnectionExtension connection)
     {
       // Backup connections skip query option tuning.
-      if (((object)connection).GetType().Name.Contains("Backup"))
+      if (connection.GetType().Name.Contains("Backup"))
         return;
 
       SqlServerQueryExecOptionGroupHelper.TuneQueryExecution(ConnectionSupport, connection, QueryExecuteOptions);
