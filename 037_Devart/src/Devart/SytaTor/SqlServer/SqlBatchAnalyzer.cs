@@ -11,11 +11,11 @@ namespace Devart.SytaTor.SqlServer
     {
         public static bool ContainsSingleResult(string batch)
         {
-            Lexer l = new Lexer(batch, MsSqlLexem.symbols, MsSqlLexem.keywords,
+            Lexer lexer = new Lexer(batch, MsSqlLexem.symbols, MsSqlLexem.keywords,
                 LexerBehavior.ParseUnicodeStrings | LexerBehavior.ParseSqlServerBrackets | LexerBehavior.ParseDelimitedIdentifier | LexerBehavior.ParseNumerics);
             // An empty batch, or one starting with DBCC, is treated as not single-result.
-            if (l.GetNextToken().Type == TokenType.EOS ||
-                (l.Current.Type == TokenType.Identifier && l.Current.ToString().ToUpper() == "DBCC"))
+            if (lexer.GetNextToken().Type == TokenType.EOS ||
+                (lexer.Current.Type == TokenType.Identifier && lexer.Current.ToString().ToUpper() == "DBCC"))
                 return false;
 
             return ContainsSingleResultInternal(batch);

@@ -17,21 +17,21 @@ namespace Devart.SytaTor.SqlServer
 			passwordDialog.SetConnectionSupport(connectionSupport);
 			passwordDialog.StartPosition = FormStartPosition.CenterScreen;
 
-			DialogResult res;
+			DialogResult dialogResult;
 			// The dialog must be shown on the async operations target's thread, so calls from
 			// other threads are marshalled there.
 			if (ServiceManager.AsyncOperations.Target.InvokeRequired)
 			{
-				res = (DialogResult)ServiceManager.AsyncOperations.Target.Invoke(new changePrompt(passwordDialog.ShowDialog), null);
+				dialogResult = (DialogResult)ServiceManager.AsyncOperations.Target.Invoke(new changePrompt(passwordDialog.ShowDialog), null);
 				ServiceManager.AsyncOperations.Target.Invoke(new MethodInvoker(passwordDialog.Dispose), null);
 			}
 			else
 			{
-				res = passwordDialog.ShowDialog();
+				dialogResult = passwordDialog.ShowDialog();
 				passwordDialog.Dispose();
 			}
 			// True only when the user confirmed with OK; cancelling or closing returns false.
-			return (res == DialogResult.OK);
+			return (dialogResult == DialogResult.OK);
 		}
 	}
 }
