@@ -23,7 +23,7 @@ namespace Devart.SytaTor.SqlServer
     [NewFileDialogItem(Name = "PivotGridItem", Description = "PivotGridItemDescription", Resource = typeof(PivotGridSR), Order = 2, IconLarge = "FileTypesLarge.Pivot_32", IconSmall = "FileTypes._15_pivot", InitialView = "PivotGrid", NamePattern = "PivotGridMoniker", NamePatternResource = typeof(PivotGridSR), Category = "DataAnalysis", Feature = "PivotGrid", ExtensionPattern = ".sql")]
     internal class SqlDocumentFactory : DocumentFactory
     {
-        internal const FilterUsages FileFilterUsage = (FilterUsages)1;
+        internal const FilterUsages FileFilterUsage = FilterUsages.Open;
 
         public SqlDocumentFactory()
             : base(Constants.SqlProviderId)
