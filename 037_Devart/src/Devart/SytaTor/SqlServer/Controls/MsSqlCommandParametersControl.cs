@@ -85,36 +85,36 @@ namespace Devart.SytaTor.SqlServer.Controls
 			viewParameters.PostEditor();
 			if (!base.CheckParametersValid())
 				return false;
-			foreach (DataRow i in tableParameters.Rows)
+			foreach (DataRow row in tableParameters.Rows)
 			{
 				// Copies the row's edited cells into the parameter object before it is validated.
-				CommitChangesToParameter(i);
+				CommitChangesToParameter(row);
 				try
 				{
-					MsSqlExecutor.ValidateParameter((SqlParameter)i[3]);
+					MsSqlExecutor.ValidateParameter((SqlParameter)row[3]);
 				}
 				catch (Exception e)
 				{
 					// Stops at the first invalid parameter, reporting its name from column 0 and
 					// the validation message.
-					ServiceManager.HandleException(this, new MessageException(string.Format(MsSqlSR.ParamValidationFailed, i[0].ToString(), e.Message)));
+					ServiceManager.HandleException(this, new MessageException(string.Format(MsSqlSR.ParamValidationFailed, row[0].ToString(), e.Message)));
 					return false;
 				}
 			}
 			return true;
 		}
 
-		protected override object[] CreateParameterRow(IDataParameter Parameter)
+		protected override object[] CreateParameterRow(IDataParameter parameter)
 		{
-			var parameter = (IDbDataParameter)Parameter;
-			var dbType = GetDbType(Parameter);
+			var dbDataParameter = (IDbDataParameter)parameter;
+			var dbType = GetDbType(parameter);
 			var paramSize = (object)DBNull.Value;
 			// A size of zero or less is shown as DBNull, so the size cell stays empty.
-			if (parameter.Size > 0)
-				paramSize = parameter.Size;
+			if (dbDataParameter.Size > 0)
+				paramSize = dbDataParameter.Size;
 			// Row layout: 0 name, 1 type, 2 direction, 3 parameter object, 4 null flag, 5 size, 6
 			// display value. Other methods read columns by these indexes.
-			return new object[6 + 1] { Parameter.ParameterName, dbType, Parameter.Direction, Parameter, MiscUtils.IsNull(Parameter.Value), paramSize, GetDisplayValue(Parameter.Value, dbType) };
+			return new object[6 + 1] { parameter.ParameterName, dbType, parameter.Direction, parameter, MiscUtils.IsNull(parameter.Value), paramSize, GetDisplayValue(parameter.Value, dbType) };
 		}
 
 		protected override IDataParameter CreateParameter()
@@ -132,9 +132,9 @@ namespace Devart.SytaTor.SqlServer.Controls
 			return ((SqlParameter)Parameter).SqlType;
 		}
 
-		protected override void SetDbType(IDataParameter Paramter, Enum DbType)
+		protected override void SetDbType(IDataParameter parameter, Enum dbType)
 		{
-			((SqlParameter)Paramter).SqlType = (SqlType)DbType;
+			((SqlParameter)parameter).SqlType = (SqlType)dbType;
 		}
 
 		protected override bool IsEditorEnabled(int RowHandle, int ColumnIndex)
@@ -146,11 +146,11 @@ namespace Devart.SytaTor.SqlServer.Controls
 			{
 				var dbType = (SqlType)GetValueFromRow(RowHandle, 1);
 				var parameterDirection = (ParameterDirection)GetValueFromRow(RowHandle, 2);
-				bool ReturnValue = (parameterDirection == ParameterDirection.ReturnValue);
-				bool Output = (parameterDirection == ParameterDirection.Output);
+				bool isReturnValue = (parameterDirection == ParameterDirection.ReturnValue);
+				bool isOutput = (parameterDirection == ParameterDirection.Output);
 				// The value cell is read-only for Image parameters and for return-value and output
 				// parameters. Input and InputOutput parameters stay editable.
-				return ((dbType != SqlType.Image) && !ReturnValue && !Output);
+				return ((dbType != SqlType.Image) && !isReturnValue && !isOutput);
 			}
 			else
 				return base.IsEditorEnabled(RowHandle, ColumnIndex);
