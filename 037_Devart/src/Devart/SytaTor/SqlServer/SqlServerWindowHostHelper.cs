@@ -23,11 +23,11 @@ namespace Devart.SytaTor.SqlServer
 		{
 			// Only descriptors implementing the extended interface are wrapped; any other falls
 			// back to the base adaptation.
-			IZalbeLiaEnvironmentDescriptorEx e = environment as IZalbeLiaEnvironmentDescriptorEx;
+			IZalbeLiaEnvironmentDescriptorEx extendedEnvironment = environment as IZalbeLiaEnvironmentDescriptorEx;
 
-			if (e != null)
+			if (extendedEnvironment != null)
 			{
-				return new SqlServerEnvironmentDescriptor(e);
+				return new SqlServerEnvironmentDescriptor(extendedEnvironment);
 			}
 
 			return base.AdaptEnvironment(environment);

@@ -8,9 +8,9 @@ namespace Devart.SytaTor.SqlServer
         {
             // Disposing the isolated wrapper ends the domain holding the loaded studio assemblies
             // after the list is copied out.
-            using (var x = new Isolated<SsmsConnectionsGetter>())
+            using (var isolatedGetter = new Isolated<SsmsConnectionsGetter>())
             {
-                return x.Instance.Import();
+                return isolatedGetter.Instance.Import();
             }
         }
 
