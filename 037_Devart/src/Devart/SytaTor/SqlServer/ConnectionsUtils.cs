@@ -69,14 +69,14 @@ GROUP BY
 
 			// Databases with no connections get no row and keep their existing count, status and
 			// message. Matching is by ordinal, case-sensitive string comparison.
-			foreach (DatabaseInfo di in databases) {
-				int index = databaseNames.IndexOf(di.Name);
+			foreach (DatabaseInfo databaseInfo in databases) {
+				int index = databaseNames.IndexOf(databaseInfo.Name);
 				if (index > -1) {
-					di.OpenedConnectionsCount = connectionsCount[index];
+					databaseInfo.OpenedConnectionsCount = connectionsCount[index];
 					// Open connections are reported as a warning. This is what makes the grid show
 					// the tooltip for the row.
-					di.Status = OperationStatus.Warning;
-					di.ErrorMessage = string.Format(MsSqlSR.ActiveConnectionsFormat, connectionsCount[index]);
+					databaseInfo.Status = OperationStatus.Warning;
+					databaseInfo.ErrorMessage = string.Format(MsSqlSR.ActiveConnectionsFormat, connectionsCount[index]);
 				}
 			}
 		}
