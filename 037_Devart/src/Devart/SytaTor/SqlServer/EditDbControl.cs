@@ -22,7 +22,7 @@ namespace Devart.SytaTor.SqlServer {
 	internal class EditDbControl : ScalableControl, IWaitContainer {
 
 		private IEnumerable<DatabaseInfo> _databases;
-		private RepositoryItemCheckEdit _rep;
+		private RepositoryItemCheckEdit _checkRepositoryItem;
 		private bool _enableDeleting;
 
 		#region DatabaseActionControl
@@ -78,11 +78,11 @@ namespace Devart.SytaTor.SqlServer {
 			clmnName.Caption = GlossaryRes.Name;
 
 			//Creates the "Check" column.
-			_rep = new RepositoryItemCheckEdit();
+			_checkRepositoryItem = new RepositoryItemCheckEdit();
 			// Adding the repository item to components makes Dispose release it along with the
 			// control.
-			this.components.Add(_rep);
-			_rep.CheckedChanged += new EventHandler(OnRepositoryItemCheckChanged);
+			this.components.Add(_checkRepositoryItem);
+			_checkRepositoryItem.CheckedChanged += new EventHandler(OnRepositoryItemCheckChanged);
 
 			// Only DropConnections is given the check editor that commits on change.
 			// UpdateStatistics uses the default editor.
@@ -90,7 +90,7 @@ namespace Devart.SytaTor.SqlServer {
 			GridColumn clmnUpdateStats = _gridView.Columns["UpdateStatistics"];
 
 			clmnDropConnections.Caption = MsSqlSR.DropConnections;
-			clmnDropConnections.ColumnEdit = _rep;
+			clmnDropConnections.ColumnEdit = _checkRepositoryItem;
 			clmnDropConnections.BestFit();
 			clmnDropConnections.OptionsColumn.AllowSize = false;
 			clmnDropConnections.OptionsColumn.FixedWidth = true;

@@ -1100,15 +1100,15 @@ namespace Devart.SytaTor.SqlServer.Connections
                 this.chkShowAllDatabases.Enabled = !string.IsNullOrEmpty(this.cbDatabase.Text);
             }
 
-            string text;
+            string savedPassword;
             // A password kept in SecurityInfo overrides the one from the string, except under
             // Windows sign-in.
             if (!this.connectionStringBuilder.IntegratedSecurity && 
                 connection.SecurityInfo.TryGetValue(
                     "Password",
-                    out text))
+                    out savedPassword))
             {
-                this.edPassword.Text = text;
+                this.edPassword.Text = savedPassword;
             }
 
             this.udExecTimeout.Value = (decimal)((Devart.SytaTor.DataConnectionSupport)this.dataConnection.ConnectionSupport).ExecutionTimeout;
