@@ -55,27 +55,27 @@ namespace Devart.SytaTor.SqlServer
 
 		protected override void FillControls(IDataConnectionSupport connectionSupport, System.Data.Common.DbConnectionStringBuilder connectionStringBuilder)
 		{
-			SqlConnectionStringBuilder stringBuilder = (SqlConnectionStringBuilder)connectionStringBuilder;
+			SqlConnectionStringBuilder sqlConnectionStringBuilder = (SqlConnectionStringBuilder)connectionStringBuilder;
 
 			AddAuthenticationGroup("General", string.Empty, MsSqlRes.SqlDataConnectionEditor_lbUser_Text,
-				MsSqlSR.ConnectForm_GeneralPassword, stringBuilder.UserID);
+				MsSqlSR.ConnectForm_GeneralPassword, sqlConnectionStringBuilder.UserID);
 
 			SqlServerAuthenticationControl authenticationControl = AuthenticationControl;
 			if (authenticationControl != null)
 			{
-				authenticationControl.Database = stringBuilder.InitialCatalog;
+				authenticationControl.Database = sqlConnectionStringBuilder.InitialCatalog;
 
-				authenticationControl.Authentication = stringBuilder.Authentication;
-				if (stringBuilder.Authentication == SqlAuthenticationMethod.NotSpecified)
+				authenticationControl.Authentication = sqlConnectionStringBuilder.Authentication;
+				if (sqlConnectionStringBuilder.Authentication == SqlAuthenticationMethod.NotSpecified)
 				{
 					// The builder reports NotSpecified both for Windows logins and for plain SQL
 					// logins. IntegratedSecurity tells them apart, because this form uses
 					// NotSpecified to mean Windows authentication.
-					authenticationControl.Authentication = stringBuilder.IntegratedSecurity ? SqlAuthenticationMethod.NotSpecified : SqlAuthenticationMethod.SqlServer;
+					authenticationControl.Authentication = sqlConnectionStringBuilder.IntegratedSecurity ? SqlAuthenticationMethod.NotSpecified : SqlAuthenticationMethod.SqlServer;
 				}
 				else
 				{
-					authenticationControl.Authentication = stringBuilder.Authentication;
+					authenticationControl.Authentication = sqlConnectionStringBuilder.Authentication;
 				}
 
 				// The handler is attached after Database is set, so loading the stored catalog
@@ -106,7 +106,7 @@ namespace Devart.SytaTor.SqlServer
 
 		protected override void BuildConnectionString(System.Data.Common.DbConnectionStringBuilder connectionStringBuilder)
 		{
-			SqlConnectionStringBuilder stringBuilder = (SqlConnectionStringBuilder)connectionStringBuilder;
+			SqlConnectionStringBuilder sqlConnectionStringBuilder = (SqlConnectionStringBuilder)connectionStringBuilder;
 			SqlServerAuthenticationControl authenticationControl = AuthenticationControl;
 			if (authenticationControl == null)
 				return;
@@ -114,27 +114,27 @@ namespace Devart.SytaTor.SqlServer
 			// An empty field leaves the value already in the builder untouched, so an empty box
 			// never clears an existing user, password or catalog.
 			if (!string.IsNullOrEmpty(authenticationControl.User))
-				stringBuilder.UserID = authenticationControl.User;
+				sqlConnectionStringBuilder.UserID = authenticationControl.User;
 			if (!string.IsNullOrEmpty(authenticationControl.Password))
-				stringBuilder.Password = authenticationControl.Password;
+				sqlConnectionStringBuilder.Password = authenticationControl.Password;
 			if (!string.IsNullOrEmpty(authenticationControl.Database))
-				stringBuilder.InitialCatalog = authenticationControl.Database;
+				sqlConnectionStringBuilder.InitialCatalog = authenticationControl.Database;
 
 			// NotSpecified stands for Windows authentication here. The Authentication keyword is
 			// dropped and integrated security is switched on instead.
 			if (authenticationControl.Authentication == SqlAuthenticationMethod.NotSpecified)
 			{
-				stringBuilder.Remove("Authentication");
-				stringBuilder.Remove("Password");
-				stringBuilder.IntegratedSecurity = true;
+				sqlConnectionStringBuilder.Remove("Authentication");
+				sqlConnectionStringBuilder.Remove("Password");
+				sqlConnectionStringBuilder.IntegratedSecurity = true;
 			}
 			else
 			{
-				stringBuilder.IntegratedSecurity = false;
+				sqlConnectionStringBuilder.IntegratedSecurity = false;
 
 				if (authenticationControl.Authentication == SqlAuthenticationMethod.SqlServer)
 				{
-					stringBuilder.Remove("Authentication");
+					sqlConnectionStringBuilder.Remove("Authentication");
 					// A SQL Server login keeps its user and password but carries no Authentication
 					// keyword. The early return skips setting it again below.
 					return;
@@ -143,11 +143,11 @@ namespace Devart.SytaTor.SqlServer
 				{
 					// With integrated Active Directory the user box shows the Windows name, not a
 					// login. User ID and Password are removed so that name is never sent.
-					stringBuilder.Remove("User ID");
-					stringBuilder.Remove("Password");
+					sqlConnectionStringBuilder.Remove("User ID");
+					sqlConnectionStringBuilder.Remove("Password");
 				}
 
-				stringBuilder.Authentication = authenticationControl.Authentication;
+				sqlConnectionStringBuilder.Authentication = authenticationControl.Authentication;
 			}
 		}
 
