@@ -28,7 +28,7 @@ namespace Devart.SytaTor.SqlServer
             List<string> res = new List<string>();
             // Union drops a folder reported by more than one registry location, so the same
             // settings file is not read twice.
-            List<String> directories = new List<string>(GetIstallDirectoriesSsms2008().Union(GetIstallDirectoriesSsms2008x32().Union(GetIstallDirectoriesSsms2012())));
+            List<String> directories = new List<string>(GetInstallDirectoriesSsms2008().Union(GetInstallDirectoriesSsms2008x32().Union(GetInstallDirectoriesSsms2012())));
             foreach (var directory in directories)
             {
                 // Stored in a field because the assembly resolve handler needs the folder of the
@@ -118,7 +118,7 @@ namespace Devart.SytaTor.SqlServer
         }
 
 
-        List<string> GetIstallDirectoriesSsms2008()
+        List<string> GetInstallDirectoriesSsms2008()
         {
             List<string> res = new List<string>();
             RegistryKey main = null;
@@ -166,7 +166,7 @@ namespace Devart.SytaTor.SqlServer
         /// Same walk as the per-user method but under the machine hive, taking the folder of
         /// SqlToolsPath.
         /// </summary>
-        List<string> GetIstallDirectoriesSsms2008x32()
+        List<string> GetInstallDirectoriesSsms2008x32()
         {
             List<string> res = new List<string>();
             RegistryKey main = null;
@@ -209,7 +209,7 @@ namespace Devart.SytaTor.SqlServer
         }
 
 
-        List<string> GetIstallDirectoriesSsms2012()
+        List<string> GetInstallDirectoriesSsms2012()
         {
             List<string> res = new List<string>();
             RegistryKey main = null;
