@@ -25,7 +25,7 @@ namespace Devart.SytaTor.SqlServer
         /// </summary>
         public List<string> Import()
         {
-            List<string> res = new List<string>();
+            List<string> servers = new List<string>();
             // Union drops a folder reported by more than one registry location, so the same
             // settings file is not read twice.
             List<String> directories = new List<string>(GetInstallDirectoriesSsms2008().Union(GetInstallDirectoriesSsms2008x32().Union(GetInstallDirectoriesSsms2012())));
@@ -36,17 +36,17 @@ namespace Devart.SytaTor.SqlServer
                 targetDllPath = directory;
                 try
                 {
-                    ImportByPath(res);
+                    ImportByPath(servers);
                 }
                 catch (Exception ex)
                 {
                     Tracer.WriteException(ex);
                 }
             }
-            // Servers are already unique within res, so sorting alone yields the final ordered
+            // Servers are already unique within the list, so sorting alone yields the final ordered
             // list.
-            res.Sort();
-            return res;
+            servers.Sort();
+            return servers;
         }
 
         /// <summary>
@@ -74,13 +74,13 @@ namespace Devart.SytaTor.SqlServer
             {
                 Binder = new PreMergeToMergedDeserializationBinder(targetAssemblyName, targetAssemblyFullPath)
             }.Deserialize(stream);
-            foreach (var res in settings.SSMS.ConnectionOptions.ServerTypes)
-                foreach (var resServer in res.Value.Servers)
+            foreach (var serverType in settings.SSMS.ConnectionOptions.ServerTypes)
+                foreach (var server in serverType.Value.Servers)
                 {
                     // Linear Contains keeps the list unique across all installs; fine for the
                     // small number of saved servers.
-                    if (!servers.Contains(resServer.Instance))
-                        servers.Add(resServer.Instance);
+                    if (!servers.Contains(server.Instance))
+                        servers.Add(server.Instance);
                 }
 
 
@@ -93,9 +93,9 @@ namespace Devart.SytaTor.SqlServer
         /// </summary>
         private Assembly CheckLoaded(object sender, ResolveEventArgs args)
         {
-            foreach (var asembl in AppDomain.CurrentDomain.GetAssemblies())
-                if (asembl.FullName.Equals(args.Name))
-                    return asembl;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                if (assembly.FullName.Equals(args.Name))
+                    return assembly;
             string candidatePath = Path.Combine(targetDllPath, args.Name.Split(',')[0] + ".dll");
             return File.Exists(candidatePath) ? Assembly.LoadFile(candidatePath) : null;
         }
@@ -107,9 +107,9 @@ namespace Devart.SytaTor.SqlServer
         /// </summary>
         private string GetBinaryPathFromAssembly(string targetAssemblyFullPath)
         {
-            var loaded_assembly = Assembly.LoadFrom(targetAssemblyFullPath);
-            var sqlStudioType = loaded_assembly.GetType("Microsoft.SqlServer.Management.UserSettings.SqlStudio");
-            var binaryFilePath = (loaded_assembly
+            var loadedAssembly = Assembly.LoadFrom(targetAssemblyFullPath);
+            var sqlStudioType = loadedAssembly.GetType("Microsoft.SqlServer.Management.UserSettings.SqlStudio");
+            var binaryFilePath = (loadedAssembly
                 .GetType("Microsoft.SqlServer.Management.UserSettings.Settings`1").MakeGenericType(sqlStudioType)
                 .GetProperty("UserSettingsFile", BindingFlags.Static | BindingFlags.NonPublic)
                 .GetValue(null, BindingFlags.Static | BindingFlags.NonPublic, null, null, null)
@@ -120,20 +120,20 @@ namespace Devart.SytaTor.SqlServer
 
         List<string> GetInstallDirectoriesSsms2008()
         {
-            List<string> res = new List<string>();
-            RegistryKey main = null;
+            List<string> directories = new List<string>();
+            RegistryKey rootKey = null;
             try
             {
-                main = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Microsoft SQL Server", false);
-                if (main == null)
-                    return res;
-                var subKeys = main.GetSubKeyNames();
+                rootKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Microsoft SQL Server", false);
+                if (rootKey == null)
+                    return directories;
+                var subKeys = rootKey.GetSubKeyNames();
                 foreach (var key in subKeys)
                 {
                     // Only subkeys ending in "0" are taken as version keys.
                     if (!key.EndsWith("0"))
                         continue;
-                    using (var versionKey = main.OpenSubKey(key))
+                    using (var versionKey = rootKey.OpenSubKey(key))
                     {
                         if (versionKey == null)
                             continue;
@@ -146,7 +146,7 @@ namespace Devart.SytaTor.SqlServer
                                 continue;
                             // SchemeName holds a file path; its folder is taken as the install
                             // directory.
-                            res.Add(Path.GetDirectoryName(installPath));
+                            directories.Add(Path.GetDirectoryName(installPath));
                         }
                     }
                 }
@@ -157,10 +157,10 @@ namespace Devart.SytaTor.SqlServer
             }
             finally
             {
-                if (main != null)
-                    main.Close();
+                if (rootKey != null)
+                    rootKey.Close();
             }
-            return res;
+            return directories;
         }
         /// <summary>
         /// Same walk as the per-user method but under the machine hive, taking the folder of
@@ -168,19 +168,19 @@ namespace Devart.SytaTor.SqlServer
         /// </summary>
         List<string> GetInstallDirectoriesSsms2008x32()
         {
-            List<string> res = new List<string>();
-            RegistryKey main = null;
+            List<string> directories = new List<string>();
+            RegistryKey rootKey = null;
             try
             {
-                main = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Microsoft SQL Server", false);
-                if (main == null)
-                    return res;
-                var subKeys = main.GetSubKeyNames();
+                rootKey = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Microsoft SQL Server", false);
+                if (rootKey == null)
+                    return directories;
+                var subKeys = rootKey.GetSubKeyNames();
                 foreach (var key in subKeys)
                 {
                     if (!key.EndsWith("0"))
                         continue;
-                    using (var versionKey = main.OpenSubKey(key))
+                    using (var versionKey = rootKey.OpenSubKey(key))
                     {
                         if (versionKey == null)
                             continue;
@@ -191,7 +191,7 @@ namespace Devart.SytaTor.SqlServer
                             string installPath = keyboardKey.GetValue("SqlToolsPath") as string;
                             if (string.IsNullOrEmpty(installPath))
                                 continue;
-                            res.Add(Path.GetDirectoryName(installPath));
+                            directories.Add(Path.GetDirectoryName(installPath));
                         }
                     }
                 }
@@ -202,30 +202,30 @@ namespace Devart.SytaTor.SqlServer
             }
             finally
             {
-                if (main != null)
-                    main.Close();
+                if (rootKey != null)
+                    rootKey.Close();
             }
-            return res;
+            return directories;
         }
 
 
         List<string> GetInstallDirectoriesSsms2012()
         {
-            List<string> res = new List<string>();
-            RegistryKey main = null;
+            List<string> directories = new List<string>();
+            RegistryKey rootKey = null;
             try
             {
-                main = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\SQL Server Management Studio", false);
-                if (main == null)
-                    return res;
-                var subKeys = main.GetSubKeyNames();
+                rootKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\SQL Server Management Studio", false);
+                if (rootKey == null)
+                    return directories;
+                var subKeys = rootKey.GetSubKeyNames();
                 foreach (var key in subKeys)
                 {
                     // Only "_Config" subkeys carry an InstallDir value, which is already a folder
                     // and is added unchanged.
                     if (!key.EndsWith("_Config"))
                         continue;
-                    using (var versionKey = main.OpenSubKey(key))
+                    using (var versionKey = rootKey.OpenSubKey(key))
                     {
                         if (versionKey == null)
                             continue;
@@ -233,7 +233,7 @@ namespace Devart.SytaTor.SqlServer
                         string installPath = versionKey.GetValue("InstallDir") as string;
                         if (string.IsNullOrEmpty(installPath))
                             continue;
-                        res.Add(installPath);
+                        directories.Add(installPath);
                     }
                 }
             }
@@ -243,10 +243,10 @@ namespace Devart.SytaTor.SqlServer
             }
             finally
             {
-                if (main != null)
-                    main.Close();
+                if (rootKey != null)
+                    rootKey.Close();
             }
-            return res;
+            return directories;
 
         }
 
@@ -257,15 +257,15 @@ namespace Devart.SytaTor.SqlServer
         internal sealed class PreMergeToMergedDeserializationBinder : SerializationBinder
         {
             private string targetAssemblyName;
-            private string targetDdlFulName;
-            public PreMergeToMergedDeserializationBinder(string targetAssemblyName, string targetDdlFulName)
+            private string targetDllFullName;
+            public PreMergeToMergedDeserializationBinder(string targetAssemblyName, string targetDllFullName)
             {
                 this.targetAssemblyName = targetAssemblyName;
-                this.targetDdlFulName = targetDdlFulName;
+                this.targetDllFullName = targetDllFullName;
             }
             public override Type BindToType(string assemblyName, string typeName)
             {
-                var assembly = assemblyName.StartsWith(targetAssemblyName) ? Assembly.LoadFile(targetDdlFulName) : Assembly.Load(assemblyName);
+                var assembly = assemblyName.StartsWith(targetAssemblyName) ? Assembly.LoadFile(targetDllFullName) : Assembly.Load(assemblyName);
                 return assembly.GetType(typeName);
             }
         }
