@@ -109,12 +109,11 @@ namespace Devart.SytaTor.SqlServer
         {
             var loadedAssembly = Assembly.LoadFrom(targetAssemblyFullPath);
             var sqlStudioType = loadedAssembly.GetType("Microsoft.SqlServer.Management.UserSettings.SqlStudio");
-            var binaryFilePath = (loadedAssembly
+            return (loadedAssembly
                 .GetType("Microsoft.SqlServer.Management.UserSettings.Settings`1").MakeGenericType(sqlStudioType)
                 .GetProperty("UserSettingsFile", BindingFlags.Static | BindingFlags.NonPublic)
                 .GetValue(null, BindingFlags.Static | BindingFlags.NonPublic, null, null, null)
                 as FileInfo).FullName;
-            return binaryFilePath;
         }
 
 
