@@ -276,7 +276,7 @@ namespace Devart.SytaTor.SqlServer
 
         private Share FindSelectedNetworkDirectory(string directoryName)
         {
-            Share shareExplorerBrowser = null;
+            Share selectedShare = null;
             foreach (Share share in this.shareCollection)
             {
                 if (this.cancel)
@@ -285,14 +285,14 @@ namespace Devart.SytaTor.SqlServer
                 // Shares without a Root are skipped, and names are compared case-insensitively.
                 if (share.Root != null && string.Compare(directoryName, share.NetName, true) == 0)
                 {
-                    shareExplorerBrowser = share;
+                    selectedShare = share;
                     break;
                 }
             }
-            return shareExplorerBrowser;
+            return selectedShare;
         }      
         
-        private DirectoryInfo GetSelectedDirectoryInfo(DirectoryInfo rootDirectory, string chaildDirectoryName)
+        private DirectoryInfo GetSelectedDirectoryInfo(DirectoryInfo rootDirectory, string childDirectoryName)
         {
             // One listing per path segment. An UnauthorizedAccessException thrown here reaches the
             // handler in GetDirectories.
@@ -300,7 +300,7 @@ namespace Devart.SytaTor.SqlServer
             DirectoryInfo selectedDirectory = null;
             foreach (DirectoryInfo subdirectory in subdirectories)
             {
-                if (string.Compare(subdirectory.Name, chaildDirectoryName, true) == 0)
+                if (string.Compare(subdirectory.Name, childDirectoryName, true) == 0)
                 {
                     selectedDirectory = subdirectory;
                     break;
