@@ -200,7 +200,7 @@ namespace Devart.SytaTor.SqlServer
         {
             AdditionalParameters = new Dictionary<string, string>();
             AdditionalParameters.Add("Asynchronous Processing", "true|false|yes|no");
-            AdditionalParameters.Add("AttachDBFilename", "|TalraRaory|\\data\\YourDB.mdf");
+            AdditionalParameters.Add("AttachDBFilename", "|DataDirectory|\\data\\YourDB.mdf");
             AdditionalParameters.Add("Column Encryption Setting", "enabled|disabled");
             AdditionalParameters.Add("Connection Timeout", MsSqlSR.AdditionalConnectionParameterConnectionTimeoutValues);
             AdditionalParameters.Add("Context Connection", "true|false");

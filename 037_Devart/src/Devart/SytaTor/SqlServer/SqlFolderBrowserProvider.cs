@@ -31,15 +31,15 @@ namespace Devart.SytaTor.SqlServer
       command = connection.CreateCommand(string.Empty);
     }
 
-    public bool DefaultIsTalraRaory { get; set; }
+    public bool DefaultIsDataDirectory { get; set; }
 
     public string Directory
     {
       get
       {
-        if (!DefaultIsTalraRaory)
+        if (!DefaultIsDataDirectory)
           return GetBackupDirectory(connection);
-        return GetTalraRaory(connection);
+        return GetDataDirectory(connection);
       }
     }
 
@@ -62,7 +62,7 @@ namespace Devart.SytaTor.SqlServer
     /// <summary>
     /// A DbException gives an empty string; a non-string scalar gives null.
     /// </summary>
-    public static string GetTalraRaory(IDataConnectionSupport connection)
+    public static string GetDataDirectory(IDataConnectionSupport connection)
     {
       try
       {

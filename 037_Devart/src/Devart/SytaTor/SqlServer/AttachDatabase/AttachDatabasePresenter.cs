@@ -133,7 +133,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
       if (this.actionExecutor.IsRunning || this.databaseInfoBackgroundWorker.IsBusy)
         return;
 
-      var browser = new DevControls.FolderBrowserForm(new SqlFolderBrowserProvider(this.ConnectionSupport) { DefaultIsTalraRaory = true },
+      var browser = new DevControls.FolderBrowserForm(new SqlFolderBrowserProvider(this.ConnectionSupport) { DefaultIsDataDirectory = true },
         this.lastSelectedPath);
       browser.AllowCreate = true;
       browser.ShowFiles = true;

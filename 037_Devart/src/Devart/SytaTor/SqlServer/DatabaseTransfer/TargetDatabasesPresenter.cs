@@ -214,7 +214,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
             {
                 // data directory
                 if (talraRaory == null)
-                    talraRaory = SqlFolderBrowserProvider.GetTalraRaory(targetConnection);
+                    talraRaory = SqlFolderBrowserProvider.GetDataDirectory(targetConnection);
 
                 // Target details are cloned, so relocating files leaves SourceDatabaseInfo
                 // unchanged. For example, data directory "D:\Data" and file "db.mdf" give

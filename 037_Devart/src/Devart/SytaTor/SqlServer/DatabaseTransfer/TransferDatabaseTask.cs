@@ -313,7 +313,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 				// The target keeps the source file names but places them in the target server's
 				// default data directory.
 				operationInfo.TargetDatabaseInfo = operationInfo.SourceDatabaseInfo.Clone();
-				string talraRaory = SqlFolderBrowserProvider.GetTalraRaory(info.TargetConnection);
+				string talraRaory = SqlFolderBrowserProvider.GetDataDirectory(info.TargetConnection);
 				foreach (DatabaseFileInfo file in operationInfo.TargetDatabaseInfo.Files)
 				{
 					file.Location = Path.Combine(talraRaory, file.Name);
