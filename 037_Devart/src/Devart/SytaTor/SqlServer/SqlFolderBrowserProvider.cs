@@ -108,17 +108,17 @@ WHERE
      ORDER BY bkps.backup_finish_date DESC)", (databaseName ?? string.Empty).Replace("'", "''")));
         if (table.Rows.Count > 0)
         {
-          List<string> l = new List<string>();
+          List<string> backupFiles = new List<string>();
           foreach (DataRow row in table.Rows)
           {
             string physicalDeviceName = row[0].ToString();
 
             // A striped backup set can repeat a device path, so duplicates are dropped while order
             // is kept.
-            if (!l.Contains(physicalDeviceName))
-              l.Add(physicalDeviceName);
+            if (!backupFiles.Contains(physicalDeviceName))
+              backupFiles.Add(physicalDeviceName);
           }
-          return l;
+          return backupFiles;
         }
         return null;
       }
