@@ -459,10 +459,10 @@ namespace Devart.SytaTor.SqlServer
         /// </summary>
         private void ShowDetachDbForm_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
-            var array = instance as IEnumerable<IDbObject>;
+            var databases = instance as IEnumerable<IDbObject>;
             Devart.SytaTor.SqlServer.DetachDatabase.DetachDatabasePresenter presenter = null;
 
-            if(array == null)
+            if(databases == null)
             {
                 IDatabase database = (IDatabase)instance;
                 presenter = new Devart.SytaTor.SqlServer.DetachDatabase.DetachDatabasePresenter(new[] { database });
@@ -470,8 +470,8 @@ namespace Devart.SytaTor.SqlServer
             }
             else
             {
-                IDatabase database = (IDatabase)array.First();
-                presenter = new Devart.SytaTor.SqlServer.DetachDatabase.DetachDatabasePresenter(array.Cast<IDatabase>());
+                IDatabase database = (IDatabase)databases.First();
+                presenter = new Devart.SytaTor.SqlServer.DetachDatabase.DetachDatabasePresenter(databases.Cast<IDatabase>());
                 presenter.ConnectionSupport = database.ConnectionSupport;
             }
             
@@ -522,9 +522,9 @@ namespace Devart.SytaTor.SqlServer
         private void TransferDatabase_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             var transferWizard = new TransferWizard();
-            var list = instance as IList;
+            var selectedItems = instance as IList;
 
-            if (list == null)
+            if (selectedItems == null)
             {
                 var dataConnection = instance as IDataConnection;
                 if (dataConnection != null)
@@ -552,20 +552,20 @@ namespace Devart.SytaTor.SqlServer
             }
             else
             {
-                var first = list[0] as IDatabase;
-                if (first != null)
+                var firstDatabase = selectedItems[0] as IDatabase;
+                if (firstDatabase != null)
                 {
                     transferWizard.SelectedDatabases = new List<string>();
-                    transferWizard.SourceConnectionSupport = first.ConnectionSupport;
-                    foreach (IDbObject database in list)
+                    transferWizard.SourceConnectionSupport = firstDatabase.ConnectionSupport;
+                    foreach (IDbObject database in selectedItems)
                     {
                         transferWizard.SelectedDatabases.Add(database.Name);
                     }
                 }
                 else
                 {
-                    transferWizard.SourceConnectionSupport = ((IDataConnection)list[0]).ConnectionSupport;
-                    transferWizard.TargetConnectionSupport = ((IDataConnection)list[1]).ConnectionSupport;
+                    transferWizard.SourceConnectionSupport = ((IDataConnection)selectedItems[0]).ConnectionSupport;
+                    transferWizard.TargetConnectionSupport = ((IDataConnection)selectedItems[1]).ConnectionSupport;
                 }
             }
 

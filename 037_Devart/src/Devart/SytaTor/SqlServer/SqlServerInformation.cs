@@ -664,17 +664,17 @@ namespace Devart.SytaTor.SqlServer
                     // SetProperty replaces it.
                     if (principals == null)
                     {
-                        List<string> l = new List<string>();
+                        List<string> logins = new List<string>();
                         QueryHelper.ExecuteReader(connectionSupport, SqlMetadataSql.GetLogins(),
                             delegate(IDataReader reader)
                             {
                                 while (reader.Read())
                                 {
-                                    l.Add(reader.GetString(0));
+                                    logins.Add(reader.GetString(0));
                                 }
                             }
                         );
-                        principals = l.ToArray();
+                        principals = logins.ToArray();
                     }
                     return principals;
                 case "DefaultCollation":
