@@ -56,7 +56,7 @@ namespace Devart.SytaTor.SqlServer
     public override object CreateObject(string objectType)
     {
         // The SQL Server container is fetched on every call, even for types that never use it.
-        var con = ServiceManager.GetContainer( Constants.SqlProviderId );
+        var sqlContainer = ServiceManager.GetContainer( Constants.SqlProviderId );
 
         switch (objectType)
         {
@@ -65,7 +65,7 @@ namespace Devart.SytaTor.SqlServer
             case "DataConnectionSupport":
                 return Instantiate(() => new SqlDataConnectionSupport());
             case "LanguageService":
-                return Instantiate(() => con.ResolveLanguage());
+                return Instantiate(() => sqlContainer.ResolveLanguage());
             case "SecurityManager":
                 // The security manager is not created here: the control already hosted by its tool
                 // window is returned, so callers share that one instance.
@@ -87,7 +87,7 @@ namespace Devart.SytaTor.SqlServer
                 // callers get it ready to use.
                 return Instantiate(() => {
                     var destControlWithSchema = new TableDestinationControlWithSchema();
-                    destControlWithSchema.DestinationPresenter = con.Resolve<ITableDestinationWithSchemaPresenter>();
+                    destControlWithSchema.DestinationPresenter = sqlContainer.Resolve<ITableDestinationWithSchemaPresenter>();
                     destControlWithSchema.SetProperty(DestinationProperty.ProviderId, Constants.SqlProviderId);
 
                     return destControlWithSchema;
@@ -99,10 +99,10 @@ namespace Devart.SytaTor.SqlServer
             case "SqlGenerator":
                 return Instantiate(() => new SqlServerSqlGenerator());
             case "ObjectEditorFactory": // as 035's copy of this factory answers it
-                return con.Resolve<IDbObjectEditorFactory>();
+                return sqlContainer.Resolve<IDbObjectEditorFactory>();
             case "ObjectFindProvider":
                 // Resolved directly from the container without Instantiate.
-                return con.Resolve<IDbObjectFindProvider>();
+                return sqlContainer.Resolve<IDbObjectFindProvider>();
         }
 
         return base.CreateObject(objectType);

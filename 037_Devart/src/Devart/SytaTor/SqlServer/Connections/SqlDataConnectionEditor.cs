@@ -1055,12 +1055,12 @@ namespace Devart.SytaTor.SqlServer.Connections
         {
             get
             {
-                string result;
+                string helpKeyword;
                 if (this.helpKeywords != null && this.helpKeywords.TryGetValue(
                     this.tcConnectionProps.SelectedTabPage,
-                    out result))
+                    out helpKeyword))
                 {
-                    return result;
+                    return helpKeyword;
                 }
 
                 return Devart.SytaTor.HelpKeywords.ConnectionEditorGeneral;
