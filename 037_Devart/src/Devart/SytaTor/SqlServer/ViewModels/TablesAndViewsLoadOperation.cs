@@ -74,7 +74,7 @@ ELSE 0 END AS bit) = 0)";
         private Dictionary<IDatabase, OrderedSet<TablesAndViewsDestinationViewModel>> _cache;
 
         public TablesAndViewsLoadOperation(IDatabase database, Dictionary<string, int> objectTypeIds, bool refresh, ISchemaObjectNameConverter nameConverter)
-            : base((ISynchronizeInvoke)null, true)
+            : base(null, true)
         {
             _database = database;
             _objectTypeIds = objectTypeIds;
@@ -125,13 +125,13 @@ ELSE 0 END AS bit) = 0)";
             int tableTypeId = _objectTypeIds["Table"];
             int viewTypeId = _objectTypeIds["View"];
 
-            _command = _database.ConnectionSupport.CreateCommand((string)null);
+            _command = _database.ConnectionSupport.CreateCommand(null);
             try
             {
                 // The connection is opened before it is locked and assigned, and the lock is
                 // released in the finally block even when reading fails.
                 _database.ConnectionSupport.OpenFromAsyncOperation(this);
-                _command.Connection = (IDbConnection)_database.ConnectionSupport.LockIDbConnection((string)null);
+                _command.Connection = _database.ConnectionSupport.LockIDbConnection(null);
                 try
                 {
                     string databaseName = _nameConverter.Validate(_database.Name, QuoteOptions);
