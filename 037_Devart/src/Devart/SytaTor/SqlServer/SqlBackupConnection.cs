@@ -62,7 +62,7 @@ namespace Devart.SytaTor.SqlServer
         /// <summary>
         /// No connection error on a backup source is treated as fatal.
         /// </summary>
-        override protected bool IsFatalError(DbConnectionErrorEventArgs a)
+        override protected bool IsFatalError(DbConnectionErrorEventArgs e)
         {
             return false;
         }
@@ -81,16 +81,16 @@ namespace Devart.SytaTor.SqlServer
             return new Devart.SqlBackupReader.SqlBackupConnection() { LiteMetadata = liteMetadata };
         }
 
-       public override IDbCommandExtension CreateCommand(string a)
+       public override IDbCommandExtension CreateCommand(string commandText)
         {
-            return new SqlBackupCommand((Devart.SqlBackupReader.SqlBackupConnection)null, a);
+            return new SqlBackupCommand((Devart.SqlBackupReader.SqlBackupConnection)null, commandText);
         }
 
         #endregion //Virtual Methods
 
         #region UNTESTED INTERFACE IMPLEMENTATIONS
 
-        public override bool LoginEquivalentTo(string a) { return false; }
+        public override bool LoginEquivalentTo(string connectionString) { return false; }
 
         #endregion //UNTESTED INTERFACE IMPLEMENTATIONS
 
@@ -120,7 +120,7 @@ namespace Devart.SytaTor.SqlServer
         /// Encrypted sets and any backup type other than full database or differential are rejected
         /// before the base class opens anything.
         /// </summary>
-        override protected void OnBeforeConnectionOpen(AsyncOperationState a)
+        override protected void OnBeforeConnectionOpen(AsyncOperationState asyncOperationState)
         {
             if (backupSet != null && backupSet.IsEncrypted)
                 throw new MessageException(string.Format(MsSqlSR.BackupSetIsEncrypted, backupSet.Name));
@@ -128,7 +128,7 @@ namespace Devart.SytaTor.SqlServer
                 throw new MessageException(MsSqlSR.BackupSetNotPresent);
             if (backupSet.BackupType != Devart.SqlBackupReader.BackupType.FullDatabase && backupSet.BackupType != Devart.SqlBackupReader.BackupType.DatabaseDifferential)
                 throw new MessageException(String.Format(MsSqlSR.UnsupportedBackupSetType, backupSet.Name));
-            base.OnBeforeConnectionOpen(a);
+            base.OnBeforeConnectionOpen(asyncOperationState);
         }
 
         override protected void InternalOpenCallback()
@@ -139,7 +139,7 @@ namespace Devart.SytaTor.SqlServer
             OnAfterConnectionOpen();
         }
 
-        override protected void OnIDbConnectionUnlocking(IDbConnection a, bool b)
+        override protected void OnIDbConnectionUnlocking(IDbConnection connection, bool doCommit)
         {
         }
 
@@ -155,33 +155,33 @@ namespace Devart.SytaTor.SqlServer
         /// <summary>
         /// The string argument is not used; the connection gets the backup set object directly.
         /// </summary>
-        override protected void AssignConnectionStringToIDbConnection(IDbConnection a, string b)
+        override protected void AssignConnectionStringToIDbConnection(IDbConnection connection, string connectionString)
         {
-            ((Devart.SqlBackupReader.SqlBackupConnection)a).BackupSet = backupSet;
+            ((Devart.SqlBackupReader.SqlBackupConnection)connection).BackupSet = backupSet;
         }
 
         /// <summary>
         /// The string itself is not kept; files and set come from SetConnectionInfo.
         /// </summary>
-        override protected void SetConnectionString(string a)
+        override protected void SetConnectionString(string newConnectionString)
         {
             ClearHierarchy(false);
         }
 
-        override protected void ClearConnectionList(List<ConnectionEntry> a)
+        override protected void ClearConnectionList(List<ConnectionEntry> connections)
         {
             // Every open connection is closed and its error handler detached before the list is
             // emptied.
-            for (int i = 0; i < a.Count; i++)
+            for (int i = 0; i < connections.Count; i++)
             {
-                IDbConnectionExtension b = a[i].Connection;
-                if (b.State != ConnectionState.Closed)
-                    b.Close();
+                IDbConnectionExtension connection = connections[i].Connection;
+                if (connection.State != ConnectionState.Closed)
+                    connection.Close();
 
-                UnsubscribeConnectionError(b);
+                UnsubscribeConnectionError(connection);
             }
 
-            a.Clear();
+            connections.Clear();
         }
 
         override protected bool NeedReopenConnection
@@ -191,24 +191,24 @@ namespace Devart.SytaTor.SqlServer
                 // True if the set's date changed, or if any file of the set now has a different
                 // last write time or was not recorded at open. For example, rewriting one file
                 // after opening forces a reopen.
-                bool a = !opened.Equals(backupSet.Date);
+                bool needReopen = !opened.Equals(backupSet.Date);
 
-                if (!a)
+                if (!needReopen)
                 {
                     foreach (string fileName in backupSet.GetFiles())
                     {
-                        DateTime a1 = new FileInfo(fileName).LastWriteTime;
+                        DateTime lastWriteTime = new FileInfo(fileName).LastWriteTime;
                         if (fileDatesAtOpen.ContainsKey(fileName))
                         {
-                            if (fileDatesAtOpen[(fileName)].Equals(a1))
+                            if (fileDatesAtOpen[(fileName)].Equals(lastWriteTime))
                                 continue;
                         }
 
-                        a = true;
+                        needReopen = true;
                         break;
                     }
                 }
-                return a;
+                return needReopen;
             }
         }
 
