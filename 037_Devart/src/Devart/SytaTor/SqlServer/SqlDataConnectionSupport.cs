@@ -1023,15 +1023,15 @@ namespace Devart.SytaTor.SqlServer
     {
       // The version string becomes major+minor digits, e.g. "14.0.x" gives 140, compared against
       // 1401 or the first four digits of the serverVersion app setting.
-      string[] ver = serverInformation.ServerVersion.Split('.');
-      int currVer = Convert.ToInt32(ver[0] + ver[1]);
+      string[] versionParts = serverInformation.ServerVersion.Split('.');
+      int currentVersion = Convert.ToInt32(versionParts[0] + versionParts[1]);
 
       int lastSupportedVersion = 1401;
       string maxSupportedVersion = ConfigurationSettings.AppSettings.Get("serverVersion");
       if (!string.IsNullOrEmpty(maxSupportedVersion))
         lastSupportedVersion = int.Parse(maxSupportedVersion.Substring(0, 4));
 
-      return currVer < lastSupportedVersion;
+      return currentVersion < lastSupportedVersion;
     }
 
     protected override void SetConnectionString(string newConnectionString)
@@ -1090,9 +1090,9 @@ namespace Devart.SytaTor.SqlServer
         // IsZombied is read by reflection because it is non-public; a zombied transaction can no
         // longer be committed or rolled back, so the local transaction state is ended instead of
         // being left pointing at it.
-        PropertyInfo pi = transaction.GetType().GetProperty("IsZombied",
+        PropertyInfo isZombiedProperty = transaction.GetType().GetProperty("IsZombied",
                                                             BindingFlags.Instance | BindingFlags.NonPublic);
-        if (pi != null && (bool)pi.GetValue(transaction, null))
+        if (isZombiedProperty != null && (bool)isZombiedProperty.GetValue(transaction, null))
           EndTransaction();
       }
 
