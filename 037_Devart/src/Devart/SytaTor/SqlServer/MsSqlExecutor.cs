@@ -652,7 +652,7 @@ namespace Devart.SytaTor.SqlServer
 
     private IList ProcessErrorParsing(SqlErrorCollection sqlErrors)
     {
-      List<IError> errs = new List<IError>();
+      List<IError> errors = new List<IError>();
       foreach (SqlError error in sqlErrors)
       {
         int line = 0;
@@ -697,7 +697,7 @@ namespace Devart.SytaTor.SqlServer
           err = AddError(level, message, Moniker, line, position, positionWidth, ErrorProvider, ConnectionSupport);
 
         if (err != null)
-          errs.Add(err);
+          errors.Add(err);
         else if (script || error.Class == 0)
         {
           OutputMessage(OutputMessageType.Common, OutputLevel.ErrorsAndMessages, "General", message, activateOutput, true);
@@ -707,7 +707,7 @@ namespace Devart.SytaTor.SqlServer
         }
       }
 
-      return errs;
+      return errors;
     }
     #endregion Base Class Overridings
 

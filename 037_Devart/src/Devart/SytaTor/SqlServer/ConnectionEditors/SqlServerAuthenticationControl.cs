@@ -92,14 +92,14 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
             }
         }
 
-        public bool IsControlAvailable(Control c) {
+        public bool IsControlAvailable(Control control) {
 
             // Server login and directory password show every control; other methods hide only the
             // user and password pair and their labels.
             if( cbAuthentication.SelectedItem == authSqlServer || cbAuthentication.SelectedItem == authActiveDirectoryPassword)
                 return true;
 
-            if (c != lbUser && c != lbPassword && c != cbUser && c != edPassword) {
+            if (control != lbUser && control != lbPassword && control != cbUser && control != edPassword) {
                 return true;
             }
 
