@@ -69,8 +69,8 @@ namespace Devart.SytaTor.SqlServer
                 if (!string.IsNullOrEmpty(oldValue))
                 {
                     oldValue = oldValue.TrimStart(';').TrimEnd(';');
-                    string[] oldArr = oldValue.Split(';');
-                    foreach (string pair in oldArr)
+                    string[] oldPairs = oldValue.Split(';');
+                    foreach (string pair in oldPairs)
                     {
                         // Pairs not of exactly name=value form are skipped on removal; a value
                         // containing '=' is therefore never removed here.
@@ -86,13 +86,13 @@ namespace Devart.SytaTor.SqlServer
                 newValue = newValue.TrimStart(';').TrimEnd(';');
                 if (!string.IsNullOrEmpty(newValue))
                 {
-                    string[] newArr = newValue.Split(';');
+                    string[] newPairs = newValue.Split(';');
                     int index;
-                    for (index = 0; (index < newArr.Length); index++)
+                    for (index = 0; (index < newPairs.Length); index++)
                     {
                         // The first invalid pair throws; pairs before it have already been added
                         // to the builder.
-                        AddParameter(connectionString, newArr[index]);
+                        AddParameter(connectionString, newPairs[index]);
                     }
                 }
             }
