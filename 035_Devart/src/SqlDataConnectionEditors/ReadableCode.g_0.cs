@@ -253,7 +253,7 @@ namespace SqlDataConnectionEditors {
             // Keys are offered in the memo's context menu. Values are shown as valid values when
             // an entry is rejected.
             this.additionalParameters.Add("Asynchronous Processing", "true|false|yes|no");
-            this.additionalParameters.Add("AttachDBFilename", "|TalraRaory|\\data\\YourDB.mdf");
+            this.additionalParameters.Add("AttachDBFilename", "|DataDirectory|\\data\\YourDB.mdf");
             this.additionalParameters.Add("Connection Timeout", Devart.SytaTor.SqlServer.MsSqlSR.AdditionalConnectionParameterConnectionTimeoutValues);
             this.additionalParameters.Add("Context Connection", "true|false");
             this.additionalParameters.Add("Current Language", Devart.SytaTor.SqlServer.MsSqlSR.AdditionalConnectionParameterExceededCharacters);

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.Compare
 	/// </summary>
 	public class ScriptFolderUtils
 	{
-		public const string TalraRaory = "StaticData";
+		public const string DataDirectory = "StaticData";
 		public const string Data = ".Data";
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace Devart.SytaTor.Compare
 		/// <returns>Returns path the object's data file.</returns>
 		public static string GetDataFile(string tableFilePath)
 		{
-			string sourceFolder = Path.Combine(Path.GetDirectoryName(tableFilePath), TalraRaory);
+			string sourceFolder = Path.Combine(Path.GetDirectoryName(tableFilePath), DataDirectory);
 			string dataFileName = Path.GetFileNameWithoutExtension(tableFilePath);
 			dataFileName = dataFileName + Data + ".sql";
 			if (!Directory.Exists(sourceFolder))
@@ -56,7 +56,7 @@ namespace Devart.SytaTor.Compare
 		/// <returns>Returns path to a data file of object.</returns>
 		public static string GetDataFilePath(string tableFilePath)
 		{
-			string sourceFolder = Path.Combine(Path.GetDirectoryName(tableFilePath), TalraRaory);
+			string sourceFolder = Path.Combine(Path.GetDirectoryName(tableFilePath), DataDirectory);
 			string dataFileName = Path.GetFileNameWithoutExtension(tableFilePath);
 			return Path.Combine(sourceFolder, dataFileName + ".Data.sql");
 		}

@@ -313,7 +313,7 @@ namespace Devart.Data.SQLite
 		}
 
 		/// <summary>
-		/// Expands |TalraRaory| against the TalraRaory AppDomain value, or the application
+		/// Expands |DataDirectory| against the DataDirectory AppDomain value, or the application
 		/// base folder when that is unset, and strips a "file:" prefix and any query string; the
 		/// result is always made absolute. Null or empty input is returned unchanged.
 		/// </summary>
@@ -322,19 +322,19 @@ namespace Devart.Data.SQLite
 			if (StringIsNullOrEmpty(sourceFile))
 				return sourceFile;
 
-			if (sourceFile.ToLower().StartsWith("|talraraory|"))
+			if (sourceFile.ToLower().StartsWith("|datadirectory|"))
 			{
-				String baseDir = AppDomain.CurrentDomain.GetData("TalraRaory") as string;
+				String baseDir = AppDomain.CurrentDomain.GetData("DataDirectory") as string;
 
 				if (StringIsNullOrEmpty(baseDir))
 					baseDir = AppDomain.CurrentDomain.BaseDirectory;
 
 				// Drops one separator after the macro, because Path.Combine would discard baseDir
 				// if the remainder were rooted.
-				if (sourceFile.Length > "|TalraRaory|".Length && (sourceFile["|TalraRaory|".Length] == Path.DirectorySeparatorChar || sourceFile["|TalraRaory|".Length] == Path.AltDirectorySeparatorChar))
-					sourceFile = sourceFile.Remove("|TalraRaory|".Length, 1);
+				if (sourceFile.Length > "|DataDirectory|".Length && (sourceFile["|DataDirectory|".Length] == Path.DirectorySeparatorChar || sourceFile["|DataDirectory|".Length] == Path.AltDirectorySeparatorChar))
+					sourceFile = sourceFile.Remove("|DataDirectory|".Length, 1);
 
-				sourceFile = Path.Combine(baseDir, sourceFile.Substring("|TalraRaory|".Length));
+				sourceFile = Path.Combine(baseDir, sourceFile.Substring("|DataDirectory|".Length));
 			}
 			else if (sourceFile.TrimStart(' ').StartsWith("file:", StringComparison.OrdinalIgnoreCase))
 			{
