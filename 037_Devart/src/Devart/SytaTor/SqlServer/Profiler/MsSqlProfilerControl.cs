@@ -89,63 +89,63 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		public void UpdateLiveHistoryItem(ProfilerHistoryElement element, ProfilerHistoryElement newElement)
 		{
-			Node node = null;
+			Node nodeToShow = null;
 			for (int i = 0; i < base.historyTreeView.SelectedNodes.Count; i++)
 			{
-				Node node2 = base.historyTreeView.SelectedNodes[i];
-				ProfilerElement element2 = node2.Tag as ProfilerElement;
-				if (base.GetParentHistoryElement(element2) == element)
+				Node selectedNode = base.historyTreeView.SelectedNodes[i];
+				ProfilerElement selectedElement = selectedNode.Tag as ProfilerElement;
+				if (base.GetParentHistoryElement(selectedElement) == element)
 				{
-					node = node2;
+					nodeToShow = selectedNode;
 					break;
 				}
 			}
 			base.ProfilerHistory.Replace(element, newElement);
-			Node node3 = this.FindHistoryNode(element);
-			node3.Tag = newElement;
-			node3.Image = ServiceManager.Images.GetImage(this.GetProfilerHistoryNodeImageId(node3));
-			int num = element.Elements.Length;
-			int num2 = newElement.Elements.Length;
-			for (int j = 0; j < num && j < num2; j++)
+			Node historyNode = this.FindHistoryNode(element);
+			historyNode.Tag = newElement;
+			historyNode.Image = ServiceManager.Images.GetImage(this.GetProfilerHistoryNodeImageId(historyNode));
+			int oldCount = element.Elements.Length;
+			int newCount = newElement.Elements.Length;
+			for (int j = 0; j < oldCount && j < newCount; j++)
 			{
 				ProfilerElement profilerElement = element.Elements[j];
-				for (int k = 0; k < node3.Nodes.Count; k++)
+				for (int k = 0; k < historyNode.Nodes.Count; k++)
 				{
-					if (node3.Nodes[k].Tag == profilerElement)
+					if (historyNode.Nodes[k].Tag == profilerElement)
 					{
-						this.UpdateChildNodes(profilerElement, newElement.Elements[j], node3.Nodes[k]);
+						this.UpdateChildNodes(profilerElement, newElement.Elements[j], historyNode.Nodes[k]);
 						break;
 					}
 				}
 			}
-			if (num == num2)
+			if (oldCount == newCount)
 			{
-				if (node != null)
+				if (nodeToShow != null)
 				{
 					this.liveHistoryItemUpdating = true;
-					base.ShowViewOfSelectedProfilerElement(node);
+					base.ShowViewOfSelectedProfilerElement(nodeToShow);
 					this.liveHistoryItemUpdating = false;
 				}
 				return;
 			}
-			for (int l = num; l < num2; l++)
+			for (int l = oldCount; l < newCount; l++)
 			{
-				ProfilerElement element3 = newElement.Elements[l];
-				base.CreateChildNodes(element3, this.GetElementNodeName(element3.Name), node3);
+				ProfilerElement addedElement = newElement.Elements[l];
+				base.CreateChildNodes(addedElement, this.GetElementNodeName(addedElement.Name), historyNode);
 			}
 			if (base.historyTreeView.SelectedNodes.Count >= 2)
 			{
 				return;
 			}
-			Node node4 = node3.Nodes[node3.Nodes.Count - 1];
-			ProfilerElement profilerElement2 = ((ProfilerElement)node4.Tag).FindElement("Diagram");
-			for (int m = 0; m < node4.Nodes.Count; m++)
+			Node lastNode = historyNode.Nodes[historyNode.Nodes.Count - 1];
+			ProfilerElement diagramElement = ((ProfilerElement)lastNode.Tag).FindElement("Diagram");
+			for (int m = 0; m < lastNode.Nodes.Count; m++)
 			{
-				Node node5 = node4.Nodes[m];
-				if (node5.Tag == profilerElement2)
+				Node childNode = lastNode.Nodes[m];
+				if (childNode.Tag == diagramElement)
 				{
 					this.UnselectAllSelectedNodes();
-					node5.Select();
+					childNode.Select();
 					break;
 				}
 			}
@@ -183,16 +183,16 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			{
 				return null;
 			}
-			List<ShowPlanXML> list = new List<ShowPlanXML>();
+			List<ShowPlanXML> plans = new List<ShowPlanXML>();
 			foreach (ProfilerElement item in selectedProfilerElements)
 			{
 				ShowPlanXmlViewModel showPlanXmlViewModel = item.Data as ShowPlanXmlViewModel;
 				if (showPlanXmlViewModel != null)
 				{
-					list.Add(showPlanXmlViewModel.Plan);
+					plans.Add(showPlanXmlViewModel.Plan);
 				}
 			}
-			return list;
+			return plans;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -272,13 +272,13 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		{
 			if (element.Elements != null && element.Elements.Length > 1 && element.Elements[0].Type == "Sql")
 			{
-				double num = 0.0;
+				double subtreeCost = 0.0;
 				ProfilerElement[] elements = element.Elements;
 				foreach (ProfilerElement rootElement in elements)
 				{
-					num += this.FindSubtreeCost(rootElement);
+					subtreeCost += this.FindSubtreeCost(rootElement);
 				}
-				return num;
+				return subtreeCost;
 			}
 			return null;
 		}
@@ -372,11 +372,11 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			{
 				return false;
 			}
-			Type type = first.Data.GetType();
-			Type type2 = second.Data.GetType();
-			if (!(type == type2) && !type.IsAssignableFrom(type2))
+			Type firstType = first.Data.GetType();
+			Type secondType = second.Data.GetType();
+			if (!(firstType == secondType) && !firstType.IsAssignableFrom(secondType))
 			{
-				return type2.IsAssignableFrom(type);
+				return secondType.IsAssignableFrom(firstType);
 			}
 			return true;
 		}
@@ -471,7 +471,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		private int GetTotalElapsedTime(ProfilerHistoryElement historyElement)
 		{
-			int num = -1;
+			int totalElapsedTime = -1;
 			ProfilerElement[] elements = historyElement.Elements;
 			foreach (ProfilerElement profilerElement in elements)
 			{
@@ -479,22 +479,22 @@ namespace Devart.SytaTor.SqlServer.Profiler
 				{
 					continue;
 				}
-				ProfilerElement[] elements2 = profilerElement.Elements;
-				foreach (ProfilerElement profilerElement2 in elements2)
+				ProfilerElement[] childElements = profilerElement.Elements;
+				foreach (ProfilerElement childElement in childElements)
 				{
-					if (profilerElement2.Data is QueryStatisticsViewModel queryStatisticsViewModel)
+					if (childElement.Data is QueryStatisticsViewModel queryStatisticsViewModel)
 					{
-						if (num < 0)
+						if (totalElapsedTime < 0)
 						{
-							num = queryStatisticsViewModel.ElapsedTime;
+							totalElapsedTime = queryStatisticsViewModel.ElapsedTime;
 							break;
 						}
-						num += queryStatisticsViewModel.ElapsedTime;
+						totalElapsedTime += queryStatisticsViewModel.ElapsedTime;
 						break;
 					}
 				}
 			}
-			return num;
+			return totalElapsedTime;
 		}
 
 		private static string GetSqlViewerText(ProfilerElement element)
@@ -622,25 +622,25 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			}
 			for (int l = 0; l < newElements.Length; l++)
 			{
-				ProfilerElement profilerElement2 = newElements[l];
-				bool flag = true;
+				ProfilerElement newElement = newElements[l];
+				bool isNewElement = true;
 				for (int m = 0; m < oldElements.Length; m++)
 				{
-					if (string.Equals(oldElements[m].Name, profilerElement2.Name, StringComparison.Ordinal))
+					if (string.Equals(oldElements[m].Name, newElement.Name, StringComparison.Ordinal))
 					{
-						flag = false;
+						isNewElement = false;
 						break;
 					}
 				}
-				if (flag)
+				if (isNewElement)
 				{
 					if (l <= oldElements.Length)
 					{
-						base.CreateChildNodes(profilerElement2, l, this.GetElementNodeName(profilerElement2, null), parent);
+						base.CreateChildNodes(newElement, l, this.GetElementNodeName(newElement, null), parent);
 					}
 					else
 					{
-						base.CreateChildNodes(profilerElement2, oldElements.Length, this.GetElementNodeName(profilerElement2, null), parent);
+						base.CreateChildNodes(newElement, oldElements.Length, this.GetElementNodeName(newElement, null), parent);
 					}
 				}
 			}
