@@ -462,9 +462,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		{
 			string text = Regex.Replace(elementName, "[\\t\\r\\n]|(--[^\\r\\n]*)|(/\\*[\\w\\W]*?(?=\\*/)\\*/)", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant);
 			text = Regex.Replace(text, "[\\s]+", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant).Trim();
-			if (text.Length > 150)
+			if (text.Length > NodeNameMaxLength)
 			{
-				return text.Substring(0, 150).TrimEnd('.') + "...";
+				return text.Substring(0, NodeNameMaxLength).TrimEnd('.') + "...";
 			}
 			return text;
 		}
