@@ -1,488 +1,478 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Data.Common;
+using System.ComponentModel.Design;
 using System.IO;
-
 using System.Windows.Forms;
 
-using Devart.SytaTor.SqlServer;
-using Devart.SytaTor.SqlServer.DatabaseTransfer;
-using Devart.Shell;
-using Devart.Shell.Wizards;
-using Devart.Shell.Controls;
-using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors;
 using DevExpress.Utils;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using Devart.Shell;
+using Devart.Shell.Controls;
+using Devart.Shell.Wizards;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 {
-	/// <summary>
-	/// Wizard page for the shared folder and the source and target proxy accounts used by the
-	/// file-copy jobs. In a database-to-database transfer only the target proxy is used; the shared
-	/// folder and source proxy are neither validated, loaded nor saved.
-	/// </summary>
-	internal class TransferSettingsPage : WizardPage
-	{
-		private System.Windows.Forms.TableLayoutPanel tlpTopPanel;
-		private System.Windows.Forms.TableLayoutPanel tlpProxySettingsPanel;
-		private DevExpress.XtraEditors.LabelControl lbSharedFolder;
-		private DevExpress.XtraEditors.LabelControl lbWarning;
-		private DevExpress.XtraEditors.LabelControl lbImportantInfo;
-		private DevExpress.XtraEditors.ButtonEdit edSharedFolder;
-		private SettingsControl sourceProxySettingsControl;
-		private SettingsControl targetProxySettingsControl;
-		private DevExpress.XtraEditors.LabelControl lbError;
-		private DevExpress.Utils.Frames.NotePanel notePanel;
-		private DatabaseTransferWizard _dbTransferWizard;
+    internal class TransferSettingsPage : WizardPage
+    {
+        private TableLayoutPanel _tlpTopPanel;
+        private TableLayoutPanel _tlpProxySettingsPanel;
+        private LabelControl _lbImportantInfo;
+        private LabelControl _lbWarning;
+        private LabelControl _lbSharedFolder;
+        private TextEdit _edSharedFolder;
+        private SimpleButton _btnBrowse;
+        private ProxySettingsControl _sourceProxySettingsControl;
+        private ProxySettingsControl _targetProxySettingsControl;
+        private LabelControl _lbError;
+        private TransferWizard _transferWizard;
+        private DevExpress.Utils.Frames.NotePanel notePanel;
+        private TransferDatabasesInfo _transferInfo;
+        
+        public TransferSettingsPage(IWizard wizard)
+            : base(wizard)
+        {
+            InitializeComponent();
+            InitializeStrings();
+            _btnBrowse.Text = @"...";
+            _lbError.Appearance.Image = ServiceManager.Images.GetImage(20);
+            _lbWarning.Appearance.Image = ServiceManager.Images.GetImage(21);
+            _lbImportantInfo.Appearance.Image = ServiceManager.Images.GetImage(22);
+            // The page relies on TransferWizard members, so any other IWizard fails with an
+            // invalid cast here.
+            _transferWizard = (TransferWizard)wizard;
+        }
 
+        public void UpdateStatusPage(string error)
+        {
+            _lbError.Visible = !string.IsNullOrEmpty(error);
+            _lbError.Text = error;
+            UpdateButtons();
+        }
 
-		public TransferSettingsPage(IWizard wizard) : base(wizard)
-		{
-			InitAppearance();
-			InitDescription();
+        public override void SaveState()
+        {
+            base.SaveState();
 
-			this.lbError.Appearance.Image = ServiceManager.Images.GetImage(20);
-			this.lbWarning.Appearance.Image = ServiceManager.Images.GetImage(21);
-			this.lbImportantInfo.Appearance.Image = ServiceManager.Images.GetImage(22);
+            _transferInfo.SharedFolder = _edSharedFolder.Text;
 
-			// The cast throws for any other wizard type, so this page only works inside a
-			// DatabaseTransferWizard.
-			_dbTransferWizard = ((DatabaseTransferWizard)wizard);
-		}
+            ProxyAccountInfo proxyAccountInfo = null;
+            OperatingSystemProxy operatingSystemProxy = null;
 
-		/// <summary>
-		/// A null or empty text hides the error label. The buttons are refreshed each time so their
-		/// state follows the current error.
-		/// </summary>
-		public void UpdateError(string errorText)
-		{
-			lbError.Visible = !string.IsNullOrEmpty(errorText);
-			lbError.Text = errorText;
-			UpdateButtons();
-		}
+            // On the same server the source settings are hidden, so the source account and proxy
+            // are stored as null.
+            if (!_transferWizard.IsSameServer)
+            {
+                SaveProxySettings(_sourceProxySettingsControl, ref proxyAccountInfo, ref operatingSystemProxy);
+            }
+         
+            _transferInfo.SourceProxyAccount = proxyAccountInfo;
+            _transferInfo.SourceOperatingSystemProxy = operatingSystemProxy;
+            
+            // Reset before the target pass: SaveProxySettings only assigns when it finds a choice,
+            // so without this the source values would carry over to the target.
+            proxyAccountInfo = null;
+            operatingSystemProxy = null;
 
-		public override void SaveState()
-		{
-			base.SaveState();
+            SaveProxySettings(_targetProxySettingsControl, ref proxyAccountInfo, ref operatingSystemProxy);
 
-			// The folder text is stored even when the folder is hidden and unused, so it may be
-			// empty.
-			_settings.SharedFolder = this.edSharedFolder.Text;
+            _transferInfo.TargetProxyAccount = proxyAccountInfo;
+            _transferInfo.TargetOperatingSystemProxy = operatingSystemProxy;
+        }
 
-			SqlPowerShellProxyAccount sourceAccount = null;
-			OSProxyAccount sourceOSAccount = null;
-			// When the source controls are unused, both source accounts stay null. Writing them
-			// back clears any account stored earlier.
-			if (!_dbTransferWizard.IsDatabaseToDatabaseTransfer())
-				SaveProxySettings(sourceProxySettingsControl, out sourceAccount, out sourceOSAccount);
-			_settings.SourceProxyAccount = sourceAccount;
-			_settings.SetSourceOSAccount(sourceOSAccount);
+        protected override void LoadStateInternal(bool reload)
+        {
+            base.LoadStateInternal(reload);
+            // Only a reload pulls values from TransferInfo; otherwise the controls keep what the
+            // user typed, and validation still runs below.
+            if(reload)
+            {
+                _transferInfo = _transferWizard.TransferInfo;
+                // Clear the controls first, because fields that are null in TransferInfo are not
+                // written back and would otherwise keep stale values.
+                ResetSettings();
+                // On the same server the shared folder and source account are not used, so they
+                // are left empty.
+                if (!_transferWizard.IsSameServer)
+                {
+                    _edSharedFolder.Text = _transferInfo.SharedFolder;
+                    _sourceProxySettingsControl.ConnectionSupport = _transferInfo.SourceConnection;
+                    if (_transferInfo.SourceProxyAccount != null)
+                    {
+                        _sourceProxySettingsControl.WindowsAccountChecked = true;
+                        _sourceProxySettingsControl.UserName = _transferInfo.SourceProxyAccount.UserName;
+                        _sourceProxySettingsControl.Password = _transferInfo.SourceProxyAccount.Password;
+                    }
+                    else if (_transferInfo.SourceOperatingSystemProxy != null)
+                    {
+                        _sourceProxySettingsControl.OperatingSystemProxy = _transferInfo.SourceOperatingSystemProxy.Name;
+                    }
+                }
+               
+                _targetProxySettingsControl.ConnectionSupport = _transferInfo.TargetConnection;
+                if (_transferInfo.TargetProxyAccount != null)
+                {
+                    _targetProxySettingsControl.WindowsAccountChecked = true;
+                    _targetProxySettingsControl.UserName = _transferInfo.TargetProxyAccount.UserName;
+                    _targetProxySettingsControl.Password = _transferInfo.TargetProxyAccount.Password;
+                }
+                else if (_transferInfo.TargetOperatingSystemProxy != null)
+                {
+                    _targetProxySettingsControl.OperatingSystemProxy = _transferInfo.TargetOperatingSystemProxy.Name;
+                }
+            }
+            ValidatePage();
+        }
 
-			SqlPowerShellProxyAccount targetAccount = null;
-			OSProxyAccount targetOSAccount = null;
-			// The target is always saved, because it is used in both transfer modes.
-			SaveProxySettings(targetProxySettingsControl, out targetAccount, out targetOSAccount);
-			_settings.TargetProxyAccount = targetAccount;
-			_settings.SetTargetOSAccount(targetOSAccount);
-		}
+        /// <summary>
+        /// Docking happens after the wizard is assigned, so the same-server layout is applied here
+        /// rather than in the constructor.
+        /// </summary>
+        protected override void OnDockChanged(EventArgs e)
+        {
+            base.OnDockChanged(e);
+            UpdateControls(!_transferWizard.IsSameServer);
+        }
 
-		protected override void LoadStateInternal(bool firstTime)
-		{
-			base.LoadStateInternal(firstTime);
+        private void ResetSettings()
+        {
+            _edSharedFolder.Text = string.Empty;
+            _sourceProxySettingsControl.ResetControls();
+            _targetProxySettingsControl.ResetControls();
+            UpdateStatusPage(string.Empty);
+        }
 
-			// Settings are read and the controls filled only on the first visit. Later visits keep
-			// whatever the user typed and only validate again.
-			if (firstTime)
-			{
-				_settings = _dbTransferWizard.GetTransferSettings();
+        private void UpdateControls(bool visible)
+        {
+            // The shared folder row, the warning and the source column appear only when the
+            // servers differ.
+            _lbWarning.Visible = _sourceProxySettingsControl.Visible = _tlpTopPanel.Visible = visible;
+            // With the source column at 0 the target column takes the full width.
+            _tlpProxySettingsPanel.ColumnStyles[0].Width = visible ?  50 : 0;
+            _tlpProxySettingsPanel.ColumnStyles[1].Width = visible ? 50 : 100;
+            
+        }
 
-				// Clears the controls before they are filled, so settings with no account leave
-				// them empty rather than at designer defaults.
-				InitUIData();
+        /// <summary>
+        /// Shows the first error found: the shared folder is checked before empty user names, and a
+        /// null message clears the error label.
+        /// </summary>
+        private void ValidatePage()
+        {
+            if (!_transferWizard.IsSameServer && !IsValidSharedFolder())
+            {
+                UpdateStatusPage(MsSqlSR.DatabaseTransferError_IvalidSharedFolder);
+                return;
+            }
+            // An empty user name counts as an error only while the Windows account option is
+            // checked, and for the source only when the servers differ.
+            if (_targetProxySettingsControl.WindowsAccountChecked && string.IsNullOrEmpty(_targetProxySettingsControl.UserName)
+                 || (!_transferWizard.IsSameServer && _sourceProxySettingsControl.WindowsAccountChecked && string.IsNullOrEmpty(_sourceProxySettingsControl.UserName)))
+            {
+                UpdateStatusPage(MsSqlSR.DatabaseTransferError_UserNameIsEmpty);
+                return;
+            }
+            UpdateStatusPage(null);
+        }
 
-				if (!_dbTransferWizard.IsDatabaseToDatabaseTransfer())
-				{
-					this.edSharedFolder.Text = _settings.SharedFolder;
-					sourceProxySettingsControl.ConnectionSupport = _settings.GetSourceConnectionString();
-					// A PowerShell proxy account takes priority. The operating system proxy is
-					// loaded only when there is no PowerShell proxy account.
-					if (_settings.SourceProxyAccount != null)
-					{
-						sourceProxySettingsControl.UseProxyAccount = true;
-						sourceProxySettingsControl.UserName = _settings.SourceProxyAccount.UserName;
-						sourceProxySettingsControl.Password = _settings.SourceProxyAccount.Password;
-					}
-					else if (_settings.GetSourceOSAccount() != null)
-						sourceProxySettingsControl.OperatingSystemProxy = _settings.GetSourceOSAccount().Name;
-				}
+        private bool IsValidSharedFolder()
+        {
+            if (string.IsNullOrEmpty(_edSharedFolder.Text))
+            {
+                return false;
+            }
+            // A path needs at least two segments after leading separators are trimmed, so
+            // "\\server" alone fails while "\\server\share" passes on to the wizard's check.
+            return _edSharedFolder.Text.TrimStart(Path.DirectorySeparatorChar).Split(Path.DirectorySeparatorChar).Length > 1 && TransferWizard.ValidateSharedFolder(_edSharedFolder.Text);
+        }
 
-				targetProxySettingsControl.ConnectionSupport = _settings.GetTargetConnectionString();
-				if (_settings.TargetProxyAccount != null)
-				{
-					targetProxySettingsControl.UseProxyAccount = true;
-					targetProxySettingsControl.UserName = _settings.TargetProxyAccount.UserName;
-					targetProxySettingsControl.Password = _settings.TargetProxyAccount.Password;
-				}
-				else if (_settings.GetTargetOSAccount() != null)
-					targetProxySettingsControl.OperatingSystemProxy = _settings.GetTargetOSAccount().Name;
-			}
-			// Runs on every visit, so the error label and buttons match the current input.
-			ValidatePage();
-		}
+        /// <summary>
+        /// Fills at most one of the two refs: the Windows account takes precedence over an
+        /// operating system proxy.
+        /// </summary>
+        private void SaveProxySettings(ProxySettingsControl proxyControl, ref ProxyAccountInfo proxyAccountInfo, ref OperatingSystemProxy operatingSystemProxy)
+        {
+            if (proxyControl.WindowsAccountChecked)
+            {
+                proxyAccountInfo = new ProxyAccountInfo
+                {
+                    UserName = proxyControl.UserName,
+                    Password = proxyControl.Password
+                };
+            }
+            else if (proxyControl.OperatingSystemProxy != MsSqlSR.DatabaseTransfer_OperatingSystemProxyDefaultValue)
+            {
+                operatingSystemProxy = new OperatingSystemProxy
+                {
+                    Name = proxyControl.OperatingSystemProxy
+                };
+            }
+        }
 
-		protected override void OnDockChanged(System.EventArgs e)
-		{
-			base.OnDockChanged(e);
-			// The argument is true for a transfer that is not database-to-database, which is when
-			// the folder and source panel are shown. Running this on dock change applies it once
-			// the page is placed in the wizard.
-			ChangePageStyle(!_dbTransferWizard.IsDatabaseToDatabaseTransfer());
-		}
+        private void InitializeComponent()
+        {
+            this._tlpTopPanel = new System.Windows.Forms.TableLayoutPanel();
+            this._lbSharedFolder = new DevExpress.XtraEditors.LabelControl();
+            this._edSharedFolder = new DevExpress.XtraEditors.TextEdit();
+            this._btnBrowse = new DevExpress.XtraEditors.SimpleButton();
+            this._tlpProxySettingsPanel = new System.Windows.Forms.TableLayoutPanel();
+            this._sourceProxySettingsControl = new ProxySettingsControl();
+            this._targetProxySettingsControl = new ProxySettingsControl();
+            this._lbWarning = new DevExpress.XtraEditors.LabelControl();
+            this._lbImportantInfo = new DevExpress.XtraEditors.LabelControl();
+            this.notePanel = new DevExpress.Utils.Frames.NotePanel();
+            this._lbError = new DevExpress.XtraEditors.LabelControl();
+            this._tlpTopPanel.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this._edSharedFolder)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this._edSharedFolder.Properties)).BeginInit();
+            this._tlpProxySettingsPanel.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // _tlpTopPanel
+            // 
+            this._tlpTopPanel.AutoSize = true;
+            this._tlpTopPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this._tlpTopPanel.ColumnCount = 3;
+            this._tlpTopPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this._tlpTopPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this._tlpTopPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this._tlpTopPanel.Controls.Add(this._lbSharedFolder, 0, 0);
+            this._tlpTopPanel.Controls.Add(this._edSharedFolder, 1, 0);
+            this._tlpTopPanel.Controls.Add(this._btnBrowse, 2, 0);
+            this._tlpTopPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this._tlpTopPanel.Location = new System.Drawing.Point(0, 0);
+            this._tlpTopPanel.Name = "tlpTopPanel";
+            this._tlpTopPanel.Padding = new System.Windows.Forms.Padding(8, 8, 8, 0);
+            this._tlpTopPanel.RowCount = 1;
+            this._tlpTopPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this._tlpTopPanel.Size = new System.Drawing.Size(622, 31);
+            this._tlpTopPanel.TabIndex = 4;
+            // 
+            // _lbSharedFolder
+            // 
+            this._lbSharedFolder.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Horizontal;
+            this._lbSharedFolder.Location = new System.Drawing.Point(8, 12);
+            this._lbSharedFolder.Margin = new System.Windows.Forms.Padding(0, 4, 2, 2);
+            this._lbSharedFolder.Name = "lbSharedFolder";
+            this._lbSharedFolder.Size = new System.Drawing.Size(65, 13);
+            this._lbSharedFolder.TabIndex = 1;
+            this._lbSharedFolder.Text = "S&hared folder";
+            // 
+            // _edSharedFolder
+            // 
+            this._edSharedFolder.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._edSharedFolder.Location = new System.Drawing.Point(79, 8);
+            this._edSharedFolder.Margin = new System.Windows.Forms.Padding(4, 0, 0, 0);
+            this._edSharedFolder.Name = "edSharedFolder";
+            this._edSharedFolder.Size = new System.Drawing.Size(508, 20);
+            this._edSharedFolder.TabIndex = 2;
+            this._edSharedFolder.EditValueChanged += new System.EventHandler(this.edSharedFolder_EditValueChanged);
+            // 
+            // _btnBrowse
+            // 
+            this._btnBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._btnBrowse.Location = new System.Drawing.Point(591, 8);
+            this._btnBrowse.Margin = new System.Windows.Forms.Padding(4, 0, 0, 0);
+            this._btnBrowse.Name = "btnBrowse";
+            this._btnBrowse.Size = new System.Drawing.Size(23, 23);
+            this._btnBrowse.TabIndex = 3;
+            this._btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
+            // 
+            // _tlpProxySettingsPanel
+            // 
+            this._tlpProxySettingsPanel.AutoSize = true;
+            this._tlpProxySettingsPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this._tlpProxySettingsPanel.ColumnCount = 2;
+            this._tlpProxySettingsPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
+            this._tlpProxySettingsPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
+            this._tlpProxySettingsPanel.Controls.Add(this._sourceProxySettingsControl, 0, 0);
+            this._tlpProxySettingsPanel.Controls.Add(this._targetProxySettingsControl, 1, 0);
+            this._tlpProxySettingsPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this._tlpProxySettingsPanel.Location = new System.Drawing.Point(0, 31);
+            this._tlpProxySettingsPanel.Name = "tlpProxySettingsPanel";
+            this._tlpProxySettingsPanel.Padding = new System.Windows.Forms.Padding(8);
+            this._tlpProxySettingsPanel.RowCount = 1;
+            this._tlpProxySettingsPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            this._tlpProxySettingsPanel.Size = new System.Drawing.Size(622, 171);
+            this._tlpProxySettingsPanel.TabIndex = 3;
+            // 
+            // _sourceProxySettingsControl
+            // 
+            this._sourceProxySettingsControl.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._sourceProxySettingsControl.AutoSize = true;
+            this._sourceProxySettingsControl.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this._sourceProxySettingsControl.Caption = "Source proxy settings";
+            this._sourceProxySettingsControl.ConnectionSupport = null;
+            this._sourceProxySettingsControl.Location = new System.Drawing.Point(8, 8);
+            this._sourceProxySettingsControl.Margin = new System.Windows.Forms.Padding(0, 0, 8, 0);
+            this._sourceProxySettingsControl.Name = "sourceProxySettingsControl";
+            this._sourceProxySettingsControl.OperatingSystemProxy = "Server Agent Service Account";
+            this._sourceProxySettingsControl.OperatingSystemProxyChecked = true;
+            this._sourceProxySettingsControl.Password = "";
+            this._sourceProxySettingsControl.Size = new System.Drawing.Size(295, 155);
+            this._sourceProxySettingsControl.TabIndex = 0;
+            this._sourceProxySettingsControl.UserName = "";
+            this._sourceProxySettingsControl.WindowsAccountChecked = false;
+            this._sourceProxySettingsControl.ValidateUserName += new System.EventHandler(this.proxySettingsControl_ValidateUserName);
+            // 
+            // _targetProxySettingsControl
+            // 
+            this._targetProxySettingsControl.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this._targetProxySettingsControl.AutoSize = true;
+            this._targetProxySettingsControl.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this._targetProxySettingsControl.Caption = "Target proxy settings";
+            this._targetProxySettingsControl.ConnectionSupport = null;
+            this._targetProxySettingsControl.Location = new System.Drawing.Point(311, 8);
+            this._targetProxySettingsControl.Margin = new System.Windows.Forms.Padding(0);
+            this._targetProxySettingsControl.Name = "targetProxySettingsControl";
+            this._targetProxySettingsControl.OperatingSystemProxy = "Server Agent Service Account";
+            this._targetProxySettingsControl.OperatingSystemProxyChecked = true;
+            this._targetProxySettingsControl.Password = "";
+            this._targetProxySettingsControl.Size = new System.Drawing.Size(303, 155);
+            this._targetProxySettingsControl.TabIndex = 1;
+            this._targetProxySettingsControl.UserName = "";
+            this._targetProxySettingsControl.WindowsAccountChecked = false;
+            this._targetProxySettingsControl.ValidateUserName += new System.EventHandler(this.proxySettingsControl_ValidateUserName);
+            // 
+            // _lbWarning
+            // 
+            this._lbWarning.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
+            this._lbWarning.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
+            this._lbWarning.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
+            this._lbWarning.Dock = System.Windows.Forms.DockStyle.Top;
+            this._lbWarning.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftTop;
+            this._lbWarning.Location = new System.Drawing.Point(0, 202);
+            this._lbWarning.Name = "lbWarning";
+            this._lbWarning.Padding = new System.Windows.Forms.Padding(8, 0, 8, 8);
+            this._lbWarning.Size = new System.Drawing.Size(622, 34);
+            this._lbWarning.TabIndex = 1;
+            this._lbWarning.Text = "Specify a shared directory for file transfer database. Source and Target users mus" +
+                "t have access to the specified directory. Provide the Operating System Proxy acc" +
+                "ount or the Windows account to allow the application to perform file operations.";
+            // 
+            // _lbImportantInfo
+            // 
+            this._lbImportantInfo.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
+            this._lbImportantInfo.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
+            this._lbImportantInfo.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
+            this._lbImportantInfo.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this._lbImportantInfo.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftTop;
+            this._lbImportantInfo.Location = new System.Drawing.Point(0, 246);
+            this._lbImportantInfo.Name = "lbImportantInfo";
+            this._lbImportantInfo.Padding = new System.Windows.Forms.Padding(8);
+            this._lbImportantInfo.ShowToolTips = false;
+            this._lbImportantInfo.Size = new System.Drawing.Size(622, 55);
+            this._lbImportantInfo.TabIndex = 2;
+            this._lbImportantInfo.Text = "The SQL Server Agent job is used to copy and transfer database files. The SQL Serv" +
+                "er Agent job must run under the Windows account with the read/write permissions " +
+                "for a folder that contains database files and with permissions to a shared direc" +
+                "tory in case of copying between two different PC.";
+            // 
+            // notePanel
+            // 
+            this.notePanel.ForeColor = System.Drawing.Color.Black;
+            this.notePanel.Location = new System.Drawing.Point(0, 0);
+            this.notePanel.Name = "notePanel";
+            this.notePanel.Size = new System.Drawing.Size(0, 0);
+            this.notePanel.TabIndex = 0;
+            this.notePanel.TabStop = false;
+            // 
+            // _lbError
+            // 
+            this._lbError.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
+            this._lbError.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
+            this._lbError.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
+            this._lbError.Dock = System.Windows.Forms.DockStyle.Top;
+            this._lbError.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftCenter;
+            this._lbError.Location = new System.Drawing.Point(0, 236);
+            this._lbError.Name = "lbError";
+            this._lbError.Padding = new System.Windows.Forms.Padding(8, 0, 8, 8);
+            this._lbError.Size = new System.Drawing.Size(622, 8);
+            this._lbError.TabIndex = 0;
+            this._lbError.Visible = false;
+            // 
+            // TransferSettingsPage
+            // 
+            this.Controls.Add(this._lbError);
+            this.Controls.Add(this._lbWarning);
+            this.Controls.Add(this._lbImportantInfo);
+            this.Controls.Add(this._tlpProxySettingsPanel);
+            this.Controls.Add(this._tlpTopPanel);
+            this.Location = new System.Drawing.Point(0, 0);
+            this.Name = "TransferSettingsPage";
+            this.Size = new System.Drawing.Size(622, 301);
+            this._tlpTopPanel.ResumeLayout(false);
+            this._tlpTopPanel.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this._edSharedFolder.Properties)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this._edSharedFolder)).EndInit();
+            this._tlpProxySettingsPanel.ResumeLayout(false);
+            this._tlpProxySettingsPanel.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
 
+        }
+        
+        private void InitializeStrings()
+        {
+            _lbWarning.Text = MsSqlRes.TransferSettingsPage_lbWarning_Text;
+            _lbImportantInfo.Text = MsSqlRes.TransferSettingsPage_lbImportantInfo_Text;
+            _lbSharedFolder.Text = MsSqlRes.TransferSettingsPage_lbSharedFolder_Text;
+            _sourceProxySettingsControl.Caption = MsSqlRes.TransferSettingsPage_sourceProxySettingsControl_Caption;
+            _targetProxySettingsControl.Caption = MsSqlRes.TransferSettingsPage_targetProxySettingsControl_Caption;
+        }
 
-		private void InitUIData()
-		{
-			edSharedFolder.Text = String.Empty;
-			sourceProxySettingsControl.ClearUIData();
-			targetProxySettingsControl.ClearUIData();
-			UpdateError(String.Empty);
-		}
+        private void btnBrowse_Click(object sender, EventArgs e)
+        {
+            SqlNetworkFolderBrowserProvider provider;
+            var path = _edSharedFolder.Text;
+            var serverPath = SqlNetworkFolderBrowserProvider.GetServerPathPart(path);
+            // With no path typed yet, browsing starts from the source server connection, which is
+            // opened if needed; if it still will not open, nothing is shown.
+            if (string.IsNullOrEmpty(_edSharedFolder.Text))
+            {
+                if (!_transferInfo.SourceConnection.IsOpen)
+                {
+                    _transferInfo.SourceConnection.Open();
+                    if (!_transferInfo.SourceConnection.IsOpen)
+                        return;
+                }
+                provider = new SqlNetworkFolderBrowserProvider(_transferInfo.SourceConnection);
+            }
+            else
+            {
+                // A typed path has to name a server so that the browser can connect to it.
+                if (string.IsNullOrEmpty(serverPath))
+                {
+                    // incorrect format of shared path
+                    throw new MessageException(
+                        string.Format(MsSqlSR.SqlNetworkFolderBrowserProvider_ErrorServerNotFound,
+                                      _edSharedFolder.Text));
+                }
+                provider = new SqlNetworkFolderBrowserProvider(serverPath);
+            }
 
-		private void ChangePageStyle(bool isDatabaseToDatabase)
-		{
-			lbWarning.Visible = isDatabaseToDatabase;
-			tlpTopPanel.Visible = isDatabaseToDatabase;
+            // The browser takes a path relative to the server, so the server part is removed.
+            if (provider.NetworkFolderValid(path))
+                path = path.Replace(serverPath, string.Empty);
 
-			sourceProxySettingsControl.Visible = isDatabaseToDatabase;
-			// Hiding the source control alone would leave an empty half. Setting its column to 0%
-			// and the target to 100% lets the target fill the row; otherwise the two share 50/50.
-			this.tlpProxySettingsPanel.ColumnStyles[0].Width = (isDatabaseToDatabase ? 50 : 0);
-			this.tlpProxySettingsPanel.ColumnStyles[1].Width = (isDatabaseToDatabase ? 50 : 100);
-		}
+            using (var form = new FolderBrowserForm(provider, path))
+            if (form.ShowDialog() == DialogResult.OK)
+            {
+				_edSharedFolder.Text = form.SelectedPath;
+            }
+        }
 
-		private void ValidatePage()
-		{
-			// Checks run in order and only the first failure is shown. The folder is checked
-			// before user names, and only for transfers that use the shared folder.
-			if(!_dbTransferWizard.IsDatabaseToDatabaseTransfer() && !ValidateSharedFolder())
-			{
-				UpdateError(MsSqlSR.DatabaseTransferError_IvalidSharedFolder);
-				return;
-			}
+        private void edSharedFolder_EditValueChanged(object sender, EventArgs e)
+        {
+            ValidatePage();
+        }
 
-			// A user name is required only when the proxy-account option is ticked. The source
-			// control counts only when it is in use.
-			if((targetProxySettingsControl.UseProxyAccount && string.IsNullOrEmpty(targetProxySettingsControl.UserName))
-				|| (!_dbTransferWizard.IsDatabaseToDatabaseTransfer() && sourceProxySettingsControl.UseProxyAccount && string.IsNullOrEmpty(sourceProxySettingsControl.UserName)))
-			{
-				UpdateError(MsSqlSR.DatabaseTransferError_UserNameIsEmpty);
-				return;
-			}
-
-			UpdateError(null);
-		}
-
-		/// <summary>
-		/// Needs at least two non-empty-prefix segments after the leading separators are stripped.
-		/// For example, "\\srv\share" becomes "srv\share", which gives 2 parts and passes, while
-		/// "\\srv" gives 1 and fails. Path syntax is then checked by the wizard.
-		/// </summary>
-		private bool ValidateSharedFolder()
-		{
-			if (string.IsNullOrEmpty(edSharedFolder.Text))
-				return false;
-
-			string virtualPath = this.edSharedFolder.Text.TrimStart(Path.DirectorySeparatorChar);
-			return virtualPath.Split(Path.DirectorySeparatorChar).Length > 1 && DatabaseTransferWizard.IsValidPath(this.edSharedFolder.Text);
-
-		}
-
-		private void SaveProxySettings(SettingsControl proxySettingsControl, out SqlPowerShellProxyAccount account, out OSProxyAccount OSAaccount)
-		{
-			account = null;
-			OSAaccount = null;
-			// A PowerShell proxy wins over an operating system proxy. If the operating system
-			// proxy is still the default entry, neither account is created, so the default account
-			// is used.
-			if (proxySettingsControl.UseProxyAccount)
-				account = new SqlPowerShellProxyAccount()
-				{
-					UserName = proxySettingsControl.UserName,
-					Password = proxySettingsControl.Password
-				};
-			else if (proxySettingsControl.OperatingSystemProxy != MsSqlSR.DatabaseTransfer_OperatingSystemProxyDefaultValue)
-				OSAaccount = new OSProxyAccount()
-				{
-					Name = proxySettingsControl.OperatingSystemProxy,
-				};
-		}
-
-		/// <summary>
-		/// Builds the controls and layout by hand. Layout is suspended while the controls are built
-		/// and resumed at the end.
-		/// </summary>
-		private void InitAppearance()
-		{
-			this.tlpTopPanel = new System.Windows.Forms.TableLayoutPanel();
-			this.lbSharedFolder = new DevExpress.XtraEditors.LabelControl();
-			this.edSharedFolder = new DevExpress.XtraEditors.ButtonEdit();
-			this.tlpProxySettingsPanel = new System.Windows.Forms.TableLayoutPanel();
-			this.sourceProxySettingsControl = new Devart.SytaTor.SqlServer.DatabaseTransfer.SettingsControl();
-			this.targetProxySettingsControl = new Devart.SytaTor.SqlServer.DatabaseTransfer.SettingsControl();
-			this.lbWarning = new DevExpress.XtraEditors.LabelControl();
-			this.lbImportantInfo = new DevExpress.XtraEditors.LabelControl();
-			this.notePanel = new DevExpress.Utils.Frames.NotePanel();
-			this.lbError = new DevExpress.XtraEditors.LabelControl();
-			this.tlpTopPanel.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)(this.edSharedFolder)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.edSharedFolder.Properties)).BeginInit();
-			this.tlpProxySettingsPanel.SuspendLayout();
-			this.SuspendLayout();
-			// 
-			// tlpTopPanel
-			// 
-			this.tlpTopPanel.AutoSize = true;
-			this.tlpTopPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			this.tlpTopPanel.ColumnCount = 2;
-			this.tlpTopPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
-			this.tlpTopPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-			this.tlpTopPanel.Controls.Add(this.lbSharedFolder, 0, 0);
-			this.tlpTopPanel.Controls.Add(this.edSharedFolder, 1, 0);
-			this.tlpTopPanel.Dock = System.Windows.Forms.DockStyle.Top;
-			this.tlpTopPanel.Location = new System.Drawing.Point(0, 0);
-			this.tlpTopPanel.Name = "tlpTopPanel";
-			this.tlpTopPanel.Padding = new System.Windows.Forms.Padding(8, 8, 8, 0);
-			this.tlpTopPanel.RowCount = 1;
-			this.tlpTopPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
-			this.tlpTopPanel.Size = new System.Drawing.Size(622, 31);
-			this.tlpTopPanel.TabIndex = 4;
-			// 
-			// lbSharedFolder
-			// 
-			this.lbSharedFolder.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Horizontal;
-			this.lbSharedFolder.Location = new System.Drawing.Point(8, 12);
-			this.lbSharedFolder.Margin = new System.Windows.Forms.Padding(0, 4, 2, 2);
-			this.lbSharedFolder.Name = "lbSharedFolder";
-			this.lbSharedFolder.Size = new System.Drawing.Size(65, 13);
-			this.lbSharedFolder.TabIndex = 1;
-			this.lbSharedFolder.Text = "S&hared folder";
-			// 
-			// edSharedFolder
-			// 
-			this.edSharedFolder.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			this.edSharedFolder.EditValue = "";
-			this.edSharedFolder.Location = new System.Drawing.Point(79, 8);
-			this.edSharedFolder.Margin = new System.Windows.Forms.Padding(4, 0, 0, 0);
-			this.edSharedFolder.Name = "edSharedFolder";
-			this.edSharedFolder.Properties.Buttons.AddRange(new DevExpress.XtraEditors.Controls.EditorButton[] {
-			new DevExpress.XtraEditors.Controls.EditorButton()});
-			this.edSharedFolder.Size = new System.Drawing.Size(508, 20);
-			this.edSharedFolder.TabIndex = 2;
-			this.edSharedFolder.ButtonClick += new DevExpress.XtraEditors.Controls.ButtonPressedEventHandler(OnFolderButtonClick);
-			this.edSharedFolder.TextChanged += new System.EventHandler(OnSharedFolderTextChanged);
-			// 
-			// tlpProxySettingsPanel
-			// 
-			this.tlpProxySettingsPanel.AutoSize = true;
-			this.tlpProxySettingsPanel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			this.tlpProxySettingsPanel.ColumnCount = 2;
-			this.tlpProxySettingsPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
-			this.tlpProxySettingsPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
-			this.tlpProxySettingsPanel.Controls.Add(this.sourceProxySettingsControl, 0, 0);
-			this.tlpProxySettingsPanel.Controls.Add(this.targetProxySettingsControl, 1, 0);
-			this.tlpProxySettingsPanel.Dock = System.Windows.Forms.DockStyle.Top;
-			this.tlpProxySettingsPanel.Location = new System.Drawing.Point(0, 31);
-			this.tlpProxySettingsPanel.Name = "tlpProxySettingsPanel";
-			this.tlpProxySettingsPanel.Padding = new System.Windows.Forms.Padding(8);
-			this.tlpProxySettingsPanel.RowCount = 1;
-			this.tlpProxySettingsPanel.RowStyles.Add(new System.Windows.Forms.RowStyle());
-			this.tlpProxySettingsPanel.Size = new System.Drawing.Size(622, 171);
-			this.tlpProxySettingsPanel.TabIndex = 3;
-			// 
-			// sourceProxySettingsControl
-			// 
-			this.sourceProxySettingsControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			this.sourceProxySettingsControl.AutoSize = true;
-			this.sourceProxySettingsControl.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			this.sourceProxySettingsControl.Caption = "Source proxy settings";
-			this.sourceProxySettingsControl.ConnectionSupport = null;
-			this.sourceProxySettingsControl.Location = new System.Drawing.Point(8, 8);
-			this.sourceProxySettingsControl.Margin = new System.Windows.Forms.Padding(0, 0, 8, 0);
-			this.sourceProxySettingsControl.Name = "sourceProxySettingsControl";
-			this.sourceProxySettingsControl.OperatingSystemProxy = "Server Agent Service Account";
-			this.sourceProxySettingsControl.RefreshPowerShellProxyOnLoad = true;
-			this.sourceProxySettingsControl.Password = "";
-			this.sourceProxySettingsControl.Size = new System.Drawing.Size(295, 155);
-			this.sourceProxySettingsControl.TabIndex = 0;
-			this.sourceProxySettingsControl.UserName = "";
-			this.sourceProxySettingsControl.UseProxyAccount = false;
-			this.sourceProxySettingsControl.PageChanged += new System.EventHandler(OnProxySettingsChanged);
-			// 
-			// targetProxySettingsControl
-			// 
-			this.targetProxySettingsControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			this.targetProxySettingsControl.AutoSize = true;
-			this.targetProxySettingsControl.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			this.targetProxySettingsControl.Caption = "Target proxy settings";
-			this.targetProxySettingsControl.ConnectionSupport = null;
-			this.targetProxySettingsControl.Location = new System.Drawing.Point(311, 8);
-			this.targetProxySettingsControl.Margin = new System.Windows.Forms.Padding(0);
-			this.targetProxySettingsControl.Name = "targetProxySettingsControl";
-			this.targetProxySettingsControl.OperatingSystemProxy = "Server Agent Service Account";
-			this.targetProxySettingsControl.RefreshPowerShellProxyOnLoad = true;
-			this.targetProxySettingsControl.Password = "";
-			this.targetProxySettingsControl.Size = new System.Drawing.Size(303, 155);
-			this.targetProxySettingsControl.TabIndex = 1;
-			this.targetProxySettingsControl.UserName = "";
-			this.targetProxySettingsControl.UseProxyAccount = false;
-			this.targetProxySettingsControl.PageChanged += new System.EventHandler(OnProxySettingsChanged);
-			// 
-			// lbWarning
-			// 
-			this.lbWarning.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
-			this.lbWarning.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
-			this.lbWarning.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftTop;
-			this.lbWarning.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
-			this.lbWarning.Dock = System.Windows.Forms.DockStyle.Top;
-			this.lbWarning.Location = new System.Drawing.Point(0, 202);
-			this.lbWarning.Name = "lbWarning";
-			this.lbWarning.Padding = new System.Windows.Forms.Padding(8, 0, 8, 8);
-			this.lbWarning.Size = new System.Drawing.Size(622, 34);
-			this.lbWarning.TabIndex = 1;
-			this.lbWarning.Text = "Specify a shared directory for file transfer database. Source and Target users mu" +
-				"st have access to the specified directory. Provide the Operating System Proxy ac" +
-				"count or the Windows account to allow the application to perform file operation" +
-				"s.";
-			// 
-			// lbImportantInfo
-			// 
-			this.lbImportantInfo.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
-			this.lbImportantInfo.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
-			this.lbImportantInfo.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftTop;
-			this.lbImportantInfo.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
-			this.lbImportantInfo.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.lbImportantInfo.Location = new System.Drawing.Point(0, 246);
-			this.lbImportantInfo.Name = "lbImportantInfo";
-			this.lbImportantInfo.Padding = new System.Windows.Forms.Padding(8);
-			this.lbImportantInfo.ShowToolTips = false;
-			this.lbImportantInfo.Size = new System.Drawing.Size(622, 55);
-			this.lbImportantInfo.TabIndex = 2;
-			this.lbImportantInfo.Text = "The SQL Server Agent job is used to copy and transfer database files. The SQL Ser" +
-				"ver Agent job must run under the Windows account with the read/write permission" +
-				"s for a folder that contains database files and with permissions to a shared di" +
-				"rectory in case of copying between two different PC.";
-			// 
-			// notePanel
-			// 
-			this.notePanel.ForeColor = System.Drawing.Color.Black;
-			this.notePanel.Location = new System.Drawing.Point(0, 0);
-			this.notePanel.Name = "notePanel";
-			this.notePanel.Size = new System.Drawing.Size(0, 0);
-			this.notePanel.TabIndex = 0;
-			this.notePanel.TabStop = false;
-			// 
-			// lbError
-			// 
-			this.lbError.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Near;
-			this.lbError.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
-			this.lbError.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftCenter;
-			this.lbError.AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Vertical;
-			this.lbError.Dock = System.Windows.Forms.DockStyle.Top;
-			this.lbError.Location = new System.Drawing.Point(0, 236);
-			this.lbError.Name = "lbError";
-			this.lbError.Padding = new System.Windows.Forms.Padding(8, 0, 8, 8);
-			this.lbError.Size = new System.Drawing.Size(622, 8);
-			this.lbError.TabIndex = 0;
-			this.lbError.Visible = false;
-			// 
-			// TransferSettingsPage
-			// 
-			this.Controls.Add(this.lbError);
-			this.Controls.Add(this.lbWarning);
-			this.Controls.Add(this.lbImportantInfo);
-			this.Controls.Add(this.tlpProxySettingsPanel);
-			this.Controls.Add(this.tlpTopPanel);
-			this.Location = new System.Drawing.Point(0, 0);
-			this.Name = "TransferSettingsPage";
-			this.Size = new System.Drawing.Size(622, 301);
-			this.tlpTopPanel.ResumeLayout(false);
-			this.tlpTopPanel.PerformLayout();
-			((System.ComponentModel.ISupportInitialize)(this.edSharedFolder.Properties)).EndInit();
-			((System.ComponentModel.ISupportInitialize)(this.edSharedFolder)).EndInit();
-			this.tlpProxySettingsPanel.ResumeLayout(false);
-			this.tlpProxySettingsPanel.PerformLayout();
-			this.ResumeLayout(false);
-			this.PerformLayout();
-
-		}
-
-		private void InitDescription()
-		{
-			// Replaces the hard-coded designer texts with resource strings, so it must run after
-			// InitAppearance.
-			this.lbWarning.Text = MsSqlRes.TransferSettingsPage_lbWarning_Text;
-			this.lbImportantInfo.Text = MsSqlRes.TransferSettingsPage_lbImportantInfo_Text;
-
-			this.lbSharedFolder.Text = MsSqlRes.TransferSettingsPage_lbSharedFolder_Text;
-			sourceProxySettingsControl.Caption = MsSqlRes.TransferSettingsPage_sourceProxySettingsControl_Caption;
-			targetProxySettingsControl.Caption = MsSqlRes.TransferSettingsPage_targetProxySettingsControl_Caption;
-		}
-
-		private void OnFolderButtonClick(object sender, System.EventArgs e)
-		{
-			string initialFolder = this.edSharedFolder.Text;
-			// The server part is taken before the branch. It is needed both to make the provider
-			// and to strip the server from the path given to the dialog.
-			string server = SqlNetworkFolderBrowserProvider.GetServerPathPart(initialFolder);
-
-			SqlNetworkFolderBrowserProvider provider;
-			// With an empty folder, browsing starts from the source server through its connection.
-			// If the connection still fails to open, the dialog is not shown.
-			if (String.IsNullOrEmpty(this.edSharedFolder.Text))
-			{
-				if (!_settings.GetSourceConnectionString().IsOpen)
-				{
-					_settings.GetSourceConnectionString().Open();
-					if (!_settings.GetSourceConnectionString().IsOpen)
-						return;
-				}
-
-				provider = new SqlNetworkFolderBrowserProvider(_settings.GetSourceConnectionString());
-			}
-			else
-			{
-				// A typed path with no server part cannot be browsed, so the user gets an error
-				// message.
-				if (string.IsNullOrEmpty(server))
-					throw new MessageException(String.Format(MsSqlSR.SqlNetworkFolderBrowserProvider_ErrorServerNotFound, this.edSharedFolder.Text));
-				provider = new SqlNetworkFolderBrowserProvider(server);
-			}
-
-			if (provider.NetworkFolderValid(initialFolder))
-				initialFolder = initialFolder.Replace(server, string.Empty);
-
-			using (FolderBrowserForm dlg = new FolderBrowserForm(provider, initialFolder))
-				if (dlg.ShowDialog() == DialogResult.OK)
-					this.edSharedFolder.Text = dlg.SelectedPath;
-		}
-
-		private void OnSharedFolderTextChanged(object sender, System.EventArgs e)
-		{
-			ValidatePage();
-		}
-
-		private void OnProxySettingsChanged(object sender, System.EventArgs e)
-		{
-			ValidatePage();
-		}
-
-
-		#region Private fields
-
-		private DatabaseTransferSettings _settings;
-
-		#endregion
-	}
+        private void proxySettingsControl_ValidateUserName(object sender, EventArgs e)
+        {
+            ValidatePage();
+        }
+    }
 }
