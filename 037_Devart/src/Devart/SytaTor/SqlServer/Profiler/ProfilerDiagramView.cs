@@ -269,15 +269,15 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		{
 			if (model.InLinks == null || model.InLinks.Length != 1)
 				return;
-			var out1 = model.InLinks[0].OutModel as OperationModel;
-			if (out1 == null)
+			var parentModel = model.InLinks[0].OutModel as OperationModel;
+			if (parentModel == null)
 				return;
 			
-			var baseModel = out1.BaseModel as RelOperationViewModel;
+			var baseModel = parentModel.BaseModel as RelOperationViewModel;
 			if (baseModel == null)
 			{
-				if (out1.InLinks == null || out1.InLinks.Length == 0)
-					controllers.Add((OperationModelController)diagram.ControllerService.GetControllerForModel(out1));
+				if (parentModel.InLinks == null || parentModel.InLinks.Length == 0)
+					controllers.Add((OperationModelController)diagram.ControllerService.GetControllerForModel(parentModel));
 				return;
 			}
 
@@ -293,8 +293,8 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			}
 			if (!found)
 			{
-				controllers.Add((OperationModelController)diagram.ControllerService.GetControllerForModel(out1));
-				CollectControllers(operators, out1, controllers);
+				controllers.Add((OperationModelController)diagram.ControllerService.GetControllerForModel(parentModel));
+				CollectControllers(operators, parentModel, controllers);
 			}
 
 		}
@@ -521,30 +521,30 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			if (ServiceManager.CommandBars["PopupQueryProfiler"].Visible)
 				return;
 
-			object obj = null;
+			object hintObject = null;
 			OperationModel model = e.Model as OperationModel;
 			if (model != null)
-				obj = model.BaseModel;
+				hintObject = model.BaseModel;
 			else
-				obj = e.Model;
+				hintObject = e.Model;
 
 			// The hint is not shown again for the object already displayed. For an operation node
 			// the object is its BaseModel, so moving within one node keeps its hint.
 			if (toolTipActive)
 			{
-				if (toolTipController.ActiveObject.Equals(obj))
+				if (toolTipController.ActiveObject.Equals(hintObject))
 					return;
 				HideHint();
 			}
 
-			if (HintBuilder.CanBuild(obj))
+			if (HintBuilder.CanBuild(hintObject))
 			{
 				ToolTipControlInfo info = new ToolTipControlInfo();
 				info.ToolTipType = ToolTipType.SuperTip;
 				info.ToolTipLocation = ToolTipLocation.RightBottom;
 				info.Interval = 500;
-				info.SuperTip = HintBuilder.Build(obj);
-				info.Object = obj;
+				info.SuperTip = HintBuilder.Build(hintObject);
+				info.Object = hintObject;
 				this.toolTipActive = true;
 				toolTipController.ShowHint(info);
 			}
