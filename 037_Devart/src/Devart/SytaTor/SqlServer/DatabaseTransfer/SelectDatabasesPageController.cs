@@ -183,16 +183,16 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
                 {
                     // All source conditions must hold. When a same-named target exists, it must
                     // meet the same conditions too.
-                    bool res = !Source.IsSingleUser && !Source.IsSystem && Source.State == OnlineState &&
+                    bool sourceCanOperate = !Source.IsSingleUser && !Source.IsSystem && Source.State == OnlineState &&
                                !Source.IsMarkedForReplication;
                     if (Target != null)
                     {
-                        bool res2 = !Target.IsSingleUser && !Target.IsSystem && Target.State == OnlineState &&
+                        bool targetCanOperate = !Target.IsSingleUser && !Target.IsSystem && Target.State == OnlineState &&
                                     !Target.IsMarkedForReplication;
 
-                        return res && res2;
+                        return sourceCanOperate && targetCanOperate;
                     }
-                    return res;
+                    return sourceCanOperate;
                 }
             }
         }

@@ -465,19 +465,19 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
 			// The target job did not succeed. The reported steps are the ones that rename or
 			// transfer files.
-			StringBuilder message2 = new StringBuilder().AppendFormat(MsSqlSR.ErrorOccurredWhileCopyingOrMovingDatabaseFilesToTargetServer, progressInfo.TargetServerName);
-			GetErrorMessageFormFailedSteps(targetJob, "RENAME Redefined DB file", message2);
-			GetErrorMessageFormFailedSteps(targetJob, info.HasSharedFolder ? "MOVE DB file" : "COPY DB file", message2);
-			ReattachDatabase(operationInfo.SourceDatabaseInfo, info.SourceConnection, progressInfo.SourceServerName, message2);
+			StringBuilder failureMessage = new StringBuilder().AppendFormat(MsSqlSR.ErrorOccurredWhileCopyingOrMovingDatabaseFilesToTargetServer, progressInfo.TargetServerName);
+			GetErrorMessageFormFailedSteps(targetJob, "RENAME Redefined DB file", failureMessage);
+			GetErrorMessageFormFailedSteps(targetJob, info.HasSharedFolder ? "MOVE DB file" : "COPY DB file", failureMessage);
+			ReattachDatabase(operationInfo.SourceDatabaseInfo, info.SourceConnection, progressInfo.SourceServerName, failureMessage);
 			if (operationInfo.TargetDatabaseExists == true && operationInfo.Override)
 			{
-				ReattachDatabase(operationInfo.RedefinedDatabaseInfo, info.TargetConnection, progressInfo.TargetServerName, message2);
+				ReattachDatabase(operationInfo.RedefinedDatabaseInfo, info.TargetConnection, progressInfo.TargetServerName, failureMessage);
 			}
 			if (info.HasSharedFolder)
 			{
-				StartJob(sourceJob, string.Format(@"{0} {1}", "CLEAR Shared Folder", 0), message2);
+				StartJob(sourceJob, string.Format(@"{0} {1}", "CLEAR Shared Folder", 0), failureMessage);
 			}
-			if (ToAbort(message2.ToString()))
+			if (ToAbort(failureMessage.ToString()))
 			{
 				throw new TransferDatabaseTaskAbortException();
 			}
@@ -609,12 +609,12 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 				// The bool converts implicitly to a successful ActionResult.
 				return true;
 			}
-			catch (DbException e1)
+			catch (DbException dbException)
 			{
 				e.Status = FailedStatusMessage;
-				e.Message = e1.Message;
-				e.Exception = e1;
-				return new ActionResult(e1.Message);
+				e.Message = dbException.Message;
+				e.Exception = dbException;
+				return new ActionResult(dbException.Message);
 			}
 			finally
 			{
@@ -653,12 +653,12 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 				ExecuteScript(generator.Generate(connectionSupport.ServerInformation), connectionSupport);
 				return true;
 			}
-			catch (DbException e1)
+			catch (DbException dbException)
 			{
 				e.Status = FailedStatusMessage;
-				e.Message = e1.Message;
-				e.Exception = e1;
-				return new ActionResult(e1.Message);
+				e.Message = dbException.Message;
+				e.Exception = dbException;
+				return new ActionResult(dbException.Message);
 			}
 			finally
 			{
@@ -715,15 +715,15 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			{
 				job.Delete();
 			}
-			catch (DbException e1)
+			catch (DbException dbException)
 			{
 				AppendStatus(TransferDatabaseTaskStatus.Failed);
 				e.Status = FailedStatusMessage;
 				e.Message = string.Format("An error occurred while deleting the job '{0}'.", job.Name);
-				e.Exception = e1;
+				e.Exception = dbException;
 
 				OnErrorOccurred(
-					new StringBuilder(MsSqlSR.ErrorOccurredWhileDeletingJob).Append(' ').Append('\'').Append(job.Name).Append('\'').AppendLine().Append(e1.Message).ToString());
+					new StringBuilder(MsSqlSR.ErrorOccurredWhileDeletingJob).Append(' ').Append('\'').Append(job.Name).Append('\'').AppendLine().Append(dbException.Message).ToString());
 			}
 			finally
 			{
