@@ -164,11 +164,11 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			var lineLength = 0d;
 			for (int i = 0; i < points.Count; i++)
 			{
-				var p1 = points[i].Y;
+				var pointY = points[i].Y;
 				bool found = false;
 				for (int j = i + 1; j < points.Count; j++)
 				{
-					if (points[j].Y == p1)
+					if (points[j].Y == pointY)
 					{
 						lineLength += Math.Abs(points[j].X.Value - points[i].X.Value);
 						found = true;
@@ -177,10 +177,10 @@ namespace Devart.SytaTor.SqlServer.Profiler
 				}
 				if (!found)
 				{
-					var p2 = points[i].X;
+					var pointX = points[i].X;
 					for (int j = i + 1; j < points.Count; j++)
 					{
-						if (points[j].X == p2)
+						if (points[j].X == pointX)
 						{
 							lineLength += Math.Abs(points[j].Y.Value - points[i].Y.Value);
 							break;

@@ -474,14 +474,14 @@ namespace Devart.SytaTor.SqlServer.Profiler
                     {
                         if (item.Control is ProfilerDiagramView diagramView)
                         {
-                            int height2 = diagramHost;
+                            int itemHeight = diagramHost;
                             if (diagramView.DiagramHeight < diagramHost)
-                                height2 = diagramView.DiagramHeight;
+                                itemHeight = diagramView.DiagramHeight;
                             item.BeginInit();
                             item.Location = location;
-                            item.Size = new Size(clientSize.Width, height2);
+                            item.Size = new Size(clientSize.Width, itemHeight);
                             item.EndInit();
-                            location.Offset(0, height2);
+                            location.Offset(0, itemHeight);
                         }
                         else // Splitter
                         {
