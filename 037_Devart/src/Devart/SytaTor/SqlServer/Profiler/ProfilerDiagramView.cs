@@ -673,12 +673,12 @@ namespace Devart.SytaTor.SqlServer.Profiler
 					{
 						int heigthEquiv = 0;
 						bool space = false;
-						bool ok = false;
+						bool neighborTaken = false;
 						// Moves down one VerticalPadding row at a time. It stops at the first row
 						// where the child's own cell is free and none of the next opNumber columns
 						// to its right are taken. This keeps the child's first-child chain from
 						// running into an existing node.
-						while (!space || ok)
+						while (!space || neighborTaken)
 						{
 							heigthEquiv++;
 							location = root.Location;
@@ -694,8 +694,8 @@ namespace Devart.SytaTor.SqlServer.Profiler
 								{
 									location = root.Location;
 									tempPoint = new PointD(location.XValue + HorisontalPadding * i, top + VerticalPadding * heigthEquiv);
-									ok = modelsLayout.ContainsKey(tempPoint.ToString());
-									if (ok)
+									neighborTaken = modelsLayout.ContainsKey(tempPoint.ToString());
+									if (neighborTaken)
 										break;
 								}
 							}
