@@ -196,7 +196,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 					this.lineWidthState = this.LinkModel.LineWidthState;
 					// Log base 20, rounded, with a floor of 2. For example, 8000 rows gives log20
 					// = 3, so width 3; 100 rows gives 1.54, rounded to 2.
-					penWidth = Convert.ToInt32(Math.Max(Math.Round(Math.Log((Int32)this.lineWidthState == (Int32)LineWidthTypeState.LineWidthRows ? rows : computeValue, 20)), 2));
+					penWidth = Convert.ToInt32(Math.Max(Math.Round(Math.Log(this.lineWidthState == LineWidthTypeState.LineWidthRows ? rows : computeValue, 20)), 2));
 				}
 			}
 			

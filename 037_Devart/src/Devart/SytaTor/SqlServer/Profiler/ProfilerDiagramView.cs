@@ -596,10 +596,10 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			{
 				OperationLinkModel linkModel = diagram.ControllerService.SelectionService.PrimarySelection.Model as OperationLinkModel;
 				if (linkModel != null)
-					((Devart.Shell.Common.Document.Document)profilerControl.Document).Window.SelectedObject = linkModel;
+					profilerControl.Document.Window.SelectedObject = linkModel;
 			}
 			else
-				((Devart.Shell.Common.Document.Document)profilerControl.Document).Window.SelectedObject = model.BaseModel;
+				profilerControl.Document.Window.SelectedObject = model.BaseModel;
 		}
 
 		class LayoutManager

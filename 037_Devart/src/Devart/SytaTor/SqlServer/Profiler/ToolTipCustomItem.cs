@@ -113,7 +113,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
             // The row height comes from measuring "A", while the size calculation uses
             // fontCache.Height. If these differ, the drawn rows drift from the measured height.
             Size charSize = TextRenderer.MeasureText("A", font);
-            foreach (TextLine line in (vi as ToolTipCustomItemViewInfo).Lines)
+            foreach (TextLine line in vi.Lines)
             {
                 Rectangle bounds = new Rectangle(txtbounds.X, txtbounds.Y + i * charSize.Height, txtbounds.Width, charSize.Height);
                 i++;
