@@ -460,13 +460,13 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		private string GetElementNodeName(string elementName)
 		{
-			string text = Regex.Replace(elementName, "[\\t\\r\\n]|(--[^\\r\\n]*)|(/\\*[\\w\\W]*?(?=\\*/)\\*/)", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant);
-			text = Regex.Replace(text, "[\\s]+", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant).Trim();
-			if (text.Length > NodeNameMaxLength)
+			string nodeName = Regex.Replace(elementName, "[\\t\\r\\n]|(--[^\\r\\n]*)|(/\\*[\\w\\W]*?(?=\\*/)\\*/)", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant);
+			nodeName = Regex.Replace(nodeName, "[\\s]+", " ", RegexOptions.ExplicitCapture | RegexOptions.CultureInvariant).Trim();
+			if (nodeName.Length > NodeNameMaxLength)
 			{
-				return text.Substring(0, NodeNameMaxLength).TrimEnd('.') + "...";
+				return nodeName.Substring(0, NodeNameMaxLength).TrimEnd('.') + "...";
 			}
-			return text;
+			return nodeName;
 		}
 
 		private int GetTotalElapsedTime(ProfilerHistoryElement historyElement)

@@ -98,13 +98,13 @@ namespace Devart.SytaTor.SqlServer.Profiler.Hints
 		{
 			Assembly assembly = entityType.Assembly;
 			Type type = entityType;
-			string text;
+			string resourceName;
 			do
 			{
-				text = $"Documents.Profiler.ProfilerDiagram.Hints.Metadata.{type.Name}Hint.xml";
-				if (assembly.GetManifestResourceInfo(text) != null)
+				resourceName = $"Documents.Profiler.ProfilerDiagram.Hints.Metadata.{type.Name}Hint.xml";
+				if (assembly.GetManifestResourceInfo(resourceName) != null)
 				{
-					using (Stream manifestResourceStream = assembly.GetManifestResourceStream(text))
+					using (Stream manifestResourceStream = assembly.GetManifestResourceStream(resourceName))
 					{
 						XmlSerializer xmlSerializer = new XmlSerializer(typeof(PlanHint));
 						return (PlanHint)xmlSerializer.Deserialize(manifestResourceStream);
