@@ -179,13 +179,13 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         {
             TransferDatabasesInfo info = (TransferDatabasesInfo)e.Argument;
             List<AttachDatabaseInfo> list = new List<AttachDatabaseInfo>();
-            string talraRaory = null;
+            string dataDirectory = null;
 
             foreach (DatabaseOperationInfo operationInfo in info.Databases)
             {
                 // The data directory is queried from the target server at most once per load. The
                 // ref argument carries it across all operations.
-                PrepareDatabaseOperation(operationInfo, info.SourceConnection, info.TargetConnection, ref talraRaory);
+                PrepareDatabaseOperation(operationInfo, info.SourceConnection, info.TargetConnection, ref dataDirectory);
 
                 AttachDatabaseInfo databaseInfo = new AttachDatabaseInfo(operationInfo.TargetDatabaseInfo);
                 databaseInfo.AttachAs = operationInfo.AttachAs;
@@ -202,7 +202,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
             e.Result = list;
         }
 
-        private void PrepareDatabaseOperation(DatabaseOperationInfo operationInfo, IDataConnectionSupport sourceConnection, IDataConnectionSupport targetConnection, ref string talraRaory)
+        private void PrepareDatabaseOperation(DatabaseOperationInfo operationInfo, IDataConnectionSupport sourceConnection, IDataConnectionSupport targetConnection, ref string dataDirectory)
         {
             // only on source
             if (operationInfo.SourceDatabaseInfo == null)
@@ -213,8 +213,8 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
             if (operationInfo.TargetDatabaseInfo == null)
             {
                 // data directory
-                if (talraRaory == null)
-                    talraRaory = SqlFolderBrowserProvider.GetDataDirectory(targetConnection);
+                if (dataDirectory == null)
+                    dataDirectory = SqlFolderBrowserProvider.GetDataDirectory(targetConnection);
 
                 // Target details are cloned, so relocating files leaves SourceDatabaseInfo
                 // unchanged. For example, data directory "D:\Data" and file "db.mdf" give
@@ -222,7 +222,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
                 operationInfo.TargetDatabaseInfo = operationInfo.SourceDatabaseInfo.Clone();
                 foreach (DatabaseFileInfo fileInfo in operationInfo.TargetDatabaseInfo.Files)
                 {
-                    fileInfo.Location = Path.Combine(talraRaory, fileInfo.Name);
+                    fileInfo.Location = Path.Combine(dataDirectory, fileInfo.Name);
                     DatabaseInfoProvider.CheckFileExist(fileInfo, targetConnection);
                 }
             }

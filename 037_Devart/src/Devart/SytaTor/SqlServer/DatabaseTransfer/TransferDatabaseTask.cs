@@ -313,10 +313,10 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 				// The target keeps the source file names but places them in the target server's
 				// default data directory.
 				operationInfo.TargetDatabaseInfo = operationInfo.SourceDatabaseInfo.Clone();
-				string talraRaory = SqlFolderBrowserProvider.GetDataDirectory(info.TargetConnection);
+				string dataDirectory = SqlFolderBrowserProvider.GetDataDirectory(info.TargetConnection);
 				foreach (DatabaseFileInfo file in operationInfo.TargetDatabaseInfo.Files)
 				{
-					file.Location = Path.Combine(talraRaory, file.Name);
+					file.Location = Path.Combine(dataDirectory, file.Name);
 				}
 			}
 			if (operationInfo.TargetDatabaseExists == null)
