@@ -141,7 +141,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
         {
             this.RegisterPage(typeof(SourceTargetRestorePage), "PageRestoreSourceTarget", MsSqlSR.RestoreSourceTargetPage_Caption, MsSqlSR.RestoreSourceTargetPage_Desc, HelpKeywords.RestoreDatabaseSourcePage);
             this.RegisterPage(typeof(FilesRestorePage), "PageRestoreFiles", MsSqlSR.RestoreFilesPage_Caption, MsSqlSR.RestoreFilesPage_Desc, HelpKeywords.RestoreDatabaseFilesPage);
-            this.RegisterPage(typeof(p9au.OptionsRestorePage), "PageRestoreOptions", GlossaryRes.Options, MsSqlSR.RestoreOptionsPage_Desc, HelpKeywords.RestoreDatabaseOptionsPage);
+            this.RegisterPage(typeof(OptionsRestorePage), "PageRestoreOptions", GlossaryRes.Options, MsSqlSR.RestoreOptionsPage_Desc, HelpKeywords.RestoreDatabaseOptionsPage);
             // Restore pages are registered before the base pages, so progress and finish come
             // after options.
             base.RegisterPages();

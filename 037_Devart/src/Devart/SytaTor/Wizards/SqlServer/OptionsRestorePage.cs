@@ -7,9 +7,9 @@ using Devart.SytaTor.SqlServer;
 using Devart.Shell;
 using Devart.Shell.Controls;
 
-namespace p9au
+namespace Devart.SytaTor.Wizards.SqlServer
 {
-	internal class OptionsRestorePage : Devart.SytaTor.Wizards.SqlServer.RestoreBaseWizardPage
+	internal class OptionsRestorePage : RestoreBaseWizardPage
 	{
 		private GroupControl gbRestoreOptions;
 
