@@ -115,13 +115,13 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 			{
 				return false;
 			}
-			bool flag = true;
+			bool filesEqual = true;
 			// Files are compared in order, so the same files in a different order are not equal.
 			for (int i = 0; i < Files.Count; i++)
 			{
-				flag &= Files[i].Equals(databaseFilesInfo.Files[i]);
+				filesEqual &= Files[i].Equals(databaseFilesInfo.Files[i]);
 			}
-			return flag;
+			return filesEqual;
 		}
 	}
 }

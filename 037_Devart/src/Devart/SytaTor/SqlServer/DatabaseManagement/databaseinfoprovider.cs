@@ -242,9 +242,9 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 				int sizeIndex = 2;
 				do
 				{
-					int num = dataReader.GetInt32(typeIndex);
+					int fileType = dataReader.GetInt32(typeIndex);
 					DatabaseFileTypes databaseFileTypes;
-					switch (num)
+					switch (fileType)
 					{
 					case 0:
 						databaseFileTypes = DatabaseFileTypes.Data;
@@ -260,10 +260,10 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 					default:
 						continue;
 					}
-					string text = dataReader.GetString(locationIndex).TrimEnd(' ');
+					string location = dataReader.GetString(locationIndex).TrimEnd(' ');
 					// Size is counted in 8 KB pages: 1280 pages × 8 / 1024 = 10 MB.
-					double num2 = (double)(dataReader.GetInt32(sizeIndex) * 8) / 1024.0;
-					DatabaseFileInfo databaseFileInfo = new DatabaseFileInfo(Path.GetFileName(text), text, databaseFileTypes, num2);
+					double sizeInMegabytes = (double)(dataReader.GetInt32(sizeIndex) * 8) / 1024.0;
+					DatabaseFileInfo databaseFileInfo = new DatabaseFileInfo(Path.GetFileName(location), location, databaseFileTypes, sizeInMegabytes);
 					databaseFileInfo.Status = FileStatus.Exists;
 					files.Add(databaseFileInfo);
 				}
@@ -290,20 +290,20 @@ namespace Devart.SytaTor.SqlServer.DatabaseManagement
 				{
 					throw new MessageException(MsSqlSR.AttachDatabaseMdfFileReadError);
 				}
-				int ordinal = dataReader.GetOrdinal("status");
-				int ordinal2 = dataReader.GetOrdinal("name");
-				int ordinal3 = dataReader.GetOrdinal("filename");
+				int statusOrdinal = dataReader.GetOrdinal("status");
+				int nameOrdinal = dataReader.GetOrdinal("name");
+				int fileNameOrdinal = dataReader.GetOrdinal("filename");
 				while (dataReader.Read())
 				{
 					// Bit 0x40 in status marks the log file.
-					DatabaseFileTypes type = ((dataReader.GetInt32(ordinal) & 0x40) != 0) ? DatabaseFileTypes.Log : DatabaseFileTypes.Data;
-					string text = dataReader.GetString(ordinal2).TrimEnd(' ');
-					string text2 = dataReader.GetString(ordinal3).TrimEnd(' ');
+					DatabaseFileTypes type = ((dataReader.GetInt32(statusOrdinal) & 0x40) != 0) ? DatabaseFileTypes.Log : DatabaseFileTypes.Data;
+					string name = dataReader.GetString(nameOrdinal).TrimEnd(' ');
+					string storedLocation = dataReader.GetString(fileNameOrdinal).TrimEnd(' ');
 					// Stored paths are kept as recorded, except the primary file's (listed first),
 					// which is the file chosen; a file missing there is retried in the folder of
 					// the chosen primary file when existence is checked.
-					string location = files.Count == 0 ? filePath : text2;
-					files.Add(new DatabaseFileInfo(text, location, type, -1.0));
+					string location = files.Count == 0 ? filePath : storedLocation;
+					files.Add(new DatabaseFileInfo(name, location, type, -1.0));
 				}
 			}
 			finally
