@@ -15,9 +15,8 @@ namespace Devart.SytaTor.Projects
 		/// </summary>
 		public static bool IsLeafNodeType(IDeclaration declaration)
 		{
-			// Column, attribute, variable and label declarations return false here and every other
-			// declaration type returns true, so the result is the opposite of what the summary
-			// states.
+			// Column, attribute, variable and label declarations have no children; every other
+			// declaration type can be expanded.
 			switch (declaration.Type)
 			{
 				case DeclarationType.IdColumn:
@@ -29,9 +28,9 @@ namespace Devart.SytaTor.Projects
 				case DeclarationType.IdCursorColumn:
 				case DeclarationType.IdCLRColumn:
 				case DeclarationType.IdLabel:
-					return false;
+					return true;
 			}
-			return true;
+			return false;
 		}
 
 		public ObjectViewItemNode(IDeclaration declaration)
