@@ -771,6 +771,42 @@ namespace Tests
       }
     }
 
+    // A security manager of its own; the tree's deletions reach it as OnNodeDeleted.
+    public class Manager : DbSecurityManager
+    {
+      public Manager() : base(new IocContainer(), Guid.Empty) { }
+      protected override DbPrincipal ConnectionCurrentUser => null;
+      public void Deleted(INode node) => OnNodeDeleted(node);
+    }
+
+    // A node deleted in the tree while the edited object holds unsaved edits leaves them marked modified, so that the
+    // manager still asks to save them before moving on, or to keep them when the edited object itself was deleted.
+    [Fact]
+    public void ANodeDeletedInTheTreeKeepsTheEditedObjectsUnsavedEditsMarked()
+    {
+      Guid[] replaced = { typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IShell).GUID, typeof(IVisualStyleService).GUID, typeof(ICommandService).GUID };
+      ServiceInfo[] previous = ServiceRegistrations.Save(replaced);
+      ServiceManager.AddService(replaced[0], new Moq.Mock<IDataConnectionService> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[1], new Moq.Mock<IImageRepository> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[2], new Moq.Mock<IShell> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[3], new Moq.Mock<IVisualStyleService> { DefaultValue = Moq.DefaultValue.Mock }.Object);
+      ServiceManager.AddService(replaced[4], Moq.Mock.Of<ICommandService>(s => s.FindCommand("Refresh", "Standard") == Moq.Mock.Of<ICommand>(c => c.ToolTip == "Refresh")));
+      try
+      {
+        using (var manager = new Manager())
+        {
+          var modified = typeof(DbSecurityManager).GetField("isObjectModified", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+          modified.SetValue(manager, true);
+          manager.Deleted(Moq.Mock.Of<INode>(n => n.NodeObject == new Principal("USER", "bob", false, null)));
+          Assert.True((bool)modified.GetValue(manager));
+        }
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(replaced, previous);
+      }
+    }
+
     static List<INode> Children(ISecurityDataConnectionHierarchy hierarchy, INode node)
     {
       Exception error = null;

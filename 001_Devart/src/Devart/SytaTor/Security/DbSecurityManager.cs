@@ -613,8 +613,8 @@ namespace Devart.SytaTor.Security
     }
 
     /// <summary>
-    /// Records a deleted node for reconciliation when the tree unlocks. The backing field is
-    /// written directly, so the caption and controls are not updated here.
+    /// Records a deleted node for reconciliation when the tree unlocks; the edited object's
+    /// modified flag is left to that reconciliation.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void OnNodeDeleted(INode node)
@@ -622,7 +622,6 @@ namespace Devart.SytaTor.Security
       DbObject dbObject = node.NodeObject as DbObject;
       if (dbObject != null)
         XmodifiedObjects[dbObject] = ChangeKind.Deleted;
-      isObjectModified = false;
     }
     #endregion
 
