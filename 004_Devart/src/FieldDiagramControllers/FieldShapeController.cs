@@ -169,15 +169,15 @@ namespace FieldDiagramControllers
 
       base.FillShape(shape);
 
+      // Only the controller's own shape is filled; the test comes before BeginUpdate, so a return
+      // leaves no child inside an update.
+      if (shape != Shape)
+        return;
+
       filterIcon.BeginUpdate();
 
       keyIcon.BeginUpdate();
       NameLabel.BeginUpdate();
-
-      // This return leaves the filter icon, key icon and label inside BeginUpdate because their
-      // EndUpdate calls come only at the end of the method.
-      if (shape != Shape)
-        return;
 
       IFieldModel fieldModel = (IFieldModel)Model;
 

@@ -133,15 +133,15 @@ namespace Ghlo
                 return;
             }
             base.FillShape(shape);
-            filterImage.BeginUpdate();
-            keyImage.BeginUpdate();
-            nameLabel.BeginUpdate();
             // Only the controller's own shape is filled. Other shapes are left as the base
             // implementation prepared them.
             if (shape != Shape)
             {
                 return;
             }
+            filterImage.BeginUpdate();
+            keyImage.BeginUpdate();
+            nameLabel.BeginUpdate();
             IFieldModel fieldModel = (IFieldModel)Model;
             switch (fieldModel.KeyType)
             {
