@@ -874,6 +874,34 @@ namespace Tests
       Assert.Equal(new[] { "Orders" }, conflicts.Select(c => ((Devart.SytaTor.IDbObject)c.GetType().GetProperty("Source").GetValue(c)).Name));
     }
 
+    // A conflict resolved as theirs (020's DedicatedSourceControl) becomes a remote change with the scripts' side as its
+    // source: the sides trade places, and a table that differs between them still differs.
+    [Fact]
+    public void AConflictResolvedAsTheirsStaysDifferentWithItsSidesExchanged()
+    {
+      var database = new Moq.Mock<Devart.SytaTor.IDbObject>().Object;
+      var script = new Moq.Mock<Devart.SytaTor.IDbObject>().Object;
+      var pair = new Moq.Mock<Devart.SytaTor.Comparison.Data.IComparisonObject>();
+      pair.SetupGet(o => o.Source).Returns(database);
+      pair.SetupGet(o => o.Target).Returns(script);
+      pair.SetupGet(o => o.State).Returns(Devart.SytaTor.Compare.ComparisonState.Different);
+      Type Part(string name) => typeof(Devart.SytaTor.SourceControl.ISourceControlService).Assembly.GetType("Devart.SytaTor.SourceControl." + name, true);
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      object conflict = Activator.CreateInstance(Part("ComparisonObject"), pair.Object);
+      var conflicts = (System.Collections.IList)Part("SourceControlModel").GetProperty("ConflictedObjects").GetValue(model);
+      conflicts.Add(conflict);
+      object sourceControl = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(Part("DedicatedSourceControl"));
+      Part("SourceControl").GetProperty("Model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sourceControl, model);
+      var resolved = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Part("ComparisonObject")));
+      resolved.Add(conflict);
+      Part("SourceControl").GetMethod("ResolveConflictTheirs").Invoke(sourceControl, new object[] { resolved });
+      object remote = ((System.Collections.IEnumerable)Part("SourceControlModel").GetProperty("RemotelyChangedObjects").GetValue(model)).Cast<object>().Single();
+      Assert.Empty(conflicts);
+      Assert.Same(script, Part("ComparisonObject").GetProperty("Source").GetValue(remote));
+      Assert.Same(database, Part("ComparisonObject").GetProperty("Target").GetValue(remote));
+      Assert.Equal(Devart.SytaTor.Compare.ComparisonState.Different, Part("ComparisonObject").GetProperty("State").GetValue(remote));
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).

@@ -26,8 +26,8 @@ namespace Devart.SytaTor.SourceControl
 
 		/// <summary>
 		/// Swaps Source and Target in place and mirrors the state, so SourceOnly and TargetOnly
-		/// trade places while Different and Identical trade places. Any other state is left
-		/// unchanged. Applying it twice restores the original object.
+		/// trade places. Any other state, Different and Identical too, is left unchanged. Applying
+		/// it twice restores the original object.
 		/// </summary>
 		public static void Reverse(ComparisonObject comparisonObject)
 		{
@@ -42,12 +42,6 @@ namespace Devart.SytaTor.SourceControl
 					break;
 				case ComparisonState.TargetOnly:
 					comparisonObject.State = ComparisonState.SourceOnly;
-					break;
-				case ComparisonState.Different:
-					comparisonObject.State = ComparisonState.Identical;
-					break;
-				case ComparisonState.Identical:
-					comparisonObject.State = ComparisonState.Different;
 					break;
 			}
 
