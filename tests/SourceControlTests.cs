@@ -902,6 +902,27 @@ namespace Tests
       Assert.Equal(Devart.SytaTor.Compare.ComparisonState.Different, Part("ComparisonObject").GetProperty("State").GetValue(remote));
     }
 
+    // The comparison module's pair (020's ComparisonStates.ComparisonPair) is flipped when it becomes a remote change: its
+    // sides trade places, one-sided states with them, and pairs found identical or different stay so.
+    [Fact]
+    public void AFlippedComparisonPairKeepsWhetherItsSidesDiffer()
+    {
+      Type pairType = typeof(Devart.SytaTor.SourceControl.ISourceControlService).Assembly.GetType("ComparisonStates.ComparisonPair", true);
+      Devart.SytaTor.Compare.ComparisonState Flipped(Devart.SytaTor.Compare.ComparisonState state)
+      {
+        var compared = new Moq.Mock<Devart.SytaTor.Comparison.Data.IComparisonObject>();
+        compared.SetupGet(o => o.Source).Returns(new Moq.Mock<Devart.SytaTor.IDbObject>().Object);
+        compared.SetupGet(o => o.State).Returns(state);
+        object pair = Activator.CreateInstance(pairType, compared.Object);
+        pairType.GetMethod("FlipComparison").Invoke(null, new[] { pair });
+        Assert.Null(pairType.GetMethod("GetSource").Invoke(pair, null));
+        return (Devart.SytaTor.Compare.ComparisonState)pairType.GetMethod("GetState").Invoke(pair, null);
+      }
+      Assert.Equal(Devart.SytaTor.Compare.ComparisonState.Identical, Flipped(Devart.SytaTor.Compare.ComparisonState.Identical));
+      Assert.Equal(Devart.SytaTor.Compare.ComparisonState.Different, Flipped(Devart.SytaTor.Compare.ComparisonState.Different));
+      Assert.Equal(Devart.SytaTor.Compare.ComparisonState.TargetOnly, Flipped(Devart.SytaTor.Compare.ComparisonState.SourceOnly));
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).

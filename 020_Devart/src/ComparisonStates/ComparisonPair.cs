@@ -61,15 +61,9 @@ namespace ComparisonStates
 			IDbObject temp = comparisonObject.GetSource();
 			comparisonObject.SetSource(comparisonObject.GetTarget());
 			comparisonObject.SetTarget(temp);
-			// Identical and Different are exchanged, just as SourceOnly and TargetOnly are. Any
-			// other state is kept as it is. The ignore flag is never touched.
+			// SourceOnly and TargetOnly are exchanged. Any other state, Identical and Different
+			// too, is kept as it is. The ignore flag is never touched.
 			switch (comparisonObject.GetState()) {
-				case ComparisonState.Different:
-					comparisonObject.SetState(ComparisonState.Identical);
-					return;
-				case ComparisonState.Identical:
-					comparisonObject.SetState(ComparisonState.Different);
-					return;
 				case ComparisonState.TargetOnly:
 					comparisonObject.SetState(ComparisonState.SourceOnly);
 					return;
