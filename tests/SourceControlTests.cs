@@ -923,6 +923,33 @@ namespace Tests
       Assert.Equal(Devart.SytaTor.Compare.ComparisonState.TargetOnly, Flipped(Devart.SytaTor.Compare.ComparisonState.SourceOnly));
     }
 
+    // The one-way comparison of the database with the scripts (020's OneWayCompareAlgorithmItem) lists as locally changed
+    // what was altered, made or dropped in the database, and leaves out what is the same on both sides.
+    [Fact]
+    public void AnObjectMadeInTheDatabaseAloneIsListedAsLocallyChanged()
+    {
+      Devart.SytaTor.Comparison.Data.IComparisonObject Pair(string name, Devart.SytaTor.Compare.ComparisonState state)
+      {
+        var dbObject = new Moq.Mock<Devart.SytaTor.IDbObject>();
+        dbObject.SetupGet(o => o.Name).Returns(name);
+        dbObject.SetupGet(o => o.SchemaName).Returns("dbo");
+        dbObject.SetupGet(o => o.ObjectType).Returns("Table");
+        var pair = new Moq.Mock<Devart.SytaTor.Comparison.Data.IComparisonObject>();
+        pair.SetupGet(o => o.Source).Returns(dbObject.Object);
+        pair.SetupGet(o => o.State).Returns(state);
+        return pair.Object;
+      }
+      var result = new Moq.Mock<Devart.SytaTor.Compare.IComparisonResult>();
+      result.SetupGet(r => r.ComparisonObjects).Returns(new[] { Pair("Orders", Devart.SytaTor.Compare.ComparisonState.Different), Pair("Items", Devart.SytaTor.Compare.ComparisonState.Identical),
+        Pair("Recent", Devart.SytaTor.Compare.ComparisonState.SourceOnly) }.ToList());
+      Type Part(string name) => typeof(Devart.SytaTor.SourceControl.ISourceControlService).Assembly.GetType("Devart.SytaTor.SourceControl." + name, true);
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      object compare = Activator.CreateInstance(Part("OneWayCompareAlgorithmItem"), model, null);
+      compare.GetType().GetMethod("CollectChanges", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(compare, new object[] { result.Object });
+      var changed = ((System.Collections.IEnumerable)Part("SourceControlModel").GetProperty("LocallyChangedObjects").GetValue(model)).Cast<object>();
+      Assert.Equal(new[] { "Orders", "Recent" }, changed.Select(c => ((Devart.SytaTor.IDbObject)c.GetType().GetProperty("Source").GetValue(c)).Name));
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).

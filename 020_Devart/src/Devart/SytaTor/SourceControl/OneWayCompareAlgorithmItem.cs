@@ -28,8 +28,8 @@ namespace Devart.SytaTor.SourceControl {
 			foreach (IComparisonObject comparisonObject in comparisonResult.ComparisonObjects) {
 				// States not listed here are ignored, as is Source.
 				switch (comparisonObject.State) {
-					case ComparisonState.Target:
-					case ComparisonState.SourceTarget:
+					case ComparisonState.SourceOnly:
+					case ComparisonState.TargetOnly:
 					case ComparisonState.Different:
 						// A copy is stored, so the result can be disposed right after collection.
 						this.SourceControlModel.LocallyChangedObjects.Add(new ComparisonObject(comparisonObject));
