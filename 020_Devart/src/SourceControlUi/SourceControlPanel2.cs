@@ -1126,7 +1126,10 @@ namespace SourceControlUi {
                                       item.Checked &&
                                       (object)(d.Source ??
                                                d.Target) ==
-                                      (object)item.GetDbObject()
+                                      (object)(item.GetDbObject()
+                                                   .GetSource() ??
+                                               item.GetDbObject()
+                                                   .GetTarget())
                               ) ==
                           null);
       List<ISchemaComparisonObject>
