@@ -187,7 +187,7 @@ namespace Devart.SytaTor.SourceControl.SqlServer
     /// </summary>
     public const string DatabaseEventNotificationEvents = "SELECT\r\n  e.object_id,\r\n  en.name,\r\n  en.object_id as obj_id,\r\n  e.type_desc\r\nFROM sys.events AS e WITH(NOLOCK)\r\nLEFT JOIN sys.event_notifications AS en WITH(NOLOCK)\r\n  ON en.object_id = e.object_id\r\nWHERE e.is_trigger_event = 0\r\nORDER BY obj_id";
 
-    public const string ServerEventNotificationEvents = "SELECT \r\n  e.object_id,\r\n  en.name,\r\n  en.object_id as obj_id,\r\n  e.type_desc\r\nFROM sys.server_events e \r\nLEFT JOIN sys.server_event_notifications en\r\n  ON e.object_id = en.object_id\r\nWHERE en.object_id != NULL\r\nORDER BY obj_id";
+    public const string ServerEventNotificationEvents = "SELECT \r\n  e.object_id,\r\n  en.name,\r\n  en.object_id as obj_id,\r\n  e.type_desc\r\nFROM sys.server_events e \r\nLEFT JOIN sys.server_event_notifications en\r\n  ON e.object_id = en.object_id\r\nWHERE en.object_id IS NOT NULL\r\nORDER BY obj_id";
 
     /// <summary>
     /// In sys.extended_properties, class 0 is the database itself. The SQL_VARIANT_PROPERTY columns
