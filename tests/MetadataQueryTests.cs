@@ -170,6 +170,25 @@ namespace Tests
       Assert.Equal(new object[] { "ck_qty", "([qty]>(0))", false, "order_lines", "sales" }, new object[] { check.Name, check.LogicalExpression, check.Enabled, check.Parent.Name, check.Parent.Parent.Name });
     }
 
+    [Fact]
+    public void ForeignKeyColumnsReferToTheColumnsOfTheReferencedTable()
+    {
+      ServerReaderContext context = CreateContext();
+      IServerReader keys = Create("ForeignKeys.ForeignKeyLoader"), columns = Create("ForeignKeyColumns.ForeignKeyColumnLoader");
+      columns.GetType().GetMethod("AddDependency").Invoke(columns, new object[] { keys.Name });
+      context.AddReader(keys);
+      context.AddReader(columns);
+      Fetch(keys, "schema_name,parent_name,referenced_schema,referenced_table,name,is_system_named,delete_referential_action_desc,update_referential_action_desc,referenced_constraint,is_not_for_replication,is_disabled,is_not_trusted,is_system",
+        new object[] { "sales", "orders", "crm", "customers", "fk_orders_customer", false, "NO_ACTION", "NO_ACTION", "pk_customers", false, false, false, false });
+      Fetch(columns, "schema_name,table_name,foreign_key,column_name,referenced_column_name",
+        new object[] { "sales", "orders", "fk_orders_customer", "customer_id", "id" });
+
+      var key = context.Models.OfType<SqlForeignKeyModel>().Single();
+      Assert.Equal(new[] { "customer_id", "orders" }, new[] { key.GetReference("FK_OwnColumn").Name, key.GetReference("FK_OwnColumn").Parent.Name });
+      var referenced = key.GetReferencedColumns().Single();
+      Assert.Equal(new[] { "id", "customers", "crm" }, new[] { referenced.Name, referenced.Parent.Name, referenced.Parent.Parent.Name });
+    }
+
     private static void Server(ServerReaderContext context, int version, bool memoryOptimizedData = false)
     {
       var info = new Moq.Mock<IServerInformation>();

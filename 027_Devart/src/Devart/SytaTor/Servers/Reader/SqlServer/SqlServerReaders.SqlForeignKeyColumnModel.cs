@@ -76,7 +76,7 @@ ORDER BY
           reference.Parent = model.Parent;
           model.AddReference(reference);
           reference = CreateReference(referencedColumnName, DbObjectType.Column, "FK_ReferencesColumn");
-          reference.Parent = model.Parent;
+          reference.Parent = model.TargetTable;
           model.AddReference(reference);
         }
       }
