@@ -65,8 +65,8 @@ namespace Devart.SytaTor.ZalbeLia.Integration.PlugIns
 				case "System.Data.SqlTypes.SqlBytes":
 				case "Microsoft.SqlServer.Types.SqlHierarchyId":
 					{
-						SqlBinary val0 = (SqlBinary)value;
-						if (val0.Value == null)
+						SqlBytes val0 = value as SqlBytes;
+						if (val0 == null)
 						{
 							return value;
 						}
