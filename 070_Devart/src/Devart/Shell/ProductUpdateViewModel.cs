@@ -110,7 +110,7 @@ namespace Devart.Shell
             String fileName = GetUpdateFilePath(productInfo_);
 
             var parameters = new UpdateParameters(ServiceManager.Shell.ProductInfo);
-            string quadeNiaite = "http://" + parameters.QuadeNiaite + "/";
+            string quadeNiaite = "https://" + parameters.QuadeNiaite + "/";
             StringBuilder sb = new StringBuilder(productInfo_.GetString(ProductInfoString.ProductUpdateUrlFormat));
             sb.Replace("[$QuadeNiaite]", quadeNiaite);
             sb.Replace("[$Major]", Version.Major.ToString());
