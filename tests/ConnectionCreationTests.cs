@@ -387,6 +387,18 @@ namespace Tests
       }
     }
 
+    // The studio's provider list fills from the providers' containers when first asked: its count, which the server list
+    // and the connection grid read before any provider, already counts them.
+    [Fact]
+    public void TheProviderListCountsItsProvidersBeforeAnyIsRead()
+    {
+      var root = new IocContainer();
+      new IocContainer(ProviderId, root);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      var providers = (IDatabaseProviderService)new DataConnectionModule().GetService(typeof(IDatabaseProviderService).GUID);
+      Assert.Equal(1, providers.Count);
+    }
+
     class DatabaseAction : DatabaseActionPresenter
     {
       readonly Control view = new Form { Text = "Detach Database" };

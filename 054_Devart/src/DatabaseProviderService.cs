@@ -23,12 +23,15 @@ class DatabaseProviderList : IDatabaseProviderService, ICacheable
 
   #region IDatabaseProviderService Members
 
-  /// <summary>
-  /// Does not trigger Init, so it can report 0 before the list is first used.
-  /// </summary>
   public int Count
   {
-      get{return providers.Count;}
+    get
+    {
+      if (!IsInitialized)
+        Init();
+
+      return providers.Count;
+    }
   }
 
   public bool IsSynchronized
@@ -135,7 +138,7 @@ class DatabaseProviderList : IDatabaseProviderService, ICacheable
 
 
   /// <summary>
-  /// Like Count and GetEnumerator, this does not trigger Init.
+  /// Like GetEnumerator, this does not trigger Init.
   /// </summary>
   public void CopyTo(Array array, int index)
   {

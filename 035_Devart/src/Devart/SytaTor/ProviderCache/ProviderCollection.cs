@@ -10,8 +10,8 @@ using Devart.Shell.Utils;
 namespace Devart.SytaTor.ProviderCache
 {
     /// <summary>
-    /// Provider list that fills lazily from child IoC containers or from a cache stream. Count does
-    /// not trigger loading, so it is 0 until an indexer, SaveToCache or LoadFromCache runs.
+    /// Provider list that fills lazily from child IoC containers or from a cache stream, on the first
+    /// Count, indexer or SaveToCache, unless LoadFromCache has run.
     /// </summary>
     internal class ProviderCollection : IDatabaseProviderService, ICacheable
     {
@@ -26,7 +26,14 @@ namespace Devart.SytaTor.ProviderCache
 
         public int Count
         {
-            get { return items.Count; }
+            get
+            {
+                if (!isLoaded)
+                {
+                    LoadProviders();
+                }
+                return items.Count;
+            }
         }
 
         public bool IsSynchronized
