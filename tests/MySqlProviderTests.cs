@@ -215,6 +215,30 @@ namespace Tests
       }
     }
 
+    // A statement that names a local file gets that file's rows from the client.
+    [Fact]
+    public void ALocalFileThatTheStatementNamesIsLoaded()
+    {
+      string file = System.IO.Path.GetTempFileName();
+      try
+      {
+        System.IO.File.WriteAllText(file, "10\tAccounting\n");
+        using (IDbConnection connection = Connect())
+        {
+          using (IDbCommand create = Command(connection, "CREATE TABLE " + table + " (deptno INT, dname VARCHAR(40))"))
+            create.ExecuteNonQuery();
+          using (IDbCommand load = Command(connection, "LOAD DATA LOCAL INFILE '" + file + "' INTO TABLE " + table))
+            load.ExecuteNonQuery();
+          using (IDbCommand count = Command(connection, "SELECT COUNT(*) FROM " + table))
+            Assert.Equal(1L, Convert.ToInt64(count.ExecuteScalar()));
+        }
+      }
+      finally
+      {
+        System.IO.File.Delete(file);
+      }
+    }
+
     // The studio's MySQL provider as its start registers it (the MySQL container of the provider list): its factory's
     // connection support opens on the server, names it and lists its databases, and splits a script at its delimiters.
     [Fact]

@@ -14,6 +14,7 @@ namespace Devart.Data.MySql
         public string ServerVersion = string.Empty;
         private string dataSource = string.Empty;
         private string info;
+        private string statementText;
         private int port = 3306;
         private int clientFlags = 107141;
         private int sessionId;
@@ -255,6 +256,16 @@ namespace Devart.Data.MySql
                     if (A_1 == -1)
                     {
                         info = PacketStream.u();
+                        if (statementText == null || !statementText.Contains(info) && !statementText.Contains(info.Replace("\\", "\\\\")))
+                        {
+                            string local_2 = info;
+                            // A file that the sent statement does not name is not read: the empty packet ends the
+                            // transfer, the server's answer is read, and the statement fails.
+                            PacketStream.b(new byte[11], 0);
+                            ReadResultHeader(out A_0, out A_1, A_2);
+                            a(RowStatus.a);
+                            throw new MySqlError(0, string.Format("Error during loading data: the local file '{0}' is not sent to the server.", (object)local_2));
+                        }
                         LoadLocalFile(info);
                         ReadResultHeader(out A_0, out A_1, A_2);
                         return;
@@ -598,6 +609,7 @@ namespace Devart.Data.MySql
 
         public override ResultSetBaseType ExecuteQuery(byte[] A_0, int A_1, bool A_2, string A_3)
         {
+            statementText = A_3;
             f();
             if (!HasMoreResults())
                 SendCommandPayload(CommandType2.d, A_0, A_1 - 1, true);
