@@ -145,7 +145,7 @@ namespace Devart.Data.Rest
           }
 
           if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNameMismatch) != 0)
-            error = error || !restUri.GetIsRootRelative();
+            error = true;
 
           if ((sslPolicyErrors & System.Net.Security.SslPolicyErrors.RemoteCertificateNotAvailable) != 0)
             error = true;
