@@ -106,7 +106,8 @@ internal sealed class CommandBarButton : BarItemController
     it.ItemClick += OnExecCommand;
     it.BeforePopup += PopupSync;
 
-    OnDropDown();
+    if(mPopupLsbCmdBar != null)
+      it.DropDownEnabled = true;
     CaptionStyle = mChecked;
 
     base.InitInstance(it);
