@@ -160,6 +160,7 @@ internal sealed class ContextBar : CommandBarBase
 			    control = new DropDownControl(this, controlType, command, id);
 			    break;
 
+		    case CommandBarControlType.Button:
 		    case CommandBarControlType.NewMenu:
 		    case CommandBarControlType.NewToolbar:
 		    case CommandBarControlType.BarPlacesSubMenu:

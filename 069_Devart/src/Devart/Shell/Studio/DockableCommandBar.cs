@@ -153,6 +153,7 @@ namespace Devart.Shell.Studio
 			case CommandBarControlType.Visible:
 				control = new CommandBarSubControl(this, type, command, position);
 				break;
+			case CommandBarControlType.Button:
 			case CommandBarControlType.Spliter:
 			case CommandBarControlType.PushButton:
 			case CommandBarControlType.ListBox:
