@@ -336,8 +336,9 @@ namespace Devart.Shell.Studio.Forms {
       // its parent.
       while (!node.IsValid) {
         int index = this._allOptions.IndexOf(node) + 1;
-        // This index assumes an invalid node is never last in _allOptions; if it is, the indexer
-        // throws.
+        // An invalid node that is last in _allOptions has no child to show.
+        if (index >= this._allOptions.Count)
+          break;
         OptionsForm.DOptionNode allOption = this._allOptions[index];
         if (allOption.Source.Parent != node.Source)
           break;

@@ -204,9 +204,11 @@ namespace Devart.Shell.UI {
 
       // A category without its own page hands activation to its first child, repeating down the
       // tree. The child is the next entry in nodes because FillTreeNodes adds depth-first. When
-      // the node is the last entry, nodes[indx] is out of range and throws.
+      // the node is the last entry, the loop stops on it.
       while (!node.IsPageAvailable) {
         int indx = nodes.IndexOf(node) + 1;
+        if (indx >= nodes.Count)
+          break;
         TreeListNodeData child = (TreeListNodeData)nodes[indx];
 
         // The next entry is not a child when the category has no children; the loop then stops on

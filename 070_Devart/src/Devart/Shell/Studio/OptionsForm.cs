@@ -276,6 +276,9 @@ namespace Devart.Shell.Studio {
       _focusedPageInfo = pageInfo;
       while (!pageInfo.IsVisible) {
         var nextIndex = _pageInfos.IndexOf(pageInfo) + 1;
+        if (nextIndex >= _pageInfos.Count) {
+          break;
+        }
         var next = _pageInfos[nextIndex];
         if (!ReferenceEquals(next.Node.ParentNode, pageInfo.Node)) {
           break;
