@@ -95,6 +95,22 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void SelectWithThreeConditionsJoinedByAndReadsOnlyTheRowsMatchingAll()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Name FROM CustomerGroups WHERE TaxClassName = 'Retail Customer' AND TaxClassId = 3 AND Name = 'Wholesale'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Wholesale", reader.GetString(0));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
     // A customer inserted without a gender is sent with the store's code for Not Specified.
     [Fact]
     public void InsertingACustomerWithoutAGenderSendsNotSpecified()

@@ -41,6 +41,7 @@ namespace Devart.Data.Magento2
       private MagentoMetadataObject mdObject;
 
       private List<FilterValue> filters = new List<FilterValue>();
+      private int filterGroupCount;
 
       internal Visitor(IMetadataObject metadata, IParameters parameters)
       {
@@ -631,7 +632,7 @@ namespace Devart.Data.Magento2
 
       /// <summary>
       /// Maps the condition tree onto searchCriteria filter groups. The API ORs filters within a
-      /// group and ANDs the groups. So an And sends its two sides to different group indexes, and
+      /// group and ANDs the groups. So an And sends its two sides to new group indexes, and
       /// an Or keeps both sides in the current group. For example, "a=1 AND (b=2 OR c=3)" puts a in
       /// group 1 and both b and c in group 2.
       /// </summary>
@@ -641,8 +642,8 @@ namespace Devart.Data.Magento2
         {
           if (((SqlBinary)expr).Operation == BinaryOperation.And)
           {
-            VisitCondition(((SqlBinary)expr).Left, filterGroupIndex + 1, 0);
-            VisitCondition(((SqlBinary)expr).Right, filterGroupIndex + 2, 0);
+            VisitCondition(((SqlBinary)expr).Left, ++filterGroupCount, 0);
+            VisitCondition(((SqlBinary)expr).Right, ++filterGroupCount, 0);
           }
           if (((SqlBinary)expr).Operation == BinaryOperation.Or)
           {

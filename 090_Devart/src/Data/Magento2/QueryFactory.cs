@@ -24,6 +24,7 @@ namespace Devart.Data.Magento2 {
 			private IParameterCollection connection;
 			private EntityLink index;
 			private List<FilterCondition> conditions = new List<FilterCondition>();
+			private int filter_group_count;
 
 
 			private class FilterCondition {
@@ -618,12 +619,10 @@ namespace Devart.Data.Magento2 {
 			private void HandleCondition(SqlNode section, int filter_group, int internal_group, bool neg = false) {
 				if (IsBinary(section)) {
 					if (((SqlBinary)section).Operation == BinaryOperation.And) {
-						// An AND gives each side its own filter group, left at group+1 and right
-						// at group+2, so separate groups are combined by the API as AND. Nested
-						// ANDs can land on the same number as a sibling branch, merging their
-						// filters into one OR group.
-						HandleCondition(((SqlBinary)section).Left, filter_group + 1, 0);
-						HandleCondition(((SqlBinary)section).Right, filter_group + 2, 0);
+						// An AND gives each side its own new filter group, so separate groups are
+						// combined by the API as AND.
+						HandleCondition(((SqlBinary)section).Left, ++filter_group_count, 0);
+						HandleCondition(((SqlBinary)section).Right, ++filter_group_count, 0);
 					}
 					if (((SqlBinary)section).Operation == BinaryOperation.Or) {
 						// An OR keeps both sides in the same filter group, since filters within
