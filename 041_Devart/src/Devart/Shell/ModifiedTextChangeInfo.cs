@@ -99,11 +99,12 @@ namespace Devart.Shell
 		}
 
 		/// <summary>
-		/// An unknown line has length -1, which fails the bounds check, so Unknown is returned.
+		/// An unknown line has length -1, which fails the check, so Unknown is returned. Positions
+		/// past a line's end are left to the collection, which reports Differ on an empty line.
 		/// </summary>
 		public ComparisonState GetSourceSymbolState(int lineIndex, int linePosition)
 		{
-			if (linePosition >= 0 && linePosition < SourceSymbolStates.GetLineLength(lineIndex))
+			if (linePosition >= 0 && SourceSymbolStates.GetLineLength(lineIndex) >= 0)
 			{
 				return SourceSymbolStates.GetSymbolState(lineIndex, linePosition);
 			}
@@ -112,7 +113,7 @@ namespace Devart.Shell
 
 		public ComparisonState GetTargetSymbolState(int lineIndex, int linePosition)
 		{
-			if (linePosition >= 0 && linePosition < TargetSymbolStates.GetLineLength(lineIndex))
+			if (linePosition >= 0 && TargetSymbolStates.GetLineLength(lineIndex) >= 0)
 			{
 				return TargetSymbolStates.GetSymbolState(lineIndex, linePosition);
 			}
