@@ -96,7 +96,7 @@ namespace Devart.SytaTor.TextComparer
 					// The screen position comes from GetCursorPos rather than the message
 					// parameters, so handlers get screen coordinates.
 					UnsafeNativeMethods.GetCursorPos(ref cursor);
-					MouseMoved(this, new TextMouseEventArgs(TextMouseAction.DoubleClick, MouseButtons.Left, true, cursor.X, cursor.Y));
+					MouseMoved(this, new TextMouseEventArgs(TextMouseAction.MouseMove, MouseButtons.Left, true, cursor.X, cursor.Y));
 				}
 			}
 			catch (Exception ex)
