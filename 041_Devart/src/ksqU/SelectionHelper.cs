@@ -35,8 +35,8 @@ namespace ksqU
       Devart.Shell.TextSpan span = unit.Editor.Selection;
 
       // A selection that ends at column 0 does not count its bottom line. A multiline selection
-      // must cover at least three lines, or four when the bottom line is not counted.
-      int lines = 2;
+      // must cover at least two lines, or three when the bottom line is not counted.
+      int lines = 1;
       if (span.Right == 0)
       {
         ++lines;
