@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Text;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
 using Devart.SytaTor;
@@ -99,6 +101,20 @@ namespace Tests
       Assert.Throws<ArgumentException>(() => ExcelHelper.PointToExcelCoordinate(new Point(-1, 0), true));
       Assert.Equal(Rectangle.Empty, ExcelHelper.ParseExcelRange("A1", true));
       Assert.Empty(ExcelHelper.GetExcelColumnNames(0));
+    }
+
+    [Fact]
+    public void ATextAppendedToAFilledCacheIsReadBackWhole()
+    {
+      var stream = new MemoryStream();
+      stream.Write(Encoding.UTF8.GetBytes("select 1"), 0, 8);
+      stream.Position = 0;
+      var writer = (ITextCacheWriter)Activator.CreateInstance(typeof(ITextCacheWriter).Assembly.GetType("Devart.SytaTor.TextCacheWriter"), stream);
+      long offset = writer.Position;
+      writer.Write("select 2");
+      var reader = (ITextCacheReader)Activator.CreateInstance(typeof(ITextCacheWriter).Assembly.GetType("Devart.SytaTor.TextCacheReader"), stream);
+      Assert.Equal("select 1", reader.Read(new ObjectCacheInfo { Offset = 0, Length = 8 }));
+      Assert.Equal("select 2", reader.Read(new ObjectCacheInfo { Offset = offset, Length = 8 }));
     }
   }
 }

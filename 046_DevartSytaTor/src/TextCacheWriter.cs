@@ -10,7 +10,7 @@ namespace Devart.SytaTor
 
 		public TextCacheWriter(Stream stream)
 		{
-			this.writer = new StreamWriter(stream, Encoding.UTF8);
+			this.writer = new StreamWriter(stream, new UTF8Encoding(false));
 			// Writes are appended at the end of the existing stream.
 			stream.Position = stream.Length;
 		}
