@@ -93,6 +93,20 @@ namespace Tests
       Assert.Contains("<RelOp NodeId='2'", (string)element.FindElement("Plan XML").Data);
     }
 
+    // Plans merged into one diagram (the model made from several plans): it stands on the first plan's first statement,
+    // its warnings and operators.
+    [Fact]
+    public void MergedPlans_AreShownFromTheFirstPlansStatement()
+    {
+      object seek = LoadPlan(SeekPlan);
+      Array plans = Array.CreateInstance(seek.GetType(), 2);
+      plans.SetValue(seek, 0);
+      plans.SetValue(LoadPlan(SeekPlan), 1);
+      object model = Activator.CreateInstance(Studio.GetType("Devart.SytaTor.SqlServer.Profiler.Models.ShowPlanXmlViewModel", true), new object[] { plans });
+      Assert.True((bool)Get(model, "HasWarnings")); // the missing index
+      Assert.Equal("Nested Loops", Get(Children(model)[0], "StatementValue"));
+    }
+
     const string ScanPlan =
       "<ShowPlanXML xmlns='" + Ns + "' Version='1.5' Build='13.0.4001.0'><BatchSequence><Batch><Statements>" +
       "<StmtSimple StatementText='SELECT * FROM dbo.Log' StatementId='1' StatementType='SELECT' StatementSubTreeCost='0.0032831' StatementEstRows='1'><QueryPlan>" +

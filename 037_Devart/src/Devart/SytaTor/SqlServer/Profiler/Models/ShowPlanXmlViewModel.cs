@@ -57,6 +57,10 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models
             }
             else
                 plan = plans[0];
+
+            // The root is the first statement of the (merged) plan.
+            BaseStmtInfoType statement = plan.BatchSequence[0][0].Items[0];
+            RootModel = (StmtInfoViewModel)ViewModelBuider.CreateViewModel(statement.GetType(), statement);
         }
 
         #endregion
