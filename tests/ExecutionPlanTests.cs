@@ -150,6 +150,19 @@ namespace Tests
       Assert.True(double.IsNaN((double)Get(element.FindElement("Plan Tree").Data, "SubtreeCost")));
     }
 
+    // The top operations grid shown for an element that holds no statement: an empty grid.
+    [Fact]
+    public void TopOperations_OfAnElementWithoutAStatement_AreAnEmptyGrid()
+    {
+      if (!(ServiceManager.Images is IMocked<IImageRepository>))
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Mock<IImageRepository>().Object);
+      using (var control = (ProfilerPropertiesControl)Activator.CreateInstance(Studio.GetType("Devart.SytaTor.SqlServer.Profiler.TopOperationsControl", true), new object[] { null }))
+      {
+        var result = new ProfilerHistoryElement("SELECT 1", DateTime.Now, 0f, null, new ProfilerElement[0]);
+        control.ShowInfo(result, new ProfilerElement("Plan XML", "<ShowPlanXML/>"), "");
+      }
+    }
+
     // The profiling job through 037's own profiler control (the control the SQL document shows its profiling in): a saved
     // plan's statement, as a profiling result, is shown as the control shows a
     // node chosen in its history: its diagram element draws the plan's operators on the diagram view.

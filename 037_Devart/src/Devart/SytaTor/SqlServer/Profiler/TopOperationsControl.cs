@@ -76,11 +76,11 @@ namespace Devart.SytaTor.SqlServer.Profiler
             this.currentElement = element;
 
 			// Returns null when the element's data is not a StmtInfoViewModel, and the grid is
-			// then bound to null.
+			// then bound to null and its columns are left as they are.
 			DataTable table = this.GetPropertyTable(element);
 
 			this.dgProperties.DataSource = table;
-            if (!updated)
+            if (!updated || table == null)
             {
                 return;
             }
