@@ -254,6 +254,21 @@ namespace Tests
       Assert.False(list.IsRefreshing);
       Assert.IsType<System.Data.SqlClient.SqlException>(error);
     }
+    // After a lost connection a statement is sent again only where it reads: a SELECT, alone or after USE; a change, alone
+    // or after USE, is not; a USE alone is.
+    [Fact]
+    public void OnlyAReadingStatementIsSentAgainAfterALostConnection()
+    {
+      IDataConnectionSupport support = Connection();
+      var canReexecute = support.GetType().GetMethod("CanReexecute", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+      Func<string, bool> can = statement => (bool)canReexecute.Invoke(support, new object[] { statement });
+      Assert.False(can("USE shop; DELETE FROM dbo.Orders"));
+      Assert.False(can("DELETE FROM dbo.Orders"));
+      Assert.True(can("USE shop; SELECT * FROM dbo.Orders"));
+      Assert.True(can("SELECT * FROM dbo.Orders"));
+      Assert.True(can("USE [shop];\nSELECT 1"));
+      Assert.True(can("USE"));
+    }
     // A connection's Databases folder (037 SqlDataConnectionSupport's DbObjectExtendedCollection) lists the databases
     // its reader reads, then its sub-folders (system databases, snapshots) as nodes of their own.
     [Fact]

@@ -1444,19 +1444,24 @@ namespace Devart.SytaTor.SqlServer
     {
       Lexer lexer = GetLexer(statement);
       // A statement can be re-executed if it starts with SELECT, or with USE followed by SELECT.
-      // Any other leading identifier means it may change data or state, so it is not repeated.
-      if (lexer.GetNextToken().Type == TokenType.Identifier)
+      // Any other leading word (identifier or keyword) means it may change data or state, so it is
+      // not repeated.
+      if (lexer.GetNextToken().Type == TokenType.Identifier || lexer.Current.Type == TokenType.Keyword)
       {
         if (lexer.Current.ToString().ToUpperInvariant() == "USE")
         {
-          // Skips the database name after USE up to the next identifier, which is then checked
-          // against SELECT.
+          // Skips to the database name after USE, then up to the next word (or the end of the
+          // text), which is then checked against SELECT.
           do
           {
           }
-          while (lexer.Current.Type != TokenType.WhiteSpace && lexer.GetNextToken().Type != TokenType.Identifier);
+          while (lexer.GetNextToken().Type != TokenType.Identifier && lexer.Current.Type != TokenType.Keyword && lexer.Current.Type != TokenType.EndOfFile);
+          do
+          {
+          }
+          while (lexer.GetNextToken().Type != TokenType.Identifier && lexer.Current.Type != TokenType.Keyword && lexer.Current.Type != TokenType.EndOfFile);
         }
-        if (lexer.Current.Type == TokenType.Identifier && lexer.Current.ToString().ToUpperInvariant() != "SELECT")
+        if ((lexer.Current.Type == TokenType.Identifier || lexer.Current.Type == TokenType.Keyword) && lexer.Current.ToString().ToUpperInvariant() != "SELECT")
           return false;
       }
       return true;
