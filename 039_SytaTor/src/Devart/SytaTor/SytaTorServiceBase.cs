@@ -246,10 +246,10 @@ namespace Devart.SytaTor
         realPassword = builder["Password"] as string;
       string securityInfoPassword = null;
       dataConnection.SecurityInfo.TryGetValue("Password", out securityInfoPassword);
-      // The connection opens unchanged when the caller gave a password, or when neither string
-      // carries one and a password is already held in the security info; otherwise the caller's
-      // null password is written into the stored connection string before opening.
-      if (realPassword != null || (realPassword == oldPassword && securityInfoPassword != null))
+      // The connection opens unchanged when the caller gave no password, or when the caller's
+      // password is the stored one and a password is already held in the security info; otherwise
+      // the caller's password is written into the stored connection string before opening.
+      if (realPassword == null || (realPassword == oldPassword && securityInfoPassword != null))
         dataConnection.Open();
       else
       {
