@@ -425,6 +425,10 @@ namespace Devart.SytaTor
 
                     if (connection != null)
                         service.OpenWithPassword(connectionString, connection);
+                    // The editor's source reads its objects through the connection it is given.
+                    IDbSource source = editor.Source as IDbSource;
+                    if (source != null && source.Repository != null)
+                        source.Repository.ConnectionSupport = (connection != null) ? connection.ConnectionSupport : null;
 				}
 				catch (Exception ex)
 				{
