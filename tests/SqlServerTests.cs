@@ -88,5 +88,29 @@ namespace Tests
       Assert.Equal(new[] { full1, log1 }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 1));
       Assert.Equal(new[] { other }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 4));
     }
+
+    // The restore wizard's job queue: a job queued while the executor finishes its run (from its Completed
+    // event, after the loop found the queue empty) still runs.
+    [Fact]
+    public void RestoreJobQueuedAsTheExecutorFinishesStillRuns()
+    {
+      Type type = typeof(Devart.SytaTor.Wizards.SqlServer.BackupSetInfo).Assembly.GetType("Devart.SytaTor.Wizards.SqlServer.NamedJobExecutor", true);
+      var executor = (Devart.Shell.Common.AsyncOperation.AsyncOperation)Activator.CreateInstance(type, true);
+      MethodInfo executeJob = type.GetMethod("ExecuteJob");
+      QueuedAction second = new QueuedAction();
+      bool queued = false;
+      executor.Completed += delegate { if (!queued) { queued = true; executeJob.Invoke(executor, new object[] { second }); } };
+      executeJob.Invoke(executor, new object[] { new QueuedAction() });
+      Assert.True(second.Ran.WaitOne(5000), "the job queued as the run ended never ran");
+    }
+
+    class QueuedAction : Devart.SytaTor.Wizards.SqlServer.INamedAction
+    {
+      public readonly ManualResetEvent Ran = new ManualResetEvent(false);
+      public string Name { get { return "action"; } }
+      public Devart.SytaTor.Wizards.SqlServer.JobState State { get; set; }
+      public Devart.SytaTor.Wizards.SqlServer.IJobGroup Group { get { return null; } }
+      public void Execute() { Ran.Set(); }
+    }
   }
 }

@@ -121,12 +121,24 @@ namespace Devart.SytaTor.Wizards.SqlServer
 				// State is set inside the lock so the worker can't dequeue the job before it is
 				// Waiting.
 				job.State = JobState.Waiting;
-			}
 
-			// The operation is started again only when idle; a running loop picks up the new job
-			// on its own.
-			if (IsDone)
-				Start(false);
+				// The operation is started again only when idle; a running loop picks up the new job
+				// on its own, and one that has just found the queue empty starts again in OnDone.
+				if (IsDone)
+					Start(false);
+			}
+		}
+
+		protected override void OnDone(AsyncOperationEventArgs e)
+		{
+			base.OnDone(e);
+			// A job queued after the loop found the queue empty, but before the operation was marked
+			// done, runs on a new start; the start is decided under the queue's lock, so it happens once.
+			lock (jobs)
+			{
+				if (IsDone && !CancelRequested && jobs.Count > 0)
+					Start(false);
+			}
 		}
 	}
 }
