@@ -154,13 +154,29 @@ namespace p9au
                 // State is set inside the lock, so the worker never dequeues a job before it is
                 // marked Queued.
                 job.fpqS(sp8L.Queued);
-            }
 
-            // The operation is restarted only when it has finished. A running worker picks the new
-            // job up from the queue.
-            if (base.IsDone)
+                // The operation is restarted only when it has finished. A running worker picks the
+                // new job up from the queue, and one that has just found it empty starts again in
+                // OnDone.
+                if (base.IsDone)
+                {
+                    base.Start(false);
+                }
+            }
+        }
+
+        protected override void OnDone(Devart.Shell.AsyncOperationEventArgs e)
+        {
+            base.OnDone(e);
+            // A job added after the worker found the queue empty, but before the operation was
+            // marked done, runs on a new start; the start is decided under the queue's lock, so it
+            // happens once.
+            lock (queue)
             {
-                base.Start(false);
+                if (base.IsDone && !base.CancelRequested && queue.Count > 0)
+                {
+                    base.Start(false);
+                }
             }
         }
     }
