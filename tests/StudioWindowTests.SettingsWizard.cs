@@ -44,7 +44,7 @@ namespace Tests
         Assert.Contains("<RestorableFileTypes>xml|txt</RestorableFileTypes>", File.ReadAllText(file));
 
         Click(760, 101); // Tools > Options > Environment > Restore Documents: XML off, OK
-        Click(787, 212);
+        Click(787, 212, 6000);
         Click(400, 301);
         Click(522, 379); // XML, under the SQL and SQL plan filters
         Click(852, 617);

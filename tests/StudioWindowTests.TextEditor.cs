@@ -15,7 +15,7 @@ namespace Tests
       using (Process studio = Start())
       {
         Click(760, 101); // Tools
-        Click(787, 212); // Options
+        Click(787, 212, 6000); // Options
         Click(308, 323); // Text Editor: open
         Click(400, 367); // Fonts and Colors
         Click(790, 291); // Size
@@ -32,7 +32,7 @@ namespace Tests
       using (Process studio = Start())
       {
         Click(760, 101);
-        Click(787, 212);
+        Click(787, 212, 6000);
         Click(852, 617);
         Exit(studio);
       }

@@ -48,11 +48,12 @@ namespace Tests
       return studio;
     }
 
-    static void Click(int x, int y)
+    // The wait after the click is longer where it opens a window that takes a while to build (the Options dialog).
+    static void Click(int x, int y, int wait = 2000)
     {
       using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "mousemove " + x + " " + y + " click 1") { UseShellExecute = false }))
         xdotool.WaitForExit();
-      Thread.Sleep(2000);
+      Thread.Sleep(wait);
     }
 
     // Clicks the item of the open drop-down menu whose caption is the given text (its captions start at left): the
@@ -193,12 +194,12 @@ namespace Tests
       using (Process studio = Start())
       {
         Click(760, 101); // Tools
-        Click(787, 212); // Options
+        Click(787, 212, 6000); // Options
         Click(400, 301); // Environment > Restore Documents
         Click(522, 379); // XML (under the SQL and SQL plan filters), checked by default: off
         Click(852, 617); // OK
         Click(760, 101);
-        Click(787, 212);
+        Click(787, 212, 6000);
         Click(309, 344); // Database Explorer > General (a page that edits through its option group)
         Click(400, 367);
         Click(537, 395); // a table opens with its data
@@ -212,7 +213,7 @@ namespace Tests
       using (Process studio = Start())
       {
         Click(760, 101);
-        Click(787, 212);
+        Click(787, 212, 6000);
         Click(400, 301);
         Click(852, 617);
         Exit(studio);
