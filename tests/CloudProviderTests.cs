@@ -16,7 +16,7 @@ namespace Tests
   // service stand-in (stubs/BigcommerceService) on 127.0.0.1; basic sign-in, so the requests go to the Server setting.
   public class CloudProviderTests : IDisposable
   {
-    readonly int port = 18000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly StoreService store;
 
     public CloudProviderTests()

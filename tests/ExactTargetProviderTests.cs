@@ -12,7 +12,7 @@ namespace Tests
   // service stand-in (stubs/ExactTargetService), named by the Url setting.
   public class ExactTargetProviderTests : IDisposable
   {
-    readonly int port = 21000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly PartnerService service;
 
     public ExactTargetProviderTests()

@@ -15,7 +15,7 @@ namespace Tests
   // ADO.NET, against the accounting service stand-in (stubs/FreshBooksService) on 127.0.0.1, named by the Server setting.
   public class FreshBooksProviderTests : IDisposable
   {
-    readonly int port = 19000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly AccountingService service;
 
     public FreshBooksProviderTests()

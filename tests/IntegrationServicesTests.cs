@@ -436,7 +436,7 @@ namespace Tests
     [Fact]
     public void TheQuickBooksDestinationCreatesTheRowsAsCustomers()
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new QuickBooksService.AccountingService(port, "4620816365", "ck-1", "at-1"))
       using (IDbConnection connection = Connect("QuickBooks.QuickBooksConnection2", "Company Id=4620816365;Access Token=at-1;Access Token Secret=ats;Consumer Key=ck-1;Consumer Secret=cs;Proxy Host=127.0.0.1;Proxy Port=" + port))
       {
@@ -452,7 +452,7 @@ namespace Tests
     [Fact]
     public void TheMagentoDestinationInsertsTheRowsAsCustomerGroups()
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var store = new MagentoService.StoreService(port, "admin", "secret1"))
       {
         store.AddResource("customerGroups", "group");
@@ -525,7 +525,7 @@ namespace Tests
     [Fact]
     public void TheMailChimpLookupFindsAFolderThroughItsConnectionManager()
     {
-      int port = 19000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new MailChimpService.ChimpService(port, "0123abcd-us7"))
       {
         service.AddFolder("News", "campaign");
@@ -543,7 +543,7 @@ namespace Tests
     [Fact]
     public void TheSalesforceLookupFindsAnAccountThroughItsConnectionManager()
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
       {
         service.AddObject("Account", "001", new[] { "Name", "string" }, new[] { "Industry", "string" });
@@ -563,7 +563,7 @@ namespace Tests
     [InlineData(true)]
     public void TheSalesforceSourceReadsTheRowsOfItsStatement(bool bulkQuery)
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
       using (var connection = (IDbConnection)Activator.CreateInstance(typeof(MySqlSource).Assembly.GetType("Devart.Data.Salesforce.SalesforceConnection2", true), "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
       {
@@ -597,7 +597,7 @@ namespace Tests
     [Fact]
     public void TheSalesforceDestinationCreatesUpdatesAndDeletesAccounts()
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
       using (IDbConnection connection = Connect("Salesforce.SalesforceConnection2", "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
       {
@@ -619,7 +619,7 @@ namespace Tests
     [Fact]
     public void TheSalesforceDestinationLoadsThroughTheBulkApiByDefault()
     {
-      int port = 22000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new SalesforceService.PartnerApi(port, "ann@example.com", "secret1token"))
       using (IDbConnection connection = Connect("Salesforce.SalesforceConnection2", "User Id=ann@example.com;Password=secret1;Security Token=token;Host=127.0.0.1:" + port))
       {
@@ -639,7 +639,7 @@ namespace Tests
     [Fact]
     public void TheBigQueryDestinationInsertsTheRowsThroughTheProvider()
     {
-      int port = 20000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new BigQueryService.WarehouseService(port, "acme", "client", "secret", "refresh"))
       {
         service.AddTable("shop", "people", "id:INTEGER", "name:STRING", "age:INTEGER");
@@ -655,7 +655,7 @@ namespace Tests
     [Fact]
     public void TheBigQueryLookupFindsARowThroughItsConnectionManager()
     {
-      int port = 20000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new BigQueryService.WarehouseService(port, "acme", "client", "secret", "refresh"))
       {
         service.AddTable("shop", "people", "id:INTEGER", "name:STRING", "age:INTEGER");

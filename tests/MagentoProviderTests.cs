@@ -12,7 +12,7 @@ namespace Tests
   // ADO.NET, against the store stand-in (stubs/MagentoService), named by the Domain setting.
   public class MagentoProviderTests : IDisposable
   {
-    readonly int port = 20000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly StoreService store;
 
     public MagentoProviderTests()

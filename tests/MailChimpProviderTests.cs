@@ -13,7 +13,7 @@ namespace Tests
   // key's data centre to the stand-in on 127.0.0.1.
   public class MailChimpProviderTests : IDisposable
   {
-    readonly int port = 19000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly ChimpService service;
 
     public MailChimpProviderTests()

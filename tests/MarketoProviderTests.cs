@@ -12,7 +12,7 @@ namespace Tests
   // "{domain}.mktorest.com" to the stand-in on 127.0.0.1.
   public class MarketoProviderTests : IDisposable
   {
-    readonly int port = 22000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly RestService service;
 
     public MarketoProviderTests()

@@ -13,7 +13,7 @@ namespace Tests
   // the stand-in on 127.0.0.1.
   public class QuickBooksProviderTests : IDisposable
   {
-    readonly int port = 20000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly AccountingService service;
 
     public QuickBooksProviderTests()

@@ -13,7 +13,7 @@ namespace Tests
   // SOAP service stand-in (stubs/SalesforceService), reached through the Host setting.
   public class SalesforceProviderTests : IDisposable
   {
-    readonly int port = 22000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly PartnerApi service;
 
     public SalesforceProviderTests()

@@ -309,7 +309,7 @@ namespace Tests
     [Fact]
     public void AnUpdateDownloadThatTheServerRefusesFailsWithItsMessageAndWritesNoFile()
     {
-      int port = 18000 + new Random().Next(1000);
+      int port = Ports.Next();
       string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".exe");
       using (var listener = new HttpListener())
       {

@@ -43,6 +43,9 @@ namespace Tests
       // The shell writes its UI cache before it makes the main form; the form is up a little later.
       for (int i = 0; i < 120 && !File.Exists(Settings("uicache.dat")); i++)
         Thread.Sleep(500);
+      // The bare screen is black until the form has drawn its status bar there.
+      for (int i = 0; i < 60 && !studio.HasExited && DarkPixels(900, 768, 100, 8) > 0; i++)
+        Thread.Sleep(500);
       Thread.Sleep(6000);
       Assert.False(studio.HasExited, "the studio ended before its main window");
       return studio;

@@ -15,7 +15,7 @@ namespace Tests
   // stand-in (stubs/SugarService) on 127.0.0.1, named by the Server setting.
   public class SugarProviderTests : IDisposable
   {
-    readonly int port = 21000 + new Random().Next(1000);
+    readonly int port = Ports.Next();
     readonly CrmService service;
 
     public SugarProviderTests()

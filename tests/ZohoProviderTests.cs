@@ -58,7 +58,7 @@ namespace Tests
     [Fact]
     public void InsertsUpdatesAndDeletesLeads()
     {
-      int port = 20000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmService(port, "tok"))
       using (DbConnection connection = Open(service, port))
       {
@@ -85,7 +85,7 @@ namespace Tests
     [Fact]
     public void ConnectsListsModulesAndSelectsWithAFilter()
     {
-      int port = 20000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmService(port, "tok"))
       {
         using (DbConnection connection = Open(service, port))
@@ -112,7 +112,7 @@ namespace Tests
     [Fact]
     public void Api2SignsInListsSelectsWithAFilterInsertsUpdatesAndDeletes()
     {
-      int port = 21000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
       {
         service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" }, new[] { "Email", "email" });
@@ -157,7 +157,7 @@ namespace Tests
     [Fact]
     public void Api2GetDeletedEndsAfterAFullLastPage()
     {
-      int port = 21000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
       {
         service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" });
@@ -192,7 +192,7 @@ namespace Tests
     [Fact]
     public void TheIntegrationServicesConnectionManagerKeepsTheTokenApartAndGivesItToAComponent()
     {
-      int port = 20000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmService(port, "tok"))
       {
         var manager = new Devart.SSIS.Zoho.ZohoConnectionManager { ConnectionString = "Domain=http://127.0.0.1:" + port + ";Security Token=tok" };
@@ -218,7 +218,7 @@ namespace Tests
     [Fact]
     public void Api2SelectsWithGreaterOrEqualOnANumber()
     {
-      int port = 21000 + new Random().Next(1000);
+      int port = Ports.Next();
       using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
       {
         service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" }, new[] { "Employees", "integer" });
