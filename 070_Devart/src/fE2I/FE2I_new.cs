@@ -129,11 +129,11 @@ namespace fE2I
 			(((DevExpress.XtraBars.BarItem) (item)).Id) = this.rE6Y.BarManager.GetNewItemId();
 			(((DevExpress.XtraBars.BarItem) (item)).Tag) = this;
 			(((DevExpress.XtraBars.BarItem) (item)).Name) = (pE6U.Group + ("." + pE6U.Name));
-			// Applied here because Width and CaptionVisible only reach the bar item once it
-			// exists; until then they are kept in fields.
+			// BarItem is assigned first, so the Width and CaptionVisible setters apply the values
+			// kept in fields until now to the new item.
+			this.BarItem = item;
 			this.Width = this.width;
 			this.CaptionVisible = this.CE6P;
-			this.BarItem = item;
 			Devart.Shell.Common.Utils.WinUtils.FixFPU();
             
 			// Bold variant of the editor font, used for the highlight item.
