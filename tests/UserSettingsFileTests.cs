@@ -60,5 +60,31 @@ namespace Tests
         File.Delete(file);
       }
     }
+
+    [Fact]
+    public void TheSmtpSettingsStandUnderEnvironmentWhenNoOtherProviderIsListedBefore()
+    {
+      // UserSettingsService.EnsureTree puts an option under a category that its provider or an earlier export declares.
+      var export = Moq.Mock.Of<IExportDefinition>(e => e.Type == ShellType("Devart.Shell.OptionPages.SmtpSettingsProvider").AssemblyQualifiedName);
+      var mef = new Moq.Mock<IMefService>();
+      mef.Setup(m => m.GetExports<IUserSettings>()).Returns(new[] { export });
+      Guid[] ids = { typeof(IMefService).GUID };
+      ServiceInfo[] saved = ServiceRegistrations.Save(ids);
+      try
+      {
+        ServiceManager.AddService(ids[0], mef.Object);
+        var service = (ICacheable)Activator.CreateInstance(ShellType("fE2I.UserSettingsService"), true);
+        var cache = new MemoryStream();
+        service.SaveToCache(cache);
+        cache.Position = 0;
+        service.LoadFromCache(cache);
+        object setting = Assert.Single((IEnumerable)service.GetType().GetProperty("Settings").GetValue(service));
+        Assert.Equal("Smtp", ShellType("fE2I.mQ98").GetField("gQ9Z").GetValue(setting)); // the option the entry is stored under
+      }
+      finally
+      {
+        ServiceRegistrations.Restore(ids, saved);
+      }
+    }
   }
 }

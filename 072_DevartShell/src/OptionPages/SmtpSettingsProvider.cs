@@ -6,7 +6,7 @@ namespace Devart.Shell.OptionPages
 	/// <summary>
 	/// Represents provider of user settings for the SMTP options
 	/// </summary>
-	[EnvironmentOptionPageCategory]
+	[EnvironmentUserSettingsCategory]
 	[OptionsUserSettingsCategory]
 	[UserSettingsOption("Smtp", Category = "Environment", Name = "OptionsForm_Smtp", Order = 40, Description = "UserSettings_SmtpDescription", Resource = typeof(ShellSR))]
 	[UserSettingsProvider(Feature = "SmtpOptions")]

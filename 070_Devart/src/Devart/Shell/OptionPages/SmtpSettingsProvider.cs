@@ -8,7 +8,7 @@ namespace Devart.Shell.OptionPages
 	/// to the SmtpOptions feature. Order 40 sets its place in the list.
 	/// </summary>
 	[UserSettingsProvider(Feature = "SmtpOptions")]
-	[EnvironmentOptionPageCategory]
+	[EnvironmentUserSettingsCategory]
 	[OptionsUserSettingsCategory]
 	[UserSettingsOption("Smtp", Category = "Environment", Name = "OptionsForm_Smtp", Description = "UserSettings_SmtpDescription",
 		Resource = typeof(ShellSR), Order = 40)]

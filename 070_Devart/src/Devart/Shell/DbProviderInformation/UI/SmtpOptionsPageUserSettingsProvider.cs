@@ -5,7 +5,7 @@ using System;
 
 namespace Devart.Shell.DbProviderInformation.UI
 {
-	[EnvironmentOptionPageCategory]
+	[EnvironmentUserSettingsCategory]
 	[OptionsUserSettingsCategory]
 	[UserSettingsProvider(Feature = "SmtpOptions")]
 	[UserSettingsOption("Smtp", Category = "Environment", Order = 40, Resource = typeof(ShellSR), Name = "OptionsForm_Smtp", Description = "UserSettings_SmtpDescription")]
