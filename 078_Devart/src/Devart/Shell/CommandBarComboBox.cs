@@ -116,8 +116,8 @@ namespace Devart.Shell {
       try {
         if (updateList) {
           if (type == CommandBarControlType.Mru) {
-            // Mru inserts each entry at the top without clearing, so repeated calls can add the
-            // same entries again.
+            // Mru refills the list, inserting each entry at the top, so the last entry comes first.
+            repo.Items.Clear();
             foreach (string index in listCommand.Items)
               repo.Items.Insert(0, index);
           }
