@@ -94,8 +94,8 @@ namespace Devart.Shell
     }
 
     /// <summary>
-    /// Names and ids that do not resolve are skipped. The table is consumed and set to null, so
-    /// registrations belong before the first call that reaches CheckInit.
+    /// Names and ids that do not resolve are skipped. The table is kept for SaveToCache, which
+    /// consumes it; registrations belong before the first call that reaches CheckInit.
     /// </summary>
     private void InitializeRegisteredContexts()
     {
@@ -116,9 +116,6 @@ namespace Devart.Shell
             context.ToolWindows.Add(window);
         }
       }
-
-      registeredContexts.Clear();
-      registeredContexts = null;
     }
 
     #region IUIContextsService members
