@@ -597,7 +597,7 @@ namespace YX
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CloseEditedDocument()
         {
-            ServiceManager.Documents.CloseDocument(document, SaveOptions.PromptAndSave);
+            ServiceManager.Documents.CloseDocument(document, SaveOptions.NoSave);
         }
     }
 }
