@@ -76,7 +76,7 @@ namespace rC
 			VisualStyle visualStyle;
 			if (background == DarkBackground)
 			{
-				visualStyle = VisualStyle.SmartBlue;
+				visualStyle = VisualStyle.SmartDark;
 			}
 			else if (background == WhiteBackground)
 			{
@@ -84,8 +84,8 @@ namespace rC
 			}
 			else
 			{
-				// Every background other than the two matched colors maps to SmartDark.
-				visualStyle = VisualStyle.SmartDark;
+				// Every background other than the two matched colors maps to SmartBlue.
+				visualStyle = VisualStyle.SmartBlue;
 			}
 			ServiceManager.Options.SetValue("Shell", "VisualStyle", visualStyle);
 		}
