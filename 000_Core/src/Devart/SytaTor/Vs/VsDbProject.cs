@@ -98,7 +98,7 @@ namespace Devart.SytaTor.Vs
         {
           IntPtr unknown = Marshal.GetIUnknownForObject(pair.Key);
           Marshal.Release(unknown);
-          if ((uint)unknown.ToInt32() == itemid)
+          if (unchecked((uint)unknown.ToInt64()) == itemid)
             return (int)pair.Value.ItemId;
         }
         return unchecked((int)VSConstants.VSITEMID_NIL);

@@ -65,7 +65,7 @@ namespace Devart.Shell.Vs
 				if (hierarchy != null)
 				{
 					// option 1 - IVsHierarchy and ItemId Solution Folders
-					var uResult = hierarchy.ExecCommand((uint)pNode.ToInt32(),
+					var uResult = hierarchy.ExecCommand(unchecked((uint)pNode.ToInt64()),
 						ref guidProjKind, CommandSet.CmdIdSpecial1, 0, IntPtr.Zero, IntPtr.Zero);
 
 					itemId = (uint)uResult;
