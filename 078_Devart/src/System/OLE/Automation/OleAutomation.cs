@@ -19,10 +19,10 @@ namespace System.OLE.Automation
     public int hivariant;
 
     [DllImport("oleaut32.dll", EntryPoint = "VariantInit")]
-    public static extern void VariantInit(int pVariant);
+    public static extern void VariantInit(IntPtr pVariant);
 
     [DllImport("oleaut32.dll", EntryPoint = "VariantClear")]
-    public static extern int VariantClear(int pVariant);
+    public static extern int VariantClear(IntPtr pVariant);
 
     /// <summary>
     /// Statics already default to zero, so these assignments only spell out that Empty is all
