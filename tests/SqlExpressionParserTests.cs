@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Xunit;
@@ -118,6 +119,16 @@ namespace Tests
       InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => Parse("SELECT FROM orders"));
 
       Assert.Contains("line 1, column 8", error.Message);
+    }
+
+    [Fact]
+    public void AStringOverTwoLinesStartsAtItsQuote()
+    {
+      string sql = "SELECT a FROM t WHERE b = 'x\r\ny'";
+      object parser = Activator.CreateInstance(Type.GetType("Devart.Data.Internal.Parser.SqlStatementParser, Studio", true), true);
+      parser.GetType().GetMethod("ParseStatement").Invoke(parser, new object[] { sql });
+      object token = Assert.Single(((IEnumerable)Field(Field(parser, "lexer"), "tokenBuffer")).Cast<object>(), t => t.GetType().Name == "SqlToken" && (int)Field(t, "StopIndex2") == 1);
+      Assert.Equal(sql.IndexOf('\''), Field(token, "StartOffset"));
     }
   }
 }

@@ -590,8 +590,9 @@ namespace Devart.Data.Internal.Parser {
 		private SqlToken CreateToken(int tokenType, int startLine, int endLine, int startColumn, int endColumn) {
 			SqlToken token = new SqlToken(GetSourceLines(), tokenType, startLine, endLine, startColumn, endColumn);
 			// The absolute positions are read when the token is created, so the token must be
-			// built right after scanning, before lineOffset changes.
-			token.StartOffset = AbsoluteTokenEnd;
+			// built right after scanning, before lineOffset changes. A token that spans lines
+			// takes its start from its first line and column.
+			token.StartOffset = startLine == lineIndex ? AbsoluteTokenEnd : GetSourceLines().GetOffset(startColumn, startLine);
 			token.StopOffset = AbsoluteCursor;
 			return token;
 		}
