@@ -116,6 +116,25 @@ namespace Tests
     }
 
     [Fact]
+    public void AColumnsDeclaredTypeAndCollationAreReadFromTheLibrary()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand create = Command(connection, "CREATE TABLE dept (dname TEXT)"))
+        create.ExecuteNonQuery();
+      Type native = typeof(IOptionGroup).Assembly.GetType("Devart.Data.SQLite.SQLiteNative", true);
+      Func<string, object[], object> call = (name, args) => native.GetMethod(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, args);
+      Func<string, byte[]> text = value => System.Text.Encoding.UTF8.GetBytes(value + "\0");
+      var open = new object[] { text(file), IntPtr.Zero };
+      Assert.Equal(0, call("sqlite3_open", open));
+      // The strings belong to the library: they are copied, never freed.
+      var metadata = new object[] { open[1], text("main"), text("dept"), text("dname"), null, null, 0, 0, 0 };
+      Assert.Equal(0, call("sqlite3_table_column_metadata", metadata));
+      Assert.Equal("TEXT", System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)metadata[4]));
+      Assert.Equal("BINARY", System.Runtime.InteropServices.Marshal.PtrToStringAnsi((IntPtr)metadata[5]));
+      Assert.Equal(0, call("sqlite3_close", new[] { open[1] }));
+    }
+
+    [Fact]
     public void AWrongStatementIsReportedAsAnError()
     {
       using (IDbConnection connection = Connect())

@@ -105,8 +105,8 @@ namespace Devart.Data.SQLite
 			byte[] databaseName,
 			byte[] tableName,
 			byte[] columnName,
-			out string dataType,
-			out string collSeqName,
+			out IntPtr dataType,
+			out IntPtr collSeqName,
 			out int notNullConstraint,
 			out int primaryKeyConstraint,
 			out int autoincrement);
