@@ -201,10 +201,11 @@ namespace Devart.Shell
                 {
                     if (updateList)
                     {
-                        // Each MRU item is inserted at the top, so the last command item ends up
-                        // first in the list.
+                        // The MRU list is refilled, each item inserted at the top, so the last
+                        // command item ends up first in the list.
                         if (type == CommandBarControlType.MRUList)
                         {
+                            comboBox.Items.Clear();
                             foreach (IListCommandItem item in listCommand.Items)
                                 comboBox.Items.Insert(0, Guard.ArgumentNotNull<IListCommandItem>(item, "item").Text);
                         }
