@@ -280,8 +280,8 @@ namespace Devart.Shell.UI.Scrolling
 		}
 
 		/// <summary>
-		/// Nothing is removed from the data here; only a redraw of that kind is raised when the
-		/// marker is still found.
+		/// ContainsMarkerAnnotation removes the marker's annotation from the data when found; a
+		/// redraw of that kind is raised then.
 		/// </summary>
 		public void RemoveTextMarker(ITextMarker marker)
 		{
