@@ -315,11 +315,15 @@ namespace Devart.Data.SQLite
 		/// <summary>
 		/// Expands |DataDirectory| against the DataDirectory AppDomain value, or the application
 		/// base folder when that is unset, and strips a "file:" prefix and any query string; the
-		/// result is always made absolute. Null or empty input is returned unchanged.
+		/// result is made absolute. Null or empty input and the in-memory database name, plain or
+		/// as a file URI, are returned unchanged.
 		/// </summary>
 		internal static string ExpandFileName(string sourceFile)
 		{
 			if (StringIsNullOrEmpty(sourceFile))
+				return sourceFile;
+
+			if (string.Equals(sourceFile, MemoryDatabaseName, StringComparison.OrdinalIgnoreCase) || sourceFile.StartsWith(URIMemoryDatabaseName, StringComparison.OrdinalIgnoreCase))
 				return sourceFile;
 
 			if (sourceFile.ToLower().StartsWith("|datadirectory|"))
@@ -345,7 +349,6 @@ namespace Devart.Data.SQLite
 				sourceFile = sourceFile.TrimEnd(' ');
 			}
 
-			// Names like ":memory:" reach this call too when no branch above returns early.
 			sourceFile = Path.GetFullPath(sourceFile);
 			return sourceFile;
 		}
