@@ -332,7 +332,7 @@ namespace Devart.Data.SQLite
 
 		public bool Reset()
 		{
-			return NativeApi.Step(this);
+			return NativeApi.Reset(this) <= 0;
 		} // of Method Reset
 
 		internal string GetTextAndType(int indx, out SQLiteType type)
