@@ -150,7 +150,7 @@ namespace Devart.Data
             {
                 object fieldValue = values[attr.Index].Value;
                 if ((fieldValue == null) || (fieldValue is DBNull))
-                    fieldValue = valuesObject.GetValue();
+                    fieldValue = attr.DefaultValue;
 
                 if (fieldValue != null)
                     builder.AppendFormat(" {0}=\"{1}\"", attr.Name, FormatValue(fieldValue, attr.MetadataField.DbType, attr.MetadataField));
@@ -583,7 +583,7 @@ namespace Devart.Data
             }
 
             public XmlElement2(int attrIdx, string tagName, ColumnMetadata field, object defaultValue = null, string tagPrefix = "")
-                : base(attrIdx, field, null)
+                : base(attrIdx, field, defaultValue)
             {
                 this.TagName = tagName;
                 this.TagPrefix = tagPrefix;
