@@ -14,8 +14,8 @@ namespace Devart.Data.Expressions
     }
 
     /// <summary>
-    /// Table and Where are cloned deeply, so rewriting the copy leaves the source statement
-    /// unchanged.
+    /// Table, Where and Returning are cloned deeply, so rewriting the copy leaves the source
+    /// statement unchanged.
     /// </summary>
     public override object Clone()
     {
@@ -25,6 +25,8 @@ namespace Devart.Data.Expressions
         clone.Table = (SqlTable)this.Table.Clone();
       if (this.Where != null)
         clone.Where = (SqlNode)this.Where.Clone();
+      if (this.Returning != null)
+        clone.Returning = (SqlSelect)this.Returning.Clone();
       return clone;
     }
 
