@@ -12,8 +12,7 @@ namespace Devart.Data.Expressions
     }
 
     /// <summary>
-    /// Deep copy of table, filter and Preview flag; a delete has no column list or RETURNING
-    /// clause.
+    /// Deep copy of table, filter, RETURNING select and Preview flag; a delete has no column list.
     /// </summary>
     public override object Clone()
     {
@@ -24,6 +23,8 @@ namespace Devart.Data.Expressions
         clone.Table = (SqlTable)Table.Clone();
       if (Where != null)
         clone.Where = (SqlNode)Where.Clone();
+      if (Returning != null)
+        clone.Returning = (SqlSelect)Returning.Clone();
 
       return clone;
     }
