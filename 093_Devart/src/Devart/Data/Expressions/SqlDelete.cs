@@ -21,6 +21,8 @@ namespace Devart.Data.Expressions
 				delete.Table = (SqlTable)Table.Clone();
 			if (Where != null)
 				delete.Where = (SqlNode)Where.Clone();
+			if (Returning != null)
+				delete.Returning = (SqlSelect)Returning.Clone();
 			return delete;
 		}
 
