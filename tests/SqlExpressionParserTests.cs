@@ -78,6 +78,19 @@ namespace Tests
     }
 
     [Fact]
+    public void ACloneOfADeleteKeepsItsReturningSelect()
+    {
+      object delete = Parse("DELETE FROM orders WHERE id = 7");
+      object returning = Parse("SELECT id FROM orders");
+      delete.GetType().GetField("Returning", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(delete, returning);
+
+      object clone = delete.GetType().GetMethod("Clone").Invoke(delete, null);
+
+      Assert.Equal("SqlSelect", Field(clone, "Returning").GetType().Name);
+      Assert.NotSame(returning, Field(clone, "Returning"));
+    }
+
+    [Fact]
     public void KeywordsAreReadTheSameUnderATurkishCulture()
     {
       CultureInfo culture = Thread.CurrentThread.CurrentCulture;

@@ -16,7 +16,7 @@ namespace Devart.Data.Expressions
         #region Clone
 
         /// <summary>
-        /// Deep copy of the table and filter; Preview is copied by value.
+        /// Deep copy of the table, filter and returning select; Preview is copied by value.
         /// </summary>
         public override object Clone()
         {
@@ -27,6 +27,8 @@ namespace Devart.Data.Expressions
                 node.Table = (SqlTable)Table.Clone();
             if (Where != null)
                 node.Where = (SqlNode)Where.Clone();
+            if (Returning != null)
+                node.Returning = (SqlSelect)Returning.Clone();
             return node;
         }
 

@@ -3,8 +3,8 @@ namespace Devart.Data.Expressions
   #region SqlDelete
 
   /// <summary>
-  /// A DELETE node. Only the table and the optional filter are kept, with no column list or
-  /// returning clause.
+  /// A DELETE node: the table, the optional filter and the optional returning select, with no
+  /// column list.
   /// </summary>
   internal sealed class SqlDelete : SqlDmlStatement
   {
@@ -17,8 +17,8 @@ namespace Devart.Data.Expressions
     }
 
     /// <summary>
-    /// The table and filter are cloned, so the copy can be rewritten on its own. A null filter
-    /// stays null.
+    /// The table, filter and returning select are cloned, so the copy can be rewritten on its
+    /// own. A null filter or returning select stays null.
     /// </summary>
     public override object Clone()
     {
@@ -30,6 +30,9 @@ namespace Devart.Data.Expressions
 
       if (Where != null)
         result.Where = (SqlNode)Where.Clone();
+
+      if (Returning != null)
+        result.Returning = (SqlSelect)Returning.Clone();
 
       return result;
     }

@@ -18,7 +18,7 @@ namespace Devart.Data.Expressions
     }
 
     /// <summary>
-    /// Only Preview, Table and Where are copied, each child cloned when present.
+    /// Preview is copied, and Table, Where and Returning are each cloned when present.
     /// </summary>
     public override object Clone()
     {
@@ -30,6 +30,8 @@ namespace Devart.Data.Expressions
         delete.Table = (SqlTable)Table.Clone();
       if (Where != null)
         delete.Where = (SqlNode)Where.Clone();
+      if (Returning != null)
+        delete.Returning = (SqlSelect)Returning.Clone();
 
       return delete;
     }
