@@ -61,6 +61,20 @@ namespace Tests
     }
 
     [Fact]
+    public void AReaderSaysWhetherItsResultHasRows()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        using (IDbCommand select = Command(connection, "SELECT 1, 'x' FROM DUAL WHERE 1 = 0"))
+        using (var reader = (System.Data.Common.DbDataReader)select.ExecuteReader())
+          Assert.False(reader.HasRows);
+        using (IDbCommand select = Command(connection, "SELECT 1"))
+        using (var reader = (System.Data.Common.DbDataReader)select.ExecuteReader())
+          Assert.True(reader.HasRows);
+      }
+    }
+
+    [Fact]
     public void RowsAreInsertedSelectedAndCountedWithParameters()
     {
       using (IDbConnection connection = Connect())

@@ -831,12 +831,12 @@ namespace Devart.Data.MySql
 
     public override int FieldCount()
     {
-      return rows != null ? rows.Count : fetchedRowCount;
+      return fieldCount;
     }
 
     public override int RowCount()
     {
-      return fieldCount;
+      return rows != null ? rows.Count : fetchedRowCount;
     }
 
     public override bool IsNull(int column)

@@ -507,9 +507,9 @@ namespace Devart.Data.MySql
         throw new MySqlError(2014);
 
       reader.BufferRows();
-      // After all rows are buffered, size takes reader.FieldCount(), and both counters go to the
+      // After all rows are buffered, size takes reader.RowCount(), and both counters go to the
       // connection.
-      command.SetRowCounters(position, size = reader.FieldCount());
+      command.SetRowCounters(position, size = reader.RowCount());
     }
 
     /// <summary>
