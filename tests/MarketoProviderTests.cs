@@ -80,6 +80,28 @@ namespace Tests
         Assert.Empty(service.Programs);
       }
     }
+    // A snippet's content is fetched by its id: after the fetch for the second snippet fails, reading it again fetches it
+    // again instead of giving the first snippet's content.
+    [Fact]
+    public void ASnippetsContentIsFetchedAgainAfterAFailedFetch()
+    {
+      service.AddSnippet(2001, "Header", "<p>One</p>");
+      service.AddSnippet(2002, "Footer", "<p>Two</p>", true);
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, HTML FROM Snippets";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("<p>One</p>", reader.GetString(1));
+          Assert.True(reader.Read());
+          Assert.Contains("System error", Assert.ThrowsAny<Exception>(() => reader.GetString(1)).Message);
+          Assert.Equal("<p>Two</p>", reader.GetString(1));
+        }
+      }
+    }
+
     // The bulk extract's CSV reader: a record's CRLF split by the 4096-char read, and a last record with no line break.
     [Fact]
     public void TheBulkExtractReaderReadsACrlfSplitByTheBufferAndALastRecordWithoutLineBreak()

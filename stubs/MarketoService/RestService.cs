@@ -4,8 +4,8 @@
 // for "*.mktorest.com" when it starts (openssl), added to this user's Mono trust store and taken out again on Dispose.
 // Answers: the sign-in "GET /identity/oauth/token" (client credentials; else 401 as the service answers), then with the
 // bearer token (else error 601): "GET /rest/v1/customobjects.json" (none), and the static lists "GET /rest/v1/lists.json"
-// (filtered by "name", a comma-separated list), and the programs (see AnswerProgram). Replies are the service's
-// {"requestId","success","result"} form.
+// (filtered by "name", a comma-separated list), the programs (see AnswerProgram) and the snippets (see AnswerSnippet).
+// Replies are the service's {"requestId","success","result"} form.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -30,6 +30,8 @@ namespace MarketoService
     private readonly string trustFile;
     private readonly List<Dictionary<string, object>> lists = new List<Dictionary<string, object>>();
     private readonly List<Dictionary<string, object>> programs = new List<Dictionary<string, object>>();
+    private readonly List<Dictionary<string, object>> snippets = new List<Dictionary<string, object>>();
+    private readonly HashSet<int> failingContents = new HashSet<int>();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
 
     public RestService(int port, string clientId, string clientSecret)
@@ -64,6 +66,18 @@ namespace MarketoService
     {
       lock (lists)
         lists.Add(new Dictionary<string, object> { { "id", id }, { "name", name }, { "description", "" }, { "programName", programName }, { "createdAt", "2024-01-02T03:04:05Z+0000" }, { "updatedAt", "2024-01-02T03:04:05Z+0000" } });
+    }
+
+    /// <summary>Adds an approved snippet with its HTML content; with failOnce the first request for its content fails
+    /// (a system error).</summary>
+    public void AddSnippet(int id, string name, string html, bool failOnce = false)
+    {
+      lock (snippets)
+      {
+        snippets.Add(new Dictionary<string, object> { { "id", id }, { "name", name }, { "status", "approved" }, { "html", html } });
+        if (failOnce)
+          failingContents.Add(id);
+      }
     }
 
     private static string OpenSsl(string dir, string arguments)
@@ -154,6 +168,8 @@ namespace MarketoService
       }
       if (path == "/rest/asset/v1/programs.json" || path.StartsWith("/rest/asset/v1/program/"))
         return AnswerProgram(method, path, query, body);
+      if (method == "GET" && (path == "/rest/asset/v1/snippets.json" || path.StartsWith("/rest/asset/v1/snippet/")))
+        return AnswerSnippet(path, query);
       return Reply(null, "610", "Requested resource not found");
     }
 
@@ -193,6 +209,26 @@ namespace MarketoService
           program[key] = key == "folder" ? json.DeserializeObject(form[key]) : form[key];
         program["updatedAt"] = "2024-01-02T03:04:06Z+0000";
         return Reply(new object[] { program });
+      }
+    }
+
+    // Snippets: GET lists them (maxReturn, offset) without their content; GET snippet/{id}/content.json answers the
+    // content items (type and content).
+    private string AnswerSnippet(string path, System.Collections.Specialized.NameValueCollection query)
+    {
+      lock (snippets)
+      {
+        if (path == "/rest/asset/v1/snippets.json")
+        {
+          int offset = int.Parse(query["offset"] ?? "0"), max = int.Parse(query["maxReturn"] ?? "20");
+          return Reply(snippets.Skip(offset).Take(max).Select(s => s.Where(p => p.Key != "html").ToDictionary(p => p.Key, p => p.Value)).ToArray());
+        }
+        var snippet = snippets.FirstOrDefault(s => path == "/rest/asset/v1/snippet/" + s["id"] + "/content.json");
+        if (snippet == null)
+          return Reply(null, "702", "No data found for given search scope");
+        if (failingContents.Remove((int)snippet["id"]))
+          return Reply(null, "611", "System error");
+        return Reply(new object[] { new Dictionary<string, object> { { "type", "HTML" }, { "content", snippet["html"] } } });
       }
     }
 

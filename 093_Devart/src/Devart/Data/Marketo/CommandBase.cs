@@ -109,11 +109,11 @@ namespace Devart.Data.Marketo
             // with the same index return the cached items.
             if (pageIndex!=loadedPageIndex)
             {
-                loadedPageIndex = pageIndex;
                 MemberStatusRequest request = new MemberStatusRequest(api, pageIndex, false, ApprovalState.Default);
                 var response = _conection.FetchPage(request, null);
                 if (response.Success == true)
                 {                    
+                    loadedPageIndex = pageIndex;
                     // Only the first element of Result is kept. If it is not an object, items
                     // becomes null and null is returned.
                     items = response.Result[0] as JObject;
@@ -175,12 +175,11 @@ namespace Devart.Data.Marketo
                 int eventId = GetData(keyField).Value<int>();
                 if (eventId != loadedPageIndex)
                 {
-                    loadedPageIndex = eventId;
-
                     MemberStatusRequest request = new MemberStatusRequest(_tableApi, eventId, true, visibility);
                     var response = _conection.FetchPage(request, null);
                     if (response.Success == true)
                     {
+                        loadedPageIndex = eventId;
                         items = response.Result; 
                         return GetStructureValue(items, columnName);
                     }
