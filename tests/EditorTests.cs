@@ -119,5 +119,21 @@ namespace Tests
         Assert.False((bool)selection.GetType().GetMethod("CanPasteSelection").Invoke(selection, null));
       }
     }
+
+    [Fact]
+    public void ABackwardWholeWordRegexSearchFindsTheWordBeforeTheCaret()
+    {
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      edit.Text = "ab xxab";
+      PropertyInfo position = edit.GetType().GetProperty("Position");
+      position.SetValue(edit, new Point(5, 0));
+      Type options = edit.GetType().Assembly.GetType("VelneNo.Editor.SearchOptions", true);
+      MethodInfo find = edit.GetType().GetMethod("Find", new[] { typeof(string), options, typeof(System.Text.RegularExpressions.Regex) });
+      // Whole word (2), backward (8): the "ab" inside "xxab" at the caret is no whole word, the one before it is.
+      var search = System.Threading.Tasks.Task.Run(() => find.Invoke(edit, new object[] { "ab", Enum.ToObject(options, 2 | 8), new System.Text.RegularExpressions.Regex("ab") }));
+      Assert.True(search.Wait(10000), "the search ends");
+      Assert.True((bool)search.Result);
+      Assert.Equal(new Point(0, 0), position.GetValue(edit));
+    }
   }
 }

@@ -686,6 +686,12 @@ namespace VelneNo.Editor
 				bool flag3 = (options & LineEndingKind.e) != 0;
 				if (flag3)
 				{
+					// A backward search takes the regex right to left, so that it matches before the
+					// position and a rejected word is not found again.
+					if (regex != null && (regex.Options & RegexOptions.RightToLeft) == RegexOptions.None)
+					{
+						regex = new Regex(regex.ToString(), regex.Options | RegexOptions.RightToLeft);
+					}
 					// A multiline regex needs the whole text, so the search runs on GetText and
 					// converts offsets both ways. A zero-length match counts as no match.
 					bool flag4 = regex != null && (regex.Options & RegexOptions.Multiline) != RegexOptions.None;
