@@ -135,5 +135,13 @@ namespace Tests
       Assert.True((bool)search.Result);
       Assert.Equal(new Point(0, 0), position.GetValue(edit));
     }
+
+    [Fact]
+    public void APlainMailAddressIsALink()
+    {
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      object document = Call(edit, "GetDocument");
+      Assert.True((bool)document.GetType().GetMethod("IsKnownWord").Invoke(document, new object[] { "user@example.com" }));
+    }
   }
 }

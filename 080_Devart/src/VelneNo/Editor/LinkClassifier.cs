@@ -23,7 +23,7 @@ namespace VelneNo.Editor
 				if (flag)
 				{
 					LinkClassifier.EnsureCharTable();
-					flag = LinkClassifier.charTable.ContainsKey(text[num]);
+					flag = LinkClassifier.charTable.ContainsKey(text[num + 1]);
 				}
 			}
 			return flag;
