@@ -197,7 +197,7 @@ namespace VelneNo.Syntax.Parsers
         /// <summary>
         /// Scans a numeric literal starting at lexer_ptr and returns its token type, leaving
         /// lexer_ptr just past the literal. Examples: "42" gives an integer literal, "42L" a long,
-        /// "3.5" a float, "2e-5" and "7d" a double.
+        /// "3.5f" a float, "3.5", "2e-5" and "7d" a double.
         /// </summary>
         protected override int ReadNumber()
 		{
@@ -230,7 +230,7 @@ namespace VelneNo.Syntax.Parsers
 			ScanValueDigits();
 			
 			// A type suffix directly after the integral digits ends the literal. After a
-			// fractional part, only an exponent is looked for below.
+			// fractional part, an exponent and then a suffix are looked for below.
 			if (lexer_ptr < lexer_end)
 			{
 				ch = lexer_buf[lexer_ptr];
@@ -257,7 +257,7 @@ namespace VelneNo.Syntax.Parsers
 								// fractional part
 								lexer_ptr++;
 								ScanValueDigits();
-								token = TokenFloatLiteral;
+								token = TokenDoubleLiteral;
 							}
 						}
 						break;
@@ -293,6 +293,16 @@ namespace VelneNo.Syntax.Parsers
 							ScanValueDigits();
 							token = TokenDoubleLiteral;
 						}
+					}
+				}
+				// type suffix after a fraction or an exponent
+				if (lexer_ptr < lexer_end && token == TokenDoubleLiteral)
+				{
+					ch = lexer_buf[lexer_ptr];
+					if (ch == 'F' || ch == 'f' || ch == 'D' || ch == 'd')
+					{
+						lexer_ptr++;
+						token = (ch == 'F' || ch == 'f') ? TokenFloatLiteral : TokenDoubleLiteral;
 					}
 				}
 			}
