@@ -217,6 +217,15 @@ namespace Tests
       Assert.Equal(2, salary.Scale);
       Assert.Equal(0, ((IDbDataParameter)insert.Parameters[0]).Precision);
       Assert.Equal("Decimal", salary.GetType().GetMethod("GetDB2Type").Invoke(salary, null).ToString());
+
+      // With the generated row asked for, the insert reads back the row of its identity column (as the schema would name it).
+      var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+      builderType.GetProperty("OptionSetCommand").SetValue(builder, Enum.Parse(builderType.GetProperty("OptionSetCommand").PropertyType, "Insert"), null);
+      builderType.BaseType.BaseType.GetField("lastTableName", flags).SetValue(builder, "\"HR\".\"EMPLOYEE\"");
+      builderType.BaseType.BaseType.GetField("lastAutoincrColumnName", flags).SetValue(builder, "EMPNO");
+      builderType.GetMethod("ExecuteCommandWithIdentity", flags).Invoke(builder, new object[] { insert, null, false, StatementType.Insert });
+      Assert.EndsWith(";SELECT * FROM \"HR\".\"EMPLOYEE\" WHERE \"EMPNO\" = IDENTITY_VAL_LOCAL()", insert.CommandText);
+      Assert.Equal(UpdateRowSource.FirstReturnedRecord, insert.UpdatedRowSource);
     }
     // The loader keeps its columns (an unnamed one is named "ColumnN", names are found without regard to case); loading
     // begins by opening the connection, so the client's refusal is handed on and the loader stays closed.

@@ -283,9 +283,11 @@ namespace Devart.Data.DB2
 			}
 			else
 			{
-				// The refresh query is appended after a semicolon so both run as one batch, and
-				// the cached state is cleared so the changed text is not reused from the cache.
+				// The refresh query is appended after a semicolon so both run as one batch, the base
+				// then completes the command so its returned row is read back, and the cached state
+				// is cleared so the changed text is not reused from the cache.
 				command.CommandText += ";" + serverCode;
+				base.ExecuteCommandWithIdentity(command, serverGeneratedColumns, useColumnsForParameterNames, statementType);
 				_refreshState = null;
 			}
 		}
