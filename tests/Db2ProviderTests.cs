@@ -30,9 +30,18 @@ namespace Tests
       Type db2Type = Mapper.Assembly.GetType("Devart.Data.DB2.DB2Type", true);
       DbType Db(string name) => (DbType)Call("DB2TypeToDbType", Enum.Parse(db2Type, name));
       Assert.Equal(DbType.StringFixedLength, Db("Char"));
-      Assert.Equal(DbType.Single, Db("Float"));
+      Assert.Equal(DbType.Double, Db("Float"));
       Assert.Equal(DbType.DateTimeOffset, Db("TimeStampWithTimeZone"));
       Assert.Equal(DbType.Binary, Db("RowId"));
+
+      // The Integration Services helper gives a FLOAT column the double-precision data flow type too.
+      var schema = new DataTable();
+      schema.Columns.Add("ColumnName", typeof(string));
+      schema.Columns.Add("ProviderType", typeof(object));
+      object helper = Mapper.Assembly.GetType("Devart.SSIS.DB2.Db2ComponentHelper", true).GetField("Instance").GetValue(null);
+      object[] args = { null, null, null, null, null, null, schema.Rows.Add("RATE", Enum.Parse(db2Type, "Float")) };
+      helper.GetType().GetMethod("MapColumnType").Invoke(helper, args);
+      Assert.Equal("DT_R8", args[1].ToString());
     }
 
     [Fact]

@@ -339,10 +339,10 @@ namespace Devart.Data.DB2
 				case DB2Type.BigInt:
 					return System.Data.DbType.Int64;
 
-				// Float maps to Single, the same as Real, and not to Double.
 				case DB2Type.Real:
-				case DB2Type.Float:
 					return System.Data.DbType.Single;
+				// Float is double precision in DB2, so it maps to Double, not to Single as Real does.
+				case DB2Type.Float:
 				case DB2Type.Double:
 				// Real370 maps to Double even though ToSystemType gives it a wrapper type of its
 				// own.

@@ -187,11 +187,11 @@ namespace Devart.SSIS.DB2
                     break;
 
                 case DB2Type.Double:
+                case DB2Type.Float:
                     dtsType = DataType.DT_R8;
                     break;
 
                 case DB2Type.Real:
-                case DB2Type.Float:
                     dtsType = DataType.DT_R4;
                     break;
 
