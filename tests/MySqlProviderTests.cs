@@ -150,8 +150,11 @@ namespace Tests
         Assert.Equal(2, adapter.Fill(data));
         data.Rows[1]["loc"] = "DALLAS";
         data.Rows[0].Delete();
-        data.Rows.Add(null, "Sales", "CHICAGO");
+        DataRow sales = data.Rows.Add(null, "Sales", "CHICAGO");
+        // Asked for, the inserted row comes back with the key the server generated.
+        builder.GetType().GetProperty("OptionSetCommand").SetValue(builder, Enum.Parse(builder.GetType().GetProperty("OptionSetCommand").PropertyType, "Insert"), null);
         Assert.Equal(3, adapter.Update(data));
+        Assert.Equal(3, Convert.ToInt32(sales["deptno"]));
         Assert.Contains(builder.QuoteIdentifier("loc"), builder.GetUpdateCommand().CommandText);
         using (IDbCommand count = Command(connection, "SELECT COUNT(*) FROM " + table + " WHERE loc IN ('DALLAS', 'CHICAGO') AND dname <> 'Accounting'"))
           Assert.Equal(2L, Convert.ToInt64(count.ExecuteScalar()));

@@ -90,9 +90,11 @@ namespace Devart.Data.MySql
 				base.ExecuteCommandWithIdentity(cmd, parametersToSelect, deciamlScale, statementType);
 				return;
 			}
-			// The follow-up is appended after a ";" so both run as one batch. Clearing
-			// _refreshState afterwards stops stale refresh data from being reused.
+			// The follow-up is appended after a ";" so both run as one batch, and the base then
+			// completes the command so its returned row is read back. Clearing _refreshState
+			// afterwards stops stale refresh data from being reused.
 			cmd.CommandText += ";" + command2;
+			base.ExecuteCommandWithIdentity(cmd, parametersToSelect, deciamlScale, statementType);
 			_refreshState = null;
 		}
 
